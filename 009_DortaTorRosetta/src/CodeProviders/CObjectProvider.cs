@@ -1,0 +1,46 @@
+namespace DortaTor.Rosetta.CodeProviders
+{
+    using System;
+    using System.Text;
+    using System.Diagnostics.Contracts;
+    using DortaTor.EvalClient;
+    using DortaTor.Rosetta.Core;
+
+    /// <summary>
+    /// Emits a C pointer declaration for a device context; each subclass supplies only the
+    /// right-hand side.
+    /// </summary>
+    public abstract class CInitializationProviderBase : IDeviceContextInitializationProvider
+    {
+        abstract protected string Constructor(BaseDevice deviceContextObject);
+
+        public void InitializeDevice(StringBuilder builder, BaseDevice deviceContextObject, string deviceVariableName)
+        {
+            // Writes two newlines so that a blank line follows each declaration, e.g. "\tFoo * dev
+            // = NULL;" followed by an empty line.
+            builder.AppendFormat("\t{0} * {1} = {2};{3}",
+                deviceContextObject.ContextVariableType,
+                deviceVariableName,
+                Constructor(deviceContextObject),
+                Environment.NewLine + Environment.NewLine);
+        }
+    }
+
+    public class AssignNullInitializationProvider : CInitializationProviderBase
+    {
+        override protected string Constructor(BaseDevice deviceContextObject)
+        {
+            return "NULL";
+        }
+    }
+
+    public class CallocInitializationProvider : CInitializationProviderBase
+    {
+        override protected string Constructor(BaseDevice deviceContextObject)
+        {
+            // Zero-fills one struct instance, e.g. "(Foo *) calloc(1, sizeof(Foo))" for the type
+            // Foo.
+            return string.Format("({0} *) calloc(1, sizeof({0}))", deviceContextObject.ContextVariableType);
+        }
+    }
+}

@@ -1,0 +1,34 @@
+namespace DortaTor.Rosetta.CodeProviders
+{
+    using System.Linq;
+    using System.Text;
+    using System.Diagnostics.Contracts;
+    using DortaTor.EvalClient;
+    using DortaTor.Rosetta.Core;
+
+    class PythonDeviceGetInitializationProvider : IDeviceContextInitializationProvider
+    {
+        public void InitializeDevice(StringBuilder builder, BaseDevice deviceContextObject, string deviceVariableName)
+        {
+            // The index passed to DeviceGet is the last character of the variable name. For
+            // "device3" this is 3, so the scheme only works for indices 0 to 9.
+            builder.AppendLine(string.Format("\t{0} = board.DeviceGet[{1}]({2})",
+                deviceVariableName,
+                deviceContextObject.GetType().Name,
+                deviceVariableName.Last()));
+        }
+    }
+
+    class MatlabDeviceGetInitializationProvider : IDeviceContextInitializationProvider
+    {
+        public void InitializeDevice(StringBuilder builder, BaseDevice deviceContextObject, string deviceVariableName)
+        {
+            // The braces are doubled so that literal braces survive string.Format. Unlike the
+            // Python form, this uses the full type name, namespace included.
+            builder.AppendLine(string.Format("\t{0} = NET.invokeGenericMethod(board, 'DeviceGet', {{ '{1}' }}, {2});",
+                deviceVariableName,
+                deviceContextObject.GetType(),
+                deviceVariableName.Last()));
+        }
+    }
+}

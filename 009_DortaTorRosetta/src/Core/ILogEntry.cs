@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Reflection;
+using DortaTor.Rosetta.ArrayShapeDiscriminators;
+using DortaTor.Rosetta.Grafoi;
+
+namespace DortaTor.Rosetta.Core
+{
+
+    public interface ILogger
+    {
+
+        IEnumerable<ILogEntry> Log { get; }
+
+        void RecordLogEntry(ILogEntry logEntry);
+
+    }
+
+    /// <summary>
+    /// One recorded call, holding its argument values from before and after it ran.
+    /// </summary>
+    public interface IMethodInvocationLogEntry : ILogEntry
+    {
+
+        MethodInfo Method { get; }
+
+        ReadOnlyDictionary<ParameterInfo, object> ArgumentsBefore { get; }
+
+        ReadOnlyDictionary<ParameterInfo, object> ArgumentsAfter { get; }
+
+        object ExecutionContext { get; }
+
+    }
+
+}

@@ -1,0 +1,500 @@
+namespace DortaTor.IXNEBEX.EvalBoard.AD9122
+{
+    partial class UserInterface_72pin
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        #region Component Designer generated code
+
+        private void InitializeComponent()
+        {
+            this.components = new System.ComponentModel.Container();
+            DortaTor.Vector.Common.NullVector nullVectorI = new DortaTor.Vector.Common.NullVector();
+            DortaTor.Vector.Common.NullVector nullVectorQ = new DortaTor.Vector.Common.NullVector();
+            this.button_stop = new System.Windows.Forms.Button();
+            this.numericUpDown_startOffset = new System.Windows.Forms.NumericUpDown();
+            this.label_playModeCount = new System.Windows.Forms.Label();
+            this.numericUpDown_playModeCount = new System.Windows.Forms.NumericUpDown();
+            this.lPlaymode = new System.Windows.Forms.Label();
+            this.comboBox_playMode = new System.Windows.Forms.ComboBox();
+            this.progressBar_downloadProgress = new System.Windows.Forms.ProgressBar();
+            this.label26 = new System.Windows.Forms.Label();
+            this.label_qdatavector = new System.Windows.Forms.Label();
+            this.label_Idatavector = new System.Windows.Forms.Label();
+            this.button_pause = new System.Windows.Forms.Button();
+            this.lStartOffset = new System.Windows.Forms.Label();
+            this.button_download = new System.Windows.Forms.Button();
+            this.button_play = new System.Windows.Forms.Button();
+            this.numericEdit_DCOfreq = new NationalInstruments.UI.WindowsForms.NumericEdit();
+            this.label28 = new System.Windows.Forms.Label();
+            this.timer_dcoDetect = new System.Windows.Forms.Timer(this.components);
+            this.comboBox_dataWidth = new System.Windows.Forms.ComboBox();
+            this.label1 = new System.Windows.Forms.Label();
+            this.checkBox_enableModulator = new System.Windows.Forms.CheckBox();
+            this.label2 = new System.Windows.Forms.Label();
+            this.comboBox_frameSyncMode = new System.Windows.Forms.ComboBox();
+            this.comboBox_dciFrameSync = new System.Windows.Forms.ComboBox();
+            this.vectorSelectionBoxI = new DortaTor.IXNEBEX.Interfaces.VectorSelectionBox();
+            this.vectorSelectionBoxQ = new DortaTor.IXNEBEX.Interfaces.VectorSelectionBox();
+            this.button_filtertool = new System.Windows.Forms.Button();
+            this.button_idlePattern = new System.Windows.Forms.Button();
+            ((System.ComponentModel.ISupportInitialize)(this.numericUpDown_startOffset)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.numericUpDown_playModeCount)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.numericEdit_DCOfreq)).BeginInit();
+            this.SuspendLayout();
+            // 
+            // button_stop
+            // 
+            this.button_stop.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.button_stop.Enabled = false;
+            this.button_stop.Image = global::DortaTor.IXNEBEX.EvalBoard.AD9122.Properties.Resources.StopHS;
+            this.button_stop.Location = new System.Drawing.Point(539, 133);
+            this.button_stop.Name = "button_stop";
+            this.button_stop.Size = new System.Drawing.Size(30, 30);
+            this.button_stop.TabIndex = 37;
+            this.button_stop.UseVisualStyleBackColor = true;
+            this.button_stop.Click += new System.EventHandler(this.button_stop_Click);
+            // 
+            // numericUpDown_startOffset
+            // 
+            this.numericUpDown_startOffset.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.numericUpDown_startOffset.Hexadecimal = true;
+            this.numericUpDown_startOffset.Location = new System.Drawing.Point(82, 111);
+            this.numericUpDown_startOffset.Maximum = new decimal(new int[] {
+            0,
+            1,
+            0,
+            0});
+            this.numericUpDown_startOffset.Name = "numericUpDown_startOffset";
+            this.numericUpDown_startOffset.Size = new System.Drawing.Size(119, 20);
+            this.numericUpDown_startOffset.TabIndex = 27;
+            this.numericUpDown_startOffset.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
+            // 
+            // label_playModeCount
+            // 
+            this.label_playModeCount.AutoSize = true;
+            this.label_playModeCount.Enabled = false;
+            this.label_playModeCount.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.label_playModeCount.Location = new System.Drawing.Point(184, 87);
+            this.label_playModeCount.Name = "label_playModeCount";
+            this.label_playModeCount.Size = new System.Drawing.Size(38, 13);
+            this.label_playModeCount.TabIndex = 40;
+            this.label_playModeCount.Text = "Count:";
+            this.label_playModeCount.Visible = false;
+            // 
+            // numericUpDown_playModeCount
+            // 
+            this.numericUpDown_playModeCount.Enabled = false;
+            this.numericUpDown_playModeCount.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.numericUpDown_playModeCount.Location = new System.Drawing.Point(228, 85);
+            this.numericUpDown_playModeCount.Maximum = new decimal(new int[] {
+            65535,
+            0,
+            0,
+            0});
+            this.numericUpDown_playModeCount.Minimum = new decimal(new int[] {
+            1,
+            0,
+            0,
+            0});
+            this.numericUpDown_playModeCount.Name = "numericUpDown_playModeCount";
+            this.numericUpDown_playModeCount.Size = new System.Drawing.Size(117, 20);
+            this.numericUpDown_playModeCount.TabIndex = 26;
+            this.numericUpDown_playModeCount.TabStop = false;
+            this.numericUpDown_playModeCount.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
+            this.numericUpDown_playModeCount.ThousandsSeparator = true;
+            this.numericUpDown_playModeCount.Value = new decimal(new int[] {
+            1,
+            0,
+            0,
+            0});
+            this.numericUpDown_playModeCount.Visible = false;
+            this.numericUpDown_playModeCount.ValueChanged += new System.EventHandler(this.numericUpDown_playModeCount_ValueChanged);
+            // 
+            // lPlaymode
+            // 
+            this.lPlaymode.AutoSize = true;
+            this.lPlaymode.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.lPlaymode.Location = new System.Drawing.Point(3, 87);
+            this.lPlaymode.Name = "lPlaymode";
+            this.lPlaymode.Size = new System.Drawing.Size(60, 13);
+            this.lPlaymode.TabIndex = 39;
+            this.lPlaymode.Text = "Play Mode:";
+            this.lPlaymode.Visible = false;
+            // 
+            // comboBox_playMode
+            // 
+            this.comboBox_playMode.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.comboBox_playMode.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.comboBox_playMode.FormattingEnabled = true;
+            this.comboBox_playMode.Items.AddRange(new object[] {
+            "Loop",
+            "Count"});
+            this.comboBox_playMode.Location = new System.Drawing.Point(82, 84);
+            this.comboBox_playMode.Name = "comboBox_playMode";
+            this.comboBox_playMode.Size = new System.Drawing.Size(96, 21);
+            this.comboBox_playMode.TabIndex = 24;
+            this.comboBox_playMode.TabStop = false;
+            this.comboBox_playMode.Visible = false;
+            this.comboBox_playMode.SelectionChangeCommitted += new System.EventHandler(this.comboBox_playMode_SelectionChangeCommitted);
+            // 
+            // progressBar_downloadProgress
+            // 
+            this.progressBar_downloadProgress.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.progressBar_downloadProgress.Location = new System.Drawing.Point(82, 143);
+            this.progressBar_downloadProgress.Name = "progressBar_downloadProgress";
+            this.progressBar_downloadProgress.Size = new System.Drawing.Size(119, 20);
+            this.progressBar_downloadProgress.Style = System.Windows.Forms.ProgressBarStyle.Continuous;
+            this.progressBar_downloadProgress.TabIndex = 38;
+            // 
+            // label26
+            // 
+            this.label26.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.label26.AutoSize = true;
+            this.label26.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.label26.Location = new System.Drawing.Point(3, 137);
+            this.label26.Name = "label26";
+            this.label26.Size = new System.Drawing.Size(55, 26);
+            this.label26.TabIndex = 35;
+            this.label26.Text = "Download\r\nProgress:";
+            // 
+            // label_qdatavector
+            // 
+            this.label_qdatavector.AutoSize = true;
+            this.label_qdatavector.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.label_qdatavector.Location = new System.Drawing.Point(3, 33);
+            this.label_qdatavector.Name = "label_qdatavector";
+            this.label_qdatavector.Size = new System.Drawing.Size(78, 13);
+            this.label_qdatavector.TabIndex = 32;
+            this.label_qdatavector.Text = "Q Data Vector:";
+            // 
+            // label_Idatavector
+            // 
+            this.label_Idatavector.AutoSize = true;
+            this.label_Idatavector.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.label_Idatavector.Location = new System.Drawing.Point(3, 6);
+            this.label_Idatavector.Name = "label_Idatavector";
+            this.label_Idatavector.Size = new System.Drawing.Size(73, 13);
+            this.label_Idatavector.TabIndex = 29;
+            this.label_Idatavector.Text = "I Data Vector:";
+            // 
+            // button_pause
+            // 
+            this.button_pause.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.button_pause.Enabled = false;
+            this.button_pause.Image = global::DortaTor.IXNEBEX.EvalBoard.AD9122.Properties.Resources.PauseHS;
+            this.button_pause.Location = new System.Drawing.Point(503, 133);
+            this.button_pause.Name = "button_pause";
+            this.button_pause.Size = new System.Drawing.Size(30, 30);
+            this.button_pause.TabIndex = 36;
+            this.button_pause.TabStop = false;
+            this.button_pause.UseVisualStyleBackColor = true;
+            this.button_pause.Visible = false;
+            this.button_pause.Click += new System.EventHandler(this.button_pause_Click);
+            // 
+            // lStartOffset
+            // 
+            this.lStartOffset.AutoSize = true;
+            this.lStartOffset.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.lStartOffset.Location = new System.Drawing.Point(3, 113);
+            this.lStartOffset.Name = "lStartOffset";
+            this.lStartOffset.Size = new System.Drawing.Size(63, 13);
+            this.lStartOffset.TabIndex = 23;
+            this.lStartOffset.Text = "Start Offset:";
+            // 
+            // button_download
+            // 
+            this.button_download.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.button_download.Enabled = false;
+            this.button_download.Image = global::DortaTor.IXNEBEX.EvalBoard.AD9122.Properties.Resources.FillDownHS;
+            this.button_download.Location = new System.Drawing.Point(431, 133);
+            this.button_download.Name = "button_download";
+            this.button_download.Size = new System.Drawing.Size(30, 30);
+            this.button_download.TabIndex = 33;
+            this.button_download.UseVisualStyleBackColor = true;
+            this.button_download.Click += new System.EventHandler(this.button_download_Click);
+            // 
+            // button_play
+            // 
+            this.button_play.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.button_play.Enabled = false;
+            this.button_play.Image = global::DortaTor.IXNEBEX.EvalBoard.AD9122.Properties.Resources.PlayHS;
+            this.button_play.Location = new System.Drawing.Point(467, 133);
+            this.button_play.Name = "button_play";
+            this.button_play.Size = new System.Drawing.Size(30, 30);
+            this.button_play.TabIndex = 34;
+            this.button_play.UseVisualStyleBackColor = true;
+            this.button_play.Click += new System.EventHandler(this.button_play_Click);
+            this.button_play.MouseUp += new System.Windows.Forms.MouseEventHandler(this.button_play_MouseUp);
+            // 
+            // numericEdit_DCOfreq
+            // 
+            this.numericEdit_DCOfreq.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.numericEdit_DCOfreq.BackColor = System.Drawing.SystemColors.Control;
+            this.numericEdit_DCOfreq.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.numericEdit_DCOfreq.FormatMode = NationalInstruments.UI.NumericFormatMode.CreateEngineeringMode("S\'Hz\'", true);
+            this.numericEdit_DCOfreq.InteractionMode = NationalInstruments.UI.NumericEditInteractionModes.Indicator;
+            this.numericEdit_DCOfreq.Location = new System.Drawing.Point(467, 108);
+            this.numericEdit_DCOfreq.Name = "numericEdit_DCOfreq";
+            this.numericEdit_DCOfreq.OutOfRangeMode = NationalInstruments.UI.NumericOutOfRangeMode.CoerceToRange;
+            this.numericEdit_DCOfreq.Range = new NationalInstruments.UI.Range(0D, double.PositiveInfinity);
+            this.numericEdit_DCOfreq.Size = new System.Drawing.Size(102, 20);
+            this.numericEdit_DCOfreq.TabIndex = 44;
+            this.numericEdit_DCOfreq.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
+            // 
+            // label28
+            // 
+            this.label28.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.label28.AutoSize = true;
+            this.label28.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.label28.Location = new System.Drawing.Point(375, 112);
+            this.label28.Name = "label28";
+            this.label28.Size = new System.Drawing.Size(86, 13);
+            this.label28.TabIndex = 45;
+            this.label28.Text = "DCO Frequency:";
+            // 
+            // timer_dcoDetect
+            // 
+            this.timer_dcoDetect.Interval = 1000;
+            this.timer_dcoDetect.Tick += new System.EventHandler(this.timer_dcoDetect_Tick);
+            // 
+            // comboBox_dataWidth
+            // 
+            this.comboBox_dataWidth.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.comboBox_dataWidth.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.comboBox_dataWidth.FormattingEnabled = true;
+            this.comboBox_dataWidth.Items.AddRange(new object[] {
+            "16-bits (Word)",
+            "8-bits (Byte)",
+            "4-bits (Nibble)"});
+            this.comboBox_dataWidth.Location = new System.Drawing.Point(421, 84);
+            this.comboBox_dataWidth.Name = "comboBox_dataWidth";
+            this.comboBox_dataWidth.Size = new System.Drawing.Size(147, 21);
+            this.comboBox_dataWidth.TabIndex = 46;
+            // 
+            // label1
+            // 
+            this.label1.AutoSize = true;
+            this.label1.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.label1.Location = new System.Drawing.Point(351, 87);
+            this.label1.Name = "label1";
+            this.label1.Size = new System.Drawing.Size(64, 13);
+            this.label1.TabIndex = 47;
+            this.label1.Text = "Data Width:";
+            // 
+            // checkBox_enableModulator
+            // 
+            this.checkBox_enableModulator.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.checkBox_enableModulator.AutoSize = true;
+            this.checkBox_enableModulator.Enabled = false;
+            this.checkBox_enableModulator.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.checkBox_enableModulator.Location = new System.Drawing.Point(228, 111);
+            this.checkBox_enableModulator.Name = "checkBox_enableModulator";
+            this.checkBox_enableModulator.Size = new System.Drawing.Size(109, 17);
+            this.checkBox_enableModulator.TabIndex = 48;
+            this.checkBox_enableModulator.Text = "Enable Modulator";
+            this.checkBox_enableModulator.UseVisualStyleBackColor = true;
+            this.checkBox_enableModulator.Visible = false;
+            // 
+            // label2
+            // 
+            this.label2.AutoSize = true;
+            this.label2.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.label2.Location = new System.Drawing.Point(3, 60);
+            this.label2.Name = "label2";
+            this.label2.Size = new System.Drawing.Size(66, 13);
+            this.label2.TabIndex = 52;
+            this.label2.Text = "Frame Sync:";
+            // 
+            // comboBox_frameSyncMode
+            // 
+            this.comboBox_frameSyncMode.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.comboBox_frameSyncMode.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.comboBox_frameSyncMode.FormattingEnabled = true;
+            this.comboBox_frameSyncMode.Items.AddRange(new object[] {
+            "One-Shot Per Loop",
+            "DCI",
+            "DCI / 2",
+            "DCI / 4",
+            "DCI / 8",
+            "DCI / 16",
+            "None (Fixed Low)",
+            "None (Fixed High)"});
+            this.comboBox_frameSyncMode.Location = new System.Drawing.Point(82, 57);
+            this.comboBox_frameSyncMode.Name = "comboBox_frameSyncMode";
+            this.comboBox_frameSyncMode.Size = new System.Drawing.Size(119, 21);
+            this.comboBox_frameSyncMode.TabIndex = 51;
+            // 
+            // comboBox_dciFrameSync
+            // 
+            this.comboBox_dciFrameSync.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.comboBox_dciFrameSync.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.comboBox_dciFrameSync.FormattingEnabled = true;
+            this.comboBox_dciFrameSync.Items.AddRange(new object[] {
+            "DCI",
+            "DCI / 2",
+            "DCI / 4",
+            "DCI / 8",
+            "DCI / 16",
+            "DCI / 32"});
+            this.comboBox_dciFrameSync.Location = new System.Drawing.Point(82, 57);
+            this.comboBox_dciFrameSync.Name = "comboBox_dciFrameSync";
+            this.comboBox_dciFrameSync.Size = new System.Drawing.Size(150, 21);
+            this.comboBox_dciFrameSync.TabIndex = 53;
+            this.comboBox_dciFrameSync.Visible = false;
+            this.comboBox_dciFrameSync.SelectedIndexChanged += new System.EventHandler(this.comboBox_dciFrameSync_SelectedIndexChanged);
+            // 
+            // vectorSelectionBoxI
+            // 
+            this.vectorSelectionBoxI.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right)));
+            this.vectorSelectionBoxI.DataVectors = new DortaTor.Vector.Common.IDataVector[0];
+            this.vectorSelectionBoxI.FixedVector = false;
+            this.vectorSelectionBoxI.FixedVectorText = "";
+            this.vectorSelectionBoxI.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.vectorSelectionBoxI.Location = new System.Drawing.Point(82, 3);
+            this.vectorSelectionBoxI.Name = "vectorSelectionBoxI";
+            this.vectorSelectionBoxI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosComplement;
+            this.vectorSelectionBoxI.Resolution = 16;
+            this.vectorSelectionBoxI.SampleFrequency = 0D;
+            this.vectorSelectionBoxI.SampleFrequencyTolerance = 0D;
+            nullVectorI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosComplement;
+            nullVectorI.Resolution = 2147483647;
+            nullVectorI.SampleRate = double.NaN;
+            nullVectorI.SubIndex = "";
+            this.vectorSelectionBoxI.SelectedVector = nullVectorI;
+            this.vectorSelectionBoxI.Size = new System.Drawing.Size(434, 21);
+            this.vectorSelectionBoxI.TabIndex = 54;
+            this.vectorSelectionBoxI.VectorLengthDivisor = 128;
+            this.vectorSelectionBoxI.VectorLengthMaximum = 1073741824;
+            this.vectorSelectionBoxI.VectorLengthMinimum = 128;
+            this.vectorSelectionBoxI.VectorLengthPaddUpTo = 0;
+            this.vectorSelectionBoxI.VectorChangeCommitted += new DortaTor.IXNEBEX.Interfaces.VectorSelectionBox.dVectorChangeCommitted(this.vectorSelectionBoxQ_VectorChangeCommitted);
+            // 
+            // vectorSelectionBoxQ
+            // 
+            this.vectorSelectionBoxQ.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            | System.Windows.Forms.AnchorStyles.Right)));
+            this.vectorSelectionBoxQ.DataVectors = new DortaTor.Vector.Common.IDataVector[0];
+            this.vectorSelectionBoxQ.FixedVector = false;
+            this.vectorSelectionBoxQ.FixedVectorText = "";
+            this.vectorSelectionBoxQ.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.vectorSelectionBoxQ.Location = new System.Drawing.Point(82, 30);
+            this.vectorSelectionBoxQ.Name = "vectorSelectionBoxQ";
+            this.vectorSelectionBoxQ.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosComplement;
+            this.vectorSelectionBoxQ.Resolution = 16;
+            this.vectorSelectionBoxQ.SampleFrequency = 0D;
+            this.vectorSelectionBoxQ.SampleFrequencyTolerance = 0D;
+            nullVectorQ.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosComplement;
+            nullVectorQ.Resolution = 2147483647;
+            nullVectorQ.SampleRate = double.NaN;
+            nullVectorQ.SubIndex = "";
+            this.vectorSelectionBoxQ.SelectedVector = nullVectorQ;
+            this.vectorSelectionBoxQ.Size = new System.Drawing.Size(434, 21);
+            this.vectorSelectionBoxQ.TabIndex = 55;
+            this.vectorSelectionBoxQ.VectorLengthDivisor = 128;
+            this.vectorSelectionBoxQ.VectorLengthMaximum = 1073741824;
+            this.vectorSelectionBoxQ.VectorLengthMinimum = 128;
+            this.vectorSelectionBoxQ.VectorLengthPaddUpTo = 0;
+            this.vectorSelectionBoxQ.VectorChangeCommitted += new DortaTor.IXNEBEX.Interfaces.VectorSelectionBox.dVectorChangeCommitted(this.vectorSelectionBoxQ_VectorChangeCommitted);
+            // 
+            // button_filtertool
+            // 
+            this.button_filtertool.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.button_filtertool.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.button_filtertool.Location = new System.Drawing.Point(522, 3);
+            this.button_filtertool.Name = "button_filtertool";
+            this.button_filtertool.Size = new System.Drawing.Size(47, 48);
+            this.button_filtertool.TabIndex = 56;
+            this.button_filtertool.Text = "Filter Tool";
+            this.button_filtertool.UseVisualStyleBackColor = true;
+            this.button_filtertool.Click += new System.EventHandler(this.button_filtertool_Click);
+            // 
+            // button_idlePattern
+            // 
+            this.button_idlePattern.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.button_idlePattern.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.button_idlePattern.Location = new System.Drawing.Point(467, 57);
+            this.button_idlePattern.Name = "button_idlePattern";
+            this.button_idlePattern.Size = new System.Drawing.Size(101, 21);
+            this.button_idlePattern.TabIndex = 58;
+            this.button_idlePattern.TabStop = false;
+            this.button_idlePattern.Text = "Idle Pattern";
+            this.button_idlePattern.UseVisualStyleBackColor = true;
+            this.button_idlePattern.Visible = false;
+            this.button_idlePattern.Click += new System.EventHandler(this.button_idlePattern_Click);
+            // 
+            // UserInterface_72pin
+            // 
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
+            this.AutoScroll = true;
+            this.Controls.Add(this.button_idlePattern);
+            this.Controls.Add(this.button_filtertool);
+            this.Controls.Add(this.vectorSelectionBoxQ);
+            this.Controls.Add(this.vectorSelectionBoxI);
+            this.Controls.Add(this.comboBox_frameSyncMode);
+            this.Controls.Add(this.comboBox_dciFrameSync);
+            this.Controls.Add(this.label2);
+            this.Controls.Add(this.checkBox_enableModulator);
+            this.Controls.Add(this.label1);
+            this.Controls.Add(this.comboBox_dataWidth);
+            this.Controls.Add(this.label28);
+            this.Controls.Add(this.numericEdit_DCOfreq);
+            this.Controls.Add(this.button_stop);
+            this.Controls.Add(this.numericUpDown_startOffset);
+            this.Controls.Add(this.label_playModeCount);
+            this.Controls.Add(this.numericUpDown_playModeCount);
+            this.Controls.Add(this.lPlaymode);
+            this.Controls.Add(this.comboBox_playMode);
+            this.Controls.Add(this.progressBar_downloadProgress);
+            this.Controls.Add(this.label26);
+            this.Controls.Add(this.label_qdatavector);
+            this.Controls.Add(this.label_Idatavector);
+            this.Controls.Add(this.button_download);
+            this.Controls.Add(this.button_pause);
+            this.Controls.Add(this.button_play);
+            this.Controls.Add(this.lStartOffset);
+            this.Enabled = false;
+            this.MinimumSize = new System.Drawing.Size(572, 166);
+            this.Name = "UserInterface_72pin";
+            this.Size = new System.Drawing.Size(572, 166);
+            this.MouseUp += new System.Windows.Forms.MouseEventHandler(this.UserInterface_72pin_MouseUp);
+            ((System.ComponentModel.ISupportInitialize)(this.numericUpDown_startOffset)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.numericUpDown_playModeCount)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.numericEdit_DCOfreq)).EndInit();
+            this.ResumeLayout(false);
+            this.PerformLayout();
+
+        }
+
+        #endregion
+
+        private System.Windows.Forms.Button button_stop;
+        private System.Windows.Forms.NumericUpDown numericUpDown_startOffset;
+        private System.Windows.Forms.Label label_playModeCount;
+        private System.Windows.Forms.NumericUpDown numericUpDown_playModeCount;
+        private System.Windows.Forms.Label lPlaymode;
+        private System.Windows.Forms.ComboBox comboBox_playMode;
+        private System.Windows.Forms.ProgressBar progressBar_downloadProgress;
+        private System.Windows.Forms.Label label26;
+        private System.Windows.Forms.Label label_qdatavector;
+        private System.Windows.Forms.Label label_Idatavector;
+        private System.Windows.Forms.Button button_download;
+        private System.Windows.Forms.Button button_pause;
+        private System.Windows.Forms.Button button_play;
+        private System.Windows.Forms.Label lStartOffset;
+        private NationalInstruments.UI.WindowsForms.NumericEdit numericEdit_DCOfreq;
+        private System.Windows.Forms.Label label28;
+        private System.Windows.Forms.Timer timer_dcoDetect;
+        private System.Windows.Forms.ComboBox comboBox_dataWidth;
+        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.CheckBox checkBox_enableModulator;
+        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.ComboBox comboBox_frameSyncMode;
+        private System.Windows.Forms.ComboBox comboBox_dciFrameSync;
+        private DortaTor.IXNEBEX.Interfaces.VectorSelectionBox vectorSelectionBoxI;
+        private DortaTor.IXNEBEX.Interfaces.VectorSelectionBox vectorSelectionBoxQ;
+        private System.Windows.Forms.Button button_filtertool;
+        private System.Windows.Forms.Button button_idlePattern;
+    }
+}

@@ -1,0 +1,11 @@
+namespace DortaTor.Zenrator.Hardware.UnifiedSpiMaster.Enums
+{
+	/// <summary>
+	/// Read together with LoopMode when a sequence loops.
+	/// </summary>
+	public enum SequenceLoopUpdateMode
+	{
+		Preloaded,
+		Continuous
+	}
+}

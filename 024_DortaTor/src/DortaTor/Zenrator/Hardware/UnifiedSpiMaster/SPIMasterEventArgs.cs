@@ -1,0 +1,19 @@
+namespace DortaTor.Zenrator.Hardware.UnifiedSpiMaster
+{
+    using DortaTor.Zenrator.Hardware.UnifiedSpiMaster.Enums;
+
+    /// <summary>
+    /// SPI Master Event Arguments
+    /// </summary>
+    public class SpiMasterEventArgs : EventArgs<SpiMasterState>
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="SpiMasterEventArgs"/> class.
+        /// </summary>
+        /// <param name="state">SPIMaster State</param>
+        public SpiMasterEventArgs(SpiMasterState state)
+            : base(state)
+        {
+        }
+    }
+}

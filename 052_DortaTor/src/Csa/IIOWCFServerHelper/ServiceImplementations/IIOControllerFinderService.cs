@@ -1,0 +1,9 @@
+namespace DortaTor.Csa.IIOWCFServerHelper.ServiceImplementations
+{
+    using DortaTor.Csa.WCFServiceUtility.Messages;
+    using System.ServiceModel;
+    using WCFServiceUtility.ServiceInterfaces;
+    using WCFServiceUtility.InfoObjects;
+    using iio;
+
+}

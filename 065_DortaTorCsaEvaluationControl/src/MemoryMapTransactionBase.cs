@@ -1,0 +1,100 @@
+using System;
+using System.Linq;
+using DortaTor.Csa.Evaluation.Devices.Classes;
+using DortaTor.Csa.Evaluation.MemoryMap;
+using DortaTor.Csa.Interfaces;
+using DortaTor.Csa.Objects;
+using DortaTor.Csa.Transactions;
+
+namespace DortaTor.Csa.Evaluation.Control
+{
+    /// <summary>
+    /// Base MemoryMapTransactionBase object
+    /// </summary>
+    public abstract class MemoryMapTransactionBase : Transaction, IContextAware
+    {
+        private WeakReference context = new WeakReference(null);
+        private WeakReference memoryMap = new WeakReference(null);
+
+        /// <inheritdoc />
+        protected MemoryMapTransactionBase()
+            : base(true)
+        {
+        }
+
+        /// <inheritdoc />
+        public IObjectNode Context
+        {
+            get
+            {
+                lock (LockObject)
+                {
+                    var ctx = this.context.Target as IObjectNode;
+
+                    // With no context set, or a context that has been collected, the parent of the
+                    // memory map serves as the context.
+                    if (ctx == null && this.MemoryMap != null)
+                    {
+                        return this.MemoryMap.GetNodeParent();
+                    }
+
+                    return ctx;
+                }
+            }
+
+            set
+            {
+                lock (LockObject)
+                {
+                    this.context.Target = value;
+
+                    if (value != null)
+                    {
+                        var memoryMap = value as IMemoryMap;
+                        // The context is either the memory map itself or a node whose first
+                        // IMemoryMap child is used. A node with no such child leaves MemoryMap
+                        // null.
+                        this.MemoryMap = memoryMap ?? value.Children.OfType<IMemoryMap>().FirstOrDefault();
+                    }
+                    else
+                    {
+                        this.MemoryMap = null;
+                    }
+                }
+            }
+        }
+
+        /// <inheritdoc />
+        public IMemoryMap MemoryMap
+        {
+            get
+            {
+                lock (LockObject)
+                {
+                    return this.memoryMap.Target as IMemoryMap;
+                }
+            }
+
+            set
+            {
+                lock (LockObject)
+                {
+                    this.memoryMap.Target = value;
+                }
+            }
+        }
+
+        /// <inheritdoc />
+        protected override void InitializeClone(Transaction clone)
+        {
+            base.InitializeClone(clone);
+
+            var result = (MemoryMapTransactionBase)clone;
+
+            // A clone gets new weak references to the same targets, so a later change to the
+            // clone's context does not affect the original.
+            result.context = new WeakReference(context.Target);
+            result.memoryMap = new WeakReference(memoryMap.Target);
+        }
+    }
+}

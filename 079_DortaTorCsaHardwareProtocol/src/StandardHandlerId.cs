@@ -1,0 +1,22 @@
+namespace DortaTor.Csa.Hardware.Protocol
+{
+    public enum StandardHandlerId
+    {
+        /// <summary>
+        /// Custom is 0, the default for an unset field, so an uninitialised id is refused by
+        /// LookupHandler and TryLookupHandler.
+        /// </summary>
+        Custom = 0,
+        FirmwareCheck = 1,
+        FirmwareLoad = 2,
+        FpgaImageLoad = 3,
+        FpgaImageCheck = 4,
+        GpioDirection = 5,
+        GpioRead = 6,
+        GpioWrite = 7,
+        SpiRead = 8,
+        SpiWrite = 9,
+        SpiWriteRead = 10,
+        I2CWriteRead = 11,
+    }
+}

@@ -1,0 +1,305 @@
+namespace DortaTor.IXNEBEX.EvalBoard.AD9963
+{
+    partial class UserInterfaceR2
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        #region Component Designer generated code
+
+        private void InitializeComponent()
+        {
+            this.components = new System.ComponentModel.Container();
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(UserInterfaceR2));
+            this.button_stop = new System.Windows.Forms.Button();
+            this.button_download = new System.Windows.Forms.Button();
+            this.button_pause = new System.Windows.Forms.Button();
+            this.button_play = new System.Windows.Forms.Button();
+            this.progressBar_downloadProgress = new System.Windows.Forms.ProgressBar();
+            this.label9 = new System.Windows.Forms.Label();
+            this.comboBox_dataVectorI = new System.Windows.Forms.ComboBox();
+            this.comboBox_dataVectorQ = new System.Windows.Forms.ComboBox();
+            this.label2 = new System.Windows.Forms.Label();
+            this.label1 = new System.Windows.Forms.Label();
+            this.label3 = new System.Windows.Forms.Label();
+            this.numericEdit_dataClockFreq = new NationalInstruments.UI.WindowsForms.NumericEdit();
+            this.timer_dcoDetect = new System.Windows.Forms.Timer(this.components);
+            this.comboBox_TXIQ_PHZ = new System.Windows.Forms.ComboBox();
+            this.comboBox_TX_QFIRST = new System.Windows.Forms.ComboBox();
+            this.comboBox_Bus = new System.Windows.Forms.ComboBox();
+            this.label4 = new System.Windows.Forms.Label();
+            this.label5 = new System.Windows.Forms.Label();
+            this.label6 = new System.Windows.Forms.Label();
+            ((System.ComponentModel.ISupportInitialize)(this.numericEdit_dataClockFreq)).BeginInit();
+            this.SuspendLayout();
+            // 
+            // button_stop
+            // 
+            this.button_stop.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.button_stop.Enabled = false;
+            this.button_stop.Image = ((System.Drawing.Image)(resources.GetObject("button_stop.Image")));
+            this.button_stop.Location = new System.Drawing.Point(467, 122);
+            this.button_stop.Name = "button_stop";
+            this.button_stop.Size = new System.Drawing.Size(30, 30);
+            this.button_stop.TabIndex = 40;
+            this.button_stop.UseVisualStyleBackColor = true;
+            this.button_stop.Click += new System.EventHandler(this.button_stop_Click);
+            // 
+            // button_download
+            // 
+            this.button_download.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.button_download.Enabled = false;
+            this.button_download.Image = ((System.Drawing.Image)(resources.GetObject("button_download.Image")));
+            this.button_download.Location = new System.Drawing.Point(359, 122);
+            this.button_download.Name = "button_download";
+            this.button_download.Size = new System.Drawing.Size(30, 30);
+            this.button_download.TabIndex = 37;
+            this.button_download.UseVisualStyleBackColor = true;
+            this.button_download.Click += new System.EventHandler(this.button_download_Click);
+            // 
+            // button_pause
+            // 
+            this.button_pause.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.button_pause.Enabled = false;
+            this.button_pause.Image = ((System.Drawing.Image)(resources.GetObject("button_pause.Image")));
+            this.button_pause.Location = new System.Drawing.Point(431, 122);
+            this.button_pause.Name = "button_pause";
+            this.button_pause.Size = new System.Drawing.Size(30, 30);
+            this.button_pause.TabIndex = 39;
+            this.button_pause.UseVisualStyleBackColor = true;
+            this.button_pause.Click += new System.EventHandler(this.button_pause_Click);
+            // 
+            // button_play
+            // 
+            this.button_play.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.button_play.Enabled = false;
+            this.button_play.Image = ((System.Drawing.Image)(resources.GetObject("button_play.Image")));
+            this.button_play.Location = new System.Drawing.Point(395, 122);
+            this.button_play.Name = "button_play";
+            this.button_play.Size = new System.Drawing.Size(30, 30);
+            this.button_play.TabIndex = 38;
+            this.button_play.UseVisualStyleBackColor = true;
+            this.button_play.Click += new System.EventHandler(this.button_play_Click);
+            this.button_play.MouseUp += new System.Windows.Forms.MouseEventHandler(this.button_play_MouseUp);
+            // 
+            // progressBar_downloadProgress
+            // 
+            this.progressBar_downloadProgress.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.progressBar_downloadProgress.Location = new System.Drawing.Point(234, 128);
+            this.progressBar_downloadProgress.Name = "progressBar_downloadProgress";
+            this.progressBar_downloadProgress.Size = new System.Drawing.Size(119, 20);
+            this.progressBar_downloadProgress.Style = System.Windows.Forms.ProgressBarStyle.Continuous;
+            this.progressBar_downloadProgress.TabIndex = 42;
+            // 
+            // label9
+            // 
+            this.label9.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.label9.AutoSize = true;
+            this.label9.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.label9.Location = new System.Drawing.Point(126, 131);
+            this.label9.Name = "label9";
+            this.label9.Size = new System.Drawing.Size(102, 13);
+            this.label9.TabIndex = 41;
+            this.label9.Text = "Download Progress:";
+            // 
+            // comboBox_dataVectorI
+            // 
+            this.comboBox_dataVectorI.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.comboBox_dataVectorI.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.comboBox_dataVectorI.FormattingEnabled = true;
+            this.comboBox_dataVectorI.Location = new System.Drawing.Point(94, 3);
+            this.comboBox_dataVectorI.Margin = new System.Windows.Forms.Padding(4, 3, 4, 3);
+            this.comboBox_dataVectorI.Name = "comboBox_dataVectorI";
+            this.comboBox_dataVectorI.Size = new System.Drawing.Size(402, 21);
+            this.comboBox_dataVectorI.TabIndex = 46;
+            this.comboBox_dataVectorI.SelectionChangeCommitted += new System.EventHandler(this.comboBox_dataVectorI_SelectionChangeCommitted);
+            this.comboBox_dataVectorI.SelectedIndexChanged += new System.EventHandler(this.comboBox_dataVectorI_SelectedIndexChanged);
+            // 
+            // comboBox_dataVectorQ
+            // 
+            this.comboBox_dataVectorQ.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.comboBox_dataVectorQ.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.comboBox_dataVectorQ.FormattingEnabled = true;
+            this.comboBox_dataVectorQ.Location = new System.Drawing.Point(94, 30);
+            this.comboBox_dataVectorQ.Margin = new System.Windows.Forms.Padding(4, 3, 4, 3);
+            this.comboBox_dataVectorQ.Name = "comboBox_dataVectorQ";
+            this.comboBox_dataVectorQ.Size = new System.Drawing.Size(402, 21);
+            this.comboBox_dataVectorQ.TabIndex = 45;
+            this.comboBox_dataVectorQ.SelectionChangeCommitted += new System.EventHandler(this.comboBox_dataVectorQ_SelectionChangeCommitted);
+            this.comboBox_dataVectorQ.SelectedIndexChanged += new System.EventHandler(this.comboBox_dataVectorQ_SelectedIndexChanged);
+            // 
+            // label2
+            // 
+            this.label2.AutoSize = true;
+            this.label2.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.label2.Location = new System.Drawing.Point(4, 33);
+            this.label2.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
+            this.label2.Name = "label2";
+            this.label2.Size = new System.Drawing.Size(78, 13);
+            this.label2.TabIndex = 44;
+            this.label2.Text = "Q Data Vector:";
+            // 
+            // label1
+            // 
+            this.label1.AutoSize = true;
+            this.label1.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.label1.Location = new System.Drawing.Point(4, 6);
+            this.label1.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);
+            this.label1.Name = "label1";
+            this.label1.Size = new System.Drawing.Size(73, 13);
+            this.label1.TabIndex = 43;
+            this.label1.Text = "I Data Vector:";
+            // 
+            // label3
+            // 
+            this.label3.AutoSize = true;
+            this.label3.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.label3.Location = new System.Drawing.Point(4, 114);
+            this.label3.Name = "label3";
+            this.label3.Size = new System.Drawing.Size(116, 13);
+            this.label3.TabIndex = 47;
+            this.label3.Text = "Data Clock Frequency:";
+            // 
+            // numericEdit_dataClockFreq
+            // 
+            this.numericEdit_dataClockFreq.BackColor = System.Drawing.SystemColors.Control;
+            this.numericEdit_dataClockFreq.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.numericEdit_dataClockFreq.FormatMode = NationalInstruments.UI.NumericFormatMode.CreateEngineeringMode("S\'Hz\'", true);
+            this.numericEdit_dataClockFreq.InteractionMode = NationalInstruments.UI.NumericEditInteractionModes.Indicator;
+            this.numericEdit_dataClockFreq.Location = new System.Drawing.Point(7, 130);
+            this.numericEdit_dataClockFreq.Name = "numericEdit_dataClockFreq";
+            this.numericEdit_dataClockFreq.OutOfRangeMode = NationalInstruments.UI.NumericOutOfRangeMode.CoerceToRange;
+            this.numericEdit_dataClockFreq.Range = new NationalInstruments.UI.Range(0D, double.PositiveInfinity);
+            this.numericEdit_dataClockFreq.Size = new System.Drawing.Size(108, 20);
+            this.numericEdit_dataClockFreq.TabIndex = 48;
+            this.numericEdit_dataClockFreq.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
+            this.numericEdit_dataClockFreq.ValidationMode = NationalInstruments.UI.NumericEditValidationMode.ValidateOnLeave;
+            // 
+            // timer_dcoDetect
+            // 
+            this.timer_dcoDetect.Interval = 1000;
+            this.timer_dcoDetect.Tick += new System.EventHandler(this.timer_dcoDetect_Tick);
+            // 
+            // comboBox_TXIQ_PHZ
+            // 
+            this.comboBox_TXIQ_PHZ.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.comboBox_TXIQ_PHZ.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.comboBox_TXIQ_PHZ.FormattingEnabled = true;
+            this.comboBox_TXIQ_PHZ.Items.AddRange(new object[] {
+            "High = I",
+            "High = Q"});
+            this.comboBox_TXIQ_PHZ.Location = new System.Drawing.Point(94, 57);
+            this.comboBox_TXIQ_PHZ.Name = "comboBox_TXIQ_PHZ";
+            this.comboBox_TXIQ_PHZ.Size = new System.Drawing.Size(121, 21);
+            this.comboBox_TXIQ_PHZ.TabIndex = 49;
+            // 
+            // comboBox_TX_QFIRST
+            // 
+            this.comboBox_TX_QFIRST.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.comboBox_TX_QFIRST.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.comboBox_TX_QFIRST.FormattingEnabled = true;
+            this.comboBox_TX_QFIRST.Items.AddRange(new object[] {
+            "Q First",
+            "I First"});
+            this.comboBox_TX_QFIRST.Location = new System.Drawing.Point(290, 57);
+            this.comboBox_TX_QFIRST.Name = "comboBox_TX_QFIRST";
+            this.comboBox_TX_QFIRST.Size = new System.Drawing.Size(121, 21);
+            this.comboBox_TX_QFIRST.TabIndex = 50;
+            // 
+            // comboBox_Bus
+            // 
+            this.comboBox_Bus.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.comboBox_Bus.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.comboBox_Bus.FormattingEnabled = true;
+            this.comboBox_Bus.Items.AddRange(new object[] {
+            "TXPORT",
+            "TRXPORT"});
+            this.comboBox_Bus.Location = new System.Drawing.Point(94, 84);
+            this.comboBox_Bus.Name = "comboBox_Bus";
+            this.comboBox_Bus.Size = new System.Drawing.Size(121, 21);
+            this.comboBox_Bus.TabIndex = 51;
+            // 
+            // label4
+            // 
+            this.label4.AutoSize = true;
+            this.label4.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.label4.Location = new System.Drawing.Point(4, 60);
+            this.label4.Name = "label4";
+            this.label4.Size = new System.Drawing.Size(68, 13);
+            this.label4.TabIndex = 52;
+            this.label4.Text = "TXIQ Phase:";
+            // 
+            // label5
+            // 
+            this.label5.AutoSize = true;
+            this.label5.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.label5.Location = new System.Drawing.Point(231, 60);
+            this.label5.Name = "label5";
+            this.label5.Size = new System.Drawing.Size(53, 13);
+            this.label5.TabIndex = 53;
+            this.label5.Text = "TX Order:";
+            // 
+            // label6
+            // 
+            this.label6.AutoSize = true;
+            this.label6.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.label6.Location = new System.Drawing.Point(4, 87);
+            this.label6.Name = "label6";
+            this.label6.Size = new System.Drawing.Size(28, 13);
+            this.label6.TabIndex = 54;
+            this.label6.Text = "Bus:";
+            // 
+            // UserInterfaceR2
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.Controls.Add(this.label6);
+            this.Controls.Add(this.label5);
+            this.Controls.Add(this.label4);
+            this.Controls.Add(this.comboBox_Bus);
+            this.Controls.Add(this.comboBox_TX_QFIRST);
+            this.Controls.Add(this.comboBox_TXIQ_PHZ);
+            this.Controls.Add(this.numericEdit_dataClockFreq);
+            this.Controls.Add(this.label3);
+            this.Controls.Add(this.comboBox_dataVectorI);
+            this.Controls.Add(this.comboBox_dataVectorQ);
+            this.Controls.Add(this.label2);
+            this.Controls.Add(this.label1);
+            this.Controls.Add(this.progressBar_downloadProgress);
+            this.Controls.Add(this.label9);
+            this.Controls.Add(this.button_stop);
+            this.Controls.Add(this.button_download);
+            this.Controls.Add(this.button_pause);
+            this.Controls.Add(this.button_play);
+            this.MinimumSize = new System.Drawing.Size(500, 0);
+            this.Name = "UserInterfaceR2";
+            this.Size = new System.Drawing.Size(500, 155);
+            this.Load += new System.EventHandler(this.UserInterface_Load);
+            ((System.ComponentModel.ISupportInitialize)(this.numericEdit_dataClockFreq)).EndInit();
+            this.ResumeLayout(false);
+            this.PerformLayout();
+
+        }
+
+        #endregion
+
+        private System.Windows.Forms.Button button_stop;
+        private System.Windows.Forms.Button button_download;
+        private System.Windows.Forms.Button button_pause;
+        private System.Windows.Forms.Button button_play;
+        private System.Windows.Forms.ProgressBar progressBar_downloadProgress;
+        private System.Windows.Forms.Label label9;
+        private System.Windows.Forms.ComboBox comboBox_dataVectorI;
+        private System.Windows.Forms.ComboBox comboBox_dataVectorQ;
+        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label label3;
+        private NationalInstruments.UI.WindowsForms.NumericEdit numericEdit_dataClockFreq;
+        private System.Windows.Forms.Timer timer_dcoDetect;
+        private System.Windows.Forms.ComboBox comboBox_TXIQ_PHZ;
+        private System.Windows.Forms.ComboBox comboBox_TX_QFIRST;
+        private System.Windows.Forms.ComboBox comboBox_Bus;
+        private System.Windows.Forms.Label label4;
+        private System.Windows.Forms.Label label5;
+        private System.Windows.Forms.Label label6;
+    }
+}

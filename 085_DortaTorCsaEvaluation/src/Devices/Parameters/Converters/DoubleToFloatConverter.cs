@@ -1,0 +1,38 @@
+using System.Linq;
+
+namespace DortaTor.Csa.Evaluation.Devices.Parameters.Converters
+{
+    /// <summary>
+    /// A file that provides converter for converting number data types from .. to ..
+    /// </summary>
+    public sealed class DoubleToFloatConverter : DeviceParameterConverter
+    {
+        /// <summary>
+        /// Cast double to float
+        /// </summary>
+        /// <param name="sourceProvider"></param>
+        /// <param name="targetConsumer"></param>
+        protected override void ConvertTo(IDeviceParameterDataProvider sourceProvider, IDeviceParameterDataConsumer targetConsumer)
+        {
+            // Rounds to single precision. Magnitudes beyond float's range become infinity rather
+            // than throwing, so 1e39 gives positive infinity.
+            var target = (float) sourceProvider.GetFirst<double>();
+            targetConsumer.SetFirst(target);
+        }
+
+
+        /// <summary>
+        /// Cast float to double
+        /// </summary>
+        /// <param name="targetProvider"></param>
+        /// <param name="sourceConsumer"></param>
+        protected override void ConvertFrom(IDeviceParameterDataProvider targetProvider, IDeviceParameterDataConsumer sourceConsumer)
+        {
+            var target = targetProvider.GetFirst<float>();
+            // Widening is exact but exposes float's binary error, so 0.1f becomes
+            // 0.100000001490116.
+            var source = (double)target;
+            sourceConsumer.SetFirst(source);
+        }
+    }
+}

@@ -1,0 +1,30 @@
+namespace DortaTor.Csa.Evaluation.Devices.Sequences
+{
+    /// <summary>
+    /// Represents a unique ID for each of the various standard sequences of actions that a device can perform.
+    /// </summary>
+    public enum DeviceSequenceId
+    {
+        /// <summary>
+        /// Custom is pinned to zero so it is the default value; the later IDs follow in declaration
+        /// order.
+        /// </summary>
+        Custom = 0,
+        ApplySettings,
+        ReadSettings,
+        DiffSettings,
+        Reset,
+        AutoApply,
+        CheckState,
+        Setup,
+        ReadGpios,
+        WriteGpios,
+        DetectChips,
+        ConfigureChannels,
+        AsyncDataCapture,
+        DataCapture,
+        WaitOnDataCapture,
+        StopCapture,
+        CreateNewScript
+    }
+}

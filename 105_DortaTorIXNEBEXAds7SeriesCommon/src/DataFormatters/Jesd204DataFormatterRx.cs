@@ -1,0 +1,34 @@
+using System.Numerics;
+
+using DortaTor.IXNEBEX.Ads7SeriesCommon.Jesd204;
+using DortaTor.IXNEBEX.Ads7SeriesCommon.Jesd204Formatters;
+
+namespace DortaTor.IXNEBEX.Ads7SeriesCommon.DataFormatters
+{
+    using DortaTor.IXNEBEX.Ads7SeriesCommon.DataFormatters.StreamEmulators;
+
+    /// <summary>
+    /// Base for receive-side formatters; unlike the transmit base it holds no input vector.
+    /// </summary>
+    public abstract class Jesd204DataFormatterRx
+    {
+        public Jesd204Params Jesd204Params { get; protected set; }
+
+        public abstract object FormatData();
+        public virtual string Description { get { return "Unknown Jesd204DataFormatterRx"; } }
+    }
+
+    /// <summary>
+    /// Receive-side counterpart of ConversionDecorator.
+    /// </summary>
+    public abstract class ConversionDecoratorRx : Jesd204DataFormatterRx
+    {
+        public override string Description
+        {
+            get
+            {
+                return "Unknown ConversionDecoratorRx";
+            }
+        }
+    };
+}

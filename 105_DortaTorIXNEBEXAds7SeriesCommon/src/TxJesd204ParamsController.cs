@@ -1,0 +1,12 @@
+namespace DortaTor.IXNEBEX.Ads7SeriesCommon
+{
+    public class TxJesd204ParamsController : Jesd204ParamsController
+    {
+        public TxJesd204ParamsController(Ads7FpgaRegIo regIo) :
+            base(regIo, new Ads7FpgaPagedRegIo(regIo, (uint)FPGARegisterMap.FMC_JESD204.TX_PAGE.Address))
+        {
+            // Used only as a label for this direction.
+            direction = "Tx";
+        }
+    }
+}

@@ -1,0 +1,906 @@
+using System;
+using System.Linq;
+using DortaTor.IXNEBEX.Interfaces;
+using System.IO;
+
+namespace IXNEBEXDownloader
+{
+    // Implementation of IDPGService wrapper so that IXNEBEX API is accessible remotely, and so that lvl1 family supports these features
+    public class IXNEBEXService : IDPGService, IJesd204CoreService
+    {
+        // helper to fetch access to API
+        private IHardwareDevice IxnebexDevice
+        {
+            // Only the first connected controller is ever used, even when more are listed. Null
+            // means no controller is connected, and every wrapper below checks for that before
+            // touching the hardware.
+            get
+            {
+                // IxnebexDevice is evaluated again on each access, so a method that reads it several
+                // times can see a different device, or null, if the controller list changes
+                // between reads.
+                if (Form1.ConnectedControllers.Count <= 0)
+                    return null;
+                else
+                    return Form1.ConnectedControllers[0].Device;
+            }
+        }
+
+        // Expose on the interface
+        // JESD Clock Select define regarding JESD XCVR Required Clock Configurations and Calibrations
+
+        // AutoPllSelect Property will allow User to Select what PLL to be used
+        public void SetAutoPllSelect(bool enable)
+        {
+            if (IxnebexDevice != null)
+                IxnebexDevice.Jesd204Core.Clocks.AutoPllSelect = enable;
+        }
+
+        // AutoPllSelect Property will allow User to Select what PLL to be used
+        public bool GetAutoPllSelect()
+        {
+            if (IxnebexDevice == null)
+                return false;
+            return IxnebexDevice.Jesd204Core.Clocks.AutoPllSelect;
+        }
+
+        // PllType Property will allow User to Select which PLL to be used
+        public void ConfigureClocks(Jesd204XcvrType xcvrType, Jesd204PllType pllType, int refClockNum)
+        {
+            if (IxnebexDevice != null)
+                IxnebexDevice.Jesd204Core.Clocks.Configure(xcvrType, pllType, refClockNum);
+        }
+
+
+        // Expose on the interface
+        // JESD Tx Xcvr Configuration C.#
+        public void ResetTx()
+        {
+            if (IxnebexDevice != null)
+                IxnebexDevice.Jesd204Core.Tx.Reset();
+        }
+
+        // Expose on the interface
+        // JESD Rx Xcvr Configuration SYS_JESD_XCVR_RX_RST
+        public void ResetRx()
+        {
+            if (IxnebexDevice != null)
+                IxnebexDevice.Jesd204Core.Rx.Reset();
+        }
+
+        /// <summary>
+        /// To Reset Clocks Configurations and to restore to a default state
+        /// </summary>
+        public void ResetClocks()
+        {
+            if (IxnebexDevice != null)
+                IxnebexDevice.Jesd204Core.Clocks.Reset();
+        }
+
+        // Expose on the interface
+        // JESD Tx JESD Framer 0 SYNC STATUS
+        public SyncState GetSyncState(Jesd204XcvrType xcvrType, int framerNum)
+        {
+            if (IxnebexDevice != null)
+            {
+                // Any xcvrType other than JESD_TX is treated as Rx. This rule holds in every
+                // method below that branches on the transceiver type.
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.Framers[framerNum].SyncState;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.Framers[framerNum].SyncState;
+            }
+            // SyncState.Nothing is the value reported when no device is connected.
+            return SyncState.Nothing;
+        }
+
+        // Expose on the interface
+        // JESD Tx Xcvr Configuration JESD_XCVR_Tx_STATUS
+        public string GetStatus(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.GetStatus();
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.GetStatus();
+            }
+
+            // An empty string means no device is connected.
+            return string.Empty;
+        }
+
+        // Expost on the interface
+        // Download the DAC Tx. Stuff your data samples into the data array and send it
+        public void DownloadData(UInt16[][] data)
+        {
+            // This method has no null guard, unlike the setters. With no controller connected, the
+            // call fails instead of being silently ignored.
+            IxnebexDevice.Jesd204Core.Tx.DownloadVector(data);
+        }
+
+        // Access arbitrary device registers
+        public uint ReadRegister(uint address)
+        {
+            if (IxnebexDevice != null)
+            {
+                return IxnebexDevice.ReadRegister(address);
+            }
+            // 0xFFFF is returned when no device is connected. Callers cannot tell this apart from
+            // a register that really holds 0xFFFF.
+            return 0xFFFF;
+        }
+
+        // Write to arbitrary registers that we may need
+        public void WriteRegister(uint address, uint val)
+        {
+            if (IxnebexDevice != null)
+            {
+                IxnebexDevice.WriteRegister(address, val);
+            }
+        }
+
+        // Helper to dump registers to file. Some registers are port multiplexed which is why this might look convoluted.
+        public void DumpRegs(string fileSpec, uint baseAddr)
+        {
+            // Registers 0x300-0x3FF are written out as offsets 0x00-0xFF, each read twice: the
+            // first read only selects the port and its value is discarded, and the second read is
+            // the one written to the file. Dropping the first read would log whatever the
+            // multiplexer held before the port switched.
+            using (System.IO.StreamWriter regFile = new System.IO.StreamWriter(fileSpec))
+            {
+                // get the generic regs
+                for (int i = 0; i < 256; ++i)
+                {
+                    IxnebexDevice.ReadRegister((uint)(i + 0x300)); // select the right port
+                    regFile.WriteLine("0x" + (i).ToString("X2") + " 0x" + IxnebexDevice.ReadRegister((uint)(i + 0x300)).ToString("X2"));
+                }
+
+                // select the tx
+                IxnebexDevice.WriteRegister(956, 0x11);
+                // Registers 956 (0x3BC) and 957 (0x3BD) choose whether the shared framer registers
+                // below show the Tx or the Rx side. 0x11 in 956 with 0x00 in 957 gives Tx, and the
+                // pair is swapped further down to give Rx.
+                IxnebexDevice.WriteRegister(957, 0x00);
+                // The same list of addresses is read once per side, so each address appears twice
+                // in the file, with a "Tx:" prefix and then an "Rx:" prefix. "X2" pads only to two
+                // digits, so 0x3c0 still prints as 3C0.
+                uint[] framers = new uint[] { 0x3c0, 0x3c8, 0x3c9, 0x3ca, 0x3d0, 0x3d1, 0x3d2, 0x3d3, 0x3d4, 0x3d5, 0x3d6, 0x3d7, 0x3d8, 0x3d9, 0x3da, 0x3db, 0x3dc, 0x3dd, 0x3de };
+                foreach (uint framerReg in framers)
+                {
+                    regFile.WriteLine("Tx: 0x" + framerReg.ToString("X2") + " 0x" + IxnebexDevice.ReadRegister(framerReg).ToString("X2"));
+                }
+
+                // select the rx
+                IxnebexDevice.WriteRegister(956, 0x00);
+                // Both select registers must be changed together here. Leaving 956 at 0x11 would
+                // leave the Tx selection active while Rx is also being asked for.
+                IxnebexDevice.WriteRegister(957, 0x11);
+                foreach (uint framerReg in framers)
+                {
+                    regFile.WriteLine("Rx: 0x" + framerReg.ToString("X2") + " 0x" + IxnebexDevice.ReadRegister(framerReg).ToString("X2"));
+                }
+
+                // set back
+                IxnebexDevice.WriteRegister(956, 0x00);
+                // Both selects are cleared before the file closes, so later register reads are not
+                // left routed to the Rx framers. An exception raised inside the loops skips this
+                // step, and the selection stays wherever it was.
+                IxnebexDevice.WriteRegister(957, 0x00);
+            }
+        }
+
+        /// <summary>
+        /// This overload has no null guard and fails when no controller is connected. The text it
+        /// returns is the device name followed by " FPGA: " and the current configuration.
+        /// </summary>
+        public string GetStatus()
+        {
+            return IxnebexDevice.FriendlyName + " FPGA: " + IxnebexDevice.CurrentConfiguration;
+        }
+
+        public void Reset(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    IxnebexDevice.Jesd204Core.Tx.Reset();
+                else
+                    IxnebexDevice.Jesd204Core.Rx.Reset();
+            }
+        }
+
+        public void SetFramerCount(Jesd204XcvrType xcvrType, int numFramers)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    IxnebexDevice.Jesd204Core.Tx.FramerCount = numFramers;
+                else
+                    IxnebexDevice.Jesd204Core.Rx.FramerCount = numFramers;
+            }
+        }
+
+        public int GetFramerCount(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.FramerCount;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.FramerCount;
+            }
+            return 0;
+        }
+
+        public JESD204CoreFramer[] GetFramers(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                IJESD204CoreInterface jesd204 = null;
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    jesd204 = IxnebexDevice.Jesd204Core.Tx;
+                else
+                    jesd204 = IxnebexDevice.Jesd204Core.Rx;
+
+                // The array is sized from FramerCount, but it is filled by enumerating Framers. If
+                // Framers yields more items than FramerCount, the index runs past the end of the
+                // array. If it yields fewer, the trailing slots stay null.
+                var result = new JESD204CoreFramer[jesd204.FramerCount];
+                int i = 0;
+                foreach (var framer in jesd204.Framers)
+                {
+                    // Only IsEnabled and SyncState are copied into a plain object, so the result
+                    // holds no live reference to a hardware framer.
+                    result[i] = new JESD204CoreFramer { IsEnabled = framer.IsEnabled, SyncState = framer.SyncState };
+                    i++;
+                }
+                return result;
+            }
+            // Null, rather than an empty array, tells the caller that no device is connected.
+            return null;
+        }
+
+        public void SetLaneCount(Jesd204XcvrType xcvrType, int numLanes)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    IxnebexDevice.Jesd204Core.Tx.LaneCount = numLanes;
+                else
+                    IxnebexDevice.Jesd204Core.Rx.LaneCount = numLanes;
+            }
+        }
+
+        public int GetLaneCount(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.LaneCount;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.LaneCount;
+            }
+            return 0;
+        }
+
+        public JESD204CoreLane[] GetLanes(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                IJESD204CoreInterface jesd204 = null;
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    jesd204 = IxnebexDevice.Jesd204Core.Tx;
+                else
+                    jesd204 = IxnebexDevice.Jesd204Core.Rx;
+
+                // This is sized from LaneCount and filled from Lanes, with the same sizing rule as
+                // GetFramers.
+                var result = new JESD204CoreLane[jesd204.LaneCount];
+                int i = 0;
+                foreach (var lane in jesd204.Lanes)
+                {
+                    result[i] = new JESD204CoreLane { InvertPolarity = lane.InvertPolarity, LogicalLane = lane.LogicalLane };
+                    i++;
+                }
+                return result;
+            }
+            return null;
+        }
+
+        public void SetJESD204Lane(Jesd204XcvrType xcvrType, int laneNum, JESD204CoreLane l)
+        {
+            if(IxnebexDevice != null)
+            {
+                IJESD204CoreInterface jesd204 = null;
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    jesd204 = IxnebexDevice.Jesd204Core.Tx;
+                else
+                    jesd204 = IxnebexDevice.Jesd204Core.Rx;
+                // laneNum indexes Lanes directly. An index outside the current lane count is not
+                // checked here. LogicalLane is written before InvertPolarity.
+                IJESD204CoreLane jLane = jesd204.Lanes[laneNum];
+                jLane.LogicalLane = l.LogicalLane;
+                jLane.InvertPolarity = l.InvertPolarity;
+            }
+        }
+
+        public JESD204CoreLane GetJESD204Lane(Jesd204XcvrType xcvrType, int laneNum)
+        {
+            // These defaults, logical lane 0 with no inversion, are returned unchanged when no
+            // device is connected.
+            JESD204CoreLane sl = new JESD204CoreLane
+            {
+                LogicalLane = 0,
+                InvertPolarity = false
+            };
+
+            if(IxnebexDevice != null)
+            {
+                IJESD204CoreInterface jesd204 = null;
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    jesd204 = IxnebexDevice.Jesd204Core.Tx;
+                else
+                    jesd204 = IxnebexDevice.Jesd204Core.Rx;
+
+                var lane = jesd204.Lanes[laneNum];
+
+                sl.LogicalLane = lane.LogicalLane;
+                sl.InvertPolarity = lane.InvertPolarity;
+            }
+
+            return sl;
+        }
+
+        public void SetDDRMemory(Jesd204XcvrType xcvrType, DDRMemorySelect memSelect)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    IxnebexDevice.Jesd204Core.Tx.DDRMemory = memSelect;
+                else
+                    IxnebexDevice.Jesd204Core.Rx.DDRMemory = memSelect;
+            }
+        }
+
+        public DDRMemorySelect GetDDRMemory(Jesd204XcvrType xcvrType)
+        {
+            if(IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.DDRMemory;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.DDRMemory;
+            }
+            // Primary is what is reported when there is no device, not a value read from hardware.
+            return DDRMemorySelect.Primary;
+        }
+
+        public void SetSignalLAPort(Jesd204XcvrType xcvrType, string signalName, int pinLocation)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    IxnebexDevice.Jesd204Core.Tx.SetSignalLAPort(signalName, pinLocation);
+                else
+                    IxnebexDevice.Jesd204Core.Rx.SetSignalLAPort(signalName, pinLocation);
+            }
+        }
+
+        public int GetSignalLAPort(Jesd204XcvrType xcvrType, string signalName)
+        {
+            if(IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.GetSignalLAPort(signalName);
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.GetSignalLAPort(signalName);
+            }
+
+            // -1 means no device is connected. It is not a pin location.
+            return -1;
+        }
+
+        public void SetEnableSysRefSourcing(Jesd204XcvrType xcvrType, bool enable)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    IxnebexDevice.Jesd204Core.Tx.EnableSysRefSourcing = enable;
+                else
+                    IxnebexDevice.Jesd204Core.Rx.EnableSysRefSourcing = enable;
+            }
+        }
+
+        public bool GetEnableSysRefSourcing(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.EnableSysRefSourcing;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.EnableSysRefSourcing;
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// To Sync Clocks acc. to the SyncAll Requirements
+        /// </summary>
+        /// <param name="force"></param>
+        /// <returns></returns>
+        public bool SyncClocks(bool force)
+        {
+            if (IxnebexDevice == null)
+                return false;
+            // The result comes straight from the device call. False also means no device is
+            // connected.
+            return IxnebexDevice.Jesd204Core.Clocks.SyncClocks(force);
+        }
+
+        public void SetEnable(Jesd204XcvrType xcvrType, bool enable)
+        {
+            if(IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    IxnebexDevice.Jesd204Core.Tx.Enable = enable;
+                else
+                    IxnebexDevice.Jesd204Core.Rx.Enable = enable;
+            }
+        }
+
+        public bool GetEnable(Jesd204XcvrType xcvrType)
+        {
+            if(IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.Enable;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.Enable;
+            }
+
+            return false;
+        }
+
+        public double GetLineRate(Jesd204XcvrType xcvrType)
+        {
+            if(IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.LineRate;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.LineRate;
+            }
+
+            // A rate of 0.0 means no device is connected.
+            return 0.0;
+        }
+
+        public JESD204Revision GetJESD204Revision(Jesd204XcvrType xcvrType)
+        {
+            if(IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.JESD204Revision;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.JESD204Revision;
+            }
+
+            // Revision B is reported when no device is connected.
+            return JESD204Revision.B;
+        }
+
+        public void SetL(Jesd204XcvrType xcvrType, int val)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    IxnebexDevice.Jesd204Core.Tx.L = val;
+                else
+                    IxnebexDevice.Jesd204Core.Rx.L = val;
+            }
+        }
+
+        public int GetL(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.L;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.L;
+            }
+
+            return 0;
+        }
+
+        public void SetF(Jesd204XcvrType xcvrType, int val)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    IxnebexDevice.Jesd204Core.Tx.F = val;
+                else
+                    IxnebexDevice.Jesd204Core.Rx.F = val;
+            }
+        }
+
+        public int GetF(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.F;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.F;
+            }
+
+            return 0;
+        }
+
+        public void SetK(Jesd204XcvrType xcvrType, int val)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    IxnebexDevice.Jesd204Core.Tx.K = val;
+                else
+                    IxnebexDevice.Jesd204Core.Rx.K = val;
+            }
+        }
+
+        public int GetK(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.K;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.K;
+            }
+
+            return 0;
+        }
+
+        public void SetN(Jesd204XcvrType xcvrType, int val)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    IxnebexDevice.Jesd204Core.Tx.N = val;
+                else
+                    IxnebexDevice.Jesd204Core.Rx.N = val;
+            }
+        }
+
+        public int GetN(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.N;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.N;
+            }
+
+            return 0;
+        }
+
+        public void SetNp(Jesd204XcvrType xcvrType, int val)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    IxnebexDevice.Jesd204Core.Tx.Np = val;
+                else
+                    IxnebexDevice.Jesd204Core.Rx.Np = val;
+            }
+        }
+
+        public int GetNp(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.Np;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.Np;
+            }
+
+            return 0;
+        }
+
+        public void SetM(Jesd204XcvrType xcvrType, int val)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    IxnebexDevice.Jesd204Core.Tx.M = val;
+                else
+                    IxnebexDevice.Jesd204Core.Rx.M = val;
+            }
+        }
+
+        public int GetM(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.M;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.M;
+            }
+
+            return 0;
+        }
+
+        public void SetS(Jesd204XcvrType xcvrType, int val)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    IxnebexDevice.Jesd204Core.Tx.S = val;
+                else
+                    IxnebexDevice.Jesd204Core.Rx.S = val;
+            }
+        }
+
+        public int GetS(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.S;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.S;
+            }
+
+            return 0;
+        }
+
+        public void SetHD(Jesd204XcvrType xcvrType, bool val)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    IxnebexDevice.Jesd204Core.Tx.HD = val;
+                else
+                    IxnebexDevice.Jesd204Core.Rx.HD = val;
+            }
+        }
+
+        public bool GetHD(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.HD;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.HD;
+            }
+
+            return false;
+        }
+
+        public void SetScrambling(Jesd204XcvrType xcvrType, bool val)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    IxnebexDevice.Jesd204Core.Tx.Scrambling = val;
+                else
+                    IxnebexDevice.Jesd204Core.Rx.Scrambling = val;
+            }
+        }
+
+        public bool GetScrambling(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.Scrambling;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.Scrambling;
+            }
+
+            return false;
+        }
+
+        public void SetCF(Jesd204XcvrType xcvrType, int val)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    IxnebexDevice.Jesd204Core.Tx.CF = val;
+                else
+                    IxnebexDevice.Jesd204Core.Rx.CF = val;
+            }
+        }
+
+        public int GetCF(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.CF;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.CF;
+            }
+
+            return 0;
+        }
+
+        public void SetCS(Jesd204XcvrType xcvrType, int val)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    IxnebexDevice.Jesd204Core.Tx.CS = val;
+                else
+                    IxnebexDevice.Jesd204Core.Rx.CS = val;
+            }
+        }
+
+        public int GetCS(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.CS;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.CS;
+            }
+
+            return 0;
+        }
+
+
+        public JESD204Params GetJESD204Params(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                IJESD204CoreInterface jesd204 = null;
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    jesd204 = IxnebexDevice.Jesd204Core.Tx;
+                else
+                    jesd204 = IxnebexDevice.Jesd204Core.Rx;
+
+                // Subclass crosses the interface as an int and is cast back to SubclassMode in
+                // SetJESD204Params. The numeric values of the enum must therefore stay stable
+                // across both ends of the call.
+                return new JESD204Params()
+                {
+                    M = jesd204.M,
+                    L = jesd204.L,
+                    S = jesd204.S,
+                    F = jesd204.F,
+                    N = jesd204.N,
+                    Np = jesd204.Np,
+                    K = jesd204.K,
+                    SubClass = (int)jesd204.Subclass,
+                    Scrambling = jesd204.Scrambling,
+                    HD = jesd204.HD,
+                    CF = jesd204.CF,
+                    CS = jesd204.CS
+                };
+            }
+
+            // Null means no device is connected.
+            return null;
+        }
+        /// <summary>
+        /// p is dereferenced without a null check. The fields are written to the device one at a
+        /// time in the order M, L, S, F, N, Np, K, Subclass, Scrambling, HD, CF, CS, so the link
+        /// passes through mixed parameter sets while this runs.
+        /// </summary>
+        public void SetJESD204Params(Jesd204XcvrType xcvrType, JESD204Params p)
+        {
+            if (IxnebexDevice != null)
+            {
+                IJESD204CoreInterface jesd204 = null;
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    jesd204 = IxnebexDevice.Jesd204Core.Tx;
+                else
+                    jesd204 = IxnebexDevice.Jesd204Core.Rx;
+
+                jesd204.M = p.M;
+                jesd204.L = p.L;
+                jesd204.S = p.S;
+                jesd204.F = p.F;
+                jesd204.N = p.N;
+                jesd204.Np = p.Np;
+                jesd204.K = p.K;
+                // An int that matches no SubclassMode member still casts without an error, and the
+                // resulting value is passed on to the device.
+                jesd204.Subclass = (SubclassMode)p.SubClass;
+                jesd204.Scrambling = p.Scrambling;
+                jesd204.HD = p.HD;
+                jesd204.CF = p.CF;
+                jesd204.CS = p.CS;
+            }
+        }
+
+        public void SetSubclass(Jesd204XcvrType xcvrType, SubclassMode subclass)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    IxnebexDevice.Jesd204Core.Tx.Subclass = subclass;
+                else
+                    IxnebexDevice.Jesd204Core.Rx.Subclass = subclass;
+            }
+        }
+
+        public SubclassMode GetSubclass(Jesd204XcvrType xcvrType)
+        {
+            if (IxnebexDevice != null)
+            {
+                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                    return IxnebexDevice.Jesd204Core.Tx.Subclass;
+                else
+                    return IxnebexDevice.Jesd204Core.Rx.Subclass;
+            }
+
+            // Subclass0 is the value reported when no device is connected.
+            return SubclassMode.Subclass0;
+        }
+
+        /// <summary>
+        /// Enable Sync Sourcing on Rx side
+        /// </summary>
+        public void SetEnableSyncSourcingRx(bool enable)
+        {
+            if (IxnebexDevice != null)
+                IxnebexDevice.Jesd204Core.Rx.EnableSyncSourcing = enable;
+        }
+
+        public bool GetEnableSyncSourcingRx()
+        {
+            if (IxnebexDevice == null)
+                return false;
+            return IxnebexDevice.Jesd204Core.Rx.EnableSyncSourcing;
+        }
+
+        /// <summary>
+        /// To Setup Capture. 
+        /// address - The start address of memory from RAM to capture
+        /// numsamples - The number of samples captured for RAM to USB Buffer
+        /// </summary> 
+        public void SetupCapture(uint address, uint numSamples)
+        {
+            if (IxnebexDevice != null)
+                IxnebexDevice.Jesd204Core.Rx.SetupCapture(address, numSamples);
+        }
+
+        public void StartCapture(CaptureMode captureMode)
+        {
+            if (IxnebexDevice != null)
+                IxnebexDevice.Jesd204Core.Rx.StartCapture(captureMode);
+        }
+
+        public void StopCapture()
+        {
+            if (IxnebexDevice != null)
+                IxnebexDevice.Jesd204Core.Rx.StopCapture();
+        }
+
+        public CaptureState GetCaptureStatus()
+        {
+            // Idle is the value reported when no device is connected.
+            if (IxnebexDevice != null)
+                return IxnebexDevice.Jesd204Core.Rx.CaptureStatus;
+            else
+                return CaptureState.Idle;
+        }
+
+        /// <summary>
+        /// The address argument is not passed to CaptureStream, so only numSamples and the timeout
+        /// reach it. IxnebexDevice is passed even when it is null.
+        /// </summary>
+        public Stream CaptureStream(uint address, uint numSamples, uint msTimeout)
+        {
+            return new CaptureStream(IxnebexDevice, numSamples, msTimeout);
+        }
+    }
+}

@@ -1,0 +1,33 @@
+namespace DortaTor.Csa.Hardware.Enumerations
+{
+    /// <summary>
+    /// Enumeration ControllerOperationState
+    /// </summary>
+    public enum ControllerOperationState
+    {
+        /// <summary>
+        /// The idle
+        /// </summary>
+        Idle,
+        /// <summary>
+        /// The working
+        /// </summary>
+        Working,
+        /// <summary>
+        /// The retrying
+        /// </summary>
+        Retrying,
+        /// <summary>
+        /// The error occurred
+        /// </summary>
+        ErrorOccurred,
+        /// <summary>
+        /// The canceled
+        /// </summary>
+        Canceled,
+        /// <summary>
+        /// The complete
+        /// </summary>
+        Complete
+    }
+}

@@ -1,0 +1,26 @@
+namespace DortaTor.Csa.Hardware.Enumerations
+{
+    /// <summary>
+    /// Enumeration HardwareExceptionSource
+    /// </summary>
+    public enum HardwareExceptionSource
+    {
+        /// <summary>
+        /// The driver
+        /// </summary>
+        Driver,
+        /// <summary>
+        /// The driver interface
+        /// </summary>
+        DriverInterface,
+        /// <summary>
+        /// The API
+        /// </summary>
+        Api,
+        /// <summary>
+        /// The integration
+        /// </summary>
+        Integration
+    }
+
+}

@@ -1,0 +1,9 @@
+using DortaTor.Csa.Hardware.Enumerations;
+
+namespace DortaTor.Csa.Hardware.Interfaces
+{
+    public interface IVirtualStateControl
+    {
+        HardwareVirtualState IsVirtual { get; }
+    }
+}

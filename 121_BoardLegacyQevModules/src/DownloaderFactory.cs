@@ -1,0 +1,10 @@
+namespace Board.LegacyQevModules
+{
+    public class DownloaderFactory : IDownloaderFactory
+    {
+        public IDownloader GetDownloader()
+        {
+            return new Downloader();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Board.LegacyQevModules
+{
+    /// <summary>
+    /// Defines a factory to get a downloader
+    /// </summary>
+    public interface IDownloaderFactory
+    {
+        /// <summary>
+        /// Get a downloader
+        /// </summary>
+        /// <returns>downloader</returns>
+        IDownloader GetDownloader();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Xml;
+
+namespace DortaTor.Csa.Analysis.Interfaces
+{
+    public interface IXmlWriteable
+    {
+        bool ToXmlNode(XmlDocument doc, XmlElement node);
+    }
+}

@@ -1,0 +1,74 @@
+using System;
+using System.CodeDom.Compiler;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using DortaTor.Csa.Diagnostics;
+using DortaTor.Csa.Evaluation.CodeGeneration.Interfaces;
+using DortaTor.Csa.Numerics;
+
+namespace DortaTor.Csa.Evaluation.CodeGeneration.Generators
+{
+    /// <inheritdoc />
+    /// <summary>
+    /// Represents a code generator that creates hex register lines from a macro.
+    /// </summary>
+    public class HexGenerator : ICodeGenerator
+    {
+        /// <inheritdoc />
+        public string OutputDescription => "Hex";
+
+        /// <inheritdoc />
+        public string DisplayName => "Hex";
+
+        /// <inheritdoc />
+        public string Generate(IMacro macro)
+        {
+            var writer = new StringWriter();
+            foreach (IMacroCommand cmd in macro.ReadOnlyIMacros)
+            {
+                if (cmd.IsComment)
+                {
+                    writer.WriteLine("# {0}", cmd.Comment);
+                }
+                else
+                {
+                    // Match ReadRegister(A,B); OR RawReadRegister(A, B); with optional comment
+                    Match match = Regex.Match(cmd.Command, @"(Raw)?(Read|Write)Register\(([^\)]+)\);( *//(.+))?", RegexOptions.IgnoreCase);
+                    // Commands that do not match a register read or write are dropped without
+                    // output.
+                    if (match.Success)
+                    {
+                        int valueErrors = 0;
+                        var values = match.Groups[3].Value.Split(',').Select(v =>
+                        {
+                            if (v.TryParseNumber(out long val))
+                            {
+                                return val.ToString("X");
+                            }
+                            else
+                            {
+                                valueErrors++;
+                                return $"ERR: Bad format detected! Could not convert {v} to Hex command.";
+                            }
+                        }).ToArray();
+                        // A line with any unparsable value is dropped without output, and its
+                        // error text is never written.
+                        if (valueErrors == 0)
+                        {
+                            // Only the exact text "Read" yields R; any other casing of the matched
+                            // word gives W.
+                            var line = $"{(match.Groups[2].Value == "Read" ? "R" : "W")} \t{string.Join("\t", values)}\t";
+                            if (!string.IsNullOrEmpty(match.Groups[5].Value))
+                            {
+                                line += "#" + match.Groups[5].Value;
+                            }
+                            writer.WriteLine(line);
+                        }
+                    }
+                }
+            }
+            return writer.ToString();
+        }
+    }
+}

@@ -1,0 +1,195 @@
+using DortaTor.Csa.Data.Controls;
+using DortaTor.Csa.Exceptions;
+using DortaTor.Csa.Utilities;
+using DortaTor.Csa.Utilities.Interfaces;
+using Microsoft.VisualBasic;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics.CodeAnalysis;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Media;
+using System.Xml.Linq;
+using System.Xml.XPath;
+using Telerik.Windows.Diagrams.Core;
+
+namespace DortaTor.Csa.Evaluation.UI.Extensions
+{
+    /// <summary>
+    /// Class with miscellaneous utility extension methods.
+    /// </summary>
+    public static class UtilityExtensions
+    {
+        /// <summary>
+        /// Gets the first parent of the specified type of a child <see cref="DependencyObject"/>.
+        /// </summary>
+        /// <typeparam name="T">The type of parent to search for.</typeparam>
+        /// <param name="who">The child.</param>
+        /// <returns>The parent if found; null otherwise.</returns>
+        public static T ParentOfType<T>(this DependencyObject who) where T : DependencyObject
+        {
+            DependencyObject parent = VisualTreeHelper.GetParent(who);
+            var result = parent as T;
+            // Each call climbs one level. The search stops at the visual root with null, and the
+            // start element itself is never tested.
+            return (null != parent) ? (result ?? parent.ParentOfType<T>()) : default(T);
+        }
+
+        /// <summary>
+        /// Finds a Parent of a given item on the visual tree.
+        /// </summary>
+        /// <param name="child">A direct or indirect child of the parent object to be found.</param>
+        /// <param name="parentName">A parent object to be found.</param>
+        /// <returns>
+        /// The first parent item that matches the parentName.
+        /// </returns>
+        public static T FindParentByName<T>(this DependencyObject child, string parentName) where T : DependencyObject
+        {
+            if (child == null)
+            {
+                return null;
+            }
+
+            T foundParent = null;
+
+            DependencyObject parent = VisualTreeHelper.GetParent(child);
+            if (parent == null)
+            {
+                return null;
+            }
+
+            do
+            {
+                var childControl = parent as FrameworkElement;
+                // Both the name and the type must match. Elements that are not a FrameworkElement
+                // are passed over.
+                if (childControl?.Name == parentName && childControl is T)
+                {
+                    foundParent = (T)parent;
+                    break;
+                }
+
+                parent = VisualTreeHelper.GetParent(parent);
+            }
+            while (parent != null);
+
+            return foundParent;
+        }
+
+        /// <summary>
+        /// Gets all currently loaded and displayed rows in a data grid.
+        /// </summary>
+        /// <param name="grid">The data grid to get the rows from.</param>
+        /// <returns>All currently loaded rows.</returns>
+        public static IEnumerable<DataGridRow> Rows(this DataGrid grid)
+        {
+            ExceptionHelpers.AssertParameterNotNull(grid, "grid");
+
+            foreach (var item in grid.Items)
+            {
+                // Virtualized rows that are not generated yet have no container, so they are
+                // skipped. Only rows that are currently realized are returned.
+                var row = (DataGridRow)grid.ItemContainerGenerator.ContainerFromItem(item);
+                if (row != null)
+                {
+                    yield return row;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Closes a data grid's items being edited. This commits the changes.
+        /// </summary>
+        /// <param name="dataGrid">The data grid to commit changes on.</param>
+        public static void CloseItemsInEditMode(this DataGrid dataGrid)
+        {
+            // Closes a data grid's items that are in edit mode.
+            if (dataGrid != null)
+            {
+                // Only a ListCollectionView supports committing here. A null ItemsSource or any
+                // other view type leaves the grid unchanged.
+                if (CollectionViewSource.GetDefaultView(dataGrid.ItemsSource) is ListCollectionView view)
+                {
+                    if (view.IsAddingNew || view.IsEditingItem)
+                    {
+                        view.CommitEdit();
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Simulates the sorting of a data grid by a given column in the specified sort direction.
+        /// </summary>
+        /// <param name="dataGrid">The data grid to sort.</param>
+        /// <param name="columnIndex">The index of the column to sort by, zero-based.</param>
+        /// <param name="sortDirection">Sort descending or not.</param>
+        public static void SortDataGrid(this DataGrid dataGrid, int columnIndex = 0, ListSortDirection sortDirection = ListSortDirection.Ascending)
+        {
+            ExceptionHelpers.AssertParameterNotNull(dataGrid, "dataGrid");
+            // The valid range is 0 to Count-1 inclusive, so a grid with no columns is always
+            // rejected.
+            ExceptionHelpers.AssertParameterInRange(columnIndex, 0, dataGrid.Columns.Count - 1, "columnIndex");
+
+            // Clear current sorts.
+            dataGrid.Items.SortDescriptions.Clear();
+
+            // Get the column by which to sort
+            DataGridColumn column = dataGrid.Columns[columnIndex];
+
+            // Apply sort
+            dataGrid.Items.SortDescriptions.Add(new SortDescription(column.SortMemberPath, sortDirection));
+
+            // Set visual sort direction
+            foreach (DataGridColumn c in dataGrid.Columns)
+            {
+                // Every column arrow is cleared first, so only the sorted column shows a
+                // direction.
+                c.SortDirection = null;
+            }
+
+            // This sets only the header arrow. The actual ordering comes from the SortDescription
+            // added above.
+            column.SortDirection = sortDirection;
+
+            // Refresh items to display sort
+            dataGrid.Items.Refresh();
+        }
+
+        /// <summary>
+        /// Creates a new graph that is a copy of an existing XElement hierarchy but using a different namespace for the elements.
+        /// </summary>
+        /// <param name="element">An element to change namespace.</param>
+        /// <param name="ns">The new XML namespace to apply to elements in the hierarchy.</param>
+        /// <returns>A new XML graph that depicts the input graph.</returns>
+        public static XElement SetNamespace(this XElement element, XNamespace ns)
+        {
+            if (element == null || ns == null)
+            {
+                throw new ArgumentNullException("Needs a non-null element and namespace");
+            }
+
+            // A RadDiagram element is returned as the same instance with its subtree unchanged, so
+            // the diagram content keeps its own namespace.
+            if (element.Name == "RadDiagram")
+            {
+                return element;
+            }
+
+            // Attribute names keep their original namespaces. Only element names are moved into
+            // ns.
+            var tmp = new XElement(ns + element.Name.LocalName, element.Attributes().Clone());
+
+            foreach (var elem in element.Elements())
+            {
+                // The copy is built depth-first, and children keep their original order.
+                tmp.Add(elem.SetNamespace(ns));
+            }
+
+            return tmp;
+        }
+    }
+}

@@ -1,0 +1,21 @@
+namespace DortaTor.Csa.Analysis
+{
+    /// <summary>
+    /// Shared constants for the analysis calculations.
+    /// </summary>
+    public static class Constants
+    {
+        /// <summary>
+        /// Gets the mathematical constant pi.
+        /// </summary>
+        public static double PI
+        {
+            get
+            {
+                // This is a property read at run time, not a compile-time const. It returns
+                // System.Math.PI unchanged.
+                return System.Math.PI;
+            }
+        }
+    }
+}

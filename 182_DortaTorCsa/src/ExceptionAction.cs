@@ -1,0 +1,16 @@
+namespace DortaTor.Csa
+{
+    /// <summary>
+    /// Specifies the action to perform when an exception occurs. This enumeration works in conjuction
+    /// with the Exception class.
+    /// </summary>
+    public enum ExceptionAction
+    {
+        /// <summary>
+        /// Throw rethrows only. LogAndThrow logs, then rethrows. LogAndContinue logs and goes on.
+        /// </summary>
+        Throw,
+        LogAndThrow,
+        LogAndContinue
+    }
+}

@@ -1,0 +1,11 @@
+namespace DortaTor.Csa.Plugins
+{
+    public enum PluginPresence
+    {
+        /// <summary>
+        /// None is the default value, so a plug-in is treated as absent until shown otherwise.
+        /// </summary>
+        None,
+        Local
+    }
+}

@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DortaTor.Csa.Logging;
+using DortaTor.Csa.Transactions;
+using DortaTor.Csa.Transactions.Helpers;
+
+namespace DortaTor.Csa.Scripting
+{
+    /// <summary>
+    /// Generate and provide a list of the options availbe
+    /// </summary>
+    public class ContextAutoCompleteListProvider : IAutoCompleteListProvider
+    {
+        private IEnumerable<string> options;
+        private int lengthEntered;
+        private Transaction contextTransaction;
+        /// <summary>
+        /// Spaces are stripped from the input before the check, so "client.ContextPath = " also
+        /// matches.
+        /// </summary>
+        private readonly string contextSet = "client.ContextPath=";
+
+        /// <summary>
+        /// The name...not used...maybe we use it for diagnostics
+        /// </summary>
+        public string Name
+        {
+            get { return "Context Provider"; }
+        }
+
+        /// <summary>
+        /// The unique id that we use to instantiate this like all other extensions
+        /// </summary>
+        public string UniqueId
+        {
+            get { return "ContextProvider"; }
+        }
+
+        /// <summary>
+        /// The length entered determines what we filter on
+        /// </summary>
+        public int LengthEntered
+        {
+            get { return lengthEntered; }
+        }
+
+        /// <summary>
+        /// Not used...maybe if we want to highlight somethign
+        /// </summary>
+        public int HighlightStart { get { return 0; } }
+
+        /// <summary>
+        /// Not Used...
+        /// </summary>
+        public int HighlightEnd { get { return 0; } }
+
+        /// <summary>
+        /// Not used...options are not shown as a tool tip
+        /// </summary>
+        public bool ShowAsToolTip { get { return false; } }
+
+        /// <summary>
+        /// Returns the options we provided in the expression
+        /// </summary>
+        public IEnumerable<string> Options
+        {
+            get { return options; }
+        }
+
+        /// <summary>
+        /// We have a different method but at a basic level this is all we use
+        /// </summary>
+        /// <param name="expression"></param>
+        /// <param name="position"></param>
+        /// <param name="scriptLanguage"></param>
+        /// <returns></returns>
+        public bool HasOptions(string expression, int position, string scriptLanguage)
+        {
+            try
+            {
+                // Removing all spaces means LengthEntered counts typed characters without spaces.
+                var substring = expression.Substring(0, position).Trim().Replace(" ", string.Empty);
+
+                if (!substring.Contains(contextSet))
+                {
+                    return false;
+                }
+                if (contextTransaction == null)
+                {
+                    // The transaction is created once and reused; it runs again on every call, so
+                    // the context list is always current.
+                    contextTransaction = TransactionManager.TransactionBroker.Create<Transaction>("Hardware.UI.ListAvailableContexts");
+                }
+                TransactionManager.ExecuteTransaction(contextTransaction);
+                IEnumerable<string> contextList;
+                // The result of TryGetResult is not checked; a null list throws inside Select and
+                // is logged by the catch.
+                contextTransaction.TryGetResult<IEnumerable<string>>(out contextList);
+            
+                // Assumes the marker ends the text. Example: "client.ContextPath=\"ab" gives 22 -
+                // 19 = 3.
+                lengthEntered = (substring.Length) - contextSet.Length; 
+                // Each context keeps the text from two characters after the first ')', and the
+                // option is wrapped in quotes. With no ')', the first character is dropped.
+                options = contextList.Select(c => "\"" + c.Substring(c.IndexOf(')') + 2) + "\"");
+               
+                return true;
+            }
+            catch (Exception ex)
+            {
+                TraceLogger.WriteLine(string.Format("Error in the Auto Complete Provider List. \n {0}", ex));
+            }
+            return false;
+        }
+    }
+}

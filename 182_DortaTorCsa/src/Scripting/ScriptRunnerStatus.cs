@@ -1,0 +1,13 @@
+namespace DortaTor.Csa.Scripting
+{
+    /// <summary>
+    /// Aborted is kept apart from Idle so a run stopped by Abort can be told from one that simply
+    /// finished.
+    /// </summary>
+    public enum ScriptRunnerStatus
+    {
+        Idle,
+        Running,
+        Aborted
+    }
+}

@@ -1,0 +1,13 @@
+namespace DortaTor.Csa.Transactions
+{
+    public enum PollingStatus
+    {
+        /// <summary>
+        /// Enqueued when a task starts polling and Dequeued when it stops; DequeuedWithError when
+        /// it stopped on an error.
+        /// </summary>
+        Enqueued, 
+        Dequeued, 
+        DequeuedWithError
+    }
+}

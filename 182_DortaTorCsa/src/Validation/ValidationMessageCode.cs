@@ -1,0 +1,36 @@
+namespace DortaTor.Csa.Validation
+{
+    /// <summary>
+    /// Lists common types of validation errors
+    /// </summary>
+    public enum ValidationMessageCode
+    {
+        Unspecified,
+        ValueRequired,
+        ValueInvalid,
+        ValueOutOfRange,
+        ConverterNotAvailable,
+        ValueTypeInvalid,
+        UnknownProperty,
+        /// <summary>
+        /// Coerced reports that the input was replaced by an adjusted value, not rejected.
+        /// </summary>
+        Coerced,
+        FileNotFound,
+        DirectoryNotFound,
+        ConversionError,
+        DuplicateError,
+        DeserializationError,
+        MissingDependency,
+        ComponentResolutionError,
+        ParameterNotFound,
+        InvalidXml,
+        NotSupported,
+        InvalidUri,
+        InvalidSignature,
+        /// <summary>
+        /// Reported when access could not be obtained within the timeout.
+        /// </summary>
+        AccessTimeout,
+    }
+}

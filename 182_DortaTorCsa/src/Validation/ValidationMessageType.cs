@@ -1,0 +1,14 @@
+namespace DortaTor.Csa.Validation
+{
+    public enum ValidationMessageType
+    {
+        None,
+        Informational,
+        Warning,
+        Error,
+        /// <summary>
+        /// Obsolete is a kind of message of its own, apart from the severity levels.
+        /// </summary>
+        Obsolete
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace MacroToHexConverter
+{
+    public partial class App : Application
+    {
+    }
+}
