@@ -149,10 +149,10 @@ namespace DortaTor.Zenrator.UpdateDirector
                 Log("\r\nSyntax: UpdateDirector\r\n");
                 Log($"    {SetupExeSwitch}=\"<value>\"");
                 Log($"    [{SetupArgsSwitch}=\"<value>\"]");
-                Log($"    [{StartEventSwitch}=<value>]\"");
-                Log($"    [{ElevationRequiredEventSwitch}=<value>]\"");
-                Log($"    [{RunExeOnErrorSwitch}=\"<value>]\"");
-                Log($"    [{RunExeOnSuccessSwitch}=\"<value>]\"");
+                Log($"    [{StartEventSwitch}=<value>]");
+                Log($"    [{ElevationRequiredEventSwitch}=<value>]");
+                Log($"    [{RunExeOnErrorSwitch}=\"<value>\"]");
+                Log($"    [{RunExeOnSuccessSwitch}=\"<value>\"]");
                 Log($"    [{DeleteSetupExeToSwitch}]");
 
                 // Exit code 1 stops before anything is launched. Every error is logged first, so
@@ -179,7 +179,7 @@ namespace DortaTor.Zenrator.UpdateDirector
             // exist".
             if (!value.EndsWith(".exe", StringComparison.OrdinalIgnoreCase))
             {
-                Errors.Add($"File specified for {option} {value}) is not an EXE");
+                Errors.Add($"File specified for {option} ({value}) is not an EXE");
                 return string.Empty;
             }
 
