@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using DortaTor.Zenrator.IIOWCFServerHelper.IIOInfoObjects;
-using DortaTor.Zenrator.WCFServiceUtility.InfoObjects;
+using DortaTor.Csa.IIOWCFServerHelper.IIOInfoObjects;
+using DortaTor.Csa.WCFServiceUtility.InfoObjects;
 
-namespace DortaTor.Zenrator.IIOWCFServerHelper.ServiceImplementations
+namespace DortaTor.Csa.IIOWCFServerHelper.ServiceImplementations
 {
     public class IIOController : IDisposable
     {

@@ -1,11 +1,11 @@
 using System;
 using System.Linq;
 using System.ServiceModel;
-using DortaTor.Zenrator.IIOWCFServerHelper.IIOInfoObjects;
-using DortaTor.Zenrator.WCFServiceUtility.Messages;
-using DortaTor.Zenrator.WCFServiceUtility.ServiceInterfaces;
+using DortaTor.Csa.IIOWCFServerHelper.IIOInfoObjects;
+using DortaTor.Csa.WCFServiceUtility.Messages;
+using DortaTor.Csa.WCFServiceUtility.ServiceInterfaces;
 
-namespace DortaTor.Zenrator.IIOWCFServerHelper.ServiceImplementations
+namespace DortaTor.Csa.IIOWCFServerHelper.ServiceImplementations
 {
     [ServiceBehavior(IncludeExceptionDetailInFaults = true,
                      InstanceContextMode = InstanceContextMode.PerSession,
