@@ -348,7 +348,7 @@ namespace DortaTor.Analysis.Fft
             {
                 if (getPhaseSpectrum)
                 {
-                    phaseSpectrum = new double[amplitudeSpectrum.Length];
+                    phaseSpectrum = new double[timeDomainData.Length / 2];
                     amplitudeSpectrum = FourierTransforms.ComplexFFTW(timeDomainData, phaseSpectrum, bufferProvider);
                 }
                 else
@@ -360,7 +360,7 @@ namespace DortaTor.Analysis.Fft
             {
                 if (getPhaseSpectrum)
                 {
-                    phaseSpectrum = new double[amplitudeSpectrum.Length];
+                    phaseSpectrum = new double[timeDomainData.Length];
                     amplitudeSpectrum = FourierTransforms.RealFFTW(timeDomainData, phaseSpectrum, bufferProvider);
                 }
                 else

@@ -408,7 +408,6 @@ namespace DortaTor.Analysis.Fft
                 amplitudeSpectrum = this.amplitudeSpectrum,
                 amplitudeSpectrumIsOwned = this.amplitudeSpectrumIsOwned,
                 amplitudeSpectrumProvider = this.amplitudeSpectrumProvider,
-                areTimeDomainDataClean = this.areTimeDomainDataClean,
                 carrierWaveAmplitudeCalc = this.carrierWaveAmplitudeCalc,
                 carrierWaveAmplitudeCalculatorType = this.carrierWaveAmplitudeCalculatorType,
                 dacInterpolationFactor = this.dacInterpolationFactor,
@@ -440,6 +439,8 @@ namespace DortaTor.Analysis.Fft
                 spurProvider = this.spurProvider,
                 thdCalc = this.thdCalc,
                 timeDomainData = this.timeDomainData,
+                // After timeDomainData, whose setter marks the data clean again.
+                areTimeDomainDataClean = this.areTimeDomainDataClean,
                 timeDomainDataIsOwned = this.timeDomainDataIsOwned,
                 windowingRoutine = this.windowingRoutine,
                 useCgScale = this.useCgScale,
@@ -624,12 +625,12 @@ namespace DortaTor.Analysis.Fft
                     frequencyTransformer: frequencyTransformer,
                 amplitudeSpectrumProvider: amplitudeSpectrumProvider,
                 spectrumIteratorProvider: (ISpectrumIteratorProvider<MultipleNyquistNToneAnalysis>)spectrumIteratorProvider,
-                spurAmplitudeCalc: (ISpurAmplitudeCalc<MultipleNyquistNToneAnalysis>)spurAmplitudeCalculator,
+                spurAmplitudeCalculator: (ISpurAmplitudeCalc<MultipleNyquistNToneAnalysis>)spurAmplitudeCalculator,
                 spurProvider: (ISpurProvider<MultipleNyquistNToneAnalysis>)spurProvider,
                 noiseFloorCalc: (INoiseFloorCalc<MultipleNyquistNToneAnalysis>)noiseFloorCalc,
                 carrierWaveAmplitudeCalc: (IPerformanceSpecCalc<IHasSpurs>)carrierWaveAmplitudeCalc,
                 fundamentalTonesProvider: fundamentalTonesProvider,
-                largestSpurCalc: (ILargestSpurCalc<MultipleNyquistNToneAnalysis>)largestSpurCalc,
+                largestSpurAmplitudeCalc: (ILargestSpurCalc<MultipleNyquistNToneAnalysis>)largestSpurCalc,
                 thdCalc: (IPerformanceSpecCalc<MultipleNyquistNToneAnalysis>)thdCalc,
                 inconstantErrorCalc: (IPerformanceSpecCalc<MultipleNyquistNToneAnalysis>)inconstantErrorCalc,
                 fullScaleAmplitude: fullScaleAmplitude,
@@ -638,8 +639,8 @@ namespace DortaTor.Analysis.Fft
                 isComplexToReal: isComplexToReal,
                 spectrumSymmetry: spectrumSymmetry,
                 subtractNoiseFromSpurAmplitude: subtractNoiseFromSpurAmplitude,
-                interpolationFactor: dacInterpolationFactor,
-                oversamplingRatio: dacOversamplingRatio);
+                dacInterpolationFactor: dacInterpolationFactor,
+                dacOversamplingRatio: dacOversamplingRatio);
         }
 
         /// <summary>
@@ -673,12 +674,12 @@ namespace DortaTor.Analysis.Fft
                 frequencyTransformer: frequencyTransformer,
                 amplitudeSpectrumProvider: amplitudeSpectrumProvider,
                 spectrumIteratorProvider: (ISpectrumIteratorProvider<TypicalNToneAnalysis>)spectrumIteratorProvider,
-                spurAmplitudeCalc: (ISpurAmplitudeCalc<TypicalNToneAnalysis>)spurAmplitudeCalculator,
+                spurAmplitudeCalculator: (ISpurAmplitudeCalc<TypicalNToneAnalysis>)spurAmplitudeCalculator,
                 spurProvider: (ISpurProvider<TypicalNToneAnalysis>)spurProvider,
                 noiseFloorCalc: (INoiseFloorCalc<TypicalNToneAnalysis>)noiseFloorCalc,
                 carrierWaveAmplitudeCalc: (IPerformanceSpecCalc<IHasSpurs>)carrierWaveAmplitudeCalc,
                 fundamentalTonesProvider: fundamentalTonesProvider,
-                largestSpurCalc: (ILargestSpurCalc<TypicalNToneAnalysis>)largestSpurCalc,
+                largestSpurAmplitudeCalc: (ILargestSpurCalc<TypicalNToneAnalysis>)largestSpurCalc,
                 thdCalc: (IPerformanceSpecCalc<TypicalNToneAnalysis>)thdCalc,
                 inconstantErrorCalc: (IPerformanceSpecCalc<TypicalNToneAnalysis>)inconstantErrorCalc,
                 fullScaleAmplitude: fullScaleAmplitude,

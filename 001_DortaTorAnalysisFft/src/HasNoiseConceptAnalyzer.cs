@@ -19,6 +19,27 @@ namespace DortaTor.Analysis.Fft
             NoiseFloorCalculator = noiseFloorCalculator;
         }
 
+        /// <summary>
+        /// Sums the spur's bins; with SubtractNoiseFromSpurAmplitude set, the noise floor at each
+        /// bin is taken out, and if nothing is left the center bin alone is returned.
+        /// </summary>
+        public double CalculateSpurAmplitude(ISpur spur)
+        {
+            double amplitudeOfSpur = 0.0;
+            for (var i = spur.LeftBin; i <= spur.RightBin; ++i)
+            {
+                var ii = SpectralAnalysis.ArrayWrap(i, HasNoiseConceptInstance.AmplitudeSpectrumLength);
+                amplitudeOfSpur += HasNoiseConceptInstance.GetBinValue(ii);
+                if (HasNoiseConceptInstance.SubtractNoiseFromSpurAmplitude)
+                    amplitudeOfSpur -= HasNoiseConceptInstance.GetNoiseFloorAtBin((uint)ii);
+            }
+
+            if (amplitudeOfSpur <= 0.0)
+                amplitudeOfSpur = HasNoiseConceptInstance.GetBinValue(spur.CenterBin);
+
+            return amplitudeOfSpur;
+        }
+
         public double GetNoiseFloorAtBin(uint binLocation)
         {
             return NoiseFloorCalculator.GetNoiseFloorAtBin(HasNoiseConceptInstance, binLocation);

@@ -114,6 +114,8 @@ namespace DortaTor.Analysis.Fft
             SubtractNoiseFromSpurAmplitude = subtractNoiseFromSpurAmplitude;
         }
 
+        public bool SubtractNoiseFromSpurAmplitude { get; }
+
         /// <summary>
         /// Converts raw amplitude to dBc values.
         /// </summary>

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Raldaren.FftAnalysis {
+namespace DortaTor.Analysis.Fft {
 	public class DACHarmonicBandProvider<T> : HarmonicSpurProvider<T> where T : IHasMultipleNyquistZones, IHasSpurs{
 		public DACHarmonicBandProvider(int maxSpurOrder) : base(maxSpurOrder) { }
 

@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
-namespace Raldaren.FftAnalysis {
+namespace DortaTor.Analysis.Fft {
 	/// <summary>
 	/// Principal data carrier in the FFT Analysis module.
 	/// </summary>
 	public abstract class CoreFFTAnalysis<T> : IFFTAnalysisWrapper where T : CoreFFTAnalysis<T> {
 		#region constructor
 
-		private List<FFTAnalysis.Warning> _warnings;
+		private List<Warning> _warnings;
 
 		protected bool _isComplex;
 
@@ -38,7 +38,7 @@ namespace Raldaren.FftAnalysis {
 			IsComplexToReal = isComplexToReal;
 			FullScaleAmplitude = fullScaleAmplitude;
 			SpectrumSymmetry = spectrumSymmetry;
-			_warnings = new List<FFTAnalysis.Warning>();
+			_warnings = new List<Warning>();
 		}
 		#endregion /* constructor */
 
@@ -68,12 +68,12 @@ namespace Raldaren.FftAnalysis {
 			}
 			//Next, make sure the frequency is aliased for our data type
 			if (frequency >= SampleRate / 2) {
-				// In a LowerHalf layout the upper half is shown as negative frequencies, so 70 at
+				// In a SymmetricAboutDC layout the upper half is shown as negative frequencies, so 70 at
 				// fs = 100 becomes -30.
 				if (IsHalfSpectrum) {
 					//Mirror the reading for the upper half of the spectrum
 					frequency = SampleRate - frequency;
-				} else if (Symmetries.LowerHalf == SpectrumSymmetry) {
+				} else if (Symmetries.SymmetricAboutDC == SpectrumSymmetry) {
 					frequency -= SampleRate;
 				}
 			}
@@ -81,18 +81,18 @@ namespace Raldaren.FftAnalysis {
 
 		}
 		/// <summary>
-		/// In a LowerHalf layout bin 0 holds -fs/2, so the frequency is shifted up by fs/2 before
+		/// In a SymmetricAboutDC layout bin 0 holds -fs/2, so the frequency is shifted up by fs/2 before
 		/// the lookup. BinLocationToFrequency undoes this shift.
 		/// </summary>
 		public int FrequencyToBinLocation(double frequency) {
-			if (Symmetries.LowerHalf == SpectrumSymmetry) {
+			if (Symmetries.SymmetricAboutDC == SpectrumSymmetry) {
 				frequency += SampleRate / 2;
 			}
 			return SpectralAnalysis.FrequencyToBinLocation(AmplitudeSpectrumLength, frequency, SampleRate);
 		}
 		public double BinLocationToFrequency(int binLocation) {
 			double retVal = SpectralAnalysis.BinLocationToFrequency(AmplitudeSpectrumLength, binLocation, SampleRate);
-			if (Symmetries.LowerHalf == SpectrumSymmetry) {
+			if (Symmetries.SymmetricAboutDC == SpectrumSymmetry) {
 				retVal -= (SampleRate / 2);
 			}
 			return retVal;
@@ -103,6 +103,17 @@ namespace Raldaren.FftAnalysis {
 		/// </summary>
 		public double ConvertRawAmplitudeToDBFS(double rawAmplitude) {
 			return SpectralAnalysis.dB((rawAmplitude / FullScaleAmplitude) / FullScaleAmplitude);
+		}
+
+		/// <summary>
+		/// Windows are scaled for noise power unless CG scaling is asked for; a CG-scaled window
+		/// raises all summed power by its equivalent noise bandwidth, which this takes back out.
+		/// </summary>
+		public double WindowScaleCompensation {
+			get {
+				IWindowingRoutine window = AmplitudeSpectrumProvider.WindowingRoutine;
+				return (window != null && AmplitudeSpectrumProvider.UseCgScale) ? window.EquivalentNoiseBandwidth : 1.0;
+			}
 		}
 
 		#region IFFTAnalysisWrapper
@@ -122,7 +133,7 @@ namespace Raldaren.FftAnalysis {
 		public double BinWidth {
 			get {
 				// Uses bins 1 and 2 rather than 0 and 1, so no zero-bin special case is needed.
-				// The LowerHalf offset cancels in the difference.
+				// The SymmetricAboutDC offset cancels in the difference.
 				return BinLocationToFrequency(2) - BinLocationToFrequency(1);
 			}
 		}
@@ -192,7 +203,7 @@ namespace Raldaren.FftAnalysis {
 			get {
 				IPhaseSpectrumProvider ipsp = AmplitudeSpectrumProvider as IPhaseSpectrumProvider;
 				if (ipsp != null) {
-					return new List<double>(ipsp.GetPhaseSpecturm(this)).AsReadOnly();
+					return new List<double>(ipsp.GetPhaseSpectrum(this)).AsReadOnly();
 				}
 				// Returns an empty collection, not null, when the provider has no phase data.
 				// PerformanceIntensivePhaseSpectrumClone then returns all zeros.
@@ -261,17 +272,20 @@ namespace Raldaren.FftAnalysis {
 
 
 		/// <summary>
-		/// Adds the given warning to the internal warning list.
+		/// Adds the given warning to the internal warning list, unless one of the same type and
+		/// message is already there.
 		/// </summary>
 		/// <param name="warning"></param>
-		public void Warn(FFTAnalysis.Warning warning) {
-			_warnings.Add(warning);
+		public void Warn(Warning warning) {
+			if (!_warnings.Exists(w => w.Type == warning.Type && w.Message == warning.Message)) {
+				_warnings.Add(warning);
+			}
 		}
 
 		/// <summary>
 		/// A read-only collection of warnings that were produced during the build process.
 		/// </summary>
-		public ReadOnlyCollection<FFTAnalysis.Warning> Warnings {
+		public ReadOnlyCollection<Warning> Warnings {
 			get {
 				return _warnings.AsReadOnly();
 			}

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace Raldaren.FftAnalysis {
+namespace DortaTor.Analysis.Fft {
 	public class FourierTransforms {
 		#region "FFTW -- External Methods"
 		// Values of the flags in fftw3.h
@@ -66,7 +66,7 @@ namespace Raldaren.FftAnalysis {
 		/// The input alternates real and imaginary values, so the transform length is the number of
 		/// complex samples, length / 2. The output holds squared magnitudes, not amplitudes.
 		/// </summary>
-		public static double[] ComplexFFTW(double[] interleavedNormalizedSignal, double[] phaseSpectrum = null) {
+		public static double[] ComplexFFTW(double[] interleavedNormalizedSignal, double[] phaseSpectrum = null, IBufferProvider<double> bufferProvider = null) {
 			if (interleavedNormalizedSignal == null) {
 				throw new Exception("Complex FFTW input data was null.");
 			}
@@ -78,8 +78,9 @@ namespace Raldaren.FftAnalysis {
 			double[] amplitudeSpectrum = new double[length / 2];
 
 			lock (FFTW_Lock) {
-				double[] input = new double[length];
-				double[] output = new double[length];
+				// Working arrays come from the buffer provider when one is given.
+				double[] input = bufferProvider != null ? bufferProvider.GetBuffer(length, false) : new double[length];
+				double[] output = bufferProvider != null ? bufferProvider.GetBuffer(length, false) : new double[length];
 				int direction = -1;
 
 				IntPtr plan;
@@ -113,6 +114,7 @@ namespace Raldaren.FftAnalysis {
 						phaseSpectrum[i] = Math.Atan2(imagPart, realPart);
 					}
 				}
+				ReleaseBuffers(bufferProvider, input, output);
 			}
 			return amplitudeSpectrum;
 		}
@@ -121,7 +123,7 @@ namespace Raldaren.FftAnalysis {
 		/// Returns length bins, but the r2c transform fills only bins 0 to length/2. The upper part
 		/// reads past the filled region, where output stays zero because it is freshly allocated.
 		/// </summary>
-		public static double[] RealFFTW(double[] normalizedSignal, double[] phaseSpectrum = null) {
+		public static double[] RealFFTW(double[] normalizedSignal, double[] phaseSpectrum = null, IBufferProvider<double> bufferProvider = null) {
 			if (normalizedSignal == null) {
 				throw new Exception("Real FFTW input data was null.");
 			}
@@ -129,10 +131,10 @@ namespace Raldaren.FftAnalysis {
 			double[] amplitudeSpectrum = new double[length];
 
 			lock (FFTW_Lock) {
-				double[] input = new double[length + 1];
+				double[] input = bufferProvider != null ? bufferProvider.GetBuffer(length + 1, false) : new double[length + 1];
 				// r2c writes length/2 + 1 complex values. The array is sized for 2 * length + 1
-				// doubles, so the read loop below stays in bounds.
-				double[] output = new double[length * 2 + 1];
+				// doubles, so the read loop below stays in bounds; the rest must read as zero.
+				double[] output = bufferProvider != null ? bufferProvider.GetBuffer(length * 2 + 1, true) : new double[length * 2 + 1];
 
 				IntPtr plan;
 				if (Is64Bit()) {
@@ -168,9 +170,17 @@ namespace Raldaren.FftAnalysis {
 					amplitudeSpectrum[0] = amplitudeSpectrum[0] / 4.0;
 					amplitudeSpectrum[length / 2] = amplitudeSpectrum[length / 2] / 4.0;
 				}
+				ReleaseBuffers(bufferProvider, input, output);
 			}
 
 			return amplitudeSpectrum;
+		}
+
+		private static void ReleaseBuffers(IBufferProvider<double> bufferProvider, double[] input, double[] output) {
+			if (bufferProvider != null) {
+				bufferProvider.ReleaseBuffer(input);
+				bufferProvider.ReleaseBuffer(output);
+			}
 		}
 
 		public static double[] RealFreeFFT(double[] normalizedSignal) {

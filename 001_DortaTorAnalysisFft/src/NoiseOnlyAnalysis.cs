@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Raldaren.FftAnalysis
+namespace DortaTor.Analysis.Fft
 {
     /// <summary>
     /// Analysis with a noise floor and a largest spur but no carrier. Its figures are relative to
@@ -14,7 +14,7 @@ namespace Raldaren.FftAnalysis
             IFrequencyTransformer frequencyTransformer,
             IAmplitudeSpectrumProvider amplitudeSpectrumProvider,
             ISpectrumIteratorProvider<NoiseOnlyAnalysis> spectrumIteratorProvider,
-            ISpurAmplitudeCalc<NoiseOnlyAnalysis> spurAmplitudeCalculator,
+            ISpurAmplitudeCalc<NoiseOnlyAnalysis> spurAmplitudeCalc,
             ILargestSpurCalc<NoiseOnlyAnalysis> largestSpurCalc,
             INoiseFloorCalc<NoiseOnlyAnalysis> noiseFloorCalc,
             double fullScaleAmplitude,
@@ -26,7 +26,7 @@ namespace Raldaren.FftAnalysis
                 frequencyTransformer,
                 amplitudeSpectrumProvider,
                 spectrumIteratorProvider,
-                spurAmplitudeCalculator,
+                spurAmplitudeCalc,
                 fullScaleAmplitude,
                 sampleRate,
                 isSampleDataComplex,
@@ -50,6 +50,11 @@ namespace Raldaren.FftAnalysis
         {
             return this.NoiseAnalyzer.GetNoiseFloorAtBin(binLocation);
         }
+
+        /// <summary>
+        /// There is no carrier to compare against, so a spur's noise is always taken out of it.
+        /// </summary>
+        public bool SubtractNoiseFromSpurAmplitude { get { return true; } }
 
         public double TotalNoiseAmplitudeRaw { get { return this.NoiseAnalyzer.TotalNoiseAmplitudeRaw; } }
         public double TotalNoiseAmplitudeDBFS { get { return this.ConvertRawAmplitudeToDBFS(this.TotalNoiseAmplitudeRaw); } }

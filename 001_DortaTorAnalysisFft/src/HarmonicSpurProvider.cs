@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Raldaren.FftAnalysis {
+namespace DortaTor.Analysis.Fft {
 	public class HarmonicSpurProvider<T> : ISpurProvider<T> where T : IHasSpurs {
 		private int maxSpurOrder { get; set; }
 

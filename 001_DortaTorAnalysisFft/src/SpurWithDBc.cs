@@ -1,6 +1,6 @@
 using System;
 
-namespace Raldaren.FftAnalysis {
+namespace DortaTor.Analysis.Fft {
 	/// <summary>
 	/// A read-only class that represents a frequency component of an FFT (spur).
 	/// </summary>

@@ -1,4 +1,4 @@
-namespace Raldaren.FftAnalysis {
+namespace DortaTor.Analysis.Fft {
 	public class Spur : AmplitudelessSpur{
 		public double AmplitudeRaw { get; }
 		public double AmplitudeDBFS { get; }

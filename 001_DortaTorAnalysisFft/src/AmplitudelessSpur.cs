@@ -1,4 +1,4 @@
-namespace Raldaren.FftAnalysis {
+namespace DortaTor.Analysis.Fft {
 	public class AmplitudelessSpur : ISpur{
 		public double Frequency {get;}
 		public int CenterBin { get; }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Raldaren.FftAnalysis
+namespace DortaTor.Analysis.Fft
 {
     /// <summary>
     /// Static helpers over amplitude spectra. Indices wrap around the array, so a band may run past
