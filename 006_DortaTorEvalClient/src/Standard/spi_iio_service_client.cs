@@ -1,9 +1,10 @@
 using System;
 using DortaTor.Hermes;
 using DortaTor.Peitho;
+using DortaTor.EvalClient.EvalClientServerInterface;
 namespace DortaTor.EvalClient.Standard
 {
-    public class Common : FeatureSet
+    public class Common : ConnectedFeatureSet
     {
         public Common(ExecutionContextBase executionContext) : base(executionContext)
         {
