@@ -11,7 +11,7 @@ namespace DortaTor.Vector.Common
 
     public partial class DataFileLoader_File : VectorGeneratorControl
     {
-        private DataVector vect;
+        private IDataVector vect;
         private IContainer components;
         private Panel panel1;
         private TextBox textBox_length;
@@ -177,7 +177,7 @@ namespace DortaTor.Vector.Common
         /// Runs for every sample of the file once DataFile raises PostProcessData: gain first, then
         /// integer truncation, then each bitwise operation in list order.
         /// </summary>
-        private void DataFileLoader_File_PostProcessData(ref double[] data)
+        private void DataFileLoader_File_PostProcessData(double[] data)
         {
             // Mid-scale of the converter. At 16 bits this is (65536 - 1) / 2 = 32767.5.
             double num = (Math.Pow(2.0, this.numericEdit_dacResolution.Value) - 1.0) / 2.0;
@@ -415,34 +415,27 @@ namespace DortaTor.Vector.Common
         /// </summary>
         private void panel1_MouseClick(object sender, MouseEventArgs e)
         {
-            ((DataFileLoader) base.Parent.Parent).ChildClicked(this, Control.ModifierKeys);
+            ((DataFileLoader) base.Parent.Parent).ControlClicked(this, Control.ModifierKeys);
         }
 
         /// <summary>
-        /// Only the first element is used. Every set adds a PostProcessData handler to the assigned
-        /// DataFile.
+        /// The one vector of this file, assigned through Vector.
         /// </summary>
-        public override DataVector[] Vectors
+        public override IDataVector[] Vectors
         {
             get
             {
-                return new DataVector[] { this.vect };
-            }
-            set
-            {
-                this.vect = value[0];
-                ((DataFile) this.vect).PostProcessData += new DataFile.PostProcessDelegate(this.DataFileLoader_File_PostProcessData);
+                return new IDataVector[] { this.vect };
             }
         }
 
-        public DataVector Vector
+        public IDataVector Vector
         {
             get
             {
                 return this.vect;
             }
-            // Same subscription as Vectors, so assigning through either property adds another
-            // handler.
+            // Every set adds a PostProcessData handler to the assigned DataFile.
             set
             {
                 this.vect = value;

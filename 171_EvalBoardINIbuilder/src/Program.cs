@@ -236,6 +236,12 @@ namespace EvalBoardINIbuilder
                     string minute = entries[7];
                     string full_filename = entries[8];
 
+                    //
+                    //  Sub folders are searched on their own (the dir argument), not as files.
+                    //
+                    if (directory_indicator.StartsWith("d"))
+                        continue;
+
                     String filename = full_filename.Substring(12);
                     int temp2 = filename.IndexOf('_');
 

@@ -4,14 +4,15 @@ namespace DortaTor.Rosetta.CodeBuilderTypes {
         public string BriefComment { get; set; } = "";
         public string LongDescription { get; set; } = "";
         /// <summary>
-        /// Null texts become empty strings; applyIndentToEachLine is accepted but not stored.
+        /// Null texts become empty strings; append is accepted but not stored. A title stands in
+        /// for a missing comment, and an explanation for a missing description.
         /// </summary>
-        public CodeSnippet(string code, CodeSnippetType codeSnippetType = CodeSnippetType.Unknown, int indents = 0, bool applyIndentToEachLine = true,
-                           string briefComment = null, string longDescription = null)
+        public CodeSnippet(string code, CodeSnippetType codeSnippetType = CodeSnippetType.Unknown, int indents = 0, bool append = true,
+                           string comment = null, string longDescription = null, string title = null, string explanation = null)
         {
             this.Code = code ?? "";
-            this.BriefComment = briefComment ?? "";
-            this.LongDescription = longDescription ?? "";
+            this.BriefComment = comment ?? title ?? "";
+            this.LongDescription = longDescription ?? explanation ?? "";
             SnippetType = codeSnippetType;
             Indents = indents;
         }

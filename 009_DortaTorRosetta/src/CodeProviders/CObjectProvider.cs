@@ -14,8 +14,9 @@ namespace DortaTor.Rosetta.CodeProviders
     {
         abstract protected string Constructor(BaseDevice deviceContextObject);
 
-        public void InitializeDevice(StringBuilder builder, BaseDevice deviceContextObject, string deviceVariableName)
+        public void InitializeDevice(StringBuilder builder, object contextObject, string deviceVariableName)
         {
+            var deviceContextObject = (BaseDevice)contextObject;
             // Writes two newlines so that a blank line follows each declaration, e.g. "\tFoo * dev
             // = NULL;" followed by an empty line.
             builder.AppendFormat("\t{0} * {1} = {2};{3}",
@@ -23,6 +24,14 @@ namespace DortaTor.Rosetta.CodeProviders
                 deviceVariableName,
                 Constructor(deviceContextObject),
                 Environment.NewLine + Environment.NewLine);
+        }
+
+        /// <summary>
+        /// A task function takes each device as a pointer to its context type.
+        /// </summary>
+        public string GetSignatureElementForDevice(Grafoi.GrafeasBase grafeas, object contextObject, string deviceVariableName)
+        {
+            return ((BaseDevice)contextObject).ContextVariableType + " * " + deviceVariableName;
         }
     }
 

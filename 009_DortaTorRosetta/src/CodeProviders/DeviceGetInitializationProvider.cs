@@ -8,7 +8,7 @@ namespace DortaTor.Rosetta.CodeProviders
 
     class PythonDeviceGetInitializationProvider : IDeviceContextInitializationProvider
     {
-        public void InitializeDevice(StringBuilder builder, BaseDevice deviceContextObject, string deviceVariableName)
+        public void InitializeDevice(StringBuilder builder, object deviceContextObject, string deviceVariableName)
         {
             // The index passed to DeviceGet is the last character of the variable name. For
             // "device3" this is 3, so the scheme only works for indices 0 to 9.
@@ -17,11 +17,16 @@ namespace DortaTor.Rosetta.CodeProviders
                 deviceContextObject.GetType().Name,
                 deviceVariableName.Last()));
         }
+
+        /// <summary>
+        /// Script functions take their devices untyped, by name alone.
+        /// </summary>
+        public string GetSignatureElementForDevice(Grafoi.GrafeasBase grafeas, object contextObject, string deviceVariableName) => deviceVariableName;
     }
 
     class MatlabDeviceGetInitializationProvider : IDeviceContextInitializationProvider
     {
-        public void InitializeDevice(StringBuilder builder, BaseDevice deviceContextObject, string deviceVariableName)
+        public void InitializeDevice(StringBuilder builder, object deviceContextObject, string deviceVariableName)
         {
             // The braces are doubled so that literal braces survive string.Format. Unlike the
             // Python form, this uses the full type name, namespace included.
@@ -30,5 +35,10 @@ namespace DortaTor.Rosetta.CodeProviders
                 deviceContextObject.GetType(),
                 deviceVariableName.Last()));
         }
+
+        /// <summary>
+        /// Script functions take their devices untyped, by name alone.
+        /// </summary>
+        public string GetSignatureElementForDevice(Grafoi.GrafeasBase grafeas, object contextObject, string deviceVariableName) => deviceVariableName;
     }
 }

@@ -20,7 +20,7 @@ namespace DortaTor.Rosetta.CodeProviders {
 
         public override string _modulesDirectory => "CLIENT_DIRECTORY";
 
-        public override string _indent => "    ";
+        public override string _indent => "\t";
 
         public override Func<string, string> _global => _globalImpl;
         /// <summary>

@@ -3,6 +3,11 @@ namespace DortaTor.Rosetta.CodeProviders
     using System;
     using System.Diagnostics.Contracts;
     using System.Text;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Reflection;
+    using DortaTor.EvalClient;
+    using DortaTor.Peitho;
     using DortaTor.Rosetta.Core;
 
     public class TcpClientConnectionCodeProvider : IClientConnectionCodeProvider
@@ -22,7 +27,7 @@ namespace DortaTor.Rosetta.CodeProviders
 
         public void WriteClientConnectionCode(StringBuilder builder)
         {
-            var prefix = _snippetProvider._prefix;
+            var prefix = _snippetProvider._indent;
             var suffix = _snippetProvider._suffix;
             var declaration = _snippetProvider._declaration;
             var s_delim = _snippetProvider._stringDelimiter;
@@ -49,6 +54,20 @@ namespace DortaTor.Rosetta.CodeProviders
                 "System.String.Empty, context)" + suffix);
             // The timeout value is emitted as-is into the generated script.
             builder.AppendLine(prefix + "platform.Timeout = 60000" + suffix);
+        }
+
+        /// <summary>
+        /// The connection code names the client manager, transports, contexts and error classes.
+        /// </summary>
+        public IEnumerable<Assembly> GetAssemblies() => new[] { typeof(ExecutionContext).Assembly, typeof(ServerExceptionThrower).Assembly };
+
+        public IEnumerable<string> GetNamespaces() => GetAssemblies().SelectMany(a => a.GetExportedTypes()).Select(t => t.Namespace).Distinct();
+
+        /// <summary>
+        /// The connection needs no closing code; the platform closes with the script.
+        /// </summary>
+        public void WriteCloseoutCode(StringBuilder builder)
+        {
         }
     }
 

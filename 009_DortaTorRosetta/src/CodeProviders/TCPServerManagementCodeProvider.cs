@@ -20,13 +20,13 @@ namespace DortaTor.Rosetta.CodeProviders
         {
             // Virtual so that a language can emit a different constructor call. The argument names
             // must match the variables declared in WriteServerManagementCode.
-            builder.AppendLine(this.SnippetProvider._prefix + this.SnippetProvider._declaration + "serverManager = ServerManager.CreateServerManager" +
+            builder.AppendLine(this.SnippetProvider._indent + this.SnippetProvider._declaration + "serverManager = ServerManager.CreateServerManager" +
                  "(ipAddress, username, password, serverLocation, serverName)" + this.SnippetProvider._suffix);
         }
 
         public void WriteServerManagementCode(StringBuilder builder)
         {
-            var prefix = this.SnippetProvider._prefix;
+            var prefix = this.SnippetProvider._indent;
             var suffix = this.SnippetProvider._suffix;
             var declaration = this.SnippetProvider._declaration;
             var s_delim = this.SnippetProvider._stringDelimiter;

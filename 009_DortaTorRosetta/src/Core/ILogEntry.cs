@@ -7,6 +7,13 @@ using DortaTor.Rosetta.Grafoi;
 namespace DortaTor.Rosetta.Core
 {
 
+    /// <summary>
+    /// One entry of a recorded session: a call, a comment, a print, a pause or a prompt.
+    /// </summary>
+    public interface ILogEntry
+    {
+    }
+
     public interface ILogger
     {
 

@@ -1,4 +1,6 @@
 using DortaTor.Peitho;
+using DortaTor.Rosetta.ArrayShapeDiscriminators;
+using DortaTor.Rosetta.CodeBuilderTypes;
 using DortaTor.Rosetta.CodeProviders;
 using DortaTor.Rosetta.Core;
 using DortaTor.Rosetta.NamingConventions;
@@ -7,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -66,8 +69,8 @@ namespace DortaTor.Rosetta.Grafoi
         internal virtual string UnsignedFormatSpecifier { get; } = "%lu";
         internal virtual string SignedFormatSpecifier { get; } = "%ld";
         internal virtual string FloatFormatSpecifier { get; } = "%f";
-        internal override string PrintStringConcatenator { get; } = ", ";
-        internal override string IncludeFileExtension { get; } = "c";
+        protected override string PrintStringConcatenator { get; } = ", ";
+        protected override string IncludeFileExtension { get; } = "c";
 
         public CGrafeasBase()
         {
@@ -77,13 +80,19 @@ namespace DortaTor.Rosetta.Grafoi
             ServerSideMethodNameProvider = new StripKayIdServerSideMethodNameProvider(new NamespaceEnumerationProvider());
             ClientSideMethodNameProvider = new DfaClientSideMethodNameProvider(ServerSideMethodNameProvider);
             DeviceContextInitializationProvider = new AssignNullInitializationProvider();
+            PriorInitializationDiscriminator = new CPriorInitializationDiscriminator(this);
+            ContextObjectProvider = new DeviceContextObjectProvider();
+            Indenter = new CodeGeneration.Strings.TabIndenter();
+            startingIndent = 1;
 
             IsoCppCompliant = false;
         }
 
-        internal override void BuildIncludes(CodeTask task, StringBuilder builder, object standAloneObject)
+        protected override void WriteIncludes(ICodeTask task, ProcedureCallCodeBuilder builder, object standAloneObject)
         {
-            BuildIncludes(builder, Interfaces(task));
+            var includes = new StringBuilder();
+            BuildIncludes(includes, Interfaces(task));
+            builder.AddCodeSnippet(new CodeSnippet(includes.ToString(), CodeSnippetType.Import));
         }
 
         internal virtual void BuildIncludes(StringBuilder builder, HashSet<Type> interfaces)
@@ -97,50 +106,60 @@ namespace DortaTor.Rosetta.Grafoi
             builder.Append(CustomIncludeSection);
         }
 
-        internal override void IncludeStandAloneModule(StringBuilder builder, CodeModule module, string standAloneVariableName,
+        protected override void WriteIncludeStandAloneModule(ProcedureCallCodeBuilder builder, ICodeTask task, CodeModule module, Func<string> standAloneVariableName,
             Type parameterType, object obj = null)
         {
-            builder.AppendLine("extern " + TypeName(parameterType, null) + " " + standAloneVariableName + DeclaringBrackets(parameterType, obj) + ";");
+            builder.AddCodeSnippet(new CodeSnippet("extern " + TypeName(parameterType, null) + " " + standAloneVariableName() + DeclaringBrackets(parameterType, obj) + ";", CodeSnippetType.Import));
         }
 
-        internal HashSet<Type> Interfaces(CodeTask task)
+        internal HashSet<Type> Interfaces(ICodeTask task)
         {
             // Special entries are left out, so only the types of real execution contexts produce
             // headers.
-            return new HashSet<Type>(task.Procedure.Where(x => !(x is SpecialEntryBase)).Select(x => x.ExecutionContext.GetType()));
+            return new HashSet<Type>(FlattenAsNeeded(task.Procedure).OfType<IMethodInvocationLogEntry>().Select(x => x.ExecutionContext.GetType()));
         }
 
-        internal virtual void BuildHelperFunctions(StringBuilder builder)
+        internal virtual void BuildHelperFunctions(ProcedureCallCodeBuilder codeBuilder)
         {
+            var builder = new StringBuilder();
             builder.Append($"{Environment.NewLine}#define AUTOGENERATOR_ERROR_HANDLER(errorCode) {CustomErrorHandling}{Environment.NewLine}");
             // sizeof(buffer) gives the full size only when buffer is a true array in scope, not a
             // pointer.
             builder.Append($"{Environment.NewLine}#define READ_BINARY_FILE(filename, buffer) {{ FILE *ptr; ptr = fopen(filename, \"rb\"); fread(buffer, sizeof(buffer), sizeof(char), ptr); }}{Environment.NewLine}");
+            codeBuilder.AddCodeSnippet(new CodeSnippet(builder.ToString(), CodeSnippetType.UtilityFunction));
         }
 
-        internal override string MethodInvocation(LogEntry logEntry, Dictionary<EvalClient.BaseDevice, string> namedDevices, string methodSignature, int indexer)
+        protected override MethodInvocationCodeSnippet MethodInvocation(ICodeTask task, IMethodInvocationLogEntry logEntry, Dictionary<object, string> namedDevices, string[] methodSignatureElements, int indexer)
         {
+            var methodSignature = string.Join(", ", methodSignatureElements);
             string contextObject = ContextObjectVariableName(logEntry.ExecutionContext, namedDevices);
             // The comma is left out when there are no arguments, so a call with only a context
             // comes out as f(ctx).
             string delimiter = string.IsNullOrWhiteSpace(methodSignature) ? "" : ", ";
-            return $"{Indents(1)}error_code = {GetServerSideMethodName(logEntry)}({contextObject}{delimiter}{methodSignature});";
+            return new MethodInvocationCodeSnippet(logEntry.Method, $"{Indents(1)}error_code = {GetServerSideMethodName(logEntry)}({contextObject}{delimiter}{methodSignature});");
         }
 
-        internal string GetServerSideMethodName(LogEntry logEntry)
+        /// <summary>
+        /// The server-side name comes from the recorded method id; a call logged without one is
+        /// named after its method.
+        /// </summary>
+        internal string GetServerSideMethodName(IMethodInvocationLogEntry logEntry)
         {
-            return ServerSideMethodNameProvider.ServerSideMethodName(logEntry.ExecutionContext.GetType(), logEntry.MethodId);
+            if (logEntry is RecordedMethodInvocationLogEntry recorded)
+                return ServerSideMethodNameProvider.ServerSideMethodName(logEntry.ExecutionContext.GetType(), recorded.MethodId);
+            return logEntry.Method.Name;
         }
 
-        internal override void BuildProcedureCall(StringBuilder builder, Dictionary<EvalClient.BaseDevice, string> namedDevices, LogEntry logEntry, int indexer)
+        protected override void WriteProcedureCall(ICodeTask task, ProcedureCallCodeBuilder builder, Dictionary<object, string> namedDevices, ILogEntry logEntry, int indexer)
         {
-            base.BuildProcedureCall(builder, namedDevices, logEntry, indexer);
+            base.WriteProcedureCall(task, builder, namedDevices, logEntry, indexer);
             // Every call is followed by the error handler macro, which runs on the error_code just
             // assigned.
-            builder.AppendLine($"{Indents(1)}AUTOGENERATOR_ERROR_HANDLER(error_code){LineSuffix()}");
+            if (logEntry is IMethodInvocationLogEntry)
+                builder.AddCodeSnippet(new CodeSnippet($"{Indents(1)}AUTOGENERATOR_ERROR_HANDLER(error_code){LineSuffix()}", CodeSnippetType.ErrorHandling));
         }
 
-        internal override bool RequiresPriorInitialization(System.Reflection.FieldInfo fieldInfo, object obj)
+        protected virtual bool RequiresPriorInitialization(System.Reflection.FieldInfo fieldInfo, object obj)
         {
             // A field marked ByRef is passed by address, so it needs a variable declared before
             // the call.
@@ -149,12 +168,12 @@ namespace DortaTor.Rosetta.Grafoi
             return RequiresPriorInitialization(fieldInfo.FieldType, obj);
         }
 
-        internal override bool RequiresPriorInitialization(Type type, object obj)
+        protected virtual bool RequiresPriorInitialization(Type type, object obj)
         {
             return IsBinaryFile(type, obj) || IsStruct(type, obj) || type.IsByRef;
         }
 
-        internal override bool RequiresPriorInitialization(System.Reflection.ParameterInfo paramInfo, object obj)
+        protected virtual bool RequiresPriorInitialization(System.Reflection.ParameterInfo paramInfo, object obj)
         {
             // Arrays and strings cannot be written as literals in an argument list, so they are
             // always declared first.
@@ -163,18 +182,40 @@ namespace DortaTor.Rosetta.Grafoi
             return RequiresPriorInitialization(paramInfo.ParameterType, obj);
         }
 
-        internal override string AwaitInput(string text)
+        /// <summary>
+        /// Hands the initialization questions to the writer's own rules.
+        /// </summary>
+        internal class CPriorInitializationDiscriminator : DefaultPriorInitializationDiscriminator
+        {
+            private readonly CGrafeasBase _cGrafeas;
+
+            public CPriorInitializationDiscriminator(CGrafeasBase grafeas) : base(grafeas)
+            {
+                _cGrafeas = grafeas;
+            }
+
+            public override bool MethodParameterRequiresPriorInitialization(ParameterInfo paramInfo, object obj) => _cGrafeas.RequiresPriorInitialization(paramInfo, obj);
+
+            public override bool StructFieldRequiresPriorInitialization(FieldInfo fieldInfo, object obj) => _cGrafeas.RequiresPriorInitialization(fieldInfo, obj);
+
+            public override bool HorizontalArrayElementRequiresPriorInitialization(Type type, object obj) => _cGrafeas.RequiresPriorInitialization(type, obj);
+
+            public override bool VerticalArrayElementRequiresPriorInitialization(Type type, object obj) => _cGrafeas.RequiresPriorInitialization(type, obj);
+        }
+
+        protected override string AwaitInput(string text)
         {
             return $"{Print(text)}{Environment.NewLine}{Indents(1)}getchar();";
         }
 
-        internal override string Print(string printText)
+        protected override string Print(string printText)
         {
             return $"printf(\"%s\", \"{printText}\");";
         }
 
-        internal override string PassToMethodPrefix(Type type)
+        protected override string PassToMethodPrefix(ParameterInfo parameterInfo, object obj)
         {
+            var type = parameterInfo.ParameterType;
             // Structs and by-ref parameters are passed by address.
             if (type.IsByRef || IsStruct(type))
                 return "&";
@@ -187,7 +228,7 @@ namespace DortaTor.Rosetta.Grafoi
             return null != fieldInfo && Attribute.IsDefined(fieldInfo, typeof(ByRefAttribute));
         }
 
-        internal override string PassToStructPrefix(System.Reflection.FieldInfo fieldInfo)
+        protected override string PassToStructPrefix(System.Reflection.FieldInfo fieldInfo, object obj)
         {
             if (IsByRef(fieldInfo))
                 return "&";
@@ -195,12 +236,12 @@ namespace DortaTor.Rosetta.Grafoi
             return string.Empty;
         }
 
-        internal override string TypeDeclaration(Type type, object obj)
+        protected override string TypeDeclaration(Type type, object obj)
         {
             return TypeName(type, obj) + " ";
         }
 
-        internal override string DeclaringBrackets(Type type, object obj)
+        protected override string DeclaringBrackets(Type type, object obj)
         {
             // An array with a known length gets an explicit size, e.g. three elements give "[3]";
             // strings fall through to "[]" so their size comes from the initializer.
@@ -212,13 +253,23 @@ namespace DortaTor.Rosetta.Grafoi
                 return string.Empty;
         }
 
+        /// <summary>
+        /// An array written with the succinct initializer: a trivial one, or one laid out
+        /// vertically.
+        /// </summary>
+        internal bool IsSuccinctArray(Type type, object obj)
+        {
+            if (type.IsByRef) type = type.GetElementType();
+            return IsArray(type, obj) && obj is Array array && (IsTrivialArray(array) || ArrayShapes.Vertical == GetArrayShape(array, type.GetElementType()));
+        }
+
         internal bool IsStruct(Type type)
         {
             // A by-ref type counts as a struct only when the type it refers to is a class.
             return type.IsClass && !type.IsArray && (!type.IsByRef || type.GetElementType().IsClass);
         }
 
-        internal override string TypeName(Type type, object obj)
+        public override string TypeName(Type type, object obj)
         {
             // A string value maps to char, and its "[]" brackets come from DeclaringBrackets.
             if (null != obj && IsString(obj))
@@ -262,7 +313,7 @@ namespace DortaTor.Rosetta.Grafoi
                 // The "\\t" and "\\n" here are C escape sequences written into the format string,
                 // not real tabs and newlines. Each nested struct is indented one level deeper.
                 var intentation = string.Concat(Enumerable.Repeat("\\t", indents));
-                return StructOpener() + "\\n" + intentation + string.Join(", \\n" + intentation, StructFieldProvider.FieldEnumerator(obj).Select(fieldInfo => fieldInfo.Name + ": " + FormatSpecifier(fieldInfo.FieldType, fieldInfo.GetValue(obj), indents + 1))) + "\\n" + StructCloser();
+                return StructOpener(type, obj) + "\\n" + intentation + string.Join(", \\n" + intentation, StructFieldProvider.FieldEnumerator(obj).Select(fieldInfo => fieldInfo.Name + ": " + FormatSpecifier(fieldInfo.FieldType, fieldInfo.GetValue(obj), indents + 1))) + "\\n" + StructCloser(0);
             }
             else if (unsigned.Contains(type))
                 return UnsignedFormatSpecifier;
@@ -274,9 +325,12 @@ namespace DortaTor.Rosetta.Grafoi
                 return "%n";
         }
 
-        internal override void WritePrintF(StringBuilder builder, LogEntry logEntry, string basename, Type type, object obj, int indexer)
+        protected override void WritePrintF(ICodeTask task, ProcedureCallCodeBuilder codeBuilder, IMethodInvocationLogEntry logEntry, Func<bool, string> variableName, ParameterInfo parameter, object obj, int indexer, int indents)
         {
-            string fullParameterName = VariableName(basename, obj, indexer);
+            var builder = new StringBuilder();
+            var type = parameter.ParameterTypeNotByRef();
+            var basename = parameter.Name;
+            string fullParameterName = variableName(false);
             
             builder.Append($"{Indents(1)}printf(\"{GetServerSideMethodName(logEntry)} parameter '{basename}' read back as '");
             if (IsArray(type, obj) && !IsString(obj))
@@ -287,6 +341,7 @@ namespace DortaTor.Rosetta.Grafoi
                 if (0 == array.Length)
                 {
                     builder.AppendLine("{ }'\");");
+                    codeBuilder.AddCodeSnippet(new CodeSnippet(builder.ToString(), CodeSnippetType.Print));
                     return;
                 }
 
@@ -306,13 +361,15 @@ namespace DortaTor.Rosetta.Grafoi
                 }
 
                 builder.AppendLine($"{Indents(1)}printf(\" }}\\n\");");
+                codeBuilder.AddCodeSnippet(new CodeSnippet(builder.ToString(), CodeSnippetType.Print));
                 return;
             }
 
             builder.AppendLine(FormatSpecifier(type, obj) + "' \\n\", " + Dereference(type, obj, fullParameterName) + ");");
+            codeBuilder.AddCodeSnippet(new CodeSnippet(builder.ToString(), CodeSnippetType.Print));
         }
 
-        internal override string PrimitiveToExplicitValue(Type type, object obj)
+        protected override string PrimitiveToExplicitValue(Type type, object obj)
         {
             if (type.IsEnum)
             {
@@ -332,7 +389,17 @@ namespace DortaTor.Rosetta.Grafoi
             return obj.ToString();
         }
 
-        internal override string StringToExplicitValue(Type type, object obj)
+        /// <summary>
+        /// Byte arrays taken for text are written as character arrays.
+        /// </summary>
+        protected override string ToExplicitValue(Type type, Func<bool, string> variableName, object obj, int indexer, int indents, Func<Func<bool, string>, Type, object, int, int, string> passToArray)
+        {
+            if (IsString(obj))
+                return StringToExplicitValue(type, obj);
+            return base.ToExplicitValue(type, variableName, obj, indexer, indents, passToArray);
+        }
+
+        protected virtual string StringToExplicitValue(Type type, object obj)
         {
             var asBytes = obj as byte[];
 
@@ -349,7 +416,7 @@ namespace DortaTor.Rosetta.Grafoi
             return value;
         }
 
-        internal override string FieldInitializer(string fieldName, string fieldValue)
+        protected override string FieldInitializer(string fieldName, string fieldValue)
         {
             // In ISO C++ mode, values are placed by position and the .field = designators are left
             // out, so field order must match the declaration.
@@ -357,72 +424,106 @@ namespace DortaTor.Rosetta.Grafoi
                 return Environment.NewLine + Indents(2) + fieldValue;
             return Environment.NewLine + Indents(2) + "." + fieldName + " = " + fieldValue;
         }
-        internal override void ReadBinaryFile(StringBuilder builder, string variableName, string fileName, int length, int indents)
+        protected override void WriteReadBinaryFile(ProcedureCallCodeBuilder builder, string variableName, string fileName, int length, int indents)
         {
             throw new NotSupportedException();
         }
 
-        internal override string SuccinctArrayInitializer(Type elementType, Array array)
+        /// <summary>
+        /// C has no binary-file initializer; WriteReadBinaryFile refuses first.
+        /// </summary>
+        protected override string BinaryFileInitializer(Array array)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override string SuccinctArrayInitializer(Array array, Type elementType, object defaultValue, Func<bool, string> defaultVariableName)
         {
             // A sized array is zero-initialised instead of having its contents written out.
             return "{ 0 }";
         }
 
-        internal override string ArrayPrefix(Type elementType, Array array)
+        protected override string ArrayPrefix(Type elementType, Array array)
         {
             return string.Empty;
         }
 
-        internal override string ArrayOpener()
+        protected override string ArrayOpener()
         {
             return "{ ";
         }
 
-        internal override string ArrayCloser()
+        protected override string ArrayCloser()
         {
             return " }";
         }
 
-        internal override string ArraySuffix(Type elementType, Array array)
+        protected override string ArraySuffix(Type elementType, Array array)
         {
             return string.Empty;
         }
 
-        internal override string StringDereferencer(Type type, string variableName)
+        protected override string StringDereferencer(Type type, string variableName)
         {
             return variableName ?? "";
         }
 
-        internal override string EnumDereferencer(Type type, string variableName)
+        protected override string EnumDereferencer(Type type, string variableName)
         {
             return variableName ?? "";
         }
 
-        internal override string BooleanDereferencer(string variableName)
+        protected override string BooleanDereferencer(string variableName)
         {
             // C has no bool format, so the value is printed through %s as "true" or "false".
             return "(" + variableName + " ? \"true\" : \"false\")";
         }
 
-        internal override string StructPrefix(Type type, object obj)
+        /// <summary>
+        /// Indices go in brackets one after another, e.g. [1][2].
+        /// </summary>
+        protected override string ArrayDereference(params string[] indices)
+        {
+            return string.Concat(indices.Select(index => "[" + index + "]"));
+        }
+
+        protected virtual string StructPrefix(Type type, object obj)
         {
             return string.Empty;
         }
 
-        internal override string StructOpener()
+        protected override string StructOpener(Type type, object obj)
         {
             return "{";
         }
 
-        internal override string StructCloser()
+        protected override string StructCloser(int indents)
         {
             return "}";
         }
-        internal override string LineSuffix()
+
+        /// <summary>
+        /// Members are reached with a dot, so a struct is printed field by field.
+        /// </summary>
+        public override string StructDereferencer(Type type, object obj, string variableName)
+        {
+            return string.Join(", ", StructFieldProvider.FieldEnumerator(obj).Select(fieldInfo => Dereference(fieldInfo.FieldType, fieldInfo.GetValue(obj), FieldDereferencer(fieldInfo, variableName))));
+        }
+
+        protected override string EnumFromTypeAndName(Type type, string valueName)
+        {
+            return "RALDAREN_" + valueName;
+        }
+
+        protected override string NoncompliantEnumToExplicitValue(Type type, object obj)
+        {
+            return $"(raldaren_{type.Name}) {Convert.ToInt64(obj)}";
+        }
+        protected override string LineSuffix()
         {
             return ";";
         }
-        internal override string Null()
+        protected override string Null(Type type, object obj)
         {
             return "NULL";
         }

@@ -74,6 +74,19 @@ namespace DortaTor.Rosetta.Grafoi {
 			return ContextObjectProvider.ContextualizeMethod(this, logEntry, namedDevices);
 		}
 
+		/// <summary>
+		/// The variables a call's results go to: its return value (when it has one), then each
+		/// parameter it hands back, joined by ", ".
+		/// </summary>
+		protected virtual string ReturnSignature(ICodeTask task, IMethodInvocationLogEntry logEntry, int indexer) {
+			var names = new List<string>();
+			if (logEntry.Method.ReturnType != typeof(void))
+				names.Add(VariableNameProvider.MethodParameterVariableName(task, logEntry, logEntry.Method.ReturnParameter, null, indexer));
+			names.AddRange(logEntry.Method.GetParameters().Where(parameter => ParameterIsReturned(logEntry.Method, parameter))
+				.Select(parameter => MethodParameterVariableName(task, logEntry, parameter, logEntry.ArgumentsBefore[parameter], false, indexer)));
+			return string.Join(", ", names);
+		}
+
 		protected virtual bool ParameterIsReturned(MethodInfo method, ParameterInfo parameter) {
 			// Out parameters and C# ref parameters both carry values back to the caller, so both
 			// are read back after the call.
@@ -203,7 +216,7 @@ namespace DortaTor.Rosetta.Grafoi {
 					string indexStr = mainvariableStr + ArrayDereference(0);
 					// Multi-dimensional and jagged arrays put each top-level element on its own
 					// printed line; a flat array keeps everything on one line.
-					string concatenator = GetArrayShape(array, type.GetElementType()) == ArrayShape.ONE_DIMENSIONAL ? string.Empty : PrintStringConcatenator + "\"\\n\"";
+					string concatenator = ArrayShapeDiscriminators.ArrayShapeDiscriminationHelpers.GetArrayShape(array) == ArrayShape.ONE_DIMENSIONAL ? string.Empty : PrintStringConcatenator + "\"\\n\"";
 					// Subclasses whose script language needs the string variable declared first
 					// emit that declaration here; by default nothing is written.
 					WriteInitializePrintFStringVariable(builder, indents);

@@ -1,8 +1,10 @@
 using DortaTor.Peitho;
+using DortaTor.Rosetta.CodeBuilderTypes;
 using DortaTor.Rosetta.CodeProviders;
 using DortaTor.Rosetta.Core;
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Text;
 
 namespace DortaTor.Rosetta.Grafoi
@@ -26,16 +28,15 @@ namespace DortaTor.Rosetta.Grafoi
             CustomErrorHandling = "{ } // do not handle errors";
         }
 
-        public override StringBuilder SetContext(CodeTask task)
+        public override void WriteContext(ICodeTask task, ProcedureCallCodeBuilder codeBuilder, Dictionary<object, string> namedDevices, IEnumerable<Assembly> otherNecessaryAssemblyImports = null)
         {
             StringBuilder builder = new StringBuilder();
 
-            BuildDocumentationHeader(builder);
+            WriteDocumentationHeader(codeBuilder);
 
-            HashSet<Type> hashOfInterfaces = Interfaces(task);
-            BuildIncludes(builder, hashOfInterfaces);
+            WriteIncludes(task, codeBuilder, null);
 
-            BuildHelperFunctions(builder);
+            BuildHelperFunctions(codeBuilder);
 
             builder.AppendLine("class " + task.Name + " : public::testing::Test" +
                 "\r\n    {" +
@@ -70,30 +71,32 @@ namespace DortaTor.Rosetta.Grafoi
             builder.AppendLine("{");
             // error_code must be declared before any device context or call that assigns it.
             builder.AppendLine($"\tint32_t error_code = 0;{Environment.NewLine}");
+            codeBuilder.AddCodeSnippet(new CodeSnippet(builder.ToString(), CodeSnippetType.MainMethodDefinition));
 
-            Dictionary<EvalClient.BaseDevice, string> namedDevices = GetNamedDevices(AllParentContextObjectsInLog(task));
-
-            BuildDeviceContexts(builder, namedDevices);
-
-            return builder;
+            WriteDeviceContexts(codeBuilder, namedDevices);
         }
 
-        public CodeModule BuildModule(CodeTask task)
+        public CodeModule BuildModule(ICodeTask task)
         {
-            StringBuilder builder = SetContext(task);
+            CleanSlate();
+            ProcedureCallCodeBuilder builder;
+            using (CreateNewScopedProcedureCallCodeBuilder(out builder))
+            {
+                // The devices are named once, so calls use the same variable names as the
+                // declared contexts.
+                Dictionary<object, string> namedDevices = GetNamedDevices(AllParentContextObjectsInLog(task));
 
-            // The devices are named again here, the same way as in SetContext, so calls use the
-            // same variable names as the declared contexts.
-            Dictionary<EvalClient.BaseDevice, string> namedDevices = GetNamedDevices(AllParentContextObjectsInLog(task));
+                WriteContext(task, builder, namedDevices);
 
-            BuildProcedureCalls(builder, task, namedDevices);
+                WriteProcedureCalls(builder, task, namedDevices);
 
-            builder.Append(CloseoutContext(task));
+                WriteCloseoutContext(task, builder);
+            }
 
             return new CodeModule(task.Name, "c", builder);
         }
 
-        public override string CloseoutContext(CodeTask task)
+        public override void WriteCloseoutContext(ICodeTask task, ProcedureCallCodeBuilder codeBuilder)
         {
             StringBuilder builder = new StringBuilder();
 
@@ -103,7 +106,7 @@ namespace DortaTor.Rosetta.Grafoi
             builder.AppendLine("\treturn error_code;");
             builder.AppendLine("}");
 
-            return builder.ToString();
+            codeBuilder.AddCodeSnippet(new CodeSnippet(builder.ToString(), CodeSnippetType.MainMethodCloseout));
         }
     }
 }

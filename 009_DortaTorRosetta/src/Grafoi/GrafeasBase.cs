@@ -3,8 +3,7 @@ using DortaTor.Rosetta.BinaryFileDiscriminators;
 using DortaTor.Rosetta.CodeBuilderTypes;
 using DortaTor.Rosetta.Core;
 using DortaTor.Rosetta.EnumValueProviders;
-using DortaTor.Rosetta.Exceptions;
-using DortaTor.Rosetta.Extensions;
+using DortaTor.Rosetta.NamingConventions;
 using DortaTor.Rosetta.SpecialEntries;
 using DortaTor.Rosetta.StandAloneDiscriminators;
 using DortaTor.Rosetta.StructFieldProviders;
@@ -200,6 +199,31 @@ namespace DortaTor.Rosetta.Grafoi
         }
 
         /// <summary>
+        /// Maps a recorded method id to the client-side method name.
+        /// </summary>
+        public IClientSideMethodNameProvider ClientSideMethodNameProvider
+        {
+            get { return clientSideMethodNameProvider; }
+            set
+            {
+                ExceptionHelpers.AssertNotNull(value, nameof(ClientSideMethodNameProvider));
+                clientSideMethodNameProvider = value;
+            }
+        }
+
+        private IClientSideMethodNameProvider clientSideMethodNameProvider;
+
+        /// <summary>
+        /// Tells which byte arrays are written as text; with none set, no array is.
+        /// </summary>
+        public IStringDiscriminator StringDiscriminator { get; set; }
+
+        /// <summary>
+        /// Code the writer runs when a call returns an error.
+        /// </summary>
+        public virtual string CustomErrorHandling { get; set; }
+
+        /// <summary>
         /// Provides a gateway for retrieving variable names for method invocations.
         /// </summary>
         public IVariableNameProvider VariableNameProvider
@@ -391,6 +415,7 @@ namespace DortaTor.Rosetta.Grafoi
             // that setter is explicitly reset to false here.
             ReuseObjects = false;
             StandAloneIndents = 0;
+            ClientSideMethodNameProvider = new FlexClientSideMethodNameProvider(new StripKayRaldarenIdServerSideMethodNameProvider(new NamespaceEnumerationProvider()));
         }
 
         #endregion
@@ -449,6 +474,18 @@ namespace DortaTor.Rosetta.Grafoi
             otherModules.ForEach(p => standAloneModules.Remove(standAloneModules.FirstOrDefault(a => a.Value == p).Key));
             return otherModulesBuilder;
         }
+        #endregion
+
+        #region Writer helpers
+        /// <summary>
+        /// The indentation for a number of levels.
+        /// </summary>
+        protected string Indents(int indents) => Indenter.Indent(indents);
+
+        /// <summary>
+        /// True when the string discriminator takes the value for text.
+        /// </summary>
+        protected bool IsString(object obj) => StringDiscriminator?.ObjectIsString(obj) ?? false;
         #endregion
 
         #region Comment Helper
@@ -770,6 +807,9 @@ namespace DortaTor.Rosetta.Grafoi
                     flat.Add(new InternalCommentLogEntry(this, $"End region ", higherLayerEntry));
                 return flat.ToArray();
             }
+            // A call recorded by id gets its method from the client-side naming convention.
+            if (structuredLogEntry is RecordedLogEntry recordedEntry)
+                return new ILogEntry[] { recordedEntry.ToMethodInvocation(ClientSideMethodNameProvider) };
             // Every other entry is returned alone, so callers can always use SelectMany.
             return new ILogEntry[] { structuredLogEntry };
         }
@@ -2160,6 +2200,11 @@ namespace DortaTor.Rosetta.Grafoi
         /// <param name="obj">An example object of type objtype</param>
         /// <returns></returns>
         public abstract string TypeName(Type type, object obj);
+
+        /// <summary>
+        /// The type's name when no value is at hand.
+        /// </summary>
+        public string TypeName(Type type) => TypeName(type, null);
 
         /// <summary>
         /// Writes out struct derefencing for provided variable

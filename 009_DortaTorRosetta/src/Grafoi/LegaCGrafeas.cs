@@ -11,23 +11,23 @@ namespace DortaTor.Rosetta.Grafoi
     /// </summary>
     public class LegaCGrafeas : CGrafeas
     {
-        internal override bool RequiresPriorInitialization(Type type, object obj)
+        protected override bool RequiresPriorInitialization(Type type, object obj)
         {
             return IsBinaryFile(type, obj);
         }
 
-        internal override bool RequiresPriorInitialization(FieldInfo fieldInfo, object obj)
+        protected override bool RequiresPriorInitialization(FieldInfo fieldInfo, object obj)
         {
             return CGrafeasBase.IsByRef(fieldInfo);
         }
 
-        internal override bool RequiresPriorInitialization(System.Reflection.ParameterInfo paramInfo, object obj)
+        protected override bool RequiresPriorInitialization(System.Reflection.ParameterInfo paramInfo, object obj)
         {
             Type type = paramInfo.ParameterType;
             return IsStruct(type, obj) || type.IsByRef || IsArray(type, obj);
         }
 
-        internal override string PassToStruct(string basename, FieldInfo fieldInfo, object obj, int indexer, int indents)
+        protected override string PassToStruct(Func<bool, string> basename, FieldInfo fieldInfo, object obj, int indexer, int indents)
         {
             string reference;
             // An object already emitted is referred to by its existing name instead of being
@@ -36,10 +36,10 @@ namespace DortaTor.Rosetta.Grafoi
                 return reference;
 
             if (null == obj)
-                return Null();
+                return Null(fieldInfo.FieldType, obj);
 
             if (IsString(obj))
-                return ToExplicitValue(fieldInfo.FieldType, basename, obj, indexer, indents, PassToArray);
+                return ToExplicitValue(fieldInfo.FieldType, basename, obj, indexer, indents, PassToHorizontalArray);
 
             if (IsArray(fieldInfo.FieldType, obj))
             {
@@ -48,7 +48,7 @@ namespace DortaTor.Rosetta.Grafoi
                 Type elementType = fieldInfo.FieldType.GetElementType();
 
                 var builder = new StringBuilder();
-                ArrayBuilder(builder, basename, elementType, array, indexer, indents, PassToArray);
+                ArrayBuilder(builder, basename, elementType, array, indexer, indents, PassToHorizontalArray);
                 return builder.ToString();
             }
 
@@ -63,10 +63,10 @@ namespace DortaTor.Rosetta.Grafoi
                 return builder.ToString() + "\n" + Indents(indents);
             }
 
-            return ToExplicitValue(fieldInfo.FieldType, basename, obj, indexer, indents, PassToArray);
+            return ToExplicitValue(fieldInfo.FieldType, basename, obj, indexer, indents, PassToHorizontalArray);
         }
 
-        internal override string ToExplicitValue(Type type, string basename, object obj, int indexer, int indents, Func<string, Type, object, int, int, string> passToArray)
+        protected override string ToExplicitValue(Type type, Func<bool, string> basename, object obj, int indexer, int indents, Func<Func<bool, string>, Type, object, int, int, string> passToArray)
         {
             // Structs are always built inline here, never taken from a variable declared earlier.
             if (IsStruct(type, obj))

@@ -1,7 +1,6 @@
 using DortaTor.EvalClient;
-using DortaTor.EvalClient.Installers;
-using DortaTor.EvalClient.ParameterTypes;
 using DortaTor.Peitho;
+using DortaTor.Rosetta.CodeBuilderTypes;
 using DortaTor.Rosetta.CodeProviders;
 using DortaTor.Rosetta.Core;
 using DortaTor.Rosetta.StandAloneDiscriminators;
@@ -36,9 +35,9 @@ namespace DortaTor.Rosetta.Grafoi
                 base.StandAloneDiscriminator = value;
             }
         }
-        internal override string IncludeFileExtension { get; } = "m";
+        protected override string IncludeFileExtension { get; } = "m";
 
-        internal override string PrintCommand { get; } = "fprintf";
+        protected override string PrintCommand { get; } = "fprintf";
 
         internal Dictionary<string, string> abbreviatedVariableNames = new Dictionary<string, string>();
 
@@ -49,39 +48,42 @@ namespace DortaTor.Rosetta.Grafoi
             // settings unless the provider is replaced.
             ConnectionCodeProvider = new MatlabTcpClientConnectionCodeProvider("127.0.0.1", "testuser", "123password", @"C:\", "localhost", "8080");
             DeviceContextInitializationProvider = new MatlabDeviceGetInitializationProvider();
+            ContextObjectProvider = new DeviceContextObjectProvider();
         }
 
-        public override StringBuilder SetContext(CodeTask task)
+        public override void WriteContext(ICodeTask task, ProcedureCallCodeBuilder codeBuilder, Dictionary<object, string> namedDevices, IEnumerable<Assembly> otherNecessaryAssemblyImports = null)
         {
-            StringBuilder builder = new StringBuilder();
-            BuildDocumentationHeader(builder);
-            var namedDevices = GetNamedDevices(AllParentContextObjectsInLog(task));
+            WriteDocumentationHeader(codeBuilder);
             string deviceIds = string.Join(", ", namedDevices.Values);
             // The device variables become the function's outputs so the caller can keep using the
             // devices after the script returns.
-            builder.AppendFormat("function [{0}] = {1}(){2}{2}", deviceIds, task.Name, Environment.NewLine);
+            codeBuilder.AddCodeSnippet(new CodeSnippet(string.Format("function [{0}] = {1}(){2}", deviceIds, task.Name, Environment.NewLine), CodeSnippetType.MainMethodDefinition));
             // Stand-alones and includes come before the connection code so assemblies are loaded
             // before any client type is used.
-            BuildStandAlones(builder, task, namedDevices);
-            BuildIncludes(builder, AllAssembliesUsedInLog(task));
-            builder.AppendLine();
+            WriteStandAlones(codeBuilder, task, namedDevices);
+            WriteIncludes(codeBuilder, AllAssembliesUsedInLog(task));
+            StringBuilder builder = new StringBuilder();
             ConnectionCodeProvider.WriteClientConnectionCode(builder);
-            BuildDeviceContexts(builder, namedDevices);
-            return builder;
+            codeBuilder.AddCodeSnippet(new CodeSnippet(builder.ToString(), CodeSnippetType.VariableAssignment));
+            WriteDeviceContexts(codeBuilder, namedDevices);
         }
 
-        public CodeModule BuildModule(CodeTask task)
+        public CodeModule BuildModule(ICodeTask task)
         {
-            var builder = SetContext(task);
-            // Recomputed from the same log as SetContext, so the names match the ones already
-            // written into the builder.
-            var namedDevices = GetNamedDevices(AllParentContextObjectsInLog(task));
-            BuildProcedureCalls(builder, task, namedDevices);
-            builder.Append(CloseoutContext(task).ToString());
+            CleanSlate();
+            ProcedureCallCodeBuilder builder;
+            using (CreateNewScopedProcedureCallCodeBuilder(out builder))
+            {
+                // Named once, so the calls use the same names as the context.
+                var namedDevices = GetNamedDevices(AllParentContextObjectsInLog(task));
+                WriteContext(task, builder, namedDevices);
+                WriteProcedureCalls(builder, task, namedDevices);
+                WriteCloseoutContext(task, builder);
+            }
             return new MatlabModule(task.Name, builder);
         }
 
-        public override string CloseoutContext(CodeTask task)
+        public override void WriteCloseoutContext(ICodeTask task, ProcedureCallCodeBuilder codeBuilder)
         {
             StringBuilder builder = new StringBuilder();
             builder.AppendLine(CustomCloseoutSection);
@@ -89,31 +91,35 @@ namespace DortaTor.Rosetta.Grafoi
             // functions after the main body.
             builder.AppendLine("end" + Environment.NewLine);
             BuildHelperFunctions(builder);
-            return builder.ToString();
+            codeBuilder.AddCodeSnippet(new CodeSnippet(builder.ToString(), CodeSnippetType.MainMethodCloseout));
         }
 
-        protected override void BuildDeviceContexts(StringBuilder builder, Dictionary<BaseDevice, string> namedDevices)
+        protected override void WriteDeviceContexts(ProcedureCallCodeBuilder codeBuilder, Dictionary<object, string> namedDevices, int indents = 0)
         {
+            StringBuilder builder = new StringBuilder();
             // Takes only the first board: GetRange(0, 1) yields a one-element .NET list and MATLAB
             // indexes the converted array from 1.
             builder.AppendLine("\tboardArray = ToArray(GetRange(platform.Boards, 0, 1));");
             builder.AppendLine("\tboard = boardArray(1);");
-            base.BuildDeviceContexts(builder, namedDevices);
+            codeBuilder.AddCodeSnippet(new CodeSnippet(builder.ToString(), CodeSnippetType.DeviceInitialization));
+            base.WriteDeviceContexts(codeBuilder, namedDevices, indents);
         }
 
-        public CodeModuleCollection<MatlabModule> BuildTaskModules(IEnumerable<CodeTask> tasks)
+        public CodeModuleCollection<MatlabModule> BuildTaskModules(IEnumerable<ICodeTask> tasks)
         {
+            CleanSlate();
             List<MatlabModule> modules = new List<MatlabModule>();
-            StringBuilder mainBuilder = new StringBuilder();
+            var mainBuilder = CreateNewProcedureCallCodeBuilder();
             modules.Add(new MatlabModule("main", mainBuilder));
-            BuildDocumentationHeader(mainBuilder);
+            WriteDocumentationHeader(mainBuilder);
             var namedDevices = GetNamedDevices(AllParentContextObjectsInMultipleLogs(tasks));
             string deviceIds = string.Join(", ", namedDevices.Values);
-            mainBuilder.AppendFormat("function [{0}] = {1}(){2}{2}", deviceIds, "main", Environment.NewLine);
-            BuildIncludes(mainBuilder, AllAssembliesUsedInMultipleLogs(tasks));
-            mainBuilder.AppendLine();
-            ConnectionCodeProvider.WriteClientConnectionCode(mainBuilder);
-            BuildDeviceContexts(mainBuilder, namedDevices);
+            mainBuilder.AddCodeSnippet(new CodeSnippet(string.Format("function [{0}] = {1}(){2}", deviceIds, "main", Environment.NewLine), CodeSnippetType.MainMethodDefinition));
+            WriteIncludes(mainBuilder, AllAssembliesUsedInMultipleLogs(tasks));
+            var connection = new StringBuilder();
+            ConnectionCodeProvider.WriteClientConnectionCode(connection);
+            mainBuilder.AddCodeSnippet(new CodeSnippet(connection.ToString(), CodeSnippetType.VariableAssignment));
+            WriteDeviceContexts(mainBuilder, namedDevices);
             // Each task gets its own module; main only calls them in log order with the device
             // variables it created.
             foreach (var task in tasks)
@@ -121,27 +127,55 @@ namespace DortaTor.Rosetta.Grafoi
                 // The object store is reset per task so variable names recorded for one task's
                 // objects are not reused in another task's function.
                 objectStore = new Dictionary<object, string>();
-                // Built from this task's own context objects, so each call passes only the devices
-                // that task uses, named as in main.
-                deviceIds = string.Join(", ", AllParentContextObjectsInLog(task).Select((contextObject) => ContextObjectVariableName(contextObject, namedDevices)));
-                mainBuilder.AppendFormat("\t{0}({1});{2}", task.Name, deviceIds, Environment.NewLine + Environment.NewLine);
-                StringBuilder builder = new StringBuilder();
-                BuildDocumentationHeader(builder);
-                builder.AppendFormat("function {0}({1}){2}", task.Name, deviceIds, Environment.NewLine + Environment.NewLine);
-                BuildStandAlones(builder, task, namedDevices);
-                BuildIncludes(builder, AllAssembliesUsedInLog(task));
-                BuildProcedureCalls(builder, task, namedDevices);
-                builder.Append(CloseoutContext(task).ToString());
+                WriteInvokeTask(mainBuilder, task, namedDevices);
+                var builder = CreateNewProcedureCallCodeBuilder();
+                WriteDocumentationHeader(builder);
+                WriteDeclareTask(builder, task, namedDevices);
+                WriteStandAlones(builder, task, namedDevices);
+                WriteIncludes(builder, AllAssembliesUsedInLog(task));
+                WriteProcedureCalls(builder, task, namedDevices);
+                WriteCloseoutContext(task, builder);
                 modules.Add(new MatlabModule(task.Name, builder));
             }
             // Main is closed only after all task calls are appended.
-            mainBuilder.AppendLine(CustomCloseoutSection);
-            mainBuilder.AppendLine("end" + Environment.NewLine);
-            BuildHelperFunctions(mainBuilder);
+            WriteCloseoutContext(null, mainBuilder);
             return new CodeModuleCollection<MatlabModule>(modules);
         }
 
-        internal override void BuildIncludes(StringBuilder builder, HashSet<Assembly> assemblies)
+        /// <summary>
+        /// Built from this task's own context objects, so each call passes only the devices that
+        /// task uses, named as in main.
+        /// </summary>
+        protected override void WriteInvokeTask(ProcedureCallCodeBuilder main, ICodeTask task, Dictionary<object, string> namedDevices)
+        {
+            main.AddCodeSnippet(new CodeSnippet(string.Format("\t{0}({1});{2}", task.Name, DevicesToInvocation(task, namedDevices), Environment.NewLine), CodeSnippetType.MainMethodInvocation));
+        }
+
+        protected override void WriteDeclareTask(ProcedureCallCodeBuilder taskBuilder, ICodeTask task, Dictionary<object, string> namedDevices)
+        {
+            taskBuilder.AddCodeSnippet(new CodeSnippet(string.Format("function {0}({1}){2}", task.Name, DevicesToInvocation(task, namedDevices), Environment.NewLine), CodeSnippetType.MethodDefinition));
+        }
+
+        /// <summary>
+        /// MATLAB loads assemblies inside the function, so the includes keep their place after
+        /// the function line.
+        /// </summary>
+        protected override void WriteIncludes(ProcedureCallCodeBuilder codeBuilder, HashSet<Assembly> assemblies)
+        {
+            var builder = new StringBuilder();
+            BuildIncludes(builder, assemblies);
+            codeBuilder.AddCodeSnippet(new CodeSnippet(builder.ToString(), CodeSnippetType.Boilerplate));
+        }
+
+        /// <summary>
+        /// Stand-alone modules are refused by the discriminator setter, so none is ever included.
+        /// </summary>
+        protected override void WriteIncludeStandAloneModule(ProcedureCallCodeBuilder builder, ICodeTask task, CodeModule module, Func<string> standAloneVariableName, Type parameterType, object obj)
+        {
+            throw new NotSupportedException("MATLAB grafeas does not currently support stand-alone object modules.");
+        }
+
+        internal void BuildIncludes(StringBuilder builder, HashSet<Assembly> assemblies)
         {
             var assemblyList = assemblies.ToList();
             // Sorting by full name keeps the addAssembly lines in a stable order between runs.
@@ -179,9 +213,9 @@ namespace DortaTor.Rosetta.Grafoi
                                "end" + Environment.NewLine);
         }
 
-        internal override string VariableName(string basename, object obj, int indexer)
+        protected override string VariableNameLookup(string variableName, object obj, bool isFirstDeclaration)
         {
-            string proposedName = base.VariableName(basename, obj, indexer);
+            string proposedName = base.VariableNameLookup(variableName, obj, isFirstDeclaration);
             // Names up to the limit are returned unchanged.
             if (MAXIMUM_VARIABLE_NAME_LENGTH >= proposedName.Length) return proposedName;
             // The abbreviation is cached so the same long name maps to the same identifier every
@@ -193,15 +227,17 @@ namespace DortaTor.Rosetta.Grafoi
             return abbreviatedVariableNames[proposedName];
         }
 
-        internal override string MethodInvocation(LogEntry logEntry, Dictionary<BaseDevice, string> namedDevices, string methodSignature, int indexer)
+        protected override MethodInvocationCodeSnippet MethodInvocation(ICodeTask task, IMethodInvocationLogEntry logEntry, Dictionary<object, string> namedDevices, string[] methodSignature, int indexer)
         {
-            var methodInfo = GetMethodInfo(logEntry);
+            var methodInfo = logEntry.Method;
+            var returnSignature = ReturnSignature(task, logEntry, indexer);
             // MATLAB needs outputs in square brackets, so out and return values are listed as [a,
-            // b] = ...
-            return Indents(1) + "[" + ReturnSignature(methodInfo, indexer) + "] = " + GetFullMethodName(methodInfo, logEntry, namedDevices) + "(" + methodSignature + ");";
+            // b] = ...; a call with none is written bare.
+            var outputs = string.IsNullOrEmpty(returnSignature) ? "" : "[" + returnSignature + "] = ";
+            return new MethodInvocationCodeSnippet(methodInfo, Indents(1) + outputs + ContextualizeMethod(logEntry, namedDevices) + "(" + string.Join(", ", methodSignature) + ");");
         }
 
-        internal override void ArrayBuilder(StringBuilder builder, string basename, Type elementType, Array array, int indexer, int indents, Func<string, Type, object, int, int, string> passToArray)
+        protected override void ArrayBuilder(StringBuilder builder, Func<bool, string> basename, Type elementType, Array array, int indexer, int indents, Func<Func<bool, string>, Type, object, int, int, string> passToArray)
         {
             // Primitive arrays use the base literal form wrapped by ArrayPrefix and ArraySuffix;
             // other element types need a created .NET array filled one element at a time.
@@ -210,18 +246,18 @@ namespace DortaTor.Rosetta.Grafoi
                 base.ArrayBuilder(builder, basename, elementType, array, indexer, indents, passToArray);
                 return;
             }
-            string variableName = VariableName(basename, array, indexer);
+            string variableName = basename(false);
             builder.AppendLine(string.Format("NET.createArray('{0}', {1});", elementType.FullName, array.Length));
             builder.Append(string.Join(";" + Environment.NewLine, Enumerable.Range(0, array.Length).Select((ii) =>
             {
                 object element = array.GetValue(ii);
                 // Each element gets its own variable name and is assigned by 1-based index through
                 // ArrayDereference.
-                return "\t" + variableName + ArrayDereference(ii) + " = " + passToArray(VariableName(basename, element, indexer), elementType, element, ii, indents);
+                return "\t" + variableName + ArrayDereference(ii) + " = " + passToArray((bool isFirst) => IndexedName(basename, element, ii), elementType, element, ii, indents);
             })));
         }
 
-        internal override string TypeName(Type type, object obj)
+        public override string TypeName(Type type, object obj)
         {
             // Arrays and by-ref parameters are named by their element type.
             if (type.IsArray) type = type.GetElementType();
@@ -233,24 +269,24 @@ namespace DortaTor.Rosetta.Grafoi
             return type.Name.ToLower();
         }
 
-        internal override string ArrayPrefix(Type elementType, Array array) => "NET.convertArray(";
+        protected override string ArrayPrefix(Type elementType, Array array) => "NET.convertArray(";
 
-        internal override string ArrayOpener() => "[ ";
+        protected override string ArrayOpener() => "[ ";
 
-        internal override string ArrayCloser() => " ]";
+        protected override string ArrayCloser() => " ]";
 
-        internal override string ArraySuffix(Type elementType, Array array) => ", '" + elementType.FullName + "')";
+        protected override string ArraySuffix(Type elementType, Array array) => ", '" + elementType.FullName + "')";
 
         /// <summary>
         /// Generated indexes are shifted by one because MATLAB arrays start at 1, e.g. C# index 0
         /// becomes (1).
         /// </summary>
-        internal override string ArrayDereference(int index) => "(" + (index + 1).ToString() + ")";
-        internal override string ArrayDereference(string index) => "(" + index + " + 1)";
+        protected override string ArrayDereference(params int[] indices) => "(" + string.Join(", ", indices.Select(index => (index + 1).ToString())) + ")";
+        protected override string ArrayDereference(params string[] indices) => "(" + string.Join(", ", indices.Select(index => index + " + 1")) + ")";
 
-        internal override string LineSuffix() => ";";
+        protected override string LineSuffix() => ";";
 
-        internal override string PrimitiveToExplicitValue(Type type, object obj)
+        protected override string PrimitiveToExplicitValue(Type type, object obj)
         {
             // Null becomes the text NULL in the generated code.
             if (obj == null) return "NULL";
@@ -260,7 +296,7 @@ namespace DortaTor.Rosetta.Grafoi
             {
                 // An enum value with no named member prints as a number, so the type's default
                 // constructor is emitted instead.
-                if (int.TryParse(obj.ToString(), out int _)) return obj.GetType().Name + "()";
+                if (int.TryParse(obj.ToString(), out int _)) return NoncompliantEnumToExplicitValue(type, obj);
                 //Bitmasks or "FlagsAttribute"-enabled enum, e.g. "DriveMode Starter, DriveMode Open, DriveMode Valid"
                 if (obj.ToString().Contains(",")) return $"System.Enum.Parse({obj.GetType().Name}().GetType(), '" + obj.ToString() + $"')";
                 //Single enum member
@@ -274,9 +310,11 @@ namespace DortaTor.Rosetta.Grafoi
             return obj.ToString();
         }
 
-        internal override string Null() => "NULL";
+        protected override string NoncompliantEnumToExplicitValue(Type type, object obj) => obj.GetType().Name + "()";
 
-        internal override string ToHumanReadable(Type type, string basename, object obj, int indexer, int indents)
+        protected override string Null(Type type, object obj) => "NULL";
+
+        protected override string ToHumanReadable(Type type, Func<bool, string> basename, object obj, int indexer, int indents)
         {
             if (type.IsEnum) return Maskable(obj);
             if (IsArray(type, obj) && !type.IsPrimitive)
@@ -284,58 +322,60 @@ namespace DortaTor.Rosetta.Grafoi
             return base.ToHumanReadable(type, basename, obj, indexer, indents);
         }
         
-        internal override string AwaitInput(string text)
+        protected override string AwaitInput(string text)
         {
             return "input('" + text + "');";
         }
 
-        internal override string Print(string printText)
+        protected override string Print(string printText)
         {
             return "fprintf(\"" + printText + "\\n\");";
         }
-        internal override string PassToArrayHumanReadable(string basename, Type type, object obj, int indexer, int indents)
+        protected override string PassToArrayHumanReadable(Func<bool, string> basename, Type type, object obj, int indexer, int indents)
         {
             if (type.IsEnum) return Maskable(obj);
             return base.PassToArrayHumanReadable(basename, type, obj, indexer, indents);
         }
 
-        internal override string StringDereferencer(Type type, string variableName)
+        protected override string StringDereferencer(Type type, string variableName)
         {
             return "char(" + variableName + ")";
         }
 
-        internal override string EnumDereferencer(Type type, string variableName)
+        protected override string EnumDereferencer(Type type, string variableName)
         {
             return "char(" + variableName + ")";
         }
 
-        internal override string BooleanDereferencer(string variableName)
+        protected override string BooleanDereferencer(string variableName)
         {
             // Maps false/true (0/1) to a 1-based cell index, giving "False" or "True".
             return "subsref({\"False\"; \"True\"}, substruct('{}', {" + variableName + " + 1}))";
         }
 
-        internal override void ReadBinaryFile(StringBuilder builder, string variableName, string fileName, int length, int indents)
+        protected override void WriteReadBinaryFile(ProcedureCallCodeBuilder codeBuilder, string variableName, string fileName, int length, int indents)
         {
+            var builder = new StringBuilder();
             builder.AppendLine(Indents(indents) + "file = fopen('" + fileName + "', 'rb');");
             // The length argument is not used here; fread reads the whole file.
             builder.AppendLine(Indents(indents) + variableName + " = fread(file);");
             builder.Append(Indents(indents) + "fclose(file)");
+            codeBuilder.AddCodeSnippet(new CodeSnippet(builder.ToString(), CodeSnippetType.ReadFile));
         }
 
-        internal override string SuccinctArrayInitializer(Type elementType, Array array)
+        protected override string SuccinctArrayInitializer(Array array, Type elementType, object defaultValue, Func<bool, string> defaultVariableName)
         {
             return String.Format("NET.createArray('{0}', {1})", elementType.FullName, array.Length);
         }
 
-        internal override string ForLoop(string indexerVariableName, int start, int end)
+        protected override string ForLoop(string indexerVariableName, int start, int end)
         {
             // The end bound is exclusive, so MATLAB's inclusive range stops at end - 1, e.g. 0 to
             // 4 gives 0:3.
             return string.Format("for {0} = {1}:{2}", indexerVariableName, start, end - 1);
         }
 
-        internal override string CloseLoop(int indents)
+        protected override string CloseLoop(int indents)
         {
             return Indents(indents) + "end";
         }
@@ -347,19 +387,21 @@ namespace DortaTor.Rosetta.Grafoi
     /// </summary>
     public class PythonGrafeas : ClientSideGrafeasBase, IProceduralGrafeas, ITasksGrafeas<PythonModule>
     {
-        internal override string IncludeFileExtension { get; } = "py";
+        protected override string IncludeFileExtension { get; } = "py";
 
-        internal override string PrintCommand { get; } = "print";
+        protected override string PrintCommand { get; } = "print";
 
         public PythonGrafeas()
         {
             CommentPrefix = "# ";
             ConnectionCodeProvider = new PythonTcpClientConnectionCodeProvider("127.0.0.1", "testuser", "123password", @"C:\", "localhost", "8080");
             DeviceContextInitializationProvider = new PythonDeviceGetInitializationProvider();
+            ContextObjectProvider = new DeviceContextObjectProvider();
         }
 
-        internal override void BuildIncludes(StringBuilder builder, HashSet<Assembly> assemblies)
+        protected override void WriteIncludes(ProcedureCallCodeBuilder codeBuilder, HashSet<Assembly> assemblies)
         {
+            var builder = new StringBuilder();
             var assemblyList = assemblies.ToList();
             assemblyList.Sort((x, y) => string.Compare(x.FullName, y.FullName));
             string CLIENT_DIRECTORY = GetClientDirectory(assemblyList);
@@ -387,15 +429,17 @@ namespace DortaTor.Rosetta.Grafoi
             builder.AppendLine(CustomIncludeSection);
             builder.AppendLine();
             builder.AppendLine();
+            codeBuilder.AddCodeSnippet(new CodeSnippet(builder.ToString(), CodeSnippetType.Import));
         }
 
-        internal override void IncludeStandAloneModule(StringBuilder builder, CodeModule module, string standAloneVariableName, Type parameterType, object obj)
+        protected override void WriteIncludeStandAloneModule(ProcedureCallCodeBuilder builder, ICodeTask task, CodeModule module, Func<string> standAloneVariableName, Type parameterType, object obj)
         {
-            builder.AppendLine("from " + module.Name + " import *");
+            builder.AddCodeSnippet(new CodeSnippet("from " + module.Name + " import *", CodeSnippetType.Import));
         }
 
-        internal virtual void BuildHelperFunctions(StringBuilder builder)
+        internal virtual void BuildHelperFunctions(ProcedureCallCodeBuilder codeBuilder)
         {
+            var builder = new StringBuilder();
             //buffered string builder
             builder.AppendLine();
             builder.AppendLine();
@@ -407,35 +451,40 @@ namespace DortaTor.Rosetta.Grafoi
             builder.AppendLine("\treturn buff");
             builder.AppendLine();
             builder.AppendLine();
+            codeBuilder.AddCodeSnippet(new HelperFunctionCodeSnippet(builder.ToString()));
         }
 
-        public override StringBuilder SetContext(CodeTask task)
+        public override void WriteContext(ICodeTask task, ProcedureCallCodeBuilder builder, Dictionary<object, string> namedDevices, IEnumerable<Assembly> otherNecessaryAssemblyImports = null)
         {
-            StringBuilder builder = new StringBuilder();
-            BuildDocumentationHeader(builder);
-            var namedDevices = GetNamedDevices(AllParentContextObjectsInLog(task));
+            WriteDocumentationHeader(builder);
             var assemblies = AllAssembliesUsedInLog(task);
-            BuildStandAlones(builder, task, namedDevices);
-            BuildIncludes(builder, assemblies);
+            WriteStandAlones(builder, task, namedDevices);
+            WriteIncludes(builder, assemblies);
             // Helpers are written at module level before the task function so they exist when it
             // runs.
             BuildHelperFunctions(builder);
-            builder.AppendLine($"def {task.Name}():");
-            ConnectionCodeProvider.WriteClientConnectionCode(builder);
-            BuildDeviceContexts(builder, namedDevices);
-            return builder;
+            builder.AddCodeSnippet(new CodeSnippet($"def {task.Name}():", CodeSnippetType.MainMethodDefinition));
+            var connection = new StringBuilder();
+            ConnectionCodeProvider.WriteClientConnectionCode(connection);
+            builder.AddCodeSnippet(new CodeSnippet(connection.ToString(), CodeSnippetType.VariableAssignment));
+            WriteDeviceContexts(builder, namedDevices);
         }
 
-        public CodeModule BuildModule(CodeTask task)
+        public CodeModule BuildModule(ICodeTask task)
         {
-            var builder = SetContext(task);
-            var namedDevices = GetNamedDevices(AllParentContextObjectsInLog(task));
-            BuildProcedureCalls(builder, task, namedDevices);
-            builder.Append(CloseoutContext(task).ToString());
+            CleanSlate();
+            ProcedureCallCodeBuilder builder;
+            using (CreateNewScopedProcedureCallCodeBuilder(out builder))
+            {
+                var namedDevices = GetNamedDevices(AllParentContextObjectsInLog(task));
+                WriteContext(task, builder, namedDevices);
+                WriteProcedureCalls(builder, task, namedDevices);
+                WriteCloseoutContext(task, builder);
+            }
             return new PythonModule(task.Name, builder);
         }
 
-        public override string CloseoutContext(CodeTask task)
+        public override void WriteCloseoutContext(ICodeTask task, ProcedureCallCodeBuilder codeBuilder)
         {
             StringBuilder builder = new StringBuilder();
             builder.Append(CustomCloseoutSection);
@@ -443,77 +492,88 @@ namespace DortaTor.Rosetta.Grafoi
             builder.AppendLine("if __name__ == '__main__':");
             builder.AppendLine("\t" + task.Name + "()");
             builder.AppendLine();
-            return builder.ToString();
+            codeBuilder.AddCodeSnippet(new CodeSnippet(builder.ToString(), CodeSnippetType.MainMethodCloseout));
         }
 
-        protected override void BuildDeviceContexts(StringBuilder builder, Dictionary<BaseDevice, string> namedDevices)
+        protected override void WriteDeviceContexts(ProcedureCallCodeBuilder builder, Dictionary<object, string> namedDevices, int indents = 0)
         {
-            builder.AppendLine("\tboard = platform.Boards[0]");
-            base.BuildDeviceContexts(builder, namedDevices);
+            builder.AddCodeSnippet(new CodeSnippet("\tboard = platform.Boards[0]", CodeSnippetType.DeviceInitialization));
+            base.WriteDeviceContexts(builder, namedDevices, indents);
         }
 
-        public CodeModuleCollection<PythonModule> BuildTaskModules(IEnumerable<CodeTask> tasks)
+        public CodeModuleCollection<PythonModule> BuildTaskModules(IEnumerable<ICodeTask> tasks)
         {
+            CleanSlate();
             List<PythonModule> modules = new List<PythonModule>();
-            StringBuilder mainBuilder = new StringBuilder();
+            var mainBuilder = CreateNewProcedureCallCodeBuilder();
             modules.Add(new PythonModule("main", mainBuilder));
-            BuildDocumentationHeader(mainBuilder);
+            WriteDocumentationHeader(mainBuilder);
             var namedDevices = GetNamedDevices(AllParentContextObjectsInMultipleLogs(tasks));
-            BuildIncludes(mainBuilder, AllAssembliesUsedInMultipleLogs(tasks));
+            WriteIncludes(mainBuilder, AllAssembliesUsedInMultipleLogs(tasks));
             BuildHelperFunctions(mainBuilder);
-            mainBuilder.AppendLine();
+            var main = new StringBuilder();
             foreach (var task in tasks)
-                mainBuilder.AppendLine("import " + task.Name);
-            mainBuilder.AppendLine();
-            mainBuilder.AppendLine("def main():");
-            ConnectionCodeProvider.WriteClientConnectionCode(mainBuilder);
-            BuildDeviceContexts(mainBuilder, namedDevices);
+                main.AppendLine("import " + task.Name);
+            main.AppendLine();
+            main.AppendLine("def main():");
+            ConnectionCodeProvider.WriteClientConnectionCode(main);
+            mainBuilder.AddCodeSnippet(new CodeSnippet(main.ToString(), CodeSnippetType.MainMethodDefinition));
+            WriteDeviceContexts(mainBuilder, namedDevices);
             foreach (var task in tasks)
             {
                 // The object store is reset per task so variable names are not shared between task
                 // modules.
                 objectStore = new Dictionary<object, string>();
-                string deviceIds = string.Join(", ", AllParentContextObjectsInLog(task).Select((contextObject) => ContextObjectVariableName(contextObject, namedDevices)));
-                mainBuilder.AppendFormat(Indents(1) + task.Name + "." + task.Name + "({0});" + Environment.NewLine + Environment.NewLine, deviceIds);
-                StringBuilder builder = new StringBuilder();
-                BuildDocumentationHeader(builder);
-                BuildStandAlones(builder, task, namedDevices);
-                BuildIncludes(builder, AllAssembliesUsedInLog(task));
+                WriteInvokeTask(mainBuilder, task, namedDevices);
+                var builder = CreateNewProcedureCallCodeBuilder();
+                WriteDocumentationHeader(builder);
+                WriteStandAlones(builder, task, namedDevices);
+                WriteIncludes(builder, AllAssembliesUsedInLog(task));
                 BuildHelperFunctions(builder);
-                builder.AppendLine();
                 // The task function takes the device variables main passes, in the same order.
-                builder.AppendLine($"def {task.Name}({deviceIds}):");
-                BuildProcedureCalls(builder, task, namedDevices);
-                builder.Append(CloseoutContext(task).ToString());
+                WriteDeclareTask(builder, task, namedDevices);
+                WriteProcedureCalls(builder, task, namedDevices);
+                WriteCloseoutContext(task, builder);
                 modules.Add(new PythonModule(task.Name, builder));
             }
-            mainBuilder.AppendLine(CustomCloseoutSection);
             // Main runs when the module loads, with no __name__ check.
-            mainBuilder.Append("main()");
+            mainBuilder.AddCodeSnippet(new CodeSnippet(CustomCloseoutSection + Environment.NewLine + "main()", CodeSnippetType.MainMethodCloseout));
             return new CodeModuleCollection<PythonModule>(modules);
         }
 
-        internal override string MethodInvocation(LogEntry logEntry, Dictionary<BaseDevice, string> namedDevices, string methodSignature, int indexer)
+        protected override void WriteInvokeTask(ProcedureCallCodeBuilder main, ICodeTask task, Dictionary<object, string> namedDevices)
         {
-            var methodInfo = GetMethodInfo(logEntry);
-            return Indents(1) + ReturnSignature(methodInfo, indexer) + " = " + GetFullMethodName(methodInfo, logEntry, namedDevices) + "(" + methodSignature + ")";
+            main.AddCodeSnippet(new CodeSnippet(string.Format(Indents(1) + task.Name + "." + task.Name + "({0});" + Environment.NewLine, DevicesToInvocation(task, namedDevices)), CodeSnippetType.MainMethodInvocation));
         }
 
-        internal override string StringDereferencer(Type type, string variableName) => variableName + ".decode('utf-8')";
+        protected override void WriteDeclareTask(ProcedureCallCodeBuilder taskBuilder, ICodeTask task, Dictionary<object, string> namedDevices)
+        {
+            taskBuilder.AddCodeSnippet(new CodeSnippet($"def {task.Name}({DevicesToInvocation(task, namedDevices)}):", CodeSnippetType.MethodDefinition));
+        }
 
-        internal override string EnumDereferencer(Type type, string variableName) => "Enum.GetName(" + type.Name + ", " + variableName + ")";
+        protected override MethodInvocationCodeSnippet MethodInvocation(ICodeTask task, IMethodInvocationLogEntry logEntry, Dictionary<object, string> namedDevices, string[] methodSignature, int indexer)
+        {
+            var methodInfo = logEntry.Method;
+            var returnSignature = ReturnSignature(task, logEntry, indexer);
+            var outputs = string.IsNullOrEmpty(returnSignature) ? "" : returnSignature + " = ";
+            return new MethodInvocationCodeSnippet(methodInfo, Indents(1) + outputs + ContextualizeMethod(logEntry, namedDevices) + "(" + string.Join(", ", methodSignature) + ")");
+        }
 
-        internal override string BooleanDereferencer(string variableName) => "(\"True\" if " + variableName + " else \"False\")";
+        protected override string StringDereferencer(Type type, string variableName) => variableName + ".decode('utf-8')";
 
-        internal override string SignedDereferencer(Type type, string variableName) => "(" + TypeName(type, 0) + "(" + variableName + ")).ToString()";
+        protected override string EnumDereferencer(Type type, string variableName) => "Enum.GetName(" + type.Name + ", " + variableName + ")";
 
-        internal override string UnsignedDereferencer(Type type, string variableName) => "(" + TypeName(type, 0) + "(" + variableName + ")).ToString()";
+        protected override string BooleanDereferencer(string variableName) => "(\"True\" if " + variableName + " else \"False\")";
 
-        internal override string FloatDereferencer(Type type, string variableName) => "(" + TypeName(type, 0) + "(" + variableName + ")).ToString()";
+        protected override string SignedDereferencer(Type type, string variableName) => "(" + TypeName(type, 0) + "(" + variableName + ")).ToString()";
 
-        internal override string TypeName(Type type, object obj) => type.Name;
+        protected override string UnsignedDereferencer(Type type, string variableName) => "(" + TypeName(type, 0) + "(" + variableName + ")).ToString()";
 
-        internal override string PrimitiveToExplicitValue(Type type, object obj)
+        protected override string FloatDereferencer(Type type, string variableName) => "(" + TypeName(type, 0) + "(" + variableName + ")).ToString()";
+
+        public override string TypeName(Type type, object obj) => type.Name;
+
+        protected override string PrimitiveToExplicitValue(Type type, object obj)
         {
             if (obj == null) return "None";
             if (type.IsByRef) type = type.GetElementType();
@@ -524,7 +584,7 @@ namespace DortaTor.Rosetta.Grafoi
             {
                 int i = 0;
                 // An enum value with no named member is passed as its number.
-                if (int.TryParse(obj.ToString(), out i)) return obj.ToString();
+                if (int.TryParse(obj.ToString(), out i)) return NoncompliantEnumToExplicitValue(type, obj);
                 return Maskable(obj);
             }
             if (IsString(obj))
@@ -538,46 +598,55 @@ namespace DortaTor.Rosetta.Grafoi
             return TypeName(type, obj) + "(" + obj.ToString() + ")";
         }
 
-        internal override string AwaitInput(string text) => $"input(\"{text}\")";
-        internal override string Print(string printText) => $"print(\"{printText}\")";
+        protected override string AwaitInput(string text) => $"input(\"{text}\")";
+        protected override string Print(string printText) => $"print(\"{printText}\")";
 
-        internal override void ReadBinaryFile(StringBuilder builder, string variableName, string fileName, int length, int indents)
+        protected override void WriteReadBinaryFile(ProcedureCallCodeBuilder codeBuilder, string variableName, string fileName, int length, int indents)
         {
+            var builder = new StringBuilder();
             builder.AppendLine(Indents(indents) + "file = open(\"" + fileName + "\", \"rb\")");
             // Reads exactly length bytes and converts them to a list of ints.
             builder.AppendLine(string.Format("{0}{1} = list(file.read({2}))", Indents(indents), variableName, length));
             builder.AppendLine(Indents(indents) + "file.close()");
+            codeBuilder.AddCodeSnippet(new CodeSnippet(builder.ToString(), CodeSnippetType.ReadFile));
         }
 
-        internal override string SuccinctArrayInitializer(Type elementType, Array array)
+        protected override string SuccinctArrayInitializer(Array array, Type elementType, object defaultValue, Func<bool, string> defaultVariableName)
         {
             var arrayOpener = ArrayPrefix(elementType, array);
             var arrayCloser = ArraySuffix(elementType, array);
             if (array.Length == 0) return (arrayOpener + "[]" + arrayCloser);
             // Repeats the first element for the whole array, e.g. Array[Byte]([Byte(0)] * 8); the
             // callers are expected to use this only when every element has the same value.
-            return String.Format("{0}[{1}] * {2}{3}", arrayOpener, ToExplicitValue(elementType, string.Empty, array.GetValue(0), 0, 0, PassToArray), array.Length, arrayCloser);
+            return String.Format("{0}[{1}] * {2}{3}", arrayOpener, ToExplicitValue(elementType, defaultVariableName, array.GetValue(0), 0, 0, PassToHorizontalArray), array.Length, arrayCloser);
         }
 
         /// <summary>
         /// One [Type] is written per rank.
         /// </summary>
-        internal override string ArrayPrefix(Type elementType, Array array) => "Array" + String.Concat(Enumerable.Repeat("[" + elementType.Name + "]", array.Rank)) + "(";
+        protected override string ArrayPrefix(Type elementType, Array array) => "Array" + String.Concat(Enumerable.Repeat("[" + elementType.Name + "]", array.Rank)) + "(";
 
-        internal override string ArrayOpener() => "[ ";
+        protected override string ArrayOpener() => "[ ";
 
-        internal override string ArrayCloser() => " ]";
+        protected override string ArrayCloser() => " ]";
 
-        internal override string ArraySuffix(Type elementType, Array array) => ")";
+        protected override string ArraySuffix(Type elementType, Array array) => ")";
 
-        internal override string Null() => "None";
+        protected override string Null(Type type, object obj) => "None";
 
-        internal override string ForLoop(string indexerVariableName, int start, int end)
+        /// <summary>
+        /// .NET arrays take all their indices in one pair of brackets, e.g. [1, 2].
+        /// </summary>
+        protected override string ArrayDereference(params string[] indices) => "[" + string.Join(", ", indices) + "]";
+
+        protected override string NoncompliantEnumToExplicitValue(Type type, object obj) => obj.ToString();
+
+        protected override string ForLoop(string indexerVariableName, int start, int end)
         {
             return $"for {indexerVariableName} in range({start}, {end}):";
         }
 
-        internal override string CloseLoop(int indents)
+        protected override string CloseLoop(int indents)
         {
             // Python blocks end by indentation, so no closing text is emitted.
             return string.Empty;

@@ -1,22 +1,24 @@
 using DortaTor.Hermes;
 using DortaTor.Hermes.Transports;
 using DortaTor.Peitho;
+using DortaTor.Rosetta.Core;
+using System.Net;
 
 namespace DortaTor.Rosetta.SpecialEntries
 {
-    public class SpecialEntryBase : LogEntry
+    public class SpecialEntryBase : LogEntry, ILogEntry
     {
         /// <summary>
         /// Special entries are not sent to hardware, so each gets a context over a null transport
-        /// with an ID of 0.
+        /// (an endpoint of IPAddress.None) with an ID of 0.
         /// </summary>
-        public SpecialEntryBase() : base(new RootExecutionContext(new HermesNullTransport(new HermesClient(new HermesBufferManager(1024, 1073741824, 60)), 60)), 0) { }
+        public SpecialEntryBase() : base(new RootExecutionContext(new IPEndPoint(IPAddress.None, 0)), 0) { }
     }
 
     /// <summary>
     /// Carries free text for the generated code rather than a recorded command.
     /// </summary>
-    public class CommentLogEntry : SpecialEntryBase
+    public class CommentLogEntry : SpecialEntryBase, ICommentLogEntry
     {
         public string CommentText { get; }
 
@@ -30,12 +32,12 @@ namespace DortaTor.Rosetta.SpecialEntries
     /// Print and await-input entries add no data; only their type distinguishes them from a
     /// comment.
     /// </summary>
-    public class PrintLogEntry : CommentLogEntry
+    public class PrintLogEntry : CommentLogEntry, IPrintLogEntry
     {
         public PrintLogEntry(string commentText) : base(commentText) { }
     }
 
-    public class AwaitInputLogEntry : CommentLogEntry
+    public class AwaitInputLogEntry : CommentLogEntry, IAwaitInputLogEntry
     {
         public AwaitInputLogEntry(string commentText) : base(commentText) { }
     }

@@ -8,7 +8,6 @@ using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Evaluation.MemoryMap.Paged;
 using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Interfaces;
-using DortaTor.Csa.Linq;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Transactions;
 

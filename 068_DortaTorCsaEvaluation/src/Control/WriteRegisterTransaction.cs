@@ -6,7 +6,6 @@ using DortaTor.Csa;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Exceptions;
-using DortaTor.Csa.Linq;
 using DortaTor.Csa.Transactions;
 
 

@@ -1,4 +1,3 @@
-using DortaTor.Csa.Evaluation.Conversion;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Wizard;
 using DortaTor.Csa.Objects;

@@ -3,7 +3,6 @@ using DortaTor.Csa.Evaluation.Enumerations;
 using DortaTor.Csa.Evaluation.Wizard;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Plugins;
-using DortaTor.Csa.Schemas;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Schemas;
-using DortaTor.Csa.Evaluation.Serializer;
 using DortaTor.Csa.Evaluation.Wizard;
 using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.Objects;

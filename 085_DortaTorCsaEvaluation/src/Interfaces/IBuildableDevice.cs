@@ -1,4 +1,3 @@
-using DortaTor.Csa.Devices;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 
 namespace DortaTor.Csa.Evaluation.Interfaces

@@ -5,7 +5,6 @@ namespace DortaTor.Csa.Evaluation.Remoting
     using System.Linq;
     using System.Text.RegularExpressions;
 
-    using DortaTor.Csa.Devices;
     using DortaTor.Csa.Logging;
     using DortaTor.Csa.Objects;
     using DortaTor.Csa.Remoting;

@@ -1,5 +1,4 @@
 using System;
-using DortaTor.Csa.Evaluation.Commands;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Remoting;

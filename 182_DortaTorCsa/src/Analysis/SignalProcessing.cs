@@ -392,7 +392,7 @@ namespace DortaTor.Csa.Analysis
         {
             // Rectangle window: all ones, so data is left unchanged.
             double[] wndArray = DortaTor.Csa.Numerics.ArrayExtensions.AllocateLargeArray<double>(null, length);
-            DortaTor.Csa.Numerics.ArrayExtensions.Fill(wndArray, 1.0);
+            DortaTor.Csa.Numerics.ArrayExtensions.Fill(wndArray, 1.0, 0);
             return wndArray;
         }
 

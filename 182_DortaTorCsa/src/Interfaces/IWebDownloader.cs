@@ -1,6 +1,6 @@
 using System;
 using System.Net;
-using Exception = DortaTor.Csa.Exceptions.Exception;
+using Exception = DortaTor.Csa.Exceptions.AceException;
 
 namespace DortaTor.Csa.Interfaces
 {

@@ -90,7 +90,7 @@ namespace DortaTor.Csa.Logging
             }
 
             // step 2: archive the archives (by shuffling them all up one index), as long as they are not the last one in the file list    
-            foreach (var from in archives.Reverse().Skip(1))
+            foreach (var from in Enumerable.Reverse(archives).Skip(1))
             {
                 var to = archives.SkipWhile(a => a != from).Skip(1).FirstOrDefault();
 

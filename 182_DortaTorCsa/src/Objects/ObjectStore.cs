@@ -6,7 +6,7 @@ using DortaTor.Csa.Interfaces;
 
 namespace DortaTor.Csa.Objects
 {
-    using StringExtensions = DortaTor.Csa.Extensions.StringExtensions;
+    using StringExtensions = DortaTor.Csa.StringExtensions;
 
     /// <summary>
     /// Virtual storage for all objects pushed from back end service

@@ -39,7 +39,7 @@ namespace DortaTor.Csa.Package
         /// <param name="cachePath">The cache path.</param>
         /// <param name="underlay">A <see cref="IPackageRepository">package repository</see> of the packages to overly against.</param>
         public OverlayPackageRepository(string cachePath, IPackageRepository underlay)
-            : this(new DefaultPackagePathResolver(cachePath), new SafeFileSystem(cachePath), underlay)
+            : this(new DefaultPackagePathResolver(cachePath), new PhysicalFileSystem(cachePath), underlay)
         {
         }
 

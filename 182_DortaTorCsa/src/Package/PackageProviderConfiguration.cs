@@ -329,7 +329,7 @@ namespace DortaTor.Csa.Package
         /// <summary>  Create the settings collection</summary>
         private void ConfigureSettings()
         {
-            var path = PluginPaths.MasterPluginRepositoryPath;
+            var path = PluginPaths.MainPluginRepositoryPath;
             // MasterSource is created only once; later calls keep the first object even if the
             // repository path changes.
             MasterSource = MasterSource ?? new PackageSource

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Runtime.InteropServices;
-using DortaTor.Csa.Presentation.Base;
 
 namespace DortaTor.Csa.Plugins
 {

@@ -23,16 +23,19 @@ namespace DortaTor.Csa.Plugins
     {
         private readonly package wrappedPackage;
         private readonly List<IPlugin> dependencies = new List<IPlugin>();
+        private readonly SemanticVersion version;
+        private readonly IPluginFolderInfo folderInfo;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="NugetLocalPackagePlugin"/> class.
         /// </summary>
         /// <param name="repository">The repository that will own this plugin.</param>
         /// <param name="pluginPath">The path to a plugin's nuspec (or nupkg).</param>
-        internal NugetLocalPackagePlugin(PluginRepository repository, string pluginPath, SemanticVersion version, string extensionsFilePath = "")
+        internal NugetLocalPackagePlugin(PluginRepository repository, string pluginPath, SemanticVersion version, string extensionsFilePath = "", IPluginFolderInfo folderInfo = null)
             : this(pluginPath, version)
         {
             this.Repository = repository;
+            this.folderInfo = folderInfo;
 
             // By default the extensions file sits in the plug-in folder and is named
             // "<id>.extensions.xml".
@@ -67,7 +70,7 @@ namespace DortaTor.Csa.Plugins
         private NugetLocalPackagePlugin(string pluginPath, SemanticVersion version)
         {
             this.wrappedPackage = NuspecLoader.LoadXML(pluginPath);
-            this.SemanticPackageVersion = version;
+            this.version = version;
             // An empty path falls back to the plug-in install folder.
             this.PluginPath = string.IsNullOrEmpty(pluginPath) ? PluginPaths.PluginInstallPath : Path.GetDirectoryName(pluginPath);
 
@@ -138,7 +141,7 @@ namespace DortaTor.Csa.Plugins
         /// <summary>
         /// Gets a friendly name for the package.
         /// </summary>
-        public string PackageName => $"{this.wrappedPackage.metadata.id}.{this.SemanticPackageVersion}";
+        public string PackageName => $"{this.wrappedPackage.metadata.id}.{this.version}";
 
         /// <summary>
         /// Gets the package title.
@@ -160,12 +163,21 @@ namespace DortaTor.Csa.Plugins
         /// </summary>
         public string PackageReleaseNotes => this.wrappedPackage.metadata.releaseNotes;
 
-        public SemanticVersion SemanticPackageVersion { get; private set; }
+        public string SemanticPackageVersion => this.version.ToString();
+
+        public bool IsPrerelease => !string.IsNullOrEmpty(this.version.SpecialVersion);
 
         /// <summary>
         /// Gets the package version.
         /// </summary>
-        public Version PackageVersion => this.SemanticPackageVersion.Version;
+        public Version PackageVersion => this.version.Version;
+
+        /// <summary>
+        /// Gets the assemblies of the plug-in folder.
+        /// </summary>
+        public IEnumerable<string> AssemblyPaths => this.folderInfo?.AssemblyPaths ?? Enumerable.Empty<string>();
+
+        public IEnumerable<AssemblyReference> AssemblyReferences => this.folderInfo?.AssemblyReferences ?? Enumerable.Empty<AssemblyReference>();
 
         /// <summary>
         /// Gets a friendly package description.
@@ -186,6 +198,29 @@ namespace DortaTor.Csa.Plugins
         /// Gets the package tags.
         /// </summary>
         public PackageTags PackageTags { get; }
+
+        /// <summary>
+        /// Determines whether the given version of a dependency satisfies what the nuspec asks for.
+        /// </summary>
+        /// <returns>False when the nuspec does not name <paramref name="dependencyId"/>.</returns>
+        public bool ValidateDependencyVersion(string dependencyId, string dependencyVersion)
+        {
+            var items = this.wrappedPackage.metadata.dependencies?.Items ?? new object[0];
+            var dependency = items.OfType<dependency>()
+                .Concat(items.OfType<dependencyGroup>().SelectMany(g => g.dependency ?? new dependency[0]))
+                .FirstOrDefault(d => d.id.EqualsIgnoreCase(dependencyId));
+            if (dependency == null)
+            {
+                return false;
+            }
+
+            if (!SemanticVersion.TryParse(dependencyVersion, out var available))
+            {
+                available = PluginUtility.SemanticNoVersion;
+            }
+
+            return string.IsNullOrEmpty(dependency.version) || VersionUtility.ParseVersionSpec(dependency.version).Satisfies(available);
+        }
 
         internal static List<string> GetPluginDependencyList(string pluginPath)
         {
@@ -270,7 +305,7 @@ namespace DortaTor.Csa.Plugins
                 IPlugin dependency;
                 // Only dependencies the repository can load are kept, so unresolved ones never
                 // reach Dependencies or PackageDependencies.
-                if (this.Repository.TryLoadDependency(this, item, out dependency))
+                if (this.Repository.TryLoadDependency(this, item.id, out dependency))
                 {
                     this.dependencies.Add(dependency);
                 }

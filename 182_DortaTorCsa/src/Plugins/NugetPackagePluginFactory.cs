@@ -29,10 +29,10 @@ namespace DortaTor.Csa.Plugins
         /// folder root; the path must appear in info.XmlFiles, compared without case. A plugin is
         /// produced only when a nuspec path and an extensions file are both found.
         /// </summary>
-        protected override bool TryCreatePlugin(PluginFolderInfo info, PluginRepository repository, out IPlugin plugin)
+        protected override bool TryCreatePlugin(INugetPluginFolderInfo info, PluginRepository repository, out IPlugin plugin)
         {
             var id = info.PluginId;
-            var version = info.Version;
+            var version = SemanticVersion.Parse(info.Version);
 
             try
             {
@@ -69,7 +69,7 @@ namespace DortaTor.Csa.Plugins
                         }
                     }
 
-                    plugin = new NugetLocalPackagePlugin(repository, nuspecPath, version, extensionPath);
+                    plugin = new NugetLocalPackagePlugin(repository, nuspecPath, version, extensionPath, info);
 
                     return true;
                 }
@@ -92,7 +92,7 @@ namespace DortaTor.Csa.Plugins
         /// Adds one error per validation error and one warning per warning, tagged with the file
         /// name and plugin version. A null validator adds nothing.
         /// </summary>
-        private void CheckValidation(PluginFolderInfo info, string file)
+        private void CheckValidation(INugetPluginFolderInfo info, string file)
         {
             var validator = xmlCache.ValidateXml(file);
 

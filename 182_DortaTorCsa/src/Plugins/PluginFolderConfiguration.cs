@@ -54,6 +54,31 @@ namespace DortaTor.Csa.Plugins
 
         private void OnSettingsUpdated(object sender, EventArgs eventArgs) => ConfigureSettings();
 
+        /// <summary>
+        /// Binds the "Folders" collection of the settings: every stock folder is listed, and each
+        /// folder gets its widgets and validators again after a load.
+        /// </summary>
+        private void ConfigureSettings()
+        {
+            lock (lockObject)
+            {
+                folders = Settings.Items.GetSetting(folders.Name) ?? Settings.AddItem(new ConfigurationSetting(folders.Name));
+                folders.SetCollectionInformation(true, true, CreateFolder, ValidateFolders);
+
+                var paths = folders.Items.Select(f => f.Items.GetSetting(Pathname)?.Value).ToList();
+                paths.Where(p => p != null).ForEach(uniqueName.AddUsedName);
+                foreach (var stock in StockFolders.Where(s => !paths.Contains(s, StringComparer.OrdinalIgnoreCase)))
+                {
+                    var folder = new ConfigurationSetting("Folder");
+                    folder.AddItem(new ConfigurationSetting(Pathname, stock));
+                    folder.AddItem(new ConfigurationSetting("Enabled", true.ToString()));
+                    folders.AddItem(folder);
+                }
+
+                folders.Items.ForEach(ApplyFolderWidgets);
+            }
+        }
+
         private ConfigurationSetting CreateFolder(IEnumerable<ConfigurationSetting> currentItems)
         {
             var folder = new ConfigurationSetting("Folder");

@@ -1,5 +1,6 @@
 namespace DortaTor.Csa.Plugins
 {
+    using System;
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
@@ -13,9 +14,14 @@ namespace DortaTor.Csa.Plugins
     /// and some plug-in folders contain more than one plug-in.
     /// </summary>
     /// <remarks>Name of this class will need to change once package folders differ from plug-in folders.</remarks>
-    public class PluginFolderInfo
+    public class PluginFolderInfo : INugetPluginFolderInfo
     {
         private const string NuspecExtension = "nuspec";
+
+        private IEnumerable<string> assemblyPaths;
+        private List<AssemblyReference> assemblyReferences;
+        private Uri licenseUri;
+        private bool isLicenseUriSet;
 
         private DirectoryInfo folderInfo;
         private string nuspecPath;
@@ -119,6 +125,75 @@ namespace DortaTor.Csa.Plugins
             }
         }
 
+        string INugetPluginFolderInfo.Version => this.Version.ToString();
+
+        public bool IsPrerelease => !string.IsNullOrEmpty(this.Version.SpecialVersion);
+
+        /// <summary>
+        /// Gets the assemblies of the plug-in: those in its lib folder, else all in the folder and below.
+        /// </summary>
+        public IEnumerable<string> AssemblyPaths
+        {
+            get
+            {
+                if (this.assemblyPaths == null)
+                {
+                    var lib = Path.Combine(this.Folder, "lib");
+                    if (!ExceptionExtensions.TryExecute(() => Directory.GetFiles(Directory.Exists(lib) ? lib : this.Folder, "*.dll", SearchOption.AllDirectories), true, "Error while finding assemblies for " + this.PluginId + " in folder " + this.Folder, out this.assemblyPaths))
+                    {
+                        this.assemblyPaths = Enumerable.Empty<string>();
+                    }
+                }
+
+                return this.assemblyPaths;
+            }
+        }
+
+        /// <summary>
+        /// Gets the assembly named after the plug-in id, or an empty string if there is none.
+        /// </summary>
+        public string PrimaryAssemblyPath =>
+            this.AssemblyPaths.FirstOrDefault(p => Path.GetFileNameWithoutExtension(p).EqualsIgnoreCase(this.PluginId)) ?? string.Empty;
+
+        /// <summary>
+        /// Gets the managed assemblies of the plug-in, the primary assembly first.
+        /// </summary>
+        public IEnumerable<AssemblyReference> AssemblyReferences
+        {
+            get
+            {
+                if (this.assemblyReferences == null)
+                {
+                    var paths = string.IsNullOrEmpty(this.PrimaryAssemblyPath) ? this.AssemblyPaths : this.AssemblyPaths.Prepend(this.PrimaryAssemblyPath).Distinct();
+                    this.assemblyReferences = AssemblyReference.GetReferences(paths).ToList();
+                }
+
+                return this.assemblyReferences;
+            }
+        }
+
+        /// <summary>
+        /// Gets a value indicating whether the nuspec names a licence (its licenseUrl).
+        /// </summary>
+        public bool HasLicense => this.LicenseUri != null;
+
+        /// <summary>
+        /// Gets the licence named by the nuspec; a relative or file path is taken in the plug-in folder.
+        /// </summary>
+        public Uri LicenseUri
+        {
+            get
+            {
+                if (!this.isLicenseUriSet)
+                {
+                    this.licenseUri = this.ReadLicenseUri();
+                    this.isLicenseUriSet = true;
+                }
+
+                return this.licenseUri;
+            }
+        }
+
         /// <summary>
         /// Returns the plugin with the highest version from a list of plug-in folders.
         /// </summary>
@@ -135,6 +210,33 @@ namespace DortaTor.Csa.Plugins
             }
 
             return max;
+        }
+
+        private Uri ReadLicenseUri()
+        {
+            if (string.IsNullOrEmpty(this.NuspecPath))
+            {
+                return null;
+            }
+
+            string url;
+            using (var stream = File.OpenRead(this.NuspecPath))
+            {
+                url = Manifest.ReadFrom(stream, false).Metadata.LicenseUrl;
+            }
+
+            if (string.IsNullOrEmpty(url))
+            {
+                return null;
+            }
+
+            if (Uri.TryCreate(url, UriKind.Absolute, out var uri) && !uri.IsFile)
+            {
+                return uri;
+            }
+
+            var path = Path.Combine(this.Folder, uri != null ? Path.GetFileName(uri.LocalPath) : url);
+            return File.Exists(path) ? new Uri(path) : null;
         }
 
         private void ParseFolderName()

@@ -6,6 +6,11 @@ namespace DortaTor.Csa.Plugins
         /// None is the default value, so a plug-in is treated as absent until shown otherwise.
         /// </summary>
         None,
-        Local
+        Local,
+
+        /// <summary>
+        /// The plug-in is built from source in the developer's folder (%ACEDEBUGPLUGINS%).
+        /// </summary>
+        SourceCode
     }
 }

@@ -10,8 +10,6 @@ using System.Threading.Tasks;
 using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Logging;
 using DortaTor.Csa.Plugins.Extensions;
-using DortaTor.Csa.Plugins.Files;
-using DortaTor.Csa.NuGet;
 using DortaTor.Csa.Security;
 using DortaTor.Csa.Validation;
 

@@ -4,7 +4,7 @@ namespace DortaTor.Csa.Preferences
     using System.IO;
     using System.Xml.Serialization;
     using Settings;
-    using UI.Widgets;
+    using UI;
     using Validation;
 
     /// <summary>

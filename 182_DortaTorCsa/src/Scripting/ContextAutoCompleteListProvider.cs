@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DortaTor.Csa.Logging;
 using DortaTor.Csa.Transactions;
-using DortaTor.Csa.Transactions.Helpers;
 
 namespace DortaTor.Csa.Scripting
 {

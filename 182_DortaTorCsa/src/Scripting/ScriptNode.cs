@@ -485,6 +485,31 @@ namespace DortaTor.Csa.Scripting
         }
 
         /// <summary>
+        /// Writes the script as a session writes it: its file, text, runner and language.
+        /// </summary>
+        private XElement DoSerializeNode()
+        {
+            return new Sessions.ScriptElement
+            {
+                FilePath = this.FilePath?.ToString() ?? string.Empty,
+                Lines = this.ReadScript(),
+                Name = this.Name,
+                ScriptTypeId = this.ScriptTypeId,
+                ScriptLanguage = this.ScriptLanguage,
+            }.SerializeToXElement();
+        }
+
+        /// <summary>
+        /// Reads back the text and language written by <see cref="DoSerializeNode"/>.
+        /// </summary>
+        private void DoDeSerializeNode(XElement element)
+        {
+            var script = element.DeserializeFromXElement<Sessions.ScriptElement>();
+            this.ScriptLanguage = script.ScriptLanguage;
+            this.UpdateScript(script.Lines ?? string.Empty);
+        }
+
+        /// <summary>
         /// Reads the lines of the provided script text one at a time.
         /// </summary>
         /// <param name="script">The script text to be read from.</param>

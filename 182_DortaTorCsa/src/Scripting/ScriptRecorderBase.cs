@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using DortaTor.Csa.Dialogs;
-using DortaTor.Csa.Interface;
 using DortaTor.Csa.Validation;
 
 namespace DortaTor.Csa.Scripting

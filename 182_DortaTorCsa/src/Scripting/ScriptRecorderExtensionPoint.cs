@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using DortaTor.Csa.Dialogs;
 using DortaTor.Csa.Factories;
-using DortaTor.Csa.Interface;
 using DortaTor.Csa.Logging;
 using DortaTor.Csa.Plugins.Extensions;
 

@@ -8,6 +8,11 @@ namespace DortaTor.Csa.Scripting
     {
         Idle,
         Running,
-        Aborted
+        Aborted,
+
+        /// <summary>
+        /// The last script ran to its end.
+        /// </summary>
+        Complete
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using DortaTor.Csa.Diagnostics;
 using DortaTor.Csa.Factories;
 using DortaTor.Csa.Logging;
 using DortaTor.Csa.Plugins.Extensions;

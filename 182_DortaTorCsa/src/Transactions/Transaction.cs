@@ -3,11 +3,9 @@ using System.Collections.Concurrent;
 using DortaTor.Csa.Config;
 using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.Exceptions;
-using DortaTor.Csa.Json;
 using System.Diagnostics;
 using System.Threading;
 using System.Windows;
-using DortaTor.Csa.Xml;
 #if DOTNET4X
 using valuetype = System.UInt32;
 #else

@@ -196,4 +196,14 @@ namespace DortaTor.Csa.UI
             args.Raise(this, ref this.DataChanged);
         }
     }
+
+    /// <summary>The provider of a navigation control.</summary>
+    public interface INavigationControlProvider
+    {
+        INavigationControl NavigationControl { get; }
+        /// <summary>
+        /// When false, no default navigation button is shown for this provider.
+        /// </summary>
+        bool ShowDefaultNavigationButton { get; }
+    }
 }

@@ -61,7 +61,7 @@ namespace NuGetPluginInstaller
             }
 
             packageManager = new PackageManager(
-                packageSource: packageRepository,
+                sourceRepository: packageRepository,
                 path: packageInstallPath);
 
             // Only the nuspec is kept for each installed package in the target folder.

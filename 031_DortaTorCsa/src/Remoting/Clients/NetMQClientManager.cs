@@ -42,6 +42,18 @@ namespace DortaTor.Csa.Remoting.Clients
                 socketPersistMillis);
         }
 
+        protected override RequestClient DoCreateRequestClient(int port, string host, int connectionTimeout, int sendTimeout, int receiveTimeout)
+        {
+            if(connectionTimeout <= 0 || sendTimeout <= 0 || receiveTimeout <= 0)
+                throw new ArgumentException("Timeouts must be greater than 0.");
+
+            var client = DoCreateRequestClient(port, host);
+            client.ConnectionTimeout = connectionTimeout;
+            client.SendTimeout = sendTimeout;
+            client.ReceiveTimeout = receiveTimeout;
+            return client;
+        }
+
         /// <summary>
         /// Manages releasing unmanaged resources.
         /// </summary>

@@ -40,7 +40,11 @@ namespace DortaTor.Csa.Remoting.Clients
                 Timeout.Infinite, Timeout.Infinite);
         }
 
-        protected override string DoSendReceive(string request)
+        /// <summary>
+        /// The NetMQ server has one kind of request; the request text itself asks for XML output
+        /// (/OUTPUT=XML), so <paramref name="forceXml"/> changes nothing on this transport.
+        /// </summary>
+        protected override string DoSendReceive(string request, bool forceXml)
         {
             // A request socket must strictly alternate send and receive, so calls and the timer's
             // close are serialized on this lock.

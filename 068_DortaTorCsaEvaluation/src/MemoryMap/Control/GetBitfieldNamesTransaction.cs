@@ -7,7 +7,6 @@ using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Evaluation.MemoryMap.Paged;
 using DortaTor.Csa.Interfaces;
-using DortaTor.Csa.Interfaces.Remoting;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Remoting;
 using DortaTor.Csa.Transactions;

@@ -4,26 +4,13 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Control
     using System.Linq;
     using System.Numerics;
 
-    using DortaTor.Csa.Analytics;
-    using DortaTor.Csa.Diagnostics;
-    using DortaTor.Csa.Diagnostics.PropertyExporter;
-    using DortaTor.Csa.Diagnostics.Statistics;
-    using DortaTor.Csa.Enumerable;
     using DortaTor.Csa.Events;
-    using DortaTor.Csa.Exceptions.ExceptionManagement;
-    using DortaTor.Csa.Expressions;
-    using DortaTor.Csa.Expressions.Expressions;
-    using DortaTor.Csa.Factory;
-    using DortaTor.Csa.Helpers;
     using DortaTor.Csa.Interfaces;
     using DortaTor.Csa.Logging;
     using DortaTor.Csa.Objects;
-    using DortaTor.Csa.Physics;
     using DortaTor.Csa.Properties;
     using DortaTor.Csa.Remoting;
-    using DortaTor.Csa.Threading;
     using DortaTor.Csa.Transactions;
-    using DortaTor.Csa.TypeConverters;
     using DortaTor.Csa.Evaluation.MemoryMap.Paged;
 
     /// <summary>

@@ -1,7 +1,5 @@
 using System;
 using System.Numerics;
-using DortaTor.Csa.Evaluation.MemoryMap.MemoryMapViewModels;
-using DortaTor.Csa.Evaluation.MemoryMap.UI;
 using DortaTor.Csa.Numerics;
 
 namespace DortaTor.Csa.Evaluation.MemoryMap.Converters

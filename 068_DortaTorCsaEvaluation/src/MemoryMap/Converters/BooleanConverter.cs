@@ -4,7 +4,6 @@ using System.Numerics;
 
 using DortaTor.Csa.Evaluation.MemoryMap.Extensions;
 using DortaTor.Csa.Extensions;
-using DortaTor.Csa.ObjectModel;
 using DortaTor.Csa.Numerics;
 using DortaTor.Csa.Validation;
 using DortaTor.Csa.UI;

@@ -1,5 +1,4 @@
 using System.Numerics;
-using DortaTor.Csa.Evaluation.MemoryMap.MemoryMapViewModels;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Numerics;
 

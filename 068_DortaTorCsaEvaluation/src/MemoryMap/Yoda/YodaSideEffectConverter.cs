@@ -1,5 +1,4 @@
 using DortaTor.Csa.Exceptions;
-using DortaTor.Csa.Serialization;
 
 namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda
 {

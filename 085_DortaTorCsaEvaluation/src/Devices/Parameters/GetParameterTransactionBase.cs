@@ -1,4 +1,3 @@
-using DortaTor.Csa.Configuration;
 using DortaTor.Csa.Remoting;
 using DortaTor.Csa.ThreadSafe;
 using DortaTor.Csa.Transactions;

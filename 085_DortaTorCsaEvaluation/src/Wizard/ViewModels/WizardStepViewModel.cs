@@ -3,7 +3,6 @@ namespace DortaTor.Csa.Evaluation.Wizard.ViewModels
     using DortaTor.Csa.Enumerations;
     using DortaTor.Csa.Events;
     using DortaTor.Csa.Evaluation.Devices;
-    using DortaTor.Csa.Evaluation.Devices.Enums;
     using DortaTor.Csa.Evaluation.Devices.Interfaces;
     using DortaTor.Csa.Evaluation.Devices.Parameters;
     using DortaTor.Csa.Evaluation.Devices.ViewModels;

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DortaTor.Csa.Core;
-using DortaTor.Csa.Core.Platform;
 using DortaTor.Csa.Logging;
 using DortaTor.Csa.Objects;
-using DortaTor.Csa.Serialization;
 using DortaTor.Csa.Sessions;
 using DortaTor.Csa.Validation;
 using System.Xml.Linq;

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using DortaTor.Csa.IOSupport;
+using DortaTor.Csa.Objects;
 using DortaTor.Csa.Remoting;
 using DortaTor.Csa.Sessions;
 using DortaTor.Csa.Sessions.Transactions;

@@ -1,6 +1,5 @@
 using System;
 using DortaTor.Csa.Objects;
-using DortaTor.Csa.Serialization;
 using DortaTor.Csa.Transactions;
 
 namespace DortaTor.Csa.Scripting.Transactions

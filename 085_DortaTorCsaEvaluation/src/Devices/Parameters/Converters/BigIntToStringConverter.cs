@@ -1,4 +1,3 @@
-using DortaTor.Csa.App;
 using BigInteger = System.Numerics.BigInteger;
 
 namespace DortaTor.Csa.Evaluation.Devices.Parameters.Converters

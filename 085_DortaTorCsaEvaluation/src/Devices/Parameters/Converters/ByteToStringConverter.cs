@@ -1,5 +1,4 @@
 using System;
-using DortaTor.Csa.App;
 
 namespace DortaTor.Csa.Evaluation.Devices.Parameters.Converters
 {
