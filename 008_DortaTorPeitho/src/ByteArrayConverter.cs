@@ -16,7 +16,7 @@ namespace DortaTor.Peitho
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
-            var oldFormatting = serializer.Formatting;
+            var oldFormatting = writer.Formatting;
             try
             {
                 this.isConverting = true;
@@ -28,13 +28,13 @@ namespace DortaTor.Peitho
 
                 // The number array is written on one line; the caller's formatting is restored in
                 // the finally block.
-                serializer.Formatting = Formatting.None;
+                writer.Formatting = Formatting.None;
 
                 serializer.Serialize(writer, value);
             }
             finally
             {
-                serializer.Formatting = oldFormatting;
+                writer.Formatting = oldFormatting;
                 this.isConverting = false;
             }
         }

@@ -83,7 +83,6 @@ namespace DortaTor.Rosetta.Grafoi
             PriorInitializationDiscriminator = new CPriorInitializationDiscriminator(this);
             ContextObjectProvider = new DeviceContextObjectProvider();
             Indenter = new CodeGeneration.Strings.TabIndenter();
-            startingIndent = 1;
 
             IsoCppCompliant = false;
         }
@@ -297,7 +296,7 @@ namespace DortaTor.Rosetta.Grafoi
 
         internal virtual string FormatSpecifier(Type type, object obj, int indents = 2)
         {
-            if (IsString(obj))
+            if (IsString(obj) || obj is string)
                 return StringFormatSpecifier;
             else if (type.IsArray)
                 return ArrayOpener() + " " + string.Join(", ", Enumerable.Repeat(FormatSpecifier(type.GetElementType(), null, indents), (obj as Array).Length)) + " " + ArrayCloser();
@@ -507,6 +506,8 @@ namespace DortaTor.Rosetta.Grafoi
         /// </summary>
         public override string StructDereferencer(Type type, object obj, string variableName)
         {
+            if (obj is string)
+                return StringDereferencer(type, variableName);
             return string.Join(", ", StructFieldProvider.FieldEnumerator(obj).Select(fieldInfo => Dereference(fieldInfo.FieldType, fieldInfo.GetValue(obj), FieldDereferencer(fieldInfo, variableName))));
         }
 

@@ -255,6 +255,9 @@ namespace DortaTor.Rosetta.Grafoi {
 		}
 
 		public override string StructDereferencer(Type type, object obj, string variableName) {
+			// A text field is already a string in the script and joins the text as it is.
+			if (obj is string)
+				return variableName;
 			var dereference = "\"" + TypeName(type, obj) + "(\"";
 			// Fields are joined by the concatenator around a quoted ", ", which yields script text
 			// like "T(" + a + ", " + b + ")".

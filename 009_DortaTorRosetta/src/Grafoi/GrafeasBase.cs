@@ -1485,6 +1485,9 @@ namespace DortaTor.Rosetta.Grafoi
 
             if (obj is string str) return StringLiteralToExplicitValue(str);
 
+            // A byte buffer that the string discriminator takes for text is written as text.
+            if (IsString(obj)) return PrimitiveToExplicitValue(type, obj);
+
             // Arrays are checked before structs because array types are classes and would
             // otherwise match IsStruct. IsStruct excludes them too.
             if (IsArray(type, obj))
@@ -1667,7 +1670,7 @@ namespace DortaTor.Rosetta.Grafoi
                     builder.AddCodeSnippet(new VariableAssignmentCodeSnippet(type, assignment, 0, true, null, null));
                 }
             }
-            else if (obj is string)
+            else if (obj is string || IsString(obj))
             {
                 if (requiresInitialization)
                 {

@@ -48,6 +48,7 @@ namespace DortaTor.Rosetta.Grafoi
             // settings unless the provider is replaced.
             ConnectionCodeProvider = new MatlabTcpClientConnectionCodeProvider("127.0.0.1", "testuser", "123password", @"C:\", "localhost", "8080");
             DeviceContextInitializationProvider = new MatlabDeviceGetInitializationProvider();
+            Indenter = new DortaTor.CodeGeneration.Strings.TabIndenter();
             ContextObjectProvider = new DeviceContextObjectProvider();
         }
 
@@ -396,6 +397,7 @@ namespace DortaTor.Rosetta.Grafoi
             CommentPrefix = "# ";
             ConnectionCodeProvider = new PythonTcpClientConnectionCodeProvider("127.0.0.1", "testuser", "123password", @"C:\", "localhost", "8080");
             DeviceContextInitializationProvider = new PythonDeviceGetInitializationProvider();
+            Indenter = new DortaTor.CodeGeneration.Strings.TabIndenter();
             ContextObjectProvider = new DeviceContextObjectProvider();
         }
 

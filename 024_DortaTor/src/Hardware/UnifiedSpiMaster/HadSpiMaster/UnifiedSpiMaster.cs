@@ -4,9 +4,8 @@ namespace Hardware.UnifiedSpiMaster.HadSpiMaster
     using System.Collections.Generic;
     using System.Diagnostics;
     using System.Linq;
-    using DortaTor.Zenrator.Hardware.UnifiedSpiMaster;
-    using DortaTor.Zenrator.Numerics;
-    using DortaTor.Zenrator.Hardware;
+    using DortaTor.Csa.Hardware.UnifiedSpiMaster;
+    using DortaTor.Csa.Numerics;
 
     using Hardware.UnifiedSpiMaster.HadSpiMaster.Enum;
 
@@ -950,7 +949,7 @@ namespace Hardware.UnifiedSpiMaster.HadSpiMaster
             // write, so both can share one settings word.
             uint mode = 0, byteFirst = 0;
 
-            if (this.Mode == SpiMode.Slave)
+            if (this.Mode == SpiMode.Fifo)
             {
                 mode |= (uint)(1 << this.ModeBit);
             }

@@ -1,6 +1,6 @@
 using System;
 using DortaTor.Csa.Attributes;
-using DortaTor.Csa.Communication.TypeConverters;
+using System.ComponentModel;
 using DortaTor.Csa.Extensions;
 using DortaTor.Csa.Hardware.UnifiedSpiMaster.Enums;
 

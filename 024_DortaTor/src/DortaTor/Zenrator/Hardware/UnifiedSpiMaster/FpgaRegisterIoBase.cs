@@ -1,14 +1,14 @@
-namespace DortaTor.Zenrator.Hardware.UnifiedSpiMaster
+namespace DortaTor.Csa.Hardware.UnifiedSpiMaster
 {
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using DortaTor.Zenrator.Numerics;
+    using DortaTor.Csa.Numerics;
 
     /// <summary>
     /// Implements the <see cref="ICachedFpgaRegisterIo" /> for access of hardware registers over a USB interface
     /// </summary>
-    public abstract class FpgaRegisterIoBase : ICachedFpgaRegisterIo
+    public abstract class FpgaRegisterIoBase : ICachedFpgaRegisterIo, IRegisterSequencer
     {
         /// <summary>
         /// Max address computed from the addressWidth.

@@ -1,6 +1,6 @@
-namespace DortaTor.Zenrator.Hardware.UnifiedSpiMaster
+namespace DortaTor.Csa.Hardware.UnifiedSpiMaster
 {
-    using DortaTor.Zenrator.Hardware.UnifiedSpiMaster.Enums;
+    using DortaTor.Csa.Hardware.UnifiedSpiMaster.Enums;
 
     /// <summary>
     /// SPI Master Event Arguments

@@ -2,7 +2,6 @@ using System.IO;
 using System.Diagnostics;
 using System.Threading;
 using DortaTor.Csa.Hardware.UnifiedSpiMaster.Interfaces.Sequencing;
-using DortaTor.Csa.Hardware.UnifiedSpiMaster.Hardware;
 
 namespace DortaTor.Csa.Hardware.UnifiedSpiMaster.Sequencing
 {

@@ -1,4 +1,4 @@
-namespace DortaTor.Zenrator.Hardware.UnifiedSpiMaster.Enums
+namespace DortaTor.Csa.Hardware.UnifiedSpiMaster.Enums
 {
 	/// <summary>
 	/// LoopCount on ISpiSequenceConfiguration is the setting that goes with UseLoopCount.

@@ -1,4 +1,4 @@
-namespace DortaTor.Zenrator.Hardware.UnifiedSpiMaster.Enums
+namespace DortaTor.Csa.Hardware.UnifiedSpiMaster.Enums
 {
 	/// <summary>
 	/// Read together with LoopMode when a sequence loops.

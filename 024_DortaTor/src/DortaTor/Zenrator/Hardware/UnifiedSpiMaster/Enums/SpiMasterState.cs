@@ -1,4 +1,4 @@
-namespace DortaTor.Zenrator.Hardware.UnifiedSpiMaster.Enums
+namespace DortaTor.Csa.Hardware.UnifiedSpiMaster.Enums
 {
 	/// <summary>
 	/// Underlying values follow declaration order, so reordering members changes any stored or

@@ -1,6 +1,6 @@
 using System;
 
-namespace DortaTor.Zenrator.Hardware.UnifiedSpiMaster.Enums
+namespace DortaTor.Csa.Hardware.UnifiedSpiMaster.Enums
 {
 	public enum WireMode
 	{

@@ -1,6 +1,6 @@
-using DortaTor.Zenrator.Hardware.UnifiedSpiMaster.Enums;
+using DortaTor.Csa.Hardware.UnifiedSpiMaster.Enums;
 
-namespace DortaTor.Zenrator.Hardware.UnifiedSpiMaster.Interfaces.Sequencing
+namespace DortaTor.Csa.Hardware.UnifiedSpiMaster.Interfaces.Sequencing
 {
 	/// <summary>
 	/// Each phase carries its own lane width and double-data-rate flag, so one frame can mix widths

@@ -1,6 +1,6 @@
-using DortaTor.Zenrator.Hardware.UnifiedSpiMaster.Enums;
+using DortaTor.Csa.Hardware.UnifiedSpiMaster.Enums;
 
-namespace DortaTor.Zenrator.Hardware.UnifiedSpiMaster.Interfaces.Sequencing
+namespace DortaTor.Csa.Hardware.UnifiedSpiMaster.Interfaces.Sequencing
 {
 	/// <summary>
 	/// TPhase is covariant (out), so phases can be read through a base phase type.

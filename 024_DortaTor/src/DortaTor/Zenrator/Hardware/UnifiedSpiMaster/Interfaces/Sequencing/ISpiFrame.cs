@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using DortaTor.Zenrator.Hardware.UnifiedSpiMaster.Enums;
+using DortaTor.Csa.Hardware.UnifiedSpiMaster.Enums;
 
-namespace DortaTor.Zenrator.Hardware.UnifiedSpiMaster.Interfaces.Sequencing
+namespace DortaTor.Csa.Hardware.UnifiedSpiMaster.Interfaces.Sequencing
 {
 	/// <summary>
 	/// This non-generic view lets sequences and formatters accept standard and enhanced frames

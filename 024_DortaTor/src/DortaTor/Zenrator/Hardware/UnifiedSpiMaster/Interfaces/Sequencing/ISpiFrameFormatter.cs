@@ -1,6 +1,6 @@
 using System.IO;
 
-namespace DortaTor.Zenrator.Hardware.UnifiedSpiMaster.Interfaces.Sequencing
+namespace DortaTor.Csa.Hardware.UnifiedSpiMaster.Interfaces.Sequencing
 {
 	public interface ISpiFrameFormatter
 	{

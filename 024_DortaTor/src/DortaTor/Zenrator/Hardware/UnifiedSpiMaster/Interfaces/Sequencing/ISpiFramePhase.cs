@@ -1,4 +1,4 @@
-namespace DortaTor.Zenrator.Hardware.UnifiedSpiMaster.Interfaces.Sequencing
+namespace DortaTor.Csa.Hardware.UnifiedSpiMaster.Interfaces.Sequencing
 {
 	public interface ISpiFramePhase
 	{

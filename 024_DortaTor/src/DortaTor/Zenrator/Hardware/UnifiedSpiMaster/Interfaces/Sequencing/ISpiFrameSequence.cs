@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-namespace DortaTor.Zenrator.Hardware.UnifiedSpiMaster.Interfaces.Sequencing
+namespace DortaTor.Csa.Hardware.UnifiedSpiMaster.Interfaces.Sequencing
 {
 	/// <summary>
 	/// A sequence is disposable, so dispose it when done.

@@ -1,7 +1,7 @@
 using System.IO;
 using System.Threading;
 
-namespace DortaTor.Zenrator.Hardware.UnifiedSpiMaster.Interfaces.Sequencing
+namespace DortaTor.Csa.Hardware.UnifiedSpiMaster.Interfaces.Sequencing
 {
 	public interface ISpiSequenceRunner
 	{
