@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Windows.Media.TextFormatting;
-using DortaTor.Csa.Evaluation.Data.Analysis.Interfaces;
 using DortaTor.Csa.Numerics;
 using NationalInstruments;
 using NationalInstruments.Analysis.Dsp;

@@ -107,6 +107,11 @@ namespace DortaTor.Vector.Common
 				}
 				else
 				{
+					//A waiting InPhase without a quadrature stays a real vector
+					if (lastInPhaseVector != null)
+					{
+						yield return new ComplexDataVectorPair(lastInPhaseVector);
+					}
 					yield return new ComplexDataVectorPair(vector);
 					//Make sure next iteration knows we dont have a waiting inphase
 					lastInPhaseVector = null;

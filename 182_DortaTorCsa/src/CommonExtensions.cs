@@ -42,7 +42,7 @@ namespace DortaTor.Csa
 
             return
                 thread.ManagedThreadId ==
-                (Application.Current?.Dispatcher?.Thread.ManagedThreadId ?? -1);
+                (Utilities.DispatcherUtility.ApplicationDispatcher?.Thread.ManagedThreadId ?? -1);
         }
 
         /// <summary>
@@ -126,9 +126,9 @@ namespace DortaTor.Csa
                     return (T)Enum.Parse(typeof(T), (string)value);
                 }
 
-                if (type.IsAssignableFrom(typeof(Color)))
+                if (ColorType != null && type.IsAssignableFrom(ColorType))
                 {
-                    return (T)ColorConverter.ConvertFromString(value.ToString());
+                    return (T)ConvertColor(value);
                 }
 
                 // Any type with a public static Parse(string) method is parsed from
@@ -148,6 +148,15 @@ namespace DortaTor.Csa
         }
 
         /// <summary>
+        /// The WPF color type, looked up by name so that PresentationCore loads only where WPF is installed
+        /// (the Mono runtime that runs the tests and tools has none).
+        /// </summary>
+        private static readonly Type ColorType = Type.GetType("System.Windows.Media.Color, PresentationCore, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", false);
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static object ConvertColor(object value) => ColorConverter.ConvertFromString(value.ToString());
+
+        /// <summary>
         /// Worked out once when the type first loads; later calls reuse the cached value.
         /// </summary>
         private static readonly string ExePath = GetExecutablePath();
@@ -161,9 +170,10 @@ namespace DortaTor.Csa
         private static string GetExecutablePath()
         {
             var exeNameProperties = Assembly.GetEntryAssembly();
-            return Path.GetDirectoryName(exeNameProperties != null
-                                             ? exeNameProperties.Location
-                                             : AppDomain.CurrentDomain.BaseDirectory);
+            // The base directory may or may not end with a separator (it does not under a test runner).
+            return exeNameProperties != null
+                       ? Path.GetDirectoryName(exeNameProperties.Location)
+                       : AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/');
         }
 
         /// <summary>
@@ -564,7 +574,7 @@ namespace DortaTor.Csa
         public static bool ExecuteUIBusyWait(this Func<int, bool> waiter, int milliTimeout)
         {
             waiter.AssertNotNull(nameof(waiter));
-            var dispatcher = Application.Current?.Dispatcher;
+            var dispatcher = Utilities.DispatcherUtility.ApplicationDispatcher;
 
             if (dispatcher != null && dispatcher.Thread.Equals(Thread.CurrentThread))
             {

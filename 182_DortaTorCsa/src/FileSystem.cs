@@ -336,6 +336,12 @@ namespace DortaTor.Csa
         public static void GrantRights(this DirectoryInfo directory, System.Security.AccessControl.FileSystemRights rights, System.Security.Principal.WellKnownSidType sid, bool inherit, bool propagate, bool clearExplicit)
         {
             directory.AssertNotNull(nameof(directory));
+            // A Unix file system (under Mono) has no access control lists to grant; its file modes decide access.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                return;
+            }
+
             ((Action) (() =>
             {
                 System.Security.AccessControl.DirectorySecurity security;

@@ -13,7 +13,7 @@ namespace DortaTor.Csa.Exceptions
         /// <param name="parameter">The parameter.</param>
         /// <param name="paramName">The parameter name.</param>
         /// <exception cref="ArgumentNullException">Thrown if the parameter value is null.</exception>
-        public static void AssertParameterNotNull(object parameter, string paramName)
+        public static void AssertParameterNotNull(this object parameter, string paramName)
         {
             // The parameter is typed as object, so a value-type argument arrives boxed and never
             // fails this check.
@@ -28,7 +28,7 @@ namespace DortaTor.Csa.Exceptions
         /// <param name="paramName">The parameter name.</param>
         /// <param name="message">The message.</param>
         /// <exception cref="ArgumentNullException">Thrown if the parameter value is null.</exception>
-        public static void AssertParameterNotNull(object parameter, string paramName, string message)
+        public static void AssertParameterNotNull(this object parameter, string paramName, string message)
         {
             if (parameter == null)
             {

@@ -93,6 +93,20 @@ namespace DortaTor.Csa.Transactions
         /// </summary>
         protected Transaction() : this(false) { }
 
+        /// <summary>
+        /// Transaction that may be executed by any thread if it is thread safe; otherwise only by the
+        /// thread that created it
+        /// </summary>
+        /// <param name="isThreadSafe">true if any thread may execute this transaction</param>
+        protected Transaction(bool isThreadSafe)
+        {
+            this.isThreadSafe = isThreadSafe;
+            this.name = this.ComponentName();
+            this.lockObject = new object();
+            this.command = new TransactionCommand(this);
+            this.creationThreadId = Thread.CurrentThread.ManagedThreadId;
+        }
+
         #endregion
 
         #region Event Handling

@@ -116,7 +116,7 @@ namespace DortaTor.Csa.UI
                 {
                     // With no Application, as outside a WPF process, the handler runs directly on
                     // the calling thread.
-                    var dispatcher = Application.Current?.Dispatcher;
+                    var dispatcher = Utilities.DispatcherUtility.ApplicationDispatcher;
                     try
                     {
                         // A posted notification runs later, after this method returns and the lock

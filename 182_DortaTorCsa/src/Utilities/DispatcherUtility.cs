@@ -9,6 +9,14 @@ namespace DortaTor.Csa.Utilities
     /// </summary>
     public static class DispatcherUtility
     {
+        private static readonly bool HasWpf = Type.GetType("System.Windows.Application, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", false) != null;
+
+        /// <summary>
+        /// Gets the dispatcher of the running WPF application, or null outside one. Where WPF is not installed
+        /// (under Mono) PresentationFramework is never loaded.
+        /// </summary>
+        public static Dispatcher ApplicationDispatcher => HasWpf ? GetApplicationDispatcher() : null;
+
         /// <summary>
         /// Invokes a Delegate asynchronously without blocking the calling thread.
         /// </summary>
@@ -104,7 +112,10 @@ namespace DortaTor.Csa.Utilities
             // Outside a WPF application, CurrentDispatcher returns or creates the dispatcher of
             // the calling thread. Work queued from a thread without a running dispatcher loop then
             // never runs.
-            return Application.Current?.Dispatcher ?? Dispatcher.CurrentDispatcher;
+            return ApplicationDispatcher ?? Dispatcher.CurrentDispatcher;
         }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static Dispatcher GetApplicationDispatcher() => Application.Current?.Dispatcher;
     }
 }

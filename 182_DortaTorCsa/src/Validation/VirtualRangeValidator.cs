@@ -79,7 +79,7 @@ namespace DortaTor.Csa.Validation
 			{
 				checked
 				{
-					dynamic incremented = toInc + Increment;
+					dynamic incremented = (dynamic)toInc + Increment;
 					// The sum goes through dynamic, so comparison uses TData's own operators; a
 					// NaN result or one above Max is pinned to Max, so stepping never leaves the
 					// range.
@@ -106,7 +106,7 @@ namespace DortaTor.Csa.Validation
 			{
 				checked
 				{
-					dynamic decremented = toDec - Increment;
+					dynamic decremented = (dynamic)toDec - Increment;
 					// Mirrors ApplyIncrement: a NaN result or one below Min is pinned to Min
 					// instead of wrapping.
 					if (decremented < Min || double.NaN.Equals(decremented))

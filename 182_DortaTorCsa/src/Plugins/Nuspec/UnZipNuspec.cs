@@ -21,7 +21,7 @@ namespace DortaTor.Csa.Plugins.Nuspec
                     nupkgDirectory += "\\";
                 }
 
-                using (Package package = Package.Open(nupkgPath))
+                using (System.IO.Packaging.Package package = System.IO.Packaging.Package.Open(nupkgPath))
                 {
                     foreach (PackagePart part in package.GetParts())
                     {
