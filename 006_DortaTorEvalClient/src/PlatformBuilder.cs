@@ -1,5 +1,6 @@
 using System;
-using System.Net;
+using DortaTor.Hermes;
+using DortaTor.Hermes.Transports;
 using DortaTor.Peitho;
 using DortaTor.EvalClient.Internals;
 
@@ -25,8 +26,9 @@ namespace DortaTor.EvalClient
 
             BasePlatform platform;
 
-            // IPAddress.None stands for the case where there is no address to connect to.
-            if (executionContext.IPEndPoint.Address.Equals(IPAddress.None)) {
+            // The null transport (that of an IPAddress.None endpoint) stands for the case where
+            // there is no address to connect to.
+            if (executionContext.Transport is HermesNullTransport) {
                 // If no valid IP address - an id is required
                 if (string.IsNullOrEmpty(platformId)) {
                     throw new ArgumentException("platformId required when using None");
@@ -34,7 +36,7 @@ namespace DortaTor.EvalClient
                 platform = factory.GetById(platformId, executionContext);
             } else {
                 // IsIdentify client / server check ID and version. It throws if not IdentifyClient
-                string connectedPlatformId = GetConnectedPlatformId(executionContext.IPEndPoint);
+                string connectedPlatformId = GetConnectedPlatformId(executionContext.Transport);
 
                 // connectedPlatformId is standard, validate if consistent with the given i platformId
                 if (!string.IsNullOrEmpty(platformId)) {
@@ -94,11 +96,11 @@ namespace DortaTor.EvalClient
             }
         }
 
-        private static string GetConnectedPlatformId(IPEndPoint iPEndPoint)
+        private static string GetConnectedPlatformId(IHermesTransport transport)
         {
             // A separate context that throws on server errors and logs nothing, used only to ask
             // the server for its id.
-            var helperContext = new RootExecutionContext(iPEndPoint);
+            var helperContext = new RootExecutionContext(transport);
             helperContext.ErrorHandler = new ServerExceptionThrower();
             helperContext.ErrorRetriever = new ErrorRetriever();
             helperContext.Logger = new EmptyLogger();

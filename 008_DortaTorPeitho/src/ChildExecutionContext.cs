@@ -1,4 +1,5 @@
 using System.Net;
+using DortaTor.Hermes;
 
 namespace DortaTor.Peitho
 {
@@ -33,5 +34,9 @@ namespace DortaTor.Peitho
         public override IErrorRetriever ErrorRetriever => base.ErrorRetriever ?? ParentContext.ErrorRetriever;
 
         public override ILogger Logger => base.Logger ?? ParentContext.Logger;
+
+        public override IHermesTransport Transport => base.Transport ?? ParentContext.Transport;
+
+        public override HermesBufferManager BufferManager => base.BufferManager ?? ParentContext.BufferManager;
     }
 }

@@ -1,10 +1,12 @@
 namespace DortaTor.Peitho
 {
     using System.Net;
+    using DortaTor.Hermes;
 
     /// <summary>
     /// Holds the connection settings; each property setter rejects null, so a null field here only
-    /// comes from the parameterless constructor or TrackParentValues.
+    /// comes from the parameterless constructor, TrackParentValues, or the constructor that takes
+    /// the other of endpoint and transport.
     /// </summary>
     public abstract class ExecutionContextBase
     {
@@ -13,16 +15,32 @@ namespace DortaTor.Peitho
         private IErrorHandler errorHandler;
         private IErrorRetriever errorRetriever;
         private ILogger logger;
+        private IHermesTransport transport;
+        private HermesBufferManager bufferManager;
 
         internal ExecutionContextBase(IPEndPoint ipEndPoint)
         {
             ipEndPoint.AssertNotNull(nameof(ipEndPoint) + " in " + nameof(ExecutionContextBase) + " constructor");
             this.ipEndPoint = ipEndPoint;
+            this.SetDefaults();
+        }
+
+        internal ExecutionContextBase(IHermesTransport transport)
+        {
+            transport.AssertNotNull(nameof(transport) + " in " + nameof(ExecutionContextBase) + " constructor");
+            this.transport = transport;
+            this.SetDefaults();
+        }
+
+        private void SetDefaults()
+        {
             // Default timeout of 10000 ms, that is 10 seconds.
             this.timeout_ms = 10000;
             this.errorHandler = new ServerExceptionThrower();
             this.errorRetriever = new ServerExceptionCreator();
             this.logger = new EmptyLogger();
+            // The buffer sizes that the null transports are built with.
+            this.bufferManager = new HermesBufferManager(1024u, 1073741824u, 60);
         }
 
         internal ExecutionContextBase(ExecutionContextBase copyFrom)
@@ -35,6 +53,8 @@ namespace DortaTor.Peitho
             this.errorHandler = copyFrom.ErrorHandler;
             this.errorRetriever = copyFrom.ErrorRetriever;
             this.logger = copyFrom.Logger;
+            this.transport = copyFrom.Transport;
+            this.bufferManager = copyFrom.BufferManager;
         }
 
         internal ExecutionContextBase()
@@ -112,6 +132,40 @@ namespace DortaTor.Peitho
             }
         }
 
+        /// <summary>
+        /// The transport that the feature sets send their calls over.
+        /// </summary>
+        public virtual IHermesTransport Transport
+        {
+            get
+            {
+                return this.transport;
+            }
+
+            set
+            {
+                value.AssertNotNull(nameof(this.Transport));
+                this.transport = value;
+            }
+        }
+
+        /// <summary>
+        /// Gives each feature set's client its buffer.
+        /// </summary>
+        public virtual HermesBufferManager BufferManager
+        {
+            get
+            {
+                return this.bufferManager;
+            }
+
+            set
+            {
+                value.AssertNotNull(nameof(this.BufferManager));
+                this.bufferManager = value;
+            }
+        }
+
         public abstract bool IsRoot { get; }
 
         /// <summary>
@@ -128,6 +182,8 @@ namespace DortaTor.Peitho
                 this.errorHandler = null;
                 this.errorRetriever = null;
                 this.logger = null;
+                this.transport = null;
+                this.bufferManager = null;
             }
         }
 

@@ -1,4 +1,5 @@
 using System.Net;
+using DortaTor.Hermes;
 
 namespace DortaTor.Peitho
 {
@@ -10,6 +11,8 @@ namespace DortaTor.Peitho
         protected RootExecutionContext() : base() { }
 
         public RootExecutionContext(IPEndPoint ipEndPoint) : base(ipEndPoint) { }
+
+        public RootExecutionContext(IHermesTransport transport) : base(transport) { }
 
         /// <summary>
         /// Takes a snapshot of the resolved values of any context, child or root.

@@ -40,7 +40,7 @@ namespace DortaTor.EvalClient.Tests
         {
             using (var server = new StandInPlatformServer())
             {
-                var context = new ExecutionContext(server.EndPoint) { Logger = new Logger() };
+                var context = new ExecutionContext(Transports.CreateDefaultTcpTransport("127.0.0.1:" + server.EndPoint.Port)) { Logger = new Logger() };
                 var builder = new PlatformBuilder(new TestFactory());
 
                 var platform = builder.CreatePlatform(null, context);

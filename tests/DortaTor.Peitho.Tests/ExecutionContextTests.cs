@@ -2,6 +2,7 @@ namespace DortaTor.Peitho.Tests
 {
     using System;
     using System.Net;
+    using DortaTor.Hermes.Transports;
     using Xunit;
 
     public class ExecutionContextTests
@@ -24,10 +25,11 @@ namespace DortaTor.Peitho.Tests
         [Fact]
         public void ChildInheritsFromParentUntilItSetsItsOwnValue()
         {
-            var root = new RootExecutionContext(Local);
+            var root = new RootExecutionContext(Local) { Transport = new HermesNullTransport(null, 60) };
             var child = new ChildExecutionContext(root);
 
             Assert.Same(Local, child.IPEndPoint);
+            Assert.Same(root.Transport, child.Transport);
             Assert.Equal(10000, child.Timeout_ms);
             Assert.IsType<ServerExceptionThrower>(child.ErrorHandler);
 

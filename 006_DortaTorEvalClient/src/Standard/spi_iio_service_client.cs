@@ -4,7 +4,7 @@ using DortaTor.Peitho;
 using DortaTor.EvalClient.EvalClientServerInterface;
 namespace DortaTor.EvalClient.Standard
 {
-    public class Common : ConnectedFeatureSet
+    public class Common : FeatureSet
     {
         public Common(ExecutionContextBase executionContext) : base(executionContext)
         {

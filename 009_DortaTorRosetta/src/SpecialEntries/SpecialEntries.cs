@@ -2,7 +2,6 @@ using DortaTor.Hermes;
 using DortaTor.Hermes.Transports;
 using DortaTor.Peitho;
 using DortaTor.Rosetta.Core;
-using System.Net;
 
 namespace DortaTor.Rosetta.SpecialEntries
 {
@@ -10,9 +9,9 @@ namespace DortaTor.Rosetta.SpecialEntries
     {
         /// <summary>
         /// Special entries are not sent to hardware, so each gets a context over a null transport
-        /// (an endpoint of IPAddress.None) with an ID of 0.
+        /// with an ID of 0.
         /// </summary>
-        public SpecialEntryBase() : base(new RootExecutionContext(new IPEndPoint(IPAddress.None, 0)), 0) { }
+        public SpecialEntryBase() : base(new RootExecutionContext(new HermesNullTransport(new HermesClient(new HermesBufferManager(1024, 1073741824, 60)), 60)), 0) { }
     }
 
     /// <summary>
