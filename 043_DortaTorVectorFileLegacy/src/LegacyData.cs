@@ -96,7 +96,7 @@ namespace DortaTor.VectorFile.Legacy
             try
             {
                 return File.ReadLines(this.FilePath)
-                    .Where((s, l) => !this.invalidLines.Contains(l) && l >= start && l < start + length)
+                    .Where((s, l) => !this.invalidLines.Contains(l)).Where((s, i) => i >= start && i < start + length)
                     .Select(h => convert(h.Trim()))
                     .ToArray(length);
             }
@@ -170,7 +170,7 @@ namespace DortaTor.VectorFile.Legacy
             try
             {
                 return File.ReadLines(this.FilePath)
-                    .Where((s, l) => !this.invalidLines.Contains(l) && l >= start && l < start + length)
+                    .Where((s, l) => !this.invalidLines.Contains(l)).Where((s, i) => i >= start && i < start + length)
                     .Select(s => convert(s))
                     .ToArray(length);
             }

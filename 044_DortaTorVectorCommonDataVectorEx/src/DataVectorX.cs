@@ -80,6 +80,17 @@ namespace DortaTor.Vector.Common.DataVectorExtension
             get; set;
         }
 
+        /// <summary>
+        /// The file that the first vector reads from, or null when it is not a data file.
+        /// </summary>
+        public string FilePath
+        {
+            get
+            {
+                return (dv as DataFile)?.FilePath;
+            }
+        }
+
         public int Count()
         {
             return dv.Count();
