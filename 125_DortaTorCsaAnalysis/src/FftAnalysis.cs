@@ -278,7 +278,7 @@ namespace DortaTor.Csa.Analysis
             {
                 FrequencyBand configBand = (FrequencyBand)configBands[i].Clone();
                 double xval_temp = expressionEval.Evaluate(configBand.SingleSideBand);
-                if (configBand.SingleSideBandUnits == FrequencyBand.Units.Bins)
+                if (configBand.SingleSideBandUnits == FrequencyBandUnits.Bins)
                 {
                     bin_leakage = Convert.ToInt32(xval_temp);
                 }
@@ -324,7 +324,7 @@ namespace DortaTor.Csa.Analysis
                     // Leakage is re-evaluated for each configured band because configuration may
                     // change its sideband.
                     xval_temp = expressionEval.Evaluate(configuredBand.SingleSideBand);
-                    if (configuredBand.SingleSideBandUnits == FrequencyBand.Units.Bins)
+                    if (configuredBand.SingleSideBandUnits == FrequencyBandUnits.Bins)
                     {
                         bin_leakage = Convert.ToInt32(xval_temp);
                     }
@@ -396,7 +396,7 @@ namespace DortaTor.Csa.Analysis
             foreach (FrequencyBand configBand in this.calcBands)
             {
                 double xval_temp = expressionEval.Evaluate(configBand.SingleSideBand);
-                if (configBand.SingleSideBandUnits == FrequencyBand.Units.Bins)
+                if (configBand.SingleSideBandUnits == FrequencyBandUnits.Bins)
                 {
                     bin_leakage = Convert.ToInt32(xval_temp);
                 }
@@ -424,7 +424,7 @@ namespace DortaTor.Csa.Analysis
             NoiseCalc noiseCalc = RaldarenAnalysis.CalculateNoise(fftData, start_bin, end_bin, filteredBins, filteredBins.Length);
             int numNoiseBins = noiseCalc.NumNoiseBins;
             filteredBins = (from band in this.calcBands
-                            where (band.Calc == PowerCalculationMode.Normal || band.Calc == PowerCalculationMode.Harmonic || band.Calc == PowerCalculationMode.SpurExclude || band.Calc == PowerCalculationMode.Remove)
+                            where (band.Calc == PowerCalculationMode.Reference || band.Calc == PowerCalculationMode.Harmonic || band.Calc == PowerCalculationMode.SpurExclude || band.Calc == PowerCalculationMode.Remove)
                             select band.Bins).ToArray();
             noiseCalc = RaldarenAnalysis.CalculateNoise(fftData, start_bin, end_bin, filteredBins, filteredBins.Length);
             this.avgBinNoise = noiseCalc.AvgBinNoise;
@@ -445,7 +445,7 @@ namespace DortaTor.Csa.Analysis
             double refPower = 0.0;
             for (int i = 0; i < this.calcBands.Count; i++)
             {
-                if (this.calcBands[i].Calc == PowerCalculationMode.Normal)
+                if (this.calcBands[i].Calc == PowerCalculationMode.Reference)
                 {
                     BinGroup bins = bg_all[i];
                     RaldarenAnalysis.Power(fftData, ref bins, avgBinNoise);
@@ -485,7 +485,7 @@ namespace DortaTor.Csa.Analysis
                     // Variables of earlier bands only.
                     bgTemp.Power = expressionEval.Evaluate(this.calcBands[i].Power);
                 }
-                else if (this.calcBands[i].Calc != PowerCalculationMode.Normal)
+                else if (this.calcBands[i].Calc != PowerCalculationMode.Reference)
                 {
                     RaldarenAnalysis.Power(fftData, ref bgTemp, avgBinNoise);
                 }
@@ -505,7 +505,7 @@ namespace DortaTor.Csa.Analysis
         /// <returns>The Dynamic Range value.</returns>
         private double CalculateDynamicRange()
         {
-            var bands = this.CalcBands.Where(band => band.Calc != PowerCalculationMode.Normal &&
+            var bands = this.CalcBands.Where(band => band.Calc != PowerCalculationMode.Reference &&
                                                         band.Calc != PowerCalculationMode.SpurExclude &&
                                                         band.Calc != PowerCalculationMode.Remove &&
                                                         band.Calc != PowerCalculationMode.Harmonic);
@@ -534,11 +534,11 @@ namespace DortaTor.Csa.Analysis
             // Without a Noise, Custom, Harmonic or SpurInclude band, the worst spur is searched
             // outside the signal, SpurExclude and Remove groups. The result is then capped by any
             // Harmonic or SpurInclude band.
-            if (this.CalcBands.FirstOrDefault(band => band.Calc != PowerCalculationMode.Normal &&
+            if (this.CalcBands.FirstOrDefault(band => band.Calc != PowerCalculationMode.Reference &&
                                                         band.Calc != PowerCalculationMode.SpurExclude &&
                                                         band.Calc != PowerCalculationMode.Remove) == null)
             {
-                FrequencyBand[] worst = (from band in this.CalcBands where (band.Calc == PowerCalculationMode.Normal || band.Calc == PowerCalculationMode.SpurExclude || band.Calc == PowerCalculationMode.Remove) select band).ToArray();
+                FrequencyBand[] worst = (from band in this.CalcBands where (band.Calc == PowerCalculationMode.Reference || band.Calc == PowerCalculationMode.SpurExclude || band.Calc == PowerCalculationMode.Remove) select band).ToArray();
                 BinGroup[] bins = worst.Select(band => band.Bins).ToArray();
                 sfdr = RaldarenAnalysis.SFDR(fftData, start_bin, end_bin, bins, bins.Length, 1.0, avgBinNoise, SfdrBinLeakage);
                 
