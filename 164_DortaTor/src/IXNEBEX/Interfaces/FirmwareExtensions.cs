@@ -45,10 +45,10 @@ namespace DortaTor.IXNEBEX.Interfaces
             string build;
             switch (RuntimeEnvironment.Build)
             {
-                case BuildConfiguration.Development:
+                case BuildConfiguration.Debug:
                     build = "ACE (development)";
                     break;
-                case BuildConfiguration.External:
+                case BuildConfiguration.ReleaseInternal:
                     build = "ACE (internal)";
                     break;
                 default:

@@ -29,7 +29,7 @@ namespace DortaTor.IXNEBEX.Interfaces
 
         public int Resolution { get; set; } = 16;
 
-        public DataVectorNumberFormat NumberFormat { get; set; } = DataVectorNumberFormat.Unspecified;
+        public DataVectorNumberFormat NumberFormat { get; set; } = DataVectorNumberFormat.Unknown;
 
 
         public VectorSelectionBox()
@@ -365,7 +365,7 @@ namespace DortaTor.IXNEBEX.Interfaces
                                  "The selected vector is higher resolution than this part can accept. Consider lowering the resolution on the source vector to resolve this warning.");
                     this.iconReason = IconReason.ResolutionWarning;
                 }
-                else if (vector.NumberFormat != DataVectorNumberFormat.Unspecified && this.NumberFormat != DataVectorNumberFormat.Unspecified && vector.NumberFormat != this.NumberFormat)
+                else if (vector.NumberFormat != DataVectorNumberFormat.Unknown && this.NumberFormat != DataVectorNumberFormat.Unknown && vector.NumberFormat != this.NumberFormat)
                 {
                     this.toolTip1.ToolTipIcon = ToolTipIcon.Warning;
                     this.toolTip1.ToolTipTitle = "Number Format Warning";
@@ -442,7 +442,7 @@ namespace DortaTor.IXNEBEX.Interfaces
             {
                 e.Graphics.DrawImage(this.imageList1.Images["Warn"], e.Bounds.X, e.Bounds.Y, e.Bounds.Height - 1, e.Bounds.Height - 1);
             }
-            else if (vector.NumberFormat != DataVectorNumberFormat.Unspecified && this.NumberFormat != DataVectorNumberFormat.Unspecified && vector.NumberFormat != this.NumberFormat)
+            else if (vector.NumberFormat != DataVectorNumberFormat.Unknown && this.NumberFormat != DataVectorNumberFormat.Unknown && vector.NumberFormat != this.NumberFormat)
             {
                 e.Graphics.DrawImage(this.imageList1.Images["Warn"], e.Bounds.X, e.Bounds.Y, e.Bounds.Height - 1, e.Bounds.Height - 1);
             }

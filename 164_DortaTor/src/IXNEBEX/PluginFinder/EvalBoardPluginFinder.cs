@@ -54,11 +54,11 @@ namespace DortaTor.IXNEBEX.PluginFinder
                             {
                                 try
                                 {
-                                    // Only types whose direct base type is IEvalBoardInterface are
-                                    // taken, and each needs a constructor accepting the
-                                    // IHardwareDevice. Types that fail to construct are skipped so
-                                    // one bad type does not stop the rest.
-                                    if( type.BaseType == typeof( IEvalBoardInterface ) )
+                                    // Only types that implement IEvalBoardInterface are taken, and
+                                    // each needs a constructor accepting the IHardwareDevice. Types
+                                    // that fail to construct are skipped so one bad type does not
+                                    // stop the rest.
+                                    if( typeof( IEvalBoardInterface ).IsAssignableFrom( type ) )
                                         found_interfaces.Add( (IEvalBoardInterface)Activator.CreateInstance( type, new object[] { ixnebex_device } ) );
                                 }
                                 catch( MissingMethodException ) { }

@@ -46,7 +46,7 @@ namespace DortaTor.IXNEBEX.PluginFinder
                         // Takes the file name without folder and ".dll", e.g.
                         // "C:\x\DortaTor.IXNEBEX.Hardware.Foo.dll" gives "DortaTor.IXNEBEX.Hardware.Foo";
                         // the plugin class must be named that plus ".IXNEBEX".
-                        string plugin_name = files[i].Substring(files[i].LastIndexOf("\\") + 1, files[i].IndexOf(".dll") - files[i].LastIndexOf("\\") - 1);
+                        string plugin_name = System.IO.Path.GetFileNameWithoutExtension(files[i]);
                         Type type_to_get = null;
 
                         try

@@ -1,5 +1,4 @@
 using System;
-using DortaTor.IXNEBEX.Interfaces;
 using System.ComponentModel;
 using System.Linq;
 using System.Collections.Generic;

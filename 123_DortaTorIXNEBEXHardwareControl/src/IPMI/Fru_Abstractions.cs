@@ -445,7 +445,8 @@ namespace DortaTor.IPMI
         /// <summary>
         /// Areas are packed back to back from byte 8, right after the common header. An area of
         /// length 0 gets offset 0, meaning absent, and takes no space. The multi-record area starts
-        /// after the last enabled area whenever any record exists.
+        /// after the last enabled area whenever any record exists. The board and product areas
+        /// are encoded here, as that brings their lengths up to date with their fields.
         /// </summary>
         private void CalculateStartingAddresses()
         {
@@ -464,14 +465,14 @@ namespace DortaTor.IPMI
             }
             else
                 _ChassisInfoArea._StartingAddress = 0;
-            if (_BoardInfoArea.Length > 0)
+            if (_BoardInfoArea.Data.Length > 0)
             {
                 _BoardInfoArea._StartingAddress = NextStartAddress;
                 NextStartAddress += _BoardInfoArea.Length;
             }
             else
                 _BoardInfoArea._StartingAddress = 0;
-            if (_ProductInfoArea.Length > 0)
+            if (_ProductInfoArea.Data.Length > 0)
             {
                 _ProductInfoArea._StartingAddress = NextStartAddress;
                 NextStartAddress += _ProductInfoArea.Length;

@@ -1,5 +1,4 @@
 using System;
-using DortaTor.IXNEBEX.Interfaces;
 using System.ComponentModel;
 
 namespace DortaTor.IPMI

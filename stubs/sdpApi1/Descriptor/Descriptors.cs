@@ -1,0 +1,74 @@
+// Plain stand-in for the descriptor types of the SDP API (sdpApi1.Descriptor): a controller's
+// system description (its daughter boards and their EEPROMs) and one SDP board EEPROM
+// descriptor. Reading the description needs the board, so Refresh throws SdpApiErrEx and the
+// lists stay empty.
+using System.Collections.Generic;
+
+using sdpApi1.Enum;
+
+namespace sdpApi1.Descriptor
+{
+    public class SystemDesc
+    {
+        private readonly List<DaughterBoardDesc> daughterBoards = new List<DaughterBoardDesc>();
+
+        private readonly List<SdpEepromDesc> eepromDescriptors = new List<SdpEepromDesc>();
+
+        public IEnumerable<DaughterBoardDesc> DaughterBoards
+        {
+            get { return daughterBoards; }
+        }
+
+        public IEnumerable<SdpEepromDesc> EepromDescriptors
+        {
+            get { return eepromDescriptors; }
+        }
+
+        /// <summary>
+        /// Reads the daughter-board EEPROMs again.
+        /// </summary>
+        public void Refresh()
+        {
+            throw SdpBase.NotConnected();
+        }
+    }
+
+    /// <summary>
+    /// A daughter board found on one connector, with the contents read from its EEPROM.
+    /// </summary>
+    public class DaughterBoardDesc
+    {
+        public string Name { get; protected set; }
+
+        public SdpConnector ConnectorPath { get; protected set; }
+
+        public object EepromContents { get; protected set; }
+    }
+
+    /// <summary>
+    /// The identity an SDP daughter board keeps in its EEPROM.
+    /// </summary>
+    public class SdpEepromDesc
+    {
+        public int SlaveAddress { get; set; }
+
+        public int FormatRevision { get; set; }
+
+        public int Length { get; set; }
+
+        public string HardwareID { get; private set; }
+
+        public string Name { get; private set; }
+
+        public string Description { get; private set; }
+
+        /// <summary>
+        /// Parses the EEPROM bytes after the header. The stand-in knows no field layout, so
+        /// HardwareID, Name and Description stay null: callers treat such a board as one with an
+        /// unreadable EEPROM.
+        /// </summary>
+        public void ParseDes(byte[] bytes)
+        {
+        }
+    }
+}
