@@ -1,6 +1,6 @@
 #region Using
 
-using DortaTor.Csa.Evaluation.Schemas.Namespaces;
+using static DortaTor.Csa.Evaluation.Schemas.Namespaces;
 using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.Plugins;
 using System.Collections.Generic;

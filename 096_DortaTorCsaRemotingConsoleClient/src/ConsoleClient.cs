@@ -160,11 +160,11 @@ namespace DortaTor.Csa.Remoting.ConsoleClient
                         Console.WriteLine("  - Debugging is {0}", ((EvaluationRequestClient)this.client).DebuggingEnabled);
 
                         Console.WriteLine("Setting output format to XML");
-                        ((EvaluationRequestClient)this.client).OutputFormat = RequestExecutorOutput.XmlOutput;
+                        ((EvaluationRequestClient)this.client).OutputFormat = RequestExecutorOutput.Xml;
                         Console.WriteLine("  - Output format is {0}", ((EvaluationRequestClient)this.client).OutputFormat);
 
                         Console.WriteLine("Setting output format to TEXT");
-                        ((EvaluationRequestClient)this.client).OutputFormat = RequestExecutorOutput.TextualOutput;
+                        ((EvaluationRequestClient)this.client).OutputFormat = RequestExecutorOutput.Text;
                         Console.WriteLine("  - Output format is {0}", ((EvaluationRequestClient)this.client).OutputFormat);
 
                     }

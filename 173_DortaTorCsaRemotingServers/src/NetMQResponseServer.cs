@@ -1,7 +1,7 @@
 using System;
-using System.Windows;
 using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Logging;
+using DortaTor.Csa.Utilities;
 using NetMQ;
 using NetMQ.Sockets;
 
@@ -95,9 +95,10 @@ namespace DortaTor.Csa.Remoting.Servers
                     // Send the request and get the response on the main thread, as requests are not thread-safe
                     // due to the serial commmunications to the CSA core being non-thread-safe.
                     string responseString = string.Empty;
-                    if (Application.Current != null && Application.Current.Dispatcher != null)
+                    var dispatcher = DispatcherUtility.ApplicationDispatcher;
+                    if (dispatcher != null)
                     {
-                        responseString = (string)Application.Current.Dispatcher.Invoke(
+                        responseString = (string)dispatcher.Invoke(
                             new Func<int, string, string>(executor.ProcessRequest), 
                             PortNumber,
                             requestString);                        

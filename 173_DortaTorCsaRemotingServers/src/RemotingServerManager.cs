@@ -132,7 +132,7 @@ namespace DortaTor.Csa.Remoting.Servers
                         NetTcpBinding tcpBinding = new NetTcpBinding { ReaderQuotas = new XmlDictionaryReaderQuotas { MaxStringContentLength = Int32.MaxValue } };
 
                         // add the endpoint
-                        serviceHost.AddServiceEndpoint(typeof(IRemotingService), tcpBinding, string.Format("net.tcp://0.0.0.0:{0}", port.Number));
+                        serviceHost.AddServiceEndpoint(typeof(IRemotingService), tcpBinding, string.Format("net.tcp://localhost:{0}", port.Number));
 
                         // open 
                         serviceHost.Open();

@@ -5,8 +5,7 @@ namespace DortaTor.Csa.Remoting.Servers
     using Exceptions;
     using System.ServiceModel;
     using Logging;
-    using System.Windows;
-    using System.Windows.Threading;
+    using Utilities;
 
     /// <summary>
     /// One service object per host, so every call on a port sees that port's number and shares one
@@ -40,11 +39,13 @@ namespace DortaTor.Csa.Remoting.Servers
             // before the next begins.
             lock (this.lockObject)
             {
-                if (Application.Current != null && Application.Current.Dispatcher != null)
+                // Null outside a running WPF Application, and where WPF is not installed (Mono).
+                var dispatcher = DispatcherUtility.ApplicationDispatcher;
+                if (dispatcher != null)
                 {
                     // Dispatcher.Invoke runs the executor on the UI thread and blocks until it
                     // returns its reply.
-                    return (string)Application.Current.Dispatcher.Invoke(new Func<int, string, string>(this.executor.ProcessRequest), this.portNumber, request);
+                    return (string)dispatcher.Invoke(new Func<int, string, string>(this.executor.ProcessRequest), this.portNumber, request);
                 }
 
                 // Without a running WPF Application there is no UI thread to run on, so the reply
@@ -57,9 +58,10 @@ namespace DortaTor.Csa.Remoting.Servers
         {
             lock (this.lockObject)
             {
-                if (Application.Current != null && Application.Current.Dispatcher != null)
+                var dispatcher = DispatcherUtility.ApplicationDispatcher;
+                if (dispatcher != null)
                 {
-                    return (string)Application.Current.Dispatcher.Invoke(new Func<int, string, bool, string>(this.executor.ProcessRequest), this.portNumber, request, true);
+                    return (string)dispatcher.Invoke(new Func<int, string, bool, string>(this.executor.ProcessRequest), this.portNumber, request, true);
                 }
 
                 return string.Empty;

@@ -110,7 +110,7 @@ namespace DortaTor.Csa
         /// <param name="defaultValue">A default value in case the conversion fails</param>
         /// <returns>The converted value or the default value</returns>
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", Justification = "Reviewed")]
-        public static T SafeCast<T>(this object value, T defaultValue)
+        public static T SafeCast<T>(this object value, T defaultValue = default)
         {
             try
             {

@@ -196,7 +196,7 @@ namespace DortaTor.Csa
         /// <param name="newValue">The new value that will be assigned to the private member if the property changes.</param>
         /// <param name="propertyName">The name of the property that is changing.</param>
         /// <returns>true if the value of the property changed and <see cref="PropertyChanged"/> was raised, otherwise false.</returns>
-        protected virtual bool SetPropertyValue<T>(ref T propertyValue, T newValue, string propertyName)
+        protected virtual bool SetPropertyValue<T>(ref T propertyValue, T newValue, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             // object.Equals boxes value types and uses any overridden Equals. Two nulls count as
             // equal, so no event is raised.

@@ -21,5 +21,10 @@ namespace DortaTor.Csa.Evaluation.MemoryMap
         /// but is out of sync with the cached device value.
         /// </summary>
         Dirty = 2,
+
+        // Names the paged slices use for the same states.
+        Valid = InSync,
+
+        NotValid = Default,
     }
 }

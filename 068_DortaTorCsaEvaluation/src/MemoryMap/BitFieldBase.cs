@@ -12,7 +12,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap
     /// is derived from the slices.
     /// </summary>
     public abstract class BitFieldBase<TBitSlice>
-        : BitAggregateBase<TBitSlice>, IBitField
+        : BitAggregateBase<TBitSlice>, IBitField, IWriteStrobeBehaviour
         where TBitSlice : IBitSlice
     {
         #region Fields

@@ -27,5 +27,8 @@ namespace DortaTor.Csa.Evaluation.MemoryMap
         /// the new data...if so it ignores the data.
         /// </summary>
         Update,
+
+        // Read | Cache keeps a read value as the software data too, which is what Update does.
+        Cache = Write,
     }
 }

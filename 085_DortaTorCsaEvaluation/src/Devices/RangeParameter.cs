@@ -19,7 +19,7 @@
           /// <param name="uniqueId"></param>
           /// <param name="range"></param>
           public RangeParameter(string name, string uniqueId, InputRange<T> range) :
-              base(name, uniqueId, range, new InputRangeValidator<T>(), InputRange)
+              base(name, uniqueId, range, new InputRangeValidator<T>(), RangeInput)
           {
               // These checks run after the base constructor has already received the arguments. A
               // null range therefore throws here only if the base accepted it.

@@ -32,6 +32,18 @@ namespace DortaTor.Csa.Evaluation.Remoting
         }
 
         /// <summary>
+        /// Gets the context path of an entry of a device list: the text in the entry's last parentheses, as in
+        /// "AD9208 Board (\System\Subsystem_1\AD9208 Board)", else the whole entry.
+        /// </summary>
+        public static string ParseContext(this string deviceEntry)
+        {
+            deviceEntry.AssertNotNull(nameof(deviceEntry));
+            var open = deviceEntry.LastIndexOf('(');
+            var close = deviceEntry.LastIndexOf(')');
+            return open >= 0 && close > open ? deviceEntry.Substring(open + 1, close - open - 1) : deviceEntry;
+        }
+
+        /// <summary>
         /// Get a node for the given relative path from the given starting point.
         /// </summary>
         /// <param name="node"> The node that starting point for the node retrieval. </param>

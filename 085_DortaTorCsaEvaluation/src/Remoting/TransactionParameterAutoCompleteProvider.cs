@@ -269,7 +269,7 @@
               var parameters = method.GetParameters();
               if (currentParameterIndex >= 0 && parameters.Length > currentParameterIndex)
               {
-                  ParameterInfo parameter = parameters[currentParameterIndex];
+                  System.Reflection.ParameterInfo parameter = parameters[currentParameterIndex];
                   string parameterString = parameter.ParameterType.Name + " " + parameter.Name;
                   // The highlight offsets refer to the first option's text, which is built from
                   // the same overload passed in as method.

@@ -3,6 +3,7 @@ namespace DortaTor.Csa.Evaluation.Transactions;
 using Devices.Interfaces;
 using Interfaces;
 using Objects;
+using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.Transactions;
 
 [TransactionAttribute(IsScriptable = false)]

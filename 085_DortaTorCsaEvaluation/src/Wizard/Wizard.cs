@@ -53,7 +53,7 @@ namespace DortaTor.Csa.Evaluation.Wizard
         {
             // The chained constructor always sets Random. Here only Ordered maps to Ordered; any
             // other value stays Random.
-            this.NavigationSequence = wizardInfo.NavigationSequence == StepNavigationSequence.Ordered ? WizardNavigationSequence.Ordered : WizardNavigationSequence.Random;
+            this.NavigationSequence = wizardInfo.NavigationSequence == WizardNavigationSequenceInfo.Ordered ? WizardNavigationSequence.Ordered : WizardNavigationSequence.Random;
             this.ShowPopupSubmitButton = wizardInfo.ShowPopupSubmitButton;
             this.ShowPopupSummaryButton = wizardInfo.ShowPopupSummaryButton;
             this.ShowInitSubmitButton = wizardInfo.ShowInitSubmitButton;

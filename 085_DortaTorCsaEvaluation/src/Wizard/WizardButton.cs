@@ -2,6 +2,11 @@ namespace DortaTor.Csa.Evaluation.Wizard
 {
 	public class WizardButton
 	{
+		public WizardButton(string label)
+			: this(label, null)
+		{
+		}
+
 		public WizardButton(string label, string imageSource)
 		{
 			Label = label;

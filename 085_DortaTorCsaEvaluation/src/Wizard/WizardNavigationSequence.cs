@@ -13,6 +13,7 @@ namespace DortaTor.Csa.Evaluation.Wizard
         /// <summary>
         /// Steps are visited one after another
         /// </summary>
-        Ordered = 2
+        Ordered = 2,
+        Sequential = Ordered
     }
 }

@@ -5,6 +5,8 @@ namespace DortaTor.Csa.Analysis
     /// </summary>
     public static class Constants
     {
+        public const double Mega = 1.0E6;
+
         /// <summary>
         /// Gets the mathematical constant pi.
         /// </summary>

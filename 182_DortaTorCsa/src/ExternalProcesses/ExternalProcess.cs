@@ -113,8 +113,15 @@ namespace DortaTor.Csa.ExternalProcesses
         private void Process_Exited(object sender, EventArgs e)
         {            
             // The exit event arrives on a thread-pool thread, so the callback is marshalled to the
-            // UI dispatcher; Application.Current must exist.
-            Application.Current.Dispatcher.BeginInvoke(new Action(RunExitFunction), DispatcherPriority.ApplicationIdle, null);
+            // UI dispatcher; outside a WPF application it runs directly on that thread.
+            var dispatcher = Utilities.DispatcherUtility.ApplicationDispatcher;
+            if (dispatcher == null)
+            {
+                RunExitFunction();
+                return;
+            }
+
+            dispatcher.BeginInvoke(new Action(RunExitFunction), DispatcherPriority.ApplicationIdle, null);
         }
 
         private void RunExitFunction()

@@ -33,7 +33,7 @@ namespace DortaTor.Csa.Numerics
         /// <summary>
         /// Converts a squared magnitude to decibels.
         /// </summary>
-        public static double DBSq(double magnitudeSquared)
+        public static double DBSq(this double magnitudeSquared)
         {
             return 10 * Math.Log10(magnitudeSquared);
         }

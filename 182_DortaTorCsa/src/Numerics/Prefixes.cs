@@ -113,6 +113,8 @@ namespace DortaTor.Csa.Numerics
         /// <summary>
         /// Specifies a Y- prefix, which is equal to 10^24
         /// </summary>
-        Yotta = 24
+        Yotta = 24,
+        NA = 0x7ffffffe,
+        NotAssigned = 0x7ffffffd,
     }
 }

@@ -41,6 +41,18 @@ namespace DortaTor.Csa.Plugins
             }
         }
 
+        /// <summary>
+        /// Initializes a new instance of the <see cref="AssemblyReference" /> class for an assembly that is already loaded.
+        /// </summary>
+        /// <param name="assembly">The loaded assembly.</param>
+        public AssemblyReference(Assembly assembly)
+        {
+            this.assembly = assembly;
+            this.Name = assembly.GetName().Name;
+            this.FullName = assembly.FullName;
+            this.Path = assembly.Location;
+        }
+
         public string Name { get; }
 
         public string FullName { get; }
@@ -48,6 +60,11 @@ namespace DortaTor.Csa.Plugins
         public string Path { get; }
 
         public bool IsLoaded => this.assembly != null;
+
+        /// <summary>
+        /// Gets a value indicating whether the assembly is being loaded right now.
+        /// </summary>
+        public bool IsLoading { get; private set; }
 
         /// <summary>
         /// Gets the assembly, loading it on first access.
@@ -65,7 +82,20 @@ namespace DortaTor.Csa.Plugins
         /// <returns>The loaded assembly.</returns>
         public Assembly LoadAssembly()
         {
-            return this.assembly ?? (this.assembly = Assembly.LoadFrom(this.Path));
+            if (this.assembly == null)
+            {
+                this.IsLoading = true;
+                try
+                {
+                    this.assembly = Assembly.LoadFrom(this.Path);
+                }
+                finally
+                {
+                    this.IsLoading = false;
+                }
+            }
+
+            return this.assembly;
         }
 
         /// <summary>

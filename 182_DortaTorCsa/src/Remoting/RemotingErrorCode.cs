@@ -18,6 +18,16 @@ namespace DortaTor.Csa.Remoting
         TransactionParseError,
         TransactionExecutionError,
         UnhandledException,
-        LostConnection
+        LostConnection,
+        ContextNotFound,
+        ConversionResultError,
+        ErrorWhileProcessingRequest,
+        InternalFailure,
+        InvalidAccess,
+        InvalidInputValue,
+        InvalidRequest,
+        MissingRequest,
+        ProcessingError,
+        ResultUndefined,
     }
 }

@@ -663,7 +663,7 @@ namespace DortaTor.Csa.Scripting
             // here.
             if (scriptTypeId.Contains(".") || scriptTypeId.Equals("IronPython"))
             {
-                if (System.Windows.Application.Current.MainWindow != null && string.IsNullOrEmpty(runner.ScriptTypeId))
+                if (Utilities.DispatcherUtility.ApplicationDispatcher != null && HasMainWindow() && string.IsNullOrEmpty(runner.ScriptTypeId))
                 {
                     TraceLogger.WriteLine($"Script Runner with ID {scriptTypeId} could not be found.");
                     Validator?.AddMessage(this, "ScriptRunner", ValidationMessageType.Warning,
@@ -795,6 +795,12 @@ namespace DortaTor.Csa.Scripting
         {
             EventArgs.Empty.Raise(this, ref ScriptTypeIdsChanged);
         }
+
+        /// <summary>
+        /// Kept apart so that WPF loads only inside a WPF application (not under Mono).
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static bool HasMainWindow() => System.Windows.Application.Current.MainWindow != null;
 
         private void CheckFilterEntries(IScriptNode node)
         {

@@ -266,7 +266,7 @@ namespace DortaTor.Csa.Scripting
                 {
                     // Swapping the runner while it runs is refused; assigning the same runner
                     // again is a no-op.
-                    if (this.scriptRunner != null && this.scriptRunner.Status == ScriptRunnerStatus.Running)
+                    if (this.scriptRunner != null && this.scriptRunner.Status.IsBusy())
                     {
                         throw new InvalidOperationException("The Script Runner should not be updated while execution is in progress!");
                     }

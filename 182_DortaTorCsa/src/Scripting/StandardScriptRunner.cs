@@ -332,9 +332,9 @@ namespace DortaTor.Csa.Scripting
             EventArgs<ScriptRunnerStatus> statusChanged = null;
             lock (statusLockObj)
             {
-                // Only a Running-to-Running change is refused. Any other change is accepted,
-                // including no change at all.
-                if (status == ScriptRunnerStatus.Running && updatedStatus == ScriptRunnerStatus.Running)
+                // Only a change from a busy status (Running, Initializing, Executing) to another
+                // busy one is refused. Any other change is accepted, including no change at all.
+                if (status.IsBusy() && updatedStatus.IsBusy())
                 {
                     return false;
                 }

@@ -13,7 +13,12 @@ namespace DortaTor.Csa.ThreadSafe
         Read = 1,
         Write = 2,
         WriteRead = Write | Read,
-        None = 0
+        None = 0,
+        Public = Read,
+        Private = WriteRead,
+        ReadWrite = WriteRead,
+        TargetRead = Read,
+        TargetWrite = Write,
     };
 
     public interface IAccessProvider

@@ -39,6 +39,7 @@ namespace DortaTor.Csa.Transactions
         SaveScript,
         StopScript,
         ListSupportedScripts,
-        SelectScriptRunner
+        SelectScriptRunner,
+        GetDevices,
     }
 }

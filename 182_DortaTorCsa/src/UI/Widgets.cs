@@ -188,6 +188,8 @@ namespace DortaTor.Csa.UI
         EngineeringTextBlock,
 
         [WidgetAttributes()]
-        TransactionButton
+        TransactionButton,
+        Default = None,
+        HexEditor = HexTextBox,
     }
 }

@@ -32,5 +32,22 @@ namespace DortaTor.Csa.Validation
         /// Reported when access could not be obtained within the timeout.
         /// </summary>
         AccessTimeout,
+        None,
+        AccessDenied,
+        DeviceOperation,
+        Error,
+        Exception,
+        FileReadError,
+        InternalValidationError,
+        MissingFile,
+        MissingPageGroupFile,
+        MissingParameter,
+        PluginResultsXmlLoad,
+        UnassignedProperty,
+        ValueNotIncrementallyValid,
+        WizardLoad,
+        XmlIncludeError,
+        FactoryInstance,
+        InvalidDeveloperDefinition,
     }
 }

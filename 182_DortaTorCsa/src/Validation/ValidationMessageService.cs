@@ -430,6 +430,8 @@ namespace DortaTor.Csa.Validation
 
         public static ReadOnlyObservableCollection<ValidationMessageProvider> ProviderCollection => ReadOnlyProviders;
 
+        public static ValidationMessageProvider OpenProvider() => OpenProvider(string.Empty);
+
         public static ValidationMessageProvider OpenProvider(string path)
         {
             // A null path and an empty path both map to the same provider, keyed by the empty

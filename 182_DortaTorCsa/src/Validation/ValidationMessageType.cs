@@ -9,6 +9,8 @@ namespace DortaTor.Csa.Validation
         /// <summary>
         /// Obsolete is a kind of message of its own, apart from the severity levels.
         /// </summary>
-        Obsolete
+        Obsolete,
+        Info = Informational,
+        Invalid = Error,
     }
 }

@@ -10,6 +10,8 @@ namespace DortaTor.Csa.Validation
         Enumeration, 
         FilePath,
         Function,
-        InputRange
+        InputRange,
+        Action = Function,
+        File = FilePath,
     }
 }

@@ -48,6 +48,30 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Converters
         private readonly RangeDataFormatType rangeDataFormatType;
 
         /// <summary>
+        /// Makes a converter between the raw bits of a bit field and the value shown: shown = raw * displayScale +
+        /// displayOffset, the raw value read as <paramref name="rangeDataFormatType"/>. The shown range is the
+        /// conversion of bitMin and bitMax, the lower one first.
+        /// </summary>
+        protected RangeConverter(int bitWidth, BigInteger bitMin, BigInteger bitMax, BigInteger bitIncrement, BigInteger bitIncrementStart,
+            TData displayOffset, TData displayScale, Prefixes prefix, Units unit, RangeDataFormatType rangeDataFormatType)
+            : base(default(TData), default(TData), default(TData), prefix, unit)
+        {
+            this.msbIndex = bitWidth - 1;
+            this.bitMin = bitMin;
+            this.bitMax = bitMax;
+            this.bitIncrement = bitIncrement;
+            this.displayOffset = displayOffset;
+            this.displayScale = displayScale;
+            this.rangeDataFormatType = rangeDataFormatType;
+
+            var first = this.ConvertFromBigInteger(bitMin);
+            var last = this.ConvertFromBigInteger(bitMax);
+            this.Min = first.CompareTo(last) <= 0 ? first : last;
+            this.Max = first.CompareTo(last) <= 0 ? last : first;
+            this.IncrementStart = this.ConvertFromBigInteger(bitIncrementStart);
+        }
+
+        /// <summary>
         /// Gets the display offset.
         /// </summary>
         public TData DisplayOffset

@@ -43,7 +43,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda
 
             // TryGetValue resets result on a miss. None is returned because it is also the enum
             // default.
-            ReadEffects.TryGetValue(effect, out result);
+            ReadEffects.TryGetValue(effect ?? string.Empty, out result);
 
             return result;
         }
@@ -73,7 +73,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda
         {
             BitSideEffect result = BitSideEffect.None;
 
-            WriteEffects.TryGetValue(effect, out result);
+            WriteEffects.TryGetValue(effect ?? string.Empty, out result);
 
             return result;
         }

@@ -1,4 +1,5 @@
 using DortaTor.Csa.Exceptions;
+using DortaTor.Csa.Evaluation.Extensions;
 using DortaTor.Csa.Numerics;
 using System;
 using System.Numerics;

@@ -1,5 +1,6 @@
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
+using System.Collections.Specialized;
 using System.Linq;
 
 namespace DortaTor.Csa.Evaluation.Devices.Interfaces

@@ -10,7 +10,35 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters
     {
         Default,
         Software,
-        Device
+        Device,
+
+        // Other names the memory map and the plug-ins use for the same three levels.
+        Map = Default,
+        FactoryDefault = Default,
+        UserDefault = Default,
+        SoftwareData = Software,
+        User = Software,
+        Pending = Software,
+        Any = Software,
+        Current = Software,
+        Active = Software,
+        Standard = Software,
+        Value = Software,
+        Gui = Software,
+        ACE = Software,
+        Output = Software,
+        BitElement = Software,
+        Cache = Device,
+        Cached = Device,
+        Actual = Device,
+        Hardware = Device,
+        HardwareData = Device,
+        HardwareCache = Device,
+        FromDevice = Device,
+        ReadCache = Device,
+        Raw = Device,
+        Shadow = Device,
+        ACE_Device = Device
     }
 
     /// <summary>

@@ -20,7 +20,7 @@ public static class WizardCollectionExtensions
         // The id match ignores case, so "Setup" and "setup" find the same wizard; the first match
         // wins if ids repeat. GetWizardViewModel is called on a possibly null wizard, so its
         // handling of null decides the result when nothing matches.
-        return wizardCollection.FirstOrDefault(wiz => wiz.Id.EqualsOrdinal(id, ignoreAllCase: true)).GetWizardViewModel();
+        return wizardCollection.FirstOrDefault(wiz => wiz.Id.EqualsOrdinal(id, true)).GetWizardViewModel();
     }
 
     /// <summary>
@@ -33,7 +33,7 @@ public static class WizardCollectionExtensions
     {
         // Returns null on an empty collection or when no id matches; when several wizards share an
         // id in any casing, the earliest one is returned.
-        return wizardCollection.FirstOrDefault(wiz => wiz.Id.EqualsOrdinal(id, ignoreAllCase: true));
+        return wizardCollection.FirstOrDefault(wiz => wiz.Id.EqualsOrdinal(id, true));
     }
 
     /// <summary>
@@ -46,6 +46,6 @@ public static class WizardCollectionExtensions
     {
         // The null-conditional makes a missing wizard yield null rather than throwing; a found
         // wizard with a null controller also yields null.
-        return wizardCollection.FirstOrDefault(wiz => wiz.Id.EqualsOrdinal(id, ignoreAllCase: true))?.Controller;
+        return wizardCollection.FirstOrDefault(wiz => wiz.Id.EqualsOrdinal(id, true))?.Controller;
     }
 }

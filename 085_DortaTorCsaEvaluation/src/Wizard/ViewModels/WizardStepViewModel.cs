@@ -10,7 +10,7 @@ namespace DortaTor.Csa.Evaluation.Wizard.ViewModels
     using DortaTor.Csa.Exceptions;
     using DortaTor.Csa.Plugins;
     using DortaTor.Csa.UI.Controls;
-    using DortaTor.Csa.UI.Widgets;
+    using WidgetType = DortaTor.Csa.UI.Widgets;
     using DortaTor.Csa.Validation;
     using System;
     using System.Collections.Generic;
@@ -590,9 +590,9 @@ namespace DortaTor.Csa.Evaluation.Wizard.ViewModels
                 this.isVisibleParameterViewModel = this.Wizard.GetParameterViewModel(
                     this.wizard.Device,
                     new VirtualParameter<bool>(
-                        friendlyName: stepVisibleParameterName,
+                        name: stepVisibleParameterName,
                         uniqueId: stepVisibleParameterName,
-                        initialValue: true)) as DeviceParameterViewModel<bool>;
+                        defaultData: true)) as DeviceParameterViewModel<bool>;
             }
 
             // Lets changes made to the shared parameter by anyone else reach IsVisible bindings
@@ -737,7 +737,7 @@ namespace DortaTor.Csa.Evaluation.Wizard.ViewModels
         {
             // The placeholder shows the unresolved id as read-only label text. The null id becomes
             // an empty string so the placeholder can still be built.
-            var virtualParm = new VirtualParameter<string>("Invalid Parameter ID", "invalid-parameter-id", parm.Id ?? string.Empty, WidgetType.LabelText);
+            var virtualParm = new VirtualParameter<string>("Invalid Parameter ID", "invalid-parameter-id", parm.Id ?? string.Empty, WidgetType.TextBlock);
             WizardStepParameterViewModel invalidParm = new WizardStepParameterViewModel(this, new WizardStepParameter("Invalid Parameter ID", -1, true, false, string.Empty, "Invalid Parameter", "TextBox", string.Empty), virtualParm);
             invalidParm.AddValidationError(ValidationMessageCode.MissingParameter, $"Parameter {parm.Id} not found!");
             this.parameters.Add(invalidParm);

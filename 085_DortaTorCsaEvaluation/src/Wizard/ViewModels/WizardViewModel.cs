@@ -220,7 +220,7 @@ namespace DortaTor.Csa.Evaluation.Wizard.ViewModels
                 // own value, which the setter ignores (-1 while currentStep is null), so no step
                 // is current until the user picks one.
                 CurrentStepIndex = NavigationSequence == WizardNavigationSequence.Ordered ? 0 : CurrentStepIndex;
-                Validation.ValidationMessages.CollectionChanged += OnValidationMessagesChanged;
+                ((System.Collections.Specialized.INotifyCollectionChanged)Validation.ValidationMessages).CollectionChanged += OnValidationMessagesChanged;
                 EnableDisableButtons();
             }
             catch (Exception error)
@@ -1005,7 +1005,7 @@ namespace DortaTor.Csa.Evaluation.Wizard.ViewModels
                 if (disposing)
                 {
                     // Undoes the subscription made at the end of the constructor.
-                    Validation.ValidationMessages.CollectionChanged -= OnValidationMessagesChanged;
+                    ((System.Collections.Specialized.INotifyCollectionChanged)Validation.ValidationMessages).CollectionChanged -= OnValidationMessagesChanged;
                     ValidationMessageService.CloseProviderByPath(ValidationPath);
                     wizard?.Controller?.Dispose(this);
                     if (steps != null)
@@ -1161,6 +1161,9 @@ namespace DortaTor.Csa.Evaluation.Wizard.ViewModels
             Summary,
             SummaryOnly,
             Unknown,
+
+            // After the Modify button the wizard is back in data entry.
+            Modify = DataEntry,
         }
     }
 }

@@ -1,5 +1,6 @@
 using Castle.MicroKernel;
 using Castle.MicroKernel.Registration;
+using Castle.MicroKernel.Resolvers;
 using DortaTor.Csa.Plugins;
 using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.Plugins.Extensions.Serialization;
@@ -33,9 +34,9 @@ namespace DortaTor.Csa.CastleSupport.Plugins.Extensions
         {
             IRegistration registration = null;
             // All three must hold. Service has to equal Service exactly, not just be assignable.
-            // Any presence other than Loading returns null, which is how failed or finished
+            // Any presence other than Installed returns null, which is how failed or finished
             // extensions are deferred.
-            if (ExtensionId.EqualsOrdinal(name, true) && Equals(service, Service) && ExtensionPresence == ExtensionPresence.Loading)
+            if (ExtensionId.EqualsOrdinal(name, true) && Equals(service, Service) && ExtensionPresence == ExtensionPresence.Installed)
             {
                 try
                 {
@@ -50,7 +51,7 @@ namespace DortaTor.Csa.CastleSupport.Plugins.Extensions
                 {
                     // After a failure, later Load calls return null for this extension, but the
                     // current exception is still rethrown to the caller.
-                    ExtensionPresence = ExtensionPresence.Failed;
+                    ExtensionPresence = ExtensionPresence.LoadFailed;
                     throw;
                 }
             }

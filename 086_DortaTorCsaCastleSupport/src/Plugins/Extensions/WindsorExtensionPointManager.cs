@@ -71,7 +71,7 @@ namespace DortaTor.Csa.CastleSupport.Plugins.Extensions
                     nativeAssemblies = new List<string>();
                     // Only native extensions for the current process bitness are used. The
                     // platform values are compared as integers.
-                    foreach (var nativeExtensionProp in pluginExtensionsLoader.NativeExtensions.Where(e => (int) e.Platform == (Environment.Is64BitProcess ? (int) BinaryPlatform.x64 : (int) BinaryPlatform.x86)))
+                    foreach (var nativeExtensionProp in pluginExtensionsLoader.NativeExtensions.Where(e => (int) e.Platform == (Environment.Is64BitProcess ? (int) Platform.x64 : (int) Platform.x86)))
                     {
                         // Find the assembly that corresponds to this native extension
                         var nativeAssemblyPath = plugin.AssemblyPaths.Where(p => p.EndsWithOrdinal(Path.Combine(nativeExtensionProp.Platform.ToString(), nativeExtensionProp.FileName), true))

@@ -177,12 +177,12 @@ namespace DortaTor.Csa.Numerics.Evaluator
                 .Where(p => !string.IsNullOrEmpty(p.SiPrefix) && System.Text.RegularExpressions.Regex.IsMatch(scrubbed, "\\d" + p.SiPrefix)).ToArray())
             {
                 // A prefix that comes right after a digit is rewritten as a power of ten, so "4k"
-                // becomes "4*1E3", assuming that exponent.
-                scrubbed = Regex.Replace(scrubbed, "(\\d)" + withPrefix.SiPrefix, $"\\1*1E{withPrefix.Exponent}");
+                // becomes "4*1000" and "4m" "4*0.001" (a plain decimal, with no sign to split on).
+                scrubbed = Regex.Replace(scrubbed, "(\\d)" + withPrefix.SiPrefix, $"${{1}}*{(decimal)Math.Pow(10, withPrefix.Exponent)}");
             }
 
             // Putting spaces around operators and parentheses lets Split break them into tokens.
-            // The "1E3" form above contains no operator, so it stays one token.
+            // The "1000" or "0.001" form above contains no operator, so it stays one token.
             Operations.Keys.Append("(", ")").ForEach(x => scrubbed = scrubbed.Replace(x, " " + x + " "));
 
             Stack<string> stack = new Stack<string>();

@@ -4,6 +4,11 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda.Serialization
 {
     internal static class UIDHelper
     {
+        internal static string GenerateUID(Dictionary<string, int> names, string name)
+        {
+            return GenerateUID(names, name, null, null, null);
+        }
+
         internal static string GenerateUID(
            Dictionary<string, int> names, string origName, string swName, string uid)
         {

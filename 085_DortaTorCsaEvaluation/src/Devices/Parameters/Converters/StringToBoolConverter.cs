@@ -15,7 +15,7 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters.Converters
         {
             var valueString = sourceProvider.GetFirst<string>();
 
-            valueString.GetKmgInfo(ref this.detectedPrefix, ref this.detectedSuffix, ref this.detectedPlaces);
+            valueString.GetKmgInfo(out this.detectedPrefix, out this.detectedSuffix, out this.detectedPlaces);
             // Uses a plain parse, not engineering notation, so unit prefixes do not apply to the
             // value itself.
             this.canConvert = NumericStringExtensions.TryParse<bool>(valueString, out var value);

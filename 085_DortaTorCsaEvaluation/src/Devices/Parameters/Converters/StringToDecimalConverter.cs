@@ -1,4 +1,3 @@
-using DortaTor.Csa.App.Profiling;
 using System;
 
 namespace DortaTor.Csa.Evaluation.Devices.Parameters.Converters

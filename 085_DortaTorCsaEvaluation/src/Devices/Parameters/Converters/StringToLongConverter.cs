@@ -17,7 +17,7 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters.Converters
 
             // Runs before the parse because the parse needs the detected suffix. The suffix and
             // places are kept for ConvertFrom.
-            valueString.GetKmgInfo(ref this.detectedPrefix, ref this.detectedSuffix, ref this.detectedPlaces);
+            valueString.GetKmgInfo(out this.detectedPrefix, out this.detectedSuffix, out this.detectedPlaces);
             this.canConvert = NumericStringExtensions.TryParseEngineeringNotation<long>(valueString, this.detectedSuffix, out var value);
             if (this.canConvert)
             {

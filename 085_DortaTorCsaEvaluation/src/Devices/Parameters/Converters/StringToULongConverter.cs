@@ -17,7 +17,7 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters.Converters
 
             // Detection must come first because the parse takes the detected suffix. ConvertFrom
             // later reuses the suffix and places as well.
-            valueString.GetKmgInfo(ref this.detectedPrefix, ref this.detectedSuffix, ref this.detectedPlaces);
+            valueString.GetKmgInfo(out this.detectedPrefix, out this.detectedSuffix, out this.detectedPlaces);
             this.canConvert = NumericStringExtensions.TryParseEngineeringNotation<ulong>(valueString, this.detectedSuffix, out var value);
             if (this.canConvert)
             {

@@ -17,7 +17,7 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters.Converters
 
             // This must run before parsing because the parse uses the suffix it detects. The later
             // ConvertFrom reuses the suffix and places too.
-            valueString.GetKmgInfo(ref this.detectedPrefix, ref this.detectedSuffix, ref this.detectedPlaces);
+            valueString.GetKmgInfo(out this.detectedPrefix, out this.detectedSuffix, out this.detectedPlaces);
             this.canConvert = NumericStringExtensions.TryParseEngineeringNotation<ushort>(valueString, this.detectedSuffix, out var value);
             if (this.canConvert)
             {

@@ -1,0 +1,258 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DortaTor.Csa.Evaluation.Devices.Parameters;
+using DortaTor.Csa.Events;
+using DortaTor.Csa.Objects;
+using DortaTor.Csa.Validation;
+
+namespace DortaTor.Csa.Evaluation.Devices.ViewModels
+{
+    /// <summary>
+    /// What a view shows of one device parameter: its value (read now or deferred), its state and its validation
+    /// messages. View models of the same parameter can be linked so that they show one value.
+    /// </summary>
+    public abstract class DeviceParameterViewModel : ViewModelBase
+    {
+        private readonly List<DeviceParameterViewModel> linked = new List<DeviceParameterViewModel>();
+        private bool deferredRead;
+        private bool deferredWrite;
+
+        protected DeviceParameterViewModel(IObjectNode parent, IDeviceParameter parameter, EventMediator mediator)
+        {
+            this.Parent = parent;
+            this.Parameter = parameter;
+            this.Mediator = mediator;
+            if (parameter != null)
+            {
+                parameter.DataChanged += this.ParameterOnDataChanged;
+            }
+        }
+
+        public event EventHandler ParameterValueChanged;
+
+        public IObjectNode Parent { get; }
+
+        public IDeviceParameter Parameter { get; }
+
+        public EventMediator Mediator { get; }
+
+        public IEnumerable<DeviceParameterViewModel> Linked => this.linked.ToList();
+
+        public string ParameterName => this.Parameter?.Name ?? string.Empty;
+
+        public bool ParameterIsReadOnly => this.Parameter?.IsReadOnly ?? true;
+
+        /// <summary>
+        /// Gets whether the parameter is enabled: false while its parent entry in the device's enable hierarchy is off.
+        /// </summary>
+        public bool ParameterIsEnabled =>
+            this.Parameter != null && ((this.Parent as Interfaces.IDevice)?.EnableHierarchy?[this.Parameter]?.Parent?.IsEnabled ?? true);
+
+        /// <summary>
+        /// Gets or sets whether a value entered is held until <see cref="CommitDeferredWrite"/>.
+        /// </summary>
+        public bool DeferredWrite
+        {
+            get => this.deferredWrite;
+            set => this.SetPropertyValue(ref this.deferredWrite, value, nameof(this.DeferredWrite));
+        }
+
+        /// <summary>
+        /// Gets or sets whether a change of the parameter is left unshown until the next refresh.
+        /// </summary>
+        public bool DeferredRead
+        {
+            get => this.deferredRead;
+            set
+            {
+                if (this.SetPropertyValue(ref this.deferredRead, value, nameof(this.DeferredRead)) && !value)
+                {
+                    this.RefreshParameterValue();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the value shown may no longer change (while a wizard controller runs).
+        /// </summary>
+        public bool DoNotAllowValueUpdate { get; set; }
+
+        public abstract object ParameterValueObject { get; }
+
+        public virtual string ParameterDisplayValue => Convert.ToString(this.ParameterValueObject, System.Globalization.CultureInfo.CurrentCulture);
+
+        public object GetParameterValue() => this.ParameterValueObject;
+
+        /// <summary>
+        /// Sets the value from a script or a saved state: text is parsed into the parameter's data type.
+        /// </summary>
+        public abstract ValidationResult TrySetParameterValue(object value);
+
+        public abstract void CommitDeferredWrite();
+
+        public abstract void SetParameterValueToDefault();
+
+        public virtual bool ContainsParameter(IDeviceParameter parameter) => ReferenceEquals(this.Parameter, parameter);
+
+        public void LinkTo(DeviceParameterViewModel other)
+        {
+            if (other != null && other != this && !this.linked.Contains(other))
+            {
+                this.linked.Add(other);
+            }
+        }
+
+        public void Unlink(DeviceParameterViewModel other)
+        {
+            this.linked.Remove(other);
+        }
+
+        public void OnErrorChanged()
+        {
+            this.OnPropertyChanged(nameof(this.HasError));
+            this.OnPropertyChanged("ParameterValue");
+        }
+
+        protected virtual void RefreshParameterValue()
+        {
+            this.OnPropertyChanged("ParameterValue");
+            this.OnPropertyChanged(nameof(this.ParameterValueObject));
+            this.OnPropertyChanged(nameof(this.ParameterDisplayValue));
+        }
+
+        protected void OnParameterValueChanged()
+        {
+            EventArgs.Empty.Raise(this, ref this.ParameterValueChanged);
+            foreach (var other in this.Linked)
+            {
+                other.RefreshParameterValue();
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && this.Parameter != null)
+            {
+                this.Parameter.DataChanged -= this.ParameterOnDataChanged;
+            }
+
+            base.Dispose(disposing);
+        }
+
+        private void ParameterOnDataChanged(object sender, DeviceDataChangedEventArgs e)
+        {
+            if (!this.deferredRead && !this.DoNotAllowValueUpdate)
+            {
+                this.RefreshParameterValue();
+            }
+
+            EventArgs.Empty.Raise(this, ref this.ParameterValueChanged);
+        }
+    }
+
+    /// <summary>
+    /// The view model of a parameter of data type <typeparamref name="T"/>.
+    /// </summary>
+    public class DeviceParameterViewModel<T> : DeviceParameterViewModel
+    {
+        private T pendingValue;
+        private bool hasPendingValue;
+
+        public DeviceParameterViewModel(IObjectNode parent, IDeviceParameter<T> parameter, EventMediator mediator)
+            : base(parent, parameter, mediator)
+        {
+        }
+
+        public new IDeviceParameter<T> Parameter => (IDeviceParameter<T>)base.Parameter;
+
+        /// <summary>
+        /// Gets or sets the value shown; setting it writes the parameter unless writes are deferred.
+        /// </summary>
+        public T ParameterValue
+        {
+            get => this.hasPendingValue ? this.pendingValue : this.Parameter.Data;
+            set => this.TrySetParameterValue(value);
+        }
+
+        public override object ParameterValueObject => this.ParameterValue;
+
+        public virtual ValidationResult TrySetParameterValue(T value)
+        {
+            var result = this.Parameter.Validator?.Validate(value) ?? ValidationResult.Success;
+            this.Validation.ClearErrors(this, nameof(this.ParameterValue));
+            if (result.IsError)
+            {
+                this.Validation.AddMessage(this, nameof(this.ParameterValue), result);
+                this.OnErrorChanged();
+                return result;
+            }
+
+            if (this.DeferredWrite)
+            {
+                this.pendingValue = value;
+                this.hasPendingValue = true;
+                this.RefreshParameterValue();
+            }
+            else
+            {
+                this.hasPendingValue = false;
+                this.Parameter.TrySetData(value, out result);
+            }
+
+            this.OnErrorChanged();
+            this.OnParameterValueChanged();
+            return result;
+        }
+
+        public override ValidationResult TrySetParameterValue(object value)
+        {
+            T typed;
+            try
+            {
+                if (value is T t)
+                {
+                    typed = t;
+                }
+                else if (value is string text && typeof(T) == typeof(System.Numerics.BigInteger))
+                {
+                    typed = (T)(object)System.Numerics.BigInteger.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+                }
+                else if (value is string text2)
+                {
+                    typed = (T)System.ComponentModel.TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(text2);
+                }
+                else
+                {
+                    typed = (T)Convert.ChangeType(value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+                }
+            }
+            catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is NotSupportedException || ex is OverflowException || ex is ArgumentException)
+            {
+                return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ConversionError, $"\"{value}\" is not a {typeof(T).Name} value");
+            }
+
+            return this.TrySetParameterValue(typed);
+        }
+
+        public override void CommitDeferredWrite()
+        {
+            if (this.hasPendingValue)
+            {
+                this.hasPendingValue = false;
+                this.Parameter.TrySetData(this.pendingValue, out _);
+                this.RefreshParameterValue();
+            }
+        }
+
+        public override void SetParameterValueToDefault()
+        {
+            this.TrySetParameterValue(this.Parameter.GetData(DeviceDataLevel.Default));
+        }
+
+        protected override void RefreshParameterValue()
+        {
+            base.RefreshParameterValue();
+        }
+    }
+}

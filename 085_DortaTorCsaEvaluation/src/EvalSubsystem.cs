@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DortaTor.Csa.Evaluation.Enumerations;
+using DortaTor.Csa.Events;
+using DortaTor.Csa.Objects;
+
+namespace DortaTor.Csa.Evaluation
+{
+    /// <summary>
+    /// A set of connected evaluation components (a board with its chips, a controller) in the evaluation system.
+    /// </summary>
+    public class EvalSubsystem : ObjectNode<IObjectNode, IEvalComponent>, IEvalSystemInfo, IEventMediatorProvider
+    {
+        private readonly List<EvalConnection> connections = new List<EvalConnection>();
+
+        public EvalSubsystem(EventMediator mediator)
+        {
+            mediator.AssertNotNull(nameof(mediator));
+            this.Mediator = mediator;
+            this.AllowsRename = true;
+        }
+
+        /// <summary>
+        /// Makes a subsystem holding the components and connections of a system description.
+        /// </summary>
+        public EvalSubsystem(IEvalSystemInfo systemInfo, EventMediator mediator)
+            : this(mediator)
+        {
+            systemInfo.AssertNotNull(nameof(systemInfo));
+            foreach (var component in systemInfo.Components)
+            {
+                this.AddComponent(component);
+            }
+
+            foreach (var connection in systemInfo.Connections)
+            {
+                this.AddConnection(connection);
+            }
+        }
+
+        public event EventHandler<EvalComponentEventArgs> ComponentAdded;
+
+        public event EventHandler<EvalComponentEventArgs> ComponentRemoved;
+
+        public event EventHandler<EvalConnectionEventArgs> ConnectionChanged;
+
+        public EventMediator Mediator { get; }
+
+        public IEnumerable<IEvalComponent> Components => this.Children.ToList().AsReadOnly();
+
+        public IEnumerable<EvalConnection> Connections => this.connections.ToList().AsReadOnly();
+
+        public void AddComponent(IEvalComponent component)
+        {
+            component.AssertNotNull(nameof(component));
+            this.AddChild(component, component.Name);
+            new EvalComponentEventArgs(component).Raise(this, ref this.ComponentAdded);
+        }
+
+        /// <summary>
+        /// Removes a component together with the connections of its connectors.
+        /// </summary>
+        public void RemoveComponent(IEvalComponent component)
+        {
+            component.AssertNotNull(nameof(component));
+            foreach (var connection in this.connections.Where(c => ReferenceEquals(c.Source.ParentComponent, component) || ReferenceEquals(c.Target.ParentComponent, component)).ToList())
+            {
+                this.RemoveConnection(connection);
+            }
+
+            this.RemoveChild(component);
+            new EvalComponentEventArgs(component).Raise(this, ref this.ComponentRemoved);
+        }
+
+        public EvalConnection CreateConnection(IEvalConnector source, IEvalConnector target)
+        {
+            var connection = new EvalConnection(source, target);
+            this.AddConnection(connection);
+            return connection;
+        }
+
+        public void RemoveConnection(EvalConnection connection)
+        {
+            if (this.connections.Remove(connection))
+            {
+                new EvalConnectionEventArgs(connection, ConnectionStatus.Removed).Raise(this, ref this.ConnectionChanged);
+            }
+        }
+
+        /// <summary>
+        /// Removes and disposes every component.
+        /// </summary>
+        public void Clear()
+        {
+            foreach (var component in this.Children.ToList())
+            {
+                this.RemoveComponent(component);
+                component.Dispose();
+            }
+        }
+
+        private void AddConnection(EvalConnection connection)
+        {
+            this.connections.Add(connection);
+            new EvalConnectionEventArgs(connection, ConnectionStatus.Added).Raise(this, ref this.ConnectionChanged);
+        }
+    }
+}

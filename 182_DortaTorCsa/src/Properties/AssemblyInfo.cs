@@ -1,0 +1,9 @@
+using System.Runtime.CompilerServices;
+
+// The analyzers (part 053) use the internal SignalProcessing and HistogramAnalysis.
+[assembly: InternalsVisibleTo("DortaTor.Csa.Evaluation.Analyzers")]
+[assembly: InternalsVisibleTo("DortaTor.Csa.Tests")]
+// The evaluation core uses TransactionManager.PollingManager and RootNode; CastleSupport's AssemblyLoader
+// uses NativeAssemblyLoader.
+[assembly: InternalsVisibleTo("DortaTor.Csa.Evaluation")]
+[assembly: InternalsVisibleTo("DortaTor.Csa.CastleSupport")]

@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Numerics;
+using DortaTor.Csa.Evaluation.Control;
+using DortaTor.Csa.Evaluation.Devices.Parameters;
+using DortaTor.Csa.Evaluation.MemoryMap;
+using DortaTor.Csa.Evaluation.MemoryMap.Yoda;
+using DortaTor.Csa.Objects;
+using Xunit;
+
+namespace DortaTor.Csa.Evaluation.Tests
+{
+    /// <summary>
+    /// A device seen through its registers: what is written is kept by address and read back.
+    /// </summary>
+    internal sealed class FakeRegisterController : IRegisterController
+    {
+        public readonly Dictionary<int, BigInteger> Device = new Dictionary<int, BigInteger>();
+
+        public event EventHandler AccessChanged;
+
+        public DeviceControllerAccess Access => DeviceControllerAccess.ReadWrite;
+
+        public IObjectNode Parent { get; set; }
+
+        public BigInteger[] ReadRegisters(params IRegister[] registers) =>
+            registers.Select(r => this.Device.TryGetValue(r.Address, out var v) ? v : BigInteger.Zero).ToArray();
+
+        public void WriteRegisters(params IRegister[] registers)
+        {
+            foreach (var register in registers)
+            {
+                this.Device[register.Address] = register.GetData(DeviceDataLevel.Software);
+            }
+        }
+    }
+
+    public class MemoryMapTests : IDisposable
+    {
+        // One register map at 0x0 with register CTRL at 0x10: bit 0 "enable" (bool), bits 3..1 "gain" (3 bits).
+        internal const string ModuleXml = @"<?xml version=""1.0""?>
+<Module>
+  <Properties><Name>TESTCHIP</Name></Properties>
+  <MemoryMap>
+    <BitFields>
+      <BitField><Name>ENABLE</Name><UID>bf-enable</UID><SWName>enable</SWName><SWDescription>Enables the chip</SWDescription><Access>RW</Access><DefaultValue>0</DefaultValue><UIUIType>Bool</UIUIType><Width>1</Width></BitField>
+      <BitField><Name>GAIN</Name><UID>bf-gain</UID><SWName>gain</SWName><SWDescription>Gain step</SWDescription><Access>RW</Access><DefaultValue>0</DefaultValue><UIUIType>Default</UIUIType><Width>3</Width></BitField>
+      {0}
+    </BitFields>
+    <RegisterMaps>
+      <RegisterMap><Name>MAIN</Name><UID>rm-main</UID><SWName>main</SWName><Address>0x0</Address>
+        <Registers>
+          <Register><Name>CTRL</Name><UID>reg-ctrl</UID><SWName>ctrl</SWName><Address>0x10</Address><Width>8</Width><ResetValue>0x00</ResetValue>
+            <BitFieldRefs>
+              <BitFieldRef><BF-UID>bf-enable</BF-UID><BitOffset>0</BitOffset><RegOffset>0</RegOffset><SliceWidth>1</SliceWidth><UID>s1</UID></BitFieldRef>
+              <BitFieldRef><BF-UID>bf-gain</BF-UID><BitOffset>0</BitOffset><RegOffset>1</RegOffset><SliceWidth>3</SliceWidth><UID>s2</UID></BitFieldRef>
+            </BitFieldRefs>
+          </Register>
+        </Registers>
+      </RegisterMap>
+    </RegisterMaps>
+  </MemoryMap>
+</Module>";
+
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "evaltests-" + Guid.NewGuid().ToString("N"));
+
+        public MemoryMapTests()
+        {
+            Directory.CreateDirectory(this.folder);
+        }
+
+        public void Dispose() => Directory.Delete(this.folder, true);
+
+        internal static IMemoryMap LoadMap(string folder, string extraBitField = "")
+        {
+            var path = Path.Combine(folder, "testchip.xml");
+            File.WriteAllText(path, ModuleXml.Replace("{0}", extraBitField));
+            return new YodaMemoryMapFactory().CreateMemoryMap("Chip.Test", path, null);
+        }
+
+        [Fact]
+        public void YodaMapLoadsAndItsRegistersAreWrittenAndReadThroughTheController()
+        {
+            var map = LoadMap(this.folder);
+            var register = map.RegisterMaps.Single().Registers.Single();
+            var enable = (IDeviceParameter<bool>)map.Parameters["bf-enable"];
+            var gain = (IDeviceParameter<BigInteger>)map.Parameters["bf-gain"];
+            var controller = new FakeRegisterController();
+            map.InitializeRegisterController(controller);
+            var mapController = map.RegisterMaps.Single().MapController;
+
+            // Setting the bit fields sets the bits of the register they are sliced into.
+            enable.Data = true;
+            gain.Data = 5;
+            Assert.Equal(0x10, register.Address);
+            Assert.Equal(new BigInteger(0x0B), register.GetData(DeviceDataLevel.Software));
+
+            mapController.WriteRegister(register);
+            Assert.Equal(new BigInteger(0x0B), controller.Device[0x10]);
+
+            // A read of the device value shows up in the bit fields.
+            controller.Device[0x10] = 0x0C;
+            mapController.ReadRegister(register, false);
+            Assert.False(enable.Data);
+            Assert.Equal(new BigInteger(6), gain.Data);
+        }
+
+        [Fact]
+        public void BitFieldThatCannotBeBuiltIsLoggedAndTheRestOfTheMapLoads()
+        {
+            var path = Path.Combine(this.folder, "testchip.xml");
+            File.WriteAllText(path, ModuleXml.Replace("{0}", "<BitField><Name>BROKEN</Name><SWName>broken</SWName><SWDescription>No uid</SWDescription><Access>RW</Access><DefaultValue>0</DefaultValue><UIUIType>Bool</UIUIType><Width>1</Width></BitField>"));
+            var logger = new YodaMemoryMapWarningLogger();
+
+            var map = logger.CreateMemoryMap("Chip.Test", path, null);
+
+            Assert.Equal(2, map.BitFields.Count());
+            Assert.Contains(logger.ResultsFromValidation, m => m.Contains("UID is missing"));
+        }
+
+        [Fact]
+        public void MissingModuleFileGivesAnEmptyMap()
+        {
+            var map = new YodaMemoryMapFactory().CreateMemoryMap("Chip.Test", Path.Combine(this.folder, "none.xml"), null);
+
+            Assert.True(map.IsEmpty);
+        }
+    }
+}

@@ -1,0 +1,56 @@
+using System;
+using DortaTor.Csa.Evaluation.Devices;
+using DortaTor.Csa.Evaluation.Devices.Parameters;
+using DortaTor.Csa.Evaluation.Remoting;
+using DortaTor.Csa.Evaluation.Transactions;
+using DortaTor.Csa.Objects;
+using DortaTor.Csa.Transactions;
+using Xunit;
+
+namespace DortaTor.Csa.Evaluation.Tests
+{
+    /// <summary>
+    /// A device that can be named, as boards are in the object tree.
+    /// </summary>
+    internal sealed class NamedDevice : VirtualDevice
+    {
+        public NamedDevice(string name)
+        {
+            this.AllowsRename = true;
+            this.Name = name;
+        }
+    }
+
+    public class RemotingTests
+    {
+        private readonly RequestExecutor executor;
+
+        public RemotingTests()
+        {
+            var broker = new TransactionBroker(new NamedTypeFactory(typeof(GetParameterStateTransaction)), null, new TransactionPropertyParser());
+            new TransactionManager(broker, new NoPolling());
+            var store = new ObjectStore();
+            var board = new NamedDevice("Board");
+            ((DeviceParameterCollection)board.Parameters).Add(new VirtualParameter<decimal>("Frequency", "freq", 122.88m));
+            store.AddAsChild(board);
+            this.executor = new RequestExecutor(broker, store, new DefaultScriptParser());
+        }
+
+        [Fact]
+        public void RunRequestReadsAParameterOfTheDeviceAtItsPath()
+        {
+            var answer = this.executor.ProcessRequest(1, @"RUN @\Board:GetParameterState(virtual-parameter-freq)");
+
+            Assert.Contains("122.88", answer);
+            Assert.Contains("virtual-parameter-freq", answer);
+        }
+
+        [Fact]
+        public void UnknownCommandIsAnsweredWithAnError()
+        {
+            var answer = this.executor.ProcessRequest(1, "JUMP");
+
+            Assert.Contains("JUMP", answer);
+        }
+    }
+}
