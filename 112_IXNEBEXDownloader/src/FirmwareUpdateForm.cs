@@ -84,7 +84,7 @@ namespace IXNEBEXDownloader
                 // Only a zero result counts as success; any other code takes the error path below.
                 success = (result == 0);
             }
-            catch (AggregateException ex)
+            catch (Exception ex)
             {
                 System.Diagnostics.Trace.WriteLine("Something went wrong during firmware update:" + Environment.NewLine + ex.Message);
             }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using DortaTor.IXNEBEX.Interfaces;
 using System.IO;
+using DortaTor.Vector.Common.VectorChunker;
 
 namespace IXNEBEXDownloader
 {
@@ -22,7 +23,7 @@ namespace IXNEBEXDownloader
                 if (Form1.ConnectedControllers.Count <= 0)
                     return null;
                 else
-                    return Form1.ConnectedControllers[0].Device;
+                    return Form1.ConnectedControllers[0].Device as IHardwareDevice;
             }
         }
 
@@ -54,6 +55,59 @@ namespace IXNEBEXDownloader
 
         // Expose on the interface
         // JESD Tx Xcvr Configuration C.#
+        /// <summary>
+        /// Sets both sides to numLanes lanes, sends a counting pattern on Tx, captures as many
+        /// samples on Rx and compares them; the outcome, pass or fail, comes back as text.
+        /// </summary>
+        public string LoopBackTest(int numLanes)
+        {
+            const uint numSamples = 1024;
+            const uint msTimeout = 1000;
+
+            if (IxnebexDevice == null)
+                return "FAIL: no IXNEBEX device connected.";
+            if (numLanes <= 0)
+                return "FAIL: invalid lane count " + numLanes + ".";
+
+            try
+            {
+                IJESD204Core core = IxnebexDevice.Jesd204Core;
+                core.Tx.L = numLanes;
+                core.Rx.L = numLanes;
+                if (!core.Clocks.SyncClocks(true))
+                    return "FAIL: clocks did not synchronize.";
+
+                // Converter i sends i, i+1, i+2... so a swapped converter shows as well as a
+                // wrong sample.
+                ushort[][] sent = new ushort[core.Tx.M][];
+                for (int i = 0; i < sent.Length; i++)
+                    sent[i] = Enumerable.Range(i, (int)numSamples).Select(x => (ushort)x).ToArray();
+                DownloadData(sent);
+
+                core.Rx.SetupCapture(0, numSamples);
+                core.Rx.StartCapture(CaptureMode.Immediate);
+                ushort[][] received;
+                if (core.Rx.ReadCapture(0, numSamples, msTimeout, out received))
+                    return "FAIL: capture read time out.";
+
+                for (int i = 0; i < sent.Length; i++)
+                {
+                    if (received == null || i >= received.Length || received[i] == null || received[i].Length < numSamples)
+                        return "FAIL: converter " + i + " returned too few samples.";
+                    for (int j = 0; j < numSamples; j++)
+                    {
+                        if (received[i][j] != sent[i][j])
+                            return "FAIL: converter " + i + " sample " + j + ": sent " + sent[i][j] + ", received " + received[i][j] + ".";
+                    }
+                }
+                return "PASS: " + numLanes + " lanes, " + sent.Length + " converters, " + numSamples + " samples each.";
+            }
+            catch (Exception ex)
+            {
+                return "FAIL: " + ex.Message;
+            }
+        }
+
         public void ResetTx()
         {
             if (IxnebexDevice != null)
@@ -85,13 +139,13 @@ namespace IXNEBEXDownloader
             {
                 // Any xcvrType other than JESD_TX is treated as Rx. This rule holds in every
                 // method below that branches on the transceiver type.
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.Framers[framerNum].SyncState;
                 else
                     return IxnebexDevice.Jesd204Core.Rx.Framers[framerNum].SyncState;
             }
-            // SyncState.Nothing is the value reported when no device is connected.
-            return SyncState.Nothing;
+            // SyncState.Unknown is the value reported when no device is connected.
+            return SyncState.Unknown;
         }
 
         // Expose on the interface
@@ -100,7 +154,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.GetStatus();
                 else
                     return IxnebexDevice.Jesd204Core.Rx.GetStatus();
@@ -116,7 +170,7 @@ namespace IXNEBEXDownloader
         {
             // This method has no null guard, unlike the setters. With no controller connected, the
             // call fails instead of being silently ignored.
-            IxnebexDevice.Jesd204Core.Tx.DownloadVector(data);
+            IxnebexDevice.Jesd204Core.Tx.DownloadVector(data.Select(d => (IVectorChunker)new DataChunker(d)).ToArray());
         }
 
         // Access arbitrary device registers
@@ -203,7 +257,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     IxnebexDevice.Jesd204Core.Tx.Reset();
                 else
                     IxnebexDevice.Jesd204Core.Rx.Reset();
@@ -214,7 +268,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     IxnebexDevice.Jesd204Core.Tx.FramerCount = numFramers;
                 else
                     IxnebexDevice.Jesd204Core.Rx.FramerCount = numFramers;
@@ -225,7 +279,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.FramerCount;
                 else
                     return IxnebexDevice.Jesd204Core.Rx.FramerCount;
@@ -238,7 +292,7 @@ namespace IXNEBEXDownloader
             if (IxnebexDevice != null)
             {
                 IJESD204CoreInterface jesd204 = null;
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     jesd204 = IxnebexDevice.Jesd204Core.Tx;
                 else
                     jesd204 = IxnebexDevice.Jesd204Core.Rx;
@@ -265,10 +319,10 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
-                    IxnebexDevice.Jesd204Core.Tx.LaneCount = numLanes;
+                if (xcvrType == Jesd204XcvrType.Tx)
+                    IxnebexDevice.Jesd204Core.Tx.L = numLanes;
                 else
-                    IxnebexDevice.Jesd204Core.Rx.LaneCount = numLanes;
+                    IxnebexDevice.Jesd204Core.Rx.L = numLanes;
             }
         }
 
@@ -276,7 +330,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.LaneCount;
                 else
                     return IxnebexDevice.Jesd204Core.Rx.LaneCount;
@@ -289,7 +343,7 @@ namespace IXNEBEXDownloader
             if (IxnebexDevice != null)
             {
                 IJESD204CoreInterface jesd204 = null;
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     jesd204 = IxnebexDevice.Jesd204Core.Tx;
                 else
                     jesd204 = IxnebexDevice.Jesd204Core.Rx;
@@ -300,7 +354,7 @@ namespace IXNEBEXDownloader
                 int i = 0;
                 foreach (var lane in jesd204.Lanes)
                 {
-                    result[i] = new JESD204CoreLane { InvertPolarity = lane.InvertPolarity, LogicalLane = lane.LogicalLane };
+                    result[i] = new JESD204CoreLane { InvertPolarity = lane.IsInverted, LogicalLane = (int)lane.LaneNumber };
                     i++;
                 }
                 return result;
@@ -313,15 +367,15 @@ namespace IXNEBEXDownloader
             if(IxnebexDevice != null)
             {
                 IJESD204CoreInterface jesd204 = null;
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     jesd204 = IxnebexDevice.Jesd204Core.Tx;
                 else
                     jesd204 = IxnebexDevice.Jesd204Core.Rx;
                 // laneNum indexes Lanes directly. An index outside the current lane count is not
                 // checked here. LogicalLane is written before InvertPolarity.
                 IJESD204CoreLane jLane = jesd204.Lanes[laneNum];
-                jLane.LogicalLane = l.LogicalLane;
-                jLane.InvertPolarity = l.InvertPolarity;
+                jLane.LaneNumber = (uint)l.LogicalLane;
+                jLane.IsInverted = l.InvertPolarity;
             }
         }
 
@@ -338,15 +392,15 @@ namespace IXNEBEXDownloader
             if(IxnebexDevice != null)
             {
                 IJESD204CoreInterface jesd204 = null;
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     jesd204 = IxnebexDevice.Jesd204Core.Tx;
                 else
                     jesd204 = IxnebexDevice.Jesd204Core.Rx;
 
                 var lane = jesd204.Lanes[laneNum];
 
-                sl.LogicalLane = lane.LogicalLane;
-                sl.InvertPolarity = lane.InvertPolarity;
+                sl.LogicalLane = (int)lane.LaneNumber;
+                sl.InvertPolarity = lane.IsInverted;
             }
 
             return sl;
@@ -356,7 +410,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     IxnebexDevice.Jesd204Core.Tx.DDRMemory = memSelect;
                 else
                     IxnebexDevice.Jesd204Core.Rx.DDRMemory = memSelect;
@@ -367,20 +421,20 @@ namespace IXNEBEXDownloader
         {
             if(IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.DDRMemory;
                 else
                     return IxnebexDevice.Jesd204Core.Rx.DDRMemory;
             }
-            // Primary is what is reported when there is no device, not a value read from hardware.
-            return DDRMemorySelect.Primary;
+            // DDR1 is what is reported when there is no device, not a value read from hardware.
+            return DDRMemorySelect.DDR1;
         }
 
         public void SetSignalLAPort(Jesd204XcvrType xcvrType, string signalName, int pinLocation)
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     IxnebexDevice.Jesd204Core.Tx.SetSignalLAPort(signalName, pinLocation);
                 else
                     IxnebexDevice.Jesd204Core.Rx.SetSignalLAPort(signalName, pinLocation);
@@ -391,7 +445,7 @@ namespace IXNEBEXDownloader
         {
             if(IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.GetSignalLAPort(signalName);
                 else
                     return IxnebexDevice.Jesd204Core.Rx.GetSignalLAPort(signalName);
@@ -405,7 +459,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     IxnebexDevice.Jesd204Core.Tx.EnableSysRefSourcing = enable;
                 else
                     IxnebexDevice.Jesd204Core.Rx.EnableSysRefSourcing = enable;
@@ -416,7 +470,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.EnableSysRefSourcing;
                 else
                     return IxnebexDevice.Jesd204Core.Rx.EnableSysRefSourcing;
@@ -443,7 +497,7 @@ namespace IXNEBEXDownloader
         {
             if(IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     IxnebexDevice.Jesd204Core.Tx.Enable = enable;
                 else
                     IxnebexDevice.Jesd204Core.Rx.Enable = enable;
@@ -454,7 +508,7 @@ namespace IXNEBEXDownloader
         {
             if(IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.Enable;
                 else
                     return IxnebexDevice.Jesd204Core.Rx.Enable;
@@ -467,7 +521,7 @@ namespace IXNEBEXDownloader
         {
             if(IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.LineRate;
                 else
                     return IxnebexDevice.Jesd204Core.Rx.LineRate;
@@ -481,21 +535,28 @@ namespace IXNEBEXDownloader
         {
             if(IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
-                    return IxnebexDevice.Jesd204Core.Tx.JESD204Revision;
+                if (xcvrType == Jesd204XcvrType.Tx)
+                    return ToRevision(IxnebexDevice.Jesd204Core.Tx as JESD204CoreInterface);
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.JESD204Revision;
+                    return ToRevision(IxnebexDevice.Jesd204Core.Rx as JESD204CoreInterface);
             }
 
             // Revision B is reported when no device is connected.
             return JESD204Revision.B;
         }
 
+        // Only cores built on JESD204CoreInterface hold a revision; any other core reports B, as
+        // with no device.
+        private static JESD204Revision ToRevision(JESD204CoreInterface core)
+        {
+            return core != null ? (JESD204Revision)core.JESD204Revision : JESD204Revision.B;
+        }
+
         public void SetL(Jesd204XcvrType xcvrType, int val)
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     IxnebexDevice.Jesd204Core.Tx.L = val;
                 else
                     IxnebexDevice.Jesd204Core.Rx.L = val;
@@ -506,7 +567,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.L;
                 else
                     return IxnebexDevice.Jesd204Core.Rx.L;
@@ -519,7 +580,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     IxnebexDevice.Jesd204Core.Tx.F = val;
                 else
                     IxnebexDevice.Jesd204Core.Rx.F = val;
@@ -530,7 +591,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.F;
                 else
                     return IxnebexDevice.Jesd204Core.Rx.F;
@@ -543,7 +604,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     IxnebexDevice.Jesd204Core.Tx.K = val;
                 else
                     IxnebexDevice.Jesd204Core.Rx.K = val;
@@ -554,7 +615,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.K;
                 else
                     return IxnebexDevice.Jesd204Core.Rx.K;
@@ -567,7 +628,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     IxnebexDevice.Jesd204Core.Tx.N = val;
                 else
                     IxnebexDevice.Jesd204Core.Rx.N = val;
@@ -578,7 +639,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.N;
                 else
                     return IxnebexDevice.Jesd204Core.Rx.N;
@@ -591,7 +652,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     IxnebexDevice.Jesd204Core.Tx.Np = val;
                 else
                     IxnebexDevice.Jesd204Core.Rx.Np = val;
@@ -602,7 +663,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.Np;
                 else
                     return IxnebexDevice.Jesd204Core.Rx.Np;
@@ -615,7 +676,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     IxnebexDevice.Jesd204Core.Tx.M = val;
                 else
                     IxnebexDevice.Jesd204Core.Rx.M = val;
@@ -626,7 +687,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.M;
                 else
                     return IxnebexDevice.Jesd204Core.Rx.M;
@@ -639,7 +700,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     IxnebexDevice.Jesd204Core.Tx.S = val;
                 else
                     IxnebexDevice.Jesd204Core.Rx.S = val;
@@ -650,7 +711,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.S;
                 else
                     return IxnebexDevice.Jesd204Core.Rx.S;
@@ -663,7 +724,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     IxnebexDevice.Jesd204Core.Tx.HD = val;
                 else
                     IxnebexDevice.Jesd204Core.Rx.HD = val;
@@ -674,7 +735,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.HD;
                 else
                     return IxnebexDevice.Jesd204Core.Rx.HD;
@@ -687,7 +748,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     IxnebexDevice.Jesd204Core.Tx.Scrambling = val;
                 else
                     IxnebexDevice.Jesd204Core.Rx.Scrambling = val;
@@ -698,7 +759,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.Scrambling;
                 else
                     return IxnebexDevice.Jesd204Core.Rx.Scrambling;
@@ -711,7 +772,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     IxnebexDevice.Jesd204Core.Tx.CF = val;
                 else
                     IxnebexDevice.Jesd204Core.Rx.CF = val;
@@ -722,7 +783,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.CF;
                 else
                     return IxnebexDevice.Jesd204Core.Rx.CF;
@@ -735,7 +796,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     IxnebexDevice.Jesd204Core.Tx.CS = val;
                 else
                     IxnebexDevice.Jesd204Core.Rx.CS = val;
@@ -746,7 +807,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.CS;
                 else
                     return IxnebexDevice.Jesd204Core.Rx.CS;
@@ -761,7 +822,7 @@ namespace IXNEBEXDownloader
             if (IxnebexDevice != null)
             {
                 IJESD204CoreInterface jesd204 = null;
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     jesd204 = IxnebexDevice.Jesd204Core.Tx;
                 else
                     jesd204 = IxnebexDevice.Jesd204Core.Rx;
@@ -799,7 +860,7 @@ namespace IXNEBEXDownloader
             if (IxnebexDevice != null)
             {
                 IJESD204CoreInterface jesd204 = null;
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     jesd204 = IxnebexDevice.Jesd204Core.Tx;
                 else
                     jesd204 = IxnebexDevice.Jesd204Core.Rx;
@@ -825,7 +886,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     IxnebexDevice.Jesd204Core.Tx.Subclass = subclass;
                 else
                     IxnebexDevice.Jesd204Core.Rx.Subclass = subclass;
@@ -836,7 +897,7 @@ namespace IXNEBEXDownloader
         {
             if (IxnebexDevice != null)
             {
-                if (xcvrType == Jesd204XcvrType.JESD_TX)
+                if (xcvrType == Jesd204XcvrType.Tx)
                     return IxnebexDevice.Jesd204Core.Tx.Subclass;
                 else
                     return IxnebexDevice.Jesd204Core.Rx.Subclass;
@@ -887,11 +948,11 @@ namespace IXNEBEXDownloader
 
         public CaptureState GetCaptureStatus()
         {
-            // Idle is the value reported when no device is connected.
+            // Done is the value reported when no device is connected.
             if (IxnebexDevice != null)
                 return IxnebexDevice.Jesd204Core.Rx.CaptureStatus;
             else
-                return CaptureState.Idle;
+                return CaptureState.Done;
         }
 
         /// <summary>

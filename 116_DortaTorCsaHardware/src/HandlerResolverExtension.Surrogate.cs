@@ -12,8 +12,6 @@ using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Hardware.Enumerations;
 using DortaTor.Csa.Hardware.Exceptions;
 using DortaTor.Csa.Config;
-using DortaTor.Csa.Storage;
-using DortaTor.Csa.Hardware.Transactions;
 
 namespace DortaTor.Csa.Hardware
 {
@@ -56,7 +54,7 @@ namespace DortaTor.Csa.Hardware
                 TransactionManager.ExecuteTransaction(handler);
 
                 // Get result
-                if(handler.TryGetResult(ref result))
+                if(handler.TryGetResult(out result))
                 {
                     return true;
                 }

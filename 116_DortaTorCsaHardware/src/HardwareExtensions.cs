@@ -61,5 +61,22 @@ namespace DortaTor.Csa.Hardware
             unknownComponent.SetInfoDescription(description);
             return unknownComponent;
         }
+
+        /// <summary>
+        /// Time a protocol operation may wait for the controller: the timeout set through the
+        /// controller's <see cref="ITransportSettings"/> (WithTimeout) if any, else its default lock timeout.
+        /// </summary>
+        /// <param name="controller">The controller</param>
+        /// <returns>The timeout in milliseconds</returns>
+        public static int GetOperationTimeout(this IController controller)
+        {
+            ITransportSettings settings;
+            if (controller.TryGetInterface(out settings) && settings.MilliTimeout.HasValue)
+            {
+                return settings.MilliTimeout.Value;
+            }
+
+            return controller.DefaultMilliTimeout;
+        }
     }
 }

@@ -180,7 +180,7 @@ namespace DortaTor.Csa.Hardware
 
         private void HandleAttachmentStateChanged( object sender, AttachmentEventArgs e )
         {
-            if( e.EventState == Enumerations.ControllerEventState.AttachmentRemoved )
+            if( e.EventState == Enumerations.ControllerAttachmentState.Detached )
             {
                 // After this, Controller throws and TryGetHandler returns false.
                 this.controller.AttachmentStateChanged -= this.HandleAttachmentStateChanged;

@@ -24,6 +24,16 @@ namespace DortaTor.Csa.Hardware.Enumerations
         /// <summary>
         /// The warn and proceed
         /// </summary>
-        WarnAndProceed // Just log and carry on
+        WarnAndProceed, // Just log and carry on
+        // Actions named by the controller plug-ins (clock, USBi, Linduino, HSDAC, SDP).
+        None,
+        Retry,
+        Reattach,
+        Reset,
+        PowerCycle,
+        VerifyConnections,
+        NoAutomaticRecovery,
+        Warning,
+        Critical
     }
 }

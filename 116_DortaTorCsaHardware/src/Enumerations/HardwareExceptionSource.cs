@@ -20,7 +20,13 @@ namespace DortaTor.Csa.Hardware.Enumerations
         /// <summary>
         /// The integration
         /// </summary>
-        Integration
+        Integration,
+        // Sources named by the controller plug-ins (clock, USBi, Linduino, HSDAC, SDP).
+        ProtocolHandler,
+        Controller,
+        Linduino,
+        RemoteException,
+        Core
     }
 
 }

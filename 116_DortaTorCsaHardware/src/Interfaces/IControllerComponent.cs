@@ -2,7 +2,6 @@ using System;
 using System.Collections.Specialized;
 using System.Diagnostics.CodeAnalysis;
 using System.Xml.Serialization;
-using DortaTor.Csa.ComponentModel;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Factories;
 using DortaTor.Csa.Objects;

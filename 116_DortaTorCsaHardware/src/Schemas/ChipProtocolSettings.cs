@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DortaTor.Csa.Protocols;
 
 namespace DortaTor.Csa.Hardware.Schemas
 {

@@ -1,6 +1,5 @@
 using DortaTor.Csa.Config;
 using DortaTor.Csa.Logging;
-using DortaTor.Csa.Protocols;
 using System;
 using System.Collections.Generic;
 using System.IO;

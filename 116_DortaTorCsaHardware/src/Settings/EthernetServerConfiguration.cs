@@ -268,9 +268,9 @@ namespace DortaTor.Csa.Hardware.Settings
             foreach (var server in this.servers.Items)
             {
                 // RunIfType lets rows with a missing field pass without an exception.
-                server.Items.GetSetting(SettingNameHostIP).RunIfType(x => x.SetUnserializedProperties(Widgets.TextBox, new EmptyValidator<string>()));
-                server.Items.GetSetting(SettingNamePort).RunIfType(x => x.SetUnserializedProperties(Widgets.TextBox, this.portNumberValidator));
-                server.Items.GetSetting(SettingNameProtocol).RunIfType(x => x.SetUnserializedProperties(Widgets.ComboBox, this.protocolValidator));
+                server.Items.GetSetting(SettingNameHostIP).RunIfType<ConfigurationSetting>(x => x.SetUnserializedProperties(Widgets.TextBox, new EmptyValidator<string>()));
+                server.Items.GetSetting(SettingNamePort).RunIfType<ConfigurationSetting>(x => x.SetUnserializedProperties(Widgets.TextBox, this.portNumberValidator));
+                server.Items.GetSetting(SettingNameProtocol).RunIfType<ConfigurationSetting>(x => x.SetUnserializedProperties(Widgets.ComboBox, this.protocolValidator));
 
                 // Platform choices always come from the Device API provider, whatever protocol the
                 // row selects.
@@ -281,7 +281,7 @@ namespace DortaTor.Csa.Hardware.Settings
                 var platformSetting = server.Items.GetSetting(SettingNamePlatform);
                 if (platformSetting != null)
                 {
-                    platformSetting.RunIfType(x => x.SetUnserializedProperties(Widgets.ComboBox, platformValidator));
+                    platformSetting.RunIfType<ConfigurationSetting>(x => x.SetUnserializedProperties(Widgets.ComboBox, platformValidator));
                 }
                 else
                 {
@@ -294,7 +294,7 @@ namespace DortaTor.Csa.Hardware.Settings
                     server.InsertItem(3, platformSetting);
                 }
 
-                server.Items.GetSetting(SettingNameEnabled).RunIfType(x => x.SetUnserializedProperties(Widgets.Checkbox, new EmptyValidator<bool>()));
+                server.Items.GetSetting(SettingNameEnabled).RunIfType<ConfigurationSetting>(x => x.SetUnserializedProperties(Widgets.Checkbox, new EmptyValidator<bool>()));
             }
         }
 

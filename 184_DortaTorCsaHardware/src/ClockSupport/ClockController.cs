@@ -17,6 +17,22 @@ namespace DortaTor.Csa.Hardware.ClockSupport
     /// </summary>
     public sealed class ClockController : IController, IEvalSystemInfoProvider, IResourceLocker, IDisposable, IDriverHandleProvider
     {
+        /// <summary>
+        /// Takes over a device handle found by the finder; its system information is read from the board.
+        /// </summary>
+        /// <param name="handle">Driver handle of the board.</param>
+        /// <param name="hardwareId">Device instance path of the board.</param>
+        /// <param name="broker">Creates the protocol handlers named "ClockController.&lt;handler&gt;".</param>
+        internal ClockController(int handle, String hardwareId, ITransactionBroker broker)
+        {
+            this.handle = handle;
+            this.hardwareId = hardwareId;
+            this.statusMonitor = new SimpleOperationMonitor();
+            this.handlerManager = new ProtocolHandlerManager(this, "ClockController", broker, SupportedHandlers);
+            this.RefreshAttachedState();
+            this.RefreshSystemInfo();
+        }
+
         #region interface IController
 
         /// <summary>
@@ -193,8 +209,8 @@ namespace DortaTor.Csa.Hardware.ClockSupport
                 try
                 {
                     Status.UpdateOperationState(
-                        state: ControllerOperationState.Start,
-                        description: "Operation: Identify Controller");
+                        state: ControllerOperationState.Working,
+                        message: "Operation: Identify Controller");
 
                     RaldarenClockEval.SetLedBlink(handle, false);
                     byte val = RaldarenClockEval.GetPortConfig(handle, FX2IOPort.PortA);
@@ -220,8 +236,8 @@ namespace DortaTor.Csa.Hardware.ClockSupport
                     }
 
                     Status.UpdateOperationState(
-                        state: ControllerOperationState.Success,
-                        description: "Operation: Identify Controller - Success");
+                        state: ControllerOperationState.Complete,
+                        message: "Operation: Identify Controller - Success");
                 }
                 catch (Csa.Exceptions.Exception<HardwareExceptionArgs> ex)
                 {
@@ -305,8 +321,8 @@ namespace DortaTor.Csa.Hardware.ClockSupport
                      * rebuild the system info
                      */
                     Status.UpdateOperationState(
-                        state: ControllerOperationState.Start,
-                        description: "Operation: Refresh System Info");
+                        state: ControllerOperationState.Working,
+                        message: "Operation: Refresh System Info");
 
                     IEvalSystemInfo newInfo = ClockSystemInfoBuilder.BuildSystemInfo(
                         RaldarenClockEval.GetVendorID(handle),
@@ -325,13 +341,13 @@ namespace DortaTor.Csa.Hardware.ClockSupport
                          * for it.
                          */
                         controllerComponentInfo = this.systemInfo.Components.OfType<IControllerComponent>()
-                            .Select(c => c.ComponentInfo)
+                            .Select(c => c.Info)
                             .FirstOrDefault();
                     }
 
                     Status.UpdateOperationState(
-                        state: ControllerOperationState.Success,
-                        description: "Operation: Refresh System Info - Success");
+                        state: ControllerOperationState.Complete,
+                        message: "Operation: Refresh System Info - Success");
                 }
                 catch (Csa.Exceptions.Exception<HardwareExceptionArgs> ex)
                 {

@@ -106,7 +106,7 @@ namespace DortaTor.Csa.Hardware.ClockSupport
                 {
                     // Only handles the driver still reports as connected reach this point.
                     ClockController ctrl = null;
-                    if (this.TryLookupController(handlePathPair.Value, ref ctrl))
+                    if (this.TryLookupController(handlePathPair.Value, out ctrl))
                     {
                         // refresh the system information in case we swapped boards under a running program
                         this.TryRefreshSystemInfo(ctrl);

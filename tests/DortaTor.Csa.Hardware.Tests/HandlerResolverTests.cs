@@ -1,0 +1,86 @@
+using System;
+using DortaTor.Csa.Exceptions;
+using DortaTor.Csa.Hardware.ClockSupport.Protocol;
+using DortaTor.Csa.Hardware.Exceptions;
+using DortaTor.Csa.Hardware.Protocol;
+using DortaTor.Csa.Objects;
+using DortaTor.Csa.Transactions;
+using Xunit;
+
+namespace DortaTor.Csa.Hardware.Tests
+{
+    public class HandlerResolverTests
+    {
+        /// <summary>
+        /// A controller with the clock board's handlers, named as ClockHardwareInstaller registers them.
+        /// </summary>
+        private static TestController ClockHandlerController()
+        {
+            var factory = new NamedFactory();
+            foreach (var type in new[] { typeof(ClockSpiWriteReadHandler), typeof(ClockI2CWriteReadHandler), typeof(ClockGpioReadHandler), typeof(ClockGpioWriteHandler), typeof(ClockGpioDirectionHandler) })
+            {
+                factory.Add("ClockController." + type.ComponentName(), type);
+            }
+
+            var broker = new TransactionBroker(factory, null, new TransactionPropertyParser());
+            return new TestController("clock-1", broker, "ClockController", "SpiWriteRead", "GpioDirection", "GpioWrite", "GpioRead", "I2CWriteRead");
+        }
+
+        private sealed class ChipNode : ObjectNode<IObjectNode, IObjectNode>
+        {
+        }
+
+        [Fact]
+        public void StandardIdsFindTheHandlersOfTheControllerAboveANode()
+        {
+            var chip = new ChipNode { Parent = new ControllerNode(ClockHandlerController()) };
+
+            var spi = chip.LookupHandler(StandardHandlerId.SpiWriteRead);
+            Assert.True(chip.TryLookupHandler(StandardHandlerId.I2CWriteRead, out var i2c));
+            Assert.True(chip.TryLookupHandler(StandardHandlerId.GpioRead, out var read));
+            Assert.True(chip.TryLookupHandler(StandardHandlerId.GpioWrite, out var write));
+            Assert.True(chip.TryLookupHandler(StandardHandlerId.GpioDirection, out var direction));
+
+            Assert.IsType<ClockSpiWriteReadHandler>(spi);
+            Assert.IsType<ClockI2CWriteReadHandler>(i2c);
+            Assert.IsType<ClockGpioReadHandler>(read);
+            Assert.IsType<ClockGpioWriteHandler>(write);
+            Assert.IsType<ClockGpioDirectionHandler>(direction);
+            Assert.Same(chip, spi.Context);
+        }
+
+        [Fact]
+        public void HandlersTheControllerLacksAndCustomIdsAreRefused()
+        {
+            var node = new ControllerNode(ClockHandlerController());
+
+            Assert.False(node.TryLookupHandler(StandardHandlerId.SpiWrite, out var none));
+            Assert.Null(none);
+            Assert.Throws<Exception<ProtocolExceptionArgs>>(() => node.LookupHandler(StandardHandlerId.FirmwareLoad));
+            Assert.False(node.TryLookupHandler(StandardHandlerId.Custom, out _));
+            Assert.Throws<Exception<ProtocolExceptionArgs>>(() => node.LookupHandler(StandardHandlerId.Custom));
+        }
+
+        [Fact]
+        public void NodeWithNoControllerAboveItResolvesNoHandler()
+        {
+            var chip = new ChipNode();
+
+            Assert.False(chip.TryLookupHandler(StandardHandlerId.SpiWriteRead, out _));
+            Assert.Throws<Exception<ProtocolExceptionArgs>>(() => chip.LookupHandler(StandardHandlerId.SpiWriteRead));
+        }
+
+        [Fact]
+        public void DetachedControllerHandsOutNoMoreHandlers()
+        {
+            var controller = ClockHandlerController();
+            var manager = controller.ProtocolHandlerManager;
+            Assert.True(manager.TryGetHandler("GpioWrite", null, out _));
+
+            controller.Detach();
+
+            Assert.False(manager.TryGetHandler("GpioWrite", null, out _));
+            Assert.Throws<InvalidOperationException>(() => manager.GetHandler("GpioWrite", null));
+        }
+    }
+}
