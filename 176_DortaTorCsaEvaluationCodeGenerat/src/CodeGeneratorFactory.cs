@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using DortaTor.Csa.Diagnostics;
 using DortaTor.Csa.Evaluation.CodeGeneration.Interfaces;
 using DortaTor.Csa.Factories;
 using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.Remoting;
-using DortaTor.Csa.Runtime;
 using DortaTor.Csa.Validation;
 
 namespace DortaTor.Csa.Evaluation.CodeGeneration

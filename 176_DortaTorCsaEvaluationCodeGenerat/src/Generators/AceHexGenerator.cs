@@ -1,5 +1,4 @@
 using System;
-using System.CodeDom.Compiler;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -44,7 +43,8 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Generators
                         // 255 becomes "FF".
                         var values = match.Groups[3].Value.Split(',').Select(v =>
                         {
-                            if (v.TryParseNumber(out long val))
+                            long val = 0;
+                            if (v.TryParseNumber(ref val))
                             {
                                 return val.ToString("X");
                             }

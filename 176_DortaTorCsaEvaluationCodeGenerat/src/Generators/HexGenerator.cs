@@ -1,9 +1,7 @@
 using System;
-using System.CodeDom.Compiler;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using DortaTor.Csa.Diagnostics;
 using DortaTor.Csa.Evaluation.CodeGeneration.Interfaces;
 using DortaTor.Csa.Numerics;
 
@@ -42,7 +40,8 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Generators
                         int valueErrors = 0;
                         var values = match.Groups[3].Value.Split(',').Select(v =>
                         {
-                            if (v.TryParseNumber(out long val))
+                            long val = 0;
+                            if (v.TryParseNumber(ref val))
                             {
                                 return val.ToString("X");
                             }
