@@ -192,9 +192,9 @@ namespace DortaTor.Csa.Hardware
                 var currentSource = item.Item3;
 
                 // A controller component is reported only when reached with no source connector or
-                // an Undefined-direction one.
+                // a Source-direction one (the default direction).
                 if (currentNode is IControllerComponent controllerComponent)
-                    if (currentSource == null || currentSource.Direction == ConnectorDirection.Undefined)
+                    if (currentSource == null || currentSource.Direction == ConnectorDirection.Source)
                         yield return new KeyValuePair<IControllerComponent, IEvalConnector>(controllerComponent, currentSource);
                                                                                    
                 var evalComp = currentNode as EvalComponentBase;
@@ -202,7 +202,7 @@ namespace DortaTor.Csa.Hardware
                 if (evalComp != null && evalComp.Parent != null)
                 {
                     if (currentTarget == null)
-                        currentTarget = evalComp.Connectors.Where(c => c.Direction == ConnectorDirection.Input).OrderBy(c => !evalComp.Parent.Connections.Any(ctn => ctn.Target == c) ? 1 : 0).FirstOrDefault();
+                        currentTarget = evalComp.Connectors.Where(c => c.Direction == ConnectorDirection.Target).OrderBy(c => !evalComp.Parent.Connections.Any(ctn => ctn.Target == c) ? 1 : 0).FirstOrDefault();
 
                     evalComp.Parent.Connections.Where(c =>
                         evalComp.Connectors.Contains(c.Target) &&
@@ -212,7 +212,7 @@ namespace DortaTor.Csa.Hardware
                             var sourceComponent = connection.Source.ParentComponent;
                             // The upstream component is entered through its first input connector,
                             // and the connector it was reached from becomes the source.
-                            controllers.Enqueue(new Tuple<IObjectNode, IEvalConnector, IEvalConnector>(sourceComponent, sourceComponent.Connectors.FirstOrDefault(c => c.Direction == ConnectorDirection.Input), connection.Source));
+                            controllers.Enqueue(new Tuple<IObjectNode, IEvalConnector, IEvalConnector>(sourceComponent, sourceComponent.Connectors.FirstOrDefault(c => c.Direction == ConnectorDirection.Target), connection.Source));
                         });
 
                     // If anything is queued, the parent is skipped for this node. The check covers
@@ -237,7 +237,7 @@ namespace DortaTor.Csa.Hardware
 
             IEvalConnector source;
 
-            var conn = board.Connectors.FirstOrDefault(c => c.Direction == ConnectorDirection.Input);
+            var conn = board.Connectors.FirstOrDefault(c => c.Direction == ConnectorDirection.Target);
 
             var controller = board.ResolveController(conn, out source);
             if (controller != null && source != null)
@@ -292,7 +292,7 @@ namespace DortaTor.Csa.Hardware
                 else
                 {
                     if (currentTarget == null)
-                        currentTarget = evalComp.Connectors.FirstOrDefault(c => c.Direction == ConnectorDirection.Input);
+                        currentTarget = evalComp.Connectors.FirstOrDefault(c => c.Direction == ConnectorDirection.Target);
 
                     configurators.Add(configurator);
                 }
@@ -312,7 +312,7 @@ namespace DortaTor.Csa.Hardware
                                 (sourceComponent == null
                                 || sourceComponent.Controller.AttachmentState != default(ControllerAttachmentState)))
                             {
-                                var sourceTarget = source.Connectors.FirstOrDefault(pc => pc.Direction == ConnectorDirection.Input);
+                                var sourceTarget = source.Connectors.FirstOrDefault(pc => pc.Direction == ConnectorDirection.Target);
                                 components.Enqueue(new Tuple<IObjectNode, IEvalConnector>(source, sourceTarget));
                             }
                         });

@@ -124,10 +124,15 @@ namespace DortaTor.Csa.Hardware.Tests
     /// </summary>
     internal sealed class ControllerNode : ObjectNode<IObjectNode, IObjectNode>, IControllerComponent
     {
-        public ControllerNode(IController controller)
+        private readonly IEvalConnector[] connectors;
+
+        public ControllerNode(IController controller, params TestConnector[] connectors)
         {
             this.Controller = controller;
             this.SetName("Controller");
+            this.AllowsRename = true;
+            this.connectors = connectors;
+            connectors.ToList().ForEach(c => c.ParentComponent = this);
         }
 
         public event EventHandler SystemInfoChanged;
@@ -136,7 +141,7 @@ namespace DortaTor.Csa.Hardware.Tests
 
         public IControllerAcquirer Acquirer => null;
 
-        public IEnumerable<IEvalConnector> Connectors => Enumerable.Empty<IEvalConnector>();
+        public IEnumerable<IEvalConnector> Connectors => this.connectors;
 
         public IComponentInfo Info => null;
 
@@ -145,6 +150,52 @@ namespace DortaTor.Csa.Hardware.Tests
         public void RefreshSystemInfo() => this.SystemInfoChanged?.Invoke(this, EventArgs.Empty);
 
         public void Dispose()
+        {
+        }
+    }
+
+    /// <summary>
+    /// A connector that joins any connector of the other direction.
+    /// </summary>
+    internal sealed class TestConnector : IEvalConnector
+    {
+        public TestConnector(ConnectorDirection direction)
+        {
+            this.Direction = direction;
+        }
+
+        public ConnectorDirection Direction { get; }
+
+        public IConnectorInfo Info => null;
+
+        public string InstanceName => this.Direction.ToString();
+
+        public IEvalComponent ParentComponent { get; set; }
+
+        public IEvalConnector Clone() => new TestConnector(this.Direction);
+
+        public bool IsConnectable(IEvalConnector other) => other.Direction != this.Direction;
+    }
+
+    /// <summary>
+    /// A board of an evaluation subsystem with the given connectors.
+    /// </summary>
+    internal sealed class TestBoard : EvalComponentBase
+    {
+        public TestBoard(params TestConnector[] connectors)
+            : base(null)
+        {
+            this.SetName("Board");
+            this.AllowsRename = true;
+            this.SetConnectors(connectors);
+            connectors.ToList().ForEach(c => c.ParentComponent = this);
+        }
+
+        protected override void InitializeParameters()
+        {
+        }
+
+        protected override void GenerateWizards()
         {
         }
     }

@@ -1,4 +1,6 @@
 using System;
+using DortaTor.Csa.Evaluation;
+using DortaTor.Csa.Events;
 using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Hardware.ClockSupport.Protocol;
 using DortaTor.Csa.Hardware.Exceptions;
@@ -47,6 +49,29 @@ namespace DortaTor.Csa.Hardware.Tests
             Assert.IsType<ClockGpioWriteHandler>(write);
             Assert.IsType<ClockGpioDirectionHandler>(direction);
             Assert.Same(chip, spi.Context);
+        }
+
+        [Fact]
+        public void AChipOnABoardFindsTheHandlersOfTheControllerWiredToTheBoard()
+        {
+            var controllerOut = new TestConnector(ConnectorDirection.Source);
+            var boardIn = new TestConnector(ConnectorDirection.Target);
+            var controller = new ControllerNode(ClockHandlerController(), controllerOut);
+            var board = new TestBoard(boardIn);
+            var subsystem = new EvalSubsystem(new EventMediator());
+            subsystem.AddComponent(controller);
+            subsystem.AddComponent(board);
+            var chip = new ChipNode { Parent = board };
+
+            Assert.False(chip.TryLookupHandler(StandardHandlerId.SpiWriteRead, out _));
+
+            subsystem.CreateConnection(controllerOut, boardIn);
+            var spi = chip.LookupHandler(StandardHandlerId.SpiWriteRead);
+
+            Assert.IsType<ClockSpiWriteReadHandler>(spi);
+            Assert.Same(chip, spi.Context);
+            Assert.Same(controller.Controller, board.ResolveController(null, out var source));
+            Assert.Same(controllerOut, source);
         }
 
         [Fact]

@@ -100,6 +100,19 @@ namespace DortaTor.Csa.Numerics
             Fill(array, value, offset, array.Length - offset);
         }
 
+        /// <summary>
+        /// Sets every element from offset to the end of the array to value.
+        /// </summary>
+        public static void Fill<T>(this T[] array, T value, int offset)
+        {
+            if (array == null) throw new ArgumentNullException("array");
+
+            for (int i = offset; i < array.Length; i++)
+            {
+                array[i] = value;
+            }
+        }
+
         public static void Fill(this Array array, object value, int offset, int count)
         {
             array.AssertNotNull(nameof(array));

@@ -7,3 +7,5 @@ using System.Runtime.CompilerServices;
 // uses NativeAssemblyLoader.
 [assembly: InternalsVisibleTo("DortaTor.Csa.Evaluation")]
 [assembly: InternalsVisibleTo("DortaTor.Csa.CastleSupport")]
+// The hardware layer configures its protocol handlers through the internal ConfigurableExtensions.
+[assembly: InternalsVisibleTo("DortaTor.Csa.Hardware")]

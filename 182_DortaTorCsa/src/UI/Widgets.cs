@@ -191,5 +191,16 @@ namespace DortaTor.Csa.UI
         TransactionButton,
         Default = None,
         HexEditor = HexTextBox,
+        Checkbox = CheckBox,
+        ComboBox = DropDownListBox,
+        Enumeration = DropDownListBox,
+        FileSelection = FileSelect,
+        Numeric = NumericUpDown,
+
+        /// <summary>
+        /// Combined with a numeric widget (Numeric | NoNegativity); adds nothing to the widget, the
+        /// setting's validator bounds the value.
+        /// </summary>
+        NoNegativity = None,
     }
 }

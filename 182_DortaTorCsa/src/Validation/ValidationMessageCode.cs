@@ -49,5 +49,8 @@ namespace DortaTor.Csa.Validation
         XmlIncludeError,
         FactoryInstance,
         InvalidDeveloperDefinition,
+        PluginFailedToLoad,
+        Unknown = Unspecified,
+        ValueDuplicated = DuplicateError,
     }
 }

@@ -12,5 +12,6 @@ namespace DortaTor.Csa.Validation
         Obsolete,
         Info = Informational,
         Invalid = Error,
+        Information = Informational,
     }
 }

@@ -223,7 +223,7 @@ namespace DortaTor.Csa.Hardware.ClockSupport.Protocol
                 writeBytes = new byte[this.writeWordCount * (int)Math.Ceiling(this.BitsPerWriteWord / 8.0)];
 
                 if (this.MosiIdleHigh)
-                    writeBytes.Fill<byte>((byte)255, writeBytes.Length);
+                    writeBytes.Fill<byte>((byte)255, 0);
             }
 
             byte[] numArray4;
