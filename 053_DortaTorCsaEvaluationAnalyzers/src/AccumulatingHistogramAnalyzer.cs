@@ -6,7 +6,6 @@ using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Numerics;
-using DortaTor.Csa.Numerics.DoubleExtensions;
 using DortaTor.Csa.Validation;
 using System;
 using System.Collections.Generic;

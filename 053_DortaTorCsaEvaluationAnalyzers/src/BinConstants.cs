@@ -27,7 +27,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
         {
             switch (windowMode)
             {
-                case SignalWindowingMode.BlackmanHarris_7Term:
+                case SignalWindowingMode.BH7:
                     switch (spurType)
                     {
                         case SpurType.Fundamental:
@@ -45,8 +45,8 @@ namespace DortaTor.Csa.Evaluation.Analyzers
 
                 // The Hann window shares the 4-term Blackman-Harris counts, so changing a Bh4
                 // value also changes Hann results.
-                case SignalWindowingMode.BlackmanHarris_4Term:
-                case SignalWindowingMode.HannWindow:
+                case SignalWindowingMode.BH4:
+                case SignalWindowingMode.Hann:
                     switch (spurType)
                     {
                         case SpurType.Fundamental:

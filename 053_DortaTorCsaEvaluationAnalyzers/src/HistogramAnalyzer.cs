@@ -12,10 +12,8 @@ using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Evaluation.Data;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Numerics;
-using DortaTor.Csa.Numerics.Gui;
 using DortaTor.Csa.Validation;
 using DortaTor.Csa.ThreadSafe;
-using DortaTor.Csa.Validation.Extensions;
 
 namespace DortaTor.Csa.Evaluation.Analyzers
 {
@@ -69,7 +67,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
         /// Sample frequency is published in megahertz, matching the division by 1e6 in ProcessData.
         /// </summary>
         private static VirtualRangeValidator<double> freqValidator =
-            new VirtualRangeValidator<double>(double.MinValue, double.MaxValue,  double.Epsilon, Prefixes.Mega, Units.Hertz);
+            new VirtualRangeValidator<double>(double.MinValue, double.MaxValue,  double.Epsilon, Prefixes.Mega, Units.Hz);
         private static VirtualRangeValidator<double> transNoiseValidator =
             new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.Volts);
         private static VirtualRangeValidator<double> rmsValidator =
@@ -107,7 +105,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
             data.AssertNotNull(nameof(data));
             // Format, resolution and source come from the first history entry only.
             var dataMetaInformation = new DataMetaInformation(data.DataHistory.First());
-            if (dataMetaInformation.Format == BinaryNumberFormat.Offset)
+            if (dataMetaInformation.Format == BinaryNumberFormat.OffsetBinary)
             {
                 // Offset data is converted on a clone so the caller's samples are left unchanged.
                 data = (ISampleData)data.Clone();
@@ -154,7 +152,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
 
             // Floating data has no integer codes, so two's complement limits are scaled by
             // DisplayScale into the data's units.
-            if(dataMetaInformation.Format == BinaryNumberFormat.Floating)
+            if(dataMetaInformation.Format == BinaryNumberFormat.FloatingPoint)
             {
                 maxCode = GetMaxCode(BinaryNumberFormat.TwosComplement, histogramResolution);
                 minCode = GetMinCode(BinaryNumberFormat.TwosComplement, histogramResolution);
@@ -185,9 +183,9 @@ namespace DortaTor.Csa.Evaluation.Analyzers
             var histStats = new HistogramAnalysis();
             histStats.Analyze(histData);
 
-            AddParameterToCollection(StandardResults.NumHits, histStats.GetResult(StandardCalculations.NumberOfHits), numOfHitsValidator);
-            AddParameterToCollection(StandardResults.NumZeros, histStats.GetResult(StandardCalculations.NumberOfZeros), numOfZerosValidator);
-            AddParameterToCollection(StandardResults.AvgHitsPerBin, histStats.GetResult(StandardCalculations.AverageHits), avgHitsPerBinValidator);
+            AddParameterToCollection(StandardResults.NumHits, histStats.GetResult(StandardCalculations.NUMOFHITS), numOfHitsValidator);
+            AddParameterToCollection(StandardResults.NumZeros, histStats.GetResult(StandardCalculations.NUMOFZEROS), numOfZerosValidator);
+            AddParameterToCollection(StandardResults.AvgHitsPerBin, histStats.GetResult(StandardCalculations.AVGHITSPERBIN), avgHitsPerBinValidator);
 
             AddParameterToCollection(StandardResults.Min, min, minValidator);
             AddParameterToCollection(StandardResults.Max, max, maxValidator);
@@ -332,13 +330,13 @@ namespace DortaTor.Csa.Evaluation.Analyzers
             switch (format)
             {
                 case BinaryNumberFormat.TwosComplement:
-                case BinaryNumberFormat.SignedMagnitude:
-                case BinaryNumberFormat.Offset:
+                case BinaryNumberFormat.SignMagnitude:
+                case BinaryNumberFormat.OffsetBinary:
                 case BinaryNumberFormat.OnesComplement:
                     // Signed formats have a positive limit of 2^(n-1)-1, e.g. 127 for 8 bits.
                     code = Math.Pow(2, resolution - 1) - 1;
                     break;
-                case BinaryNumberFormat.Binary:
+                case BinaryNumberFormat.StraightBinary:
                     // Unsigned binary runs from 0 to 2^n-1, e.g. 255 for 8 bits.
                     code = Math.Pow(2, resolution) - 1;
                     break;
@@ -361,17 +359,17 @@ namespace DortaTor.Csa.Evaluation.Analyzers
             switch (format)
             {
                 case BinaryNumberFormat.TwosComplement:
-                case BinaryNumberFormat.Offset:
+                case BinaryNumberFormat.OffsetBinary:
                     // Two's complement and offset reach -2^(n-1), e.g. -128 for 8 bits.
                     code = Math.Pow(2, resolution - 1) * -1;
                     break;
-                case BinaryNumberFormat.SignedMagnitude:
+                case BinaryNumberFormat.SignMagnitude:
                 case BinaryNumberFormat.OnesComplement:
                     // Sign-magnitude and ones' complement stop at -(2^(n-1)-1), e.g. -127, because
                     // they have two zeros.
                     code = (Math.Pow(2, resolution - 1) - 1) * -1;
                     break;
-                case BinaryNumberFormat.Binary:
+                case BinaryNumberFormat.StraightBinary:
                     code = 0;
                     break;
                 default:

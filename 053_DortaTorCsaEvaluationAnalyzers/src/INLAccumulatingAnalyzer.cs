@@ -124,7 +124,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
                     // Signed formats span half the range; for resolution 8 this gives 127.
                     return Math.Pow(2, (resolution - 1)) - 1;
 
-                case BinaryNumberFormat.Straight:
+                case BinaryNumberFormat.StraightBinary:
                     return Math.Pow(2, resolution) - 1;
                 default:
                     throw new FormatException("Unsupported number format, max code could not be obtained!");
@@ -145,7 +145,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
                 case BinaryNumberFormat.SignMagnitude:
                 case BinaryNumberFormat.OnesComplement:
                     return Math.Pow(2, (resolution - 1)) * -1 + 1;
-                case BinaryNumberFormat.Straight:
+                case BinaryNumberFormat.StraightBinary:
                     return 0;
                 default:
                     throw new FormatException("Unsupported number format, min code could not be obtained!");

@@ -88,7 +88,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
                 data = (ISampleData)data.Clone();
                 metadata.ApplyOffsetBinaryConversion(data);
             }
-            else if (format == BinaryNumberFormat.Gray)
+            else if (format == BinaryNumberFormat.GrayCode)
             {
                 throw new FormatException("GrayCode is not supported, convert the data first!");
             }

@@ -7,7 +7,6 @@ using DortaTor.Csa.Evaluation.Data.Analysis;
 using DortaTor.Csa.Evaluation.Data.Analysis.Interfaces;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
-using DortaTor.Csa.Evaluation.Instrumentation.Experiment;
 using DortaTor.Csa.Validation;
 
 namespace DortaTor.Csa.Evaluation.Analyzers
@@ -74,7 +73,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
         /// <inheritdoc/>
         public IEnumerable<object> GetNextMultiAnalyzedData()
         {
-            return GetNextMultiAnalyzedData();
+            return GetMultiAnalyzedData();
         }
 
         /// <inheritdoc/>

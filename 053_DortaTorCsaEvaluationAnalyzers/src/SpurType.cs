@@ -8,6 +8,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
         Harmonic = 0,
         DC = 1,
         Fundamental = 2,
-        WorstOther = 3
+        WorstOther = 3,
+        Unknown = 4
     }
 }

@@ -5,7 +5,6 @@ using DortaTor.Csa.Numerics;
 using DortaTor.Csa.Settings;
 using DortaTor.Csa.UI;
 using DortaTor.Csa.Validation;
-using DortaTor.Csa.Validation.Extensions;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
 
 namespace DortaTor.Csa.Evaluation.Analyzers
@@ -168,7 +167,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
             // serialized.
             ConfigurationSetting rowLowerBoundSetting = row.Items.GetSetting(LowerBoundSettingName)
                 ?.SetUnserializedProperties(Widgets.NumericUpDown, new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, 
-                double.Epsilon, Prefixes.Tera, Units.Hertz));
+                double.Epsilon, Prefixes.Tera, Units.Hz));
             if (rowLowerBoundSetting != null)
             {
                 rowLowerBoundSetting.DisplayName = "Lower Bound";
@@ -176,14 +175,14 @@ namespace DortaTor.Csa.Evaluation.Analyzers
 
             ConfigurationSetting rowUpperBoundSetting = row.Items.GetSetting(UpperBoundSettingName)
                 ?.SetUnserializedProperties(Widgets.NumericUpDown, new VirtualRangeValidator<double>(double.MinValue, double.MaxValue,
-                double.Epsilon, Prefixes.Tera, Units.Hertz));
+                double.Epsilon, Prefixes.Tera, Units.Hz));
             if (rowUpperBoundSetting != null)
             {
                 rowUpperBoundSetting.DisplayName = "Upper Bound";
             }
 
             ConfigurationSetting rowAttenuationSetting = row.Items.GetSetting(AttenuationSettingName)
-                ?.SetUnserializedProperties(Widgets.TextBox, new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.Decibels));
+                ?.SetUnserializedProperties(Widgets.TextBox, new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.dB));
             if (rowAttenuationSetting != null)
             {
                 rowAttenuationSetting.DisplayName = "Attenuation (dB)";

@@ -1,5 +1,4 @@
 using DortaTor.Csa.Evaluation.Analyzers.Settings;
-using DortaTor.Csa.Validation.Extensions;
 
 namespace DortaTor.Csa.Evaluation.Analyzers
 {

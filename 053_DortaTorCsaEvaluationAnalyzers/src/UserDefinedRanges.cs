@@ -161,7 +161,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
 
       if (setting != null)
       {
-        setting.SetUnserializedProperties(Widgets.ReadOnlyValueChooser, this.channelNameValidator);
+        setting.SetUnserializedProperties(Widgets.DropDownListBox, this.channelNameValidator);
         // The row name, not the chosen channel, is recorded as used.
         this.namer.AddUsedName(row.Name);
       }
@@ -169,10 +169,10 @@ namespace DortaTor.Csa.Evaluation.Analyzers
       // The Parameter widget set here is replaced by the NumberBox call below on the same setting;
       // both use a non-negative int range with step 1.
       row.Items.GetSetting(StartIndexSettingName)
-        ?.SetUnserializedProperties(Widgets.Parameter, new VirtualRangeValidator<int>(0, int.MaxValue, 1));
+        ?.SetUnserializedProperties(Widgets.TextBox, new VirtualRangeValidator<int>(0, int.MaxValue, 1));
 
       var setting2 = row.Items.GetSetting(StartIndexSettingName)
-        ?.SetUnserializedProperties(Widgets.NumberBox, new VirtualRangeValidator<int>(0, int.MaxValue, 1));
+        ?.SetUnserializedProperties(Widgets.NumericUpDown, new VirtualRangeValidator<int>(0, int.MaxValue, 1));
 
       if (setting2 != null)
       {
@@ -180,10 +180,10 @@ namespace DortaTor.Csa.Evaluation.Analyzers
       }
 
       row.Items.GetSetting(MaxSampleCountSettingName)
-        ?.SetUnserializedProperties(Widgets.Parameter, new VirtualRangeValidator<int>(0, int.MaxValue, 1));
+        ?.SetUnserializedProperties(Widgets.TextBox, new VirtualRangeValidator<int>(0, int.MaxValue, 1));
 
       var setting3 = row.Items.GetSetting(MaxSampleCountSettingName)
-        ?.SetUnserializedProperties(Widgets.NumberBox, new VirtualRangeValidator<int>(0, int.MaxValue, 1));
+        ?.SetUnserializedProperties(Widgets.NumericUpDown, new VirtualRangeValidator<int>(0, int.MaxValue, 1));
 
       if (setting3 != null)
       {
@@ -238,7 +238,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
         return ValidationResult.Success;
       }
 
-      return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.Unique, $@"There is already range named {settingName}.");
+      return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.DuplicateError, $@"There is already range named {settingName}.");
     }
   }
 }

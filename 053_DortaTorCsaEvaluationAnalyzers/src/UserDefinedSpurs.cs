@@ -22,7 +22,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
     private static readonly VirtualEnumerationValidator<string> UnitValidator = new VirtualEnumerationValidator<string>(new List<EnumerationElement<string>>
       {
         new EnumerationElement<string>("Bins", SsbUnit.Bins.ToString()),
-        new EnumerationElement<string>("MHz", SsbUnit.Mhz.ToString())
+        new EnumerationElement<string>("MHz", SsbUnit.MHz.ToString())
       });
 
     private readonly ConfigurationSetting parent;
@@ -145,7 +145,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
     private void RestoreRow(ConfigurationSetting row)
     {
       row.Items.GetSetting("Name")
-        ?.SetUnserializedProperties(Widgets.Parameter, new EmptyValidator<string>());
+        ?.SetUnserializedProperties(Widgets.TextBox, new EmptyValidator<string>());
 
       var setting = row.Items.GetSetting("Name");
 
@@ -157,11 +157,11 @@ namespace DortaTor.Csa.Evaluation.Analyzers
       }
 
       row.Items.GetSetting("Frequency (MHz)")
-        ?.SetUnserializedProperties(Widgets.Parameter, new EmptyValidator<string>());
+        ?.SetUnserializedProperties(Widgets.TextBox, new EmptyValidator<string>());
 
       var setting2 = row.Items.GetSetting("SingleSideBand")
         ?.SetUnserializedProperties(
-          Widgets.NumberBox,
+          Widgets.NumericUpDown,
           new VirtualRangeValidator<double>(0d, double.MaxValue, 1d));
 
       if (setting2 != null)
@@ -170,10 +170,10 @@ namespace DortaTor.Csa.Evaluation.Analyzers
       }
 
       row.Items.GetSetting("Units")
-        ?.SetUnserializedProperties(Widgets.ReadOnlyValueChooser, UnitValidator);
+        ?.SetUnserializedProperties(Widgets.DropDownListBox, UnitValidator);
 
       var setting3 = row.Items.GetSetting("IsExcludedFromNoise")
-        ?.SetUnserializedProperties(Widgets.BooleanBox, new EmptyValidator<bool>());
+        ?.SetUnserializedProperties(Widgets.CheckBox, new EmptyValidator<bool>());
 
       if (setting3 != null)
       {
@@ -181,7 +181,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
       }
 
       var setting4 = row.Items.GetSetting("IsEnabled")
-        ?.SetUnserializedProperties(Widgets.BooleanBox, new EmptyValidator<bool>());
+        ?.SetUnserializedProperties(Widgets.CheckBox, new EmptyValidator<bool>());
 
       if (setting4 != null)
       {
@@ -264,7 +264,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
       {
         return new ValidationResult(
           ValidationMessageType.Error,
-          ValidationMessageCode.RequiredValue,
+          ValidationMessageCode.ValueRequired,
           $@"Value is Required!");
       }
 
@@ -278,7 +278,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
       {
         return new ValidationResult(
           ValidationMessageType.Error,
-          ValidationMessageCode.Unique,
+          ValidationMessageCode.DuplicateError,
           $@"There is already spur named {s}.");
       }
 
@@ -319,7 +319,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
 
           return new ValidationResult(
             ValidationMessageType.Error,
-            ValidationMessageCode.Unique,
+            ValidationMessageCode.DuplicateError,
             $@"There is already spur named {s}.");
         }
 
@@ -340,7 +340,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
         {
           return new ValidationResult(
             ValidationMessageType.Error,
-            ValidationMessageCode.Unique,
+            ValidationMessageCode.DuplicateError,
             $@"Single Side Band must be an integer value when units are Bins.");
         }
 
@@ -359,7 +359,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
         {
           return new ValidationResult(
             ValidationMessageType.Error,
-            ValidationMessageCode.Unique,
+            ValidationMessageCode.DuplicateError,
             $@"Single Side Band must be an integer value when units are Bins.");
         }
 

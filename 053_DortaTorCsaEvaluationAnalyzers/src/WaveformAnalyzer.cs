@@ -25,19 +25,19 @@ namespace DortaTor.Csa.Evaluation.Analyzers
         /// told apart from the Q-channel results.
         /// </summary>
         private static readonly string ISamplesSuffix = "-I";
-        private static readonly VirtualRangeValidator<double> MinValidator = new VirtualRangeValidator<double>();
-        private static readonly VirtualRangeValidator<double> MaxValidator = new VirtualRangeValidator<double>();
-        private static readonly VirtualRangeValidator<double> RangeValidator = new VirtualRangeValidator<double>();
-        private static readonly VirtualRangeValidator<double> AvgValidator = new VirtualRangeValidator<double>();
-        private static readonly VirtualRangeValidator<double> RmsValidator = new VirtualRangeValidator<double>();
+        private static readonly VirtualRangeValidator<double> MinValidator = new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, double.Epsilon);
+        private static readonly VirtualRangeValidator<double> MaxValidator = new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, double.Epsilon);
+        private static readonly VirtualRangeValidator<double> RangeValidator = new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, double.Epsilon);
+        private static readonly VirtualRangeValidator<double> AvgValidator = new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, double.Epsilon);
+        private static readonly VirtualRangeValidator<double> RmsValidator = new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, double.Epsilon);
         /// <summary>
         /// Sample frequency is reported in megahertz, so this validator carries the Mega prefix and
         /// Hertz unit to match the value passed in AddSamples.
         /// </summary>
         private static readonly VirtualRangeValidator<double> FreqValidator = new VirtualRangeValidator<double>(
-            double.MinValue, double.MaxValue, double.Epsilon, Prefixes.Mega, Units.Hertz);
-        private static readonly VirtualRangeValidator<double> CountValidator = new VirtualRangeValidator<double>();
-        private static readonly VirtualRangeValidator<double> TransNoiseValidator = new VirtualRangeValidator<double>();
+            double.MinValue, double.MaxValue, double.Epsilon, Prefixes.Mega, Units.Hz);
+        private static readonly VirtualRangeValidator<double> CountValidator = new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, double.Epsilon);
+        private static readonly VirtualRangeValidator<double> TransNoiseValidator = new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, double.Epsilon);
 
         /// <summary>
         /// Input data reference for selecting initial index for title numbering
@@ -98,9 +98,9 @@ namespace DortaTor.Csa.Evaluation.Analyzers
 
             this.resultsSampleData = (ISampleData)data.Clone();
 
-            // Two's-complement codes are shifted to offset binary on the clone, so min, max,
-            // average, RMS and noise below are all computed on offset-binary codes.
-            if (info.Format == BinaryNumberFormat.TwosComplement)
+            // Offset-binary codes are shifted to two's complement on the clone, so min, max,
+            // average, RMS and noise below are all computed on two's-complement codes.
+            if (info.Format == BinaryNumberFormat.OffsetBinary)
             {
                 info.ApplyOffsetBinaryConversion(this.resultsSampleData);
             }
@@ -110,12 +110,12 @@ namespace DortaTor.Csa.Evaluation.Analyzers
 
             // Statistics are taken before the display conversion, so they stay in raw codes rather
             // than display units.
-            this.resultsSampleData.YData.MinMaxAvg(out double min, out double max, out double avg);
+            MathFunctions.MinMaxAvg(this.resultsSampleData.YData, out double min, out double max, out double avg);
             double range = max - min;
-            double rmsValue = this.resultsSampleData.YData.CalculateRMS();
+            double rmsValue = MathFunctions.CalculateRMS(this.resultsSampleData.YData);
             // Transition noise is measured about the average just computed, so avg must be set
             // before this call.
-            double transNoise = this.resultsSampleData.YData.CalcTransitionNoise(avg);
+            double transNoise = SignalProcessing.CalcTransitionNoise(this.resultsSampleData.YData, avg);
 
             double convertSlope = info.DisplayScale;
             double convertOffset = info.DisplayOffset;
@@ -123,7 +123,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
             // The original format is kept because info is switched to Amplitude next, and the
             // conversion check further down needs the format from before that switch.
             var sourceFormat = info.Format;
-            info.Format = BinaryNumberFormat.Amplitude;
+            info.Format = BinaryNumberFormat.FloatingPoint;
 
             SampleConverter convert = (convertFrom, convertFromInfo, convertToInfo) =>
             {
@@ -163,10 +163,10 @@ namespace DortaTor.Csa.Evaluation.Analyzers
 
                 // The same locals are reused, so the first-channel values must be added before
                 // they are overwritten here.
-                qSamples.YData.MinMaxAvg(out min, out max, out avg);
+                MathFunctions.MinMaxAvg(qSamples.YData, out min, out max, out avg);
                 range = max - min;
-                rmsValue = qSamples.YData.CalculateRMS();
-                transNoise = qSamples.YData.CalcTransitionNoise(avg);
+                rmsValue = MathFunctions.CalculateRMS(qSamples.YData);
+                transNoise = SignalProcessing.CalcTransitionNoise(qSamples.YData, avg);
 
                 this.AddParameterToCollection(StandardResults.MinQ, min, MinValidator);
                 this.AddParameterToCollection(StandardResults.MaxQ, max, MaxValidator);
@@ -176,7 +176,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
                 this.AddParameterToCollection(StandardResults.TransNoiseQ, transNoise, TransNoiseValidator);
 
                 // Save samples on existing container, don't create a new one.
-                if ((sourceFormat != BinaryNumberFormat.Amplitude) || !skipConversion)
+                if ((sourceFormat != BinaryNumberFormat.FloatingPoint) || !skipConversion)
                 {
                     complex.ApplyComplexConversion(info, convert);
                 }
@@ -191,7 +191,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
                 this.AddParameterToCollection(StandardResults.TransNoise, transNoise, TransNoiseValidator);
 
                 // Save samples on existing container, don't create a new one.
-                if ((sourceFormat != BinaryNumberFormat.Amplitude) || !skipConversion)
+                if ((sourceFormat != BinaryNumberFormat.FloatingPoint) || !skipConversion)
                 {
                     this.resultsSampleData.ApplyConversion(info, convert);
                 }

@@ -122,7 +122,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Extensions
             // length 7 gives 4.
             var midPoint = Convert.ToInt32(Math.Ceiling(inputSamples.Length / (decimal)2));
 
-            inputSamples.Advance(midPoint);
+            MathFunctions.Advance(inputSamples, midPoint);
         }
     }
 }

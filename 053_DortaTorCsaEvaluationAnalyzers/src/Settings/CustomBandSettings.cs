@@ -177,11 +177,11 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Settings
             this.parent = parent;
 
             // Set collection information.
-            this.parent.SetCollectionInformation(false, false);
+            this.parent.SetCollectionInformation(false, false, null);
 
             // Fundamentals accept any double and are shown in megahertz, matching the "MHz" in
             // their keys.
-            var freqRange = new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, 1.0, Prefixes.Mega, Units.Hertz);
+            var freqRange = new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, 1.0, Prefixes.Mega, Units.Hz);
             // Bin counts may be zero but never negative.
             var bins = new VirtualRangeValidator<int>(0, int.MaxValue, 1);
 
@@ -205,7 +205,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Settings
             this.harmonicBins.SetUnserializedProperties<int>(Widgets.TextBox, bins);
             this.harmonicBins.DisplayName = "Harmonic Bins";
 
-            this.dcBins = this.parent.Items.GetSetting("DcBins") ?? this.parent.AddItem(new ConfigurationSetting("DcBins", BinConstants.GetDefaultLeakage(window, SpurType.DcOrOffset).ToString()));
+            this.dcBins = this.parent.Items.GetSetting("DcBins") ?? this.parent.AddItem(new ConfigurationSetting("DcBins", BinConstants.GetDefaultLeakage(window, SpurType.DC).ToString()));
             this.dcBins.SetUnserializedProperties<int>(Widgets.TextBox, bins);
             this.dcBins.DisplayName = "DC Bins";
 
@@ -226,7 +226,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Settings
             // discarding any user edits.
             this.FundamentalBins = BinConstants.GetDefaultLeakage(window, SpurType.Fundamental);
             this.HarmonicBins = BinConstants.GetDefaultLeakage(window, SpurType.Harmonic);
-            this.DcBins = BinConstants.GetDefaultLeakage(window, SpurType.DcOrOffset);
+            this.DcBins = BinConstants.GetDefaultLeakage(window, SpurType.DC);
             this.WorstOtherBins = BinConstants.GetDefaultLeakage(window, SpurType.WorstOther);
         }
     }

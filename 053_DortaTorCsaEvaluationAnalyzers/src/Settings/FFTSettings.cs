@@ -75,7 +75,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Settings
         {
             get
             {
-                SignalWindowingMode result = SignalWindowingMode.BlackmanHarris7;
+                SignalWindowingMode result = SignalWindowingMode.BH7;
                 // Enum.TryParse overwrites result with the enum's zero value when parsing fails,
                 // so the initial value is not the fallback.
                 Enum.TryParse(window.Value, out result);
@@ -125,7 +125,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Settings
         {
             get
             {
-                FundamentalProvider result = FundamentalProvider.HighestBin;
+                FundamentalProvider result = FundamentalProvider.HighestBinFundamentalTones;
                 // Enum.TryParse replaces the initial HighestBin with the enum's zero value when
                 // parsing fails.
                 Enum.TryParse(fundamentalProvider.Value, out result);
@@ -384,17 +384,17 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Settings
             // parses.
             VirtualEnumerationValidator<string> windowValidator = new VirtualEnumerationValidator<string>(new EnumerationElement<string>[]
                                                         {
-                                                        new EnumerationElement<string>("Blackman Harris 4", SignalWindowingMode.BlackmanHarris4.ToString("G")),
-                                                        new EnumerationElement<string>("Blackman Harris 7", SignalWindowingMode.BlackmanHarris7.ToString("G")),
-                                                        new EnumerationElement<string>("Blackman Harris 7 Scaled", SignalWindowingMode.BlackmanHarris7Scaled.ToString("G")),
+                                                        new EnumerationElement<string>("Blackman Harris 4", SignalWindowingMode.BH4.ToString("G")),
+                                                        new EnumerationElement<string>("Blackman Harris 7", SignalWindowingMode.BH7.ToString("G")),
+                                                        new EnumerationElement<string>("Blackman Harris 7 Scaled", SignalWindowingMode.BH7CGScaled.ToString("G")),
                                                         new EnumerationElement<string>("Hann", SignalWindowingMode.Hann.ToString("G")),
                                                         new EnumerationElement<string>("None", SignalWindowingMode.None.ToString("G"))
                                                         });
             VirtualEnumerationValidator<string> fundamentalValidator = new VirtualEnumerationValidator<string>(new EnumerationElement<string>[]
                                                         {
-                                                        new EnumerationElement<string>("Highest Bin", FundamentalProvider.HighestBin.ToString("G")),
-                                                        new EnumerationElement<string>("Mirror Image", FundamentalProvider.MirrorImage.ToString("G")),
-                                                        new EnumerationElement<string>("Fixed", FundamentalProvider.Calculate.ToString("G"))
+                                                        new EnumerationElement<string>("Highest Bin", FundamentalProvider.HighestBinFundamentalTones.ToString("G")),
+                                                        new EnumerationElement<string>("Mirror Image", FundamentalProvider.MirrorImageFundamentalTones.ToString("G")),
+                                                        new EnumerationElement<string>("Fixed", FundamentalProvider.FixedFundamentalTones.ToString("G"))
                                                         });
             VirtualEnumerationValidator<string> presetValidator = new VirtualEnumerationValidator<string>(new EnumerationElement<string>[]
                                                         {
@@ -402,52 +402,52 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Settings
                                                         new EnumerationElement<string>("Two Tone", FFTAnalysisKind.TwoTone.ToString("G")),
                                                         new EnumerationElement<string>("None", FFTAnalysisKind.Custom.ToString("G"))
                                                         });
-            var frequencyRangeValidator = new VirtualRangeValidator<double>(lowerBound: 0, upperBound: double.MaxValue, increment: 1, prefix: Numerics.Prefixes.One, units: Numerics.Units.Hertz);
-            var normalizedFrequencyRangeValidator = new VirtualRangeValidator<decimal>(lowerBound: 0, upperBound: decimal.MaxValue, increment: 0, prefix: Numerics.Prefixes.None, units: Numerics.Units.Hertz);
+            var frequencyRangeValidator = new VirtualRangeValidator<double>(min: 0, max: double.MaxValue, increment: 1, prefix: Numerics.Prefixes.None, units: Numerics.Units.Hz);
+            var normalizedFrequencyRangeValidator = new VirtualRangeValidator<decimal>(min: 0, max: decimal.MaxValue, increment: 0, prefix: Numerics.Prefixes.None, units: Numerics.Units.Hz);
 
-            window = Settings.Items.GetSetting("Window") ?? Settings.AddItem(new ConfigurationSetting("Window", SignalWindowingMode.BlackmanHarris7.ToString("G")));
+            window = Settings.Items.GetSetting("Window") ?? Settings.AddItem(new ConfigurationSetting("Window", SignalWindowingMode.BH7.ToString("G")));
             // Validators and widgets are not serialized, so they have to be reapplied on every
             // run.
-            window.SetUnserializedProperties(UI.Widgets.Dropdown, windowValidator);
-            window.Widget = UI.Widgets.Dropdown;
+            window.SetUnserializedProperties(UI.Widgets.DropDownListBox, windowValidator);
+            window.Widget = UI.Widgets.DropDownListBox;
 
-            fundamentalProvider = Settings.Items.GetSetting("FundamentalProvider") ?? Settings.AddItem(new ConfigurationSetting("FundamentalProvider", FundamentalProvider.HighestBin.ToString("G")));
-            fundamentalProvider.SetUnserializedProperties(UI.Widgets.Dropdown, fundamentalValidator);
-            fundamentalProvider.Widget = UI.Widgets.Dropdown;
+            fundamentalProvider = Settings.Items.GetSetting("FundamentalProvider") ?? Settings.AddItem(new ConfigurationSetting("FundamentalProvider", FundamentalProvider.HighestBinFundamentalTones.ToString("G")));
+            fundamentalProvider.SetUnserializedProperties(UI.Widgets.DropDownListBox, fundamentalValidator);
+            fundamentalProvider.Widget = UI.Widgets.DropDownListBox;
 
             useCustomBandCalculation = Settings.Items.GetSetting("UseCustomBandCalculation") ?? Settings.AddItem(new ConfigurationSetting("UseCustomBandCalculation", true.ToString()));
-            useCustomBandCalculation.Widget = UI.Widgets.Checkbox;
+            useCustomBandCalculation.Widget = UI.Widgets.CheckBox;
 
             // OverrideWorstOtherLabel gets no widget or validator here.
             overrideWorstOtherLabel = Settings.Items.GetSetting("OverrideWorstOtherLabel") ?? Settings.AddItem(new ConfigurationSetting("OverrideWorstOtherLabel", "Worst Other"));
             preset = Settings.Items.GetSetting("Preset") ?? Settings.AddItem(new ConfigurationSetting("Preset", FFTAnalysisKind.SingleTone.ToString("G")));
-            preset.SetUnserializedProperties(UI.Widgets.Dropdown, presetValidator);
+            preset.SetUnserializedProperties(UI.Widgets.DropDownListBox, presetValidator);
             // The range 1 to 11 matches the initial value of maxInterModLevel.
             VirtualRangeValidator<int> harmonicsValidator = new VirtualRangeValidator<int>(1, 11, 1);
             harmonics = Settings.Items.GetSetting("NumberOfHarmonics") ?? Settings.AddItem(new ConfigurationSetting("NumberOfHarmonics", "5"));
-            harmonics.SetUnserializedProperties(UI.Widgets.TextInput, harmonicsValidator);
+            harmonics.SetUnserializedProperties(UI.Widgets.TextBox, harmonicsValidator);
 
             fullscale = Settings.Items.GetSetting("PreferFullScalePower") ?? Settings.AddItem(new ConfigurationSetting("PreferFullScalePower", true.ToString()));
-            fullscale.Widget = UI.Widgets.Checkbox;
+            fullscale.Widget = UI.Widgets.CheckBox;
 
             fullscaleThd = Settings.Items.GetSetting("PreferFullScaleThd") ?? Settings.AddItem(new ConfigurationSetting("PreferFullScaleThd", true.ToString()));
-            fullscaleThd.Widget = UI.Widgets.Checkbox;
+            fullscaleThd.Widget = UI.Widgets.CheckBox;
 
             // HideDynamicRange gets no widget assignment here, unlike the other flags.
             hideDynamicRange = Settings.Items.GetSetting("HideDynamicRange") ?? Settings.AddItem(new ConfigurationSetting("HideDynamicRange", false.ToString()));
 
             normalize = Settings.Items.GetSetting("Normalize") ?? Settings.AddItem(new ConfigurationSetting("Normalize", true.ToString()));
-            normalize.Widget = UI.Widgets.Checkbox;
+            normalize.Widget = UI.Widgets.CheckBox;
 
             useScaledWindowing = Settings.Items.GetSetting("UseScaledWindowing") ?? Settings.AddItem(new ConfigurationSetting("UseScaledWindowing", false.ToString()));
-            useScaledWindowing.Widget = UI.Widgets.Checkbox;
+            useScaledWindowing.Widget = UI.Widgets.CheckBox;
 
             useDCOffsetCorrection = Settings.Items.GetSetting("UseDCOffsetCorrection") ?? Settings.AddItem(new ConfigurationSetting("UseDCOffsetCorrection", false.ToString()));
-            useDCOffsetCorrection.Widget = UI.Widgets.Checkbox;
+            useDCOffsetCorrection.Widget = UI.Widgets.CheckBox;
 
             averagingIterations = Settings.Items.GetSetting("AveragingIterations") ?? Settings.AddItem(new ConfigurationSetting("AveragingIterations", "5"));
             VirtualRangeValidator<int> averagingIterationsValidator = new VirtualRangeValidator<int>(1, 100, 1);
-            averagingIterations.SetUnserializedProperties(UI.Widgets.TextInput, averagingIterationsValidator);
+            averagingIterations.SetUnserializedProperties(UI.Widgets.TextBox, averagingIterationsValidator);
 
             // Created only once, so a settings update reconfigures the existing instance and does
             // not replace it.
@@ -461,20 +461,20 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Settings
 
             // The default "True" makes CheckIsRangeSpecified find this item on first use.
             useRangeSelectionSettings = Settings.Items.GetSetting("UseRangeSelectionSettings") ?? Settings.AddItem(new ConfigurationSetting("UseRangeSelectionSettings", bool.TrueString));
-            useRangeSelectionSettings.Widget = UI.Widgets.Checkbox;
+            useRangeSelectionSettings.Widget = UI.Widgets.CheckBox;
 
             gridLineCount = Settings.Items.GetSetting("GridLineCount") ?? Settings.AddItem(new ConfigurationSetting("GridLineCount", "-1"));
             VirtualRangeValidator<int> gridLineCountValidator = new VirtualRangeValidator<int>(-1, 100, 1);
-            gridLineCount.SetUnserializedProperties(UI.Widgets.TextInput, gridLineCountValidator);
+            gridLineCount.SetUnserializedProperties(UI.Widgets.TextBox, gridLineCountValidator);
 
             // An increment of double.Epsilon leaves the 0 to 1 fraction effectively continuous.
             VirtualRangeValidator<double> leftBoundFractionValidator = new VirtualRangeValidator<double>(0, 1, double.Epsilon);
             spectrumLeftBoundFraction = Settings.Items.GetSetting("SpectrumLeftBoundFraction") ?? Settings.AddItem(new ConfigurationSetting("SpectrumLeftBoundFraction", "0"));
-            spectrumLeftBoundFraction.SetUnserializedProperties(UI.Widgets.TextInput, leftBoundFractionValidator);
+            spectrumLeftBoundFraction.SetUnserializedProperties(UI.Widgets.TextBox, leftBoundFractionValidator);
 
             VirtualRangeValidator<double> rightBoundFractionValidator = new VirtualRangeValidator<double>(0, 1, double.Epsilon);
             spectrumRightBoundFraction = Settings.Items.GetSetting("SpectrumRightBoundFraction") ?? Settings.AddItem(new ConfigurationSetting("SpectrumRightBoundFraction", "1"));
-            spectrumRightBoundFraction.SetUnserializedProperties(UI.Widgets.TextInput, rightBoundFractionValidator);
+            spectrumRightBoundFraction.SetUnserializedProperties(UI.Widgets.TextBox, rightBoundFractionValidator);
 
             // Runs last, so the UI setup sees every item added above.
             base.ConfigureUISettings();

@@ -107,7 +107,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Settings
         private void ConfigureSettings()
         {
             groundedInputTesting = Settings.Items.GetSetting("GroundedInputTesting") ?? Settings.AddItem(new ConfigurationSetting("GroundedInputTesting", false.ToString()));
-            groundedInputTesting.Widget = UI.Widgets.Checkbox;
+            groundedInputTesting.Widget = UI.Widgets.CheckBox;
 
             groundedInputBits = Settings.Items.GetSetting("GroundedInputBits") ?? Settings.AddItem(new ConfigurationSetting("GroundedInputBits", "6"));
 

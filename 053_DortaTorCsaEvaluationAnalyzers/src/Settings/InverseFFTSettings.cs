@@ -85,7 +85,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Settings
         {
             get
             {
-                var value = SignalWindowingMode.BlackmanHarris7Term;
+                var value = SignalWindowingMode.BH7;
                 Enum.TryParse(this.window.Value, out value);
                 return value;
             }
@@ -189,35 +189,35 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Settings
                                            ?? this.Settings.AddItem(
                                                new ConfigurationSetting("SuppressFundamental", false.ToString()));
 
-                this.suppressFundamental.Widget = Widgets.BooleanRadio;
+                this.suppressFundamental.Widget = Widgets.RadioButton;
 
             // Display names map to enum names in "G" format, which is the format the Window getter
             // parses back.
             var enumerationValidator = new VirtualEnumerationValidator<string>(new EnumerationElement<string>[]
             {
-                    new EnumerationElement<string>("Blackman Harris 4", SignalWindowingMode.BlackmanHarris4Term.ToString("G")),
-                    new EnumerationElement<string>("Blackman Harris 7", SignalWindowingMode.BlackmanHarris7Term.ToString("G")),
-                    new EnumerationElement<string>("Blackman Harris 7 Scaled", SignalWindowingMode.BlackmanHarris7TermScaled.ToString("G")),
+                    new EnumerationElement<string>("Blackman Harris 4", SignalWindowingMode.BH4.ToString("G")),
+                    new EnumerationElement<string>("Blackman Harris 7", SignalWindowingMode.BH7.ToString("G")),
+                    new EnumerationElement<string>("Blackman Harris 7 Scaled", SignalWindowingMode.BH7CGScaled.ToString("G")),
                     new EnumerationElement<string>("Hann", SignalWindowingMode.Hann.ToString("G")),                
                     new EnumerationElement<string>("None", SignalWindowingMode.None.ToString("G")),
             });
 
             this.window = this.Settings.Items.GetSetting("Window") ?? this.Settings.AddItem(
-                new ConfigurationSetting("Window", SignalWindowingMode.BlackmanHarris7Term.ToString("G")));
+                new ConfigurationSetting("Window", SignalWindowingMode.BH7.ToString("G")));
 
             // The validator limits the drop-down to the listed windows.
-            this.window.SetUnserializedProperties(Widgets.DropDownEditBox, enumerationValidator);
-            this.window.Widget = Widgets.DropDownEditBox;
+            this.window.SetUnserializedProperties(Widgets.DropDownListBox, enumerationValidator);
+            this.window.Widget = Widgets.DropDownListBox;
 
             this.useScaledWindowing = this.Settings.Items.GetSetting("UseScaledWindowing")
                 ?? this.Settings.AddItem(new ConfigurationSetting("UseScaledWindowing", false.ToString()));
 
-            this.useScaledWindowing.Widget = Widgets.BooleanRadio;
+            this.useScaledWindowing.Widget = Widgets.RadioButton;
 
             this.useChopToCoherent = this.Settings.Items.GetSetting("UseChopToCoherent")
                 ?? this.Settings.AddItem(new ConfigurationSetting("UseChopToCoherent", false.ToString()));
 
-            this.useChopToCoherent.Widget = Widgets.BooleanRadio;
+            this.useChopToCoherent.Widget = Widgets.RadioButton;
         }
 
         private void OnSettingsUpdated(object sender, EventArgs eventArgs)

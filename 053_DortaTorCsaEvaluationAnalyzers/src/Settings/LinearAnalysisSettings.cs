@@ -138,27 +138,27 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Settings
             // a reload after SettingsUpdated keeps the stored values.
             this.fullCodes = this.Settings.Items.GetSetting("FullCodes")
                 ?? this.Settings.AddItem(new ConfigurationSetting("FullCodes", bool.TrueString));
-            this.fullCodes.Widget = UI.Widgets.BooleanRadio;
-            this.fullCodes.SetUnserializedProperties(UI.Widgets.BooleanRadio, new EmptyValidator<bool>());
+            this.fullCodes.Widget = UI.Widgets.RadioButton;
+            this.fullCodes.SetUnserializedProperties(UI.Widgets.RadioButton, new EmptyValidator<bool>());
 
             // Truncation must be zero or more, in steps of 1.
             var truncValidator = new VirtualRangeValidator<int>(0, Int32.MaxValue, 1);
             this.truncation = this.Settings.Items.GetSetting("Truncation")
                 ?? this.Settings.AddItem(new ConfigurationSetting("Truncation", "3"));
 
-            this.truncation.SetUnserializedProperties(UI.Widgets.SpinnerInteger, truncValidator);
+            this.truncation.SetUnserializedProperties(UI.Widgets.NumericUpDown, truncValidator);
 
             // At least one averaging iteration is required.
             var avgsValidator = new VirtualRangeValidator<int>(1, Int32.MaxValue, 1);
             this.averagingIterations = this.Settings.Items.GetSetting("AveragingIterations")
                 ?? this.Settings.AddItem(new ConfigurationSetting("AveragingIterations", "10"));
 
-            this.averagingIterations.SetUnserializedProperties(UI.Widgets.SpinnerInteger, avgsValidator);
+            this.averagingIterations.SetUnserializedProperties(UI.Widgets.NumericUpDown, avgsValidator);
 
             this.trimZeros = this.Settings.Items.GetSetting("TrimLeadingAndTrailingZeros")
                 ?? this.Settings.AddItem(new ConfigurationSetting("TrimLeadingAndTrailingZeros", bool.FalseString));
-            this.trimZeros.Widget = UI.Widgets.BooleanRadio;
-            this.trimZeros.SetUnserializedProperties(UI.Widgets.BooleanRadio, new EmptyValidator<bool>());
+            this.trimZeros.Widget = UI.Widgets.RadioButton;
+            this.trimZeros.SetUnserializedProperties(UI.Widgets.RadioButton, new EmptyValidator<bool>());
 
             // Runs after every item is bound, on construction and again on each settings update.
             this.ConfigureUISettings();

@@ -71,11 +71,11 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Settings
                 // construction fails with it.
                 UserDefinedRanges.Add(new UserDefinedAttenuationRange
                 (
-                     channelName: parent.Items.GetValue("Name"),
+                     name: parent.Items.GetValue("Name"),
                      lowerBound: double.Parse(range.Items.GetSetting("LowerBound").Value),
                      upperBound: double.Parse(range.Items.GetSetting("UpperBound").Value),
                      attenuation: double.Parse(range.Items.GetSetting("Attenuation").Value),
-                     channelFilterName: range.Items.GetValue("ChannelFilter")
+                     channelFilter: range.Items.GetValue("ChannelFilter")
                 ));
 
             });

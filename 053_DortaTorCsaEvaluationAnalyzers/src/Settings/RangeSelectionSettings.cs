@@ -42,7 +42,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Settings
             if (settings == null) { return; }
             settings.ForEach(range =>
             {
-                var name = range.Items.GetSetting(nameof(UserDefinedRange.Name)).Value;
+                var name = range.Items.GetSetting("Name").Value;
                 // Each range entry must hold Name, StartIndex and MaxSampleCount children.
                 // Int32.Parse throws on text that is not an integer, which stops construction.
                 UserDefinedRanges.Add(new UserDefinedRange(name, Int32.Parse(range.Items.GetSetting(nameof(UserDefinedRange.StartIndex)).Value), Int32.Parse(range.Items.GetSetting(nameof(UserDefinedRange.MaxSampleCount)).Value)));

@@ -58,7 +58,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Settings
             // An existing entry is reused. Otherwise one is added with a default of true, so
             // calling this again on update does not add duplicates.
             useDigitalLine = this.Settings.Items.GetSetting(nameof(UseDigitalLine)) ?? this.Settings.AddItem(new ConfigurationSetting(nameof(UseDigitalLine), Boolean.TrueString));
-            useDigitalLine.Widget = Widgets.Checkbox;
+            useDigitalLine.Widget = Widgets.CheckBox;
             base.ConfigureUISettings();
         }
 

@@ -23,16 +23,16 @@ using DortaTor.Csa.Validation;
 
 namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
 {
-    public class CommonFFTAnalyzer : AnalyzerBase, IFFTAnalyzer
+    public class CommonFFTAnalyzer : AnalyzerBase, IFFTAnalyzer, ISampleAnalyzer<IXyAnalysisData>
     {
         private static readonly DefaultWindowCache WindowCache = new BigWindowCache();
         private static readonly BigBufferCache<double> BufferCache = new BigBufferCache<double>();
         private static readonly IBufferProvider<double> BufferProvider = new DefaultBufferProvider();
         private static readonly Dictionary<SignalWindowingMode, IWindowingRoutine> WindowRoutines = new Dictionary<SignalWindowingMode, IWindowingRoutine>
         {
-            { SignalWindowingMode.BlackmanHarrisFourTap, new BlackmanHarrisFourTap() },
-            { SignalWindowingMode.BlackmanHarrisSevenTap, new BlackmanHarrisSevenTap() },
-            { SignalWindowingMode.HighDynamicRange, new BlackmanHarrisSevenTap() },
+            { SignalWindowingMode.BH4, new BlackmanHarrisFourTap() },
+            { SignalWindowingMode.BH7, new BlackmanHarrisSevenTap() },
+            { SignalWindowingMode.BH7CGScaled, new BlackmanHarrisSevenTap() },
             { SignalWindowingMode.Hann, new Hann() },
             { SignalWindowingMode.Hamming, new Hamming() },
             { SignalWindowingMode.Blackman, new Blackman() },
@@ -42,14 +42,14 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
         };
         private static readonly Regex FindWeights = new Regex(@"((-?\d)F(\d)+)");
         private static readonly Regex FindFundamentals = new Regex(@"^-?F[12]$");
-        private static readonly DoubleRangeValidator NphValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.VoltPerSqrtHz);
-        private static readonly DoubleRangeValidator AbnValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.Volt);
-        private static readonly DoubleRangeValidator SnrValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.Volt);
-        private static readonly DoubleRangeValidator SnrfsValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.Volt);
-        private static readonly DoubleRangeValidator FreqValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.Mega, Units.Hertz, inclusiveMin: false);
-        private static readonly DoubleRangeValidator CountValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.NoUnit, inclusiveMin: false);
-        private static readonly DoubleRangeValidator DbcPowerValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.DBcVrel);
-        private static readonly DoubleRangeValidator DbfsPowerValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.DBFS);
+        private static readonly DoubleRangeValidator NphValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.dBFSPerHz);
+        private static readonly DoubleRangeValidator AbnValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.Volts);
+        private static readonly DoubleRangeValidator SnrValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.Volts);
+        private static readonly DoubleRangeValidator SnrfsValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.Volts);
+        private static readonly DoubleRangeValidator FreqValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.Mega, Units.Hz);
+        private static readonly DoubleRangeValidator CountValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.None);
+        private static readonly DoubleRangeValidator DbcPowerValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.dBc);
+        private static readonly DoubleRangeValidator DbfsPowerValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.dBFS);
         private static readonly IEnumerable<string> StandardParameterUniqueIds = typeof(StandardResults).GetFields().Select(fi => ((StandardResults)fi.GetValue(null)).UniqueId);
 
         private readonly Dictionary<int, PreviousSettingsInfo> previousSettings = new Dictionary<int, PreviousSettingsInfo>();
@@ -125,7 +125,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
 
             // High dynamic range mode forces scaled windowing and DC correction on the shared
             // settings object, so these stay on for later runs even after the window changes.
-            if (settings.Window == SignalWindowingMode.HighDynamicRange)
+            if (settings.Window == SignalWindowingMode.BH7CGScaled)
             {
                 settings.UseScaledWindowing = true;
                 settings.UseDCOffsetCorrection = true;
@@ -163,7 +163,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
 
             Builder.BufferProvider(BufferProvider);
             Builder.IsPhaseInfoProvided(true);
-            Builder.SpectrumSymmetry(settings.IsComplex ? Symmetries.Asymmetric : Symmetries.Symmetric);
+            Builder.SpectrumSymmetry(settings.IsComplex ? Symmetries.SymmetricAboutDC : Symmetries.SymmetricAboutNyquist);
             if (metaData.TryGetMetaInfo("IsDDCOn", out bool mixing) && mixing && metaData.TryGetMetaInfo("NcoFrequency", out double ncoFreq))
             {
                 // Mixing is flagged only for an NCO frequency beyond ±1e-6. The negated frequency
@@ -178,7 +178,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
                 }
             }
 
-            if (settings.Preset == FFTAnalysisKind.SimpleDft)
+            if (settings.Preset == FFTAnalysisKind.Custom)
             {
                 Builder.NumberOfTones(0);
             }
@@ -205,7 +205,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
             GenerateFFT(data, data.IsComplex, metaData);
 
             // characterize the signal, but only when FFT analysis is requested
-            if (settings.Preset != FFTAnalysisKind.SimpleDft)
+            if (settings.Preset != FFTAnalysisKind.Custom)
             {
                 AddSignalCharacteristics();
                 AddSpurs();
@@ -319,14 +319,14 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
             if (startIndex < 0 || maxSampleCount < 0)
             {
                 errorMsg = "Start index and max sample count must be positive values";
-                validation.AddError(this, nameof(startIndex), ValidationMessageCode.ValidationRangeErrorLessThanMinimum, errorMsg);
+                validation.AddError(this, nameof(startIndex), ValidationMessageCode.ValueOutOfRange, errorMsg);
                 throw new ArgumentOutOfRangeException(errorMsg);
             }
 
             if (startIndex >= data.SampleCount)
             {
                 errorMsg = "Start index can not be greater then sample count";
-                validation.AddError(this, nameof(startIndex), ValidationMessageCode.ValidationRangeErrorLessThanMinimum, errorMsg);
+                validation.AddError(this, nameof(startIndex), ValidationMessageCode.ValueOutOfRange, errorMsg);
                 throw new ArgumentOutOfRangeException(errorMsg);
             }
 
@@ -344,11 +344,11 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
                 if (maximumSampleCount == 0)
                 {
                     errorMsg = "Max sample count can not be equal to zero";
-                    validation.AddError(this, nameof(startIndex), ValidationMessageCode.ValidationRangeErrorLessThanMinimum, errorMsg);
+                    validation.AddError(this, nameof(startIndex), ValidationMessageCode.ValueOutOfRange, errorMsg);
                     throw new ArgumentOutOfRangeException(errorMsg);
                 }
 
-                validation.AddMessage(this, "MaxSampleCount", ValidationMessageType.Warning, ValidationMessageCode.ValidationDefaultToProperty, "Please capture more then 1024 for a more accurate analysis");
+                validation.AddMessage(this, "MaxSampleCount", ValidationMessageType.Warning, ValidationMessageCode.ValueOutOfRange, "Please capture more then 1024 for a more accurate analysis");
             }
 
             return maximumSampleCount;
@@ -378,7 +378,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
         private void ConfigureNTone(DataMetaInformation metaData)
         {
             Builder.SpurProvider(new CustomSpurProvider<TypicalNToneAnalysis>(settings.NumberOfHarmonics, settings.CustomBandSettings.UserDefinedSpurs));
-            Builder.CarrierWaveAmplitudeCalculator(CarrierWaveAmplitudeCalculators.OriginalOutput);
+            Builder.CarrierWaveAmplitudeCalculator(CarrierWaveAmplitudeCalculators.SumOfComponentAmplitudes);
             if (settings.UseCustomBandCalculation)
             {
                 Builder.SpurAmplitudeCalculator(new CustomSpurAmplitudeCalculator<TypicalNToneAnalysis>(
@@ -395,11 +395,11 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
                 // argument order differs from the custom branch, so each position must match the
                 // calculator's parameter order.
                 Builder.SpurAmplitudeCalculator(new CustomSpurAmplitudeCalculator<TypicalNToneAnalysis>(
-                    BinConstants.GetDefaultLeakage(settings.Window, SpurType.FundamentalTone),
-                    BinConstants.GetDefaultLeakage(settings.Window, SpurType.Dc),
+                    BinConstants.GetDefaultLeakage(settings.Window, SpurType.Fundamental),
+                    BinConstants.GetDefaultLeakage(settings.Window, SpurType.DC),
                     BinConstants.GetDefaultLeakage(settings.Window, SpurType.Harmonic),
                     BinConstants.GetDefaultLeakage(settings.Window, SpurType.WorstOther),
-                    BinConstants.GetDefaultLeakage(settings.Window, SpurType.FundamentalTone),
+                    BinConstants.GetDefaultLeakage(settings.Window, SpurType.Fundamental),
                     Enumerable.Empty<UserDefinedSpur>()));
             }
 
@@ -478,7 +478,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
         private void AddSpurs()
         {
             if (analyzer is IHasSpurs analysis &&
-                settings.Preset != FFTAnalysisKind.SimpleDft &&
+                settings.Preset != FFTAnalysisKind.Custom &&
                 resultData.Length != 0)
             {
                 // This is the width of one bin in MHz. The amplitude spectrum spans 0 to Fs/2 over
@@ -546,7 +546,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
                 // The evaluated frequency is folded into the analysed band before the spur is
                 // built, so that a frequency above Nyquist still maps to a real bin.
                 frequency = ((IFFTAnalysisWrapper)analysis).Alias(frequency);
-                var spur = new Spur((IFFTAnalysisWrapper)analysis, frequency, item.Name, SpurTypes.WorstOther);
+                var spur = new Spur((IFFTAnalysisWrapper)analysis, frequency, item.Name, SpurTypes.None);
 
                 yield return spur;
             }
@@ -615,14 +615,14 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
                 analyzer = Builder.Build();
                 resultData = analyzer.AmplitudeSpectrum;
 
-                if (settings.Preset != FFTAnalysisKind.SimpleDft)
+                if (settings.Preset != FFTAnalysisKind.Custom)
                 {
                     var nTone = analyzer as IHasSpurs;
                     if (nTone != null)
                     {
                         if (UsePhaseInfo)
                         {
-                            var spurs = nTone.Spurs.OfType<Spur>().Where(s => s.Type == SpurTypes.FundamentalTone).ToList();
+                            var spurs = nTone.Spurs.OfType<Spur>().Where(s => s.Type == SpurTypes.Fundamental).ToList();
                             if (spurs != null && spurs.Any())
                             {
                                 // The phase is taken at the centre bin of the strongest
@@ -664,11 +664,11 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
         {
             // THD is reported in dBFS if either full-scale preference is set, and its validator
             // unit follows the same choice.
-            var unit = settings.PreferFullScalePower || settings.PreferFullScaleThd ? Units.DBFS : Units.DBcVrel;
-            var powerValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.Volt);
+            var unit = settings.PreferFullScalePower || settings.PreferFullScaleThd ? Units.dBFS : Units.dBc;
+            var powerValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.Volts);
             var pwrValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, unit);
-            var unknownValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.Volt);
-            var dBFSValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.DBFS);
+            var unknownValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.Volts);
+            var dBFSValidator = new DoubleRangeValidator(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.dBFS);
             var nToneResult = analyzer as TypicalNToneAnalysis;
 
             AddParameterToCollection(StandardResults.NoisePerHz, nToneResult?.NoiseSpectralDensity, NphValidator);
@@ -678,7 +678,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
             AddParameterToCollection(StandardResults.SNR, nToneResult?.SNR, SnrValidator);
             AddParameterToCollection(StandardResults.SNRFS, nToneResult?.SNRFS, SnrfsValidator);
             AddParameterToCollection(StandardResults.SFDR, nToneResult?.SFDR, powerValidator);
-            AddParameterToCollection(StandardResults.THD, unit == Units.DBFS ? nToneResult?.THDdBFS : nToneResult?.THDdBc, pwrValidator);
+            AddParameterToCollection(StandardResults.THD, unit == Units.dBFS ? nToneResult?.THDdBFS : nToneResult?.THDdBc, pwrValidator);
             AddParameterToCollection(StandardResults.SINAD, nToneResult?.SINAD, unknownValidator);
             if (!settings.HideDynamicRange)
             {
@@ -730,10 +730,10 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
             // taken from the preset, so an NTone preset counts as two-tone even without metadata.
             if (dmi.TryGetMetaInfo<bool>("IsTwoTone", out isTwoTone) && isTwoTone)
             {
-                settings.Preset = FFTAnalysisKind.NTone;
+                settings.Preset = FFTAnalysisKind.TwoTone;
             }
 
-            isTwoTone = settings.Preset == FFTAnalysisKind.NTone;
+            isTwoTone = settings.Preset == FFTAnalysisKind.TwoTone;
         }
 
         private void SetSpectrumBoundFractions(IDataMetaInformation metaData, double sampleFreq)
@@ -755,7 +755,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
                     else
                     {
                         var validationError = "SpectrumLeftBoundFraction must be greater than 0 and less than SpectrumRightBoundFraction";
-                        validation.AddError(this, "SpectrumLeftBoundFraction", ValidationMessageCode.ValidationRangeErrorLessThanMinimum, validationError);
+                        validation.AddError(this, "SpectrumLeftBoundFraction", ValidationMessageCode.ValueOutOfRange, validationError);
                         throw new ArgumentOutOfRangeException(validationError);
                     }
                 }
@@ -771,7 +771,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
                     else
                     {
                         var validationError = "SpectrumRightBoundFraction must be less than 1 and greater than SpectrumLeftBoundFraction";
-                        validation.AddError(this, "SpectrumRightBoundFraction", ValidationMessageCode.ValidationRangeErrorLessThanMinimum, validationError);
+                        validation.AddError(this, "SpectrumRightBoundFraction", ValidationMessageCode.ValueOutOfRange, validationError);
                         throw new ArgumentOutOfRangeException(validationError);
                     }
                 }

@@ -41,10 +41,10 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
         /// bins; for example center 100 with typical 3 gives bins 97 to 103. The bounds are not
         /// clamped to the spectrum.
         /// </summary>
-        public void AmplitudeCone(T fftAnalysis, int centerBin, out int leftBin, out int rightBin)
+        public void AmplitudeCone(T fftAnalysis, ISpur spur, out int leftBin, out int rightBin)
         {
-            leftBin = centerBin - this.typical;
-            rightBin = centerBin + this.typical;
+            leftBin = spur.CenterBin - this.typical;
+            rightBin = spur.CenterBin + this.typical;
         }
 
         /// <summary>
@@ -58,15 +58,11 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
                 return SpurType.Fundamental;
             }
 
-            if (spur.Type == SpurTypes.PhaseNoise)
-            {
-                return SpurType.PhaseNoise;
-            }
-            else if (spur.Type == SpurTypes.DC)
+            if (spur.Type == SpurTypes.DC)
             {
                 return SpurType.DC;
             }
-            else if (spur.Type == SpurTypes.Undefined)
+            else if (spur.Type == SpurTypes.None)
             {
                 return SpurType.Unknown;
             }

@@ -45,7 +45,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
                 // The evaluated frequency may lie above Nyquist, so it is folded back into the
                 // analysed band before the spur is placed.
                 freq = fftAnalysis.Alias(freq);
-                spurList.Add(new AmplitudelessSpur(fftAnalysis, freq, spur.Name, SpurTypes.Undefined));
+                spurList.Add(new AmplitudelessSpur(fftAnalysis, freq, spur.Name, SpurTypes.None));
             }
 
             return spurList.ToArray();

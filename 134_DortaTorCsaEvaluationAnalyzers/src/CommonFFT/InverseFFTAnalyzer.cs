@@ -12,7 +12,6 @@ using DortaTor.Csa.Evaluation.Data.Analysis.Interfaces;
 using DortaTor.Csa.Evaluation.Data.Enumerations;
 using DortaTor.Csa.Evaluation.Data.Extensions;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
-using DortaTor.Csa.Log;
 using DortaTor.Csa.Numerics;
 using DortaTor.Csa.Validation;
 
@@ -278,7 +277,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
             var originalFormat = metaData.Format;
             // The format is switched to Floating after conversion. scale, offset and
             // originalFormat are captured before that switch.
-            metaData.Format = BinaryNumberFormat.Floating;
+            metaData.Format = BinaryNumberFormat.FloatingPoint;
 
             if (resultsSampleData.IsComplex)
             {
@@ -350,7 +349,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
         private static readonly VirtualRangeValidator<double> RangeValidator = new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, double.Epsilon);
         private static readonly VirtualRangeValidator<double> AvgValidator = new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, double.Epsilon);
         private static readonly VirtualRangeValidator<double> RmsValidator = new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, double.Epsilon);
-        private static readonly VirtualRangeValidator<double> FreqValidator = new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.Mega, Units.Hertz);
+        private static readonly VirtualRangeValidator<double> FreqValidator = new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.Mega, Units.Hz);
         private static readonly VirtualRangeValidator<double> CountValidator = new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, double.Epsilon);
 
         private static readonly VirtualRangeValidator<double> TransNoiseValidator = new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, double.Epsilon);
@@ -372,11 +371,11 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
         {
             { SignalWindowingMode.BH4, new BlackmanHarrisFourTap() },
             { SignalWindowingMode.BH7, new BlackmanHarrisSevenTap() },
-            { SignalWindowingMode.DiffBH7, new BlackmanHarrisSevenTap() },
+            { SignalWindowingMode.BH7CGScaled, new BlackmanHarrisSevenTap() },
             { SignalWindowingMode.Hann, new Hann() },
             { SignalWindowingMode.Hamming, new Hamming() },
             { SignalWindowingMode.Blackman, new Blackman() },
-            { SignalWindowingMode.BlackmanExact, new ExactBlackman() },
+            { SignalWindowingMode.ExactBlackman, new ExactBlackman() },
             { SignalWindowingMode.BlackmanHarris, new BlackmanHarris() },
             { SignalWindowingMode.FlatTop, new LowSidelobe() },
         };

@@ -147,9 +147,9 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
 
                 if (this.TryGetPhase(referenceAnalyzer.Analyzer, out var referencePhase))
                 {
-                    VirtualRangeValidator<double> phaseValidator = new VirtualRangeValidator<double>(-Math.PI, Math.PI, double.Epsilon, Prefixes.NoPrefix, Units.Radians);
-                    VirtualRangeValidator<double> phaseDegreeValidator = new VirtualRangeValidator<double>(-Math.PI, Math.PI, double.Epsilon, Prefixes.NoPrefix, Units.Degrees);
-                    VirtualRangeValidator<double> phaseSecondsValidator = new VirtualRangeValidator<double>(-Math.PI, Math.PI, double.Epsilon, Prefixes.NoPrefix, Units.Seconds);
+                    VirtualRangeValidator<double> phaseValidator = new VirtualRangeValidator<double>(-Math.PI, Math.PI, double.Epsilon, Prefixes.None, Units.Radians);
+                    VirtualRangeValidator<double> phaseDegreeValidator = new VirtualRangeValidator<double>(-Math.PI, Math.PI, double.Epsilon, Prefixes.None, Units.Degrees);
+                    VirtualRangeValidator<double> phaseSecondsValidator = new VirtualRangeValidator<double>(-Math.PI, Math.PI, double.Epsilon, Prefixes.None, Units.Seconds);
 
                     var count = 0;
                     // Channels are compared by SourceId, so any channel that shares the
@@ -183,13 +183,14 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
                                 IDeviceParameter fundDeviceParameter = null;
                                 // The time offset uses this channel's fundamental frequency, not
                                 // the reference's. For example, π/2 rad at 1 MHz gives 0.25 µs.
-                                if (analyzer.Analyzer.GetAnalysisResults().TryGetParameter($"virtual-parameter-{StandardResults.FundFreq.UniqueId}", ref fundDeviceParameter))
+                                if (analyzer.Analyzer.GetAnalysisResults().TryGetParameter($"virtual-parameter-{StandardResults.FundFreq.UniqueId}", out fundDeviceParameter))
                                 {
                                     phaseResult = new AnalysisResultParameter<double>(
                                         analysisResultName,
                                         resultUniqueId,
                                         difference / (2.0 * Math.PI * (double)fundDeviceParameter.Data),
-                                        phaseSecondsValidator);
+                                        phaseSecondsValidator,
+                                        -1);
                                 }
                                 else
                                 {
@@ -198,11 +199,11 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
                             }
                             else if (this.settings.PhaseDifferenceUnits == Units.Degrees)
                             {
-                                phaseResult = new AnalysisResultParameter<double>(analysisResultName, resultUniqueId, difference * 180.0 / Math.PI, phaseDegreeValidator);
+                                phaseResult = new AnalysisResultParameter<double>(analysisResultName, resultUniqueId, difference * 180.0 / Math.PI, phaseDegreeValidator, -1);
                             }
                             else
                             {
-                                phaseResult = new AnalysisResultParameter<double>(analysisResultName, resultUniqueId, difference, phaseValidator);
+                                phaseResult = new AnalysisResultParameter<double>(analysisResultName, resultUniqueId, difference, phaseValidator, -1);
                             }
 
                             phaseDifferences.Add(phaseResult);

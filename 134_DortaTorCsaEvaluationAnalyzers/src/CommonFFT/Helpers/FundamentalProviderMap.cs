@@ -12,14 +12,14 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT.Helpers
     internal static class FundamentalProviderMap
     {
         /// <summary>
-        /// Only Undefined, HighestPower and LowestPower are mapped. Any other FundamentalProvider
+        /// Each FundamentalProvider value maps to the tone provider of the same name. Any other
         /// value is rejected by Convert.
         /// </summary>
         private static readonly Dictionary<FundamentalProvider, FundamentalToneProvidersEnum> EnumMap = new Dictionary<FundamentalProvider, FundamentalToneProvidersEnum>
                                                                                                  {
-                                                                                                     { FundamentalProvider.Undefined, FundamentalToneProvidersEnum.Undefined },
-                                                                                                     { FundamentalProvider.HighestPower, FundamentalToneProvidersEnum.HighestPower },
-                                                                                                     { FundamentalProvider.LowestPower, FundamentalToneProvidersEnum.LowestPower },
+                                                                                                     { FundamentalProvider.FixedFundamentalTones, FundamentalToneProvidersEnum.FixedFundamentalTones },
+                                                                                                     { FundamentalProvider.MirrorImageFundamentalTones, FundamentalToneProvidersEnum.MirrorImageFundamentalTones },
+                                                                                                     { FundamentalProvider.HighestBinFundamentalTones, FundamentalToneProvidersEnum.HighestBinFundamentalTones },
                                                                                                  };
         
         internal static FundamentalToneProvidersEnum Convert(this FundamentalProvider providerEnum)
