@@ -1,11 +1,9 @@
 using System.Numerics;
 
 using DortaTor.IXNEBEX.Ads7SeriesCommon.Jesd204;
-using DortaTor.IXNEBEX.Ads7SeriesCommon.Jesd204Formatters;
 
 namespace DortaTor.IXNEBEX.Ads7SeriesCommon.DataFormatters
 {
-    using DortaTor.IXNEBEX.Ads7SeriesCommon.DataFormatters.StreamEmulators;
 
     /// <summary>
     /// Base for receive-side formatters; unlike the transmit base it holds no input vector.

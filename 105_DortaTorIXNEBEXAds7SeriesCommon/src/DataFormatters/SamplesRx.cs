@@ -69,11 +69,6 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon.DataFormatters
 				int byteIndex = 0;
 				while (byteIndex < receiverData.Length)
 				{
-					// Only this byte is used for the whole group of samples; byteIndex moves on
-					// while reading, but deserializedByte is not reloaded until the channel loop
-					// ends.
-					deserializedByte = receiverData[byteIndex];
-
 					// Split up into samples per channel
 					for (int iChannel = 0; iChannel < m; iChannel++)
 					{
@@ -85,6 +80,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon.DataFormatters
 							{
 								// The running count, not byteIndex, picks the high or low nibble,
 								// so nibble parity carries over from one lane to the next.
+								deserializedByte = receiverData[byteIndex];
 								int nibble = (deserializedByte >> (4 - (deserializationCount % 2) * 4)) & 0xF;
 
 								deserializedSample |= (ushort)(nibble << (4 * (nN - iN0 - 1)));

@@ -105,7 +105,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon.DataFormatters
                 int samplesIncrement;
                 int minSamples;
 
-                Jesd204DataValidatorTx.GetRequiredSampleMultipile(
+                Jesd204DataValidatorTx.GetRequiredSampleMultiple(
                     jesd204Params, this.minSamplesPerDac, out samplesIncrement, out minSamples);
                 // A samplesIncrement of zero makes the modulo throw; for an increment of 8 and
                 // minimum of 32, lengths 32, 40, 48 pass and 36 or 24 fail.

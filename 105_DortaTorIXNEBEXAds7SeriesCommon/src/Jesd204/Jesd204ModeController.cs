@@ -201,6 +201,10 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon.Jesd204
             }
         }
 
+        public void Reset()
+        {
+        }
+
         public ControllerDirection Direction { get { return direction; } }
     }
 }

@@ -1,4 +1,3 @@
-using DortaTor.Csa.Memory;
 using System;
 using System.Linq;
 using System.ComponentModel;

@@ -146,7 +146,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon.Lvds
                 }
 
                 // Download a block of samples
-                memIo.WriteMemory((UInt64)sampleLocCounter, sample);
+                memIo.WriteMemory(sampleLocCounter, sample);
                 if (bgw != null)
                 {
                     // Progress is the share of samples packed so far, capped at 100, and is

@@ -17,7 +17,12 @@ namespace DortaTor.IXNEBEX.Interfaces
         /// Syncb changing, so the link is not settled.
         /// </summary>
         Toggling,
-        Unknown
+        Unknown,
+        InputsHigh = High,
+        InputsLow = Low,
+        Inputs10 = Toggling,
+        NoSignal,
+        NotEnabled
     }
     
     /// <summary>
@@ -27,7 +32,9 @@ namespace DortaTor.IXNEBEX.Interfaces
     {
         Immediate,
         SOB,
-        SOBDelayed
+        SOBDelayed,
+        Trigger,
+        StopWhenMemFull
     }
 
     /// <summary>
@@ -36,7 +43,9 @@ namespace DortaTor.IXNEBEX.Interfaces
     public enum CaptureState
     {
         Done,
-        InProgress
+        InProgress,
+        Running = InProgress,
+        Stopped = Done
     }
 
     /// <summary>

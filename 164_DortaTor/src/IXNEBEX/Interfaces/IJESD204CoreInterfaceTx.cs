@@ -30,7 +30,9 @@ namespace DortaTor.IXNEBEX.Interfaces
         /// <summary>
         /// Trigger output at start of buffer.
         /// </summary>
-        Sob
+        Sob,
+        Pulse,
+        Periodic
     }
 
     /// <summary>
@@ -45,7 +47,9 @@ namespace DortaTor.IXNEBEX.Interfaces
         /// <summary>
         /// Trigger input is level sensitive, using TriggerInPolarity.
         /// </summary>
-        Level
+        Level,
+        Continuous,
+        OneShot
     }
 
     /// <summary>
@@ -54,7 +58,9 @@ namespace DortaTor.IXNEBEX.Interfaces
     public enum TriggerInPolarity
     {
         Low,
-        High
+        High,
+        Positive = High,
+        Negative = Low
     }
 
     /// <summary>
@@ -77,7 +83,11 @@ namespace DortaTor.IXNEBEX.Interfaces
         /// <summary>
         /// Trigger input level cannot be determined.
         /// </summary>
-        Unknown
+        Unknown,
+        Lo = Low,
+        Hi = High,
+        Stable,
+        Uknown = Unknown
     }
 
 
@@ -107,7 +117,8 @@ namespace DortaTor.IXNEBEX.Interfaces
         /// <summary>
         /// Thirty-one-stage pseudo-random sequence.
         /// </summary>
-        PRBS31
+        PRBS31,
+        PRBS_OFF = Off
     }
 
 

@@ -20,7 +20,11 @@ namespace DortaTor.IXNEBEX.Interfaces
     {
         Subclass0,
         Subclass1,
-        Subclass2
+        Subclass2,
+        Zero = Subclass0,
+        One = Subclass1,
+        Two = Subclass2,
+        SUBCLASS_1 = Subclass1
     }
 
     /// <summary>
