@@ -50,10 +50,12 @@ namespace sdpApi1.Peripherals
     }
 
     /// <summary>
-    /// The parts hand an ISpi on without calling a member of it.
+    /// The SDP support's 8-bit FPGA register access clocks 24-bit words through it.
     /// </summary>
     public interface ISpi
     {
+        /// <summary>Clocks the words out and returns the words clocked back in.</summary>
+        int writeRead(uint[] writeData, out uint[] readData);
     }
 
     public interface II2c

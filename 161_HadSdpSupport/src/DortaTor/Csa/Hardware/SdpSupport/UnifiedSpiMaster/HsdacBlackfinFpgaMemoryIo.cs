@@ -104,7 +104,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport.UnifiedSpiMaster
         {
             var tmp = (this.Priority == MemoryPriority.FMC)
                 ? HsdacFpgaRegisterMap.DDR.CSR_1.FMC_MEM_PRIORITY
-                : 0U;
+                : 0;
 
             // Auto increment turns on all four PB byte increment bits together.
             var mode = ((autoIncrement)
@@ -115,7 +115,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport.UnifiedSpiMaster
                    | HsdacFpgaRegisterMap.DDR.CSR_1.AINC_PB3)
                 : tmp);
 
-            this.RegisterIo.WriteRegisters(HsdacFpgaRegisterMap.DDR.CSR_1.Address, mode);
+            this.RegisterIo.WriteRegisters(HsdacFpgaRegisterMap.DDR.CSR_1.Address, (uint)mode);
         }
         #endregion private methods
     }

@@ -1,0 +1,169 @@
+using System;
+using System.Linq;
+using System.Threading;
+
+using DortaTor.Csa.Evaluation;
+using DortaTor.Csa.Hardware.Enumerations;
+using DortaTor.Csa.Hardware.Interfaces;
+using DortaTor.Csa.Transactions;
+
+using sdpApi1;
+using sdpApi1.Descriptor;
+using sdpApi1.Exceptions;
+using sdpApi1.Peripherals;
+
+namespace DortaTor.Csa.Hardware.SdpSupport
+{
+    /// <summary>
+    /// <see cref="IController"/> for an SDP controller board on USB. Its protocol handlers are the
+    /// ones registered under "CsaController."; its peripherals (the FPGA, the board itself and its
+    /// system description) are handed out through <see cref="TryGetInterface{T}"/>.
+    /// </summary>
+    public sealed class CsaController : IController, ISdpSystemDescriptorProvider
+    {
+        private readonly object syncObj = new object();
+        private readonly SdpBase sdp;
+        private IEvalSystemInfo systemInfo;
+        private IFpga fpga;
+        private int lockCnt;
+
+        internal CsaController(SdpBase sdp, ITransactionBroker broker)
+        {
+            this.sdp = sdp;
+            this.HardwareId = sdp.DeviceInstancePath;
+            this.systemInfo = SdpSystemInfoBuilder.BuildSystemInfo(sdp);
+            this.ControllerComponentInfo = this.systemInfo.Components.First().Info;
+            this.ProtocolHandlerManager = new ProtocolHandlerManager(this, "CsaController", broker);
+        }
+
+        public event EventHandler<AttachmentEventArgs> AttachmentStateChanged;
+
+        public event EventHandler SystemInfoChanged;
+
+        public ControllerAttachmentCategory AttachmentCategory => ControllerAttachmentCategory.Usb;
+
+        public ControllerAttachmentState AttachmentState { get; private set; } = ControllerAttachmentState.Attached;
+
+        public IComponentInfo ControllerComponentInfo { get; private set; }
+
+        public string HardwareId { get; }
+
+        public IProtocolHandlerManager ProtocolHandlerManager { get; }
+
+        public IOperationMonitor Status { get; } = new SimpleOperationMonitor();
+
+        public IEvalSystemComparer SystemComparer { get; } = new SimpleEvalSystemComparer();
+
+        public IEvalSystemInfo SystemInfo
+        {
+            get { lock (this.syncObj) return this.systemInfo; }
+        }
+
+        public SystemDesc Descriptor => this.sdp.SystemDescription;
+
+        public bool IsHidden => false;
+
+        public bool IsLocked
+        {
+            get { lock (this.syncObj) return this.lockCnt > 0; }
+        }
+
+        public int DefaultMilliTimeout { get; set; } = 1000;
+
+        public void Identify()
+        {
+            this.Lock(100);
+            try
+            {
+                this.sdp.flashLed1();
+            }
+            finally
+            {
+                this.Unlock();
+            }
+        }
+
+        public void Lock()
+        {
+            this.Lock(this.DefaultMilliTimeout);
+        }
+
+        /// <summary>
+        /// Only the outermost lock takes the board; nested locks count up.
+        /// </summary>
+        public void Lock(int milliTimeout)
+        {
+            lock (this.syncObj)
+            {
+                if (this.lockCnt == 0 && !this.sdp.Lock(milliTimeout))
+                    throw this.Status.PostOperationException(new TimeoutException("Timed out waiting for device lock"), "Timed out waiting for device lock");
+
+                ++this.lockCnt;
+            }
+        }
+
+        public void Unlock()
+        {
+            lock (this.syncObj)
+            {
+                if (this.lockCnt == 0)
+                    return;
+
+                if (--this.lockCnt == 0)
+                    this.sdp.Unlock();
+            }
+        }
+
+        public void RefreshSystemInfo()
+        {
+            lock (this.syncObj)
+            {
+                var info = SdpSystemInfoBuilder.BuildSystemInfo(this.sdp);
+                if (this.SystemComparer.IsMatch(info, this.systemInfo))
+                    return;
+
+                this.systemInfo = info;
+            }
+
+            this.SystemInfoChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Hands out the controller's own interfaces, the SDP board and its FPGA; a board without
+        /// an FPGA gives none.
+        /// </summary>
+        public bool TryGetInterface<T>(out T target) where T : class
+        {
+            target = this as T ?? this.sdp as T;
+            if (target == null && typeof(T) == typeof(IFpga))
+            {
+                lock (this.syncObj)
+                {
+                    try
+                    {
+                        if (this.fpga == null)
+                            this.sdp.newFpga(ref this.fpga);
+                    }
+                    catch (SdpException)
+                    {
+                        this.fpga = null;
+                    }
+
+                    target = this.fpga as T;
+                }
+            }
+
+            return target != null;
+        }
+
+        internal void Detach()
+        {
+            lock (this.syncObj)
+            {
+                this.AttachmentState = ControllerAttachmentState.Detached;
+            }
+
+            this.AttachmentStateChanged?.Invoke(this, new AttachmentEventArgs(ControllerAttachmentState.Detached, this));
+        }
+    }
+}
