@@ -10,6 +10,7 @@ using DortaTor.Csa.Evaluation.Chips.Standard;
 using DortaTor.Csa.Config;
 using DortaTor.Csa.Evaluation.Chips.Data;
 using DortaTor.Csa.Evaluation.Chips.Extensions;
+using DortaTor.Csa.Evaluation.CustomNodes;
 using DortaTor.Csa.Evaluation.Device.Interfaces;
 using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
@@ -350,7 +351,7 @@ namespace DortaTor.Csa.Evaluation.Boards
             IDisposable disposable = null;
             if (this.AccessControl != null)
             {
-                disposable = this.AccessControl.GetAccess(AccessLevel.Session, -1);
+                disposable = this.AccessControl.GetAccess(AccessLevel.Write, -1);
             }
 
             try
@@ -449,6 +450,11 @@ namespace DortaTor.Csa.Evaluation.Boards
         {
             this.bindingsManager.DisableBindings();
             this.Ports.OfType<IDeviceParameterManagement>().ForEach(p => p.BindingsManager.DisableBindings());
+        }
+
+        internal void InitializeCustomNodes(WizardNodeInfo[] wizardNodes)
+        {
+            this.AddWizardNodes(this.AddChild, wizardNodes);
         }
 
         public void InitializeCustomToolbar(XElement customToolbarDefinition)
@@ -628,7 +634,7 @@ namespace DortaTor.Csa.Evaluation.Boards
                 }
                 catch (Exception e)
                 {
-                    LoadPluginValidationProvider.AddMessage(this.Info.ComponentId, ValidationMessageType.Error, ValidationMessageCode.Other, $"Invalid subdevice {child.Name.LocalName}", e);
+                    LoadPluginValidationProvider.AddMessage(this.Info.ComponentId, ValidationMessageType.Error, ValidationMessageCode.Unspecified, $"Invalid subdevice {child.Name.LocalName}", e);
                 }
             }
         }
@@ -699,7 +705,7 @@ namespace DortaTor.Csa.Evaluation.Boards
                 {
                     if (selector.Data == element.Value)
                     {
-                        using (this.AccessControl.GetAccess(AccessLevel.Session, 0))
+                        using (this.AccessControl.GetAccess(AccessLevel.Write, 0))
                         {
                             selector.Data = ChipNoneOption.First().Value;
                         }
@@ -769,7 +775,7 @@ namespace DortaTor.Csa.Evaluation.Boards
                     this.AddChild(chip);
                     var newValidator = new VirtualEnumerationValidator<int>(ChipNoneOption.Concat(Enumerable.Repeat(new EnumerationElement<int>(chip.Name, 0), 1)));
 
-                    chipParam = new VirtualParameter<int>(selectionGroupId, selectionGroupId, 0, newValidator, Widgets.DropDown);
+                    chipParam = new VirtualParameter<int>(selectionGroupId, selectionGroupId, 0, newValidator, Widgets.DropDownListBox);
                     chipParam.DataChanged += this.ChipSelectionChanged;
 
                     this.InternalParameters.Add(chipParam);
@@ -894,8 +900,8 @@ namespace DortaTor.Csa.Evaluation.Boards
         /// </summary>
         protected void AddPortMapping(string sourcePortUniqueId, string targetPortUniqueId, params string[][] mappings)
         {
-            sourcePortUniqueId.AssertStringNotNullOrEmpty(nameof(sourcePortUniqueId));
-            targetPortUniqueId.AssertStringNotNullOrEmpty(nameof(targetPortUniqueId));
+            sourcePortUniqueId.AssertNotNullOrEmpty(nameof(sourcePortUniqueId));
+            targetPortUniqueId.AssertNotNullOrEmpty(nameof(targetPortUniqueId));
             mappings.AssertParameterNotNull(nameof(mappings));
 
             var mapping = this.portMappings.FirstOrDefault(m => m.SourcePortUniqueId == sourcePortUniqueId && m.TargetPortUniqueId == targetPortUniqueId);
@@ -936,7 +942,7 @@ namespace DortaTor.Csa.Evaluation.Boards
 
             // Check for isolation atm. Not neccesarily useful, but for future proofing
             // and type safety we will check for connection direction as well as type.
-            if (connected.Direction != ConnectorDirection.Upstream)
+            if (connected.Direction != ConnectorDirection.Source)
             {
                 return;
             }
@@ -1046,7 +1052,7 @@ namespace DortaTor.Csa.Evaluation.Boards
                     this.sessionValidation = ValidationMessageService.OpenProvider(this.GetPath());
                 }
 
-                this.sessionValidation.AddMessage(this, "Session", ValidationMessageType.Warning, ValidationMessageCode.Generic, "Please make sure your parameters were loaded correctly. This session file was saved with a different version of this plug-in." + Environment.NewLine + "Session file was saved with version " + savedVersion + ", loaded with version " + currentVersion);
+                this.sessionValidation.AddMessage(this, "Session", ValidationMessageType.Warning, ValidationMessageCode.Unspecified, "Please make sure your parameters were loaded correctly. This session file was saved with a different version of this plug-in." + Environment.NewLine + "Session file was saved with version " + savedVersion + ", loaded with version " + currentVersion);
             }
 
             // Parameters are read from the chip list first and then from the board element. Values
@@ -1181,7 +1187,7 @@ namespace DortaTor.Csa.Evaluation.Boards
                         return tmp;
                     })));
 
-                    var selParam = new VirtualParameter<int>(grp.Key, grp.Key, 0, virtEnumVal, Widgets.DropDown);
+                    var selParam = new VirtualParameter<int>(grp.Key, grp.Key, 0, virtEnumVal, Widgets.DropDownListBox);
 
                     selParam.DataChanged += this.ChipSelectionChanged;
                     this.InternalParameters.Add(selParam);
@@ -1233,7 +1239,7 @@ namespace DortaTor.Csa.Evaluation.Boards
 
                 if (el != null)
                 {
-                    using (this.AccessControl.GetAccess(AccessLevel.Session, 0))
+                    using (this.AccessControl.GetAccess(AccessLevel.Write, 0))
                     {
                         selParam.Data = el.Value;
                     }

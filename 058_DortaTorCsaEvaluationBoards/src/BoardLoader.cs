@@ -241,7 +241,7 @@ namespace DortaTor.Csa.Evaluation.Boards
             IEnumerable<string> missingDepenencies = pluginDependencies.Any() ? requiredDependencies.Except(pluginDependencies.Select(d => d.PluginId), StringComparer.OrdinalIgnoreCase) : requiredDependencies;
             if (missingDepenencies.Any())
             {
-                missingDepenencies.ForEach(dep => LoadPluginValidationProvider.AddMessage(Info.ComponentId, ValidationMessageType.Error, ValidationMessageCode.InvalidConfigValue, $"Missing chip dependency for {dep} in {plugin.PluginId}.nuspec"));
+                missingDepenencies.ForEach(dep => LoadPluginValidationProvider.AddMessage(Info.ComponentId, ValidationMessageType.Error, ValidationMessageCode.MissingDependency, $"Missing chip dependency for {dep} in {plugin.PluginId}.nuspec"));
             }
         }
 
@@ -357,7 +357,7 @@ namespace DortaTor.Csa.Evaluation.Boards
                         // The failure is recorded as a validation message against this board and
                         // is then thrown again, so callers still see the load fail.
                         var message = "BoardBase.Load."+ step + " failed" + Environment.NewLine + Environment.NewLine +ex.Message;
-                        LoadPluginValidationProvider.AddMessage(Info.ComponentId, ValidationMessageType.Error, ValidationMessageCode.BoardLoadFailed, message, ex);
+                        LoadPluginValidationProvider.AddMessage(Info.ComponentId, ValidationMessageType.Error, ValidationMessageCode.Error, message, ex);
                         throw new ApplicationException(message, ex);
                     }
                 }

@@ -250,7 +250,7 @@ namespace DortaTor.Csa.Evaluation.Boards
                 LoadPluginValidationProvider.AddMessage(
                     extension.ExtensionId,
                     ValidationMessageType.Error,
-                    ValidationMessageCode.CsaError,
+                    ValidationMessageCode.Error,
                     "BoardRepository couldn't create board",
                     e);
 

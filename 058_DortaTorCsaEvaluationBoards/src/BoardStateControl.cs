@@ -60,7 +60,7 @@ namespace DortaTor.Csa.Evaluation.Boards
                 {
                     if (this.controller == null || String.IsNullOrWhiteSpace(this.controller.HardwareId))
                     {
-                        return HardwareVirtualState.NotAvailable;
+                        return HardwareVirtualState.Unavailable;
                     }
 
                     // Controllers whose hardware ID starts with "Virtual&" count as simulated
@@ -176,7 +176,7 @@ namespace DortaTor.Csa.Evaluation.Boards
             // saved state is restored by ClearCustomStates.
             this.isCustomState = true;
             this.savedState = this.currentState;
-            this.currentState = HardwareState.Warning;
+            this.currentState = HardwareState.CheckStatus;
         }
 
         /// <inheritdoc/>
@@ -297,7 +297,7 @@ namespace DortaTor.Csa.Evaluation.Boards
                     if (this.IsSetupRequired && !this.setupRunOnce && this.CurrentState != HardwareState.Error)
                     {
                         // Board requires setup. If state is error dont wipe out the state since setup wont solve the error
-                        args = this.UpdateState(HardwareState.SetupRequired);
+                        args = this.UpdateState(HardwareState.Uninitialised);
                     }
                     else
                     {
@@ -308,7 +308,7 @@ namespace DortaTor.Csa.Evaluation.Boards
                         }
                         else
                         {
-                            args = this.UpdateState(HardwareState.Ready);
+                            args = this.UpdateState(HardwareState.Good);
                         }
                     }
                 }
@@ -374,7 +374,7 @@ namespace DortaTor.Csa.Evaluation.Boards
                 if (!resetReceived.HasException)
                 {
                     // After a reset, setup must run again whenever the board supports it.
-                    var newState = this.IsSetupRequired ? HardwareState.SetupRequired : HardwareState.Ready;
+                    var newState = this.IsSetupRequired ? HardwareState.Uninitialised : HardwareState.Good;
 
                     // The reset was successful - clear the error and force a poll on succeeding poll triggers.
                     this.resetRunOnce = true;
@@ -408,7 +408,7 @@ namespace DortaTor.Csa.Evaluation.Boards
                 lock (this.syncObj)
                 {
                     this.setupRunOnce = true;
-                    args = this.UpdateState(HardwareState.Ready);
+                    args = this.UpdateState(HardwareState.Good);
                 }
             }
 
@@ -426,9 +426,9 @@ namespace DortaTor.Csa.Evaluation.Boards
             {
                 // Without a connected controller of known category, every requested state becomes
                 // NotAvailable.
-                if (this.controller == null || this.controller.AttachmentState != ControllerAttachmentState.Connected || this.controller.AttachmentCategory == ControllerAttachmentCategory.Unknown)
+                if (this.controller == null || this.controller.AttachmentState != ControllerAttachmentState.Attached || this.controller.AttachmentCategory == ControllerAttachmentCategory.Unknown)
                 {
-                    state = HardwareState.NotAvailable;
+                    state = HardwareState.Unavailable;
                 }
 
                 if (this.currentState != state || force)
@@ -445,19 +445,19 @@ namespace DortaTor.Csa.Evaluation.Boards
         {
             EventArgs args = null;
 
-            if (this.controller == null || this.controller.AttachmentState != ControllerAttachmentState.Connected)
+            if (this.controller == null || this.controller.AttachmentState != ControllerAttachmentState.Attached)
             {
                 // A disconnect means setup must run again after reconnecting.
                 this.setupRunOnce = false;
                 this.StopPollingState();
 
-                args = this.UpdateState(HardwareState.NotAvailable, true);
+                args = this.UpdateState(HardwareState.Unavailable, true);
             }
             else
             {
                 // Boards that can check or reset start as Unknown until a check finishes; other
                 // boards go directly to SetupRequired or Ready.
-                var state = this.CanReset || this.CanCheckState ? HardwareState.Unknown : (this.IsSetupRequired ? HardwareState.SetupRequired : HardwareState.Ready);
+                var state = this.CanReset || this.CanCheckState ? HardwareState.Unknown : (this.IsSetupRequired ? HardwareState.Uninitialised : HardwareState.Good);
 
                 lock (this.syncObj)
                 {

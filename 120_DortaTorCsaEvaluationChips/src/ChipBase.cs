@@ -14,25 +14,18 @@ using DortaTor.Csa.Evaluation.Gpio;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Chips.Extensions;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
-using DortaTor.Csa.Evaluation.Hardware;
 using DortaTor.Csa.Evaluation.Interfaces;
 using DortaTor.Csa.Evaluation.Toolbar;
-using DortaTor.Csa.ExceptionHelper;
 using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Interfaces;
-using DortaTor.Csa.MemoryMap;
-using DortaTor.Csa.MemoryMap.Maps;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Plugins;
 using DortaTor.Csa.Plugins.Enums;
-using DortaTor.Csa.Plugins.Provider;
 using DortaTor.Csa.ThreadSafe;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.Validation;
-using DortaTor.Csa.Wizard;
 using DortaTor.Csa.Evaluation.Wizard;
-using DortaTor.Csa.Plugins.Validation;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 
@@ -344,7 +337,7 @@ namespace DortaTor.Csa.Evaluation.Chips
                     LoadPluginValidationProvider.AddMessage(
                         plugin.PluginId,
                         ValidationMessageType.Error,
-                        ValidationMessageCode.FileNotFoundOr198CanNotFindTheFileSpecified,
+                        ValidationMessageCode.FileNotFound,
                         "Error initializing custom block views for " + this.Name +
                         ". Plug-in does not contain a CustomBlock sub folder!");
                     return Enumerable.Empty<string>();

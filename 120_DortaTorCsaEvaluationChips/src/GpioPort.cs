@@ -3,7 +3,6 @@ using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Parameters.Converters;
 using DortaTor.Csa.Hardware.Interfaces;
-using DortaTor.Csa.Log;
 using DortaTor.Csa.ThreadSafe;
 using DortaTor.Csa.UI;
 using DortaTor.Csa.Validation;
@@ -695,14 +694,14 @@ namespace DortaTor.Csa.Evaluation.Chips
 			// means output.
 			if ((this.inputMask & this.direction) != 0)
 			{
-				return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.CoreException, string.Format("GPIO Pin Direction does not adhere to input mask specification."));
+				return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid, string.Format("GPIO Pin Direction does not adhere to input mask specification."));
 			}
 
 			// For example, outputMask 0b0110 needs direction bits 1 and 2 both set; a direction of
 			// 0b0010 fails.
 			if ((this.outputMask & this.direction) != this.outputMask)
 			{
-				return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.CoreException, string.Format("GPIO Pin Direction does not adhere to output mask specification."));
+				return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid, string.Format("GPIO Pin Direction does not adhere to output mask specification."));
 			}
 
 			return ValidationResult.Success;

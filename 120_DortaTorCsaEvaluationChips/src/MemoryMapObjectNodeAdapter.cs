@@ -5,6 +5,7 @@ using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Evaluation.MemoryMap.Paged;
 using DortaTor.Csa.Objects;
+using DortaTor.Csa.ThreadSafe;
 
 namespace DortaTor.Csa.Evaluation.Chips
 {
@@ -80,6 +81,16 @@ namespace DortaTor.Csa.Evaluation.Chips
             // The wrapped map gets a VirtualRegisterController around the caller's controller, not
             // the controller itself, so its register access is routed through that wrapper.
             wrappedMemoryMap.InitializeRegisterController(new Standard.VirtualRegisterController(registerController));
+        }
+
+        public IAccessProvider AccessControl
+        {
+            get { return wrappedMemoryMap.AccessControl; }
+        }
+
+        public void InitAccessControl(IAccessProvider provider)
+        {
+            wrappedMemoryMap.InitAccessControl(provider);
         }
 
         #endregion

@@ -234,7 +234,7 @@ namespace DortaTor.Csa.Evaluation.Chips
             if (string.IsNullOrWhiteSpace(memoryMapFilePath) || !File.Exists(memoryMapFilePath))
             {
                 string message = !string.IsNullOrEmpty(memoryMapFilePath) ? $"Memory Map file \"{memoryMapFilePath}\" was not found and could not be loaded." : $"No Memory Map file detected, Memory Map will not be included.";
-                LoadPluginValidationProvider.AddMessage(pluginId, ValidationMessageType.Info, ValidationMessageCode.MemoryMapNotFound, message);
+                LoadPluginValidationProvider.AddMessage(pluginId, ValidationMessageType.Info, ValidationMessageCode.MissingFile, message);
                 this.Initialize(controller, MemoryMapExtensions.Empty());
                 return;
             }

@@ -79,7 +79,7 @@ namespace DortaTor.Csa.Evaluation.Chips
 
         public IMemoryMap MemoryMap => memoryMapProxy;
 
-        public virtual BitAccessMode GlobalBitAccessMode => BitAccessMode.Default;
+        public virtual BitAccessMode GlobalBitAccessMode => BitAccessMode.ReadWrite;
 
         [Obsolete("Property is deprecated, use the SpaceFile attribute in your chip extension instead.")]
         public virtual string MemoryMapFileNameOverride => string.Empty;
@@ -160,14 +160,14 @@ namespace DortaTor.Csa.Evaluation.Chips
                     this,
                     "Session",
                     ValidationMessageType.Information,
-                    ValidationMessageCode.Default,
+                    ValidationMessageCode.Unspecified,
                     "Please make sure your parameters were loaded correctly. This session file was saved with a different version of this plug-in." + System.Environment.NewLine +
                     "Session file was saved with version " + versionInSession + ", loaded with version " + versionOfChip);
             }
 
             // Modify access is held for the whole restore and released in the finally block even
             // if a step throws.
-            var access = AccessControl?.GetAccess(AccessLevel.Modify);
+            var access = AccessControl?.GetAccess(AccessLevel.Write);
             try
             {
                 // Bindings stay off while registers and parameters are restored and are switched
@@ -301,7 +301,7 @@ namespace DortaTor.Csa.Evaluation.Chips
                     return;
                 }
 
-                LoadPluginValidationProvider.AddMessage(pluginId, ValidationMessageType.Warning, ValidationMessageCode.MemoryMapLoad, "Could not load memory map file " + SpaceFilename);
+                LoadPluginValidationProvider.AddMessage(pluginId, ValidationMessageType.Warning, ValidationMessageCode.FileReadError, "Could not load memory map file " + SpaceFilename);
             }
 
             // otherwise, try the default space file names
@@ -314,7 +314,7 @@ namespace DortaTor.Csa.Evaluation.Chips
                 {
                     if (!string.IsNullOrEmpty(SpaceFilename))
                     {
-                        LoadPluginValidationProvider.AddMessage(pluginId, ValidationMessageType.Information, ValidationMessageCode.MemoryMapFallback, "Could not load " + SpaceFilename + ", loaded " + subPath + " instead");
+                        LoadPluginValidationProvider.AddMessage(pluginId, ValidationMessageType.Information, ValidationMessageCode.MissingFile, "Could not load " + SpaceFilename + ", loaded " + subPath + " instead");
                     }
                     //// check if we loaded an sp1 file
                     if (ext == ".sp1")
@@ -327,7 +327,7 @@ namespace DortaTor.Csa.Evaluation.Chips
                         // by SpaceFileBuildDate.
                         if (elementDate.CompareTo(lastGeneratedDate) >= 0)
                         {
-                            LoadPluginValidationProvider.AddMessage(pluginId, ValidationMessageType.Information, ValidationMessageCode.DeprecatedFileFormat, "Please note, .sp1 files generated after " + lastGeneratedDate.ToLocalTime().ToLongDateString() + " should be replaced with a .space file where possible to ensure continued and up to date support in ACE.");
+                            LoadPluginValidationProvider.AddMessage(pluginId, ValidationMessageType.Information, ValidationMessageCode.Unspecified, "Please note, .sp1 files generated after " + lastGeneratedDate.ToLocalTime().ToLongDateString() + " should be replaced with a .space file where possible to ensure continued and up to date support in ACE.");
                         }
                     }
                     return;

@@ -352,4 +352,35 @@ namespace DortaTor.Csa.Evaluation.Chips.Channels {
         /// <remarks/>
         Hex,
     }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="DortaTor/Csa/Evaluation/Chips/Channels/DeviceChannelDefinition.xsd")]
+    public enum UnitPrefixOptions {
+        
+        /// <remarks/>
+        None,
+        
+        /// <remarks/>
+        Pico,
+        
+        /// <remarks/>
+        Nano,
+        
+        /// <remarks/>
+        Micro,
+        
+        /// <remarks/>
+        Milli,
+        
+        /// <remarks/>
+        Kilo,
+        
+        /// <remarks/>
+        Mega,
+        
+        /// <remarks/>
+        Giga,
+    }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DortaTor.Csa.Evaluation.Chips.CustomNodes.Interfaces;
 using DortaTor.Csa.Evaluation.Chips.CustomNodes.Models;
 using DortaTor.Csa.Evaluation.CustomNodes;
 using DortaTor.Csa.Objects;

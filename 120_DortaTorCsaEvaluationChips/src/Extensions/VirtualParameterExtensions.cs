@@ -18,20 +18,20 @@ namespace DortaTor.Csa.Evaluation.Chips.Extensions
 		/// </summary>
 		private static readonly Dictionary<ParameterType, Type> ParameterTypeLookup = new Dictionary<ParameterType, Type>
 													   {
-														   { ParameterType.Numeric, typeof(System.Numerics.BigInteger) },
+														   { ParameterType.BigInteger, typeof(System.Numerics.BigInteger) },
 														   { ParameterType.Boolean, typeof(Boolean) },
-														   { ParameterType.@byte, typeof(Byte) },
-														   { ParameterType.@double, typeof(Double) },
-														   { ParameterType.@decimal, typeof(Decimal) },
-														   { ParameterType.@float, typeof(Single) },
-														   { ParameterType.@int, typeof(Int32) },
-														   { ParameterType.@long, typeof(Int64) },
-														   { ParameterType.@sbyte, typeof(SByte) },
-														   { ParameterType.@short, typeof(Int16) },
-														   { ParameterType.@string, typeof(String) },
-														   { ParameterType.@uint, typeof(UInt32) },
-														   { ParameterType.@ulong, typeof(UInt64) },
-														   { ParameterType.@ushort, typeof(UInt16) },
+														   { ParameterType.Byte, typeof(Byte) },
+														   { ParameterType.Double, typeof(Double) },
+														   { ParameterType.Decimal, typeof(Decimal) },
+														   { ParameterType.Float, typeof(Single) },
+														   { ParameterType.Integer, typeof(Int32) },
+														   { ParameterType.Long, typeof(Int64) },
+														   { ParameterType.SByte, typeof(SByte) },
+														   { ParameterType.Short, typeof(Int16) },
+														   { ParameterType.String, typeof(String) },
+														   { ParameterType.UInteger, typeof(UInt32) },
+														   { ParameterType.ULong, typeof(UInt64) },
+														   { ParameterType.UShort, typeof(UInt16) },
 													   };
 
 		/// <summary>
@@ -71,10 +71,10 @@ namespace DortaTor.Csa.Evaluation.Chips.Extensions
 			var validator = GetValidator(xmlDefinition.Validation, genericParamType);
 			Widgets widget;
 			// The widget is matched by name, and any name not in Widgets falls back to
-			// Widgets.Unknown instead of failing.
+			// Widgets.None instead of failing.
 			if (!Enum.TryParse(xmlDefinition.Widget.ToString(), out widget))
 			{
-				widget = Widgets.Unknown;
+				widget = Widgets.None;
 			}
 			var name = xmlDefinition.Name;
 			// Member names are lower-case with spaces turned into hyphens, e.g. "Gain Mode"
@@ -93,7 +93,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Extensions
 			Widgets widget;
 			if (!Enum.TryParse(xmlDefinition.Widget.ToString(), out widget))
 			{
-				widget = Widgets.Unknown;
+				widget = Widgets.None;
 			}
 			var name = xmlDefinition.Name;
 			var memberName = name.ToLowerInvariant().Replace(' ', '-');

@@ -125,7 +125,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
 
 					if (!I2CWriteReader.TryGetResult(out wordBytes))
 					{
-						throw new DortaTor.Csa.Exceptions.Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.DataInvalid), "Register Read failed, result not available");
+						throw new DortaTor.Csa.Exceptions.Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.ReadDataMissingOrInvalid), "Register Read failed, result not available");
 					}
 
 					// Values are filled in the same order as the registers passed in.
@@ -183,14 +183,14 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
 			{
 				if (this.I2CWriteReader == null)
 				{
-					this.I2CWriteReader = Parent.LookupHandler(StandardHandlerId.GenericI2CWriteReadHandler);
+					this.I2CWriteReader = Parent.LookupHandler(StandardHandlerId.I2CWriteRead);
 					this.I2CWriteReader.TryConfigure<II2CWriteReadHandler>(s => { s.ReadCount = 0; }); // Disable reads
 					// Initial defaults are a write-only transaction of one byte, so a transaction
 					// run before any per-register setup does not fail for an empty write.
 					this.I2CWriteReader.TryConfigure<II2CWriteReadHandler>(s => { s.WriteCount = 1; }); // Need to write at least 1 byte or transaction will fail
 				}
 
-				access = DeviceControllerAccess.Write;
+				access = DeviceControllerAccess.WriteOnly;
 			}
 			finally
 			{

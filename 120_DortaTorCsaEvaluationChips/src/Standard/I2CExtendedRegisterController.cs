@@ -129,7 +129,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
 
 				if (!I2CWriteReader.TryGetResult<byte[]>(out wordBytes))
 				{
-					throw new Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.DataInvalid), "Register Read failed, result not available");
+					throw new Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.ReadDataMissingOrInvalid), "Register Read failed, result not available");
 				}
 
 				// Create an array of values of the correct size.

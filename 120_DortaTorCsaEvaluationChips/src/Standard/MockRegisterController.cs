@@ -28,7 +28,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
 		public MockRegisterController()
 		{
 			// Indicate that we can read and write
-			Access = DeviceControllerAccess.Read | DeviceControllerAccess.Write;
+			Access = DeviceControllerAccess.ReadWrite;
 		}
 
 		/// <inheritdoc/>
@@ -128,6 +128,24 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
 		public override void DeSerializeNode(XElement element)
 		{
             // There is nothing that we need to serialize at this time.
+		}
+
+		/// <summary>The simulated device has no bus, so it has no bus commands to encode or decode.</summary>
+		protected override BigInteger ProcessRawReadData(IRegister reg, byte[] wordBytes)
+		{
+			throw new System.NotSupportedException();
+		}
+
+		/// <inheritdoc/>
+		protected override byte[] GetReadCommandBytes(IRegister reg)
+		{
+			throw new System.NotSupportedException();
+		}
+
+		/// <inheritdoc/>
+		protected override byte[] GetWriteCommandBytes(IRegister reg)
+		{
+			throw new System.NotSupportedException();
 		}
 
         private BigInteger ReadPaged(IPagedRegister paged)

@@ -97,7 +97,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
                 SpiReader.TryThrow();
                 if (!SpiReader.TryGetResult(out data))
                 {
-                    throw new Exceptions.Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.ReadFailed), "Register Read failed, result not available");
+                    throw new Exceptions.Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.ReadDataMissingOrInvalid), "Register Read failed, result not available");
                 }
 
                 // The reply is reversed so the first register's bytes come first in the buffer.

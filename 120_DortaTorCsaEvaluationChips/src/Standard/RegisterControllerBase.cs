@@ -37,7 +37,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
             this.isWriteOnly = isWriteOnly;
             // Access starts as Write and only reaches ReadWrite once a derived class has set up
             // its handlers.
-            access = DeviceControllerAccess.Write;
+            access = DeviceControllerAccess.WriteOnly;
         }
 
         #region IDeviceController implementation
@@ -60,10 +60,10 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
                 {
                     if (access == DeviceControllerAccess.ReadWrite)
                     {
-                        return (DeviceControllerAccess.Write);
+                        return (DeviceControllerAccess.WriteOnly);
                     }
 
-                    if (access == DeviceControllerAccess.Read)
+                    if (access == DeviceControllerAccess.ReadOnly)
                     {
                         return (DeviceControllerAccess.None);
                     }
@@ -156,7 +156,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
         {
             // Warnings are keyed per register address as four hex digits, so repeat reports for
             // one register share a key.
-            Validation.AddMessage(this, String.Format("Register_0x{0:X4}", reg.Address), ValidationMessageType.Warning, ValidationMessageCode.InvalidValue, message);
+            Validation.AddMessage(this, String.Format("Register_0x{0:X4}", reg.Address), ValidationMessageType.Warning, ValidationMessageCode.ValueInvalid, message);
         }
 
         #endregion Validation

@@ -103,7 +103,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
                 if (reg.Width > PayloadWidth)
                 {
                     string msg = String.Format("Attempted read from Reg:{0} at address 0x{1:X}, width {2} not supported by this register controller", reg.Name, reg.Address, reg.Width);
-                    throw new Exceptions.Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.OperationNotSupported), msg);
+                    throw new Exceptions.Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.RegisterWidthNotSupported), msg);
                 }
 
                 // Each register's command is copied into one buffer, so all reads go out in a
@@ -120,7 +120,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
             spiReader.TryThrow();
             if (!spiReader.TryGetResult(out data))
             {
-                throw new Exceptions.Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.ReadFailed), "Register Read failed, result not available");
+                throw new Exceptions.Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.ReadDataMissingOrInvalid), "Register Read failed, result not available");
             }
 
             values = new BigInteger[readCount];
@@ -164,14 +164,14 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
                 if (reg.Width > PayloadWidth)
                 {
                     string msg = String.Format("Attempted write Reg:{0} at address 0x{1:X}, width {2} not supported by this register controller", reg.Name, reg.Address, reg.Width);
-                    throw new Exceptions.Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.OperationNotSupported), msg);
+                    throw new Exceptions.Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.RegisterWidthNotSupported), msg);
                 }
 
                 // Negative data would put sign bytes in the command word, so it is refused before
                 // any bytes are sent.
                 if (reg.Data.Sign < 0)
                 {
-                    throw new Exceptions.Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.InvalidData), "Register Data was negative, invalid sign extension, could not write the register");
+                    throw new Exceptions.Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.DataMustBeUnsigned), "Register Data was negative, invalid sign extension, could not write the register");
                 }
 
                 registerBuffer = GetWriteCommandBytes(reg);
@@ -221,7 +221,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
                 {
                     // Parent must be set before the first bus operation; handlers are looked up
                     // once and cached afterwards.
-                    spiWriter = Parent.LookupHandler(StandardHandlerId.Spi, null);
+                    spiWriter = Parent.LookupHandler(StandardHandlerId.SpiWriteRead, null);
                     spiWriter.TryConfigure<ISpiWriteReadHandler>(
                         s => s.BitsPerTransfer = PayloadWidth + WriteCommandWidth,
                         s => s.BitsPerWriteWord = PayloadWidth + WriteCommandWidth,
@@ -230,11 +230,11 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
                         s => s.WriteWordCount = 1);
                 }
 
-                acc = DeviceControllerAccess.Write;
+                acc = DeviceControllerAccess.WriteOnly;
 
                 if (spiReader == null)
                 {
-                    spiReader = Parent.LookupHandler(StandardHandlerId.Spi, null);
+                    spiReader = Parent.LookupHandler(StandardHandlerId.SpiWriteRead, null);
                     spiReader.TryConfigure<ISpiWriteReadHandler>(
                         s => s.BitsPerTransfer = PayloadWidth + ReadCommandWidth,
                         s => s.BitsPerReadWord = DuplexReadRequired ? ReadCommandWidth + PayloadWidth : PayloadWidth,

@@ -203,7 +203,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
             }
             catch (Exception e)
             {
-                LoadPluginValidationProvider.AddMessage(this.GetPluginId(), ValidationMessageType.Error, ValidationMessageCode.XmlMissingChildNode, "Register controller can not be resolved " + loader.ComponentName(), e);
+                LoadPluginValidationProvider.AddMessage(this.GetPluginId(), ValidationMessageType.Error, ValidationMessageCode.ComponentResolutionError, "Register controller can not be resolved " + loader.ComponentName(), e);
             }
 
             if (loader.VirtualParameterDefinitions != null)
@@ -248,7 +248,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
                     }
                     catch (Exception e)
                     {
-                        LoadPluginValidationProvider.AddMessage(this.GetPluginId(), ValidationMessageType.Error, ValidationMessageCode.XmlMissingChildNode, "Error deserializing " + loader.SubDevices.Elements().ElementAt(i).Name.LocalName, e);
+                        LoadPluginValidationProvider.AddMessage(this.GetPluginId(), ValidationMessageType.Error, ValidationMessageCode.DeserializationError, "Error deserializing " + loader.SubDevices.Elements().ElementAt(i).Name.LocalName, e);
                     }
                 }
             }
@@ -258,6 +258,21 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
 
             // check that the required sequences exist.
             this.CheckRequiredSequences();
+        }
+
+        /// <summary>
+        /// A memory chip is applied, read back and compared through its settings sequences; each
+        /// one its XML does not declare is reported to the plug-in's validation messages.
+        /// </summary>
+        private void CheckRequiredSequences()
+        {
+            foreach (var id in new[] { DeviceSequenceId.ApplySettings, DeviceSequenceId.ReadSettings, DeviceSequenceId.DiffSettings })
+            {
+                if (!this.Sequences.IsSupported(id))
+                {
+                    LoadPluginValidationProvider.AddMessage(this.GetPluginId(), ValidationMessageType.Warning, ValidationMessageCode.MissingDependency, "Chip " + this.Name + " has no " + id + " sequence");
+                }
+            }
         }
 
         protected override void InitializeParameters()

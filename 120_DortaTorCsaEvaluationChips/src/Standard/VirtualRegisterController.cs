@@ -225,7 +225,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
         /// </summary>
         private void CheckAccess()
         {
-            var ctrls = this.Parent.ResolveControllers();
+            var ctrls = this.Parent.ResolveControllers(null);
             if (!realController.IsVirtualRegistersSupported())
             {
                 if (!ctrls.Any() || ctrls.All(c => c.Key.AttachmentCategory == Hardware.Enumerations.ControllerAttachmentCategory.External))

@@ -1,4 +1,3 @@
-using DortaTor.Csa.Boards.Interfaces;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.Chips;

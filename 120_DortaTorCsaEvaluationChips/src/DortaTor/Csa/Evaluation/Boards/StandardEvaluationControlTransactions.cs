@@ -1,21 +1,13 @@
 using System;
 using System.Linq;
 using System.Numerics;
-using DortaTor.Csa.Common;
-using DortaTor.Csa.Control;
-using DortaTor.Csa.Evaluation.Attributes.Controls;
 using DortaTor.Csa.Evaluation.Control;
-using DortaTor.Csa.Evaluation.Device;
 using DortaTor.Csa.Evaluation.Device.Interfaces;
-using DortaTor.Csa.Evaluation.Devices.Controls;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
-using DortaTor.Csa.Evaluation.Devices.State;
-using DortaTor.Csa.Evaluation.Diagnostics.Interfaces;
 using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Protocol;
-using DortaTor.Csa.Logs;
 using DortaTor.Csa.Numerics;
 using DortaTor.Csa.Transactions;
 
@@ -54,8 +46,8 @@ namespace DortaTor.Csa.Evaluation.Boards
             if (!(Context is IGpioPortProvider portProvider))
                 return;
 
-            Context.ResolveController(null, ref connector);
-            var configHandler = Context.LookupHandler(StandardHandlerId.GpioConfiguration);
+            Context.ResolveController(null, out connector);
+            var configHandler = Context.LookupHandler(StandardHandlerId.GpioDirection);
             var readHandler = Context.LookupHandler(StandardHandlerId.GpioRead);
 
             // Only the root source ports behind each exposed port are touched, so the hardware is
@@ -125,8 +117,8 @@ namespace DortaTor.Csa.Evaluation.Boards
             if (!(Context is IGpioPortProvider portProvider))
                 return;
 
-            Context.ResolveController(null, ref connector);
-            var configHandler = Context.LookupHandler(StandardHandlerId.GpioConfiguration);
+            Context.ResolveController(null, out connector);
+            var configHandler = Context.LookupHandler(StandardHandlerId.GpioDirection);
             var writeHandler = Context.LookupHandler(StandardHandlerId.GpioWrite);
 
             foreach (var port in portProvider.Ports.SelectMany(p => p.MappedSourcePortRoots))

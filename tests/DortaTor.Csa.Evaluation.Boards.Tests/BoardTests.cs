@@ -1,0 +1,230 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Numerics;
+using System.Xml.Linq;
+using Castle.MicroKernel.Registration;
+using Castle.MicroKernel.Resolvers;
+using Castle.MicroKernel.Resolvers.SpecializedResolvers;
+using Castle.Windsor;
+using DortaTor.Csa.CastleSupport;
+using DortaTor.Csa.CastleSupport.Plugins.Extensions;
+using DortaTor.Csa.Evaluation.Chips;
+using DortaTor.Csa.Evaluation.Chips.Interfaces;
+using DortaTor.Csa.Evaluation.Chips.Standard;
+using DortaTor.Csa.Evaluation.Devices.Interfaces;
+using DortaTor.Csa.Evaluation.Devices.Sequences;
+using DortaTor.Csa.Evaluation.Interfaces;
+using DortaTor.Csa.Events;
+using DortaTor.Csa.Factories;
+using DortaTor.Csa.Interfaces;
+using DortaTor.Csa.Plugins;
+using DortaTor.Csa.Plugins.Extensions;
+using DortaTor.Csa.Transactions;
+using Xunit;
+
+namespace DortaTor.Csa.Evaluation.Boards.Tests
+{
+    public class BoardTests : IDisposable
+    {
+        // A chip plug-in and a board plug-in whose board holds the chip, a GPIO port of two pins and a sequence.
+        private const string ChipManifest = @"<?xml version=""1.0"" encoding=""utf-8""?>
+<Plugin xmlns=""DortaTor/Csa/Plugins/Extensions/Extensions.xsd"">
+  <Extensions>
+    <Extension Id=""TESTCHIP"" Service=""DortaTor.Csa.Evaluation.Chips.ChipBase, DortaTor.Csa.Evaluation.Chips"" Implementation=""DortaTor.Csa.Evaluation.Chips.Standard.StandardMemoryChip, DortaTor.Csa.Evaluation.Chips"">
+      <Configuration>
+        <Chip xmlns=""DortaTor/Csa/Evaluation/Chips/Standard/StandardMemoryChip.xsd"">
+          <Info ComponentId=""TESTCHIP""><Name>Test Chip</Name></Info>
+        </Chip>
+      </Configuration>
+    </Extension>
+  </Extensions>
+</Plugin>";
+
+        private const string BoardManifest = @"<?xml version=""1.0"" encoding=""utf-8""?>
+<Plugin xmlns=""DortaTor/Csa/Plugins/Extensions/Extensions.xsd"">
+  <Extensions>
+    <Extension Id=""TESTBOARD"" Service=""DortaTor.Csa.Evaluation.IEvalComponent, DortaTor.Csa.Evaluation"" Implementation=""DortaTor.Csa.Evaluation.Boards.BoardBase, DortaTor.Csa.Evaluation.Boards"">
+      <Configuration>
+        <Board xmlns=""DortaTor/Csa/Evaluation/Boards/BoardRepository.xsd"">
+          <Info ComponentId=""TESTBOARD"" Name=""Test Board"" />
+          <ChipReferences>
+            <ChipReference ComponentId=""Chip.Test.TESTCHIP"" />
+          </ChipReferences>
+          <Sequence Id=""ReadSettings"" Name=""ReadSettings"" />
+          <GpioPortDefinitions xmlns=""DortaTor/Csa/Evaluation/Gpio/GpioPortDefinition.xsd"">
+            <PortDefinition Name=""Port A"" UniqueId=""port-a"" Data=""0x1"">
+              <Pins>
+                <Pin Name=""RESET"" Direction=""Output"" PinMode=""Write"" />
+                <Pin Name=""READY"" Direction=""Input"" PinMode=""Read"" />
+              </Pins>
+            </PortDefinition>
+          </GpioPortDefinitions>
+        </Board>
+      </Configuration>
+    </Extension>
+  </Extensions>
+</Plugin>";
+
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "boardtests-" + Guid.NewGuid().ToString("N"));
+
+        public BoardTests()
+        {
+            Directory.CreateDirectory(this.folder);
+        }
+
+        public void Dispose() => Directory.Delete(this.folder, true);
+
+        /// <summary>
+        /// The container as the application core and its evaluation installer set it up.
+        /// </summary>
+        private static IWindsorContainer CreateContainer()
+        {
+            // The repository reads the shipped BoardRepository.xml from the program folder; under the test host
+            // that folder is not the test's output folder.
+            var programFolder = ApplicationDataPathSettings.ExecutableFolderPath;
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BoardRepository.xml"), Path.Combine(programFolder, "BoardRepository.xml"), true);
+
+            var container = new WindsorContainer();
+            container.InitializeTypeFactory().InitializeInstanceTracking().InitializeSafeConfigurables();
+            container.Kernel.Resolver.AddSubResolver(new CollectionResolver(container.Kernel, true));
+            container.Register(Component.For<IXmlCache, PluginXmlCache>().ImplementedBy<PluginXmlCache>().LifestyleSingleton());
+            container.Register(Component.For<PluginFactoryBase>().ImplementedBy<NugetPackagePluginFactory>());
+            container.Register(Component.For<ExtensionPointManager>().ImplementedBy<WindsorExtensionPointManager>());
+            container.Register(Component.For<CompositeExtensionLoader, ILazyComponentLoader>().ImplementedBy<CompositeExtensionLoader>());
+            container.Register(Component.For<IXElementInfo>().ImplementedBy<EvaluationXElementInfo>());
+            container.Register(Component.For<IDeviceBlockFactory>().ImplementedBy<NoDeviceBlocks>());
+            container.Register(Component.For<IEvalComponentFactory>().ImplementedBy<ComponentFactory>());
+            container.Register(Component.For<ExtensionPoint, IEvalComponentRepository>().ImplementedBy<BoardRepository>().LifestyleSingleton());
+            container.Register(Component.For<ExtensionPoint, IChipFactory>().ImplementedBy<ChipExtensionPoint>());
+            container.Register(Component.For<ExtensionPoint, IRegisterControllerFactory>().ImplementedBy<RegisterControllerExtensionPoint>());
+            container.Register(Component.For<StandardReadSettingsSequence>().Named(typeof(StandardReadSettingsSequence).ComponentName()).LifestyleTransient());
+            new TransactionManager(new TransactionBroker(container.Resolve<IGenericFactory>(), null, new TransactionPropertyParser()), new NoPolling());
+            return container;
+        }
+
+        private void WritePlugin(string id, string manifest)
+        {
+            var pluginFolder = Path.Combine(this.folder, id + ".1.0.0");
+            Directory.CreateDirectory(pluginFolder);
+            File.WriteAllText(Path.Combine(pluginFolder, id + ".nuspec"), $@"<?xml version=""1.0""?>
+<package xmlns=""http://schemas.microsoft.com/packaging/2013/05/nuspec.xsd""><metadata><id>{id}</id><version>1.0.0</version><authors>DortaTor</authors><description>{id}</description></metadata></package>");
+            File.WriteAllText(Path.Combine(pluginFolder, id + ".extensions.xml"), manifest);
+        }
+
+        [Fact]
+        public void BoardOfAPluginIsBuiltWithItsChipGpioPortAndSequencesInASubsystem()
+        {
+            this.WritePlugin("Chip.Test", ChipManifest);
+            this.WritePlugin("Board.Test", BoardManifest);
+            var container = CreateContainer();
+            var repository = new PluginRepository(container.Resolve<PluginFactoryBase>(), null, container.Resolve<ExtensionPointManager>(), container.Resolve<PluginXmlCache>());
+            repository.LoadPlugin(new PluginFolderInfo(Path.Combine(this.folder, "Chip.Test.1.0.0")));
+            repository.LoadPlugin(new PluginFolderInfo(Path.Combine(this.folder, "Board.Test.1.0.0")));
+            var boards = container.Resolve<IEvalComponentRepository>();
+
+            Assert.Contains(boards.ComponentInfoCollection, i => i.ComponentId == "TESTBOARD");
+            var board = Assert.IsType<BoardBase>(boards.GetComponent("TESTBOARD").Load());
+            var subsystem = new EvalSubsystem(new EventMediator());
+            subsystem.AddComponent(board);
+
+            Assert.Same(subsystem, board.Parent);
+            Assert.Equal("Test Board", board.Info.Name);
+            var chip = Assert.IsType<StandardMemoryChip>(board.Children.OfType<ChipBase>().Single());
+            Assert.Equal("Test Chip", chip.Name);
+
+            // The port's pins come in definition order: RESET is the output, READY the input; its data is 0x1.
+            var port = board.Ports.Single();
+            Assert.Equal("Port A", port.Name);
+            Assert.Equal(BigInteger.One, port.Direction);
+            Assert.Equal(BigInteger.One, port.Data);
+            Assert.Contains(port, board.Parameters);
+
+            Assert.True(board.Sequences.TryGetSequence(DeviceSequenceId.ReadSettings, out var readSettings));
+            Assert.IsType<StandardReadSettingsSequence>(readSettings);
+            Assert.Same(board, readSettings.Context);
+        }
+
+        [Fact]
+        public void BoardOnAConnectorTypeTheRepositoryLacksIsRefused()
+        {
+            this.WritePlugin("Board.Bad", BoardManifest.Replace(@"<ChipReferences>", @"<Connectors><Connector Name=""J1"" ConnectorReferenceId=""NOSUCHTYPE"" Direction=""Target"" /></Connectors><ChipReferences>"));
+            var container = CreateContainer();
+            var repository = new PluginRepository(container.Resolve<PluginFactoryBase>(), null, container.Resolve<ExtensionPointManager>(), container.Resolve<PluginXmlCache>());
+            repository.LoadPlugin(new PluginFolderInfo(Path.Combine(this.folder, "Board.Bad.1.0.0")));
+            var boards = container.Resolve<IEvalComponentRepository>();
+
+            Assert.Null(boards.GetComponent("Board.Bad.TESTBOARD"));
+            Assert.DoesNotContain(boards.ComponentInfoCollection, i => i.ComponentId == "TESTBOARD");
+        }
+
+        [Fact]
+        public void UnknownBoardIdGivesAPlaceholderThatLoadsNoBoard()
+        {
+            var boards = CreateContainer().Resolve<IEvalComponentRepository>();
+
+            var loader = boards.GetComponent("NOBOARD");
+
+            Assert.IsType<UnknownBoard>(loader);
+            Assert.Null(loader.Load());
+            Assert.DoesNotContain(boards.ComponentInfoCollection, i => i.ComponentId == "NOBOARD");
+        }
+
+        private sealed class NoDeviceBlocks : IDeviceBlockFactory
+        {
+            public IDeviceBlock CreateDeviceBlock(XElement deviceModelElement) => null;
+        }
+
+        /// <summary>
+        /// Creates the components of plug-in extensions by their extension id.
+        /// </summary>
+        private sealed class ComponentFactory : IEvalComponentFactory
+        {
+            private readonly IGenericFactory factory;
+
+            public ComponentFactory(IGenericFactory factory)
+            {
+                this.factory = factory;
+            }
+
+            public IEvalComponent GetById(string componentId) => this.factory.GetById<IEvalComponent>(componentId);
+
+            public bool TryGetById(string componentId, out IEvalComponent component)
+            {
+                component = this.GetById(componentId);
+                return component != null;
+            }
+
+            public void Release(IEvalComponent component) => this.factory.Release(component);
+
+            public void Dispose()
+            {
+            }
+        }
+
+        private sealed class NoPolling : IPollingManager
+        {
+            public event EventHandler<PollingEventArgs> PollingStatusChanged;
+
+            public int UIMilliInterval { get; set; }
+
+            public int UILoadMillis => 0;
+
+            public bool Enabled { get; set; }
+
+            public int MaxLimitViolation { get; set; }
+
+            public int StartUISafePolling(Transaction task, bool immediate) => throw new NotSupportedException();
+
+            public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
+
+            public void StopPolling(Transaction task) => throw new NotSupportedException();
+
+            public void StopPolling(int taskId) => throw new NotSupportedException();
+
+            public bool IsPolling(Transaction task) => false;
+
+            public bool IsPolling(int taskId) => false;
+        }
+    }
+}
