@@ -71,6 +71,18 @@ namespace DortaTor.Csa.Hardware.UsbiSupport
         {
             get { lock (syncObj) return hardwareId; }
         }
+        public bool IsHidden
+        {
+            get { return false; }
+        }
+        /// <summary>
+        /// Milliseconds that the parameterless Lock waits for the controller.
+        /// </summary>
+        public int DefaultMilliTimeout
+        {
+            get { lock (syncObj) return defaultMilliTimeout; }
+            set { lock (syncObj) defaultMilliTimeout = value; }
+        }
         #endregion
 
         #region Public Methods
@@ -87,7 +99,7 @@ namespace DortaTor.Csa.Hardware.UsbiSupport
                 Lock(100);
                 try
                 {
-                    Status.UpdateOperationState(ControllerOperationState.Busy, "Operation: Identify Controller");
+                    Status.UpdateOperationState(ControllerOperationState.Working, "Operation: Identify Controller");
                     // There are five on/off cycles of 40 ms + 40 ms, so the LED blinks for about
                     // 400 ms.
                     for (int i = 0; i < 5; i++)
@@ -97,7 +109,7 @@ namespace DortaTor.Csa.Hardware.UsbiSupport
                         device.EnableLED(false);
                         Thread.Sleep(40);
                     }
-                    Status.UpdateOperationState(ControllerOperationState.Ready, "Operation: Identify Controller - Success");
+                    Status.UpdateOperationState(ControllerOperationState.Complete, "Operation: Identify Controller - Success");
                 }
                 catch (Exception<UsbiHardwareExceptionArgs> ex)
                 {
@@ -113,6 +125,10 @@ namespace DortaTor.Csa.Hardware.UsbiSupport
         /// acquisitions. Monitor.Exit must be called by the owning thread, so Unlock has to run on
         /// the same thread.
         /// </summary>
+        public void Lock()
+        {
+            Lock(DefaultMilliTimeout);
+        }
         public void Lock(int milliTimeout)
         {
             lock (syncObj)
@@ -134,7 +150,7 @@ namespace DortaTor.Csa.Hardware.UsbiSupport
                 this.Lock(100);
                 try
                 {
-                    Status.UpdateOperationState(ControllerOperationState.Busy, "Operation: Refresh System Info");
+                    Status.UpdateOperationState(ControllerOperationState.Working, "Operation: Refresh System Info");
                     IEvalSystemInfo newInfo = UsbiSystemInfoBuilder.BuildSystemInfo(((USBDevice)device.Handle).Path, ((USBDevice)device.Handle).ProductID.ToString());
                     // The stored info and component are replaced only when the comparer reports a
                     // mismatch.
@@ -146,7 +162,7 @@ namespace DortaTor.Csa.Hardware.UsbiSupport
                         this.controllerComponentInfo = systemInfo.Components.OfType<IControllerComponent>().Select(cmp => cmp.Info)
                             .FirstOrDefault();
                     }
-                    Status.UpdateOperationState(ControllerOperationState.Ready,
+                    Status.UpdateOperationState(ControllerOperationState.Complete,
                             "Operation: Refresh System Info - Success");
                 }
                 catch (Exception<UsbiHardwareExceptionArgs> ex)
@@ -249,7 +265,7 @@ namespace DortaTor.Csa.Hardware.UsbiSupport
 
         public ControllerAttachmentCategory AttachmentCategory
         {
-            get { return ControllerAttachmentCategory.Dedicated; }
+            get { return ControllerAttachmentCategory.Usb; }
         }
         #endregion
 
@@ -286,6 +302,7 @@ namespace DortaTor.Csa.Hardware.UsbiSupport
         private string hardwareId;
         private IProtocolHandlerManager handlerManager;
         private bool disposed;
+        private int defaultMilliTimeout = 1000;
         #endregion
 
         #region Events

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DortaTor.Csa.Evaluation;
+using DortaTor.Csa.Hardware.Enumerations;
 using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Logging;
 using DortaTor.Csa.Transactions;

@@ -69,7 +69,7 @@ namespace DortaTor.Csa.Hardware.UsbiSupport
             if(repo != null)
             {
                 var hardwareInfoCollection = repo.ComponentInfoCollection.OfType<IHardwareInfo>();
-                componentInfo = hardwareInfoCollection.FirstOrDefault(c => c.HardwareId.Split(',').Any(id => id.Trim() == productId));
+                componentInfo = (IComponentInfo)hardwareInfoCollection.FirstOrDefault(c => c.HardwareId.Split(',').Any(id => id.Trim() == productId));
 
                 if (componentInfo != null && componentInfo.IsInstalled)
                     cmp = repo.GetComponent(componentInfo.ComponentId);

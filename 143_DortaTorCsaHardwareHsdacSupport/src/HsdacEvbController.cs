@@ -70,7 +70,7 @@ namespace DortaTor.Csa.Hardware.HsdacSupport
 			{
 				// For now manual attachment will not be implemented so just automatically attach all
 				// HSDAC controllers
-				return ControllerAttachmentCategory.USB;
+				return ControllerAttachmentCategory.Usb;
 			}
 		}
 
@@ -233,9 +233,9 @@ namespace DortaTor.Csa.Hardware.HsdacSupport
 			{
 				try
 				{
-					Status.UpdateOperationState(ControllerOperationState.InProgress, "Operation: Identify Controller");
+					Status.UpdateOperationState(ControllerOperationState.Working, "Operation: Identify Controller");
 					handle.BlinkLED();
-					Status.UpdateOperationState(ControllerOperationState.Completed, "Operation: Identify Controller - Success");
+					Status.UpdateOperationState(ControllerOperationState.Complete, "Operation: Identify Controller - Success");
 				}
 				catch (Csa.Exceptions.Exception<HardwareExceptionArgs> ex)
 				{
@@ -301,7 +301,7 @@ namespace DortaTor.Csa.Hardware.HsdacSupport
 			{
 				try
 				{
-					Status.UpdateOperationState(ControllerOperationState.InProgress, "Operation: Refresh System Info");
+					Status.UpdateOperationState(ControllerOperationState.Working, "Operation: Refresh System Info");
 					IEvalSystemInfo eval = HsdacSystemInfoBuilder.BuildSystemInfo(handle.DevicePath, handle.PartNumber);
 					// The stored info is replaced only when the comparer reports a difference.
 					// This also decides whether SystemInfoChanged fires.
@@ -312,7 +312,7 @@ namespace DortaTor.Csa.Hardware.HsdacSupport
 						// This is null when no component implements IControllerComponent.
 						this.controllerComponentInfo = systemInfo.Components.OfType<IControllerComponent>().Select(cmp => cmp.Info).FirstOrDefault();
 					}
-					Status.UpdateOperationState(ControllerOperationState.Completed, "Operation: Refresh System Info - Success");
+					Status.UpdateOperationState(ControllerOperationState.Complete, "Operation: Refresh System Info - Success");
 				}
 				catch (Csa.Exceptions.Exception<HardwareExceptionArgs> ex)
 				{

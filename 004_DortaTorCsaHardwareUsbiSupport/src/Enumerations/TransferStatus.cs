@@ -8,6 +8,7 @@ namespace DortaTor.Csa.Hardware.UsbiSupport.Enumerations
 		None = 0,
 		Success,
 		Writing,
+		Reading = Writing,      // the read status poll answers the same busy code
 		Failed,
 		Error,                  // Transfer Exception
 		Exception,              // Manager Exception

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using DortaTor.Csa;
 using DortaTor.Csa.Config;
-using DortaTor.Csa.Protocol;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Protocol;
@@ -115,7 +114,7 @@ namespace DortaTor.Csa.Hardware.UsbiSupport.Protocol
                 // never accepted in practice.
                 if (value != 0)
                 {
-                    return new ValidationResult(ValidationMessageType.Critical, ValidationMessageCode.Critical,
+                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid,
                         String.Format("Only I2C Bus 0 is supported for this controller, {0} is invalid.", value));
                 }
                 return ValidationResult.Success;
@@ -127,12 +126,12 @@ namespace DortaTor.Csa.Hardware.UsbiSupport.Protocol
                 // range.
                 if (value == 0x51)
                 { // Reserved (SMBus)
-                    return new ValidationResult(ValidationMessageType.Critical, ValidationMessageCode.Critical,
+                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid,
                         String.Format("Slave Address 0x{0:X} is protected use another address.", value));
                 }
                 else if (value > 0x7F)
                 {
-                    return new ValidationResult(ValidationMessageType.Critical, ValidationMessageCode.Critical,
+                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid,
                        String.Format("Slave Address 0x{0:X} is invalid, must be between 0x0 and 0x7F.", value));
                 }
                 return ValidationResult.Success;

@@ -3,7 +3,6 @@ using System.Linq;
 using DortaTor.Csa.Config;
 using DortaTor.Csa.Hardware.Protocol;
 using DortaTor.Csa.Numerics;
-using DortaTor.Csa.Protocol;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.Validation;
 using ValidationResult = DortaTor.Csa.Validation.ValidationResult;
@@ -107,7 +106,7 @@ namespace DortaTor.Csa.Hardware.UsbiSupport.Protocol
                 this.writeBytes = new byte[this.writeWordCount * (this.BitsPerWriteWord / 8)];
                 if (MosiIdleHigh == true)
                 {
-                    ArrayExtensions.Fill<byte>(this.writeBytes, 0xFF, this.writeBytes.Length);
+                    ArrayExtensions.Fill<byte>(this.writeBytes, 0xFF, 0);
                 }
             }
 

@@ -97,7 +97,7 @@ namespace DortaTor.Csa.Hardware.HsdacSupport.Protocol
 			{
 				bool target = item.GetValue<bool>();
 
-				return target ? ValidationResult.Success : new ValidationResult(ValidationMessageType.Failure, ValidationMessageCode.UnsupportedValue, "GPIOs can only be configured as outputs for this controller");
+				return target ? ValidationResult.Success : new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.NotSupported, "GPIOs can only be configured as outputs for this controller");
 			});
 		}
 		#endregion
@@ -139,7 +139,7 @@ namespace DortaTor.Csa.Hardware.HsdacSupport.Protocol
 				BigInteger data = item.GetValue<BigInteger>();
 				if (data > Int32.MaxValue || data < Int32.MinValue)
 				{
-					return new ValidationResult(ValidationMessageType.Failure, ValidationMessageCode.UnsupportedValue, "The data must be no greater than 32bits in size");
+					return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.NotSupported, "The data must be no greater than 32bits in size");
 				}
 				return ValidationResult.Success;
 			});
@@ -147,7 +147,7 @@ namespace DortaTor.Csa.Hardware.HsdacSupport.Protocol
 			this.ApplyValidator(() => Toggle, item =>
 			{
 				// Toggle must be false. Any true value fails validation.
-				return item.GetValue<bool>() ? new ValidationResult(ValidationMessageType.Failure, ValidationMessageCode.UnsupportedValue, "GPIO Toggling is not Supported") : ValidationResult.Success;
+				return item.GetValue<bool>() ? new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.NotSupported, "GPIO Toggling is not Supported") : ValidationResult.Success;
 			});
 		}
 

@@ -164,7 +164,7 @@ namespace DortaTor.Csa.Hardware.HsdacSupport.Protocol
 
                 if (this.MosiIdleHigh)
                 {
-                    this.writeBytes.Fill(0xFF, this.writeBytes.Length);
+                    this.writeBytes.Fill(0xFF, 0);
                 }
             }
 
@@ -362,7 +362,7 @@ namespace DortaTor.Csa.Hardware.HsdacSupport.Protocol
                 // This is reported as an error rather than coerced, because DoProtocolOperation
                 // throws when half duplex is off.
                 return item.GetValue<bool>() ? ValidationResult.Success :
-                    new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.InvalidProtocolConfig,
+                    new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.NotSupported,
                     "Only works in half duplex mode 'write-then-read'.");
             });
 
@@ -371,21 +371,21 @@ namespace DortaTor.Csa.Hardware.HsdacSupport.Protocol
                 // The read word width must be whole bytes, so each read word maps exactly to
                 // bytesPerWord bytes.
                 return item.GetValue<int>() % 8 == 0 ? ValidationResult.Success :
-                    new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.InvalidProtocolConfig,
+                    new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.NotSupported,
                     "Read word bits must be a multiple of 8");
             });
 
             this.ApplyValidator(() => this.BitsPerTransfer, (item) =>
             {
                 return item.GetValue<int>() % 8 == 0 ? ValidationResult.Success :
-                    new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.InvalidProtocolConfig,
+                    new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.NotSupported,
                     "Transfer bits must be a multiple of 8");
             });
 
             this.ApplyValidator(() => BitsPerTransfer, (item) =>
             {
                 return item.GetValue<int>() % 8 == 0 ? ValidationResult.Success :
-                    new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.InvalidProtocolConfig,
+                    new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.NotSupported,
                     "Write word bits must be a multiple of 8");
             });
         }

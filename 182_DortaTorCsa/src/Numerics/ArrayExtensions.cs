@@ -64,9 +64,7 @@ namespace DortaTor.Csa.Numerics
 
             int currentIndex = offset;
 
-            // This bound ignores the offset, so with an offset of 32 or more the element loop
-            // writes nothing and the copies below read from the unwritten region.
-            int endIndex = Math.Min(copyLength, array.Length);
+            int endIndex = Math.Min(offset + copyLength, array.Length);
             while (currentIndex < endIndex)
             {
                 array[currentIndex++] = value;
