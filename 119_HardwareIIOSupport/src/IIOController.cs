@@ -2,35 +2,28 @@ using DortaTor.Csa;
 using DortaTor.Csa.Dialogs;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
-using DortaTor.Csa.Evaluation.Components;
 using DortaTor.Csa.Evaluation.Devices;
-using DortaTor.Csa.Evaluation.Devices.Registers;
 using DortaTor.Csa.Evaluation.Extensions;
 using DortaTor.Csa.Hardware;
-using DortaTor.Csa.Hardware.Attributes;
-using DortaTor.Csa.Hardware.AvailabilityChecks;
 using DortaTor.Csa.Hardware.Enumerations;
 using DortaTor.Csa.Hardware.Exceptions;
 using DortaTor.Csa.Hardware.Interfaces;
-using DortaTor.Csa.Hardware.MemoryInterfaces;
-using DortaTor.Csa.Hardware.MemoryInterfaces.RegisterMapInterfaces;
-using DortaTor.Csa.Hardware.Protocol.RequestResponse;
 using DortaTor.Csa.Logging;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.UI;
-using DortaTor.Csa.UI.Interfaces;
 using Hardware.IIOSupport.InfoClasses;
 using Hardware.IIOSupport.Linux;
 using Hardware.IIOSupport.Utility;
-using libiio_sharp;
 using Renci.SshNet;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.ServiceModel;
 using System.Threading;
+using DortaTor.Csa.WCFServiceUtility.ServiceInterfaces;
 namespace Hardware.IIOSupport
 {
-    public class IIOController : IController, IEvalSystemInfoProvider, IResourceLocker, IDisposable, IContextInfoProvider, IFirmwareInfoProvider, IHardwareIdentifyStatusProvider, ISSHProvider
+    public class IIOController : IController, IEvalSystemInfoProvider, IResourceLocker, IDisposable, IContextInfoProvider, IFirmwareInfoProvider, IHardwareIdentifyStatusProvider, ISSHProvider, IControllerServiceProvider
     {
         #region Fields
 
@@ -170,6 +163,10 @@ namespace Hardware.IIOSupport
                 return sshClient;
             }
         }
+
+        public IControllerService ControllerService { get; private set; }
+
+        public string ControllerIdentifier => Identifier;
 
         public bool HasHwSessionId => Context?.Attributes.ContainsKey("hw_session_id") ?? false;
 
@@ -373,6 +370,29 @@ namespace Hardware.IIOSupport
                 RefreshSystemInfo();
             }
             return Context.CheckIsActive();
+        }
+
+        /// <summary>
+        /// Starts the LibIIO WCF process wrapper unless it runs already, and connects to the
+        /// controller service whose endpoint its finder service names.
+        /// </summary>
+        public void CheckControllerService()
+        {
+            if (ControllerService != null)
+            {
+                return;
+            }
+
+            if (!ProcessWrapperHelper.TrySetUpProcessWrapper())
+            {
+                throw new InvalidOperationException("The LibIIO WCF process wrapper could not be started.");
+            }
+
+            var binding = new NetNamedPipeBinding();
+            using (var finder = new ControllerFinderWcfClient(binding, new EndpointAddress("net.pipe://localhost/IIOFinder")))
+            {
+                ControllerService = new ControllerWcfClient(binding, new EndpointAddress(finder.ControllerServiceInfomation().ServiceEndpoint));
+            }
         }
 
         public bool TryGetInterface<T>(out T target) where T : class

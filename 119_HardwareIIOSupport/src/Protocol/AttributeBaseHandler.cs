@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using DortaTor.Csa;
-using DortaTor.Csa.Evaluation.Recorder;
 using DortaTor.Csa.Logging;
 using DortaTor.Csa.Transactions;
 using Hardware.IIOSupport.InfoClasses;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using DortaTor.Csa;
 using DortaTor.Csa.Evaluation;
-using DortaTor.Csa.Evaluation.Boards.Interfaces;
 using DortaTor.Csa.Hardware.Enumerations;
 using DortaTor.Csa.Logging;
 using DortaTor.Csa.Transactions;

@@ -18,7 +18,7 @@ namespace Hardware.IIOSupport.Protocol
     /// </summary>
     [SuppressMessage("StyleCop.CSharp.ReadabilityRules", "SA1124:DoNotUseRegions", Justification = "Regions add readability.")]
     [ContextName(typeof(II2CWriteReadHandler))]
-    public class IIOI2CWriteReadHandler : IIOHandlerBase, II2CWriteReadHandler
+    public class IIOI2CWriteReadHandler : IIOHandlerBase, II2CWriteReadHandler, ITransactionResult<bool>
     {
         /// <summary>
         /// Responses.

@@ -6,7 +6,7 @@ using DortaTor.Csa.UI.Converters;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.Logging;
 using Hardware.IIOSupport.Linux;
-using Hardware.IIOSupport.Linux.EmbeddedPaths;
+using static Hardware.IIOSupport.Linux.EmbeddedPaths;
 
 namespace Hardware.IIOSupport.Protocol
 {

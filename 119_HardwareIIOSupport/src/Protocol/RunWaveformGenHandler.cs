@@ -8,7 +8,6 @@ using DortaTor.Csa.Evaluation.Capture.Interfaces;
 using DortaTor.Csa.Logging;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.UI;
-using DortaTor.Csa.Evaluation.Recorder;
 
 using Hardware.IIOSupport.InfoClasses;
 

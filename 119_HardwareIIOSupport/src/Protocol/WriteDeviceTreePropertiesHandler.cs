@@ -1,5 +1,5 @@
 using Hardware.IIOSupport.Linux;
-using Hardware.IIOSupport.Linux.EmbeddedPaths;
+using static Hardware.IIOSupport.Linux.EmbeddedPaths;
 using DortaTor.Csa;
 using DortaTor.Csa.UI.Converters;
 using DortaTor.Csa.Transactions;

@@ -2,7 +2,6 @@ using DortaTor.Csa;
 using DortaTor.Csa.Classes;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Devices;
-using DortaTor.Csa.Evaluation.Devices.Generic;
 using DortaTor.Csa.Evaluation.Extensions;
 using DortaTor.Csa.Logging;
 using DortaTor.Csa.Objects;
