@@ -310,7 +310,7 @@ namespace DortaTor.Csa.Evaluation.Control
             string writePath = Path.Combine(ApplicationDataPathSettings.DefaultExportDataFolder, deviceName);
             // The folder is made before any path is chosen; failures are logged, and a later
             // stream creation fails.
-            FileSystem.EnsureDirectoryExists(writePath, ExceptionAction.LogError);
+            FileSystem.EnsureDirectoryExists(writePath, ExceptionAction.LogAndContinue);
 
             string csvFileName = string.IsNullOrEmpty(RegisterMapName) ?
                                                     (deviceName + "_" + "All") :
@@ -351,7 +351,7 @@ namespace DortaTor.Csa.Evaluation.Control
         private void DisplayUserPrompt(bool exportHasException)
         {
             MessageBoxParameters parameters = exportHasException ?
-               new MessageBoxParameters("Error exporting registers to file!", "File IO Error Encountered", MessageBoxButton.OK, MessageBoxImage.Warning) :
+               new MessageBoxParameters("Error exporting registers to file!", "File IO Error Encountered", MessageBoxButton.Ok, MessageBoxImage.Warning) :
                new MessageBoxParameters("Export Successful! Would you like to view the files in Explorer?", "Export Register Content", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
             if (this.messageBoxService.ShowMessageBox(parameters) == MessageBoxResult.Yes)

@@ -3,7 +3,6 @@ using System.Linq;
 
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Remoting;
-using DortaTor.Csa.Remoting.Results;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.Validation;
 
@@ -50,7 +49,7 @@ namespace DortaTor.Csa.Evaluation.Control
             base.DoInvoke();
             // Only parameters whose validator lists enumerated values of type T can be turned into
             // a label.
-            if (!(this.Parameter.Validator is IEnumerationValidator<T> enumValidator))
+            if (!(this.Parameter.Validator is EnumerationValidator<T> enumValidator))
             {
                 throw new InvalidOperationException($"Parameter {this.ParameterId} does not have enumerated values");
             }

@@ -4,7 +4,6 @@ using System.Linq;
 
 using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Remoting;
-using DortaTor.Csa.Resources;
 using DortaTor.Csa.Transactions;
 using System.Globalization;
 

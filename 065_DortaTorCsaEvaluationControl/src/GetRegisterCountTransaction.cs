@@ -3,7 +3,6 @@ using System.Linq;
 
 using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Remoting;
-using DortaTor.Csa.Resources;
 using DortaTor.Csa.Transactions;
 
 namespace DortaTor.Csa.Evaluation.Control

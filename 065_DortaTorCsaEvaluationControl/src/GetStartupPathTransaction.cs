@@ -2,7 +2,6 @@ using System.IO;
 using System.Reflection;
 
 using DortaTor.Csa.Remoting;
-using DortaTor.Csa.Remoting.Results;
 using DortaTor.Csa.Transactions;
 
 namespace DortaTor.Csa.Evaluation.Control

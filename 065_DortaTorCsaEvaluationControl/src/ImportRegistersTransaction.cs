@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using DortaTor.Csa.Dialogs;
 using DortaTor.Csa.Evaluation.Devices;
-using DortaTor.Csa.Evaluation.Devices.Classes;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Interfaces;
@@ -215,16 +214,16 @@ namespace DortaTor.Csa.Evaluation.Control
         {
             try
             {
-                int address;
-                if (!fields[0].TryParseNumber(out address))
+                int address = 0;
+                if (!fields[0].TryParseNumber(ref address))
                 {
                     TraceLogger.WriteLine("Couldn't update register " + fields[0] + " during import with data " + fields[1] + "! Error Parsing Address.");
                     this.hasException = true;
                     return;
                 }
 
-                SysNum.BigInteger data;
-                if (!fields[1].TryParseNumber(out data))
+                SysNum.BigInteger data = 0;
+                if (!fields[1].TryParseNumber(ref data))
                 {
                     TraceLogger.WriteLine("Couldn't update register " + fields[0] + " during import with data " + fields[1] + "! Error Parsing Data.");
                     this.hasException = true;
@@ -239,9 +238,9 @@ namespace DortaTor.Csa.Evaluation.Control
                 // without a page index.
                 if (fields.Length > 4 && !string.IsNullOrEmpty(fields[4]))
                 {
-                    int pageIndex;
+                    int pageIndex = 0;
 
-                    if (!fields[4].TryParseNumber(out pageIndex))
+                    if (!fields[4].TryParseNumber(ref pageIndex))
                     {
                         TraceLogger.WriteLine("Couldn't update register " + fields[0] + " during import with data " + fields[1] + "! Error Parsing Page Index.");
                         this.hasException = true;

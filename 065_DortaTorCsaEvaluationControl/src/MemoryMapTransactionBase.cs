@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using DortaTor.Csa.Evaluation.Devices.Classes;
 using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.Objects;

@@ -165,7 +165,7 @@ namespace DortaTor.Csa.Evaluation.Control
             try
             {
                 med.SuspendEvents();
-                using (MemoryMap.AccessControl.GetAccess(AccessLevel.Changer))
+                using (MemoryMap.AccessControl.GetAccess(AccessLevel.ReadWrite))
                 {
                     this.DoReadMemoryMap();
                 }

@@ -107,7 +107,7 @@ namespace DortaTor.Csa.Evaluation.Control
             var regMap = tempReg != null ? MemoryMap.RegisterMaps.FirstOrDefault(rmap => rmap.Registers.Contains(tempReg)) :
                                            MemoryMap.RegisterMaps.FirstOrDefault(rmap => rmap.Registers.Any(reg => reg.Address == this.address));
 
-            using (MemoryMap.AccessControl.GetAccess(AccessLevel.Changer))
+            using (MemoryMap.AccessControl.GetAccess(AccessLevel.ReadWrite))
             {
                 //If not found first by address
                 if (regMap == null)

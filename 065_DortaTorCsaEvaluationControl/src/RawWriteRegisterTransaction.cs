@@ -104,7 +104,7 @@ namespace DortaTor.Csa.Evaluation.Control
         {
             ExceptionHelpers.AssertParameterNotNull(MemoryMap, nameof(MemoryMap));
             IRegister regToWrite = RegisterToWrite;
-            using (MemoryMap.AccessControl.GetAccess(AccessLevel.Changer))
+            using (MemoryMap.AccessControl.GetAccess(AccessLevel.ReadWrite))
             {
                 if (regToWrite == null)
                 {

@@ -202,7 +202,7 @@ namespace DortaTor.Csa.Evaluation.Control
                     $"Could not find a register map containing registers associated with bitfield \"{bitfieldName}\"");
             }
 
-            using (MemoryMap.AccessControl.GetAccess(ThreadSafe.AccessLevel.User))
+            using (MemoryMap.AccessControl.GetAccess(ThreadSafe.AccessLevel.ReadWrite))
             {
                 if (bitField is IPagedBitField field)
                 {

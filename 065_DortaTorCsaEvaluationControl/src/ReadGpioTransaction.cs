@@ -53,7 +53,7 @@ namespace DortaTor.Csa.Evaluation.Control
         /// </summary>
         protected override void DoInvoke()
         {
-            using (PinData.AccessControl.GetAccess(AccessLevel.User))
+            using (PinData.AccessControl.GetAccess(AccessLevel.ReadWrite))
             {
                 // The pin value is refreshed by the "ReadGpios" sub-transaction resolved from the
                 // context, so this transaction reads every pin and then picks its own one from

@@ -131,7 +131,7 @@ namespace DortaTor.Csa.Evaluation.Control
             // written.
             List<PageGroup> pagegroups = PageGroupName.Equals("All", StringComparison.OrdinalIgnoreCase) || String.IsNullOrWhiteSpace(PageGroupName) ? MemoryMap.PageGroups.OrderBy((pg) => pg.Name).ToList() : MemoryMap.PageGroups.Where((pg) => pg.Name == PageGroupName).OrderBy((pg) => pg.Name).ToList();
 
-            using (MemoryMap.AccessControl.GetAccess(AccessLevel.User))
+            using (MemoryMap.AccessControl.GetAccess(AccessLevel.ReadWrite))
             {
                 foreach (var pg in pagegroups)
                 {

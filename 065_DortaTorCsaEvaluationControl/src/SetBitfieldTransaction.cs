@@ -171,7 +171,7 @@ namespace DortaTor.Csa.Evaluation.Control
                 }
             }
 
-            using (MemoryMap.AccessControl.GetAccess(ThreadSafe.AccessLevel.User))
+            using (MemoryMap.AccessControl.GetAccess(ThreadSafe.AccessLevel.ReadWrite))
             {
                 if (bitfield is IPagedBitField field)
                 {

@@ -51,7 +51,7 @@ namespace DortaTor.Csa.Evaluation.Control
         protected override void DoInvoke()
         {
             // The access lock is taken on PinDirection itself, the same object that is written.
-            using (PinDirection.AccessControl.GetAccess(AccessLevel.User))
+            using (PinDirection.AccessControl.GetAccess(AccessLevel.ReadWrite))
             {
                 // Only the software direction value changes; no hardware write happens here.
                 PinDirection.Data = Data;

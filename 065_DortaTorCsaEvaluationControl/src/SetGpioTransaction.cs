@@ -52,7 +52,7 @@ namespace DortaTor.Csa.Evaluation.Control
         {
             // The lock is taken on the Port, not on PinData, while the pin's software value is
             // set.
-            using (Port.AccessControl.GetAccess(AccessLevel.User))
+            using (Port.AccessControl.GetAccess(AccessLevel.ReadWrite))
             {
                 // Only the software pin value changes here; the hardware is not written.
                 PinData.Data = Data;

@@ -262,7 +262,7 @@ namespace DortaTor.Csa.Evaluation.Control
             {
                 data = reg.GetData(DeviceDataLevel.Software);
                 data = data.SetBit(BitIndex, BitValue ? BigInteger.One : BigInteger.Zero);
-                reg.SetData(BitOperation.Write, data);
+                reg.SetData(BitOperation.None, data);
             }
         }
         #endregion

@@ -216,7 +216,7 @@ namespace DortaTor.Csa.Evaluation.Control
             }
             else
             {
-                reg.SetData(BitOperation.Write, this.data);
+                reg.SetData(BitOperation.None, this.data);
             }
         }
         #endregion

@@ -28,7 +28,7 @@ namespace DortaTor.Csa.Evaluation.Control
 				// direction is already changed.
 				this.PinDirection.Data = Data;
 				if (this.Context is Csa.Evaluation.Devices.Interfaces.IDevice device && device.Sequences.TryGetSequence(
-					Csa.Evaluation.Devices.Sequences.DeviceSequenceId.HardwareWriteGPIOs, out Csa.Evaluation.Devices.Sequences.DeviceSequenceTransaction tran)
+					Csa.Evaluation.Devices.Sequences.DeviceSequenceId.WriteGpios, out Csa.Evaluation.Devices.Sequences.DeviceSequenceTransaction tran)
 					)
 				{
 					TransactionManager.ExecuteTransaction(tran);

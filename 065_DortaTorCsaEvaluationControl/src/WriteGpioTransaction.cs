@@ -27,7 +27,7 @@ namespace DortaTor.Csa.Evaluation.Control
 				// the sequence cannot be resolved and this throws.
 				this.PinData.Data = Data;
 				if (this.Context is Csa.Evaluation.Devices.Interfaces.IDevice device && device.Sequences.TryGetSequence(
-					Csa.Evaluation.Devices.Sequences.DeviceSequenceId.HardwareWriteGPIOs, out Csa.Evaluation.Devices.Sequences.DeviceSequenceTransaction tran)
+					Csa.Evaluation.Devices.Sequences.DeviceSequenceId.WriteGpios, out Csa.Evaluation.Devices.Sequences.DeviceSequenceTransaction tran)
 					)
 				{
 					TransactionManager.ExecuteTransaction(tran);

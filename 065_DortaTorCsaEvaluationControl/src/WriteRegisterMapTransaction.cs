@@ -188,13 +188,14 @@ namespace DortaTor.Csa.Evaluation.Control
             bool atLeastOneBitElementCanBeWritten = false;
             foreach (var element in reg.Slices)
             {
-                if (element.AccessMode == BitAccessMode.ReadOnlyMayChange || element.AccessMode == BitAccessMode.ReadOnlyOnReset)
+                // The memory map marks a read-only element that may change (or changes on reset) as ReadOnly and Volatile.
+                if (element.AccessMode == BitAccessMode.ReadOnly && element.SideEffects.HasFlag(BitSideEffect.Volatile))
                 {
                     return false;
                 }
 
-                if (element.AccessMode == BitAccessMode.ReadWriteNormally ||
-                    element.AccessMode == BitAccessMode.WriteOnlyReadAsZero ||
+                if (element.AccessMode == BitAccessMode.ReadWrite ||
+                    element.AccessMode == BitAccessMode.WriteOnly ||
                     element.CheckWriteStrobeAccess())
                 {
                     atLeastOneBitElementCanBeWritten = true;
@@ -212,11 +213,11 @@ namespace DortaTor.Csa.Evaluation.Control
             }
             else if (UserChangesOnly)
             {
-                return reg.State == BitElementState.User && reg.LastOperation == BitOperation.Set;
+                return reg.State == BitElementState.Dirty && reg.LastOperation == BitOperation.None;
             }
             else
             {
-                return reg.State == BitElementState.User;
+                return reg.State == BitElementState.Dirty;
             }
         }
 
@@ -374,7 +375,7 @@ namespace DortaTor.Csa.Evaluation.Control
 
             if (!Expand)
             {
-                var pageSelections = pageSelectors.Where(reg => ForceWrite || reg.State == BitElementState.User);
+                var pageSelections = pageSelectors.Where(reg => ForceWrite || reg.State == BitElementState.Dirty);
                 registers = pageSelections.Concat(registers);
                 ctrl.WriteRegisters(registers);
             }

@@ -28,7 +28,7 @@ namespace DortaTor.Csa.Evaluation.Control {
             ExceptionHelpers.AssertParameterNotNull(MemoryMap, nameof(MemoryMap));
             // Lookup and write share one exclusive lock, so the register found is the one written
             // even with concurrent access.
-            using(MemoryMap.AccessControl.GetAccess(AccessLevel.Exclusive)) {
+            using(MemoryMap.AccessControl.GetAccess(AccessLevel.ReadWrite)) {
                 if(regToWrite == null) {
                     // find the first register matching the address.
                     foreach(IRegisterMap map in MemoryMap.RegisterMaps) {
@@ -43,7 +43,7 @@ namespace DortaTor.Csa.Evaluation.Control {
                     }
 
                     // Address is shown as at least four hex digits.
-                    throw new Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.RegisterNotFound), "Register not found at address 0x{0:X4}".FormatCurrent(Address));
+                    throw new Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.RegisterAddressNotFound), "Register not found at address 0x{0:X4}".FormatCurrent(Address));
                 } else {
                     // The given register is written through whichever map contains it.
                     IRegisterMap regMap = MemoryMap.RegisterMaps.FirstOrDefault(rmap => rmap.Registers.Contains(regToWrite));

@@ -2,10 +2,8 @@ using DortaTor.Csa.Evaluation.Chips.Data.Interfaces;
 using DortaTor.Csa.Evaluation.Data.Parameters;
 using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.Objects;
-using DortaTor.Csa.Objects.Interfaces;
 using DortaTor.Csa.Remoting;
 using DortaTor.Csa.Transactions;
-using DortaTor.Csa.Transactions.Capture;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -39,7 +37,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Data.Transactions
             {
                 // When invocation failed, the error cause is returned with the Unknown error code
                 // instead of a value list.
-                return new ErrorResponseItem(RemotingErrorCode.Unknown, this.ErrorCause);
+                return new ErrorResponseItem(RemotingErrorCode.TransactionExecutionError, this.ErrorCause);
             }
             return new MultiValueResultItem(SeriesTypeIds);
         }
@@ -98,7 +96,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Data.Transactions
         {
             if (HasException)
             {
-                return new ErrorResponseItem(RemotingErrorCode.Unknown, this.ErrorCause);
+                return new ErrorResponseItem(RemotingErrorCode.TransactionExecutionError, this.ErrorCause);
             }
             return new MultiValueResultItem(SourcePaths);
         }
@@ -167,7 +165,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Data.Transactions
         {
             if (HasException)
             {
-                return new ErrorResponseItem(RemotingErrorCode.Unknown, this.ErrorCause);
+                return new ErrorResponseItem(RemotingErrorCode.TransactionExecutionError, this.ErrorCause);
             }
             return new MultiValueResultItem(DataSetResults);
         }
