@@ -1,4 +1,3 @@
-using DortaTor.Csa.Validation.Extensions;
 
 namespace DortaTor.Csa.DeviceApiSupport
 {

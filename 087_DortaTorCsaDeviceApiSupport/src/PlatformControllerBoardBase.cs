@@ -6,7 +6,6 @@ using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Enumerations;
 using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Objects;
-using DortaTor.Csa.Validation.Extensions;
 using DortaTor.EvalClient;
 using System;
 using System.Linq;

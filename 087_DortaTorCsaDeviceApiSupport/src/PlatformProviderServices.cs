@@ -1,7 +1,6 @@
 using DortaTor.Csa.DeviceApiSupport.Factories;
 using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Factories;
-using DortaTor.Csa.Validation.Extensions;
 using DortaTor.EvalClient;
 
 namespace DortaTor.Csa.DeviceApiSupport

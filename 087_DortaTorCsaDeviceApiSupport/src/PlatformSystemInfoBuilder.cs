@@ -1,7 +1,6 @@
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Hardware;
-using DortaTor.Csa.Validation.Extensions;
 using DortaTor.EvalClient;
 using System;
 using System.Collections.Generic;
@@ -153,7 +152,7 @@ namespace DortaTor.Csa.DeviceApiSupport
 
         /// <summary>
         /// Never returns null: an unknown or blank hardware id yields a placeholder component with
-        /// one connector of direction Both.
+        /// one connector of direction Target, which mates with the controller's Source connectors.
         /// </summary>
         private IEvalComponent LookupDaughterComponent(string hardwareId)
         {
@@ -176,9 +175,9 @@ namespace DortaTor.Csa.DeviceApiSupport
                 {
                     ConnectorReferenceId = "unknown",
                     InstanceName = "Unknown",
-                    Direction = ConnectorDirection.None
+                    Direction = ConnectorDirection.Source
                 };
-                unknownComponent.MakeConnector(connector, ConnectorDirection.Both);
+                unknownComponent.MakeConnector(connector, ConnectorDirection.Target);
 
                 mainComponent = unknownComponent;
             }

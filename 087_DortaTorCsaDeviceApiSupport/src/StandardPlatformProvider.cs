@@ -201,7 +201,7 @@ namespace DortaTor.Csa.DeviceApiSupport
             try
             {
                 PlatformPropertiesManager ppManager = platformProviderServices.PlatformPropertiesManager;
-                ServerManagerExtensionPoint managerFactory = platformProviderServices.ServerManagerFactory;
+                IServerManagerFactory managerFactory = platformProviderServices.ServerManagerFactory;
 
                 BasePlatform platform = null;
                 PlatformProperties properties;

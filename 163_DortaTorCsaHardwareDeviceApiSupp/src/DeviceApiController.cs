@@ -177,7 +177,7 @@ namespace DortaTor.Csa.Hardware.DeviceApiSupport
 			{
 				try
 				{
-					Status.UpdateOperationState(ControllerOperationState.Succeeded, "Operation: Identify Controller - Success");
+					Status.UpdateOperationState(ControllerOperationState.Complete, "Operation: Identify Controller - Success");
 				}
 				catch (Exception ex)
 				{
@@ -202,7 +202,7 @@ namespace DortaTor.Csa.Hardware.DeviceApiSupport
 
 			lock (syncObj)
 			{
-				Status.UpdateOperationState(ControllerOperationState.Executing, "Operation: Refresh System Info");
+				Status.UpdateOperationState(ControllerOperationState.Working, "Operation: Refresh System Info");
 
 				try
 				{
@@ -222,7 +222,7 @@ namespace DortaTor.Csa.Hardware.DeviceApiSupport
 						else
 							throw new InvalidOperationException("Controller component information was not found in system information."); 
 
-						Status.UpdateOperationState(ControllerOperationState.Succeeded, "Operation: Refresh System Info - Success");
+						Status.UpdateOperationState(ControllerOperationState.Complete, "Operation: Refresh System Info - Success");
 
 						// Assigned only after every check passes, so a partial result is never
 						// visible.
@@ -408,7 +408,7 @@ namespace DortaTor.Csa.Hardware.DeviceApiSupport
 				{
 					// Any other type is delegated to the platform provider, which may leave target
 					// null.
-					platformProvider.TryGetInterface(ref target);
+					platformProvider.TryGetInterface(out target);
 				}
 
 				return target != null;

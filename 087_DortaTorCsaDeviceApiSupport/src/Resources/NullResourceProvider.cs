@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using DortaTor.Csa.Hardware.Enumerations;
 using DortaTor.Hermes;
 using DortaTor.Hermes.Transports;
 using DortaTor.Rosetta.Core;
 using System.Text;
-using DortaTor.Csa.ExceptionClasses;
 using DortaTor.Rosetta.CodeProviders;
 
 namespace DortaTor.Csa.DeviceApiSupport.Resources
@@ -18,7 +20,7 @@ namespace DortaTor.Csa.DeviceApiSupport.Resources
         const string UsernameConst = "root";
         const string PasswordConst = "<password>";
 
-        public NullResourceProvider(string platformId) : base("NULL", ControllerAttachmentCategory.Null, platformId)
+        public NullResourceProvider(string platformId) : base("NULL", ControllerAttachmentCategory.Virtual, platformId)
         {
             // A new GUID each time makes every instance's address unique, so IsMatch never pairs
             // two virtual providers.
@@ -65,5 +67,13 @@ namespace DortaTor.Csa.DeviceApiSupport.Resources
         {
             
         }
+
+        public void WriteCloseoutCode(StringBuilder builder)
+        {
+        }
+
+        public IEnumerable<Assembly> GetAssemblies() => Enumerable.Empty<Assembly>();
+
+        public IEnumerable<string> GetNamespaces() => Enumerable.Empty<string>();
     }
 }

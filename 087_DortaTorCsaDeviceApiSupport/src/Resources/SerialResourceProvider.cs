@@ -4,7 +4,6 @@ using DortaTor.Hermes;
 using DortaTor.Hermes.Transports;
 using DortaTor.Rosetta.Core;
 using DortaTor.Rosetta.CodeProviders;
-using DortaTor.Csa.ExceptionClasses;
 
 namespace DortaTor.Csa.DeviceApiSupport.Resources
 {
@@ -17,7 +16,7 @@ namespace DortaTor.Csa.DeviceApiSupport.Resources
         private readonly SerialPort port;
         // Constructor(s)
         public SerialResourceProvider(SerialPort port, string platformId)
-            : base(nameof(ControllerAttachmentCategory.Serial), ControllerAttachmentCategory.Serial, platformId)
+            : base("Serial", ControllerAttachmentCategory.Comm, platformId)
         {
             port.AssertNotNull("port");
             this.port = port;

@@ -1,4 +1,3 @@
-using DortaTor.Csa.ExceptionClasses;
 using DortaTor.Csa.Hardware.Enumerations;
 using DortaTor.Hermes;
 using DortaTor.Rosetta.Core;

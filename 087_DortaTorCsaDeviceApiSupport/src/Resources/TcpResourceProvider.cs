@@ -4,7 +4,6 @@ using System;
 using DortaTor.EvalClient;
 using DortaTor.Rosetta.Core;
 using DortaTor.Rosetta.CodeProviders;
-using DortaTor.Csa.ExceptionClasses;
 
 namespace DortaTor.Csa.DeviceApiSupport.Resources
 {
@@ -16,7 +15,7 @@ namespace DortaTor.Csa.DeviceApiSupport.Resources
         const string UsernameConst = "root";
         const string PasswordConst = "<password>";
         public TcpResourceProvider(Uri serverUri, string platformId)
-            : base("TCP", ControllerAttachmentCategory.TCP, platformId)
+            : base("TCP", ControllerAttachmentCategory.Network, platformId)
         {
             serverUri.AssertNotNull("serverUri");
             this.ServerUri = serverUri;

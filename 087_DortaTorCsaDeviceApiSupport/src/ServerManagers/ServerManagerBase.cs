@@ -1,4 +1,3 @@
-using DortaTor.Csa.ExceptionClasses;
 using DortaTor.Csa.DeviceApiSupport.Resources;
 
 namespace DortaTor.Csa.DeviceApiSupport.ServerManagers

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using DortaTor.Csa.DeviceApiSupport.Resources;
 using DortaTor.EvalClient;
-using DortaTor.Csa.ExceptionClasses;
 
 namespace DortaTor.Csa.DeviceApiSupport.ServerManagers
 {
