@@ -173,7 +173,7 @@ namespace DortaTor.Csa.Evaluation.Capture
                 "When capture data exceeds this (in Bytes), ACE will begin using temporary files to store new capture data.";
             // Widget, validator and instructions are not serialized, so they are reapplied every
             // time this runs.
-            maxCaptureCacheBytes.SetUnserializedProperties(Widgets.EntryText, new EmptyValidator<long>());
+            maxCaptureCacheBytes.SetUnserializedProperties(Widgets.TextBox, new EmptyValidator<long>());
 
             tempLocation = Settings.Items.GetSetting("Temp Files Location") ??
                                     Settings.AddItem(new ConfigurationSetting("Temp Files Location",
@@ -182,21 +182,21 @@ namespace DortaTor.Csa.Evaluation.Capture
             // ExpandedTempLocation.
             tempLocation.Instructions =
                 "The location for ACE to store temporary files, supports use of environment variables.";
-            tempLocation.SetUnserializedProperties(Widgets.OpenFolderDialog, new EmptyValidator<string>());
+            tempLocation.SetUnserializedProperties(Widgets.FolderSelect, new EmptyValidator<string>());
 
             maxTempBytes = Settings.Items.GetSetting("Max Temp Folder Byte Size") ??
                                     Settings.AddItem(new ConfigurationSetting("Max Temp Folder Byte Size",
                                         ApplicationCaptureSettings.TwoGigaBytes));
             maxTempBytes.Instructions =
                 "The maximum size a temporary folder can be (in Bytes).";
-            maxTempBytes.SetUnserializedProperties(Widgets.EntryText, new EmptyValidator<long>());
+            maxTempBytes.SetUnserializedProperties(Widgets.TextBox, new EmptyValidator<long>());
 
             maxFileBytes = Settings.Items.GetSetting("Max File Byte Size") ??
                                     Settings.AddItem(new ConfigurationSetting("Max File Byte Size",
                                         ApplicationCaptureSettings.TwoGigaBytes));
             maxFileBytes.Instructions =
                 "The max size (in Bytes) of an individual file ACE may create.";
-            maxFileBytes.SetUnserializedProperties(Widgets.EntryText, new EmptyValidator<long>());
+            maxFileBytes.SetUnserializedProperties(Widgets.TextBox, new EmptyValidator<long>());
         }
 
     }

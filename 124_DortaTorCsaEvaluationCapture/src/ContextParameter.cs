@@ -31,7 +31,7 @@ namespace DortaTor.Csa.Evaluation.Capture
         /// <param name="node">The attached evaluation system node</param>
         /// <param name="id">The parameter Id</param>
         /// <param name="widget">The parameter Widget</param>
-        public ContextParameter(IObjectNode node, string id = "context", Widgets widget = Widgets.EntryText)
+        public ContextParameter(IObjectNode node, string id = "context", Widgets widget = Widgets.TextBox)
             : this(node, id, id, widget)
         {
         }
@@ -44,7 +44,7 @@ namespace DortaTor.Csa.Evaluation.Capture
         /// <param name="name">The parameter name</param>
         /// <param name="uniqueId">The parameter unique Id</param>
         /// <param name="widget">The parameter Widget</param>
-        public ContextParameter(IObjectNode node, string name, string uniqueId, Widgets widget = Widgets.EntryText)
+        public ContextParameter(IObjectNode node, string name, string uniqueId, Widgets widget = Widgets.TextBox)
             : base(name, uniqueId, DefaultValue, widget)
         {
             this.node = node;
@@ -86,13 +86,13 @@ namespace DortaTor.Csa.Evaluation.Capture
 
         private void HandleStateChanged(object sender, EventArgs eventArgs)
         {
-            var controller = node.ResolveController() as IController;
+            var controller = node.ResolveController(null, out _);
             string val = DefaultValue;
-            if (controller != null && controller.AttachmentState != ControllerAttachmentState.NotAttached)
+            if (controller != null && controller.AttachmentState != ControllerAttachmentState.Detached)
             {
                 // A virtual controller gets the "virtual-" prefix, so real and virtual boards with
                 // the same component id select different contexts.
-                val = (controller.AttachmentCategory == ControllerAttachmentCategory.VirtualController
+                val = (controller.AttachmentCategory == ControllerAttachmentCategory.Virtual
                         ? "virtual-" : string.Empty) + controller.ControllerComponentInfo.ComponentId;
             }
 

@@ -92,8 +92,8 @@ namespace DortaTor.Csa.Evaluation.Capture
         /// <param name="rawStreamProcessor">Raw stream byte processing unit</param>
         protected DataCaptureControllerBase(IDataCaptureDevice parent, IByteProcessor rawStreamProcessor)
         {
-            AssertParameterNotNull(parent, nameof(parent));
-            AssertParameterNotNull(rawStreamProcessor, nameof(rawStreamProcessor));
+            Csa.Exceptions.ExceptionHelpers.AssertParameterNotNull(parent, nameof(parent));
+            Csa.Exceptions.ExceptionHelpers.AssertParameterNotNull(rawStreamProcessor, nameof(rawStreamProcessor));
 
             this.parent = parent;
             // The aggregate must exist before RawStreamProcessor is assigned, since the setter
@@ -521,7 +521,7 @@ namespace DortaTor.Csa.Evaluation.Capture
         {
             DeviceSequenceTransaction configureChannelsSequence;
             if (!Parent.Sequences.TryGetSequence(DeviceSequenceId.ConfigureChannels, out configureChannelsSequence)) {
-                throw new Exceptions.Exception<Transactions.ResolveExceptionArgs>(new Transactions.ResolveExceptionArgs(),
+                throw new Exceptions.Exception<Csa.Transactions.ResolveExceptionArgs>(new Csa.Transactions.ResolveExceptionArgs(),
                     $"Could not resolve the configure channels sequence! It may not be a registered " +
                     $"sequence for the current device {Parent.Name}!");
             }
@@ -529,7 +529,7 @@ namespace DortaTor.Csa.Evaluation.Capture
             // Marked silent before execution so the transaction does not report on its own; any
             // failure is then surfaced by TryThrow.
             configureChannelsSequence.IsSilent = true;
-            Transactions.TransactionManager.ExecuteTransaction(configureChannelsSequence);
+            Csa.Transactions.TransactionManager.ExecuteTransaction(configureChannelsSequence);
             configureChannelsSequence.TryThrow();
         }
 

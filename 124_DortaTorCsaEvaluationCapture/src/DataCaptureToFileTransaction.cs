@@ -63,7 +63,7 @@ namespace DortaTor.Csa.Evaluation.Capture
             if (string.IsNullOrEmpty(ExportPath))
             {
                 var filepath = Path.Combine(ApplicationDataPathSettings.DefaultExportDataFolder, Context.Name + "\\");
-                FileSystem.EnsureDirectoryExists(filepath);
+                FileSystem.EnsureDirectoryExists(filepath, ExceptionAction.Throw);
                 ExportPath = filepath;
             }
 

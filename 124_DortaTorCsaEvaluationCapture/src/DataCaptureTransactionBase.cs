@@ -1,6 +1,5 @@
 using DortaTor.Csa.Evaluation.Capture.Interfaces;
 using DortaTor.Csa.Evaluation.Capture.Standard;
-using DortaTor.Csa.Evaluation.Data.Base;
 using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Remoting;

@@ -23,7 +23,7 @@ namespace DortaTor.Csa.Evaluation.Capture
             return sources.Aggregate(0L,
                                      (count, ch) => ch.ActiveCaptureSettings.IsComplex
                                                         ? (ch.ActiveCaptureSettings.BytesPerSample * 2L
-                                                           * ch.ActiveCaptureSettings.SampleCount) + count
+                                                           * (long)ch.ActiveCaptureSettings.SampleCount) + count
                                                         : (ch.ActiveCaptureSettings.BytesPerSample
                                                            * (long)ch.ActiveCaptureSettings.SampleCount) + count);
         }
@@ -40,7 +40,7 @@ namespace DortaTor.Csa.Evaluation.Capture
             sources.AssertNotNull(nameof(sources));
             return sources.Aggregate(0L,
                                      (count, info) => info.IsComplex
-                                                          ? (info.BytesPerSample * 2L * info.SampleCount) + count
+                                                          ? (info.BytesPerSample * 2L * (long)info.SampleCount) + count
                                                           : (info.BytesPerSample * (long)info.SampleCount) + count);
         }
 
@@ -85,7 +85,7 @@ namespace DortaTor.Csa.Evaluation.Capture
         public static long HSCalcTotalSampleBytes(this IEnumerable<DeviceDataSource> sources)
         {
             sources.AssertNotNull(nameof(sources));
-            return GetTotalBytes(sources.Select(s => new Tuple<int, long, bool>(s.ActiveCaptureSettings.BytesPerSample, s.ActiveCaptureSettings.SampleCount, s.ActiveCaptureSettings.IsComplex)));
+            return GetTotalBytes(sources.Select(s => new Tuple<int, long, bool>(s.ActiveCaptureSettings.BytesPerSample, (long)s.ActiveCaptureSettings.SampleCount, s.ActiveCaptureSettings.IsComplex)));
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace DortaTor.Csa.Evaluation.Capture
         public static long HSCalcTotalSampleBytes(this IEnumerable<IDataMetaInformation> sources)
         {
             sources.AssertNotNull(nameof(sources));
-            return GetTotalBytes(sources.Select(s => new Tuple<int, long, bool>(s.BytesPerSample, s.SampleCount, s.IsComplex)));
+            return GetTotalBytes(sources.Select(s => new Tuple<int, long, bool>(s.BytesPerSample, (long)s.SampleCount, s.IsComplex)));
         }
 
 

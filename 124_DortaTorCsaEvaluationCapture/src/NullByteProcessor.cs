@@ -20,14 +20,14 @@ namespace DortaTor.Csa.Evaluation.Capture
             {
                 lock (LockObject)
                 {
-                    return base.Parent as IDataCaptureDevice;
+                    return ((IByteProcessor<object>)this).Parent as IDataCaptureDevice;
                 }
             }
             set
             {
                 lock (LockObject)
                 {
-                    base.Parent = value;
+                    ((IByteProcessor<object>)this).Parent = value;
                 }
             }
         }

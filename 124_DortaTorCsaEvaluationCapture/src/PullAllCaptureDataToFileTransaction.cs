@@ -95,7 +95,7 @@ public class PullAllCaptureDataToFileTransaction : Transaction<string[]>, IConte
         ExceptionHelpers.AssertParameterNotNull(device, nameof(device), "The Context must be an IDataCaptureDevice!");
 
         // Wait for the capture to complete
-        if (device.Sequences.TryGetSequence(DeviceSequenceId.WaitOnCapture, out var waitTrans))
+        if (device.Sequences.TryGetSequence(DeviceSequenceId.WaitOnDataCapture, out var waitTrans))
         {
             var done = false;
             waitTrans.SetScriptableProperties($"WaitTimeout={WaitTimeout}, Tag={Tag}");

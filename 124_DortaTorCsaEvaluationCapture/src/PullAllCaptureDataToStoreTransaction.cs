@@ -164,7 +164,7 @@ public class PullAllCaptureDataToStoreTransaction : Transaction<string>, IContex
         var dataSetName = string.IsNullOrWhiteSpace(DataSetName) ? "DataSet" : DataSetName;
 
         // Wait for the capture to complete
-        if (UseWaitOnCapture && device.Sequences.TryGetSequence(DeviceSequenceId.WaitOnCapture, out var waitTrans))
+        if (UseWaitOnCapture && device.Sequences.TryGetSequence(DeviceSequenceId.WaitOnDataCapture, out var waitTrans))
         {
             var done = false;
             // The wait sequence is tagged with the raw DataSetName, which may be null or blank,
@@ -206,14 +206,15 @@ public class PullAllCaptureDataToStoreTransaction : Transaction<string>, IContex
                 // the parallel loop.
                 lock (dataSet)
                 {
-                    dataSet.StoreSeries(sampleData.DataHistory.First().SourcePath, nameof(sampleData.RawSamples), sampleData);
+                    dataSet.StoreSeries(sampleData.DataHistory.First().SourcePath, "RawSamples", sampleData);
                 }
             }
         });
 
         // Iterate always adds or replaces the newest entry and never merges by name, regardless of
         // ReplacePrevious.
-        if (ReplacePrevious || MergeMode == MergeOption.Iterate)
+        // Iterate is not (yet) a member of the data part's MergeOption, so it is matched by name.
+        if (ReplacePrevious || MergeMode.ToString() == "Iterate")
         {
             // Store the current configuration under the root EvalSubsystem
             Context.FirstParentOfType<EvalSubsystem>()?.RunIfType<IXElementSerializable>(s => dataSet.StoreConfiguration(s));

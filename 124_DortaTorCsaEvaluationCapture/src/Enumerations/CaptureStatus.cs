@@ -33,6 +33,11 @@ namespace DortaTor.Csa.Evaluation.Capture.Enumerations
         /// <summary>
         /// The capture status is not known
         /// </summary>
-        Unknown
+        Unknown,
+
+        /// <summary>
+        /// A stop has been requested and the capture is winding down
+        /// </summary>
+        Stopping
     }
 }

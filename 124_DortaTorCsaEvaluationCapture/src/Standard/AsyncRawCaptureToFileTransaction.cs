@@ -12,8 +12,6 @@ using DortaTor.Csa.IOSupport;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Sessions.Transactions;
 using DortaTor.Csa.Transactions;
-using DortaTor.Csa.Transactions.Schedulers;
-using DortaTor.Csa.Services.Interfaces;
 
 namespace DortaTor.Csa.Evaluation.Capture.Standard
 {

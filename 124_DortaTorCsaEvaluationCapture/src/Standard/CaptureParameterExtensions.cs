@@ -3,10 +3,8 @@ using System.Numerics;
 using DortaTor.Csa.Evaluation.Capture.Interfaces;
 using DortaTor.Csa.Evaluation.Data.Enumerations;
 using DortaTor.Csa.Evaluation.Data.Parameters;
-using DortaTor.Csa.Evaluation.Devices.Core;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
-using DortaTor.Csa.Evaluation.Data.FirmwareSettings;
 using DortaTor.Csa.Exceptions;
 
 namespace DortaTor.Csa.Evaluation.Capture.Standard

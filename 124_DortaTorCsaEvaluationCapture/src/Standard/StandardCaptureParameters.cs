@@ -781,16 +781,16 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
             #region SampleFrequencyHz
             // The lower bound of -1 lets a negative frequency through validation, and the default
             // of 0 is also accepted.
-            var sampleRatev = new VirtualRangeValidator<decimal>(-1, decimal.MaxValue, 1, Prefixes.None, Units.hertz);
+            var sampleRatev = new VirtualRangeValidator<decimal>(-1, decimal.MaxValue, 1, Prefixes.None, Units.Hz);
             this.sampleFrequencyHz = this.Create<decimal>("Sample Frequency (Hz)", $"samplefreq", 0, sampleRatev, Widgets.ComboBox);
             #endregion
 
             #region DisplayScale
-            this.scale = this.Create<double>("DisplayScale".CamelToTitleCase(), $"displayscale", 0, Widgets.NumericTextBox);
+            this.scale = this.Create<double>("DisplayScale".CamelToTitleCase(), $"displayscale", 0, Widgets.Numeric);
             #endregion
 
             #region DisplayOffset
-            this.displayOffset = this.Create<double>("DisplayOffset".CamelToTitleCase(), $"displayoffset", 0, Widgets.NumericTextBox);
+            this.displayOffset = this.Create<double>("DisplayOffset".CamelToTitleCase(), $"displayoffset", 0, Widgets.Numeric);
             #endregion
 
             #region SampleCount
@@ -804,19 +804,19 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
             // member is accepted without changing this code.
             var encoderv = new VirtualEnumerationValidator<int>((from BinaryNumberFormat b in Enum.GetValues(typeof(BinaryNumberFormat))
                                                                  select new EnumerationElement<int>(b.ToString(), (int)b)).ToList());
-            this.encoding = this.Create<int>("Encoding".CamelToTitleCase(), $"encoding", 0, encoderv, Widgets.Enum);
+            this.encoding = this.Create<int>("Encoding".CamelToTitleCase(), $"encoding", 0, encoderv, Widgets.Enumeration);
             #endregion
 
             #region UpdateMode
             var updatev = new VirtualEnumerationValidator<int>((from CaptureUpdateMode m in Enum.GetValues(typeof(CaptureUpdateMode))
                                                                 select new EnumerationElement<int>(m.ToString(), (int)m)).ToList());
-            this.updateMode = this.Create<int>("UpdateMode".CamelToTitleCase(), $"updatemode", 0, updatev, Widgets.Enum);
+            this.updateMode = this.Create<int>("UpdateMode".CamelToTitleCase(), $"updatemode", 0, updatev, Widgets.Enumeration);
             #endregion
 
             #region DisplayUnits
             // Unlike Encoding and UpdateMode, this enum-widget parameter has no validator, so any
             // integer may be stored and then cast to Units.
-            this.displayUnits = this.Create<int>("Units", $"displayunits", 0, Widgets.Enum);
+            this.displayUnits = this.Create<int>("Units", $"displayunits", 0, Widgets.Enumeration);
             #endregion
 
             #region UnitsPrefix
@@ -825,7 +825,7 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
                            select new EnumerationElement<int>(p.ToString(), (int)p);
 
             var prefixv = new VirtualEnumerationValidator<int>(prefixes.ToArray());
-            var prefixw = Widgets.Enum;
+            var prefixw = Widgets.Enumeration;
             this.unitsPrefix = this.Create("Prefix", $"unitsprefix", 0, prefixv, prefixw);
             #endregion
 
@@ -861,7 +861,7 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
 
             #region StrokeDashArray
             // This string uses the NumericTextBox widget even though its value is text.
-            this.strokeDashArray = this.Create<string>("StrokeDashArray".CamelToTitleCase(), $"strokedasharray", "10,0", Widgets.NumericTextBox);
+            this.strokeDashArray = this.Create<string>("StrokeDashArray".CamelToTitleCase(), $"strokedasharray", "10,0", Widgets.Numeric);
             #endregion
 
             #region StrokeThickness
@@ -869,7 +869,7 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
             #endregion
 
             #region PointMarker
-            this.pointMarker = this.Create<string>("PointMarker".CamelToTitleCase(), $"pointmarker", "none", Widgets.Enum);
+            this.pointMarker = this.Create<string>("PointMarker".CamelToTitleCase(), $"pointmarker", "none", Widgets.Enumeration);
             #endregion
 
             #region DecimalPlaces

@@ -20,6 +20,13 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
         private bool applySettingsOnExecution;
 
         /// <summary>
+        /// Thread safe: the capture controller runs it from its capture task.
+        /// </summary>
+        public StandardConfigureChannelsSequence() : base(true)
+        {
+        }
+
+        /// <summary>
         /// Gets or sets a value indicating whether to apply settings on execution.
         /// </summary>
         /// <value>
@@ -85,7 +92,7 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
 
             // Applying settings runs the device Startup sequence. A device without one makes the
             // configuration fail after the channel sequence has already been stored.
-            if (!device.Sequences.TryGetSequence(Devices.StandardSequenceId.Startup, out applySettingsSequence))
+            if (!device.Sequences.TryGetSequence(DeviceSequenceId.ApplySettings, out applySettingsSequence))
             {
                 throw new Csa.Exceptions.Exception<ResolveExceptionArgs>(new ResolveExceptionArgs(), "Could not resolve the apply settings sequence! It may not be a registered sequence for the current device " + this.Context.Name + "!");
             }

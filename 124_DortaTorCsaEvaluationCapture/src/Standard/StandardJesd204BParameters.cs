@@ -503,27 +503,27 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
         {
             // Each field gets its own allowed range. For example, BID and ADJCNT accept 0..15, CS
             // 0..3 and CF 0..32, while K, L, LID, N, NP and S accept 0..31.
-            ByteRangeConverter bitValidator = new ByteRangeConverter(0, 15, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.Unsigned);
+            ByteRangeConverter bitValidator = new ByteRangeConverter(0, 15, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.StraightBinary);
             bid = new VirtualParameter<byte>(
                 "BID", UniquePrefix + "bid", 0, bitValidator);
             Parameters.Add(bid);
 
-            bitValidator = new ByteRangeConverter(0, 255, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.Unsigned);
+            bitValidator = new ByteRangeConverter(0, 255, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.StraightBinary);
             did = new VirtualParameter<byte>(
                 "DID", UniquePrefix + "did", 0, bitValidator);
             Parameters.Add(did);
 
-            bitValidator = new ByteRangeConverter(0, 32, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.Unsigned);
+            bitValidator = new ByteRangeConverter(0, 32, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.StraightBinary);
             cf = new VirtualParameter<byte>(
                 "CF", UniquePrefix + "cf", 0, bitValidator);
             Parameters.Add(cf);
 
-            bitValidator = new ByteRangeConverter(0, 3, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.Unsigned);
+            bitValidator = new ByteRangeConverter(0, 3, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.StraightBinary);
             cs = new VirtualParameter<byte>(
                 "CS", UniquePrefix + "cs", 0, bitValidator);
             Parameters.Add(cs);
 
-            bitValidator = new ByteRangeConverter(0, 255, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.Unsigned);
+            bitValidator = new ByteRangeConverter(0, 255, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.StraightBinary);
             f = new VirtualParameter<byte>(
                 "F", UniquePrefix + "f", 0, bitValidator);
             Parameters.Add(f);
@@ -553,37 +553,37 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
                 "JESDV", UniquePrefix + "jesdv", 1, jEnumValidator);
             Parameters.Add(jesdv);
 
-            bitValidator = new ByteRangeConverter(0, 31, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.Unsigned);
+            bitValidator = new ByteRangeConverter(0, 31, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.StraightBinary);
             k = new VirtualParameter<byte>(
                 "K", UniquePrefix + "k", 0, bitValidator);
             Parameters.Add(k);
 
-            bitValidator = new ByteRangeConverter(0, 31, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.Unsigned);
+            bitValidator = new ByteRangeConverter(0, 31, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.StraightBinary);
             l = new VirtualParameter<byte>(
                 "L", UniquePrefix + "l", 0, bitValidator);
             Parameters.Add(l);
 
-            bitValidator = new ByteRangeConverter(0, 31, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.Unsigned);
+            bitValidator = new ByteRangeConverter(0, 31, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.StraightBinary);
             lid = new VirtualParameter<byte>(
                 "LID", UniquePrefix + "lid", 0, bitValidator);
             Parameters.Add(lid);
 
-            bitValidator = new ByteRangeConverter(0, 255, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.Unsigned);
+            bitValidator = new ByteRangeConverter(0, 255, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.StraightBinary);
             m = new VirtualParameter<byte>(
                 "M", UniquePrefix + "m", 0, bitValidator);
             Parameters.Add(m);
 
-            bitValidator = new ByteRangeConverter(0, 31, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.Unsigned);
+            bitValidator = new ByteRangeConverter(0, 31, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.StraightBinary);
             n = new VirtualParameter<byte>(
                 "N", UniquePrefix + "n", 0, bitValidator);
             Parameters.Add(n);
 
-            bitValidator = new ByteRangeConverter(0, 31, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.Unsigned);
+            bitValidator = new ByteRangeConverter(0, 31, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.StraightBinary);
             np = new VirtualParameter<byte>(
                 "NP", UniquePrefix + "np", 0, bitValidator);
             Parameters.Add(np);
 
-            bitValidator = new ByteRangeConverter(0, 31, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.Unsigned);
+            bitValidator = new ByteRangeConverter(0, 31, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.StraightBinary);
             s = new VirtualParameter<byte>(
                 "S", UniquePrefix + "s", 0, bitValidator);
             Parameters.Add(s);
@@ -606,7 +606,7 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
                 "SUBCLASSV", UniquePrefix + "subclassv", 1, jEnumValidator);
             Parameters.Add(subclassv);
 
-            bitValidator = new ByteRangeConverter(0, 255, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.Unsigned);
+            bitValidator = new ByteRangeConverter(0, 255, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.StraightBinary);
             chksum = new VirtualParameter<byte>(
                 "CHKSUM", UniquePrefix + "chksum", 0, bitValidator);
             Parameters.Add(chksum);
@@ -623,7 +623,7 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
                 "IsByRegister", UniquePrefix + "isbyregister", true, validator);
             Parameters.Add(isByRegister);
 
-            bitValidator = new ByteRangeConverter(0, 15, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.Unsigned);
+            bitValidator = new ByteRangeConverter(0, 15, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.StraightBinary);
             adjcnt = new VirtualParameter<byte>(
                 "ADJCNT", UniquePrefix + "adjcnt", 0, bitValidator);
             Parameters.Add(adjcnt);
@@ -636,12 +636,12 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
                 "PHADJ", UniquePrefix + "phadj", false);
             Parameters.Add(phadj);
 
-            bitValidator = new ByteRangeConverter(0, 255, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.Unsigned);
+            bitValidator = new ByteRangeConverter(0, 255, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.StraightBinary);
             res1 = new VirtualParameter<byte>(
                 "RES1", UniquePrefix + "res1", 0, bitValidator);
             Parameters.Add(res1);
 
-            bitValidator = new ByteRangeConverter(0, 255, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.Unsigned);
+            bitValidator = new ByteRangeConverter(0, 255, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.StraightBinary);
             res2 = new VirtualParameter<byte>(
                 "RES2", UniquePrefix + "res2", 0, bitValidator);
             Parameters.Add(res2);

@@ -6,7 +6,6 @@ using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Transactions;
-using DortaTor.Csa.Transactions.Schedulers;
 
 namespace DortaTor.Csa.Evaluation.Capture.Standard
 {
