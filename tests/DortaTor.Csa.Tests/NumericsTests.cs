@@ -35,6 +35,7 @@ namespace DortaTor.Csa.Tests
             // A trailing engineering prefix scales the whole result.
             Assert.Equal(0.003m, evaluator.Evaluate("1.5 + 1.5 m").Value);
             Assert.Equal(0.0045m, evaluator.Evaluate("3m * x").Value);
+            Assert.Equal(0.25m, evaluator.Evaluate("0.5 ^ 2").Value);
 
             Assert.Throws<FormatException>(() => evaluator.Evaluate("(1 + 2"));
             Assert.Throws<FormatException>(() => evaluator.Evaluate("2 * * 3"));

@@ -112,6 +112,10 @@ namespace DortaTor.Csa.ExternalProcesses
 
         private void Process_Exited(object sender, EventArgs e)
         {            
+            // Waits until the redirected output has been read to its end, so every line reaches
+            // stdOutAction before the finish action runs.
+            ((Process)sender).WaitForExit();
+
             // The exit event arrives on a thread-pool thread, so the callback is marshalled to the
             // UI dispatcher; outside a WPF application it runs directly on that thread.
             var dispatcher = Utilities.DispatcherUtility.ApplicationDispatcher;

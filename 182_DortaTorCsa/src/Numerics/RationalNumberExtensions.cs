@@ -105,12 +105,11 @@ namespace DortaTor.Csa.Numerics
             power.AssertNotNull(nameof(power));
 
             checked {
-                // The numerator is raised to power.Numerator and the denominator to
-                // power.Denominator. Math.Pow works in double, so results above 2^53 may lose
-                // precision before the checked cast, which throws when the value is outside the
-                // long range.
+                // Numerator and denominator are both raised to power.Numerator. Math.Pow works in
+                // double, so results above 2^53 may lose precision before the checked cast, which
+                // throws when the value is outside the long range.
                 return new RationalNumber((long)Math.Pow(number.Numerator, power.Numerator),
-                    (long)Math.Pow(number.Denominator, power.Denominator));
+                    (long)Math.Pow(number.Denominator, power.Numerator));
             }
         }
     }
