@@ -40,7 +40,7 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis
         /// <param name="index">The index.</param>
         /// <param name="maxHexTextBoxWidthBits">The maximum hexadecimal text box width in bits, defined bits width.</param>
         public AnalysisResultParameter(string name, string uniqueId, TData defaultData, IValidator<TData> validator, int index, int maxHexTextBoxWidthBits)
-            : base(name, uniqueId, defaultData, validator, Widgets.ReadOnly)
+            : base(name, uniqueId, defaultData, validator, Widgets.TextBlock)
         {
             // The five-argument constructor passes -1 here for the bit width.
             this.Index = index;

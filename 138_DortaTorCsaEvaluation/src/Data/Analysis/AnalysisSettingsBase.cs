@@ -460,7 +460,7 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis
             this.isEnabled = this.Settings.Items.GetSetting("IsEnabled")
                 ?? this.Settings.AddItem(new ConfigurationSetting("IsEnabled", bool.TrueString));
 
-            this.isEnabled.Widget = Widgets.Invisible;
+            this.isEnabled.Widget = Widgets.None;
         }
 
         /// <summary>

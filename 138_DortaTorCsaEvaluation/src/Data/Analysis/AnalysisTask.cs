@@ -1,6 +1,8 @@
 using DortaTor.Csa.Evaluation.Data.Analysis.Enumerations;
 using DortaTor.Csa.Evaluation.Data.Analysis.Interfaces;
+using DortaTor.Csa.Evaluation.Data.Enumerations;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
+using DortaTor.Csa.Evaluation.Devices.Parameters;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -182,7 +184,7 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis
                 // Other tasks may merge into the same data set, so the merge is serialized on it.
                 lock (DataSet)
                 {
-                    (DataSet as IMergeableDataSet).Merge(analysisResult);
+                    (DataSet as IMergeableDataSet).Merge(analysisResult, MergeOption.Overwrite);
                 }
             }
             finally
@@ -274,7 +276,7 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis
                         }
                         else if (buildJob.Item2 != null && Refresh)
                         {
-                            RunIfType<ISampleAnalyzer>(buildJob.Item2, (a) => Context.FastReconfigureAnalyzer(AnalysisId, a));
+                            CommonExtensions.RunIfType<ISampleAnalyzer>(buildJob.Item2, (a) => Context.FastReconfigureAnalyzer(AnalysisId, a));
                             jobs[analyzerSource] = buildJob;
                         }
                     }

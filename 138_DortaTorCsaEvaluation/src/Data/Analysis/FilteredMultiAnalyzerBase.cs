@@ -21,7 +21,7 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis
         /// </summary>
         private static readonly string[] AllDataUnits = new string[] {
             Units.Codes.ToString(),
-            Units.Raw.ToString(),
+            Units.Hex.ToString(),
         };
         private readonly string extensionId;
         private readonly IAnalyzerFactory analyzerFactory;

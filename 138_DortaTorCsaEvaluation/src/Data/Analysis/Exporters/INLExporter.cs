@@ -87,7 +87,7 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis.Exporters
                 this.validationService.AddError(
                             this,
                             "Capture Data",
-                            ValidationMessageCode.Value,
+                            ValidationMessageCode.ValueInvalid,
                             string.Concat("Not enough continuous captures for INL/DNL Averaging Analyzer. ", $"Need {data.First().RemainingAccumulatedCaptures} more captures before exporting"));
             }
             else
@@ -100,7 +100,7 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis.Exporters
 
                 // Commas in result names become underscores so each result stays in its three
                 // columns.
-                var analyzerResults = data.First().ResultsDictionary.SelectMany(r => r.Value.Select(res => $"{res.Name.Replace(',', '_')}, {res.Data}, {res.GetUnitsAsString()}"));
+                var analyzerResults = data.First().ResultsDictionary.SelectMany(r => r.Value.Select(res => $"{res.Name.Replace(',', '_')}, {res.Data}, {res.GetUnitsAsString<double>()}"));
 
                 var dataRows = channelResultsColumns.First();
                 foreach (var colData in channelResultsColumns.Skip(1))
@@ -115,7 +115,7 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis.Exporters
 
                 // OpenStream fills fileName with the path written, which is recorded in history
                 // afterwards.
-                using (var csvWriter = new StreamWriter(this.OpenStream(exportFileName, "csv", ref fileName)))
+                using (var csvWriter = new StreamWriter(this.OpenStream(exportFileName, "csv", out fileName)))
                 {
                     csvWriter.WriteLine(channelNameRow);
                     csvWriter.WriteLine(headerRow);

@@ -61,7 +61,7 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis.Exporters
                 exportFileName = $"WF_{sampleFreq.ToFrequencyString(3).Replace(" ", string.Empty)}_{fileDateTime}";
             }
 
-            var analyzerResults = data.GetAnalysisResults().Select(r => $"{r.Name.Replace(',', '_')}, {r.Data}, {r.GetUnitsAsString()}");
+            var analyzerResults = data.GetAnalysisResults().Select(r => $"{r.Name.Replace(',', '_')}, {r.Data}, {r.GetUnitsAsString<double>()}");
 
             var sampleNumbers = Enumerable.Empty<int>();
 
@@ -92,7 +92,7 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis.Exporters
                     .JaggedZip(analyzerResults, (s, e) => $"{s}, {e}");
             }
 
-            using (var csvWriter = new StreamWriter(this.OpenStream(exportFileName, "csv", ref filepath)))
+            using (var csvWriter = new StreamWriter(this.OpenStream(exportFileName, "csv", out filepath)))
             {
                 // The header's blank column lines up with that empty spacer column in the data
                 // rows.

@@ -10,6 +10,11 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis.Interfaces
     public interface IAnalysis
     {
         /// <summary>
+        /// Gets the name of the analysis (its node name).
+        /// </summary>
+        string Name { get; }
+
+        /// <summary>
         /// Gets the <see cref="IAnalysisRunner"/> instance.
         /// </summary>
         IAnalysisRunner Runner { get; }

@@ -1,15 +1,15 @@
-using DortaTor.Zenrator.Evaluation.Data.Analysis.Interfaces;
-using DortaTor.Zenrator.Evaluation.Data.Exporters;
-using DortaTor.Zenrator.Evaluation.Data.Interfaces;
-using DortaTor.Zenrator.Evaluation.Devices.Parameters;
-using DortaTor.Zenrator.Numerics;
-using DortaTor.Zenrator.Validation;
+using DortaTor.Csa.Evaluation.Data.Analysis.Interfaces;
+using DortaTor.Csa.Evaluation.Data.Exporters;
+using DortaTor.Csa.Evaluation.Data.Interfaces;
+using DortaTor.Csa.Evaluation.Devices.Parameters;
+using DortaTor.Csa.Numerics;
+using DortaTor.Csa.Validation;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
-namespace DortaTor.Zenrator.Evaluation.Data.Analysis.Exporters
+namespace DortaTor.Csa.Evaluation.Data.Analysis.Exporters
 {
     /// <summary>
     /// Provides CSV export capabilities for FFT analysis results.
