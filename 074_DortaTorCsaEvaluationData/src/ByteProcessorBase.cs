@@ -78,7 +78,7 @@ namespace DortaTor.Csa.Evaluation.Data
         {
             data.AssertNotNull("data");
             // Empty arrays are rejected, so DoProcessData always receives at least one byte.
-            data.Length.AssertParameterGreaterThan(0, "data.Length");
+            ExceptionHelpers.AssertParameterGreaterThan(data.Length, 0, "data.Length");
 
             OnProcessDataRequest();
 

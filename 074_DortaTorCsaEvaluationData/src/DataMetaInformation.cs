@@ -412,7 +412,7 @@ namespace DortaTor.Csa.Evaluation.Data
                 return true;
             }
 
-            return item.TryGetValue(ref infoItem);
+            return item.TryGetValue(out infoItem);
         }
 
         /// <summary>

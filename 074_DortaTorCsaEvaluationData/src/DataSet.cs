@@ -689,8 +689,8 @@ namespace DortaTor.Csa.Evaluation.Data
 
                 // A rename is reported as a Removed and Added pair rather than a separate change
                 // kind.
-                new MultiSeriesItemChangeEventArgs( new SeriesItemChangeEventArgs( currentSourcePath, seriesTypeId, SeriesItemChangeKind.Removed ),
-                                                    new SeriesItemChangeEventArgs( newSourcePath, seriesTypeId, SeriesItemChangeKind.Added ) ).Raise( this, ref SeriesItemsChanged );
+                new MultiSeriesItemChangeEventArgs( new[] { new SeriesItemChangeEventArgs( currentSourcePath, seriesTypeId, SeriesItemChangeKind.Removed ),
+                                                    new SeriesItemChangeEventArgs( newSourcePath, seriesTypeId, SeriesItemChangeKind.Added ) } ).Raise( this, ref SeriesItemsChanged );
             }
 
             return true;

@@ -97,7 +97,7 @@ namespace DortaTor.Csa.Evaluation.Data
         public T PullData(string sourceFilter, int count)
         {
             T data = default(T);
-            count.AssertParameterGreaterThanOrEqualTo(0, "count");
+            ExceptionHelpers.AssertParameterGreaterThanOrEqualTo(count, 0, "count");
             OnPullDataRequest(count);
 
             if (!dataAvailable.Wait(0))

@@ -60,7 +60,8 @@ namespace DortaTor.Csa.Evaluation.Data.Exporters
             var xmlDoc = data.SerializeNode();
             // OpenStream appends the "xml" extension and returns the final path, which is what the
             // history records.
-            using(var s = OpenStream(path, "xml", out var formattedPath))
+            string formattedPath;
+            using(var s = OpenStream(path, "xml", out formattedPath))
             {
                 xmlDoc.Save(s);
             }

@@ -9,7 +9,6 @@ using DortaTor.Csa;
 using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Evaluation.Data.Exceptions;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
-using DortaTor.Csa.Evaluation.Data.Serializers;
 using DortaTor.Csa.Validation;
 
 using Microsoft.VisualBasic.FileIO;
@@ -140,7 +139,7 @@ namespace DortaTor.Csa.Evaluation.Data.Importers
                 else
                 {
                     // note: remove the samples we already have from the profiles list
-                    importedData[filter] = result.GetRange(count, loadedSampleCount - count);
+                    importedData[filter] = result.GetRange(count, loadedSampleCount - 1);
 
                     // note: make a copy of the samples to avoid any referencing issues
                     result = result.GetRange(0, count - 1);

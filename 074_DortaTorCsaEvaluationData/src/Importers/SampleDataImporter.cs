@@ -156,7 +156,7 @@ namespace DortaTor.Csa.Evaluation.Data.Importers
                 {
                     // The remainder after the pulled chunk replaces the stored series, so each
                     // pull consumes data from the front.
-                    importedData[filter] = s.GetRange(count, totalSamples - count);
+                    importedData[filter] = s.GetRange(count, totalSamples - 1);
                     s = s.GetRange(0, count - 1);
                 }
 

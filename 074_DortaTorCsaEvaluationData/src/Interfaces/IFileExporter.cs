@@ -7,4 +7,18 @@ namespace DortaTor.Csa.Evaluation.Data.Interfaces
     {
         IFileExporterSettings ExportSettings { get; }
     }
+
+    /// <summary>
+    /// Typed exporter: the data it writes is handed in as T.
+    /// </summary>
+    public interface IFileExporter<T> : IFileExporter, IDataTarget<T>
+    {
+    }
+
+    /// <summary>
+    /// Typed exporter that also writes several items into one file.
+    /// </summary>
+    public interface IAggregateFileExporter<T> : IFileExporter<T>, IMultiDataTarget<T>
+    {
+    }
 }

@@ -11,4 +11,11 @@ namespace DortaTor.Csa.Evaluation.Data.Interfaces
         void Load();
 
     }
+
+    /// <summary>
+    /// Typed importer: the loaded data is pulled as T.
+    /// </summary>
+    public interface IFileImporter<T> : IFileImporter, IDataSource<T>
+    {
+    }
 }

@@ -46,7 +46,7 @@ namespace DortaTor.Csa.Evaluation.Data.Parameters
 		/// <param name="defaultData">The default data to assign to this parameter.</param>
 		/// <param name="seriesTypeId">The <see cref="SeriesItem{T}.SeriesTypeId"/> that this parameter option observes.</param>
 		/// <param name="finder">The <see cref="IServiceFinder{T}"/> to get the <see cref="DataSet"/> from.</param>
-		public SeriesItemSelectorParameter(string name, string uniqueId, string defaultData, string seriesTypeId, IServiceFinder<DataSet> finder) : base(name, uniqueId, defaultData, Create(seriesTypeId, finder), Widgets.ComboBox)
+		public SeriesItemSelectorParameter(string name, string uniqueId, string defaultData, string seriesTypeId, IServiceFinder<DataSet> finder) : base(name, uniqueId, defaultData, Create(seriesTypeId, finder), Widgets.DropDownListBox)
 		{
 			// The cast always succeeds because Create is the only validator passed to the base
 			// constructor.

@@ -33,7 +33,7 @@ namespace DortaTor.Csa.Evaluation.Data.Transactions
             // A failed run reports its error cause instead of the name list.
             if (HasException)
             {
-                return new ErrorResponseItem(RemotingErrorCode.Error, ErrorCause);
+                return new ErrorResponseItem(RemotingErrorCode.TransactionExecutionError, ErrorCause);
             }
             else
             {

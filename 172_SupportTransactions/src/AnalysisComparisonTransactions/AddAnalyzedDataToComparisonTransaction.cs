@@ -127,9 +127,9 @@ namespace Support.Transactions.AnalysisComparisonTransactions
 
 			if (!ExecuteFromUi)
 			{
-				// A UI-initiated run does not raise DataAdded, matching UpdateComparisonView in
+				// A UI-initiated run does not raise Add, matching UpdateComparisonView in
 				// the base class.
-				ComparisonManager.RaiseDataChangedEvent(ComparisonEventType.DataAdded, 1);
+				ComparisonManager.RaiseDataChangedEvent(ComparisonEventType.Add, 1);
 			}
 		}
 	}

@@ -25,7 +25,7 @@ namespace Support.Transactions.AnalysisComparisonTransactions
 		{
 			ComparisonManager = comparisonManager;
 			ExecuteFromUi = false;
-			// Always 1 and never changed, so every DataAdded event reports one data set.
+			// Always 1 and never changed, so every Add event reports one data set.
 			DataSetCount = 1;
 		}
 
@@ -65,10 +65,10 @@ namespace Support.Transactions.AnalysisComparisonTransactions
 			// present when the view takes the data.
 			ComparisonManager.AddDataToComparison();
 
-			// A UI-initiated run does not raise DataAdded here.
+			// A UI-initiated run does not raise Add here.
 			if (!ExecuteFromUi)
 			{
-				ComparisonManager.RaiseDataChangedEvent(ComparisonEventType.DataAdded, DataSetCount);
+				ComparisonManager.RaiseDataChangedEvent(ComparisonEventType.Add, DataSetCount);
 			}
 		}
 

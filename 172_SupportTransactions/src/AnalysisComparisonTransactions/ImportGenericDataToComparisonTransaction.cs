@@ -71,8 +71,8 @@ namespace Support.Transactions.AnalysisComparisonTransactions
 			importTrans.SecondFilePath = SecondFilePath;
 			importTrans.SampleFrequency = SampleFrequency;
 			importTrans.DataStore = ComparisonManager.DataStore;
-			// Store mode adds a new data set, so the newest history entry is the imported one.
-			importTrans.MergeMode = MergeOption.Store;
+			// Merge mode None adds a new data set, so the newest history entry is the imported one.
+			importTrans.MergeMode = MergeOption.None;
 			// FilePath is split into folder and file name because the import scans a folder with a
 			// filter; the filter matches just that one file.
 			importTrans.ImportPath = Path.GetDirectoryName(FilePath);

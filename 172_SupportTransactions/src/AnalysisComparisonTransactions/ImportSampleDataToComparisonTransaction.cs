@@ -43,7 +43,7 @@ namespace Support.Transactions.AnalysisComparisonTransactions
 			ImportSampleDataTransaction importTrans = TransactionManager.TransactionBroker.Create<ImportSampleDataTransaction>();
 			importTrans.DataSetName = DataSetName;
 			importTrans.DataStore = ComparisonManager.DataStore;
-			importTrans.MergeMode = MergeOption.Store;
+			importTrans.MergeMode = MergeOption.None;
 			// FilePath is split into folder and file name so the filter picks out this single
 			// file; the format is fixed as csv.
 			importTrans.ImportPath = Path.GetDirectoryName(FilePath);

@@ -28,7 +28,7 @@ namespace Support.Transactions.AnalysisComparisonTransactions
 		{
 			// Zero data sets are reported because nothing is added; listeners just redraw from the
 			// current store.
-			comparisonManager.RaiseDataChangedEvent(ComparisonEventType.GenericDataChange, 0);
+			comparisonManager.RaiseDataChangedEvent(ComparisonEventType.Refresh, 0);
 		}
 	}
 }

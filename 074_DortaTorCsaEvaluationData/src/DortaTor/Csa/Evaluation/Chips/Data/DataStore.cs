@@ -164,7 +164,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Data
             int index = this.history.IndexOf(oldItem);
             if (index < 0)
             {
-                throw new InvalidOperationException("{0} is not in the IDataStore".Format(oldItem.Name));
+                throw new InvalidOperationException("{0} is not in the IDataStore".FormatCurrent(oldItem.Name));
             }
             else
             {
