@@ -1,7 +1,6 @@
 using System.Linq;
 using System.IO.Ports;
 using System.Timers;
-using DortaTor.Csa.Util;
 
 namespace DortaTor.Csa.Hardware.LinduinoSupport
 {

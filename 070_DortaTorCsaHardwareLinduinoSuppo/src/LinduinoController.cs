@@ -14,7 +14,6 @@ using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Hardware.Settings;
 using DortaTor.Csa.Logging;
 using DortaTor.Csa.Transactions;
-using DortaTor.Csa.Hardware.Evaluation;
 using sdpApi1;
 using sdpApi1.Descriptor;
 
@@ -155,7 +154,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport
         /// </summary>
         public ControllerAttachmentCategory AttachmentCategory
         {
-            get { return ControllerAttachmentCategory.Default; }
+            get { return ControllerAttachmentCategory.Comm; }
         }
 
 
@@ -403,7 +402,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport
                     this.OverrideTimeout(500);
 
                     // Report activity
-                    Status.UpdateOperationState(ControllerOperationState.Busy, "Operation: Refresh System Info");
+                    Status.UpdateOperationState(ControllerOperationState.Working, "Operation: Refresh System Info");
 
                     this.IdentifyDemoBoards();
 
@@ -423,7 +422,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport
                     }
 
                      // Report activity
-                    Status.UpdateOperationState(ControllerOperationState.Ready, "Operation: Refresh System Info - Success");
+                    Status.UpdateOperationState(ControllerOperationState.Complete, "Operation: Refresh System Info - Success");
                 }
                 catch (Exception ex)
                 {

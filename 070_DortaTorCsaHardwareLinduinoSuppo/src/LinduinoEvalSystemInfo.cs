@@ -1,5 +1,4 @@
 using DortaTor.Csa.Evaluation;
-using DortaTor.Csa.Hardware.Evaluation;
 using System.Collections.Generic;
 
 namespace DortaTor.Csa.Hardware.LinduinoSupport

@@ -139,7 +139,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport
             }
             // Matches when the reported ID starts with any of the comma-separated IDs,
             // case-insensitively, so extra suffixes on the reported ID are allowed.
-            compInfoObj = repo.ComponentInfoCollection.OfType<IHardwareInfo>().FirstOrDefault(hw => hw.HardwareId.GetFlatCsvValues().Select(id => id.Trim()).Any(id => hardwareId.StartsWithOrdinal(id, true)));
+            compInfoObj = (IComponentInfo)repo.ComponentInfoCollection.OfType<IHardwareInfo>().FirstOrDefault(hw => hw.HardwareId.GetFlatCsvValues().Select(id => id.Trim()).Any(id => hardwareId.StartsWithOrdinal(id, true)));
 
             if (compInfoObj == null)
             {
@@ -188,7 +188,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport
 
 
             // Unlike the controller lookup, this needs an exact, case-insensitive ID match.
-            compInfoObj = repo.ComponentInfoCollection.OfType<IHardwareInfo>().FirstOrDefault(c => c.HardwareId.GetFlatCsvValues().Any(id => id.Trim().EqualsOrdinal(hardwareId, true)));
+            compInfoObj = (IComponentInfo)repo.ComponentInfoCollection.OfType<IHardwareInfo>().FirstOrDefault(c => c.HardwareId.GetFlatCsvValues().Any(id => id.Trim().EqualsOrdinal(hardwareId, true)));
             if (compInfoObj != null && compInfoObj.IsInstalled)
             {
                 result = repo.GetComponent(compInfoObj.ComponentId);
@@ -210,7 +210,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport
                     unknown.SetInfoName(partNum);
                     unknown.SetInfoDescription(productName);
                 }
-                unknown.MakeConnector(src, ConnectorDirection.Sink);
+                unknown.MakeConnector(src, ConnectorDirection.Target);
                 result = unknown;
             }
             // Reported values overwrite the repository's info; only QuikEval string IDs set them

@@ -87,9 +87,13 @@ namespace DortaTor.Csa.Evaluation
             GC.SuppressFinalize(this);
         }
 
+        /// <summary>
+        /// Sets the component info; the component takes its name from it.
+        /// </summary>
         protected void SetInfo(IComponentInfo info)
         {
             this.Info = info;
+            this.SetName(info.Name);
         }
 
         protected void SetConnectors(IEnumerable<IEvalConnector> connectors)

@@ -170,6 +170,36 @@ namespace DortaTor.Csa.Evaluation.Boards.Tests
             Assert.DoesNotContain(boards.ComponentInfoCollection, i => i.ComponentId == "NOBOARD");
         }
 
+        [Fact]
+        public void PlaceholderInASubsystemTakesTheBoardAndItsConnectorWhenThePluginLoads()
+        {
+            var container = CreateContainer();
+            // A program folder whose repository knows the connector type of the board.
+            File.WriteAllText(Path.Combine(ApplicationDataPathSettings.ExecutableFolderPath, "BoardRepository.xml"), @"<BoardRepository xmlns=""DortaTor/Csa/Evaluation/Boards/BoardRepository.xsd"">
+  <ConnectorInfoCollection><ConnectorInfo ConnectorTypeId=""test-con""><Name>Test connector</Name><Description /></ConnectorInfo></ConnectorInfoCollection>
+  <Boards />
+</BoardRepository>");
+            var boards = container.Resolve<IEvalComponentRepository>();
+            var placeholder = Assert.IsType<UnknownBoard>(boards.GetComponent("TESTBOARD"));
+            var controllerConnector = new DigitalConnector { ConnectorReferenceId = "test-con", InstanceName = "J0", Direction = ConnectorDirection.Source };
+            var subsystem = new EvalSubsystem(new EventMediator());
+            subsystem.AddComponent(placeholder);
+            subsystem.CreateConnection(controllerConnector, placeholder.MakeConnector(controllerConnector, ConnectorDirection.Target));
+
+            this.WritePlugin("Chip.Test", ChipManifest);
+            this.WritePlugin("Board.Test", BoardManifest.Replace(@"<ChipReferences>", @"<Connectors><Connector Name=""J1"" ConnectorReferenceId=""test-con"" Direction=""Target"" /></Connectors><ChipReferences>"));
+            var repository = new PluginRepository(container.Resolve<PluginFactoryBase>(), null, container.Resolve<ExtensionPointManager>(), container.Resolve<PluginXmlCache>());
+            repository.LoadPlugin(new PluginFolderInfo(Path.Combine(this.folder, "Chip.Test.1.0.0")));
+            repository.LoadPlugin(new PluginFolderInfo(Path.Combine(this.folder, "Board.Test.1.0.0")));
+
+            // The placeholder's connector (named after its type) is replaced on the connection by the board's J1.
+            Assert.Equal("Test Board", placeholder.Info.Name);
+            var connection = subsystem.Connections.Single();
+            Assert.Same(controllerConnector, connection.Source);
+            Assert.Same(placeholder.Connectors.Single(), connection.Target);
+            Assert.Equal("J1", connection.Target.InstanceName);
+        }
+
         private sealed class NoDeviceBlocks : IDeviceBlockFactory
         {
             public IDeviceBlock CreateDeviceBlock(XElement deviceModelElement) => null;

@@ -1,7 +1,6 @@
 using System;
 
 using DortaTor.Csa;
-using DortaTor.Csa.Config.Versions;
 using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Hardware.Exceptions;
 using DortaTor.Csa.Hardware.Interfaces;

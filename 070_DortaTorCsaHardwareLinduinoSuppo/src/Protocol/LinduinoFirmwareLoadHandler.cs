@@ -107,7 +107,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
 
                 // A true result from the check handler means the controller already runs this
                 // version. Result then stays false and avrdude never starts.
-                if (versionCheckHandler.TryGetResult<Boolean>(ref skip_program) && skip_program)
+                if (versionCheckHandler.TryGetResult<Boolean>(out skip_program) && skip_program)
                 {
                     this.wasReloaded = false;
                     return;

@@ -38,7 +38,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
             this.ApplyValidator<Boolean>(() => this.AsOutput,
                 item => item.GetValue<Boolean>() == true ? ValidationResult.Success
                                                          : new ValidationResult(ValidationMessageType.Error,
-                                                                                ValidationMessageCode.INVALID,
+                                                                                ValidationMessageCode.ValueInvalid,
                                                                                 "GPIOs can only be configured as outputs for this controller"));
         }
     }

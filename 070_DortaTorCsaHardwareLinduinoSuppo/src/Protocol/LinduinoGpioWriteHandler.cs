@@ -63,7 +63,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
                                                          if (data > 31 || data < 0)
                                                          {
                                                              return new ValidationResult(ValidationMessageType.Error,
-                                                                                         ValidationMessageCode.INVALID,
+                                                                                         ValidationMessageCode.ValueInvalid,
                                                                                          "The data must be less than '0x1F' or greater than '0'");
                                                          }
                                                      }
@@ -73,7 +73,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
                                                          if (data > 1 || data < 0)
                                                          {
                                                              return new ValidationResult(ValidationMessageType.Error,
-                                                                                         ValidationMessageCode.INVALID,
+                                                                                         ValidationMessageCode.ValueInvalid,
                                                                                          "The data must be '1' or '0'");
                                                          }
                                                      }
@@ -85,7 +85,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
             this.ApplyValidator<Boolean>(() => this.Toggle,
                                          item => item.GetValue<Boolean>() == false ? ValidationResult.Success
                                                                                    : new ValidationResult(ValidationMessageType.Error,
-                                                                                                          ValidationMessageCode.INVALID,
+                                                                                                          ValidationMessageCode.ValueInvalid,
                                                                                                           "GPIO Toggling is not Supported"));
         }
 

@@ -130,7 +130,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
 
                 if (freq != 100000)
                 {
-                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.INVALID, $"I2C clock frequency {freq} was out of range. Only {100000}Hz Speed available");
+                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid, $"I2C clock frequency {freq} was out of range. Only {100000}Hz Speed available");
                 }
 
                 return ValidationResult.Success;
@@ -143,7 +143,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
                 var bus = item.GetValue<Int32>();
                 if (bus > 1 || bus < 0)
                 {
-                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.INVALID,
+                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid,
                     $"Only I2C Bus 0 or 1 is supported for this controller, {bus} is invalid.");
                 }
 
@@ -168,7 +168,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
                 // 0x7F would not fit in a byte.
                 if (slave > 0x7F)
                 {
-                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.INVALID, $"Slave Address 0x{slave:X} is invalid, must be between 0x0 and 0x7F.");
+                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid, $"Slave Address 0x{slave:X} is invalid, must be between 0x0 and 0x7F.");
                 }
 
                 return ValidationResult.Success;

@@ -64,6 +64,22 @@ namespace DortaTor.Csa.Evaluation.Extensions
         }
 
         /// <summary>
+        /// Any() that answers false for a null sequence.
+        /// </summary>
+        public static bool AnyOrDefault<T>(this IEnumerable<T> source)
+        {
+            return source != null && source.Any();
+        }
+
+        /// <summary>
+        /// Any(predicate) that answers false for a null sequence.
+        /// </summary>
+        public static bool AnyOrDefault<T>(this IEnumerable<T> source, Func<T, bool> predicate)
+        {
+            return source != null && source.Any(predicate);
+        }
+
+        /// <summary>
         /// Moves an item one place towards the start of the list (up = true) or the end; an item at that end stays.
         /// </summary>
         public static void MoveItemInList<T>(this List<T> list, T item, bool up)

@@ -8,7 +8,9 @@ namespace DortaTor.Csa.Hardware.Enumerations
         Usb,
         Network,
         Comm,
-        Virtual
+        Virtual,
+        External,
+        Unknown
     }
 
     /// <summary>

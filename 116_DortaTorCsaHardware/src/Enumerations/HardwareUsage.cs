@@ -24,7 +24,11 @@ namespace DortaTor.Csa.Hardware.Enumerations
         /// <summary>
         /// The unknown
         /// </summary>
-        Unknown // For old pre-1.23 Headers.
+        Unknown, // For old pre-1.23 Headers.
+        /// <summary>
+        /// No usage given (the default of a board description)
+        /// </summary>
+        Unspecified
     }
 
     /// <summary>

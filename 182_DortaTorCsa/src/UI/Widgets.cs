@@ -189,6 +189,12 @@ namespace DortaTor.Csa.UI
 
         [WidgetAttributes()]
         TransactionButton,
+
+        /// <summary>
+        /// The pin grid of a GPIO port parameter.
+        /// </summary>
+        [WidgetAttributes()]
+        Gpio,
         Default = None,
         HexEditor = HexTextBox,
         Checkbox = CheckBox,

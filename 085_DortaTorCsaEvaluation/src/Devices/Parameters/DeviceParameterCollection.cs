@@ -80,6 +80,18 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters
 
         public void Clear() => this.DoClear();
 
+        /// <summary>
+        /// Adds, once, the flag "virtual-parameter-wasdeserialized" (true) that tells the device's wizards
+        /// (WizardControllerAccessProxy) that its values were restored from a session.
+        /// </summary>
+        public void AddDeserializedIndicatorParameter()
+        {
+            if (!this.TryGetParameter(VirtualParameter<bool>.VirtualParameterUniqueIdPrefix + "wasdeserialized", out _))
+            {
+                this.Add(new VirtualParameter<bool>("Was Deserialized", "wasdeserialized", true));
+            }
+        }
+
         protected virtual IDeviceParameter DoAdd(IDeviceParameter parameter)
         {
             lock (this.parameters)

@@ -59,12 +59,40 @@ namespace DortaTor.Csa.Evaluation.Devices.Sequences
             }
         }
 
+        /// <summary>
+        /// Gets whether the last run of the sequence (as a polled task, e.g. CheckState) failed; ClearError resets it.
+        /// </summary>
+        public PollingState PollingState => this.HasException ? PollingState.ExecutionFailed : PollingState.Succeeded;
+
         public override bool ValidateContext(IObjectNode target) => target is IDevice;
+
+        /// <summary>
+        /// Brings the board's GPIO pins to their levels (runs the context's WriteGpios sequence, when it has
+        /// one) before the sequence talks to the board's chips; a failed write is thrown.
+        /// </summary>
+        protected void SetBoardLevels()
+        {
+            DeviceSequenceTransaction writeGpios = null;
+            if (this.Device?.Sequences?.TryGetSequence(DeviceSequenceId.WriteGpios, out writeGpios) == true)
+            {
+                TransactionManager.ExecuteTransaction(writeGpios);
+                writeGpios.TryThrow();
+            }
+        }
 
         protected override void InitializeClone(Transaction clone)
         {
             base.InitializeClone(clone);
             ((DeviceSequenceTransaction)clone).validation = null;
         }
+    }
+
+    /// <summary>
+    /// Outcome of the last run of a (polled) sequence.
+    /// </summary>
+    public enum PollingState
+    {
+        Succeeded,
+        ExecutionFailed,
     }
 }

@@ -16,5 +16,6 @@ namespace DortaTor.Csa.Plugins.Enums
         Extensions,
         FpgaImage,
         Firmware,
+        CustomBlocks,
     }
 }

@@ -44,7 +44,7 @@ namespace DortaTor.Csa.Boards.Standard
             SetBoardLevels();
 
             Transaction detectChipSequence = TransactionManager.TransactionBroker.Create(
-                StandardTransactionId.DetectChips);
+                StandardTransactionId.SelectChip);
 
             BoardBase board = Context as BoardBase;
 
