@@ -10,7 +10,7 @@ namespace DortaTor.Csa.Evaluation.Boards
     /// ordinally.
     /// </summary>
     [XmlType(TypeName = "BoardInfo", Namespace = "DortaTor/Csa/Evaluation/Boards/BoardRepository.xsd")]
-    public class BoardInfo : IComponentInfo, IHardwareReportedInfo, ICloneable
+    public class BoardInfo : IComponentInfo, IHardwareReportedInfo, ICloneable, IHardwareInfo
     {
         /// <summary>
         /// Property with naming convention to be used for id in serialized object.

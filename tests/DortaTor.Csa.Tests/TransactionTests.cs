@@ -114,6 +114,7 @@ namespace DortaTor.Csa.Tests
         public bool IsPolling(int taskId) => false;
     }
 
+    [Collection("TransactionManager")]
     public class TransactionTests
     {
         private readonly TransactionBroker broker;

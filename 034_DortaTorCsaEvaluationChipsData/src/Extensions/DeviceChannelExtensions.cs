@@ -344,75 +344,75 @@ namespace DortaTor.Csa.Evaluation.Chips.Data.Extensions
             // stops the build of the whole channel.
             switch (capParam.Id)
             {
-                case Enumerate.IS_ENABLED:
+                case Enumerate.IsEnabled:
                     captureParameters.SetDefaultValue("isenabled", bool.Parse(capParam.DefaultValue));
                     break;
-                case Enumerate.IS_COMPLEX:
+                case Enumerate.IsComplex:
                     captureParameters.SetDefaultValue("iscomplex", bool.Parse(capParam.DefaultValue));
                     break;
-                case Enumerate.BIT_OFFSET:
+                case Enumerate.BitOffset:
                     captureParameters.SetDefaultValue("bitoffset", int.Parse(capParam.DefaultValue));
                     break;
-                case Enumerate.RESOLUTION:
+                case Enumerate.Resolution:
                     captureParameters.SetDefaultValue("resolution", int.Parse(capParam.DefaultValue));
                     break;
-                case Enumerate.BYTES_PER_SAMPLE:
+                case Enumerate.BytesPerSample:
                     captureParameters.SetDefaultValue("bytespersample", int.Parse(capParam.DefaultValue));
                     break;
-                case Enumerate.DISPLAY_SCALE:
+                case Enumerate.DisplayScale:
                     // double.Parse and decimal.Parse use the current culture, so the decimal
                     // separator in the configuration must match the machine's settings.
                     captureParameters.SetDefaultValue("displayscale", double.Parse(capParam.DefaultValue));
                     break;
-                case Enumerate.SAMPLE_COUNT:
+                case Enumerate.SampleCount:
                     // BigInteger permits sample counts beyond the range of long.
                     captureParameters.SetDefaultValue("samplecount", BigInteger.Parse(capParam.DefaultValue));
                     break;
-                case Enumerate.SAMPLE_FRREQUENCY:
+                case Enumerate.SampleFreq:
                     captureParameters.SetDefaultValue("samplefreq", decimal.Parse(capParam.DefaultValue));
                     break;
-                case Enumerate.DISPLAY_UNITS:
+                case Enumerate.DisplayUnits:
                     captureParameters.SetDefaultValue("displayunits", (Units)Enum.Parse(typeof(Units), capParam.DefaultValue));
                     break;
-                case Enumerate.UNITS_PREFIX:
+                case Enumerate.UnitsPrefix:
                     captureParameters.SetDefaultValue("unitsprefix", (Prefixes)Enum.Parse(typeof(Prefixes), capParam.DefaultValue));
                     break;
-                case Enumerate.UPDATE_MODE:
+                case Enumerate.UpdateMode:
                     captureParameters.SetDefaultValue("updatemode", (Evaluation.Capture.Enumerations.CaptureUpdateMode)Enum.Parse(typeof(Evaluation.Capture.Enumerations.CaptureUpdateMode), capParam.DefaultValue));
                     break;
-                case Enumerate.ENCODING:
+                case Enumerate.Encoding:
                     captureParameters.SetDefaultValue("encoding", (Evaluation.Data.Enumerations.BinaryNumberFormat)Enum.Parse(typeof(Evaluation.Data.Enumerations.BinaryNumberFormat), capParam.DefaultValue));
                     break;
-                case Enumerate.TIME_OFFSET:
+                case Enumerate.TimeOffset:
                     captureParameters.SetDefaultValue("timeoffset", double.Parse(capParam.DefaultValue));
                     break;
-                case Enumerate.CONTINUOUS_CAPTURE_LIMIT:
+                case Enumerate.ContinuousCaptureLimit:
                     // These two ids are not in CaptureParameterIds, so they are never bound to
                     // global values and a channel only gets them through an explicit definition.
                     captureParameters.SetDefaultValue("continuouscapturelimit", BigInteger.Parse(capParam.DefaultValue));
                     break;
-                case Enumerate.ENABLE_CONTINUOUS_CAPTURE_LIMIT:
+                case Enumerate.EnableContinuousCaptureLimit:
                     captureParameters.SetDefaultValue("enablecontinuouscapturelimit", bool.Parse(capParam.DefaultValue));
                     break;
-                case Enumerate.CAPTURE_INTERVAL:
+                case Enumerate.CaptureInterval:
                     captureParameters.SetDefaultValue("captureinterval", int.Parse(capParam.DefaultValue));
                     break;
-                case Enumerate.DISPLAY_OFFSET:
+                case Enumerate.DisplayOffset:
                     captureParameters.SetDefaultValue("displayoffset", double.Parse(capParam.DefaultValue));
                     break;
-                case Enumerate.TIMEOUT:
+                case Enumerate.Timeout:
                     captureParameters.SetDefaultValue("timeout", int.Parse(capParam.DefaultValue));
                     break;
-                case Enumerate.STROKE_THICKNESS:
+                case Enumerate.StrokeThickness:
                     captureParameters.SetDefaultValue("strokethickness", int.Parse(capParam.DefaultValue));
                     break;
-                case Enumerate.STROKE_DASHARRAY:
+                case Enumerate.StrokeDashArray:
                     captureParameters.SetDefaultValue("strokedasharray", capParam.DefaultValue);
                     break;
-                case Enumerate.POINT_MARKER:
+                case Enumerate.PointMarker:
                     captureParameters.SetDefaultValue("pointmarker", capParam.DefaultValue);
                     break;
-                case Enumerate.DECIMAL_PLACES:
+                case Enumerate.DecimalPlaces:
                     captureParameters.SetDefaultValue("decimalplaces", int.Parse(capParam.DefaultValue));
                     break;
                 // An unknown id records a validation message for the plugin instead of throwing,

@@ -28,6 +28,12 @@ namespace DortaTor.Csa.Hardware.Enumerations
         /// <summary>
         /// The complete
         /// </summary>
-        Complete
+        Complete,
+        // Names that the IIO support uses for the same states.
+        Ready = Idle,
+        Busy = Working,
+        Failed = ErrorOccurred,
+        Successful = Complete,
+        Ok = Complete
     }
 }

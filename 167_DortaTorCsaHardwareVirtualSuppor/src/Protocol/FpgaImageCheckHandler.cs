@@ -80,7 +80,7 @@ namespace DortaTor.Csa.Hardware.VirtualSupport.Protocol
 
             // Only a board component owned by this same controller counts; the first one found is
             // used.
-            var board = this.Context.ResolveControllerComponents().Where(p => p.Key.Controller == this.Controller).
+            var board = this.Context.ResolveControllerComponents(null).Where(p => p.Key.Controller == this.Controller).
                 Select(p => p.Key).OfType<BoardBase>().FirstOrDefault();
 
             if (board is null)
@@ -122,7 +122,7 @@ namespace DortaTor.Csa.Hardware.VirtualSupport.Protocol
             DeviceSequenceTransaction sequence = null;
             // When the chip has no image load sequence nothing runs and the loaded flag keeps its
             // previous value.
-            if (chip.Sequences.TryGetSequence(DeviceSequenceId.FpgaImageLoad, ref sequence))
+            if (chip.Sequences.TryGetSequence(DeviceSequenceId.FpgaImageLoad, out sequence))
             {
                 TransactionManager.ExecuteTransaction(sequence);
 

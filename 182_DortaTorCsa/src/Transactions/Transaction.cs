@@ -327,7 +327,7 @@ namespace DortaTor.Csa.Transactions
             }
         }
 
-        internal TransactionPropertyParserBase Parser { get; set; }
+        internal TransactionPropertyParserBase Parser { get; set; } = new TransactionPropertyParser();
 
         /// <summary>
         /// Allows a derived class to set properties that it provides via default attribute.

@@ -199,6 +199,7 @@ namespace DortaTor.Csa.UI
         HexEditor = HexTextBox,
         Checkbox = CheckBox,
         ComboBox = DropDownListBox,
+        Combo = DropDownListBox,
         Enumeration = DropDownListBox,
         FileSelection = FileSelect,
         Numeric = NumericUpDown,

@@ -50,6 +50,7 @@ namespace DortaTor.Csa.Validation
         FactoryInstance,
         InvalidDeveloperDefinition,
         PluginFailedToLoad,
+        IIONotSupported,
         Unknown = Unspecified,
         ValueDuplicated = DuplicateError,
     }

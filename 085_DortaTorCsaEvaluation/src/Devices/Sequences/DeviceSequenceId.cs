@@ -25,6 +25,8 @@ namespace DortaTor.Csa.Evaluation.Devices.Sequences
         DataCapture,
         WaitOnDataCapture,
         StopCapture,
-        CreateNewScript
+        CreateNewScript,
+        RawCaptureToFile,
+        WaitOnRawCaptureToFile
     }
 }
