@@ -346,7 +346,7 @@ namespace Hardware.IIOSupport
                         // The field is set before the event, but the AttachmentState getter used
                         // below re-runs RefreshAttachmentState, so the state passed to handlers
                         // comes from a fresh check.
-                        attachmentState = ControllerAttachmentState.Unavailable;
+                        attachmentState = ControllerAttachmentState.Detached;
                         new AttachmentEventArgs(AttachmentState, this).Raise(this, ref AttachmentStateChanged);
                     }
                 }
@@ -512,13 +512,13 @@ namespace Hardware.IIOSupport
                     // also raises attachment events.
                     if (CheckDeviceIsAvailable())
                     {
-                        attachmentState = ControllerAttachmentState.Available;
+                        attachmentState = ControllerAttachmentState.Attached;
 
                         Status.UpdateOperationState(ControllerOperationState.Successful, "Operation: Refresh Attachment state - Success!");
                     }
                     else
                     {
-                        attachmentState = ControllerAttachmentState.Unavailable;
+                        attachmentState = ControllerAttachmentState.Detached;
                         TraceLogger.WriteLine("Device is unavailable: " + Identifier + ". Could not read attribute");
                     }
                 }
@@ -527,7 +527,7 @@ namespace Hardware.IIOSupport
                     // Failures never propagate from here; they are logged and mark the board
                     // unavailable.
                     TraceLogger.WriteLine(string.Format("{0}", Status.PostOperationException(ex, "Failed to refresh attachment state!")));
-                    attachmentState = ControllerAttachmentState.Unavailable;
+                    attachmentState = ControllerAttachmentState.Detached;
                 }
                 finally
                 {

@@ -366,7 +366,7 @@ namespace Hardware.IIOSupport
             var filtered = controllers
                 .Union(this.AttachedControllers)
                 .GroupBy(c => c.HardwareId)
-                .Select(g => g.FirstOrDefault(c => c.AttachmentCategory is ControllerAttachmentCategory.UsbContext) ?? g.FirstOrDefault());
+                .Select(g => g.FirstOrDefault(c => c.AttachmentCategory is ControllerAttachmentCategory.Usb) ?? g.FirstOrDefault());
 
             var toAttach = filtered.ToList();
 

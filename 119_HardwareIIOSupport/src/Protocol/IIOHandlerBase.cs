@@ -50,7 +50,7 @@ namespace Hardware.IIOSupport.Protocol
             {
                 // SSH is available only for network-attached controllers that expose an SSH
                 // provider; callers get null otherwise.
-                if (this.Controller.AttachmentCategory == ControllerAttachmentCategory.Net 
+                if (this.Controller.AttachmentCategory == ControllerAttachmentCategory.Network 
                     && this.Controller.TryGetInterface(out ISSHProvider sshProvider))
                 {
                     return sshProvider.SSHClient;
@@ -69,7 +69,7 @@ namespace Hardware.IIOSupport.Protocol
         {
             this.ActiveContext.AssertNotNull("ActiveContext", "IIO Operation Failed: Could not resolve context.");
 
-            if (this.Controller.AttachmentCategory == ControllerAttachmentCategory.Local 
+            if (this.Controller.AttachmentCategory == ControllerAttachmentCategory.Usb 
                 && this.ControllerUri.StartsWith("serial", System.StringComparison.OrdinalIgnoreCase))
             {
                 // Takes the text between the first ':' and the next ','. For example

@@ -38,6 +38,12 @@ namespace DortaTor.Csa.Evaluation.Capture.Enumerations
         /// <summary>
         /// A stop has been requested and the capture is winding down
         /// </summary>
-        Stopping
+        Stopping,
+
+        /// <summary>
+        /// The capture is armed and waits for its trigger
+        /// </summary>
+        WaitingOnTrigger,
+        Armed
     }
 }

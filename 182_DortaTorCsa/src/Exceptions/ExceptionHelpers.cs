@@ -100,7 +100,7 @@ namespace DortaTor.Csa.Exceptions
         /// <typeparam name="TParameter">Type of the parameter.</typeparam>
         /// <exception cref="ArgumentNullException">Thrown if the parameter is null.</exception>
         /// <exception cref="ArgumentOutOfRangeException">Thrown if the parameter is below or equal to the value.</exception>
-        public static void AssertParameterGreaterThan<TParameter>(TParameter parameter, TParameter min, string paramName) where TParameter : IComparable<TParameter>
+        public static void AssertParameterGreaterThan<TParameter>(this TParameter parameter, TParameter min, string paramName) where TParameter : IComparable<TParameter>
         {
             AssertParameterNotNull(parameter, paramName);
 

@@ -9,3 +9,4 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("DortaTor.Csa.CastleSupport")]
 // The hardware layer configures its protocol handlers through the internal ConfigurableExtensions.
 [assembly: InternalsVisibleTo("DortaTor.Csa.Hardware")]
+[assembly: InternalsVisibleTo("DortaTor.Csa.Evaluation.Chips.Data")]

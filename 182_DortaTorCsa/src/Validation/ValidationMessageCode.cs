@@ -51,6 +51,12 @@ namespace DortaTor.Csa.Validation
         InvalidDeveloperDefinition,
         PluginFailedToLoad,
         IIONotSupported,
+        InvalidSchema,
+        Csa2004,
+        ParameterValue,
+        General,
+        MissingRequiredItem,
+        InconsistentSoftwareState,
         Unknown = Unspecified,
         ValueDuplicated = DuplicateError,
     }

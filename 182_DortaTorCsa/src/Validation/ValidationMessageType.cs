@@ -13,5 +13,7 @@ namespace DortaTor.Csa.Validation
         Info = Informational,
         Invalid = Error,
         Information = Informational,
+        Reason,
+        MissingKey,
     }
 }

@@ -27,6 +27,7 @@ namespace DortaTor.Csa.Evaluation.Devices.Sequences
         StopCapture,
         CreateNewScript,
         RawCaptureToFile,
-        WaitOnRawCaptureToFile
+        WaitOnRawCaptureToFile,
+        FpgaImageLoad
     }
 }
