@@ -9,7 +9,6 @@ namespace DortaTor.Csa.Hardware.Enumerations
         Network,
         Comm,
         Virtual,
-        External,
         Unknown
     }
 

@@ -228,7 +228,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
             var ctrls = this.Parent.ResolveControllers(null);
             if (!realController.IsVirtualRegistersSupported())
             {
-                if (!ctrls.Any() || ctrls.All(c => c.Key.AttachmentCategory == Hardware.Enumerations.ControllerAttachmentCategory.External))
+                if (!ctrls.Any() || ctrls.All(c => c.Key.AttachmentCategory == Hardware.Enumerations.ControllerAttachmentCategory.Virtual))
                 {
                     Access = DeviceControllerAccess.None;
                     return;
