@@ -1,4 +1,5 @@
 using System;
+using System.IO.Ports;
 using System.Linq;
 using DortaTor.Csa.DeviceApiSupport.Factories;
 using DortaTor.Csa.DeviceApiSupport.Resources;
@@ -64,6 +65,28 @@ namespace DortaTor.Csa.DeviceApiSupport.Tests
 
                 Assert.False(provider.IsConnected);
                 Assert.IsType<HermesNullTransport>(provider.PlatformWrapper.Client.Transport);
+            }
+        }
+
+        [Fact]
+        public void ConnectsOverASerialLineAndOpensThePortAgainAfterADisconnect()
+        {
+            using (var server = new StandInPlatformServer())
+            using (var line = new PtyPlatform(server.EndPoint))
+            {
+                var provider = Provider(new SerialResourceProvider(new SerialPort(line.PortName, 115200), "generic"));
+
+                provider.Connect();
+
+                Assert.True(provider.IsConnected);
+                Assert.IsType<HermesSerialPortTransport>(provider.PlatformWrapper.Client.Transport);
+                Assert.Equal("generic", provider.PlatformWrapper.Client.Identify());
+
+                provider.Disconnect();
+                provider.Connect();
+
+                Assert.True(provider.IsConnected);
+                Assert.Equal("generic", provider.PlatformWrapper.Client.Identify());
             }
         }
 

@@ -6,6 +6,7 @@ using DortaTor.Csa.DeviceApiSupport;
 using DortaTor.Csa.DeviceApiSupport.Factories;
 using DortaTor.Csa.DeviceApiSupport.Resources;
 using DortaTor.Csa.DeviceApiSupport.ServerManagers;
+using DortaTor.Csa.DeviceApiSupport.Tests;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Factories;
@@ -135,6 +136,34 @@ namespace DortaTor.Csa.Hardware.DeviceApiSupport.Tests
 
                     Assert.True(attached.Wait(20000));
                     Assert.Equal(ControllerProtocolNames.DeviceApi + ":TCP - 127.0.0.1:" + server.EndPoint.Port, found.HardwareId);
+                    Assert.Equal("GenericController", found.ControllerComponentInfo.ComponentId);
+                    Assert.Equal(2, ((IEvalSystemInfoProvider)found).SystemInfo.Components.Count());
+                }
+            }
+        }
+
+        [Fact]
+        public void SerialFinderFindsThePlatformOnAConfiguredPort()
+        {
+            using (var server = new StandInPlatformServer())
+            using (var line = new PtyPlatform(server.EndPoint))
+            {
+                var configuration = new SerialPortConfiguration();
+                var row = new ConfigurationSetting("Port");
+                row.AddItem(new ConfigurationSetting("Number", line.PortNumber.ToString()));
+                row.AddItem(new ConfigurationSetting("Protocol", "5"));
+                row.AddItem(new ConfigurationSetting("Enabled", "True"));
+                configuration.Settings.Items.GetSetting("Ports").AddItem(row);
+                var attached = new ManualResetEventSlim();
+                IController found = null;
+
+                using (var finder = new SerialControllerFinder(new Repository(), TransactionBroker.Empty(), configuration, Services()))
+                {
+                    finder.ControllerAttached += (s, e) => { found = e.ControllerSource; attached.Set(); };
+                    finder.Refresh();
+
+                    Assert.True(attached.Wait(20000));
+                    Assert.Equal(ControllerProtocolNames.DeviceApi + ":Serial - " + line.PortName, found.HardwareId);
                     Assert.Equal("GenericController", found.ControllerComponentInfo.ComponentId);
                     Assert.Equal(2, ((IEvalSystemInfoProvider)found).SystemInfo.Components.Count());
                 }

@@ -13,17 +13,23 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
     /// </summary>
     internal sealed class NamedFactory : IGenericFactory
     {
-        private readonly Dictionary<string, Type> types = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, Func<object>> types = new Dictionary<string, Func<object>>(StringComparer.OrdinalIgnoreCase);
 
         public NamedFactory Add(string name, Type type)
         {
-            this.types[name] = type;
+            this.types[name] = () => Activator.CreateInstance(type);
+            return this;
+        }
+
+        public NamedFactory Add(string name, Func<object> create)
+        {
+            this.types[name] = create;
             return this;
         }
 
         public TService Create<TService>() => (TService)Activator.CreateInstance(typeof(TService));
 
-        public TService GetById<TService>(string id) => (TService)Activator.CreateInstance(this.types[id]);
+        public TService GetById<TService>(string id) => (TService)this.types[id]();
 
         public void Release<TService>(TService instance)
         {
@@ -205,5 +211,15 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
         public bool IsPolling(Transaction task) => false;
 
         public bool IsPolling(int taskId) => false;
+    }
+}
+
+namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
+{
+    using DortaTor.Csa.Dialogs;
+
+    internal sealed class NoMessageBox : IMessageBoxService
+    {
+        public MessageBoxResult ShowMessageBox(MessageBoxParameters parameters) => throw new NotSupportedException();
     }
 }

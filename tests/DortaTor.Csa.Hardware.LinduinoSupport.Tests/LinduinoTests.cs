@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Hardware.Enumerations;
@@ -20,6 +22,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
 
         private readonly PtyBoard board = new PtyBoard();
         private readonly AcquiringFinder finder;
+        private readonly SerialPortConfiguration serialSettings = new SerialPortConfiguration();
 
         public LinduinoTests()
         {
@@ -28,7 +31,8 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
                 parameters.SetValue("PortName", this.board.PortName);
             }
 
-            var handlers = new NamedFactory();
+            var settings = new ConfigurationSettingsManager(new NamedFactory(), new ISettingsProvider[] { this.serialSettings });
+            var handlers = new NamedFactory().Add("Hardware.LinduinoSupport.FirmwareLoad", () => new LinduinoFirmwareLoadHandler(new NoMessageBox(), settings));
             foreach (var type in new[] { typeof(LinduinoSpiWriteReadHandler), typeof(LinduinoSpiWriteHandler), typeof(LinduinoSpiReadHandler), typeof(LinduinoI2cWriteReadHandler), typeof(LinduinoGpioWriteHandler) })
             {
                 handlers.Add("Hardware.LinduinoSupport." + type.Name.Replace("Linduino", string.Empty).Replace("Handler", string.Empty), type);
@@ -36,7 +40,6 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
 
             var broker = new TransactionBroker(handlers, null, new TransactionPropertyParser());
             new TransactionManager(broker, new NoPolling());
-            var settings = new ConfigurationSettingsManager(new NamedFactory(), new ISettingsProvider[] { new SerialPortConfiguration() });
             this.finder = new AcquiringFinder(new LinduinoRepository(), broker, new NoUsbNotifier(), settings);
         }
 
@@ -119,6 +122,38 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
             Assert.Equal(new byte[] { 0x3C, 0x7E }, read.Result);
             Assert.True(absent.HasException);
             Assert.Equal(0x3C, this.board.I2cRegister(0x10));
+        }
+
+        [Fact]
+        public void FirmwareLoadProgramsTheBoardWithAvrdudeAndFindsTheSketchAgain()
+        {
+            // avrdude as the Arduino IDE installs it: the handler has it read its configuration
+            // from "..\etc\avrdude.conf" beside it, which avrdude takes as one file name here (and
+            // Mono's file calls would not, so ln makes it).
+            var tools = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(tools);
+            Process.Start("ln", $"-s /usr/bin/avrdude \"{tools}/avrdude\"").WaitForExit();
+            Process.Start("ln", $"-s /etc/avrdude.conf \"{tools}/..\\etc\\avrdude.conf\"").WaitForExit();
+            File.WriteAllText(Path.Combine(tools, "sketch.hex"), ":100000000C945C000C946E000C946E000C946E00CA\n:00000001FF\n");
+            this.serialSettings.AvrDudePath = Path.Combine(tools, "avrdude");
+            try
+            {
+                this.finder.Refresh();
+                var controller = this.finder.Acquire(Assert.Single(this.finder.ControllerList).HardwareId);
+
+                var load = (LinduinoFirmwareLoadHandler)controller.ProtocolHandlerManager.GetHandler("FirmwareLoad", null);
+                load.FirmwarePath = Path.Combine(tools, "sketch.hex");
+                TransactionManager.ExecuteTransaction(load);
+                load.TryThrow();
+
+                Assert.Equal(new byte[] { 0x0C, 0x94, 0x5C, 0x00, 0x0C, 0x94, 0x6E, 0x00, 0x0C, 0x94, 0x6E, 0x00, 0x0C, 0x94, 0x6E, 0x00 }, this.board.Flash(16));
+                Assert.True(((ITransactionResult<bool>)load).Result);
+                Assert.Equal(ControllerAttachmentState.Attached, controller.AttachmentState);
+            }
+            finally
+            {
+                Directory.Delete(tools, true);
+            }
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -15,7 +16,9 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
     /// board's side of the DC590 text protocol: an SPI device with 128 byte registers (first byte
     /// bit 7 = read, bits 6..0 = address, second byte = data), one I2C device at address 0x48 with
     /// 256 byte registers behind a register pointer (every other address NACKs), and a QuikEval demo
-    /// board ID.
+    /// board ID. A sync ('0', then end of packet) reaches the Arduino bootloader that a reset
+    /// starts, which takes a flash image over STK500 version 1 (avrdude's "arduino" programmer);
+    /// leaving programming mode restarts the sketch, which greets with a line.
     /// </summary>
     internal sealed class PtyBoard : IDisposable
     {
@@ -31,6 +34,8 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
 
         private readonly byte[] registers = new byte[128];
         private readonly byte[] i2cRegisters = new byte[256];
+        private readonly byte[] flash = new byte[32768];
+        private int flashAddress;
         private readonly List<byte> recording = new List<byte>();
         private bool spiMode;
         private bool recordingOn;
@@ -78,6 +83,8 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
         public byte Register(int address) => this.registers[address];
 
         public byte I2cRegister(int address) => this.i2cRegisters[address];
+
+        public byte[] Flash(int count) => this.flash.Take(count).ToArray();
 
         public void Dispose()
         {
@@ -139,6 +146,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
 
             switch (command)
             {
+                case '0': this.Bootload(next); break;
                 case 'P': this.Reply("P"); break;
                 case 'Z': this.Reply("\n"); break;
                 case 'i': this.Reply(ControllerIdReply); break;
@@ -204,6 +212,46 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
                     }
 
                     break;
+            }
+        }
+
+        private void Bootload(Func<char> next)
+        {
+            Func<int, byte[]> read = count => Enumerable.Range(0, count).Select(i => (byte)next()).ToArray();
+            for (char command = '0'; ; command = next())
+            {
+                var reply = new List<byte> { 0x14 };
+                switch (command)
+                {
+                    case 'A': read(2); reply.Add(4); break;
+                    case 'B': read(21); break;
+                    case 'E': read(read(1)[0]); break;
+                    case 'u': read(1); reply.AddRange(new byte[] { 0x1E, 0x95, 0x0F }); break;
+                    case 'U':
+                        var word = read(3);
+                        this.flashAddress = (word[0] | word[1] << 8) * 2;
+                        break;
+                    case 'd':
+                        var size = read(3);
+                        read(size[0] << 8 | size[1]).CopyTo(this.flash, this.flashAddress);
+                        read(1);
+                        break;
+                    case 't':
+                        var length = read(4);
+                        reply.AddRange(this.flash.Skip(this.flashAddress).Take(length[0] << 8 | length[1]));
+                        break;
+                    case 'V': read(5); reply.Add(0); break;
+                    default: read(1); break; // sync, enter and leave programming mode
+                }
+
+                reply.Add(0x10);
+                this.toHost.Write(reply.ToArray(), 0, reply.Count);
+                this.toHost.Flush();
+                if (command == 'Q')
+                {
+                    this.Reply("hello\n");
+                    return;
+                }
             }
         }
 

@@ -165,6 +165,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
 
                 if (success && avrDudeProcess.ExitCode == 0)
                 {
+                    this.wasReloaded = true;
                     // The port is reopened with DTR asserted and reads until a line ends in "P". A
                     // ReadLine that gets no data within 2 seconds throws TimeoutException.
                     Port.DtrEnable = true;
