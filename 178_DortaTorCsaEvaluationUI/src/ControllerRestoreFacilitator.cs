@@ -158,7 +158,7 @@ namespace DortaTor.Csa.Evaluation.UI
         private void RefreshAttachedControllers()
         {
             attachedControllers = controllerManager.ControllerList
-                .Where(c => c.AttachmentCategory != ControllerAttachmentCategory.Offline)
+                .Where(c => c.AttachmentCategory != ControllerAttachmentCategory.Virtual)
                 .ToList();
         }
 
@@ -319,7 +319,7 @@ namespace DortaTor.Csa.Evaluation.UI
                     var previouslySelected = attachedHardwareItems.FirstOrDefault(x => x.Controller.HardwareId == selected.HardwareId);
                     if (previouslySelected == null)
                     {
-                        previouslySelected = attachedHardwareItems.FirstOrDefault(x => x.Controller.AttachmentCategory == ControllerAttachmentCategory.Offline);
+                        previouslySelected = attachedHardwareItems.FirstOrDefault(x => x.Controller.AttachmentCategory == ControllerAttachmentCategory.Virtual);
                     }
 
                     var attachedHardwareItem = previouslySelected;

@@ -120,7 +120,7 @@ namespace DortaTor.Csa.Evaluation.UI
 
                 // Controllers are released before the subsystem is detached from its parent and
                 // cleared, while its children are still reachable.
-                this.context.Parent.RemoveSubsystem(this.context);
+                ((EvalSystem)this.context.Parent).RemoveSubsystem(this.context);
                 this.context.Clear();
                 // Dropping the reference keeps a second invoke from acting on the removed
                 // subsystem unless a new context or name is given.

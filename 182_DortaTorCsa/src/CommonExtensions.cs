@@ -334,6 +334,29 @@ namespace DortaTor.Csa
         }
 
         /// <summary>
+        /// Returns the visual descendants of type T, parents before their children.
+        /// </summary>
+        /// <typeparam name="T">Type of object to search for</typeparam>
+        /// <param name="element">Starting location of the search; it is not returned itself</param>
+        public static IEnumerable<T> GetChildrenOfType<T>(this DependencyObject element)
+            where T : DependencyObject
+        {
+            for (var i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)
+            {
+                var child = VisualTreeHelper.GetChild(element, i);
+                if (child is T match)
+                {
+                    yield return match;
+                }
+
+                foreach (var descendant in child.GetChildrenOfType<T>())
+                {
+                    yield return descendant;
+                }
+            }
+        }
+
+        /// <summary>
         /// Inserts the specified item into the sortedCollection based on ordering defined by comparison
         /// </summary>
         /// <typeparam name="T">Collection type</typeparam>

@@ -58,12 +58,12 @@ namespace DortaTor.Csa
         /// Runs an action and catches and exceptions.
         /// </summary>
         /// <param name="taskToCatch">The action to run.</param>
-        /// <param name="logOnError">true to log caught exceptions, otherwise false.</param>
-        /// <param name="errorMsg">An error message to log when an exception is caught. This is only used when <paramref name="logOnError"/> is true.</param>
+        /// <param name="logException">true to log caught exceptions, otherwise false.</param>
+        /// <param name="logMessage">An error message to log when an exception is caught. This is only used when <paramref name="logException"/> is true.</param>
         /// <returns>true if no exception is caught, otherwise false.</returns>
         /// <remarks>Exceptions derived from <see cref="ApplicationException"/>, <see cref="InsufficientMemoryException"/>, and <see cref="OutOfMemoryException"/> will not be caught and will be rethrown.
         /// <paramref name="taskToCatch"/> cannot be null.</remarks>
-        public static bool TryExecute(this Action taskToCatch, bool logOnError, string errorMsg)
+        public static bool TryExecute(this Action taskToCatch, bool logException, string logMessage)
         {
             // This check sits outside the try, so a null delegate raises ArgumentNullException to
             // the caller instead of becoming a false return.
@@ -82,11 +82,11 @@ namespace DortaTor.Csa
                     throw;
                 }
 
-                if(logOnError)
+                if(logException)
                 {
-                    // This goes to Trace listeners, not NLog. With no errorMsg only ex.ToString()
+                    // This goes to Trace listeners, not NLog. With no logMessage only ex.ToString()
                     // is written. Otherwise the message, a new line, then the full exception.
-                    Trace.WriteLine(string.IsNullOrEmpty(errorMsg) ? ex.ToString() : String.Format("{0}{1}{2}", errorMsg, Environment.NewLine, ex));
+                    Trace.WriteLine(string.IsNullOrEmpty(logMessage) ? ex.ToString() : String.Format("{0}{1}{2}", logMessage, Environment.NewLine, ex));
                 }
 
                 // A swallowed exception is visible to the caller only through this false result.

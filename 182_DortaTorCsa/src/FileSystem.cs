@@ -16,7 +16,7 @@ namespace DortaTor.Csa
     /// </summary>
     public static class FileSystem
     {
-        public static void DeleteFile(string path, ExceptionAction action)
+        public static void DeleteFile(string path, ExceptionAction action = ExceptionAction.Throw)
         {
             path.AssertNotNullOrEmpty(nameof(path));
             try

@@ -124,5 +124,17 @@ namespace DortaTor.Csa.Evaluation.Tests
             Assert.ThrowsAny<Exception>(() => setup.TryThrow());
             Assert.Contains(setup.Validation.SafeValidationMessages, m => m.Message == "no board");
         }
+
+        [Fact]
+        public void SequencePropertyIsConfiguredByNameOnlyWhenItExistsAndTheValueConverts()
+        {
+            var sequence = new TestResetSequence();
+
+            Assert.True(sequence.TryConfigure("sequenceId", "Setup"));
+            Assert.Equal(DeviceSequenceId.Setup, sequence.SequenceId);
+            Assert.False(sequence.TryConfigure("NoSuchProperty", 1));
+            Assert.False(sequence.TryConfigure("SequenceId", "not a sequence"));
+            Assert.Equal(DeviceSequenceId.Setup, sequence.SequenceId);
+        }
     }
 }

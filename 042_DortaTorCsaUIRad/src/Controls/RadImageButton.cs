@@ -65,6 +65,29 @@ namespace DortaTor.Csa.UI.Rad.Controls
             DependencyProperty.Register("ImageSource", typeof(ImageSource), typeof(RadImageButton),
                                         new PropertyMetadata(Application.Current.FindResource("DefaultImageButtonImage")));
 
+        [Description("The key of the image resource to display.")]
+        public string ResourceCode
+        {
+            get => GetValue(ResourceCodeProperty) as string;
+            set => SetValue(ResourceCodeProperty, value);
+        }
+
+        /// <summary>
+        /// Setting a code shows the image resource stored under that key, when one is found.
+        /// </summary>
+        public static readonly DependencyProperty ResourceCodeProperty =
+            DependencyProperty.Register("ResourceCode", typeof(string), typeof(RadImageButton),
+                                        new PropertyMetadata(null, OnResourceCodeChanged));
+
+        private static void OnResourceCodeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var button = (RadImageButton)d;
+            if (e.NewValue is string code && button.TryFindResource(code) is ImageSource image)
+            {
+                button.ImageSource = image;
+            }
+        }
+
         [Description("The label to display.")]
         public string Label
         {

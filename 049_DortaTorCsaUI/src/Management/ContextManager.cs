@@ -9,6 +9,7 @@ namespace DortaTor.Csa.UI.Management
 
     using DortaTor.Csa.Interfaces;
     using DortaTor.Csa.Logging;
+    using DortaTor.Csa.Objects;
     using DortaTor.Csa.UI.Behaviors;
     using DortaTor.Csa.UI.Navigation;
     using DortaTor.Csa.UI.Transactions;

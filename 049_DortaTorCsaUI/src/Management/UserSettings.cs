@@ -12,7 +12,6 @@ namespace DortaTor.Csa.UI.Management
     using System.Xml;
     using System.Xml.Linq;
 
-    using DortaTor.Csa.ApplicationProfiler;
     using DortaTor.Csa.Logging;
     using DortaTor.Csa.Scripting;
     using DortaTor.Csa.Settings;

@@ -124,7 +124,7 @@ namespace DortaTor.Csa.UI.ViewModels
             // The result is stored before the event is raised, so handlers that read
             // MessageBoxResult see the clicked button.
             MessageBoxResult = result;
-            Finished.Raise(new EventArgs<MessageBoxResult>(result), this);
+            new EventArgs<MessageBoxResult>(result).Raise(this, ref Finished);
         }
 
         /// <summary>

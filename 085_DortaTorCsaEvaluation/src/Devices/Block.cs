@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Xml.Linq;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
-using DortaTor.Csa.Evaluation.Devices.Parameters;
+using DortaTor.Csa.Evaluation.Wizard;
+using DortaTor.Csa.Events;
+using DortaTor.Csa.Validation;
 
 namespace DortaTor.Csa.Evaluation.Devices
 {
@@ -13,18 +16,176 @@ namespace DortaTor.Csa.Evaluation.Devices
     /// </summary>
     public abstract class Block : ViewModelBase
     {
+        /// <summary>The validation name under which frequency range errors are kept.</summary>
+        public const string FrequencyRangeName = "Frequency Range";
+
+        /// <summary>The size a block that reports no default size gets on a diagram.</summary>
+        public const double StandardBlockWidth = 100, StandardBlockHeight = 60;
+
         private readonly ObservableCollection<BlockPort> ports = new ObservableCollection<BlockPort>();
-        private readonly List<IDeviceParameterBinding> properties = new List<IDeviceParameterBinding>();
+        private readonly List<BlockProperty> properties = new List<BlockProperty>();
+        private string id = Guid.NewGuid().ToString();
+        private string displayName;
+        private string toolTip;
+        private bool isInEditMode;
+        private bool allowRuntimeEditing;
+        private bool enforceFrequencyRange = true;
+        private decimal minFrequency;
+        private decimal maxFrequency = decimal.MaxValue;
         private IDevice device;
+        private EventMediator mediator;
+        private BlockPropertyManager propertyManager;
+        private string customEditorId;
+        private object background;
+        private object foreground;
+        private object shadow;
+        private double defaultWidth;
+        private double defaultHeight;
 
         protected Block()
         {
-            this.Ports = new ReadOnlyObservableCollection<BlockPort>(this.ports);
+            this.EnabledProperty = new EnableBlockProperty(this, nameof(this.EnabledProperty));
+            this.EnabledProperty.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(EnableBlockProperty.IsEnabled))
+                {
+                    this.OnPropertyChanged(nameof(this.IsEnabled));
+                }
+            };
         }
 
-        public ReadOnlyObservableCollection<BlockPort> Ports { get; }
+        /// <summary>
+        /// Gets or sets the action the diagram gives a block so that it can resize its shape: functions of
+        /// the current width and height give the new width and height (null keeps it).
+        /// </summary>
+        public Action<Func<double, double, double>, Func<double, double, double>> RequestResizeAction { get; set; }
 
-        public IEnumerable<IDeviceParameterBinding> Properties => this.properties;
+        public string Id
+        {
+            get => this.id;
+            set => this.SetPropertyValue(ref this.id, value);
+        }
+
+        public string DisplayName
+        {
+            get => this.displayName;
+            set => this.SetPropertyValue(ref this.displayName, value);
+        }
+
+        /// <summary>
+        /// Gets the category under which the block is listed in the block gallery.
+        /// </summary>
+        public virtual string BlockCategory => string.Empty;
+
+        public virtual string Description => string.Empty;
+
+        public virtual double DefaultWidth => this.defaultWidth;
+
+        public virtual double DefaultHeight => this.defaultHeight;
+
+        /// <summary>
+        /// Gets the type of the view that edits the block's properties at design time.
+        /// </summary>
+        public virtual Type PropertiesEditorType => null;
+
+        /// <summary>
+        /// Gets the type of the view that opens when the block is clicked at run time.
+        /// </summary>
+        public virtual Type RuntimeEditorType => null;
+
+        /// <summary>
+        /// Gets the key of the data template that draws the block.
+        /// </summary>
+        public virtual string TemplateKey => this.GetType().Name;
+
+        public ObservableCollection<BlockPort> Ports => this.ports;
+
+        public IEnumerable<BlockProperty> Properties => this.properties;
+
+        /// <summary>
+        /// Gets the property that enables the block; bound, it follows a device parameter.
+        /// </summary>
+        public EnableBlockProperty EnabledProperty { get; }
+
+        public bool IsEnabled
+        {
+            get => this.EnabledProperty.IsEnabled;
+            set => this.EnabledProperty.IsEnabled = value;
+        }
+
+        public string ToolTip
+        {
+            get => this.toolTip;
+            set => this.SetPropertyValue(ref this.toolTip, value);
+        }
+
+        public bool IsInEditMode
+        {
+            get => this.isInEditMode;
+            set => this.SetPropertyValue(ref this.isInEditMode, value);
+        }
+
+        /// <summary>
+        /// Gets or sets whether the user can act on the block (click, edit) at run time.
+        /// </summary>
+        public bool AllowRuntimeEditing
+        {
+            get => this.allowRuntimeEditing;
+            set => this.SetPropertyValue(ref this.allowRuntimeEditing, value);
+        }
+
+        /// <summary>
+        /// Gets or sets whether the block is shown in the block gallery rather than on a diagram.
+        /// </summary>
+        public bool IsGalleryBlock { get; set; }
+
+        public bool EnforceFrequencyRange
+        {
+            get => this.enforceFrequencyRange;
+            set
+            {
+                if (this.SetPropertyValue(ref this.enforceFrequencyRange, value))
+                {
+                    this.OnPropertyChanged(nameof(this.AllowableFrequencyRangeInfo));
+                    this.ValidateFrequencyRange();
+                }
+            }
+        }
+
+        public decimal MinFrequency
+        {
+            get => this.minFrequency;
+            set
+            {
+                if (this.SetPropertyValue(ref this.minFrequency, value))
+                {
+                    this.OnPropertyChanged(nameof(this.AllowableFrequencyRangeInfo));
+                    this.ValidateFrequencyRange();
+                }
+            }
+        }
+
+        public decimal MaxFrequency
+        {
+            get => this.maxFrequency;
+            set
+            {
+                if (this.SetPropertyValue(ref this.maxFrequency, value))
+                {
+                    this.OnPropertyChanged(nameof(this.AllowableFrequencyRangeInfo));
+                    this.ValidateFrequencyRange();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets the line of the tool tip that tells the allowed frequency range; null when the range is not
+        /// enforced or not set.
+        /// </summary>
+        public string AllowableFrequencyRangeInfo =>
+            this.enforceFrequencyRange && (this.minFrequency != decimal.Zero || this.maxFrequency != decimal.MaxValue)
+                ? "Allowable frequency range = {0} to {1}".FormatCurrent(this.minFrequency.ToFrequencyString(2), this.maxFrequency.ToFrequencyString(2))
+                : null;
 
         /// <summary>
         /// Gets or sets the device whose parameters the block's properties bind to.
@@ -34,41 +195,229 @@ namespace DortaTor.Csa.Evaluation.Devices
             get => this.device;
             set
             {
-                if (this.SetPropertyValue(ref this.device, value, nameof(this.Device)))
+                if (this.SetPropertyValue(ref this.device, value))
                 {
                     this.OnDeviceChanged();
+                    this.OnPropertyChanged(nameof(this.AvailableWizards));
                 }
             }
         }
 
-        public void AddPort(BlockPort port)
+        public EventMediator Mediator
+        {
+            get => this.mediator;
+            set => this.SetPropertyValue(ref this.mediator, value);
+        }
+
+        /// <summary>
+        /// Gets or sets the manager that offers the device's parameters to the block's properties.
+        /// </summary>
+        public BlockPropertyManager PropertyManager
+        {
+            get => this.propertyManager;
+            set => this.SetPropertyValue(ref this.propertyManager, value);
+        }
+
+        /// <summary>
+        /// Gets or sets what holds the block on a diagram (its shape).
+        /// </summary>
+        public object Parent { get; set; }
+
+        /// <summary>
+        /// Gets or sets the id of the device wizard that edits the block at run time.
+        /// </summary>
+        public string CustomEditorId
+        {
+            get => this.customEditorId;
+            set
+            {
+                if (this.SetPropertyValue(ref this.customEditorId, value))
+                {
+                    this.OnPropertyChanged(nameof(this.HasCustomEditor));
+                }
+            }
+        }
+
+        public bool HasCustomEditor => !string.IsNullOrEmpty(this.customEditorId);
+
+        /// <summary>
+        /// Gets the wizards of the block's device, one of which can be its custom editor.
+        /// </summary>
+        public IEnumerable<Wizard.Wizard> AvailableWizards =>
+            (IEnumerable<Wizard.Wizard>)this.device?.Wizards ?? Enumerable.Empty<Wizard.Wizard>();
+
+        /// <summary>Gets or sets the brush that fills the block (set by its shape).</summary>
+        public object Background
+        {
+            get => this.background;
+            set => this.SetPropertyValue(ref this.background, value);
+        }
+
+        /// <summary>Gets or sets the brush of the block's text and lines (set by its shape).</summary>
+        public object Foreground
+        {
+            get => this.foreground;
+            set => this.SetPropertyValue(ref this.foreground, value);
+        }
+
+        /// <summary>Gets or sets the brush of the block's shadow (set by its shape).</summary>
+        public object Shadow
+        {
+            get => this.shadow;
+            set => this.SetPropertyValue(ref this.shadow, value);
+        }
+
+        /// <summary>
+        /// Gives a block that reports no default size the standard size of a diagram block.
+        /// </summary>
+        public static void SetDeviceDiagramShape(Block block)
+        {
+            block.AssertNotNull(nameof(block));
+            block.defaultWidth = StandardBlockWidth;
+            block.defaultHeight = StandardBlockHeight;
+        }
+
+        public BlockPort AddPort(string name, BlockPortDirection direction)
+        {
+            return this.AddPort(new BlockPort(this, name, direction));
+        }
+
+        public BlockPort AddPort(string name, BlockPortDirection direction, double x)
+        {
+            return this.AddPort(name, direction, new BlockPortLocation(x, 0.5));
+        }
+
+        public BlockPort AddPort(string name, BlockPortDirection direction, double x, double y)
+        {
+            return this.AddPort(name, direction, new BlockPortLocation(x, y));
+        }
+
+        public BlockPort AddPort(string name, BlockPortDirection direction, BlockPortLocation location)
+        {
+            return this.AddPort(new BlockPort(this, name, direction, location));
+        }
+
+        public BlockPort AddPort(BlockPort port)
         {
             port.AssertNotNull(nameof(port));
             this.ports.Add(port);
+            return port;
         }
 
         public void RemovePort(BlockPort port)
         {
-            port?.Net?.RemovePort(port);
-            this.ports.Remove(port);
+            if (port != null)
+            {
+                port.Net?.RemovePort(port);
+                this.ports.Remove(port);
+                port.Dispose();
+            }
+        }
+
+        public BlockProperty<T> AddProperty<T>(string name, T initialValue)
+        {
+            return new BlockProperty<T>(this, name, initialValue);
+        }
+
+        public void RemoveProperty(BlockProperty property)
+        {
+            if (property != null && this.properties.Remove(property))
+            {
+                this.propertyManager?.DeregisterProperty(this, property);
+                property.Dispose();
+            }
         }
 
         /// <summary>
-        /// Recalculates the block's outputs; called when an input or a property changes.
+        /// Recalculates the block's outputs and checks its frequency range; called when an input or a property changes.
         /// </summary>
-        public void CalculateOutputs()
+        public virtual void CalculateOutputs()
         {
             this.DoCalculateOutputs();
+            this.ValidateFrequencyRange();
         }
 
-        internal void RegisterProperty(IDeviceParameterBinding property)
+        /// <summary>
+        /// Checks the block's frequencies against its allowed range, when the range is enforced.
+        /// </summary>
+        public void ValidateFrequencyRange()
+        {
+            if (this.enforceFrequencyRange)
+            {
+                this.DoValidateFrequencyRange();
+            }
+            else
+            {
+                this.Validation.ClearErrors(this, FrequencyRangeName);
+            }
+
+            this.OnPropertyChanged(nameof(this.Error));
+        }
+
+        /// <summary>
+        /// Asks the diagram to resize the block's shape.
+        /// </summary>
+        public void RequestResize(Func<double, double, double> widthFunction, Func<double, double, double> heightFunction)
+        {
+            this.RequestResizeAction?.Invoke(widthFunction, heightFunction);
+        }
+
+        /// <summary>
+        /// Writes the block's information: id, name, settings, properties and what the block adds.
+        /// </summary>
+        public XElement Serialize()
+        {
+            var info = new XElement("BlockInfo");
+            info.SetAttributeValue(nameof(this.Id), this.id);
+            info.SetAttributeValue(nameof(this.DisplayName), this.displayName);
+            info.SetAttributeValue(nameof(this.AllowRuntimeEditing), this.allowRuntimeEditing);
+            info.SetAttributeValue(nameof(this.EnforceFrequencyRange), this.enforceFrequencyRange);
+            info.SetAttributeValue(nameof(this.MinFrequency), this.minFrequency);
+            info.SetAttributeValue(nameof(this.MaxFrequency), this.maxFrequency);
+            info.SetAttributeValue(nameof(this.CustomEditorId), this.customEditorId);
+            info.SetAttributeValue(nameof(EnableBlockProperty.IsPropertyInverted), this.EnabledProperty.IsPropertyInverted);
+            info.Add(new XElement("Properties", this.properties.Select(p => p.Serialize())));
+            this.SerializeBlockInformation(info);
+            return info;
+        }
+
+        /// <summary>
+        /// Reads what <see cref="Serialize"/> wrote.
+        /// </summary>
+        public void Deserialize(XElement info)
+        {
+            if (info == null)
+            {
+                return;
+            }
+
+            this.Id = info.AttributeValue(nameof(this.Id), this.id);
+            this.DisplayName = info.AttributeValue(nameof(this.DisplayName), this.displayName);
+            this.AllowRuntimeEditing = info.AttributeValue(nameof(this.AllowRuntimeEditing), this.allowRuntimeEditing);
+            this.EnforceFrequencyRange = info.AttributeValue(nameof(this.EnforceFrequencyRange), this.enforceFrequencyRange);
+            this.MinFrequency = info.AttributeValue(nameof(this.MinFrequency), this.minFrequency);
+            this.MaxFrequency = info.AttributeValue(nameof(this.MaxFrequency), this.maxFrequency);
+            this.CustomEditorId = info.AttributeValue(nameof(this.CustomEditorId), this.customEditorId);
+            this.EnabledProperty.IsPropertyInverted = info.AttributeValue(nameof(EnableBlockProperty.IsPropertyInverted), false);
+            this.DeserializeProperties(info.Element("Properties"));
+            this.DeserializeBlockInformation(info);
+            this.DeserializeProperties(info.Element("Properties"));
+        }
+
+        internal void RegisterProperty(BlockProperty property)
         {
             this.properties.Add(property);
         }
 
-        internal void OnPropertyValueChanged(IDeviceParameterBinding property)
+        internal void OnPropertyValueChanged(BlockProperty property)
         {
             this.PropertyValueChanged(property);
+            this.CalculateOutputs();
+        }
+
+        internal void OnPropertyBindingChanged(BlockProperty property)
+        {
+            this.PropertyBindingChanged(property);
             this.CalculateOutputs();
         }
 
@@ -76,12 +425,52 @@ namespace DortaTor.Csa.Evaluation.Devices
         {
         }
 
-        protected virtual void PropertyValueChanged(IDeviceParameterBinding property)
+        /// <summary>
+        /// Checks the clock frequency at each input against the allowed range.
+        /// </summary>
+        protected virtual void DoValidateFrequencyRange()
+        {
+            this.Validation.ClearErrors(this, FrequencyRangeName);
+            foreach (var port in this.ports.Where(p => p.IsInput && p.HasData<ClockData>()))
+            {
+                var frequency = port.ClockData.Frequency;
+                if (frequency < this.minFrequency)
+                {
+                    this.Validation.AddError(this, FrequencyRangeName, ValidationMessageCode.ValueOutOfRange, "Minimum frequency for part is " + this.minFrequency.ToFrequencyString());
+                }
+
+                if (frequency > this.maxFrequency)
+                {
+                    this.Validation.AddError(this, FrequencyRangeName, ValidationMessageCode.ValueOutOfRange, "Maximum frequency for part is " + this.maxFrequency.ToFrequencyString());
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes what the block adds to its information.
+        /// </summary>
+        protected virtual void SerializeBlockInformation(XElement info)
+        {
+        }
+
+        /// <summary>
+        /// Reads what <see cref="SerializeBlockInformation"/> wrote.
+        /// </summary>
+        protected virtual void DeserializeBlockInformation(XElement info)
+        {
+        }
+
+        protected virtual void PropertyValueChanged(BlockProperty blockProperty)
+        {
+        }
+
+        protected virtual void PropertyBindingChanged(BlockProperty blockProperty)
         {
         }
 
         protected virtual void OnDeviceChanged()
         {
+            this.propertyManager?.SetDevice(this.device);
         }
 
         protected override void Dispose(bool disposing)
@@ -93,248 +482,28 @@ namespace DortaTor.Csa.Evaluation.Devices
                     this.RemovePort(port);
                 }
 
-                this.properties.OfType<IDisposable>().ToList().ForEach(p => p.Dispose());
+                this.properties.ToList().ForEach(p => p.Dispose());
+                this.RequestResizeAction = null;
+                this.Parent = null;
             }
 
             base.Dispose(disposing);
         }
-    }
 
-    /// <summary>
-    /// An input or output of a block; a net joins it to the ports of other blocks.
-    /// </summary>
-    public class BlockPort : ViewModelBase, INetConnector
-    {
-        private Net net;
-        private object data;
-
-        public BlockPort(Block block, string name, BlockPortDirection direction)
+        private void DeserializeProperties(XElement element)
         {
-            block.AssertNotNull(nameof(block));
-            this.Block = block;
-            this.Name = name;
-            this.Direction = direction;
-        }
-
-        public Block Block { get; }
-
-        public string Name { get; }
-
-        public BlockPortDirection Direction { get; }
-
-        public Net Net
-        {
-            get => this.net;
-            set => this.SetPropertyValue(ref this.net, value, nameof(this.Net));
-        }
-
-        /// <summary>
-        /// Gets or sets the value at the port; an output hands it on to its net, an input recalculates its block.
-        /// </summary>
-        public object Data
-        {
-            get => this.data;
-            set
+            if (element == null)
             {
-                if (!this.SetPropertyValue(ref this.data, value, nameof(this.Data)))
-                {
-                    return;
-                }
-
-                if (this.Direction == BlockPortDirection.Output)
-                {
-                    this.net?.Propagate(this);
-                }
-                else
-                {
-                    this.Block.CalculateOutputs();
-                }
-            }
-        }
-    }
-
-    /// <summary>
-    /// A wire of a device diagram: carries the value of its output port to its input ports.
-    /// </summary>
-    public class Net : ViewModelBase
-    {
-        /// <summary>How often a value may pass through one net during one change, so that loops end.</summary>
-        public const int MaxPropagationTries = 100;
-
-        private readonly ObservableCollection<BlockPort> ports = new ObservableCollection<BlockPort>();
-        private int propagationDepth;
-
-        public Net()
-        {
-            this.Ports = new ReadOnlyObservableCollection<BlockPort>(this.ports);
-        }
-
-        public event EventHandler<EventArgs<Net>> PropagationTriesExceeded;
-
-        public ReadOnlyObservableCollection<BlockPort> Ports { get; }
-
-        public void AddPort(BlockPort port)
-        {
-            port.AssertNotNull(nameof(port));
-            if (!this.ports.Contains(port))
-            {
-                port.Net?.RemovePort(port);
-                this.ports.Add(port);
-                port.Net = this;
-                var source = this.ports.FirstOrDefault(p => p.Direction == BlockPortDirection.Output);
-                if (source != null)
-                {
-                    this.Propagate(source);
-                }
-            }
-        }
-
-        public void RemovePort(BlockPort port)
-        {
-            if (port != null && this.ports.Remove(port))
-            {
-                port.Net = null;
-            }
-        }
-
-        internal void Propagate(BlockPort source)
-        {
-            if (this.propagationDepth >= MaxPropagationTries)
-            {
-                new EventArgs<Net>(this).Raise(this, ref this.PropagationTriesExceeded);
                 return;
             }
 
-            this.propagationDepth++;
-            try
+            // Properties that the block adds while it reads its own information (table columns...) are
+            // found on the second pass.
+            foreach (var property in element.Elements("Property"))
             {
-                foreach (var input in this.ports.Where(p => p.Direction == BlockPortDirection.Input).ToList())
-                {
-                    input.Data = source.Data;
-                }
+                var name = property.AttributeValue("Name", string.Empty);
+                this.properties.FirstOrDefault(p => p.Name == name)?.Deserialize(property);
             }
-            finally
-            {
-                this.propagationDepth--;
-            }
-        }
-    }
-
-    /// <summary>
-    /// A property of a block that holds its own value or, bound, the value of a device parameter (of a page of it).
-    /// </summary>
-    public class BlockProperty<T> : ViewModelBase, IDeviceParameterBinding
-    {
-        private IDeviceParameter boundParameter;
-        private int pageIndex;
-        private T value;
-
-        public BlockProperty(Block block, string name)
-        {
-            block.AssertNotNull(nameof(block));
-            this.Block = block;
-            this.Name = name;
-            block.RegisterProperty(this);
-        }
-
-        public Block Block { get; }
-
-        public string Name { get; }
-
-        public IDeviceParameter BindToDeviceParameter
-        {
-            get => this.boundParameter;
-            set
-            {
-                if (!ReferenceEquals(this.boundParameter, value))
-                {
-                    this.Unhook();
-                    this.boundParameter = value;
-                    this.Hook();
-                    this.ProcessPropertyBinding();
-                    this.OnPropertyChanged(nameof(this.BindToDeviceParameter));
-                    this.OnPropertyChanged(nameof(this.HasBinding));
-                }
-            }
-        }
-
-        public int BindToDeviceParameterPageIndex
-        {
-            get => this.pageIndex;
-            set
-            {
-                if (this.SetPropertyValue(ref this.pageIndex, value, nameof(this.BindToDeviceParameterPageIndex)))
-                {
-                    this.ProcessPropertyBinding();
-                }
-            }
-        }
-
-        public bool HasBinding => this.boundParameter != null;
-
-        public bool HasEnumerationBinding => this.boundParameter?.Validator is Validation.IEnumValidator;
-
-        /// <summary>
-        /// Gets or sets the value: the bound parameter's data, or the property's own value when unbound.
-        /// </summary>
-        public T Data
-        {
-            get => this.BoundParameter is IDeviceParameter<T> p ? p.Data : this.value;
-            set
-            {
-                if (this.BoundParameter is IDeviceParameter<T> p)
-                {
-                    p.Data = value;
-                }
-                else if (this.SetPropertyValue(ref this.value, value, nameof(this.Data)))
-                {
-                    this.Block.OnPropertyValueChanged(this);
-                }
-            }
-        }
-
-        /// <summary>
-        /// Gets the bound parameter, or the page of it that the property names.
-        /// </summary>
-        protected IDeviceParameter BoundParameter =>
-            this.boundParameter is IPagedDeviceParameter paged ? paged.Wrappers[this.pageIndex] : this.boundParameter;
-
-        protected virtual void ProcessPropertyBinding()
-        {
-            this.OnPropertyChanged(nameof(this.Data));
-            this.Block.OnPropertyValueChanged(this);
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-            {
-                this.Unhook();
-            }
-
-            base.Dispose(disposing);
-        }
-
-        private void Hook()
-        {
-            if (this.boundParameter != null)
-            {
-                this.boundParameter.DataChanged += this.BoundParameterOnDataChanged;
-            }
-        }
-
-        private void Unhook()
-        {
-            if (this.boundParameter != null)
-            {
-                this.boundParameter.DataChanged -= this.BoundParameterOnDataChanged;
-            }
-        }
-
-        private void BoundParameterOnDataChanged(object sender, DeviceDataChangedEventArgs e)
-        {
-            this.OnPropertyChanged(nameof(this.Data));
-            this.Block.OnPropertyValueChanged(this);
         }
     }
 }

@@ -4,6 +4,8 @@ using DortaTor.Csa.Objects;
 using DortaTor.Csa.Validation;
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using DortaTor.Csa.Evaluation.Devices.Parameters;
 
 namespace DortaTor.Csa.Evaluation.Devices
 {
@@ -16,6 +18,46 @@ namespace DortaTor.Csa.Evaluation.Devices
         public static IDisposable SuspendPolling(this IDevice device)
         {
             return new SuspendedPollingToken(device);
+        }
+
+        /// <summary>
+        /// Lists the parameters of a device by unique id; computed (expression) parameters only when asked for.
+        /// </summary>
+        public static IEnumerable<DeviceParameterKeyValuePair> GetDeviceParameters(this IDevice device, bool includeComputed)
+        {
+            device.AssertNotNull(nameof(device));
+            return (device.Parameters ?? Enumerable.Empty<IDeviceParameter>())
+                   .Where(p => includeComputed || !(p is ExpressionParameter))
+                   .Select(p => new DeviceParameterKeyValuePair(p.UniqueId, p))
+                   .ToList();
+        }
+
+        /// <summary>
+        /// Lists the parameters of a device whose data is of type <typeparamref name="T"/>.
+        /// </summary>
+        public static IEnumerable<DeviceParameterKeyValuePair<T>> GetDeviceParameters<T>(this IDevice device, bool includeComputed)
+            where T : IEquatable<T>
+        {
+            return device.GetDeviceParameters(includeComputed)
+                         .Where(p => p.Value is IDeviceParameter<T>)
+                         .Select(p => new DeviceParameterKeyValuePair<T>(p.Key, (IDeviceParameter<T>)p.Value))
+                         .ToList();
+        }
+
+        /// <summary>
+        /// Finds a parameter of the device by its unique id.
+        /// </summary>
+        public static bool TryGetParameter<T>(this IDevice device, string uniqueId, bool ignoreCase, out T parameter)
+            where T : class, IDeviceParameter
+        {
+            device.AssertNotNull(nameof(device));
+            parameter = null;
+            if (device.Parameters != null && device.Parameters.TryGetParameter(uniqueId, ignoreCase, out var found))
+            {
+                parameter = found as T;
+            }
+
+            return parameter != null;
         }
 
         public static string GetPluginId(this IDevice device)

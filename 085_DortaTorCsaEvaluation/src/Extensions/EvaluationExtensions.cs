@@ -107,29 +107,5 @@ namespace DortaTor.Csa.Evaluation.Extensions
 
             list.Insert(Math.Max(0, Math.Min(newIndex, list.Count)), item);
         }
-
-        /// <summary>
-        /// Lists the parameters of a device by unique id; computed (expression) parameters only when asked for.
-        /// </summary>
-        public static IEnumerable<DeviceParameterKeyValuePair> GetDeviceParameters(this IDevice device, bool includeComputed)
-        {
-            device.AssertNotNull(nameof(device));
-            return (device.Parameters ?? Enumerable.Empty<IDeviceParameter>())
-                   .Where(p => includeComputed || !(p is ExpressionParameter))
-                   .Select(p => new DeviceParameterKeyValuePair(p.UniqueId, p))
-                   .ToList();
-        }
-
-        /// <summary>
-        /// Lists the parameters of a device whose data is of type <typeparamref name="T"/>.
-        /// </summary>
-        public static IEnumerable<DeviceParameterKeyValuePair<T>> GetDeviceParameters<T>(this IDevice device, bool includeComputed)
-            where T : IEquatable<T>
-        {
-            return device.GetDeviceParameters(includeComputed)
-                         .Where(p => p.Value is IDeviceParameter<T>)
-                         .Select(p => new DeviceParameterKeyValuePair<T>(p.Key, (IDeviceParameter<T>)p.Value))
-                         .ToList();
-        }
     }
 }

@@ -28,7 +28,11 @@ namespace DortaTor.Csa.Hardware.Enumerations
         /// <summary>
         /// No usage given (the default of a board description)
         /// </summary>
-        Unspecified
+        Unspecified,
+        /// <summary>
+        /// Only evaluated, never opened as a view
+        /// </summary>
+        EvaluationOnly
     }
 
     /// <summary>

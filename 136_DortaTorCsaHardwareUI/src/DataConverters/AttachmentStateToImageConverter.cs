@@ -46,7 +46,7 @@ namespace DortaTor.Csa.Hardware.UI.DataConverters
             {
                 return greenUsb;
             }
-            else if (controllerAttachmentState == ControllerAttachmentState.NotAttached)
+            else if (controllerAttachmentState == ControllerAttachmentState.Detached)
             {
                 return grayUsb;
             }

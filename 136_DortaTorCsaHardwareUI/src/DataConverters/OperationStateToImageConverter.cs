@@ -9,7 +9,7 @@ namespace DortaTor.Csa.Hardware.UI.DataConverters
     using DortaTor.Csa.Hardware.Enumerations;
 
     /// <summary>
-    /// Maps the operation state to an icon: only Removed gives red, and every other state gives
+    /// Maps the operation state to an icon: only ErrorOccurred gives red, and every other state gives
     /// green.
     /// </summary>
     [ValueConversion(typeof(ControllerOperationState), typeof(BitmapImage))]
@@ -35,7 +35,7 @@ namespace DortaTor.Csa.Hardware.UI.DataConverters
                 initDone = true;
             }
 
-            if (controllerOperationState == ControllerOperationState.Removed)
+            if (controllerOperationState == ControllerOperationState.ErrorOccurred)
             {
                 return redUsb;
             }

@@ -17,7 +17,7 @@ namespace DortaTor.Csa.Hardware.UI.Extensions
         public static EvalSubsystem FindByHardwareId(this ObjectStore objectStore, string hardwareId)
         {
             objectStore.AssertNotNull(nameof(ObjectStore));
-            hardwareId.AssertNotNullOrEmpty(nameof(EvalBoard), "A valid plug-in name argument is required");
+            hardwareId.AssertNotNullOrEmpty("EvalBoard", "A valid plug-in name argument is required");
 
             // Gives null when the root holds no EvalSystem or no component's controller has this
             // id. The parent is cast with "as", so a parent that is not an EvalSubsystem also
@@ -30,7 +30,7 @@ namespace DortaTor.Csa.Hardware.UI.Extensions
         public static EvalSubsystem FindByHardwareId(this ObjectStore objectStore, string hardwareId, ControllerAttachmentCategory category)
         {
             objectStore.AssertNotNull(nameof(ObjectStore));
-            hardwareId.AssertNotNullOrEmpty(nameof(EvalBoard), "A valid plug-in name argument is required");
+            hardwareId.AssertNotNullOrEmpty("EvalBoard", "A valid plug-in name argument is required");
 
             var result = objectStore.FindByHardwareId(hardwareId);
             result = CheckCategory(category, result);
@@ -40,7 +40,7 @@ namespace DortaTor.Csa.Hardware.UI.Extensions
         public static IEnumerable<EvalSubsystem> FindByName(this ObjectStore objectStore, string name)
         {
             objectStore.AssertNotNull(nameof(ObjectStore));
-            name.AssertNotNullOrEmpty(nameof(EvalBoard), "A valid plug-in name argument is required");
+            name.AssertNotNullOrEmpty("EvalBoard", "A valid plug-in name argument is required");
 
             // A subsystem holding several matching controllers appears once for each of them. The
             // "??" covers only the case with no EvalSystem and gives an empty sequence.
@@ -53,7 +53,7 @@ namespace DortaTor.Csa.Hardware.UI.Extensions
         public static IEnumerable<EvalSubsystem> FindByName(this ObjectStore objectStore, string name, ControllerAttachmentCategory category)
         {
             objectStore.AssertNotNull(nameof(ObjectStore));
-            name.AssertNotNullOrEmpty(nameof(EvalBoard), "A valid plug-in name argument is required");
+            name.AssertNotNullOrEmpty("EvalBoard", "A valid plug-in name argument is required");
 
             // Each subsystem is expanded once per matching controller component, so duplicates
             // from FindByName multiply here.
@@ -93,7 +93,7 @@ namespace DortaTor.Csa.Hardware.UI.Extensions
         {
             // Keeps the subsystem when any of its controller components has the category. With
             // null input the result is null.
-            if (result != null && !((ObjectNode<EvalSystem, IEvalComponent>)result).Children.OfType<IControllerComponent>().
+            if (result != null && !((ObjectNode<IObjectNode, IEvalComponent>)result).Children.OfType<IControllerComponent>().
                                     Where(cbb => cbb.Controller.AttachmentCategory == category).Any())
             {
                 result = null;

@@ -7,12 +7,10 @@ using DortaTor.Csa.Hardware.Enumerations;
 using DortaTor.Csa.Hardware.Extensions;
 using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Hardware.UI.Extensions;
-using DortaTor.Csa.Hardware.UI.Interfaces;
 using DortaTor.Csa.Hardware.UI.Transactions;
 using DortaTor.Csa.Hardware.UI.Windows;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Transactions;
-using DortaTor.Csa.Transactions.Interfaces;
 
 namespace DortaTor.Csa.Hardware.UI.Transactions
 {
@@ -110,7 +108,7 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
                 if (this.SystemManager.System == null)
                 {
                     var transaction = TransactionManager.TransactionBroker.Create(
-                        StandardTransactionId.CreateNewEvalSystem);
+                        StandardTransactionId.CreateNewSession);
 
                     transaction.Command.Execute(null);
                 }
@@ -135,7 +133,7 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
                 IControllerAcquirer acquirer = this.result.Components.OfType<IControllerComponent>()
                     .Where(ccomp =>
                         ccomp.Controller.ControllerComponentInfo.ComponentId.EqualsIgnoreCase(controller.ControllerComponentInfo.ComponentId)
-                        && ccomp.Controller.AttachmentState != ControllerAttachmentState.Acquired)
+                        && ccomp.Controller.AttachmentState != ControllerAttachmentState.Attached)
                     .Select(c => c.Acquirer)
                     .FirstOrDefault();
 
@@ -169,7 +167,7 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
 
             if (toSelect.Any())
             {
-                var window = new SelectControllerWindow(toSelect);
+                var window = new SelectControllerWindow(toSelect, null, false);
                 if (window.ShowDialog() != true)
                 {
                     return null;
@@ -220,7 +218,7 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
         {
             this.result
                 .Components.OfType<IControllerComponent>()
-                .Where(comp => comp.Controller.AttachmentState == ControllerAttachmentState.Acquirable
+                .Where(comp => comp.Controller.AttachmentState == ControllerAttachmentState.Detached
                     && comp.Controller.HardwareId != acquired.HardwareId)
                 .Select(comp => comp.Acquirer)
                 .ForEach(acquirer =>
@@ -236,7 +234,7 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
                             // SingleOrDefault throws when several candidates match; that case is
                             // logged and left for manual acquisition.
                             ctrlToAcquire = acquirer.CompatibleControllers.SingleOrDefault(ctrl =>
-                                    ctrl.AttachmentCategory != ControllerAttachmentCategory.Mock
+                                    ctrl.AttachmentCategory != ControllerAttachmentCategory.Virtual
                                     && !acquirer.IsControllerAcquired(ctrl)
                                     && acquired.SystemComparer.IsMatch(
                                         ((IEvalSystemInfoProvider)acquired).SystemInfo,

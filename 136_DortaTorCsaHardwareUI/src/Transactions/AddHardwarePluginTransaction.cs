@@ -18,13 +18,13 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
         }
 
         /// <summary>
-        /// Any category except Mock counts as hardware here.
+        /// Any category except Virtual counts as hardware here.
         /// </summary>
         protected override IEnumerable<IController> FindControllers()
         {
             // Only hardware attachments are allowed. This fixes an issue where adding plugins to an
             // automation script will also add virtual plugins.
-            return this.ControllerManager.FindByName(base.EvalBoard, c => c.AttachmentCategory != ControllerAttachmentCategory.Mock);
+            return this.ControllerManager.FindByName(base.EvalBoard, c => c.AttachmentCategory != ControllerAttachmentCategory.Virtual);
         }
     }
 }

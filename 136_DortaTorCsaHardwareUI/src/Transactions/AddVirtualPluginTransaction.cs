@@ -18,11 +18,11 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
         }
 
         /// <summary>
-        /// Only Mock attachments are searched, so real hardware is never added by this command.
+        /// Only Virtual attachments are searched, so real hardware is never added by this command.
         /// </summary>
         protected override IEnumerable<IController> FindControllers()
         {
-            return this.ControllerManager.FindByName(base.EvalBoard, ControllerAttachmentCategory.Mock);
+            return this.ControllerManager.FindByName(base.EvalBoard, ControllerAttachmentCategory.Virtual);
         }
     }
 }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using DortaTor.Csa.Hardware.Enumerations;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Transactions;
-using DortaTor.Csa.Transactions.Interfaces;
 
 namespace DortaTor.Csa.Hardware.UI.Transactions
 {

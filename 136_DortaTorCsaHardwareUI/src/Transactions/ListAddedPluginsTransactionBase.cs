@@ -7,7 +7,6 @@ using DortaTor.Csa.Hardware.UI.Extensions;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Remoting;
 using DortaTor.Csa.Transactions;
-using DortaTor.Csa.Transactions.Interfaces;
 
 namespace DortaTor.Csa.Hardware.UI.Transactions
 {
@@ -62,9 +61,9 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
             // names keep a stable order.
             this.result = this.objectStore.FindAll(category)
                 .SelectMany(ss => ss.Children.OfType<IControllerComponent>())
-                .OrderBy(cbb => cbb.Controller.GetComponentNames(ref nameValid))
+                .OrderBy(cbb => cbb.Controller.GetComponentNames(out nameValid))
                 .ThenBy(cbb => cbb.Controller.HardwareId)
-                .Select(cbb => cbb.Controller.GetComponentNames(ref nameValid));
+                .Select(cbb => cbb.Controller.GetComponentNames(out nameValid));
         }
     }
 }

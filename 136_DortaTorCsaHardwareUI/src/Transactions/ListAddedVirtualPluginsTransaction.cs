@@ -5,7 +5,6 @@ using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Remoting;
 using DortaTor.Csa.Transactions;
-using DortaTor.Csa.Transactions.Interfaces;
 
 namespace DortaTor.Csa.Hardware.UI.Transactions
 {
@@ -25,12 +24,12 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
         }
 
         /// <summary>
-        /// Virtual plug-ins are the controllers of the Mock category, the same one the add-virtual
+        /// Virtual plug-ins are the controllers of the Virtual category, the same one the add-virtual
         /// command uses.
         /// </summary>
         protected override void DoInvoke()
         {
-            base.ListBoards(ControllerAttachmentCategory.Mock);
+            base.ListBoards(ControllerAttachmentCategory.Virtual);
         }
     }
 }

@@ -102,7 +102,7 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
             var validNames = false;
             // The query is deferred, so the calls to GetComponentNames run each time the result is
             // enumerated and see the state at that moment.
-            return controllerManager.FindAll(category).Select(ctl => ctl.GetComponentNames(ref validNames));
+            return controllerManager.FindAll(category).Select(ctl => ctl.GetComponentNames(out validNames));
         }
     }
 }

@@ -46,7 +46,7 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
         /// The evaluation system level controller.
         /// </param>
         public ListVirtualPluginsTransaction(ControllerManager controllerManager)
-            : base(controllerManager,ControllerAttachmentCategory.VirtualXsr)
+            : base(controllerManager,ControllerAttachmentCategory.Virtual)
         {
         }
 

@@ -172,7 +172,7 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
         /// </summary>
         private void RunDeleteSubsystemTransaction(EvalSubsystem contextToRemove)
         {
-            this.deleteSubsystemTransaction = this.deleteSubsystemTransaction ?? this.transactionBroker.Create(StandardTransactionId.DeleteContext);
+            this.deleteSubsystemTransaction = this.deleteSubsystemTransaction ?? this.transactionBroker.Create(StandardTransactionId.DeleteSubsystem);
             ((IContextAware)this.deleteSubsystemTransaction).Context = contextToRemove;
             // The command runs synchronously in this loop, passing no parameter.
             this.deleteSubsystemTransaction.Command.Execute(null);
@@ -192,7 +192,7 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
     public sealed class RemoveAddedVirtualPluginTransaction : RemoveAddedPluginTransactionBase
     {
         public RemoveAddedVirtualPluginTransaction(ObjectStore objectStore, ITransactionBroker transactionBroker)
-        : base(objectStore, transactionBroker, ControllerAttachmentCategory.VirtualXsr)
+        : base(objectStore, transactionBroker, ControllerAttachmentCategory.Virtual)
         {
         }
     }

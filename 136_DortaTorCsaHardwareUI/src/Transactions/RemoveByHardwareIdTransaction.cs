@@ -171,7 +171,7 @@ using DortaTor.Csa.Evaluation;
 
         private void RunDeleteSubsystemTransaction(EvalSubsystem contextToRemove)
         {
-            deleteSubsystemTransaction = deleteSubsystemTransaction ?? transactionBroker.Create(StandardTransactionId.DeleteContext);
+            deleteSubsystemTransaction = deleteSubsystemTransaction ?? transactionBroker.Create(StandardTransactionId.DeleteSubsystem);
             ((IContextAware)deleteSubsystemTransaction).Context = contextToRemove;
             deleteSubsystemTransaction.Command.Execute(null);
         }

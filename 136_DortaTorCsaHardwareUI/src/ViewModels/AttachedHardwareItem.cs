@@ -32,7 +32,6 @@ namespace DortaTor.Csa.Hardware.UI.ViewModels
     using System.Windows.Input;
     using Telerik.Windows.Controls;
 
-    using DortaTor.Csa.Extensions.Generic;
 
     using DortaTor.Csa.Factories;
 
@@ -329,10 +328,10 @@ namespace DortaTor.Csa.Hardware.UI.ViewModels
         }
 
         /// <summary>
-        /// With a live controller, both the Error and Interrupted operation states count as an
+        /// With a live controller, both the ErrorOccurred and Canceled operation states count as an
         /// error. Without one, the value passed to the test constructor is used.
         /// </summary>
-        public bool IsInErrorState => this.Controller != null ? this.Controller.Status.OperationState == ControllerOperationState.Error || this.Controller.Status.OperationState == ControllerOperationState.Interrupted : this.isInErrorState;
+        public bool IsInErrorState => this.Controller != null ? this.Controller.Status.OperationState == ControllerOperationState.ErrorOccurred || this.Controller.Status.OperationState == ControllerOperationState.Canceled : this.isInErrorState;
 
         public string ErrorStateToolTip => this.Controller != null ? this.Controller.Status.OperationMessage : this.errorStateToolTip;
 
@@ -686,7 +685,7 @@ namespace DortaTor.Csa.Hardware.UI.ViewModels
 
             var logger = NullLogger.Instance;
 
-            var source = new PackageSource(PluginHardwareIdFeed)
+            var source = new NuGet.Configuration.PackageSource(PluginHardwareIdFeed)
             {
                 ProtocolVersion = 3
             };
@@ -794,7 +793,7 @@ namespace DortaTor.Csa.Hardware.UI.ViewModels
                 // A disposed or half-detached controller throws here. The catch then reports no
                 // daughterboards and one board rather than keeping stale values.
                 this.ControllerComponentName = this.Controller.ControllerComponentInfo.Name;
-                this.EvalComponentNames = this.Controller.GetComponentNames(ref hasNonControllerDaughterboard);
+                this.EvalComponentNames = this.Controller.GetComponentNames(out hasNonControllerDaughterboard);
                 this.HasEvalComponentNames = hasNonControllerDaughterboard;
                 this.NumberOfBoards = this.Controller.SystemInfo.Components.Count();
                 this.OnPropertyChanged(nameof(this.SubsystemDescription));

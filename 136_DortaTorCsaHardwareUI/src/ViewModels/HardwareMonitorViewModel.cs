@@ -227,7 +227,7 @@ namespace DortaTor.Csa.Hardware.UI.ViewModels
 
             // Only root-level transactions whose context overlaps the current context update the
             // monitor.
-            if (e.Level != TransactionLevel.Root || !IsContextMatch(errorContext))
+            if (e.Level != 0 || !IsContextMatch(errorContext))
             {
                 return;
             }

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using DortaTor.Csa.UI.EvaluationSupport.ViewModels;
+using DortaTor.Csa.Evaluation.Devices.ViewModels;
 using DortaTor.Csa.UI.ViewModels;
 
 namespace DortaTor.Csa.Evaluation.UI.Controls
@@ -51,7 +51,7 @@ namespace DortaTor.Csa.Evaluation.UI.Controls
             {
                 // The edit binding is TwoWay against the DataContext, so typed text reaches
                 // ParameterValue.
-                var parameterValueBinding = new Binding(nameof(ExpressionViewModel.ParameterValue)) { Mode = BindingMode.TwoWay };
+                var parameterValueBinding = new Binding(nameof(DeviceParameterViewModel<string>.ParameterValue)) { Mode = BindingMode.TwoWay };
                 this.DisplayTextBox.SetBinding(TextBox.TextProperty, parameterValueBinding);
             }
             else
@@ -69,7 +69,7 @@ namespace DortaTor.Csa.Evaluation.UI.Controls
 #pragma warning restore CA1502 // Avoid excessive complexity
 
                 // OneWay, so the formatted text is never written back to the view model.
-                var parameterDisplayValueBinding = new Binding(nameof(ExpressionViewModel.ParameterDisplayValue)) { Mode = BindingMode.OneWay };
+                var parameterDisplayValueBinding = new Binding(nameof(DeviceParameterViewModel.ParameterDisplayValue)) { Mode = BindingMode.OneWay };
                 this.DisplayTextBox.SetBinding(TextBox.TextProperty, parameterDisplayValueBinding);
             }
         }

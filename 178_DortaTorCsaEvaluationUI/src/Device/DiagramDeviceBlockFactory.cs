@@ -1,4 +1,3 @@
-using DortaTor.Csa.Evaluation.Devices.Blocks;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.UI.Device.Blocks;
 using System.Diagnostics.CodeAnalysis;

@@ -1,5 +1,3 @@
-using DortaTor.Csa.Evaluation.UI.Hardware.WizardPages;
-using DortaTor.Csa.Evaluation.UI.Pages;
 using DortaTor.Csa.Factories;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Plugins;

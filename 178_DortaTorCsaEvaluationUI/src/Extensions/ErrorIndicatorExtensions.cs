@@ -50,7 +50,7 @@ namespace DortaTor.Csa.Evaluation.UI.Extensions
         /// <param name="button">The button that the error indicator displays for.</param>
         /// <param name="placement">The location of the indicator with respect to the button.</param>
         /// <returns>The error indicator that was created.</returns>
-        public static TransactionCommandErrorIndicator AddErrorIndicator(this UIElementCollection children, Action action, Button button, BalloonPlacement placement)
+        public static TransactionCommandErrorIndicator AddErrorIndicator(this UIElementCollection children, Action action, Button button, BalloonPlacement placement = BalloonPlacement.TopRight)
         {
             children.AssertNotNull("children");
             action.AssertNotNull("action");

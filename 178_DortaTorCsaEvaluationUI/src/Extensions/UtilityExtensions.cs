@@ -1,7 +1,5 @@
-using DortaTor.Csa.Data.Controls;
 using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Utilities;
-using DortaTor.Csa.Utilities.Interfaces;
 using Microsoft.VisualBasic;
 using System;
 using System.Collections.Generic;
@@ -181,7 +179,7 @@ namespace DortaTor.Csa.Evaluation.UI.Extensions
 
             // Attribute names keep their original namespaces. Only element names are moved into
             // ns.
-            var tmp = new XElement(ns + element.Name.LocalName, element.Attributes().Clone());
+            var tmp = new XElement(ns + element.Name.LocalName, element.Attributes());
 
             foreach (var elem in element.Elements())
             {

@@ -69,7 +69,7 @@ namespace DortaTor.Csa.Evaluation.UI.MemoryMap
             this.memoryMapSettings = this.Settings.Items.GetSetting(MemMapSettingsName) ?? this.Settings.AddItem(new ConfigurationSetting(MemMapSettingsName));
             this.AddRows();
 
-            memoryMapSettings.SetCollectionInformation();
+            memoryMapSettings.SetCollectionInformation(false, false, null);
         }
 
         private void AddRows()
@@ -93,7 +93,7 @@ namespace DortaTor.Csa.Evaluation.UI.MemoryMap
         {
             ConfigurationSetting columnRowSetting = new ConfigurationSetting(columnHeader + " Column");
             columnRowSetting.AddItem(new ConfigurationSetting("Column Header", columnHeader))
-                            .SetUnserializedProperties(Widgets.StringBox, new EmptyValidator<string>());
+                            .SetUnserializedProperties(Widgets.TextBox, new EmptyValidator<string>());
             // Enabled is stored as the text of bool.ToString(), that is "True" or "False".
             columnRowSetting.AddItem(new ConfigurationSetting("Enabled", enabled.ToString()))
                             .SetUnserializedProperties(Widgets.CheckBox, new EmptyValidator<bool>());
@@ -106,7 +106,7 @@ namespace DortaTor.Csa.Evaluation.UI.MemoryMap
             ConfigurationSetting headerSetting = setting.Items.GetSetting("Column Header");
             ConfigurationSetting enabledSetting = setting.Items.GetSetting("Enabled");
 
-            headerSetting.SetUnserializedProperties(Widgets.StringBox, new EmptyValidator<string>());
+            headerSetting.SetUnserializedProperties(Widgets.TextBox, new EmptyValidator<string>());
             enabledSetting.SetUnserializedProperties(Widgets.CheckBox, new EmptyValidator<bool>());
         }
     }

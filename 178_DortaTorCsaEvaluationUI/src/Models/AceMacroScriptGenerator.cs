@@ -77,7 +77,7 @@ namespace DortaTor.Csa.Evaluation.UI.Models
         public void Generate(IScriptNode node)
         {
             var macro = new Macro(node);
-            var code = this.sourceCodeExporterService.GenerateLanguage(macro, this.GenerateLanguage, saveFile: false);
+            var code = this.sourceCodeExporterService.GenerateLanguage(macro, this.GenerateLanguage, false);
             // A C# solution is written as a project folder rather than a single file, so it skips
             // the save-and-open path.
             if (this.GenerateLanguage.EqualsIgnoreCase("C# Solution"))

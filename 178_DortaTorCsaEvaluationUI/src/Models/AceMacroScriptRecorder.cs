@@ -1,5 +1,4 @@
 using DortaTor.Csa.Evaluation.Control;
-using DortaTor.Csa.Device.Transactions;
 using DortaTor.Csa.Dialogs;
 using DortaTor.Csa.Logging;
 using DortaTor.Csa.Objects;
@@ -138,7 +137,7 @@ namespace DortaTor.Csa.Evaluation.UI.Models
             {
                 // The temp file is removed and currentMacro cleared on every path, so the next
                 // StartRecording begins a fresh macro.
-                FileSystem.DeleteFile(tempPath, ExceptionAction.NoThrowAndNoLog);
+                FileSystem.DeleteFile(tempPath, ExceptionAction.LogAndContinue);
 
                 currentMacro = null;
             }

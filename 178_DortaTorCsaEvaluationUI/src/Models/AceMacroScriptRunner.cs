@@ -69,7 +69,7 @@ namespace DortaTor.Csa.Evaluation.UI.Models
             }
             finally
             {
-                FileSystem.DeleteFile(file, ExceptionAction.LogError);
+                FileSystem.DeleteFile(file, ExceptionAction.LogAndContinue);
             }
         }
 
@@ -283,7 +283,7 @@ namespace DortaTor.Csa.Evaluation.UI.Models
                 }
                 finally
                 {
-                    FileSystem.DeleteFile(tempFileName, ExceptionAction.LogError);
+                    FileSystem.DeleteFile(tempFileName, ExceptionAction.LogAndContinue);
                 }
             }
 

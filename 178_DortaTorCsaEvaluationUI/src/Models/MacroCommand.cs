@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using DortaTor.Csa.Evaluation.CodeGeneration.Interfaces;
-using DortaTor.Csa.Evaluation.UI.ProgramScript;
 using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Interfaces;
@@ -63,7 +62,7 @@ namespace DortaTor.Csa.Evaluation.UI.Models
             // Top-level commands work on a copy from the broker so that parameter edits never
             // change the caller's transaction; nested commands keep the reference only long enough
             // to capture Command and parameters below.
-            this.transaction = Level != 0 ? transaction : TransactionManager.TransactionBroker.Copy(transaction);
+            this.transaction = Level != 0 ? transaction : TransactionManager.TransactionBroker.Copy<Transaction>(transaction);
             
             var contextAware = transaction as IContextAware;
             IsContextAware = contextAware != null;
@@ -239,7 +238,7 @@ namespace DortaTor.Csa.Evaluation.UI.Models
                         {
                             shortCommand = transaction.Name                                            +
                                            "("                                                         +
-                                           transaction.GetScriptableProperties(Transaction.ScriptOutputFormat.Normal) +
+                                           transaction.GetScriptableProperties(Transaction.ScriptOutputFormat.NamedProperties) +
                                            ");";
                         }
                     }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
-using DortaTor.Csa.Evaluation.UI.Infrastructure;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Enumerations;
 using DortaTor.Csa.Transactions;
@@ -70,7 +69,7 @@ namespace DortaTor.Csa.Evaluation.UI.Models
             // Only controllers whose attachment state is Connected count, keyed by hardware id
             // without regard to case.
             HashSet<string> currentControllers = this.Context.ResolveControllers(null)
-                .Where(kv => kv.Key.AttachmentState == ControllerAttachmentState.Connected)
+                .Where(kv => kv.Key.AttachmentState == ControllerAttachmentState.Attached)
                 .Select(kv => kv.Key.HardwareId)
                 .ToHashSet(StringComparer.InvariantCultureIgnoreCase);
 

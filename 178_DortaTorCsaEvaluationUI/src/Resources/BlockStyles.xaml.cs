@@ -3,10 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Effects;
 using System.Windows.Navigation;
-using DortaTor.Csa.CommonExtensions;
 using DortaTor.Csa.UI;
 using DortaTor.Csa.UI.Controls;
-using DortaTor.Csa.UI.Devices.ViewModels;
 using DortaTor.Csa.UI.Management;
 using DortaTor.Csa.Evaluation.UI.Device.Blocks;
 using DortaTor.Csa.Evaluation.UI.Device.Models;
@@ -82,7 +80,7 @@ namespace DortaTor.Csa.Evaluation.UI.Resources
                 var customBlockV2 = f.DataContext as CustomBlockV2;
                 // Going back happens only for a CustomBlockV2 context with ColorUpdate set and
                 // history to return to; otherwise the new page stays.
-                if (customBlockV2 != null && customBlockV2.ColorUpdate && f.CanGoBack)
+                if (customBlockV2 != null && customBlockV2.UpdatingContent && f.CanGoBack)
                 {
                     f.GoBack();
                 } 

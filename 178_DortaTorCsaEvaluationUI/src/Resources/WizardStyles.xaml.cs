@@ -2,10 +2,8 @@ using System.Windows;
 using DortaTor.Csa.Evaluation.UI.Device.Blocks;
 using DortaTor.Csa.Evaluation.UI.Device.Models;
 using DortaTor.Csa.Evaluation.UI.Extensions;
-using DortaTor.Csa.Evaluation.Wizard.Model;
 using DortaTor.Csa.Evaluation.Wizard.ViewModels;
 using DortaTor.Csa.UI.Controls;
-using DortaTor.Csa.UI.Rad.Wizard;
 using System.Windows.Controls;
 
 namespace DortaTor.Csa.Evaluation.UI.Resources

@@ -8,11 +8,9 @@ using System.Windows.Input;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Enumerations;
 using DortaTor.Csa.Hardware.Interfaces;
-using DortaTor.Csa.Hardware.Uhost;
 using DortaTor.Csa.Hardware.UI.ViewModels;
 using DortaTor.Csa.Hardware.UI.Transactions;
 using DortaTor.Csa.Transactions;
-using DortaTor.Csa.Transactions.Extensions;
 
 using Telerik.Windows.Controls;
 

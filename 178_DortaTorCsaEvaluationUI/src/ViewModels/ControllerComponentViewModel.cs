@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Input;
-using DortaTor.Csa.Evaluation.UI.Components;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Enumerations;
 using DortaTor.Csa.Hardware.Interfaces;

@@ -1,5 +1,4 @@
 using DortaTor.Csa.Dialogs;
-using DortaTor.Csa.Evaluation.Security;
 using DortaTor.Csa.Evaluation.UI.Services;
 using DortaTor.Csa.Evaluation.UI.ViewModels;
 using System.Linq;

@@ -129,7 +129,7 @@ namespace DortaTor.Csa.Evaluation.UI.ViewModels
                 // board, blank scripts are always used.
                 foreach (var device in platformBoard.Parent.GetSubNodesOfType<IDevice>())
                 {
-                    if (device.Sequences.TryGetSequence(DeviceSequenceId.CreateNewScriptTransaction, out createNew))
+                    if (device.Sequences.TryGetSequence(DeviceSequenceId.CreateNewScript, out createNew))
                     {
                         break;
                     }

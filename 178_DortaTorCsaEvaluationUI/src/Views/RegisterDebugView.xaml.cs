@@ -39,7 +39,7 @@ namespace DortaTor.Csa.Evaluation.UI.Views
             {
                 // A device node or a direct child of a device is accepted. Anything else leaves a
                 // null context and shows the placeholder text.
-                var memoryMapDevice = value as MemoryMap.IMemoryMapDevice ?? (value?.Parent) as MemoryMap.IMemoryMapDevice;
+                var memoryMapDevice = value as Evaluation.MemoryMap.IMemoryMapDevice ?? (value?.Parent) as Evaluation.MemoryMap.IMemoryMapDevice;
                 registerDebugViewModel.Context = memoryMapDevice as IObjectNode;
                 NoChipSelected.Visibility = memoryMapDevice == null ? Visibility.Visible : Visibility.Collapsed;
                 DebugViewMainGrid.Visibility = memoryMapDevice == null ? Visibility.Hidden : Visibility.Visible;

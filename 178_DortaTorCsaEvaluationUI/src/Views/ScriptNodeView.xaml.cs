@@ -1,6 +1,7 @@
 namespace DortaTor.Csa.Evaluation.UI.Views
 {
     using System;
+    using System.Linq;
     using System.Threading.Tasks;
     using System.Windows.Controls;
 

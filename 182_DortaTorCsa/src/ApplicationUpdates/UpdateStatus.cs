@@ -55,5 +55,11 @@ namespace DortaTor.Csa.ApplicationUpdates
         /// There was an error while installing an update.
         /// </summary>
         InstallError,
+
+        // The names the update view model reads for the same states.
+        Checking = CheckingForUpdate,
+        UpdateDownloaded = DownloadComplete,
+        ErrorDownloadingUpdate = DownloadError,
+        ErrorInstallingUpdate = InstallError,
     }
 }

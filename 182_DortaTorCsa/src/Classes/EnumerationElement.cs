@@ -16,6 +16,14 @@ namespace DortaTor.Csa.Classes
         private readonly string displayName = string.Empty;
 
         /// <summary>
+        /// An element with only a name, e.g. "-none-", whose value is the default.
+        /// </summary>
+        public EnumerationElement(string displayName)
+            : this(displayName, default(TData))
+        {
+        }
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="EnumerationElement{TData}"/> class.
         /// </summary>
         /// <param name="displayName">The name of the value.</param>

@@ -27,7 +27,10 @@ namespace DortaTor.Csa.Dialogs
         Yes = 6,
         No = 7,
         Save = 8,
-        DontSave = 9
+        DontSave = 9,
+
+        // The spelling the plug-ins and views use.
+        OK = Ok
     }
 	
     /// <summary>
@@ -58,7 +61,11 @@ namespace DortaTor.Csa.Dialogs
         /// <summary>
         /// The message box displays Save, Don't Save and Cancel buttons.
         /// </summary>
-        SaveDontSaveCancel = 5
+        SaveDontSaveCancel = 5,
+
+        // The spellings the plug-ins and views use.
+        OK = Ok,
+        OKCancel = OkCancel
     }
 
     /// <summary>

@@ -18,6 +18,11 @@ namespace DortaTor.Csa.Enumerations
         /// <summary>
         /// No report is produced.
         /// </summary>
-        None = 2
+        None = 2,
+
+        /// <summary>
+        /// The report issue view closed without a choice; the same as <see cref="None"/>.
+        /// </summary>
+        Cancel = None
     }
 }

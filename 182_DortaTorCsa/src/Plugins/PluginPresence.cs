@@ -11,6 +11,11 @@ namespace DortaTor.Csa.Plugins
         /// <summary>
         /// The plug-in is built from source in the developer's folder (%ACEDEBUGPLUGINS%).
         /// </summary>
-        SourceCode
+        SourceCode,
+
+        /// <summary>
+        /// The name the vector generator node reads for an installed plug-in, whose folder its tools are found in.
+        /// </summary>
+        DistributionAndTools = Local
     }
 }

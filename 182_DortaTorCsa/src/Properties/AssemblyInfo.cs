@@ -10,3 +10,5 @@ using System.Runtime.CompilerServices;
 // The hardware layer configures its protocol handlers through the internal ConfigurableExtensions.
 [assembly: InternalsVisibleTo("DortaTor.Csa.Hardware")]
 [assembly: InternalsVisibleTo("DortaTor.Csa.Evaluation.Chips.Data")]
+// The evaluation UI runs a protocol handler transaction off the UI thread through the internal TryInvoke.
+[assembly: InternalsVisibleTo("DortaTor.Csa.Evaluation.UI")]

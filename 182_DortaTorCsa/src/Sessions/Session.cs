@@ -18,6 +18,14 @@ namespace DortaTor.Csa.Sessions
             this.filePath = filePath ?? string.Empty;
         }
 
+        /// <summary>
+        /// A recent session restored from the user settings: a file that is not open.
+        /// </summary>
+        public Session(string filePath)
+            : this(null, filePath)
+        {
+        }
+
         public event EventHandler FilePathChanged;
 
         public bool IsOpen { get; internal set; }

@@ -8,6 +8,11 @@ namespace DortaTor.Csa.Transactions
         /// </summary>
         Enqueued, 
         Dequeued, 
-        DequeuedWithError
+        DequeuedWithError,
+
+        // The names the polling manager raises for the same changes.
+        Added = Enqueued,
+        Removed = Dequeued,
+        RemovedWithError = DequeuedWithError
     }
 }

@@ -195,6 +195,11 @@ namespace DortaTor.Csa.UI
         /// </summary>
         [WidgetAttributes()]
         Gpio,
+
+        /// <summary>
+        /// Holds the place of a parameter that has none, e.g. "-none-"; shows nothing.
+        /// </summary>
+        Filler,
         Default = None,
         HexEditor = HexTextBox,
         Checkbox = CheckBox,

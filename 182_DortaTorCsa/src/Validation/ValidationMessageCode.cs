@@ -57,7 +57,28 @@ namespace DortaTor.Csa.Validation
         General,
         MissingRequiredItem,
         InconsistentSoftwareState,
+
+        // Raised by the diagram blocks of the device views.
+        PropertyOutOfValidRange,
+        Custom,
+        NonMatchingDevice,
+        NoDevice,
+        InvalidProperty,
+        Critical,
+        Frequency,
+        DeviceValueOutOfRange,
+        DesignTimePropertyValidation,
+        InputNotNumeric,
+        CannotBeNegative,
+        BadInput,
+
+        // Raised by the evaluation UI's script recorder, script nodes and component views.
+        Failed,
+        NotAvailable,
+        PlatformExtensions,
+        PluginDiscoveryProcess,
         Unknown = Unspecified,
         ValueDuplicated = DuplicateError,
+        DefaultMessageCode = Unspecified,
     }
 }

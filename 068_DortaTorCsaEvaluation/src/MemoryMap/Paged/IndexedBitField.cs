@@ -14,6 +14,11 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Paged
     {
         private readonly IPagedBitField bitField;
 
+        public IndexedBitField(PagedBitField<TData> bitField)
+            : this(bitField, 0)
+        {
+        }
+
         public IndexedBitField(PagedBitField<TData> bitField, int pageIndex)
             : base(bitField, pageIndex)
         {

@@ -43,6 +43,11 @@ namespace DortaTor.Csa.Evaluation.Devices.Interfaces
         BlockDisplayMode Mode { get; set; }
 
         /// <summary>
+        /// Gets whether the wires of the device's diagram keep the routing of older diagrams.
+        /// </summary>
+        bool UseLegacyRouting { get; }
+
+        /// <summary>
         /// Gets a collection of ports
         /// </summary>
         ReadOnlyObservableCollection<BlockPort> Ports { get; }

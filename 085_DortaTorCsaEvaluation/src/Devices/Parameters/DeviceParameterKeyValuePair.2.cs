@@ -10,6 +10,13 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters
             this.Value = parameter;
         }
 
+        /// <summary>
+        /// A pair that keeps the key of a parameter the device does not have (yet).
+        /// </summary>
+        public DeviceParameterKeyValuePair(string key) : this(key, null)
+        {
+        }
+
         private DeviceParameterKeyValuePair() : base()
         {
         }

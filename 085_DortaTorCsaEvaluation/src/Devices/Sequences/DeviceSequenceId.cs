@@ -28,6 +28,8 @@ namespace DortaTor.Csa.Evaluation.Devices.Sequences
         CreateNewScript,
         RawCaptureToFile,
         WaitOnRawCaptureToFile,
-        FpgaImageLoad
+        FpgaImageLoad,
+        GpioToggle,
+        ShowPins
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Remoting;
 using DortaTor.Csa.Objects;
@@ -70,6 +71,36 @@ namespace DortaTor.Csa.Evaluation.Devices.Sequences
         /// Brings the board's GPIO pins to their levels (runs the context's WriteGpios sequence, when it has
         /// one) before the sequence talks to the board's chips; a failed write is thrown.
         /// </summary>
+        /// <summary>
+        /// Sets a public property of the sequence by name (case ignored), converting the value to its type.
+        /// </summary>
+        /// <returns>False when the sequence has no such writable property or the value does not convert.</returns>
+        public bool TryConfigure(string name, object value)
+        {
+            var property = this.GetType().GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)
+                .FirstOrDefault(p => p.CanWrite && p.GetIndexParameters().Length == 0 && string.Equals(p.Name, name, System.StringComparison.OrdinalIgnoreCase));
+            if (property == null)
+            {
+                return false;
+            }
+
+            try
+            {
+                var type = System.Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                var converted = value == null || type.IsInstanceOfType(value)
+                    ? value
+                    : type.IsEnum
+                        ? System.Enum.Parse(type, value.ToString(), true)
+                        : System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+                property.SetValue(this, converted);
+                return true;
+            }
+            catch (System.Exception ex) when (ex is System.FormatException || ex is System.InvalidCastException || ex is System.OverflowException || ex is System.ArgumentException)
+            {
+                return false;
+            }
+        }
+
         protected void SetBoardLevels()
         {
             DeviceSequenceTransaction writeGpios = null;

@@ -20,7 +20,7 @@ namespace DortaTor.Csa.Evaluation.Devices.ViewModels
 
         protected DeviceParameterViewModel(IObjectNode parent, IDeviceParameter parameter, EventMediator mediator)
         {
-            this.Parent = parent;
+            this.ParentNode = parent;
             this.Parameter = parameter;
             this.Mediator = mediator;
             if (parameter != null)
@@ -29,9 +29,16 @@ namespace DortaTor.Csa.Evaluation.Devices.ViewModels
             }
         }
 
+        private UI.Widgets? parameterWidgetOverride;
+
         public event EventHandler ParameterValueChanged;
 
-        public IObjectNode Parent { get; }
+        public IObjectNode ParentNode { get; }
+
+        /// <summary>
+        /// Gets the device the parameter belongs to, when its parent is a device.
+        /// </summary>
+        public Interfaces.IDevice ParentDevice => this.ParentNode as Interfaces.IDevice;
 
         public IDeviceParameter Parameter { get; }
 
@@ -39,15 +46,42 @@ namespace DortaTor.Csa.Evaluation.Devices.ViewModels
 
         public IEnumerable<DeviceParameterViewModel> Linked => this.linked.ToList();
 
-        public string ParameterName => this.Parameter?.Name ?? string.Empty;
+        public virtual string ParameterName => this.Parameter?.Name ?? string.Empty;
+
+        public string ParameterDescription => this.Parameter?.Description ?? string.Empty;
+
+        /// <summary>
+        /// Gets whether the parameter holds a value not yet written to the device.
+        /// </summary>
+        public bool IsDirty => this.Parameter?.IsDirty ?? false;
 
         public bool ParameterIsReadOnly => this.Parameter?.IsReadOnly ?? true;
+
+        /// <summary>
+        /// Gets the widget that shows the parameter: the override when one is set, else the parameter's own.
+        /// </summary>
+        public UI.Widgets ParameterWidget => this.parameterWidgetOverride ?? this.Parameter?.Widget ?? UI.Widgets.None;
+
+        /// <summary>
+        /// Gets or sets a widget that a view shows the parameter with instead of its own.
+        /// </summary>
+        public UI.Widgets? ParameterWidgetOverride
+        {
+            get => this.parameterWidgetOverride;
+            set
+            {
+                if (this.SetPropertyValue(ref this.parameterWidgetOverride, value))
+                {
+                    this.OnPropertyChanged(nameof(this.ParameterWidget));
+                }
+            }
+        }
 
         /// <summary>
         /// Gets whether the parameter is enabled: false while its parent entry in the device's enable hierarchy is off.
         /// </summary>
         public bool ParameterIsEnabled =>
-            this.Parameter != null && ((this.Parent as Interfaces.IDevice)?.EnableHierarchy?[this.Parameter]?.Parent?.IsEnabled ?? true);
+            this.Parameter != null && (this.ParentDevice?.EnableHierarchy?[this.Parameter]?.Parent?.IsEnabled ?? true);
 
         /// <summary>
         /// Gets or sets whether a value entered is held until <see cref="CommitDeferredWrite"/>.
@@ -121,7 +155,7 @@ namespace DortaTor.Csa.Evaluation.Devices.ViewModels
             this.OnPropertyChanged(nameof(this.ParameterDisplayValue));
         }
 
-        protected void OnParameterValueChanged()
+        protected virtual void OnParameterValueChanged()
         {
             EventArgs.Empty.Raise(this, ref this.ParameterValueChanged);
             foreach (var other in this.Linked)

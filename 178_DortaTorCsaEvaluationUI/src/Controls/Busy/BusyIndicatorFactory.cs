@@ -14,7 +14,7 @@ namespace DortaTor.Csa.Evaluation.UI.Controls.Busy
             // AceFluentBusyIndicator, so this never returns null.
             switch (busyIndicatorType)
             {
-                case BusyIndicatorType.AceFluent:
+                case BusyIndicatorType.AceFluentIndicator:
                     busyIndicator = new AceFluentBusyIndicator();
                     break;
                 default:

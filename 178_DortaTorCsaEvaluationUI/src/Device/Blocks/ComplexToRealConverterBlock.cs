@@ -154,7 +154,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
 
             // The output clock always follows Input1. Input2 is not read in this calculation.
             this.outputSignalPort.ClockData.Frequency = this.inputSignalPort1.ClockData.Frequency;
-            this.ToolTip = this.AllowableFrequencyRangeInfo.ConcatenateWithNewLines(FormatCurrent("Output signal = {0}", this.outputSignalPort.ClockData.Frequency.ToFrequencyString(2)));
+            this.ToolTip = this.AllowableFrequencyRangeInfo.ConcatenateWithNewLines("Output signal = {0}".FormatCurrent(this.outputSignalPort.ClockData.Frequency.ToFrequencyString(2)));
 
             // The centre frequency is reset from Input1 on every pass, so the mixer offset is
             // added once instead of piling up over repeated calls.
@@ -164,7 +164,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
                 // The offset applies only when the mixer property is bound. For example, 100 MHz
                 // from Input1 plus a bound 5 MHz gives 105 MHz, and unbound it stays 100 MHz.
                 this.outputSignalPort.SignalData.CenterFrequency += this.MixerFrequencyProperty.Data;
-                this.ToolTip = this.ToolTip.ConcatenateWithNewLines(FormatCurrent("Center frequency = {0}", this.outputSignalPort.SignalData.CenterFrequency.ToFrequencyString(2)));
+                this.ToolTip = this.ToolTip.ConcatenateWithNewLines("Center frequency = {0}".FormatCurrent(this.outputSignalPort.SignalData.CenterFrequency.ToFrequencyString(2)));
             }
 
             // All three ports are announced after each calculation so that bindings to their data

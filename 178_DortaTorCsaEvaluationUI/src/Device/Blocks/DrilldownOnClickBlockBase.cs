@@ -1,5 +1,5 @@
 using DortaTor.Csa.Evaluation.Devices;
-using DortaTor.Csa.Evaluation.Devices.Enums;
+using DortaTor.Csa.Evaluation.Enumerations;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Validation;
 
@@ -16,6 +16,6 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
         /// </summary>
         public DrilldownSpecification Drilldown { get; protected set; }
 
-        public bool HasDrilldown => this.Drilldown.DrilldownAction != DrilldownActionType.None;
+        public bool HasDrilldown => this.Drilldown.DrilldownAction != DrilldownActionEnum.None;
     }
 }

@@ -69,8 +69,8 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
 			switch (isDoubleClick)
 			{
 				case true:
-					var navTransaction = Transactions.TransactionManager.TransactionBroker.Create<NavigateToRelativePathTransaction>();
-					navTransaction.Path = drilldownBlock.Drilldown.SubDeviceName;
+					var navTransaction = TransactionManager.TransactionBroker.Create<NavigateToRelativePathTransaction>();
+					navTransaction.RelativePath = drilldownBlock.Drilldown.SubDeviceName;
 					navTransaction.Command.Execute(null);
 					break;
 				default:

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Xml.Linq;
 using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.UI.Device.Editors;
-using DortaTor.Csa.UI.Rad.Extensions;
 
 namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
 {

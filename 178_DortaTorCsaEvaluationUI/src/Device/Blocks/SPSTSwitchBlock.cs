@@ -3,10 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Xml.Linq;
 using DortaTor.Csa.Evaluation.Devices;
-using DortaTor.Csa.Evaluation.MemoryMap.Bitfields;
-using DortaTor.Csa.Evaluation.MemoryMap.RegisterMaps;
 using DortaTor.Csa.Evaluation.UI.Device.Editors;
-using DortaTor.Csa.UI.Rad.Extensions;
 
 namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
 {

@@ -499,7 +499,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
         /// </summary>
         private bool TryGetRangeValidator(BlockProperty tc, out RangeValidatorType rangeValidator)
         {
-            if  (tc.BindToDeviceParameter.Validator.Type == ValidatorType.RangeValidator)
+            if  (tc.BindToDeviceParameter.Validator.Type == ValidatorType.Range)
             {
                 var type = tc.BindToDeviceParameter.Validator.GetType();
                 rangeValidator = new RangeValidatorType

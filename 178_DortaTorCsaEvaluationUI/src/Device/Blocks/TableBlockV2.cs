@@ -11,12 +11,10 @@ using DortaTor.Csa;
 using DortaTor.Csa.Dialogs;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices;
-using DortaTor.Csa.Evaluation.Devices.Conversions;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.UI.Device.Editors;
 using DortaTor.Csa.IOSupport;
 using DortaTor.Csa.UI.Controls;
-using DortaTor.Csa.UI.Design.Controls;
 
 namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
 {

@@ -376,6 +376,13 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
             }
         }
 
+        private void AddItem()
+        {
+            // A new group starts with an empty name, as the first three do.
+            items.Add(new VisibilityGroupSelectorItem(this, string.Empty));
+            OnPropertyChanged(nameof(VisibleItems));
+        }
+
         private void RemoveItem(VisibilityGroupSelectorItem item)
         {
             // A command parameter that is not an item arrives as null and is ignored.

@@ -2,8 +2,6 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
 {
     using DortaTor.Csa.Evaluation.Boards;
     using DortaTor.Csa.Evaluation.Devices;
-    using DortaTor.Csa.Evaluation.Devices.Enumerations;
-    using DortaTor.Csa.Evaluation.Devices.Extensions;
     using DortaTor.Csa.Evaluation.Devices.Interfaces;
     using DortaTor.Csa.Evaluation.Devices.ViewModels;
     using DortaTor.Csa.Evaluation.UI;
@@ -30,7 +28,6 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
     using System.Xml.Linq;
     using Csa;
     using Csa.UI;
-    using Csa.Hardware.UI.Helpers;
 
     /// <summary>
     ///     Visual element for the Block
@@ -65,7 +62,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
         /// <summary>
         /// the popup wizard (if any) associated with the block
         /// </summary>
-        private Wizard.Wizard wizard;
+        private Wizard wizard;
 
         /// <summary>
         /// the wizard view model
@@ -382,7 +379,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
             {
                 // While the block has an error, tooltip changes are ignored so the error tooltip
                 // stays.
-                if ("Tooltip".Equals(args.PropertyName))
+                if ("ToolTip".Equals(args.PropertyName))
                 {
                     if (this.block != null && !this.block.HasError)
                     {

@@ -9,7 +9,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
     /// <summary>
     /// Marker column type; its identity alone marks a delete column in grid views.
     /// </summary>
-    public class DeleteRowColumn : GridViewColumn
+    public class DeleteRowColumn : Telerik.Windows.Controls.GridViewColumn
     {
     }
 }

@@ -128,7 +128,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
 
             if (diagramLayers.Where(l => l.LayerId.ToLower().EqualsOrdinal(layer.LayerId.ToLower())).Count() >= 2)
             {
-                layer.Validation.AddError(layer, "layerId", ValidationMessageCode.Duplicate, $"The Layer ID entered '{layer.LayerId}' is already used!");
+                layer.Validation.AddError(layer, "layerId", ValidationMessageCode.DuplicateError, $"The Layer ID entered '{layer.LayerId}' is already used!");
             }
         }
 

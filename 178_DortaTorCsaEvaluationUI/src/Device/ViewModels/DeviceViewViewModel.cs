@@ -196,7 +196,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.ViewModels
                   // and the code falls through to the attachment-state icon. Emulated controllers
                   // show no dot.
                   try {
-                      if (ControllerComponentViewModel.AcquirerViewModel.Controller.AttachmentCategory == ControllerAttachmentCategory.Emulator)
+                      if (ControllerComponentViewModel.AcquirerViewModel.Controller.AttachmentCategory == ControllerAttachmentCategory.Virtual)
                       {
                           return null;
                       }

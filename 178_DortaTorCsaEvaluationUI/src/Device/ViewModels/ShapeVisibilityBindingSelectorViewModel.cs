@@ -7,7 +7,6 @@ using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.UI.Device.Blocks;
-using DortaTor.Csa.Evaluation.UI.Device.Interfaces;
 using DortaTor.Csa.Evaluation.UI.Device.Models;
 using DortaTor.Csa.Evaluation.UI.Extensions;
 

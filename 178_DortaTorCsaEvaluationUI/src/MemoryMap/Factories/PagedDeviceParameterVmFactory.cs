@@ -4,7 +4,6 @@ using DortaTor.Csa.Evaluation.Devices.ViewModels;
 using DortaTor.Csa.Evaluation.UI.MemoryMap.ViewModels;
 using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Objects;
-using DortaTor.Csa.UI.Memento;
 using System;
 using System.Numerics;
 

@@ -1,4 +1,3 @@
-using DortaTor.Csa.Diagnostics;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Evaluation.UI.Device.Models;
@@ -155,7 +154,7 @@ namespace DortaTor.Csa.Evaluation.UI.MemoryMap.Transactions
                 IMemoryMapDevice parentDevice = node.FirstParentOfType<IMemoryMapDevice>();
                 if (parentDevice.MemoryMap != null && parentDevice.MemoryMap.RegisterMaps.Any())
                 {
-                    string mapPath = parentDevice.MemoryMap.GetPath();
+                    string mapPath = ((IObjectNode)parentDevice.MemoryMap).GetPath();
                     navigationService.NavigateTo(node.GetPath(), TabDockPosition.Document);
                     navigationService.NavigateTo(mapPath, TabDockPosition.Right);
                     return;

@@ -49,6 +49,11 @@ namespace DortaTor.Csa.Evaluation.UI.MemoryMap.ViewModels
         private int maxDataWidth;
         private StringKeyDictionary<bool> columnVisibility = new StringKeyDictionary<bool>();
         private bool registersDisplayed = true;
+        private FunctionalGroupViewModel selectedFunctionalGroup;
+        private string searchText = string.Empty;
+        private List<BitSliceItem> searchResults = new List<BitSliceItem>();
+        private BitSliceItem selectedSearchResult;
+        private bool nonPagedSelected = true;
         /// <summary>
         /// Initializes a new instance of the <see cref="MemoryMapViewModel"/> class.
         /// </summary>
@@ -254,6 +259,97 @@ namespace DortaTor.Csa.Evaluation.UI.MemoryMap.ViewModels
         /// Gets the parameters that are displayed in the UI
         /// </summary>
         public List<IPagedDeviceParameterViewModel> VisibleBitParameters { get; private set; }
+
+        /// <summary>
+        /// Gets the register maps ticked in the navigation.
+        /// </summary>
+        public IEnumerable<RegisterMapViewModel> SelectedRegisterMaps => RegisterMaps.Where(m => m.IsSelected);
+
+        /// <summary>
+        /// Gets the page groups ticked in the navigation.
+        /// </summary>
+        public IEnumerable<PageGroupViewModel> SelectedPageGroups => PageGroups.Where(p => p.IsSelected);
+
+        /// <summary>
+        /// Gets or sets whether the registers outside any page group are shown.
+        /// </summary>
+        public bool NonPagedSelected
+        {
+            get => this.nonPagedSelected;
+            set => this.SetPropertyValue(ref this.nonPagedSelected, value, nameof(NonPagedSelected));
+        }
+
+        /// <summary>
+        /// Gets or sets the functional group the shown registers are limited to (null for all).
+        /// </summary>
+        public FunctionalGroupViewModel SelectedFunctionalGroup
+        {
+            get => this.selectedFunctionalGroup;
+            set
+            {
+                if (this.SetPropertyValue(ref this.selectedFunctionalGroup, value, nameof(SelectedFunctionalGroup)))
+                {
+                    this.RefreshVisibleRegisters();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the text the bit fields of the shown registers are searched for.
+        /// </summary>
+        public string SearchText
+        {
+            get => this.searchText;
+            set
+            {
+                if (this.SetPropertyValue(ref this.searchText, value ?? string.Empty, nameof(SearchText)))
+                {
+                    this.UpdateSearchResults();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets the bit fields whose name holds the search text.
+        /// </summary>
+        public IEnumerable<BitSliceItem> SearchResults => this.searchResults;
+
+        /// <summary>
+        /// Gets or sets the search result picked; its register becomes the selected one.
+        /// </summary>
+        public BitSliceItem SelectedSearchResult
+        {
+            get => this.selectedSearchResult;
+            set
+            {
+                if (this.SetPropertyValue(ref this.selectedSearchResult, value, nameof(SelectedSearchResult)) && value != null)
+                {
+                    this.SelectedRegister = value.RegisterVM;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Shows the registers of the ticked register maps and page groups (and the unpaged ones when
+        /// ticked) that belong to the selected functional group.
+        /// </summary>
+        public void RefreshVisibleRegisters()
+        {
+            var pageGroups = this.SelectedPageGroups.Select(p => p.Element).ToList();
+            var groupRegisters = this.SelectedFunctionalGroup?.Registers.ToList();
+            this.VisibleRegisters = this.SelectedRegisterMaps.SelectMany(m => m.Registers)
+                .Where(r => r.Element is IPagedRegister paged ? pageGroups.Contains(paged.PageGroup) : this.NonPagedSelected)
+                .Where(r => groupRegisters == null || groupRegisters.Contains(r.Element))
+                .ToList();
+            this.OnPropertyChanged(nameof(VisibleRegisters));
+
+            if (this.SelectedRegister != null && !this.VisibleRegisters.Contains(this.SelectedRegister))
+            {
+                this.SelectedRegister = this.VisibleRegisters.FirstOrDefault();
+            }
+
+            this.UpdateSearchResults();
+        }
 
         /// <summary>
         /// Gets or sets the selected register.
@@ -637,6 +733,16 @@ namespace DortaTor.Csa.Evaluation.UI.MemoryMap.ViewModels
                 this.syncRead.RegisterToRead = registerViewModel.Element;
                 this.syncRead.Command.Execute(null);
             }
+        }
+
+        private void UpdateSearchResults()
+        {
+            this.searchResults = string.IsNullOrWhiteSpace(this.searchText)
+                ? new List<BitSliceItem>()
+                : this.VisibleRegisters.SelectMany(r => r.BitSlices)
+                    .Where(b => b.Name.IndexOf(this.searchText.Trim(), StringComparison.OrdinalIgnoreCase) >= 0)
+                    .ToList();
+            this.OnPropertyChanged(nameof(SearchResults));
         }
 
         private void DeviceOnIsDirtyChanged(object sender, EventArgs eventArgs)

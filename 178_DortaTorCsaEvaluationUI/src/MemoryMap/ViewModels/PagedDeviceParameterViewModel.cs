@@ -146,7 +146,7 @@ namespace DortaTor.Csa.Evaluation.UI.MemoryMap.ViewModels
                 var bitSource = Parameter as IBitField;
                 // Only the first register is named; a field spanning several registers reports
                 // just one, and null when there are none.
-                var result = bitSource?.GetRegistersWithinElement()
+                var result = bitSource?.GetRegistersWithinElement(true)
                                         ?.FirstOrDefault()?.Name;
                 return result;
             }
@@ -177,7 +177,7 @@ namespace DortaTor.Csa.Evaluation.UI.MemoryMap.ViewModels
                 // change.
                 if (RawParameter != null)
                 {
-                    IEnumerable<IRegister> registers = RawParameter.GetRegistersWithinElement();
+                    IEnumerable<IRegister> registers = RawParameter.GetRegistersWithinElement(true);
                     if (IsDirty)
                     {
                         return registers.Any(r => r.LastOperation == BitOperation.Write);

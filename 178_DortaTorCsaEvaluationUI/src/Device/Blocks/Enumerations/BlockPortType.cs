@@ -59,7 +59,8 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks.Enumerations
     {
         Frequency,
         Hex,
-        Numeric
+        Numeric,
+        Custom
     }
 
     /// <summary>

@@ -1,4 +1,3 @@
-using DortaTor.Csa.Device;
 using DortaTor.Csa.Evaluation.UI.Device.Blocks;
 using DortaTor.Csa.Evaluation.UI.Device.Models;
 using DortaTor.Csa.UI;

@@ -1,0 +1,73 @@
+using System;
+using System.Xml.Linq;
+using DortaTor.Csa.Evaluation;
+using DortaTor.Csa.Evaluation.Devices.Interfaces;
+using DortaTor.Csa.Evaluation.Interfaces;
+using DortaTor.Csa.Factories;
+using DortaTor.Csa.Transactions;
+
+namespace DortaTor.Csa.Hardware.UI.Tests
+{
+    internal static class Fakes
+    {
+        internal sealed class NoDeviceBlocks : IDeviceBlockFactory
+        {
+            public IDeviceBlock CreateDeviceBlock(XElement deviceModelElement) => null;
+        }
+
+        /// <summary>
+        /// Creates the components of plug-in extensions by their extension id.
+        /// </summary>
+        internal sealed class ComponentFactory : IEvalComponentFactory
+        {
+            private readonly IGenericFactory factory;
+
+            public ComponentFactory(IGenericFactory factory)
+            {
+                this.factory = factory;
+            }
+
+            public IEvalComponent GetById(string componentId) => this.factory.GetById<IEvalComponent>(componentId);
+
+            public bool TryGetById(string componentId, out IEvalComponent component)
+            {
+                component = this.GetById(componentId);
+                return component != null;
+            }
+
+            public void Release(IEvalComponent component) => this.factory.Release(component);
+
+            public void Dispose()
+            {
+            }
+        }
+
+        /// <summary>
+        /// The transaction manager needs a polling service; nothing here polls.
+        /// </summary>
+        internal sealed class NoPolling : IPollingManager
+        {
+            public event EventHandler<PollingEventArgs> PollingStatusChanged;
+
+            public int UIMilliInterval { get; set; }
+
+            public int UILoadMillis => 0;
+
+            public bool Enabled { get; set; }
+
+            public int MaxLimitViolation { get; set; }
+
+            public int StartUISafePolling(Transaction task, bool immediate) => throw new NotSupportedException();
+
+            public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
+
+            public void StopPolling(Transaction task) => throw new NotSupportedException();
+
+            public void StopPolling(int taskId) => throw new NotSupportedException();
+
+            public bool IsPolling(Transaction task) => false;
+
+            public bool IsPolling(int taskId) => false;
+        }
+    }
+}

@@ -1,0 +1,212 @@
+using System;
+using System.IO;
+using System.Linq;
+using Castle.MicroKernel.Registration;
+using Castle.MicroKernel.Resolvers;
+using Castle.MicroKernel.Resolvers.SpecializedResolvers;
+using Castle.Windsor;
+using DortaTor.Csa.CastleSupport;
+using DortaTor.Csa.CastleSupport.Plugins.Extensions;
+using DortaTor.Csa.Evaluation;
+using DortaTor.Csa.Evaluation.Boards;
+using DortaTor.Csa.Evaluation.Devices.Interfaces;
+using DortaTor.Csa.Evaluation.Interfaces;
+using DortaTor.Csa.Interfaces;
+using DortaTor.Csa.Factories;
+using DortaTor.Csa.Hardware.Enumerations;
+using DortaTor.Csa.Hardware.Extensions;
+using DortaTor.Csa.Hardware.Interfaces;
+using DortaTor.Csa.Hardware.UI.Transactions;
+using DortaTor.Csa.Hardware.VirtualSupport;
+using DortaTor.Csa.Objects;
+using DortaTor.Csa.Plugins;
+using DortaTor.Csa.Plugins.Extensions;
+using DortaTor.Csa.Transactions;
+using Xunit;
+
+namespace DortaTor.Csa.Hardware.UI.Tests
+{
+    /// <summary>
+    /// The scriptable hardware transactions, run through the program's controller manager over the
+    /// virtual finder, with a board plug-in whose controller board names a virtual subsystem.
+    /// </summary>
+    public sealed class HardwareTransactionTests : IDisposable
+    {
+        // A controller board whose virtual subsystem holds it and a daughter board.
+        private const string Manifest = @"<?xml version=""1.0"" encoding=""utf-8""?>
+<Plugin xmlns=""DortaTor/Csa/Plugins/Extensions/Extensions.xsd"">
+  <Extensions>
+    <Extension Id=""TESTCTRL"" Service=""DortaTor.Csa.Evaluation.IEvalComponent, DortaTor.Csa.Evaluation"" Implementation=""DortaTor.Csa.Evaluation.Boards.ControllerBoardBase, DortaTor.Csa.Evaluation.Boards"">
+      <Configuration>
+        <ControllerBoard xmlns=""DortaTor/Csa/Evaluation/Boards/BoardRepository.xsd"">
+          <Info ComponentId=""TESTCTRL"" Name=""Test Controller"" Usage=""Controller"" VirtualSubsystem=""TESTCTRL,TESTDB"" />
+        </ControllerBoard>
+      </Configuration>
+    </Extension>
+    <Extension Id=""TESTDB"" Service=""DortaTor.Csa.Evaluation.IEvalComponent, DortaTor.Csa.Evaluation"" Implementation=""DortaTor.Csa.Evaluation.Boards.BoardBase, DortaTor.Csa.Evaluation.Boards"">
+      <Configuration>
+        <Board xmlns=""DortaTor/Csa/Evaluation/Boards/BoardRepository.xsd"">
+          <Info ComponentId=""TESTDB"" Name=""Test Daughter"" />
+        </Board>
+      </Configuration>
+    </Extension>
+  </Extensions>
+</Plugin>";
+
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "hwuitests-" + Guid.NewGuid().ToString("N"));
+        private readonly IWindsorContainer container;
+        private readonly ControllerManager controllerManager;
+        private readonly SystemManager systemManager = new SystemManager();
+        private readonly ObjectStore store = new ObjectStore();
+
+        public HardwareTransactionTests()
+        {
+            Directory.CreateDirectory(this.folder);
+            var programFolder = ApplicationDataPathSettings.ExecutableFolderPath;
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BoardRepository.xml"), Path.Combine(programFolder, "BoardRepository.xml"), true);
+
+            // The container as the application core, its evaluation and hardware installers set it up.
+            this.container = new WindsorContainer();
+            this.container.InitializeTypeFactory().InitializeInstanceTracking().InitializeSafeConfigurables();
+            this.container.Kernel.Resolver.AddSubResolver(new CollectionResolver(this.container.Kernel, true));
+            this.container.Register(Component.For<IXmlCache, PluginXmlCache>().ImplementedBy<PluginXmlCache>().LifestyleSingleton());
+            this.container.Register(Component.For<PluginFactoryBase>().ImplementedBy<NugetPackagePluginFactory>());
+            this.container.Register(Component.For<ExtensionPointManager>().ImplementedBy<WindsorExtensionPointManager>());
+            this.container.Register(Component.For<CompositeExtensionLoader, ILazyComponentLoader>().ImplementedBy<CompositeExtensionLoader>());
+            this.container.Register(Component.For<IXElementInfo>().ImplementedBy<EvaluationXElementInfo>());
+            this.container.Register(Component.For<IDeviceBlockFactory>().ImplementedBy<Fakes.NoDeviceBlocks>());
+            this.container.Register(Component.For<IEvalComponentFactory>().ImplementedBy<Fakes.ComponentFactory>());
+            this.container.Register(Component.For<ExtensionPoint, IEvalComponentRepository>().ImplementedBy<BoardRepository>().LifestyleSingleton());
+            var broker = new TransactionBroker(this.container.Resolve<IGenericFactory>(), null, new TransactionPropertyParser());
+            new TransactionManager(broker, new Fakes.NoPolling());
+
+            var pluginFolder = Path.Combine(this.folder, "Board.Test.1.0.0");
+            Directory.CreateDirectory(pluginFolder);
+            File.WriteAllText(Path.Combine(pluginFolder, "Board.Test.nuspec"), @"<?xml version=""1.0""?>
+<package xmlns=""http://schemas.microsoft.com/packaging/2013/05/nuspec.xsd""><metadata><id>Board.Test</id><version>1.0.0</version><authors>DortaTor</authors><description>Board.Test</description></metadata></package>");
+            File.WriteAllText(Path.Combine(pluginFolder, "Board.Test.extensions.xml"), Manifest);
+            new PluginRepository(this.container.Resolve<PluginFactoryBase>(), null, this.container.Resolve<ExtensionPointManager>(), this.container.Resolve<PluginXmlCache>())
+                .LoadPlugin(new PluginFolderInfo(pluginFolder));
+
+            var boards = this.container.Resolve<IEvalComponentRepository>();
+            var virtualFinder = new VirtualFinder(boards, broker, new VirtualizerExtensionPoint(this.container.Resolve<IGenericFactory>()));
+            this.controllerManager = new ControllerManager(new AggregateFinder(this.container.Resolve<IGenericFactory>(), new IControllerFinder[] { virtualFinder }, boards, broker));
+            this.store.AddAsChild(this.systemManager.System, "EvalSystem");
+
+            this.container.Register(
+                Component.For<ControllerManager>().Instance(this.controllerManager),
+                Component.For<IEvalSystemManager>().Instance(this.systemManager),
+                Component.For<ObjectStore>().Instance(this.store),
+                Component.For<ITransactionBroker>().Instance(broker),
+                Component.For<AddVirtualPluginTransaction>().LifestyleTransient(),
+                Component.For<AddAttachedHardwareTransaction>().LifestyleTransient(),
+                Component.For<ListHardwareIdsTransaction>().LifestyleTransient(),
+                Component.For<ListAddedVirtualPluginsTransaction>().LifestyleTransient(),
+                Component.For<ReleaseControllerTransaction>().LifestyleTransient(),
+                Component.For<AcquireFirstControllerTransaction>().LifestyleTransient(),
+                Component.For<RefreshControllersTransaction>().LifestyleTransient());
+
+            Run<RefreshControllersTransaction>(t => { });
+        }
+
+        public void Dispose()
+        {
+            this.container.Dispose();
+            Directory.Delete(this.folder, true);
+        }
+
+        private static T Run<T>(Action<T> configure)
+            where T : Transaction
+        {
+            var transaction = TransactionManager.TransactionBroker.Create<T>();
+            configure(transaction);
+            TransactionManager.ExecuteTransaction(transaction);
+            transaction.TryThrow();
+            return transaction;
+        }
+
+        [Fact]
+        public void VirtualPluginIsAddedAsASubsystemThatHoldsItsAcquiredController()
+        {
+            var controller = Assert.Single(this.controllerManager.ControllerList);
+            Assert.Equal(ControllerAttachmentCategory.Virtual, controller.AttachmentCategory);
+            Assert.Equal(new[] { controller.HardwareId }, Run<ListHardwareIdsTransaction>(t => { }).Result);
+
+            var added = Run<AddVirtualPluginTransaction>(t => { t.EvalBoard = "Test Daughter"; t.AddAll = true; });
+
+            var subsystem = Assert.Single(this.systemManager.System.Children);
+            Assert.Equal(new[] { subsystem.Name }, added.Result);
+            var controllerBoard = subsystem.Components.OfType<IControllerComponent>().Single();
+            Assert.Equal(ControllerAttachmentState.Attached, controllerBoard.Controller.AttachmentState);
+            Assert.Equal(controller.HardwareId, controllerBoard.Controller.HardwareId);
+            Assert.True(this.controllerManager.IsControllerAcquired(controller));
+            Assert.Equal(new[] { "Test Daughter" }, Run<ListAddedVirtualPluginsTransaction>(t => { }).Result);
+        }
+
+        [Fact]
+        public void ControllerOfASubsystemIsReleasedAndAcquiredAgain()
+        {
+            Run<AddVirtualPluginTransaction>(t => { t.EvalBoard = "Test Daughter"; t.AddAll = true; });
+            var controllerBoard = this.systemManager.System.Children.Single().Components.OfType<IControllerComponent>().Single();
+            var controller = this.controllerManager.ControllerList.Single();
+
+            Run<ReleaseControllerTransaction>(t => t.Context = controllerBoard);
+
+            Assert.False(this.controllerManager.IsControllerAcquired(controller));
+            Assert.Equal(ControllerAttachmentState.Detached, controllerBoard.Controller.AttachmentState);
+
+            Run<AcquireFirstControllerTransaction>(t => t.Context = controllerBoard);
+
+            Assert.Equal(ControllerAttachmentState.Attached, controllerBoard.Controller.AttachmentState);
+            Assert.True(this.controllerManager.IsControllerAcquired(controller));
+        }
+
+        [Fact]
+        public void AddingAPluginThatNoControllerHoldsFailsNamingIt()
+        {
+            var add = TransactionManager.TransactionBroker.Create<AddVirtualPluginTransaction>();
+            add.EvalBoard = "No Such Board";
+            add.AddAll = true;
+
+            TransactionManager.ExecuteTransaction(add);
+
+            Assert.True(add.HasException);
+            Assert.Equal("Could not locate plug-in named No Such Board.", add.ErrorCause.Message);
+            Assert.Empty(this.systemManager.System.Children);
+        }
+
+        /// <summary>
+        /// What the hardware monitor lists and shows in its status line for a failed transaction.
+        /// </summary>
+        [Fact]
+        public void FailedTransactionIsReportedWithItsContextAndName()
+        {
+            Run<AddVirtualPluginTransaction>(t => { t.EvalBoard = "Test Daughter"; t.AddAll = true; });
+            var subsystem = this.systemManager.System.Children.Single();
+            var add = TransactionManager.TransactionBroker.Create<AddVirtualPluginTransaction>();
+            add.EvalBoard = "No Such Board";
+            Assert.Throws<ArgumentException>(() => new TransactionError(add, subsystem));
+            TransactionManager.ExecuteTransaction(add);
+
+            var error = new TransactionError(add, subsystem);
+
+            Assert.Same(subsystem, error.WeakContext);
+            Assert.True(error.IsContextAware);
+            Assert.Equal("Could not locate plug-in named No Such Board.", error.ErrorMessage);
+            Assert.Equal($"{error.ContextName} - {add.Name.TrimStart('@')}, Failed at {error.LastOccuredAt:H:mm:ss}", error.FormattedMessage);
+            Assert.Equal(subsystem.Name, error.ContextName);
+        }
+
+        /// <summary>
+        /// The session's evaluation system (the program's manager is part of the session layer).
+        /// </summary>
+        private sealed class SystemManager : IEvalSystemManager
+        {
+            public event EventHandler SystemChanged;
+
+            public EvalSystem System { get; } = new EvalSystem();
+
+            public bool HasSystem => true;
+        }
+    }
+}

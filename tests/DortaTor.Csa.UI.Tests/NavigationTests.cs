@@ -1,0 +1,102 @@
+using System;
+using System.Linq;
+using DortaTor.Csa.Objects;
+using DortaTor.Csa.UI.Management;
+using DortaTor.Csa.UI.Navigation;
+using Xunit;
+
+namespace DortaTor.Csa.UI.Tests
+{
+    public class NavigationTests
+    {
+        private readonly ObjectStore store = new ObjectStore();
+        private readonly Docking docking = new Docking();
+
+        public NavigationTests()
+        {
+            this.store.AddAsChild(new Node("System"));
+            this.store.AddAsChild(new Node("Board"));
+            this.store.AddAsChild(new Node("Hidden"));
+        }
+
+        [Fact]
+        public void NavigatingInTheCurrentTabReplacesItsViewAndRecordsTheWayBack()
+        {
+            var views = new ViewStore(this.store, new[] { new Provider("Hidden") }, this.docking);
+            var navigation = new NavigationService(this.docking, views);
+            var navigated = 0;
+            navigation.Navigated += (s, e) => navigated++;
+
+            navigation.NavigateTo("Root::System", NavigationMode.NewTab);
+            Assert.False(navigation.CanNavigateBack);
+            navigation.NavigateTo("Root::Board", NavigationMode.CurrentTab);
+
+            Assert.Equal("Root::Board", this.docking.Work.Single().View.ViewId);
+            Assert.True(navigation.CanNavigateBack);
+            Assert.False(navigation.CanNavigateForward);
+            Assert.Equal("Root::Board", navigation.CurrentItem.History.CurrentPath);
+            Assert.True(navigated >= 2);
+        }
+
+        [Fact]
+        public void AViewAlreadyOpenIsActivatedInsteadOfOpenedAgain()
+        {
+            var views = new ViewStore(this.store, new[] { new Provider() }, this.docking);
+            var navigation = new NavigationService(this.docking, views);
+
+            navigation.NavigateTo("Root::System", NavigationMode.NewTab);
+            navigation.NavigateTo("Root::Board", NavigationMode.NewTab);
+            navigation.NavigateTo("Root::System", NavigationMode.NewTab);
+
+            Assert.Equal(2, this.docking.Work.Count);
+            Assert.Equal("Root::System", this.docking.ActiveTab.View.ViewId);
+            Assert.Equal("Root::System", navigation.CurrentItem.Tab.View.ViewId);
+        }
+
+        [Fact]
+        public void NavigatingToTheRightDocksTheViewBesideTheDocument()
+        {
+            var views = new ViewStore(this.store, new[] { new Provider() }, this.docking);
+            var navigation = new NavigationService(this.docking, views);
+
+            navigation.NavigateTo("Root::Board", TabDockPosition.Document);
+            navigation.NavigateTo("Root::System", TabDockPosition.Right);
+
+            Assert.Equal("Root::System", this.docking.SplitViews.Single().ViewId);
+            Assert.Equal(2, this.docking.Work.Count);
+        }
+
+        [Fact]
+        public void ANodeWithoutAViewCannotBeNavigatedTo()
+        {
+            var views = new ViewStore(this.store, new[] { new Provider("Hidden") }, this.docking);
+
+            Assert.False(views.IsViewable("Root::Hidden"));
+            Assert.True(views.IsViewable("Root::Board"));
+            Assert.Throws<NotSupportedException>(() => views.Resolve("Root::Hidden"));
+        }
+
+        [Fact]
+        public void ANodeWhoseViewIsNotAllowedIsNotViewable()
+        {
+            var board = (Node)this.store.GetObject("Root::Board");
+            board.NavigationControl.IsViewAllowed = false;
+            var views = new ViewStore(this.store, new[] { new Provider() }, this.docking);
+
+            Assert.False(views.IsViewable("Root::Board"));
+        }
+
+        [Fact]
+        public void ClosingATabOfAViewRemovesItsNavigationItem()
+        {
+            var views = new ViewStore(this.store, new[] { new Provider() }, this.docking);
+            var navigation = new NavigationService(this.docking, views);
+            navigation.NavigateTo("Root::Board", NavigationMode.NewTab);
+
+            this.docking.RemoveWorkspaceTab(this.docking.Work.Single().View);
+
+            Assert.Empty(navigation.Items);
+            Assert.Null(navigation.CurrentItem);
+        }
+    }
+}
