@@ -133,7 +133,7 @@ namespace DortaTor.Csa.DeviceApiSupport
                 {
                     // Swapping in an EmptyLogger stops further calls being captured while leaving
                     // the platform with a non-null logger.
-                    platform.Logger = new EmptyLogger();
+                    platform.Logger = new DortaTor.EvalClient.EmptyLogger();
                 }
 
                 this.IsRecording = false;

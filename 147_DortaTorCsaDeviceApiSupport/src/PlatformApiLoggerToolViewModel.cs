@@ -259,7 +259,7 @@ namespace DortaTor.Csa.DeviceApiSupport
                 emc.TryThrow();
 
                 // Navigation happens only when the open produced a path.
-                if (emc.TryGetResult(out var path))
+                if (emc.TryGetResult(out string path))
                 {
                     nav.Path = path;
                     TransactionManager.ExecuteTransaction(nav);
@@ -280,7 +280,7 @@ namespace DortaTor.Csa.DeviceApiSupport
                 // create-new-script sequence.
                 foreach (var device in ((IObjectNode)platformController.Parent).GetSubNodesOfType<IDevice>())
                 {
-                    if (device.Sequences.TryGetSequence(DeviceSequenceId.CreateNewScriptForDevice, out sequence))
+                    if (device.Sequences.TryGetSequence(DeviceSequenceId.CreateNewScript, out sequence))
                     {
                         break;
                     }

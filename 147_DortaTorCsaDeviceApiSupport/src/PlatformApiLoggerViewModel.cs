@@ -1,6 +1,5 @@
 using DortaTor.Csa.Dialogs;
 using DortaTor.Csa.Logging;
-using DortaTor.Csa.Model;
 using DortaTor.Csa.Scripting.Transactions;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.UI.Controls;
@@ -199,7 +198,7 @@ namespace DortaTor.Csa.DeviceApiSupport
                 {
                     // An EmptyLogger replaces the real one instead of null, so the client always
                     // has a logger to call; the recorded logger is kept for export.
-                    platform.Logger = new EmptyLogger();
+                    platform.Logger = new DortaTor.EvalClient.EmptyLogger();
                     this.IsLogging = false;
                 }
             }

@@ -69,8 +69,8 @@ namespace DortaTor.Csa.DeviceApiSupport.UI.Transactions
                 throw new InvalidOperationException("Controller must not be in use while updating the platform files.");
             }
 
-            // The updater reports through the ref flag whether any file changed.
-            platformUpdater.UpdatePlatform(platformProvider.PlatformWrapper, ref platformUpdated);
+            // The updater reports through the out flag whether any file changed.
+            platformUpdater.UpdatePlatform(platformProvider.PlatformWrapper, out platformUpdated);
 
             if (platformUpdated)
             {
