@@ -223,7 +223,7 @@ namespace DortaTor.Csa.PackageManagement
 
             // Versionless packages are keyed by Id alone, e.g. "Foo"; others as "Foo.1.2.0" using
             // the normalized version.
-            return !packageIdentity.HasVersion || version == PluginUtility.SemanticNoVersion ? id : id + "." + version;
+            return !packageIdentity.HasVersion || version == PluginUtility.NoVersionString ? id : id + "." + version;
         }
 
         private bool IsRemoved(PackageIdentity packageIdentity)

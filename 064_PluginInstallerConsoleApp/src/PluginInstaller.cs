@@ -39,10 +39,12 @@ namespace PluginInstallerConsoleApp
             var availableSources = packageSourcePaths.Select((s) => new CsaPackageSource(Path.GetFullPath(s), s)).ToList();
             var currentSources = new PackageSourceProvider(NullSettings.Instance, availableSources);
             var repositoryProvider = new SourceRepositoryProvider(currentSources, Repository.Provider.GetCoreV3());
+            // Made from the sources themselves: NuGet's provider drops sources handed in as defaults when it runs on Mono.
+            var repositories = availableSources.Select(repositoryProvider.CreateRepository).ToList();
             var logger = new PluginInstallerLogger();
             var search = string.Join(" ", pluginPrefixes);
 
-            var result = await Task.WhenAll(repositoryProvider.GetRepositories().Select(repo =>
+            var result = await Task.WhenAll(repositories.Select(repo =>
                 repo.GetResourceAsync<PackageSearchResource>().ContinueWith(async t =>
                     await (t.Result?.SearchAsync(search, new SearchFilter(preRelease), 0, int.MaxValue, logger, CancellationToken.None)
                     ?? Task.FromResult(Enumerable.Empty<IPackageSearchMetadata>())).ConfigureAwait(false), TaskScheduler.Current).Unwrap())).ConfigureAwait(false);
@@ -51,7 +53,7 @@ namespace PluginInstallerConsoleApp
                 .Where(r => pluginPrefixes.Any(prefix => r.Identity.Id.StartsWithOrdinal(prefix, true)) && (preRelease || !((SemanticVersion)r.Identity.Version).IsPrerelease)).OrderBy(r => r.Identity.Id);
 
             var manager = new NuGetPackageManager(repositoryProvider, NullSettings.Instance, packageInstallPath);
-            manager.PackagesFolderSourceRepository = new SourceRepository(new CsaPackageSource(packageInstallPath, "Installed Plug-ins"), Repository.Provider.GetCoreV3().Append(new Lazy<INuGetResourceProvider>(() => new FindLocalPackagesResourceCsaProvider())));
+            manager.PackagesFolderSourceRepository = new SourceRepository(new CsaPackageSource(packageInstallPath, "Installed Plug-ins"), Enumerable.Append(Repository.Provider.GetCoreV3(), new Lazy<INuGetResourceProvider>(() => new FindLocalPackagesResourceCsaProvider())));
             var projectContext = new CsaNugetProjectContext(logger);
             var resolutionContext = new ResolutionContext(DependencyBehavior.Highest, preRelease, false, VersionConstraints.None);
             var nugetProject = new CsaFolderNugetProject(packageInstallPath);
@@ -64,7 +66,7 @@ namespace PluginInstallerConsoleApp
                     // Skip packages already installed in the same or a newer version
                     if (nugetProject.GetInstalledPackagesById(package.Identity.Id).Any(pkg => (SemanticVersion)pkg.Identity.Version >= (SemanticVersion)package.Identity.Version)) continue;
 
-                    var packageActions = await manager.PreviewInstallPackageAsync(nugetProject, package.Identity, resolutionContext, projectContext, repositoryProvider.GetRepositories(),
+                    var packageActions = await manager.PreviewInstallPackageAsync(nugetProject, package.Identity, resolutionContext, projectContext, repositories,
                                 Enumerable.Empty<SourceRepository>(), CancellationToken.None).ConfigureAwait(false);
                     if (packageActions == null) continue;
 

@@ -337,8 +337,14 @@ namespace DortaTor.Csa
         {
             directory.AssertNotNull(nameof(directory));
             // A Unix file system (under Mono) has no access control lists to grant; its file modes decide access.
+            // A missing directory is still created, as the Windows branch does.
             if (Environment.OSVersion.Platform == PlatformID.Unix)
             {
+                if (!directory.Exists)
+                {
+                    directory.Create();
+                }
+
                 return;
             }
 

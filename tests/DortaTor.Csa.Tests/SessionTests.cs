@@ -82,6 +82,22 @@ namespace DortaTor.Csa.Tests
         }
 
         [Fact]
+        public void ACopyOfTheOpenSessionOpensLikeItAndLeavesItUnsaved()
+        {
+            this.manager.OpenSession();
+            this.notes.Write("issue report");
+
+            ((Session)this.manager.ActiveSession).Copy(this.file, new DortaTor.Csa.IOSupport.FileStreamProvider());
+
+            Assert.True(this.manager.ActiveSession.HasChanged);
+            Assert.Equal(string.Empty, this.manager.ActiveSession.FilePath);
+            Assert.Empty(this.manager.RecentSessions);
+            this.manager.CloseActiveSession();
+            this.manager.OpenSession(this.file);
+            Assert.Equal("issue report", this.notes.Text);
+        }
+
+        [Fact]
         public void NewSessionHasNoFileToSaveTo()
         {
             this.manager.OpenSession();

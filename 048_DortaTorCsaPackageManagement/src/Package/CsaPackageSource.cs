@@ -5,7 +5,6 @@ using System.Security.Cryptography;
 using System.Xml.Serialization;
 using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Logging;
-using DortaTor.Csa.Package;
 using ICSharpCode.SharpZipLib.Zip;
 using NuGet.Configuration;
 

@@ -1,4 +1,3 @@
-using DortaTor.Csa.Common;
 using DortaTor.Csa.Package;
 using NuGet.Common;
 using NuGet.PackageManagement;

@@ -193,7 +193,7 @@ namespace DortaTor.Csa.PackageManagement.Package
                         if (installedIndex.TryGetValue(index, out plugin))
                         {
                             // this entry must be updated with the physical package
-                            if (pluginFolderInfo.Version == PluginUtility.SemanticNoVersion)
+                            if (pluginFolderInfo.Version == PluginUtility.NoVersionString)
                             {
                                 // do not use versionless folder
                                 TraceLogger.WriteLine("InstalledPackageSourceReader has no local package for plug-in {0}", pluginFolderInfo.PluginId);

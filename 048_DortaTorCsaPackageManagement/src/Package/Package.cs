@@ -29,10 +29,10 @@ namespace DortaTor.Csa.PackageManagement.Package
         public string PackageCopyright => string.Empty;
         public string PackageReleaseNotes => string.Empty;
         /// <summary>
-        /// Versions that are not SemanticVersion instances show PluginUtility.SemanticNoVersion
+        /// Versions that are not SemanticVersion instances show PluginUtility.NoVersionString
         /// instead of a version string.
         /// </summary>
-        public string SemanticPackageVersion => (this.WrappedPackage.Identity.Version as Nuget.Versioning.SemanticVersion)?.ToNormalizedString() ?? PluginUtility.SemanticNoVersion;
+        public string SemanticPackageVersion => (this.WrappedPackage.Identity.Version as Nuget.Versioning.SemanticVersion)?.ToNormalizedString() ?? PluginUtility.NoVersionString;
         public bool IsPrerelease => (this.WrappedPackage.Identity.Version as Nuget.Versioning.SemanticVersion)?.IsPrerelease ?? false;
         public string PackageDescription => this.WrappedPackage.Description;
         public string PackageDependencies { get; private set; }

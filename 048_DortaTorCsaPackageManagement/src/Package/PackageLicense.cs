@@ -2,6 +2,7 @@ namespace DortaTor.Csa.PackageManagement.Package
 {
     using System;
     using System.IO;
+    using DortaTor.Csa.Package;
     using DortaTor.Csa.Exceptions;
     using NuGet.Protocol.Core.Types;
 

@@ -5,6 +5,7 @@ namespace DortaTor.Csa.PackageManagement.Package
     using System.IO;
     using System.Linq;
     using System.Security.Cryptography;
+    using DortaTor.Csa.Package;
 
     public class PackageLicenseManager : IPackageLicenseManager, IDisposable
     {

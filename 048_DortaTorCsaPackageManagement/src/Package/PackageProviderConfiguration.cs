@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using DortaTor.Csa.Classes;
+using DortaTor.Csa.Package;
 using DortaTor.Csa.Plugins;
 using DortaTor.Csa.Settings;
 using DortaTor.Csa.UI;
@@ -106,7 +107,7 @@ namespace DortaTor.Csa.PackageManagement.Package
         private static ValidationResult SourceNameValidationFunction(string s)
         {
             return string.IsNullOrWhiteSpace(s)
-                ? new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.Empty, "Name is required.")
+                ? new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueRequired, "Name is required.")
                 : ValidationResult.Success;
         }
 
@@ -119,7 +120,7 @@ namespace DortaTor.Csa.PackageManagement.Package
         {
             if (string.IsNullOrWhiteSpace(s))
             {
-                return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.Empty, "Source is required.");
+                return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueRequired, "Source is required.");
             }
 
             if (s.StartsWithOrdinal("http", ignoreCase: true))
@@ -132,7 +133,7 @@ namespace DortaTor.Csa.PackageManagement.Package
             {
                 return Directory.Exists(s)
                     ? ValidationResult.Success
-                    : new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.NonExistentDirectory, "Directory does not exist.");
+                    : new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.DirectoryNotFound, "Directory does not exist.");
             }
         }
 
@@ -144,12 +145,12 @@ namespace DortaTor.Csa.PackageManagement.Package
         {
             if (string.IsNullOrWhiteSpace(s))
             {
-                return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.Empty, "Source is required.");
+                return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueRequired, "Source is required.");
             }
 
             if (!s.EndsWithOrdinal(".zip", ignoreCase: true) && !s.EndsWithOrdinal(".acezip", ignoreCase: true))
             {
-                return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.Duplicate, "File extension must be acezip or zip.");
+                return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.DuplicateError, "File extension must be acezip or zip.");
             }
 
             return !File.Exists(s)
@@ -161,7 +162,7 @@ namespace DortaTor.Csa.PackageManagement.Package
         {
             if (string.IsNullOrWhiteSpace(s))
             {
-                return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.Empty, "Source URL is required.");
+                return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueRequired, "Source URL is required.");
             }
 
             // Authenticated sources must be HTTP/HTTPS NuGet feeds
@@ -528,30 +529,30 @@ namespace DortaTor.Csa.PackageManagement.Package
             // allowDuplicates is true at the collection level; unique names and sources are
             // enforced instead by AdditionalSourcesCollectionValidationFunction across all three
             // collections.
-            additional.SetCollectionInformation(addDeleteRowFunctions: true, allowDuplicates: true, addRowFunction: GetAddRowFunction("CustomPluginSource", SourceNameValidationFunction, SourceUriValidationFunction, Widgets.BrowseFolder, SourceInstructions), collectionValidation: AdditionalSourcesCollectionValidationFunction, resetCollection: false);
+            additional.SetCollectionInformation(true, true, ConfigurationSettingExtensions.GetAddRowFunction("CustomPluginSource", SourceNameValidationFunction, SourceUriValidationFunction, Widgets.FolderSelect, SourceInstructions), AdditionalSourcesCollectionValidationFunction, false);
 
             zips = Settings.Items.GetSetting("Zipped Plug-in Sources") ?? Settings.AddItem(new ConfigurationSetting("Zipped Plug-in Sources"));
             zips.Instructions = "ACE zipped plug-in sources. Add custom .acezip files so plug-ins contained in the file can be installed through the plug-in manager.";
-            zips.SetCollectionInformation(addDeleteRowFunctions: true, allowDuplicates: true, addRowFunction: GetAddRowFunction("ZipPluginSource", SourceNameValidationFunction, AceZipValidationFunction, Widgets.BrowseFile, ZipInstructions), collectionValidation: AdditionalSourcesCollectionValidationFunction, resetCollection: false);
+            zips.SetCollectionInformation(true, true, ConfigurationSettingExtensions.GetAddRowFunction("ZipPluginSource", SourceNameValidationFunction, AceZipValidationFunction, Widgets.AceZipSelect, ZipInstructions), AdditionalSourcesCollectionValidationFunction, false);
 
             authenticated = Settings.Items.GetSetting("Authenticated Plug-in Sources") ?? Settings.AddItem(new ConfigurationSetting("Authenticated Plug-in Sources"));
             authenticated.Instructions = "Authenticated NuGet package sources requiring credentials. These are typically private/corporate NuGet feeds.";
-            authenticated.SetCollectionInformation(addDeleteRowFunctions: true, allowDuplicates: true, addRowFunction: GetAuthenticatedAddRowFunction("AuthenticatedPluginSource", SourceNameValidationFunction, AuthenticatedSourceUriValidationFunction, AuthenticatedSourceInstructions), collectionValidation: AdditionalSourcesCollectionValidationFunction, resetCollection: false);
+            authenticated.SetCollectionInformation(true, true, ConfigurationSettingExtensions.GetAuthenticatedAddRowFunction("AuthenticatedPluginSource", SourceNameValidationFunction, AuthenticatedSourceUriValidationFunction, AuthenticatedSourceInstructions), AdditionalSourcesCollectionValidationFunction, false);
 
             // Check for Updates defaults to Manual, and RemoveUnusedPackageDependencies defaults
             // to true. These defaults apply only when the setting is newly created.
             updateType = Settings.Items.GetSetting("Check for Updates") ?? Settings.AddItem(new ConfigurationSetting(@"Check for Updates", PackageUpdateCheck.Manual.ToString()));
-            updateType.SetUnserializedProperties(Widgets.Dropdown, updateTypeValidator);
+            updateType.SetUnserializedProperties(Widgets.DropDownListBox, updateTypeValidator);
 
             removeUnusedPackageDependencies = Settings.Items.GetSetting(@"RemoveUnusedPackageDependencies") ?? Settings.AddItem(new ConfigurationSetting(@"RemoveUnusedPackageDependencies", true.ToString()));
             removeUnusedPackageDependencies.DisplayName = "Remove Unused Package Dependencies";
             removeUnusedPackageDependencies.Instructions = "Removes plug-ins on close if they are not used by any other installed plug-in packages.";
-            removeUnusedPackageDependencies.SetUnserializedProperties(Widgets.Checkbox, new EmptyValidator<bool>());
+            removeUnusedPackageDependencies.SetUnserializedProperties(Widgets.CheckBox, new EmptyValidator<bool>());
 
             // Widgets and validators are not serialized, so they are set again on every loaded
             // row.
-            SetWidgetsAndValidation(SourceNameValidationFunction, SourceUriValidationFunction, Widgets.BrowseFolder, SourceInstructions, additional.Items.ToArray());
-            SetWidgetsAndValidation(SourceNameValidationFunction, AceZipValidationFunction, Widgets.BrowseFile, ZipInstructions, zips.Items.ToArray());
+            SetWidgetsAndValidation(SourceNameValidationFunction, SourceUriValidationFunction, Widgets.FolderSelect, SourceInstructions, additional.Items.ToArray());
+            SetWidgetsAndValidation(SourceNameValidationFunction, AceZipValidationFunction, Widgets.AceZipSelect, ZipInstructions, zips.Items.ToArray());
 
             SetAuthenticatedWidgetsAndValidation(SourceNameValidationFunction, AuthenticatedSourceUriValidationFunction, AuthenticatedSourceInstructions, authenticated.Items.ToArray());
         }
@@ -567,7 +568,7 @@ namespace DortaTor.Csa.PackageManagement.Package
             // The name, source and the group itself are read-only, so a row added in code cannot
             // be edited in the UI, though it stays enabled by default.
             settingsGroup.Readonly = true;
-            SetWidgetsAndValidation(SourceNameValidationFunction, SourceUriValidationFunction, Widgets.BrowseFolder, SourceInstructions, settingsGroup);
+            SetWidgetsAndValidation(SourceNameValidationFunction, SourceUriValidationFunction, Widgets.FolderSelect, SourceInstructions, settingsGroup);
             additional.AddItem(settingsGroup);
             return settingsGroup;
         }
@@ -583,13 +584,13 @@ namespace DortaTor.Csa.PackageManagement.Package
             IEnumerable<ConfigurationSetting> matches = additional.Items.Concat(zips.Items).Concat(authenticated.Items).Select(x => x.Items.GetSetting("Name")).Where(x => !object.Equals(x, setting) && s.EqualsOrdinal(x.Value, ignoreCase: true));
             if (matches.Any())
             {
-                return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.Duplicate, "There is already a custom, zipped, or authenticated source named \"{0}\".".FormatCurrent(s));
+                return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.DuplicateError, "There is already a custom, zipped, or authenticated source named \"{0}\".".FormatCurrent(s));
             }
 
             s = s ?? string.Empty;
             matches = additional.Items.Concat(zips.Items).Concat(authenticated.Items).Select(x => x.Items.GetSetting("Source")).Where(x => !object.Equals(x, setting) && s.EqualsOrdinal(x.Value, ignoreCase: true));
             return matches.Any()
-                ? new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.DuplicatePath, "There is already a custom, zipped, or authenticated source with the path \"{0}\".".FormatCurrent(s))
+                ? new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueDuplicated, "There is already a custom, zipped, or authenticated source with the path \"{0}\".".FormatCurrent(s))
                 : ValidationResult.Success;
         }
     }

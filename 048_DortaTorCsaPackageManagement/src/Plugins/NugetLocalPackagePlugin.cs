@@ -46,13 +46,13 @@ namespace DortaTor.Csa.PackageManagement.Plugins
       if (PackageTags.ApplicationBuildVersion.CompareTo(RuntimeEnvironment.CurrentApplicationVersion) > 0)
       {
         Extensions = Enumerable.Empty<Extension>();
-        LoadPluginValidationProvider.AddMessage(PluginId, ValidationMessageType.Error, ValidationMessageCode.UnsupportedPlugin,
+        LoadPluginValidationProvider.AddMessage(PluginId, ValidationMessageType.Error, ValidationMessageCode.NotSupported,
           $"Plug-in requires application version {PackageTags.ApplicationBuildVersion}");
       }
       else if (PluginUtility.IsUnsupportedPluginId(PluginId))
       {
         Extensions = Enumerable.Empty<Extension>();
-        LoadPluginValidationProvider.AddMessage(PluginId, ValidationMessageType.Information, ValidationMessageCode.UnsupportedPlugin,
+        LoadPluginValidationProvider.AddMessage(PluginId, ValidationMessageType.Information, ValidationMessageCode.NotSupported,
           $"Plug-in is not supported by the x64 version of {RuntimeEnvironment.ApplicationProductName}");
       }
       else
@@ -112,14 +112,14 @@ namespace DortaTor.Csa.PackageManagement.Plugins
     /// <inheritdoc />
     public PluginPresence Presence
     {
-      get { return PluginPresence.NotFound; }
+      get { return PluginPresence.Local; }
     }
 
     /// <inheritdoc />
     public PluginLoadStatus LoadStatus
     {
-      // A plug-in with no extensions, as when it is rejected above, reports Ready.
-      get { return Extensions.Any(ext => ext.ExtensionPresence == ExtensionPresence.NotFound) ? PluginLoadStatus.Missing : PluginLoadStatus.Ready; }
+      // A plug-in with no extensions, as when it is rejected above, reports ExtensionsLoaded.
+      get { return Extensions.Any(ext => ext.ExtensionPresence == ExtensionPresence.LoadFailed) ? PluginLoadStatus.ExtensionLoadFailed : PluginLoadStatus.ExtensionsLoaded; }
     }
 
     /// <inheritdoc />

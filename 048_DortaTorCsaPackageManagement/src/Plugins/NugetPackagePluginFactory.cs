@@ -42,7 +42,7 @@ namespace DortaTor.Csa.PackageManagement.Plugins
 
         if (string.IsNullOrEmpty(extensionsFilePath))
         {
-          LoadPluginValidationProvider.AddMessage(pluginId, ValidationMessageType.Error, ValidationMessageCode.FileTypeNotSupported,
+          LoadPluginValidationProvider.AddMessage(pluginId, ValidationMessageType.Error, ValidationMessageCode.FileNotFound,
             "Could not find extensions file for " + pluginId + ", version=" + info.Version); // aceext or extensions
           return false;
         }
@@ -51,7 +51,7 @@ namespace DortaTor.Csa.PackageManagement.Plugins
         // file.
         if (string.IsNullOrEmpty(info.NuspecPath))
         {
-          LoadPluginValidationProvider.AddMessage(pluginId, ValidationMessageType.Error, ValidationMessageCode.FileTypeNotSupported,
+          LoadPluginValidationProvider.AddMessage(pluginId, ValidationMessageType.Error, ValidationMessageCode.FileNotFound,
             "Could not find nuspec file for " + extensionsFilePath + ", version=" + info.Version);
           return false;
         }
@@ -77,7 +77,7 @@ namespace DortaTor.Csa.PackageManagement.Plugins
       }
       catch(FileLoadException e)
       {
-        LoadPluginValidationProvider.AddMessage(info.PluginId, ValidationMessageCode.PluginAssemblyLoadFailure, e);
+        LoadPluginValidationProvider.AddMessage(info.PluginId, ValidationMessageCode.PluginFailedToLoad, e);
       }
 
       return false;
@@ -97,12 +97,12 @@ namespace DortaTor.Csa.PackageManagement.Plugins
 
       foreach (string error in xsd.Errors)
       {
-        LoadPluginValidationProvider.AddMessage(info.PluginId, ValidationMessageType.Error, ValidationMessageCode.XsdValidationFailure, error + " in file " + fileName + ", version=" + info.Version);
+        LoadPluginValidationProvider.AddMessage(info.PluginId, ValidationMessageType.Error, ValidationMessageCode.InvalidXml, error + " in file " + fileName + ", version=" + info.Version);
       }
 
       foreach (string warning in xsd.Warnings)
       {
-        LoadPluginValidationProvider.AddMessage(info.PluginId, ValidationMessageType.Warning, ValidationMessageCode.XsdValidationFailure, warning + " in file " + fileName + ", version=" + info.Version);
+        LoadPluginValidationProvider.AddMessage(info.PluginId, ValidationMessageType.Warning, ValidationMessageCode.InvalidXml, warning + " in file " + fileName + ", version=" + info.Version);
       }
     }
   }

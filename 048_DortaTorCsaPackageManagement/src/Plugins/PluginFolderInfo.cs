@@ -108,7 +108,7 @@ namespace DortaTor.Csa.PackageManagement.Plugins
 
             // No specification for this plug-in version.
             return string.Empty;
-          }, true, "Error while finding nuspec for " + PluginId + " in folder " + Folder + "!", ref nuspecPath))
+          }, true, "Error while finding nuspec for " + PluginId + " in folder " + Folder + "!", out nuspecPath))
           {
             // Error occured while finding nuspec file.
             nuspecPath = string.Empty;
@@ -143,7 +143,7 @@ namespace DortaTor.Csa.PackageManagement.Plugins
             }
 
             return xmlFiles;
-          }, true, "Error while finding xml files for " + PluginId + " in folder " + Folder, ref xmlFiles))
+          }, true, "Error while finding xml files for " + PluginId + " in folder " + Folder, out xmlFiles))
           {
             // Error occured while finding xml files.
             xmlFiles = Enumerable.Empty<string>();
@@ -381,7 +381,7 @@ namespace DortaTor.Csa.PackageManagement.Plugins
       }
 
       // A folder name without a parsable version gets SemanticNoVersion and is not prerelease.
-      Version = semanticVersion?.ToNormalizedString() ?? PluginUtility.SemanticNoVersion;
+      Version = semanticVersion?.ToNormalizedString() ?? PluginUtility.NoVersionString;
       IsPrerelease = semanticVersion?.IsPrerelease ?? false;
     }
 

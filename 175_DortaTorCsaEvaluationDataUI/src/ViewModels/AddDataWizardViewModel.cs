@@ -458,7 +458,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
             {
                 messageBox.ShowMessageBox(result);
             }
-            comparisonManager.RaiseDataChangedEvent(ComparisonEventType.AddData, uploadCount);
+            comparisonManager.RaiseDataChangedEvent(ComparisonEventType.Add, uploadCount);
             uploadCount = 0;
         }
 

@@ -257,12 +257,12 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
                 {
                     this.ClearGraph();
                 }
-                else if (eventType == ComparisonEventType.UpdateSome)
+                else if (eventType == ComparisonEventType.Add)
                 {
                     this.UpdateGraph(eventArgs.Count);
                     this.AddAsyncSeriesToGraph();
                 }
-                else if (eventType == ComparisonEventType.Delete && eventArgs.SeriesType.Contains(this.seriesType, true))
+                else if (eventType == ComparisonEventType.Remove && eventArgs.SeriesType.Contains(this.seriesType, true))
                 {
                     // Mirror of DeleteSeries: an averaged delete targets the series name with
                     // "_AVG" re-appended. If nothing matches, Remove is given null and nothing is
@@ -382,7 +382,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
                 // used.
                 double sampleFreq = analysisResults.Any(r => r.UniqueId.EndsWithOrdinal(StandardResults.SampleFreq.UniqueId))
                     ? (double)analysisResults.FirstOrDefault(r => r.UniqueId.EndsWithOrdinal(StandardResults.SampleFreq.UniqueId)).Data
-                    : sampleData.SampleFrequencyHz;
+                    : (double)sampleData.SampleFrequencyHz;
                 // Convert Hz to MHz and take Nyquist: a 100 MHz sample rate (1e8) gives a maximum
                 // of 50 MHz, so the x axis is in MHz.
                 double maxFreq = (sampleFreq / 1e6) / 2.0;

@@ -1,8 +1,6 @@
 using DortaTor.Csa.Evaluation.Chips.CustomNodes;
 using DortaTor.Csa.Factories;
 using DortaTor.Csa.UI.Management;
-using DortaTor.Csa.Exception;
-using DortaTor.Csa.Evaluation.Data.Utils;
 using DortaTor.Csa.Evaluation.Data.UI.Views;
 
 namespace DortaTor.Csa.Evaluation.Data.UI.ViewProviders

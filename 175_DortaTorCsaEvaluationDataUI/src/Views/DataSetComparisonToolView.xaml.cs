@@ -13,35 +13,6 @@ namespace DortaTor.Csa.Evaluation.Data.UI.Views
 	{
 		public const string ViewIdentifier = "tool.datasetcomparison";
 
-		/// <summary>
-		/// Fields named in the XAML are declared here with the analyzer warning suppressed, because
-		/// they are only reached through the markup and bindings.
-		/// </summary>
-		[SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-		internal Button resetLayoutButton;
-
-		[SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-		internal Telerik.Windows.Controls.RadDocking RadDocking;
-
-		[SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-		internal Telerik.Windows.Controls.RadSplitContainer waveformDataSetContainer;
-
-		[SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-		internal Telerik.Windows.Controls.RadPaneGroup waveformGraphGroup;
-
-		[SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-		internal Telerik.Windows.Controls.RadPaneGroup waveformResultsGroup;
-
-
-		[SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-		internal Telerik.Windows.Controls.RadSplitContainer fftDataSetContainer;
-
-		[SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-		internal Telerik.Windows.Controls.RadPaneGroup fftGraphGroup;
-
-		[SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields")]
-		internal Telerik.Windows.Controls.RadPaneGroup fftResultsGroup;
-
 		private DataSetComparisonToolViewModel viewModel;
 
 		/// <summary>

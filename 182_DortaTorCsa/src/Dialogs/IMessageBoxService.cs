@@ -65,7 +65,10 @@ namespace DortaTor.Csa.Dialogs
 
         // The spellings the plug-ins and views use.
         OK = Ok,
-        OKCancel = OkCancel
+        OKCancel = OkCancel,
+
+        // A notice with no choice to make: it is acknowledged with OK.
+        None = Ok
     }
 
     /// <summary>

@@ -59,6 +59,22 @@ namespace DortaTor.Csa.Plugins
             return IsCoreDependency(pluginId);
         }
 
+        /// <summary>
+        /// Gives the order in which plug-in folders are read: the implicit dependencies (0) before the others (1).
+        /// </summary>
+        public static int ImplicitDependencyOrder(string pluginId)
+        {
+            return IsImplicitDependency(pluginId) ? 0 : 1;
+        }
+
+        /// <summary>
+        /// The core dependencies start with the program, so all their assemblies load when their plug-in is created.
+        /// </summary>
+        public static bool IsLoadedOnStartUp(string pluginId)
+        {
+            return IsCoreDependency(pluginId);
+        }
+
         public static bool IsToplevelPluginId(string pluginId)
         {
             return HasPrefix(pluginId, ToplevelPrefixes);

@@ -147,6 +147,49 @@ namespace DortaTor.Csa.Preferences
         }
     }
 
+    /// <summary>
+    /// Settings provider of the program's general preferences, e.g. the look of its windows, which the theme
+    /// selector reads from Configuration.Settings.xml before the windows open.
+    /// </summary>
+    [GlobalSettings]
+    public class UserPreferencesConfiguration : ISettingsProviderDetails
+    {
+        private const string SettingsProviderName = "Preferences";
+        private ConfigurationSetting useClassicUi;
+
+        public UserPreferencesConfiguration()
+        {
+            Settings = new ConfigurationSettings
+            {
+                Name = SettingsName
+            };
+            Settings.SettingsUpdated += OnSettingsUpdated;
+            ConfigureSettings();
+        }
+
+        public string SettingsHeader => "Preferences";
+        public string SettingsDescription => "General settings of the application. Settings may require a restart to take effect.";
+        public string SettingsName => SettingsProviderName;
+
+        [XmlIgnore]
+        public ConfigurationSettings Settings { get; }
+
+        private void OnSettingsUpdated(Object sender, EventArgs eventArgs)
+        {
+            ConfigureSettings();
+        }
+
+        private void ConfigureSettings()
+        {
+            // The item name is the one ThemeSelector looks up; False keeps the Fluent theme.
+            useClassicUi = Settings.Items.GetSetting("Use Classic ACE UI") ??
+                           Settings.AddItem(new ConfigurationSetting("Use Classic ACE UI", "False"));
+            useClassicUi.Instructions = "Use the classic look instead of the Fluent look.";
+            useClassicUi.SetUnserializedProperties(Widgets.ToggleSwitch,
+                new EmptyValidator<bool>());
+        }
+    }
+
     [GlobalSettings]
     public class ExperimentalUserPreferencesConfiguration : ISettingsProviderDetails
     {

@@ -12,3 +12,5 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("DortaTor.Csa.Evaluation.Chips.Data")]
 // The evaluation UI runs a protocol handler transaction off the UI thread through the internal TryInvoke.
 [assembly: InternalsVisibleTo("DortaTor.Csa.Evaluation.UI")]
+// The package management creates plug-in proxies and loads dependencies of the plug-ins it installs.
+[assembly: InternalsVisibleTo("DortaTor.Csa.PackageManagement")]

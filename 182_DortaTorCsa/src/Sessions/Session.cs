@@ -1,5 +1,8 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Xml.Linq;
+using DortaTor.Csa.IOSupport;
 
 namespace DortaTor.Csa.Sessions
 {
@@ -27,6 +30,26 @@ namespace DortaTor.Csa.Sessions
         }
 
         public event EventHandler FilePathChanged;
+
+        /// <summary>
+        /// Writes a snapshot of the open session to a file, as saving it there would, e.g. for an issue report; the
+        /// session keeps its own file and changes.
+        /// </summary>
+        public void Copy(string filePath, IFileStreamProvider fileStreamProvider)
+        {
+            filePath.AssertNotNullOrEmpty(nameof(filePath));
+            fileStreamProvider.AssertNotNull(nameof(fileStreamProvider));
+
+            // Saving clears the elements' changed flags; a copy leaves them as they were.
+            var changed = this.root.Elements.Where(e => e.HasChanged).OfType<SessionElementBase>().ToList();
+            var element = new XElement(SessionManager.SessionElementName);
+            this.root.Save(element);
+            changed.ForEach(e => e.KeepChanged());
+            using (var stream = fileStreamProvider.CreateStream(filePath, new FileStreamParameters(FileMode.Create, FileAccess.Write)))
+            {
+                element.Save(stream);
+            }
+        }
 
         public bool IsOpen { get; internal set; }
 

@@ -156,6 +156,14 @@ namespace DortaTor.Csa.Sessions
         /// <summary>
         /// Performs back-end close of session item.
         /// </summary>
+        /// <summary>
+        /// Marks the element changed again after a save that only copied it, without raising StateChanged.
+        /// </summary>
+        internal void KeepChanged()
+        {
+            hasChanged = true;
+        }
+
         protected abstract void DoClose();
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace DortaTor.Csa.Sessions
     /// </summary>
     public class SessionManager : ISessionManager
     {
-        private const string SessionElementName = "Session";
+        internal const string SessionElementName = "Session";
 
         private readonly SessionRootElement root;
         private Session activeSession;
