@@ -1,8 +1,10 @@
 namespace DortaTor.Rosetta.Tests
 {
+    using System;
     using System.Collections.Generic;
     using System.Net;
     using DortaTor.EvalClient;
+    using DortaTor.EvalClient.Tests;
     using DortaTor.EvalClient.EvalClientServerInterface;
     using DortaTor.EvalClient.Standard;
     using DortaTor.Peitho;
@@ -50,6 +52,27 @@ namespace DortaTor.Rosetta.Tests
         kspi_write_id = 1,
     }
 
+    [Client(ClientTypeId = "TestBoard")]
+    public class AdcBoard : BaseBoard
+    {
+        public AdcBoard(ExecutionContextBase executionContext, IClientFactory<BaseDevice> deviceFactory) : base(executionContext, deviceFactory) { }
+        public override List<Type> DeviceTypes => new List<Type> { typeof(AdcDevice) };
+        public override string Name => "TestBoard";
+    }
+
+    /// <summary>
+    /// Hands out the generic platform, the ADC board and its device, as the client loader does.
+    /// </summary>
+    internal class AdcClientFactory : IClientFactory<BasePlatform>, IClientFactory<BaseBoard>, IClientFactory<BaseDevice>
+    {
+        public BasePlatform GetById(string id, ExecutionContextBase executionContext) => new GenericPlatform(executionContext, this);
+        BaseBoard IClientFactory<BaseBoard>.GetById(string id, ExecutionContextBase executionContext) => new AdcBoard(executionContext, this);
+        BaseDevice IClientFactory<BaseDevice>.GetById(string id, ExecutionContextBase executionContext) => new AdcDevice(executionContext);
+        public void Release(BasePlatform instance) => instance.Dispose();
+        public void Release(BaseBoard instance) => instance.Dispose();
+        public void Release(BaseDevice instance) { }
+    }
+
     /// <summary>
     /// Records a session the way the program does: the client's calls go to a null transport
     /// (no server) and the EvalClient logger keeps them.
@@ -69,6 +92,23 @@ namespace DortaTor.Rosetta.Tests
             device.Spi.spi_write(System.Text.Encoding.ASCII.GetBytes("adc0\0\0\0\0"));
             logger.RecordLogEntry(new PrintLogEntry("done"));
             return logger.Log;
+        }
+
+        /// <summary>
+        /// Records a session against the platform stand-in on 127.0.0.1: the platform is created,
+        /// its board got (the platform and board identify it through the server interface) and a
+        /// device call made.
+        /// </summary>
+        public static IReadOnlyCollection<LogEntry> RecordOnPlatform()
+        {
+            using (var server = new StandInPlatformServer())
+            {
+                var logger = new Logger();
+                var context = new ExecutionContext(Transports.CreateDefaultTcpTransport("127.0.0.1:" + server.EndPoint.Port)) { Logger = logger };
+                var platform = new PlatformBuilder(new AdcClientFactory()).CreatePlatform(null, context);
+                platform.BoardGet("TestBoard", 0).DeviceGet<AdcDevice>(0).Common.platform_identify(new platform_identity_t());
+                return logger.Log;
+            }
         }
 
         /// <summary>

@@ -106,6 +106,32 @@ namespace DortaTor.Rosetta.Tests
         }
 
         [Fact]
+        public void EachWriterReplaysTheServerInterfaceCallsOfAPlatformSession()
+        {
+            var platformTask = new CodeTask("session", RecordOnPlatform());
+            string Code(IProceduralGrafeas grafeas) => grafeas.BuildModule(platformTask).CodeBuilder.ToString();
+
+            foreach (var c in new CGrafeasBase[] { new CGrafeas(), new LegaCGrafeas(), new GTestGrafeas("platform_open();", "platform_close();") })
+            {
+                c.ClientSideMethodNameProvider = ClientNames();
+                c.ServerSideMethodNameProvider = ServerNames();
+                InOrder(Code((IProceduralGrafeas)c), "#include \"raldaren_evalclient_server_interface.h\"", "raldaren_EvalClient_server_interface * evalClient_server_interface_0 = NULL;",
+                    "raldaren_adc_Device_t * adcDevice_0 = NULL;", ".name = \"TestBoard\"", "error_code = raldaren_board_identify(evalClient_server_interface_0, &id_0);",
+                    "error_code = raldaren_board_identify(evalClient_server_interface_1, &id_1);", ".name = \"generic\"", "error_code = raldaren_platform_identify(adcDevice_0, &id_2);");
+            }
+            InOrder(Code(new PythonGrafeas { ClientSideMethodNameProvider = ClientNames() }), "board = platform.Boards[0]",
+                "\tevalClient_server_interface_0 = EvalClient_server_interface(context)", "\tadcDevice_0 = board.DeviceGet[AdcDevice](0)",
+                "id_0 = board_identity_t(\"TestBoard\")", "error_code_0 = evalClient_server_interface_0.board_identify(id_0)",
+                "error_code_1 = evalClient_server_interface_1.board_identify(id_1)", "error_code_2 = adcDevice_0.Common.platform_identify(id_2)");
+            InOrder(Code(new MatlabGrafeas { ClientSideMethodNameProvider = ClientNames() }),
+                "\tevalClient_server_interface_0 = DortaTor.EvalClient.EvalClientServerInterface.EvalClient_server_interface(context);",
+                "[error_code_0] = evalClient_server_interface_0.board_identify(id_0);", "[error_code_2] = adcDevice_0.Common.platform_identify(id_2);");
+            InOrder(Code(new CSharpGrafeas { ConnectionCodeProvider = new CSharpTcpClientConnectionCodeProvider("127.0.0.1", "analog", "pw", "/srv", "server", "5000") }),
+                "var evalClient_server_interface_0 = new EvalClient_server_interface(context);", "var common_0 = new Common(context);",
+                "evalClient_server_interface_0.board_identify(id_0);", "evalClient_server_interface_1.board_identify(id_1);", "common_0.platform_identify(id_2);");
+        }
+
+        [Fact]
         public void CTaskModulesGiveMainAHeaderAndABodyPerTask()
         {
             var grafeas = new CGrafeas { ClientSideMethodNameProvider = ClientNames(), ServerSideMethodNameProvider = ServerNames() };

@@ -13,3 +13,16 @@ namespace DortaTor.EvalClient.EvalClientServerInterface
         }
     }
 }
+namespace DortaTor.EvalClient.EvalClientServerInterface
+{
+    /// <summary>
+    /// These values identify each method on the wire. They must match the server's numbering.
+    /// </summary>
+    internal enum _EvalClient_server_interface_ids : int
+    {
+        kplatform_identify_id = 1,
+        kboard_identify_id = 2,
+        kerrors_get_id = 3,
+        kerrors_clear_id = 4,
+    }
+}

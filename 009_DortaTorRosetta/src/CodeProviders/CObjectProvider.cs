@@ -12,32 +12,38 @@ namespace DortaTor.Rosetta.CodeProviders
     /// </summary>
     public abstract class CInitializationProviderBase : IDeviceContextInitializationProvider
     {
-        abstract protected string Constructor(BaseDevice deviceContextObject);
+        abstract protected string Constructor(string contextVariableType);
 
         public void InitializeDevice(StringBuilder builder, object contextObject, string deviceVariableName)
         {
-            var deviceContextObject = (BaseDevice)contextObject;
+            var contextVariableType = ContextVariableType(contextObject);
             // Writes two newlines so that a blank line follows each declaration, e.g. "\tFoo * dev
             // = NULL;" followed by an empty line.
             builder.AppendFormat("\t{0} * {1} = {2};{3}",
-                deviceContextObject.ContextVariableType,
+                contextVariableType,
                 deviceVariableName,
-                Constructor(deviceContextObject),
+                Constructor(contextVariableType),
                 Environment.NewLine + Environment.NewLine);
         }
+
+        /// <summary>
+        /// A device gives its own context type; a context with no device above it (the server
+        /// interface a platform or board calls through) is typed as the C writers type a class.
+        /// </summary>
+        private static string ContextVariableType(object contextObject) => (contextObject as BaseDevice)?.ContextVariableType ?? "raldaren_" + contextObject.GetType().Name;
 
         /// <summary>
         /// A task function takes each device as a pointer to its context type.
         /// </summary>
         public string GetSignatureElementForDevice(Grafoi.GrafeasBase grafeas, object contextObject, string deviceVariableName)
         {
-            return ((BaseDevice)contextObject).ContextVariableType + " * " + deviceVariableName;
+            return ContextVariableType(contextObject) + " * " + deviceVariableName;
         }
     }
 
     public class AssignNullInitializationProvider : CInitializationProviderBase
     {
-        override protected string Constructor(BaseDevice deviceContextObject)
+        override protected string Constructor(string contextVariableType)
         {
             return "NULL";
         }
@@ -45,11 +51,11 @@ namespace DortaTor.Rosetta.CodeProviders
 
     public class CallocInitializationProvider : CInitializationProviderBase
     {
-        override protected string Constructor(BaseDevice deviceContextObject)
+        override protected string Constructor(string contextVariableType)
         {
             // Zero-fills one struct instance, e.g. "(Foo *) calloc(1, sizeof(Foo))" for the type
             // Foo.
-            return string.Format("({0} *) calloc(1, sizeof({0}))", deviceContextObject.ContextVariableType);
+            return string.Format("({0} *) calloc(1, sizeof({0}))", contextVariableType);
         }
     }
 }
