@@ -11,6 +11,11 @@ namespace DortaTor.Csa
         /// </summary>
         Throw,
         LogAndThrow,
-        LogAndContinue
+        LogAndContinue,
+
+        /// <summary>
+        /// The failure is swallowed without a trace line.
+        /// </summary>
+        Ignore
     }
 }

@@ -84,9 +84,14 @@ namespace DortaTor.Csa.PackageManagement.Tests
             }
         }
 
-        private void Pack(string id, string version, string dependency = null, string license = null)
+        private void Pack(string id, string version, string dependency = null, string license = null, string tags = null)
         {
             var builder = new PackageBuilder { Id = id, Version = NuGetVersion.Parse(version), Description = id };
+            if (tags != null)
+            {
+                builder.Tags.Add(tags);
+            }
+
             builder.Authors.Add("tests");
             if (dependency != null)
             {
@@ -143,6 +148,21 @@ namespace DortaTor.Csa.PackageManagement.Tests
             Assert.True(Directory.Exists(Installed("Board.Alpha", "1.1.0")));
             Assert.False(Directory.Exists(Installed("Board.Alpha", "1.0.0")));
             Assert.Empty(this.Packages(PackageState.Updates));
+        }
+
+        [Fact]
+        public void UninstallAndReplaceRemovesThePluginAndInstallsTheOneItsTagsName()
+        {
+            this.Pack("Board.Old", "1.0.0", tags: "Obsolete ReplacedBy:Board.New");
+            this.Pack("Board.New", "2.0.0");
+            this.provider.ShowObsolete = true;
+            this.provider.PerformAction(PackageProviderAction.Install, this.Packages(PackageState.Available).Where(p => p.PackageInfo.PackageId == "Board.Old"));
+
+            this.provider.PerformAction(PackageProviderAction.UninstallAndReplace, this.Packages(PackageState.Installed));
+
+            Assert.False(Directory.Exists(Installed("Board.Old", "1.0.0")));
+            Assert.True(Directory.Exists(Installed("Board.New", "2.0.0")));
+            Assert.Equal("Board.New", Assert.Single(this.Packages(PackageState.Installed)).PackageInfo.PackageId);
         }
 
         [Fact]

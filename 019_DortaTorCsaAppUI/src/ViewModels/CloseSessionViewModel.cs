@@ -87,7 +87,7 @@ namespace DortaTor.Csa.App.UI.ViewModels
         private void OnFinish(MessageBoxResult result)
         {
             this.MessageBoxResult = result;
-            Finished.Raise(this, result);
+            new EventArgs<MessageBoxResult>(result).Raise(this, ref Finished);
         }
 
         #endregion

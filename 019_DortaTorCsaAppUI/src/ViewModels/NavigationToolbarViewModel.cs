@@ -63,7 +63,7 @@ namespace DortaTor.Csa.App.UI.ViewModels
             this.navigationService.Navigated += (sender, args) => OnUserNavigated();  
 
             this.viewStore = viewStore;
-            this.viewStore.CurrentViews.CollectionChanged += OnViewAddedRemoved;
+            ((INotifyCollectionChanged)this.viewStore.CurrentViews).CollectionChanged += OnViewAddedRemoved;
 
             this.objectStore = objectStore;
             this.navigateToPathTransaction = navigateToPathTransaction;

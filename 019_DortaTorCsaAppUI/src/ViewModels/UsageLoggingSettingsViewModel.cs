@@ -131,7 +131,7 @@ namespace DortaTor.Csa.App.UI.ViewModels
                 // Cache (for logging when changes are made (i.e. just above))
                 userWasOptedIn = settings.UserOptedIn;
 
-                Finished.Raise(this);
+                EventArgs.Empty.Raise(this, ref Finished);
             }
             catch (IOException exception)
             {

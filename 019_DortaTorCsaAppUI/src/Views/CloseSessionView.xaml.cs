@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using DortaTor.Csa.App.UI.ViewModels;
 using DortaTor.Csa.Extensions;
-using DortaTor.Csa.Telerik.Extensions;
 using DortaTor.Csa.UI;
 using DortaTor.Csa.UI.Controls;
 using DortaTor.Csa.UI.Utility;

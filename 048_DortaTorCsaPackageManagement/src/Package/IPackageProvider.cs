@@ -18,7 +18,11 @@ namespace DortaTor.Csa.PackageManagement.Package
         Install,
         Uninstall,
         Update,
-        None
+        None,
+        /// <summary>Removes every installed version of the package.</summary>
+        UninstallAll,
+        /// <summary>Removes every installed version of the package and installs the plug-in its tags name as its replacement.</summary>
+        UninstallAndReplace
     }
 
     /// <summary>

@@ -31,6 +31,7 @@ namespace DortaTor.Csa.PackageManagement.Package
         private readonly InstalledPackageSourceReader installedReader;
         private readonly Dictionary<CsaPackageSource, FeedPackageSourceReader> readers = new Dictionary<CsaPackageSource, FeedPackageSourceReader>();
         private readonly SemaphoreSlim busy = new SemaphoreSlim(1, 1);
+        private readonly CsaPackageSource allSource;
         private bool allowPreRelease;
         private bool showObsolete;
         private bool showBoards = true;
@@ -52,6 +53,9 @@ namespace DortaTor.Csa.PackageManagement.Package
             this.licenseManager = licenseManager;
             this.installedReader = new InstalledPackageSourceReader(pluginRepository, xmlCache);
             this.InstallPath = this.installedReader.Source.Source;
+            // The "All" entry that the plug-in manager's filters show first: every source, and the installed plug-ins.
+            this.allSource = new CsaPackageSource(this.InstallPath, "All");
+            this.Sources.Add(this.allSource);
             this.configuration.SourcesUpdated += (s, e) => this.SetSources();
             this.SetSources();
         }
@@ -76,7 +80,7 @@ namespace DortaTor.Csa.PackageManagement.Package
         /// <summary>Gets the folder that plug-ins are installed in.</summary>
         public string InstallPath { get; }
 
-        /// <summary>Gets the enabled package sources.</summary>
+        /// <summary>Gets the enabled package sources, after the "All" entry that stands for all of them.</summary>
         public ObservableCollection<CsaPackageSource> Sources { get; } = new ObservableCollection<CsaPackageSource>();
 
         public bool AllowPreRelease { get => this.allowPreRelease; set => this.Set(ref this.allowPreRelease, value, nameof(this.AllowPreRelease)); }
@@ -160,11 +164,11 @@ namespace DortaTor.Csa.PackageManagement.Package
         /// </summary>
         /// <param name="state">The list.</param>
         /// <param name="filters">Kinds of plug-in shown ("Board", "Chip", "Support", "Hardware"); null for all.</param>
-        /// <param name="source">The source offering packages; null for all sources.</param>
+        /// <param name="source">The source offering packages; null or the "All" entry for all sources.</param>
         /// <param name="searchTerm">Text that the id or title contains; null or empty for all.</param>
         public IEnumerable<PluginPackage> GetPackages(PackageState state, IEnumerable<string> filters, CsaPackageSource source, string searchTerm)
         {
-            var offered = this.readers.Values.Where(r => r.Source.IsEnabled && (source == null || r.Source.Equals(source)))
+            var offered = this.readers.Values.Where(r => r.Source.IsEnabled && (source == null || source == this.allSource || r.Source.Equals(source)))
                 .SelectMany(r => r.Packages)
                 .Where(p => this.AllowPreRelease || !p.Identity.Version.IsPrerelease)
                 .Select(p => new Package(p))
@@ -264,7 +268,7 @@ namespace DortaTor.Csa.PackageManagement.Package
             var licenses = new List<IPackageLicense>();
             try
             {
-                if (action == PackageProviderAction.Uninstall)
+                if (action == PackageProviderAction.Uninstall || action == PackageProviderAction.UninstallAll || action == PackageProviderAction.UninstallAndReplace)
                 {
                     foreach (var package in packages.Where(p => p.Plugin != null))
                     {
@@ -277,16 +281,22 @@ namespace DortaTor.Csa.PackageManagement.Package
                         this.installedReader.Remove(package.Plugin);
                     }
                 }
-                else if (action == PackageProviderAction.Install || action == PackageProviderAction.Update)
+
+                if (action == PackageProviderAction.Install || action == PackageProviderAction.Update || action == PackageProviderAction.UninstallAndReplace)
                 {
                     this.IsDownloading = true;
                     var sources = this.readers.Values.Where(r => r.Source.IsEnabled).Select(r => r.Repository).ToList();
-                    var manager = new NuGetPackageManager(new SourceRepositoryProvider(new PackageSourceProvider(NullSettings.Instance, this.Sources), Repository.Provider.GetCoreV3()), NullSettings.Instance, this.InstallPath);
+                    var manager = new NuGetPackageManager(new SourceRepositoryProvider(new PackageSourceProvider(NullSettings.Instance, this.readers.Keys), Repository.Provider.GetCoreV3()), NullSettings.Instance, this.InstallPath);
                     manager.PackagesFolderSourceRepository = new SourceRepository(new CsaPackageSource(this.InstallPath, "Installed Plug-ins"), Repository.Provider.GetCoreV3().Append(new Lazy<INuGetResourceProvider>(() => new FindLocalPackagesResourceCsaProvider())));
                     var resolution = new ResolutionContext(DependencyBehavior.Highest, this.AllowPreRelease, false, VersionConstraints.None);
 
-                    // An installed plug-in is updated to its newest update; an offered package is installed as it is.
-                    var identities = packages.Select(p => (p.Updates.LastOrDefault() ?? p.PackageInfo) as Package)
+                    // An installed plug-in is updated to its newest update; an offered package is installed as it is;
+                    // a removed plug-in is replaced by the newest offered version of the plug-in its tags name.
+                    var identities = (action == PackageProviderAction.UninstallAndReplace
+                            ? packages.Select(p => p.PackageInfo.PackageTags.ReplacementPluginId)
+                                .Where(id => !string.IsNullOrEmpty(id))
+                                .Select(id => this.GetPackages(PackageState.Any, null, null, null).Select(p => p.PackageInfo).OfType<Package>().FirstOrDefault(p => p.PackageId.EqualsIgnoreCase(id)))
+                            : packages.Select(p => (p.Updates.LastOrDefault() ?? p.PackageInfo) as Package))
                         .Where(p => p != null)
                         .Select(p => p.WrappedPackage.Identity)
                         .ToList();

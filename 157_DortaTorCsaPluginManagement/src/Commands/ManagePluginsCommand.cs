@@ -47,7 +47,12 @@ namespace DortaTor.Csa.PluginManagement.Commands
                 // A non-null parameter needs the view-model constructor, or the assignment below
                 // fails on null. Its ToString value becomes the search text and the available list
                 // is shown.
-                if (parameter != null)
+                // The update notice passes the list to show (PackageState.Update).
+                if (parameter is PackageState state)
+                {
+                    pluginManagementViewModel.ShowPackages(state);
+                }
+                else if (parameter != null)
                 {
                     pluginManagementViewModel.SearchText = parameter.ToString();
                     pluginManagementViewModel.ShowPackages(PackageState.Available);

@@ -16,6 +16,7 @@ using DortaTor.Csa.UI.Commands;
 using DortaTor.Csa.UI.Controls;
 using DortaTor.Csa.UI.Enumerations;
 using DortaTor.Csa.UI.Views;
+using IPackageLicense = DortaTor.Csa.Package.IPackageLicense;
 using MessageBoxButton = DortaTor.Csa.Dialogs.MessageBoxButton;
 using MessageBoxImage = DortaTor.Csa.Dialogs.MessageBoxImage;
 using MessageBoxResult = DortaTor.Csa.Dialogs.MessageBoxResult;

@@ -248,7 +248,7 @@ namespace DortaTor.Csa.Plugins
             // The id is everything before the first "." followed by a digit; a folder named
             // "My.Plugin.1.2.3" gives id "My.Plugin", and a name with no such part gives the whole
             // name as id.
-            this.PluginId = Regex.Split(folderName, @"\.\d+")[0];
+            this.PluginId = folderName.GetPluginIdFromFolderPath();
             SemanticVersion version = null;
             // Skips the id and the separating dot, so "My.Plugin.1.2.3" leaves "1.2.3" to parse as
             // the version.

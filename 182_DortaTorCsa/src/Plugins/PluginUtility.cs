@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using NuGet;
 
 namespace DortaTor.Csa.Plugins
@@ -73,6 +74,21 @@ namespace DortaTor.Csa.Plugins
         public static bool IsLoadedOnStartUp(string pluginId)
         {
             return IsCoreDependency(pluginId);
+        }
+
+        /// <summary>
+        /// Gets the plug-in id of a plug-in folder name or path: the part before the first "." followed by a digit,
+        /// e.g. "Board.Alpha" for ".../Board.Alpha.1.2.0"; empty for a null or empty path.
+        /// </summary>
+        public static string GetPluginIdFromFolderPath(this string folderPath)
+        {
+            if (string.IsNullOrEmpty(folderPath))
+            {
+                return string.Empty;
+            }
+
+            var folderName = Path.GetFileName(folderPath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+            return Regex.Split(folderName, @"\.\d+")[0];
         }
 
         public static bool IsToplevelPluginId(string pluginId)

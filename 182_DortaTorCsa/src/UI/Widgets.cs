@@ -200,7 +200,48 @@ namespace DortaTor.Csa.UI
         /// Holds the place of a parameter that has none, e.g. "-none-"; shows nothing.
         /// </summary>
         Filler,
+
+        // Widgets of the device-parameter views that take no unit or prefix suffix.
+        [WidgetAttributes()]
+        AudioOutputIndicator,
+
+        [WidgetAttributes()]
+        AudioVolumeIndicator,
+
+        [WidgetAttributes()]
+        BitField,
+
+        [WidgetAttributes()]
+        HexViewer,
+
+        [WidgetAttributes()]
+        InteractiveHexViewer,
+
+        [WidgetAttributes()]
+        LabeledButton,
+
+        [WidgetAttributes()]
+        LabeledTextbox,
+
+        [WidgetAttributes()]
+        Lockable,
+
+        [WidgetAttributes()]
+        Password,
+
+        [WidgetAttributes()]
+        Text,
+
+        /// <summary>
+        /// A plain text box; unlike <see cref="TextBox"/> it takes no unit suffix.
+        /// </summary>
+        [WidgetAttributes()]
+        Textbox,
+
         Default = None,
+        Dropdown = DropDownListBox,
+        Label = TextBlock,
+        ToggleButton = ToggleSwitch,
         HexEditor = HexTextBox,
         Checkbox = CheckBox,
         ComboBox = DropDownListBox,

@@ -77,6 +77,9 @@ namespace DortaTor.Csa.Validation
         NotAvailable,
         PlatformExtensions,
         PluginDiscoveryProcess,
+
+        // A prefix or unit override that the parameter's widget does not take.
+        WidgetSuffixesNotSupported,
         Unknown = Unspecified,
         ValueDuplicated = DuplicateError,
         DefaultMessageCode = Unspecified,
