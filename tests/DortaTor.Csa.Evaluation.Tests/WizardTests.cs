@@ -88,5 +88,19 @@ namespace DortaTor.Csa.Evaluation.Tests
             Assert.Equal(250m, device.Parameters["virtual-parameter-freq"].Data);
             Assert.Equal(new[] { 250m }, RecordingWizardController.Applied);
         }
+
+        [Fact]
+        public void AStepsUnitsAndDecimalPlacesReachItsParametersWidget()
+        {
+            var device = new VirtualDevice();
+            ((DeviceParameterCollection)device.Parameters).Add(new VirtualParameter<decimal>("Level", "level", 1m, UI.Widgets.TextBox));
+            device.Wizards.Init(device, XElement.Parse(WizardsXml.Replace(@"Id=""virtual-parameter-freq""", @"Id=""virtual-parameter-level"" UnitsOverride=""Volts"" DecimalPlaces=""3""")));
+            var viewModel = new WizardViewModel(device, device.Wizards.Single(), new NoMessageBox(), new EventMediator());
+
+            var parameterViewModel = viewModel.Steps.Single().Parameters.Single().ParameterViewModel;
+            Assert.Equal(3, parameterViewModel.DecimalPlaces);
+            Assert.Equal("V", parameterViewModel.ParameterUnits);
+            Assert.Equal(string.Empty, parameterViewModel.ParameterPrefix);
+        }
     }
 }

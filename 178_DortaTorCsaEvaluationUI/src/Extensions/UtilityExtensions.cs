@@ -158,6 +158,58 @@ namespace DortaTor.Csa.Evaluation.UI.Extensions
         }
 
         /// <summary>
+        /// Copies a binding, so that a binding already in use can be changed (e.g. its converter parameter) and set again.
+        /// </summary>
+        /// <param name="binding">The binding to copy.</param>
+        /// <returns>A new binding with the same source, path, mode, conversion and validation.</returns>
+        public static Binding Clone(this Binding binding)
+        {
+            binding.AssertNotNull(nameof(binding));
+            var copy = new Binding
+            {
+                Path = binding.Path,
+                XPath = binding.XPath,
+                Mode = binding.Mode,
+                UpdateSourceTrigger = binding.UpdateSourceTrigger,
+                Converter = binding.Converter,
+                ConverterParameter = binding.ConverterParameter,
+                ConverterCulture = binding.ConverterCulture,
+                StringFormat = binding.StringFormat,
+                TargetNullValue = binding.TargetNullValue,
+                FallbackValue = binding.FallbackValue,
+                BindingGroupName = binding.BindingGroupName,
+                Delay = binding.Delay,
+                IsAsync = binding.IsAsync,
+                AsyncState = binding.AsyncState,
+                BindsDirectlyToSource = binding.BindsDirectlyToSource,
+                NotifyOnSourceUpdated = binding.NotifyOnSourceUpdated,
+                NotifyOnTargetUpdated = binding.NotifyOnTargetUpdated,
+                NotifyOnValidationError = binding.NotifyOnValidationError,
+                ValidatesOnDataErrors = binding.ValidatesOnDataErrors,
+                ValidatesOnExceptions = binding.ValidatesOnExceptions,
+                ValidatesOnNotifyDataErrors = binding.ValidatesOnNotifyDataErrors,
+                UpdateSourceExceptionFilter = binding.UpdateSourceExceptionFilter
+            };
+
+            // A binding takes one source only: an element name, a relative source or an object.
+            if (binding.ElementName != null)
+            {
+                copy.ElementName = binding.ElementName;
+            }
+            else if (binding.RelativeSource != null)
+            {
+                copy.RelativeSource = binding.RelativeSource;
+            }
+            else if (binding.Source != null)
+            {
+                copy.Source = binding.Source;
+            }
+
+            binding.ValidationRules.ForEach(copy.ValidationRules.Add);
+            return copy;
+        }
+
+        /// <summary>
         /// Creates a new graph that is a copy of an existing XElement hierarchy but using a different namespace for the elements.
         /// </summary>
         /// <param name="element">An element to change namespace.</param>

@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using DortaTor.Csa.CommonExtensions;
+using static DortaTor.Csa.CommonExtensions;
 using DortaTor.Csa.Dialogs;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
@@ -14,6 +14,7 @@ using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Evaluation.Devices.ViewModels;
 using DortaTor.Csa.Evaluation.MemoryMap;
+using DortaTor.Csa.Evaluation.UI.Extensions;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Settings;
 using DortaTor.Csa.Transactions;
@@ -78,7 +79,7 @@ namespace DortaTor.Csa.Evaluation.UI.Resources
                     var device = parameterViewModel.ParentDevice ?? GetIDevice(element);
                     // Without a GpioWrite sequence on the device nothing is written, because the
                     // parameter write alone is not applied.
-                    if (device != null && device.Sequences.TryGetSequence(DeviceSequenceId.GpioWrite, out var deviceSequenceTransaction))
+                    if (device != null && device.Sequences.TryGetSequence(DeviceSequenceId.WriteGpios, out var deviceSequenceTransaction))
                     {
                         var writeTransaction = TransactionManager.TransactionBroker.Create<SetBoolParameterTransaction>();
                         writeTransaction.Context = device as IObjectNode;
@@ -151,7 +152,7 @@ namespace DortaTor.Csa.Evaluation.UI.Resources
             var widget = parameterViewModel != null ? parameterViewModel.ParameterWidget : configurationSettingViewModel.ParameterWidget;
             // Widgets other than the three path buttons keep the current value, and it is written
             // back unchanged.
-            if (widget == Widgets.PathButton)
+            if (widget == Widgets.FolderSelect)
             {
                 // A device parameter gets a title built from its name; a configuration setting
                 // uses its own instructions text.
@@ -173,7 +174,7 @@ namespace DortaTor.Csa.Evaluation.UI.Resources
                 value = fileDialogService.ShowFolderBrowserDialog(folderParameters)
                     ? folderParameters.FilePath
                     : null;
-            } else if (widget == Widgets.FilePathButton || widget == Widgets.ZipFilePathButton)
+            } else if (widget == Widgets.FileSelect || widget == Widgets.AceZipSelect)
             {
                 var instructions = parameterViewModel != null ? "Select File for " + parameterViewModel.ParameterName : configurationSettingViewModel.ParameterInstructions;
 
@@ -189,7 +190,7 @@ namespace DortaTor.Csa.Evaluation.UI.Resources
                     FilePath = value,
                     MultiSelect = false,
                 };
-                if (widget == Widgets.ZipFilePathButton)
+                if (widget == Widgets.AceZipSelect)
                 {
                     // Only the zip button adds a file filter; the plain file button accepts any
                     // file.

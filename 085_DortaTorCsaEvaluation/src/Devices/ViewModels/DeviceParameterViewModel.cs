@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Events;
+using DortaTor.Csa.Numerics;
 using DortaTor.Csa.Objects;
+using DortaTor.Csa.UI;
 using DortaTor.Csa.Validation;
+using DortaTor.Csa.Validation.ViewModels;
 
 namespace DortaTor.Csa.Evaluation.Devices.ViewModels
 {
@@ -30,6 +33,10 @@ namespace DortaTor.Csa.Evaluation.Devices.ViewModels
         }
 
         private UI.Widgets? parameterWidgetOverride;
+        private int? decimalPlaces;
+        private Prefixes? parameterPrefixOverride;
+        private Units? parameterUnitsOverride;
+        private ValidationViewModel validator;
 
         public event EventHandler ParameterValueChanged;
 
@@ -74,6 +81,85 @@ namespace DortaTor.Csa.Evaluation.Devices.ViewModels
                 {
                     this.OnPropertyChanged(nameof(this.ParameterWidget));
                 }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the decimal places a view shows the value with (null: none set).
+        /// </summary>
+        public int? DecimalPlaces
+        {
+            get => this.decimalPlaces;
+            set
+            {
+                if (this.SetPropertyValue(ref this.decimalPlaces, value))
+                {
+                    this.OnDisplayFormChanged();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets a prefix that a view shows the value with instead of the validator's (null: none set).
+        /// </summary>
+        public Prefixes? ParameterPrefixOverride
+        {
+            get => this.parameterPrefixOverride;
+            set
+            {
+                if (this.SetPropertyValue(ref this.parameterPrefixOverride, value))
+                {
+                    this.OnDisplayFormChanged();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets units that a view shows the value with instead of the validator's (null: none set).
+        /// </summary>
+        public Units? ParameterUnitsOverride
+        {
+            get => this.parameterUnitsOverride;
+            set
+            {
+                if (this.SetPropertyValue(ref this.parameterUnitsOverride, value))
+                {
+                    this.OnDisplayFormChanged();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets the view model of the parameter's validator, or null when it has none.
+        /// </summary>
+        public ValidationViewModel Validator => this.validator ?? (this.validator = this.Parameter?.Validator?.CreateValidationViewModel());
+
+        /// <summary>
+        /// Gets the SI prefix shown before the units: the override, else the validator's, when the widget takes one.
+        /// </summary>
+        public string ParameterPrefix
+        {
+            get
+            {
+                var prefix = this.ParameterPrefixOverride ?? this.Validator?.ValuePrefix ?? Prefixes.None;
+                return this.ParameterWidget.AllowsSpecifiedUnitPrefixes() && prefix != Prefixes.None && prefix != Prefixes.Auto ? prefix.SiPrefix() : string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Gets the units shown after the value: the override, else the validator's, else the widget's default units.
+        /// </summary>
+        public string ParameterUnits
+        {
+            get
+            {
+                var units = this.ParameterUnitsOverride ?? this.Validator?.ValueUnits ?? Units.None;
+                if (!this.ParameterWidget.AllowsSpecifiedUnits() || units == Units.None)
+                {
+                    units = this.ParameterWidget.GetAttributes().DefaultUnits;
+                }
+
+                return units.Abbreviation();
             }
         }
 
@@ -153,6 +239,12 @@ namespace DortaTor.Csa.Evaluation.Devices.ViewModels
             this.OnPropertyChanged("ParameterValue");
             this.OnPropertyChanged(nameof(this.ParameterValueObject));
             this.OnPropertyChanged(nameof(this.ParameterDisplayValue));
+        }
+
+        private void OnDisplayFormChanged()
+        {
+            this.OnPropertyChanged(nameof(this.ParameterPrefix));
+            this.OnPropertyChanged(nameof(this.ParameterUnits));
         }
 
         protected virtual void OnParameterValueChanged()

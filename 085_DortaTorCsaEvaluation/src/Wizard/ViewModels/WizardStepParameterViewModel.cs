@@ -33,6 +33,10 @@ namespace DortaTor.Csa.Evaluation.Wizard.ViewModels
             {
                 this.ParameterViewModel = step.Wizard.GetParameterViewModel(step.Wizard.Device, parameter);
                 this.ParameterViewModel.PropertyChanged += (s, e) => this.OnPropertyChanged(e.PropertyName);
+                // The step's display options, where it gives them, are what the parameter's widget shows.
+                this.ParameterViewModel.DecimalPlaces = definition.DecimalPlaces ?? this.ParameterViewModel.DecimalPlaces;
+                this.ParameterViewModel.ParameterPrefixOverride = definition.PrefixOverride ?? this.ParameterViewModel.ParameterPrefixOverride;
+                this.ParameterViewModel.ParameterUnitsOverride = definition.UnitsOverride ?? this.ParameterViewModel.ParameterUnitsOverride;
             }
         }
 

@@ -15,6 +15,7 @@ using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Evaluation.Devices.ViewModels;
 using DortaTor.Csa.Evaluation.MemoryMap;
+using DortaTor.Csa.Evaluation.UI.Extensions;
 using DortaTor.Csa.Logging;
 using DortaTor.Csa.Numerics;
 using DortaTor.Csa.Objects;
@@ -26,6 +27,7 @@ using DortaTor.Csa.UI.Dialogs;
 using DortaTor.Csa.UI.Extensions;
 using DortaTor.Csa.UI.Management;
 using DortaTor.Csa.Validation;
+using DortaTor.Csa.Validation.ViewModels;
 
 namespace DortaTor.Csa.Evaluation.UI.Resources.Themes.Fluent
 {
@@ -181,8 +183,8 @@ namespace DortaTor.Csa.Evaluation.UI.Resources.Themes.Fluent
                 if (device == null)
                 {
                     TraceLogger.WriteLine("A device could not be found, the transaction couldn't be resolved without a device.");
-                    button.SetErrorTooltip("Device could not be resolved!");
-                    button.SetIsError(true);
+                    UiAttachedProperties.SetErrorTooltip(button, "Device could not be resolved!");
+                    UiAttachedProperties.SetIsError(button, true);
                     return;
                 }
 
@@ -197,8 +199,8 @@ namespace DortaTor.Csa.Evaluation.UI.Resources.Themes.Fluent
                 {
                     TraceLogger.WriteLine(
                         $"The type of the parameter {parameterName} found in device {device.Name} is invalid. The type {dataType} was found, but the TransactionButton widget requires the parameter type to be string.");
-                    button.SetErrorTooltip("Parameter must be of type string!");
-                    button.SetIsError(true);
+                    UiAttachedProperties.SetErrorTooltip(button, "Parameter must be of type string!");
+                    UiAttachedProperties.SetIsError(button, true);
                     return;
                 }
 
@@ -218,16 +220,16 @@ namespace DortaTor.Csa.Evaluation.UI.Resources.Themes.Fluent
                                 "An error occurred executing command button transaction " +
                                 transactionName + " for device " +
                                 device.Name + ".");
-                            button.SetErrorTooltip("Exception occurred during transaction execution!");
-                            button.SetIsError(true);
+                            UiAttachedProperties.SetErrorTooltip(button, "Exception occurred during transaction execution!");
+                            UiAttachedProperties.SetIsError(button, true);
                             return;
                         }
 
                         //because exceptions don't clear upon success... 
-                        if (button.GetIsError())
+                        if (UiAttachedProperties.GetIsError(button))
                         {
-                            button.SetErrorTooltip(String.Empty);
-                            button.SetIsError(false);
+                            UiAttachedProperties.SetErrorTooltip(button, String.Empty);
+                            UiAttachedProperties.SetIsError(button, false);
                         }
                     }
                     else
@@ -237,9 +239,9 @@ namespace DortaTor.Csa.Evaluation.UI.Resources.Themes.Fluent
                             transactionName + " in the current device " +
                             device.Name +
                             ". It may not have been registered in the container!");
-                        button.SetErrorTooltip("Transaction could not be resolved from the current device!");
+                        UiAttachedProperties.SetErrorTooltip(button, "Transaction could not be resolved from the current device!");
 
-                        button.SetIsError(true);
+                        UiAttachedProperties.SetIsError(button, true);
                         return;
                     }
                 }
@@ -273,7 +275,7 @@ namespace DortaTor.Csa.Evaluation.UI.Resources.Themes.Fluent
             string currentValue = viewModel != null ? viewModel.ParameterValue : settingsItem.ParameterValue;
             Widgets widget = viewModel != null ? viewModel.ParameterWidget : settingsItem.ParameterWidget;
 
-            if (widget == Widgets.FolderBrowser)
+            if (widget == Widgets.FolderSelect)
             {
                 string instructionsText = viewModel != null
                     ? "Select Folder for " + viewModel.ParameterName
@@ -296,7 +298,7 @@ namespace DortaTor.Csa.Evaluation.UI.Resources.Themes.Fluent
                 // current value".
                 currentValue = dialogService.ShowFolderBrowserDialog(p) ? p.FilePath : null;
             }
-            else if (widget == Widgets.FileBrowser || widget == Widgets.SaveFileBrowser)
+            else if (widget == Widgets.FileSelect || widget == Widgets.AceZipSelect)
             {
                 string instructionsText = viewModel != null
                     ? "Select File for " + viewModel.ParameterName
@@ -316,13 +318,13 @@ namespace DortaTor.Csa.Evaluation.UI.Resources.Themes.Fluent
 
                 // Save-file widgets always filter to the AceZip entry; open-file widgets take
                 // their filters from a FilePathValidator if one is attached.
-                if (widget == Widgets.SaveFileBrowser)
+                if (widget == Widgets.AceZipSelect)
                 {
                     openParams.FilterEntries.Add(FilterEntries.AceZip);
                 }
                 else
                 {
-                    IValidated validated = (viewModel != null ? viewModel.Validator : settingsItem.Validator);
+                    ValidationViewModel validated = (viewModel != null ? viewModel.Validator : settingsItem.Validator);
                     validated.Validator?.RunIfType<FilePathValidator>(v =>
                          v.FilterEntries?.ForEach(openParams.FilterEntries.Add)); // add filter file entries
                 }

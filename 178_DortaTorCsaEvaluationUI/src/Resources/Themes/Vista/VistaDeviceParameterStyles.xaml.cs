@@ -11,6 +11,7 @@ using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Evaluation.Devices.ViewModels;
 using DortaTor.Csa.Evaluation.MemoryMap;
+using DortaTor.Csa.Evaluation.UI.Extensions;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Settings;
 using DortaTor.Csa.Transactions;
@@ -158,7 +159,7 @@ namespace DortaTor.Csa.Evaluation.UI.Resources.Themes.Vista
 
             var value = dpvm != null ? dpvm.ParameterValue : config.ParameterValue;
             var widget = dpvm != null ? dpvm.ParameterWidget : config.ParameterWidget;
-            if (widget == Csa.UI.Widgets.FolderSelection)
+            if (widget == Csa.UI.Widgets.FolderSelect)
             {
                 var title = dpvm != null ? "Select Folder for " + dpvm.ParameterName : config.ParameterInstructions;
 
@@ -175,7 +176,7 @@ namespace DortaTor.Csa.Evaluation.UI.Resources.Themes.Vista
                 // value unchanged.
                 value = service.ShowFolderBrowserDialog(parameters) ? parameters.FilePath : null;
             }
-            else if (widget == Csa.UI.Widgets.FileSelection || widget == Csa.UI.Widgets.AceSelection)
+            else if (widget == Csa.UI.Widgets.FileSelection || widget == Csa.UI.Widgets.AceZipSelect)
             {
                 var instructions = dpvm != null ? "Select File for " + dpvm.ParameterName : config.ParameterInstructions;
 
@@ -188,7 +189,7 @@ namespace DortaTor.Csa.Evaluation.UI.Resources.Themes.Vista
                     MultiSelect = false,
                 };
 
-                if (widget == Csa.UI.Widgets.AceSelection)
+                if (widget == Csa.UI.Widgets.AceZipSelect)
                 {
                     // Only AceSelection restricts the picker to the AceZip filter; plain
                     // FileSelection shows all files.
