@@ -5,10 +5,8 @@ using System.Linq;
 using System.Xml.Linq;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Devices;
-using DortaTor.Csa.Evaluation.Devices.Exceptions;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
-using DortaTor.Csa.Evaluation.Hardware;
 using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Extensions;
 using DortaTor.Csa.Interfaces;
@@ -20,7 +18,6 @@ using DortaTor.Csa.Numerics;
 using System.Diagnostics;
 using System.Diagnostics.SymbolStore;
 using System.Reflection;
-using DortaTor.Csa.Utility;
 using DortaTor.Csa.VectorGenerator.Interfaces;
 using DortaTor.Csa.Validation;
 
@@ -410,7 +407,7 @@ namespace DortaTor.Csa.VectorGenerator
                 // Reflection is used because the parameter's generic data type is only known at
                 // run time. If no matching method is found, the result is false.
                 var trySetDataMethod = parameter.GetType()
-                    .GetMethod(nameof(DeviceParameter<int>.TrySetData));
+                    .GetMethod(nameof(DeviceParameterBase<int>.TrySetData));
 
                 if (trySetDataMethod == null)
                 {

@@ -1,4 +1,3 @@
-using DortaTor.Csa.Evaluation.Hardware;
 using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Extensions;
 using DortaTor.Csa.Objects;

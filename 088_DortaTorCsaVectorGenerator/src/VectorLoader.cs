@@ -8,7 +8,6 @@ using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Plugins;
-using DortaTor.Csa.Types;
 using DortaTor.Csa.UI;
 using DortaTor.Csa.VectorGenerator.Interfaces;
 
@@ -111,7 +110,7 @@ namespace DortaTor.Csa.VectorGenerator
                                 IDeviceParameter p = null;
                                 switch (param.Type)
                                 {
-                                    case ParameterType.Text:
+                                    case ParameterType.String:
                                         p = new VectorParameter<string>(name, defaultValue, widget);
                                         break;
                                     case ParameterType.Boolean:
@@ -149,7 +148,7 @@ namespace DortaTor.Csa.VectorGenerator
                                         }
                                         p = new VectorParameter<double>(name, froatvalue, widget);
                                         break;
-                                    case ParameterType.Int:
+                                    case ParameterType.Integer:
                                         if (!int.TryParse(defaultValue, out int intvalue))
                                         {
                                             System.Diagnostics.Trace.WriteLine("Default value for vector " + Info.ComponentId + " parameter " + name + " is invalid : " + defaultValue);
@@ -176,7 +175,7 @@ namespace DortaTor.Csa.VectorGenerator
                     // Any failure, including one from a single parameter, is recorded against the
                     // component id and then rethrown wrapped.
                     string message = "Error while loading vector builder";
-                    LoadPluginValidationProvider.AddMessage(Info.ComponentId, Validation.ValidationMessageType.Error, Validation.ValidationMessageCode.XmlServiceError, message, exc);
+                    LoadPluginValidationProvider.AddMessage(Info.ComponentId, Validation.ValidationMessageType.Error, Validation.ValidationMessageCode.InvalidXml, message, exc);
                     throw new AceException(message, exc);
                 }
             }

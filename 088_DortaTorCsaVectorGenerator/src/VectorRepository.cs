@@ -5,11 +5,9 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using DortaTor.Csa.Evaluation;
-using DortaTor.Csa.Evaluation.Extensions.Collections;
 using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Plugins;
 using DortaTor.Csa.Plugins.Extensions;
-using DortaTor.Csa.Types;
 using DortaTor.Csa.Validation;
 using DortaTor.Csa.VectorGenerator.Interfaces;
 
@@ -97,7 +95,7 @@ namespace DortaTor.Csa.VectorGenerator
                 Trace.WriteLine("Vector extension " + id + " was not found");
                 return null;
             }
-            else if (extension.ExtensionPresence != ExtensionPresence.Valid)
+            else if (extension.ExtensionPresence != ExtensionPresence.Installed)
             {
                 Trace.WriteLine("Bad extension found " + extension.ExtensionId);
             }
@@ -146,7 +144,7 @@ namespace DortaTor.Csa.VectorGenerator
             {
                 // Failures are recorded and not rethrown, so one bad description does not stop
                 // processing of other extensions.
-                LoadPluginValidationProvider.AddMessage(extension.ExtensionId, ValidationMessageType.Error, ValidationMessageCode.XmlServiceError, "VectorRepository couldn't create vector", exc);
+                LoadPluginValidationProvider.AddMessage(extension.ExtensionId, ValidationMessageType.Error, ValidationMessageCode.InvalidXml, "VectorRepository couldn't create vector", exc);
             }
         }
 

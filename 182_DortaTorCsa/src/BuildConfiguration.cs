@@ -10,6 +10,10 @@ namespace DortaTor.Csa
         /// </summary>
         Debug,
         ReleaseInternal,
-        ReleaseExternal
+        ReleaseExternal,
+
+        // The names the main window and the usage logging read: a developer's own build, and an internal release.
+        Development,
+        Internal = ReleaseInternal
     }
 }

@@ -77,5 +77,34 @@ namespace DortaTor.Csa.Evaluation.Tests
             Assert.Equal(2, b.Changes.Count);
             Assert.Equal(3, a.Changes.Count);
         }
+
+        [Fact]
+        public void TheComponentFactoryHandsOutComponentsByIdAndReleasesOnlyThoseItHandedOut()
+        {
+            var boards = new Boards();
+            var factory = new EvalComponentFactory(boards);
+
+            Assert.True(factory.TryGetById("board-a", out var a));
+            Assert.Equal("board-a", a.Name);
+            // An ID the container does not know gives no component rather than an exception.
+            Assert.False(factory.TryGetById("unknown", out var none));
+            Assert.Null(none);
+
+            factory.Release(new Board("other", new Connector(ConnectorDirection.Source)));
+            Assert.Empty(boards.Released);
+            factory.Release(a);
+            factory.Release(a);
+            Assert.Same(a, Assert.Single(boards.Released));
+        }
+
+        private sealed class Boards : Factories.ITypeFactory<IEvalComponent>
+        {
+            public List<IEvalComponent> Released { get; } = new List<IEvalComponent>();
+
+            public IEvalComponent GetById(string id) =>
+                id.StartsWith("board-", StringComparison.Ordinal) ? new Board(id, new Connector(ConnectorDirection.Source)) : throw new KeyNotFoundException(id);
+
+            public void Release(IEvalComponent instance) => this.Released.Add(instance);
+        }
     }
 }

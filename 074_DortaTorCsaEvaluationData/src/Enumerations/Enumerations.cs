@@ -14,6 +14,12 @@ namespace DortaTor.Csa.Evaluation.Data.Enumerations
         GrayCode,
         FloatingPoint,
         OffsetBinary,
+        Unsigned,
+        Signed,
+        ExcessN,
+        /// <summary>Digital (logic-level) samples, drawn as a digital line.</summary>
+        Binary,
+        UnknownFormat,
     }
 
     public enum ComparisonEventType
@@ -78,6 +84,7 @@ namespace DortaTor.Csa.Evaluation.Data.Enumerations
     {
         File,
         Context,
-        None
+        None,
+        FileName = File,
     }
 }

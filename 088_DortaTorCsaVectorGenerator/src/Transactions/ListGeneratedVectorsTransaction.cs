@@ -41,7 +41,7 @@ namespace DortaTor.Csa.VectorGenerator.Transactions
             // instead of a result list.
             if (this.HasException)
             {
-                return new ErrorResponseItem(RemotingErrorCode.UnableToExecuteTransaction, this.ErrorCause);
+                return new ErrorResponseItem(RemotingErrorCode.TransactionExecutionError, this.ErrorCause);
             }
             else
             {

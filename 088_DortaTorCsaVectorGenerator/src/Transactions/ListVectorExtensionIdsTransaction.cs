@@ -40,7 +40,7 @@ namespace DortaTor.Csa.VectorGenerator.Transactions
             // If the invoke failed, the client receives an error item carrying ErrorCause.
             if (this.HasException)
             {
-                return new ErrorResponseItem(RemotingErrorCode.UnableToExecuteTransaction, this.ErrorCause);
+                return new ErrorResponseItem(RemotingErrorCode.TransactionExecutionError, this.ErrorCause);
             }
             else
             {

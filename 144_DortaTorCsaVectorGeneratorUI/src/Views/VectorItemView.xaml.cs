@@ -13,8 +13,7 @@ namespace DortaTor.Csa.VectorGenerator.UI.Views
         /// </summary>
         public VectorItemView()
         {
-            // InitializeComponent loads VectorItemView.xaml, which declares no content, so the
-            // control starts empty.
+            // InitializeComponent loads VectorItemView.xaml: one button that adds a vector of this type.
             this.InitializeComponent();
         }
     }

@@ -15,5 +15,10 @@ namespace DortaTor.Csa.Validation
         Information = Informational,
         Reason,
         MissingKey,
+
+        /// <summary>
+        /// A message shown whatever level a view filters on: an error, which every filter shows.
+        /// </summary>
+        All = Error,
     }
 }
