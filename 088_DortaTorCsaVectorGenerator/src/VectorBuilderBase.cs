@@ -27,7 +27,7 @@ namespace DortaTor.Csa.VectorGenerator
     /// Base class for all vector builders. The builder basically just wraps (not really in the WCF sense) a generic vector type.
     /// </summary>
     /// <remarks>The vector builders are discoverable and selectable by the using clients. </remarks>
-    public abstract class VectorBuilderBase : ObjectNode<VectorGeneratorSubSystem, IObjectNode>, IVectorBuilder
+    public abstract class VectorBuilderBase : ObjectNode<VectorGeneratorSubSystem, IObjectNode>, IVectorBuilder, IXElementSerializable
     {
         /// <summary>
         /// Event raised when the vector has been (re)built.
