@@ -8,7 +8,6 @@ using System.Windows.Forms.Integration;
 using System.Diagnostics.CodeAnalysis;
 
 using DortaTor.Csa;
-using DortaTor.Csa.Io;
 using DortaTor.Csa.Plugins;
 using DortaTor.Csa.UI.Views;
 

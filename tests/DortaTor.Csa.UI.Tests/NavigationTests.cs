@@ -1,8 +1,10 @@
 using System;
 using System.Linq;
 using DortaTor.Csa.Objects;
+using DortaTor.Csa.Transactions;
 using DortaTor.Csa.UI.Management;
 using DortaTor.Csa.UI.Navigation;
+using DortaTor.Csa.UI.Transactions;
 using Xunit;
 
 namespace DortaTor.Csa.UI.Tests
@@ -14,13 +16,14 @@ namespace DortaTor.Csa.UI.Tests
 
         public NavigationTests()
         {
+            Transactions.Start();
             this.store.AddAsChild(new Node("System"));
             this.store.AddAsChild(new Node("Board"));
             this.store.AddAsChild(new Node("Hidden"));
         }
 
         [Fact]
-        public void NavigatingInTheCurrentTabReplacesItsViewAndRecordsTheWayBack()
+        public void NavigatingInTheCurrentTabReplacesItsViewAndBackAndForwardFollowItsHistory()
         {
             var views = new ViewStore(this.store, new[] { new Provider("Hidden") }, this.docking);
             var navigation = new NavigationService(this.docking, views);
@@ -36,6 +39,16 @@ namespace DortaTor.Csa.UI.Tests
             Assert.False(navigation.CanNavigateForward);
             Assert.Equal("Root::Board", navigation.CurrentItem.History.CurrentPath);
             Assert.True(navigated >= 2);
+
+            TransactionManager.ExecuteTransaction(new NavigateBackwardTransaction(navigation));
+            Assert.Equal("Root::System", this.docking.Work.Single().View.ViewId);
+            Assert.False(navigation.CanNavigateBack);
+            Assert.True(navigation.CanNavigateForward);
+
+            TransactionManager.ExecuteTransaction(new NavigateForwardTransaction(navigation));
+            Assert.Equal("Root::Board", this.docking.Work.Single().View.ViewId);
+            Assert.True(navigation.CanNavigateBack);
+            Assert.False(navigation.CanNavigateForward);
         }
 
         [Fact]

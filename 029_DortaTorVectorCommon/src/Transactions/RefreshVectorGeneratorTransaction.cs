@@ -1,4 +1,5 @@
 using System;
+using DortaTor.Csa.Objects;
 using DortaTor.Csa.Transactions;
 
 namespace DortaTor.Vector.Common.Transactions

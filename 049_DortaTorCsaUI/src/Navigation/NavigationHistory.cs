@@ -72,9 +72,13 @@ namespace DortaTor.Csa.UI.Navigation
         /// <param name="path">The new location.</param>
         internal void Advance(string path)
         {
-            // The path being left becomes the newest back entry. A new navigation discards the
-            // forward branch.
-            this.backHistory.Push(this.currentPath);
+            // The path being left becomes the newest back entry; a new item's empty path is no
+            // place to go back to. A new navigation discards the forward branch.
+            if (!string.IsNullOrEmpty(this.currentPath))
+            {
+                this.backHistory.Push(this.currentPath);
+            }
+
             this.currentPath = path;
             this.forwardHistory.Clear();
         }

@@ -304,8 +304,9 @@ namespace DortaTor.Csa.UI.Navigation
                     this.dockingAdapter.ReplaceWorkView(this.currentItem.Tab, workView);
                     // History advances only when the resolver maps the view back to an object
                     // node; otherwise the view is replaced without a history entry.
+                    // A move back or forward already stands at the view's path and records nothing.
                     var objectNode = this.navigationResolver.Resolve(workView);
-                    if (objectNode != null)
+                    if (objectNode != null && objectNode.GetPath() != this.currentItem.History.CurrentPath)
                     {
                         this.currentItem.History.Advance(objectNode.GetPath());
                     }
@@ -468,6 +469,8 @@ namespace DortaTor.Csa.UI.Navigation
             if (tab != null)
             {
                 var navigationItem = new NavigationItem(tab);
+                // The history starts at the object the tab was opened with.
+                navigationItem.History.Advance(this.navigationResolver.Resolve(tab.View)?.GetPath() ?? string.Empty);
                 this.items.Add(navigationItem);
 
                 // A tab that is already active when it is added becomes current at once, because
