@@ -1,5 +1,5 @@
 using System;
-using DortaTor.Csa.Hardware.Infrastructure;
+using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Hardware.ClockSupport;
 using DortaTor.Csa.Hardware.ClockSupport.Protocol;
 namespace DortaTor.Csa.App.Installers

@@ -8,7 +8,12 @@ using DortaTor.Csa.Evaluation.Chips.Custom;
 using DortaTor.Csa.Evaluation.Chips.Interfaces;
 using DortaTor.Csa.Evaluation.Chips.Standard;
 using DortaTor.Csa.Evaluation.CodeGeneration.Interfaces;
+using DortaTor.Csa.Evaluation.Capture;
 using DortaTor.Csa.Evaluation.Control;
+using DortaTor.Csa.Evaluation.Data;
+using DortaTor.Csa.Evaluation.Data.Exporters;
+using DortaTor.Csa.Evaluation.Data.Importers;
+using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
@@ -20,7 +25,6 @@ using DortaTor.Csa.Evaluation.UI;
 using DortaTor.Csa.Evaluation.UI.Device;
 using DortaTor.Csa.Evaluation.UI.Device.Blocks;
 using DortaTor.Csa.Evaluation.UI.Device.Blocks.Simple;
-using DortaTor.Csa.Evaluation.UI.Device.Views;
 using DortaTor.Csa.Evaluation.UI.Extensions;
 using DortaTor.Csa.Evaluation.UI.MemoryMap.Transactions;
 using DortaTor.Csa.Evaluation.UI.MemoryMap.Views;
@@ -35,6 +39,7 @@ using DortaTor.Csa.Numerics;
 using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.Remoting;
 using DortaTor.Csa.Scripting;
+using DortaTor.Csa.Settings;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.UI.Management;
 using Castle.Facilities.Startable;
@@ -147,6 +152,27 @@ namespace DortaTor.Csa.App.Installers
                 Component.For<ExtensionPoint, IUserDefinedBlockFactory>()
                     .ImplementedBy<UserDefinedBlockExtensionPoint>()
                     .LifestyleSingleton());
+
+            // Data file formats: the core formatters, their settings, and the extension point
+            // that adds the plug-ins' formatters. Core formatters are named by ComponentName(),
+            // the id FileFormatterFactory gives them.
+            container.Register(
+                Component.For<IFileExporterSettings, FileExporterSettings>().ImplementedBy<FileExporterSettings>().LifestyleSingleton(),
+                Component.For<DataSetExporterSettings>().LifestyleSingleton(),
+                Component.For<IFileImporterSettings, SampleDataImporterSettings>().ImplementedBy<SampleDataImporterSettings>().LifestyleSingleton(),
+                Component.For<IFileFormatter>().ImplementedBy<SampleDataExporter>().Named(typeof(SampleDataExporter).ComponentName()),
+                Component.For<IFileFormatter>().ImplementedBy<DataSetExporter>().Named(typeof(DataSetExporter).ComponentName()),
+                Component.For<IFileFormatter>().ImplementedBy<DataMetaInformationExporter>().Named(typeof(DataMetaInformationExporter).ComponentName()),
+                Component.For<IFileFormatter>().ImplementedBy<SampleDataImporter>().Named(typeof(SampleDataImporter).ComponentName()),
+                Component.For<IFileFormatter>().ImplementedBy<GenericSampleDataImporter>().Named(typeof(GenericSampleDataImporter).ComponentName()),
+                Component.For<IFileFormatter>().ImplementedBy<DataSetImporter>().Named(typeof(DataSetImporter).ComponentName()),
+                Component.For<ExtensionPoint, FileFormatterFactory>().ImplementedBy<FileFormatterFactory>().LifestyleSingleton());
+
+            // Capture temp files: started with the container, so that DeviceDataSource finds
+            // TempCaptureFileProvider.Instance.
+            container.Register(
+                Component.For<ISettingsProvider, ApplicationCaptureSettings>().ImplementedBy<ApplicationCaptureSettings>().LifestyleSingleton(),
+                Component.For<TempCaptureFileProvider>().LifestyleSingleton().Start());
 
             // All Transactions
             container.Register(

@@ -5,9 +5,11 @@ using Castle.MicroKernel.SubSystems.Configuration;
 using Castle.Windsor;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Data;
+using DortaTor.Csa.Evaluation.Data.UI.Graphing;
 using DortaTor.Csa.Evaluation.Data.UI.Views;
 using DortaTor.Csa.Evaluation.Data.UI.ViewModels;
 using DortaTor.Csa.Evaluation.UI.Services;
+using DortaTor.Csa.Evaluation.UI.Settings.Views;
 using DortaTor.Csa.Evaluation.UI.ViewModels;
 using DortaTor.Csa.Evaluation.UI.Views;
 using DortaTor.Csa.UI.Dialogs;
@@ -33,15 +35,12 @@ using DortaTor.Csa.UI.Management;
 using DortaTor.Csa.UI.Navigation;
 using DortaTor.Csa.UI.Navigation.Interfaces;
 using DortaTor.Csa.UI.Services;
-using DortaTor.Csa.UI.Services.Impl;
 using DortaTor.Csa.UI.Transactions;
 using DortaTor.Csa.UI.Views;
-using DortaTor.Csa.UI.Panels;
 using DortaTor.Csa.Events;
 using DortaTor.Csa.UI.ViewModels;
 
 using System.Diagnostics.CodeAnalysis;
-using DortaTor.Csa.UI.Dialogs.Impl;
 
 namespace DortaTor.Csa.App.Installers
 {
@@ -251,6 +250,12 @@ namespace DortaTor.Csa.App.Installers
                     Component.For<ComparisonGraphView>().LifestyleSingleton(), 
                     Component.For<AddDataWizardView>().LifestyleSingleton()
                 );
+
+            // Graph rendering settings; the label provider factory keeps the providers for the
+            // graphs in static fields, so it is started with the container.
+            container.Register(
+                Component.For<ISettingsProvider, GraphPreferencesConfiguration>().ImplementedBy<GraphPreferencesConfiguration>().LifestyleSingleton(),
+                Component.For<LabelProviderFactory>().LifestyleSingleton().Start());
             #endregion
 
             #region AceMacroScriptRunner
@@ -433,6 +438,10 @@ namespace DortaTor.Csa.App.Installers
 
             // EventMediator is transient, so each component that depends on it gets its own
             // UISafeEventMediator instead of a shared one.
+            // The settings window that EditSettingsCommand creates through the factory.
+            container.Register(
+                Component.For<ISettingsView>().ImplementedBy<FluentSettingsView>().LifestyleTransient());
+
             container.Register
                 (
                     Component.For<EventMediator>().ImplementedBy<UISafeEventMediator>().LifestyleTransient()

@@ -4,7 +4,7 @@ namespace DortaTor.Csa.App.Installers {
     using Castle.Windsor;
 
     using DortaTor.Csa.Hardware;
-    using DortaTor.Csa.Hardware.Infrastructure;
+    using DortaTor.Csa.Hardware.Interfaces;
     using DortaTor.Csa.Hardware.SdpSupport;
     using DortaTor.Csa.Hardware.SdpSupport.Protocol;
     using DortaTor.Csa.Hardware.SdpSupport.Virtual;

@@ -2,7 +2,7 @@ using System.IO;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.HsdacSupport;
 using DortaTor.Csa.Hardware.HsdacSupport.Protocol;
-using DortaTor.Csa.Hardware.Infrastructure;
+using DortaTor.Csa.Hardware.Interfaces;
 using Castle.MicroKernel.Registration;
 using Castle.MicroKernel.SubSystems.Configuration;
 using Castle.Windsor;

@@ -189,6 +189,12 @@ namespace Telerik.Windows.Controls
         public Color MarkerColor { get; set; } = Color.FromRgb(0x00, 0x00, 0x00);
 
         public Color IconColor { get; set; } = Color.FromArgb(0xCC, 0x00, 0x00, 0x00);
+
+        public Color MouseOverColor { get; set; } = Color.FromArgb(0x19, 0x00, 0x00, 0x00);
+
+        public Color PressedColor { get; set; } = Color.FromArgb(0x33, 0x00, 0x00, 0x00);
+
+        public double FontSize { get; set; } = 14;
     }
 
     /// <summary>Tool tip settings attached to any element.</summary>

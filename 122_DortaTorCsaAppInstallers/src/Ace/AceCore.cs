@@ -15,6 +15,7 @@ using Castle.MicroKernel.Resolvers;
 using Castle.MicroKernel.Resolvers.SpecializedResolvers;
 using Castle.MicroKernel.SubSystems.Configuration;
 using Castle.Windsor;
+using Installer = Castle.Windsor.Installer;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -88,7 +89,7 @@ namespace DortaTor.Csa.App.Installers.Ace
                         // key and no debugger attached; otherwise every DLL found is accepted.
                         // With an empty key set, as the shorter constructors pass, nothing is ever
                         // checked.
-                        if (RuntimeEnvironment.Build == BuildConfiguration.Release && allowedPublicKeys.Any() && !Debugger.IsAttached)
+                        if (RuntimeEnvironment.Build != BuildConfiguration.Debug && allowedPublicKeys.Any() && !Debugger.IsAttached)
                         {
                             CertificateInfo ci = new CertificateInfo(dll);
                             if (!ci.IsSigned || !allowedPublicKeys.Contains(ci.PublicKey))
@@ -374,7 +375,7 @@ namespace DortaTor.Csa.App.Installers.Ace
             public void Install(IWindsorContainer container, IConfigurationStore store)
             {
                 container.Register(Component.For<IXmlCache, PluginXmlCache>().ImplementedBy<PluginXmlCache>().LifestyleSingleton());
-                container.Register(Component.For<PluginFactoryBase>().ImplementedBy<NugetPackagePluginFactory>());
+                container.Register(Component.For<PluginFactoryBase>().ImplementedBy<PackageManagement.Plugins.NugetPackagePluginFactory>());
                 container.Register(Component.For<INugetPluginFolderInfoFactory>().ImplementedBy<NugetPluginFolderInfoFactory>());
                 container.Register(Component.For<ExtensionPointManager>().ImplementedBy<WindsorExtensionPointManager>());
                 container.Register(Component.For<CompositeExtensionLoader, ILazyComponentLoader>().ImplementedBy<CompositeExtensionLoader>());

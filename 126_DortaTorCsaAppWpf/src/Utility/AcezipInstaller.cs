@@ -3,11 +3,14 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using DortaTor.Csa.Logging;
+using DortaTor.Csa.Package;
 using DortaTor.Csa.PackageManagement.Package;
 using DortaTor.Csa.PackageManagement.Plugins;
 using DortaTor.Csa.Plugins;
 using DortaTor.Csa.Security;
 using DortaTor.Csa.UI.Views;
+using PackageLicense = DortaTor.Csa.PackageManagement.Package.PackageLicense;
+using PluginFolderInfo = DortaTor.Csa.PackageManagement.Plugins.PluginFolderInfo;
 
 namespace DortaTor.Csa.App.Wpf.Utility
 {
@@ -72,7 +75,7 @@ namespace DortaTor.Csa.App.Wpf.Utility
                         "EULA for Unapproved Plug-ins",
                         System.IO.Path.Combine(CommonExtensions.GetExecutablePath(System.Reflection.Assembly.GetExecutingAssembly().Location),
                             "Security\\UnapprovedPluginsEULA.rtf"),
-                        UI.Enumerations.FileViewerFileFormat.Rtf,
+                        Csa.UI.Enumerations.FileViewerFileFormat.Rtf,
                         true)
                     {
                         Topmost = true
@@ -116,7 +119,7 @@ namespace DortaTor.Csa.App.Wpf.Utility
             var agreement = new FileViewer(
                 "Plug-in License",
                 licenseToCheckInTempFolder.LicenseUri.LocalPath,
-                UI.Enumerations.FileViewerFileFormat.Rtf,
+                Csa.UI.Enumerations.FileViewerFileFormat.Rtf,
                 true)
             {
                 Topmost = true

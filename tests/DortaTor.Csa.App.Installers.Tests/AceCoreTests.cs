@@ -1,0 +1,144 @@
+using System;
+using System.IO;
+using Castle.MicroKernel.Registration;
+using Castle.MicroKernel.SubSystems.Configuration;
+using Castle.Windsor;
+using DortaTor.Csa.App.Installers.Ace;
+using DortaTor.Csa.Evaluation;
+using DortaTor.Csa.Events;
+using DortaTor.Csa.Hardware;
+using DortaTor.Csa.Interfaces;
+using DortaTor.Csa.Hardware.ClockSupport.Protocol;
+using DortaTor.Csa.Objects;
+using DortaTor.Csa.Sessions;
+using DortaTor.Csa.Transactions;
+using Xunit;
+
+namespace DortaTor.Csa.App.Installers.Tests
+{
+    /// <summary>
+    /// The application core with the installers that load without WPF (transactions, sessions, clock
+    /// hardware); the others name WPF views and cannot be installed under Mono.
+    /// </summary>
+    public sealed class AceCoreTests
+    {
+        // The UI installer's polling manager needs WPF: the transaction manager polls nothing here.
+        private static AceCore Core(params IWindsorInstaller[] installers) => Core(new string[0], installers);
+
+        private static AceCore Core(string[] allowedKeys, params IWindsorInstaller[] installers)
+        {
+            var core = new AceCore(allowedKeys, installers);
+            core.RegisterSingleton<NoPolling>(typeof(IPollingManager));
+            // As the evaluation installer (which names WPF views) registers it for the plug-in host.
+            core.RegisterSingleton<EvaluationXElementInfo>(typeof(IXElementInfo));
+            return core;
+        }
+
+        [Fact]
+        public void ClockHandlersAreCreatedByTheBrokerUnderTheNamesTheControllerAsksFor()
+        {
+            using (var core = Core(new TransactionsInstaller(), new ClockHardwareInstaller()))
+            {
+                var broker = core.Resolve<ITransactionBroker>();
+
+                Assert.IsAssignableFrom<ClockSpiWriteReadHandler>(broker.Create<ProtocolHandler>("ClockController.SpiWriteRead"));
+                Assert.IsAssignableFrom<ClockGpioDirectionHandler>(broker.Create<ProtocolHandler>("ClockController.GpioDirection"));
+                Assert.IsAssignableFrom<ClockGpioWriteHandler>(broker.Create<ProtocolHandler>("ClockController.GpioWrite"));
+                Assert.IsAssignableFrom<ClockGpioReadHandler>(broker.Create<ProtocolHandler>("ClockController.GpioRead"));
+            }
+        }
+
+        [Fact]
+        public void TheSessionsEvalSystemElementHandsTheSystemToTheManagerAndTakesItBack()
+        {
+            using (var core = Core(new TransactionsInstaller(), new SessionInstaller()))
+            {
+                core.RegisterSingleton<ObjectStore>();
+                // The UI installer registers a dispatcher-bound mediator for the subsystems.
+                core.Register<EventMediator>();
+                var element = core.Resolve<ISessionElement>();
+                var manager = core.Resolve<IEvalSystemManager>();
+                var store = core.Resolve<ObjectStore>();
+                Assert.False(manager.HasSystem);
+
+                element.Open();
+                Assert.Same(manager.System, store.GetObject("Root::System"));
+
+                manager.System.CreateSubsystem(manager.System);
+                Assert.True(element.HasChanged);
+                var saved = new System.Xml.Linq.XElement("EvalSystem");
+                element.Save(saved);
+                Assert.Contains("Subsystem", saved.ToString());
+
+                element.Close();
+                Assert.False(manager.HasSystem);
+                Assert.False(store.TryGetObject("Root::System", out _));
+            }
+        }
+
+        [Fact]
+        public void AnUnsignedInstallerIsHeldBackUntilItIsForced()
+        {
+            var exeFolder = ApplicationDataPathSettings.ExecutableFolderPath;
+            var unsigned = Path.Combine(exeFolder, "DortaTor.Csa.App.Testinstallers.dll");
+            File.Copy(typeof(AceCoreTests).Assembly.Location, unsigned, true);
+            try
+            {
+                using (var core = Core(new[] { "0123456789ABCDEF" }, new TransactionsInstaller()))
+                {
+                    Assert.True(core.HasSigningIssues);
+                    Assert.NotNull(core.Resolve<ITransactionBroker>());
+                    Assert.Throws<InvalidOperationException>(() => core.Resolve<Marker>());
+
+                    core.RegisterUnverifiedComponents();
+
+                    Assert.False(core.HasSigningIssues);
+                    Assert.NotNull(core.Resolve<Marker>());
+                }
+            }
+            finally
+            {
+                File.Delete(unsigned);
+            }
+        }
+    }
+
+    public sealed class Marker
+    {
+    }
+
+    /// <summary>The installer that the test's copy of this assembly brings into the program folder.</summary>
+    public sealed class MarkerInstaller : IWindsorInstaller
+    {
+        public void Install(IWindsorContainer container, IConfigurationStore store) => container.Register(Component.For<Marker>());
+    }
+
+    public sealed class NoPolling : IPollingManager
+    {
+        public event EventHandler<PollingEventArgs> PollingStatusChanged { add { } remove { } }
+
+        public int UIMilliInterval { get; set; }
+
+        public int UILoadMillis => 0;
+
+        public bool Enabled { get; set; }
+
+        public int MaxLimitViolation { get; set; }
+
+        public int StartUISafePolling(Transaction task, bool immediate) => throw new NotSupportedException();
+
+        public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
+
+        public void StopPolling(Transaction task)
+        {
+        }
+
+        public void StopPolling(int taskId)
+        {
+        }
+
+        public bool IsPolling(Transaction task) => false;
+
+        public bool IsPolling(int taskId) => false;
+    }
+}
