@@ -16,13 +16,13 @@ namespace DortaTor.EvalClient.EvalClientServerInterface
 namespace DortaTor.EvalClient.EvalClientServerInterface
 {
     /// <summary>
-    /// These values identify each method on the wire. They must match the server's numbering.
+    /// The ids under which Rosetta names this interface's calls: those of the Common service it inherits.
     /// </summary>
     internal enum _EvalClient_server_interface_ids : int
     {
-        kplatform_identify_id = 1,
-        kboard_identify_id = 2,
-        kerrors_get_id = 3,
-        kerrors_clear_id = 4,
+        kplatform_identify_id = _Common_ids.kplatform_identify_id,
+        kboard_identify_id = _Common_ids.kboard_identify_id,
+        kerrors_get_id = _Common_ids.kerrors_get_id,
+        kerrors_clear_id = _Common_ids.kerrors_clear_id,
     }
 }
