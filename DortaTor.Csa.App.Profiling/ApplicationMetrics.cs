@@ -1,6 +1,5 @@
-// Stands in for ApplicationLaunchMetric and ApplicationExitMetric of the usage-profiling assembly
-// DortaTor.Csa.App.Profiling: the launch metric that the main program (126) times its start-up steps with, and the
-// exit metric it logs when it closes or crashes.
+// ApplicationLaunchMetric and ApplicationExitMetric: the launch metric that the main program (126) times its
+// start-up steps with, and the exit metric it logs when it closes or crashes.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -1,5 +1,5 @@
-// Stands in for CustomMetric and UserOptInMetric of the usage-profiling assembly DortaTor.Csa.App.Profiling: the
-// metrics that DortaTor.Csa.App.UI (019) logs for session actions and for the user's opt-in choice.
+// CustomMetric and UserOptInMetric: the metrics that DortaTor.Csa.App.UI (019) logs for session actions and for the
+// user's opt-in choice.
 namespace DortaTor.Csa.App.Profiling.Metrics
 {
     /// <summary>A named metric whose measures the caller adds.</summary>

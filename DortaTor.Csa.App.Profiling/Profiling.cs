@@ -1,6 +1,5 @@
-// Stands in for the usage-profiling assembly DortaTor.Csa.App.Profiling, which no part of the repository holds:
-// the metric and provider types that DortaTor.Csa.Evaluation's usage logger and metrics use. A metric keeps its
-// measures; a provider (none here) would send them.
+// The usage-profiling assembly's metric and provider contracts, which no part of the repository holds: the types that
+// DortaTor.Csa.Evaluation's usage logger and metrics use. A metric keeps its measures; a provider sends them.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -1,7 +1,5 @@
-// Stands in for the providers and settings of the usage-profiling assembly DortaTor.Csa.App.Profiling that the main
-// program (126) registers: the provider base, the telemetry provider (a hosted telemetry service that is not
-// rebuilt here: nothing is sent), and the empty
-// provider and settings used when usage logging is off.
+// The providers and settings that the main program (126) registers: the provider base, and the empty provider and
+// settings used when usage logging is off. The telemetry provider is in TelemetryUsageLogger.cs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -63,19 +61,6 @@ namespace DortaTor.Csa.App.Profiling.Providers
         protected virtual void Dispose(bool disposing)
         {
         }
-    }
-
-    /// <summary>The hosted telemetry service's provider. The service is not rebuilt: no metric is sent.</summary>
-    public abstract class TelemetryUsageLogger : UsageLoggingProviderBase
-    {
-        protected TelemetryUsageLogger(IUsageLoggingSettings settings, string appId, string url)
-            : base("Telemetry Logger", settings)
-        {
-        }
-
-        protected abstract string GetTableName(IUsageMetric metric);
-
-        protected override bool TryLogUsage(IUsageMetric metric) => false;
     }
 
     /// <summary>The provider used when usage logging is off: it is never enabled and sends nothing.</summary>

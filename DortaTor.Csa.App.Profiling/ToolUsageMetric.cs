@@ -1,5 +1,5 @@
-// Stands in for ToolUsageMetric of the usage-profiling assembly DortaTor.Csa.App.Profiling: the metric that the
-// docking adapter (042) and tools (019, 144) take when a tool opens and log when it closes.
+// ToolUsageMetric: the metric that the docking adapter (042) and tools (019, 144) take when a tool opens and log
+// when it closes.
 namespace DortaTor.Csa.App.Profiling.Metrics
 {
     /// <summary>Measures how long a tool, named by its id, stays in use.</summary>

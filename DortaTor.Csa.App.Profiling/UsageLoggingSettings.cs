@@ -1,6 +1,5 @@
-// Stands in for IUsageLoggingSettings of the usage-profiling assembly DortaTor.Csa.App.Profiling: the settings that the
-// usage-logging providers (126, 156) read and the opt-in dialog of DortaTor.Csa.App.UI (019) writes; 019's
-// UsageLoggingSettings implements it.
+// IUsageLoggingSettings: the settings that the usage-logging providers (126, 156) read and the opt-in dialog of
+// DortaTor.Csa.App.UI (019) writes; 019's UsageLoggingSettings implements it.
 namespace DortaTor.Csa.App.Profiling.Interfaces
 {
     /// <summary>The user's usage-logging consent and the details sent with each metric.</summary>

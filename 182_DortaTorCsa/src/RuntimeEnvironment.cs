@@ -286,7 +286,7 @@ namespace DortaTor.Csa
         /// <summary>
         /// Gets the registry key of the current installation.
         /// </summary>
-        private static string AceRegistryKey
+        public static string AceRegistryKey
         {
             get
             {

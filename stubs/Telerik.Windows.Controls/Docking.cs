@@ -304,29 +304,6 @@ namespace Telerik.Windows.Controls
 
         public static void SetSerializationTag(DependencyObject element, string value) => element.SetValue(SerializationTagProperty, value);
 
-        /// <summary>Closes panes as the user would: PreviewClose may cancel, then the panes leave their groups and Close is raised.</summary>
-        public void ClosePanes(IEnumerable<RadPane> panes)
-        {
-            var list = panes.ToList();
-            var preview = new StateChangeEventArgs(PreviewCloseEvent, this, list);
-            this.RaiseEvent(preview);
-            if (preview.Handled)
-            {
-                return;
-            }
-
-            foreach (var pane in list)
-            {
-                pane.IsHidden = true;
-                if (ReferenceEquals(this.ActivePane, pane))
-                {
-                    this.ActivePane = null;
-                }
-            }
-
-            this.RaiseEvent(new StateChangeEventArgs(CloseEvent, this, list));
-        }
-
         /// <summary>Writes the containers, groups and panes (by serialization tag) as XML.</summary>
         public void SaveLayout(Stream destination)
         {
@@ -533,20 +510,6 @@ namespace Telerik.Windows.Controls
             {
                 container.Items.Insert(index + 1, group);
             }
-        }
-
-        /// <summary>Moves a pane to another place in the group, as the user's drag does.</summary>
-        public void ReorderItem(RadPane pane, int newIndex)
-        {
-            int oldIndex = this.Items.IndexOf(pane);
-            if (oldIndex < 0 || oldIndex == newIndex)
-            {
-                return;
-            }
-
-            this.Items.RemoveAt(oldIndex);
-            this.Items.Insert(newIndex, pane);
-            this.ItemReordered?.Invoke(this, new ItemReorderedEventArgs(pane, oldIndex, newIndex));
         }
     }
 

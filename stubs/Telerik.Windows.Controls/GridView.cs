@@ -183,17 +183,6 @@ namespace Telerik.Windows.Controls.GridView
             return true;
         }
 
-        public bool CancelEdit()
-        {
-            if (this.IsInEditMode)
-            {
-                object value = CellValueReader.GetValue(this.CurrentColumn, this.CurrentItem);
-                this.EndEdit(this.CurrentCell, value, value, GridViewEditAction.Cancel);
-            }
-
-            return true;
-        }
-
         /// <summary>Brings an item into view; without a display there is nothing to scroll.</summary>
         public void ScrollIntoView(object dataItem)
         {
@@ -490,8 +479,6 @@ namespace Telerik.Windows.Controls.GridView
             this.owner = owner;
         }
 
-        public IEnumerable<object> DistinctValues => this.distinctValues;
-
         public FilterOperator DistinctValuesComparisonOperator
         {
             get => this.comparisonOperator;
@@ -507,12 +494,6 @@ namespace Telerik.Windows.Controls.GridView
         public void AddDistinctValue(object value)
         {
             this.distinctValues.Add(value);
-            this.owner.OnChanged();
-        }
-
-        public void RemoveDistinctValue(object value)
-        {
-            this.distinctValues.Remove(value);
             this.owner.OnChanged();
         }
 
@@ -928,8 +909,6 @@ namespace Telerik.Windows.Controls
                 this.OnPropertyChanged(new PropertyChangedEventArgs(nameof(this.DataMemberBinding)));
             }
         }
-
-        public string DataFormatString { get; set; }
 
         /// <summary>The type of the column's values; an edited value is converted to it before it is written.</summary>
         public Type DataType { get; set; }

@@ -82,7 +82,7 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Tests
             Assert.Contains(string.Join("\n",
                 "def execute_macro(client):",
                 "    client.AddByComponentId(\"AD9081-FMCA-EBZ\")",
-                "    client.ContextPath = \"" + Chip + "\"",
+                "    client.ContextPath = \"" + Chip.Replace("\\", "\\\\") + "\"",
                 "    client.WriteRegister(\"0x20\", \"0x5F\")",
                 "    client.ReadRegister(\"0x20\")",
                 "    client.Run(\"ImportData(C:\\\\data\\\\capture.csv)\")",
@@ -161,17 +161,20 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Tests
                 new RecordedCommand("ReadRegister(0x20);", "ReadRegister", Chip, new Parameter(0, "address", "0x20")),
                 new RecordedCommand("AddAttachedHardware(\"B\");", "AddAttachedHardware", "", new Parameter(0, "componentId", "B")),
                 new RecordedCommand("ReadRegister(0x21);", "ReadRegister", Chip, new Parameter(0, "address", "0x21")),
-                new RecordedCommand("ReadRegister(0x22);", "ReadRegister", @"\System\Subsystem_1\AD9081 Board", new Parameter(0, "address", "0x22")));
+                new RecordedCommand("ReadRegister(0x22);", "ReadRegister", @"\System\Subsystem_1\AD9081 Board\tx_dac", new Parameter(0, "address", "0x22")));
 
+            var lines = Lines(Generate("Python", macro)).SkipWhile(l => l != "def execute_macro(client):").Skip(1).TakeWhile(l => l.Length > 0).ToArray();
             Assert.Equal(new[]
             {
-                "    client.ContextPath = \"" + Chip + "\"",
+                "    client.ContextPath = \"" + Chip.Replace("\\", "\\\\") + "\"",
                 "    client.ReadRegister(\"0x20\")",
                 "    client.AddByComponentId(\"B\")",
                 "    client.ReadRegister(\"0x21\")",
-                "    client.ContextPath = \"\\System\\Subsystem_1\\AD9081 Board\"",
+                "    client.ContextPath = \"\\\\System\\\\Subsystem_1\\\\AD9081 Board\\\\tx_dac\"",
                 "    client.ReadRegister(\"0x22\")",
-            }, Lines(Generate("Python", macro)).SkipWhile(l => l != "def execute_macro(client):").Skip(1).TakeWhile(l => l.Length > 0));
+            }, lines);
+            // Python reads the context back as it was recorded: "\t" of "\tx_dac" stays two characters, no TAB.
+            Assert.Equal(@"\System\Subsystem_1\AD9081 Board\tx_dac", PythonLiteral(lines[4].Split(new[] { '=' }, 2)[1]));
         }
 
         [Fact]
@@ -243,6 +246,22 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Tests
             var folder = Path.Combine(Path.GetTempPath(), "codegen-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return folder;
+        }
+
+        private static string PythonLiteral(string literal)
+        {
+            var python = new System.Diagnostics.ProcessStartInfo("python3", "-c \"import ast,sys; sys.stdout.write(ast.literal_eval(sys.stdin.read().strip()))\"")
+            {
+                UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true,
+            };
+            using (var process = System.Diagnostics.Process.Start(python))
+            {
+                process.StandardInput.Write(literal);
+                process.StandardInput.Close();
+                string value = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return value;
+            }
         }
     }
 }

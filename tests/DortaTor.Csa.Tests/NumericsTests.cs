@@ -35,6 +35,8 @@ namespace DortaTor.Csa.Tests
             // A trailing engineering prefix scales the whole result.
             Assert.Equal(0.003m, evaluator.Evaluate("1.5 + 1.5 m").Value);
             Assert.Equal(0.0045m, evaluator.Evaluate("3m * x").Value);
+            // A prefixed number stays one term after a division.
+            Assert.Equal(500000m, evaluator.Evaluate("1.5k/3m").Value);
             Assert.Equal(0.25m, evaluator.Evaluate("0.5 ^ 2").Value);
 
             Assert.Throws<FormatException>(() => evaluator.Evaluate("(1 + 2"));

@@ -10,8 +10,7 @@ namespace DortaTor.Csa.PackageManagement.Package
     /// </summary>
     public class RegistryPackageLicenseStore : IPackageLicenseStore
     {
-        private const string LicensesKey = @"Software\Example Vendor\ACE\PackageLicenses";
-        private readonly RegistryKey key = Registry.CurrentUser.CreateSubKey(LicensesKey);
+        private readonly RegistryKey key = Registry.CurrentUser.CreateSubKey(RuntimeEnvironment.AceRegistryKey + @"\PackageLicenses");
 
         public void SetLicenseHash(string packageId, string hash) => this.key.SetValue(packageId, hash);
 

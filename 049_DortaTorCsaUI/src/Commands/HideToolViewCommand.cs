@@ -4,7 +4,7 @@ namespace DortaTor.Csa.UI.Commands
     using DortaTor.Csa.UI.Transactions;
 
     /// <summary>
-    /// Hides one tool view, e.g. the system tree ("ACE.HideTreeView"), through <see cref="HideToolTabTransaction"/>.
+    /// Hides one tool view, e.g. the system tree, through <see cref="HideToolTabTransaction"/>.
     /// </summary>
     public class HideToolViewCommand : CommandBase
     {

@@ -5,7 +5,7 @@ namespace DortaTor.Csa.UI.Commands
     using DortaTor.Csa.UI.Transactions;
 
     /// <summary>
-    /// Shows one tool view, e.g. the system tree ("ACE.ShowTreeView"), through <see cref="ShowToolTabTransaction"/>.
+    /// Shows one tool view, e.g. the system tree, through <see cref="ShowToolTabTransaction"/>.
     /// </summary>
     public class ShowToolViewCommand : CommandBase
     {

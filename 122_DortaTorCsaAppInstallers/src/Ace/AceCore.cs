@@ -85,7 +85,7 @@ namespace DortaTor.Csa.App.Installers.Ace
                     foreach (var dll in inputs)
                     {
                         string installer = Path.GetFileName(dll);
-                        // Signatures are checked only in Release builds, with at least one allowed
+                        // Signatures are checked in every build but Debug, with at least one allowed
                         // key and no debugger attached; otherwise every DLL found is accepted.
                         // With an empty key set, as the shorter constructors pass, nothing is ever
                         // checked.

@@ -47,7 +47,7 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Generators
         }
 
         /// <inheritdoc />
-        protected override string FormatContext(ParsedCommand command) => $"    client.ContextPath = \"{command.Context}\"";
+        protected override string FormatContext(ParsedCommand command) => $"    client.ContextPath = \"{command.Context.Replace("\\", "\\\\")}\"";
 
         /// <inheritdoc />
         protected override string FormatUnknown(ParsedCommand command) => $"    # {command.Raw}";

@@ -38,7 +38,7 @@ namespace DortaTor.Csa.Evaluation.UI.Models
         }
 
         /// <summary>
-        /// Makes a macro of the lines of an "ACE Macro" script, e.g. to generate code from it.
+        /// Makes a macro of the lines of a recorded macro script, e.g. to generate code from it.
         /// </summary>
         public Macro(IScriptNode scriptNode)
             : this(scriptNode.Name, scriptNode.FilePath?.LocalPath, MacroManager.ParseLines(scriptNode.ReadScriptLines(), string.Empty, null).ToArray())

@@ -25,7 +25,6 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters
         Standard = Software,
         Value = Software,
         Gui = Software,
-        ACE = Software,
         Output = Software,
         BitElement = Software,
         Cache = Device,

@@ -176,9 +176,10 @@ namespace DortaTor.Csa.Numerics.Evaluator
             foreach (var withPrefix in PrefixesInformation.EngineeringPrefixes
                 .Where(p => !string.IsNullOrEmpty(p.SiPrefix) && System.Text.RegularExpressions.Regex.IsMatch(scrubbed, "\\d" + p.SiPrefix)).ToArray())
             {
-                // A prefix that comes right after a digit is rewritten as a power of ten, so "4k"
-                // becomes "4*1000" and "4m" "4*0.001" (a plain decimal, with no sign to split on).
-                scrubbed = Regex.Replace(scrubbed, "(\\d)" + withPrefix.SiPrefix, $"${{1}}*{(decimal)Math.Pow(10, withPrefix.Exponent)}");
+                // A prefix that comes right after a number is rewritten as a power of ten in parentheses, so
+                // "4k" becomes "(4*1000)" and "4m" "(4*0.001)" (a plain decimal, with no sign to split on): the
+                // number stays one term, also after a division or a power.
+                scrubbed = Regex.Replace(scrubbed, "(\\d*\\.?\\d+)" + withPrefix.SiPrefix, $"(${{1}}*{(decimal)Math.Pow(10, withPrefix.Exponent)})");
             }
 
             // Putting spaces around operators and parentheses lets Split break them into tokens.
