@@ -44,6 +44,8 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Generators
                         var values = match.Groups[3].Value.Split(',').Select(v =>
                         {
                             long val = 0;
+                            // The macro tool records named arguments ("Address = 0x20"): the value follows the '='.
+                            v = v.Substring(v.IndexOf('=') + 1);
                             if (v.TryParseNumber(ref val))
                             {
                                 return val.ToString("X");
