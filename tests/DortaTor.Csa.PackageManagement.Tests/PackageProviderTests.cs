@@ -166,25 +166,33 @@ namespace DortaTor.Csa.PackageManagement.Tests
         }
 
         [Fact]
-        public void RefusedLicenceRemovesThePackageAndAnAlteredLicenceIsNoLongerAccepted()
+        public void PackageWithAnUnacceptedLicenceIsInstalledOnlyOnceItIsAcceptedAndAnAlteredLicenceIsNoLongerAccepted()
         {
-            List<IPackageLicense> asked = null;
-            this.provider.UpdatedLicenses += (s, e) => asked = e.Data;
             this.Pack("Board.Licensed", "1.0.0", license: "Licence " + Guid.NewGuid());
 
+            // Nobody answers the licence: the package is not installed.
+            this.provider.PerformAction(PackageProviderAction.Install, this.Packages(PackageState.Available));
+            Assert.False(Directory.Exists(Installed("Board.Licensed", "1.0.0")));
+
+            List<IPackageLicense> asked = null;
+            this.provider.UpdatedLicenses += (s, e) => asked = e.Data;
             this.provider.PerformAction(PackageProviderAction.Install, this.Packages(PackageState.Available));
             var license = Assert.Single(asked);
             this.provider.AcceptLicense(license, false);
             Assert.False(Directory.Exists(Installed("Board.Licensed", "1.0.0")));
+            Assert.False(File.Exists(license.LicenseUri.LocalPath));
 
             asked = null;
             this.provider.PerformAction(PackageProviderAction.Install, this.Packages(PackageState.Available));
             license = Assert.Single(asked);
+            Assert.False(Directory.Exists(Installed("Board.Licensed", "1.0.0")));
             this.provider.AcceptLicense(license, true);
-            Assert.True(this.licenses.CheckLicense(license));
+            Assert.True(Directory.Exists(Installed("Board.Licensed", "1.0.0")));
 
-            File.AppendAllText(license.LicenseUri.LocalPath, " altered");
-            Assert.False(this.licenses.CheckLicense(license));
+            var installed = new PackageLicense(license.Id, new Uri(Path.Combine(Installed("Board.Licensed", "1.0.0"), "LICENSE.txt")));
+            Assert.True(this.licenses.CheckLicense(installed));
+            File.AppendAllText(installed.LicenseUri.LocalPath, " altered");
+            Assert.False(this.licenses.CheckLicense(installed));
         }
 
         [Fact]

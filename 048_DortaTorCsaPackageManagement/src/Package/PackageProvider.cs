@@ -4,6 +4,7 @@ namespace DortaTor.Csa.PackageManagement.Package
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.ComponentModel;
+    using System.IO;
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
@@ -32,6 +33,7 @@ namespace DortaTor.Csa.PackageManagement.Package
         private readonly Dictionary<CsaPackageSource, FeedPackageSourceReader> readers = new Dictionary<CsaPackageSource, FeedPackageSourceReader>();
         private readonly SemaphoreSlim busy = new SemaphoreSlim(1, 1);
         private readonly CsaPackageSource allSource;
+        private readonly Dictionary<string, string> heldPackages = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private bool allowPreRelease;
         private bool showObsolete;
         private bool showBoards = true;
@@ -211,8 +213,9 @@ namespace DortaTor.Csa.PackageManagement.Package
         }
 
         /// <summary>
-        /// Installs, updates or removes the packages, then reads the lists again. Installed packages whose
-        /// licence the user has not accepted are reported through <see cref="UpdatedLicenses"/>.
+        /// Installs, updates or removes the packages, then reads the lists again. A package whose licence the user
+        /// has not accepted is held outside the plug-in folder and reported through <see cref="UpdatedLicenses"/>;
+        /// it is installed only when <see cref="AcceptLicense"/> accepts its licence.
         /// </summary>
         public void PerformAction(PackageProviderAction action, IEnumerable<PluginPackage> packages)
         {
@@ -220,27 +223,29 @@ namespace DortaTor.Csa.PackageManagement.Package
         }
 
         /// <summary>
-        /// Records the user's answer to a licence: an accepted one is stored, the package of a refused one
-        /// is removed.
+        /// Records the user's answer to a licence: an accepted one is stored and its held package moves into the
+        /// plug-in folder; the held package of a refused one is removed.
         /// </summary>
         public void AcceptLicense(IPackageLicense license, bool accepted)
         {
             license.AssertNotNull(nameof(license));
-            if (accepted)
+            if (!this.heldPackages.TryGetValue(license.Id, out string held))
             {
-                this.licenseManager.AddLicense(license);
                 return;
             }
 
-            var project = new CsaFolderNugetProject(this.InstallPath);
-            var context = new CsaNugetProjectContext(NullLogger.Instance);
-            foreach (var package in project.GetInstalledPackagesById(license.Id).ToList())
+            this.heldPackages.Remove(license.Id);
+            if (accepted)
             {
-                project.UninstallPackageAsync(package.PackageIdentity, context, CancellationToken.None).GetAwaiter().GetResult();
-                this.installedReader.Remove(license.Id);
+                this.licenseManager.AddLicense(license);
+                Directory.Move(held, Path.Combine(this.InstallPath, Path.GetFileName(held)));
+            }
+            else
+            {
+                Directory.Delete(held, true);
             }
 
-            this.PackageListUpdated?.Invoke(this, EventArgs.Empty);
+            Task.Run(() => this.Refresh(null)).GetAwaiter().GetResult();
         }
 
         public void Dispose()
@@ -321,7 +326,18 @@ namespace DortaTor.Csa.PackageManagement.Package
                             var license = new PackageLicense(package, path);
                             if (!this.licenseManager.CheckLicense(license))
                             {
-                                licenses.Add(license);
+                                // Held beside the plug-in folder, where no plug-in is loaded from, until the licence is accepted.
+                                string held = Path.Combine(this.InstallPath.TrimEnd('\\', '/') + ".unaccepted", Path.GetFileName(path));
+                                if (Directory.Exists(held))
+                                {
+                                    Directory.Delete(held, true);
+                                }
+
+                                Directory.CreateDirectory(Path.GetDirectoryName(held));
+                                Directory.Move(path, held);
+                                this.installedReader.Remove(package.Identity.Id);
+                                this.heldPackages[package.Identity.Id] = held;
+                                licenses.Add(new PackageLicense(package, held));
                             }
                         }
                     }
