@@ -117,7 +117,7 @@ namespace DortaTor.HSC.SPI.Backend
 
         internal void AddChip(Chip chipToAdd)
         {
-            this.chips.Add(chipToAdd.Name, chipToAdd);
+            this.chips[chipToAdd.Name] = chipToAdd;
         }
 
         internal byte[] ReadSpi(DortaTor.IXNEBEX.EvaluationBoards.SPI_Settings s, int bytesToRead)

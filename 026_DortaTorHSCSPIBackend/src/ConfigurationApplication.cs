@@ -592,7 +592,7 @@ namespace DortaTor.HSC.SPI.Backend {
         public Board ActiveBoard {
             get { return activeBoard; }
             set {
-                if (activeBoard != null)
+                if (activeBoard != null && activeBoard.IsAttached)
                     activeBoard.USBHandler.Close();
 
                 activeBoard = value;
@@ -666,9 +666,17 @@ namespace DortaTor.HSC.SPI.Backend {
             Environment.Exit(-1);
         }
 
+        private static XmlReaderSettings ValidatingSettings(string targetNamespace, string schemaFile) {
+            var settings = new XmlReaderSettings();
+            settings.ValidationType = ValidationType.Schema;
+            settings.Schemas.Add(targetNamespace, schemaFile);
+            settings.ValidationEventHandler += ValidationCallBack;
+            return settings;
+        }
+
         private void LoadXML() {
             const string filename = "PublicBoards.xml";
-            var settings = new XmlReaderSettings();
+            var settings = ValidatingSettings("BoardSchema", "boards\\BoardSchema.xsd");
             using (var reader = XmlReader.Create("boards\\" + filename, settings)) {
                 var xs = new XmlSerializer(typeof (ListOfBoards));
                 boards = (ListOfBoards) xs.Deserialize(reader);
@@ -676,7 +684,7 @@ namespace DortaTor.HSC.SPI.Backend {
         }
 
         private Chip LoadChip(string configFile) {
-            var settings = new XmlReaderSettings();
+            var settings = ValidatingSettings("ChipSchema", "chips\\ChipSchema.xsd");
 
             Chip chip;
             using (var reader = XmlReader.Create("chips\\" + configFile + ".xml", settings)) {

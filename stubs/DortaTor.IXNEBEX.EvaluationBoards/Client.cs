@@ -1,12 +1,26 @@
 // Plain stand-in for DortaTor.IXNEBEX.EvaluationBoards.Client (the Evaluation Board Service's client):
-// the boards that the service has attached. The service is not reached here, so none is attached and
-// the list never changes.
+// the boards that the service has attached. The service is not reached here: no board is attached unless
+// the appSetting "AttachedEvalBoard" names a part number, or a test calls Attach; such a board is a plain
+// SPI register memory (see EvalBoardReference).
 using System;
+using System.Collections.Generic;
+using System.Configuration;
 
 namespace DortaTor.IXNEBEX.EvaluationBoards
 {
     public class Client
     {
+        private static readonly List<EvalBoardReference> attached = new List<EvalBoardReference>();
+
+        static Client()
+        {
+            string partNumber = ConfigurationManager.AppSettings["AttachedEvalBoard"];
+            if (!string.IsNullOrEmpty(partNumber))
+            {
+                Attach(partNumber);
+            }
+        }
+
         /// <summary>
         /// Raised with the new list when a board is attached or removed.
         /// </summary>
@@ -14,7 +28,27 @@ namespace DortaTor.IXNEBEX.EvaluationBoards
 
         public EvalBoardReference[] AttachedBoards
         {
-            get { return new EvalBoardReference[0]; }
+            get
+            {
+                lock (attached)
+                {
+                    return attached.ToArray();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Attaches a board with the given part number to every client of this process (the stand-in's
+        /// own way in, for the setting and for tests).
+        /// </summary>
+        public static EvalBoardReference Attach(string partNumber)
+        {
+            var board = new EvalBoardReference("usb#vid_0456&pid_ee1f#" + partNumber, partNumber);
+            lock (attached)
+            {
+                attached.Add(board);
+            }
+            return board;
         }
 
         /// <summary>

@@ -1,7 +1,8 @@
 // Plain stand-in for DortaTor.IXNEBEX.EvaluationBoards.IEvalBoard and EvalBoardReference (a USB evaluation
-// board attached by the Evaluation Board Service). Boards come only from the service, which is not reached
-// here, so none is ever made; a reference without its board fails every transfer.
-using System.IO;
+// board attached by the Evaluation Board Service). The service is not reached here: a reference without its
+// board comes only from Client.Attach, and is a plain SPI register memory.
+using System;
+using System.Collections.Generic;
 
 namespace DortaTor.IXNEBEX.EvaluationBoards
 {
@@ -19,10 +20,15 @@ namespace DortaTor.IXNEBEX.EvaluationBoards
 
     public class EvalBoardReference : IEvalBoard
     {
+        private int readAddress = -1;
+
         internal EvalBoardReference(string devicePath, string partNumber)
         {
             this.DevicePath = devicePath;
             this.PartNumber = partNumber;
+            this.Registers = new Dictionary<int, byte[]>();
+            this.StatusRegisters = new Dictionary<int, byte[]>();
+            this.Writes = new List<byte[]>();
         }
 
         /// <summary>The board's USB device path (holds its VID_ and PID_).</summary>
@@ -31,39 +37,70 @@ namespace DortaTor.IXNEBEX.EvaluationBoards
         /// <summary>The board's part number or ID.</summary>
         public string PartNumber { get; private set; }
 
+        /// <summary>Register values written to the attached board, by address.</summary>
+        public IDictionary<int, byte[]> Registers { get; private set; }
+
+        /// <summary>Read-only (status) registers: reads give these values, writes leave them.</summary>
+        public IDictionary<int, byte[]> StatusRegisters { get; private set; }
+
+        /// <summary>Every write transfer, in order.</summary>
+        public IList<byte[]> Writes { get; private set; }
+
         public void Open()
         {
-            throw NotAttached();
         }
 
         public void Close()
         {
-            throw NotAttached();
         }
 
         public void BlinkLED()
         {
-            throw NotAttached();
         }
 
+        /// <summary>
+        /// A transfer that keeps chip select low is the address phase of a read (its first bit, the read
+        /// bit, is dropped); any other transfer is a register write: the address (settings.AddressWidth bits,
+        /// else all but the last byte), then the data.
+        /// </summary>
         public void SPI_Write(SPI_Settings settings, byte[] data)
         {
-            throw NotAttached();
+            if (!settings.CSHighAtCompletion)
+            {
+                this.readAddress = ToNumber(data, 0, data.Length) & ~(0x80 << (8 * (data.Length - 1)));
+                return;
+            }
+            this.Writes.Add((byte[])data.Clone());
+            int addressBytes = settings.AddressWidth > 0 ? settings.AddressWidth / 8 : data.Length - 1;
+            var value = new byte[data.Length - addressBytes];
+            Array.Copy(data, addressBytes, value, 0, value.Length);
+            this.Registers[ToNumber(data, 0, addressBytes)] = value;
         }
 
         public byte[] SPI_Read(SPI_Settings settings, int bytesToRead)
         {
-            throw NotAttached();
+            byte[] value;
+            if (!this.StatusRegisters.TryGetValue(this.readAddress, out value) && !this.Registers.TryGetValue(this.readAddress, out value))
+            {
+                value = new byte[0];
+            }
+            var result = new byte[bytesToRead];
+            Array.Copy(value, Math.Max(0, value.Length - bytesToRead), result, Math.Max(0, bytesToRead - value.Length), Math.Min(value.Length, bytesToRead));
+            return result;
         }
 
         public void GPIO_Set(int data)
         {
-            throw NotAttached();
         }
 
-        private IOException NotAttached()
+        private static int ToNumber(byte[] data, int offset, int count)
         {
-            return new IOException("Evaluation board " + this.PartNumber + " is not attached: " + this.DevicePath);
+            int number = 0;
+            for (int i = offset; i < offset + count; i++)
+            {
+                number = (number << 8) | data[i];
+            }
+            return number;
         }
     }
 }
