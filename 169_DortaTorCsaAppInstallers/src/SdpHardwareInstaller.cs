@@ -7,7 +7,6 @@ namespace DortaTor.Csa.App.Installers {
     using DortaTor.Csa.Hardware.Interfaces;
     using DortaTor.Csa.Hardware.SdpSupport;
     using DortaTor.Csa.Hardware.SdpSupport.Protocol;
-    using DortaTor.Csa.Hardware.SdpSupport.Virtual;
 
 
     /// <summary>
@@ -24,14 +23,8 @@ namespace DortaTor.Csa.App.Installers {
                 .ImplementedBy<CsaControllerFinder>()
                 .LifeStyle.Transient);
            
-            // Both finders serve IControllerFinder; resolving a single instance gives the first
-            // one registered, the real finder, while resolving all of them yields the real and
-            // virtual finders together.
-            container.Register(
-                Component
-                .For<IControllerFinder>()
-                .ImplementedBy<VirtualCsaFinder>()
-                .LifeStyle.Transient);
+            // The virtual finder of this version (SdpSupport.Virtual.VirtualCsaFinder) is 167's VirtualFinder now,
+            // which HardwareInstaller registers.
 
             // Each handler is registered under a name built from "CsaController." and the type's
             // ComponentName(), so two handlers whose ComponentName() values match would collide on

@@ -27,6 +27,11 @@ namespace sdpApi1
             throw NotConnected();
         }
 
+        public void newGpio(ref IGpio gpio)
+        {
+            throw NotConnected();
+        }
+
         public void newI2c(SdpConnector connector, byte bus, byte slaveAddress, int sclFrequency, int timeout, ref II2c i2c)
         {
             throw NotConnected();

@@ -58,6 +58,20 @@ namespace sdpApi1.Peripherals
         int writeRead(uint[] writeData, out uint[] readData);
     }
 
+    /// <summary>
+    /// The GPIO port of the SDP connector: a direction bit and a data bit per pin.
+    /// </summary>
+    public interface IGpio
+    {
+        int configOutput(byte pinMask);
+
+        int configInput(byte pinMask);
+
+        int dataWrite(byte data);
+
+        int dataRead(out byte data);
+    }
+
     public interface II2c
     {
         byte bus { get; set; }

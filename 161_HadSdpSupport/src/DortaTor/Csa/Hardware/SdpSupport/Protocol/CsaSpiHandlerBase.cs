@@ -1,0 +1,102 @@
+using System;
+using System.Linq;
+
+using DortaTor.Csa.Exceptions;
+using DortaTor.Csa.Hardware.Exceptions;
+using DortaTor.Csa.Hardware.Protocol;
+using DortaTor.Csa.Transactions;
+
+using sdpApi1;
+using sdpApi1.Enum;
+using sdpApi1.Peripherals;
+
+namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
+{
+    /// <summary>
+    /// The SPI settings of the SDP's SPI handlers, and the word transfer through the SDP's SPI port that they share.
+    /// Words go out most significant byte first, as the handlers' byte buffers hold them.
+    /// </summary>
+    public abstract class CsaSpiHandlerBase : ProtocolHandler, ISpiHandler
+    {
+        public int SerialClockHz { get; set; } = 1000000;
+        public int CSDelayCycles { get; set; }
+        public int CSIndex { get; set; }
+        public int CSMode { get; set; }
+        public bool CSActiveHigh { get; set; }
+        public int Bus { get; set; }
+        public bool Cpha { get; set; }
+        public bool Cpol { get; set; }
+        public int BitsPerTransfer { get; set; } = 8;
+
+        protected SdpBase Sdp { get; private set; }
+
+        protected override void OnLocked()
+        {
+            SdpBase sdp;
+            if (!Controller.TryGetInterface<SdpBase>(out sdp))
+            {
+                throw new Exception<ProtocolExceptionArgs>(new ProtocolExceptionArgs(), "Could not get the SDP object!");
+            }
+
+            this.Sdp = sdp;
+        }
+
+        protected override void CreateValidators()
+        {
+        }
+
+        protected override void OnUnlocking()
+        {
+            this.Sdp = null;
+        }
+
+        /// <summary>
+        /// Clocks the words of <paramref name="writeBytes"/> out, <paramref name="bits"/> bits a word, and returns the
+        /// bytes of the words clocked back in.
+        /// </summary>
+        protected virtual byte[] Transfer(byte[] writeBytes, int bits)
+        {
+            int bytesPerWord = BytesPerWord(bits);
+            uint[] words = new uint[writeBytes.Length / bytesPerWord];
+            for (int i = 0; i < words.Length; i++)
+            {
+                for (int b = 0; b < bytesPerWord; b++)
+                {
+                    words[i] = (words[i] << 8) | writeBytes[i * bytesPerWord + b];
+                }
+            }
+
+            ISpi spi = null;
+            this.Sdp.newSpi(SdpConnector.ANY, SpiSel.DEFAULT, bits, this.Cpol, this.Cpha, false, this.SerialClockHz, 0, ref spi);
+            uint[] read;
+            spi.writeRead(words, out read);
+
+            byte[] readBytes = new byte[words.Length * bytesPerWord];
+            for (int i = 0; i < words.Length && i < read.Length; i++)
+            {
+                for (int b = 0; b < bytesPerWord; b++)
+                {
+                    readBytes[i * bytesPerWord + b] = (byte)(read[i] >> (8 * (bytesPerWord - 1 - b)));
+                }
+            }
+
+            return readBytes;
+        }
+
+        protected static int BytesPerWord(int bits) => Math.Max(1, (bits + 7) / 8);
+
+        /// <summary>
+        /// The write buffer of <paramref name="count"/> words: the given bytes, padded with idle words.
+        /// </summary>
+        protected static byte[] Padded(byte[] bytes, int count, int bytesPerWord, bool idleHigh)
+        {
+            byte[] result = Enumerable.Repeat(idleHigh ? (byte)0xFF : (byte)0, count * bytesPerWord).ToArray();
+            if (bytes != null)
+            {
+                Array.Copy(bytes, result, Math.Min(bytes.Length, result.Length));
+            }
+
+            return result;
+        }
+    }
+}
