@@ -14,6 +14,9 @@ namespace DortaTor.Csa
 
         // The names the main window and the usage logging read: a developer's own build, and an internal release.
         Development,
-        Internal = ReleaseInternal
+        Internal = ReleaseInternal,
+
+        // The public release, as the application updater names it.
+        Public = ReleaseExternal
     }
 }

@@ -16,6 +16,9 @@ namespace DortaTor.Csa
         /// <summary>
         /// The failure is swallowed without a trace line.
         /// </summary>
-        Ignore
+        Ignore,
+
+        // The name the downloader and the application updater use for logging and going on.
+        Log = LogAndContinue
     }
 }

@@ -97,7 +97,7 @@ namespace DortaTor.Csa
         /// </summary>
         /// <param name="path">the directory to check for existence</param>
         /// <param name="action">the action to take if the directory cannot be created</param>
-        public static void EnsureDirectoryExists(string path, ExceptionAction action)
+        public static void EnsureDirectoryExists(string path, ExceptionAction action = ExceptionAction.Throw)
         {
             path.AssertNotNullOrEmpty(nameof(path));
             try

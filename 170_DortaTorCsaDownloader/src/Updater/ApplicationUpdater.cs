@@ -533,7 +533,7 @@ namespace DortaTor.Csa.Downloader.Updater
                 var setupFile = Path.Combine(DownloadPath, latestInstallFilename);
 
                 FileInfo[] files = null;
-                if (new DirectoryInfo(DownloadPath).TryGetFiles("*.exe", SearchOption.TopDirectoryOnly, ref files))
+                if (new DirectoryInfo(DownloadPath).TryGetFiles("*.exe", SearchOption.TopDirectoryOnly, out files))
                 {
                     files
                     .Select(f => f.FullName)

@@ -5,7 +5,6 @@ namespace DortaTor.Csa.Downloader.Updater
     using System.Xml.Serialization;
 
     using DortaTor.Csa.ApplicationUpdates;
-    using DortaTor.Csa.Platform;
     using DortaTor.Csa.Settings;
     using DortaTor.Csa.UI;
     using DortaTor.Csa.Validation;

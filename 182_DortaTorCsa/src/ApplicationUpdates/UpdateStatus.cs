@@ -61,5 +61,11 @@ namespace DortaTor.Csa.ApplicationUpdates
         UpdateDownloaded = DownloadComplete,
         ErrorDownloadingUpdate = DownloadError,
         ErrorInstallingUpdate = InstallError,
+
+        // The names the application updater (DortaTor.Csa.Downloader) sets.
+        Available = UpdateAvailable,
+        Downloaded = DownloadComplete,
+        DownloadFailed = DownloadError,
+        DownloadCanceled = CancellingDownload,
     }
 }
