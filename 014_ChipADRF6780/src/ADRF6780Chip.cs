@@ -1,4 +1,5 @@
 using DortaTor.Csa.Evaluation;
+using DortaTor.Csa.Evaluation.Chips.Custom;
 using DortaTor.Csa.Evaluation.Chips.Standard;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices.Parameters;

@@ -11,6 +11,14 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters.Converters
         private readonly Action<IDeviceParameterDataProvider, IDeviceParameterDataConsumer> convertTo;
         private readonly Action<IDeviceParameterDataProvider, IDeviceParameterDataConsumer> convertFrom;
 
+        /// <summary>
+        /// A one-way converter: the target follows the sources, nothing goes back.
+        /// </summary>
+        public ActionConverter(Action<IDeviceParameterDataProvider, IDeviceParameterDataConsumer> convertTo)
+            : this(convertTo, null)
+        {
+        }
+
         public ActionConverter(
             Action<IDeviceParameterDataProvider, IDeviceParameterDataConsumer> convertTo,
             Action<IDeviceParameterDataProvider, IDeviceParameterDataConsumer> convertFrom)

@@ -1,0 +1,295 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Numerics;
+using System.Xml.Linq;
+using Castle.MicroKernel.Registration;
+using Castle.MicroKernel.Resolvers;
+using Castle.MicroKernel.Resolvers.SpecializedResolvers;
+using Castle.Windsor;
+using DortaTor.Csa.CastleSupport;
+using DortaTor.Csa.CastleSupport.Plugins.Extensions;
+using DortaTor.Csa.Evaluation;
+using DortaTor.Csa.Evaluation.Boards;
+using DortaTor.Csa.Evaluation.Chips;
+using DortaTor.Csa.Evaluation.Chips.Custom;
+using DortaTor.Csa.Evaluation.Chips.Interfaces;
+using DortaTor.Csa.Evaluation.Chips.Standard;
+using DortaTor.Csa.Evaluation.Control;
+using DortaTor.Csa.Evaluation.Devices.Interfaces;
+using DortaTor.Csa.Evaluation.Devices.Parameters;
+using DortaTor.Csa.Evaluation.Devices.Sequences;
+using DortaTor.Csa.Evaluation.MemoryMap;
+using DortaTor.Csa.Factories;
+using DortaTor.Csa.Hardware;
+using DortaTor.Csa.Hardware.Extensions;
+using DortaTor.Csa.Hardware.Interfaces;
+using DortaTor.Csa.Hardware.VirtualSupport;
+using DortaTor.Csa.Hardware.VirtualSupport.Protocol;
+using DortaTor.Csa.Interfaces;
+using DortaTor.Csa.Objects;
+using DortaTor.Csa.Plugins;
+using DortaTor.Csa.Plugins.Extensions;
+using DortaTor.Csa.Transactions;
+using Xunit;
+
+namespace Chips.Tests
+{
+    /// <summary>
+    /// The main program's plug-in host for one chip: the container as the core and evaluation installers set it
+    /// up, the chip installed from its folder in bin/Plugins, and the chip placed on the controller of a
+    /// virtual board, whose VirtualRegisterController keeps the register values.
+    /// </summary>
+    internal sealed class ChipHost
+    {
+        private ChipHost(ChipBase chip)
+        {
+            this.Chip = chip;
+        }
+
+        public ChipBase Chip { get; }
+
+        public StandardMemoryChip MemoryChip => (StandardMemoryChip)this.Chip;
+
+        /// <summary>
+        /// The installed plug-in folders: bin/Plugins of the checkout.
+        /// </summary>
+        public static string PluginsFolder
+        {
+            get
+            {
+                var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+                while (!File.Exists(Path.Combine(folder.FullName, "DortaTor.slnx")))
+                {
+                    folder = folder.Parent;
+                }
+
+                return Path.Combine(folder.FullName, "bin", "Plugins");
+            }
+        }
+
+        /// <summary>
+        /// Installs plug-in <paramref name="pluginId"/> and creates its chip extension <paramref name="chipId"/>.
+        /// </summary>
+        public static ChipHost Load(string pluginId, string chipId)
+        {
+            var container = CreateContainer();
+            new TransactionManager(new TransactionBroker(container.Resolve<IGenericFactory>(), null, new TransactionPropertyParser()), new NoPolling());
+            var repository = new PluginRepository(container.Resolve<PluginFactoryBase>(), null, container.Resolve<ExtensionPointManager>(), container.Resolve<PluginXmlCache>());
+            repository.LoadPlugin(new PluginFolderInfo(Path.Combine(PluginsFolder, pluginId)));
+            var chip = container.Resolve<IChipFactory>().GetChip(pluginId + "." + chipId);
+            Assert.NotNull(chip);
+            chip.Parent = new ControllerNode(VirtualController());
+            return new ChipHost(chip);
+        }
+
+        public IDeviceParameter<T> Parameter<T>(string uniqueId) => (IDeviceParameter<T>)this.Chip.Parameters[uniqueId];
+
+        public IRegister Register(string uniqueId) =>
+            this.MemoryChip.MemoryMap.RegisterMaps.SelectMany(m => m.Registers).Single(r => r.UniqueId == uniqueId);
+
+        private IRegisterMapController MapController(IRegister register) =>
+            this.MemoryChip.MemoryMap.RegisterMaps.Single(m => m.Registers.Contains(register)).MapController;
+
+        /// <summary>
+        /// Writes a register to the device.
+        /// </summary>
+        public void Write(string registerId)
+        {
+            var register = this.Register(registerId);
+            this.MapController(register).WriteRegister(register);
+        }
+
+        /// <summary>
+        /// Reads a register from the device into the map and gives its value.
+        /// </summary>
+        public BigInteger Read(string registerId)
+        {
+            var register = this.Register(registerId);
+            this.MapController(register).ReadRegister(register, true);
+            return register.Data;
+        }
+
+        /// <summary>
+        /// Runs a chip sequence by its name, as the toolbar or a script does.
+        /// </summary>
+        public DeviceSequenceTransaction Run(string sequenceName, Action<DeviceSequenceTransaction> configure = null)
+        {
+            Assert.True(this.Chip.Sequences.TryGetSequence(sequenceName, out var sequence), sequenceName + " not found");
+            configure?.Invoke(sequence);
+            TransactionManager.ExecuteTransaction(sequence);
+            sequence.TryThrow();
+            return sequence;
+        }
+
+        private static IWindsorContainer CreateContainer()
+        {
+            var container = new WindsorContainer();
+            container.InitializeTypeFactory().InitializeInstanceTracking().InitializeSafeConfigurables();
+            container.Kernel.Resolver.AddSubResolver(new CollectionResolver(container.Kernel, true));
+            container.Register(Component.For<IXmlCache, PluginXmlCache>().ImplementedBy<PluginXmlCache>().LifestyleSingleton());
+            container.Register(Component.For<PluginFactoryBase>().ImplementedBy<NugetPackagePluginFactory>());
+            container.Register(Component.For<ExtensionPointManager>().ImplementedBy<WindsorExtensionPointManager>());
+            container.Register(Component.For<CompositeExtensionLoader, ILazyComponentLoader>().ImplementedBy<CompositeExtensionLoader>());
+            container.Register(Component.For<IXElementInfo>().ImplementedBy<EvaluationXElementInfo>());
+            container.Register(Component.For<IDeviceBlockFactory>().ImplementedBy<NoDeviceBlocks>());
+            container.Register(Component.For<ExtensionPoint, IChipFactory>().ImplementedBy<ChipExtensionPoint>());
+            container.Register(Component.For<ExtensionPoint, IRegisterControllerFactory>().ImplementedBy<RegisterControllerExtensionPoint>());
+
+            // The register controllers that chip XML names, under the names the evaluation installer gives them.
+            container.Register(Component.For<IRegisterController>().ImplementedBy<RaldarenSpiRegisterController>().Named("RaldarenSpiRegisterController").LifestyleTransient());
+            container.Register(Component.For<IRegisterController>().ImplementedBy<AdrfSpiRegisterController>().Named("AdrfSpiRegisterController").LifestyleTransient());
+            return container;
+        }
+
+        /// <summary>
+        /// The controller that 167's finder gives for an installed virtual board.
+        /// </summary>
+        private static IController VirtualController()
+        {
+            var boards = new BoardList();
+            boards.Boards.Add(new BoardInfo { ComponentId = "Board.Virtual", Name = "Board.Virtual", IsInstalled = true, VirtualSubsystem = "Board.Virtual" });
+            var handlers = new NamedFactory();
+            foreach (var type in new[] { typeof(GpioWriteHandler), typeof(GpioReadHandler), typeof(GpioDirectionHandler), typeof(FirmwareLoadHandler), typeof(FirmwareCheckHandler) })
+            {
+                handlers.Add("Hardware.VirtualSupport." + type.Name.Replace("Handler", string.Empty), type);
+            }
+
+            var finder = new AcquiringFinder(boards, new TransactionBroker(handlers, null, new TransactionPropertyParser()), new VirtualizerExtensionPoint(new NamedFactory()));
+            finder.Refresh();
+            return finder.Acquire(finder.ControllerList.Single().HardwareId);
+        }
+
+        private sealed class NoDeviceBlocks : IDeviceBlockFactory
+        {
+            public IDeviceBlock CreateDeviceBlock(XElement deviceModelElement) => null;
+        }
+
+        /// <summary>
+        /// Creates the virtual controller's handlers by the names the hardware installer registers them under.
+        /// </summary>
+        private sealed class NamedFactory : IGenericFactory
+        {
+            private readonly Dictionary<string, Type> types = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+
+            public void Add(string name, Type type) => this.types[name] = type;
+
+            public TService Create<TService>() => (TService)Activator.CreateInstance(typeof(TService));
+
+            public TService GetById<TService>(string id) => (TService)Activator.CreateInstance(this.types[id]);
+
+            public void Release<TService>(TService instance)
+            {
+            }
+        }
+
+        private sealed class BoardList : IEvalComponentRepository
+        {
+            public List<BoardInfo> Boards { get; } = new List<BoardInfo>();
+
+            public IEnumerable<IComponentInfo> ComponentInfoCollection => this.Boards;
+
+            public IEvalComponentLoader GetComponent(string componentId) => new ControllerBoard(this.Boards.First(b => b.ComponentId == componentId));
+        }
+
+        /// <summary>
+        /// The virtual board, as the repository hands it out.
+        /// </summary>
+        private sealed class ControllerBoard : EvalComponentBase, IControllerComponent, IEvalComponentLoader
+        {
+            public ControllerBoard(IComponentInfo info)
+                : base(info)
+            {
+                this.SetName(info.Name);
+            }
+
+            public event EventHandler SystemInfoChanged;
+
+            public IController Controller => null;
+
+            public IControllerAcquirer Acquirer => null;
+
+            public IEvalSystemInfo SystemInfo => new SimpleEvalSystemInfo();
+
+            public IEvalComponentLoader Clone() => this;
+
+            public IEvalComponent Load() => this;
+
+            public void RefreshSystemInfo() => this.SystemInfoChanged?.Invoke(this, EventArgs.Empty);
+
+            protected override void InitializeParameters()
+            {
+            }
+
+            protected override void GenerateWizards()
+            {
+            }
+        }
+
+        private sealed class AcquiringFinder : VirtualFinder
+        {
+            public AcquiringFinder(IEvalComponentRepository repo, ITransactionBroker handlerBroker, VirtualizerExtensionPoint virtualizers)
+                : base(repo, handlerBroker, virtualizers)
+            {
+            }
+
+            public IController Acquire(string hardwareId) =>
+                this.TryLookupController(hardwareId, out IController controller) ? controller : null;
+        }
+
+        private sealed class NoPolling : IPollingManager
+        {
+            public event EventHandler<PollingEventArgs> PollingStatusChanged;
+
+            public int UIMilliInterval { get; set; }
+
+            public int UILoadMillis => 0;
+
+            public bool Enabled { get; set; }
+
+            public int MaxLimitViolation { get; set; }
+
+            public int StartUISafePolling(Transaction task, bool immediate) => throw new NotSupportedException();
+
+            public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
+
+            public void StopPolling(Transaction task) => throw new NotSupportedException();
+
+            public void StopPolling(int taskId) => throw new NotSupportedException();
+
+            public bool IsPolling(Transaction task) => false;
+
+            public bool IsPolling(int taskId) => false;
+        }
+
+        private sealed class ControllerNode : ObjectNode<IObjectNode, IObjectNode>, IControllerComponent
+        {
+            public ControllerNode(IController controller)
+            {
+                this.Controller = controller;
+                this.SetName("Controller");
+            }
+
+            public event EventHandler SystemInfoChanged;
+
+            public IController Controller { get; }
+
+            public IControllerAcquirer Acquirer => null;
+
+            public IEnumerable<IEvalConnector> Connectors => Enumerable.Empty<IEvalConnector>();
+
+            public IComponentInfo Info => null;
+
+            public IEvalSystemInfo SystemInfo => this.Controller.SystemInfo;
+
+            public void RefreshSystemInfo()
+            {
+            }
+
+            public void Dispose()
+            {
+            }
+        }
+    }
+}
