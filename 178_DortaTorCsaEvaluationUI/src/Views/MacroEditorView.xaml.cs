@@ -29,7 +29,7 @@ namespace DortaTor.Csa.Evaluation.UI.Views
 	/// <summary>
 	/// Interaction logic for MacroEditorView.xaml
 	/// </summary>
-	public partial class MacroEditorView : UserControl, IWorkView, IDynamicTabView
+	public partial class MacroEditorView : UserControl, IWorkView, IDynamicTabView, IObjectNodeView
 	{
 		public delegate Point GetDragDropPosition(IInputElement theElement);
 

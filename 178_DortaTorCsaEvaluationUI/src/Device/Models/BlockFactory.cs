@@ -10,7 +10,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
     /// Creates the blocks of loaded diagrams by the component name that their shapes saved, and
     /// releases them when their shapes let them go.
     /// </summary>
-    public static class BlockFactory
+    public sealed class BlockFactory
     {
         private static readonly object Gate = new object();
         private static Dictionary<string, Type> blockTypes;
