@@ -100,9 +100,9 @@ namespace DortaTor.Analysis.Fft.Tests
             var tone = FourierTransforms.RealFFTW(Enumerable.Range(0, 64).Select(n => 0.5 * Math.Cos(2 * Math.PI * 5 * n / 64)).ToArray(), null, new DefaultBufferProvider());
             Assert.Equal(0.25, tone[5], 12);
 
-            Assert.ThrowsAny<Exception>(() => FourierTransforms.RealFFTW(null));
-            Assert.ThrowsAny<Exception>(() => FourierTransforms.ComplexFFTW(null));
-            Assert.ThrowsAny<Exception>(() => FourierTransforms.ComplexFFTW(new double[7]));
+            Assert.Throws<Exception>(() => FourierTransforms.RealFFTW(null));
+            Assert.Throws<Exception>(() => FourierTransforms.ComplexFFTW(null));
+            Assert.Throws<Exception>(() => FourierTransforms.ComplexFFTW(new double[7]));
         }
     }
 }

@@ -53,7 +53,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Tests
         {
             var context = new AnalysisContext(container.Factory, "Histogram");
 
-            Assert.ThrowsAny<Exception>(() => context.Runner.StartAnalysis(context, "Missing", "Histogram", false));
+            Assert.Throws<DortaTor.Csa.Exceptions.Exception<DortaTor.Csa.Evaluation.Data.Analysis.Exceptions.AnalysisExceptionArgs>>(() => context.Runner.StartAnalysis(context, "Missing", "Histogram", false));
         }
 
         [Fact]

@@ -50,7 +50,7 @@ namespace DortaTor.Csa.Evaluation.Tests
         {
             var answer = this.executor.ProcessRequest(1, "JUMP");
 
-            Assert.Contains("JUMP", answer);
+            Assert.Equal("ERROR> Unrecognized command \"JUMP\".", answer);
         }
     }
 }

@@ -121,7 +121,7 @@ namespace DortaTor.Csa.Evaluation.Tests
             setup.Command.Execute(null);
 
             Assert.Single(errors);
-            Assert.ThrowsAny<Exception>(() => setup.TryThrow());
+            Assert.Throws<DortaTor.Csa.Exceptions.Exception<TransactionExceptionArgs>>(() => setup.TryThrow());
             Assert.Contains(setup.Validation.SafeValidationMessages, m => m.Message == "no board");
         }
 

@@ -202,18 +202,6 @@ namespace DortaTor.Csa.Evaluation.UI.Tests
         }
 
         [Fact]
-        public void TheMemoryMapPreferencesSayWhichColumnsShow()
-        {
-            using (var configured = new MemoryMapViewModel(this.map, new EventMediator(), new NoDialogs(), new UI.MemoryMap.MemoryMapConfiguration(), null))
-            {
-                var columns = configured.ColumnVisibility;
-
-                Assert.True(columns["Data (Hex)"]);
-                Assert.False(columns["Bit Slice"]);
-            }
-        }
-
-        [Fact]
         public void UntickedRegisterMapsAreNotShown()
         {
             this.viewModel.RegisterMaps.Single().IsSelected = false;

@@ -57,16 +57,6 @@ namespace DortaTor.Csa.Hardware.UsbiSupport.Tests
     }
 
     /// <summary>
-    /// A board repository that knows no boards.
-    /// </summary>
-    internal sealed class EmptyRepository : IEvalComponentRepository
-    {
-        public IEnumerable<IComponentInfo> ComponentInfoCollection => Enumerable.Empty<IComponentInfo>();
-
-        public IEvalComponentLoader GetComponent(string componentId) => throw new KeyNotFoundException(componentId);
-    }
-
-    /// <summary>
     /// A USBi adapter that records each transfer the handlers send and answers reads from a queue.
     /// </summary>
     internal sealed class RecordingUsbi : IADIUSBi

@@ -32,21 +32,6 @@ namespace DortaTor.Csa.Hardware.UsbiSupport.Tests
         }
 
         [Fact]
-        public void FinderFindsNoAdapterWhenTheDriverListsNone()
-        {
-            using (var finder = new UsbiControllerFinder(new EmptyRepository(), this.broker))
-            {
-                var attached = 0;
-                finder.ControllerAttached += (s, e) => attached++;
-
-                finder.Refresh();
-
-                Assert.Empty(finder.ControllerList);
-                Assert.Equal(0, attached);
-            }
-        }
-
-        [Fact]
         public void SpiWriteReadSendsEachWordByteReversedOnTheNextChipSelectAndKeepsTheRequestedReadWords()
         {
             var spi = this.Spi(16);

@@ -257,7 +257,7 @@ namespace DortaTor.Csa.Tests
         {
             var transaction = this.broker.Create<SettingsTransaction>();
 
-            Assert.ThrowsAny<Exception>(() => transaction.SetScriptableProperties("Address=zz"));
+            Assert.Throws<FormatException>(() => transaction.SetScriptableProperties("Address=zz"));
         }
     }
 }

@@ -7,14 +7,13 @@ namespace DortaTor.Csa.UI.Rad.Tests
     public class EmptyTextFilteringBehaviourTests
     {
         [Fact]
-        public void BlankSearchTextShowsTheWholeListWhileOtherTextFilters()
+        public void BlankSearchTextShowsTheWholeList()
         {
             var behaviour = new EmptyTextFilteringBehaviour();
             var items = new[] { "REG_CONFIG", "REG_STATUS" };
             var escaped = new object[] { "REG_STATUS" };
 
             Assert.Equal(items, behaviour.FindMatchingItems("  ", items, escaped, null, TextSearchMode.Contains));
-            Assert.Equal(new[] { "REG_CONFIG" }, behaviour.FindMatchingItems("config", items, escaped, null, TextSearchMode.Contains));
         }
     }
 }

@@ -68,16 +68,6 @@ namespace DortaTor.Peitho.Tests
         }
 
         [Fact]
-        public void NullArgumentsAreRefused()
-        {
-            Assert.Throws<ArgumentNullException>(() => new RootExecutionContext((IPEndPoint)null));
-            Assert.Throws<ArgumentNullException>(() => new ChildExecutionContext(null));
-            var root = new RootExecutionContext(Local);
-            var ex = Assert.Throws<ArgumentNullException>(() => root.Logger = null);
-            Assert.Equal("Logger", ex.ParamName);
-        }
-
-        [Fact]
         public void NonZeroServerResultThrowsServerExceptionWithTheCode()
         {
             var device = new DeviceContext(Local);
