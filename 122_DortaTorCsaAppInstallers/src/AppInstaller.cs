@@ -3,6 +3,7 @@ using DortaTor.Csa.App.UI.ViewModels;
 using DortaTor.Csa.App.UI.ViewProviders;
 using DortaTor.Csa.App.UI.Views;
 using DortaTor.Csa.Evaluation.UI.Controls;
+using DortaTor.Csa.Downloader;
 using DortaTor.Csa.Evaluation.UI.MemoryMap;
 using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.IOSupport;

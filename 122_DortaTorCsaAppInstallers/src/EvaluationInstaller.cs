@@ -25,6 +25,7 @@ using DortaTor.Csa.Evaluation.UI;
 using DortaTor.Csa.Evaluation.UI.Device;
 using DortaTor.Csa.Evaluation.UI.Device.Blocks;
 using DortaTor.Csa.Evaluation.UI.Device.Blocks.Simple;
+using DortaTor.Csa.Evaluation.UI.Device.Models;
 using DortaTor.Csa.Evaluation.UI.Extensions;
 using DortaTor.Csa.Evaluation.UI.MemoryMap.Transactions;
 using DortaTor.Csa.Evaluation.UI.MemoryMap.Views;
