@@ -667,6 +667,11 @@ namespace Telerik.Windows.Controls
         /// <summary>The selected items (the shapes and connections, or for a graph source the nodes and links).</summary>
         public IEnumerable<object> SelectedItems => this.Items.OfType<IDiagramItem>().Where(i => i.IsSelected).Select(this.ItemFromContainer).ToList();
 
+        /// <summary>The steps, in pixels, that moved shapes snap to.</summary>
+        public int SnapX { get; set; }
+
+        public int SnapY { get; set; }
+
         public IEnumerable<IShape> Shapes => this.Items.OfType<IShape>().ToList();
 
         public IEnumerable<IConnection> Connections => this.Items.OfType<IConnection>().ToList();

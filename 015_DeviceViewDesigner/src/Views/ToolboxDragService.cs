@@ -1,0 +1,21 @@
+using System.Windows;
+using Telerik.Windows.DragDrop;
+
+namespace DeviceViewDesigner.Views
+{
+    /// <summary>
+    /// Starts dragging a gallery item of the toolbox onto the diagram: the dragged data is the item's block.
+    /// </summary>
+    public static class ToolboxDragService
+    {
+        public static void OnDragInitialized(object sender, DragInitializeEventArgs e)
+        {
+            var item = (e.OriginalSource as FrameworkElement)?.DataContext;
+            if (item != null)
+            {
+                e.AllowedEffects = DragDropEffects.Copy;
+                e.Data = item;
+            }
+        }
+    }
+}

@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Castle.MicroKernel.Registration;
+using Castle.MicroKernel.Resolvers;
+using Castle.MicroKernel.Resolvers.SpecializedResolvers;
+using Castle.Windsor;
+using DeviceViewDesigner.Communication;
+using DeviceViewDesigner.DataObjects;
+using DeviceViewDesigner.ViewModels;
+using DortaTor.Csa.CastleSupport;
+using DortaTor.Csa.CastleSupport.Plugins.Extensions;
+using DortaTor.Csa.Evaluation;
+using DortaTor.Csa.Evaluation.UI.Device;
+using DortaTor.Csa.Interfaces;
+using DortaTor.Csa.Plugins;
+using DortaTor.Csa.Plugins.Extensions;
+using Xunit;
+
+namespace DeviceViewDesigner.Tests
+{
+    public class DesignerTests : IDisposable
+    {
+        // A board plug-in whose board holds its device view: a diagram and the sub-devices it steps through.
+        private const string BoardManifest = @"<?xml version=""1.0"" encoding=""utf-8""?>
+<Plugin xmlns=""DortaTor/Csa/Plugins/Extensions/Extensions.xsd"">
+  <Extensions>
+    <Extension Id=""TESTBOARD"" Service=""DortaTor.Csa.Evaluation.IEvalComponent, DortaTor.Csa.Evaluation"" Implementation=""DortaTor.Csa.Evaluation.Boards.BoardBase, DortaTor.Csa.Evaluation.Boards"">
+      <Configuration>
+        <Board xmlns=""DortaTor/Csa/Evaluation/Boards/BoardRepository.xsd"">
+          <Info ComponentId=""TESTBOARD"" Name=""Test Board"" />
+          <DeviceModel xmlns=""DortaTor/Csa/Evaluation/DeviceModel.xsd"" Component=""TESTBOARD"" IsSubDeviceNavigationEnabled=""true"">
+            <SubDeviceSequence>
+              <SubDevice Id=""ADC"" VisibilityParameterId=""adc-on"" />
+              <SubDevice Id=""DAC"" VisibilityParameterId="""" />
+            </SubDeviceSequence>
+            <RadDiagram><Shapes /><Connections /></RadDiagram>
+          </DeviceModel>
+        </Board>
+      </Configuration>
+    </Extension>
+  </Extensions>
+</Plugin>";
+
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "dvdtests-" + Guid.NewGuid().ToString("N"));
+
+        public DesignerTests()
+        {
+            Directory.CreateDirectory(this.folder);
+        }
+
+        public void Dispose() => Directory.Delete(this.folder, true);
+
+        /// <summary>
+        /// The board plug-in's extensions, loaded by the plug-in repository as the designer's start loads them.
+        /// </summary>
+        private IEnumerable<Extension> LoadBoardPlugin()
+        {
+            var pluginFolder = Path.Combine(this.folder, "Board.Test.1.0.0");
+            Directory.CreateDirectory(pluginFolder);
+            File.WriteAllText(Path.Combine(pluginFolder, "Board.Test.nuspec"), @"<?xml version=""1.0""?>
+<package xmlns=""http://schemas.microsoft.com/packaging/2013/05/nuspec.xsd""><metadata><id>Board.Test</id><version>1.0.0</version><authors>DortaTor</authors><description>Board.Test</description></metadata></package>");
+            File.WriteAllText(Path.Combine(pluginFolder, "Board.Test.extensions.xml"), BoardManifest);
+            var container = new WindsorContainer();
+            container.InitializeTypeFactory().InitializeInstanceTracking().InitializeSafeConfigurables();
+            container.Kernel.Resolver.AddSubResolver(new CollectionResolver(container.Kernel, true));
+            container.Register(Component.For<IXmlCache, PluginXmlCache>().ImplementedBy<PluginXmlCache>().LifestyleSingleton());
+            container.Register(Component.For<PluginFactoryBase>().ImplementedBy<NugetPackagePluginFactory>());
+            container.Register(Component.For<ExtensionPointManager>().ImplementedBy<WindsorExtensionPointManager>());
+            container.Register(Component.For<CompositeExtensionLoader, ILazyComponentLoader>().ImplementedBy<CompositeExtensionLoader>());
+            container.Register(Component.For<IXElementInfo>().ImplementedBy<EvaluationXElementInfo>());
+            var repository = new PluginRepository(container.Resolve<PluginFactoryBase>(), null, container.Resolve<ExtensionPointManager>(), container.Resolve<PluginXmlCache>());
+            repository.LoadPlugin(new PluginFolderInfo(pluginFolder));
+            return repository.Plugins.SelectMany(p => p.Extensions).ToList();
+        }
+
+        [Fact]
+        public void TheDesignerLoadsABoardsDeviceViewAndSavesItWithTheChangesMade()
+        {
+            var viewModel = new DeviceViewDesignerViewModel(this.LoadBoardPlugin(), new DiagramDeviceBlockFactory(), null);
+            var sequence = new SubDeviceSequenceItemsViewModel(viewModel);
+
+            Assert.Equal(new[] { "(none)", "Board.Test.TESTBOARD" }, viewModel.Devices.Select(d => d.Name));
+            viewModel.SelectDevice("Board.Test.TESTBOARD");
+
+            Assert.Equal("TESTBOARD", viewModel.DeviceBlock.Component);
+            Assert.Equal(new[] { "ADC", "DAC" }, sequence.Items.Select(i => i.SubDeviceId));
+            Assert.True(sequence.IsSubDeviceNavigationEnabled);
+
+            // Moving DAC up is written back to the device view, which is saved and opened again.
+            sequence.MoveItemUpCommand.Execute(sequence.Items[1]);
+            var file = Path.Combine(this.folder, "TESTBOARD.xml");
+            viewModel.Save(file);
+
+            var saved = XElement.Load(file);
+            Assert.Equal("DeviceModel", saved.Name.LocalName);
+            Assert.Contains(saved.Elements(), e => e.Name.LocalName == "RadDiagram");
+            var reopened = new DeviceViewDesignerViewModel(Enumerable.Empty<Extension>(), new DiagramDeviceBlockFactory(), null);
+            reopened.OpenFile(file);
+            Assert.Equal(new[] { "DAC", "ADC" }, reopened.DeviceBlock.SubDeviceSequence.Select(i => i.SubDeviceId));
+            Assert.Equal("TESTBOARD", reopened.DeviceBlock.Component);
+        }
+
+        [Fact]
+        public void TheServerAnswersAWindowHandleRequestWithTheWindowsHandles()
+        {
+            var server = new Channel();
+            var windows = new Windows();
+            new CommandInterpreter(server, windows).StartServer("dvd");
+
+            server.Receive(new WindowHandleRequest(WindowSetEnum.DeviceViewDesigner, string.Empty, "Board.Test.TESTBOARD").Serialize());
+            windows.Handles = null;
+            server.Receive(new WindowHandleRequest(WindowSetEnum.DeviceViewDesigner, string.Empty, "Board.Test.OTHER").Serialize());
+
+            Assert.Equal("dvd", server.Name);
+            Assert.Equal(new[] { "Board.Test.TESTBOARD", "Board.Test.OTHER" }, windows.Requested);
+            var answer = WindowHandleResponse.Deserialize(server.Sent[0]);
+            Assert.Equal(0x1001, answer.MainWindowHandle);
+            Assert.Equal(0x1002, answer.ToolWindowHandle);
+            var refused = WindowHandleResponse.Deserialize(server.Sent[1]);
+            Assert.Equal(-1, refused.MainWindowHandle);
+            Assert.Equal("Unable to get window handles", refused.ErrorMessage);
+        }
+
+        /// <summary>
+        /// The host's side of the pipe: Mono has no message-mode named pipes on Linux, so the messages go in here.
+        /// </summary>
+        private sealed class Channel : IServer
+        {
+            private readonly Queue<string> received = new Queue<string>();
+
+            public event EventHandler<EventArgs> NewMessageReceived;
+
+            public string Name { get; private set; }
+
+            public List<string> Sent { get; } = new List<string>();
+
+            public void Receive(string message)
+            {
+                this.received.Enqueue(message.TrimEnd('\n'));
+                this.NewMessageReceived?.Invoke(this, EventArgs.Empty);
+            }
+
+            public void SetName(string name) => this.Name = name;
+
+            public void StartServer()
+            {
+            }
+
+            public void SendMessage(string message) => this.Sent.Add(message);
+
+            public IEnumerable<string> GetMessages()
+            {
+                while (this.received.Count > 0)
+                {
+                    yield return this.received.Dequeue();
+                }
+            }
+
+            public void Dispose()
+            {
+            }
+        }
+
+        /// <summary>
+        /// The designer's windows: WPF windows do not open under Mono, so their handles are given here.
+        /// </summary>
+        private sealed class Windows : IWindowFactory
+        {
+            public WindowHandles Handles { get; set; } = new WindowHandles(new IntPtr(0x1001), new IntPtr(0x1002));
+
+            public List<string> Requested { get; } = new List<string>();
+
+            public WindowHandles GetWindows(string path, string extensionId, bool showFileSection)
+            {
+                this.Requested.Add(extensionId);
+                return this.Handles;
+            }
+        }
+    }
+}
