@@ -30,6 +30,8 @@ namespace DortaTor.Csa.App.Profiling.Interfaces
 
         DateTime Timestamp { get; }
 
+        DateTime TimestampUtc { get; }
+
         IEnumerable<UsageMeasure> Data { get; }
     }
 
@@ -68,6 +70,8 @@ namespace DortaTor.Csa.App.Profiling.Metrics
         public string Name { get; }
 
         public DateTime Timestamp { get; }
+
+        public DateTime TimestampUtc => this.Timestamp.ToUniversalTime();
 
         public virtual IEnumerable<UsageMeasure> Data => this.measures.Select(m => new UsageMeasure(m.Key, m.Value)).ToList();
 

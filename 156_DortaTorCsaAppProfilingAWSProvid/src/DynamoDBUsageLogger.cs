@@ -19,7 +19,7 @@ namespace DortaTor.Csa.App.Profiling.AWS.Providers
         public DynamoDBUsageLogger(IUsageLoggingSettings settings, string accessKeyId, string secretAccessKey, string regionEndpointName)
             : base("DynamoDB Logger", settings)
         {
-            settings.AssertNotNull();
+            settings.AssertNotNull(nameof(settings));
 
             // Without credentials no client is created, so every send returns false. The region
             // name is not parsed in that case, so it may be null or invalid.
@@ -101,7 +101,7 @@ namespace DortaTor.Csa.App.Profiling.AWS.Providers
 
         private static RegionEndpoint ParseRegionEndpointName(string regionEndpointName)
         {
-            regionEndpointName.AssertNotNullOrEmpty();
+            regionEndpointName.AssertNotNullOrEmpty(nameof(regionEndpointName));
             // Lookup tries four spellings in order: exact system name, display name, system name
             // without hyphens, then display name without hyphens. For example, "useast1" matches
             // the system name "us-east-1" only at the third step. The first match wins, so exact

@@ -271,7 +271,9 @@ namespace DortaTor.Csa
         /// <summary>
         /// Gets the public download server.
         /// </summary>
-        public static string ApplicationUpdatePublicSource => "http://swdownloads.examplevendor.example/ACE";
+        /// <remarks>The appSetting "ApplicationUpdatePublicSource" points it elsewhere (a mirror, or a server on this machine).</remarks>
+        public static string ApplicationUpdatePublicSource =>
+            ConfigurationManager.AppSettings["ApplicationUpdatePublicSource"].SafeCast("http://swdownloads.examplevendor.example/ACE");
 
         /// <summary>
         /// Gets the cloudsmith artifact repository host.
