@@ -24,7 +24,9 @@ namespace DortaTor.Vector.Generator.Tones
     public enum ScalingMode
     {
         Fractional,
-        Resolution
+        Resolution,
+        // The square, sawtooth and triangle generators call the fractional scaling User.
+        User = Fractional
     }
     public class SingleTone : IBasicFunctionGenerator
     {
