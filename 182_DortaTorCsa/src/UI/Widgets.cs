@@ -249,6 +249,11 @@ namespace DortaTor.Csa.UI
         Enumeration = DropDownListBox,
         FileSelection = FileSelect,
         Numeric = NumericUpDown,
+        Combobox = DropDownListBox,
+        DropDown = DropDownListBox,
+        Selector = DropDownListBox,
+        Locked = TextBlock,
+        IntegerEntryDecimalHex = HexTextBox,
 
         /// <summary>
         /// Combined with a numeric widget (Numeric | NoNegativity); adds nothing to the widget, the

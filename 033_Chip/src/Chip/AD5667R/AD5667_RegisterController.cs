@@ -10,7 +10,6 @@ using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.MemoryMap;
-using DortaTor.Csa.Evaluation.MemoryMap.ValueConverters;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Protocol;
 using DortaTor.Csa.Transactions;

@@ -3,7 +3,6 @@ using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Evaluation.MemoryMap;
-using DortaTor.Csa.Evaluation.MemoryMap.ValueConverters;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.UI;
 using DortaTor.Csa.Validation;
