@@ -47,11 +47,11 @@ namespace Chip.AD9528
         public AD9528Chip()
             : base(
                 new RaldarenSpiExtendedRegisterController(
-                    addressWidth: 16, 
-                    dataWidth: 8, 
-                    msbToLsb: true, 
-                    addressInstruction: false, 
-                    wordLength: 16))
+                    16, 
+                    8, 
+                    true, 
+                    false, 
+                    16))
         {
         }
 
@@ -63,25 +63,25 @@ namespace Chip.AD9528
             // The input clock is limited to 10 MHz to 250 MHz. The default of 122.88 MHz feeds the
             // VCO calculation.
             var clockFrequency = new VirtualParameter<decimal>(
-                displayName: "Clock Frequency",
+                name: "Clock Frequency",
                 uniqueId: ClockFreqId,
-                defaultValue: 122880000M,
-                validator: new VirtualRangeValidator<decimal>(10000000M, 250000000M, Prefixes.None, Units.Hertz),
-                widget: Widgets.Frequency);
+                defaultData: 122880000M,
+                validator: new VirtualRangeValidator<decimal>(10000000M, 250000000M, Prefixes.None, Units.Hz),
+                widget: Widgets.FrequencyTextBox);
 
             // The range allows any non-negative value because this value is derived, not set by
             // the user.
             var pll2VcoFrequency = new VirtualParameter<decimal>(
-                displayName: "PLL2 VCO Frequency",
+                name: "PLL2 VCO Frequency",
                 uniqueId: Pll2VcoFreqId,
-                defaultValue: 3600000000,
-                validator: new VirtualRangeValidator<decimal>(0, decimal.MaxValue, Prefixes.None, Units.Hertz),
-                widget: Widgets.Frequency);
+                defaultData: 3600000000,
+                validator: new VirtualRangeValidator<decimal>(0, decimal.MaxValue, Prefixes.None, Units.Hz),
+                widget: Widgets.FrequencyTextBox);
 
             var inputPllRefSelect = new VirtualParameter<int>(
-                displayName: "Input PLL Reference Select",
+                name: "Input PLL Reference Select",
                 uniqueId: InputPllRefSelectId,
-                defaultValue: 0,
+                defaultData: 0,
                 validator: new VirtualEnumerationValidator<int>(
                     new List
                         <EnumerationElement<int>>
@@ -95,16 +95,16 @@ namespace Chip.AD9528
             // The doubler is kept as a decimal multiplier of 1 or 2 so it can be used directly in
             // the VCO product.
             var outputPllRefDoubler = new VirtualParameter<decimal>(
-                displayName: "Output PLL Reference Doubler",
+                name: "Output PLL Reference Doubler",
                 uniqueId: OutputPllRefDoublerId,
-                defaultValue: 1,
+                defaultData: 1,
                 validator: new VirtualRangeValidator<decimal>(1, 2, Prefixes.None, Units.None),
                 widget: Widgets.NumericUpDown);
 
             var sysRefSelect = new VirtualParameter<int>(
-                displayName: "System Reference Source Selection  ",
+                name: "System Reference Source Selection  ",
                 uniqueId: SysRefSelectId,
-                defaultValue: 0,
+                defaultData: 0,
                 validator: new VirtualEnumerationValidator<int>(
                     new List
                         <EnumerationElement<int>>
@@ -296,9 +296,9 @@ namespace Chip.AD9528.Sequences
             var originalData = register.Data;
             // The 0x81 reset pattern is written first. The saved value is then written back, so
             // register 0 ends the sequence holding its pre-reset contents.
-            register.SetData(BitOperation.SetToZero, 0x81);
+            register.SetData(BitOperation.None, 0x81);
             WriteRegister(this.Context, register);
-            register.SetData(BitOperation.SetToZero, originalData);
+            register.SetData(BitOperation.None, originalData);
             WriteRegister(this.Context, register);
         }
 
@@ -430,7 +430,7 @@ namespace Chip.AD9528.Sequences
             var register = GetRegister(((IMemoryMapDevice)context).MemoryMap, Address);
             // The whole register value is assigned before the write, replacing any cached contents
             // for that address.
-            register.SetData(BitOperation.Assign, Data);
+            register.SetData(BitOperation.None, Data);
 
             regWriter.Context = context;
             regWriter.RegisterToWrite = register;

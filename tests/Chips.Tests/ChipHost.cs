@@ -8,6 +8,7 @@ using Castle.MicroKernel.Registration;
 using Castle.MicroKernel.Resolvers;
 using Castle.MicroKernel.Resolvers.SpecializedResolvers;
 using Castle.Windsor;
+using DortaTor.Csa;
 using DortaTor.Csa.CastleSupport;
 using DortaTor.Csa.CastleSupport.Plugins.Extensions;
 using DortaTor.Csa.Evaluation;
@@ -21,6 +22,7 @@ using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Evaluation.MemoryMap;
+using DortaTor.Csa.Events;
 using DortaTor.Csa.Factories;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Extensions;
@@ -31,6 +33,7 @@ using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Plugins;
 using DortaTor.Csa.Plugins.Extensions;
+using DortaTor.Csa.ThreadSafe;
 using DortaTor.Csa.Transactions;
 using Xunit;
 
@@ -80,7 +83,12 @@ namespace Chips.Tests
             repository.LoadPlugin(new PluginFolderInfo(Path.Combine(PluginsFolder, pluginId)));
             var chip = container.Resolve<IChipFactory>().GetChip(pluginId + "." + chipId);
             Assert.NotNull(chip);
-            chip.Parent = new ControllerNode(VirtualController());
+            // As a board does with its chips: access control, and the controller component in a subsystem,
+            // whose event mediator the register map transactions use.
+            chip.InitAccessControl(new AccessProvider(AccessLevel.WriteRead));
+            var controller = new ControllerNode(VirtualController());
+            new EvalSubsystem(new EventMediator()).AddComponent(controller);
+            chip.Parent = controller;
             return new ChipHost(chip);
         }
 
@@ -140,6 +148,22 @@ namespace Chips.Tests
             // The register controllers that chip XML names, under the names the evaluation installer gives them.
             container.Register(Component.For<IRegisterController>().ImplementedBy<RaldarenSpiRegisterController>().Named("RaldarenSpiRegisterController").LifestyleTransient());
             container.Register(Component.For<IRegisterController>().ImplementedBy<AdrfSpiRegisterController>().Named("AdrfSpiRegisterController").LifestyleTransient());
+            container.Register(Component.For<IRegisterController, IExtendedRegisterController>().ImplementedBy<RaldarenSpiExtendedRegisterController>().Named("RaldarenSpiExtendedRegisterController").LifestyleTransient());
+
+            // The register transactions and standard settings sequences that chip sequences and chip XML use.
+            container.Register(
+                Component.For<RawWriteRegisterTransaction>().LifestyleTransient(),
+                Component.For<WriteRegisterTransaction>().LifestyleTransient(),
+                Component.For<WriteBitfieldTransaction>().LifestyleTransient(),
+                Component.For<WriteRegisterMapTransaction>().LifestyleTransient(),
+                Component.For<RawReadRegisterTransaction>().LifestyleTransient(),
+                Component.For<ReadRegisterTransaction>().LifestyleTransient(),
+                Component.For<RawReadRegisterMapTransaction>().LifestyleTransient(),
+                Component.For<ReadRegisterMapTransaction>().LifestyleTransient(),
+                Component.For<SelectPageTransaction>().LifestyleTransient(),
+                Component.For<StandardDiffSettingsSequence>().Named(typeof(StandardDiffSettingsSequence).ComponentName()).LifestyleTransient(),
+                Component.For<StandardReadSettingsSequence>().Named(typeof(StandardReadSettingsSequence).ComponentName()).LifestyleTransient(),
+                Component.For<StandardApplySettingsSequence>().Named(typeof(StandardApplySettingsSequence).ComponentName()).LifestyleTransient());
             return container;
         }
 
@@ -268,6 +292,7 @@ namespace Chips.Tests
             public ControllerNode(IController controller)
             {
                 this.Controller = controller;
+                this.AllowsRename = true;
                 this.SetName("Controller");
             }
 

@@ -85,7 +85,7 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters
                     return typed.Data;
                 }
 
-                return (TData)System.Convert.ChangeType(parameter.Data, typeof(TData), System.Globalization.CultureInfo.InvariantCulture);
+                return (TData)ChangeType(parameter.Data, typeof(TData));
             }
 
             private static void Write<TData>(IDeviceParameter parameter, TData data)
@@ -96,7 +96,33 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters
                     return;
                 }
 
-                throw new InvalidCastException("Parameter " + parameter.UniqueId + " does not hold " + typeof(TData).Name + " data");
+                // A parameter of another data type (a bit field holds a BigInteger) takes the value converted to its type.
+                var property = typeof(IDeviceParameter<>).MakeGenericType(parameter.DataType).GetProperty(nameof(IDeviceParameter.Data));
+                try
+                {
+                    property.SetValue(parameter, ChangeType(data, parameter.DataType));
+                }
+                catch (Exception ex) when (ex is InvalidCastException || ex is FormatException || ex is OverflowException)
+                {
+                    throw new InvalidCastException("Parameter " + parameter.UniqueId + " does not hold " + typeof(TData).Name + " data", ex);
+                }
+            }
+
+            /// <summary>
+            /// Converts between the numeric, boolean and string data of parameters; a BigInteger, which is not
+            /// IConvertible, goes through decimal.
+            /// </summary>
+            private static object ChangeType(object value, Type type)
+            {
+                var culture = System.Globalization.CultureInfo.InvariantCulture;
+                if (value is System.Numerics.BigInteger big)
+                {
+                    value = (decimal)big;
+                }
+
+                return type == typeof(System.Numerics.BigInteger)
+                    ? new System.Numerics.BigInteger(System.Convert.ToDecimal(value, culture))
+                    : System.Convert.ChangeType(value, type, culture);
             }
         }
     }
