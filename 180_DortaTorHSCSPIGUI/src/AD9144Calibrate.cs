@@ -10,15 +10,16 @@ namespace DortaTor.HSC.SPI.GUI
     {
         private static ushort calsToAverage = 16;
         private static ushort dacs = 4;
-        private Chip c = new Chip();
+        private Chip c;
         private Dictionary<ushort, Dictionary<ushort, List<ushort>>>[] codes = new Dictionary<ushort, Dictionary<ushort, List<ushort>>>[dacs];
         private ushort[] majorityIsbRefs = new ushort[4];
         private ushort[] useInit = new ushort[4] { 38, 38, 38, 38 };
 
         
-        public AD9144Calibrate()
+        public AD9144Calibrate(Chip chip)
         {
-            
+            c = chip;
+
             for (int i = 0; i < dacs; i++)
             {
                 codes[i] = new Dictionary<ushort, Dictionary<ushort, List<ushort>>>();

@@ -96,7 +96,7 @@ namespace DortaTor.HSC.SPI.GUI
             { 9, new byte[]{ 2, 1, 1, 1, 32 } },{ 10, new byte[]{ 1, 1, 2, 1, 16 } } };
 
         // constructor
-        public ChromiumStartupElement(Parameter parameter, Point p, Size s, Color cl)
+        public ChromiumStartupElement(Parameter parameter, System.Drawing.Point p, System.Drawing.Size s, Color cl)
         {
             c = parameter.Chip;
 
@@ -178,7 +178,7 @@ namespace DortaTor.HSC.SPI.GUI
                 Fin.BackColor = Color.White;
 
             // Only the "DacAndClock" button name contains "Clock", so "DacOnly" skips the AD9516.
-            if (((Button)sender).Name.Contains("Clock"))
+            if (((System.Windows.Forms.Button)sender).Name.Contains("Clock"))
                 setUpAd9516(j.F, j.S, interp, FDac, refClk, fin, pll);
 
             configureAD9144(JESDMode, FDac, refClk, interp, pll, subclass1, dualLink, j.F, j.Bitrate);
@@ -868,7 +868,7 @@ namespace DortaTor.HSC.SPI.GUI
                 c.WriteAddress(0x459, (byte)(0x20 + (K - 1)));
                 c.WriteAddress(0x45A, (byte)(HD * 128));
                 // The sum includes the constant 1s, the HD bit and, for subclass 1, one more for
-                // the 0x20 bit written to 0x458. For example, mode 0 with subclass 1 gives 0x5B.
+                // the 0x20 bit written to 0x458. For example, mode 0 with subclass 1 gives 0x4B.
                 int checksum = 1 + (I - 1) + (L - 1) + (F - 1) + (M - 1) + (np - 1) + (S - 1) + (K - 1) + 1 + HD;
                 checksum = subclass1 ? checksum + 1 : checksum;
                 c.WriteAddress(0x45D, (byte)(checksum & 0xFF));

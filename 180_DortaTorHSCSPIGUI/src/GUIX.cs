@@ -36,7 +36,7 @@ namespace DortaTor.HSC.SPI.GUI
         
         private string backgroundColorField;
 
-        private Point point;
+        private System.Drawing.Point point;
 
         private Color background;
 
@@ -70,7 +70,7 @@ namespace DortaTor.HSC.SPI.GUI
             }
         }
 
-        protected Point Point {
+        protected System.Drawing.Point Point {
             get {
                 return this.point;
             }
@@ -305,7 +305,7 @@ namespace DortaTor.HSC.SPI.GUI
         readonly ButtonValue[] values;
         readonly bool ReadAll;
 
-        internal ButtonElement(Chip c, string n, Point p, System.Drawing.Size s, Color cl, ButtonValue[] values, bool readAll)
+        internal ButtonElement(Chip c, string n, System.Drawing.Point p, System.Drawing.Size s, Color cl, ButtonValue[] values, bool readAll)
         {
             this.c = c;
             this.values = values;

@@ -21,7 +21,7 @@ namespace DortaTor.HSC.SPI.GUI
         /// side padding, and the height loses 31 for the 28-high label plus the 3-pixel top
         /// padding.
         /// </summary>
-        public Indicator(Parameter parameter, Point p, Size s, Color back, Color on, Color off)
+        public Indicator(Parameter parameter, System.Drawing.Point p, System.Drawing.Size s, Color back, Color on, Color off)
         {
             InitializeComponent();
 
@@ -81,10 +81,10 @@ namespace DortaTor.HSC.SPI.GUI
             // 
             label1.BackColor = Color.Transparent;
             label1.Dock = DockStyle.Top;
-            label1.Location = new Point(3, 3);
+            label1.Location = new System.Drawing.Point(3, 3);
             label1.Margin = new Padding(0);
             label1.Name = "label1";
-            label1.Size = new Size(114, 28);
+            label1.Size = new System.Drawing.Size(114, 28);
             label1.TabIndex = 3;
             label1.Text = "caption";
             label1.TextAlign = ContentAlignment.TopCenter;
@@ -98,10 +98,10 @@ namespace DortaTor.HSC.SPI.GUI
             led1.CaptionVisible = false;
             led1.Dock = DockStyle.Bottom;
             led1.LedStyle = NationalInstruments.UI.LedStyle.Round3D;
-            led1.Location = new Point(3, 39);
+            led1.Location = new System.Drawing.Point(3, 39);
             led1.Margin = new Padding(0);
             led1.Name = "led1";
-            led1.Size = new Size(114, 30);
+            led1.Size = new System.Drawing.Size(114, 30);
             led1.TabIndex = 0;
             // 
             // Indicator
@@ -113,7 +113,7 @@ namespace DortaTor.HSC.SPI.GUI
             Margin = new Padding(0);
             Name = "Indicator";
             Padding = new Padding(3, 3, 3, 1);
-            Size = new Size(120, 70);
+            Size = new System.Drawing.Size(120, 70);
             MouseEnter += OnHovering;
             ((System.ComponentModel.ISupportInitialize)led1).EndInit();
             ResumeLayout(false);

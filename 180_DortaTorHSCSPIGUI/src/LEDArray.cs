@@ -35,18 +35,18 @@ namespace DortaTor.HSC.SPI.GUI
                 parameterWidth += (int)b.Width;
             }
 
-            Numeric range;
+            DortaTor.HSC.SPI.Backend.Numeric range;
 
             if (parameter.Constraints == null)
             {
-                range = new Numeric();
+                range = new DortaTor.HSC.SPI.Backend.Numeric();
                 // With no constraints the range spans every unsigned value of that width, e.g. 4
                 // bits gives 0..15.
                 range.RangeHigh = (UInt64)(Math.Pow(2, Convert.ToInt32(parameterWidth)) - 1);
                 range.RangeLow = 0;
             }
             else
-                range = (Numeric)parameter.Constraints;
+                range = (DortaTor.HSC.SPI.Backend.Numeric)parameter.Constraints;
 
             //enable cross-thread call checks
             Control.CheckForIllegalCrossThreadCalls = true;
@@ -105,7 +105,7 @@ namespace DortaTor.HSC.SPI.GUI
         private void StateChanged(object sender, NationalInstruments.UI.ActionEventArgs e)
         {
             // A press alone is ignored; only other actions mark the panel yellow.
-            if (e.Action == Action.MouseButtonPressed)
+            if (e.Action == NationalInstruments.UI.Action.MouseButtonPressed)
                 return;
             this.BackColor = System.Drawing.Color.Yellow;
         }

@@ -19,7 +19,7 @@ namespace DortaTor.HSC.SPI.GUI
 
         private GroupBox groupBox1;
 
-        public ManualGroupElement(Point point, Color color, string name)
+        public ManualGroupElement(System.Drawing.Point point, Color color, string name)
         {
             //set the presentation stuff
             InitializeComponent();
@@ -51,7 +51,7 @@ namespace DortaTor.HSC.SPI.GUI
             groupBox1.ForeColor = Color.White;
             groupBox1.Location = new System.Drawing.Point(0, 0);
             groupBox1.Name = "groupBox1";
-            groupBox1.Size = new Size(120, 60);
+            groupBox1.Size = new System.Drawing.Size(120, 60);
             groupBox1.TabIndex = 0;
             groupBox1.TabStop = false;
             groupBox1.Text = "groupBox1";
@@ -61,7 +61,7 @@ namespace DortaTor.HSC.SPI.GUI
             AutoSize = true;
             Controls.Add(groupBox1);
             Name = "ManualGroupElement";
-            Size = new Size(120, 60);
+            Size = new System.Drawing.Size(120, 60);
             ResumeLayout(false);
             PerformLayout();
         }
@@ -73,8 +73,9 @@ namespace DortaTor.HSC.SPI.GUI
         /// </summary>
         private void Manual()
         {
-            // The panel grows and shrinks with its children so the auto-sized group box fits them.
-            var panel = new Panel {AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, Location = new Point(3, 16), Dock = DockStyle.Fill};
+            // The panel grows and shrinks with its children so the auto-sized group box fits them. It is
+            // not docked: Mono sizes an auto-sized group box by a docked panel's current size.
+            var panel = new Panel {AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, Location = new System.Drawing.Point(3, 16)};
             groupBox1.Controls.Add(panel);
 
             cc = panel.Controls;

@@ -28,7 +28,7 @@ namespace DortaTor.HSC.SPI.GUI
         /// </summary>
         private short parameterWidth;
 
-        public NCOElement(Parameter parameter, Point p, Size s, Color cl)
+        public NCOElement(Parameter parameter, System.Drawing.Point p, System.Drawing.Size s, Color cl)
         {
             Param = parameter;
             DefBackColor = cl;

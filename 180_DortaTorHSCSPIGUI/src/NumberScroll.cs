@@ -31,7 +31,7 @@ namespace DortaTor.HSC.SPI.GUI
         /// point of displacement
         /// default color for theme bafflement
         /// </summary>
-        public NumberScroll(Parameter parameter, Point p, Size s, Color cl)
+        public NumberScroll(Parameter parameter, System.Drawing.Point p, System.Drawing.Size s, Color cl)
         {
             Param = parameter;
 
@@ -54,7 +54,7 @@ namespace DortaTor.HSC.SPI.GUI
             label1.Text = parameter.Name;
 
             // Read-only parameters are shown but cannot be edited.
-            if (parameter.Access == ParameterAccess.READ)
+            if (parameter.Access == ParameterAccess.R)
             {
                 numericEdit1.InteractionMode = NumericEditInteractionModes.NoEdit;
             }
@@ -65,12 +65,12 @@ namespace DortaTor.HSC.SPI.GUI
                 //The width of each bit field is added together to get the parameter width
                 parameterWidth += bitField.Width;
             }
-            Numeric parameterConstraints;
+            DortaTor.HSC.SPI.Backend.Numeric parameterConstraints;
             // Without constraints, the range covers the whole unsigned word; for example, 8 bits
             // give 0 to 255.
             if (parameter.Constraints == null)
             {
-                parameterConstraints = new Numeric()
+                parameterConstraints = new DortaTor.HSC.SPI.Backend.Numeric()
                 {
                     RangeHigh = (ulong)(Math.Pow(2, Convert.ToInt32(parameterWidth)) - 1),
                     RangeLow = 0
@@ -78,34 +78,34 @@ namespace DortaTor.HSC.SPI.GUI
             }
             else
             {
-                // Constraints are expected to be Numeric here.
-                parameterConstraints = (Numeric)(parameter.Constraints);
+                // Constraints are expected to be DortaTor.HSC.SPI.Backend.Numeric here.
+                parameterConstraints = (DortaTor.HSC.SPI.Backend.Numeric)(parameter.Constraints);
             }
 
             NumericFormatMode numericFormat;
 
             switch (parameterConstraints.Unit)
             {
-                case NumericUnit.BINARY:
+                case NumericUnit.Binary:
                     numericFormat = NumericFormatMode.CreateBinaryMode(parameterWidth);
                     break;
-                case NumericUnit.CURRENT:
+                case NumericUnit.Amps:
                     numericFormat = NumericFormatMode.CreateEngineeringMode("S'A'", true);
                     break;
-                case NumericUnit.FREQUENCY:
+                case NumericUnit.Hertz:
                     numericFormat = NumericFormatMode.CreateEngineeringMode("S'Hz'", true);
                     break;
-                case NumericUnit.POWER:
+                case NumericUnit.Volts:
                     numericFormat = NumericFormatMode.CreateEngineeringMode("S'V'", true);
                     break;
-                case NumericUnit.REAL:
+                case NumericUnit.Watts:
                     numericFormat = NumericFormatMode.CreateEngineeringMode("S'W'", true);
                     break;
-                case NumericUnit.FLOAT:
+                case NumericUnit.Decimal:
                     numericFormat = NumericFormatMode.CreateSimpleDoubleMode();
                     break;
-                case NumericUnit.HEX:
-                case NumericUnit.SIGNED_INTEGER:
+                case NumericUnit.Hex:
+                case NumericUnit.SignedBinary:
                 default:
                     // The hex digit count is ceil(log16(RangeHigh)); for example, RangeHigh 4095
                     // gives 2.9999 and so 3 digits.
@@ -113,13 +113,13 @@ namespace DortaTor.HSC.SPI.GUI
                     // For signed integers, the edit's range starts at 0 and its top is 2^(width-1)
                     // + |RangeLow|. For example, width 8 and RangeLow -10 give 0 to 138. The same
                     // numbers go to SignedBinary.
-                    if (parameterConstraints.Unit == NumericUnit.SIGNED_INTEGER)
+                    if (parameterConstraints.Unit == NumericUnit.SignedBinary)
                         numericEdit1.CoercionMode = new SignedBinary((byte)parameterWidth, (long)Math.Pow(2, parameterWidth - 1) + (long)Math.Abs(parameterConstraints.RangeLow), (long)parameterConstraints.RangeHigh);
                     break;
             }
 
             numericEdit1.FormatMode = numericFormat;
-            if (parameterConstraints.Unit == NumericUnit.SIGNED_INTEGER)
+            if (parameterConstraints.Unit == NumericUnit.SignedBinary)
                 numericEdit1.Range = new Range(0, (long)Math.Pow(2, parameterWidth - 1) + (long)Math.Abs(parameterConstraints.RangeLow));
             else
                 numericEdit1.Range = new Range((long)parameterConstraints.RangeLow, (long)parameterConstraints.RangeHigh);

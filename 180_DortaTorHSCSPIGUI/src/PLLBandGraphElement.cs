@@ -25,7 +25,7 @@ namespace DortaTor.HSC.SPI.GUI
 
         private YAxis yAxis1 = new YAxis();
 
-        public PLLBandGraphElement(Parameter parameter, string path, Point p, Size s, Color c)
+        public PLLBandGraphElement(Parameter parameter, string path, System.Drawing.Point p, System.Drawing.Size s, Color c)
         {
             Param = parameter;
 

@@ -30,7 +30,7 @@ namespace DortaTor.HSC.SPI.GUI
             this.label1.Text = parameter.Name;
 
             // Read-only parameters must not be draggable, so pointer interaction is turned off.
-            if (parameter.Access == ParameterAccess.read)
+            if (parameter.Access == ParameterAccess.R)
                 tank1.InteractionMode = LinearNumericPointerInteractionModes.None;
 
             foreach (BitField b in parameter.BitField)
@@ -38,18 +38,18 @@ namespace DortaTor.HSC.SPI.GUI
                 parameterWidth += (int)b.Width;
             }
 
-            Numeric range;
+            DortaTor.HSC.SPI.Backend.Numeric range;
 
             if (parameter.Constraints == null)
             {
-                range = new Numeric();
+                range = new DortaTor.HSC.SPI.Backend.Numeric();
                 // With no constraints the range is the full unsigned span of the parameter width,
                 // e.g. a width of 8 gives 0..255.
                 range.RangeHigh = (UInt64)(Math.Pow(2, Convert.ToInt32(parameterWidth)) - 1);
                 range.RangeLow = 0;
             }
             else
-                range = (Numeric)parameter.Constraints;
+                range = (DortaTor.HSC.SPI.Backend.Numeric)parameter.Constraints;
             // The tank scale counts set bits, so its top equals the parameter width rather than
             // the numeric maximum.
             tank1.Range = new NationalInstruments.UI.Range(0, parameterWidth);
@@ -174,7 +174,7 @@ namespace DortaTor.HSC.SPI.GUI
 
         private void StateChanged(object sender, NationalInstruments.UI.ActionEventArgs e)
         {
-            if(e.Action == Action.MouseButtonPressed)
+            if(e.Action == NationalInstruments.UI.Action.MouseButtonPressed)
                 return;
             this.BackColor = System.Drawing.Color.Yellow;
             // Converts a level back to a run of low bits, e.g. level 3 writes 7. The cast through

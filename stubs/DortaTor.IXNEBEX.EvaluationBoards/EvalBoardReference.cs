@@ -28,7 +28,7 @@ namespace DortaTor.IXNEBEX.EvaluationBoards
             this.PartNumber = partNumber;
             this.Registers = new Dictionary<int, byte[]>();
             this.StatusRegisters = new Dictionary<int, byte[]>();
-            this.Writes = new List<byte[]>();
+            this.Writes = new List<KeyValuePair<int, byte[]>>();
         }
 
         /// <summary>The board's USB device path (holds its VID_ and PID_).</summary>
@@ -37,14 +37,14 @@ namespace DortaTor.IXNEBEX.EvaluationBoards
         /// <summary>The board's part number or ID.</summary>
         public string PartNumber { get; private set; }
 
-        /// <summary>Register values written to the attached board, by address.</summary>
+        /// <summary>Register values written to the attached board, by chip select &lt;&lt; 16 | address.</summary>
         public IDictionary<int, byte[]> Registers { get; private set; }
 
-        /// <summary>Read-only (status) registers: reads give these values, writes leave them.</summary>
+        /// <summary>Read-only (status) registers, keyed as Registers: reads give these values, writes leave them.</summary>
         public IDictionary<int, byte[]> StatusRegisters { get; private set; }
 
-        /// <summary>Every write transfer, in order.</summary>
-        public IList<byte[]> Writes { get; private set; }
+        /// <summary>Every write transfer in order, with its chip select.</summary>
+        public IList<KeyValuePair<int, byte[]>> Writes { get; private set; }
 
         public void Open()
         {
@@ -67,14 +67,14 @@ namespace DortaTor.IXNEBEX.EvaluationBoards
         {
             if (!settings.CSHighAtCompletion)
             {
-                this.readAddress = ToNumber(data, 0, data.Length) & ~(0x80 << (8 * (data.Length - 1)));
+                this.readAddress = (settings.ChipSelect << 16) | (ToNumber(data, 0, data.Length) & ~(0x80 << (8 * (data.Length - 1))));
                 return;
             }
-            this.Writes.Add((byte[])data.Clone());
+            this.Writes.Add(new KeyValuePair<int, byte[]>(settings.ChipSelect, (byte[])data.Clone()));
             int addressBytes = settings.AddressWidth > 0 ? settings.AddressWidth / 8 : data.Length - 1;
             var value = new byte[data.Length - addressBytes];
             Array.Copy(data, addressBytes, value, 0, value.Length);
-            this.Registers[ToNumber(data, 0, addressBytes)] = value;
+            this.Registers[(settings.ChipSelect << 16) | ToNumber(data, 0, addressBytes)] = value;
         }
 
         public byte[] SPI_Read(SPI_Settings settings, int bytesToRead)

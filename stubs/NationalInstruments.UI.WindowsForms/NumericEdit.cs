@@ -120,6 +120,14 @@ namespace NationalInstruments.UI.WindowsForms
             Step(false);
         }
 
+        /// <summary>
+        /// An auto-sized box keeps the height of its text (Mono's UpDownBase would give it 4 pixels).
+        /// </summary>
+        public override System.Drawing.Size GetPreferredSize(System.Drawing.Size proposedSize)
+        {
+            return new System.Drawing.Size(base.GetPreferredSize(proposedSize).Width, PreferredHeight);
+        }
+
         /// <summary>Shows the value in the format mode.</summary>
         protected override void UpdateEditText()
         {
