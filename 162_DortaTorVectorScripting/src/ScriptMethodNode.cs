@@ -119,7 +119,7 @@ namespace DortaTor.Vector.Scripting
 				XmlElement xmlRetVals = doc.CreateElement( "retvals" );
 
 				// Check if nothing is expected back
-				if ( ( this.ReturnValue as ScriptParameterNode ).ParameterType != ScriptParameterType.Null )
+				if ( ( this.ReturnValue as ScriptParameterNode ).ParameterType != ScriptParameterType.Void )
 				{
 					xmlRetVals.AppendChild( ( this.ReturnValue as ScriptParameterNode ).GetXmlFromValue( doc, retVal ) );
 				}

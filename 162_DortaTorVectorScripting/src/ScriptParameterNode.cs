@@ -118,7 +118,7 @@ namespace DortaTor.Vector.Scripting
 		/// <param name="description">The description of this parameter.</param>
 		/// <param name="is_ret_val"><b>true</b> if this parameter is a <i>return value</i>, <b>false</b> otherwise.</param>
 		internal ScriptParameterNode( ScriptConfig owner, ScriptParameterType type, string name, string description, bool is_ret_val )
-			: base( owner, is_ret_val ? ScriptNodeType.RetVal : ScriptNodeType.Parameter )
+			: base( owner, is_ret_val ? ScriptNodeType.Return : ScriptNodeType.Parameter )
 		{
 			this.name = name;
 			this.description = description;

@@ -68,7 +68,7 @@ namespace DortaTor.Vector.Scripting
         {
             ScriptParameterType array_ = script_name.EndsWith("[]", System.StringComparison.Ordinal)
                 ? ScriptParameterType.Array
-                : ScriptParameterType.Nothing;
+                : ScriptParameterType.Void;
 
             for (int i = 0; i < ScriptTypes.scriptNames.Length; ++i)
             {
@@ -88,7 +88,7 @@ namespace DortaTor.Vector.Scripting
         {
             ScriptParameterType array_ = prog_name.EndsWith("[]", System.StringComparison.Ordinal)
                 ? ScriptParameterType.Array
-                : ScriptParameterType.Nothing;
+                : ScriptParameterType.Void;
 
             for (int i = 0; i < ScriptTypes.progNames.Length; ++i)
             {

@@ -33,6 +33,8 @@ namespace DortaTor.Vector.Scripting
 			NetworkStream stream = this.client.GetStream();
 			StreamReader reader = new StreamReader( stream, this.StringEncoding );
 			StreamWriter writer = new StreamWriter( stream, this.StringEncoding );
+			// The server reads a command up to "\r\n", whatever the platform's own line end is.
+			writer.NewLine = "\r\n";
 			
 			writer.WriteLine( command );
 			writer.Flush();
