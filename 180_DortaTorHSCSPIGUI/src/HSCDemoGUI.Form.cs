@@ -1,5 +1,6 @@
 // The program's start and its main form, which stood nowhere: the form lists the boards of
-// boards\PublicBoards.xml; choosing one loads its chips and builds its tabs from the board's GUI schema files.
+// boards\PublicBoards.xml; choosing one loads its chips and builds its tabs from the board's GUI schema files;
+// the registers are read again, saved to or loaded from a file on the buttons.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -92,6 +93,24 @@ namespace DortaTor.HSC.SPI.GUI
                 app.ActiveBoard.ReadAllRegisters();
         }
 
+        private void buttonSave_Click(object sender, EventArgs e)
+        {
+            using (var dialog = new SaveFileDialog { Filter = "Register files (*.csv)|*.csv" })
+            {
+                if (app.ActiveBoard != null && dialog.ShowDialog(this) == DialogResult.OK)
+                    app.ActiveBoard.SaveToFile(dialog.FileName);
+            }
+        }
+
+        private void buttonLoad_Click(object sender, EventArgs e)
+        {
+            using (var dialog = new OpenFileDialog { Filter = "Register files (*.csv)|*.csv" })
+            {
+                if (app.ActiveBoard != null && dialog.ShowDialog(this) == DialogResult.OK)
+                    app.ActiveBoard.LoadFromFile(dialog.FileName);
+            }
+        }
+
         private void InitializeComponent()
         {
             var panel = new Panel { Dock = DockStyle.Top, Height = 32 };
@@ -100,7 +119,11 @@ namespace DortaTor.HSC.SPI.GUI
             comboBoxBoards.SelectedIndexChanged += comboBoxBoards_SelectedIndexChanged;
             buttonReadAll = new System.Windows.Forms.Button { Text = "Read all", Location = new System.Drawing.Point(290, 3), Width = 90, Name = "buttonReadAll" };
             buttonReadAll.Click += buttonReadAll_Click;
-            panel.Controls.AddRange(new Control[] { label1, comboBoxBoards, buttonReadAll });
+            var buttonSave = new System.Windows.Forms.Button { Text = "Save...", Location = new System.Drawing.Point(390, 3), Width = 90 };
+            buttonSave.Click += buttonSave_Click;
+            var buttonLoad = new System.Windows.Forms.Button { Text = "Load...", Location = new System.Drawing.Point(490, 3), Width = 90 };
+            buttonLoad.Click += buttonLoad_Click;
+            panel.Controls.AddRange(new Control[] { label1, comboBoxBoards, buttonReadAll, buttonSave, buttonLoad });
             tabControl1 = new TabControl { Dock = DockStyle.Fill, Name = "tabControl1" };
             var statusStrip1 = new StatusStrip();
             statusLabel = new ToolStripStatusLabel();

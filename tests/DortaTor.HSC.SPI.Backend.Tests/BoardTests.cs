@@ -71,6 +71,28 @@ namespace DortaTor.HSC.SPI.Backend.Tests
         }
 
         [Fact]
+        public void RegistersSavedToAFileAreWrittenBackOnLoad()
+        {
+            string file = System.IO.Path.GetTempFileName();
+            try
+            {
+                this.dac.GetParameterByName("PD_DAC").WriteParameter(0x5);
+                this.board.SaveToFile(file);
+                Assert.Contains("AD9144,11,28", System.IO.File.ReadAllLines(file));
+                this.dac.GetParameterByName("PD_DAC").WriteParameter(0);
+
+                this.board.LoadFromFile(file);
+
+                Assert.Equal(new byte[] { 0x28 }, this.usb.Registers[0x011]);
+                Assert.Equal(0x5UL, this.dac.GetParameterByName("PD_DAC").CurrentValue);
+            }
+            finally
+            {
+                System.IO.File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void BoardsCanBeChosenAgainAfterAnUnattachedOne()
         {
             Board fmc = this.app.GetListOfBoards().Single(b => b.Name == "AD9144-FMC-EBZ");
