@@ -74,6 +74,11 @@ namespace DortaTor.Csa.Evaluation.PartialClassGenerator
             throw new NotSupportedException();
         }
 
+        public void AddFloatingWorkspaceTab(TabState tabState, IWorkView workView, bool openOnSecondScreen, bool maximizeTab)
+        {
+            throw new NotSupportedException();
+        }
+
         public void RemoveTab(string viewId)
         {
             throw new NotSupportedException();

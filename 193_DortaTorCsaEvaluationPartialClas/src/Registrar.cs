@@ -86,6 +86,9 @@ namespace DortaTor.Csa.Evaluation.PartialClassGenerator
                 // Register the plugin factory base type; we need to use a concrete type
                 container.Register (Component.For<PluginFactoryBase> ().ImplementedBy<NugetPackagePluginFactory> ());
 
+                // The plug-in repository reads the plug-in folders through the package folder reader, as in the program's core
+                container.Register (Component.For<INugetPluginFolderInfoFactory> ().ImplementedBy<PackageManagement.Plugins.NugetPluginFolderInfoFactory> ());
+
                 // Register a default extension point manager
                 container.Register (Component.For<ExtensionPointManager> ().ImplementedBy<WindsorExtensionPointManager> ());
 

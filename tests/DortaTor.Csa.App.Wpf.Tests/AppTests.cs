@@ -5,6 +5,7 @@ using DortaTor.Csa.App.Profiling.Metrics;
 using DortaTor.Csa.App.Profiling.Settings;
 using DortaTor.Csa.App.Wpf;
 using DortaTor.Csa.App.Wpf.Usage;
+using DortaTor.Csa.Remoting;
 using Xunit;
 
 namespace DortaTor.Csa.App.Wpf.Tests

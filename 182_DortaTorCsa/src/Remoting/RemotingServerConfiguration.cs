@@ -1,16 +1,15 @@
-namespace DortaTor.Csa.App.Wpf
+namespace DortaTor.Csa.Remoting
 {
     using System;
     using System.Collections.Generic;
     using System.Xml.Serialization;
-    using DortaTor.Csa.Remoting;
     using DortaTor.Csa.Settings;
     using DortaTor.Csa.UI;
     using DortaTor.Csa.Validation;
 
     /// <summary>
-    /// Settings provider of the remote-control server: whether it serves and on which port. The server manager
-    /// reconfigures its port whenever these settings are updated.
+    /// Settings provider of the remote-control server (of the main program and of the partial-class generator):
+    /// whether it serves and on which port. The server manager reconfigures its port whenever these settings are updated.
     /// </summary>
     [GlobalSettings]
     public class RemotingServerConfiguration : ISettingsProviderDetails, IRemotingServerConfiguration
