@@ -51,7 +51,9 @@ namespace DortaTor.Csa.PluginSupport
             where T : IEquatable<T>
         {
             name.AssertNotNull(nameof(name));
-            return this.AddVirtualParameter(new VirtualParameter<T>(name, name, defaultData, validator, widget));
+
+            // Plug-ins look the parameter up as "virtual-parameter-" and the name in lower case.
+            return this.AddVirtualParameter(new VirtualParameter<T>(name, name.ToLowerInvariant(), defaultData, validator, widget));
         }
     }
 }

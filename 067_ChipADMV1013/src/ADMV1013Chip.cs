@@ -3,7 +3,6 @@ using DortaTor.Csa.Evaluation.Chips.Standard;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Parameters.Converters;
-using DortaTor.Csa.Hardware.Communications;
 using DortaTor.Csa.Numerics;
 using DortaTor.Csa.PluginSupport;
 using DortaTor.Csa.Transactions;

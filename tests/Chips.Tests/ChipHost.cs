@@ -158,6 +158,7 @@ namespace Chips.Tests
                 Component.For<WriteRegisterMapTransaction>().LifestyleTransient(),
                 Component.For<RawReadRegisterTransaction>().LifestyleTransient(),
                 Component.For<ReadRegisterTransaction>().LifestyleTransient(),
+                Component.For<ReadBitfieldTransaction>().LifestyleTransient(),
                 Component.For<RawReadRegisterMapTransaction>().LifestyleTransient(),
                 Component.For<ReadRegisterMapTransaction>().LifestyleTransient(),
                 Component.For<SelectPageTransaction>().LifestyleTransient(),

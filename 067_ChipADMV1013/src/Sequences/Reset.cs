@@ -2,8 +2,6 @@ using System.Numerics;
 using DortaTor.Csa.Evaluation.Chips.Standard;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
-using DortaTor.Csa.Infrastructure;
-using DortaTor.Csa.Mixins;
 using DortaTor.Csa.Transactions;
 
 namespace Chip.ADMV1013.Sequences
