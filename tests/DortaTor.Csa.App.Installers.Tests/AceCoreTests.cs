@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Castle.MicroKernel.Registration;
 using Castle.MicroKernel.SubSystems.Configuration;
 using Castle.Windsor;
@@ -9,7 +10,10 @@ using DortaTor.Csa.Events;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.Hardware.ClockSupport.Protocol;
+using DortaTor.Csa.CastleSupport.Plugins.Extensions;
 using DortaTor.Csa.Objects;
+using DortaTor.Csa.Plugins;
+using DortaTor.Csa.Security;
 using DortaTor.Csa.Sessions;
 using DortaTor.Csa.Transactions;
 using Xunit;
@@ -73,6 +77,40 @@ namespace DortaTor.Csa.App.Installers.Tests
                 element.Close();
                 Assert.False(manager.HasSystem);
                 Assert.False(store.TryGetObject("Root::System", out _));
+            }
+        }
+
+        [Fact]
+        public void AtStartThePluginsOfTheProgramFolderAreLoadedAndAnUnsignedOneStaysUnverified()
+        {
+            var plugins = Path.Combine(ApplicationDataPathSettings.ExecutableFolderPath, "Plugins");
+            var folder = Path.Combine(plugins, "Board.StartTest.1.0.0");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "Board.StartTest.nuspec"), @"<?xml version=""1.0""?>
+<package xmlns=""http://schemas.microsoft.com/packaging/2013/05/nuspec.xsd""><metadata><id>Board.StartTest</id><version>1.0.0</version><authors>DortaTor</authors><description>Start test board</description></metadata></package>");
+            File.WriteAllText(Path.Combine(folder, "Board.StartTest.extensions.xml"), @"<?xml version=""1.0"" encoding=""utf-8""?>
+<Plugin xmlns=""DortaTor/Csa/Plugins/Extensions/Extensions.xsd""><Extensions /></Plugin>");
+            // The plug-in's own assembly, unsigned.
+            File.Copy(typeof(AceCoreTests).Assembly.Location, Path.Combine(folder, "Board.StartTest.dll"));
+            try
+            {
+                using (var core = Core(new TransactionsInstaller()))
+                {
+                    // As the main program's installers register them (both name WPF views, so they cannot run here).
+                    core.RegisterSingleton<PluginFolderConfiguration>();
+                    core.RegisterSingleton<PluginAutoLoader>();
+
+                    // CsaApplication starts the loader once the main window is up.
+                    core.Resolve<PluginAutoLoader>().Start();
+
+                    var plugin = core.Resolve<PluginRepository>().Plugins.Single(p => p.PluginId == "Board.StartTest");
+                    Assert.False(plugin.IsProperlySigned());
+                    Assert.NotEmpty(plugin.GetSigningErrorMessage());
+                }
+            }
+            finally
+            {
+                Directory.Delete(plugins, true);
             }
         }
 
