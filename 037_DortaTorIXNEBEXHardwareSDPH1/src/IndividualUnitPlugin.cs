@@ -11,7 +11,7 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
     /// <summary>
     ///     User control that configures an individual SDP-H1 unit.
     /// </summary>
-    public class IndividualUnitPlugin : IXNEBEX.UI.IndividualUnitControl
+    public class IndividualUnitPlugin : global::DortaTor.IXNEBEX.UI.IndividualUnitControl
     {
         #region Variables
 
@@ -193,7 +193,7 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
 
                 // Finds eval board plugins by the "DortaTor.IXNEBEX.EvalBoard." name prefix and passes
                 // this device to each plugin's constructor.
-                PluginFinder.PluginFinder<IEvalBoardInterface> plugins = new IXNEBEX.PluginFinder.PluginFinder<IEvalBoardInterface>("DortaTor.IXNEBEX.EvalBoard.",
+                PluginFinder.PluginFinder<IEvalBoardInterface> plugins = new global::DortaTor.IXNEBEX.PluginFinder.PluginFinder<IEvalBoardInterface>("DortaTor.IXNEBEX.EvalBoard.",
                     new object[] { device });
                 foreach (var evalBoardInterface in plugins.Plugins)
                 {

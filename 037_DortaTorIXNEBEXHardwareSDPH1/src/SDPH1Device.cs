@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using DortaTor.Csa;
-using DortaTor.IXNEBEX.Hardware.HSDAC;
 using DortaTor.IXNEBEX.HardwareControl;
 using DortaTor.IXNEBEX.Interfaces;
 using DortaTor.IXNEBEX.UI;

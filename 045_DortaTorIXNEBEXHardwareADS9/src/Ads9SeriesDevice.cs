@@ -154,7 +154,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9
             return FpgaRegisterIo.ReadRegisters(address, 1)[0];
         }
 
-        public UI.IndividualUnitControl UnitControl()
+        public DortaTor.IXNEBEX.UI.IndividualUnitControl UnitControl()
         {
             return individualUnitPlugin;
         }

@@ -22,8 +22,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9
         static private int deviceIndex = 0;
 
         /// <summary>
-        /// Returns the cached device for the path or builds one; throws ArgumentException if the
-        /// path matches neither USB id.
+        /// Returns the cached device for the path or builds one (a simulator path is an ADS9-V2);
+        /// throws ArgumentException if the path matches neither USB id.
         /// </summary>
         public static Ads9SeriesDevice CreateOrGet(string devicePath)
         {
@@ -36,7 +36,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9
                 {
                     hardwareId = "ADS9-V1";
                 }
-                else if (devicePath.Contains(ADS9V2Desc, true))
+                else if (devicePath.Contains(ADS9V2Desc, true) || devicePath.Contains(IXNEBEX.ADS9V2Desc_Sim, true))
                 {
                     hardwareId = "ADS9-V2";
                 }

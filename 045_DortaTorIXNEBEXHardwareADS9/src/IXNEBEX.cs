@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using DortaTor.IXNEBEX.HardwareControl;
 using DortaTor.IXNEBEX.Interfaces;
 using DortaTor.Csa;
 
@@ -21,7 +22,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9
         static readonly string ADS9V1Desc = "VID_0456&PID_B62F";
         static readonly string ADS9V2Desc = "VID_0456&PID_B666";
         //To be used for simulated HW
-        static readonly string ADS9V2Desc_Sim = "Ads9SeriesDeviceAds9V2_Sim";
+        internal static readonly string ADS9V2Desc_Sim = "Ads9SeriesDeviceAds9V2_Sim";
         bool InitFailed = false;
 
         static List<Ads9SeriesDevice> attachedDevices = new List<Ads9SeriesDevice>();

@@ -9,6 +9,7 @@ using DortaTor.Csa;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Chips.Standard;
 using DortaTor.Csa.Evaluation.MemoryMap;
+using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Hardware.SdpSupport.UnifiedSpiMaster;
 using DortaTor.Csa.Numerics;

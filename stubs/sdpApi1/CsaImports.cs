@@ -1,7 +1,9 @@
 // Plain stand-in for sdpApi1.CsaImports and its codes (SDP API): the calls into the native USB
-// driver (csaDriverInterface) by device number. No driver is loaded, so no device number is
-// valid and every call returns ERR_DEV_NOT_FOUND.
+// driver (csaDriverInterface) by device number. No driver is loaded: only the stand-in's unit
+// (StandInUnit, device number 0) answers, its bulk endpoint giving back what was sent to it; any
+// other device number gets ERR_DEV_NOT_FOUND.
 using System;
+using System.Runtime.InteropServices;
 
 namespace sdpApi1
 {
@@ -26,30 +28,58 @@ namespace sdpApi1
 
     public static class CsaImports
     {
+        private static int lastXferOut;
+
         public static SdpErr SetXferTimeout(int devNum, int endpoint, int milliseconds)
         {
-            return SdpErr.ERR_DEV_NOT_FOUND;
+            return StandInUnit.ByDeviceNumber(devNum) == null ? SdpErr.ERR_DEV_NOT_FOUND : SdpErr.OK;
         }
 
         public static SdpErr GetDevInfo(int devNum, CsaDevInfo info, out string value)
         {
-            value = null;
-            return SdpErr.ERR_DEV_NOT_FOUND;
+            StandInUnit unit = StandInUnit.ByDeviceNumber(devNum);
+            value = unit == null ? null : "STANDIN" + devNum;
+            return unit == null ? SdpErr.ERR_DEV_NOT_FOUND : SdpErr.OK;
         }
 
         public static SdpErr XferIn(int devNum, int endpoint, IntPtr buffer, int count, ref int transferCount)
         {
-            return SdpErr.ERR_DEV_NOT_FOUND;
+            StandInUnit unit = StandInUnit.ByDeviceNumber(devNum);
+            if (unit == null)
+            {
+                return SdpErr.ERR_DEV_NOT_FOUND;
+            }
+
+            byte[] data = unit.BulkIn(count);
+            Marshal.Copy(data, 0, buffer, count);
+            transferCount = count;
+            return SdpErr.OK;
         }
 
         public static SdpErr StartXferOut(int devNum, int endpoint, IntPtr buffer, int count)
         {
-            return SdpErr.ERR_DEV_NOT_FOUND;
+            StandInUnit unit = StandInUnit.ByDeviceNumber(devNum);
+            if (unit == null)
+            {
+                return SdpErr.ERR_DEV_NOT_FOUND;
+            }
+
+            byte[] data = new byte[count];
+            Marshal.Copy(buffer, data, 0, count);
+            unit.BulkOut(data);
+            lastXferOut = count;
+            return SdpErr.OK;
         }
 
         public static SdpErr WaitXferOut(int devNum, int endpoint, int timeout, ref int transferCount)
         {
-            return SdpErr.ERR_DEV_NOT_FOUND;
+            if (StandInUnit.ByDeviceNumber(devNum) == null)
+            {
+                return SdpErr.ERR_DEV_NOT_FOUND;
+            }
+
+            transferCount = lastXferOut;
+            return SdpErr.OK;
         }
 
         public static string GetErrorString(SdpErr error)

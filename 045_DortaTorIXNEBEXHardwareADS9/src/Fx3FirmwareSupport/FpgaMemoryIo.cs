@@ -46,7 +46,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9.Fx3FirmwareSupport
                 // The control header has to go out before the read, both under one lock so no
                 // other caller can interleave.
                 controller.FpgaControl(cmd, 0, out dataOutTmp);
-                controller.FpgaRead((int)count, ref dataOutTmp, 0);
+                controller.FpgaRead((int)count, out dataOutTmp, 0);
             }
             finally
             {

@@ -1,7 +1,7 @@
 // Plain stand-in for the descriptor types of the SDP API (sdpApi1.Descriptor): a controller's
 // system description (its daughter boards and their EEPROMs) and one SDP board EEPROM
-// descriptor. Reading the description needs the board, so Refresh throws SdpApiErrEx and the
-// lists stay empty.
+// descriptor. Reading the description needs the board: without one Refresh throws SdpApiErrEx;
+// the stand-in's unit carries no daughter board, so the lists stay empty.
 using System.Collections.Generic;
 
 using sdpApi1.Enum;
@@ -13,6 +13,17 @@ namespace sdpApi1.Descriptor
         private readonly List<DaughterBoardDesc> daughterBoards = new List<DaughterBoardDesc>();
 
         private readonly List<SdpEepromDesc> eepromDescriptors = new List<SdpEepromDesc>();
+
+        private readonly StandInUnit unit;
+
+        public SystemDesc()
+        {
+        }
+
+        internal SystemDesc(StandInUnit unit)
+        {
+            this.unit = unit;
+        }
 
         public IEnumerable<DaughterBoardDesc> DaughterBoards
         {
@@ -29,7 +40,10 @@ namespace sdpApi1.Descriptor
         /// </summary>
         public void Refresh()
         {
-            throw SdpBase.NotConnected();
+            if (unit == null)
+            {
+                throw SdpBase.NotConnected();
+            }
         }
     }
 

@@ -22,5 +22,11 @@ namespace DortaTor.IXNEBEX.Interfaces.Enumerations
         /// Frame sync turned off, value 7.
         /// </summary>
         Off = 7,
+        /// <summary>
+        /// The SDP-H1's names for its frame sync register values 0 to 2: off, frame sync, sample sync.
+        /// </summary>
+        Disabled = 0,
+        Frame_Sync = 1,
+        Sample_Sync = 2,
     }
 }

@@ -13,5 +13,11 @@ namespace DortaTor.IXNEBEX.Interfaces.Enumerations
         /// One port in use, value 1.
         /// </summary>
         SinglePort = 1,
+        /// <summary>
+        /// The same widths by the names of the SDP-H1 (16 bits over both ports, 8 over one) and the ADS7 series.
+        /// </summary>
+        Bit16 = DualPort,
+        Bit8 = SinglePort,
+        Dual = DualPort,
     }
 }

@@ -1,0 +1,286 @@
+// Plain stand-in for the FPGA and I2C ports of the SDP API, on the unit that the stand-in lists
+// (StandInUnit). FPGA control words are taken as the callers form them: on the Blackfin boards
+// (SDP-H1, ADS7) an address with bit 15 set for a read above 8 or 16 data bits; on the ADS8 an
+// address above a write flag (0x100) and 8 data bits; on the ADS9 a two-word header (register
+// write 0x2, register read 0x3, stream write 0x086, stream read 0x186, with the count less one)
+// and the address. Registers and memory answer with what was written; on the Blackfin boards a
+// bulk write moves the DDR buffer pointer PBUF_0 (registers 0x180 to 0x183, high byte first) on
+// by the bytes it carries, as their FPGA does.
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+
+using sdpApi1.Enum;
+using sdpApi1.FX3;
+using sdpApi1.Peripherals;
+
+namespace sdpApi1
+{
+    internal sealed class StandInFpga : IFpga, IFpgaPrivileged, IADS8Fpga
+    {
+        private readonly StandInUnit unit;
+        private readonly float[] vadj = new float[16];
+        private uint[] header;
+
+        internal StandInFpga(StandInUnit unit)
+        {
+            this.unit = unit;
+            ControlWordSize = 24;
+        }
+
+        public bool autoConfigVadj { get; set; }
+
+        public int fpgaControlSClk { get; set; }
+
+        public int ControlWordSize { get; set; }
+
+        public int ebiuAMBCTL0 { get; set; }
+
+        public void fpgaConfigStatus(ref bool configLoaded)
+        {
+            configLoaded = unit.FpgaLoaded;
+        }
+
+        public void doAutoConfVadj()
+        {
+        }
+
+        public int programFpga(string programFilePath)
+        {
+            StandInUnit.RequireFile(programFilePath);
+            unit.FpgaLoaded = true;
+            return 0;
+        }
+
+        public int Control<T>(T[] writeData, int readLength, out T[] readData) where T : struct
+        {
+            uint[] words = writeData.Select(w => Convert.ToUInt32(w)).ToArray();
+            uint[] read = null;
+            int result = fpgaControl(words, readLength, ref read);
+            readData = read.Select(r => (T)Convert.ChangeType(r, typeof(T))).ToArray();
+            return result;
+        }
+
+        public int fpgaControl(uint[] writeData, int readLength, ref uint[] readData)
+        {
+            lock (unit.Sync)
+            {
+                readData = unit.Kind.StartsWith("ADS9", StringComparison.Ordinal)
+                    ? HeaderControl(writeData, readLength)
+                    : WordControl(writeData, readLength);
+            }
+
+            return 0;
+        }
+
+        public int fpgaReadU16(int readLength, out ushort[] readData, int address)
+        {
+            readData = new ushort[readLength];
+            return fpgaReadTo(readLength, readData, address);
+        }
+
+        public int fpgaReadTo<T>(int readLength, T[] readData, int address) where T : struct
+        {
+            int size = Marshal.SizeOf(typeof(T));
+            byte[] bytes = unit.ReadMemory(StreamAddress(address), readLength * size);
+            Buffer.BlockCopy(bytes, 0, readData, 0, Math.Min(bytes.Length, Buffer.ByteLength(readData)));
+            return 0;
+        }
+
+        public void fpgaReadTo(long readLength, Stream target, int address)
+        {
+            byte[] bytes = unit.ReadMemory(StreamAddress(address), (int)readLength);
+            target.Write(bytes, 0, bytes.Length);
+        }
+
+        public int fpgaWriteFrom<T>(T[] writeData, int address) where T : struct
+        {
+            byte[] bytes = new byte[Buffer.ByteLength(writeData)];
+            Buffer.BlockCopy(writeData, 0, bytes, 0, bytes.Length);
+            Written(StreamAddress(address), bytes);
+            return 0;
+        }
+
+        public void fpgaWriteFrom(long length, Stream source, int address)
+        {
+            byte[] bytes = new byte[length];
+            int read = 0;
+            while (read < length)
+            {
+                int count = source.Read(bytes, read, (int)length - read);
+                if (count == 0)
+                {
+                    break;
+                }
+
+                read += count;
+            }
+
+            Written(StreamAddress(address), bytes);
+        }
+
+        public float GetFMCVadjConfig(SdpConnector connector)
+        {
+            return vadj[(int)connector];
+        }
+
+        public void doFMCVadjConfig(SdpConnector connector, float voltage)
+        {
+            vadj[(int)connector] = voltage;
+        }
+
+        public void SetGpifMode(GpifMode mode)
+        {
+        }
+
+        /// <summary>
+        /// Memory goes to the port (endpoint) given, or on the ADS9 to the address of the last
+        /// stream header.
+        /// </summary>
+        private long StreamAddress(int port)
+        {
+            if (header != null && (header[0] >> 20 == 0x086 || header[0] >> 20 == 0x186))
+            {
+                return 0x100000000L | header[1];
+            }
+
+            return port;
+        }
+
+        private void Written(long address, byte[] bytes)
+        {
+            lock (unit.Sync)
+            {
+                unit.WriteMemory(address, bytes);
+                if (!unit.IsFx3)
+                {
+                    uint pointer = 0;
+                    for (uint r = 0x180; r <= 0x183; r++)
+                    {
+                        pointer = (pointer << 8) | (unit.ReadRegister(r) & 0xFF);
+                    }
+
+                    pointer += (uint)bytes.Length;
+                    for (uint r = 0x183; r >= 0x180; r--, pointer >>= 8)
+                    {
+                        unit.WriteRegister(r, pointer & 0xFF);
+                    }
+                }
+            }
+        }
+
+        private uint[] WordControl(uint[] words, int readLength)
+        {
+            bool ads8 = unit.Kind.StartsWith("ADS8", StringComparison.Ordinal);
+            int dataBits = ads8 ? 16 : ControlWordSize - 16;
+            uint[] read = new uint[readLength];
+            int r = 0;
+            foreach (uint word in words)
+            {
+                uint address = word >> dataBits;
+                uint data = word & ((1u << dataBits) - 1);
+                bool isRead = ads8 ? (data & 0x100) == 0 : (address & 0x8000) != 0;
+                if (!ads8)
+                {
+                    address &= 0x7FFF;
+                }
+                else
+                {
+                    data &= 0xFF;
+                }
+
+                if (isRead)
+                {
+                    if (r < read.Length)
+                    {
+                        read[r++] = unit.ReadRegister(address);
+                    }
+                }
+                else
+                {
+                    unit.WriteRegister(address, data);
+                }
+            }
+
+            return read;
+        }
+
+        private uint[] HeaderControl(uint[] words, int readLength)
+        {
+            uint[] read = new uint[readLength];
+            if (header != null && header[0] >> 28 == 0x2)
+            {
+                // the data words of a register write header
+                for (int i = 0; i < words.Length; i++)
+                {
+                    unit.WriteRegister(header[1] + (uint)i, words[i]);
+                }
+
+                header = null;
+                return read;
+            }
+
+            header = words.Length >= 2 ? new[] { words[0], words[1] } : null;
+            if (header != null && header[0] >> 28 == 0x3)
+            {
+                for (int i = 0; i < readLength; i++)
+                {
+                    read[i] = unit.ReadRegister(header[1] + (uint)i);
+                }
+
+                header = null;
+            }
+
+            return read;
+        }
+    }
+
+    internal sealed class StandInI2c : II2c
+    {
+        private readonly StandInUnit unit;
+
+        internal StandInI2c(StandInUnit unit)
+        {
+            this.unit = unit;
+        }
+
+        public byte bus { get; set; }
+
+        public SdpConnector connector { get; set; }
+
+        public byte slaveAddress { get; set; }
+
+        public int sclFrequency { get; set; }
+
+        public bool repeatStart { get; set; }
+
+        public int write(byte[] writeData)
+        {
+            unit.I2cWrite(Slave, writeData);
+            return 0;
+        }
+
+        public int read(int readLength, out byte[] readData)
+        {
+            readData = unit.I2cRead(Slave, readLength);
+            return 0;
+        }
+
+        public int writeRead(byte[] writeData, int readLength, out byte[] readData)
+        {
+            write(writeData);
+            return read(readLength, out readData);
+        }
+
+        public int readRegAddress8(byte regAddress, int readLength, out byte[] readData)
+        {
+            return writeRead(new[] { regAddress }, readLength, out readData);
+        }
+
+        private int Slave
+        {
+            get { return (bus << 8) | slaveAddress; }
+        }
+    }
+}
