@@ -159,6 +159,7 @@ namespace Chips.Tests
                 Component.For<RawReadRegisterTransaction>().LifestyleTransient(),
                 Component.For<ReadRegisterTransaction>().LifestyleTransient(),
                 Component.For<ReadBitfieldTransaction>().LifestyleTransient(),
+                Component.For<DortaTor.Csa.UI.Transactions.PauseTransaction>().LifestyleTransient(),
                 Component.For<RawReadRegisterMapTransaction>().LifestyleTransient(),
                 Component.For<ReadRegisterMapTransaction>().LifestyleTransient(),
                 Component.For<SelectPageTransaction>().LifestyleTransient(),
