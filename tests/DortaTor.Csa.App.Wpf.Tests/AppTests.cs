@@ -1,11 +1,18 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using DortaTor.Csa.App.Profiling.Interfaces;
 using DortaTor.Csa.App.Profiling.Metrics;
 using DortaTor.Csa.App.Profiling.Settings;
 using DortaTor.Csa.App.Wpf;
 using DortaTor.Csa.App.Wpf.Usage;
+using DortaTor.Csa.Evaluation.Remoting;
+using DortaTor.Csa.Objects;
 using DortaTor.Csa.Remoting;
+using DortaTor.Csa.Remoting.Clients;
+using DortaTor.Csa.Remoting.Servers;
+using DortaTor.Csa.Transactions;
 using Xunit;
 
 namespace DortaTor.Csa.App.Wpf.Tests
@@ -66,6 +73,31 @@ namespace DortaTor.Csa.App.Wpf.Tests
             Assert.True(restored.ServerEnabled);
             Assert.Equal(5012, restored.Ports.Single().Number);
             Assert.True(restored.Ports.Single().Enabled);
+        }
+
+        [Fact]
+        public void TheRemoteControlServerServesThePortOfTheProgramsSettings()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            var config = new RemotingServerConfiguration();
+            config.Settings.Items.Single(i => i.Name == "Enable Remote Control").Value = "True";
+            config.Settings.Items.Single(i => i.Name == "Remote Control Port").Value = port.ToString();
+
+            // The program's request executor, as the evaluation installer registers it.
+            var executor = new RequestExecutor(new TransactionBroker(null, null, new TransactionPropertyParser()), new ObjectStore(), new DefaultScriptParser());
+            using (new RemotingServerManager(executor, config))
+            using (var clients = ClientManager.Create())
+            {
+                // The client (as the console client 096 does) opens its channel at once: this fails with no server.
+                var client = clients.CreateRequestClient(port.ToString());
+
+                // The server runs each request on the WPF application's UI thread; Mono has none, so the reply is empty.
+                Assert.Equal(string.Empty, client.Send("GET CONTEXT"));
+            }
         }
 
         private static string Measure(IUsageMetric metric, string name) => metric.Data.Single(d => d.Name == name).Value;
