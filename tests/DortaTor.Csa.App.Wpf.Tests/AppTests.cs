@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -8,6 +9,7 @@ using DortaTor.Csa.App.Profiling.Settings;
 using DortaTor.Csa.App.Wpf;
 using DortaTor.Csa.App.Wpf.Usage;
 using DortaTor.Csa.Evaluation.Remoting;
+using DortaTor.Csa.Evaluation.Usage;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Remoting;
 using DortaTor.Csa.Remoting.Clients;
@@ -52,6 +54,27 @@ namespace DortaTor.Csa.App.Wpf.Tests
             provider.LogUsage(new ApplicationLaunchMetric());
             Assert.False(provider.Enabled);
             Assert.False(failed);
+        }
+
+        [Fact]
+        public void LaunchAndExitMetricsAreLoggedThroughTheRegisteredProvider()
+        {
+            // The provider that the application installer registers; the hosted telemetry service is not rebuilt, so
+            // every metric of an opted-in user ends as not sent.
+            var provider = new ACEUsageLoggingProvider(new OptedIn());
+            var failed = new List<IUsageMetric>();
+            provider.UsageMetricSendFailed += (s, e) => failed.Add(e.Data);
+            var launch = new ApplicationLaunchMetric();
+
+            using (new UsageLogger(provider))
+            {
+                UsageLogger.LogUsage(launch);
+                UsageLogger.LogUsage(new ACEApplicationExitMetric(launch));
+            }
+
+            Assert.Same(launch, failed[0]);
+            Assert.Equal("Normal", Measure(failed[1], "ExitType"));
+            Assert.Equal(2, failed.Count);
         }
 
         [Fact]
@@ -101,6 +124,22 @@ namespace DortaTor.Csa.App.Wpf.Tests
         }
 
         private static string Measure(IUsageMetric metric, string name) => metric.Data.Single(d => d.Name == name).Value;
+
+        private sealed class OptedIn : IUsageLoggingSettings
+        {
+            public string ApplicationName => "Test";
+            public string ApplicationTheme => string.Empty;
+            public string ApplicationVersion => "1.0";
+            public string InstanceId => "1";
+            public bool IsFirstUse => false;
+            public bool IsPrivacyStatementNew => false;
+            public string PrivacyStatementPath => string.Empty;
+            public string UserId => "user";
+            public bool UserOptedIn { get => true; set { } }
+            public void Save()
+            {
+            }
+        }
 
         private sealed class TableProbe : ACEUsageLoggingProvider
         {
