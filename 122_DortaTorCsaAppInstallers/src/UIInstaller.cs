@@ -251,6 +251,11 @@ namespace DortaTor.Csa.App.Installers
                     Component.For<AddDataWizardView>().LifestyleSingleton()
                 );
 
+            // The analysis work view of a data-analysis node, which AnalysisViewFactory resolves by this name.
+            container.Register(
+                Component.For<DortaTor.Csa.UI.Management.IObjectNodeView>().ImplementedBy<AnalysisMainView>().Named("workview.analysis").LifestyleTransient(),
+                Component.For<DortaTor.Csa.UI.Management.IContentViewFactory>().ImplementedBy<DortaTor.Csa.Evaluation.UI.Data.ViewProviders.AnalysisViewFactory>());
+
             // Graph rendering settings; the label provider factory keeps the providers for the
             // graphs in static fields, so it is started with the container.
             container.Register(
