@@ -8,7 +8,6 @@ using DortaTor.IXNEBEX.Ads7SeriesCommon;
 using DortaTor.IXNEBEX.Hardware.ADS72.Drivers;
 using DortaTor.IXNEBEX.Hardware.ADS72.AdvDebug;
 using DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8;
-using DortaTor.IXNEBEX.Hardware.ADS72.Interfaces;
 
 namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS8Vx
 {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DortaTor.IXNEBEX.Ads7SeriesCommon.Jesd204;
 using DortaTor.IXNEBEX.Interfaces;
 
@@ -31,6 +32,9 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
 
         /// <inheritdoc />
         public int FramerIndex { get; }
+
+        /// <inheritdoc />
+        public List<IJESD204CoreLane> ActiveLanes => this.linkController.ActiveLanes;
     }
 
     /// <summary>
@@ -60,6 +64,9 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
 
         /// <inheritdoc />
         public int FramerIndex { get; }
+
+        /// <inheritdoc />
+        public List<IJESD204CoreLane> ActiveLanes => this.linkController.ActiveLanes;
     }
 
     /// <summary>
@@ -103,5 +110,19 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
 
         /// <inheritdoc />
         public int LaneIndex { get; set; }
+
+        /// <inheritdoc />
+        public bool IsInverted
+        {
+            get { return this.InvertPolarity; }
+            set { this.InvertPolarity = value; }
+        }
+
+        /// <inheritdoc />
+        public uint LaneNumber
+        {
+            get { return (uint)this.LogicalLane; }
+            set { this.LogicalLane = (int)value; }
+        }
     }
 }

@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using System.Threading;
 
 using DortaTor.Csa;
-using DortaTor.Csa.Documentation;
 using DortaTor.Csa.Numerics;
 using DortaTor.IXNEBEX.Ads7SeriesCommon;
 using DortaTor.IXNEBEX.Ads7SeriesCommon.DataFormatters;

@@ -3,6 +3,7 @@ using DortaTor.IXNEBEX.Ads7SeriesCommon;
 using DortaTor.IXNEBEX.Ads7SeriesCommon.DataFormatters;
 using DortaTor.IXNEBEX.Ads7SeriesCommon.Jesd204;
 using DortaTor.IXNEBEX.Interfaces;
+using MemoryPriority = DortaTor.IXNEBEX.Interfaces.MemoryPriority;
 using DortaTor.Vector.Common.VectorChunker;
 using System;
 using System.Collections.Generic;
@@ -173,8 +174,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
         {
             // A controller that is not an IDownloadController reports Playback, and setting the
             // priority on it does nothing.
-            get { return (txSubSystemController as IDownloadController)?.MemoryPriority ?? MemoryPriority.Playback; }
-            set { txSubSystemController.RunIfType<IDownloadController>(c => { c.MemoryPriority = value; }); }
+            get { return (MemoryPriority)((txSubSystemController as IDownloadController)?.MemoryPriority ?? Ads7SeriesCommon.MemoryPriority.Playback); }
+            set { txSubSystemController.RunIfType<IDownloadController>(c => { c.MemoryPriority = (Ads7SeriesCommon.MemoryPriority)value; }); }
         }
 
         public bool SetupDmaOnDownloadVector

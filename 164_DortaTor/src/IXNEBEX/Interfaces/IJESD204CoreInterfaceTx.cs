@@ -15,7 +15,15 @@ namespace DortaTor.IXNEBEX.Interfaces
         /// <summary>
         /// Value 1, FMC to main memory.
         /// </summary>
-        FMC
+        FMC,
+        /// <summary>
+        /// The ADS7 series' further priorities, with the values of its own MemoryPriority.
+        /// </summary>
+        Playback,
+        Capture,
+        High,
+        Latency,
+        Default
     }
 
     /// <summary>

@@ -1,9 +1,10 @@
 using DortaTor.Csa;
 using DortaTor.Csa.Numerics;
 using DortaTor.IXNEBEX.Ads7SeriesCommon;
-using DortaTor.IXNEBEX.Ads7SeriesCommon.FPGARegisterMap;
+using static DortaTor.IXNEBEX.Ads7SeriesCommon.FPGARegisterMap;
 using DortaTor.IXNEBEX.HardwareControl;
 using DortaTor.IXNEBEX.Interfaces;
+using MemoryPriority = DortaTor.IXNEBEX.Ads7SeriesCommon.MemoryPriority;
 using System.Threading;
 using System.Linq;
 

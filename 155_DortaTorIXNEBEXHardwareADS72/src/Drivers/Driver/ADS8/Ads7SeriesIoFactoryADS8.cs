@@ -2,6 +2,7 @@ using DortaTor.Csa.Numerics;
 using DortaTor.IXNEBEX.Ads7SeriesCommon;
 using DortaTor.IXNEBEX.HardwareControl;
 using DortaTor.IXNEBEX.Interfaces;
+using MemoryPriority = DortaTor.IXNEBEX.Ads7SeriesCommon.MemoryPriority;
 using System;
 using System.Diagnostics;
 using System.Linq;
