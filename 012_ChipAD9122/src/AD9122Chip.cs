@@ -9,7 +9,6 @@ using DortaTor.Csa.Evaluation.Chips.Standard;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Parameters.Converters;
-using DortaTor.Csa.Evaluation.MemoryMap.DataElements;
 using DortaTor.Csa.UI;
 using DortaTor.Csa.Validation;
 

@@ -171,9 +171,10 @@ namespace DortaTor.Csa.UI
                 WidgetAttributes attributes;
                 if (!AttributesLookup.TryGetValue(widget, out attributes))
                 {
-                    // Reads the WidgetAttributes attribute from the enum member; a member without
-                    // one gets a default WidgetAttributes, which is cached too.
-                    attributes = (typeof(Widgets).GetMember(widget.ToString()).SelectMany(m => m.GetCustomAttributes(typeof(WidgetAttributes), false))).OfType<WidgetAttributes>().FirstOrDefault() ?? new WidgetAttributes();
+                    // Reads the WidgetAttributes attribute from the enum member of this value (an alias
+                    // such as Combobox shares the value, and its name, of the member that carries it); a
+                    // member without one gets a default WidgetAttributes, which is cached too.
+                    attributes = typeof(Widgets).GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => Equals(f.GetValue(null), widget)).SelectMany(m => m.GetCustomAttributes(typeof(WidgetAttributes), false)).OfType<WidgetAttributes>().FirstOrDefault() ?? new WidgetAttributes();
                     AttributesLookup.Add(widget, attributes);
                 }
                 return attributes;

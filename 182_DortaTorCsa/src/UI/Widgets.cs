@@ -249,11 +249,14 @@ namespace DortaTor.Csa.UI
         Enumeration = DropDownListBox,
         FileSelection = FileSelect,
         Numeric = NumericUpDown,
+        Editbox = TextBox,
+        Number = NumericUpDown,
         Combobox = DropDownListBox,
         DropDown = DropDownListBox,
         Selector = DropDownListBox,
         Locked = TextBlock,
         IntegerEntryDecimalHex = HexTextBox,
+        Hexadecimal = HexTextBox,
 
         /// <summary>
         /// Combined with a numeric widget (Numeric | NoNegativity); adds nothing to the widget, the

@@ -27,6 +27,14 @@ namespace DortaTor.Csa.Validation
             elements.ToList().ForEach(AddElement);
         }
 
+        /// <summary>
+        /// Creates the evaluator from the enumeration elements given one by one, in dropdown order.
+        /// </summary>
+        public VirtualEnumerationValidator(params EnumerationElement<TData>[] elements)
+            : this((IEnumerable<EnumerationElement<TData>>)elements)
+        {
+        }
+
         /// <inheritdoc />
         /// <summary>
         ///  Creates the evaluator from the given values. Each value's text is used as the element name

@@ -66,6 +66,16 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters
             this.DoAdd(parameter);
         }
 
+        /// <summary>
+        /// Adds a parameter and hands it back, so a chip can create, add and keep it in one statement.
+        /// </summary>
+        public T Add<T>(T parameter)
+            where T : IDeviceParameter
+        {
+            this.Add((IDeviceParameter)parameter);
+            return parameter;
+        }
+
         public void AddRange(IEnumerable<IDeviceParameter> parameters)
         {
             foreach (var parameter in parameters)

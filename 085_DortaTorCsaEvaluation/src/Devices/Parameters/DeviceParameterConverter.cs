@@ -50,20 +50,24 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters
 
             public TData GetData<TData>(string parameterName) where TData : IEquatable<TData> => Read<TData>(this.Find(parameterName));
 
-            public TData GetFirst<TData>() where TData : IEquatable<TData> => Read<TData>(this.First());
+            public TData GetFirst<TData>() where TData : IEquatable<TData> => Read<TData>(this.First(typeof(TData)));
 
             public void SetData<TData>(string parameterName, TData data) where TData : IEquatable<TData> => Write(this.Find(parameterName), data);
 
-            public void SetFirst<TData>(TData data) where TData : IEquatable<TData> => Write(this.First(), data);
+            public void SetFirst<TData>(TData data) where TData : IEquatable<TData> => Write(this.First(typeof(TData)), data);
 
-            private IDeviceParameter First()
+            /// <summary>
+            /// The first parameter that holds data of the given type (a binding of several sources reads each by its
+            /// type), else the first parameter.
+            /// </summary>
+            private IDeviceParameter First(Type dataType)
             {
                 if (this.parameters.Length == 0)
                 {
                     throw new InvalidOperationException("The binding holds no parameter");
                 }
 
-                return this.parameters[0];
+                return this.parameters.FirstOrDefault(p => p.DataType == dataType) ?? this.parameters[0];
             }
 
             private IDeviceParameter Find(string uniqueId)
