@@ -10,6 +10,7 @@ using DortaTor.Csa.Events;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.Hardware.ClockSupport.Protocol;
+using DortaTor.Csa.Hardware.SdpSupport.Protocol;
 using DortaTor.Csa.CastleSupport.Plugins.Extensions;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Plugins;
@@ -49,6 +50,24 @@ namespace DortaTor.Csa.App.Installers.Tests
                 Assert.IsAssignableFrom<ClockGpioDirectionHandler>(broker.Create<ProtocolHandler>("ClockController.GpioDirection"));
                 Assert.IsAssignableFrom<ClockGpioWriteHandler>(broker.Create<ProtocolHandler>("ClockController.GpioWrite"));
                 Assert.IsAssignableFrom<ClockGpioReadHandler>(broker.Create<ProtocolHandler>("ClockController.GpioRead"));
+            }
+        }
+
+        [Fact]
+        public void SdpHandlersAreCreatedByTheBrokerUnderTheNamesTheControllerAsksFor()
+        {
+            using (var core = Core(new TransactionsInstaller(), new SdpHardwareInstaller()))
+            {
+                var broker = core.Resolve<ITransactionBroker>();
+
+                Assert.IsAssignableFrom<CsaSpiWriteReadHandler>(broker.Create<ProtocolHandler>("CsaController.SpiWriteRead"));
+                Assert.IsAssignableFrom<CsaGpioReadHandler>(broker.Create<ProtocolHandler>("CsaController.GpioRead"));
+                Assert.IsAssignableFrom<CsaFirmwareLoadHandler>(broker.Create<ProtocolHandler>("CsaController.FirmwareLoad"));
+                var check = broker.Create<ProtocolHandler>("CsaController.FirmwareCheck");
+                Assert.True(check is CsaFirmwareCheckHandler && !(check is CsaFirmwareLoadHandler));
+                Assert.IsAssignableFrom<CsaFpgaImageHandler>(broker.Create<ProtocolHandler>("CsaController.FpgaImageLoad"));
+                // The FPGA's SPI master serves the same handler interface under its own prefix.
+                Assert.IsAssignableFrom<CsaFpgaSpiWriteReadHandler>(broker.Create<ProtocolHandler>("CsaController.Fpga.SpiWriteRead"));
             }
         }
 
