@@ -136,7 +136,7 @@ namespace Chip.AD9142A
         /// </summary>
         public AD9142AChip()
             : base(
-                controller: new RaldarenSpiExtendedRegisterController(16, 8, false, false, 0x40))
+                registerController: new RaldarenSpiExtendedRegisterController(16, 8, false, false, 0x40))
         {
         }
 
@@ -160,8 +160,8 @@ namespace Chip.AD9142A
             InternalParameters.Add(fDataParam);
             InternalParameters.Add(fDciParam);
             InternalParameters.Add(interpParam);
-            IDeviceParameter fDacRegisterParam = Parameters["virtual-parameter-" + fDacParam.UniqueId];
-            IDeviceParameter interpRegisterParam = Parameters["virtual-parameter-" + interpParam.UniqueId];
+            IDeviceParameter fDacRegisterParam = Parameters[fDacParam.UniqueId];
+            IDeviceParameter interpRegisterParam = Parameters[interpParam.UniqueId];
             IDeviceParameter interpSPIParam = Parameters["INTERPOLATION_MODE"];
             // The register field holds the log2 of the interpolation factor, and zero also stands
             // for 2x.
@@ -174,11 +174,11 @@ namespace Chip.AD9142A
                     if (dataFromHW > 0)
                     {
                         int tempValue = (int)Math.Pow(2, dataFromHW);
-                        consumer.SetData<int>("virtual-parameter-" + interpParam.UniqueId, tempValue);
+                        consumer.SetData<int>(interpParam.UniqueId, tempValue);
                     }
                     else
                     {
-                        consumer.SetData<int>("virtual-parameter-" + interpParam.UniqueId, 2);
+                        consumer.SetData<int>(interpParam.UniqueId, 2);
                     }
 
                 },
@@ -186,7 +186,7 @@ namespace Chip.AD9142A
                 {
                     // Writing: 4 gives log2 = 2 and 8 gives 3. Anything up to 2 writes 0, so 2x
                     // never writes a field of 1.
-                    int dataFromCSA = provider.GetData<int>("virtual-parameter-" + interpParam.UniqueId);
+                    int dataFromCSA = provider.GetData<int>(interpParam.UniqueId);
                     if (dataFromCSA > 2)
                     {
                         int tempValue = (int)Math.Log(dataFromCSA, 2);
@@ -214,7 +214,7 @@ namespace Chip.AD9142A
                     null));
 
             IDeviceParameter dataBusWidthParam;
-            IDeviceParameter fDataRegisterParam = Parameters["virtual-parameter-" + fDataParam.UniqueId];
+            IDeviceParameter fDataRegisterParam = Parameters[fDataParam.UniqueId];
             // The DCI binding needs DATA_BUS_WIDTH. Without it, initialization throws rather than
             // leaving DCIFreq unbound.
             if (MemoryMap.Parameters.TryGetParameter("DATA_BUS_WIDTH", out dataBusWidthParam))
