@@ -3,10 +3,11 @@ using System.Xml;
 using System.Windows.Forms;
 
 using DortaTor.Vector.Common;
+using DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point;
 
 namespace DortaTor.Vector.Generator.PtP
 {
-    public class VectorGenerator : IVectorGeneratorInterface
+    public class VectorGenerator : IVectorGeneratorFactory
     {
         #region IVectorGeneratorInterface Members
 
@@ -20,10 +21,10 @@ namespace DortaTor.Vector.Generator.PtP
             get { return "Point to Point"; }
         }
 
-        public VectorGeneratorControl GenerateControl(VectorGeneratorParent parent)
+        public VectorGeneratorControl GenerateControl(IVectorGeneratorParent parent)
         {
             // Each call builds a new control bound to the given parent.
-            VectorGeneratorControl newControl = new PtP_control(parent);
+            VectorGeneratorControl newControl = new VectorGeneratorUI_PtP(parent);
             return newControl;
         }
 

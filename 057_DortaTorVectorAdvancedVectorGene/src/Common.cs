@@ -71,7 +71,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator
 
             foreach (var interp in interpreters)
             {
-                if (interp.BuildType != PythonInterpreter.InterpreterBuildType.Community)
+                if (interp.BuildType != PythonInterpreter.InterpreterBuildType.FenviRa)
                     continue;
 
                 var thisObject = new interpreterObject();

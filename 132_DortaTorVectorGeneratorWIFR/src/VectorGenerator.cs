@@ -4,17 +4,18 @@ using System.Xml;
 using System.Security;
 using DortaTor.Vector.Common;
 using DortaTor.Vector.AdvancedVectorGenerator;
+using DortaTor.Vector.AdvancedVectorGenerator.WIFR;
 
 namespace DortaTor.Vector.Generator.WIFR
 {
-    public class VectorGenerator : IVectorGeneratorInterface
+    public class VectorGenerator : IVectorGeneratorFactory
     {
         public string FriendlyName { get { return "Wireless Infrastructure Vector Generator"; } }
         public string MenuItemString { get { return "Wireless Infrastructure"; } }
 
-        public VectorGeneratorControl GenerateControl(VectorGeneratorParent parent)
+        public VectorGeneratorControl GenerateControl(IVectorGeneratorParent parent)
         {
-            return new WIFRcontrol(parent);
+            return new VectorGeneratorUI_WIFR(parent);
         }
 
         public bool ValidXMLConfigFile(XmlReader xml)

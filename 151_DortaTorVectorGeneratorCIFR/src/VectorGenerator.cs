@@ -4,6 +4,7 @@ using System.Windows.Forms;
 
 
 using DortaTor.Vector.AdvancedVectorGenerator;
+using DortaTor.Vector.AdvancedVectorGenerator.CIFR;
 using DortaTor.Vector.Common;
 
 
@@ -12,7 +13,7 @@ namespace DortaTor.Vector.Generator.CIFR
     /// <summary>
     /// a class to allow an external module to interface to this dll
     /// </summary>
-    public class VectorGenerator : IVectorGeneratorInterface
+    public class VectorGenerator : IVectorGeneratorFactory
     {
         /// <summary>
         /// The friendly name that is used to refer to this standard.
@@ -35,10 +36,10 @@ namespace DortaTor.Vector.Generator.CIFR
         /// A way to get a new instance of a VectorGeneratorControl
         /// </summary>
         /// <returns></returns>
-        public VectorGeneratorControl GenerateControl(VectorGeneratorParent parent)
+        public VectorGeneratorControl GenerateControl(IVectorGeneratorParent parent)
         {
             // Each call makes a new control for the given parent.
-            return new CIFRcontrol(parent);
+            return new VectorGeneratorUI_CIFR(parent);
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
     using System.Windows.Forms;
     using NationalInstruments.UI;
     using NationalInstruments.UI.WindowsForms;
-    using DortaTor.Vector.Utilities.User_Interface;
 
     /// <summary>
     /// Property kinds the CIFR pane offers; unlike the point-to-point list it has no Interpolation.

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using DortaTor.Vector.AdvancedVectorGenerator;
-using DortaTor.Vector.AdvancedVectorGenerator.Waveforms;
 using NationalInstruments.UI.WindowsForms;
 using NationalInstruments.UI;
 using System.Windows.Forms;

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Imaging;
 using DortaTor.Vector.Scripting.Python;
+using DortaTor.Vector.Common;
 using NationalInstruments;
 using NationalInstruments.UI.WindowsForms;
 using NationalInstruments.UI;
@@ -20,7 +21,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
     /// User control to generate DOCSIS 3.0 signals. Carrier lists are managed through an interal TreeView.
     /// Inherits from System.Windows.Forms.UserControl and implements IVectorGeneratorUI.
     /// </summary>
-    public partial class VectorGeneratorUI_CIFR : UserControl, IVectorGeneratorUI
+    public partial class VectorGeneratorUI_CIFR : VectorGeneratorControl, IVectorGeneratorUI
     {
         /// <summary>
         /// Enumeration to describe the output format of the raw data returned from Generate().
@@ -94,7 +95,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
             {
                 // The same version is passed as both the lower and the upper bound, so only a 2.6
                 // interpreter is accepted.
-                PyInterpreter = Common.FindAcceptableFenviRa(new Version(2, 6), new Version(2, 6), out PythonInstallPath);
+                PyInterpreter = Common.FindAcceptableFenviRa(new Version(2, 6), new Version(2, 6), ref PythonInstallPath);
             }
             catch (Exception e)
             {
@@ -103,7 +104,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
 
             try
             {
-                PyInterpreter.Initialize(PythonInterpreter.PackageOptions.AddThirdPartyPackages);
+                PyInterpreter.Initialize(PythonInterpreter.PackageOptions.NumPy);
             }
             catch (Exception e)
             {
@@ -318,7 +319,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
         /// Determines whether or not the resolution and number format controls are visible.
         /// </summary>
         [Browsable(true)]
-        public bool ShowResolutionControl
+        public override bool ShowResolutionControl
         {
             get
             {

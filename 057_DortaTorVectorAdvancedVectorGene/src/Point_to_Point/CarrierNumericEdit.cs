@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using DortaTor.Vector.AdvancedVectorGenerator.CIFR;
 using NationalInstruments.UI;
 using NationalInstruments.UI.WindowsForms;
 

@@ -1,8 +1,5 @@
 namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
 {
-    using DortaTor.Vector.Instruments;
-    using DortaTor.Vector.UserInterfaces;
-    using DortaTor.Vector.Utilities.User_Interface;
     using NationalInstruments.UI;
     using NationalInstruments.UI.WindowsForms;
     using System.Windows.Forms;

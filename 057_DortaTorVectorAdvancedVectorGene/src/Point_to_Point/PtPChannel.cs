@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.Xml;
 
 using DortaTor.Vector;
+using DortaTor.Vector.AdvancedVectorGenerator.CIFR;
 
 namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
 {

@@ -13,6 +13,8 @@ using NationalInstruments.UI;
 using NationalInstruments.UI.WindowsForms;
 
 using DortaTor.Vector.Scripting.Python;
+using DortaTor.Vector.Common;
+using DortaTor.Vector.AdvancedVectorGenerator.CIFR;
 
 namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
 {
@@ -20,7 +22,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
     /// Settings panel for point-to-point channels. It holds the carrier list and global rates, and
     /// builds scaled I/Q vectors through the embedded Python wrappers.
     /// </summary>
-    public class VectorGeneratorUI_PtP : UserControl, IVectorGeneratorUI
+    public partial class VectorGeneratorUI_PtP : VectorGeneratorControl, IVectorGeneratorUI
     {
         public delegate void dClicked(Keys modiferKeys);
         public delegate void dVectorChanged();
@@ -60,7 +62,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
             {
                 // The interpreter must be version 2.6 exactly, since the minimum and maximum are
                 // the same. The path returned here is used to find the wrapper module.
-                PyInterpreter = Common.FindAcceptableFenviRa(new Version(2, 6), new Version(2, 6), out path);
+                PyInterpreter = Common.FindAcceptableFenviRa(new Version(2, 6), new Version(2, 6), ref path);
             }
             catch (Exception e)
             {
@@ -68,7 +70,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
             }
             try
             {
-                PyInterpreter.Initialize(PythonInterpreter.PackageOptions.NoPackages);
+                PyInterpreter.Initialize(PythonInterpreter.PackageOptions.None);
             }
             catch (Exception e)
             {
@@ -211,7 +213,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
         }
 
         [Browsable(true)]
-        public bool ShowResolutionControl
+        public override bool ShowResolutionControl
         {
             get { return panel_resolution.Visible; }
             set

@@ -3,7 +3,6 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
     using System.Windows.Forms;
     using NationalInstruments.UI;
     using NationalInstruments.UI.WindowsForms;
-    using DortaTor.Vector.Utilities.User_Interface;
 
     /// <summary>
     /// Same members as the CIFR PropertyType, but a separate type in another namespace, so values

@@ -14,6 +14,7 @@ using NationalInstruments.UI.WindowsForms;
 using NationalInstruments.UI;
 
 using DortaTor.Vector.Scripting.Python;
+using DortaTor.Vector.Common;
 using DortaTor.Vector.AdvancedVectorGenerator;
 using DortaTor.Vector.AdvancedVectorGenerator.WIFR.CDMA;
 using DortaTor.Vector.AdvancedVectorGenerator.WIFR.GSM;
@@ -23,7 +24,7 @@ using DortaTor.Vector.AdvancedVectorGenerator.WIFR.WiMAX;
 
 namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
 {
-    public partial class VectorGeneratorUI_WIFR : UserControl, IVectorGeneratorUI
+    public partial class VectorGeneratorUI_WIFR : VectorGeneratorControl, IVectorGeneratorUI
     {
         public delegate void dVectorChanged();
         public event dVectorChanged VectorChanged;
@@ -238,7 +239,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
         }
 
         [Browsable(true)]
-        public bool ShowResolutionControl
+        public override bool ShowResolutionControl
         {
             get
             {
@@ -895,7 +896,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
 
                 // "Windowed" is shown when windowing is forced on, or when it is set to auto and
                 // recommended.
-                if (sc.Windowed == SingleCarrierBase.eWindowedMode.Yes || (sc.Windowed == SingleCarrierBase.eWindowedMode.Auto && sc.WindowingRecommended) == true)
+                if (sc.Windowed == SingleCarrierBase.eWindowedMode.Yes || (sc.Windowed == SingleCarrierBase.eWindowedMode.Automatic && sc.WindowingRecommended) == true)
                     x = DrawStringAndShift(e.Graphics, "Windowed", treeView_carriers.Font, Brushes.DarkGray, x, e.Bounds.Top) + 10;
 
                 if (sc.Resampled == true)

@@ -109,7 +109,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.CDMA
             xml.WriteAttributeString("SF", sf.ToString(FormatProvider));
 
             // In Auto mode, auto_window decides whether windowing is written as on.
-            if ((this.Windowed == eWindowedMode.Yes) || (this.Windowed == eWindowedMode.Auto && auto_window))
+            if ((this.Windowed == eWindowedMode.Yes) || (this.Windowed == eWindowedMode.Automatic && auto_window))
                 xml.WriteAttributeString("W", "True");
             else
                 xml.WriteAttributeString("W", "False");

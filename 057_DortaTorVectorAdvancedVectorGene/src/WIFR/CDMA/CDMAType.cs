@@ -1,4 +1,3 @@
-using DortaTor.Vector.Utilities.User_Interface;
 using NationalInstruments.UI;
 using System.Windows.Forms;
 

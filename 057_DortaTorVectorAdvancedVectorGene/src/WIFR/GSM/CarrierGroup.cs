@@ -3,13 +3,13 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.GSM
     /// <summary>
     /// GSM CarrierGroup
     /// </summary>
-    class CarrierGroup : CarrierGroupBase
+    class GSMCarrierGroup : CarrierGroupBase
     {
         /// <summary>
         /// Group of GSM carriers; the base class keeps the centre frequency, power level and
         /// priority.
         /// </summary>
-        public CarrierGroup(double CenterFrequency, double PowerLevel, int Priority)
+        public GSMCarrierGroup(double CenterFrequency, double PowerLevel, int Priority)
             : base(CenterFrequency, PowerLevel, Priority)
         {
 

@@ -3,8 +3,6 @@ using DortaTor.Vector.Scripting;
 using System.Xml;
 using System.Windows.Forms;
 using System.Drawing.Design;
-using DortaTor.Vector.AdvancedVectorGenerator.UI.Editors.Carrier;
-using DortaTor.Vector.AdvancedVectorGenerator.UI.Editors;
 
 namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.GSM
 {
@@ -79,11 +77,11 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.GSM
             }
             else
             {
-                xml.WriteAttributeString("Name", this.Parent.GroupName + "-" + this.CarrierName);
+                xml.WriteAttributeString("Name", ((CarrierGroupBase)this.Parent).GroupName + "-" + this.CarrierName);
             }
             // An explicit Yes always windows; UseGlobal windows only when auto_window is set, and
             // every other case writes "False".
-            if ((this.Windowed == eWindowedMode.Yes) || ((this.Windowed == eWindowedMode.UseGlobal) && (this.auto_window == true)))
+            if ((this.Windowed == eWindowedMode.Yes) || ((this.Windowed == eWindowedMode.Automatic) && (this.auto_window == true)))
             {
                 xml.WriteAttributeString("W", "True");
             }

@@ -182,7 +182,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
             xml.WriteAttributeString( "BW", BW.ToString( formatProvider ) + "*Hz" );
             // In Auto mode the written flag depends on auto_window, so a reload always yields Yes
             // or No, never Auto.
-            if( ( Windowed == eWindowedMode.Yes ) || ( ( Windowed == eWindowedMode.Auto ) && auto_window ) )
+            if( ( Windowed == eWindowedMode.Yes ) || ( ( Windowed == eWindowedMode.Automatic ) && auto_window ) )
             {
                 xml.WriteAttributeString( "W", "true" );
             }

@@ -3,8 +3,6 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
     using System.Windows.Forms;
     using NationalInstruments.UI;
     using NationalInstruments.UI.WindowsForms;
-    using DortaTor.Vector.Instruments;
-    using DortaTor.Vector.Utilities.User_Interface;
 
     public enum Direction
     {

@@ -165,7 +165,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
             {
                 e.Graphics.DrawLine(Pens.Black, GraphBounds.Left - 8, (int)i, GraphBounds.Left, (int)i);
             }
-            e.Graphics.DrawString((y_max - 1).ToString(), defaultFont, Brushes.Black, GraphBounds.Left - 10, GraphBounds.Top + ppu_y, v);
+            e.Graphics.DrawString((y_max - 1).ToString(), defaultFont, Brushes.Black, GraphBounds.Left - 10, (float)(GraphBounds.Top + ppu_y), v);
 
             // Internal lines
             double ppu_x_symbols = ppu_x / x_symbols;

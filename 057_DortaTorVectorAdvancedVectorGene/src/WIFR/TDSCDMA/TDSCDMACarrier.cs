@@ -142,7 +142,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.TDSCDMA
             xml.WriteAttributeString("Fchip", Fchip.ToString("F1", formatProvider) + "*Hz");
             xml.WriteAttributeString("SF", Sf.ToString(formatProvider));
 
-            if ((Windowed == eWindowedMode.Yes) || (Windowed == eWindowedMode.Auto && auto_window))
+            if ((Windowed == eWindowedMode.Yes) || (Windowed == eWindowedMode.Automatic && auto_window))
             {
                 xml.WriteAttributeString("W", "true");
             }

@@ -3,7 +3,6 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.WiMAX
     using System.Windows.Forms;
     using NationalInstruments.UI;
     using NationalInstruments.UI.WindowsForms;
-    using DortaTor.Vector.Utilities.User_Interface;
 
     /// <summary>
     /// WiMAX profile choice between fixed and mobile use.

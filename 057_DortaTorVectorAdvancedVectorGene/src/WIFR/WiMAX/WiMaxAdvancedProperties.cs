@@ -12,7 +12,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.WiMAX
 	{
 		private System.ComponentModel.IContainer components = null;
 
-		public WiMaxAdvancedProperties(Carrier Carrier, bool ShowRxGenerateControls)
+		public WiMaxAdvancedProperties(WiMaxCarrier Carrier, bool ShowRxGenerateControls)
 		{
 			// This call is required by the Windows.Forms Form Designer.
 			InitializeComponent();

@@ -43,14 +43,14 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.WiMAX
                 xml.WriteAttributeString("Name", ((CarrierGroupBase)Parent).GroupName + "-" + CarrierName);
             // Windowing is on when set explicitly, or when the carrier inherits from its parent
             // and auto_window is set; inherit_parent with auto_window false writes "false".
-            if ((this.Windowed == eWindowedMode.Yes) || ((this.Windowed == eWindowedMode.inherit_parent) && auto_window))
+            if ((this.Windowed == eWindowedMode.Yes) || ((this.Windowed == eWindowedMode.Automatic) && auto_window))
                 xml.WriteAttributeString("W", "true");
             else
                 xml.WriteAttributeString("W", "false");
 
             // Any mobility other than Mobility1 gets the second layout, so a new enum value
             // silently falls into WIMAX2.
-            if (mobility == Mobility.Mobility1)
+            if (mobility == Mobility.Fixed)
                 GenerateXML_WIMAX1(xml, FormatProvider);
             else
                 GenerateXML_WIMAX2(xml, FormatProvider);
