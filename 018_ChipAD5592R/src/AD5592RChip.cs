@@ -8,8 +8,6 @@ using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Parameters.Converters;
 using DortaTor.Csa.Evaluation.MemoryMap;
-using DortaTor.Csa.Evaluation.Presentation.Visualization;
-using DortaTor.Csa.Evaluation.Presentation.Visualization.Renderers;
 using DortaTor.Csa.Numerics;
 using DortaTor.Csa.UI;
 using DortaTor.Csa.Validation;

@@ -29,7 +29,7 @@ namespace Chip.AD5592R.Sequences
             System.Array.Copy(regWriteCmd, 0, writeData, 0, 2);
 
             // Configure a Spi Transaction to do the usb transaction and read back the data
-            var xfer = this.Context.LookupHandler(StandardHandlerId.SpiTransfer);
+            var xfer = this.Context.LookupHandler(StandardHandlerId.SpiWriteRead);
             xfer.TryConfigure<ISpiWriteReadHandler>(
                         spi =>
                         {
