@@ -13,11 +13,11 @@ namespace Chip.AD9129
     public sealed class AD9129Chip : StandardMemoryChip
     {
         public AD9129Chip()
-            : base(new RaldarenSpiExtendedRegisterController(addressByteLength: 8,
-                                                        dataByteLength: 8,
-                                                        isLittleEndian: false,
-                                                        isAddressAuto: false,
-                                                        singleRegisterIOPermission: 64))
+            : base(new RaldarenSpiExtendedRegisterController(8,
+                                                        8,
+                                                        false,
+                                                        false,
+                                                        64))
         { }
 
         protected override void InitializeParameters()
@@ -33,7 +33,7 @@ namespace Chip.AD9129
         private readonly VirtualParameter<decimal> fsCurrentParameter = new VirtualParameter<decimal>(
             fsCurrentParameterId,
             fsCurrentParameterId,
-            defaultValue: 34.17M,
+            defaultData: 34.17M,
             validator: new VirtualRangeValidator<decimal>(min: 9.4M, max: 34.17M));
 
         private void createAnalogGainParameter()

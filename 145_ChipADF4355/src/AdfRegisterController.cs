@@ -20,7 +20,7 @@ namespace Chip.ADF4355
 
         private IObjectNode parent = null;
 
-        private DeviceControllerAccess access = DeviceControllerAccess.Write;
+        private DeviceControllerAccess access = DeviceControllerAccess.WriteOnly;
         private ProtocolHandler spiWriter;
 
         public AdfRegisterController(int addressWidth, int regWidth)
@@ -118,7 +118,7 @@ namespace Chip.ADF4355
                     {
                         string err = "Attempted write Reg:{0} at address 0x{1:X}, width {2} not supported by this register controller"
                             .FormatCurrent(reg.Name, reg.Address, reg.Width);
-                        throw new Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.Acccess), err);
+                        throw new Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.RegisterWidthNotSupported), err);
                     }
 
                     // The data shift is addressWidth - 4, so with the default width of 4 the data
@@ -159,7 +159,7 @@ namespace Chip.ADF4355
             {
                 if (this.spiWriter == null)
                 {
-                    this.spiWriter = this.Parent.LookupHandler(StandardHandlerId.Spi);
+                    this.spiWriter = this.Parent.LookupHandler(StandardHandlerId.SpiWriteRead);
                     this.spiWriter.TryConfigure<ISpiWriteReadHandler>(
                         (handler) => handler.BitsPerWriteWord = this.registerWidth,
                         (handler) => handler.BitsPerReadWord = 0,
@@ -168,7 +168,7 @@ namespace Chip.ADF4355
                         );
                 }
 
-                initAccess = DeviceControllerAccess.Write;
+                initAccess = DeviceControllerAccess.WriteOnly;
             }
             finally
             {
