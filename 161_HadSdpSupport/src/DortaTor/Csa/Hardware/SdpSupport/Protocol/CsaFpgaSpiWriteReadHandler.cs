@@ -14,8 +14,12 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
     [ContextName(typeof(ISpiWriteReadHandler))]
     public class CsaFpgaSpiWriteReadHandler : CsaSpiWriteReadHandler
     {
-        protected override byte[] Transfer(byte[] writeBytes, int bits)
+        protected override void DoProtocolOperation()
         {
+            int writeBytesPerWord = BytesPerWord(this.BitsPerWriteWord);
+            int readBytesPerWord = BytesPerWord(this.BitsPerReadWord);
+            int writeCount = this.WriteWordCount < 0 ? (this.WriteBytes?.Length ?? 0) / writeBytesPerWord : this.WriteWordCount;
+
             var master = new SpiMaster { RegisterIo = new DynamicFpgaRegisterIo(16, this.Controller) };
             master.RegisterPeripheral(this.CSIndex, new SpiPeripheralSettings
             {
@@ -26,11 +30,11 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
             });
 
             var transaction = new SpiTransaction(SpiMode.Buffer);
-            transaction.SetWriteData(writeBytes);
-            transaction.WriteTransferControl.ByteCount = (uint)writeBytes.Length;
-            transaction.ReadTransferControl.ByteCount = (uint)writeBytes.Length;
+            transaction.SetWriteData(Padded(this.WriteBytes, writeCount, writeBytesPerWord, this.MosiIdleHigh));
+            transaction.WriteTransferControl.ByteCount = (uint)(writeCount * writeBytesPerWord);
+            transaction.ReadTransferControl.ByteCount = (uint)(this.ReadWordCount * readBytesPerWord);
             master.PerformTransaction(this.CSIndex, transaction);
-            return transaction.GetReadData();
+            this.ReadBytes = transaction.GetReadData();
         }
     }
 }

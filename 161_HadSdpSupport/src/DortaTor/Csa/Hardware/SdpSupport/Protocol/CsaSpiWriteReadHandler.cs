@@ -12,8 +12,6 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
     [ContextName(typeof(ISpiWriteReadHandler))]
     public class CsaSpiWriteReadHandler : CsaSpiHandlerBase, ISpiWriteReadHandler
     {
-        private byte[] readBytes;
-
         [TransactionProperties(IsScriptable = true, ScriptOrder = 0, ScriptBase16 = true)]
         public byte[] WriteBytes { get; set; } = new byte[0];
 
@@ -32,21 +30,26 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
         public int BitsPerReadWord { get; set; } = 8;
         public int BitsPerWriteWord { get; set; } = 8;
 
-        byte[] ITransactionResult<byte[]>.Result => this.readBytes;
+        byte[] ITransactionResult<byte[]>.Result => this.ReadBytes;
+
+        /// <summary>
+        /// The bytes of the words read by the last operation.
+        /// </summary>
+        protected byte[] ReadBytes { get; set; }
 
         protected override void DoProtocolOperation()
         {
             int writeBytesPerWord = BytesPerWord(this.BitsPerWriteWord);
             int readBytesPerWord = BytesPerWord(this.BitsPerReadWord);
             int writeCount = this.WriteWordCount < 0 ? (this.WriteBytes?.Length ?? 0) / writeBytesPerWord : this.WriteWordCount;
-            this.readBytes = new byte[this.ReadWordCount * readBytesPerWord];
+            this.ReadBytes = new byte[this.ReadWordCount * readBytesPerWord];
 
             if (!this.HalfDuplex)
             {
                 // Full duplex: one word width, the read words come in with the written ones.
                 int count = Math.Max(writeCount, this.ReadWordCount);
                 byte[] read = this.Transfer(Padded(this.WriteBytes, count, writeBytesPerWord, this.MosiIdleHigh), this.BitsPerWriteWord);
-                Array.Copy(read, this.readBytes, Math.Min(read.Length, this.readBytes.Length));
+                Array.Copy(read, this.ReadBytes, Math.Min(read.Length, this.ReadBytes.Length));
                 return;
             }
 
@@ -68,14 +71,14 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
             byte[] frameRead = this.Transfer(frameBuffer, this.BitsPerTransfer);
             for (int i = 0; i < this.ReadWordCount; i++)
             {
-                Array.Copy(frameRead, i * frameBytes + frameBytes - readBytesPerWord, this.readBytes, i * readBytesPerWord, readBytesPerWord);
+                Array.Copy(frameRead, i * frameBytes + frameBytes - readBytesPerWord, this.ReadBytes, i * readBytesPerWord, readBytesPerWord);
             }
         }
 
         protected override void InitializeClone(Transaction clone)
         {
             base.InitializeClone(clone);
-            ((CsaSpiWriteReadHandler)clone).readBytes = null;
+            ((CsaSpiWriteReadHandler)clone).ReadBytes = null;
         }
     }
 }
