@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using SciChart.Charting.Visuals.Axes;
 using DortaTor.Csa.Evaluation.Data.UI.Graphing;
+using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Evaluation.MemoryMap.Converters;
 
 namespace DortaTor.Csa.Evaluation.Data.UI
@@ -64,7 +65,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI
         private void UpdateConverter(int resolution)
         {
             // The converter is rebuilt from the new resolution on every change.
-            this.converter = new DoubleRangeConverter(resolution, Int64.MinValue, Int64.MaxValue, 1, 0, 0d, 1d);
+            this.converter = new DoubleRangeConverter(resolution, Int64.MinValue, Int64.MaxValue, 1, 0, 0d, 1d, DortaTor.Csa.Numerics.Prefixes.None, DortaTor.Csa.Numerics.Units.None, RangeDataFormatType.StraightBinary);
         }
     }
 }

@@ -228,6 +228,14 @@ namespace SciChart.Charting.Model.ChartSeries
         public Brush Fill { get; set; }
     }
 
+    /// <summary>View model of a mountain (filled area) series.</summary>
+    public class MountainRenderableSeriesViewModel : BaseRenderableSeriesViewModel
+    {
+        public Brush Fill { get; set; }
+
+        public bool IsDigitalLine { get; set; }
+    }
+
     /// <summary>View model of one axis.</summary>
     public interface IAxisViewModel : INotifyPropertyChanged
     {

@@ -20,6 +20,8 @@ namespace DortaTor.Csa.Evaluation.Data.Enumerations
         /// <summary>Digital (logic-level) samples, drawn as a digital line.</summary>
         Binary,
         UnknownFormat,
+        /// <summary>Histogram counts, shown over the -1 to 1 amplitude range.</summary>
+        Histogram,
     }
 
     public enum ComparisonEventType

@@ -4,3 +4,5 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("DortaTor.Csa.Evaluation.Chips")]
 [assembly: InternalsVisibleTo("DortaTor.Csa.Evaluation.Boards")]
 [assembly: InternalsVisibleTo("DortaTor.Csa.PluginSupport")]
+// The waveform axis of the analysis charts converts codes with the memory map's DoubleRangeConverter.
+[assembly: InternalsVisibleTo("DortaTor.Csa.Evaluation.Data.UI")]

@@ -2,17 +2,9 @@ using DortaTor.Csa.Analysis;
 using DortaTor.Csa.Analysis.Interfaces;
 using DortaTor.Csa.Evaluation.Analyzers;
 using DortaTor.Csa.Evaluation.Analyzers.Interfaces;
-using DortaTor.Csa.Evaluation.Data.Analysis.ViewFormatting;
-using DortaTor.Csa.Evaluation.Data.RemoteUI;
 using DortaTor.Csa.Evaluation.Data.Analysis.Interfaces;
-using DortaTor.Csa.RemoteUI;
-using DortaTor.Csa.Units;
 using DortaTor.Csa;
-using DortaTor.Csa.Evaluation.Data.Utils;
 using DortaTor.Csa.Events;
-using DortaTor.Csa.ViewModel;
-using DortaTor.Csa.Evaluation.Data.Analysis.Graph;
-using DortaTor.Csa.Evaluation.Data.Graphing;
 using SciChart.Charting.Model.ChartSeries;
 using SciChart.Charting.Model.DataSeries;
 

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using DortaTor.Csa.Evaluation.Capture.Interfaces;
 using DortaTor.Csa.Evaluation.Chips.Data.Interfaces;
+using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Data.Analysis.Interfaces;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Events;
@@ -61,6 +63,16 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
         public EventMediator GetMediator() => Mediator;
 
         /// <summary>
+        /// Gets the device whose data the node analyzes (the node's parent), whose parameters give display units.
+        /// </summary>
+        public IDevice Device => Node.Parent as IDevice;
+
+        /// <summary>
+        /// Gets the capture device of the node, whose capture settings format the waveform labels.
+        /// </summary>
+        public IDataCaptureDevice CaptureDevice => Node.CaptureDevices?.FirstOrDefault();
+
+        /// <summary>
         /// Runs the node's enabled analyses on the active data set and gathers their results.
         /// </summary>
         public void Update()
@@ -83,6 +95,56 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
             }
 
             OnPropertyChanged(nameof(ActiveData));
+        }
+
+        /// <summary>
+        /// Makes the chart of each enabled analysis of the node, by the kind of its analyzer; each chart follows
+        /// <see cref="ActiveData"/>.
+        /// </summary>
+        public IList<DataSetViewModelBase> CreateCharts()
+        {
+            var charts = new List<DataSetViewModelBase>();
+            foreach (var analysisId in Node.AnalyzerIds.Where(Node.CheckEnabled).ToList())
+            {
+                var analyzer = Node.GetAnalyzer(analysisId);
+                var settings = analyzer.Settings as Analyzers.Interfaces.IAnalyzerUISettings;
+                DataSetViewModelBase chart;
+                switch (analyzer)
+                {
+                    case IInverseFFTAnalyzer _:
+                        chart = new InverseFFTViewModel(this, Mediator, analysisId, settings);
+                        break;
+                    case IAveragingFFTAnalyzer _:
+                        chart = new AveragingFFTViewModel(this, Mediator, analysisId, analyzer, settings);
+                        break;
+                    case IFFTAnalyzer _:
+                        chart = new FFTViewModel(this, Mediator, analysisId, analyzer, settings);
+                        break;
+                    case IAccumulatingHistogramAnalyzer _:
+                        chart = new AccumulatingHistogramViewModel(this, Mediator, analysisId, analyzer, settings);
+                        break;
+                    case IHistogramAnalyzer _:
+                        chart = new HistogramViewModel(this, Mediator, analysisId, analyzer, settings);
+                        break;
+                    case Analyzers.DNLAnalyzer _:
+                        chart = new DNLAnalysisViewModel(this, Mediator, analysisId, analyzer, settings);
+                        break;
+                    case Analyzers.INLAnalyzer _:
+                        chart = new INLAnalysisViewModel(this, Mediator, analysisId, analyzer, settings);
+                        break;
+                    case IWaveformAnalyzer _:
+                        chart = new RawWaveformViewModel(this, Mediator, analysisId, settings);
+                        break;
+                    default:
+                        chart = new CustomAnalysisViewModel(this, Mediator, analysisId, settings);
+                        break;
+                }
+
+                chart.Update(ActiveData);
+                charts.Add(chart);
+            }
+
+            return charts;
         }
 
         protected override void Dispose(bool disposing)

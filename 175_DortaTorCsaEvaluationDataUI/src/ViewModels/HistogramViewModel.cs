@@ -193,7 +193,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
                 var allChanges = GetAllowedSourcePaths(ActiveData)
                                  .Select(path => new SeriesItemChangeEventArgs(path,
                                                                                "RawSamples",
-                                                                               SeriesItemChangeKind.ItemUpdated))
+                                                                               SeriesItemChangeKind.SeriesDataUpdate))
                                  .ToList();
 
                 HandleSeriesItemsChanged(ActiveData, new MultiSeriesItemChangeEventArgs(allChanges));

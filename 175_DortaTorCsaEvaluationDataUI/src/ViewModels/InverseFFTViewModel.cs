@@ -61,7 +61,7 @@ public class InverseFFTViewModel : CustomAnalysisViewModel
         // Marks every allowed source's raw samples as updated, so all series are rebuilt for the
         // new units.
         var changeArgs = GetAllowedSourcePaths(ActiveData)
-               .Select(path => new SeriesItemChangeEventArgs(path, "RawSamples", SeriesItemChangeKind.Updated))
+               .Select(path => new SeriesItemChangeEventArgs(path, "RawSamples", SeriesItemChangeKind.SeriesDataUpdate))
                .ToList();
 
         HandleSeriesItemsChanged(ActiveData, new MultiSeriesItemChangeEventArgs(changeArgs));

@@ -95,14 +95,14 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
 
             // Every format except unsigned counts as signed here. float32 is handled separately
             // below.
-            bool isSigned = dataHistory.Format != BinaryNumberFormat.unsigned;
+            bool isSigned = dataHistory.Format != BinaryNumberFormat.Unsigned;
 
             IEnumerable<double> xAxisData = GetXAxisData(sampleData);
 
             double yMax;
             double yMin;
 
-            if (dataHistory.Format == BinaryNumberFormat.float32)
+            if (dataHistory.Format == BinaryNumberFormat.FloatingPoint)
             {
                 yMax = 1.0;
                 yMin = -1.0;
@@ -326,7 +326,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
             {
                 // Raising a value change on RawSamples for every allowed path rebuilds all traces
                 // in the new units.
-                List<SeriesItemChangeEventArgs> events = GetAllowedSourcePaths(ActiveData).Select(path => new SeriesItemChangeEventArgs(path, "RawSamples", SeriesItemChangeKind.Value)).ToList();
+                List<SeriesItemChangeEventArgs> events = GetAllowedSourcePaths(ActiveData).Select(path => new SeriesItemChangeEventArgs(path, "RawSamples", SeriesItemChangeKind.SeriesDataUpdate)).ToList();
                 HandleSeriesItemsChanged(ActiveData, new MultiSeriesItemChangeEventArgs(events));
                 UpdateViewModelsFromAsync(ActiveData);
             }

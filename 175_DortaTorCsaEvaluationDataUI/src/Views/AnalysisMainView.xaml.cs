@@ -29,7 +29,9 @@ namespace DortaTor.Csa.Evaluation.Data.UI.Views
             {
                 objectNode = value;
                 (DataContext as IDisposable)?.Dispose();
-                DataContext = value is IAnalysisNode node ? new AnalysisViewModel(node, mediator) : null;
+                var viewModel = value is IAnalysisNode node ? new AnalysisViewModel(node, mediator) : null;
+                DataContext = viewModel;
+                Charts.ItemsSource = viewModel?.CreateCharts();
             }
         }
 
