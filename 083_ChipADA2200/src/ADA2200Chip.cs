@@ -53,10 +53,10 @@ namespace Chip.ADA2200
         {
             var filterPathParam = new VirtualParameter<string>(
                 name: "IIR Coefficients File Path",
-                id: "FilterFilePath",
+                uniqueId: "FilterFilePath",
                 validator: new FilePathValidator(false),
-                defaultValue: string.Empty,
-                widget: Widgets.FileBrowser);
+                defaultData: string.Empty,
+                widget: Widgets.FileSelect);
             InternalParameters.Add(filterPathParam);
 
             // 0x7FFFFFFE and 0x7FFFFFFF must match NoFilterSelected and CustomFilterSelected in
@@ -74,9 +74,9 @@ namespace Chip.ADA2200
             
             var predefinedFilterParam = new VirtualParameter<int>(
                 name: "Predefined IIR Filter",
-                id: "PredefinedFilterOption",
+                uniqueId: "PredefinedFilterOption",
                 validator: filterVal,
-                defaultValue: 0,
+                defaultData: 0,
                 widget: Widgets.ComboBox);
             InternalParameters.Add(predefinedFilterParam);
         }
@@ -86,7 +86,7 @@ namespace Chip.ADA2200
         {
             // const8div = 8
             var const8divVal = new VirtualRangeValidator<int>(8, 8, 1);
-            IDeviceParameter const8divParam = new VirtualParameter<int>(name: "const8div", id: "Const 8 Divider", defaultValue: 8, validator: const8divVal, widget: Widgets.None);
+            IDeviceParameter const8divParam = new VirtualParameter<int>(name: "const8div", uniqueId: "Const 8 Divider", defaultData: 8, validator: const8divVal, widget: Widgets.None);
             InternalParameters.Add(const8divParam);
 
             // Stored values are the clkin_div field codes, not the ratios. The FSO calculation
@@ -98,7 +98,7 @@ namespace Chip.ADA2200
                 new EnumerationElement<byte>("256", 4)
                 });
             var divider_clkin_div_fixed = InternalParameters.Add(
-                new VirtualParameter<byte>(name: "clkin_div_fixed", id: "clkin_div_fixed", defaultValue: 0, validator: clkdivVal, widget: Widgets.ComboBox));
+                new VirtualParameter<byte>(name: "clkin_div_fixed", uniqueId: "clkin_div_fixed", defaultData: 0, validator: clkdivVal, widget: Widgets.ComboBox));
 
             // Each divider is bound both ways so the virtual combo box and the real register field
             // stay in step whichever one is edited.
@@ -121,7 +121,7 @@ namespace Chip.ADA2200
                 });
             // Default code 2 selects the "8" entry.
             var divider_rclk_div_fixed = InternalParameters.Add(
-                new VirtualParameter<byte>(name: "rclk_div_fixed", id: "rclk_div_fixed", defaultValue: 2, validator: clkdivVal, widget: Widgets.ComboBox));
+                new VirtualParameter<byte>(name: "rclk_div_fixed", uniqueId: "rclk_div_fixed", defaultData: 2, validator: clkdivVal, widget: Widgets.ComboBox));
 
             InternalParameterBindings.CreateBinding(
                 divider_rclk_div_fixed,

@@ -5,7 +5,6 @@ using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Objects;
-using DortaTor.Csa.Persistence;
 using DortaTor.Csa.Transactions;
 using System;
 using System.IO;
@@ -72,7 +71,7 @@ namespace Chip.ADA2200.Sequences
             else
             {
                 // Build the file path for the predef filter selection
-                filepath = string.Format("{0}\\Filters\\Filter{1}.dat", Context.GetPluginDir("ADA2200"), predefOption);
+                filepath = Path.Combine(Context.GetPluginDir("ADA2200"), "Filters", "Filter" + predefOption + ".dat");
             }
 
             // Text lines hold "address value" or "address,value" in decimal. Lines with an address
