@@ -44,7 +44,11 @@ namespace DortaTor.IXNEBEX.HardwareControl
     public enum I2cBus
     {
         PMU,
-        MISC
+        MISC,
+
+        /// <summary>The buses by their I2C interface numbers, as the ADS7 drivers name them.</summary>
+        Zero = MISC,
+        One = PMU
     }
 
     /// <summary>
@@ -464,6 +468,15 @@ namespace DortaTor.IXNEBEX.HardwareControl
         }
 
         /// <summary>
+        /// Switches the FMC supply off: its Vadj is set to 0 V, which also stops it being set
+        /// automatically.
+        /// </summary>
+        public void TurnOffFmcSupplies()
+        {
+            SetFMCVoltage(0);
+        }
+
+        /// <summary>
         /// Returns 0 when there is no FPGA, which can't be told apart from a real 0 V reading.
         /// </summary>
         public float GetFMCVoltage()
@@ -656,10 +669,10 @@ namespace DortaTor.IXNEBEX.HardwareControl
         }
 
         /// <summary>
-        /// Only ADS7 boards are supported. Null writeData means read-only; readCount 0 means
+        /// Only ADS7 boards are supported. Null or no writeData means read-only; readCount 0 means
         /// write-only and returns null.
         /// </summary>
-        public byte[] I2cWriteRead(I2cBus i2cBus, uint slaveAddress, uint readCount, bool repeatedStart, byte[] writeData = null)
+        public byte[] I2cWriteRead(I2cBus i2cBus, uint slaveAddress, uint readCount, bool repeatedStart, params byte[] writeData)
         {
             lock (lockObject)
             {
@@ -709,7 +722,7 @@ namespace DortaTor.IXNEBEX.HardwareControl
 
                 i2c.repeatStart = repeatedStart;
 
-                if (writeData == null)
+                if (writeData == null || writeData.Length == 0)
                 {
                     if (i2c.read((int)readCount, out var readData) != (int)SdpErr.OK)
                     {

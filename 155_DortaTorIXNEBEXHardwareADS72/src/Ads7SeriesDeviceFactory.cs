@@ -45,7 +45,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
             // The driver may already exist for this path; CreateOrGet returns the existing one
             // rather than building a second.
             var driver = Ads7SeriesDriverManager.CreateOrGet(devPath);
-            var ads7SeriesFirmware = new Firmware(deviceController);
+            var ads7SeriesFirmware = new Interfaces.Firmware(deviceController);
 
             // The order of these checks decides which type wins if a path ever contains more than
             // one identifier.

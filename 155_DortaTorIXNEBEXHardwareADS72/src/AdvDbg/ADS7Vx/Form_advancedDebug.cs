@@ -831,11 +831,11 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 			switch (modid)
 			{
 				// The dialog is modeless and receives the same register page as this tab.
-				case FmcModuleID.AD7768_JESD:
+				case FmcModuleID.JESD204:
 					//Open AD7768 Module specific advanced debug dialog as a modeless dialog
 					new Form_XilinxJESD204debug(device, (uint)(numericUpDown_FMCselect.Value == 1 ? 0x300 : 0x400)).Show();
 					break;
-				case FmcModuleID.AD7768_LVDS:
+				case FmcModuleID.LVDS:
 					MessageBox.Show("BUNK - need to implement for lvds");
 					break;
 				default:

@@ -8,6 +8,7 @@ using DortaTor.IXNEBEX.Ads7SeriesCommon;
 using DortaTor.IXNEBEX.Hardware.ADS72.Drivers;
 using DortaTor.IXNEBEX.Hardware.ADS72.AdvDebug;
 using DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8;
+using DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx;
 
 namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS8Vx
 {
@@ -385,7 +386,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS8Vx
             uint FMC_OFFSET = numericUpDown_FMCselect.Value == 1 ? 0x300u : 0x400u;
 
             uint moduleID = device.ReadRegister(FPGARegisterMap.FMC_JESD204.MODULE_ID.Address | FMC_OFFSET);
-            if (moduleID == (uint)FmcModuleID.LMK_JESD)
+            if (moduleID == (uint)FmcModuleID.JESD204)
             {
                 // The module settings window is given the same FMC offset used for the ID read.
                 var form = new Form_XilinxJESD204debug(device, numericUpDown_FMCselect.Value == 1 ? 0x300u : 0x400u);

@@ -51,9 +51,9 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Devices.Device_ADS7
             {
                 deviceController.ResetBoard();
             }
-            // Always verifies after programming; resetWhenDone only decides whether the board
-            // resets afterwards.
-            return deviceController.ProgramFlash(firmwareFileName, resetWhenDone, verify: true);
+            // resetWhenDone decides whether the board reboots after programming; it reconnects
+            // afterwards.
+            return deviceController.ProgramFlash(firmwareFileName, resetWhenDone, true);
         }
 
         public override void ConfigureForImage(string imageType)

@@ -94,7 +94,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Devices.Device_ADS7
             }
             // The result of the main flash is the method's result whenever the foundation step
             // succeeded or was skipped.
-            return deviceController.ProgramFlash(firmwareFileName, resetWhenDone, verify: true);
+            return deviceController.ProgramFlash(firmwareFileName, resetWhenDone, true);
         }
 
         public override void ConfigureForImage(string imageType)

@@ -57,9 +57,9 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Devices.Device_ADS8
             {
                 deviceController.ResetBoard();
             }
-            // Always verifies after programming; resetWhenDone only decides whether the board
-            // resets afterwards.
-            return deviceController.ProgramFlash(firmwareFileName, resetWhenDone, verify: true);
+            // resetWhenDone decides whether the board reboots after programming; it reconnects
+            // afterwards.
+            return deviceController.ProgramFlash(firmwareFileName, resetWhenDone, true);
         }
 
         public override void ConfigureForImage(string imageType)

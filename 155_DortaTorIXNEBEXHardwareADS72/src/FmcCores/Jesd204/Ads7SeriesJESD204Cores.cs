@@ -20,7 +20,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
         public XilinxJESD204IPRx(IJesd204LinkController linkController)
         {
             // The index is copied once, so later changes to the link number do not show here.
-            this.FramerIndex = linkController.LinkNumber;
+            this.FramerIndex = linkController.FramerIndex;
             this.linkController = linkController;
         }
 
@@ -52,7 +52,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
         /// </summary>
         public XilinxJESD204IPTx(IJesd204LinkController linkController)
         {
-            this.FramerIndex = linkController.LinkNumber;
+            this.FramerIndex = linkController.FramerIndex;
             this.linkController = linkController;
         }
 

@@ -32,10 +32,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
         /// </summary>
         public void Reset()
         {
-            Configure(Jesd204XcvrType.Tx, Jesd204PllType.Cpll, 0);
-            Configure(Jesd204XcvrType.Rx, Jesd204PllType.Cpll, 0);
-            Configure(Jesd204XcvrType.Tx, Jesd204PllType.Qpll, 0);
-            Configure(Jesd204XcvrType.Rx, Jesd204PllType.Qpll, 0);
+            Configure(Jesd204XcvrType.Tx, Jesd204PllType.CPLL, 0);
+            Configure(Jesd204XcvrType.Rx, Jesd204PllType.CPLL, 0);
+            Configure(Jesd204XcvrType.Tx, Jesd204PllType.QPLL, 0);
+            Configure(Jesd204XcvrType.Rx, Jesd204PllType.QPLL, 0);
 
             isTxConfigured = false;
             isRxConfigured = false;
@@ -116,13 +116,13 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
         {
             if(xcvrType == Jesd204XcvrType.Tx)
             {
-                // Any PLL type other than Cpll maps to QPllOnly.
-                txSubSystemController.ConfigureClocks(refClockNum, pllType == Jesd204PllType.Cpll ? PllSelect.CPllOnly : PllSelect.QPllOnly);
+                // Any PLL type other than CPLL maps to QPll.
+                txSubSystemController.ConfigureClocks(refClockNum, pllType == Jesd204PllType.CPLL ? PllSelect.CPll : PllSelect.QPll);
                 isTxConfigured = true;
             }
             else if (xcvrType == Jesd204XcvrType.Rx)
             {
-                rxSubSystemController.ConfigureClocks(refClockNum, pllType == Jesd204PllType.Cpll ? PllSelect.CPllOnly : PllSelect.QPllOnly);
+                rxSubSystemController.ConfigureClocks(refClockNum, pllType == Jesd204PllType.CPLL ? PllSelect.CPll : PllSelect.QPll);
                 isRxConfigured = true;
             }
             else
@@ -147,9 +147,9 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
         /// The PLL type is inferred from the controller name: any name containing "QPllController"
         /// counts as QPLL, and every other name counts as CPLL.
         /// </summary>
-        public Jesd204PllType TxPllSelected => txSubSystemController.ActivePll.Name.Contains("QPllController") ? Jesd204PllType.Qpll : Jesd204PllType.Cpll;
+        public Jesd204PllType TxPllSelected => txSubSystemController.ActivePll.Name.Contains("QPllController") ? Jesd204PllType.QPLL : Jesd204PllType.CPLL;
 
-        public Jesd204PllType RxPllSelected => rxSubSystemController.ActivePll.Name.Contains("QPllController") ? Jesd204PllType.Qpll : Jesd204PllType.Cpll;
+        public Jesd204PllType RxPllSelected => rxSubSystemController.ActivePll.Name.Contains("QPllController") ? Jesd204PllType.QPLL : Jesd204PllType.CPLL;
 
         public bool TxPllLocked => txSubSystemController.ActivePll.IsLocked;
 

@@ -32,7 +32,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
         {
             // A controller that cannot capture always reports Completed, so ReadCapture never
             // waits on it.
-            get { return (rxSubSystemController as ICaptureController)?.CaptureStatus ?? CaptureState.Completed; }
+            get { return (rxSubSystemController as ICaptureController)?.CaptureStatus ?? CaptureState.Done; }
         }
 
         public int FramerCount
@@ -86,8 +86,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
         public DDRMemorySelect DDRMemory
         {
             // Only a select value of 0 maps to port 1; every other value reads back as port 2.
-            get { return (rxSubSystemController.DdrSelect == 0) ? DDRMemorySelect.MIG_PORT1 : DDRMemorySelect.MIG_PORT2; }
-            set { rxSubSystemController.DdrSelect = (uint)((value==DDRMemorySelect.MIG_PORT1) ? 0 : 1); }
+            get { return (rxSubSystemController.DdrSelect == 0) ? DDRMemorySelect.DDR1 : DDRMemorySelect.DDR2; }
+            set { rxSubSystemController.DdrSelect = (value==DDRMemorySelect.DDR1) ? 0 : 1; }
         }
 
         public bool EnableSysRefSourcing
@@ -252,7 +252,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
                 int ticks;
                 do
                 {
-                    captureDone = CaptureState.Completed == CaptureStatus;
+                    captureDone = CaptureState.Done == CaptureStatus;
                     if (!captureDone)
                     {
                         Thread.Sleep(10);

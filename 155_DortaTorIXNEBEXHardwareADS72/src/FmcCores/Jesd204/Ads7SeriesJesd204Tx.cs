@@ -67,9 +67,9 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
 
         public DDRMemorySelect DDRMemory
         {
-            // Any DdrSelect value other than 0 reads back as DDR1.
-            get { return (txSubSystemController.DdrSelect == 0)?DDRMemorySelect.DDR0:DDRMemorySelect.DDR1; }
-            set { txSubSystemController.DdrSelect = (value == DDRMemorySelect.DDR0)?0:1; }
+            // Any DdrSelect value other than 0 reads back as DDR2.
+            get { return (txSubSystemController.DdrSelect == 0)?DDRMemorySelect.DDR1:DDRMemorySelect.DDR2; }
+            set { txSubSystemController.DdrSelect = (value == DDRMemorySelect.DDR1)?0:1; }
         }
 
         public bool EnableSysRefSourcing

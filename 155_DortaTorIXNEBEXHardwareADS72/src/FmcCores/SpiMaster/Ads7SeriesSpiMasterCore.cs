@@ -104,7 +104,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.SpiMaster
             // the first byte read the most significant, e.g. reading 0x12, 0x34 with a 16-bit
             // register returns 0x1234.
             Array.Copy(readData, 0, values, 4 - RegisterWidthBytes, RegisterWidthBytes);
-            return BitConverter.ToUInt32(values.Reverse().ToArray(values.Length), 0);
+            return BitConverter.ToUInt32(Enumerable.Reverse(values).ToArray(values.Length), 0);
         }
 
         /// <summary>
@@ -130,12 +130,12 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.SpiMaster
                        {
                            RaldarenSpiReadBitEnable = config.RaldarenSpiReadBitEnable,
                            ContinuousClockEnable = config.ContinuousClockEnable,
-                           Cpha = config.Cpha,
-                           Cpol = config.Cpol,
+                           Cpha = (ClockPhase)config.Cpha,
+                           Cpol = (ClockPolarity)config.Cpol,
                            CsIndex = config.CsIndex,
-                           MOSIControl = config.MOSIControl,
+                           MOSIControl = (MosiControl)config.MOSIControl,
                            SpiClockRateHz = config.SpiClockRateHz,
-                           WireMode = config.WireMode,
+                           WireMode = (WireMode)config.WireMode,
                        };
         }
     }

@@ -21,6 +21,14 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.SpiMaster
         public const int SpiMasterFmc1 = 0x500;
         public const int SpiMasterFmc2 = 0x600;
 
+        /// <summary>
+        /// The register bank of the SPI master that the unified SPI master drives: the first site's.
+        /// </summary>
+        public enum AddressBank
+        {
+            SpiMaster = SpiMasterFmc1
+        }
+
         public class GlobalCsr
         {
             /// <summary>

@@ -324,8 +324,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.SpiMaster
             // rounding up keeps the actual rate at or below the request. A zero rate or a rate
             // above half the clock gives an invalid value.
             var rateValue = (uint)Math.Ceiling(((this.DeviceSystemClockHz / (2 * spiClockRateHz)) - 1));
-            this.fpgaRegIo.WriteRegisters((uint)HsdacFpgaRegisterMap.AddressBank.SpiMaster +
-                HsdacFpgaRegisterMap.SpiMaster.MRate.Address, rateValue);
+            this.fpgaRegIo.WriteRegisters((uint)((int)HsdacFpgaRegisterMap.AddressBank.SpiMaster +
+                HsdacFpgaRegisterMap.SpiMaster.MRate.Address), rateValue);
 
         }
         private void SetupSpiMode(WireMode wireMode, ClockPolarity cpol, ClockPhase cpha, bool continuousClockEnable, MosiControl mosiControl, bool raldarenSpiReadBitEnable)

@@ -18,7 +18,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
 
             uint returnValue;
             ushort[] currentValues;
-            returnValue = CsaUsb.ExecuteUserCommandU16(0xF8000015, null, null, (uint)readingCount, out currentValues);
+            returnValue = (uint)CsaUsb.ExecuteUserCommandU16(0xF8000015, null, null, (int)readingCount, out currentValues);
             if (returnValue != 0)
             {
                 Trace.WriteLine("Error while reading currents");
@@ -29,7 +29,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
             }
 
             ushort[] voltageValues;
-            returnValue = CsaUsb.ExecuteUserCommandU16(0xF8000016, null, null, readingCount, out voltageValues);
+            returnValue = (uint)CsaUsb.ExecuteUserCommandU16(0xF8000016, null, null, (int)readingCount, out voltageValues);
             if (returnValue != 0)
             {
                 Trace.WriteLine("Error while reading voltages");

@@ -29,7 +29,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
                 byte[] bytes;
                 // Asks the device for a single byte; any non-zero status means the read failed and
                 // "?" is reported instead of a version.
-                uint returnValue = CsaUsb.ExecuteUserCommandU8(0xF8000020, null, null, 1, out bytes);
+                uint returnValue = (uint)CsaUsb.ExecuteUserCommandU8(0xF8000020, null, null, 1, out bytes);
                 if (returnValue != 0)
                 {
                     return "?";
