@@ -5,28 +5,89 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using DortaTor.IXNEBEX.PluginFinder;
+using System.Windows.Forms;
+using DortaTor.Vector.AdvancedVectorGenerator.WIFR;
 using DortaTor.Vector.AdvancedVectorGenerator.WIFR.GSM;
+using Microsoft.Win32;
+using NationalInstruments.UI.WindowsForms;
 using DortaTor.Vector.Common;
 using Xunit;
 
 namespace DortaTor.Vector.AdvancedVectorGenerator.Tests
 {
     /// <summary>
-    /// The carrier-based generators: the plug-ins as the vector loader finds them, and the carrier
-    /// XML that their screens hand to the Python wrappers. The FenviRa Python runtime that builds
-    /// the vectors is not on this machine.
+    /// The carrier-based generators as the vector loader finds them, with the FenviRa runtime
+    /// stand-in (Debian's Python 3 and the RALDAREN_Comms wrappers' stand-in) in the FenviRa26
+    /// folder below the test's folder, which the machine registry names as the installers do.
     /// </summary>
     public class AdvancedVectorGeneratorTests
     {
-        [Fact]
-        public void TheLoaderFindsEachPluginByItsTypeAndReportsTheMissingPythonRuntime()
+        public AdvancedVectorGeneratorTests()
         {
+            Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\DortaTor\Common", "Path", AppDomain.CurrentDomain.BaseDirectory);
             PluginFinderBase.AddPluginRepositories(new[] { AppDomain.CurrentDomain.BaseDirectory });
+        }
+
+        private static Control Find(Control parent, string name)
+        {
+            return parent.Controls.Find(name, true)[0];
+        }
+
+        [Fact]
+        public void AWcdmaCarrierGroupBuildsItsVectorThroughThePythonWrappers()
+        {
+            using (var form = new Form())
+            using (var loader = new DataFileLoader { Dock = DockStyle.Fill })
+            {
+                form.Controls.Add(loader);
+                form.Show();
+                var factory = new PluginFinder<IVectorGeneratorFactory>("DortaTor.Vector.Generator.", null).Plugins.Single(f => f.MenuItemString == "Wireless Infrastructure");
+                var screen = factory.GenerateControl(loader);
+                Find(loader, "panel_parent").Controls.Add(screen);
+                int refreshes = 0;
+                loader.LoadedFilesChanged += () => refreshes++;
+
+                // The screen's own "Add" of two WCDMA carriers 20 MHz apart around 10 MHz.
+                ((NumericEdit)Find(screen, "numericEdit_addcarrier_centerfreq")).Value = 10e6;
+                ((ComboBox)Find(screen, "comboBox_addcarrier_standard")).SelectedItem = "WCDMA";
+                ((NumericEdit)Find(screen, "numericEdit_addcarrier_numberofcarriers")).Value = 2;
+                ((NumericEdit)Find(screen, "numericEdit_addcarrier_carrierspacing")).Value = 20e6;
+                ((Button)Find(screen, "button_addcarriers")).PerformClick();
+                Assert.True(refreshes > 0);
+
+                // Get_Properties sets each carrier's length: 16 symbols of 256 chips at 3.84 MHz,
+                // at the 122.88 MHz data rate.
+                var group = ((TreeView)Find(screen, "treeView_carriers")).Nodes.Cast<TreeNode>().Single();
+                Assert.Equal(new[] { 131072, 131072 }, group.Nodes.Cast<SingleCarrierBase>().Select(c => c.Length));
+
+                // VG_build_Tx_system builds the I/Q vector, scaled to the peak.
+                var vectors = screen.Vectors;
+                Assert.Equal(new[] { "I", "Q" }, vectors.Select(v => v.SubIndex));
+                double[] i = vectors[0].Data, q = vectors[1].Data;
+                Assert.Equal(131072, i.Length);
+                Assert.Equal(1.0, Math.Max(Math.Max(i.Max(), q.Max()), -Math.Min(i.Min(), q.Min())), 6);
+
+                // Its spectrum holds the two carriers, at 0 and 20 MHz, and little elsewhere.
+                var spectrum = NationalInstruments.Analysis.Dsp.Transforms.Fft(NationalInstruments.ComplexDouble.ComposeArray(i, q), false);
+                Func<double, double> power = f =>
+                {
+                    int bin = (int)Math.Round(f / 122.88e6 * i.Length);
+                    return Enumerable.Range(bin - 200, 400).Select(b => spectrum[(b + i.Length) % i.Length].Magnitude).Sum();
+                };
+                Assert.True(power(0) > 100 * power(-30e6));
+                Assert.True(power(20e6) > 100 * power(-30e6));
+                Assert.Equal(1.0, power(20e6) / power(0), 0);
+            }
+        }
+
+        [Fact]
+        public void ThePtPAndCifrScreensRefuseAnythingButPython26()
+        {
             var factories = new PluginFinder<IVectorGeneratorFactory>("DortaTor.Vector.Generator.", null).Plugins;
             Assert.Equal(new[] { "Cable Infrastructure", "Point to Point", "Wireless Infrastructure" },
                          factories.Select(f => f.MenuItemString).OrderBy(s => s));
 
-            foreach (string type in new[] { "PtP", "WIFR", "CIFR" })
+            foreach (string type in new[] { "PtP", "CIFR" })
             {
                 using (var loader = new DataFileLoader())
                 {
@@ -35,7 +96,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Tests
                     var messages = string.Empty;
                     for (var e = error; e != null; e = e.InnerException)
                         messages += e.Message + " / ";
-                    Assert.Contains("No acceptable FenviRa version found! (Found 0 interpreters total)", messages);
+                    Assert.Contains("No acceptable FenviRa version found! (Found 1 interpreters total)", messages);
                     Assert.Empty(loader.LoadedFiles);
                 }
             }
