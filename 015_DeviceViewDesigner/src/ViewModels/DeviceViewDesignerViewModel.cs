@@ -88,17 +88,17 @@ namespace DeviceViewDesigner.ViewModels
                     return;
                 }
 
-                if (selectedDevice?.Device != null)
-                {
-                    ReleaseDevice(selectedDevice.Device);
-                    selectedDevice.Device = null;
-                }
-
+                ReleaseSelectedDevice();
                 selectedDevice = value;
                 if (extensions.TryGetValue(value.PluginDeviceInfo.ExtensionId, out var extension))
                 {
                     LoadDeviceModel(GetDeviceModel(extension));
                     value.PluginDeviceInfo.Device = factory == null ? null : GetDevice(extension.ExtensionId);
+                }
+                else
+                {
+                    // The "(none)" entry: an empty device view.
+                    LoadDeviceModel(null);
                 }
 
                 OnPropertyChanged(() => SelectedDevice);
@@ -197,13 +197,22 @@ namespace DeviceViewDesigner.ViewModels
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing && selectedDevice?.Device != null)
+            if (disposing)
             {
-                ReleaseDevice(selectedDevice.Device);
-                selectedDevice.Device = null;
+                ReleaseSelectedDevice();
             }
 
             base.Dispose(disposing);
+        }
+
+        private void ReleaseSelectedDevice()
+        {
+            var info = selectedDevice?.PluginDeviceInfo;
+            if (info?.Device != null)
+            {
+                ReleaseDevice(info.Device);
+                info.Device = null;
+            }
         }
 
         private static XElement GetDeviceModel(Extension extension)
