@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Factories;
-using DortaTor.Csa.Hardware.Enumerations;
 using DortaTor.Csa.Hardware.Interfaces;
 
 namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
@@ -45,119 +43,6 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
         public void Deregister(Guid deviceClass, UsbAttachmentEvent handler)
         {
         }
-    }
-
-    /// <summary>
-    /// The board entry of a plug-in manifest: component id, name and the hardware ids it answers to.
-    /// </summary>
-    internal sealed class BoardEntry : IComponentInfo, IHardwareInfo, IHardwareReportedInfo
-    {
-        public BoardEntry(string componentId, string hardwareId, HardwareUsage usage)
-        {
-            this.ComponentId = componentId;
-            this.Name = componentId;
-            this.HardwareId = hardwareId;
-            this.Usage = usage;
-        }
-
-        public string ComponentId { get; }
-
-        public string Description { get; set; }
-
-        public bool IsInstalled => true;
-
-        public string Name { get; set; }
-
-        public HardwareUsage Usage { get; }
-
-        public string HardwareId { get; set; }
-
-        public string Compatibility => string.Empty;
-
-        public bool PreferReportedInfo { get; set; }
-    }
-
-    internal sealed class Connector : IEvalConnector, IConnectorInfo
-    {
-        public Connector(string typeId, ConnectorDirection direction)
-        {
-            this.ConnectorTypeId = typeId;
-            this.Direction = direction;
-        }
-
-        public ConnectorDirection Direction { get; }
-
-        public IConnectorInfo Info => this;
-
-        public string InstanceName => this.ConnectorTypeId;
-
-        public IEvalComponent ParentComponent { get; set; }
-
-        public string ConnectorTypeId { get; }
-
-        public string Description => this.ConnectorTypeId;
-
-        public string Name => this.ConnectorTypeId;
-
-        public IEvalConnector Clone() => new Connector(this.ConnectorTypeId, this.Direction);
-
-        public bool IsConnectable(IEvalConnector other) => other.Direction != this.Direction && other.Info.ConnectorTypeId == this.ConnectorTypeId;
-    }
-
-    /// <summary>
-    /// A board as the repository hands it out; an unknown id gets one with no connectors yet.
-    /// </summary>
-    internal sealed class Board : EvalComponentBase, IEvalUnknownComponent
-    {
-        private readonly List<IEvalConnector> connectors = new List<IEvalConnector>();
-
-        public Board(BoardEntry info, params Connector[] connectors)
-            : base(info)
-        {
-            this.SetName(info.Name);
-            connectors.ToList().ForEach(c => this.MakeConnector(c, c.Direction));
-        }
-
-        public IEvalComponentLoader Clone() => this;
-
-        public IEvalComponent Load() => this;
-
-        public IEvalConnector MakeConnector(IEvalConnector connToCopy, ConnectorDirection direction)
-        {
-            var connector = new Connector(connToCopy.Info.ConnectorTypeId, direction) { ParentComponent = this };
-            this.connectors.Add(connector);
-            this.SetConnectors(this.connectors);
-            return connector;
-        }
-
-        public void SetInfoName(string name) => ((BoardEntry)this.Info).Name = name;
-
-        public void SetInfoDescription(string desc) => ((BoardEntry)this.Info).Description = desc;
-
-        protected override void InitializeParameters()
-        {
-        }
-
-        protected override void GenerateWizards()
-        {
-        }
-    }
-
-    /// <summary>
-    /// Knows the Linduino controller board (FTDI VID_0403 PID_6001, a QuikEval and a shield connector);
-    /// any other id gets an unknown board.
-    /// </summary>
-    internal sealed class LinduinoRepository : IEvalComponentRepository
-    {
-        public const string ControllerId = "Board.LinduinoBoard";
-
-        private readonly BoardEntry controller = new BoardEntry(ControllerId, "VID_0403&PID_6001", HardwareUsage.Controller);
-
-        public IEnumerable<IComponentInfo> ComponentInfoCollection => new[] { this.controller };
-
-        public IEvalComponentLoader GetComponent(string componentId) => componentId == ControllerId
-            ? new Board(this.controller, new Connector("connector.quikeval", ConnectorDirection.Source), new Connector("connector.shield", ConnectorDirection.Source))
-            : new Board(new BoardEntry(componentId, componentId, HardwareUsage.ProductEvaluation));
     }
 }
 

@@ -8,6 +8,7 @@ using DortaTor.Csa.Hardware.LinduinoSupport.Protocol;
 using DortaTor.Csa.Hardware.Settings;
 using DortaTor.Csa.Settings;
 using DortaTor.Csa.Transactions;
+using Boards.Tests;
 using Microsoft.Win32;
 using Xunit;
 
@@ -38,9 +39,11 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
                 handlers.Add("Hardware.LinduinoSupport." + type.Name.Replace("Linduino", string.Empty).Replace("Handler", string.Empty), type);
             }
 
+            // The Linduino controller board comes from its plug-in (Board.Linduino), through BoardRepository.
+            var boards = BoardHost.Load("Board.Linduino").Repository;
             var broker = new TransactionBroker(handlers, null, new TransactionPropertyParser());
             new TransactionManager(broker, new NoPolling());
-            this.finder = new AcquiringFinder(new LinduinoRepository(), broker, new NoUsbNotifier(), settings);
+            this.finder = new AcquiringFinder(boards, broker, new NoUsbNotifier(), settings);
         }
 
         public void Dispose()
@@ -61,7 +64,8 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
             Assert.Equal(ControllerAttachmentState.Attached, controller.AttachmentState);
             var info = Assert.IsType<LinduinoEvalSystemInfo>(controller.SystemInfo);
             Assert.Equal(ActiveSketch.DC590BEnhanced, info.CurrentSketch);
-            Assert.Equal(new[] { LinduinoRepository.ControllerId, "LTC2668" }, info.Components.Select(c => c.Info.Name));
+            Assert.Equal(new[] { "Linduino", "LTC2668" }, info.Components.Select(c => c.Info.Name));
+            Assert.Equal("LinduinoBoard", info.Components.First().Info.ComponentId);
             Assert.Equal("DC2025A", info.Components.Last().Info.Description);
             var connection = Assert.Single(info.Connections);
             Assert.Equal("connector.quikeval", connection.Source.Info.ConnectorTypeId);

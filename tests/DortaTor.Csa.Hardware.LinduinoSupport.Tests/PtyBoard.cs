@@ -18,7 +18,9 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
     /// 256 byte registers behind a register pointer (every other address NACKs), and a QuikEval demo
     /// board ID. A sync ('0', then end of packet) reaches the Arduino bootloader that a reset
     /// starts, which takes a flash image over STK500 version 1 (avrdude's "arduino" programmer);
-    /// leaving programming mode restarts the sketch, which greets with a line.
+    /// leaving programming mode restarts the sketch, which greets with a line. 'v' echoes what was
+    /// recorded between 't' and 'u'; 'K' sets a shield pin ('K1n' high, 'K0n' low) and 'G'/'g' the
+    /// QuikEval GPIO. With <see cref="Loopback"/> set, MISO is wired to MOSI.
     /// </summary>
     internal sealed class PtyBoard : IDisposable
     {
@@ -47,6 +49,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
         private bool i2cPointerNext;
         private byte i2cPointer;
         private volatile bool stopping;
+        private readonly bool[] shieldPins = new bool[6];
 
         static PtyBoard()
         {
@@ -85,6 +88,12 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
         public byte I2cRegister(int address) => this.i2cRegisters[address];
 
         public byte[] Flash(int count) => this.flash.Take(count).ToArray();
+
+        public bool Loopback { get; set; }
+
+        public bool QuikEvalGpio { get; private set; }
+
+        public bool[] ShieldPins => (bool[])this.shieldPins.Clone();
 
         public void Dispose()
         {
@@ -177,7 +186,13 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
                 case 'X': break;
                 case 's': this.i2cAddressNext = true; break;
                 case 'p': break;
-                case 'K': next(); next(); break;
+                case 'K':
+                    bool high = next() == '1';
+                    this.shieldPins[next() - '0'] = high;
+                    break;
+                case 'G': this.QuikEvalGpio = true; break;
+                case 'g': this.QuikEvalGpio = false; break;
+                case 'v': this.Reply(Encoding.ASCII.GetString(this.recording.ToArray())); break;
                 case 'T': this.Reply(this.Exchange(Hex(next, next)).ToString("X2")); break;
                 case 'R':
                 case 'Q': this.Reply((this.spiMode ? this.Exchange(0) : this.i2cRegisters[this.i2cPointer++]).ToString("X2")); break;
@@ -261,6 +276,11 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
         private byte Exchange(byte mosi)
         {
             byte miso = 0;
+            if (this.Loopback)
+            {
+                return mosi;
+            }
+
             if (this.frameIndex == 0)
             {
                 this.frameRead = (mosi & 0x80) != 0;

@@ -3,8 +3,6 @@ using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Hardware.LinduinoSupport;
-using DortaTor.Csa.Hardware.LinduinoSupport.Devices;
-using DortaTor.Csa.Hardware.LinduinoSupport.Interfaces;
 using DortaTor.Csa.Hardware.Protocol;
 using DortaTor.Csa.Transactions;
 
@@ -20,7 +18,7 @@ namespace Board.Linduino.Sequences.Test
         protected override void DoInvoke ()
         {
             var hasVersion = false;
-            var fwc = Context.LookupHandler(StandardHandlerId.CheckFirmware);
+            var fwc = Context.LookupHandler(StandardHandlerId.FirmwareCheck);
             fwc.TryConfigure<IFirmwareCheckHandler>(w => w.Version = "USBSPI,PIC,02,01,DC,DC590,----------------------");
             TransactionManager.ExecuteTransaction(fwc);
             fwc.TryThrow();

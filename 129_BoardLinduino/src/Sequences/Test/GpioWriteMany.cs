@@ -3,7 +3,6 @@ using DortaTor.Csa;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.LinduinoSupport;
-using DortaTor.Csa.Hardware.LinduinoSupport.Interfaces;
 using DortaTor.Csa.Hardware.Protocol;
 using DortaTor.Csa.Transactions;
 
@@ -18,7 +17,7 @@ namespace Board.Linduino.Sequences.Test
         /// </summary>
         protected override void DoInvoke ()
         {
-            var writer = Context.LookupHandler(StandardHandlerId.DigitalOutput);
+            var writer = Context.LookupHandler(StandardHandlerId.GpioWrite);
             writer.TryConfigure<IGpioWriteHandler>(
                 w => w.Port = 0,
                 w => w.PortMask = new BigInteger(0x3F),

@@ -6,7 +6,6 @@ using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Exceptions;
 using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Hardware.LinduinoSupport;
-using DortaTor.Csa.Hardware.LinduinoSupport.Interfaces;
 using DortaTor.Csa.Hardware.Protocol;
 using DortaTor.Csa.Transactions;
 
@@ -39,7 +38,7 @@ namespace Board.Linduino.Sequences.Test
                 serialPortProvider.Port.Write("u");
                 serialPortProvider.Port.Write("PZ");
                 serialPortProvider.Port.ReadLine();
-                var loader = Context.LookupHandler(StandardHandlerId.LoadFirmware);
+                var loader = Context.LookupHandler(StandardHandlerId.FirmwareLoad);
                 // ForceReload makes the loader reprogram the board even when its firmware already
                 // matches, so a reset always happens.
                 loader.TryConfigure<IFirmwareLoadHandler>(w => w.ForceReload = true);

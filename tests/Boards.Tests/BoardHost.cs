@@ -1,0 +1,347 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Castle.Facilities.TypedFactory;
+using Castle.MicroKernel.Registration;
+using Castle.MicroKernel.Resolvers;
+using Castle.MicroKernel.Resolvers.SpecializedResolvers;
+using Castle.Windsor;
+using DortaTor.Csa;
+using DortaTor.Csa.CastleSupport;
+using DortaTor.Csa.CastleSupport.Factories;
+using DortaTor.Csa.CastleSupport.Plugins.Extensions;
+using DortaTor.Csa.Evaluation;
+using DortaTor.Csa.Evaluation.Boards;
+using DortaTor.Csa.Evaluation.Chips;
+using DortaTor.Csa.Evaluation.Chips.Custom;
+using DortaTor.Csa.Evaluation.Chips.Interfaces;
+using DortaTor.Csa.Evaluation.Chips.Standard;
+using DortaTor.Csa.Evaluation.Control;
+using DortaTor.Csa.Evaluation.Devices.Interfaces;
+using DortaTor.Csa.Evaluation.Devices.Sequences;
+using DortaTor.Csa.Evaluation.Interfaces;
+using DortaTor.Csa.Events;
+using DortaTor.Csa.Factories;
+using DortaTor.Csa.Hardware;
+using DortaTor.Csa.Hardware.Extensions;
+using DortaTor.Csa.Hardware.Interfaces;
+using DortaTor.Csa.Hardware.VirtualSupport;
+using DortaTor.Csa.Hardware.VirtualSupport.Protocol;
+using DortaTor.Csa.Interfaces;
+using DortaTor.Csa.Objects;
+using DortaTor.Csa.Plugins;
+using DortaTor.Csa.Plugins.Extensions;
+using DortaTor.Csa.ThreadSafe;
+using DortaTor.Csa.Transactions;
+using Xunit;
+
+namespace Boards.Tests
+{
+    /// <summary>
+    /// The main program's plug-in host for boards: the container as the core and evaluation installers set it
+    /// up (BoardRepository over the component factory, chip extension point, register controllers and
+    /// transactions), the plug-ins installed from their folders in bin/Plugins, and a board that BoardRepository
+    /// builds placed on the controller of a 167 virtual board.
+    /// </summary>
+    internal sealed class BoardHost
+    {
+        private BoardHost(IWindsorContainer container)
+        {
+            this.Container = container;
+        }
+
+        public IWindsorContainer Container { get; }
+
+        public BoardRepository Repository => (BoardRepository)this.Container.Resolve<IEvalComponentRepository>();
+
+        /// <summary>
+        /// The installed plug-in folders: bin/Plugins of the checkout.
+        /// </summary>
+        public static string PluginsFolder
+        {
+            get
+            {
+                var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+                while (!File.Exists(Path.Combine(folder.FullName, "DortaTor.slnx")))
+                {
+                    folder = folder.Parent;
+                }
+
+                return Path.Combine(folder.FullName, "bin", "Plugins");
+            }
+        }
+
+        /// <summary>
+        /// Installs the plug-ins <paramref name="pluginIds"/> (chips first, as their dependencies).
+        /// </summary>
+        public static BoardHost Load(params string[] pluginIds)
+        {
+            // BoardRepository reads the program's BoardRepository.xml from the program folder; under the
+            // test host that folder is not the test's output folder.
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BoardRepository.xml"), Path.Combine(ApplicationDataPathSettings.ExecutableFolderPath, "BoardRepository.xml"), true);
+            var container = CreateContainer();
+            new TransactionManager(new TransactionBroker(container.Resolve<IGenericFactory>(), null, new TransactionPropertyParser()), new NoPolling());
+            var repository = new PluginRepository(container.Resolve<PluginFactoryBase>(), null, container.Resolve<ExtensionPointManager>(), container.Resolve<PluginXmlCache>());
+            foreach (var id in pluginIds)
+            {
+                repository.LoadPlugin(new PluginFolderInfo(Path.Combine(PluginsFolder, id)));
+            }
+
+            return new BoardHost(container);
+        }
+
+        /// <summary>
+        /// BoardRepository builds board <paramref name="componentId"/>; it is placed in a subsystem with the
+        /// controller of a virtual board, connected on its first target connector, so its chips and sequences
+        /// reach the virtual controller's handlers.
+        /// </summary>
+        public BoardBase Board(string componentId)
+        {
+            var loader = this.Repository.GetComponent(componentId);
+            Assert.IsNotType<UnknownBoard>(loader);
+            var board = ((BoardLoader)loader).Load(new AccessProvider(AccessLevel.WriteRead));
+            Assert.NotNull(board);
+            var controller = new ControllerNode(VirtualController());
+            var subsystem = new EvalSubsystem(new EventMediator());
+            subsystem.AddComponent(controller);
+            subsystem.AddComponent(board);
+            var target = board.Connectors.FirstOrDefault(c => c.Direction == ConnectorDirection.Target);
+            if (target != null)
+            {
+                subsystem.CreateConnection(new SourceConnector(controller, target.Info), target);
+            }
+
+            return board;
+        }
+
+        /// <summary>
+        /// Runs a board sequence by its name, as the toolbar or a script does.
+        /// </summary>
+        public static DeviceSequenceTransaction Run(IDevice device, string sequenceName)
+        {
+            Assert.True(device.Sequences.TryGetSequence(sequenceName, out var sequence), sequenceName + " not found");
+            TransactionManager.ExecuteTransaction(sequence);
+            sequence.TryThrow();
+            return sequence;
+        }
+
+        public static IWindsorContainer CreateContainer()
+        {
+            var container = new WindsorContainer();
+            container.InitializeTypeFactory().InitializeInstanceTracking().InitializeSafeConfigurables();
+            container.Kernel.Resolver.AddSubResolver(new CollectionResolver(container.Kernel, true));
+            container.Register(Component.For<IXmlCache, PluginXmlCache>().ImplementedBy<PluginXmlCache>().LifestyleSingleton());
+            container.Register(Component.For<PluginFactoryBase>().ImplementedBy<NugetPackagePluginFactory>());
+            container.Register(Component.For<ExtensionPointManager>().ImplementedBy<WindsorExtensionPointManager>());
+            container.Register(Component.For<CompositeExtensionLoader, ILazyComponentLoader>().ImplementedBy<CompositeExtensionLoader>());
+            container.Register(Component.For<IXElementInfo>().ImplementedBy<EvaluationXElementInfo>());
+            container.Register(Component.For<IDeviceBlockFactory>().ImplementedBy<NoDeviceBlocks>());
+
+            // The component factory and board repository as the evaluation installer registers them.
+            container.Register(Component.For<ITypeFactory<IEvalComponent>>().AsFactory(c => c.SelectedWith<TypedFactoryNamedComponentSelector>()));
+            container.Register(Component.For<IEvalComponentFactory>().ImplementedBy<EvalComponentFactory>().LifestyleSingleton());
+            container.Register(Component.For<ExtensionPoint, IEvalComponentRepository>().ImplementedBy<BoardRepository>().LifestyleSingleton());
+            container.Register(Component.For<ExtensionPoint, IChipFactory>().ImplementedBy<ChipExtensionPoint>());
+            container.Register(Component.For<ExtensionPoint, IRegisterControllerFactory>().ImplementedBy<RegisterControllerExtensionPoint>());
+
+            // The register controllers that chip XML names, under the names the evaluation installer gives them.
+            container.Register(Component.For<IRegisterController>().ImplementedBy<RaldarenSpiRegisterController>().Named("RaldarenSpiRegisterController").LifestyleTransient());
+            container.Register(Component.For<IRegisterController>().ImplementedBy<AdrfSpiRegisterController>().Named("AdrfSpiRegisterController").LifestyleTransient());
+            container.Register(Component.For<IRegisterController, IExtendedRegisterController>().ImplementedBy<RaldarenSpiExtendedRegisterController>().Named("RaldarenSpiExtendedRegisterController").LifestyleTransient());
+
+            // The register transactions and standard settings sequences that sequences and device XML use.
+            container.Register(
+                Component.For<RawWriteRegisterTransaction>().LifestyleTransient(),
+                Component.For<WriteRegisterTransaction>().LifestyleTransient(),
+                Component.For<WriteBitfieldTransaction>().LifestyleTransient(),
+                Component.For<WriteRegisterMapTransaction>().LifestyleTransient(),
+                Component.For<RawReadRegisterTransaction>().LifestyleTransient(),
+                Component.For<ReadRegisterTransaction>().LifestyleTransient(),
+                Component.For<ReadBitfieldTransaction>().LifestyleTransient(),
+                Component.For<DortaTor.Csa.UI.Transactions.PauseTransaction>().LifestyleTransient(),
+                Component.For<RawReadRegisterMapTransaction>().LifestyleTransient(),
+                Component.For<ReadRegisterMapTransaction>().LifestyleTransient(),
+                Component.For<SelectPageTransaction>().LifestyleTransient(),
+                Component.For<StandardDiffSettingsSequence>().Named(typeof(StandardDiffSettingsSequence).ComponentName()).LifestyleTransient(),
+                Component.For<StandardReadSettingsSequence>().Named(typeof(StandardReadSettingsSequence).ComponentName()).LifestyleTransient(),
+                Component.For<StandardApplySettingsSequence>().Named(typeof(StandardApplySettingsSequence).ComponentName()).LifestyleTransient());
+            return container;
+        }
+
+        /// <summary>
+        /// The controller that 167's finder gives for an installed virtual board.
+        /// </summary>
+        private static IController VirtualController()
+        {
+            var boards = new BoardList();
+            boards.Boards.Add(new BoardInfo { ComponentId = "Board.Virtual", Name = "Board.Virtual", IsInstalled = true, VirtualSubsystem = "Board.Virtual" });
+            var handlers = new NamedFactory();
+            foreach (var type in new[] { typeof(GpioWriteHandler), typeof(GpioReadHandler), typeof(GpioDirectionHandler), typeof(FirmwareLoadHandler), typeof(FirmwareCheckHandler) })
+            {
+                handlers.Add("Hardware.VirtualSupport." + type.Name.Replace("Handler", string.Empty), type);
+            }
+
+            var finder = new AcquiringFinder(boards, new TransactionBroker(handlers, null, new TransactionPropertyParser()), new VirtualizerExtensionPoint(new NamedFactory()));
+            finder.Refresh();
+            return finder.Acquire(finder.ControllerList.Single().HardwareId);
+        }
+
+        private sealed class NoDeviceBlocks : IDeviceBlockFactory
+        {
+            public IDeviceBlock CreateDeviceBlock(XElement deviceModelElement) => null;
+        }
+
+        /// <summary>
+        /// Creates the virtual controller's handlers by the names the hardware installer registers them under.
+        /// </summary>
+        private sealed class NamedFactory : IGenericFactory
+        {
+            private readonly Dictionary<string, Type> types = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+
+            public void Add(string name, Type type) => this.types[name] = type;
+
+            public TService Create<TService>() => (TService)Activator.CreateInstance(typeof(TService));
+
+            public TService GetById<TService>(string id) => (TService)Activator.CreateInstance(this.types[id]);
+
+            public void Release<TService>(TService instance)
+            {
+            }
+        }
+
+        private sealed class BoardList : IEvalComponentRepository
+        {
+            public List<BoardInfo> Boards { get; } = new List<BoardInfo>();
+
+            public IEnumerable<IComponentInfo> ComponentInfoCollection => this.Boards;
+
+            public IEvalComponentLoader GetComponent(string componentId) => new ControllerBoard(this.Boards.First(b => b.ComponentId == componentId));
+        }
+
+        /// <summary>
+        /// The virtual board, as the repository hands it out.
+        /// </summary>
+        private sealed class ControllerBoard : EvalComponentBase, IControllerComponent, IEvalComponentLoader
+        {
+            public ControllerBoard(IComponentInfo info)
+                : base(info)
+            {
+                this.SetName(info.Name);
+            }
+
+            public event EventHandler SystemInfoChanged;
+
+            public IController Controller => null;
+
+            public IControllerAcquirer Acquirer => null;
+
+            public IEvalSystemInfo SystemInfo => new SimpleEvalSystemInfo();
+
+            public IEvalComponentLoader Clone() => this;
+
+            public IEvalComponent Load() => this;
+
+            public void RefreshSystemInfo() => this.SystemInfoChanged?.Invoke(this, EventArgs.Empty);
+
+            protected override void InitializeParameters()
+            {
+            }
+
+            protected override void GenerateWizards()
+            {
+            }
+        }
+
+        private sealed class AcquiringFinder : VirtualFinder
+        {
+            public AcquiringFinder(IEvalComponentRepository repo, ITransactionBroker handlerBroker, VirtualizerExtensionPoint virtualizers)
+                : base(repo, handlerBroker, virtualizers)
+            {
+            }
+
+            public IController Acquire(string hardwareId) =>
+                this.TryLookupController(hardwareId, out IController controller) ? controller : null;
+        }
+
+        internal sealed class NoPolling : IPollingManager
+        {
+            public event EventHandler<PollingEventArgs> PollingStatusChanged;
+
+            public int UIMilliInterval { get; set; }
+
+            public int UILoadMillis => 0;
+
+            public bool Enabled { get; set; }
+
+            public int MaxLimitViolation { get; set; }
+
+            public int StartUISafePolling(Transaction task, bool immediate) => throw new NotSupportedException();
+
+            public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
+
+            public void StopPolling(Transaction task) => throw new NotSupportedException();
+
+            public void StopPolling(int taskId) => throw new NotSupportedException();
+
+            public bool IsPolling(Transaction task) => false;
+
+            public bool IsPolling(int taskId) => false;
+        }
+
+        /// <summary>
+        /// The controller's end of a board connector.
+        /// </summary>
+        private sealed class SourceConnector : IEvalConnector
+        {
+            public SourceConnector(IEvalComponent parent, IConnectorInfo info)
+            {
+                this.ParentComponent = parent;
+                this.Info = info;
+            }
+
+            public ConnectorDirection Direction => ConnectorDirection.Source;
+
+            public IConnectorInfo Info { get; }
+
+            public string InstanceName => "J0";
+
+            public IEvalComponent ParentComponent { get; }
+
+            public IEvalConnector Clone() => this;
+
+            public bool IsConnectable(IEvalConnector other) => other.Info.ConnectorTypeId == this.Info.ConnectorTypeId;
+        }
+
+        private sealed class ControllerNode : ObjectNode<IObjectNode, IObjectNode>, IControllerComponent
+        {
+            public ControllerNode(IController controller)
+            {
+                this.Controller = controller;
+                this.AllowsRename = true;
+                this.SetName("Controller");
+            }
+
+            public event EventHandler SystemInfoChanged;
+
+            public IController Controller { get; }
+
+            public IControllerAcquirer Acquirer => null;
+
+            public IEnumerable<IEvalConnector> Connectors => Enumerable.Empty<IEvalConnector>();
+
+            public IComponentInfo Info => null;
+
+            public IEvalSystemInfo SystemInfo => this.Controller.SystemInfo;
+
+            public void RefreshSystemInfo()
+            {
+            }
+
+            public void Dispose()
+            {
+            }
+        }
+    }
+}
