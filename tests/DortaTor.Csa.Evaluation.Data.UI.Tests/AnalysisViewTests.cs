@@ -26,7 +26,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI.Tests
             var node = new DataAnalysisNode(new DataAnalysisNodeDependencies(new SampleAnalyzerExtensionPoint(new Analyzers())));
             node.InitializeAnalyzers(new[] { "FFT", "Histogram", "INL", "DNL", "Waveform" }.Select(id => new AnalysisItem { Id = id, ExtensionId = id }));
             node.SetEnabled("DNL", false);
-            var viewModel = new AnalysisViewModel(node, null);
+            var viewModel = new AnalysisViewModel(node, new DortaTor.Csa.Events.EventMediator());
             Assert.Empty(viewModel.Analyses);
 
             // A capture arrives: a 12-bit sine on channel 0.

@@ -31,7 +31,16 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
             Node = node;
             Mediator = mediator;
             Analyses = new ObservableCollection<AnalysisResultsViewModel>();
-            node.Store.ActiveDataChanged += OnActiveDataChanged;
+            // A capture stores its data set on its own thread: the UI-safe mediator hands the change to the UI thread.
+            if (mediator != null)
+            {
+                node.Store.ActiveDataChanged += mediator.CreateHandler<DataChangeEventArgs>(OnActiveDataChanged).CallBack;
+            }
+            else
+            {
+                node.Store.ActiveDataChanged += OnActiveDataChanged;
+            }
+
             Update();
         }
 
@@ -151,7 +160,14 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
         {
             if (disposing)
             {
-                Node.Store.ActiveDataChanged -= OnActiveDataChanged;
+                if (Mediator != null)
+                {
+                    Node.Store.ActiveDataChanged -= Mediator.RemoveHandler<DataChangeEventArgs>(OnActiveDataChanged).CallBack;
+                }
+                else
+                {
+                    Node.Store.ActiveDataChanged -= OnActiveDataChanged;
+                }
             }
 
             base.Dispose(disposing);
