@@ -80,7 +80,7 @@ namespace DeviceViewDesigner.Tests
         public void TheDesignerLoadsABoardsDeviceViewAndSavesItWithTheChangesMade()
         {
             var viewModel = new DeviceViewDesignerViewModel(this.LoadBoardPlugin(), new DiagramDeviceBlockFactory(), null);
-            var sequence = new SubDeviceSequenceItemsViewModel(viewModel);
+            var sequence = viewModel.SubDeviceSequence;
 
             Assert.Equal(new[] { "(none)", "Board.Test.TESTBOARD" }, viewModel.Devices.Select(d => d.Name));
             viewModel.SelectDevice("Board.Test.TESTBOARD");

@@ -41,6 +41,7 @@ namespace DeviceViewDesigner.ViewModels
             this.extensions = extensions.Where(e => GetDeviceModel(e) != null).ToDictionary(e => e.ExtensionId);
             Devices = new ObservableCollection<DeviceInfo>(new[] { new DeviceInfo() }.Concat(this.extensions.Values.Select(e => new DeviceInfo(e))));
             selectedDevice = Devices[0];
+            SubDeviceSequence = new SubDeviceSequenceItemsViewModel(this);
         }
 
         public event EventHandler GridDimensionsChanged;
@@ -48,6 +49,11 @@ namespace DeviceViewDesigner.ViewModels
         public ObservableCollection<DeviceInfo> Devices { get; }
 
         public DiagramDeviceBlock DeviceBlock => deviceBlock;
+
+        /// <summary>
+        /// Gets the sub-devices that the device view steps through, which the properties pane edits.
+        /// </summary>
+        public SubDeviceSequenceItemsViewModel SubDeviceSequence { get; }
 
         /// <summary>
         /// Gets or sets the file the device view was opened from or saved to.
@@ -200,6 +206,7 @@ namespace DeviceViewDesigner.ViewModels
             if (disposing)
             {
                 ReleaseSelectedDevice();
+                SubDeviceSequence.Dispose();
             }
 
             base.Dispose(disposing);
