@@ -4,6 +4,10 @@ using DortaTor.IXNEBEX.HardwareControl;
 using DortaTor.IXNEBEX.Interfaces;
 using DortaTor.IXNEBEX.PluginFinder;
 using Microsoft.Win32;
+using Xunit;
+
+// The tests share the stand-in's unit setting and the plug-in's registered units.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace DortaTor.IXNEBEX.Hardware.ADS72.Tests
 {
