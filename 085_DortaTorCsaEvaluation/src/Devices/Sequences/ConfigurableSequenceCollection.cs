@@ -21,12 +21,12 @@ namespace DortaTor.Csa.Evaluation.Devices.Sequences
         public event EventHandler<TransactionEventArgs> SequenceError;
 
         /// <summary>
-        /// Creates the referenced sequences through the transaction broker and sets the device as their context.
+        /// Creates the referenced sequences through the transaction broker and sets the device as their context;
+        /// a device whose XML names no sequence (null) has none.
         /// </summary>
         public void InitSequences(IDevice device, IEnumerable<DeviceSequenceReference> references)
         {
-            references.AssertNotNull(nameof(references));
-            foreach (var reference in references)
+            foreach (var reference in references ?? Enumerable.Empty<DeviceSequenceReference>())
             {
                 DeviceSequenceTransaction sequence;
                 try
