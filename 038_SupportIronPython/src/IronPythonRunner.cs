@@ -4,6 +4,7 @@ using DortaTor.Csa.Scripting;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using System.Threading;
 
 using IronPython.Hosting;
@@ -110,13 +111,12 @@ namespace Support.IronPython
             
             AssertScriptEnginePath();
 
-            // In-process the script is copied to a temp file and its path is passed as the
-            // expression string, so the string overload runs the path text, not the file contents.
+            // In-process the script is copied to a temp file, which the file overload runs.
             string tempScript = CopyScriptToTemp(script);
 
             try
             {
-                return Execute(tempScript, output, libraryPaths, inProcess: true);
+                return Execute(new Uri(tempScript), output, libraryPaths, inProcess: true);
             }
             finally
             {
@@ -276,9 +276,9 @@ namespace Support.IronPython
         {
             try
             {
-                // Only the script's stdout goes to the output writer; the first argument discards
-                // the raw byte stream.
-                engine.Runtime.IO.SetOutput(Stream.Null, outputStream);
+                // Only the script's stdout goes to the output writer; IronPython 3 prints through
+                // the byte stream, which hands the text on to the writer.
+                engine.Runtime.IO.SetOutput(new WriterStream(outputStream), outputStream);
 
                 // Every search path must exist; one missing directory stops execution before the
                 // script is compiled.
@@ -325,7 +325,7 @@ namespace Support.IronPython
         {
             try
             {
-                engine.Runtime.IO.SetOutput(Stream.Null, outputStream);
+                engine.Runtime.IO.SetOutput(new WriterStream(outputStream), outputStream);
                 if (!LibraryPaths.All(p => Directory.Exists(p)))
                 {
                     throw new InvalidOperationException("Please check the Python Installation path, Unable to execute");
@@ -363,6 +363,47 @@ namespace Support.IronPython
                 outputStream.Flush();
                 return null;
             }
+        }
+
+        /// <summary>
+        /// The script's stdout as a byte stream: IronPython 3 writes its output to the stream, and
+        /// this decodes it, in the writer's encoding, onto the writer.
+        /// </summary>
+        private sealed class WriterStream : Stream
+        {
+            private readonly TextWriter writer;
+            private readonly Decoder decoder;
+
+            public WriterStream(TextWriter writer)
+            {
+                this.writer = writer;
+                this.decoder = writer.Encoding.GetDecoder();
+            }
+
+            public override bool CanRead => false;
+
+            public override bool CanSeek => false;
+
+            public override bool CanWrite => true;
+
+            public override long Length => throw new NotSupportedException();
+
+            public override long Position { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+
+            public override void Write(byte[] buffer, int offset, int count)
+            {
+                var chars = new char[this.decoder.GetCharCount(buffer, offset, count)];
+                this.decoder.GetChars(buffer, offset, count, chars, 0);
+                this.writer.Write(chars);
+            }
+
+            public override void Flush() => this.writer.Flush();
+
+            public override int Read(byte[] buffer, int offset, int count) => throw new NotSupportedException();
+
+            public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException();
+
+            public override void SetLength(long value) => throw new NotSupportedException();
         }
 
         private void AddEnvironmentVariables()

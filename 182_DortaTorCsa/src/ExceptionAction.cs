@@ -19,6 +19,9 @@ namespace DortaTor.Csa
         Ignore,
 
         // The name the downloader and the application updater use for logging and going on.
-        Log = LogAndContinue
+        Log = LogAndContinue,
+
+        // The name the IronPython runner uses when a temporary script cannot be deleted.
+        LogWarning = LogAndContinue
     }
 }
