@@ -75,7 +75,13 @@ namespace Chips.Tests
         /// <summary>
         /// Installs plug-in <paramref name="pluginId"/> and creates its chip extension <paramref name="chipId"/>.
         /// </summary>
-        public static ChipHost Load(string pluginId, string chipId)
+        public static ChipHost Load(string pluginId, string chipId) => Load(pluginId, chipId, (controller, chips) => new ControllerNode(controller));
+
+        /// <summary>
+        /// Installs the plug-in and places its chip below the component that <paramref name="parent"/> makes for the
+        /// virtual controller (a chip that lives on a board of its own kind gets that board).
+        /// </summary>
+        public static ChipHost Load(string pluginId, string chipId, Func<IController, IChipFactory, IEvalComponent> parent)
         {
             var container = CreateContainer();
             new TransactionManager(new TransactionBroker(container.Resolve<IGenericFactory>(), null, new TransactionPropertyParser()), new NoPolling());
@@ -86,7 +92,7 @@ namespace Chips.Tests
             // As a board does with its chips: access control, and the controller component in a subsystem,
             // whose event mediator the register map transactions use.
             chip.InitAccessControl(new AccessProvider(AccessLevel.WriteRead));
-            var controller = new ControllerNode(VirtualController());
+            var controller = parent(VirtualController(), container.Resolve<IChipFactory>());
             new EvalSubsystem(new EventMediator()).AddComponent(controller);
             chip.Parent = controller;
             return new ChipHost(chip);
@@ -131,6 +137,11 @@ namespace Chips.Tests
             return sequence;
         }
 
+        /// <summary>
+        /// Further services that a test project's chips take from the program's container (e.g. the analyzer factory).
+        /// </summary>
+        public static Action<IWindsorContainer> Services { get; set; }
+
         private static IWindsorContainer CreateContainer()
         {
             var container = new WindsorContainer();
@@ -166,6 +177,7 @@ namespace Chips.Tests
                 Component.For<StandardDiffSettingsSequence>().Named(typeof(StandardDiffSettingsSequence).ComponentName()).LifestyleTransient(),
                 Component.For<StandardReadSettingsSequence>().Named(typeof(StandardReadSettingsSequence).ComponentName()).LifestyleTransient(),
                 Component.For<StandardApplySettingsSequence>().Named(typeof(StandardApplySettingsSequence).ComponentName()).LifestyleTransient());
+            Services?.Invoke(container);
             return container;
         }
 

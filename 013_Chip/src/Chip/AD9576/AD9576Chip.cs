@@ -75,8 +75,8 @@ namespace Chip.AD9576
             var _R1DivValues = new double[] { 0, 1, 1.5, 2, 3, 4, 6, 8 };
             var fmin = new decimal(8e3);
             var fmax = new decimal(325e6);
-            var RefRange = new VirtualRangeValidator<decimal>(fmin, fmax, Prefixes.None, Units.Hertz);
-            var PLL0_PFD = new VirtualRangeValidator<decimal>(new decimal(0), new decimal(925e6), Prefixes.None, Units.Hertz);
+            var RefRange = new VirtualRangeValidator<decimal>(fmin, fmax, Prefixes.None, Units.Hz);
+            var PLL0_PFD = new VirtualRangeValidator<decimal>(new decimal(0), new decimal(925e6), Prefixes.None, Units.Hz);
 
             var Fvco = makeFrequencyParam("VCO Frequency", "Fvco", new decimal(0), new decimal(ulong.MaxValue));
             var Fin_pfd = makeFrequencyParam("PFD Input Frequency", "Fin_pfd", PLL0_PFD);
@@ -717,15 +717,15 @@ namespace Chip.AD9576
         /// </summary>
         private VirtualParameter<decimal> makeFrequencyParam(string Name, string uniqueID, decimal min, decimal max)
         {
-            var Range = new VirtualRangeValidator<decimal>(min, max, Prefixes.None, Units.Hertz);
-            var param = new VirtualParameter<decimal>(Name, uniqueID, Range.Min, Range, Widgets.NumericTextBox);
+            var Range = new VirtualRangeValidator<decimal>(min, max, Prefixes.None, Units.Hz);
+            var param = new VirtualParameter<decimal>(Name, uniqueID, Range.Min, Range, Widgets.TextBox);
             InternalParameters.Add(param);
             return param;
         }
 
         private VirtualParameter<decimal> makeFrequencyParam(string Name, string uniqueID, decimal defaultValue, VirtualRangeValidator<decimal> rangeValidator)
         {
-            var param = new VirtualParameter<decimal>(Name, uniqueID, defaultValue, rangeValidator, Widgets.NumericTextBox);
+            var param = new VirtualParameter<decimal>(Name, uniqueID, defaultValue, rangeValidator, Widgets.TextBox);
             InternalParameters.Add(param);
             return param;
         }
@@ -734,7 +734,7 @@ namespace Chip.AD9576
         /// </summary>
         private VirtualParameter<decimal> makeFrequencyParam(string Name, string uniqueID, VirtualRangeValidator<decimal> rangeValidator)
         {
-            var param = new VirtualParameter<decimal>(Name, uniqueID, rangeValidator.Min, rangeValidator, Widgets.NumericTextBox);
+            var param = new VirtualParameter<decimal>(Name, uniqueID, rangeValidator.Min, rangeValidator, Widgets.TextBox);
             InternalParameters.Add(param);
             return param;
         }

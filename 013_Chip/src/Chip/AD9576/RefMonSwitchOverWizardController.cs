@@ -9,9 +9,6 @@ using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.Wizard.ViewModels;
 using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.MemoryMap;
-using DortaTor.Csa.Diagnostics;
-using DortaTor.Csa.Evaluation.Chips.Transactions;
-using DortaTor.Csa.Evaluation.Association.ViewModels;
 using System.Numerics;
 using System.Diagnostics.CodeAnalysis;
 

@@ -123,7 +123,11 @@ namespace DortaTor.Csa.Evaluation.Wizard.ViewModels
         private static IDeviceParameter FindParameter(WizardStepViewModel step, WizardStepParameter definition)
         {
             var parameters = step?.Wizard?.Device?.Parameters;
-            if (parameters == null || definition?.Id == null || !parameters.TryGetParameter(definition.Id, true, out var parameter))
+            // A virtual parameter is named by its id without the "virtual-parameter-" prefix, as in the step's
+            // collection lookup.
+            if (parameters == null || definition?.Id == null
+                || (!parameters.TryGetParameter(definition.Id, true, out var parameter)
+                    && !parameters.TryGetParameter(DeviceParameterExtensions.VirtualPrefix + definition.Id, true, out parameter)))
             {
                 return null;
             }

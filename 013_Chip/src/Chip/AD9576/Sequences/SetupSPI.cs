@@ -1,4 +1,3 @@
-using DortaTor.Csa.Evaluation.Chips.Transactions;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Evaluation.MemoryMap;

@@ -1,7 +1,5 @@
-using DortaTor.Csa.Evaluation.Chips.Transactions;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
-using DortaTor.Csa.Evaluation.Library.Sequences;
 using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Transactions;
@@ -43,12 +41,12 @@ namespace Chip.AD9576.Sequences
             BigInteger restoreValue = configRegister.Data;
 
             //Set this bit's value, and then write the current value and then the old value back.
-            configRegister.SetData(BitOperation.Default, 129);
+            configRegister.SetData(BitOperation.None, 129);
             //Write the current value.
             WriteRegister(Context, configRegister);
 
             //Set this bit's value, and then write the original value back.
-            configRegister.SetData(BitOperation.Default, restoreValue);
+            configRegister.SetData(BitOperation.None, restoreValue);
             // This restores the value that was read, so that interface settings such as four-wire
             // mode survive the reset.
             WriteRegister(Context, configRegister);
@@ -168,7 +166,7 @@ namespace Chip.AD9576.Sequences
             // This looks up the register from the memory map, so it will be null if the address is
             // absent. The data is applied in hex entry form.
             IRegister reg = GetRegister(((IMemoryMapDevice)context).MemoryMap, Address);
-            reg.SetData(BitOperation.HexDataEntry, Data);
+            reg.SetData(BitOperation.None, Data);
 
             regWriter.Context = context;
             regWriter.RegisterToWrite = reg;
