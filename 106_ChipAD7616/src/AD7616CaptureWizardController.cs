@@ -8,7 +8,6 @@ using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Evaluation.Wizard;
 using DortaTor.Csa.Evaluation.Wizard.ViewModels;
-using DortaTor.Csa.Services;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.UI.Services;
 

@@ -5,6 +5,7 @@ namespace Chip.AD7616
     using DortaTor.Csa.Evaluation.Capture;
     using DortaTor.Csa.Evaluation.Capture.Interfaces;
     using DortaTor.Csa.Evaluation.Capture.Standard;
+    using DortaTor.Csa.Evaluation.Capture.Enumerations;
     using DortaTor.Csa.Evaluation.Chips;
     using DortaTor.Csa.Evaluation.Chips.Data;
     using DortaTor.Csa.Evaluation.Data;
@@ -16,7 +17,6 @@ namespace Chip.AD7616
     using DortaTor.Csa.Evaluation.Devices.Parameters.Converters;
     using DortaTor.Csa.Evaluation.Devices.Sequences;
     using DortaTor.Csa.Evaluation.MemoryMap;
-    using DortaTor.Csa.Evaluation.MemoryMap.Interfaces;
     using DortaTor.Csa.Numerics;
     using DortaTor.Csa.Transactions;
     using DortaTor.Csa.UI;
@@ -91,7 +91,7 @@ namespace Chip.AD7616
                 {
                     name = string.Format("VB{0}", i - 8);
                 }
-                channels.Add(new DeviceDataSource(this, info.Clone(), i, name));
+                channels.Add(new DeviceDataSource(this, (DataMetaInformation)info.Clone(), i, name));
                 channels[i].AddConversionStep(sampConv, "Apply an offset of -32768 if StraightBinary is used for Encoding.");
                 channels[i].CaptureSettings.BindToGlobal(this, this.InternalParameterBindings, "samplefreq");
                 channels[i].CaptureSettings.BindToGlobal(this, this.InternalParameterBindings, "bytespersample");
@@ -108,7 +108,7 @@ namespace Chip.AD7616
             }
 
             // Create dummy SR pseudoadlib device which will take care of the streaming part
-            NullDeviceDataSource streamChannel = new NullDeviceDataSource(this, info.Clone(), 255, "Dummy");
+            NullDeviceDataSource streamChannel = new NullDeviceDataSource(this, (DataMetaInformation)info.Clone(), 255, "Dummy");
             streamChannel.CaptureSettings.BindToGlobal(this, this.InternalParameterBindings, "samplefreq");
             streamChannel.CaptureSettings.BindToGlobal(this, this.InternalParameterBindings, "bytespersample");
             streamChannel.CaptureSettings.BindToGlobal(this, this.InternalParameterBindings, "encoding");
@@ -160,7 +160,7 @@ namespace Chip.AD7616
 
             // Limits the unit prefix to the powers of ten 0, 6, -6, -3 and -9.
             VirtualEnumerationValidator<int> channelValueValidator = new VirtualEnumerationValidator<int>(new int[] { 0, 6, -6, -3, -9 });
-            VirtualParameter<int> validatedUprefixes = new VirtualParameter<int>("Validated Unit Prefixes", "chkd-unit-prefixes", unitPrefix.Data, channelValueValidator, Widgets.Standard);
+            VirtualParameter<int> validatedUprefixes = new VirtualParameter<int>("Validated Unit Prefixes", "chkd-unit-prefixes", unitPrefix.Data, channelValueValidator, Widgets.TextBox);
             InternalParameters.Add(validatedUprefixes);
         }
 
@@ -168,7 +168,7 @@ namespace Chip.AD7616
         {
             IDeviceParameter[] bsels = new IDeviceParameter[16];
 
-            var validationResult = new ValidationResult(ValidationMessageType.Comment, ValidationMessageCode.None, "");
+            var validationResult = new ValidationResult(ValidationMessageType.Informational, ValidationMessageCode.None, "");
             DeviceDataSource[] _channels = this.Channels.ToArray();
             // Full-scale code count at the current resolution. At the default 16 bits this is
             // 65535, so a BSEL value of 1 gives a scale of 5 / 65535 volts per code.
@@ -248,7 +248,7 @@ namespace Chip.AD7616
 
             // Keep 2 sample counts parameters available for binding purpose
             var sampleValidator = new VirtualEnumerationValidator<int>(new int[] { 1024, 2048, 4096, 8192, 16384, 32768, 65536, 131072, 262144, 524288, 1048576 });
-            VirtualParameter<int> validatedSampleCount = new VirtualParameter<int>("Sample Count", "chkd-sample-count", (int)sampleCount.Data, sampleValidator, Widgets.Standard);
+            VirtualParameter<int> validatedSampleCount = new VirtualParameter<int>("Sample Count", "chkd-sample-count", (int)sampleCount.Data, sampleValidator, Widgets.TextBox);
             IDeviceParameter<int> seqSteps = (IDeviceParameter<int>)this.InternalParameters["virtual-parameter-seq-step-count"];
 
             var channelenables = this.Channels.Select(ch => ch.CaptureSettings["isenabled"]);
@@ -343,7 +343,7 @@ namespace Chip.AD7616
             IDeviceParameter<bool> burstEn = (IDeviceParameter<bool>)this.Parameters["BURSTEN"];
 
             //show channel/ASEL selector for configuring 
-            VirtualParameter<bool> showChannelSelector = new VirtualParameter<bool>("Use Multiple Channel Selector", "showmultichannels", false, Widgets.Boolean);
+            VirtualParameter<bool> showChannelSelector = new VirtualParameter<bool>("Use Multiple Channel Selector", "showmultichannels", false, Widgets.CheckBox);
             this.InternalParameters.Add(showChannelSelector);
             this.InternalParameterBindings.CreateBinding(showChannelSelector, new IDeviceParameter[] { seqEn, useParallel, autoSequence }, new ActionConverter(
                 (source, target) =>
@@ -358,7 +358,7 @@ namespace Chip.AD7616
                 }));
 
             //show channel view for direct se/diff/pseudo diff setting when parallel without sequencer
-            VirtualParameter<bool> showBasicChannels = new VirtualParameter<bool>("Use Basic Channel Selector", "showbasicchannels", true, Widgets.Boolean);
+            VirtualParameter<bool> showBasicChannels = new VirtualParameter<bool>("Use Basic Channel Selector", "showbasicchannels", true, Widgets.CheckBox);
             this.InternalParameters.Add(showBasicChannels);
             this.InternalParameterBindings.CreateBinding(showBasicChannels, new IDeviceParameter[] { seqEn, useParallel, autoSequence }, new ActionConverter(
                 (source, target) =>
@@ -372,7 +372,7 @@ namespace Chip.AD7616
                 }));
 
             // Read only channel view to 
-            VirtualParameter<bool> showSequenceChannels = new VirtualParameter<bool>("Show Readonly Selector", "showSequenceChannels", false, Widgets.Boolean);
+            VirtualParameter<bool> showSequenceChannels = new VirtualParameter<bool>("Show Readonly Selector", "showSequenceChannels", false, Widgets.CheckBox);
             this.InternalParameters.Add(showSequenceChannels);
             this.InternalParameterBindings.CreateBinding(showSequenceChannels, new IDeviceParameter[] { seqEn, useParallel, autoSequence }, new ActionConverter(
                 (source, target) =>

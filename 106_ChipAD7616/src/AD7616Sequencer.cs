@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Numerics;
 using System.Collections.Generic;
-using DortaTor.Csa.Services;
+using DortaTor.Csa;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.Extensions;
 using DortaTor.Csa.Numerics;

@@ -253,7 +253,7 @@ namespace Chip.GenericFpga.HadFpgaSupport
                         protocolHandler.TryThrow();
                     }
 
-                    if(!protocolHandler.TryGetResult(ref rawData))
+                    if(!protocolHandler.TryGetResult(out rawData))
                     {
                         throw new InvalidOperationException("Could not get Read Data!");
                     }

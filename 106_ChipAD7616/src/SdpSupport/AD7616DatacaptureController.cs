@@ -253,7 +253,7 @@ namespace Chip.AD7616.SdpSupport
             DeviceSequenceTransaction configureChannelsSequence;
             // The channel configuration sequence must resolve and succeed before the channel count
             // is read, because the count comes from the sequence it sets up.
-            if (!((IDevice)Parent).Sequences.TryGetSequence(DeviceSequenceId.Kyoto_Built_In_ConfigureChannels, out configureChannelsSequence))
+            if (!((IDevice)Parent).Sequences.TryGetSequence(DeviceSequenceId.ConfigureChannels, out configureChannelsSequence))
             {
                 // Failing to resolve the sequence throws, so no capture parameters are built
                 // without it.

@@ -126,6 +126,27 @@ namespace Chip.AD7616.SdpSupport
             }
         }
 
+        #region Unused methods required by base class
+
+        /// <inheritdoc/>
+        protected override byte[] GetReadCommandBytes(IRegister reg)
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <inheritdoc/>
+        protected override byte[] GetWriteCommandBytes(IRegister reg)
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <inheritdoc/>
+        protected override BigInteger ProcessRawReadData(IRegister reg, byte[] wordBytes)
+        {
+            throw new NotSupportedException();
+        }
+        #endregion
+
         /// <summary>
         /// Gets the async parallel interface.
         /// </summary>

@@ -38,7 +38,7 @@ namespace Chip.AD7616.Sequences
 
             // Register edits and the final write-out happen under one exclusive lock, so no other
             // user of the map can interleave; waiting for the lock is bounded at 1000.
-            using (memoryMapDevice.MemoryMap.AccessControl.GetAccess(DortaTor.Csa.ThreadSafe.AccessLevel.Exclusive, 1000))
+            using (memoryMapDevice.MemoryMap.AccessControl.GetAccess(DortaTor.Csa.ThreadSafe.AccessLevel.WriteRead, 1000))
             {
                 IDeviceParameter<bool> burstEnParameter = (IDeviceParameter<bool>)captureDevice.Parameters["BURSTEN"];
                 IDeviceParameter<bool> seqEnParameter = (IDeviceParameter<bool>)captureDevice.Parameters["SEQEN"];

@@ -46,7 +46,7 @@ namespace Chip.AD7616.Sequences
             DortaTor.Csa.Exceptions.ExceptionHelpers.AssertParameterNotNull(captureDevice, "captureDevice");
             DortaTor.Csa.Exceptions.ExceptionHelpers.AssertParameterNotNull(memoryMapDevice, "memoryMapDevice");
 
-            using (memoryMapDevice.MemoryMap.AccessControl.GetAccess(DortaTor.Csa.ThreadSafe.AccessLevel.Exclusive, 1000))
+            using (memoryMapDevice.MemoryMap.AccessControl.GetAccess(DortaTor.Csa.ThreadSafe.AccessLevel.WriteRead, 1000))
             {  
                 // Slots are read in order until the first slot whose SSREN is 1. That slot is
                 // included, and the arrays allow at most 31 slots.

@@ -23,6 +23,11 @@ namespace DortaTor.Csa.Evaluation.Capture.Enumerations
         /// <summary>
         /// Appends captured data to the end of the chart.
         /// </summary>
-        Append
+        Append,
+
+        /// <summary>
+        /// Captures again and again, each capture refreshing the chart.
+        /// </summary>
+        Continuous
     }
 }

@@ -30,6 +30,7 @@ namespace DortaTor.Csa.Evaluation.Devices.Sequences
         WaitOnRawCaptureToFile,
         FpgaImageLoad,
         GpioToggle,
-        ShowPins
+        ShowPins,
+        PrepareCapture
     }
 }

@@ -1,0 +1,57 @@
+using System;
+using DortaTor.Csa.Validation;
+using System.Linq;
+using DortaTor.Csa.Evaluation.Chips.Data;
+using DortaTor.Csa.Evaluation.Devices.Parameters;
+using Xunit;
+
+namespace CaptureChips.Tests
+{
+    public class AD7616Tests
+    {
+        // With the auto sequence, the enabled channels of a simultaneous capture become the chip's sequencer steps;
+        // its ConfigureChannels sequence takes them as the capture's channel sequence and writes the sequencer,
+        // with the CRC off, to the chip.
+        [Fact]
+        public void ConfigureChannelsPairsTheEnabledChannelsAndWritesTheChannelRegister()
+        {
+            var host = CaptureHost.Load("Chip.AD7616", "AD7616");
+            var chip = (StandardCaptureChip)host.Chip;
+            Assert.Equal(new[] { "VA0", "VA1", "VA2", "VA3", "VA4", "VA5", "VA6", "VA7", "VB0", "VB1", "VB2", "VB3", "VB4", "VB5", "VB6", "VB7" },
+                chip.Channels.Take(16).Select(c => c.Name));
+            host.Parameter<bool>("CRCEN").Data = true;
+            chip.ChannelConfiguration.AutoSequence = true;
+
+            foreach (var channel in chip.Channels)
+            {
+                channel.CaptureSettings.IsEnabled = channel.Name == "VA2" || channel.Name == "VB5";
+            }
+
+            host.Run("@ConfigureChannels");
+
+            Assert.Equal(new[] { "VA2", "VB5" }, chip.ChannelConfiguration.ChannelSequence.Select(c => c.Name));
+            // A2 and B5 in the first step, which ends the sequence; the sequencer on, the CRC off.
+            Assert.Equal(0x152, (int)host.Read("SEQUENCER_STACK_0"));
+            Assert.Equal(0x20, (int)host.Read("CONFIGURATION") & 0x21);
+        }
+
+        // Two simultaneous channels halve the samples each may have: the sample count the capture settings offer
+        // takes 524288, and 1048576 is reported on the parameter as a conversion error.
+        [Fact]
+        public void SampleCountAboveWhatTheEnabledChannelsAllowIsRefused()
+        {
+            var host = CaptureHost.Load("Chip.AD7616", "AD7616");
+            var chip = (StandardCaptureChip)host.Chip;
+            chip.Channels.Single(c => c.Name == "VB0").CaptureSettings.IsEnabled = true;
+            var sampleCount = host.Parameter<int>("virtual-parameter-chkd-sample-count");
+
+            sampleCount.Data = 524288;
+            Assert.Equal(524288, (int)chip.GlobalCaptureSettings.SampleCount);
+            Assert.DoesNotContain(chip.ValidationManager.GetMediators(sampleCount), m => m.Result.MessageType == ValidationMessageType.Error);
+
+            sampleCount.Data = 1048576;
+            var refusal = chip.ValidationManager.GetMediators(sampleCount).Single(m => m.Result.MessageType == ValidationMessageType.Error);
+            Assert.Contains("max is 524288", refusal.Result.Message);
+        }
+    }
+}
