@@ -14,7 +14,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator
     /// </summary>
     public class PropertiesForm : Form
     {
-        private readonly TableLayoutPanel table = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, AutoScroll = true, Padding = new Padding(6) };
+        private readonly TableLayoutPanel table = new TableLayoutPanel { Dock = DockStyle.Top, AutoSize = true, ColumnCount = 2, Padding = new Padding(6) };
         private readonly List<Action> writers = new List<Action>();
 
         public PropertiesForm(string title)
@@ -39,14 +39,19 @@ namespace DortaTor.Vector.AdvancedVectorGenerator
         private void AddRow(string label, Control control)
         {
             control.Width = 180;
+            table.RowStyles.Add(new RowStyle(SizeType.AutoSize));
             table.Controls.Add(new Label { Text = label, AutoSize = true, Anchor = AnchorStyles.Left });
             table.Controls.Add(control);
             ClientSize = new Size(ClientSize.Width, Math.Min(600, ClientSize.Height + 28));
         }
 
-        protected NumericEdit AddNumber(string label, double value, string format, double minimum, double maximum, Action<double> write)
+        /// <param name="unit">"Hz" or "Bd" (shown with SI prefixes), "dB", or empty for a plain number.</param>
+        protected NumericEdit AddNumber(string label, double value, string unit, double minimum, double maximum, Action<double> write)
         {
-            var edit = new NumericEdit { FormatMode = NumericFormatMode.CreateEngineeringMode(format, true), Range = new Range(minimum, maximum), Value = value };
+            var format = unit == "dB" ? NumericFormatMode.CreateGenericMode("0.0## 'dB'")
+                : unit.Length > 0 ? NumericFormatMode.CreateEngineeringMode("S'" + unit + "'", true)
+                : NumericFormatMode.CreateSimpleDoubleMode();
+            var edit = new NumericEdit { FormatMode = format, Range = new Range(minimum, maximum), Value = value };
             AddRow(label, edit);
             writers.Add(() => write(edit.Value));
             return edit;

@@ -9,12 +9,12 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
         public PayloadProperties(Payload payload)
             : base("Payload " + payload.ID + " Properties")
         {
-            AddNumber("Slot:", payload.Slot, "S", 0, 19, v => payload.Slot = (int)v);
-            AddNumber("Start RB:", payload.StartRB, "S", 0, 109, v => payload.StartRB = (int)v);
-            AddNumber("End RB:", payload.EndRB, "S", 0, 109, v => payload.EndRB = (int)v);
+            AddNumber("Slot:", payload.Slot, "", 0, 19, v => payload.Slot = (int)v);
+            AddNumber("Start RB:", payload.StartRB, "", 0, 109, v => payload.StartRB = (int)v);
+            AddNumber("End RB:", payload.EndRB, "", 0, 109, v => payload.EndRB = (int)v);
             AddText("Source:", payload.Source, v => payload.Source = v);
             AddChoice("Modulation:", payload.MT, new[] { "QPSK", "16QAM", "64QAM" }, v => payload.MT = v);
-            AddNumber("Power Level:", payload.PL, "S'dB'", double.NegativeInfinity, double.PositiveInfinity, v => payload.PL = v);
+            AddNumber("Power Level:", payload.PL, "dB", double.NegativeInfinity, double.PositiveInfinity, v => payload.PL = v);
         }
     }
 }
