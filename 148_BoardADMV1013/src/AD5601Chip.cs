@@ -9,7 +9,6 @@ using DortaTor.Csa.Evaluation.Devices.Parameters.Converters;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Validation;
 using DortaTor.Csa.Evaluation.Devices;
-using DortaTor.Csa.Evaluation.Devices.Parameters.Validators;
 using DortaTor.Csa.UI;
 
 namespace Board.ADMV1013

@@ -3,7 +3,6 @@ using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
-using DortaTor.Csa.IO;
 
 namespace Board.ADMV1013
 {
