@@ -16,7 +16,8 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters
         }
 
         public IndexedDeviceParameter(IPagedDeviceParameter<TData> pagedParameter, int index)
-            : base(pagedParameter.Name, pagedParameter.UniqueId, pagedParameter.Description, pagedParameter.Widget)
+            // A paged bit field made without a description has none (null).
+            : base(pagedParameter.Name, pagedParameter.UniqueId, pagedParameter.Description ?? string.Empty, pagedParameter.Widget)
         {
             this.PagedParameter = pagedParameter;
             this.index = index;
