@@ -43,6 +43,9 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1.Tests
             Environment.SetEnvironmentVariable(UnitSetting, null);
             if (previousPath != null)
                 Registry.SetValue(Key, "Path", previousPath);
+            else
+                using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\DortaTor\IXNEBEX", true))
+                    key?.DeleteValue("Path", false);
         }
     }
 }
