@@ -152,7 +152,7 @@ namespace Chip.AD9172
             {3,1,1},
             {3,0,0}
         };
-        VirtualParameter<bool> linkStatus = new VirtualParameter<bool>("LinkStatus", "LinkStatus", true,new VirtualEnumerationValidator<bool>(new[] { new EnumerationElement<bool>("Links On",true), new EnumerationElement<bool>("Links Off", false) }), Widgets.Toggle);
+        VirtualParameter<bool> linkStatus = new VirtualParameter<bool>("LinkStatus", "LinkStatus", true,new VirtualEnumerationValidator<bool>(new[] { new EnumerationElement<bool>("Links On",true), new EnumerationElement<bool>("Links Off", false) }), Widgets.ToggleButton);
         /// <summary>
         /// Remembers the DDSM_NCO_EN value of each page, so NCO mode 4 can turn DAC1's NCO off and
         /// a later mode can restore it.
@@ -814,7 +814,7 @@ namespace Chip.AD9172
                 var cmplx_mode_en = (IPagedDeviceParameter<bool>)MemoryMap.Parameters.FirstOrDefault(p => p.UniqueId == "EN_CMPLX_MODULATION");
                 var xenon_debug = (IDeviceParameter<int>)MemoryMap.Parameters.FirstOrDefault(p => p.UniqueId == "XENON_TOP_DEBUG");
                 // One result object is shared by every TrySetData call in these converters.
-                var result = new ValidationResult();
+                ValidationResult result;
                 for (int i = 0; i < 2; ++i)
                 {
                     InternalParameterBindings.CreateBinding(
@@ -831,16 +831,16 @@ namespace Chip.AD9172
                                 {
                                     // Both pages are written on every change, even though a
                                     // binding is made for each page.
-                                    ddsm_mode_en.TrySetData((int)pageNumber, ncoModeComb[row, 0], ref result);
+                                    ddsm_mode_en.TrySetData((int)pageNumber, ncoModeComb[row, 0], out result);
                                     // Restores the NCO enable saved in PreNcoStat first, so
                                     // leaving mode 4 turns DAC1's NCO back on.
-                                    ddsm_nco_en.TrySetData((int)pageNumber, PreNcoStat[pageNumber], ref result);
+                                    ddsm_nco_en.TrySetData((int)pageNumber, PreNcoStat[pageNumber], out result);
                                     // Mode 4 drives both DACs from NCO0, so page 1's NCO is forced
                                     // off. Its saved state is not refreshed here, so the value
                                     // from before mode 4 is kept.
                                     if (row == 4 && pageNumber == 1) // Use dac1 as nco source
                                     {
-                                        ddsm_nco_en.TrySetData((int)pageNumber, 0x00, ref result);
+                                        ddsm_nco_en.TrySetData((int)pageNumber, 0x00, out result);
                                     }
                                     else
                                     {
@@ -864,7 +864,7 @@ namespace Chip.AD9172
                                 {
                                     // Complex modulation follows column 1 of the row and is set
                                     // the same on both pages.
-                                    cmplx_mode_en.TrySetData((int)page, (ncoModeComb[row, 1] == 0 ? false : true), ref result);
+                                    cmplx_mode_en.TrySetData((int)page, (ncoModeComb[row, 1] == 0 ? false : true), out result);
                                 }
                             }
                         )

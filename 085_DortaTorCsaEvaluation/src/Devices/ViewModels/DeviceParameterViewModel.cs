@@ -164,10 +164,17 @@ namespace DortaTor.Csa.Evaluation.Devices.ViewModels
         }
 
         /// <summary>
-        /// Gets whether the parameter is enabled: false while its parent entry in the device's enable hierarchy is off.
+        /// Gets or sets whether the parameter is enabled: false while set off or while its parent entry in the device's enable hierarchy is off.
         /// </summary>
-        public bool ParameterIsEnabled =>
-            this.Parameter != null && (this.ParentDevice?.EnableHierarchy?[this.Parameter]?.Parent?.IsEnabled ?? true);
+        public bool ParameterIsEnabled
+        {
+            get => this.parameterIsEnabled && this.Parameter != null && (this.ParentDevice?.EnableHierarchy?[this.Parameter]?.Parent?.IsEnabled ?? true);
+
+            // A wizard controller turns a parameter off, e.g. while another setting makes it meaningless.
+            set => this.SetPropertyValue(ref this.parameterIsEnabled, value, nameof(this.ParameterIsEnabled));
+        }
+
+        private bool parameterIsEnabled = true;
 
         /// <summary>
         /// Gets or sets whether a value entered is held until <see cref="CommitDeferredWrite"/>.

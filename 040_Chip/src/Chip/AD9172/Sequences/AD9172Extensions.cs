@@ -1,4 +1,3 @@
-using DortaTor.Csa.Arguments.Standard;
 using DortaTor.Csa.Evaluation.Chips.Standard;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Transactions;

@@ -44,7 +44,7 @@ namespace Chip.AD9172.Sequences
                 {
                     // Only pages holding a Modified register are toggled; pages with no pending
                     // changes get no writes.
-                    if (ncoRegs.Any(reg => reg.GetState(i) == BitElementState.Modified))
+                    if (ncoRegs.Any(reg => reg.GetState(i) == BitElementState.Dirty))
                     {
                         DoSelectPage(ncoPageGroup, i);
                         DoWrite(ncoRegs, i);
@@ -53,7 +53,7 @@ namespace Chip.AD9172.Sequences
 
                 for (int i = 0; i < chNcoPageGroup.PageCount; i++)
                 {
-                    if (chNcoRegs.Any(reg => reg.GetState(i) == BitElementState.Modified))
+                    if (chNcoRegs.Any(reg => reg.GetState(i) == BitElementState.Dirty))
                     {
                         DoSelectPage(chNcoPageGroup, i);
                         DoWrite(chNcoRegs, i);

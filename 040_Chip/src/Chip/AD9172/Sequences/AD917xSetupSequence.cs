@@ -2,15 +2,9 @@ using System;
 using System.Linq;
 
 using DortaTor.Csa;
-using DortaTor.Csa.Devices.Driver;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
-using DortaTor.Csa.Evaluation.Registers;
-using DortaTor.Csa.Interfaces.ClockConfigurator;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Transactions;
-using DortaTor.Csa.Transactions.Listener;
-using DortaTor.Csa.Transactions.Objects;
-using DortaTor.Csa.UI.Framework;
 using Chip.AD9172;
 
 namespace Chip.AD9172.Sequences

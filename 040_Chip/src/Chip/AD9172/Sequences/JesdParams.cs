@@ -1,5 +1,4 @@
 using DortaTor.Csa.Transactions;
-using DortaTor.Csa.Tree;
 
 namespace Chip.AD9172.Sequences
 {
