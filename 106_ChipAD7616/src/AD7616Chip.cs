@@ -30,7 +30,7 @@ namespace Chip.AD7616
     /// <summary>
     /// Class for the AD7616 SDP LIB.
     /// </summary>
-    public sealed class AD7616Chip : StandardCaptureChip
+    public class AD7616Chip : StandardCaptureChip
     {
         private AD7616Sequencer sequencer;
         public const uint MaxConvertNanoSecs = 450;

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Castle.MicroKernel.Registration;
 using Chips.Tests;
 using DortaTor.Csa.Dialogs;
@@ -20,8 +19,6 @@ namespace CaptureChips.Tests
     /// </summary>
     internal static class CaptureHost
     {
-        public static readonly List<string> Messages = new List<string>();
-
         public static ChipHost Load(string pluginId, string chipId)
         {
             ChipHost.Services = container => container.Register(
@@ -31,25 +28,20 @@ namespace CaptureChips.Tests
                 Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new INLAnalyzer(new LinearAnalysisSettings())).Named("INL").LifestyleTransient(),
                 Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new DNLAnalyzer(new LinearAnalysisSettings())).Named("DNL").LifestyleTransient(),
                 Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new WaveformAnalyzer(new WaveformSettings())).Named("Waveform").LifestyleTransient(),
-                Component.For<IMessageBoxService>().Instance(new RecordingMessageBox()),
+                Component.For<IMessageBoxService>().Instance(new OkMessageBox()),
                 Component.For<SetBoolParameterTransaction>().LifestyleTransient(),
                 Component.For<SetRegisterTransaction>().LifestyleTransient(),
                 Component.For<DataCaptureToStoreTransaction>().LifestyleTransient(),
                 Component.For<PullAllCaptureDataToStoreTransaction>().LifestyleTransient());
-            Messages.Clear();
             return ChipHost.Load(pluginId, chipId);
         }
 
         /// <summary>
-        /// Answers every message box with OK and keeps its text.
+        /// Answers every message box with OK.
         /// </summary>
-        private sealed class RecordingMessageBox : IMessageBoxService
+        private sealed class OkMessageBox : IMessageBoxService
         {
-            public MessageBoxResult ShowMessageBox(MessageBoxParameters parameters)
-            {
-                Messages.Add(parameters.Text);
-                return MessageBoxResult.OK;
-            }
+            public MessageBoxResult ShowMessageBox(MessageBoxParameters parameters) => MessageBoxResult.OK;
         }
     }
 }
