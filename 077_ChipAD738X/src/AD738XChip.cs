@@ -3,6 +3,8 @@ using DortaTor.Csa.Classes;
 using DortaTor.Csa.Evaluation.Capture;
 using DortaTor.Csa.Evaluation.Capture.Interfaces;
 using DortaTor.Csa.Evaluation.Capture.Standard;
+using DortaTor.Csa.Evaluation.Capture.Enumerations;
+using DortaTor.Csa.Evaluation.Data.Enumerations;
 using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Chips.Data;
 using DortaTor.Csa.Evaluation.Data;
@@ -84,7 +86,7 @@ namespace Chip.AD738X
         public VirtualParameter<bool> crcRead = new VirtualParameter<bool>("crcRead", "crcRead", false, Widgets.CheckBox);
         public VirtualParameter<bool> crcWrite = new VirtualParameter<bool>("crcWrite", "crcWrite", false, Widgets.CheckBox);
         public VirtualParameter<int> crcVal = new VirtualParameter<int>("crcVal", "crcVal", 0, Widgets.Label);
-        public VirtualParameter<bool> alertIndicator = new VirtualParameter<bool>("alertIndicator", "alertIndicator", false, Widgets.Led);
+        public VirtualParameter<bool> alertIndicator = new VirtualParameter<bool>("alertIndicator", "alertIndicator", false, Widgets.CheckBox);
         public VirtualParameter<bool> alertEnable = new VirtualParameter<bool>("alertEnable", "alertEnable", false, Widgets.CheckBox);
         public VirtualParameter<bool> channelSelect = new VirtualParameter<bool>("channelSelect", "channelSelect", true, Widgets.ToggleSwitch);
         public VirtualParameter<bool> sequencer = new VirtualParameter<bool>("sequencer", "sequencer", false, Widgets.CheckBox);
@@ -154,7 +156,7 @@ namespace Chip.AD738X
             {
                 // 65 + i gives the letters A through D for i = 0..3.
                 var letter = char.ToString((char)(65 + i));
-                dataSources.Add(new DeviceDataSource(this, metaData.Clone(), i, string.Format("Channel " + letter)));
+                dataSources.Add(new DeviceDataSource(this, (DataMetaInformation)metaData.Clone(), i, string.Format("Channel " + letter)));
                 // Every channel is bound to the same global settings. This matches
                 // UseGlobalCaptureParameters = true, so changing one global value changes all
                 // channels.
@@ -197,7 +199,7 @@ namespace Chip.AD738X
 
             // The extra channel with id 255 is bound only to the data-format settings. Its
             // "isenabled" default is false, so it does not capture unless something turns it on.
-            var nullData = new NullDeviceDataSource(this, metaData.Clone(), 255, "nullFF");
+            var nullData = new NullDeviceDataSource(this, (DataMetaInformation)metaData.Clone(), 255, "nullFF");
             dataSources.Add(nullData);
             nullData.CaptureSettings.BindToGlobal(this, InternalParameterBindings, "bytespersample");
             nullData.CaptureSettings.BindToGlobal(this, InternalParameterBindings, "encoding");

@@ -275,7 +275,7 @@ namespace Chip.AD738X
 						// The SPI clock is set again on every resolve because these handles are
 						// cleared after each operation.
 						fpga.fpgaControlSClk = 2500000;
-						previousState = DeviceControllerAccess.InIo;
+						previousState = DeviceControllerAccess.ReadWrite;
 					}
 				}
 				finally

@@ -16,7 +16,6 @@ using System.Numerics;
 using System.Text;
 using System.Threading;
 using System.Linq;
-using DortaTor.Csa.Math;
 using DortaTor.Csa.Evaluation.Capture;
 using DortaTor.Csa.Evaluation.Capture.Interfaces;
 using DortaTor.Csa.Evaluation.MemoryMap;

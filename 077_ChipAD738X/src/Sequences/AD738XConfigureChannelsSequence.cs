@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using DortaTor.Csa.Math;
 using DortaTor.Csa.Evaluation.Capture;
 using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Devices;
@@ -9,7 +8,6 @@ using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Transactions;
-using DortaTor.Csa.Transactions.Attributes;
 using DortaTor.Csa.Evaluation.Data;
 using DortaTor.Csa.Evaluation.Data.Enumerations;
 using DortaTor.Csa.Numerics;
