@@ -7,7 +7,6 @@ using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
-using DortaTor.Csa.Protocol;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.Hardware;
