@@ -76,12 +76,18 @@ namespace Boards.Tests
         /// <summary>
         /// Installs the plug-ins <paramref name="pluginIds"/> (chips first, as their dependencies).
         /// </summary>
-        public static BoardHost Load(params string[] pluginIds)
+        public static BoardHost Load(params string[] pluginIds) => Load(null, pluginIds);
+
+        /// <summary>
+        /// Installs the plug-ins on a container to which <paramref name="register"/> first adds what the test needs.
+        /// </summary>
+        public static BoardHost Load(Action<IWindsorContainer> register, params string[] pluginIds)
         {
             // BoardRepository reads the program's BoardRepository.xml from the program folder; under the
             // test host that folder is not the test's output folder.
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BoardRepository.xml"), Path.Combine(ApplicationDataPathSettings.ExecutableFolderPath, "BoardRepository.xml"), true);
             var container = CreateContainer();
+            register?.Invoke(container);
             new TransactionManager(new TransactionBroker(container.Resolve<IGenericFactory>(), null, new TransactionPropertyParser()), new NoPolling());
             var repository = new PluginRepository(container.Resolve<PluginFactoryBase>(), null, container.Resolve<ExtensionPointManager>(), container.Resolve<PluginXmlCache>());
             foreach (var id in pluginIds)

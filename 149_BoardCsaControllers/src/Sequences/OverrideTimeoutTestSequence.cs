@@ -36,7 +36,7 @@ namespace Board.CsaControllers.Sequences
                     throw new System.InvalidOperationException("Could not resolve ITransportSettings");
                 }
                 ProtocolHandler spiWriter;
-                if (!this.Context.TryLookupHandler(StandardHandlerId.SpiWriteReader, out spiWriter))
+                if (!this.Context.TryLookupHandler(StandardHandlerId.SpiWriteRead, out spiWriter))
                 {
                     throw new System.InvalidOperationException("Could not resolve ISpiWriteReadHandler");
                 }

@@ -118,21 +118,21 @@ namespace Board.CsaControllers.Views
         private void ResolveHandlers()
         {
             // Null if the node has no output connector; that null is passed to every SPI lookup.
-            IEvalConnector con0 = ((IEvalComponent)this.objectNode).Connectors.FirstOrDefault(c => c.Direction == ConnectorDirection.Output);
-            this.ObjectNode.TryLookupHandler(StandardHandlerId.FirmwareLoader, out firmwareLoader);
-            if (this.ObjectNode.TryLookupHandler(StandardHandlerId.SpiWriter, con0, ref this.spiWriter))
+            IEvalConnector con0 = ((IEvalComponent)this.objectNode).Connectors.FirstOrDefault(c => c.Direction == ConnectorDirection.Source);
+            this.ObjectNode.TryLookupHandler(StandardHandlerId.FirmwareLoad, out firmwareLoader);
+            if (this.ObjectNode.TryLookupHandler(StandardHandlerId.SpiWrite, con0, out this.spiWriter))
             {
                 // Writes two bytes; the write/read handler below uses the same payload and reads
                 // two words back.
                 spiWriter.TryConfigure("WriteBytes", new byte[] { 0xbe, 0xbe });
             }
 
-            if (this.ObjectNode.TryLookupHandler(StandardHandlerId.SpiReader, con0, ref this.spiReader))
+            if (this.ObjectNode.TryLookupHandler(StandardHandlerId.SpiRead, con0, out this.spiReader))
             {
                 spiReader.TryConfigure("ReadWordCount", 2);
             }
 
-            if (this.ObjectNode.TryLookupHandler(StandardHandlerId.SpiWriteReader, con0, ref this.spiWriteReader))
+            if (this.ObjectNode.TryLookupHandler(StandardHandlerId.SpiWriteRead, con0, out this.spiWriteReader))
             {
                 spiWriteReader.TryConfigure("WriteBytes", new byte[] { 0xbe, 0xbe });
                 spiWriteReader.TryConfigure("ReadWordCount", 2);

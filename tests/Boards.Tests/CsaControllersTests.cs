@@ -1,0 +1,95 @@
+using System.Linq;
+using Castle.MicroKernel.Registration;
+using DortaTor.Csa.Evaluation;
+using DortaTor.Csa.Evaluation.Boards;
+using DortaTor.Csa.Evaluation.UI.Extensions;
+using DortaTor.Csa.Events;
+using DortaTor.Csa.Factories;
+using DortaTor.Csa.Hardware;
+using DortaTor.Csa.Hardware.Extensions;
+using DortaTor.Csa.Hardware.Interfaces;
+using DortaTor.Csa.Hardware.VirtualSupport;
+using DortaTor.Csa.Plugins.Extensions;
+using DortaTor.Csa.ThreadSafe;
+using DortaTor.Csa.Transactions;
+using DortaTor.Csa.UI.Management;
+using Xunit;
+
+namespace Boards.Tests
+{
+    /// <summary>
+    /// The controller boards of Board.CsaControllers (149), created for the controller that a finder reports: the
+    /// SDP and HSDAC finders (161, 143) find no hardware here, so the controller is the one that 167's finder gives
+    /// for a controller board that names a virtual subsystem.
+    /// </summary>
+    public class CsaControllersTests
+    {
+        private readonly BoardHost host = BoardHost.Load(
+            c => c.Register(Component.For<ExtensionPoint, IContentViewFactory>().ImplementedBy<ComponentViewExtensionPoint>()),
+            "Board.CsaControllers");
+
+        private IEvalSystemInfo VirtualSystem(string controllerId, string subsystem)
+        {
+            ((BoardInfo)this.host.Repository.ComponentInfoCollection.Single(i => i.ComponentId == controllerId)).VirtualSubsystem = subsystem;
+            var finder = new VirtualFinder(this.host.Repository, TransactionManager.TransactionBroker, new VirtualizerExtensionPoint(this.host.Container.Resolve<IGenericFactory>()));
+            finder.Refresh();
+            return ((IEvalSystemInfoProvider)finder.ControllerList.Single()).SystemInfo;
+        }
+
+        [Fact]
+        public void HsdacControllerIsCreatedWithTheDacFmcAdapterOnItsFmcConnector()
+        {
+            var system = this.VirtualSystem("IXNEBEX3", "IXNEBEX3,DacFmcAdapter");
+
+            var boards = system.Components.Cast<BoardLoader>().Select(l => l.Load()).ToArray();
+            Assert.Equal(new[] { "Board.CsaControllers.HsdacControllerBoard", "Board.CsaControllers.DacFmcAdapterBoard" }, boards.Select(b => b.GetType().FullName));
+            var connection = Assert.Single(system.Connections);
+            Assert.Equal(new[] { "FMC-P1", "FMC" }, new[] { connection.Source.InstanceName, connection.Target.InstanceName });
+        }
+
+        [Fact]
+        public void SdpControllerGivesEachConnectorItsPortAndTheInterposerPassesItsLinesOn()
+        {
+            var system = this.VirtualSystem("SDPB", "SDPB,SdpInterposer");
+
+            var boards = system.Components.Cast<BoardLoader>().Select(l => l.Load()).ToArray();
+            Assert.Equal("Board.CsaControllers.CsaControllerBoard", boards[0].GetType().FullName);
+            Assert.Equal(new[] { "Con A", "Con B" }, boards[0].Ports.Select(p => p.Name));
+            var ext = Assert.Single(boards[1].Ports);
+            Assert.Equal("Con Ext", ext.Name);
+            Assert.True(ext.IsPassthrough);
+            Assert.Equal("A", Assert.Single(system.Connections).Source.InstanceName);
+        }
+
+        [Fact]
+        public void ControllerBoardsHaveTheirViewsAndTheAdapterNone()
+        {
+            var views = (ComponentViewExtensionPoint)this.host.Container.Resolve<IContentViewFactory>();
+
+            foreach (var id in new[] { "SDPB", "SDPH1", "ADS7V2", "ADS9V2", "GenericHsdacEvb" })
+            {
+                Assert.True(views.HasView(this.host.Repository.GetComponent(id)), id);
+            }
+
+            Assert.False(views.HasView(this.host.Repository.GetComponent("DacFmcAdapter")));
+        }
+
+        [Fact]
+        public void OverrideTimeoutTestNeedsTheTransportSettingsThatAVirtualControllerLacks()
+        {
+            // The controller board as a session holds it: through the controller manager, with the controller acquired.
+            ((BoardInfo)this.host.Repository.ComponentInfoCollection.Single(i => i.ComponentId == "SDPH1")).VirtualSubsystem = "SDPH1";
+            var factory = this.host.Container.Resolve<IGenericFactory>();
+            var finder = new VirtualFinder(this.host.Repository, TransactionManager.TransactionBroker, new VirtualizerExtensionPoint(factory));
+            var manager = new ControllerManager(new AggregateFinder(factory, new IControllerFinder[] { finder }, this.host.Repository, TransactionManager.TransactionBroker));
+            manager.RefreshControllerList();
+            var board = (ControllerBoardBase)((BoardLoader)this.host.Repository.GetComponent("SDPH1")).Load(new AccessProvider(AccessLevel.WriteRead));
+            new EvalSubsystem(new EventMediator()).AddComponent(board);
+            board.Acquirer.Acquire(manager.ControllerList.Single());
+
+            Assert.True(board.Sequences.TryGetSequence("@OverrideTimeoutTest", out var test));
+            TransactionManager.ExecuteTransaction(test);
+            Assert.Equal("Could not resolve ITransportSettings", test.ErrorCause.Message);
+        }
+    }
+}
