@@ -28,9 +28,9 @@ namespace Vector.File
         /// </summary>
         private VectorParameter<string> fileNameParam = new VectorParameter<string> (
             "File Path", string.Empty,
-            new FilePathValidator(false, FilterEntry.Create("ACE ACESAMPLES", "*.acesamples"),
+            new FilePathValidator(false, new[] { FilterEntry.Create("ACE ACESAMPLES", "*.acesamples"),
                                 FilterEntry.Create("ACE CSV", "*.csv"), FilterEntry.Create("ACE XML", "*.xml"),
-                                FilterEntries.All));
+                                FilterEntries.All }));
         private bool hasError = false;
 
         public AceFileVector(FileFormatterFactory formatterFactory)

@@ -38,13 +38,13 @@ namespace Vector.File
 
             fileNameParam = new VectorParameter<string>(
                 "File Path", string.Empty,
-                new FilePathValidator(false, FilterEntry.Create("Hex Files", "*.hex")));
+                new FilePathValidator(false, new[] { FilterEntry.Create("Hex Files", "*.hex") }));
 
             // Starts overridden and blank-valid; it becomes required only when the format is
             // "Complex - Separate Files".
             secondFileNameParam = new VectorParameter<string>(
                 "Second File Path", string.Empty,
-                new FilePathValidator(true, FilterEntry.Create("Hex Files", "*.hex")))
+                new FilePathValidator(true, new[] { FilterEntry.Create("Hex Files", "*.hex") }))
             {
                 IsOverriden = true
             };
@@ -52,11 +52,11 @@ namespace Vector.File
             // The resolution sets DisplayScale; at the default of 16 bits the scale is 1/32768.
             resolutionParam = new VectorParameter<int>(
                 "Resolution", 16,
-                new VirtualRangeValidator<int>(1, 64, 1, Prefixes.None, Units.Bit));
+                new VirtualRangeValidator<int>(1, 64, 1, Prefixes.None, Units.Bits));
 
             dBAttenuationParam = new VectorParameter<double>(
                 "Attenuation", 0d,
-                new VirtualRangeValidator<double>(0, double.MaxValue, 1, Prefixes.None, Units.Decibel));
+                new VirtualRangeValidator<double>(0, double.MaxValue, 1, Prefixes.None, Units.dB));
 
             // Converted to decimal when the sample data is built.
             dataRateParam = new VectorParameter<double>("Data Rate", 100e6d);
@@ -153,7 +153,7 @@ namespace Vector.File
                 
                 // Ensure that Source path are unique if we want to build multiple AWGs
                 SourceId = 0,
-                SourcePathType = SourcePathType.Absolute,
+                SourcePathType = SourcePathType.File,
                 SourcePath = this.GetPath(),
 
                 SampleCount = sampleCount,
@@ -173,7 +173,7 @@ namespace Vector.File
             {
                 // Names both files when the format uses two.
                 validation.AddError(this, "Hex File " + fileNameParam.Data + (fileFormatParam.Data == "Complex - Separate Files" ? " and " + secondFileNameParam.Data : string.Empty),
-                    ValidationMessageCode.OutOfRange,
+                    ValidationMessageCode.ValueOutOfRange,
                     $"Vector can not contain more than {SampleData.RuntimeMaxSampleSetCount} samples");
 
                 return new SampleData();
@@ -453,7 +453,7 @@ namespace Vector.File
                 Trace.WriteLine($"{traceMessage} - {reason}");
                 errorList.Add(reason);
                 validation.AddError(this, "Hex File " + fileNameParam.Data,
-                    ValidationMessageCode.FileContents, reason);
+                    ValidationMessageCode.FileReadError, reason);
                 wasErrorReported = true;
                 isInterleavedFileInvalid = false;
             }
@@ -463,7 +463,7 @@ namespace Vector.File
                 Trace.WriteLine($"{traceMessage} - {reason}");
                 errorList.Add(reason);
                 validation.AddError(this, "Text File " + fileNameParam.Data,
-                    ValidationMessageCode.FileContents, reason);
+                    ValidationMessageCode.FileReadError, reason);
                 wasErrorReported = true;
                 isTabSeparatedFileInvalid = false;
             }
@@ -474,7 +474,7 @@ namespace Vector.File
                 Trace.WriteLine($"{traceMessage} - {reason}");
                 errorList.Add(reason);
                 validation.AddError(this, "Hex File " + fileNameParam.Data + (fileFormatParam.Data == "Complex - Separate Files" ? " and " + secondFileNameParam.Data : string.Empty),
-                    ValidationMessageCode.FileContents, reason);
+                    ValidationMessageCode.FileReadError, reason);
                 wasErrorReported = true;
                 lineWithInvalidSamples.Clear();
             }

@@ -57,30 +57,30 @@ namespace Vector.File
 					new FilePathValidator(false, new List<FilterEntry>
 					{
 						FilterEntries.Text,
-					}), Widgets.File);
+					}), Widgets.FileSelect);
 
 			secondFileNameParam =
 				new VectorParameter<string>("Second File Path", string.Empty,
 					new FilePathValidator(true, new List<FilterEntry>
 					{
 						FilterEntries.Text,
-					}), Widgets.File) { IsOverriden = true };
+					}), Widgets.FileSelect) { IsOverriden = true };
 
 			resolutionParam =
 				new VectorParameter<int>("Original Resolution", 16, new VirtualRangeValidator<int>(1, 64, 1, Prefixes.None,
-					Units.Number), Widgets.IntegerNumericUpDown);
+					Units.None), Widgets.NumericUpDown);
 
 			dBAttenuationParam =
 				new VectorParameter<double>("Attenuation", 0, new VirtualRangeValidator<double>(0, double.MaxValue),
-					Widgets.StandardNumericBox);
+					Widgets.NumericUpDown);
 
 			rescaleDataParam = new VectorParameter<bool>("Rescale Data", false, Widgets.CheckBox);
 
 			rescalingResolutionParam =
 				new VectorParameter<int>("New Resolution", 16, new VirtualRangeValidator<int>(1, 64, 1, Prefixes.None,
-					Units.Number), Widgets.IntegerNumericUpDown) { IsOverriden = true };
+					Units.None), Widgets.NumericUpDown) { IsOverriden = true };
 
-			dataRateParam = new VectorParameter<double>("Data Rate", 100e6, Widgets.StandardNumericBox);
+			dataRateParam = new VectorParameter<double>("Data Rate", 100e6, Widgets.NumericUpDown);
 
 			fileFormatParam =
 				new VectorParameter<string>("File Format", "Real Vector",
@@ -171,12 +171,12 @@ namespace Vector.File
 			{
 				IsComplex = isComplex,
 				Resolution = resolution,
-				Format = BinaryNumberFormat.RealFractionTwosComplement,
+				Format = BinaryNumberFormat.TwosComplement,
 
 				BytesPerSample = 4,
 
 				SourceId = 0,
-				SourcePathType = SourcePathType.MemoryLocation,
+				SourcePathType = SourcePathType.None,
 				SourcePath = this.GetPath(),
 
 				SampleCount = numberOfSamples,
@@ -242,7 +242,7 @@ namespace Vector.File
 				validation.AddError(this, "Text File " + 
 				                          fileNameParam.Data +
 				                          (fileFormatParam.Data == "Complex - Separate Files" ? " and " + secondFileNameParam.Data : string.Empty),
-					ValidationMessageCode.OutOfRange,
+					ValidationMessageCode.ValueOutOfRange,
 					string.Format("Vector can not contain more than {0} samples", SampleData.RuntimeMaxSampleSetCount));
 
 				// An empty vector is returned, so the caller gets a result together with the
@@ -497,7 +497,7 @@ namespace Vector.File
 				const string errorMessage = "Unexpected end of file : Missing a quadrature sample.";
 				Trace.WriteLine(errorLog + " - " + errorMessage);
 				errors.Add(errorMessage);
-				validation.AddError(this, "Text File " + fileNameParam.Data, ValidationMessageCode.InvalidValue, errorMessage);
+				validation.AddError(this, "Text File " + fileNameParam.Data, ValidationMessageCode.ValueInvalid, errorMessage);
 				wasErrorReported = true;
 				// The flag is cleared after reporting so that a later build starts clean.
 				isInterleavedFileInvalid = false;
@@ -508,7 +508,7 @@ namespace Vector.File
 				const string errorMessage = "Error parsing tab separated file - Please ensure tab separation formatting is correct";
 				Trace.WriteLine(errorLog + " - " + errorMessage);
 				errors.Add(errorMessage);
-				validation.AddError(this, "Text File " + fileNameParam.Data, ValidationMessageCode.InvalidValue, errorMessage);
+				validation.AddError(this, "Text File " + fileNameParam.Data, ValidationMessageCode.ValueInvalid, errorMessage);
 				wasErrorReported = true;
 				isTabSeparatedFileInvalid = false;
 			}
@@ -526,7 +526,7 @@ namespace Vector.File
 					this, "Text File " +
 					      fileNameParam.Data +
 					      (fileFormatParam.Data == "Complex - Separate Files" ? " and " + secondFileNameParam.Data : string.Empty),
-					ValidationMessageCode.InvalidValue,
+					ValidationMessageCode.ValueInvalid,
 					errorMessage);
 				wasErrorReported = true;
 				// Cleared so the line numbers from this parse do not carry into the next build.
@@ -541,7 +541,7 @@ namespace Vector.File
 				                                 string.Join(Environment.NewLine, errors) +
 				                                 "\n\nPlease ensure that the correct File Format is selected and that the sample data in the file is formatted correctly",
 					"Error parsing Txt file"
-					, type: MessageBoxImage.Warning);
+					, MessageBoxButton.Ok, MessageBoxImage.Warning);
 				messageBoxService.ShowMessageBox(p);
 				errors.Clear();
 			}

@@ -24,45 +24,45 @@ namespace Vector.Common
         private readonly SignalBuilder generator;
 
         private VectorParameter<double> dataRateParam = new VectorParameter<double>("Data Rate", 100E6,
-            new VirtualRangeValidator<double>(double.Epsilon, double.MaxValue, 1, Prefixes.None, Units.Hertz),
-            Widgets.SingleValueEntry);
+            new VirtualRangeValidator<double>(double.Epsilon, double.MaxValue, 1, Prefixes.None, Units.Hz),
+            Widgets.EngineeringTextBox);
 
         private VectorParameter<double> desiredFrequencyParam =
-            new VectorParameter<double>("Desired Frequency", 10E6, Widgets.SingleValueEntry);
+            new VectorParameter<double>("Desired Frequency", 10E6, Widgets.EngineeringTextBox);
 
         private VectorParameter<double> actualFrequencyParam = new VectorParameter<double>("Actual Frequency", 10E6,
-            new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, 1, Prefixes.None, Units.Hertz),
-            Widgets.QuantizedEntry) {IsOverriden = true};
+            new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, 1, Prefixes.None, Units.Hz),
+            Widgets.NumericUpDown) {IsOverriden = true};
 
         private VectorParameter<int> resolutionParam = new VectorParameter<int>("Resolution", 16,
-            new VirtualRangeValidator<int>(1, 64, 1, Prefixes.None, Units.Bit),
-            Widgets.QuantizedEntry);
+            new VirtualRangeValidator<int>(1, 64, 1, Prefixes.None, Units.Bits),
+            Widgets.NumericUpDown);
 
         private VectorParameter<bool> quantizeDataParam = new VectorParameter<bool>("Quantize Data", true);
 
         private VectorParameter<int> recordLengthParam = new VectorParameter<int>("Record Length", 16384,
-            new VirtualRangeValidator<int>(1, int.MaxValue, 256), Widgets.QuantizedEntry);
+            new VirtualRangeValidator<int>(1, int.MaxValue, 256), Widgets.NumericUpDown);
 
         private VectorParameter<bool> minimizeRecordLengthParam =
             new VectorParameter<bool>("Minimize Record Length", false);
 
         private VectorParameter<double> offsetParam = new VectorParameter<double>("Offset", 0,
-            new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, 1), Widgets.QuantizedEntry);
+            new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, 1), Widgets.NumericUpDown);
 
         private VectorParameter<string> amplitudeControlParam = new VectorParameter<string>("Amplitude Control", "dB",
-            new VirtualEnumerationValidator<string>("dB", "V"), Widgets.Enumeration);
+            new VirtualEnumerationValidator<string>(new[] { "dB", "V" }), Widgets.Enumeration);
 
         private VectorParameter<double> dBAttenuationParam = new VectorParameter<double>("Attenuation", 0,
-            new VirtualRangeValidator<double>(0, double.MaxValue, 1, Prefixes.None, Units.DecibelFullScale),
-            Widgets.QuantizedEntry);
+            new VirtualRangeValidator<double>(0, double.MaxValue, 1, Prefixes.None, Units.dBFS),
+            Widgets.NumericUpDown);
 
         private VectorParameter<double> voltPeakToPeakAmplitudeParam = new VectorParameter<double>(
             "Peak To Peak Amplitude", 12, new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, 1,
-                Prefixes.None, Units.Volts), Widgets.QuantizedEntry) {IsOverriden = true};
+                Prefixes.None, Units.Volts), Widgets.NumericUpDown) {IsOverriden = true};
 
         private VectorParameter<int> relativePhaseParam = new VectorParameter<int>("Relative Phase", 0,
-            new VirtualRangeValidator<int>(-180, 180, 1, Prefixes.None, Units.DegreesOfTurn),
-            Widgets.QuantizedEntry);
+            new VirtualRangeValidator<int>(-180, 180, 1, Prefixes.None, Units.Degrees),
+            Widgets.NumericUpDown);
 
         private VectorParameter<bool> unsignedDataParam = new VectorParameter<bool>("Unsigned Data", false);
 
@@ -179,17 +179,17 @@ namespace Vector.Common
             AnalogSignalGenerator analogSignalGenerator =
                 GetSignalGenerator(Math.Sign(desiredFreq) * actualFreq, amplitude, phaseOffset);
 
-            generator.SetSampleRateHz(dataRate).SetCoherency(SignalCoherency.None).SetIsComplex(createComplexData)
+            generator.SetSampleRateHz(dataRate).SetCoherency(SignalCoherency.NoCoherencyEnforced).SetIsComplex(createComplexData)
                 .SetOffset(sigOffset).AddSignalGenerator(analogSignalGenerator);
 
             DataMetaInformation metaInformation = new DataMetaInformation()
             {
                 IsComplex = createComplexData,
                 Resolution = resolution,
-                Format = BinaryNumberFormat.SignedFractionQn,
+                Format = BinaryNumberFormat.FloatingPoint,
                 BytesPerSample = 4,
                 SourceId = 0,
-                SourcePathType = SourcePathType.CsaObjectModelPath,
+                SourcePathType = SourcePathType.Context,
                 SourcePath = this.GetPath(),
                 SampleCount = recordLength,
                 DisplayScale = 1 / Math.Pow(2, resolution - 1),
@@ -231,7 +231,7 @@ namespace Vector.Common
                 metaInformation = new DataMetaInformation(metaInformation);
 
                 metaInformation.Format = (unsigned)
-                    ? BinaryNumberFormat.UnsignedFractionQn
+                    ? BinaryNumberFormat.Unsigned
                     : BinaryNumberFormat.TwosComplement;
 
                 if (createComplexData)

@@ -1,6 +1,5 @@
 using DortaTor.Csa;
 using DortaTor.Csa.Evaluation.Data;
-using DortaTor.Csa.Evaluation.Data.Descriptors;
 using DortaTor.Csa.Evaluation.Data.Enumerations;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
@@ -21,27 +20,27 @@ namespace Vector.Common
     {
         private readonly SignalBuilder generator;
         private VectorParameter<double> dataRateParam = 
-            new VectorParameter<double>("Data Rate", 100000000.0, Widgets.IntegerSpinEdit);
+            new VectorParameter<double>("Data Rate", 100000000.0, Widgets.NumericUpDown);
         private VectorParameter<double> startFrequencyParam = 
-            new VectorParameter<double>("Start Frequency", 5000000.0, Widgets.IntegerSpinEdit);
+            new VectorParameter<double>("Start Frequency", 5000000.0, Widgets.NumericUpDown);
         private VectorParameter<double> stopFrequencyParam =
-            new VectorParameter<double>("Stop Frequency", 10000000.0, Widgets.IntegerSpinEdit);
+            new VectorParameter<double>("Stop Frequency", 10000000.0, Widgets.NumericUpDown);
         private VectorParameter<int> resolutionParam =
-            new VectorParameter<int>("Resolution", 16, new VirtualRangeValidator<int>(1, 64, 1, Prefixes.None, Units.Bits), Widgets.SpinEdit);
+            new VectorParameter<int>("Resolution", 16, new VirtualRangeValidator<int>(1, 64, 1, Prefixes.None, Units.Bits), Widgets.NumericUpDown);
         private VectorParameter<bool> quantizeDataParam =
             new VectorParameter<bool>("Quantize Data", true, Widgets.CheckBox);
         private VectorParameter<int> recordLengthParam =
-            new VectorParameter<int>("Record Length", 0x4000, new VirtualRangeValidator<int>(0, 0x7fffffff, 0x100), Widgets.SpinEdit);
+            new VectorParameter<int>("Record Length", 0x4000, new VirtualRangeValidator<int>(0, 0x7fffffff, 0x100), Widgets.NumericUpDown);
         private VectorParameter<double> offsetParam =
-            new VectorParameter<double>("Offset", 0.0, new VirtualRangeValidator<double>(-1.7976931348623157E+308, 1.7976931348623157E+308, 1.0), Widgets.SpinEdit);
+            new VectorParameter<double>("Offset", 0.0, new VirtualRangeValidator<double>(-1.7976931348623157E+308, 1.7976931348623157E+308, 1.0), Widgets.NumericUpDown);
         private VectorParameter<string> amplitudeControlParam =
-            new VectorParameter<string>("Amplitude Control", "dB", new VirtualEnumerationValidator<string>(new List<string> { "dB", "V" }), Widgets.TextCombo);
+            new VectorParameter<string>("Amplitude Control", "dB", new VirtualEnumerationValidator<string>(new List<string> { "dB", "V" }), Widgets.DropDownListBox);
         private VectorParameter<double> dBAttenuationParam =
-            new VectorParameter<double>("Attenuation", 0.0, new VirtualRangeValidator<double>(0.0, 1.7976931348623157E+308, 1.0, Prefixes.None, Units.Decibel), Widgets.SpinEdit);
+            new VectorParameter<double>("Attenuation", 0.0, new VirtualRangeValidator<double>(0.0, 1.7976931348623157E+308, 1.0, Prefixes.None, Units.dB), Widgets.NumericUpDown);
         private VectorParameter<double> voltPeakToPeakAmplitudeParam =
-            new VectorParameter<double>("Peak To Peak Amplitude", 12.0, new VirtualRangeValidator<double>(-1.7976931348623157E+308, 1.7976931348623157E+308, 1.0, Prefixes.None, Units.Volt), Widgets.SpinEdit) { IsOverriden = true };
+            new VectorParameter<double>("Peak To Peak Amplitude", 12.0, new VirtualRangeValidator<double>(-1.7976931348623157E+308, 1.7976931348623157E+308, 1.0, Prefixes.None, Units.Volts), Widgets.NumericUpDown) { IsOverriden = true };
         private VectorParameter<int> relativePhaseParam =
-            new VectorParameter<int>("Relative Phase", 0, new VirtualRangeValidator<int>(-180, 180, 1, Prefixes.None, Units.Degree), Widgets.SpinEdit);
+            new VectorParameter<int>("Relative Phase", 0, new VirtualRangeValidator<int>(-180, 180, 1, Prefixes.None, Units.Degrees), Widgets.NumericUpDown);
         private VectorParameter<bool> unsignedDataParam =
             new VectorParameter<bool>("Unsigned Data", false, Widgets.CheckBox);
         private VectorParameter<bool> generateComplexDataParam =
@@ -110,7 +109,7 @@ namespace Vector.Common
                 Format = BinaryNumberFormat.FloatingPoint,
                 BytesPerSample = 4,
                 SourceId = 0,
-                SourcePathType = SourcePathType.ObsGeneratedDataPath,
+                SourcePathType = SourcePathType.Context,
                 SourcePath = this.GetPath(),
                 SampleCount = numberOfSamples,
                 DisplayScale = 1.0 / Math.Pow(2, resolution - 1),
@@ -167,7 +166,7 @@ namespace Vector.Common
                 // The metadata is copied before the format changes, so the copy describes the
                 // quantized view while the record keeps the float description.
                 dataInfo = new DataMetaInformation(dataInfo);
-                dataInfo.Format = unsignedData ? BinaryNumberFormat.FixedPointUnsigned : BinaryNumberFormat.FixedPointTwosComplement;
+                dataInfo.Format = unsignedData ? BinaryNumberFormat.Unsigned : BinaryNumberFormat.TwosComplement;
                 if (generateComplex)
                 {
                     (vec as IComplexSampleData).ApplyLazyComplexConversion(dataInfo, sampleConverter);
@@ -192,14 +191,14 @@ namespace Vector.Common
             {
                 // In dB mode the attenuation and unsigned settings are active again, and the volt
                 // amplitude is fixed at its present value.
-                this.RemoveParameterOverrides(dBAttenuationParam.Name, unsignedDataParam.Name);
+                this.RemoveParameterOverrides(new[] { dBAttenuationParam.Name, unsignedDataParam.Name });
                 var overrideDictionary = new StringKeyDictionary<string>();
                 overrideDictionary.Add(voltPeakToPeakAmplitudeParam.Name, voltPeakToPeakAmplitudeParam.Data.ToString());
                 this.ApplyParameterOverrides(overrideDictionary);
             }
             else
             {
-                this.RemoveParameterOverrides(voltPeakToPeakAmplitudeParam.Name);
+                this.RemoveParameterOverrides(new[] { voltPeakToPeakAmplitudeParam.Name });
                 var overrideDictionary = new StringKeyDictionary<string>();
                 overrideDictionary.Add(dBAttenuationParam.Name, dBAttenuationParam.Data.ToString());
                 // Volt mode applies no unsigned shift, so the unsigned setting is pinned to false.

@@ -5,7 +5,6 @@ using DortaTor.Csa.Objects;
 using DortaTor.Csa.VectorGenerator;
 using DortaTor.Csa;
 using System.Linq;
-using DortaTor.Csa.Evaluation.Data.Descriptors;
 
 namespace Vector.Common
 {
@@ -32,7 +31,7 @@ namespace Vector.Common
                 Format = BinaryNumberFormat.FloatingPoint,
                 BytesPerSample = 4,
                 SourceId = 0,
-                SourcePathType = SourcePathType.ObsGeneratedDataPath,
+                SourcePathType = SourcePathType.Context,
                 SourcePath = this.GetPath(),
                 SampleCount = numberOfSamples,
                 DisplayScale = 1.0,

@@ -1,6 +1,7 @@
 namespace Vector.Common
 {
     using DortaTor.Csa.Evaluation.Data;
+    using DortaTor.Csa.Evaluation.Data.Enumerations;
     using DortaTor.Csa.Evaluation.Data.Interfaces;
     using DortaTor.Csa.Evaluation.Devices.Parameters;
     using DortaTor.Csa.Numerics;
@@ -19,8 +20,8 @@ namespace Vector.Common
     public class MultiToneVector : VectorBuilderBase<ISampleData>
     {
         private readonly SignalBuilder generator;
-        private VectorParameter<double> dataRateParam = new VectorParameter<double>("Data Rate", 100000000, new VirtualRangeValidator<double>(double.Epsilon, double.MaxValue, 1, Prefixes.None, Units.Hertz), Widgets.OneWay);
-        private VectorParameter<int> resolutionParam = new VectorParameter<int>("Resolution", 16, new VirtualRangeValidator<int>(1, 64, 1, Prefixes.None, Units.Bit), Widgets.Textbox);
+        private VectorParameter<double> dataRateParam = new VectorParameter<double>("Data Rate", 100000000, new VirtualRangeValidator<double>(double.Epsilon, double.MaxValue, 1, Prefixes.None, Units.Hz), Widgets.TextBlock);
+        private VectorParameter<int> resolutionParam = new VectorParameter<int>("Resolution", 16, new VirtualRangeValidator<int>(1, 64, 1, Prefixes.None, Units.Bits), Widgets.Textbox);
         private VectorParameter<bool> quantizeDataParam = new VectorParameter<bool>("Quantize Data", true, Widgets.Checkbox);
         private VectorParameter<int> recordLengthParam = new VectorParameter<int>("Record Length", 16384, new VirtualRangeValidator<int>(1, int.MaxValue, 256), Widgets.Textbox);
         private VectorParameter<bool> minimizeRecordLengthParam = new VectorParameter<bool>("Minimize Record Length", false, Widgets.Checkbox);
@@ -30,18 +31,18 @@ namespace Vector.Common
         private VectorParameter<bool> allowEvenCycleCountParam = new VectorParameter<bool>("Allow even cycle count", false, Widgets.Checkbox);
         private VectorParameter<bool> generateComplexDataParam = new VectorParameter<bool>("Generate Complex Data", false, Widgets.Checkbox);
         private VectorParameter<int> numberOfSineWaves = new VectorParameter<int>("Number of Sine Waves", 1, new VirtualRangeValidator<int>(1, int.MaxValue, 1), Widgets.Textbox);
-        private VectorParameter<int> relativePhaseParam = new VectorParameter<int>("Relative Phase", 0, new VirtualRangeValidator<int>(-180, 180, 1, Prefixes.None, Units.Degree), Widgets.Textbox);
-        private VectorParameter<double> firstFrequencyParam = new VectorParameter<double>("Frequency 1", 10000000, Widgets.OneWay);
+        private VectorParameter<int> relativePhaseParam = new VectorParameter<int>("Relative Phase", 0, new VirtualRangeValidator<int>(-180, 180, 1, Prefixes.None, Units.Degrees), Widgets.Textbox);
+        private VectorParameter<double> firstFrequencyParam = new VectorParameter<double>("Frequency 1", 10000000, Widgets.TextBlock);
         /// <summary>
         /// Actual frequency is computed, never typed, so it is overridden from the start. It is
         /// refreshed by ActualFrequenciesChanged.
         /// </summary>
-        private VectorParameter<double> actualFirstFrequencyParam = new VectorParameter<double>("Actual Frequency 1", 10000000, new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, 1, Prefixes.None, Units.Hertz), Widgets.Textbox) { IsOverriden = true };
-        private VectorParameter<double> firstAttenuation = new VectorParameter<double>("Attenuation 1", 0, new VirtualRangeValidator<double>(0, double.MaxValue, 1, Prefixes.None, Units.DbTen), Widgets.Textbox);
+        private VectorParameter<double> actualFirstFrequencyParam = new VectorParameter<double>("Actual Frequency 1", 10000000, new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, 1, Prefixes.None, Units.Hz), Widgets.Textbox) { IsOverriden = true };
+        private VectorParameter<double> firstAttenuation = new VectorParameter<double>("Attenuation 1", 0, new VirtualRangeValidator<double>(0, double.MaxValue, 1, Prefixes.None, Units.dB), Widgets.Textbox);
         /// <summary>
         /// The default mode is dB, so the peak-to-peak control starts overridden.
         /// </summary>
-        private VectorParameter<double> firstVoltPeakToPeak = new VectorParameter<double>("Peak To Peak Amplitude 1", 12, new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, 1.0, Prefixes.None, Units.Volt), Widgets.Textbox) { IsOverriden = true };
+        private VectorParameter<double> firstVoltPeakToPeak = new VectorParameter<double>("Peak To Peak Amplitude 1", 12, new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, 1.0, Prefixes.None, Units.Volts), Widgets.Textbox) { IsOverriden = true };
         private Stack<VectorParameter<double>> frequencies = new Stack<VectorParameter<double>>();
         private Stack<VectorParameter<double>> actualFrequencies = new Stack<VectorParameter<double>>();
         private Stack<VectorParameter<double>> attenuations = new Stack<VectorParameter<double>>();
@@ -179,10 +180,10 @@ namespace Vector.Common
             {
                 IsComplex = complex,
                 Resolution = resolution,
-                Format = BinaryNumberFormat.TestingFormat,
+                Format = BinaryNumberFormat.FloatingPoint,
                 BytesPerSample = 4,
                 SourceId = 0,
-                SourcePathType = SourcePathType.Static,
+                SourcePathType = SourcePathType.None,
                 SourcePath = this.GetPath(),
                 SampleCount = sampleCount,
                 DisplayScale = 1 / Math.Pow(2, resolution - 1),
@@ -256,12 +257,12 @@ namespace Vector.Common
                 {
                     // Names must follow the "Frequency N" and "Actual Frequency N" pattern,
                     // because ActualFrequenciesChanged pairs them by name.
-                    var freq = new VectorParameter<double>($"Frequency {i}", 10000000, Widgets.OneWay);
+                    var freq = new VectorParameter<double>($"Frequency {i}", 10000000, Widgets.TextBlock);
                     this.frequencies.Push(freq);
                     InternalParameters.Add(freq);
 
                     var actualFreq = new VectorParameter<double>($"Actual Frequency {i}", 10000000,
-                        new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, 1, Prefixes.None, Units.Hertz), Widgets.Textbox)
+                        new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, 1, Prefixes.None, Units.Hz), Widgets.Textbox)
                     {
                         IsOverriden = true
                     };
@@ -271,7 +272,7 @@ namespace Vector.Common
                     // Only the control for the active amplitude mode is left editable. The other
                     // is marked overridden, matching AmplitudeControlChanged.
                     var atten = new VectorParameter<double>($"Attenuation {i}", 0,
-                        new VirtualRangeValidator<double>(0, double.MaxValue, 1, Prefixes.None, Units.DbTen), Widgets.Textbox)
+                        new VirtualRangeValidator<double>(0, double.MaxValue, 1, Prefixes.None, Units.dB), Widgets.Textbox)
                     {
                         IsOverriden = !isDecibels
                     };
@@ -279,7 +280,7 @@ namespace Vector.Common
                     InternalParameters.Add(atten);
 
                     var vppf = new VectorParameter<double>($"Peak To Peak Amplitude {i}", 12,
-                        new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, 1.0, Prefixes.None, Units.Volt), Widgets.Textbox)
+                        new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, 1.0, Prefixes.None, Units.Volts), Widgets.Textbox)
                     {
                         IsOverriden = isDecibels
                     };

@@ -9,6 +9,7 @@ namespace Vector.Common
     using DortaTor.Csa.Evaluation.Data;
     using DortaTor.Csa.Evaluation.Data.Enumerations;
     using DortaTor.Csa.Evaluation.Data.Interfaces;
+    using DortaTor.Csa.Objects;
     using DortaTor.Csa.Evaluation.Devices.Parameters;
     using DortaTor.Csa.Numerics;
     using DortaTor.Csa.UI;
@@ -28,21 +29,21 @@ namespace Vector.Common
         /// earlier noise sources don't accumulate.
         /// </summary>
         private readonly SignalBuilder generator;
-        private VectorParameter<double> dataRateParam = new ("Data Rate", 100000000, Widgets.EngineeringNotation);
-        private VectorParameter<int> resolutionParam = new ("Resolution", 16, new VirtualRangeValidator<int>(1, 64, 1, Prefixes.None, Units.Bits), Widgets.TextFieldWithSlider);
+        private VectorParameter<double> dataRateParam = new ("Data Rate", 100000000, Widgets.EngineeringTextBox);
+        private VectorParameter<int> resolutionParam = new ("Resolution", 16, new VirtualRangeValidator<int>(1, 64, 1, Prefixes.None, Units.Bits), Widgets.Slider);
         private VectorParameter<bool> quantizeDataParam = new ("Quantize Data", true);
-        private VectorParameter<int> recordLengthParam = new ("Record Length", 16384, new VirtualRangeValidator<int>(0, int.MaxValue, 256), Widgets.TextFieldWithSlider);
-        private VectorParameter<string> amplitudeControlParam = new ("Amplitude Control", "dB", new VirtualEnumerationValidator<string>(new[] { "dB", "V" }), Widgets.StringSelectionList);
-        private VectorParameter<double> dBAttenuationParam = new ("Attenuation", 0.0, new VirtualRangeValidator<double>(0.0, double.MaxValue, 1.0, Prefixes.None, Units.Decibel), Widgets.TextFieldWithSlider);
+        private VectorParameter<int> recordLengthParam = new ("Record Length", 16384, new VirtualRangeValidator<int>(0, int.MaxValue, 256), Widgets.Slider);
+        private VectorParameter<string> amplitudeControlParam = new ("Amplitude Control", "dB", new VirtualEnumerationValidator<string>(new[] { "dB", "V" }), Widgets.DropDownListBox);
+        private VectorParameter<double> dBAttenuationParam = new ("Attenuation", 0.0, new VirtualRangeValidator<double>(0.0, double.MaxValue, 1.0, Prefixes.None, Units.dB), Widgets.Slider);
         /// <summary>
         /// Starts overridden because the default amplitude control is dB, where this value is
         /// ignored; AmplitudeControlChanged keeps the override in step with the chosen mode.
         /// </summary>
-        private VectorParameter<double> voltPeakToPeakAmplitudeParam = new ("Peak To Peak Amplitude", 12.0, new VirtualRangeValidator<double>(-double.MaxValue, double.MaxValue, 1.0, Prefixes.None, Units.Volt), Widgets.TextFieldWithSlider) { IsOverriden = true };
-        private VectorParameter<double> offsetParam = new ("Offset", 0.0, new VirtualRangeValidator<double>(-double.MaxValue, double.MaxValue, 1.0), Widgets.TextFieldWithSlider);
+        private VectorParameter<double> voltPeakToPeakAmplitudeParam = new ("Peak To Peak Amplitude", 12.0, new VirtualRangeValidator<double>(-double.MaxValue, double.MaxValue, 1.0, Prefixes.None, Units.Volts), Widgets.Slider) { IsOverriden = true };
+        private VectorParameter<double> offsetParam = new ("Offset", 0.0, new VirtualRangeValidator<double>(-double.MaxValue, double.MaxValue, 1.0), Widgets.Slider);
         private VectorParameter<bool> generateComplexDataParam = new ("Generate Complex Data", false);
         private VectorParameter<bool> unsignedDataParam = new ("Unsigned Data", false);
-        private VectorParameter<string> noiseTypeParam = new ("Noise Type", "Gaussian", new VirtualEnumerationValidator<string>(new[] { "Gaussian", "Uniform" }), Widgets.DropdownList);
+        private VectorParameter<string> noiseTypeParam = new ("Noise Type", "Gaussian", new VirtualEnumerationValidator<string>(new[] { "Gaussian", "Uniform" }), Widgets.DropDownListBox);
 
         /// <summary>
         /// Initializes a new instance of the <see cref="NoiseVector"/> class.
@@ -143,7 +144,7 @@ namespace Vector.Common
                 Format = BinaryNumberFormat.FloatingPoint,
                 BytesPerSample = 4,
                 SourceId = 0,
-                SourcePathType = SourcePathType.ID,
+                SourcePathType = SourcePathType.Context,
                 SourcePath = this.GetPath(),
                 SampleCount = recordLength,
                 DisplayScale = 1.0 / Math.Pow(2.0, resolution - 1),

@@ -1,6 +1,6 @@
 namespace DortaTor.VectorGeneration
 {
-    public abstract class AnalogSignalGenerator
+    public abstract class AnalogSignalGenerator : IAnalogSignalGenerator
     {
         #region Methods
 

@@ -1,6 +1,6 @@
 namespace DortaTor.VectorGeneration
 {
-    public class CosineWave : IAnalogSignalGenerator
+    public class CosineWave : AnalogSignalGenerator
     {
         public double AmplitudeScalar { get; set; }
 
@@ -28,7 +28,7 @@ namespace DortaTor.VectorGeneration
 
         public uint FrameLength { get; set; }
 
-        public virtual double[] GetSamples(ISignalBuilder builder, uint numberOfSamples)
+        public override double[] GetSamples(ISignalBuilder builder, uint numberOfSamples)
         {
             double coherentFrequencyHz;
             var cosineWave = StaticMath.GetCosineWave(

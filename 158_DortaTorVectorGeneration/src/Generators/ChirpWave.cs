@@ -1,6 +1,6 @@
 namespace DortaTor.VectorGeneration.Generators
 {
-    public class ChirpWave : IAnalogSignalGenerator
+    public class ChirpWave : AnalogSignalGenerator
     {
         public double AmplitudeScalar { get; set; }
 
@@ -28,7 +28,7 @@ namespace DortaTor.VectorGeneration.Generators
         /// Builder coherency is not passed on; the sweep reaches EndFrequencyHz after FrameLength
         /// samples, or after all requested samples when FrameLength is zero.
         /// </summary>
-        public double[] GetSamples(ISignalBuilder builder, uint numberOfSamples)
+        public override double[] GetSamples(ISignalBuilder builder, uint numberOfSamples)
         {
             return StaticMath.GetChirpWave(
                 numberOfSamples,

@@ -10,7 +10,7 @@ namespace DortaTor.VectorGeneration.Generators
     /// <remarks>
     ///     This class inherits from System.Object
     /// </remarks>
-    public class GaussianWhiteNoise : IAnalogSignalGenerator
+    public class GaussianWhiteNoise : AnalogSignalGenerator
     {
         /// <summary>
         ///     Linear scalar representation of the amplitude of the signal
@@ -64,7 +64,7 @@ namespace DortaTor.VectorGeneration.Generators
         public int? QuadratureSeed { get; set; }
 
         /// <inheritdoc />
-        public double[] GetSamples(ISignalBuilder builder, uint numberOfSamples)
+        public override double[] GetSamples(ISignalBuilder builder, uint numberOfSamples)
         {
             // Both seeds are always passed, even for a real signal; whether the quadrature seed is
             // used depends on builder.IsComplex inside the helper. A null seed leaves the helper

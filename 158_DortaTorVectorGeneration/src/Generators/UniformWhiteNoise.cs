@@ -10,7 +10,7 @@ namespace DortaTor.VectorGeneration.Generators
     /// <remarks>
     ///     This class inherits from System.Object
     /// </remarks>
-    public class UniformWhiteNoise : IAnalogSignalGenerator
+    public class UniformWhiteNoise : AnalogSignalGenerator
     {
         /// <summary>
         ///     Linear scalar representation of the amplitude of the signal
@@ -64,7 +64,7 @@ namespace DortaTor.VectorGeneration.Generators
         public int? QuadratureSeed { get; set; }
 
         /// <inheritdoc />
-        public double[] GetSamples(ISignalBuilder builder, uint numberOfSamples)
+        public override double[] GetSamples(ISignalBuilder builder, uint numberOfSamples)
         {
             // Both seeds are always handed over; the quadrature seed only matters when
             // builder.IsComplex is true. A null seed lets the helper pick its own starting state,

@@ -1,0 +1,65 @@
+using System;
+using System.Linq;
+using System.Xml.Linq;
+using DortaTor.Csa.Evaluation.Data.Interfaces;
+using DortaTor.Csa.Evaluation.Devices.Parameters;
+using DortaTor.Csa.VectorGenerator.Interfaces;
+using Vector.Tests;
+using Xunit;
+
+namespace Vector.Common.Tests
+{
+    public class VectorTypeTests
+    {
+        private static void Set<T>(IVectorBuilder vector, string name, T value) =>
+            ((IDeviceParameter<T>)vector.Parameters.Single(p => p.Name == name)).Data = value;
+
+        private static double[] Samples(IVectorBuilder vector)
+        {
+            var data = (ISampleData)vector.VectorData;
+            var samples = new double[data.SampleCount];
+            data.CopyTo(0, samples, 0, samples.Length);
+            return samples;
+        }
+
+        [Fact]
+        public void ToneOfThePluginIsBuiltFromItsParametersAndKeepsThemThroughASavedSession()
+        {
+            var host = new VectorHost("Vector.Common");
+            Assert.Contains("Common.SingleTone", host.Repository.VectorInfoCollection.Select(i => i.ComponentId));
+
+            var tone = host.Add("Common.SingleTone", "Tone");
+            tone.DeferBuild = true;
+            Set(tone, "Data Rate", 1e6);
+            Set(tone, "Desired Frequency", 3e3);
+            Set(tone, "Record Length", 1000);
+            Set(tone, "Quantize Data", false);
+            Set(tone, "Attenuation", 6.0);
+            tone.DeferBuild = false;
+
+            // Three whole cycles in 1000 samples at 1 MHz, 6 dB below the 16-bit full scale.
+            var amplitude = 32767 * Math.Pow(10, -6.0 / 20);
+            var samples = Samples(tone);
+            Assert.False(tone.HasBuildError);
+            Assert.Equal(1000, samples.Length);
+            Assert.Equal(3e3, (double)tone.Parameters.Single(p => p.Name == "Actual Frequency").Data);
+            for (var k = 0; k < samples.Length; k += 37)
+            {
+                Assert.Equal(amplitude * Math.Sin(2 * Math.PI * 3e3 * k / 1e6), samples[k], 6);
+            }
+
+            // The record length's validator refuses 0: the parameter and the vector stay as they were.
+            Set(tone, "Record Length", 0);
+            Assert.Equal(1000, (int)tone.Parameters.Single(p => p.Name == "Record Length").Data);
+            Assert.Equal(1000, Samples(tone).Length);
+
+            var session = new XElement("Session");
+            host.Session.Save(session);
+            host.Session.Close();
+            host.Session.Open(session);
+            var restored = host.Manager.VectorGenerator.VectorBuilders.Single();
+            Assert.Equal("Tone", restored.Name);
+            Assert.Equal(samples, Samples(restored));
+        }
+    }
+}
