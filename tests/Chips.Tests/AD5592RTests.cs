@@ -33,6 +33,22 @@ namespace Chips.Tests
         }
 
         [Fact]
+        public void ReadGpioTakesTheInputPinsFromTheReadbackOverSpi()
+        {
+            var host = ChipHost.Load("Chip.AD5592R", "AD5592R", (controller, chips) => new ChipHost.ControllerNode(new SpiController()));
+            GpioSpiDevice.InputPins = 0x05;
+            GpioSpiDevice.Written.Clear();
+
+            host.Run("@ReadGPIO");
+
+            Assert.True(host.Parameter<bool>("virtual-parameter-GPInput0Value").Data);
+            Assert.False(host.Parameter<bool>("virtual-parameter-GPInput1Value").Data);
+            Assert.True(host.Parameter<bool>("virtual-parameter-GPInput2Value").Data);
+            // The GPIO read config register (0xA) is written with bit 10 set, address above its 11 data bits.
+            Assert.Equal(new byte[] { 0x00, 0x54, 0, 0 }, GpioSpiDevice.Written[GpioSpiDevice.Written.Count - 1]);
+        }
+
+        [Fact]
         public void DacValueIsRefusedAboveTwelveBits()
         {
             var dac = this.host.Parameter<int>("virtual-parameter-DAC2Value");

@@ -301,7 +301,7 @@ namespace Chips.Tests
             public bool IsPolling(int taskId) => false;
         }
 
-        private sealed class ControllerNode : ObjectNode<IObjectNode, IObjectNode>, IControllerComponent
+        internal sealed class ControllerNode : ObjectNode<IObjectNode, IObjectNode>, IControllerComponent
         {
             public ControllerNode(IController controller)
             {

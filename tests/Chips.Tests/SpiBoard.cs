@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using DortaTor.Csa;
+using DortaTor.Csa.Evaluation;
+using DortaTor.Csa.Factories;
+using DortaTor.Csa.Hardware;
+using DortaTor.Csa.Hardware.Enumerations;
+using DortaTor.Csa.Hardware.Interfaces;
+using DortaTor.Csa.Hardware.Protocol;
+using DortaTor.Csa.Interfaces;
+using DortaTor.Csa.Transactions;
+
+namespace Chips.Tests
+{
+    /// <summary>
+    /// A chip on an SPI bus that answers every read word with the state of its GPIO input pins in its third byte,
+    /// and keeps the words written to it.
+    /// </summary>
+    [ContextName(typeof(ISpiWriteReadHandler))]
+    public sealed class GpioSpiDevice : ProtocolHandler, ISpiWriteReadHandler
+    {
+        public static byte InputPins;
+
+        public static readonly List<byte[]> Written = new List<byte[]>();
+
+        private byte[] result;
+
+        public int SerialClockHz { get; set; }
+        public int CSDelayCycles { get; set; }
+        public int CSIndex { get; set; }
+        public int CSMode { get; set; }
+        public bool CSActiveHigh { get; set; }
+        public int Bus { get; set; }
+        public bool Cpha { get; set; }
+        public bool Cpol { get; set; }
+        public int BitsPerTransfer { get; set; }
+        public byte[] WriteBytes { get; set; }
+        public int WriteWordCount { get; set; }
+        public int ReadWordCount { get; set; }
+        public bool MosiIdleHigh { get; set; }
+        public bool ThreeWire { get; set; }
+        public bool HalfDuplex { get; set; }
+        public int BitsPerReadWord { get; set; }
+        public int BitsPerWriteWord { get; set; }
+
+        byte[] ITransactionResult<byte[]>.Result => this.result;
+
+        protected override void OnLocked()
+        {
+        }
+
+        protected override void OnUnlocking()
+        {
+        }
+
+        protected override void CreateValidators()
+        {
+        }
+
+        protected override void DoProtocolOperation()
+        {
+            Written.Add((byte[])this.WriteBytes.Clone());
+            this.result = new byte[Math.Max(2 * this.ReadWordCount, 0)];
+            if (this.result.Length > 2)
+            {
+                this.result[2] = InputPins;
+            }
+        }
+    }
+
+    /// <summary>
+    /// A controller whose only protocol handler is the SPI bus to the chip.
+    /// </summary>
+    internal sealed class SpiController : IController
+    {
+        public SpiController()
+        {
+            this.ProtocolHandlerManager = new ProtocolHandlerManager(this, "Spi", new TransactionBroker(new HandlerFactory(), null, new TransactionPropertyParser()), "SpiWriteRead");
+        }
+
+        public event EventHandler<AttachmentEventArgs> AttachmentStateChanged;
+
+        public event EventHandler SystemInfoChanged;
+
+        public ControllerAttachmentCategory AttachmentCategory => ControllerAttachmentCategory.Usb;
+
+        public ControllerAttachmentState AttachmentState => ControllerAttachmentState.Attached;
+
+        public IComponentInfo ControllerComponentInfo => null;
+
+        public string HardwareId => "spi-1";
+
+        public IProtocolHandlerManager ProtocolHandlerManager { get; }
+
+        public IOperationMonitor Status { get; } = new SimpleOperationMonitor();
+
+        public IEvalSystemComparer SystemComparer { get; } = new SimpleEvalSystemComparer();
+
+        public IEvalSystemInfo SystemInfo { get; } = new SimpleEvalSystemInfo();
+
+        public bool IsHidden => false;
+
+        public bool IsLocked => false;
+
+        public int DefaultMilliTimeout { get; set; } = 1000;
+
+        public void Detach()
+        {
+        }
+
+        public void Identify()
+        {
+        }
+
+        public bool TryGetInterface<T>(out T target) where T : class
+        {
+            target = null;
+            return false;
+        }
+
+        public void RefreshSystemInfo()
+        {
+        }
+
+        public void Lock()
+        {
+        }
+
+        public void Lock(int milliTimeout)
+        {
+        }
+
+        public void Unlock()
+        {
+        }
+
+        private sealed class HandlerFactory : IGenericFactory
+        {
+            public TService Create<TService>() => (TService)Activator.CreateInstance(typeof(TService));
+
+            public TService GetById<TService>(string id) =>
+                id == "Spi." + typeof(GpioSpiDevice).ComponentName() ? (TService)(object)new GpioSpiDevice() : throw new KeyNotFoundException(id);
+
+            public void Release<TService>(TService instance)
+            {
+            }
+        }
+    }
+}
