@@ -69,7 +69,7 @@ namespace Chip.AD9144.Sequences
                 for (int i = 0; i < group.PageCount; ++i)
                 {
                     // If any NCO registers are updated on this page, update those registers, including the NCO register.
-                    if (ncoRegs.Any(reg => reg.GetState(i) == BitElementState.Changed && reg.Address != NcoStart))
+                    if (ncoRegs.Any(reg => reg.GetState(i) == BitElementState.Dirty && reg.Address != NcoStart))
                     {
                         this.DoSelectPage(group, i);
                         this.DoWrite(ncoRegs, i);
@@ -99,7 +99,7 @@ namespace Chip.AD9144.Sequences
             this.writeRegister.Context = this.Context;
 
             // Write any other NCO registers.
-            foreach (var reg in ncoRegs.Where(reg => reg.State == BitElementState.Changed && reg.Address != NcoStart))
+            foreach (var reg in ncoRegs.Where(reg => reg.State == BitElementState.Dirty && reg.Address != NcoStart))
             {
                 this.writeRegister.RegisterToWrite = reg;
                 this.writeRegister.Data = reg.GetData(index, DeviceDataLevel.Active);
