@@ -191,7 +191,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9739
         private void GenericUserInterface_Load(object sender, EventArgs e)
         {
 
-            this.vectorSelectionBox1.NumberFormat = DataVectorNumberFormat.Signed;
+            this.vectorSelectionBox1.NumberFormat = DataVectorNumberFormat.TwosCompliment;
             // Overrides the designer's Hexadecimal and 16-bit defaults. The selector works with
             // signed 14-bit samples.
             this.vectorSelectionBox1.Resolution = 14;
@@ -382,7 +382,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9739
             try
             {
                 // Full port width is set before every download, whatever the board name.
-                lvdsInterface.LVDSPortWidth = LVDSPortWidth.Full;
+                lvdsInterface.LVDSPortWidth = LVDSPortWidth.DualPort;
 
                 if (evalBoardName.Contains("AD9739", true))
                 {
@@ -576,11 +576,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9739
             this.vectorSelectionBox1.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.vectorSelectionBox1.Location = new System.Drawing.Point(90, 22);
             this.vectorSelectionBox1.Name = "vectorSelectionBox1";
-            this.vectorSelectionBox1.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.Hexadecimal;
+            this.vectorSelectionBox1.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.Unsigned;
             this.vectorSelectionBox1.Resolution = 16;
             this.vectorSelectionBox1.SampleFrequency = 0D;
             this.vectorSelectionBox1.SampleFrequencyTolerance = 0D;
-            nullVector2.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.Hexadecimal;
+            nullVector2.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.Unsigned;
             nullVector2.Resolution = 2147483647;
             nullVector2.SampleRate = double.NaN;
             nullVector2.SubIndex = "";
