@@ -175,15 +175,15 @@ namespace Chip.ADF4371
         {
 
             //Define inputs
-            decimal frac1s = frac1word.Data;
+            decimal frac1s = (decimal)frac1word.Data;
             // Words are converted to decimal so the fraction keeps full precision instead of using
             // integer division.
-            decimal frac2s = frac2word.Data;
+            decimal frac2s = (decimal)frac2word.Data;
             // A modulus word of zero would throw a divide-by-zero exception in the expression
             // below.
-            decimal mods = mod2word.Data;
+            decimal mods = (decimal)mod2word.Data;
             // Per this formula, N = INT + (FRAC1 + FRAC2/MOD2) / 2^25.
-            decimal ints = int_word.Data;
+            decimal ints = (decimal)int_word.Data;
 
             //define 25 bit shift (2 to the 25)
             decimal shift = 33554432;

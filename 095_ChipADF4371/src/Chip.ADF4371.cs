@@ -79,7 +79,7 @@ namespace Chip.ADF4371
         private readonly VirtualParameter<decimal> ADCAutoEn = new VirtualParameter<decimal>("ADCClockAutoset", "ADCAutoEn", 1, Widgets.ComboBox);
         private readonly VirtualParameter<double> TotCalt = new VirtualParameter<double>("Total Cal Time", "TotCalTime", 3321.2, Widgets.TextBox);
         private readonly VirtualParameter<decimal> ResyncTimeout = new VirtualParameter<decimal>("Resync Timeout", "ResyncTimeout", 1, Widgets.TextBox);
-        private readonly VirtualParameter<int> R10 = new VirtualParameter<int>("Register10Data", "R10Data", 50, Widgets.Register);
+        private readonly VirtualParameter<int> R10 = new VirtualParameter<int>("Register10Data", "R10Data", 50, Widgets.HexTextBox);
         private readonly VirtualParameter<decimal> TempDegC = new VirtualParameter<decimal>("Temperature Deg C", "TempDegC", 50, Widgets.TextBox);
         private readonly VirtualParameter<decimal> LockStatusRB = new VirtualParameter<decimal>("Lock Status Check", "LockStatusCheck", 0, Widgets.TextBox);
         private readonly VirtualParameter<decimal> SweepStartVCOfreq = new VirtualParameter<decimal>("VCO Start Freq", "VCOstartfreq", 5000000000, Widgets.TextBox);
@@ -91,19 +91,19 @@ namespace Chip.ADF4371
         private readonly VirtualParameter<decimal> VCOCalStopFreq = new VirtualParameter<decimal>("Cal Bypass Stop Freq", "BypassStopFreq", 5100000000, Widgets.TextBox);
         private readonly VirtualParameter<decimal> VCOCalStepSize = new VirtualParameter<decimal>("Cal Bypass Step Size", "BypassStepSize", 1000000, Widgets.TextBox);
         private readonly VirtualParameter<decimal> VCOCalSteps = new VirtualParameter<decimal>("Cal Bypass Steps", "BypassSteps", 50, Widgets.TextBox);
-        private readonly VirtualParameter<decimal> VCOCore = new VirtualParameter<decimal>("VCOCore", "Core", 1, Widgets.Register);
+        private readonly VirtualParameter<decimal> VCOCore = new VirtualParameter<decimal>("VCOCore", "Core", 1, Widgets.HexTextBox);
         private readonly VirtualParameter<decimal> AutoRB = new VirtualParameter<decimal>("Automatic Readback", "AutoReadback", 0, Widgets.ComboBox);
         private readonly VirtualParameter<int> CalBypassWriteIteration = new VirtualParameter<int>("Cal Bypass Curr Iteration", "CalCurrIt", 0, Widgets.TextBox);
         /// <summary>
         /// Calibration table columns carry range validators, so entries outside these limits are
         /// rejected.
         /// </summary>
-        private readonly VirtualParameter<decimal> TableVCOFreqColumn = new VirtualParameter<decimal>("VCO Frequency", "VCOFreqTable", 5000000000, new VirtualRangeValidator<decimal>(4000000000, 8000000000, 1), Widgets.Unspecified);
-        private readonly VirtualParameter<decimal> TableVCOCoreColumn = new VirtualParameter<decimal>("VCO Core", "VCOCoreTable", 2, new VirtualRangeValidator<decimal>(0, 4, 1), Widgets.Unspecified);
-        private readonly VirtualParameter<decimal> TableVCOBandColumn = new VirtualParameter<decimal>("VCO Band", "VCOBandTable", 130, new VirtualRangeValidator<decimal>(0, 255, 1), Widgets.Unspecified);
-        private readonly VirtualParameter<decimal> TableVCOBiasColumn = new VirtualParameter<decimal>("VCO Bias", "VCOBiasTable", 5, new VirtualRangeValidator<decimal>(0, 15, 1), Widgets.Unspecified);
-        private readonly VirtualParameter<int> ColumnSelectionIndex = new VirtualParameter<int>("Column Selection Index", "ColumnIndex", 0, Widgets.Unspecified);
-        private readonly VirtualParameter<decimal> ColumnDisplayData = new VirtualParameter<decimal>("Column Data Display", "ColumnData", 0, Widgets.Unspecified);
+        private readonly VirtualParameter<decimal> TableVCOFreqColumn = new VirtualParameter<decimal>("VCO Frequency", "VCOFreqTable", 5000000000, new VirtualRangeValidator<decimal>(4000000000, 8000000000, 1), Widgets.None);
+        private readonly VirtualParameter<decimal> TableVCOCoreColumn = new VirtualParameter<decimal>("VCO Core", "VCOCoreTable", 2, new VirtualRangeValidator<decimal>(0, 4, 1), Widgets.None);
+        private readonly VirtualParameter<decimal> TableVCOBandColumn = new VirtualParameter<decimal>("VCO Band", "VCOBandTable", 130, new VirtualRangeValidator<decimal>(0, 255, 1), Widgets.None);
+        private readonly VirtualParameter<decimal> TableVCOBiasColumn = new VirtualParameter<decimal>("VCO Bias", "VCOBiasTable", 5, new VirtualRangeValidator<decimal>(0, 15, 1), Widgets.None);
+        private readonly VirtualParameter<int> ColumnSelectionIndex = new VirtualParameter<int>("Column Selection Index", "ColumnIndex", 0, Widgets.None);
+        private readonly VirtualParameter<decimal> ColumnDisplayData = new VirtualParameter<decimal>("Column Data Display", "ColumnData", 0, Widgets.None);
        
         private readonly VirtualParameter<decimal> NumberOfBands = new VirtualParameter<decimal>("Number of bands", "NumbOfBands", 2, Widgets.TextBox);
         private readonly VirtualParameter<int> FreqCountIteration = new VirtualParameter<int>("Freq Count Curr Iteration", "FreqCountCurrIt", 0, Widgets.TextBox);

@@ -5,7 +5,6 @@ using DortaTor.Csa.Objects;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using System;
-using DortaTor.Csa.Evaluation.Core;
 
 namespace Chip.ADF4371.Sequences
 {

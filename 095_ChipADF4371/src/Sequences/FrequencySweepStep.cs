@@ -46,7 +46,7 @@ namespace Chip.ADF4371.Sequences
             decimal stop_freq_d = (decimal)stop_freq;
             decimal spacing_d = (decimal)freq_spacing;
 
-            if (!owner.Sequences.TryGetSequence(DeviceSequenceId.Initialize, out DeviceSequenceTransaction seq))
+            if (!owner.Sequences.TryGetSequence(DeviceSequenceId.ApplySettings, out DeviceSequenceTransaction seq))
             {
                 throw new InvalidOperationException("Could not resolve Apply Settings!");
             }

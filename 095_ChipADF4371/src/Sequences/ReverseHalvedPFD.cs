@@ -19,7 +19,7 @@ namespace Chip.ADF4371.Sequences
         {
             var chip = Context as ADF4371Chip;
             // Throws before any write if the ApplySuite sequence can't be resolved.
-            if (!chip.Sequences.TryGetSequence(ADF4371Chip.Sequence.ApplySuite, out DeviceSequenceTransaction applySettings)) throw new InvalidOperationException("Could not resolve Apply Settings!");
+            if (!chip.Sequences.TryGetSequence(DeviceSequenceId.ApplySettings, out DeviceSequenceTransaction applySettings)) throw new InvalidOperationException("Could not resolve Apply Settings!");
 
             var writeRegister = TransactionManager.TransactionBroker.Create<WriteRegisterTransaction>();
             var writeBitfield = TransactionManager.TransactionBroker.Create<WriteBitfieldTransaction>();

@@ -1,7 +1,6 @@
 using System.Numerics;
 using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Control;
-using DortaTor.Csa.Evaluation.Core;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Objects;

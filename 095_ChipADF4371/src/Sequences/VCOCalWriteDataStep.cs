@@ -38,7 +38,7 @@ namespace Chip.ADF4371.Sequences
 
             DeviceSequenceTransaction applySettingsTransaction;
 
-            if (chip.Sequences.TryGetSequence(StandardSequenceId.ApplySettings, out applySettingsTransaction) == false)
+            if (chip.Sequences.TryGetSequence(DeviceSequenceId.ApplySettings, out applySettingsTransaction) == false)
             {
                 throw new InvalidOperationException("Could not resolve Apply Settings!");
             }
