@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using DortaTor.Csa.Evaluation.Boards.Interfaces;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Enumerations;
 using DortaTor.Csa.Evaluation.Control;
@@ -11,7 +10,6 @@ using Support.IIO.Controllers;
 using DortaTor.Csa.Evaluation.Data.Analysis.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using Support.IIO.Models;
-using DortaTor.Csa.Evaluation.Data.Analysis.Parameters;
 using DortaTor.Csa.PluginSupport;
 
 namespace Support.IIO

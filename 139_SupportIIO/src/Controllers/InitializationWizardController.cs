@@ -1,5 +1,4 @@
 using DortaTor.Csa;
-using DortaTor.Csa.Configuration;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Wizard.ViewModels;
@@ -17,7 +16,6 @@ using Hardware.IIOSupport.Protocol;
 using Support.IIO.Models;
 using Support.IIO.Boards;
 using Support.IIO.Chips;
-using DortaTor.Csa.Debugging;
 
 namespace Support.IIO.Controllers
 {

@@ -8,23 +8,14 @@ using DortaTor.Csa.Boards;
 using DortaTor.Csa.Classes;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Chips;
-using DortaTor.Csa.Evaluation.Classes.Adef;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Evaluation.Extensions;
-using DortaTor.Csa.Evaluation.MemoryMap.Service;
-using DortaTor.Csa.Evaluation.SignalChain;
-using DortaTor.Csa.Evaluation.SignalPaths;
-using DortaTor.Csa.Evaluation.SignalStudio;
 using DortaTor.Csa.Evaluation.Wizard.ViewModels;
 using DortaTor.Csa.Evaluation.Wizard;
-using DortaTor.Csa.Evaluation.Wizard.Views;
 using DortaTor.Csa.Hardware;
-using DortaTor.Csa.Program.Info.Parts;
-using DortaTor.Csa.Services.RestoreRegisters;
-using DortaTor.Csa.Services.RestoreRegisters.RestoreRegisterProviders;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.UI;
 using DortaTor.Csa.Validation;
@@ -34,7 +25,6 @@ using Support.IIO.Models;
 using Hardware.IIOSupport;
 using Hardware.IIOSupport.InfoClasses;
 using Hardware.IIOSupport.Protocol;
-using Support.IIO.Views;
 
 namespace Support.IIO.Controllers
 {

@@ -4,7 +4,6 @@ using DortaTor.Csa;
 using DortaTor.Csa.Evaluation.Data;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Evaluation.Data.Parameters;
-using DortaTor.Csa.Evaluation.Devices.Characteristics;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Objects;
