@@ -1,7 +1,9 @@
 // Plain stand-in for NationalInstruments.VisaNS.UsbRaw (NI-VISA): a raw USB session. No device can
-// be reached here, so opening any resource fails with VisaException (resource not found); the
-// members exist so that the callers compile and keep their shape.
+// be reached here, so opening a resource fails with VisaException (resource not found), except the
+// one unit that NIVISA_STANDIN_UNIT names (ResourceManager): its vendor requests (control transfers)
+// answer with what was written under the same request, value and index; it has no bulk pipes.
 using System;
+using System.Collections.Generic;
 
 namespace NationalInstruments.VisaNS
 {
@@ -14,6 +16,11 @@ namespace NationalInstruments.VisaNS
 
         public UsbRaw(string resourceName, AccessModes accessMode, int openTimeout, bool useDefaultSettings)
         {
+            if (resourceName != null && resourceName == ResourceManager.StandInUnit)
+            {
+                ResourceName = resourceName;
+                return;
+            }
             throw new VisaException(VisaStatusCode.ErrorResourceNotFound,
                 "The VISA resource '" + resourceName + "' was not found: no device is reachable.");
         }
@@ -28,17 +35,25 @@ namespace NationalInstruments.VisaNS
 
         public byte[] ControlIn(short requestType, short request, short value, short index, short length)
         {
-            throw NotConnected();
+            byte[] written;
+            byte[] data = new byte[length];
+            lock (Requests)
+                if (Requests.TryGetValue(Tuple.Create(request, value, index), out written))
+                    Array.Copy(written, data, Math.Min(written.Length, data.Length));
+            return data;
         }
 
+        /// <summary>A request without data carries its value, which a read of the request and index gives back.</summary>
         public void ControlOut(short requestType, short request, short value, short index)
         {
-            throw NotConnected();
+            ControlOut(requestType, request, 0, index, BitConverter.GetBytes(value));
         }
 
         public void ControlOut(short requestType, short request, short value, short index, byte[] data)
         {
-            throw NotConnected();
+            if (ResourceName == null) throw NotConnected();
+            lock (Requests)
+                Requests[Tuple.Create(request, value, index)] = (byte[])data.Clone();
         }
 
         public void Write(byte[] buffer)
@@ -69,6 +84,9 @@ namespace NationalInstruments.VisaNS
         public void Dispose()
         {
         }
+
+        /// <summary>What the stand-in unit was sent, by request, value and index (shared by its sessions).</summary>
+        private static readonly Dictionary<Tuple<short, short, short>, byte[]> Requests = new Dictionary<Tuple<short, short, short>, byte[]>();
 
         private static VisaException NotConnected()
         {
