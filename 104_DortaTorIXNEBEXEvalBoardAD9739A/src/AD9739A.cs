@@ -4,7 +4,6 @@ using System.Linq;
 
 using DortaTor.IXNEBEX.Interfaces;
 using DortaTor.IXNEBEX.UI;
-using DortaTor.IXNEBEX.Common;
 using DortaTor.Csa;
 
 namespace DortaTor.IXNEBEX.EvalBoard.AD9739A

@@ -2,6 +2,7 @@ using DortaTor.Csa;
 using DortaTor.IXNEBEX.EvalBoard.AD9739A.Properties;
 using DortaTor.IXNEBEX.Interfaces;
 using DortaTor.IXNEBEX.UI;
+using Enumerations = DortaTor.IXNEBEX.Interfaces.Enumerations;
 using DortaTor.Vector.Common;
 using System;
 using System.Collections.Generic;
@@ -135,7 +136,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9739A
 
         private void GenericUserInterface_Load(object sender, EventArgs e)
         {
-            vectorSelectionBox1.NumberFormat = DataVectorNumberFormat.Float;
+            vectorSelectionBox1.NumberFormat = DataVectorNumberFormat.Unknown;
             vectorSelectionBox1.Resolution = 14;
         }
 
@@ -297,7 +298,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9739A
             try
             {
                 // The port width is set before the download starts.
-                lvdsInterface.LVDSPortWidth = Enumerations.LVDSPortWidth.Width16;
+                lvdsInterface.LVDSPortWidth = Enumerations.LVDSPortWidth.Bit16;
 
                 // The AD9739A name is tested before AD9737A, so a name containing both takes the
                 // unscaled path. If neither name matches, nothing is downloaded and the controls
