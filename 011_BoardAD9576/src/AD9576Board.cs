@@ -36,14 +36,14 @@ namespace Board.AD9576
                 }
                 var stateControl = sender as DortaTor.Csa.Hardware.Interfaces.IHardwareStateControl;
                 // The sender must be the hardware state control and report Ready; otherwise setup
-                // runs only over a wireless link.
-                if (stateControl != null && stateControl.CurrentState == DortaTor.Csa.Hardware.Enumerations.HardwareState.Ready)
+                // runs only over a network (wireless) link.
+                if (stateControl != null && stateControl.CurrentState == DortaTor.Csa.Hardware.Enumerations.HardwareState.Good)
                 {
                     this.ExecuteSetupSequence();
                 }
                 else
                 {
-                    if (this.Controller.AttachmentCategory == ControllerAttachmentCategory.Wireless)
+                    if (this.Controller.AttachmentCategory == ControllerAttachmentCategory.Network)
                     {
                         this.ExecuteSetupSequence();
                     }

@@ -1,12 +1,20 @@
 using System.Linq;
+using System.Numerics;
+using DortaTor.Csa.Evaluation;
+using DortaTor.Csa.Evaluation.Device.Interfaces;
+using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Chips;
+using Castle.MicroKernel.Registration;
+using DortaTor.Csa.Evaluation.Data.Analysis;
+using DortaTor.Csa.Evaluation.Data.Analysis.Interfaces;
+using DortaTor.Csa.Plugins.Extensions;
 using Xunit;
 
 namespace Boards.Tests
 {
     /// <summary>
     /// The boards that add nothing to BoardBase or ControllerBoardBase: each is installed from its plug-in folder
-    /// (after the plug-in of its chip), and BoardRepository builds it from its board XML with that chip.
+    /// (after the plug-ins of its chip and base board), and BoardRepository builds it from its board XML with that chip.
     /// </summary>
     public class BoardTests
     {
@@ -17,9 +25,11 @@ namespace Boards.Tests
         [InlineData(null, "Board.AD9739A", "AD9739A", "Board.AD9739A.AD9739ABoard", "AD9739A-FMC-EBZ", null)]
         [InlineData(null, "Board.JalbeVo", "JalbeVoBoard", "Board.JalbeVo.JalbeVoBoard", "JalbeVo", null)]
         [InlineData(null, "Board.JalbeVo", "ADIIOZedBoard", "Board.JalbeVo.ADIIOZedBoard", "IIO ZedBoard", null)]
+        [InlineData("Chip.AD9129,Board.CsaControllers", "Board.AD9129", "AD9129", "Board.AD9129.AD9129Board", "AD9129-EBZ", "Chip.AD9129.AD9129Chip")]
+        [InlineData("Chip.AD9576", "Board.AD9576", "AD9576", "Board.AD9576.AD9576Board", "AD9576/PCBZ", "Chip.AD9576.AD9576Chip")]
         public void BoardIsBuiltFromItsPluginWithTheChipOfItsChipPlugin(string chipPlugin, string boardPlugin, string id, string type, string name, string chipType)
         {
-            var host = BoardHost.Load(new[] { chipPlugin, boardPlugin }.Where(p => p != null).ToArray());
+            var host = BoardHost.Load((chipPlugin == null ? new string[0] : chipPlugin.Split(',')).Concat(new[] { boardPlugin }).ToArray());
 
             var board = host.Board(id);
 
@@ -27,6 +37,35 @@ namespace Boards.Tests
             Assert.Equal(name, board.Info.Name);
             Assert.Equal(chipType == null ? new string[0] : new[] { chipType }, board.Children.OfType<ChipBase>().Select(c => c.GetType().FullName));
             Assert.All(board.Children.OfType<ChipBase>(), chip => Assert.Same(board, chip.Parent));
+        }
+    
+
+        [Fact]
+        public void AD5767BoardSelectsTheComponentOfItsBoardName()
+        {
+            var host = BoardHost.Load("Chip.AD5767", "Board.AD5767");
+
+            Assert.Equal(0, ((IDeviceParameter<int>)host.Board("AD5767").Parameters["virtual-parameter-component_selector"]).Data);
+            var ardz = host.Board("AD5767ARDZ");
+            Assert.Equal(1, ((IDeviceParameter<int>)ardz.Parameters["virtual-parameter-component_selector"]).Data);
+            Assert.Equal("Chip.AD5767.AD5767Chip", ardz.Children.OfType<ChipBase>().Single().GetType().FullName);
+        }
+
+        [Fact]
+        public void AD7616BoardDrivesTheChipResetFromGpio2OfItsSdpPort()
+        {
+            // A capture chip takes the analyzer factory from the program's container.
+            var host = BoardHost.Load(c => c.Register(Component.For<ExtensionPoint, IAnalyzerFactory>().ImplementedBy<SampleAnalyzerExtensionPoint>()), "Chip.AD7616", "Board.AD7616");
+
+            var board = host.Board("AD7616");
+            var chip = board.Children.OfType<ChipBase>().Single();
+            var sdp = board.Ports.Single();
+            var reset = ((IGpioPortProvider)chip).Ports.Single(p => p.UniqueId == "ad7616pins");
+
+            // GPIO 2 (bit 2 of the SDP port) is the chip's !RESET (bit 0 of its port).
+            Assert.Equal(BigInteger.One, reset.Data);
+            sdp.Data = 0;
+            Assert.Equal(BigInteger.Zero, reset.Data);
         }
     }
 }
