@@ -100,11 +100,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9736
             this.vectorSelectionBox1.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.vectorSelectionBox1.Location = new System.Drawing.Point(90, 20);
             this.vectorSelectionBox1.Name = "vectorSelectionBox1";
-            this.vectorSelectionBox1.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosComplement;
+            this.vectorSelectionBox1.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             this.vectorSelectionBox1.Resolution = 16;
             this.vectorSelectionBox1.SampleFrequency = 0D;
             this.vectorSelectionBox1.SampleFrequencyTolerance = 0D;
-            nullVector1.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosComplement;
+            nullVector1.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             nullVector1.Resolution = 2147483647;
             nullVector1.SampleRate = double.NaN;
             nullVector1.SubIndex = "";
