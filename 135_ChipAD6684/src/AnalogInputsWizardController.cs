@@ -6,19 +6,15 @@ using DortaTor.Csa.Validation;
 using DortaTor.Csa.Evaluation.Wizard;
 using Chip.AD6684.Sequences;
 using System.Collections.Generic;
-using DortaTor.Csa.Devices.Sequences;
-using DortaTor.Csa.Devices;
 using DortaTor.Csa.Evaluation.Devices.ViewModels;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using System.Text.RegularExpressions;
 using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
-using DortaTor.Csa.Evaluation.MemoryMap.Imported.Registers;
 
 
 using DortaTor.Csa.Evaluation.MemoryMap;
-using DortaTor.Csa.Evaluation.MemoryMap.DeviceControlMemoryMap.Registers;
 
 
 namespace Chip.AD6684

@@ -1,10 +1,8 @@
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using System;
-using DortaTor.Csa.Devices;
 using System.Linq;
 using DortaTor.Csa.Exceptions;
-using DortaTor.Csa.Devices.Interfaces;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
 using System.Collections.Generic;
@@ -111,7 +109,7 @@ namespace Chip.AD6684.Sequences
                     {
                         // Runs before the full-map write so any differential settings it changes
                         // are included in that write.
-                        InvokeSequence(DeviceSequenceId.WriteDiffSettings);
+                        InvokeSequence(DeviceSequenceId.DiffSettings);
                     }
 
                     this.WriteAllRegisters();
