@@ -161,12 +161,12 @@ namespace DortaTor.Csa.App.Installers
                 Component.For<IFileExporterSettings, FileExporterSettings>().ImplementedBy<FileExporterSettings>().LifestyleSingleton(),
                 Component.For<DataSetExporterSettings>().LifestyleSingleton(),
                 Component.For<IFileImporterSettings, SampleDataImporterSettings>().ImplementedBy<SampleDataImporterSettings>().LifestyleSingleton(),
-                Component.For<IFileFormatter>().ImplementedBy<SampleDataExporter>().Named(typeof(SampleDataExporter).ComponentName()),
-                Component.For<IFileFormatter>().ImplementedBy<DataSetExporter>().Named(typeof(DataSetExporter).ComponentName()),
-                Component.For<IFileFormatter>().ImplementedBy<DataMetaInformationExporter>().Named(typeof(DataMetaInformationExporter).ComponentName()),
-                Component.For<IFileFormatter>().ImplementedBy<SampleDataImporter>().Named(typeof(SampleDataImporter).ComponentName()),
-                Component.For<IFileFormatter>().ImplementedBy<GenericSampleDataImporter>().Named(typeof(GenericSampleDataImporter).ComponentName()),
-                Component.For<IFileFormatter>().ImplementedBy<DataSetImporter>().Named(typeof(DataSetImporter).ComponentName()),
+                Component.For<IFileFormatter>().ImplementedBy<SampleDataExporter>().Named(typeof(SampleDataExporter).ComponentName()).LifestyleTransient(),
+                Component.For<IFileFormatter>().ImplementedBy<DataSetExporter>().Named(typeof(DataSetExporter).ComponentName()).LifestyleTransient(),
+                Component.For<IFileFormatter>().ImplementedBy<DataMetaInformationExporter>().Named(typeof(DataMetaInformationExporter).ComponentName()).LifestyleTransient(),
+                Component.For<IFileFormatter>().ImplementedBy<SampleDataImporter>().Named(typeof(SampleDataImporter).ComponentName()).LifestyleTransient(),
+                Component.For<IFileFormatter>().ImplementedBy<GenericSampleDataImporter>().Named(typeof(GenericSampleDataImporter).ComponentName()).LifestyleTransient(),
+                Component.For<IFileFormatter>().ImplementedBy<DataSetImporter>().Named(typeof(DataSetImporter).ComponentName()).LifestyleTransient(),
                 Component.For<ExtensionPoint, FileFormatterFactory>().ImplementedBy<FileFormatterFactory>().LifestyleSingleton());
 
             // Capture temp files: started with the container, so that DeviceDataSource finds
