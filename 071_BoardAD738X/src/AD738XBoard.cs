@@ -31,7 +31,7 @@ namespace Board.AD738X
         protected override void ApplyChipOverrides()
         {
             // Add our virtual parameter.
-            VirtualParameter<int> boardNameParam = new VirtualParameter<int>("BoardName", "board_name", 0, BoardNameValidator, Widgets.EnumerationComboBox);
+            VirtualParameter<int> boardNameParam = new VirtualParameter<int>("BoardName", "board_name", 0, BoardNameValidator, Widgets.ComboBox);
             InternalParameters.Add(boardNameParam);
 
             // Stays 0 (the first variant) when the name length matches no branch or a substring is

@@ -26,6 +26,7 @@ namespace Boards.Tests
         [InlineData(null, "Board.JalbeVo", "JalbeVoBoard", "Board.JalbeVo.JalbeVoBoard", "JalbeVo", null)]
         [InlineData(null, "Board.JalbeVo", "ADIIOZedBoard", "Board.JalbeVo.ADIIOZedBoard", "IIO ZedBoard", null)]
         [InlineData("Chip.AD9129,Board.CsaControllers", "Board.AD9129", "AD9129", "Board.AD9129.AD9129Board", "AD9129-EBZ", "Chip.AD9129.AD9129Chip")]
+        [InlineData(null, "Board.ADGS1412", "ADGS1412", "Board.ADGS1412.ADGS1412Board", "EVAL-ADGS1412SDZ", null)]
         [InlineData("Chip.AD9576", "Board.AD9576", "AD9576", "Board.AD9576.AD9576Board", "AD9576/PCBZ", "Chip.AD9576.AD9576Chip")]
         public void BoardIsBuiltFromItsPluginWithTheChipOfItsChipPlugin(string chipPlugin, string boardPlugin, string id, string type, string name, string chipType)
         {
@@ -49,6 +50,15 @@ namespace Boards.Tests
             var ardz = host.Board("AD5767ARDZ");
             Assert.Equal(1, ((IDeviceParameter<int>)ardz.Parameters["virtual-parameter-component_selector"]).Data);
             Assert.Equal("Chip.AD5767.AD5767Chip", ardz.Children.OfType<ChipBase>().Single().GetType().FullName);
+        }
+
+        [Fact]
+        public void AD738XBoardNameGivesTheVariantOfItsPartNumber()
+        {
+            var host = BoardHost.Load("Board.AD738X");
+
+            // The part's variant digit, 40 more for a four-channel part, the two digits plus 400 for an ADAQ part.
+            Assert.Equal(new[] { 6, 46, 480 }, new[] { "AD7386", "AD73864", "ADAQ43804" }.Select(id => ((IDeviceParameter<int>)host.Board(id).Parameters["virtual-parameter-board_name"]).Data));
         }
 
         [Fact]
