@@ -68,11 +68,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9744
             this.vectorSelectionBoxQ.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.vectorSelectionBoxQ.Location = new System.Drawing.Point(90, 46);
             this.vectorSelectionBoxQ.Name = "vectorSelectionBoxQ";
-            this.vectorSelectionBoxQ.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.HexTwosComplement;
+            this.vectorSelectionBoxQ.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             this.vectorSelectionBoxQ.Resolution = 16;
             this.vectorSelectionBoxQ.SampleFrequency = 0;
             this.vectorSelectionBoxQ.SampleFrequencyTolerance = 0;
-            nullVector1.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.HexTwosComplement;
+            nullVector1.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             nullVector1.Resolution = 2147483647;
             nullVector1.SampleRate = double.NaN;
             nullVector1.SubIndex = "";
@@ -95,11 +95,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9744
             this.vectorSelectionBoxI.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.vectorSelectionBoxI.Location = new System.Drawing.Point(90, 19);
             this.vectorSelectionBoxI.Name = "vectorSelectionBoxI";
-            this.vectorSelectionBoxI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.HexTwosComplement;
+            this.vectorSelectionBoxI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             this.vectorSelectionBoxI.Resolution = 16;
             this.vectorSelectionBoxI.SampleFrequency = 0;
             this.vectorSelectionBoxI.SampleFrequencyTolerance = 0;
-            nullVector2.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.HexTwosComplement;
+            nullVector2.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             nullVector2.Resolution = 2147483647;
             nullVector2.SampleRate = double.NaN;
             nullVector2.SubIndex = "";

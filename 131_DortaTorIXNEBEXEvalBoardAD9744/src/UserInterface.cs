@@ -92,7 +92,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9744
             lvdsInterface.DownloadDataVectorStatusUpdate += new DownloadDataVectorStatusUpdateEventHandler(device_DownloadDataVectorStatusUpdate);
             lvdsInterface.DownloadDataVectorError += new DownloadDataVectorErrorEventHandler(device_DownloadDataVectorError);
 
-            lvdsInterface.FrameSyncMode = FrameSyncMode.Timed;
+            lvdsInterface.FrameSyncMode = FrameSyncMode.Frame_Sync;
 
             timer_dcoDetect.Enabled = true;
         }
@@ -211,7 +211,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9744
             try
             {
                 // The port width is set on every download, immediately before the transfer starts.
-                lvdsInterface.LVDSPortWidth = LVDSPortWidth.TwentySix;
+                lvdsInterface.LVDSPortWidth = LVDSPortWidth.Bit16;
                 lvdsInterface.DownloadDataVectorAsync(vectorSelectionBoxI.SelectedVector, vectorSelectionBoxQ.SelectedVector);
             }
             catch (Exception ex)
