@@ -61,5 +61,18 @@ namespace ChipPlugins.Tests
 
             Assert.Equal(Header, File.ReadAllText(file));
         }
+    
+        [Fact]
+        public void EachSweepStepMovesTheVcoFrequencyOnByTheSpacingAndAppliesIt()
+        {
+            this.host.Parameter<int>("virtual-parameter-SweepTimeDelay").Data = 1;
+
+            this.host.Run("@SweepStep");
+            Assert.Equal(5001000000M, this.host.Parameter<decimal>("virtual-parameter-SweepCurrFreq").Data);
+            this.host.Run("@SweepStep");
+
+            Assert.Equal(5002000000M, this.host.Parameter<decimal>("virtual-parameter-SweepCurrFreq").Data);
+            Assert.Equal(5002000000M, this.host.Parameter<decimal>("virtual-parameter-VCOfreq").Data);
+        }
     }
 }
