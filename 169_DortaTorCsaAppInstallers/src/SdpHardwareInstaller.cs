@@ -63,7 +63,10 @@ namespace DortaTor.Csa.App.Installers {
                     .ImplementedBy<CsaGpioWriteHandler>().Named("CsaController." + typeof(CsaGpioWriteHandler).ComponentName()),
                 Component
                     .For<ProtocolHandler>()
-                    .ImplementedBy<CsaGpioReadHandler>().Named("CsaController." + typeof(CsaGpioReadHandler).ComponentName()));
+                    .ImplementedBy<CsaGpioReadHandler>().Named("CsaController." + typeof(CsaGpioReadHandler).ComponentName()),
+                Component
+                    .For<ProtocolHandler>()
+                    .ImplementedBy<CsaCustomCommandHandler>().Named("CsaController." + typeof(CsaCustomCommandHandler).ComponentName()));
 
             // Unlike the other handlers, this one's key carries the extra "Fpga." segment, so
             // resolving it by name needs "CsaController.Fpga." plus the component name, not

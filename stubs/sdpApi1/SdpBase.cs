@@ -46,6 +46,16 @@ namespace sdpApi1
             fpga = new StandInFpga(unit);
         }
 
+        public void newAsyncParallel(ref IAsyncParallel asyncParallel)
+        {
+            if (unit == null)
+            {
+                throw NotConnected();
+            }
+
+            asyncParallel = new StandInAsyncParallel(unit);
+        }
+
         public void newSpi(SdpConnector connector, SpiSel spiSel, int wordSize, bool clockPolarity, bool clockPhase, bool lsbFirst, int clockFrequency, int frameFrequency, ref ISpi spi)
         {
             if (unit == null)

@@ -1,4 +1,4 @@
-// Plain stand-in for the FPGA and I2C ports of the SDP API, on the unit that the stand-in lists
+// Plain stand-in for the FPGA, I2C and asynchronous parallel ports of the SDP API, on the unit that the stand-in lists
 // (StandInUnit). FPGA control words are taken as the callers form them: on the Blackfin boards
 // (SDP-H1, ADS7) an address with bit 15 set for a read above 8 or 16 data bits; on the ADS8 an
 // address above a write flag (0x100) and 8 data bits; on the ADS9 a two-word header (register
@@ -233,6 +233,82 @@ namespace sdpApi1
             }
 
             return read;
+        }
+    }
+
+    /// <summary>
+    /// The asynchronous parallel port, with a register file on the bus as the parallel converters
+    /// keep it: a word with bit 15 set writes its low 9 bits to the register in bits 9 to 14; a word
+    /// without it selects that register, and a read answers with the selected register's address and
+    /// data (the next one for each further word).
+    /// </summary>
+    internal sealed class StandInAsyncParallel : IAsyncParallel
+    {
+        /// <summary>The bus registers are kept beside the FPGA registers of the unit.</summary>
+        private const uint BusRegisters = 0x80000000;
+
+        private readonly StandInUnit unit;
+        private uint selected;
+
+        internal StandInAsyncParallel(StandInUnit unit)
+        {
+            this.unit = unit;
+        }
+
+        public int wrRdPulseWidth { get; set; }
+
+        public int tCnvWait { get; set; }
+
+        public int nChannels { get; set; }
+
+        public bool intEnable { get; set; }
+
+        public int frequency { get; set; }
+
+        public int csPulseWidth { get; set; }
+
+        public int cnvstWidth { get; set; }
+
+        public bool cnvstPol { get; set; }
+
+        public bool cnvstEnable { get; set; }
+
+        public int addressIncr { get; set; }
+
+        public int write(ushort[] writeData, int address)
+        {
+            lock (unit.Sync)
+            {
+                foreach (ushort word in writeData)
+                {
+                    uint register = (uint)(word >> 9) & 0x3F;
+                    if ((word & 0x8000) != 0)
+                    {
+                        unit.WriteRegister(BusRegisters | register, (uint)word & 0x1FF);
+                    }
+                    else
+                    {
+                        selected = register;
+                    }
+                }
+            }
+
+            return 0;
+        }
+
+        public int read(int readLength, ref ushort[] readData, int address)
+        {
+            readData = new ushort[readLength];
+            lock (unit.Sync)
+            {
+                for (int i = 0; i < readLength; i++)
+                {
+                    uint register = (selected + (uint)i) & 0x3F;
+                    readData[i] = (ushort)((register << 9) | unit.ReadRegister(BusRegisters | register));
+                }
+            }
+
+            return 0;
         }
     }
 

@@ -53,5 +53,17 @@ namespace CaptureChips.Tests
             var refusal = chip.ValidationManager.GetMediators(sampleCount).Single(m => m.Result.MessageType == ValidationMessageType.Error);
             Assert.Contains("max is 524288", refusal.Result.Message);
         }
+
+        // On an SDP controller the register controller reaches the chip through the board's asynchronous parallel
+        // port: a register written to the device reads back from it.
+        [Fact]
+        public void RegistersAreWrittenAndReadOverTheParallelPortOfTheSdpController()
+        {
+            var host = CaptureHost.LoadOnSdp("Chip.AD7616", "AD7616");
+            host.Register("SEQUENCER_STACK_0").Data = 0x152;
+            host.Write("SEQUENCER_STACK_0");
+
+            Assert.Equal(0x152, (int)host.Read("SEQUENCER_STACK_0"));
+        }
     }
 }

@@ -33,8 +33,19 @@ namespace DortaTor.Csa.Hardware.SdpSupport
             this.HardwareId = sdp.DeviceInstancePath;
             this.systemInfo = SdpSystemInfoBuilder.BuildSystemInfo(sdp);
             this.ControllerComponentInfo = this.systemInfo.Components.First().Info;
-            this.ProtocolHandlerManager = new ProtocolHandlerManager(this, "CsaController", broker);
+            this.ProtocolHandlerManager = new ProtocolHandlerManager(this, "CsaController", broker, HandlerNames);
         }
+
+        /// <summary>
+        /// The handlers registered under "CsaController." (SdpHardwareInstaller), by the names they are looked up under.
+        /// </summary>
+        private static readonly string[] HandlerNames = new[]
+        {
+            typeof(Protocol.CsaFirmwareCheckHandler), typeof(Protocol.CsaFirmwareLoadHandler), typeof(Protocol.CsaFpgaImageHandler),
+            typeof(Protocol.CsaFpgaCheckHandler), typeof(Protocol.CsaSpiWriteHandler), typeof(Protocol.CsaSpiReadHandler),
+            typeof(Protocol.CsaSpiWriteReadHandler), typeof(Protocol.CsaGpioDirectionHandler), typeof(Protocol.CsaGpioWriteHandler),
+            typeof(Protocol.CsaGpioReadHandler), typeof(Protocol.CsaCustomCommandHandler)
+        }.Select(t => t.ComponentName()).ToArray();
 
         public event EventHandler<AttachmentEventArgs> AttachmentStateChanged;
 
@@ -129,8 +140,8 @@ namespace DortaTor.Csa.Hardware.SdpSupport
         }
 
         /// <summary>
-        /// Hands out the controller's own interfaces, the SDP board and its FPGA; a board without
-        /// an FPGA gives none.
+        /// Hands out the controller's own interfaces, the SDP board, its FPGA and its asynchronous
+        /// parallel port; a board without an FPGA gives none.
         /// </summary>
         public bool TryGetInterface<T>(out T target) where T : class
         {
@@ -151,6 +162,19 @@ namespace DortaTor.Csa.Hardware.SdpSupport
 
                     target = this.fpga as T;
                 }
+            }
+            else if (target == null && typeof(T) == typeof(IAsyncParallel))
+            {
+                IAsyncParallel port = null;
+                try
+                {
+                    this.sdp.newAsyncParallel(ref port);
+                }
+                catch (SdpException)
+                {
+                }
+
+                target = port as T;
             }
 
             return target != null;
