@@ -32,7 +32,7 @@ namespace Board.ADA2200
                 new EnumerationElement<int>("Filter & Current", 2)
             });
 
-            IDeviceParameter param = new VirtualParameter<int>("Write to Boot EEPROM", "UpdateWriteBootEeprom", 0, validator, Widgets.Selection);
+            IDeviceParameter param = new VirtualParameter<int>("Write to Boot EEPROM", "UpdateWriteBootEeprom", 0, validator, Widgets.Selector);
             this.InternalParameters.Add(param);
             // The range validator allows 0x50 to 0x57 in steps of 1. ADA2200WriteBootSequence
             // still refuses any of these addresses that the SDP descriptor lists as one of its own

@@ -23,7 +23,6 @@ namespace Board.ADA2200.Sequences
     using sdpApi1.Enum;
     using sdpApi1.Exceptions;
     using sdpApi1.Peripherals;
-    using EvaluationMemoryMapHelpers = DortaTor.Csa.Evaluation.MemoryMap.Helpers;
 
     /// <summary>
     /// Interface sequence to write the Chip to the specified device
@@ -69,8 +68,8 @@ namespace Board.ADA2200.Sequences
         protected override void DoInvoke()
         {
             // Both parameters are matched by the end of their UniqueId, not by exact id.
-            IDeviceParameter<int> bootSettingsParam = this.Context.Parameters.OfType<IDeviceParameter<int>>().FirstOrDefault(para => para.UniqueId.EndsWith("UpdateWriteBootEeprom"));
-            IDeviceParameter<byte> slaveAddressParam = this.Context.Parameters.OfType<IDeviceParameter<byte>>().FirstOrDefault(para => para.UniqueId.EndsWith("BootEepromAddress"));
+            IDeviceParameter<int> bootSettingsParam = this.Device.Parameters.OfType<IDeviceParameter<int>>().FirstOrDefault(para => para.UniqueId.EndsWith("UpdateWriteBootEeprom"));
+            IDeviceParameter<byte> slaveAddressParam = this.Device.Parameters.OfType<IDeviceParameter<byte>>().FirstOrDefault(para => para.UniqueId.EndsWith("BootEepromAddress"));
             this.bootSetting = bootSettingsParam != null ? bootSettingsParam.Data : DoNotUpdateBoot;
             slaveAddress = slaveAddressParam != null ? slaveAddressParam.Data : DefaultSlaveAddress;
 

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using System.Xml.Linq;
 using DortaTor.Csa.UI.Views;
-using DortaTor.Csa.UI.VisualizerImports;
 using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.Evaluation.Wizard;
 using DortaTor.Csa.Evaluation.Wizard.ViewModels;
@@ -50,7 +49,7 @@ namespace Board.ADA2200.Views
                     {
                         // If the object node is not an IDevice, the view model gets null for the
                         // device.
-                        this.wizardViewModel = new WizardViewModel(this.ObjectNode as IDevice, wizard, new WpfMessageBoxService());
+                        this.wizardViewModel = new WizardViewModel(this.ObjectNode as IDevice, wizard, new WpfMessageBoxService(), DortaTor.Csa.Objects.ObjectNodeExtensions.GetMediator(this.ObjectNode));
                         this.LeftPaneControl.DataContext = this.wizardViewModel;
                     }
                 }
