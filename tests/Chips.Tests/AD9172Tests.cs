@@ -1,6 +1,11 @@
+using System.Linq;
 using System.Numerics;
+using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.MemoryMap.Paged;
+using DortaTor.Csa.Evaluation.Wizard.ViewModels;
+using DortaTor.Csa.Events;
+using DortaTor.Csa.Dialogs;
 using Xunit;
 
 namespace Chips.Tests
@@ -36,6 +41,60 @@ namespace Chips.Tests
             Assert.Equal(BigInteger.Zero, this.host.Read("DDSM_FTW_UPDATE"));
             ((IPagedRegister)this.host.Register("DDSM_FTW_UPDATE")).PageGroup.ActivePageIndex = 1;
             Assert.Equal(BigInteger.One, this.host.Read("DDSM_FTW_UPDATE"));
+        }
+
+        [Fact]
+        public void SetupWizardTakesTheLinkParametersAndInterpolationsOfTheChosenModeFromTheModeTable()
+        {
+            var wizard = this.host.Chip.Wizards.Single(w => w.Id == "AD917xSetup");
+            var viewModel = new WizardViewModel(this.host.Chip, wizard, new NoMessageBox(), new EventMediator());
+            var parameters = viewModel.Steps.SelectMany(s => s.Parameters).ToList();
+            var jesdMode = parameters.Single(p => p.Id == "SetupJESDmode");
+
+            // Opened on single link: JESD mode 0, its first row (M 2, L 1), channel x1 and datapath x8.
+            Assert.False(viewModel.HasLoadErrors);
+            Assert.Equal(2, parameters.GetDeviceParameterViewModel<int>("M_NAME").ParameterValue);
+            Assert.Equal(8, parameters.GetDeviceParameterViewModel<int>("SetupDatapathInterp").ParameterValue);
+            Assert.Equal(368640000m * 8, parameters.GetDeviceParameterViewModel<decimal>("SetupDACCLK").ParameterValue);
+
+            // Mode 1 has no datapath x8: the smallest it lists (x1) is taken, and the DAC clock follows.
+            jesdMode.SetParameterValue(1);
+            wizard.Controller.ParameterDataChanged(jesdMode);
+            Assert.True(viewModel.CommitDeferredParameters());
+
+            Assert.Equal(4, this.host.Parameter<int>("virtual-parameter-M_NAME").Data);
+            Assert.Equal(8, this.host.Parameter<int>("virtual-parameter-L_NAME").Data);
+            Assert.Equal(1, this.host.Parameter<int>("virtual-parameter-SetupDatapathInterp").Data);
+            Assert.Equal(368640000m, this.host.Parameter<decimal>("virtual-parameter-SetupDACCLK").Data);
+            Assert.Equal(12500000000m, this.host.Parameter<decimal>("virtual-parameter-SetupMaxDataRate").Data);
+            Assert.False(this.host.Parameter<decimal>("virtual-parameter-SetupRealRefClk").TrySetData(20000000m, out _));
+        }
+
+        [Fact]
+        public void SetupSequenceWritesLinkModeInterpolationsAndLaneCount()
+        {
+            this.host.Parameter<int>("virtual-parameter-SetupLinkMode").Data = 1;
+            this.host.Parameter<int>("virtual-parameter-SetupJESDmode").Data = 3;
+            this.host.Parameter<int>("virtual-parameter-SetupChannelInterp").Data = 3;
+            this.host.Parameter<int>("virtual-parameter-SetupDatapathInterp").Data = 4;
+            this.host.Parameter<int>("virtual-parameter-L_NAME").Data = 2;
+            this.host.Parameter<int>("virtual-parameter-NP_NAME").Data = 16;
+            this.host.Parameter<int>("virtual-parameter-F_NAME").Data = 2;
+            this.host.Parameter<int>("virtual-parameter-S_NAME").Data = 1;
+            this.host.Parameter<decimal>("virtual-parameter-SetupDACCLK").Data = 4423680000m;
+            // A chip of silicon revision 3 (the R2 setup).
+            this.host.Register("CHIP_REVISION").Data = 3;
+            this.host.Write("CHIP_REVISION");
+
+            this.host.Run("@AD917xSetup");
+
+            Assert.Equal(new BigInteger((4 << 4) + 3), this.host.Read("INTERP_MODE"));
+            Assert.Equal(new BigInteger((1 << 3) + 3), this.host.Read("LINK_EN"));
+        }
+
+        private sealed class NoMessageBox : IMessageBoxService
+        {
+            public MessageBoxResult ShowMessageBox(MessageBoxParameters parameters) => MessageBoxResult.Ok;
         }
     }
 }

@@ -161,7 +161,7 @@ namespace Chip.AD9172
         /// </summary>
         public void ParameterDataChanged(WizardStepParameterViewModel parameter)
         {
-            string name = parameter.Parameter.UniqueId;
+            string name = parameter.Id;
             //If JESD mode , channel interp , datapath interp change --> Maximum data rate update
 
             // Look up table and filter tips and values for JESD link mode
