@@ -53,7 +53,7 @@ namespace MacroToHexConverter.ViewModels
         }
 
         /// <summary>
-        /// Gets the ids of the hex generators that the factory holds (built-in "Hex" and "ACE Hex").
+        /// Gets the ids of the hex generators that the factory holds (the two built-in hex generators).
         /// </summary>
         public IList<string> OutputFormats { get; }
 
