@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using DortaTor.IXNEBEX.Interfaces;
+using Enumerations = DortaTor.IXNEBEX.Interfaces.Enumerations;
 using NationalInstruments.UI.WindowsForms;
 using DortaTor.IXNEBEX.IdlePatternTool;
 using DortaTor.Vector.Common;
@@ -105,7 +106,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9779A
 
             // The frame sync mode is set once here, after the FPGA image is loaded and before any
             // download.
-            this.lvdsInterface.FrameSyncMode = Enumerations.FrameSyncMode.Cycles128;
+            this.lvdsInterface.FrameSyncMode = Enumerations.FrameSyncMode.Frame_Sync;
 
             this.timer_dcoDetect.Enabled = true;
         }
@@ -274,7 +275,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9779A
 
             try
             {
-                this.lvdsInterface.LVDSPortWidth = Enumerations.LVDSPortWidth.Width8Bit;
+                this.lvdsInterface.LVDSPortWidth = Enumerations.LVDSPortWidth.Bit8;
 
                 var vectorDataI = this.vectorSelectionBoxI.SelectedVector.Data;
                 var vectorDataQ = this.vectorSelectionBoxQ.SelectedVector.Data;

@@ -26,20 +26,10 @@ namespace EvalBoards.Legacy.Tests
 
                 // the panel's step once the FPGA image is in: 16-bit registers, frame sync mode to the FPGA
                 board.InitializePanelAfterFpgaImageIsLoaded();
-                board.Enabled = true;
                 var device = (SDPH1Device)host.Device;
                 Assert.Equal(1u, device.ReadRegister(0x360) & 3);
 
-                var vector = new DataGenerated { DisplayName = "ramp" };
-                vector.DataNeeded += () => Enumerable.Range(0, 128).Select(i => (double)(i - 64)).ToArray();
-                vector.SetCount(128);
-                board.DataFilesI = new IDataVector[] { vector };
-                var boxI = (VectorSelectionBox)board.Controls.Find("vectorSelectionBoxI", true).Single();
-                boxI.SelectedVector = vector;
-                var download = (Button)board.Controls.Find("button_download", true).Single();
-                download.Enabled = true;
-                download.PerformClick();
-                UnitHost.Until(() => download.Enabled);
+                UnitHost.Download(board, "vectorSelectionBoxI", 128);
 
                 // I and Q samples are packed in pairs, 16 bits each; Q (none) is zero
                 new DeviceController(host.UnitPath).FpgaRead(8, out byte[] memory);

@@ -53,6 +53,16 @@ namespace EvalBoards.Legacy.Tests
             return ((ComboBox)Panel.Controls.Find("comboBox_evalBoard", true).Single()).Items.Cast<EvalBoardComboBoxItem>().ToArray();
         }
 
+        /// <summary>The board control that the panel shows once the user picks this board in its list.</summary>
+        public T Show<T>(EvalBoardComboBoxItem item) where T : EvalBoardDeviceUserControl
+        {
+            var list = (ComboBox)Panel.Controls.Find("comboBox_evalBoard", true).Single();
+            list.SelectedItem = item;
+            Panel.GetType().GetMethod("comboBox_evalBoard_SelectionChangeCommitted", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(Panel, new object[] { list, EventArgs.Empty });
+            return Board<T>();
+        }
+
         /// <summary>The board control that the panel shows for its selected board.</summary>
         public T Board<T>() where T : EvalBoardDeviceUserControl
         {
@@ -67,6 +77,24 @@ namespace EvalBoards.Legacy.Tests
                 foreach (var d in AllControls(c))
                     yield return d;
             }
+        }
+
+        /// <summary>
+        /// Chooses a ramp of the given length (from -length/2 up) in the panel's vector box and
+        /// presses its download button, then waits until the panel takes the download as done.
+        /// </summary>
+        public static void Download(EvalBoardDeviceUserControl board, string box, int length, string button = "button_download")
+        {
+            var vector = new DortaTor.Vector.Common.DataGenerated { DisplayName = "ramp" };
+            vector.DataNeeded += () => Enumerable.Range(0, length).Select(i => (double)(i - length / 2)).ToArray();
+            vector.SetCount(length);
+            board.Enabled = true;
+            board.DataFilesI = new DortaTor.Vector.Common.IDataVector[] { vector };
+            ((VectorSelectionBox)board.Controls.Find(box, true).Single()).SelectedVector = vector;
+            var download = (Button)board.Controls.Find(button, true).Single();
+            download.Enabled = true;
+            download.PerformClick();
+            Until(() => download.Enabled);
         }
 
         /// <summary>Runs the UI's messages until the condition holds, as the program's message loop would.</summary>
