@@ -869,6 +869,14 @@ namespace DortaTor.Csa.Evaluation.Boards
         }
 
         /// <summary>
+        /// Called when the board's controller becomes attached.
+        /// </summary>
+        protected internal virtual void OnHardwareAdded()
+        {
+            // Empty, by default.
+        }
+
+        /// <summary>
         /// A port without a connector belongs to the board itself, otherwise it belongs to the
         /// connector. The port and its parameters are always registered as board parameters.
         /// Passthrough ports leave out parameters whose id contains "direction".

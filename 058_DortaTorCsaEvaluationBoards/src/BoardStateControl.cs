@@ -40,6 +40,7 @@ namespace DortaTor.Csa.Evaluation.Boards
         private bool setupRunOnce;
         private bool disposed;
         private bool isCustomState;
+        private bool hardwareAdded;
 
         public BoardStateControl(BoardBase board)
         {
@@ -449,6 +450,7 @@ namespace DortaTor.Csa.Evaluation.Boards
             {
                 // A disconnect means setup must run again after reconnecting.
                 this.setupRunOnce = false;
+                this.hardwareAdded = false;
                 this.StopPollingState();
 
                 args = this.UpdateState(HardwareState.Unavailable, true);
@@ -467,6 +469,12 @@ namespace DortaTor.Csa.Evaluation.Boards
                 }
 
                 args = this.UpdateState(state, true);
+
+                if (!this.hardwareAdded)
+                {
+                    this.hardwareAdded = true;
+                    this.board.OnHardwareAdded();
+                }
             }
 
             if (args != null)

@@ -134,6 +134,18 @@ namespace DortaTor.Csa.Evaluation.Wizard
         }
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="WizardStepParameter"/> class for a parameter of the
+        /// wizard's own device, with the parameter's name, widget and access.
+        /// </summary>
+        /// <param name="parameter">Device parameter related to this step parameter.</param>
+        /// <param name="context">Where the parameter is found.</param>
+        public WizardStepParameter(IDeviceParameter parameter, WizardParameterContext context = WizardParameterContext.GeneralDevice)
+            : this(parameter.UniqueId, 0, parameter.IsReadOnly, true, null, parameter.Name, parameter.Widget.ToString(), null)
+        {
+            this.ShowParameterLabel = true;
+        }
+
+        /// <summary>
         /// Gets or sets the parameter's unique id.
         /// </summary>
         public string Id { get; set; }

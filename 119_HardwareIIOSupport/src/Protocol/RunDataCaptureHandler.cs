@@ -35,7 +35,7 @@ namespace Hardware.IIOSupport.Protocol
             {
                 // The node can cap the per-buffer sample count through its "maxbuffersize" virtual
                 // parameter.
-                var parameter = captureChip.FindVirtualParameter<int>("maxbuffersize");
+                var parameter = captureChip.Parameters.FindVirtualParameter<int>("maxbuffersize");
 
                 // If there is no max size for a capture specified by the node, use the default max size which should
                 // suffice for most captures
@@ -93,13 +93,13 @@ namespace Hardware.IIOSupport.Protocol
 
             // The active context must also be a capture device; the cast yields null otherwise and
             // the assertion then fails.
-            captureChip = ActiveContext as IDataCaptureDevice;
+            captureChip = Context as IDataCaptureDevice;
             captureChip.AssertNotNull(nameof(captureChip));
 
             // Both sizes must be nonzero because the sample count per channel divides by
             // BytesPerSample.
-            CaptureSizeBytes.AssertGreaterThan(0, nameof(CaptureSizeBytes));
-            BytesPerSample.AssertGreaterThan(0, nameof(BytesPerSample));
+            CaptureSizeBytes.AssertGreaterThan(0u, nameof(CaptureSizeBytes));
+            BytesPerSample.AssertGreaterThan(0u, nameof(BytesPerSample));
 
             if (Device == null)
             {

@@ -54,7 +54,7 @@ namespace Support.IIO.Boards
             {
                 // FPGA setup runs only when driver paths were supplied; a null or empty list skips
                 // it with a trace message.
-                if (Resources?.DtDriverPaths?.Any() ?? false)
+                if (Resources.DtDriverPaths?.Any() ?? false)
                 {
                     SetupFpga();
                 }
@@ -64,7 +64,7 @@ namespace Support.IIO.Boards
                 }
                 // Device tree setup is independent of the FPGA branch and runs whenever properties
                 // exist, even if FPGA setup was skipped.
-                if (Resources?.DeviceTreeProperties?.Any() ?? false)
+                if (Resources.DeviceTreeProperties?.Any() ?? false)
                 {
                     SetupDeviceTreeProperties();
                 }
@@ -99,12 +99,12 @@ namespace Support.IIO.Boards
             // Current values are read from the controller before the wizard is built, and a failed
             // read throws here, so no wizard is added.
             getDtPropsHandler.TryConfigure<ReadDeviceTreePropertiesHandler>(h => h.DeviceTreeProperties = Resources.DeviceTreeProperties);
-            getDtPropsHandler.ExecuteTransaction();
+            TransactionManager.ExecuteTransaction(getDtPropsHandler);
             getDtPropsHandler.TryThrow();
             // Only visible properties become wizard steps; hidden ones are still registered and
             // read.
             var steps = Resources.DeviceTreeProperties.Where(p => p.IsVisible).Select(p => new WizardStepParameter(p) { NameOverride = p.FriendlyName, WidgetOverride = p.Widget });
-            this.AddWizard(new Wizard("dtPropertiesWizard", "Configuration", 300, WizardNavigationSequence.MoveBackwardsOrForwards, true, new WizardStep("DeviceTree Properties", StepExpandedPreference.Collapse, string.Empty, steps.ToArray()))
+            this.AddWizard(new Wizard("dtPropertiesWizard", "Configuration", 300, WizardNavigationSequence.Random, true, new WizardStep("DeviceTree Properties", StepExpandedPreference.Collapsed, string.Empty, steps.ToArray()))
             {
                 ShowInitSubmitButton = true,
                 Controller = DeviceTreeWizardController
@@ -121,7 +121,7 @@ namespace Support.IIO.Boards
             // count as legacy.
             if (this.TryLookupHandler(SupportedIIOHandlers.GetIIOContext, out var ctxHandler))
             {
-                ctxHandler.ExecuteTransaction();
+                TransactionManager.ExecuteTransaction(ctxHandler);
                 ctxHandler.TryGetResult(out context);
                 if (context != null && context.Attributes.ContainsKey("hw_session_id"))
                 {
@@ -156,9 +156,9 @@ namespace Support.IIO.Boards
 
             // The step refers to the parameter by the "virtual-parameter-" prefixed name, so it
             // must match the name created just above.
-            var legacyParam = new WizardStepParameter("virtual-parameter-legacysdcarddisplaytext", "LegacyText", Widgets.String.ToString(), false, "0") { ShowParameterLabel = false };
-            var wizard = new Wizard("dtPropertiesWizard", "Configuration", 300, WizardNavigationSequence.MoveBackwardsOrForwards, true, new WizardStep("Unsupported Linux version",
-                    StepExpandedPreference.Collapse, string.Empty, legacyParam))
+            var legacyParam = new WizardStepParameter("virtual-parameter-legacysdcarddisplaytext", "LegacyText", Widgets.Text.ToString(), false, "0") { ShowParameterLabel = false };
+            var wizard = new Wizard("dtPropertiesWizard", "Configuration", 300, WizardNavigationSequence.Random, true, new WizardStep("Unsupported Linux version",
+                    StepExpandedPreference.Collapsed, string.Empty, legacyParam))
             {
                 ShowInitSubmitButton = true,
                 Controller = new DtPropertiesWizardController()
@@ -180,7 +180,7 @@ namespace Support.IIO.Boards
             setupHandler.TryConfigure<SetupFpgaHandler>(h => h.Resources = Resources,
                                                         h => h.CustomSetup = CustomFpgaSetup,
                                                         h => h.ContextDeviceNames = deviceNames);
-            setupHandler.ExecuteTransaction();
+            TransactionManager.ExecuteTransaction(setupHandler);
             setupHandler.TryThrow();
         }
     }

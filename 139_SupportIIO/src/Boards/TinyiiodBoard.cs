@@ -98,7 +98,7 @@ namespace Support.IIO.Boards
 
             if (!initWizard)
             {
-                Wizard wizard = new Wizard("initwizard", "System Config", 300, WizardNavigationSequence.OPTIONAL, true)
+                Wizard wizard = new Wizard("initwizard", "System Config", 300, WizardNavigationSequence.Random, true)
                 {
                     ShowInitSubmitButton = true,
                 };
@@ -124,7 +124,7 @@ namespace Support.IIO.Boards
             var firmware = this.Wizards.FirstOrDefault(w => w.IsInitializationWizard);
             if (firmware is null)
             {
-                firmware = new Wizard("tinyiioFirmwareWizard", "Firmware Config", 300, WizardNavigationSequence.OPTIONAL, true)
+                firmware = new Wizard("tinyiioFirmwareWizard", "Firmware Config", 300, WizardNavigationSequence.Random, true)
                 {
                     ShowInitSubmitButton = true
                 };

@@ -109,6 +109,8 @@ namespace Support.IIO.Chips
         public List<IIOAttributeParameter> AttributesInfo { get; set; } = new List<IIOAttributeParameter>();
         public virtual Dictionary<string, string> AttributeFriendlyNames { get; } = new Dictionary<string, string>();
         public virtual Dictionary<string, string[]> AttributeEnumerationElements { get; } = new Dictionary<string, string[]>();
+
+        public virtual Dictionary<string, string[]> DeviceAttributeEnumerationElements { get; } = new Dictionary<string, string[]>();
         public virtual Func<IIOAttribute, bool> AttributeFilter { get; } = attr => true;
         public virtual List<string> ButtonAttributeFilterList { get; set; } = new List<string>();
         public virtual List<string> ParametersToBindToGlobal { get; set; } = new List<string>() { "resolution", "bytespersample", "samplecount", "samplefreq", "displayunits", "updatemode" };
@@ -200,7 +202,7 @@ namespace Support.IIO.Chips
             {
                 this.parameterSupport.CreateStringParameter("missing_iio_device", this.MissingIIODeviceWarning);
 
-                WizardStepParameter missingParameterStepParam = new WizardStepParameter(this.FindVirtualParameter<string>("missing_iio_device").UniqueId, -1, false, true, string.Empty, "Missing Device", Widgets.TextBox.ToString(), string.Empty, Units.None.ToString(), Prefixes.None.ToString(), false);
+                WizardStepParameter missingParameterStepParam = new WizardStepParameter(this.Parameters.FindVirtualParameter<string>("missing_iio_device").UniqueId, -1, false, true, string.Empty, "Missing Device", Widgets.TextBox.ToString(), string.Empty, Units.None.ToString(), Prefixes.None.ToString(), false);
 
                 wizard.Steps.Add(new WizardStep("Device Status", StepExpandedPreference.Expanded, string.Empty, missingParameterStepParam));
                 if (this.messageBox != null)
@@ -231,11 +233,11 @@ namespace Support.IIO.Chips
                 IEnumerable<WizardStep> channelWizSteps = Enumerable.Empty<WizardStep>();
                 if (AttributeWizardChannelSelectEnabled)
                 {
-                    var channelSelectParameter = this.FindVirtualParameter<int>("attributeWizardChannelSelect");
+                    var channelSelectParameter = this.Parameters.FindVirtualParameter<int>("attributeWizardChannelSelect");
                     if (channelSelectParameter == null)
                     {
                         this.parameterSupport.CreateIntegerParameter("attributeWizardChannelSelect", 0, new VirtualEnumerationValidator<int>(channelAttributeParameters.Select(c => new EnumerationElement<int>(c.ChannelName, c.ChannelIndex))), Widgets.ComboBox);
-                        channelSelectParameter = this.FindVirtualParameter<int>("attributeWizardChannelSelect");
+                        channelSelectParameter = this.Parameters.FindVirtualParameter<int>("attributeWizardChannelSelect");
                     }
                     WizardStepParameter chanelSelectStepParameter = new WizardStepParameter(channelSelectParameter.UniqueId, -1, false, true, string.Empty, "Channel Select", string.Empty, ((int)Widgets.ComboBox).ToString(), string.Empty, string.Empty, true);
                     wizard.Steps.Add(new WizardStep("Channel Select", StepExpandedPreference.Expanded, string.Empty, new[] { chanelSelectStepParameter }));
@@ -251,7 +253,7 @@ namespace Support.IIO.Chips
                         {
                             var wizardStepIsVisibleParameterId = $"wizardStepIsVisible_{ch.ChannelName}";
                             this.parameterSupport.CreateBooleanParameter(wizardStepIsVisibleParameterId, false);
-                            this.wizardStepIsVisibleParameters.Add(ch.ChannelIndex, this.FindVirtualParameter<bool>(wizardStepIsVisibleParameterId));
+                            this.wizardStepIsVisibleParameters.Add(ch.ChannelIndex, this.Parameters.FindVirtualParameter<bool>(wizardStepIsVisibleParameterId));
                         }
                         this.wizardStepIsVisibleParameters.TryGetValue(ch.ChannelIndex, out var wizardStepIsVisibleParameter);
 
@@ -432,7 +434,7 @@ namespace Support.IIO.Chips
                     // Selecting any series enables the channel, and clearing the selection
                     // disables it.
                     isEnabledParameter.Data = !string.IsNullOrEmpty(item.Value.Data);
-                });
+                }, null);
             });
 
             // The wizard needs vectorSelectorLookup to be filled first. Overrides are applied
@@ -478,7 +480,7 @@ namespace Support.IIO.Chips
             this.parameterSupport.CreateBooleanParameter("showattributestep", true);
             this.parameterSupport.CreateBooleanParameter("datacaptureavailable", false);
             this.parameterSupport.CreateBooleanParameter("registercontrolavailable", true);
-            this.parameterSupport.CreateIntegerParameter("registervalueread", 0, new VirtualRangeValidator<int>(0, int.MaxValue, 1), Widgets.TextBoxReadOnly);
+            this.parameterSupport.CreateIntegerParameter("registervalueread", 0, new VirtualRangeValidator<int>(0, int.MaxValue, 1), Widgets.TextBlock);
             this.parameterSupport.CreateIntegerParameter("registeraddresswrite", 0, new VirtualRangeValidator<int>(0, int.MaxValue, 1), Widgets.NumericUpDown);
             this.parameterSupport.CreateIntegerParameter("registervaluewrite", 0, new VirtualRangeValidator<int>(0, int.MaxValue, 1), Widgets.NumericUpDown);
             // Default value of 500000 for maxbuffersize.
@@ -510,7 +512,7 @@ namespace Support.IIO.Chips
             }
             else
             {
-                guru = new Wizard("initwizard", "Initial Configuration", 432, WizardNavigationSequence.Flat, true, Enumerable.Empty<WizardStep>().ToArray())
+                guru = new Wizard("initwizard", "Initial Configuration", 432, WizardNavigationSequence.Random, true, Enumerable.Empty<WizardStep>().ToArray())
                 {
                     Controller = new InitializationWizardController()
                 };
@@ -601,9 +603,9 @@ namespace Support.IIO.Chips
 
             // The widest channel defines the defaults. If there is no device or no channel, Max
             // returns null and the fallbacks are 16 bits and 4 bytes.
-            var maxResolution = (int)(this.DeviceInfo?.Channels?.Select(c => c?.DataFormat?.Bits).Max() ?? 16);
+            var maxResolution = (int)(this.DeviceInfo?.Channels?.Select(c => c?.DataFormat.Bits).Max() ?? 16);
             // The storage length in bits is converted to bytes; for example, 32 becomes 4.
-            var maxBytesPerSample = (int)((this.DeviceInfo?.Channels?.Select(c => c?.DataFormat?.Length).Max() / 8) ?? 4);
+            var maxBytesPerSample = (int)((this.DeviceInfo?.Channels?.Select(c => c?.DataFormat.Length).Max() / 8) ?? 4);
 
             if (this.Channels.AnyOrDefault())
             {
@@ -657,8 +659,8 @@ namespace Support.IIO.Chips
             this.GlobalCaptureSettings.SetDefaultValue("isenabled", false);
             this.GlobalCaptureSettings.SetDefaultValue("samplecount", 65536);
             this.GlobalCaptureSettings.SetDefaultValue("samplefreq", 5000M);
-            this.GlobalCaptureSettings.SetDefaultValue("displayunits", Units.Volt);
-            this.GlobalCaptureSettings.SetDefaultValue("updatemode", CaptureUpdateMode.Direct);
+            this.GlobalCaptureSettings.SetDefaultValue("displayunits", Units.Volts);
+            this.GlobalCaptureSettings.SetDefaultValue("updatemode", CaptureUpdateMode.Refresh);
         }
 
         protected virtual void CreateTimeoutBinding()
@@ -736,7 +738,7 @@ namespace Support.IIO.Chips
             {
                 var enabledParameters = this.vectorSelectorLookup.Keys.Select(ch => this.Parameters.FindVirtualParameter<bool>($"ch{ch.ChannelId}-isenabled", false));
 
-                var bindingParams = enabledParameters.Append((IDeviceParameter)samplefreqParameter);
+                var bindingParams = Enumerable.Append(enabledParameters, (IDeviceParameter)samplefreqParameter);
 
                 // The parameters are both sources and targets, so toggling a channel enable or
                 // changing sampling_frequency re-applies the Data Rate override.
@@ -868,7 +870,7 @@ namespace Support.IIO.Chips
                 return wiz;
             }
 
-            return new CustomizableWizard("txWizard", "Vector Select", 432, WizardNavigationSequence.Flat, Enumerable.Empty<WizardStep>().ToArray()) { Controller = new WaveformGenWizardController() };
+            return new CustomizableWizard("txWizard", "Vector Select", 432, WizardNavigationSequence.Random, Enumerable.Empty<WizardStep>().ToArray()) { Controller = new WaveformGenWizardController() };
         }
 
         /// <summary>

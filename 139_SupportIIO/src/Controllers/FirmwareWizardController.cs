@@ -66,7 +66,7 @@ namespace Support.IIO.Controllers
             {
                 // Runs even on Cancel or failure so the board is brought back to a usable state.
                 // An error here replaces any exception thrown above.
-                if(board.TryResolve(DeviceSequenceId.PostFirmwareUpdate.ToString(), out Transaction postFirmwareUpdateTransaction))
+                if(((IContextTransactionResolver)board).TryResolve("PostFirmwareUpdate", out Transaction postFirmwareUpdateTransaction))
                 {
                     TransactionManager.ExecuteTransaction(postFirmwareUpdateTransaction);
                     postFirmwareUpdateTransaction.TryThrow();

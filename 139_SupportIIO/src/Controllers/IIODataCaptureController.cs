@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading;
+using DortaTor.Csa;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Capture;
 using DortaTor.Csa.Evaluation.Capture.Interfaces;

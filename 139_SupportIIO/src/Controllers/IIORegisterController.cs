@@ -34,7 +34,7 @@ namespace Support.IIO.Controllers
                     handler.TryConfigure<ReadRegisterHandler>(h => h.Device = device,
                                                                 h => h.RegisterAddress = Convert.ToUInt32(reg.Address + i));
                     handler.IsSilent = true;
-                    handler.ExecuteTransaction();
+                    TransactionManager.ExecuteTransaction(handler);
                     handler.TryThrow();
 
                     // Bytes are packed little-endian into a 32-bit value, e.g. bytes 0x34 at
@@ -62,7 +62,7 @@ namespace Support.IIO.Controllers
                     handler.TryConfigure<WriteRegisterHandler>(h => h.Device = device,
                                                                 h => h.WriteValue = data,
                                                                 h => h.RegisterAddress = Convert.ToUInt32(register.Address + i));
-                    handler.ExecuteTransaction();
+                    TransactionManager.ExecuteTransaction(handler);
                     handler.TryThrow();
                 }
             }

@@ -116,15 +116,15 @@ namespace Support.IIO.Controllers
         /// </summary>
         private void CreateDebugVirtualParameters()
         {
-            parameterSupport.CreateIntegerParameter(DebugRegisterAddressParameterName, 0, Widgets.HexadecimalEntry);
-            parameterSupport.CreateIntegerParameter(DebugRegisterValueParameterName, 0, Widgets.HexadecimalEntry);
+            parameterSupport.CreateIntegerParameter(DebugRegisterAddressParameterName, 0, Widgets.HexTextBox);
+            parameterSupport.CreateIntegerParameter(DebugRegisterValueParameterName, 0, Widgets.HexTextBox);
             parameterSupport.CreateBooleanParameter(DebugWriteActionParameterName, false, Widgets.Button);
             parameterSupport.CreateBooleanParameter(DebugReadActionParameterName, false, Widgets.Button);
 
-            DebugRegisterAddressParameter = chip.FindVirtualParameter<int>(DebugRegisterAddressParameterName, true);
-            DebugRegisterValueParameter = chip.FindVirtualParameter<int>(DebugRegisterValueParameterName, true);
-            DebugWriteActionParameter = chip.FindVirtualParameter<bool>(DebugWriteActionParameterName, true);
-            DebugReadActionParameter = chip.FindVirtualParameter<bool>(DebugReadActionParameterName, true);
+            DebugRegisterAddressParameter = chip.Parameters.FindVirtualParameter<int>(DebugRegisterAddressParameterName, true);
+            DebugRegisterValueParameter = chip.Parameters.FindVirtualParameter<int>(DebugRegisterValueParameterName, true);
+            DebugWriteActionParameter = chip.Parameters.FindVirtualParameter<bool>(DebugWriteActionParameterName, true);
+            DebugReadActionParameter = chip.Parameters.FindVirtualParameter<bool>(DebugReadActionParameterName, true);
         }
     }
 }

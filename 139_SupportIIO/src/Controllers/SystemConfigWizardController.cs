@@ -74,7 +74,7 @@ namespace Support.IIO.Controllers
             // each one is updated under its own access lock.
             board.ChildDevices.Except(new SystemConfig[] { reconfigChip }).OfType<IIOCaptureChip>().ForEach(c =>
             {
-                using (c.AccessControl.GetAccess())
+                using (c.AccessControl.GetAccess(DortaTor.Csa.ThreadSafe.AccessLevel.Write))
                 {
                     // The capture chip shares the system config chip's context rather than reading
                     // its own.
@@ -362,7 +362,7 @@ namespace Support.IIO.Controllers
                 // A non-bracketed option string is a list of allowed values, e.g. "low high" gives
                 // two entries.
                 entries = attributeOptions.Split(new char[] { ' ', '\t' }).ToList();
-                widget = Widgets.ComboBoxEditable;
+                widget = Widgets.ComboBox;
      
                 // Current value is read before the validator is built.
                 var currentValue = ReadAttributeValue(attribute);

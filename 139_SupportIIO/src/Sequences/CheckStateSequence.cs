@@ -33,8 +33,8 @@ namespace Support.IIO.Sequences
 
                 try
                 {
-                    var isInitializedParameter = tinyiiodBoard.FindVirtualParameter<bool>("isinitialized");
-                    var isNonStandardParameter = tinyiiodBoard.FindVirtualParameter<bool>("firmwarenonstandard");
+                    var isInitializedParameter = tinyiiodBoard.Parameters.FindVirtualParameter<bool>("isinitialized");
+                    var isNonStandardParameter = tinyiiodBoard.Parameters.FindVirtualParameter<bool>("firmwarenonstandard");
 
                     var nonStandardFirmware = isNonStandardParameter.Data;
 
@@ -61,7 +61,7 @@ namespace Support.IIO.Sequences
                     if (!firmwareMatch && !nonStandardFirmware)
                     {
                         string foundVersion = string.Empty;
-                        IProtocolHandler fwCheckHandler;
+                        DortaTor.Csa.Hardware.ProtocolHandler fwCheckHandler;
                         tinyiiodBoard.TryLookupHandler(StandardHandlerId.FirmwareCheck, out fwCheckHandler);
                         // Used only to pull the reported firmware version for the message; it
                         // stays empty when no capture chip reports one.
@@ -80,7 +80,7 @@ namespace Support.IIO.Sequences
                 catch (Exception ex)
                 {
                     // Logged here so the failure is traced before it is passed on to the caller.
-                    Logging.TraceLogger.WriteLine($"Error in Check State: {ex.Message}");
+                    DortaTor.Csa.Logging.TraceLogger.WriteLine($"Error in Check State: {ex.Message}");
                     throw ex;
                 }
 
@@ -97,7 +97,7 @@ namespace Support.IIO.Sequences
             TransactionManager.ExecuteTransaction(fwCheckTransaction);
             fwCheckTransaction.TryThrow();
             var firmwareMatch = (fwCheckTransaction as DortaTor.Csa.Transactions.ITransactionResult<bool>).Result;
-            var firmwareMatchParam = board.FindVirtualParameter<bool>("firmwarematch");
+            var firmwareMatchParam = board.Parameters.FindVirtualParameter<bool>("firmwarematch");
             firmwareMatchParam.Data = firmwareMatch;
             return firmwareMatch;
         }
@@ -139,7 +139,7 @@ namespace Support.IIO.Sequences
             else
             {
                 this.devicesWithoutCheckState.Add(device);
-                Logging.TraceLogger.WriteLine($"Could not resolve CheckState for {device.Name}");
+                DortaTor.Csa.Logging.TraceLogger.WriteLine($"Could not resolve CheckState for {device.Name}");
             }
         }
     }

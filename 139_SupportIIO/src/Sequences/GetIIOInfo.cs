@@ -81,7 +81,7 @@ namespace Support.IIO.Sequences
                 if (device.DeviceInfo.Channels.Any())
                 {
                     device.SetUpChannels();
-                    device.FindVirtualParameter<bool>("datacaptureavailable", false).SetData(DeviceDataLevel.Device, true);
+                    device.Parameters.FindVirtualParameter<bool>("datacaptureavailable", false).SetData(DeviceDataLevel.Device, true);
                 }
 
                 // The existing attribute controller is kept on repeat calls and only created the

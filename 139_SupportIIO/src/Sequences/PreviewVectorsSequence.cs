@@ -89,7 +89,7 @@ namespace Support.IIO.Sequences
                         data.ApplyLazyConversion(dmi, defaultSampleConverter);
                     }
 
-                    dataSet.StoreSeries(p.Name, nameof(ISampleData.RawSamples), data);
+                    dataSet.StoreSeries(p.Name, "RawSamples", data);
                 }
 
             }

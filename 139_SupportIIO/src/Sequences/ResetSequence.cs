@@ -59,7 +59,7 @@ namespace Support.IIO.Sequences
                         }
                         board.HandleSystemConfigFoundInContext();
                         RunChipResetSeqences(board);
-                        board.FindVirtualParameter<bool>("isinitialized", true).Data = true;
+                        board.Parameters.FindVirtualParameter<bool>("isinitialized", true).Data = true;
                         board.RemoveUnusedInitWizard();
                     }
                 }
@@ -81,7 +81,7 @@ namespace Support.IIO.Sequences
             {
                 // A chip without a resolvable Reset transaction is skipped; a failing one stops
                 // the resets of the chips after it.
-                if (chip?.TryResolve(ContextNameAttribute.GetContextNameFromObject(nameof(SupportedIIOHandlers.Reset)), out Transaction transaction) == true)
+                if ((chip as IContextTransactionResolver)?.TryResolve("@" + nameof(SupportedIIOHandlers.Reset), out Transaction transaction) == true)
                 {
                     TransactionManager.ExecuteTransaction(transaction);
                     transaction.TryThrow();

@@ -78,13 +78,49 @@ namespace Hardware.IIOSupport.Protocol.Linux
 
         #endregion
 
+        /// <summary>
+        /// Puts the carrier's kernel in place (with a reboot) when it differs, then, when the board's
+        /// driver node or one of its context devices is missing (or a reload is forced), copies the
+        /// carrier's overlays and bitstream to the active folder and reloads them; the custom setup
+        /// runs last.
+        /// </summary>
+        protected override void DoProtocolOperation()
+        {
+            if (!CheckKernel(out string kernelPath))
+            {
+                var answer = ShowMessageBox($"The kernel on the {hwCarrier} is not the one that {ActiveContext.Name} needs. Replace it and reboot the {hwCarrier}?",
+                    "Setup FPGA", MessageBoxButton.YesNo, MessageBoxImage.Question);
+
+                if (answer != MessageBoxResult.Yes)
+                {
+                    return;
+                }
+
+                LinuxHelpers.WriteRead(SSHClient, $"cp {kernelPath} /boot/uImage && reboot");
+                WaitForReboot(RebootTimeoutMs);
+            }
+
+            var deviceNames = ContextDeviceNames ?? Enumerable.Empty<string>();
+            bool isActive = CheckForDriverDtNode() && deviceNames.All(name => ActiveContext.Devices.Any(d => d.Name == name));
+
+            if (!isActive || ForceReloadOverlay)
+            {
+                CopyDtboToActiveDir();
+                ReloadOverlays();
+            }
+
+            CustomSetup?.Invoke();
+        }
+
+        private const int RebootTimeoutMs = 120000;
+
         #region Helpers
 
         /// <summary>
         /// A Windows path into the plugin's resource folder, named after the carrier found in
         /// OnLocked.
         /// </summary>
-        private string PluginResourcesPath => $@"{ActiveContext.GetPluginDir()}\Resources\{hwCarrier}";
+        private string PluginResourcesPath => $@"{Context.GetPluginDir()}\Resources\{hwCarrier}";
         /// <summary>
         /// A Linux path on the board; it depends on hwCarrier, so it is valid only after OnLocked.
         /// </summary>
