@@ -378,7 +378,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9747
 
             try
             {
-                lvdsInterface.LVDSPortWidth = DortaTor.IXNEBEX.Interfaces.Enumerations.LVDSPortWidth.OneChannelParallel;
+                lvdsInterface.LVDSPortWidth = DortaTor.IXNEBEX.Interfaces.Enumerations.LVDSPortWidth.DualPort;
 
                 var dataI = (comboBox_dataVectorI.SelectedItem as IDataVector).Data;
                 var countI = dataI.Length;

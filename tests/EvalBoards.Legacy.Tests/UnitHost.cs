@@ -90,7 +90,12 @@ namespace EvalBoards.Legacy.Tests
             vector.SetCount(length);
             board.Enabled = true;
             board.DataFilesI = new DortaTor.Vector.Common.IDataVector[] { vector };
-            ((VectorSelectionBox)board.Controls.Find(box, true).Single()).SelectedVector = vector;
+            board.DataFilesQ = new DortaTor.Vector.Common.IDataVector[0];
+            var choice = board.Controls.Find(box, true).Single();
+            if (choice is VectorSelectionBox selectionBox)
+                selectionBox.SelectedVector = vector;
+            else
+                ((ComboBox)choice).SelectedItem = vector;
             var download = (Button)board.Controls.Find(button, true).Single();
             download.Enabled = true;
             download.PerformClick();
