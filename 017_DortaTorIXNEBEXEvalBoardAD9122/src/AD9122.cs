@@ -46,37 +46,37 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9122
                 // contains "AD9122"; the CMOS board is reported as AD9125.
                 if (resource.Contains("AD9122 CMOS Evaluation Board", true))
                 {
-                    result.Add(new EvalBoardRef(ixnebexDevice, resource, boardName: "AD9125"));
+                    result.Add(new EvalBoardRef(ixnebexDevice, resource, displayName: "AD9125"));
                     break;
                 }
                 if (resource.Contains("AD9122", true))
                 {
-                    result.Add(new EvalBoardRef(ixnebexDevice, resource, boardName: "AD9122"));
+                    result.Add(new EvalBoardRef(ixnebexDevice, resource, displayName: "AD9122"));
                     break;
                 }
                 if (resource.Contains("AD9121", true))
                 {
-                    result.Add(new EvalBoardRef(ixnebexDevice, resource, boardName: "AD9121"));
+                    result.Add(new EvalBoardRef(ixnebexDevice, resource, displayName: "AD9121"));
                     break;
                 }
                 if (resource.Contains("AD9120", true))
                 {
-                    result.Add(new EvalBoardRef(ixnebexDevice, resource, boardName: "AD9120"));
+                    result.Add(new EvalBoardRef(ixnebexDevice, resource, displayName: "AD9120"));
                     break;
                 }
                 if (resource.Contains("AD9125", true))
                 {
-                    result.Add(new EvalBoardRef(ixnebexDevice, resource, boardName: "AD9125"));
+                    result.Add(new EvalBoardRef(ixnebexDevice, resource, displayName: "AD9125"));
                     break;
                 }
                 if (resource.Contains("AD9124", true))
                 {
-                    result.Add(new EvalBoardRef(ixnebexDevice, resource, boardName: "AD9124"));
+                    result.Add(new EvalBoardRef(ixnebexDevice, resource, displayName: "AD9124"));
                     break;
                 }
                 if (resource.Contains("AD9123", true))
                 {
-                    result.Add(new EvalBoardRef(ixnebexDevice, resource, boardName: "AD9123"));
+                    result.Add(new EvalBoardRef(ixnebexDevice, resource, displayName: "AD9123"));
                     break;
                 }
             }
@@ -86,7 +86,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9122
             foreach (string resource in attachedDevices.Where(s => s.Contains("VID_0456&PID_7025", true)))
             {
                 {
-                    result.Add(new EvalBoardRef(ixnebexDevice, resource, boardName: "AD9122 (MSDPD)"));
+                    result.Add(new EvalBoardRef(ixnebexDevice, resource, displayName: "AD9122 (MSDPD)"));
                 }
             }
 

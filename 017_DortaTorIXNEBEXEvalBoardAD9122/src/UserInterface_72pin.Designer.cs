@@ -354,11 +354,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9122
             this.vectorSelectionBoxI.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.vectorSelectionBoxI.Location = new System.Drawing.Point(82, 3);
             this.vectorSelectionBoxI.Name = "vectorSelectionBoxI";
-            this.vectorSelectionBoxI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosComplement;
+            this.vectorSelectionBoxI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             this.vectorSelectionBoxI.Resolution = 16;
             this.vectorSelectionBoxI.SampleFrequency = 0D;
             this.vectorSelectionBoxI.SampleFrequencyTolerance = 0D;
-            nullVectorI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosComplement;
+            nullVectorI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             nullVectorI.Resolution = 2147483647;
             nullVectorI.SampleRate = double.NaN;
             nullVectorI.SubIndex = "";
@@ -381,11 +381,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9122
             this.vectorSelectionBoxQ.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.vectorSelectionBoxQ.Location = new System.Drawing.Point(82, 30);
             this.vectorSelectionBoxQ.Name = "vectorSelectionBoxQ";
-            this.vectorSelectionBoxQ.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosComplement;
+            this.vectorSelectionBoxQ.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             this.vectorSelectionBoxQ.Resolution = 16;
             this.vectorSelectionBoxQ.SampleFrequency = 0D;
             this.vectorSelectionBoxQ.SampleFrequencyTolerance = 0D;
-            nullVectorQ.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosComplement;
+            nullVectorQ.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             nullVectorQ.Resolution = 2147483647;
             nullVectorQ.SampleRate = double.NaN;
             nullVectorQ.SubIndex = "";

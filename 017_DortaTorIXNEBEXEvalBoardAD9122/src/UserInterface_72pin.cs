@@ -479,7 +479,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9122
                 // Start from SDR on every download. The LVDS branches below switch to DDR for
                 // every controller except ADS7-V2, and an earlier download's setting must not
                 // carry over.
-                lvdsInterface.LVDSPortWidth = LVDSPortWidth.SDR;
+                lvdsInterface.LVDSPortWidth = LVDSPortWidth.DualPort;
 
                 if (comboBox_dataWidth.SelectedIndex == 0)
                 {
@@ -515,7 +515,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9122
                     {
                         if (!StringExtensions.EqualsIgnoreCase(device.FriendlyName, "ADS7-V2"))
                         {
-                            lvdsInterface.LVDSPortWidth = LVDSPortWidth.DDR;
+                            lvdsInterface.LVDSPortWidth = LVDSPortWidth.SinglePort;
                         }
                         data = new int[2, 2 * vectorLength];
                         int index = 0;
@@ -586,7 +586,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9122
                     {
                         if (!StringExtensions.EqualsIgnoreCase(device.FriendlyName, "ADS7-V2"))
                         {
-                            lvdsInterface.LVDSPortWidth = LVDSPortWidth.DDR;
+                            lvdsInterface.LVDSPortWidth = LVDSPortWidth.SinglePort;
                         }
                         // In LVDS byte mode, each sample becomes two columns on row 0, high byte
                         // first and then low byte. The order is I-high, I-low, Q-high, Q-low, so
@@ -661,7 +661,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9122
                     {
                         if (!StringExtensions.EqualsIgnoreCase(device.FriendlyName, "ADS7-V2"))
                         {
-                            lvdsInterface.LVDSPortWidth = LVDSPortWidth.DDR;
+                            lvdsInterface.LVDSPortWidth = LVDSPortWidth.SinglePort;
                         }
                         data = new int[2, 8 * vectorLength];
                         int index = 0;
@@ -971,22 +971,22 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9122
                 switch (comboBox_dciFrameSync.SelectedIndex)
                 {
                     case 0:
-                        lvdsInterface.FrameSyncMode = FrameSyncMode.DCIFrameSyncModeDefault;
+                        lvdsInterface.FrameSyncMode = FrameSyncMode.None;
                         break;
                     case 1:
-                        lvdsInterface.FrameSyncMode = FrameSyncMode.DCIFrameSyncMode2;
+                        lvdsInterface.FrameSyncMode = FrameSyncMode.DCI_2;
                         break;
                     case 2:
-                        lvdsInterface.FrameSyncMode = FrameSyncMode.DCIFrameSyncMode4;
+                        lvdsInterface.FrameSyncMode = FrameSyncMode.DCI_4;
                         break;
                     case 3:
-                        lvdsInterface.FrameSyncMode = FrameSyncMode.DCIFrameSyncMode8;
+                        lvdsInterface.FrameSyncMode = FrameSyncMode.DCI_8;
                         break;
                     case 4:
-                        lvdsInterface.FrameSyncMode = FrameSyncMode.DCIFrameSyncMode16;
+                        lvdsInterface.FrameSyncMode = FrameSyncMode.DCI_16;
                         break;
                     case 5:
-                        lvdsInterface.FrameSyncMode = FrameSyncMode.DCIFrameSyncMode32;
+                        lvdsInterface.FrameSyncMode = FrameSyncMode.DCI_32;
                         break;
                 }
             }
