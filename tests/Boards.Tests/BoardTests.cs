@@ -5,6 +5,9 @@ using DortaTor.Csa.Evaluation.Device.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Chips;
 using Castle.MicroKernel.Registration;
+using DortaTor.Csa.Evaluation.Analyzers;
+using DortaTor.Csa.Evaluation.Analyzers.CommonFFT;
+using DortaTor.Csa.Evaluation.Analyzers.Settings;
 using DortaTor.Csa.Evaluation.Data.Analysis;
 using DortaTor.Csa.Evaluation.Data.Analysis.Interfaces;
 using DortaTor.Csa.Plugins.Extensions;
@@ -64,8 +67,17 @@ namespace Boards.Tests
         [Fact]
         public void AD7616BoardDrivesTheChipResetFromGpio2OfItsSdpPort()
         {
-            // A capture chip takes the analyzer factory from the program's container.
-            var host = BoardHost.Load(c => c.Register(Component.For<ExtensionPoint, IAnalyzerFactory>().ImplementedBy<SampleAnalyzerExtensionPoint>()), "Chip.AD7616", "Board.AD7616");
+            // A capture chip takes the analyzer factory and its analyzers from the program's container.
+            var host = BoardHost.Load(
+                c => c.Register(
+                    Component.For<ExtensionPoint, IAnalyzerFactory>().ImplementedBy<SampleAnalyzerExtensionPoint>(),
+                    Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new CommonFFTAnalyzer(new FFTSettings())).Named("FFT").LifestyleTransient(),
+                    Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new HistogramAnalyzer(new HistogramSettings())).Named("Histogram").LifestyleTransient(),
+                    Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new INLAnalyzer(new LinearAnalysisSettings())).Named("INL").LifestyleTransient(),
+                    Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new DNLAnalyzer(new LinearAnalysisSettings())).Named("DNL").LifestyleTransient(),
+                    Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new WaveformAnalyzer(new WaveformSettings())).Named("Waveform").LifestyleTransient()),
+                "Chip.AD7616",
+                "Board.AD7616");
 
             var board = host.Board("AD7616");
             var chip = board.Children.OfType<ChipBase>().Single();

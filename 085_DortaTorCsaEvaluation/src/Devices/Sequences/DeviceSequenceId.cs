@@ -31,6 +31,7 @@ namespace DortaTor.Csa.Evaluation.Devices.Sequences
         FpgaImageLoad,
         GpioToggle,
         ShowPins,
-        PrepareCapture
+        PrepareCapture,
+        ReadBufUnderRun
     }
 }
