@@ -108,12 +108,12 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9148
             // where index 4 is DCI/16.
             if (device.FriendlyName.EqualsIgnoreCase("SDPH1"))
             {
-                lvdsInterface.FrameSyncMode = FrameSyncMode.DCI;
+                lvdsInterface.FrameSyncMode = FrameSyncMode.None;
                 comboBox_frameSync.SelectedIndex = 0;
             }
             else
             {
-                lvdsInterface.FrameSyncMode = FrameSyncMode.DCIDiv16;
+                lvdsInterface.FrameSyncMode = FrameSyncMode.DCI_16;
                 comboBox_frameSync.SelectedIndex = 4;
             }
 
@@ -386,7 +386,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9148
 
                 if ((string)comboBox_interfaceMode.SelectedItem == "Two Port Mode")
                 {
-                    lvdsInterface.LVDSPortWidth = LVDSPortWidth.Width16;
+                    lvdsInterface.LVDSPortWidth = LVDSPortWidth.Bit16;
                     // Two Port Mode puts vectors 1 and 2 on row 0 and vectors 3 and 4 on row 1,
                     // interleaved sample by sample. The column count is the longer of the two
                     // pairs' combined lengths. For example, 128-sample vectors 1 and 2 give 256
@@ -406,7 +406,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9148
                 }
                 else if ((string)comboBox_interfaceMode.SelectedItem == "One Port Mode")
                 {
-                    lvdsInterface.LVDSPortWidth = LVDSPortWidth.Width8;
+                    lvdsInterface.LVDSPortWidth = LVDSPortWidth.Bit8;
                     // One Port Mode packs all four vectors into row 0 only, so the width is
                     // doubled to hold four samples per pass. Row 1 is allocated but left at 0.
                     int[,] data = new int[2, Math.Max(dataI.Length + dataQ.Length, dataI2.Length + dataQ2.Length) * 2];
@@ -423,7 +423,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9148
                 }
                 else if ((string)comboBox_interfaceMode.SelectedItem == "Byte Mode")
                 {
-                    lvdsInterface.LVDSPortWidth = LVDSPortWidth.Width8;
+                    lvdsInterface.LVDSPortWidth = LVDSPortWidth.Bit8;
                     // Byte Mode keeps the One Port Mode layout of four columns per pass and row 0
                     // only, but splits each sample into bytes before packing.
                     int[,] data = new int[2, Math.Max(dataI.Length + dataQ.Length, dataI2.Length + dataQ2.Length) * 2];
@@ -528,31 +528,31 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9148
         {
             if (comboBox_frameSync.SelectedIndex == 0)
             {
-                lvdsInterface.FrameSyncMode = FrameSyncMode.DCI;
+                lvdsInterface.FrameSyncMode = FrameSyncMode.None;
             }
             else if (comboBox_frameSync.SelectedIndex == 1)
             {
-                lvdsInterface.FrameSyncMode = FrameSyncMode.DCIDiv2;
+                lvdsInterface.FrameSyncMode = FrameSyncMode.DCI_2;
             }
             else if (comboBox_frameSync.SelectedIndex == 2)
             {
-                lvdsInterface.FrameSyncMode = FrameSyncMode.DCIDiv4;
+                lvdsInterface.FrameSyncMode = FrameSyncMode.DCI_4;
             }
             else if (comboBox_frameSync.SelectedIndex == 3)
             {
-                lvdsInterface.FrameSyncMode = FrameSyncMode.DCIDiv8;
+                lvdsInterface.FrameSyncMode = FrameSyncMode.DCI_8;
             }
             else if (comboBox_frameSync.SelectedIndex == 4)
             {
-                lvdsInterface.FrameSyncMode = FrameSyncMode.DCIDiv16;
+                lvdsInterface.FrameSyncMode = FrameSyncMode.DCI_16;
             }
             else if (comboBox_frameSync.SelectedIndex == 5)
             {
-                lvdsInterface.FrameSyncMode = FrameSyncMode.DCIDiv64;
+                lvdsInterface.FrameSyncMode = FrameSyncMode.DCI_64;
             }
             else if (comboBox_frameSync.SelectedIndex == 6)
             {
-                lvdsInterface.FrameSyncMode = FrameSyncMode.Continuous;
+                lvdsInterface.FrameSyncMode = FrameSyncMode.Off;
             }
         }
         #endregion
