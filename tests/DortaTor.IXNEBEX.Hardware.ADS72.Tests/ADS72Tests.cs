@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204;
+using DortaTor.IXNEBEX.Hardware.SDPH1.Tests;
 using DortaTor.IXNEBEX.Interfaces;
 using Xunit;
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using DortaTor.IXNEBEX.Hardware.SDPH1.Tests;
 using DortaTor.IXNEBEX.Interfaces;
 using Xunit;
 
