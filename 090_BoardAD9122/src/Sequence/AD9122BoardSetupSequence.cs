@@ -441,7 +441,7 @@ namespace Board.AD9122.Sequence
             // and dataBusWidth is added into the low bits. For example, dataFmt = 1 and
             // dataBusWidth = 0 with bits 2 to 4 clear gives 0x80. Values outside those fields add
             // into the neighbouring bits.
-            ulong REG3 = (ad9122.ReadAddress(0x3) & 0b00011100) + (ulong)(dataFmt << 7) + (ulong)dataBusWidth;
+            ulong REG3 = (ulong)(ad9122.ReadAddress(0x3) & 0b00011100) + (ulong)(dataFmt << 7) + (ulong)dataBusWidth;
             ad9122.WriteAddress(0x3, REG3);
             ad9122.WriteAddress(0x10, 0b01001000); // setup to 1x1 NCO mode
 

@@ -32,6 +32,7 @@ namespace DortaTor.Csa.Evaluation.Devices.Sequences
         GpioToggle,
         ShowPins,
         PrepareCapture,
-        ReadBufUnderRun
+        ReadBufUnderRun,
+        PollingCommandSequence
     }
 }
