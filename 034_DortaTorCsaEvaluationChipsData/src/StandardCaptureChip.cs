@@ -158,8 +158,29 @@ namespace DortaTor.Csa.Evaluation.Chips.Data
             // and handed to Initialize.
             using (var reader = configuration.Element.CreateReader())
             {
-                Initialize(MaterializeLoader(reader));
+                var loader = MaterializeLoader(reader);
+                Initialize(loader);
                 reader.Close();
+
+                // The capture parts of the XML: its channel definitions, the default analysis node with its
+                // analyzers, and further analysis nodes.
+                if (loader.DeviceChannelDefinitions != null)
+                {
+                    InitializeChannelsDefinitions(loader.DeviceChannelDefinitions);
+                }
+
+                if (loader.Analyzers != null)
+                {
+                    var analysis = new DataAnalysisNode(new DataAnalysisNodeDependencies(factory, true));
+                    analysis.InitializeAnalyzers(loader.Analyzers);
+                    AddChild(analysis);
+                    analysis.UpdateNameFromParent();
+                }
+
+                if (loader.AnalysisNodes != null)
+                {
+                    this.AddAnalysisNodes(AddChild, factory, loader.AnalysisNodes);
+                }
             }
         }
 

@@ -65,5 +65,16 @@ namespace CaptureChips.Tests
 
             Assert.Equal(0x152, (int)host.Read("SEQUENCER_STACK_0"));
         }
+
+        // The analyzers that the chip XML names make the chip's default analysis node, named after the chip.
+        [Fact]
+        public void ChipXmlGivesTheChipItsAnalysisNodeWithItsAnalyzers()
+        {
+            var chip = (StandardCaptureChip)CaptureHost.Load("Chip.AD7616", "AD7616").Chip;
+
+            var analysis = chip.Children.OfType<DataAnalysisNode>().Single();
+            Assert.True(analysis.IsDefault);
+            Assert.Equal(new[] { "FFT", "Histogram", "INL", "DNL", "Waveform" }, analysis.AnalyzerIds);
+        }
     }
 }

@@ -31,9 +31,14 @@ namespace CaptureChips.Tests
     /// </summary>
     internal static class CaptureHost
     {
+        /// <summary>
+        /// The container of the chip loaded last.
+        /// </summary>
+        public static Castle.Windsor.IWindsorContainer Container { get; private set; }
+
         public static ChipHost Load(string pluginId, string chipId)
         {
-            ChipHost.Services = container => container.Register(
+            ChipHost.Services = container => (Container = container).Register(
                 Component.For<ExtensionPoint, IAnalyzerFactory>().ImplementedBy<SampleAnalyzerExtensionPoint>(),
                 Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new CommonFFTAnalyzer(new FFTSettings())).Named("FFT").LifestyleTransient(),
                 Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new HistogramAnalyzer(new HistogramSettings())).Named("Histogram").LifestyleTransient(),
@@ -60,13 +65,22 @@ namespace CaptureChips.Tests
             using (var finder = new CsaControllerFinder(new ControllerRepository(), TransactionManager.TransactionBroker))
             {
                 finder.Refresh();
+
                 // The finder lists the controller wrapped until a controller board acquires it (ControllerManager
-                // with the board's acquirer); the chip here takes the wrapped SDP controller as acquired.
+                // with the board's acquirer); the board here takes the wrapped SDP controller as acquired.
                 var item = finder.ControllerList.Single();
-                var real = (IController)item.GetType().GetProperty("RealController", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item);
-                var controller = new ChipHost.ControllerNode(real);
-                new EvalSubsystem(new EventMediator()).AddComponent(controller);
-                host.Chip.Parent = controller;
+                var sdp = new ControllerBoard("SDPH1")
+                {
+                    Controller = (IController)item.GetType().GetProperty("RealController", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item)
+                };
+
+                // The chip on a board whose connector is joined to the controller's connector B.
+                var board = new Carrier();
+                var system = new EvalSubsystem(new EventMediator());
+                system.AddComponent(sdp);
+                system.AddComponent(board);
+                system.CreateConnection(sdp.Connectors.Single(), board.Connectors.Single());
+                host.Chip.Parent = board;
             }
 
             return host;
@@ -82,13 +96,25 @@ namespace CaptureChips.Tests
             public IEvalComponentLoader GetComponent(string componentId) => new ControllerBoard(componentId);
         }
 
-        private sealed class ControllerBoard : EvalComponentBase, IEvalComponentLoader
+        private sealed class ControllerBoard : EvalComponentBase, IEvalComponentLoader, IControllerComponent
         {
             public ControllerBoard(string componentId)
                 : base(new BoardInfo { ComponentId = componentId, Name = componentId, IsInstalled = true })
             {
+                this.AllowsRename = true;
                 this.SetName(componentId);
+                this.SetConnectors(new IEvalConnector[] { new Connector(this, "Con B", ConnectorDirection.Source) });
             }
+
+            public event EventHandler SystemInfoChanged;
+
+            public IController Controller { get; set; }
+
+            public IControllerAcquirer Acquirer => null;
+
+            public IEvalSystemInfo SystemInfo => this.Controller?.SystemInfo;
+
+            public void RefreshSystemInfo() => this.SystemInfoChanged?.Invoke(this, EventArgs.Empty);
 
             public IEvalComponentLoader Clone() => this;
 
@@ -101,6 +127,47 @@ namespace CaptureChips.Tests
             protected override void GenerateWizards()
             {
             }
+        }
+
+        private sealed class Carrier : EvalComponentBase
+        {
+            public Carrier()
+                : base(new BoardInfo { ComponentId = "Board", Name = "Board", IsInstalled = true })
+            {
+                this.AllowsRename = true;
+                this.SetName("Board");
+                this.SetConnectors(new IEvalConnector[] { new Connector(this, "Con", ConnectorDirection.Target) });
+            }
+
+            protected override void InitializeParameters()
+            {
+            }
+
+            protected override void GenerateWizards()
+            {
+            }
+        }
+
+        private sealed class Connector : IEvalConnector
+        {
+            public Connector(IEvalComponent parent, string name, ConnectorDirection direction)
+            {
+                this.ParentComponent = parent;
+                this.InstanceName = name;
+                this.Direction = direction;
+            }
+
+            public ConnectorDirection Direction { get; }
+
+            public IConnectorInfo Info => null;
+
+            public string InstanceName { get; }
+
+            public IEvalComponent ParentComponent { get; }
+
+            public IEvalConnector Clone() => this;
+
+            public bool IsConnectable(IEvalConnector other) => other.Direction != this.Direction;
         }
 
         /// <summary>
