@@ -29,6 +29,7 @@ namespace Boards.Tests
         [InlineData(null, "Board.JalbeVo", "JalbeVoBoard", "Board.JalbeVo.JalbeVoBoard", "JalbeVo", null)]
         [InlineData(null, "Board.JalbeVo", "ADIIOZedBoard", "Board.JalbeVo.ADIIOZedBoard", "IIO ZedBoard", null)]
         [InlineData("Chip.AD9129,Board.CsaControllers", "Board.AD9129", "AD9129", "Board.AD9129.AD9129Board", "AD9129-EBZ", "Chip.AD9129.AD9129Chip")]
+        [InlineData("Chip.ADF4371", "Board.ADF4371", "ADF4371", "Board.ADF4371.ADF4371Board", "EV-ADF4371SD2Z", "Chip.ADF4371.ADF4371Chip")]
         [InlineData(null, "Board.ADGS1412", "ADGS1412", "Board.ADGS1412.ADGS1412Board", "EVAL-ADGS1412SDZ", null)]
         [InlineData("Chip.AD9576", "Board.AD9576", "AD9576", "Board.AD9576.AD9576Board", "AD9576/PCBZ", "Chip.AD9576.AD9576Chip")]
         public void BoardIsBuiltFromItsPluginWithTheChipOfItsChipPlugin(string chipPlugin, string boardPlugin, string id, string type, string name, string chipType)
