@@ -37,6 +37,8 @@ using DortaTor.Csa.ThreadSafe;
 using DortaTor.Csa.Transactions;
 using Xunit;
 
+using static Chips.Tests.ChipHost;
+
 namespace Boards.Tests
 {
     /// <summary>
@@ -135,165 +137,14 @@ namespace Boards.Tests
 
         public static IWindsorContainer CreateContainer()
         {
-            var container = new WindsorContainer();
-            container.InitializeTypeFactory().InitializeInstanceTracking().InitializeSafeConfigurables();
-            container.Kernel.Resolver.AddSubResolver(new CollectionResolver(container.Kernel, true));
-            container.Register(Component.For<IXmlCache, PluginXmlCache>().ImplementedBy<PluginXmlCache>().LifestyleSingleton());
-            container.Register(Component.For<PluginFactoryBase>().ImplementedBy<NugetPackagePluginFactory>());
-            container.Register(Component.For<ExtensionPointManager>().ImplementedBy<WindsorExtensionPointManager>());
-            container.Register(Component.For<CompositeExtensionLoader, ILazyComponentLoader>().ImplementedBy<CompositeExtensionLoader>());
-            container.Register(Component.For<IXElementInfo>().ImplementedBy<EvaluationXElementInfo>());
-            container.Register(Component.For<IDeviceBlockFactory>().ImplementedBy<NoDeviceBlocks>());
+            // The plug-in host, chip extension points, register controllers and transactions of the chip tests.
+            var container = Chips.Tests.ChipHost.CreateContainer();
 
             // The component factory and board repository as the evaluation installer registers them.
             container.Register(Component.For<ITypeFactory<IEvalComponent>>().AsFactory(c => c.SelectedWith<TypedFactoryNamedComponentSelector>()));
             container.Register(Component.For<IEvalComponentFactory>().ImplementedBy<EvalComponentFactory>().LifestyleSingleton());
             container.Register(Component.For<ExtensionPoint, IEvalComponentRepository>().ImplementedBy<BoardRepository>().LifestyleSingleton());
-            container.Register(Component.For<ExtensionPoint, IChipFactory>().ImplementedBy<ChipExtensionPoint>());
-            container.Register(Component.For<ExtensionPoint, IRegisterControllerFactory>().ImplementedBy<RegisterControllerExtensionPoint>());
-
-            // The register controllers that chip XML names, under the names the evaluation installer gives them.
-            container.Register(Component.For<IRegisterController>().ImplementedBy<RaldarenSpiRegisterController>().Named("RaldarenSpiRegisterController").LifestyleTransient());
-            container.Register(Component.For<IRegisterController>().ImplementedBy<AdrfSpiRegisterController>().Named("AdrfSpiRegisterController").LifestyleTransient());
-            container.Register(Component.For<IRegisterController, IExtendedRegisterController>().ImplementedBy<RaldarenSpiExtendedRegisterController>().Named("RaldarenSpiExtendedRegisterController").LifestyleTransient());
-
-            // The register transactions and standard settings sequences that sequences and device XML use.
-            container.Register(
-                Component.For<RawWriteRegisterTransaction>().LifestyleTransient(),
-                Component.For<WriteRegisterTransaction>().LifestyleTransient(),
-                Component.For<WriteBitfieldTransaction>().LifestyleTransient(),
-                Component.For<WriteRegisterMapTransaction>().LifestyleTransient(),
-                Component.For<RawReadRegisterTransaction>().LifestyleTransient(),
-                Component.For<ReadRegisterTransaction>().LifestyleTransient(),
-                Component.For<ReadBitfieldTransaction>().LifestyleTransient(),
-                Component.For<DortaTor.Csa.UI.Transactions.PauseTransaction>().LifestyleTransient(),
-                Component.For<RawReadRegisterMapTransaction>().LifestyleTransient(),
-                Component.For<ReadRegisterMapTransaction>().LifestyleTransient(),
-                Component.For<SelectPageTransaction>().LifestyleTransient(),
-                Component.For<StandardDiffSettingsSequence>().Named(typeof(StandardDiffSettingsSequence).ComponentName()).LifestyleTransient(),
-                Component.For<StandardReadSettingsSequence>().Named(typeof(StandardReadSettingsSequence).ComponentName()).LifestyleTransient(),
-                Component.For<StandardApplySettingsSequence>().Named(typeof(StandardApplySettingsSequence).ComponentName()).LifestyleTransient());
             return container;
-        }
-
-        /// <summary>
-        /// The controller that 167's finder gives for an installed virtual board.
-        /// </summary>
-        private static IController VirtualController()
-        {
-            var boards = new BoardList();
-            boards.Boards.Add(new BoardInfo { ComponentId = "Board.Virtual", Name = "Board.Virtual", IsInstalled = true, VirtualSubsystem = "Board.Virtual" });
-            var handlers = new NamedFactory();
-            foreach (var type in new[] { typeof(GpioWriteHandler), typeof(GpioReadHandler), typeof(GpioDirectionHandler), typeof(FirmwareLoadHandler), typeof(FirmwareCheckHandler) })
-            {
-                handlers.Add("Hardware.VirtualSupport." + type.Name.Replace("Handler", string.Empty), type);
-            }
-
-            var finder = new AcquiringFinder(boards, new TransactionBroker(handlers, null, new TransactionPropertyParser()), new VirtualizerExtensionPoint(new NamedFactory()));
-            finder.Refresh();
-            return finder.Acquire(finder.ControllerList.Single().HardwareId);
-        }
-
-        private sealed class NoDeviceBlocks : IDeviceBlockFactory
-        {
-            public IDeviceBlock CreateDeviceBlock(XElement deviceModelElement) => null;
-        }
-
-        /// <summary>
-        /// Creates the virtual controller's handlers by the names the hardware installer registers them under.
-        /// </summary>
-        private sealed class NamedFactory : IGenericFactory
-        {
-            private readonly Dictionary<string, Type> types = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
-
-            public void Add(string name, Type type) => this.types[name] = type;
-
-            public TService Create<TService>() => (TService)Activator.CreateInstance(typeof(TService));
-
-            public TService GetById<TService>(string id) => (TService)Activator.CreateInstance(this.types[id]);
-
-            public void Release<TService>(TService instance)
-            {
-            }
-        }
-
-        private sealed class BoardList : IEvalComponentRepository
-        {
-            public List<BoardInfo> Boards { get; } = new List<BoardInfo>();
-
-            public IEnumerable<IComponentInfo> ComponentInfoCollection => this.Boards;
-
-            public IEvalComponentLoader GetComponent(string componentId) => new ControllerBoard(this.Boards.First(b => b.ComponentId == componentId));
-        }
-
-        /// <summary>
-        /// The virtual board, as the repository hands it out.
-        /// </summary>
-        private sealed class ControllerBoard : EvalComponentBase, IControllerComponent, IEvalComponentLoader
-        {
-            public ControllerBoard(IComponentInfo info)
-                : base(info)
-            {
-                this.SetName(info.Name);
-            }
-
-            public event EventHandler SystemInfoChanged;
-
-            public IController Controller => null;
-
-            public IControllerAcquirer Acquirer => null;
-
-            public IEvalSystemInfo SystemInfo => new SimpleEvalSystemInfo();
-
-            public IEvalComponentLoader Clone() => this;
-
-            public IEvalComponent Load() => this;
-
-            public void RefreshSystemInfo() => this.SystemInfoChanged?.Invoke(this, EventArgs.Empty);
-
-            protected override void InitializeParameters()
-            {
-            }
-
-            protected override void GenerateWizards()
-            {
-            }
-        }
-
-        private sealed class AcquiringFinder : VirtualFinder
-        {
-            public AcquiringFinder(IEvalComponentRepository repo, ITransactionBroker handlerBroker, VirtualizerExtensionPoint virtualizers)
-                : base(repo, handlerBroker, virtualizers)
-            {
-            }
-
-            public IController Acquire(string hardwareId) =>
-                this.TryLookupController(hardwareId, out IController controller) ? controller : null;
-        }
-
-        internal sealed class NoPolling : IPollingManager
-        {
-            public event EventHandler<PollingEventArgs> PollingStatusChanged;
-
-            public int UIMilliInterval { get; set; }
-
-            public int UILoadMillis => 0;
-
-            public bool Enabled { get; set; }
-
-            public int MaxLimitViolation { get; set; }
-
-            public int StartUISafePolling(Transaction task, bool immediate) => throw new NotSupportedException();
-
-            public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
-
-            public void StopPolling(Transaction task) => throw new NotSupportedException();
-
-            public void StopPolling(int taskId) => throw new NotSupportedException();
-
-            public bool IsPolling(Transaction task) => false;
-
-            public bool IsPolling(int taskId) => false;
         }
 
         /// <summary>

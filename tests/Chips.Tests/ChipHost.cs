@@ -142,7 +142,7 @@ namespace Chips.Tests
         /// </summary>
         public static Action<IWindsorContainer> Services { get; set; }
 
-        private static IWindsorContainer CreateContainer()
+        internal static IWindsorContainer CreateContainer()
         {
             var container = new WindsorContainer();
             container.InitializeTypeFactory().InitializeInstanceTracking().InitializeSafeConfigurables();
@@ -184,7 +184,7 @@ namespace Chips.Tests
         /// <summary>
         /// The controller that 167's finder gives for an installed virtual board.
         /// </summary>
-        private static IController VirtualController()
+        internal static IController VirtualController()
         {
             var boards = new BoardList();
             boards.Boards.Add(new BoardInfo { ComponentId = "Board.Virtual", Name = "Board.Virtual", IsInstalled = true, VirtualSubsystem = "Board.Virtual" });
@@ -199,7 +199,7 @@ namespace Chips.Tests
             return finder.Acquire(finder.ControllerList.Single().HardwareId);
         }
 
-        private sealed class NoDeviceBlocks : IDeviceBlockFactory
+        internal sealed class NoDeviceBlocks : IDeviceBlockFactory
         {
             public IDeviceBlock CreateDeviceBlock(XElement deviceModelElement) => null;
         }
@@ -207,7 +207,7 @@ namespace Chips.Tests
         /// <summary>
         /// Creates the virtual controller's handlers by the names the hardware installer registers them under.
         /// </summary>
-        private sealed class NamedFactory : IGenericFactory
+        internal sealed class NamedFactory : IGenericFactory
         {
             private readonly Dictionary<string, Type> types = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
 
@@ -222,7 +222,7 @@ namespace Chips.Tests
             }
         }
 
-        private sealed class BoardList : IEvalComponentRepository
+        internal sealed class BoardList : IEvalComponentRepository
         {
             public List<BoardInfo> Boards { get; } = new List<BoardInfo>();
 
@@ -234,7 +234,7 @@ namespace Chips.Tests
         /// <summary>
         /// The virtual board, as the repository hands it out.
         /// </summary>
-        private sealed class ControllerBoard : EvalComponentBase, IControllerComponent, IEvalComponentLoader
+        internal sealed class ControllerBoard : EvalComponentBase, IControllerComponent, IEvalComponentLoader
         {
             public ControllerBoard(IComponentInfo info)
                 : base(info)
@@ -265,7 +265,7 @@ namespace Chips.Tests
             }
         }
 
-        private sealed class AcquiringFinder : VirtualFinder
+        internal sealed class AcquiringFinder : VirtualFinder
         {
             public AcquiringFinder(IEvalComponentRepository repo, ITransactionBroker handlerBroker, VirtualizerExtensionPoint virtualizers)
                 : base(repo, handlerBroker, virtualizers)
@@ -276,7 +276,7 @@ namespace Chips.Tests
                 this.TryLookupController(hardwareId, out IController controller) ? controller : null;
         }
 
-        private sealed class NoPolling : IPollingManager
+        internal sealed class NoPolling : IPollingManager
         {
             public event EventHandler<PollingEventArgs> PollingStatusChanged;
 
