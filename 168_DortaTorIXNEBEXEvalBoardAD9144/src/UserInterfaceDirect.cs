@@ -408,7 +408,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9144
                         this.pictureBox_syncStatus2.Visible = false;
                     }
 
-                    if (newSyncStatus == SyncState.Enabled || newSyncStatus2 == SyncState.Enabled)
+                    if (newSyncStatus == SyncState.High || newSyncStatus2 == SyncState.High)
                     {
                         // Setting the counter far above the limit means the first tick that sees
                         // the link down resyncs at once, since 1002 > 2. After that resync the
@@ -475,13 +475,13 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9144
             {
                 if (pb.Visible)
                 {
-                    if (newSyncStatus == SyncState.Enabled)
+                    if (newSyncStatus == SyncState.High)
                     {
                         pb.Image = DortaTor.IXNEBEX.EvalBoard.AD9144.Properties.Resources._109_AllAnnotations_Default_24x24_72;
                         toolTip1.SetToolTip(pb, "SYNC is High (Link is up)");
                         pb.Enabled = true;
                     }
-                    else if (newSyncStatus == SyncState.Disabled)
+                    else if (newSyncStatus == SyncState.Low)
                     {
                         pb.Image = DortaTor.IXNEBEX.EvalBoard.AD9144.Properties.Resources._109_AllAnnotations_Error_24x24_72;
                         toolTip1.SetToolTip(pb, "SYNC is Low (Link is down)");
