@@ -216,11 +216,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9993
             this.vectorSelectionBoxI.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.vectorSelectionBoxI.Location = new System.Drawing.Point(82, 3);
             this.vectorSelectionBoxI.Name = "vectorSelectionBoxI";
-            this.vectorSelectionBoxI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosComplement;
+            this.vectorSelectionBoxI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             this.vectorSelectionBoxI.Resolution = 16;
             this.vectorSelectionBoxI.SampleFrequency = 0D;
             this.vectorSelectionBoxI.SampleFrequencyTolerance = 0D;
-            nullVector2.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosComplement;
+            nullVector2.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             nullVector2.Resolution = 2147483647;
             nullVector2.SampleRate = double.NaN;
             nullVector2.SubIndex = "";
@@ -243,11 +243,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9993
             this.vectorSelectionBoxQ.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.vectorSelectionBoxQ.Location = new System.Drawing.Point(82, 30);
             this.vectorSelectionBoxQ.Name = "vectorSelectionBoxQ";
-            this.vectorSelectionBoxQ.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosComplement;
+            this.vectorSelectionBoxQ.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             this.vectorSelectionBoxQ.Resolution = 16;
             this.vectorSelectionBoxQ.SampleFrequency = 0D;
             this.vectorSelectionBoxQ.SampleFrequencyTolerance = 0D;
-            nullVector3.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosComplement;
+            nullVector3.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             nullVector3.Resolution = 2147483647;
             nullVector3.SampleRate = double.NaN;
             nullVector3.SubIndex = "";

@@ -92,7 +92,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9993
                 this.label_playModeCount.Visible = true;
                 this.numericUpDown_playModeCount.Visible = true;
                 button_pause.Visible = true;
-                var b = (e.PlayMode != PlayMode.LOOP);
+                var b = (e.PlayMode != PlayMode.Loop);
                 // Index 0 is "Loop" and index 1 is "Count", matching the item order in the
                 // designer.
                 this.comboBox_playMode.SelectedIndex = (b) ? 1 : 0;
@@ -102,7 +102,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9993
 
             device.RunIfType<IDPGControllerDevice>((d) =>
             {
-                bool b = (d.SynchronizationMode != SynchronizationMode.SLAVE);
+                bool b = (d.SynchronizationMode != SynchronizationMode.Slave);
                 button_play.Visible = b;
                 button_pause.Visible = b;
                 button_stop.Visible = b;
@@ -180,7 +180,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9993
                 {
                     // Slave devices hide the play buttons, so playback is started here as soon as
                     // the download ends, but only if a data clock is present.
-                    if (d.SynchronizationMode == SynchronizationMode.SLAVE)
+                    if (d.SynchronizationMode == SynchronizationMode.Slave)
                     {
                         // Check if Data clock is detected before entering slave mode 
                         if (!lvdsInterface.DataClockDetected)
@@ -225,7 +225,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9993
 
         private void device_SynchronizationModeChanged(SynchronizationMode newMode)
         {
-            bool b = (newMode != SynchronizationMode.SLAVE);
+            bool b = (newMode != SynchronizationMode.Slave);
             this.button_play.Visible = b;
             this.button_pause.Visible = b;
             this.button_stop.Visible = b;
@@ -511,12 +511,12 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9993
                 if (comboBox_playMode.SelectedIndex == 0)
                 {
                     this.numericUpDown_playModeCount.Enabled = false;
-                    d.PlayMode = PlayMode.LOOP;
+                    d.PlayMode = PlayMode.Loop;
                 }
                 else
                 {
                     this.numericUpDown_playModeCount.Enabled = true;
-                    d.PlayMode = PlayMode.COUNT;
+                    d.PlayMode = PlayMode.Count;
                 }
             });
         }
