@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using DortaTor.IXNEBEX.UI;
 using DortaTor.Csa;
+using DortaTor.IXNEBEX.EvalBoard.AD9739;
 
 namespace DortaTor.IXNEBEX.EvalBoard.AD9129
 {

@@ -18,7 +18,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9739
     /// it, and it needs InitializePanelAfterFpgaImageIsLoaded to run before any button or timer
     /// touches lvdsInterface.
     /// </summary>
-    internal class GenericUserInterface : EvalBoardDeviceUserControl
+    public class GenericUserInterface : EvalBoardDeviceUserControl
     {
 
         #region Private Data
