@@ -71,11 +71,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
             this.vectorSelectionBoxQ.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.vectorSelectionBoxQ.Location = new System.Drawing.Point(90, 46);
             this.vectorSelectionBoxQ.Name = "vectorSelectionBoxQ";
-            this.vectorSelectionBoxQ.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.Signed;
+            this.vectorSelectionBoxQ.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             this.vectorSelectionBoxQ.Resolution = 16;
             this.vectorSelectionBoxQ.SampleFrequency = 0D;
             this.vectorSelectionBoxQ.SampleFrequencyTolerance = 0D;
-            nullVector1.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.Signed;
+            nullVector1.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             nullVector1.Resolution = 2147483647;
             nullVector1.SampleRate = double.NaN;
             nullVector1.SubIndex = "";
@@ -98,11 +98,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
             this.vectorSelectionBoxI.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.vectorSelectionBoxI.Location = new System.Drawing.Point(90, 19);
             this.vectorSelectionBoxI.Name = "vectorSelectionBoxI";
-            this.vectorSelectionBoxI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.Signed;
+            this.vectorSelectionBoxI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             this.vectorSelectionBoxI.Resolution = 16;
             this.vectorSelectionBoxI.SampleFrequency = 0D;
             this.vectorSelectionBoxI.SampleFrequencyTolerance = 0D;
-            nullVector2.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.Signed;
+            nullVector2.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             nullVector2.Resolution = 2147483647;
             nullVector2.SampleRate = double.NaN;
             nullVector2.SubIndex = "";

@@ -136,7 +136,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
 
             // Frame sync is driven by this board; the DCO timer then starts polling the data
             // clock.
-            lvdsInterface.FrameSyncMode = FrameSyncMode.Output;
+            lvdsInterface.FrameSyncMode = FrameSyncMode.Frame_Sync;
             timer_dcoDetect.Enabled = true;  //detect when the DCO is available from the converter card
         }
         #endregion
@@ -311,7 +311,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
             try
             {
                 // Configure the LVDS port to 16-bit mode
-                lvdsInterface.LVDSPortWidth = LVDSPortWidth.SixteenBit;
+                lvdsInterface.LVDSPortWidth = LVDSPortWidth.Bit16;
                 lvdsInterface.DownloadDataVectorAsync(this.vectorSelectionBoxI.SelectedVector, this.vectorSelectionBoxQ.SelectedVector);
             }
             catch (Exception ex)
