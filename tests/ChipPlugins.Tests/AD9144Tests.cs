@@ -43,5 +43,38 @@ namespace ChipPlugins.Tests
             Assert.Equal(BigInteger.One, update.GetData(1, DeviceDataLevel.Cache) & 1);
             Assert.Equal(0, group.ActivePageIndex);
         }
+    
+        [Fact]
+        public void DACCalibrateOfAllDacsStartsTheCalibrationAndPassesOnTheDoneBit()
+        {
+            for (int i = 0; i < 4; i++)
+            {
+                this.host.Parameter<bool>("virtual-parameter-dac_cal_select" + i).Data = true;
+            }
+
+            this.host.Parameter<BigInteger>("cal_stat").Data = 0x80;
+
+            this.host.Run("@DACCalibrate");
+
+            Assert.Equal(new BigInteger(0x0F), this.host.Read("reg_cal_select"));
+            Assert.Equal(new BigInteger(0xA2), this.host.Read("reg_cal_clk"));
+            Assert.Equal(new BigInteger(0x03), this.host.Read("reg_cal_init"));
+            Assert.Equal(new BigInteger(0x30), this.host.Read("reg_dac_power"));
+            Assert.True(this.host.Parameter<bool>("virtual-parameter-cal_pass").Data);
+            Assert.False(this.host.Parameter<bool>("virtual-parameter-cal_error").Data);
+        }
+
+        [Fact]
+        public void DACCalibrateOfOneDacReportsAnErrorWhenItsCalibrationNeverCompletes()
+        {
+            this.host.Parameter<bool>("virtual-parameter-dac_cal_select2").Data = true;
+
+            this.host.Run("@DACCalibrate");
+
+            Assert.Equal(new BigInteger(0x04), this.host.Read("reg_cal_select"));
+            Assert.Equal(new BigInteger(0x30), this.host.Read("reg_dac_power"));
+            Assert.False(this.host.Parameter<bool>("virtual-parameter-cal_pass").Data);
+            Assert.True(this.host.Parameter<bool>("virtual-parameter-cal_error").Data);
+        }
     }
 }

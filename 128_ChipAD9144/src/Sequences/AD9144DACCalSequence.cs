@@ -64,7 +64,7 @@ namespace Chip.AD9144.Sequences
             // Sorted by name so that element i maps to bit i of calSelect; the bit loop below
             // reads four elements, so at least four must exist.
             var calSelects = chip.Parameters.OfType<VirtualParameter<bool>>()
-                .Where(p => p.UniqueId.Contains("DAC_Cal_Select"))
+                .Where(p => p.UniqueId.IndexOf("DAC_Cal_Select", StringComparison.OrdinalIgnoreCase) >= 0)
                 .OrderBy(p => p.Name)
                 .Select(p => p.Data)
                 .ToArray();
@@ -74,8 +74,8 @@ namespace Chip.AD9144.Sequences
 
             int calSelect = 0;
 
-            var calPass = (VirtualParameter<bool>)chip.Parameters["virtual-parameter-Cal_Pass"];
-            var calError = (VirtualParameter<bool>)chip.Parameters["virtual-parameter-Cal_Error"];
+            var calPass = (VirtualParameter<bool>)chip.Parameters["virtual-parameter-Cal_Pass", true];
+            var calError = (VirtualParameter<bool>)chip.Parameters["virtual-parameter-Cal_Error", true];
 
             // Must run before the first DoWrite; it creates the cached transactions once and
             // rebinds their Context on every invocation.
