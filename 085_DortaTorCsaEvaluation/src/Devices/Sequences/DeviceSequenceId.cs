@@ -33,6 +33,8 @@ namespace DortaTor.Csa.Evaluation.Devices.Sequences
         ShowPins,
         PrepareCapture,
         ReadBufUnderRun,
-        PollingCommandSequence
+        PollingCommandSequence,
+        Polling,
+        DataCaptureComplete
     }
 }
