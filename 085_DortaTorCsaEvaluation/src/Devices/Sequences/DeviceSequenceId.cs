@@ -35,6 +35,7 @@ namespace DortaTor.Csa.Evaluation.Devices.Sequences
         ReadBufUnderRun,
         PollingCommandSequence,
         Polling,
-        DataCaptureComplete
+        DataCaptureComplete,
+        PollJesdStat
     }
 }
