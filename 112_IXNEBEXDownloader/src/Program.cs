@@ -7,6 +7,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.ServiceModel;
 using System.Windows.Forms;
+using DortaTor.IXNEBEX.PluginFinder;
 
 namespace IXNEBEXDownloader
 {
@@ -64,7 +65,8 @@ namespace IXNEBEXDownloader
         /// <summary>
         /// Reads the name of every DLL in the folders and hands the matching one to the runtime
         /// when an assembly is not found beside this program; a native DLL is loaded at once when
-        /// it fits the bitness of this process.
+        /// it fits the bitness of this process. The folders are also the repositories in which the
+        /// units' panels look for eval-board plug-ins.
         /// </summary>
         internal static List<AssemblyReference> ResolveAlienAssemblies(IEnumerable<string> folders)
         {
@@ -95,6 +97,7 @@ namespace IXNEBEXDownloader
                                           ?? references.FirstOrDefault(r => r.Name == name);
                 return match == null ? null : match.Assembly;
             };
+            PluginFinderBase.AddPluginRepositories(folders.Where(Directory.Exists));
             return references;
         }
 

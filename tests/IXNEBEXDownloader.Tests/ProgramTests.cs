@@ -1,7 +1,10 @@
 using System;
 using System.CodeDom.Compiler;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using DortaTor.IXNEBEX.Interfaces;
+using DortaTor.IXNEBEX.PluginFinder;
 using Microsoft.CSharp;
 using Xunit;
 
@@ -53,6 +56,28 @@ namespace IXNEBEXDownloader.Tests
 
             Assert.Equal("IxnebexAlien", Assert.Single(references).Name);
             Assert.NotNull(Assembly.Load("IxnebexAlien").GetType("IxnebexAlien.Probe"));
+        }
+
+        [Fact]
+        public void EvalBoardPluginsInAlienFoldersAreFoundForTheUnitPanels()
+        {
+            string[] references = { typeof(IEvalBoardInterface).Assembly.Location, typeof(System.Windows.Forms.UserControl).Assembly.Location, "System.dll" };
+            CompilerResults built = new CSharpCodeProvider().CompileAssemblyFromSource(
+                new CompilerParameters(references, Path.Combine(folder, "DortaTor.IXNEBEX.EvalBoard.AlienProbe.dll")),
+                @"using DortaTor.IXNEBEX.Interfaces; using DortaTor.IXNEBEX.UI;
+                  namespace AlienProbe { public class Board : IEvalBoardInterface {
+                      public Board(IControllerDevice device) { }
+                      public string FriendlyName { get { return ""Alien probe board""; } }
+                      public string[] CompatiblePatternGenerators { get { return new string[0]; } }
+                      public EvalBoardRef UnconnectedEvalBoard { get { return null; } }
+                      public EvalBoardRef[] GetAttachedEvalBoards(string[] paths) { return new EvalBoardRef[0]; }
+                      public EvalBoardDeviceUserControl GenerateUI(EvalBoardRef board, IndividualUnitControl parent) { return null; } } }");
+            Assert.False(built.Errors.HasErrors, string.Join("\n", built.Errors.Cast<CompilerError>()));
+
+            Program.ResolveAlienAssemblies(new[] { folder });
+
+            var boards = new PluginFinder<IEvalBoardInterface>("DortaTor.IXNEBEX.EvalBoard.", new object[] { null }).Plugins;
+            Assert.Contains("Alien probe board", boards.Select(b => b.FriendlyName));
         }
     }
 }
