@@ -193,7 +193,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9717
       this.vectorSelectionBoxI.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
       this.vectorSelectionBoxI.Location = new System.Drawing.Point(94, 3);
       this.vectorSelectionBoxI.Name = "vectorSelectionBoxI";
-      this.vectorSelectionBoxI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.Decimal;
+      this.vectorSelectionBoxI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
       this.vectorSelectionBoxI.Resolution = 16;
       this.vectorSelectionBoxI.SampleFrequency = 0;
       this.vectorSelectionBoxI.SampleFrequencyTolerance = 0;
@@ -216,7 +216,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9717
       this.vectorSelectionBoxQ.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
       this.vectorSelectionBoxQ.Location = new System.Drawing.Point(94, 30);
       this.vectorSelectionBoxQ.Name = "vectorSelectionBoxQ";
-      this.vectorSelectionBoxQ.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.Decimal;
+      this.vectorSelectionBoxQ.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
       this.vectorSelectionBoxQ.Resolution = 16;
       this.vectorSelectionBoxQ.SampleFrequency = 0;
       this.vectorSelectionBoxQ.SampleFrequencyTolerance = 0;

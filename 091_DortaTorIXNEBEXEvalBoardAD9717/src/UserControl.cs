@@ -172,7 +172,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9717
 
       try
       {
-        lvdsInterface.LVDSPortWidth = LVDSPortWidth.PortSize16bit;
+        lvdsInterface.LVDSPortWidth = LVDSPortWidth.Bit16;
 
         double[] IData = vectorSelectionBoxI.SelectedVector.Data;
         double[] QData = vectorSelectionBoxQ.SelectedVector.Data;
