@@ -18,5 +18,20 @@ namespace DortaTor.Csa.Hardware.Protocol
         SpiWrite = 9,
         SpiWriteRead = 10,
         I2CWriteRead = 11,
+
+        // Handler ids of the capture boards' sequences: the FPGA load and check under their older names, and
+        // controller handlers that the board sequences run by name.
+        FpgaLoad = FpgaImageLoad,
+        ResetController = 12,
+        ControllerRecycle = 13,
+        ControllerReset = 14,
+        FpgaReset = 15,
+        FpgaCheck = 16,
+        FpgaMemoryMapReload = 17,
+        FpgaMemoryMapCheck = 18,
+        ConnectionCheck = 19,
+        ControllerPowerCheck = 20,
+        DetectHardware = 21,
+        HardwareDetection = 22,
     }
 }

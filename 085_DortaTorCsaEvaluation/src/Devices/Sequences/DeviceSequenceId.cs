@@ -36,6 +36,17 @@ namespace DortaTor.Csa.Evaluation.Devices.Sequences
         PollingCommandSequence,
         Polling,
         DataCaptureComplete,
-        PollJesdStat
+        PollJesdStat,
+
+        // Sequences of the ADC capture chips, their FPGA chips and boards.
+        BlockSetup,
+        ApplyPreCaptureSettings,
+        LinkState,
+        PreChipInit,
+        AD_DataCaptureDevice_ApplySettings,
+        Configure,
+        Boot,
+        ResetChip,
+        RESET = Reset
     }
 }
