@@ -556,7 +556,8 @@ namespace Chip.AD6684
                     // throws if no int parameter matches.
                     var originalParam = this.Parameters.OfType<IDeviceParameter<int>>().First(p => p.UniqueId == Regex.Replace(paramName, @"_page_\d$", string.Empty));
                     var uniqueNamePair = paramName + "_" + pairs;
-                    var pairedParam = new VirtualParameter<int>(paramName, uniqueNamePair, originalParam.Data, originalParam.Validator, originalParam.Widget);
+                    // A field paged by channel pair names its page, which the analog inputs wizard writes.
+                    var pairedParam = new VirtualParameter<int>(originalParam is IPagedDeviceParameter ? paramName + "_page_" + pairs : paramName, uniqueNamePair, originalParam.Data, originalParam.Validator, originalParam.Widget);
                     this.InternalParameters.Add(pairedParam);
                 }
 

@@ -1,5 +1,11 @@
+using System.Linq;
 using System.Numerics;
 using Chips.Tests;
+using DortaTor.Csa.Dialogs;
+using DortaTor.Csa.Evaluation;
+using DortaTor.Csa.Evaluation.Devices.Parameters;
+using DortaTor.Csa.Evaluation.Wizard.ViewModels;
+using DortaTor.Csa.Events;
 using DortaTor.Csa.Validation;
 using Xunit;
 
@@ -56,6 +62,31 @@ namespace ChipPlugins.Tests
         {
             Assert.False(this.host.Parameter<decimal>("virtual-parameter-Fs").TrySetData(1100000000M, out ValidationResult result));
             Assert.True(result.IsError);
+        }
+    
+        [Fact]
+        public void AnalogInputsWizardWritesEachPairsBiasAndReferenceAndAppliesThem()
+        {
+            var wizard = this.host.Chip.Wizards.Single(w => w.Id == "AnalogInputs");
+            var viewModel = new WizardViewModel(this.host.Chip, wizard, new NoMessageBox(), new EventMediator());
+            var parameters = viewModel.Steps.SelectMany(s => s.Parameters).ToList();
+            Assert.False(viewModel.HasLoadErrors);
+            parameters.Single(p => p.Id == "trm_vref_1p8_0").SetParameterValue(5);
+            parameters.Single(p => p.Id == "trm_vref_1p8_1").SetParameterValue(9);
+            parameters.Single(p => p.Id == "trm_ibias_1p8_bufp_1").SetParameterValue(7);
+
+            viewModel.SubmitButton.Click();
+
+            // The reference goes to the page of its pair; the bias register is shared, the last pair's value stays.
+            var vref = (IPagedDeviceParameter<int>)this.host.Parameter<int>("trm_vref_1p8");
+            Assert.Equal(5, vref.GetData(0, DeviceDataLevel.Device));
+            Assert.Equal(9, vref.GetData(1, DeviceDataLevel.Device));
+            Assert.Equal(new BigInteger(7), this.host.Read("reg_trm_ibias"));
+        }
+
+        private sealed class NoMessageBox : IMessageBoxService
+        {
+            public MessageBoxResult ShowMessageBox(MessageBoxParameters parameters) => MessageBoxResult.Ok;
         }
     }
 }
