@@ -12,6 +12,7 @@ using DortaTor.Csa.Evaluation.MemoryMap.Paged;
 using DortaTor.Csa.Objects;
 using System.Globalization;
 using DortaTor.Csa.Evaluation.Chips;
+using Board.AD9154.Sequences;
 
 namespace Board.AD9144.Sequences
 {
