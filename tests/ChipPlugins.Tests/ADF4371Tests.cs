@@ -1,7 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Numerics;
 using Chips.Tests;
+using DortaTor.Csa.Evaluation.Devices.Parameters;
+using DortaTor.Csa.Transactions;
 using Xunit;
 
 namespace ChipPlugins.Tests
@@ -73,6 +77,196 @@ namespace ChipPlugins.Tests
 
             Assert.Equal(5002000000M, this.host.Parameter<decimal>("virtual-parameter-SweepCurrFreq").Data);
             Assert.Equal(5002000000M, this.host.Parameter<decimal>("virtual-parameter-VCOfreq").Data);
+        }
+    
+        [Fact]
+        public void HalfPfdDoublesTheRCounterAbove125MHzAndReverseHalfPfdWritesItBackHalved()
+        {
+            this.host.Parameter<decimal>("virtual-parameter-RefFreq").Data = 200000000M;
+            this.host.Parameter<byte>("R_WORD").Data = 1;
+
+            this.host.Run("@HalfPFD");
+            Assert.Equal(2, this.host.Parameter<byte>("R_WORD").Data);
+            Assert.True(this.host.Parameter<bool>("virtual-parameter-PFDFreqFlag").Data);
+            Assert.Equal(new BigInteger(4), this.host.Read("reg_sd") & 4);
+
+            this.host.Run("@ReverseHalfPFD");
+            Assert.Equal(new BigInteger(1), this.host.Read("reg_r"));
+            Assert.Equal(BigInteger.Zero, this.host.Read("reg_sd") & 4);
+        }
+
+        [Fact]
+        public void MakeItVisibleShowsTheTemperatureReadbackWhenTheMuxOutputIsOn()
+        {
+            this.host.Parameter<int>("MUXOUT_EN").Data = 1;
+
+            this.host.Run("@MakeItVisible");
+
+            Assert.True(this.host.Parameter<bool>("virtual-parameter-TRB_Visibility").Data);
+        }
+
+        [Fact]
+        public void TempReadbackConvertsTheAdcResultAndSwitchesTheAdcOffAgain()
+        {
+            this.host.Parameter<BigInteger>("VCO_DATA_READBACK").Data = 110;
+            this.host.Write("reg_readback0");
+
+            this.host.Run("@TempReadback");
+
+            Assert.Equal(26.5M, this.host.Parameter<decimal>("virtual-parameter-TempDegC").Data);
+            Assert.Equal(new BigInteger(2), this.host.Read("reg_adc"));
+        }
+
+        [Fact]
+        public void LockReadbackTakesTheLockBitOfRegister7C()
+        {
+            this.host.Parameter<BigInteger>("lock_status").Data = 3;
+            this.host.Write("reg_lock");
+
+            this.host.Run("@LockReadback");
+
+            Assert.Equal(1M, this.host.Parameter<decimal>("virtual-parameter-LockStatusCheck").Data);
+        }
+
+        [Fact]
+        public void ReadBitfieldsUncouplesTheVcoForASmallReadback()
+        {
+            this.host.Parameter<int>("Coupled_VCO").Data = 1;
+
+            this.host.Run("@ReadBitfields");
+
+            Assert.Equal(BigInteger.Zero, this.host.Read("reg_trk") & 8);
+        }
+
+        [Fact]
+        public void RevisionNumberSetsTheAlcReferencesOfRevisionA()
+        {
+            this.host.Parameter<BigInteger>("ALC_REF_DAC_NOM_VCO3").Data = 0xA;
+            this.host.Write("reg_alc");
+
+            this.host.Run("@RevisionNumber");
+
+            Assert.Equal(new BigInteger(0x20), this.host.Read("reg_alc"));
+        }
+
+        [Fact]
+        public void FreqCountRuns()
+        {
+            this.host.Run("@FreqCount");
+        }
+
+        [Fact]
+        public void LoadCalFileReadsTheChosenFile()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "adf4371-cal.csv");
+            var path = this.host.Parameter<string>("virtual-parameter-cal_file_path");
+            try
+            {
+                File.WriteAllText(file, "1,2\n3,4\n");
+                path.Data = file;
+                this.host.Run("@LoadCalFile");
+
+                File.WriteAllText(file, "1,x\n");
+                Assert.IsType<FormatException>(Assert.ThrowsAny<Exception>(() => this.host.Run("@LoadCalFile")).InnerException);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void StartStopSweepStartsTheSweepAtItsStartFrequencyAndStopsItOnTheNextRun()
+        {
+            var polling = new Polling();
+            new TransactionManager(TransactionManager.TransactionBroker, polling);
+            this.host.Parameter<decimal>("virtual-parameter-VCOstartfreq").Data = 4800000000M;
+            this.host.Chip.Sequences.TryGetSequence("SweepStep", out var step);
+
+            this.host.Run("@StartStopSweep");
+            Assert.Equal(4800000000M, this.host.Parameter<decimal>("virtual-parameter-SweepCurrFreq").Data);
+            Assert.Equal(4800000000M, this.host.Parameter<decimal>("virtual-parameter-VCOfreq").Data);
+            Assert.True(polling.IsPolling(step));
+
+            this.host.Run("@StartStopSweep");
+            Assert.False(polling.IsPolling(step));
+        }
+
+        [Fact]
+        public void StartStopWriteDataPutsTheVcoInTestModeAndPollsTheTableWrite()
+        {
+            var polling = new Polling();
+            new TransactionManager(TransactionManager.TransactionBroker, polling);
+            this.host.Parameter<int>("virtual-parameter-CalCurrIt").Data = 3;
+            this.host.Chip.Sequences.TryGetSequence("VCOCalSortWrite", out var write);
+
+            this.host.Run("@StartStopWriteData");
+
+            Assert.Equal(0, this.host.Parameter<int>("virtual-parameter-CalCurrIt").Data);
+            Assert.Equal(BigInteger.Zero, this.host.Read("reg_sd") & 4);
+            Assert.Equal(BigInteger.One, this.host.Read("reg_fsm") & 7);
+            Assert.True(polling.IsPolling(write));
+        }
+
+        [Fact]
+        public void VcoCalWriteStepAppliesTheTableRowOfTheCurrentIteration()
+        {
+            this.host.Chip.Parameters.OfType<CsvParameter>().Single().Data = Table;
+            this.host.Parameter<int>("virtual-parameter-CalCurrIt").Data = 1;
+
+            this.host.Run("@VCOCalWriteStep");
+
+            Assert.Equal(5200000000M, this.host.Parameter<decimal>("virtual-parameter-VCOfreq").Data);
+            Assert.Equal(new BigInteger(0x78), this.host.Read("reg_si_vco"));
+            Assert.Equal(new BigInteger(140), this.host.Read("reg_si_band"));
+            Assert.Equal(2, this.host.Parameter<int>("virtual-parameter-CalCurrIt").Data);
+        }
+
+        [Fact]
+        public void VcoCalSortWriteAppliesEachRowFromTheCurrentIterationOn()
+        {
+            this.host.Chip.Parameters.OfType<CsvParameter>().Single().Data = Table;
+            this.host.Parameter<int>("virtual-parameter-SweepTimeDelay").Data = 1;
+            var bands = new List<BigInteger>();
+            this.host.Register("reg_si_band").DataChanged += (s, e) => bands.Add(this.host.Register("reg_si_band").Data);
+
+            this.host.Run("@VCOCalSortWrite");
+
+            Assert.Equal(new BigInteger(140), this.host.Read("reg_si_band"));
+            Assert.Contains(new BigInteger(130), bands);
+            Assert.Equal(5200000000M, this.host.Parameter<decimal>("virtual-parameter-VCOfreq").Data);
+        }
+
+        private const string Table = "VCO Frequency,VCO Core,VCO Band,VCO Bias\n5100000000,2,130,5\n5200000000,4,140,7\n";
+
+        /// <summary>
+        /// Keeps the transactions that are polling (the program's polling manager needs WPF).
+        /// </summary>
+        private sealed class Polling : IPollingManager
+        {
+            private readonly HashSet<Transaction> tasks = new HashSet<Transaction>();
+
+            public event EventHandler<PollingEventArgs> PollingStatusChanged;
+
+            public int UIMilliInterval { get; set; }
+
+            public int UILoadMillis => 0;
+
+            public bool Enabled { get; set; }
+
+            public int MaxLimitViolation { get; set; }
+
+            public int StartUISafePolling(Transaction task, bool immediate) => this.tasks.Add(task) ? 1 : 0;
+
+            public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
+
+            public void StopPolling(Transaction task) => this.tasks.Remove(task);
+
+            public void StopPolling(int taskId) => throw new NotSupportedException();
+
+            public bool IsPolling(Transaction task) => this.tasks.Contains(task);
+
+            public bool IsPolling(int taskId) => false;
         }
     }
 }

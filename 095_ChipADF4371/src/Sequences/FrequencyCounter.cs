@@ -29,7 +29,7 @@ namespace Chip.ADF4371.Sequences
             var currentIt = (IDeviceParameter<int>)chip.Parameters.FindParameter("FreqCountCurrIt", true);
             // The int parameters are cast to decimal here, for use in decimal arithmetic.
             var currentIterationData = (decimal)currentIt.Data;
-            var numbOfBands = (IDeviceParameter<int>)chip.Parameters.FindParameter("NumbOfBands", true);
+            var numbOfBands = (IDeviceParameter<decimal>)chip.Parameters.FindParameter("NumbOfBands", true);
             // numOfBandsData is read from currentIt, not from numbOfBands, so both locals hold the
             // current iteration.
             var numOfBandsData = (decimal)currentIt.Data;
