@@ -1,8 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
+using DortaTor.IXNEBEX.Ads7SeriesCommon.DataFormatters;
+using DortaTor.IXNEBEX.Ads7SeriesCommon.Jesd204;
 using DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204;
 using DortaTor.IXNEBEX.Hardware.SDPH1.Tests;
 using DortaTor.IXNEBEX.Interfaces;
+using DortaTor.Vector.Common.VectorChunker;
 using Xunit;
 
 namespace DortaTor.IXNEBEX.Hardware.ADS72.Tests
@@ -85,6 +89,41 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Tests
                 Assert.True(device.IsFpgaImageLoaded);
                 Assert.Equal("JESD204B", device.CurrentConfiguration);
                 Assert.IsType<Ads7SeriesJesd204Core>(device.ConverterInterface);
+            }
+            finally
+            {
+                plugin.UnregisterDevice(device);
+                File.Delete(image);
+            }
+        }
+        [Fact]
+        public void AVectorDownloadedThroughTheJesd204CoreLiesInThePatternMemoryAsItsLanesCarryIt()
+        {
+            IHardwareInterface plugin = folder.FindPlugin("ADS72");
+            var device = (Ads7SeriesDevice)plugin.RegisterDevice(folder.AttachUnit("ADS7V2 1.5.1440.52 2017-08-01"));
+            string image = Path.GetTempFileName();
+            try
+            {
+                device.WriteRegister(0xFF, 0x02);
+                device.WriteRegister(0x300, 0x01);
+                device.WriteRegister(0xFC, 0x04);
+                device.WriteRegister(0xFD, 0x29);
+                device.WriteRegister(0xFE, 0x16);
+                Assert.True(device.LoadFpgaImage(image));
+                IJESD204CoreInterfaceTx tx = ((IJESD204Core)device.ConverterInterface).Tx;
+                tx.M = 2; tx.L = 1; tx.F = 4; tx.S = 1; tx.Np = 16;
+                ushort[][] samples =
+                {
+                    Enumerable.Range(0, 64).Select(i => (ushort)(i * 1021)).ToArray(),
+                    Enumerable.Range(0, 64).Select(i => (ushort)(0xFFFF - i * 7)).ToArray()
+                };
+
+                tx.DownloadVector(samples.Select(s => (IVectorChunker)new DataChunker(s)).ToArray());
+
+                // the memory of FMC 1's transmit DDR, read back through the unit as its capture would
+                byte[] memory = device.Ads7SeriesIoFactory.CreateMemIo(device.Ads7SeriesIoFactory.CreateRegIo(0x100), 0).ReadMemory(0, 256);
+                var link = new Jesd204Params { M = 2, L = 1, F = 4, S = 1, N = 16, Np = 16 };
+                Assert.Equal(samples, (ushort[][])new SamplesRx(new FramesRx(new LaneConverterRx(link, memory))).FormatData());
             }
             finally
             {
