@@ -151,7 +151,8 @@ namespace DortaTor.Csa.Evaluation.Capture
 
             foreach (var step in steps)
             {
-                var convertToInfo = (DataMetaInformation)((ICloneable)sampleData.DataHistory.Last()).Clone();
+                // The history holds read-only views; the step records its notes on a writable copy.
+                var convertToInfo = new DataMetaInformation(sampleData.DataHistory.Last());
                 convertToInfo.ConversionNotes = step.Item2 ?? string.Empty;
                 sampleData.ApplyConversion(convertToInfo, step.Item1);
             }

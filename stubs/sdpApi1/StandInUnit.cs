@@ -186,8 +186,11 @@ namespace sdpApi1
             }
         }
 
-        /// <summary>A user command answers with the data last written with it.</summary>
-        internal T[] UserCommand<T>(uint cmd, T[] writeData, int readLength)
+        /// <summary>
+        /// A user command answers with the data last written with it; one that was never written (a
+        /// capture command) answers with captured data: counting 16-bit words, as long as asked for.
+        /// </summary>
+        internal T[] UserCommand<T>(uint cmd, T[] writeData, int readLength) where T : struct
         {
             if (writeData != null && writeData.Length > 0)
             {
@@ -200,8 +203,27 @@ namespace sdpApi1
             {
                 Array.Copy(stored, result, Math.Min(readLength, stored.Length));
             }
+            else if (!userCommands.ContainsKey(cmd))
+            {
+                byte[] words = CountingWords(Buffer.ByteLength(result));
+                Buffer.BlockCopy(words, 0, result, 0, words.Length);
+            }
 
             return result;
+        }
+
+        /// <summary>
+        /// Captured data as the stand-in makes it: little-endian 16-bit words counting up from 0.
+        /// </summary>
+        internal static byte[] CountingWords(int byteCount)
+        {
+            byte[] data = new byte[byteCount];
+            for (int i = 0; i < byteCount; i++)
+            {
+                data[i] = (byte)(i % 2 == 0 ? i / 2 : i / 512);
+            }
+
+            return data;
         }
 
         internal void BulkOut(byte[] data)

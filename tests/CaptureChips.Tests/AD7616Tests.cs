@@ -3,6 +3,9 @@ using DortaTor.Csa.Validation;
 using System.Linq;
 using DortaTor.Csa.Evaluation.Chips.Data;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
+using DortaTor.Csa.Evaluation.Capture;
+using DortaTor.Csa.Evaluation.Data.Interfaces;
+using DortaTor.Csa.Transactions;
 using Xunit;
 
 namespace CaptureChips.Tests
@@ -75,6 +78,43 @@ namespace CaptureChips.Tests
             var analysis = chip.Children.OfType<DataAnalysisNode>().Single();
             Assert.True(analysis.IsDefault);
             Assert.Equal(new[] { "FFT", "Histogram", "INL", "DNL", "Waveform" }, analysis.AnalyzerIds);
+        }
+
+        // The program's DataCaptureToStore on the chip: ConfigureChannels takes the channel pair of the channel
+        // register, the capture controller runs the SDP capture command (the stand-in answers with counting words),
+        // the demuxer splits the samples per channel into a data set of the chip's analysis node, and its FFT,
+        // histogram, INL, DNL and waveform analyzers then run on each channel.
+        [Fact]
+        public void CaptureToStoreDemuxesPerChannelAndTheAnalysisNodeAnalyzesIt()
+        {
+            var host = CaptureHost.LoadOnSdp("Chip.AD7616", "AD7616");
+            var chip = (StandardCaptureChip)host.Chip;
+            host.Parameter<int>("CHA").Data = 2;
+            host.Parameter<int>("CHB").Data = 5;
+            host.Parameter<int>("virtual-parameter-chkd-sample-count").Data = 4096;
+
+            var capture = TransactionManager.TransactionBroker.Create<DataCaptureToStoreTransaction>();
+            capture.Context = chip;
+            capture.Tag = "Capture 1";
+            TransactionManager.ExecuteTransaction(capture);
+            capture.TryThrow();
+
+            var analysis = chip.Children.OfType<DataAnalysisNode>().Single();
+            var dataSet = analysis.History.Single();
+            Assert.Equal(new[] { "VA2", "VB5" }, dataSet.SeriesSources.Select(source => source.Split('.').Last()));
+            var va2 = dataSet.GetSeries<ISampleData>(dataSet.SeriesSources.First(), "RawSamples");
+            var vb5 = dataSet.GetSeries<ISampleData>(dataSet.SeriesSources.Last(), "RawSamples");
+            Assert.Equal(4096, va2.SampleCount);
+            // The pairs alternate A and B: the counting words split into the even and the odd codes.
+            Assert.Equal(new[] { 0.0, 2, 4 }, new[] { va2[0], va2[1], va2[2] });
+            Assert.Equal(new[] { 1.0, 3, 5 }, new[] { vb5[0], vb5[1], vb5[2] });
+
+            analysis.Runner.StartAnalysis(analysis, dataSet.Name, "All", false);
+            Assert.True(analysis.Runner.WaitOnAnalysis(analysis, dataSet.Name, "All", 30000));
+            foreach (var source in dataSet.SeriesSources)
+            {
+                Assert.All(analysis.AnalyzerIds, id => Assert.NotEmpty(dataSet.GetResults(source, id)));
+            }
         }
     }
 }

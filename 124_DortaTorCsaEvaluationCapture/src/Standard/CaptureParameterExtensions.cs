@@ -89,8 +89,9 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
         }
 
         /// <summary>
-        /// Writes the value to both the FactoryDefault and UserDefault levels. The parameter must
-        /// be an IVirtualParameter of T after the enum and samplecount conversions below.
+        /// Writes the value to the default level and makes it the parameter's value, as a parameter
+        /// created with that default has it. The parameter must be an IVirtualParameter of T after
+        /// the enum and samplecount conversions below.
         /// </summary>
         public static void SetDefaultValue<T>(this IDeviceParameterCollection parameters, string uniqueId, T data)
         {
@@ -126,7 +127,7 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
             }
 
             current.SetData(DeviceDataLevel.FactoryDefault, data);
-            current.SetData(DeviceDataLevel.UserDefault, data);
+            current.SetData(DeviceDataLevel.Software, data);
         }
     }
 }
