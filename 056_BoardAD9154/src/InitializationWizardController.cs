@@ -44,7 +44,7 @@ namespace Board.AD9154
         {
             // Only link count and PLL enable affect other inputs. Other parameters are read when
             // the action runs.
-            switch (parameter.Parameter.Id)
+            switch (parameter.Id)
             {
                 case "SetupLinks":
                     SetModeChoices ();

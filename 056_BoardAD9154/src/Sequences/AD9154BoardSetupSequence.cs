@@ -1,9 +1,6 @@
-using Board.AD9154.UI;
 using System;
-using DortaTor.Csa.Devices;
 using DortaTor.Csa.Transactions;
 using System.Collections.Generic;
-using DortaTor.Csa.Chips.Standard;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Numerics;
@@ -14,7 +11,6 @@ using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Chips.Standard;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
-using DortaTor.Csa.Evaluation.HexFiles;
 using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Evaluation.MemoryMap.Paged;
 using DortaTor.Csa.Evaluation.Boards;
@@ -186,7 +182,7 @@ namespace Board.AD9154.Sequences
                     // puts them back even when a register write throws.
                     try
                     {
-                        if (board.Sequences.TryGetSequence(SequenceIds.PollJesdStat, out seq))
+                        if (board.Sequences.TryGetSequence(DeviceSequenceId.PollJesdStat, out seq))
                         {
                             if (seq.IsPolling())
                             {

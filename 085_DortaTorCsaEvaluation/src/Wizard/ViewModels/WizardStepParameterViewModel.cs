@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.ViewModels;
 using DortaTor.Csa.Numerics;
@@ -122,12 +123,30 @@ namespace DortaTor.Csa.Evaluation.Wizard.ViewModels
 
         private static IDeviceParameter FindParameter(WizardStepViewModel step, WizardStepParameter definition)
         {
-            var parameters = step?.Wizard?.Device?.Parameters;
+            var wizard = step?.Wizard;
+            if (wizard?.Device == null || definition?.Id == null)
+            {
+                return null;
+            }
+
             // A virtual parameter is named by its id without the "virtual-parameter-" prefix, as in the step's
-            // collection lookup.
-            if (parameters == null || definition?.Id == null
-                || (!parameters.TryGetParameter(definition.Id, true, out var parameter)
-                    && !parameters.TryGetParameter(DeviceParameterExtensions.VirtualPrefix + definition.Id, true, out parameter)))
+            // collection lookup. A board's wizard also names the parameters of its chips: the wizard's device is
+            // searched first, then the devices below it, as for the step's visibility parameter.
+            IDeviceParameter parameter = null;
+            foreach (var device in wizard.Devices.DefaultIfEmpty(wizard.Device))
+            {
+                var parameters = device.Parameters;
+                if (parameters != null
+                    && (parameters.TryGetParameter(definition.Id, true, out parameter)
+                        || parameters.TryGetParameter(DeviceParameterExtensions.VirtualPrefix + definition.Id, true, out parameter)))
+                {
+                    break;
+                }
+
+                parameter = null;
+            }
+
+            if (parameter == null)
             {
                 return null;
             }
