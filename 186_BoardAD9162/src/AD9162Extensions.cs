@@ -61,6 +61,11 @@ namespace Board.AD9162
 
         }
 
+        /// <summary>
+        /// Reads every register of the chip from the device into its map (the Setup sequence's call without an address).
+        /// </summary>
+        public static void Update(this StandardMemoryChip chip) => chip.ReadAllRegisters();
+
         public static void ReadAllRegisters(this StandardMemoryChip chip)
         {
             mapReader.Context = chip;

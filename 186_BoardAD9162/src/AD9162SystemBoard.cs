@@ -4,7 +4,6 @@ using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
-using DortaTor.Csa.Localization;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.UI;
 using DortaTor.Csa.Validation;

@@ -96,7 +96,7 @@ namespace Board.AD9162
 
         public void ParameterDataChanged(WizardStepParameterViewModel parameter)
         {
-            string id = parameter.Parameter.Id;
+            string id = parameter.Id;
             if(string.IsNullOrEmpty(id))
             {
                 throw new NullReferenceException("Parameter ID is null!");
@@ -366,7 +366,7 @@ namespace Board.AD9162
                 if (NcoFreq < decimal.Zero || NcoFreq >= Fdac)
                 {
                     //out of range, add the error to the NCO Freq parameter and do not attempt to write.
-                    ncoFrequency.Validation.AddError(ncoFrequency, "ParameterValue", DortaTor.Csa.Validation.ValidationMessageCode.Range, OUT_OF_RANGE);
+                    ncoFrequency.Validation.AddError(ncoFrequency, "ParameterValue", DortaTor.Csa.Validation.ValidationMessageCode.ValueOutOfRange, OUT_OF_RANGE);
                 }
             }
             else
@@ -374,7 +374,7 @@ namespace Board.AD9162
                 if (NcoFreq < -Fdac / 2 || NcoFreq >= Fdac / 2)
                 {
                     //out of range, add the error to the NCO Freq parameter and do not attempt to write.
-                    ncoFrequency.Validation.AddError(ncoFrequency, "ParameterValue", DortaTor.Csa.Validation.ValidationMessageCode.Range, OUT_OF_RANGE);
+                    ncoFrequency.Validation.AddError(ncoFrequency, "ParameterValue", DortaTor.Csa.Validation.ValidationMessageCode.ValueOutOfRange, OUT_OF_RANGE);
                 }
             }
 

@@ -203,7 +203,7 @@ namespace Board.AD9162.Sequences
             try
             {
                 // First, check if FIFO processing is progressing
-                if (board.Sequences.TryGetSequence(DeviceSequenceId.DataCaptureComplete, ref DataCaptureCompleteSequence))
+                if (board.Sequences.TryGetSequence(DeviceSequenceId.DataCaptureComplete, out DataCaptureCompleteSequence))
                 {
                     // Capture polling is halted while clocks and links are reprogrammed. It is
                     // restarted in finally only if it was running on entry.
@@ -273,7 +273,7 @@ namespace Board.AD9162.Sequences
                     else
                         throw new InvalidOperationException("GPIO handlers do not implement expected interfaces.");
                 }
-                else if (board.StateControl.CurrentState != HardwareState.Simulation)
+                else if (board.StateControl.CurrentState != HardwareState.Unavailable)
                 {
                     throw new InvalidOperationException("Could not resolve GPIO handlers.");
                 }
