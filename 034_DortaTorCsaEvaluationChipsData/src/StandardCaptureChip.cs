@@ -52,6 +52,11 @@ namespace DortaTor.Csa.Evaluation.Chips.Data
         private static Task serializerTask;
         private static XmlSerializer channelSerializer;
         private readonly IAnalyzerFactory factory;
+
+        /// <summary>
+        /// The chip XML being loaded, whose analysis nodes the parameters' initialization makes.
+        /// </summary>
+        private StandardCaptureChipLoader xmlLoader;
         private List<DeviceDataSource> channels;
         private bool isDisposed;
 
@@ -159,28 +164,37 @@ namespace DortaTor.Csa.Evaluation.Chips.Data
             using (var reader = configuration.Element.CreateReader())
             {
                 var loader = MaterializeLoader(reader);
+                xmlLoader = loader;
                 Initialize(loader);
                 reader.Close();
 
-                // The capture parts of the XML: its channel definitions, the default analysis node with its
-                // analyzers, and further analysis nodes.
+                // The capture parts of the XML: its channel definitions (its analysis nodes are made as the
+                // parameters are initialized).
                 if (loader.DeviceChannelDefinitions != null)
                 {
                     InitializeChannelsDefinitions(loader.DeviceChannelDefinitions);
                 }
 
-                if (loader.Analyzers != null)
-                {
-                    var analysis = new DataAnalysisNode(new DataAnalysisNodeDependencies(factory, true));
-                    analysis.InitializeAnalyzers(loader.Analyzers);
-                    AddChild(analysis);
-                    analysis.UpdateNameFromParent();
-                }
+            }
+        }
 
-                if (loader.AnalysisNodes != null)
-                {
-                    this.AddAnalysisNodes(AddChild, factory, loader.AnalysisNodes);
-                }
+        /// <summary>
+        /// The default analysis node with the analyzers that the chip XML names, and its further analysis nodes;
+        /// made before the capture parameters, which bind to the analysis settings.
+        /// </summary>
+        private void AddXmlAnalysisNodes(StandardCaptureChipLoader loader)
+        {
+            if (loader.Analyzers != null)
+            {
+                var analysis = new DataAnalysisNode(new DataAnalysisNodeDependencies(factory, true));
+                analysis.InitializeAnalyzers(loader.Analyzers);
+                AddChild(analysis);
+                analysis.UpdateNameFromParent();
+            }
+
+            if (loader.AnalysisNodes != null)
+            {
+                this.AddAnalysisNodes(AddChild, factory, loader.AnalysisNodes);
             }
         }
 
@@ -279,6 +293,10 @@ namespace DortaTor.Csa.Evaluation.Chips.Data
             base.InitializeParameters();
             ChannelConfiguration.ToList().ForEach(p => InternalParameters.Add(p));
             GlobalCaptureSettings.ToList().ForEach(p => InternalParameters.Add(p));
+            if (xmlLoader != null)
+            {
+                AddXmlAnalysisNodes(xmlLoader);
+            }
 
             InitializeCaptureParameters();
         }
