@@ -53,9 +53,9 @@ public static class ChipProperties
     /// </summary>
     public static int Cap_Resolution => 16;
     
-    public static CaptureUpdateMode Cap_UpdateMode => CaptureUpdateMode.Manual;
+    public static CaptureUpdateMode Cap_UpdateMode => CaptureUpdateMode.Refresh;
 
-    public static Units Cap_Units => Units.Counts;
+    public static Units Cap_Units => Units.Codes;
 
     public static double Cap_DisplayScale => 0.1;
 

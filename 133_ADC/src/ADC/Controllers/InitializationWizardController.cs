@@ -1,11 +1,9 @@
 using DortaTor.Csa;
 using DortaTor.Csa.Classes;
 using DortaTor.Csa.Evaluation.Capture;
-using DortaTor.Csa.Evaluation.ChipViewModels;
 using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Chips.Data;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
-using DortaTor.Csa.Evaluation.Devices.Settings;
 using DortaTor.Csa.Evaluation.Devices.ViewModels;
 using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Evaluation.Wizard;
@@ -192,7 +190,7 @@ namespace ADC.Controllers
                 var ddcIndex = ValidateDDCs(ddcCnt);
                 if (ddcIndex >= 0)
                 {
-                    AddMessage("Decimation Base", ValidationMessageType.Warning, ValidationMessageCode.Other, $"All DDCs must have the same base decimation ratio (HB, TB or FB). DDC {ddcIndex} does not match.");
+                    AddMessage("Decimation Base", ValidationMessageType.Warning, ValidationMessageCode.Unspecified, $"All DDCs must have the same base decimation ratio (HB, TB or FB). DDC {ddcIndex} does not match.");
                 }
             }
             return true;
@@ -322,7 +320,7 @@ namespace ADC.Controllers
             }
             catch
             {
-                AddMessage(paramId, ValidationMessageType.Warning, ValidationMessageCode.RequiredPropertyDataUnavailable, $"Error Locating Parameter");
+                AddMessage(paramId, ValidationMessageType.Warning, ValidationMessageCode.MissingParameter, $"Error Locating Parameter");
             }
         }
 
@@ -336,7 +334,7 @@ namespace ADC.Controllers
             }
             catch
             {
-                AddMessage(chipId + ";" + wizId, ValidationMessageType.Warning, ValidationMessageCode.RequiredPropertyDataUnavailable, $"Error Locating Parameter");
+                AddMessage(chipId + ";" + wizId, ValidationMessageType.Warning, ValidationMessageCode.MissingParameter, $"Error Locating Parameter");
             }
         }
 
@@ -356,7 +354,7 @@ namespace ADC.Controllers
             }
             catch
             {
-                AddMessage(jesdId + " => " + wizId, ValidationMessageType.Warning, ValidationMessageCode.RequiredPropertyDataUnavailable, $"Error Locating Parameter");
+                AddMessage(jesdId + " => " + wizId, ValidationMessageType.Warning, ValidationMessageCode.MissingParameter, $"Error Locating Parameter");
             }
         }
 

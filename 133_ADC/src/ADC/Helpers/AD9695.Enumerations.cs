@@ -20,3 +20,24 @@ namespace ADC.Helpers
         AllocSize = 4
     }
 }
+
+namespace ADC.Helpers
+{
+    /// <summary>
+    /// The values of the chip's chip_app_mode field that the capture bindings compare against: 0 is the real
+    /// (full-bandwidth) mode with no DDC.
+    /// </summary>
+    public static class ChipAppMode
+    {
+        public const int Real_Mode = 0;
+    }
+
+    /// <summary>
+    /// The values of the chip's chip_i_only field: 0 passes the DDC's complex (I/Q) output through, 1 keeps I only.
+    /// </summary>
+    public enum ChipApplicationMode
+    {
+        Chip_Application_MODE_Pass_Through = 0,
+        Chip_Application_MODE_I_Only = 1
+    }
+}

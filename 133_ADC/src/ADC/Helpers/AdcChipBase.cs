@@ -2,36 +2,24 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
-using DortaTor.Csa.Devices;
 using DortaTor.Csa.Classes;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
-using DortaTor.Csa.Evaluation.Capture.BlockCaptures;
 using DortaTor.Csa.Evaluation.Capture.Standard;
 using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Chips.Data;
-using DortaTor.Csa.Evaluation.Devices.Enumerations;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
-using DortaTor.Csa.Evaluation.Devices.Parameters.Conditions;
 using DortaTor.Csa.Evaluation.Devices.Parameters.Converters;
-using DortaTor.Csa.Evaluation.Devices.Parameters.Exceptions;
-using DortaTor.Csa.Evaluation.Devices.Parameters.Interfaces;
-using DortaTor.Csa.Evaluation.Devices.Result;
 using DortaTor.Csa.Evaluation.Chips.Standard;
 using DortaTor.Csa.Evaluation.Data;
 using DortaTor.Csa.Evaluation.Data.Analysis.Interfaces;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Extensions;
-using DortaTor.Csa.Framework.Devices.MemoryMap.Interfaces;
 using DortaTor.Csa.Interfaces;
-using DortaTor.Csa.MemoryMap.Binding;
-using DortaTor.Csa.MemoryMap.Loader;
 using DortaTor.Csa.Numerics;
 using DortaTor.Csa.Objects;
-using DortaTor.Csa.Utility;
-using DortaTor.Csa.Utility.Common;
 using DortaTor.Csa.UI;
 using DortaTor.Csa.Validation;
 using ADC.Helpers;
@@ -414,7 +402,7 @@ namespace ADC.Helpers
                                                                        }) ;
             var m_adc = CreateVirtualParameter<int>("jtx_m_cfg_adc", "jtx_m_cfg_adc", 1, validatorM, widget);           
             
-            var m_ddc = CreateVirtualParameter<int>("jtx_m_cfg_ddc", "jtx_m_cfg_ddc", 1, validatorMddc, Widgets.NumberControl);         
+            var m_ddc = CreateVirtualParameter<int>("jtx_m_cfg_ddc", "jtx_m_cfg_ddc", 1, validatorMddc, Widgets.NumericUpDown);         
             var boardType = this.CreateVirtualParameter<string>("FPGA_Board_Name", "FPGA_Board_Name", string.Empty);            
 
             
@@ -494,7 +482,7 @@ namespace ADC.Helpers
 
             for (int i = 0; i < ChipProperties.TotalDDCs; i++)
             {
-                var ncoFreqParameter = CreateVirtualParameter<decimal>(string.Format("DDC {0} NCO Frequency", i), string.Format("ddc_{0}_nco_freq", i), 0, Widgets.NumberControlWithSlider);
+                var ncoFreqParameter = CreateVirtualParameter<decimal>(string.Format("DDC {0} NCO Frequency", i), string.Format("ddc_{0}_nco_freq", i), 0, Widgets.Slider);
                 IDeviceParameter phaseInc;
                 MemoryMap.Parameters.TryGetParameter(string.Format("ddc_{0}_phase_inc", i), out phaseInc);
                 // DDCs whose phase-increment field is absent from the memory map get a frequency

@@ -6,31 +6,21 @@ using DortaTor.Csa.Evaluation.Capture;
 using DortaTor.Csa.Evaluation.Capture.Interfaces;
 using DortaTor.Csa.Evaluation.Capture.Standard;
 using DortaTor.Csa.Evaluation.Chips;
-using DortaTor.Csa.Evaluation.Chips.Analysis;
-using DortaTor.Csa.Evaluation.Chips.Configuration;
 using DortaTor.Csa.Evaluation.Chips.Data;
-using DortaTor.Csa.Evaluation.Chips.Data.Analysis.Enums;
-using DortaTor.Csa.Evaluation.Chips.Data.Attributes;
 using DortaTor.Csa.Evaluation.Chips.Data.Interfaces;
 using DortaTor.Csa.Evaluation.Chips.Interfaces;
 using DortaTor.Csa.Evaluation.Data;
 using DortaTor.Csa.Evaluation.Data.Analysis.Interfaces;
-using DortaTor.Csa.Evaluation.Data.Attributes;
-using DortaTor.Csa.Evaluation.Data.Capture;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Parameters.Converters;
-using DortaTor.Csa.Evaluation.Devices.Parameters.Converters.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
-using DortaTor.Csa.Evaluation.FrameWork;
 using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Evaluation.MemoryMap.Converters;
-using DortaTor.Csa.Evaluation.MemoryMap.Registers.Specialized;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.UI;
-using DortaTor.Csa.Widgets;
 using Chip.GenericFpga.HadFpgaSupport;
 using System;
 using System.Diagnostics.CodeAnalysis;
@@ -39,8 +29,6 @@ using System.Numerics;
 using System.Reflection;
 using System.Collections.Generic;
 using System.Collections;
-using DortaTor.Csa.Evaluation.Devices.Sequences.Interfaces;
-using Chip.GenericFpga.HADSupport;
 using Chip.AD9695;
 
 namespace Chip.AD9695
@@ -145,7 +133,7 @@ namespace Chip.AD9695
                 $@"validatedSampleCount",
                 (BigInteger)ChipProperties.Cap_SampleCount,
                 captureSampleCountList,
-                Widgets.SyncNumeric);
+                Widgets.DropDown);
 
             // The global sample count follows this validated enumeration, so it only takes the
             // values listed above.

@@ -1,6 +1,6 @@
 using System;
+using DortaTor.Csa;
 using System.Linq;
-using DortaTor.Csa.CommonExtensions;
 using DortaTor.Csa.Evaluation.Capture;
 using DortaTor.Csa.Evaluation.Capture.Interfaces;
 using DortaTor.Csa.Evaluation.Capture.Standard;
@@ -8,10 +8,6 @@ using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Chips.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
-using DortaTor.Csa.EnumerationExtensions;
-using DortaTor.Csa.StringExtensions;
-using DortaTor.Csa.ValidationExtensions;
-using DortaTor.Csa.Exceptions.Transactions;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.UI.Transactions;
 using DortaTor.Csa.Transactions;
@@ -95,7 +91,7 @@ namespace Chip.AD9695.Sequences
                 // after this call.
                 if (!JESD204Validation.IsValid(jesdSettings.L, jesdSettings.M, jesdSettings.F, jesdSettings.NP, captureDevice.GlobalCaptureSettings.IsComplex, ref s, ref t))
                 {
-                    this.Validation.AddError(new DortaTor.Csa.Validation.ValidationMessage(this.Context.ToString(), this, "Setting Error", DortaTor.Csa.Validation.ValidationMessageType.Error, DortaTor.Csa.Validation.ValidationMessageCode.Validation, "Invalid JESD204B parameter combination"));
+                    this.Validation.AddError(new DortaTor.Csa.Validation.ValidationMessage(this.Context.ToString(), this, "Setting Error", DortaTor.Csa.Validation.ValidationMessageType.Error, DortaTor.Csa.Validation.ValidationMessageCode.ValueInvalid, "Invalid JESD204B parameter combination"));
                     // Cancelling here stops the sequence before the lane rate is set or any
                     // settings are applied.
                     throw new OperationCanceledException();
@@ -109,7 +105,7 @@ namespace Chip.AD9695.Sequences
                 // by 1e6 to show megahertz.
                 if (jesdSettings.LaneLineRate < ChipProperties.MinLaneRate || jesdSettings.LaneLineRate > ChipProperties.MaxLaneRate)
                 {
-                    this.Validation.AddError(new DortaTor.Csa.Validation.ValidationMessage(this.Context.ToString(), this, "Refclk Error", DortaTor.Csa.Validation.ValidationMessageType.Error, DortaTor.Csa.Validation.ValidationMessageCode.Validation, "Refclk must be between {0}MHz and {1}MHz".FormatCurrent(ChipProperties.MinLaneRate / 1e6M, ChipProperties.MaxLaneRate / 1e6M)));
+                    this.Validation.AddError(new DortaTor.Csa.Validation.ValidationMessage(this.Context.ToString(), this, "Refclk Error", DortaTor.Csa.Validation.ValidationMessageType.Error, DortaTor.Csa.Validation.ValidationMessageCode.ValueInvalid, "Refclk must be between {0}MHz and {1}MHz".FormatCurrent(ChipProperties.MinLaneRate / 1e6M, ChipProperties.MaxLaneRate / 1e6M)));
                     throw new OperationCanceledException();
                 }
 

@@ -1,9 +1,6 @@
 using System.Linq;
 using System.ComponentModel.Composition;
 using DortaTor.Csa.Transactions;
-using DortaTor.Csa.Transactions.Mef;
-using DortaTor.Csa.Exceptions.Transactions;
-using DortaTor.Csa.CommonExtensions;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Evaluation.Capture.Interfaces;
 using DortaTor.Csa.Evaluation.Capture;
@@ -50,7 +47,7 @@ namespace Chip.AD9695.Sequences
                         var gotoMmTrans = TransactionManager.TransactionBroker.Create<NavigateToPathTransaction>();
                         // If that chip has no memory map, Context is set to null before the
                         // navigation runs.
-                        gotoMmTrans.Context = clock.Children.OfType<IMemoryMap>().FirstOrDefault();
+                        gotoMmTrans.Context = clock.Children.OfType<IMemoryMap>().FirstOrDefault() as DortaTor.Csa.Objects.IObjectNode;
                         // When the subsystem, board or chip is missing, the method does nothing.
                         TransactionManager.ExecuteTransaction(gotoMmTrans);
                     }
