@@ -92,6 +92,39 @@ namespace Chips.Tests
             Assert.Equal(new BigInteger((1 << 3) + 3), this.host.Read("LINK_EN"));
         }
 
+        [Fact]
+        public void SetupOfRevision4TakesTheR3DllSettingForItsClockAndStrobesTheSync()
+        {
+            this.host.Parameter<decimal>("virtual-parameter-SetupDACCLK").Data = 4000000000m;
+            this.host.Register("CHIP_REVISION").Data = 4;
+            this.host.Write("CHIP_REVISION");
+
+            this.host.Run("@AD917xSetup");
+
+            // Below 4.5 GHz the DLL gets 0x48 then 0x49 (0x68/0x69 otherwise); 0x3A ends cleared.
+            Assert.Equal(new BigInteger(0x49), this.host.Read("DLL_CTRL"));
+            Assert.Equal(BigInteger.Zero, this.host.Read("SYNC_CTRL"));
+            Assert.Equal(new BigInteger(0x30), this.host.Read("TX_EN_CTRL"));
+            Assert.Equal(new BigInteger(0x01), this.host.Read("LINK_EN") & 7);
+        }
+
+        [Fact]
+        public void SetupOfRevision0WritesTheJesdModeAndEnablesTheLinkWithoutDllSetup()
+        {
+            this.host.Parameter<decimal>("virtual-parameter-SetupDACCLK").Data = 4000000000m;
+            this.host.Parameter<int>("virtual-parameter-SetupJESDmode").Data = 3;
+            this.host.Parameter<int>("virtual-parameter-F_NAME").Data = 2;
+            this.host.Register("CHIP_REVISION").Data = 0;
+            this.host.Write("CHIP_REVISION");
+
+            this.host.Run("@AD917xSetup");
+
+            // The JESD mode and link 0 enabled; revision 0 has no DLL setup.
+            Assert.Equal(new BigInteger(3), this.host.Read("JESD_MODE"));
+            Assert.Equal(new BigInteger(0x01), this.host.Read("LINK_EN") & 7);
+            Assert.Equal(BigInteger.Zero, this.host.Read("DLL_CTRL"));
+        }
+
         private sealed class NoMessageBox : IMessageBoxService
         {
             public MessageBoxResult ShowMessageBox(MessageBoxParameters parameters) => MessageBoxResult.Ok;
