@@ -9,7 +9,6 @@ namespace Board.AD9135
     using DortaTor.Csa.Evaluation.Devices.ViewModels;
     using System.Windows;
     using DortaTor.Csa.UI.Services;
-    using DortaTor.Csa.Support;
     using DortaTor.Csa.Evaluation.Devices.Sequences;
     using Board.AD9135.Sequences;
 
@@ -33,7 +32,7 @@ namespace Board.AD9135
         }
         public void ParameterDataChanged(WizardStepParameterViewModel parameter)
         {
-            switch (parameter.Parameter.Id)
+            switch (parameter.Id)
             {
                 case "SetupLinks":
                     SetModeChoices();
