@@ -43,6 +43,8 @@ namespace Chips.Tests
             this.host.Run("@CheckAndUpdateNco");
 
             Assert.Equal(BitElementState.Dirty, dirty);
+            // The new tuning word reaches DAC1's page of the device.
+            Assert.Equal(new BigInteger(0x123456), this.Ftw(1).GetData(DeviceDataLevel.Device));
             Assert.NotEqual(BitElementState.Dirty, ((IPagedRegister)this.host.Register("FTW_0")).GetState(1));
             Assert.Equal(BigInteger.Zero, this.host.Read("NCO_FTW_UPDATE"));
             ((IPagedRegister)this.host.Register("NCO_FTW_UPDATE")).PageGroup.ActivePageIndex = 1;

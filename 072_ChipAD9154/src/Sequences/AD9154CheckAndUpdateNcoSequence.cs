@@ -71,7 +71,7 @@ namespace Chip.AD9154.Sequences
             foreach (var modReg in ncoRegs.Where(reg => ((IBitElement)reg).State == BitElementState.Dirty && ((IRegister)reg).Address != NcoStart))
             {
                 writeRegister.RegisterToWrite = (IRegister)modReg;
-                writeRegister.Data = modReg.GetData(index, DeviceDataLevel.Device);
+                writeRegister.Data = modReg.GetData(index, DeviceDataLevel.Software);
                 TransactionManager.ExecuteTransaction(writeRegister);
             }
 
