@@ -257,6 +257,8 @@ namespace DortaTor.Csa.UI
         Locked = TextBlock,
         IntegerEntryDecimalHex = HexTextBox,
         Hexadecimal = HexTextBox,
+        RadioButtonOption = RadioButton,
+        Indicator = TextBlock,
 
         /// <summary>
         /// Combined with a numeric widget (Numeric | NoNegativity); adds nothing to the widget, the

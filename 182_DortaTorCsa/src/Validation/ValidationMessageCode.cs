@@ -80,7 +80,12 @@ namespace DortaTor.Csa.Validation
 
         // A prefix or unit override that the parameter's widget does not take.
         WidgetSuffixesNotSupported,
+        // Raised by the board wizard controllers: a value missing from a lookup table.
+        NotFoundInTable,
         Unknown = Unspecified,
+        OutOfRange = ValueOutOfRange,
+        InvalidParameterRange = ValueOutOfRange,
+        InvalidParameterNumericType = InputNotNumeric,
         ValueDuplicated = DuplicateError,
         DefaultMessageCode = Unspecified,
     }
