@@ -26,7 +26,7 @@ namespace sdpApi1
         internal StandInFpga(StandInUnit unit)
         {
             this.unit = unit;
-            ControlWordSize = 24;
+            ControlWordSize = 32;
         }
 
         public bool autoConfigVadj { get; set; }

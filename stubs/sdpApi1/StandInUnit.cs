@@ -3,7 +3,9 @@
 // KIND being IXNEBEX3, SDPH1, ADS7V1, ADS7V2, ADS8V1, ADS8V2, ADS9V1 or ADS9V2 (firmware 0.0.0.0 of no
 // date when not given). Without the setting no unit is listed. The unit keeps what is written to it
 // (FPGA registers, FPGA memory, I2C devices, vendor requests, bulk transfers) and answers reads with
-// it; FPGA, flash and SDRAM images are taken from files that must exist.
+// it; FPGA, flash and SDRAM images are taken from files that must exist. Its capture FPGA captures
+// at once when started (register 0x140, bit 1: status 0x14A reports done and ready), and captured
+// data (FPGA memory or a user command never written) are counting 16-bit words.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -117,9 +119,20 @@ namespace sdpApi1
         internal void WriteRegister(uint address, uint value)
         {
             registers[address] = value;
+            if (address == CaptureControl && (value & CaptureStart) != 0)
+            {
+                // The capture FPGA's capture ends at once: done (bit 2) and FIFO ready (bit 3).
+                registers[CaptureStatus] = ReadRegister(CaptureStatus) | 0xC;
+            }
         }
 
-        /// <summary>FPGA memory by port (or stream address): the bytes last written there.</summary>
+        /// <summary>The capture FPGA's control register (start flag, bit 1) and status register.</summary>
+        private const uint CaptureControl = 0x140, CaptureStart = 0x2, CaptureStatus = 0x14A;
+
+        /// <summary>
+        /// FPGA memory by port (or stream address): the bytes last written there; a port never written
+        /// holds captured data (counting 16-bit words).
+        /// </summary>
         internal void WriteMemory(long port, byte[] data)
         {
             memory[port] = data;
@@ -128,7 +141,11 @@ namespace sdpApi1
         internal byte[] ReadMemory(long port, int length)
         {
             byte[] data;
-            memory.TryGetValue(port, out data);
+            if (!memory.TryGetValue(port, out data))
+            {
+                return CountingWords(length);
+            }
+
             byte[] result = new byte[length];
             if (data != null)
             {
