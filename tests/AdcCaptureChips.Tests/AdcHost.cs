@@ -1,6 +1,9 @@
 using Boards.Tests;
 using Castle.MicroKernel.Registration;
 using Castle.Windsor;
+using Chips.Tests;
+using DortaTor.Csa.Evaluation;
+using DortaTor.Csa.Events;
 using DortaTor.Csa.Dialogs;
 using DortaTor.Csa.Evaluation.Analyzers;
 using DortaTor.Csa.Evaluation.Analyzers.CommonFFT;
@@ -35,6 +38,18 @@ namespace AdcCaptureChips.Tests
             var chip = host.Container.Resolve<IChipFactory>().GetChip(componentId);
             Assert.NotNull(chip);
             chip.InitAccessControl(new AccessProvider(AccessLevel.WriteRead));
+            return chip;
+        }
+
+        /// <summary>
+        /// Places the chip on the controller of a virtual board (in a subsystem), as ChipHost does.
+        /// </summary>
+        public static T OnController<T>(this T chip)
+            where T : ChipBase
+        {
+            var controller = new ChipHost.ControllerNode(ChipHost.VirtualController());
+            new EvalSubsystem(new EventMediator()).AddComponent(controller);
+            chip.Parent = controller;
             return chip;
         }
 
