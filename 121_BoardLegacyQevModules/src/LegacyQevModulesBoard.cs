@@ -8,7 +8,7 @@ using DortaTor.Csa.Hardware.LinduinoSupport;
 namespace Board.LegacyQevModules
 {
     /// <summary>
-    /// Records the module's class id once the hardware reaches the Identified state.
+    /// Records the module's class id once the hardware reaches the Good state.
     /// </summary>
     public class LegacyQevModulesBoard : BoardBase
     {
@@ -19,7 +19,7 @@ namespace Board.LegacyQevModules
             : base(chipFactory)
         {
             // Subscribed for the board's lifetime; ClassId stays null until the first transition
-            // into Identified.
+            // into Good.
             this.StateControl.StateChanged += UpdateState;
         }
 
@@ -34,11 +34,11 @@ namespace Board.LegacyQevModules
 
         private void UpdateState(object sender, EventArgs e)
         {
-            // Only the Identified state triggers a read, so ClassId keeps its last value through
+            // Only the Good state triggers a read, so ClassId keeps its last value through
             // later state changes.
-            if (this.StateControl.CurrentState == HardwareState.Identified)
+            if (this.StateControl.CurrentState == HardwareState.Good)
             {
-                var ihw = (IHardwareReportedInfo)this.Info; //hardware info will exist in Identified or any higher numbered state
+                var ihw = (IHardwareReportedInfo)this.Info; //hardware info will exist in the Good state
                 // Parsing the id string throws if HardwareId is not in the expected format, and
                 // that exception propagates out of the state-change event.
                 ClassId = QuikEvalEepromIdFields.FromIdString(ihw.HardwareId).ClassId;

@@ -334,7 +334,7 @@ namespace Board.LegacyQevModules
 
                     muUpdaterPath = qev.MuFindUpdater(modulePath);
 
-                    if (preferred == UpdaterType.Guided || (preferred == UpdaterType.Unspecified && muUpdaterPath == null))
+                    if (preferred == UpdaterType.Generic || (preferred == UpdaterType.Unspecified && muUpdaterPath == null))
                     {
                         SetState(State.GuCheckUpdatePrompt);
                     }
@@ -512,7 +512,7 @@ namespace Board.LegacyQevModules
             externalProcess.Dispose();
             externalProcess = null;
 
-            if (result == ExternalProcessResult.Canceled)
+            if (result == ExternalProcessResult.Cancelled)
             {
                 SetState(State.MuUpdateCancelled);
             }
@@ -535,7 +535,7 @@ namespace Board.LegacyQevModules
 
             installerPath = null;
 
-            if (result == ExternalProcessResult.Canceled)
+            if (result == ExternalProcessResult.Cancelled)
             {
                 SetState(State.GuUpdateCancelled);
             }
@@ -558,10 +558,10 @@ namespace Board.LegacyQevModules
                 case ExternalProcessResult.AlreadyRunning:
                     error = new Exception<QevExceptionArgs>(new QevExceptionArgs(), "A legacy QuikEval module is already running");
                     break;
-                case ExternalProcessResult.InternalError:
+                case ExternalProcessResult.LogicError:
                     error = new Exception<QevExceptionArgs>(new QevExceptionArgs(), "An internal software error caused the software to be run incorrectly");
                     break;
-                case ExternalProcessResult.Failed:
+                case ExternalProcessResult.OtherError:
                     error = new Exception<QevExceptionArgs>(new QevExceptionArgs(), "An unknown error occurred while running the software");
                     break;
             }
