@@ -62,7 +62,21 @@ namespace DortaTor.Csa.Evaluation.Devices.ViewModels
         /// </summary>
         public bool IsDirty => this.Parameter?.IsDirty ?? false;
 
-        public bool ParameterIsReadOnly => this.Parameter?.IsReadOnly ?? true;
+        /// <summary>
+        /// Gets or sets whether the parameter is read-only: its own access, unless a wizard controller locks or unlocks
+        /// it (e.g. while another setting fixes its value).
+        /// </summary>
+        public bool ParameterIsReadOnly
+        {
+            get => this.parameterIsReadOnly ?? this.Parameter?.IsReadOnly ?? true;
+            set
+            {
+                this.parameterIsReadOnly = value;
+                this.OnPropertyChanged(nameof(this.ParameterIsReadOnly));
+            }
+        }
+
+        private bool? parameterIsReadOnly;
 
         /// <summary>
         /// Gets the widget that shows the parameter: the override when one is set, else the parameter's own.
