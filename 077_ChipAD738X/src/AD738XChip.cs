@@ -457,18 +457,17 @@ namespace Chip.AD738X
                         target.SetFirst(Os_ratio.Data);
                     }
                     // In rolling mode, an OSR index above 3 (beyond 8X) pins Os_ratio's range to
-                    // 0..0.
+                    // 0..0 (a parameter's limits are its range validator's, as the ADC helpers set them).
                     if ((int)Parameters["OS_MODE"].Data == 1 && (int)Parameters["OSR"].Data > 3)
                     {
-                        Os_ratio.SetData(DeviceDataLevel.Maximum, 0);
-                        Os_ratio.SetData(DeviceDataLevel.Minimum, 0);
+                        (Os_ratio.Validator as VirtualRangeValidator<int>)?.SetRange(0, 0);
                     }
 
                     // Update virtual parameter to match SDO and that will update SDO register
 
                     SDO_mode.Data = temp;
-                }),
-            new ActionConverter((Source, target) =>
+                },
+            (Source, target) =>
             {
                 // This reverse direction runs when OSR or MaxFs changes. It copies OSR into the
                 // virtual ratio for the current mode and caps MaxFs.
@@ -496,8 +495,7 @@ namespace Chip.AD738X
                 // does not depend on the mode.
                 if ((int)Parameters["OSR"].Data > 3)
                 {
-                    Os_ratio.SetData(DeviceDataLevel.Maximum, 0);
-                    Os_ratio.SetData(DeviceDataLevel.Minimum, 0);
+                    (Os_ratio.Validator as VirtualRangeValidator<int>)?.SetRange(0, 0);
 
                 }
                 if (os_mode == 1)

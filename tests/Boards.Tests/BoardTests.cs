@@ -5,6 +5,7 @@ using DortaTor.Csa.Evaluation.Device.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Chips;
 using Castle.MicroKernel.Registration;
+using Castle.Windsor;
 using DortaTor.Csa.Evaluation.Analyzers;
 using DortaTor.Csa.Evaluation.Analyzers.CommonFFT;
 using DortaTor.Csa.Evaluation.Analyzers.Settings;
@@ -59,26 +60,19 @@ namespace Boards.Tests
         [Fact]
         public void AD738XBoardNameGivesTheVariantOfItsPartNumber()
         {
-            var host = BoardHost.Load("Board.AD738X");
+            var host = BoardHost.Load(CaptureServices, "Chip.AD738X", "Board.AD738X");
 
             // The part's variant digit, 40 more for a four-channel part, the two digits plus 400 for an ADAQ part.
-            Assert.Equal(new[] { 6, 46, 480 }, new[] { "AD7386", "AD73864", "ADAQ43804" }.Select(id => ((IDeviceParameter<int>)host.Board(id).Parameters["virtual-parameter-board_name"]).Data));
+            var ids = new[] { "AD7386", "AD73864", "ADAQ43804" };
+            Assert.Equal(new[] { 6, 46, 480 }, ids.Select(id => ((IDeviceParameter<int>)host.Board(id).Parameters["virtual-parameter-board_name"]).Data));
+            // Each board holds the AD738X chip of its part, which takes its channels and resolution from that name.
+            Assert.Equal(new[] { "AD7386", "AD7386-4", "ADAQ4380-4" }, ids.Select(id => host.Board(id).Children.OfType<ChipBase>().Single().Info.Name));
         }
 
         [Fact]
         public void AD7616BoardDrivesTheChipResetFromGpio2OfItsSdpPort()
         {
-            // A capture chip takes the analyzer factory and its analyzers from the program's container.
-            var host = BoardHost.Load(
-                c => c.Register(
-                    Component.For<ExtensionPoint, IAnalyzerFactory>().ImplementedBy<SampleAnalyzerExtensionPoint>(),
-                    Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new CommonFFTAnalyzer(new FFTSettings())).Named("FFT").LifestyleTransient(),
-                    Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new HistogramAnalyzer(new HistogramSettings())).Named("Histogram").LifestyleTransient(),
-                    Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new INLAnalyzer(new LinearAnalysisSettings())).Named("INL").LifestyleTransient(),
-                    Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new DNLAnalyzer(new LinearAnalysisSettings())).Named("DNL").LifestyleTransient(),
-                    Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new WaveformAnalyzer(new WaveformSettings())).Named("Waveform").LifestyleTransient()),
-                "Chip.AD7616",
-                "Board.AD7616");
+            var host = BoardHost.Load(CaptureServices, "Chip.AD7616", "Board.AD7616");
 
             var board = host.Board("AD7616");
             var chip = board.Children.OfType<ChipBase>().Single();
@@ -90,5 +84,16 @@ namespace Boards.Tests
             sdp.Data = 0;
             Assert.Equal(BigInteger.Zero, reset.Data);
         }
+
+        /// <summary>
+        /// A capture chip takes the analyzer factory and its analyzers from the program's container.
+        /// </summary>
+        private static void CaptureServices(IWindsorContainer c) => c.Register(
+            Component.For<ExtensionPoint, IAnalyzerFactory>().ImplementedBy<SampleAnalyzerExtensionPoint>(),
+            Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new CommonFFTAnalyzer(new FFTSettings())).Named("FFT").LifestyleTransient(),
+            Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new HistogramAnalyzer(new HistogramSettings())).Named("Histogram").LifestyleTransient(),
+            Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new INLAnalyzer(new LinearAnalysisSettings())).Named("INL").LifestyleTransient(),
+            Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new DNLAnalyzer(new LinearAnalysisSettings())).Named("DNL").LifestyleTransient(),
+            Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new WaveformAnalyzer(new WaveformSettings())).Named("Waveform").LifestyleTransient());
     }
 }
