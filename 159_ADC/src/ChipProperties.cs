@@ -57,12 +57,12 @@ public static class ChipProperties
 	/// </summary>
 	public static CaptureUpdateMode Cap_UpdateMode
 	{
-		get { return CaptureUpdateMode.NewCapture; }
+		get { return CaptureUpdateMode.Refresh; }
 	}
 
 	public static Units Cap_Units
 	{
-		get { return Units.CountsIQ; }
+		get { return Units.Codes; }
 	}
 
 	public static double Cap_DisplayScale

@@ -217,7 +217,7 @@ namespace ADC.Controllers
                 int violator = ValidateDDCs(numActive);
                 if (violator >= 0)
                 {
-                    AddMessage("Decimation Base", ValidationMessageType.Error, ValidationMessageCode.CustomRule, string.Format("All DDCs must have the same base decimation ratio (HB, TB or FB). DDC {0} does not match.", violator));
+                    AddMessage("Decimation Base", ValidationMessageType.Error, ValidationMessageCode.Custom, string.Format("All DDCs must have the same base decimation ratio (HB, TB or FB). DDC {0} does not match.", violator));
                 }
             }
 
@@ -412,14 +412,14 @@ namespace ADC.Controllers
                 // The lookup tries the grouped parameters first and then falls back to the memory
                 // map. Any failure, including a null cast, ends up in the catch block and becomes
                 // an error message.
-                IDeviceParameter<T> parm = ADC.Helpers.StandardCaptureChipEx.Instance.Parameters.FindParameter(paramId, ignoreGroupings: false) as IDeviceParameter<T>;
+                IDeviceParameter<T> parm = ADC.Helpers.StandardCaptureChipEx.Instance.Parameters.FindParameter(paramId) as IDeviceParameter<T>;
                 if (parm == null) {
                     parm = ADC.Helpers.StandardCaptureChipEx.Instance.MemoryMap.Parameters[paramId] as IDeviceParameter<T>;
                 }
 
                 jesdparm.ParameterValue = parm.Data;
             } catch {
-                AddMessage(paramId, ValidationMessageType.Error, ValidationMessageCode.Status, "Error Locating Parameter");
+                AddMessage(paramId, ValidationMessageType.Error, ValidationMessageCode.Unspecified, "Error Locating Parameter");
             }
         }
 
@@ -432,7 +432,7 @@ namespace ADC.Controllers
                 
                 convert(fromparm.Data, jesdparm);
             } catch {
-                AddMessage(chipId+";"+wizId, ValidationMessageType.Error, ValidationMessageCode.Status, "Error Locating Parameter");
+                AddMessage(chipId+";"+wizId, ValidationMessageType.Error, ValidationMessageCode.Unspecified, "Error Locating Parameter");
             }
         }
 
@@ -453,7 +453,7 @@ namespace ADC.Controllers
                 // parameter, so the two stay in step.
                 toParm.Data = result;
             } catch {
-                AddMessage(jesdId + ";" + wizId, ValidationMessageType.Error, ValidationMessageCode.Status, "Error Locating Parameter");
+                AddMessage(jesdId + ";" + wizId, ValidationMessageType.Error, ValidationMessageCode.Unspecified, "Error Locating Parameter");
             }
         }
 
@@ -632,13 +632,13 @@ namespace ADC.Controllers
                 {
                     jesdValid = "Unsupported";
 
-                    jesdValidationMessage = messageProvider.AddError(this, "JESD204B", ValidationMessageCode.Parameter, "The L/M/F/N' combination is not supported on the AD9208");
+                    jesdValidationMessage = messageProvider.AddError(this, "JESD204B", ValidationMessageCode.ParameterValue, "The L/M/F/N' combination is not supported on the AD9208");
                 }
                 else if (vresult == JesdValidation.UnsupportedCapture)
                 {
                     jesdValid = "No FPGA Support";
 
-                    jesdValidationMessage = messageProvider.AddError(this, "JESD204B N'", ValidationMessageCode.Parameter, "The FPGA image for ADS7v2 only supports N' = 16");
+                    jesdValidationMessage = messageProvider.AddError(this, "JESD204B N'", ValidationMessageCode.ParameterValue, "The FPGA image for ADS7v2 only supports N' = 16");
                 }
 
                 jesd204bValidParameter.ParameterValue = jesdValid;
@@ -661,7 +661,7 @@ namespace ADC.Controllers
         {
             int rval = -1;
             // make list of counts in each base
-            int[] buckets = new int[(int)DDCDecBase.NumBases];
+            int[] buckets = new int[(int)DecimationBase.AllocSize];
             for (int d = 0; d < numddcs; d++)
                 buckets[(int)ddcViewControllers[d].DecimationBase] += 1;
 

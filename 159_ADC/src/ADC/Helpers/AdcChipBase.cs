@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Numerics;
-using DortaTor.Csa.Capture;
-using DortaTor.Csa.Capture.Standard;
 using DortaTor.Csa.Classes;
 using DortaTor.Csa.Evaluation.Capture.Standard;
 using DortaTor.Csa.Evaluation.Capture;
@@ -14,12 +12,7 @@ using DortaTor.Csa.Evaluation.Data.Enumerations;
 using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Parameters.Converters;
-using DortaTor.Csa.Evaluation.Devices.Parameters.Rules;
-using DortaTor.Csa.Evaluation.Mathematics;
 using DortaTor.Csa.Evaluation.MemoryMap;
-using DortaTor.Csa.Evaluation.Miscellaneous;
-using DortaTor.Csa.Evaluation.Miscellaneous.ProgressReporting;
-using DortaTor.Csa.Evaluation.Miscellaneous.Standard;
 using DortaTor.Csa.Numerics;
 using DortaTor.Csa.UI;
 using DortaTor.Csa.Validation;
@@ -164,7 +157,7 @@ namespace ADC.Helpers
                 var table = DecimationTableValidatorProvider.GetTable(i);
                 var validator = DecimationTableValidatorProvider.GetValidator(i);
                 var name = $"decimation_select_ddc{i}";
-                var decimationSelect = this.CreateVirtualParameter<int>(name, name, 0, validator, Widgets.Radio);
+                var decimationSelect = this.CreateVirtualParameter<int>(name, name, 0, validator, Widgets.RadioButton);
                 var c2r = this.Parameters[$"ddc_{i}_c2r_en"] as IDeviceParameter<int>;
                 var dec_sel1 = this.Parameters[$"ddc_{i}_dec_sel"] as IDeviceParameter<int>;
                 var dec_sel2 = this.Parameters[$"ddc_{i}_dec_sel2"] as IDeviceParameter<int>;
@@ -258,7 +251,7 @@ namespace ADC.Helpers
                 new EnumerationElement<bool>("Off", false)
             });
 
-            var cg_full_bw_mode_on_param = this.CreateVirtualParameter<bool>("FullBandwidthMode (readonly)", "FullBandwidthMode", false, falseTrue, Widgets.Radio);
+            var cg_full_bw_mode_on_param = this.CreateVirtualParameter<bool>("FullBandwidthMode (readonly)", "FullBandwidthMode", false, falseTrue, Widgets.RadioButton);
             // App mode 0 is shown as full-bandwidth mode. Any other mode shows as Off.
             this.CreateForwardBinding(cg_full_bw_mode_on_param, (IDeviceParameter)chipAppMode, (source, target) => target.SetFirst<bool>(source.GetFirst<int>() == 0));
             
@@ -290,7 +283,7 @@ namespace ADC.Helpers
             var fsxn = this.CreateVirtualParameter<decimal>("Fout", "Fout", 0m);
             // The enum values are lane-to-converter ratio factors (L/M): 8/2 gives 0.8 and 4/1
             // gives 0.4, while 1 means the mode is off.
-            this.CreateVirtualParameterEnum("Fs x 4 Operation", "fsx4mode", 1m, new[] { new EnumerationElement<decimal>("Fs x 4 Disabled", 1m), new EnumerationElement<decimal>("Fs x 4 Enabled (AD9208 L/M = 8/2)", .8m), new EnumerationElement<decimal>("Fs x 4 Enabled (AD9699 L/M = 4/1)", .4m), }, Widgets.Radio);
+            this.CreateVirtualParameterEnum("Fs x 4 Operation", "fsx4mode", 1m, new[] { new EnumerationElement<decimal>("Fs x 4 Disabled", 1m), new EnumerationElement<decimal>("Fs x 4 Enabled (AD9208 L/M = 8/2)", .8m), new EnumerationElement<decimal>("Fs x 4 Enabled (AD9699 L/M = 4/1)", .4m), }, Widgets.RadioButton);
 
             this.InternalParameterBindings.CreateBinding(fsxn, new IDeviceParameter[] { this.fsParameter, this.chipDecimationRatio }, new ActionConverter((source, target) =>
             {
@@ -332,7 +325,7 @@ namespace ADC.Helpers
             {
                 new EnumerationElement<int>("1 Converter (Channel A)", 0),
                 new EnumerationElement<int>("2 Converters (Channel A + B)", 1)
-            }), Widgets.Radio);
+            }), Widgets.RadioButton);
 
             this.CreateVirtualParameter<int>("(M) Virtual Converters", "jtx_m_cfg_ddc", 1, new VirtualEnumerationValidator<int>(new[]
             {
@@ -353,7 +346,7 @@ namespace ADC.Helpers
                 new EnumerationElement<int>("L = 3", 2),
                 new EnumerationElement<int>("L = 4", 3),
                 new EnumerationElement<int>("L = 8", 7),
-            }, Widgets.Radio);
+            }, Widgets.RadioButton);
 
             var jesd_l_adc_param = this.Parameters["jtx_l_cfg"];
             
@@ -366,13 +359,13 @@ namespace ADC.Helpers
                 new EnumerationElement<byte>("S = 2", 2),
                 new EnumerationElement<byte>("S = 4", 4),
                 new EnumerationElement<byte>("S = 8", 8)
-            }, Widgets.TextEmitOnFly);
+            }, Widgets.TextBox);
 
             this.CreateVirtualParameterEnum("(HD) High Density Mode", "jtx_hd_adc", (byte)0, new[]
             {
                 new EnumerationElement<byte>("HD = 0 (disabled)", 0),
                 new EnumerationElement<byte>("HD = 1 (enabled)", 1)
-            }, Widgets.TextEmitOnFly);
+            }, Widgets.TextBox);
 
             this.CreateForwardBinding(laneLineRate, fpgaName, (provider, consumer) =>
             {
@@ -417,7 +410,7 @@ namespace ADC.Helpers
 
             for (var i = 0; i < ChipProperties.TotalDDCs; i++)
             {
-                var nco = this.CreateVirtualParameter<decimal>($"DDC {i} NCO Frequency", $"ddc_{i}_nco_freq", 0, Widgets.EditableComboCentered);
+                var nco = this.CreateVirtualParameter<decimal>($"DDC {i} NCO Frequency", $"ddc_{i}_nco_freq", 0, Widgets.ComboBox);
                 this.MemoryMap.Parameters.TryGetParameter($"ddc_{i}_phase_inc", out var phase_inc);
                 if (phase_inc != null)
                 {
@@ -456,7 +449,7 @@ namespace ADC.Helpers
             for (int i = 0; i < ChipProperties.TotalDDCs; i++)
             {
                 var nameMask = ChipProperties.DdcPowerdownNameMask(i);
-                var param = this.CreateVirtualParameter<bool>(nameMask, nameMask);
+                var param = this.CreateVirtualParameter<bool>(nameMask, nameMask, false);
                 // The loop index is copied so each closure keeps its own DDC number.
                 var curValue = i;
                 this.CreateForwardBinding(param, this.chipAppMode, (source, target) =>
@@ -468,10 +461,10 @@ namespace ADC.Helpers
 
                 // The c2r register is added under its DDC's enable, so it is governed by whether
                 // that DDC is in use.
-                var powerdown = this.EnableHierarchy.AddEnable(null, param);
+                var powerdown = this.EnableHierarchy.AddEnable(null, param, false);
                 if (this.MemoryMap.Parameters.TryGetParameter($"ddc_{i}_c2r_en", out var c2r))
                 {
-                    this.EnableHierarchy.AddEnable(powerdown, c2r);
+                    this.EnableHierarchy.AddEnable(powerdown, c2r, false);
                 }
             }
         }
@@ -484,7 +477,7 @@ namespace ADC.Helpers
             {
                 new EnumerationElement<int>("Two's Complement", 2),
                 new EnumerationElement<int>("Offset Binary", 6)
-            }), Widgets.Radio);
+            }), Widgets.RadioButton);
             // This mirrors the chosen encoding into the shared capture encoding parameter. The
             // stored codes are 2 for two's complement and 6 for offset binary.
             this.CreateBinding<int>(this.Parameters["virtual-parameter-encoding"], encoding);

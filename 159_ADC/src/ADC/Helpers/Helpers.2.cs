@@ -21,5 +21,10 @@ namespace ADC.Helpers
         UnsupportedChip,
         UnsupportedCapture,
         Supported,
+
+        // The names that the link check and the set-up wizard give these results.
+        Unsupported = UnsupportedChip,
+        Invalid = UnsupportedCapture,
+        ExtendedRange = Supported,
     }
 }

@@ -189,6 +189,13 @@ namespace ADC.Helpers
     {
         public static string VirtualParameterPrefix { get; } = "virtual-parameter-";
 
+        // The ids of the parameters that the set-up wizard finds among its own.
+        public const string ClockInputId = "ClockInput";
+        public const string ReloadWizardId = "reload_wizard";
+        public const string LaneLineRateId = "LaneLineRate";
+        public const string RefClockId = "RefClock";
+        public const string Jesd204bValidId = "Jesd_params_valid";
+
         /// <summary>
         /// Holds the most recently constructed instance. It is null until the first construction.
         /// </summary>

@@ -25,6 +25,20 @@ namespace Chip.AD9208
 {
     public sealed class AD9208CaptureChip : AdcChipBase, IBindableChip
     {
+        // The ids of the chip parameters that the set-up wizard finds among its own.
+        public const string Parameter_ClkDiv = "clkdiv_ratio";
+        public const string Parameter_Fs = "Fs";
+        public const string Parameter_ChipDecRatio = "chip_dec_ratio";
+        public const string Parameter_ChipAppMode = "chip_app_mode";
+        public const string Parameter_FSx4 = "fsx4mode";
+        public const string Parameter_Fout = "Fout";
+        public const string Parameter_JtxL = "jtx_l_adc";
+        public const string Parameter_JtxF = "jtx_f_cfg";
+        public const string Parameter_JtxS = "jtx_s_adc";
+        public const string Parameter_JtxHD = "jtx_hd_adc";
+        public const string Parameter_JtxNp = "jtx_np_cfg";
+        public const string Parameter_ChipIonly = "chip_i_only";
+
         #region Construction and Destruction
         /// <summary>
         /// Initializes a new instance of the class.

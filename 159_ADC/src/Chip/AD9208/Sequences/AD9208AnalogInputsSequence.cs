@@ -2,15 +2,11 @@ namespace Chip.AD9208.Sequences
 {
     using System.Numerics;
     using DortaTor.Csa;
-    using DortaTor.Csa.Base;
-    using DortaTor.Csa.Documents.DataSheets;
     using DortaTor.Csa.Evaluation.Devices;
     using DortaTor.Csa.Evaluation.Devices.Parameters;
     using DortaTor.Csa.Evaluation.Devices.Sequences;
-    using DortaTor.Csa.Tasks;
     using DortaTor.Csa.Transactions;
     using Chip.GenericFpga;
-    using Chip.GenericFpga.Sequences;
 
     /// <summary>
     /// Setup the AD9208's analog input configuration.

@@ -1,5 +1,4 @@
 using System.Linq;
-using DortaTor.Csa.Evaluation.ControllerHub.Transactions;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.Objects;

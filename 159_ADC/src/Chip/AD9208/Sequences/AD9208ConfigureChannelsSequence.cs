@@ -120,7 +120,7 @@ namespace Chip.AD9208.Sequences
                       this,
                       "Setting Error",
                       ValidationMessageType.Error,
-                      ValidationMessageCode.ChipNotSupported,
+                      ValidationMessageCode.NotSupported,
                       $"Invalid JESD204B parameter combination"));
 
                     // Cancelling stops capture set-up; the error stays in validation under
@@ -135,7 +135,7 @@ namespace Chip.AD9208.Sequences
                       this,
                       "JESD204B FPGA Support",
                       ValidationMessageType.Warning,
-                      ValidationMessageCode.ChipNotSupported,
+                      ValidationMessageCode.NotSupported,
                       $"JESD204B parameters are not supported by your FPGA board"));
                 }
 
@@ -159,7 +159,7 @@ namespace Chip.AD9208.Sequences
                       this,
                       "Refclk Error",
                       ValidationMessageType.Error,
-                      ValidationMessageCode.ChipNotSupported,
+                      ValidationMessageCode.NotSupported,
                       $"Refclk must be between {ChipProperties.MinLaneRate / 1000000}MHz and {ChipProperties.MaxLaneRate / 1000000}MHz"));
 
                     throw new OperationCanceledException();

@@ -1,23 +1,12 @@
 using System.Linq;
 using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Chips.Standard;
-using DortaTor.Csa.Evaluation.ControllerHub.Navigation;
-using DortaTor.Csa.Evaluation.ControllerHub.Transactions;
 using DortaTor.Csa.Transactions;
-using DortaTor.Csa.Evaluation.ControllerHub.ViewModels;
-using DortaTor.Csa.Navigation;
 using DortaTor.Csa.Objects;
-using DortaTor.Csa.Evaluation.RecipeController.Transactions;
-using DortaTor.Csa.Docking;
-using DortaTor.Csa.Commands;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation;
-using DortaTor.Csa.Evaluation.Chips.Devices.Sequences;
 using DortaTor.Csa.Evaluation.Chips.Interfaces;
-using DortaTor.Csa.Evaluation.ControllerHub;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
-using DortaTor.Csa.Navigation.Exceptions;
-using DortaTor.Csa.Transactions.Broker;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.UI.Transactions;
@@ -59,7 +48,7 @@ namespace Chip.AD9208.Sequences
                         // null context.
                         var fpgaMM = fpga.Children.OfType<DortaTor.Csa.Evaluation.MemoryMap.IMemoryMap>().FirstOrDefault();
                         var navMM = TransactionManager.TransactionBroker.Create<NavigateToPathTransaction>();
-                        navMM.Context = fpgaMM;
+                        navMM.Context = fpgaMM as DortaTor.Csa.Objects.IObjectNode;
                         TransactionManager.ExecuteTransaction(navMM);
                     }
                 }

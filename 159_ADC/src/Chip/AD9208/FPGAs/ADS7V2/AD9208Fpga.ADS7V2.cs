@@ -5,8 +5,6 @@ namespace Chip.AD9208.FPGAs.ADS7V2
     using System.Linq;
     using System.Numerics;
     using DortaTor.Csa;
-    using DortaTor.Csa.Base;
-    using DortaTor.Csa.Documents.DataSheets;
     using DortaTor.Csa.Evaluation.Boards;
     using DortaTor.Csa.Evaluation.Capture.Standard;
     using DortaTor.Csa.Evaluation.Chips;
@@ -16,9 +14,7 @@ namespace Chip.AD9208.FPGAs.ADS7V2
     using DortaTor.Csa.Evaluation.Devices;
     using DortaTor.Csa.Evaluation.Devices.Parameters;
     using DortaTor.Csa.Evaluation.Devices.Parameters.Converters;
-    using DortaTor.Csa.Evaluation.Devices.Tasks;
     using DortaTor.Csa.Objects;
-    using DortaTor.Csa.Tasks;
 
     /// <summary>
     /// AD9208 FPGA.

@@ -4,8 +4,6 @@ namespace Chip.AD9208.FPGAs.ADS8V1
     using System.Linq;
     using System.Numerics;
     using DortaTor.Csa;
-    using DortaTor.Csa.Base;
-    using DortaTor.Csa.Documents.DataSheets;
     using DortaTor.Csa.Evaluation.Capture.Standard;
     using DortaTor.Csa.Evaluation.Chips.Data;
     using DortaTor.Csa.Evaluation.Chips.Interfaces;
