@@ -189,13 +189,13 @@ namespace Board.AD9172
             );
 
         /// <summary>
-        /// The gpioSignalName ties this enable to the DACTX0EN pin, and the default is on.
+        /// The unique id names this enable after the DACTX0EN pin, and the default is on.
         /// </summary>
         private VirtualParameter<int> dacTx0EnableParameter = new VirtualParameter<int>
             (
             name: "DAC TX0 Enable",
-            gpioSignalName: "DACTX0EN",
-            data: 1,
+            uniqueId: "DACTX0EN",
+            defaultData: 1,
             validator: new VirtualEnumerationValidator<int>(
                 new[]
                 {
@@ -207,8 +207,8 @@ namespace Board.AD9172
         private VirtualParameter<int> dacTx1EnableParameter = new VirtualParameter<int>
             (
             name: "DAC TX1 Enable",
-            gpioSignalName: "DACTX1EN",
-            data: 1,
+            uniqueId: "DACTX1EN",
+            defaultData: 1,
             validator: new VirtualEnumerationValidator<int>(
                 new[]
                 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using DortaTor.Csa.ComponentModel;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Evaluation.Devices.ViewModels;
 using DortaTor.Csa.Evaluation.Wizard;
@@ -107,12 +106,12 @@ namespace Board.AD9172
             DeviceParameterViewModel<bool> connectEnablePLL = wizardParameters.GetDeviceParameterViewModel<bool>("SetupEnablePLL");
             double connectDACCLK = Convert.ToDouble(connectDataRate.ParameterValue * connectChannel.ParameterValue * connectDatapath.ParameterValue);
 
-            switch (parameter.Parameter.Id)
+            switch (parameter.Id)
             {
                 // PLL --
                 case "SetupEnablePLL":
                     {
-                        bool status = parameter.Parameter.IsEnabled;
+                        bool status = parameter.IsEnabled;
                         // The desired reference clock can be edited only while the PLL is on. The
                         // dividers are recomputed either way.
                         if (connectEnablePLL.ParameterValue == true)
@@ -794,7 +793,7 @@ namespace Board.AD9172
             int M = 0;
             double N = 0;
             double[] ProhibitedRange = { 2.9, 4.17, 4.35, 6.25, 8.7, 12.5 };
-            double dacclk = (double)GetParameterValue<decimal>(GetWizardParameter(wizardParameters, "SetupDACCLK"));
+            double dacclk = (double)wizardParameters.GetWizardParameter("SetupDACCLK").GetParameterValue<decimal>();
             DeviceParameterViewModel<decimal> connect = wizardParameters.GetDeviceParameterViewModel<decimal>("SetupDesiredClk");
             DeviceParameterViewModel<bool> connectEnablePLL = wizardParameters.GetDeviceParameterViewModel<bool>("SetupEnablePLL");
 

@@ -205,7 +205,7 @@ namespace Board.AD9172
             var inputRate = this.wizardParameters.GetDeviceParameterViewModel<decimal>("SetupInputDataRate");
             var pllenable = this.wizardParameters.GetDeviceParameterViewModel<bool>("SetupEnablePLL");
             var ai = Convert.ToDouble(channelInterp.ParameterValue * datapathInterp.ParameterValue * inputRate.ParameterValue);
-            var pid = parameter.Parameter.Id;
+            var pid = parameter.Id;
             // Any clock-source edit re-derives which clock controls are enabled. This has to
             // happen before the DAC clock check below, which reads the same source settings.
             if (pid == "SetupDacClkSourceFMC" || pid == "SetupRefClkSourceFMC" || pid == "SetupBrdRefClkFMC"

@@ -199,8 +199,9 @@ namespace Board.AD9172.Sequences
 
         public void ad9528PowerUp()
         {
-            TransactionManager.ExecuteTransaction(
-                ad9528.Sequences.FirstOrDefault(seq => seq.Name == "@Reset"));
+            // The clock chip's reset, found by its sequence id (the chip names the sequence itself).
+            ad9528.Sequences.TryGetSequence("@Reset", out var reset);
+            TransactionManager.ExecuteTransaction(reset);
 
             // Both values go to register 0: the first sets up the port and the second issues the
             // soft reset. Order matters because the reset comes after the port mode is set.

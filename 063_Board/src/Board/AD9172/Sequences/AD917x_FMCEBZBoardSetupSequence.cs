@@ -1304,7 +1304,7 @@ namespace Board.AD9172.Sequences
                         throw new InvalidOperationException("GPIO handlers do not implement expected interfaces.");
                     }
                 }
-                else if (board.StateControl.CurrentState != HardwareState.Offline)
+                else if (board.StateControl.CurrentState != HardwareState.Unavailable)
                 {
                     throw new InvalidOperationException("Could not resolve GPIO handlers.");
                 }
