@@ -71,31 +71,31 @@ namespace Board.AD6684
             // Modes and filters require messages to be sent to the Validation list
             messageProvider = wizard.Validation;
             errorMessageLmfnpAb = new ValidationMessage("Invalid combination of L, M, F, and NP parameter values for Pair AB", this,
-                "InvalidParameterValueCombination", new ValidationResult(ValidationMessageType.Exclamation,
-                                         ValidationMessageCode.InvalidParameterValueCombination, "Invalid combination of L, M, F, and NP parameter values for Pair AB"));
+                "InvalidParameterValueCombination", new ValidationResult(ValidationMessageType.Warning,
+                                         ValidationMessageCode.ValueInvalid, "Invalid combination of L, M, F, and NP parameter values for Pair AB"));
 
             errorMessageLmfnpCd = new ValidationMessage("Invalid combination of L, M, F, and NP parameter values for Pair CD", this,
-                "InvalidParameterValueCombination", new ValidationResult(ValidationMessageType.Exclamation,
-                                         ValidationMessageCode.InvalidParameterValueCombination, "Invalid combination of L, M, F, and NP parameter values for Pair CD"));
+                "InvalidParameterValueCombination", new ValidationResult(ValidationMessageType.Warning,
+                                         ValidationMessageCode.ValueInvalid, "Invalid combination of L, M, F, and NP parameter values for Pair CD"));
 
             outOfJESD204BRangeInfoAb = new ValidationMessage("Out of the JESD204B range for Pair AB", this,
                 "Lane Line Rate",
                 new ValidationResult(ValidationMessageType.Warning,
-                    ValidationMessageCode.InvalidParameterValueCombination,
+                    ValidationMessageCode.ValueInvalid,
                     "Out of the JESD204B range for Pair AB"));
 
             outOfJESD204BRangeInfoCd = new ValidationMessage("Out of the JESD204B range for Pair CD", this,
                 "Lane Line Rate",
                 new ValidationResult(ValidationMessageType.Warning,
-                    ValidationMessageCode.InvalidParameterValueCombination,
+                    ValidationMessageCode.ValueInvalid,
                     "Out of the JESD204B range for Pair CD"));
 
             // Steps 2 to 4 hold pair AB parameters and steps 5 to 7 hold pair CD parameters. Ids
             // must be unique within each group or ToDictionary throws.
             wizardParameters = new[]
             {
-                wizard.Steps.Skip(1).Take(3).SelectMany(s => s.Parameters).ToDictionary(p => p.Parameter.Id),
-                wizard.Steps.Skip(4).Take(3).SelectMany(s => s.Parameters).ToDictionary(p => p.Parameter.Id)
+                wizard.Steps.Skip(1).Take(3).SelectMany(s => s.Parameters).ToDictionary(p => p.Parameter.UniqueId),
+                wizard.Steps.Skip(4).Take(3).SelectMany(s => s.Parameters).ToDictionary(p => p.Parameter.UniqueId)
             };
 
             // The clock input is assumed to be the first parameter of the first step.

@@ -18,12 +18,12 @@ namespace Board.AD6684.Sequences
             {
                 Boolean wasReloaded = false;
                 ProtocolHandler loadFirmware;
-                if (Context.TryLookupHandler(StandardHandlerId.FirmwareLoader, out loadFirmware))
+                if (Context.TryLookupHandler(StandardHandlerId.FirmwareLoad, out loadFirmware))
                 {
                     // The Resets handler runs first with ForceReload=False, and its result decides
                     // whether the FPGA loader is forced to reload; if it cannot run, nothing is
                     // loaded.
-                    if (!Context.TryExecuteHandler(StandardHandlerId.Resets, "ForceReload=False", null, out wasReloaded))
+                    if (!Context.TryExecuteHandler(StandardHandlerId.ResetController, "ForceReload=False", null, out wasReloaded))
                     {
                         throw new InvalidOperationException("Could not execute firmware load handler!");
                     }
@@ -50,7 +50,7 @@ namespace Board.AD6684.Sequences
             // Find AD6684 Reset sequence and execute it
             DeviceSequenceTransaction resetSequence = null;
             // The return value is not checked; a null sequence is the failure signal.
-            ad6684Device.Sequences.TryGetSequence(DeviceSequenceIds.Reset, out resetSequence);
+            ad6684Device.Sequences.TryGetSequence(DeviceSequenceId.Reset, out resetSequence);
             if (resetSequence == null)
             {
                 throw new InvalidOperationException("Reset Sequence for AD6684 chip could not be resolved!");
