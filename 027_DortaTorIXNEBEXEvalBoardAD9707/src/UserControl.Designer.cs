@@ -143,7 +143,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9707
             this.vectorSelectionBoxI.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.vectorSelectionBoxI.Location = new System.Drawing.Point(78, 3);
             this.vectorSelectionBoxI.Name = "vectorSelectionBoxI";
-            this.vectorSelectionBoxI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosComplement;
+            this.vectorSelectionBoxI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             this.vectorSelectionBoxI.Resolution = 16;
             this.vectorSelectionBoxI.SampleFrequency = 0D;
             this.vectorSelectionBoxI.SampleFrequencyTolerance = 0D;
