@@ -8,6 +8,7 @@ using DortaTor.IXNEBEX.EvalBoard.AD9172.Properties;
 using System.Linq;
 using System.ComponentModel;
 using DortaTor.Vector.Common;
+using VectorChunker = DortaTor.Vector.Common.VectorChunker;
 
 
 namespace DortaTor.IXNEBEX.EvalBoard.AD9172
@@ -314,7 +315,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
                 vm.SyncState0 = evalBoardDeviceModel.SyncState0;
                 // The second link's state is reported only in dual link mode; in single link it
                 // always shows as disabled.
-                vm.SyncState1 = (vm.IsDualLink) ? evalBoardDeviceModel.SyncState1 : SyncState.Disabled;
+                vm.SyncState1 = (vm.IsDualLink) ? evalBoardDeviceModel.SyncState1 : SyncState.NotEnabled;
 
                 vm.IsAutoPll = evalBoardDeviceModel.IsAutoPllEnabled;
 
@@ -488,8 +489,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
                         SLR = "?",
                         SyncStatus = "?",
                         Subclass = -1,
-                        SyncState0 = SyncState.Disabled,
-                        SyncState1 = SyncState.Disabled,
+                        SyncState0 = SyncState.NotEnabled,
+                        SyncState1 = SyncState.NotEnabled,
                         IsDualLink = false
                     };
 
@@ -532,17 +533,17 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
                 {
                     if (pic.Visible)
                     {
-                        if (ss == SyncState.Passed)
+                        if (ss == SyncState.High)
                         {
                             pic.Image = Resources.OK_24x24_72;
                             pic.Enabled = true;
                         }
-                        else if (ss == SyncState.Error)
+                        else if (ss == SyncState.Low)
                         {
                             pic.Image = Resources.Error_24x24_72;
                             pic.Enabled = true;
                         }
-                        else if (ss == SyncState.Warning)
+                        else if (ss == SyncState.Toggling)
                         {
                             pic.Image = Resources.Warning_24x24_72;
                             pic.Enabled = true;
@@ -694,7 +695,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
         {
             if (!backgroundWorker3.IsBusy)
             {
-                object[] ins = new object[] { new CommandModel() { Command = TrigOutEnable, Paramater0 = (checkBox_SobOut.Checked)?TriggerOutMode.Sob:TriggerOutMode.Disabled } };
+                object[] ins = new object[] { new CommandModel() { Command = TrigOutEnable, Paramater0 = (checkBox_SobOut.Checked)?TriggerOutMode.Sob:TriggerOutMode.None } };
                 timer1.Enabled = false;
                 backgroundWorker3.RunWorkerAsync(ins);
             }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using DortaTor.Csa.Device.Drivers.Utilities;
+using DortaTor.Vector.Common.DataVectorExtension;
 using DortaTor.IXNEBEX.Interfaces;
 using DortaTor.Vector.Common;
 using DortaTor.Vector.Common.VectorChunker;
@@ -219,7 +219,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
                     // falls through to UNKNOWN.
                     if (jesd204Core.Tx.FramerCount > 1) return jesd204Core.Tx.Framers[1].SyncState;
                 }
-                return SyncState.UNKNOWN;
+                return SyncState.Unknown;
             }
         }
         public DeviceStatusViewModel DeviceStatus {
@@ -252,7 +252,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
                     devStatus.SyncState0 = SyncState0;
                     // Framer 1 only exists in dual link, so its state is reported as UNKNOWN
                     // otherwise.
-                    devStatus.SyncState1 = (devStatus.IsDualLink) ? SyncState1 : SyncState.UNKNOWN;
+                    devStatus.SyncState1 = (devStatus.IsDualLink) ? SyncState1 : SyncState.Unknown;
                     return devStatus;
                 }
             }
@@ -282,7 +282,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
                 {
                     // Subclass, trigger mode and polarity are written as a set so the hardware
                     // matches one listed option.
-                    this.jesd204Core.Tx.Subclass = value.Mode;
+                    this.jesd204Core.Tx.Subclass = (SubclassMode)value.Mode;
                     this.jesd204Core.Tx.TriggerInMode = value.TrigMode;
                     this.jesd204Core.Tx.TriggerInPolarity = value.TrigPolarity;
                     DeviceStatusSnapShot = DeviceStatus;
@@ -323,8 +323,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
             jesd204Core.Tx.Lanes[7].IsInverted = true;
 
             Subclass = 0;
-            TriggerOutMode = TriggerOutMode.TriggerRepeat;
-            TriggerInPolarity = TriggerInPolarity.Normal;
+            TriggerOutMode = TriggerOutMode.Sob;
+            TriggerInPolarity = TriggerInPolarity.Low;
 
             jesd204Core.Tx.EnableSysRefSourcing = false;
             // Routes SYNC0, SYNC1 and SYSREF to logic analyzer ports 1, 2 and 0.
@@ -468,8 +468,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
             if (IsAutoPllEnabled) {
                 // Both framers must report SYNCED in dual link; in single link only framer 0 is
                 // checked.
-                if (IsDualLink && SyncState0 == SyncState.SYNCED && SyncState1 == SyncState.SYNCED ||
-                    !IsDualLink && SyncState0 == SyncState.SYNCED) {
+                if (IsDualLink && SyncState0 == SyncState.High && SyncState1 == SyncState.High ||
+                    !IsDualLink && SyncState0 == SyncState.High) {
                     // A synced link pushes the counter far past the limit, so the first loss of
                     // sync triggers a resync on the very next check instead of waiting out the
                     // grace count.
@@ -756,9 +756,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
             if (ixnebexDevice.FriendlyName == "ADS7-V2")
             {
                 subclassTriggerOptions.Add(
-                    new SubclassTriggerOption { Mode = SubclassOption.Subclass0, TrigMode = TriggerInMode.OneShot, TrigPolarity = TriggerInPolarity.Inverted, Description = "Subclass 0 (Trg-Hi)" });
+                    new SubclassTriggerOption { Mode = SubclassOption.Subclass0, TrigMode = TriggerInMode.OneShot, TrigPolarity = TriggerInPolarity.High, Description = "Subclass 0 (Trg-Hi)" });
                 subclassTriggerOptions.Add(
-                    new SubclassTriggerOption { Mode = SubclassOption.Subclass1, TrigMode = TriggerInMode.OneShot, TrigPolarity = TriggerInPolarity.Inverted, Description = "Subclass 1 (Trg-Hi)" });
+                    new SubclassTriggerOption { Mode = SubclassOption.Subclass1, TrigMode = TriggerInMode.OneShot, TrigPolarity = TriggerInPolarity.High, Description = "Subclass 1 (Trg-Hi)" });
             }
         }
 

@@ -42,6 +42,28 @@ namespace EvalBoards.Tests
             return device;
         }
 
+        /// <summary>
+        /// Loads an FPGA image into the unit whose identity registers name a JESD204 module on FMC 1 (ADS7-V2, built
+        /// 04/29/16), as the unit's panel does once the image file is chosen; its converter interface is then the JESD204 core.
+        /// </summary>
+        public static void LoadJesd204Image(IControllerDevice device)
+        {
+            device.WriteRegister(0xFF, 0x02);
+            device.WriteRegister(0x300, 0x01);
+            device.WriteRegister(0xFC, 0x04);
+            device.WriteRegister(0xFD, 0x29);
+            device.WriteRegister(0xFE, 0x16);
+            string image = System.IO.Path.GetTempFileName();
+            try
+            {
+                Assert.True(device.LoadFpgaImage(image));
+            }
+            finally
+            {
+                System.IO.File.Delete(image);
+            }
+        }
+
         /// <summary>The unit's panel in a shown window, its board list refreshed as on a connect event.</summary>
         public static IndividualUnitControl ShowPanel(IControllerDevice device, Form window)
         {
