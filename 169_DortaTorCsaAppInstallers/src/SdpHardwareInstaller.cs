@@ -66,7 +66,10 @@ namespace DortaTor.Csa.App.Installers {
                     .ImplementedBy<CsaGpioReadHandler>().Named("CsaController." + typeof(CsaGpioReadHandler).ComponentName()),
                 Component
                     .For<ProtocolHandler>()
-                    .ImplementedBy<CsaCustomCommandHandler>().Named("CsaController." + typeof(CsaCustomCommandHandler).ComponentName()));
+                    .ImplementedBy<CsaCustomCommandHandler>().Named("CsaController." + typeof(CsaCustomCommandHandler).ComponentName()),
+                Component
+                    .For<ProtocolHandler>()
+                    .ImplementedBy<CsaFpgaWriteReadHandler>().Named("CsaController." + typeof(CsaFpgaWriteReadHandler).ComponentName()));
 
             // Unlike the other handlers, this one's key carries the extra "Fpga." segment, so
             // resolving it by name needs "CsaController.Fpga." plus the component name, not

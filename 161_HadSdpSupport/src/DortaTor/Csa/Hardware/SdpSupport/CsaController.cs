@@ -44,7 +44,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport
             typeof(Protocol.CsaFirmwareCheckHandler), typeof(Protocol.CsaFirmwareLoadHandler), typeof(Protocol.CsaFpgaImageHandler),
             typeof(Protocol.CsaFpgaCheckHandler), typeof(Protocol.CsaSpiWriteHandler), typeof(Protocol.CsaSpiReadHandler),
             typeof(Protocol.CsaSpiWriteReadHandler), typeof(Protocol.CsaGpioDirectionHandler), typeof(Protocol.CsaGpioWriteHandler),
-            typeof(Protocol.CsaGpioReadHandler), typeof(Protocol.CsaCustomCommandHandler)
+            typeof(Protocol.CsaGpioReadHandler), typeof(Protocol.CsaCustomCommandHandler), typeof(Protocol.CsaFpgaWriteReadHandler)
         }.Select(t => t.ComponentName()).ToArray();
 
         public event EventHandler<AttachmentEventArgs> AttachmentStateChanged;
