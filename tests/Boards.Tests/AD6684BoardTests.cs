@@ -1,23 +1,168 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using DortaTor.Csa;
+using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Chips;
+using DortaTor.Csa.Factories;
+using DortaTor.Csa.Hardware;
+using DortaTor.Csa.Hardware.Enumerations;
+using DortaTor.Csa.Hardware.Interfaces;
+using DortaTor.Csa.Hardware.Protocol;
+using DortaTor.Csa.Interfaces;
+using DortaTor.Csa.Transactions;
 using Xunit;
 
 namespace Boards.Tests
 {
     public class AD6684BoardTests
     {
-        // BoardRepository builds the FMC board with the AD6684 chip and its Reset sequence. Reset first asks the
-        // controller to reset (whether the firmware must be reloaded decides the loader's ForceReload); a controller
-        // without that handler (the virtual one) is refused before anything is loaded or the chip is reset.
+        // BoardRepository builds the FMC board with the AD6684 chip and its Reset sequence. Reset has the controller
+        // reset itself (not forced) and load the firmware again when the reset says it reloaded, then resets the chip,
+        // whose plug-in holds no Reset sequence.
         [Fact]
-        public void ResetNeedsTheControllerResetHandlerBeforeItLoadsAndResetsTheChip()
+        public void ResetReloadsTheFirmwareWhenTheControllerResetSaysSoThenResetsTheChip()
         {
             var host = BoardHost.Load("Chip.AD6684", "Board.AD6684");
-            var board = host.Board("AD6684");
+            var controller = new ResetController { Reloaded = true };
+            var board = host.Board("AD6684", controller);
             Assert.Equal("AD6684", board.Children.OfType<ChipBase>().Single().Info.Name);
 
-            var error = Assert.ThrowsAny<System.Exception>(() => BoardHost.Run(board, "Reset"));
+            var error = Assert.ThrowsAny<Exception>(() => BoardHost.Run(board, "Reset"));
+
+            Assert.Equal(new[] { "ResetController", "FirmwareLoad" }, controller.Calls.Select(c => c.Id));
+            Assert.True(controller.Calls.Last().ForceReload);
+            Assert.Contains("Reset Sequence for AD6684 chip could not be resolved", error.InnerException?.Message ?? error.Message);
+        }
+
+        // Without the controller's reset handler (the virtual controller has none) nothing is loaded.
+        [Fact]
+        public void ResetIsRefusedWithoutTheControllerResetHandler()
+        {
+            var board = BoardHost.Load("Chip.AD6684", "Board.AD6684").Board("AD6684");
+
+            var error = Assert.ThrowsAny<Exception>(() => BoardHost.Run(board, "Reset"));
             Assert.Contains("Could not execute firmware load handler", error.InnerException?.Message ?? error.Message);
+        }
+
+        /// <summary>
+        /// A controller with a firmware loader and a controller reset, which record their runs; the reset answers
+        /// <see cref="Reloaded"/>.
+        /// </summary>
+        private sealed class ResetController : IController
+        {
+            public ResetController()
+            {
+                var ids = new[] { typeof(IFirmwareLoadHandler).ContextComponentName(), StandardHandlerId.ResetController.ToString() };
+                this.ProtocolHandlerManager = new ProtocolHandlerManager(this, "Test", new TransactionBroker(new HandlerFactory(this), null, new TransactionPropertyParser()), ids);
+            }
+
+            public event EventHandler<AttachmentEventArgs> AttachmentStateChanged { add { } remove { } }
+
+            public event EventHandler SystemInfoChanged { add { } remove { } }
+
+            public bool Reloaded { get; set; }
+
+            public List<Handler> Calls { get; } = new List<Handler>();
+
+            public ControllerAttachmentCategory AttachmentCategory => ControllerAttachmentCategory.Usb;
+
+            public ControllerAttachmentState AttachmentState => ControllerAttachmentState.Attached;
+
+            public IComponentInfo ControllerComponentInfo => null;
+
+            public string HardwareId => "reset-1";
+
+            public IProtocolHandlerManager ProtocolHandlerManager { get; }
+
+            public IOperationMonitor Status { get; } = new SimpleOperationMonitor();
+
+            public IEvalSystemComparer SystemComparer { get; } = new SimpleEvalSystemComparer();
+
+            public IEvalSystemInfo SystemInfo { get; } = new SimpleEvalSystemInfo();
+
+            public bool IsHidden => false;
+
+            public bool IsLocked => false;
+
+            public int DefaultMilliTimeout { get; set; } = 1000;
+
+            public void Identify()
+            {
+            }
+
+            public bool TryGetInterface<T>(out T target) where T : class
+            {
+                target = null;
+                return false;
+            }
+
+            public void RefreshSystemInfo()
+            {
+            }
+
+            public void Lock()
+            {
+            }
+
+            public void Lock(int milliTimeout)
+            {
+            }
+
+            public void Unlock()
+            {
+            }
+
+            private sealed class HandlerFactory : IGenericFactory
+            {
+                private readonly ResetController controller;
+
+                public HandlerFactory(ResetController controller) => this.controller = controller;
+
+                public TService Create<TService>() => (TService)Activator.CreateInstance(typeof(TService));
+
+                public TService GetById<TService>(string id) => (TService)(object)new Handler(this.controller, id.Substring("Test.".Length));
+
+                public void Release<TService>(TService instance)
+                {
+                }
+            }
+        }
+
+        private sealed class Handler : ProtocolHandler, IFirmwareLoadHandler
+        {
+            private readonly ResetController controller;
+
+            public Handler(ResetController controller, string id)
+            {
+                this.controller = controller;
+                this.Id = id;
+            }
+
+            public string Id { get; }
+
+            public string FirmwarePath { get; set; }
+
+            public string Version { get; set; }
+
+            [TransactionProperties(IsScriptable = true)]
+            public bool ForceReload { get; set; }
+
+            bool ITransactionResult<bool>.Result => this.controller.Reloaded;
+
+            protected override void OnLocked()
+            {
+            }
+
+            protected override void OnUnlocking()
+            {
+            }
+
+            protected override void CreateValidators()
+            {
+            }
+
+            protected override void DoProtocolOperation() => this.controller.Calls.Add(this);
         }
     }
 }

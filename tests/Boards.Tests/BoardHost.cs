@@ -102,23 +102,23 @@ namespace Boards.Tests
 
         /// <summary>
         /// BoardRepository builds board <paramref name="componentId"/>; it is placed in a subsystem with the
-        /// controller of a virtual board, connected on its first target connector, so its chips and sequences
-        /// reach the virtual controller's handlers.
+        /// controller of a virtual board (or <paramref name="controller"/>), connected on its first target connector,
+        /// so its chips and sequences reach that controller's handlers.
         /// </summary>
-        public BoardBase Board(string componentId)
+        public BoardBase Board(string componentId, IController controller = null)
         {
             var loader = this.Repository.GetComponent(componentId);
             Assert.IsNotType<UnknownBoard>(loader);
             var board = ((BoardLoader)loader).Load(new AccessProvider(AccessLevel.WriteRead));
             Assert.NotNull(board);
-            var controller = new ControllerNode(VirtualController());
+            var node = new ControllerNode(controller ?? VirtualController());
             var subsystem = new EvalSubsystem(new EventMediator());
-            subsystem.AddComponent(controller);
+            subsystem.AddComponent(node);
             subsystem.AddComponent(board);
             var target = board.Connectors.FirstOrDefault(c => c.Direction == ConnectorDirection.Target);
             if (target != null)
             {
-                subsystem.CreateConnection(new SourceConnector(controller, target.Info), target);
+                subsystem.CreateConnection(new SourceConnector(node, target.Info), target);
             }
 
             return board;
