@@ -110,7 +110,7 @@ namespace Board.AD9695
                 {
                     // Parameter writes and register writes all happen under the write-settings
                     // lock.
-                    using (firstChip.AccessControl.GetAccess(DortaTor.Csa.ThreadSafe.AccessLevel.WriteSettings))
+                    using (firstChip.AccessControl.GetAccess(DortaTor.Csa.ThreadSafe.AccessLevel.Write))
                     {
                         ((IDeviceParameter<int>)firstChip.Parameters["virtual-parameter-speedGrade"]).Data = numberValue;
                         ((IDeviceParameter<decimal>)firstChip.Parameters["virtual-parameter-ClockInput"]).Data = numberValue * (decimal)1e6;

@@ -2,7 +2,9 @@ using Boards.Tests;
 using Castle.MicroKernel.Registration;
 using Castle.Windsor;
 using Chips.Tests;
+using System.Linq;
 using DortaTor.Csa.Evaluation;
+using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Events;
 using DortaTor.Csa.Dialogs;
 using DortaTor.Csa.Evaluation.Analyzers;
@@ -53,6 +55,30 @@ namespace AdcCaptureChips.Tests
             return chip;
         }
 
+        /// <summary>
+        /// Board <paramref name="componentId"/>, as BoardRepository builds it, in a subsystem with the FPGA carrier
+        /// <paramref name="carrier"/> (ADS7-V2 or ADS8-V1), connected on its FMC connector; the carrier then takes the
+        /// FPGA chip <paramref name="fpgaChipId"/>, as when the controller's chips load after the board connects.
+        /// </summary>
+        public static (BoardBase Board, FpgaControllerBoard Carrier) BoardOnCarrier(this BoardHost host, string componentId, string carrier, string fpgaChipId)
+        {
+            var loader = host.Repository.GetComponent(componentId);
+            Assert.IsNotType<UnknownBoard>(loader);
+            var board = ((BoardLoader)loader).Load(new AccessProvider(AccessLevel.WriteRead));
+            var controller = new FpgaControllerBoard(host.Container.Resolve<IChipFactory>(), carrier, new FpgaController());
+            var subsystem = new EvalSubsystem(new EventMediator());
+            subsystem.AddComponent(controller);
+            subsystem.AddComponent(board);
+            var target = board.Connectors.Single(c => c.Direction == ConnectorDirection.Target);
+            subsystem.CreateConnection(new SourceConnector(controller, target.Info), target);
+            if (fpgaChipId != null)
+            {
+                controller.Add(host.Chip(fpgaChipId));
+            }
+
+            return (board, controller);
+        }
+
         private static void CaptureServices(IWindsorContainer container) => container.Register(
             Component.For<ExtensionPoint, IAnalyzerFactory>().ImplementedBy<SampleAnalyzerExtensionPoint>(),
             Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new CommonFFTAnalyzer(new FFTSettings())).Named("FFT").LifestyleTransient(),
@@ -63,6 +89,30 @@ namespace AdcCaptureChips.Tests
             Component.For<SetRegisterTransaction>().LifestyleTransient(),
             Component.For<DataCaptureToStoreTransaction>().LifestyleTransient(),
             Component.For<PullAllCaptureDataToStoreTransaction>().LifestyleTransient());
+
+        /// <summary>
+        /// The controller's end of a board connector.
+        /// </summary>
+        private sealed class SourceConnector : IEvalConnector
+        {
+            public SourceConnector(IEvalComponent parent, IConnectorInfo info)
+            {
+                this.ParentComponent = parent;
+                this.Info = info;
+            }
+
+            public ConnectorDirection Direction => ConnectorDirection.Source;
+
+            public IConnectorInfo Info { get; }
+
+            public string InstanceName => "FMC";
+
+            public IEvalComponent ParentComponent { get; }
+
+            public IEvalConnector Clone() => this;
+
+            public bool IsConnectable(IEvalConnector other) => other.Info.ConnectorTypeId == this.Info.ConnectorTypeId;
+        }
 
         /// <summary>
         /// Answers every message box with OK.

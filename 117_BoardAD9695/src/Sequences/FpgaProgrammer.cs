@@ -40,7 +40,7 @@ namespace Board.AD9695.Sequences
 
                 // Sets resetControllerAndLoadFpga through the ref argument; the load below forces
                 // a reload only when this comes back true.
-                if (!board.TryExecuteHandler(StandardHandlerId.ResetController, "ForceReload=False", null, ref resetControllerAndLoadFpga))
+                if (!board.TryExecuteHandler(StandardHandlerId.ResetController, "ForceReload=False", null, out resetControllerAndLoadFpga))
                 {
                     throw new InvalidOperationException("Could not reset controller and load firmware!");
                 }
