@@ -107,7 +107,7 @@ namespace Board.AD9208
                 if (firstMatch != null && int.TryParse(firstMatch.Value, out var speedGradeValue))
                 {
                     // The parameter write is done while holding the chip's access lock.
-                    using (chip.AccessControl.GetAccess())
+                    using (chip.AccessControl.GetAccess(DortaTor.Csa.ThreadSafe.AccessLevel.Write))
                     {
                         ((IDeviceParameter<int>)chip.Parameters["virtual-parameter-speedGrade"]).Data = speedGradeValue;
                     }

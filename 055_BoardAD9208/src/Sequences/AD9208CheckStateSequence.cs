@@ -24,9 +24,9 @@ namespace Board.AD9208.Sequences
     public class AD9208CheckStateSequence : DeviceSequenceTransaction
     {
         /// <summary>
-        /// A failed power or image check is reported as hardware state REINIT.
+        /// A failed power or image check is reported as hardware state Uninitialised.
         /// </summary>
-        private readonly AssertExceptionArgs<HardwareState> unknownState = new AssertExceptionArgs<HardwareState>(HardwareState.REINIT);
+        private readonly AssertExceptionArgs<HardwareState> unknownState = new AssertExceptionArgs<HardwareState>(HardwareState.Uninitialised);
 
         private bool isFirstTime = true;
 

@@ -1,5 +1,6 @@
 using System.Linq;
 using DortaTor.Csa.Evaluation;
+using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.Devices.Sequences;

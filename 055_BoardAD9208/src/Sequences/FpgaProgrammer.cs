@@ -52,7 +52,7 @@ namespace Board.AD9208.Sequences
                 var fpg = (IFpgaImageLoadHandler)handler;
 
                 // The controller recycle result decides whether the image load is forced.
-                if (!board.TryExecuteHandler(StandardHandlerId.ControllerRecycle, "ForceReload=False", null, ref configSuccessful))
+                if (!board.TryExecuteHandler(StandardHandlerId.ControllerRecycle, "ForceReload=False", null, out configSuccessful))
                 {
                     throw new InvalidOperationException("Could not reset controller and load firmware!");
                 }

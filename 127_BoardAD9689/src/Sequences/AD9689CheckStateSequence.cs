@@ -52,7 +52,7 @@ namespace Board.AD9689.Sequences
 
                 // The detected value stays false when the handler is missing or fails, which leads
                 // to the unknown-state exception below.
-                board.TryExecuteHandler(StandardHandlerId.DetectHardware, ref detected);
+                board.TryExecuteHandler(StandardHandlerId.DetectHardware, out detected);
 
                 // Determine if the controller is an ADS8
                 bool isADS8 = board.Parent.Children.OfType<ControllerBoardBase>().First().Name.Contains("ADS8");
@@ -71,7 +71,7 @@ namespace Board.AD9689.Sequences
                         });
 
                     TransactionManager.ExecuteTransaction(handler);
-                    handler.TryGetResult(ref fpgaFound);
+                    handler.TryGetResult(out fpgaFound);
                 }
 
                 // Controller or FPGA is not found

@@ -2,7 +2,6 @@ using DortaTor.Csa;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
-using DortaTor.Csa.Hardware.Protocol.EvalStandard;
 using DortaTor.Csa.Transactions;
 
 namespace Board.AD9689.Sequences

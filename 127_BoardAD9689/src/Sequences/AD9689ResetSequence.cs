@@ -3,11 +3,9 @@ using System.Linq;
 using DortaTor.Csa;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.Chips;
-using DortaTor.Csa.Evaluation.Chips.ADC;
 using DortaTor.Csa.Evaluation.Chips.Interfaces;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
-using DortaTor.Csa.Hardware.Protocol.EvalStandard;
 using DortaTor.Csa.Transactions;
 
 namespace Board.AD9689.Sequences
