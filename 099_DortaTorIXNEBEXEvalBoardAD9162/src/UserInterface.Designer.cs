@@ -380,11 +380,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
             this.vectorSelectionBox2.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.vectorSelectionBox2.Location = new System.Drawing.Point(53, 46);
             this.vectorSelectionBox2.Name = "vectorSelectionBox2";
-            this.vectorSelectionBox2.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosComplement;
+            this.vectorSelectionBox2.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             this.vectorSelectionBox2.Resolution = 16;
             this.vectorSelectionBox2.SampleFrequency = 0D;
             this.vectorSelectionBox2.SampleFrequencyTolerance = 0D;
-            nullVector1.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosComplement;
+            nullVector1.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             nullVector1.Resolution = 2147483647;
             nullVector1.SampleRate = double.NaN;
             nullVector1.SubIndex = "";
@@ -416,11 +416,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
             this.vectorSelectionBox1.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.vectorSelectionBox1.Location = new System.Drawing.Point(53, 19);
             this.vectorSelectionBox1.Name = "vectorSelectionBox1";
-            this.vectorSelectionBox1.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosComplement;
+            this.vectorSelectionBox1.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             this.vectorSelectionBox1.Resolution = 16;
             this.vectorSelectionBox1.SampleFrequency = 0D;
             this.vectorSelectionBox1.SampleFrequencyTolerance = 0D;
-            nullVector2.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosComplement;
+            nullVector2.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             nullVector2.Resolution = 2147483647;
             nullVector2.SampleRate = double.NaN;
             nullVector2.SubIndex = "";

@@ -3,7 +3,6 @@ using DortaTor.IXNEBEX.Interfaces;
 using DortaTor.IXNEBEX.UI;
 using DortaTor.Vector.Common;
 using DortaTor.Vector.Common.VectorChunker;
-using DortaTor.VectorFile;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -283,12 +282,12 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
                                 // Setting the controls here raises their CheckedChanged handlers,
                                 // which write the same values back to the core.
                                 comboBox_Subclass.SelectedItem = GetSubclassTriggerOption();
-                                label_TriggerStatus.Visible = jesd204Core.Tx.TriggerInMode != TriggerInMode.Disabled;
+                                label_TriggerStatus.Visible = jesd204Core.Tx.TriggerInMode != TriggerInMode.Continuous;
                                 label_TriggerStatus.Text = (jesd204Core.Tx.TriggerInIsTriggered ? "Trg'd" : "---")
                                     + " " + jesd204Core.Tx.TriggerInStatus.ToString();
                                 checkBox_scrambling.Checked = jesd204Core.Tx.Scrambling;
                                 checkBox_sysref.Checked = jesd204Core.Tx.EnableSysRefSourcing;
-                                checkBox_SyncOut.Checked = jesd204Core.Tx.TriggerOutMode == TriggerOutMode.StartOutput;
+                                checkBox_SyncOut.Checked = jesd204Core.Tx.TriggerOutMode == TriggerOutMode.Sob;
                                 SetVectorIsStaleIndicator();
                                 UpdateVectorStatus();
                                 controlUpdateInterval = 0;
@@ -918,7 +917,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
 
         private void checkBox_SyncOut_CheckedChanged(object sender, EventArgs e)
         {
-            jesd204Core.Tx.TriggerOutMode = checkBox_SyncOut.Checked ? TriggerOutMode.StartOutput : TriggerOutMode.None;
+            jesd204Core.Tx.TriggerOutMode = checkBox_SyncOut.Checked ? TriggerOutMode.Sob : TriggerOutMode.None;
         }
 
         /// <summary>
@@ -930,16 +929,16 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
         {
             subclassTriggerOptions = new List<SubclassTriggerOption>
             {
-                new SubclassTriggerOption { Mode = SubclassMode.Zero, TrigMode = TriggerInMode.Disabled, Description = "Subclass 0" },
-                new SubclassTriggerOption { Mode = SubclassMode.One, TrigMode = TriggerInMode.Disabled, Description = "Subclass 1" }
+                new SubclassTriggerOption { Mode = SubclassMode.Zero, TrigMode = TriggerInMode.Continuous, Description = "Subclass 0" },
+                new SubclassTriggerOption { Mode = SubclassMode.One, TrigMode = TriggerInMode.Continuous, Description = "Subclass 1" }
             };
             // The two triggered entries are added only for this controller name, so on other
             // controllers the list holds two entries and index 0 or 1 is always valid in
             // InitComboBoxes.
             if (device.FriendlyName == "ADS7-V2")
             {
-                subclassTriggerOptions.Add(new SubclassTriggerOption { Mode = SubclassMode.Zero, TrigMode = TriggerInMode.RisingSysref, TrigPolarity = TriggerInPolarity.Positive, Description = "Subclass 0 (Trg-Hi)" });
-                subclassTriggerOptions.Add(new SubclassTriggerOption { Mode = SubclassMode.One, TrigMode = TriggerInMode.RisingSysref, TrigPolarity = TriggerInPolarity.Positive, Description = "Subclass 1 (Trg-Hi)" });
+                subclassTriggerOptions.Add(new SubclassTriggerOption { Mode = SubclassMode.Zero, TrigMode = TriggerInMode.OneShot, TrigPolarity = TriggerInPolarity.Positive, Description = "Subclass 0 (Trg-Hi)" });
+                subclassTriggerOptions.Add(new SubclassTriggerOption { Mode = SubclassMode.One, TrigMode = TriggerInMode.OneShot, TrigPolarity = TriggerInPolarity.Positive, Description = "Subclass 1 (Trg-Hi)" });
             }
         }
 

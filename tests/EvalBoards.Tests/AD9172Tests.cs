@@ -39,8 +39,9 @@ namespace EvalBoards.Tests
                 var ui = (AD9172UserControl)board.GenerateUI(found, Units.ShowPanel(device, window));
                 window.Controls.Add(ui);
                 ui.DataFilesI = new IDataVector[0];
-                ui.Enabled = true;
+                // as the unit's panel does once the FPGA image is in
                 ui.InitializePanelAfterFpgaImageIsLoaded();
+                ui.Enabled = true;
                 var tx = ((IJESD204Core)device.ConverterInterface).Tx;
 
                 // choosing a mode in the panel programs the link parameters of its table row (once the panel's own
