@@ -336,11 +336,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9146
             this.vectorSelectionBoxI.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.vectorSelectionBoxI.Location = new System.Drawing.Point(87, 3);
             this.vectorSelectionBoxI.Name = "vectorSelectionBoxI";
-            this.vectorSelectionBoxI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.Decimal;
+            this.vectorSelectionBoxI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             this.vectorSelectionBoxI.Resolution = 16;
             this.vectorSelectionBoxI.SampleFrequency = 0D;
             this.vectorSelectionBoxI.SampleFrequencyTolerance = 0D;
-            nullVector1.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.Decimal;
+            nullVector1.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             nullVector1.Resolution = int.MaxValue;
             nullVector1.SampleRate = double.NaN;
             nullVector1.SubIndex = "";
@@ -364,11 +364,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9146
             this.vectorSelectionBoxQ.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.vectorSelectionBoxQ.Location = new System.Drawing.Point(87, 30);
             this.vectorSelectionBoxQ.Name = "vectorSelectionBoxQ";
-            this.vectorSelectionBoxQ.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.Decimal;
+            this.vectorSelectionBoxQ.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             this.vectorSelectionBoxQ.Resolution = 16;
             this.vectorSelectionBoxQ.SampleFrequency = 0D;
             this.vectorSelectionBoxQ.SampleFrequencyTolerance = 0D;
-            nullVector2.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.Decimal;
+            nullVector2.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
             nullVector2.Resolution = int.MaxValue;
             nullVector2.SampleRate = double.NaN;
             nullVector2.SubIndex = "";

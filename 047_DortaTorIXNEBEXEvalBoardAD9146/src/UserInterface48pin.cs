@@ -154,7 +154,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9146
 
             this.device.RunIfType<IDPGControllerDevice>(d =>
             {
-                bool showControls = d.SynchronizationMode != SynchronizationMode.EZSynC;
+                bool showControls = d.SynchronizationMode != SynchronizationMode.Slave;
 
                 this.button_play.Visible = showControls;
                 this.button_pause.Visible = showControls;
@@ -240,7 +240,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9146
             // start playback if we're in slave mode (done by the converter interface)
             this.device.RunIfType<IDPGControllerDevice>(d =>
             {
-                if (d.SynchronizationMode == SynchronizationMode.EZSynC)
+                if (d.SynchronizationMode == SynchronizationMode.Slave)
                 {
                     if (this.lvdsInterface.DataClockDetected == false)
                     {
@@ -277,7 +277,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9146
 
         private void device_SynchronizationModeChanged(SynchronizationMode newMode)
         {
-            if (newMode == SynchronizationMode.EZSynC)
+            if (newMode == SynchronizationMode.Slave)
             {
                 this.button_play.Visible = false;
                 this.button_pause.Visible = false;

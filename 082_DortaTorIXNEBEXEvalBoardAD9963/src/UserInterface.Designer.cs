@@ -93,11 +93,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9963
             this.vectorSelectionBoxQ.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.vectorSelectionBoxQ.Location = new System.Drawing.Point(90, 46);
             this.vectorSelectionBoxQ.Name = "vectorSelectionBoxQ";
-            this.vectorSelectionBoxQ.NumberFormat = DataVectorNumberFormat.TwosComplement;
+            this.vectorSelectionBoxQ.NumberFormat = DataVectorNumberFormat.TwosCompliment;
             this.vectorSelectionBoxQ.Resolution = 16;
             this.vectorSelectionBoxQ.SampleFrequency = 0D;
             this.vectorSelectionBoxQ.SampleFrequencyTolerance = 0D;
-            nullVectorQ.NumberFormat = DataVectorNumberFormat.TwosComplement;
+            nullVectorQ.NumberFormat = DataVectorNumberFormat.TwosCompliment;
             nullVectorQ.Resolution = 2147483647;
             nullVectorQ.SampleRate = double.NaN;
             nullVectorQ.SubIndex = "";
@@ -119,11 +119,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9963
             this.vectorSelectionBoxI.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.vectorSelectionBoxI.Location = new System.Drawing.Point(90, 19);
             this.vectorSelectionBoxI.Name = "vectorSelectionBoxI";
-            this.vectorSelectionBoxI.NumberFormat = DataVectorNumberFormat.TwosComplement;
+            this.vectorSelectionBoxI.NumberFormat = DataVectorNumberFormat.TwosCompliment;
             this.vectorSelectionBoxI.Resolution = 16;
             this.vectorSelectionBoxI.SampleFrequency = 0D;
             this.vectorSelectionBoxI.SampleFrequencyTolerance = 0D;
-            nullVectorI.NumberFormat = DataVectorNumberFormat.TwosComplement;
+            nullVectorI.NumberFormat = DataVectorNumberFormat.TwosCompliment;
             nullVectorI.Resolution = 2147483647;
             nullVectorI.SampleRate = double.NaN;
             nullVectorI.SubIndex = "";

@@ -108,7 +108,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9963
             );
 
             ///Set the test mode frame sync mode:
-            lvdsInterface.FrameSyncMode = FrameSyncMode.Test;
+            lvdsInterface.FrameSyncMode = FrameSyncMode.Disabled;
 
             // The panel starts with Enabled false in the designer. The tick does nothing until the
             // host enables the panel.
@@ -279,7 +279,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9963
             try
             {
                 // The port width is set before every download, not once at initialization.
-                lvdsInterface.LVDSPortWidth = LVDSPortWidth.Diff12bit;
+                lvdsInterface.LVDSPortWidth = LVDSPortWidth.DualPort;
 
                 double[] dataVectorI = vectorSelectionBoxI.SelectedVector.Data;
                 int nDataVI = dataVectorI.Length;
