@@ -131,7 +131,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
                 this.timer_dcoDetect.Interval = evalBoardDevice.RefreshInterval;
                 this.timer_dcoDetect.Enabled = true;
 
-                jesd204Core.Tx.TriggerOutMode = TriggerOutMode.None;
+                jesd204Core.Tx.TriggerOutMode = TriggerOutMode.Pulse;
                 checkBox_SyncOut.Checked = false;
             }
             catch (Exception ex)
@@ -287,7 +287,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
                                     + " " + jesd204Core.Tx.TriggerInStatus.ToString();
                                 checkBox_scrambling.Checked = jesd204Core.Tx.Scrambling;
                                 checkBox_sysref.Checked = jesd204Core.Tx.EnableSysRefSourcing;
-                                checkBox_SyncOut.Checked = jesd204Core.Tx.TriggerOutMode == TriggerOutMode.Sob;
+                                checkBox_SyncOut.Checked = jesd204Core.Tx.TriggerOutMode == TriggerOutMode.Periodic;
                                 SetVectorIsStaleIndicator();
                                 UpdateVectorStatus();
                                 controlUpdateInterval = 0;
@@ -917,7 +917,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
 
         private void checkBox_SyncOut_CheckedChanged(object sender, EventArgs e)
         {
-            jesd204Core.Tx.TriggerOutMode = checkBox_SyncOut.Checked ? TriggerOutMode.Sob : TriggerOutMode.None;
+            jesd204Core.Tx.TriggerOutMode = checkBox_SyncOut.Checked ? TriggerOutMode.Periodic : TriggerOutMode.Pulse;
         }
 
         /// <summary>

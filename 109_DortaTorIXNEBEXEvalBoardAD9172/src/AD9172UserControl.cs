@@ -669,7 +669,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
             radioButton_real.Checked = !dsvm.IsComplex;
 
             comboBox_Subclass.SelectedIndex = dsvm.Subclass;
-            checkBox_SobOut.Checked = (dsvm.TriggerOutMode == TriggerOutMode.Sob);
+            checkBox_SobOut.Checked = (dsvm.TriggerOutMode == TriggerOutMode.Periodic);
 
             UpdateSyncStatus(dsvm.IsDualLink, dsvm.SyncState0, dsvm.SyncState1);
         }
@@ -695,7 +695,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
         {
             if (!backgroundWorker3.IsBusy)
             {
-                object[] ins = new object[] { new CommandModel() { Command = TrigOutEnable, Paramater0 = (checkBox_SobOut.Checked)?TriggerOutMode.Sob:TriggerOutMode.None } };
+                object[] ins = new object[] { new CommandModel() { Command = TrigOutEnable, Paramater0 = (checkBox_SobOut.Checked)?TriggerOutMode.Periodic:TriggerOutMode.Pulse } };
                 timer1.Enabled = false;
                 backgroundWorker3.RunWorkerAsync(ins);
             }

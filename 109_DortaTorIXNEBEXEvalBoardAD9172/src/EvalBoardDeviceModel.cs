@@ -323,7 +323,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
             jesd204Core.Tx.Lanes[7].IsInverted = true;
 
             Subclass = 0;
-            TriggerOutMode = TriggerOutMode.Sob;
+            TriggerOutMode = TriggerOutMode.Periodic;
             TriggerInPolarity = TriggerInPolarity.Low;
 
             jesd204Core.Tx.EnableSysRefSourcing = false;
@@ -747,8 +747,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
         {
             subclassTriggerOptions = new List<SubclassTriggerOption>
             {
-                new SubclassTriggerOption { Mode = SubclassOption.Subclass0, TrigMode = TriggerInMode.None, Description = "Subclass 0" },
-                new SubclassTriggerOption { Mode = SubclassOption.Subclass1, TrigMode = TriggerInMode.None, Description = "Subclass 1" },
+                new SubclassTriggerOption { Mode = SubclassOption.Subclass0, TrigMode = TriggerInMode.Continuous, Description = "Subclass 0" },
+                new SubclassTriggerOption { Mode = SubclassOption.Subclass1, TrigMode = TriggerInMode.Continuous, Description = "Subclass 1" },
             };
 
             // The triggered options with inverted polarity are only offered on a controller whose

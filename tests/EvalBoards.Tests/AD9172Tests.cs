@@ -56,6 +56,14 @@ namespace EvalBoards.Tests
                 Assert.Equal(new[] { mode.M, mode.L, mode.F, mode.K, mode.N, mode.Np }, new[] { tx.M, tx.L, tx.F, tx.K, tx.N, tx.Np });
                 Assert.Equal(mode.Id, modes.SelectedValue);
 
+                // a subclass chosen in the panel goes to the link, with the trigger input mode the unit knows
+                var subclasses = Units.Find<ComboBox>(ui, "comboBox_SubclassTriggerOption");
+                subclasses.SelectedIndex = 1;
+                typeof(AD9172UserControl).GetMethod("comboBox_SubclassTriggerOption_SelectionChangeCommitted", Private).Invoke(ui, new object[] { subclasses, EventArgs.Empty });
+                Units.WaitFor(() => !commands.IsBusy);
+                Assert.Equal("", Units.Find<Label>(ui, "label_statusInfo").Text);
+                Assert.Equal(SubclassMode.Subclass1, tx.Subclass);
+
                 // a vector chosen for the converters downloads to the unit's pattern memory
                 var ramp = new DataGenerated { DisplayName = "ramp", DisplayIndex = 1 };
                 ramp.DataNeeded += () => Enumerable.Range(0, 128).Select(i => (double)i).ToArray();
