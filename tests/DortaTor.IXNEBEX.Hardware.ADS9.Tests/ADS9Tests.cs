@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using DortaTor.IXNEBEX.Hardware.SDPH1.Tests;
 using DortaTor.IXNEBEX.Interfaces;
+using DortaTor.IXNEBEX.Interfaces.IoExtensions;
 using Xunit;
 
 namespace DortaTor.IXNEBEX.Hardware.ADS9.Tests
@@ -67,6 +68,26 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9.Tests
             {
                 plugin.UnregisterDevice(device);
                 File.Delete(image);
+            }
+        }
+    
+
+        [Fact]
+        public void AVectorWrittenThroughTheMemoryIoLiesInThePatternMemoryStream()
+        {
+            IHardwareInterface plugin = folder.FindPlugin("ADS9");
+            var device = (Ads9SeriesDevice)plugin.RegisterDevice(folder.AttachUnit("ADS9V2"));
+            try
+            {
+                // the bytes of a vector, as the eval boards' memory writers hand them over (four to a word)
+                device.FpgaMemoryIo.WriteMemoryBytes(0, new byte[] { 0x01, 0x00, 0xFF, 0x7F, 0x00, 0x80, 0x34, 0x12, 0xFE, 0xFF, 0x02, 0x00 });
+
+                // the pattern memory's AXI stream (0x0C018000), read back through the unit
+                Assert.Equal(new uint[] { 0x7FFF0001, 0x12348000, 0x0002FFFE }, device.FpgaMemoryIo.ReadMemory(0x0C018000, 3));
+            }
+            finally
+            {
+                plugin.UnregisterDevice(device);
             }
         }
     }

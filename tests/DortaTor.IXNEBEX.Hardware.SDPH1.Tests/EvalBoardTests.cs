@@ -1,11 +1,7 @@
 using System;
-using System.CodeDom.Compiler;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DortaTor.IXNEBEX.Interfaces;
-using DortaTor.IXNEBEX.PluginFinder;
-using Microsoft.CSharp;
 using Xunit;
 
 namespace DortaTor.IXNEBEX.Hardware.SDPH1.Tests
@@ -35,7 +31,6 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1.Tests
             }";
 
         private readonly PluginFolder folder = new PluginFolder();
-        private readonly string boards = Path.Combine(Path.GetTempPath(), "ixnebex-boards-" + Guid.NewGuid().ToString("N"));
 
         public void Dispose()
         {
@@ -45,15 +40,7 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1.Tests
         [Fact]
         public void TheBoardOnTheFmcConnectorIsListedByItsPlugin()
         {
-            Directory.CreateDirectory(boards);
-            var references = new[] { typeof(IHardwareDevice), typeof(DortaTor.Vector.Common.IDataVector), typeof(DortaTor.IXNEBEX.HardwareControl.EvalBoardInfo), typeof(UserControl) }
-                .Select(t => t.Assembly.Location).Distinct().Concat(new[] { "System.dll", "System.Core.dll" }).ToArray();
-            using (var compiler = new CSharpCodeProvider())
-            {
-                var results = compiler.CompileAssemblyFromSource(new CompilerParameters(references, Path.Combine(boards, "DortaTor.IXNEBEX.EvalBoard.Loop.dll")), Boards);
-                Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
-            }
-            PluginFinderBase.AddPluginRepositories(new[] { boards });
+            PluginFolder.AddBoardPlugin("Loop", Boards);
 
             IHardwareInterface plugin = folder.FindPlugin("SDPH1");
             IControllerDevice device = plugin.RegisterDevice(folder.AttachUnit("SDPH1 1.5.0.0 2016-03-01"));

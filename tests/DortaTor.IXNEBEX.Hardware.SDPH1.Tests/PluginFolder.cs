@@ -1,8 +1,11 @@
 using System;
+using System.CodeDom.Compiler;
+using System.IO;
 using System.Linq;
 using DortaTor.IXNEBEX.HardwareControl;
 using DortaTor.IXNEBEX.Interfaces;
 using DortaTor.IXNEBEX.PluginFinder;
+using Microsoft.CSharp;
 using Microsoft.Win32;
 using Xunit;
 
@@ -36,6 +39,25 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1.Tests
         {
             Environment.SetEnvironmentVariable(UnitSetting, unit);
             return unit == null ? null : DeviceController.ListControllerBoards().Single();
+        }
+
+        /// <summary>
+        /// Builds an eval-board plug-in from SOURCE as DortaTor.IXNEBEX.EvalBoard.NAME.dll in a folder of its own,
+        /// which becomes a plug-in folder, as the downloader's /alienAssemblyFolder folders are; returns that folder.
+        /// </summary>
+        public static string AddBoardPlugin(string name, string source)
+        {
+            string boards = Path.Combine(Path.GetTempPath(), "ixnebex-boards-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(boards);
+            var references = new[] { typeof(IHardwareDevice), typeof(DortaTor.Vector.Common.IDataVector), typeof(EvalBoardInfo), typeof(System.Windows.Forms.UserControl) }
+                .Select(t => t.Assembly.Location).Distinct().Concat(new[] { "System.dll", "System.Core.dll" }).ToArray();
+            using (var compiler = new CSharpCodeProvider())
+            {
+                var results = compiler.CompileAssemblyFromSource(new CompilerParameters(references, Path.Combine(boards, "DortaTor.IXNEBEX.EvalBoard." + name + ".dll")), source);
+                Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
+            }
+            PluginFinderBase.AddPluginRepositories(new[] { boards });
+            return boards;
         }
 
         public void Dispose()

@@ -144,7 +144,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9.UI
 
         /// <summary>
         /// Throws if no configuration was ever set. The load runs on the thread pool, and the whole
-        /// control is disabled meanwhile so no second load can start.
+        /// control is disabled meanwhile so no second load can start; a failed load is reported.
         /// </summary>
         private async void button_fpgaConfigure_Click(object sender, EventArgs e)
         {
@@ -160,10 +160,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9.UI
                     // below need.
                     success = await Task.Run(() => this.device.LoadFpgaImage(fpgaConfiguration)).ConfigureAwait(true);                    
                 }
-                catch (AggregateException aggregateExceptionResult)
+                catch (Exception aggregateExceptionResult)
                 {
-                    // Only AggregateException is caught here; any other exception from the load
-                    // leaves the control disabled and raises no completion event.
                     System.Diagnostics.Trace.WriteLine("Something went wrong during firmware update:" + Environment.NewLine + aggregateExceptionResult.Message);
                 }   
                 FpgaConfigEventArgs evtArgs = new FpgaConfigEventArgs()
