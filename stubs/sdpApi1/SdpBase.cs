@@ -66,7 +66,7 @@ namespace sdpApi1
 
         public void newGpio(ref IGpio gpio)
         {
-            throw NotConnected();
+            gpio = new StandInGpio(Board());
         }
 
         public void newI2c(SdpConnector connector, byte bus, byte slaveAddress, int sclFrequency, int timeout, ref II2c i2c)

@@ -1,4 +1,4 @@
-// Plain stand-in for the FPGA, I2C and asynchronous parallel ports of the SDP API, on the unit that the stand-in lists
+// Plain stand-in for the FPGA, GPIO, I2C and asynchronous parallel ports of the SDP API, on the unit that the stand-in lists
 // (StandInUnit). FPGA control words are taken as the callers form them: on the Blackfin boards
 // (SDP-H1, ADS7) an address with bit 15 set for a read above 8 or 16 data bits; on the ADS8 an
 // address above a write flag (0x100) and 8 data bits; on the ADS9 a two-word header (register
@@ -308,6 +308,43 @@ namespace sdpApi1
                 }
             }
 
+            return 0;
+        }
+    }
+
+    /// <summary>
+    /// The GPIO port of the connector: the output pins keep the levels last written; a read answers with them.
+    /// </summary>
+    internal sealed class StandInGpio : IGpio
+    {
+        private readonly StandInUnit unit;
+
+        internal StandInGpio(StandInUnit unit)
+        {
+            this.unit = unit;
+        }
+
+        public int configOutput(byte pinMask)
+        {
+            unit.GpioOutputs |= pinMask;
+            return 0;
+        }
+
+        public int configInput(byte pinMask)
+        {
+            unit.GpioOutputs &= (byte)~pinMask;
+            return 0;
+        }
+
+        public int dataWrite(byte data)
+        {
+            unit.GpioData = (byte)((unit.GpioData & ~unit.GpioOutputs) | (data & unit.GpioOutputs));
+            return 0;
+        }
+
+        public int dataRead(out byte data)
+        {
+            data = unit.GpioData;
             return 0;
         }
     }

@@ -2,7 +2,7 @@
 // setting SDPAPI1_STANDIN_UNIT (environment) asks for, as "KIND [MAJOR.MINOR.MAINT.BUILD [yyyy-MM-dd]]",
 // KIND being IXNEBEX3, SDPH1, ADS7V1, ADS7V2, ADS8V1, ADS8V2, ADS9V1 or ADS9V2 (firmware 0.0.0.0 of no
 // date when not given). Without the setting no unit is listed. The unit keeps what is written to it
-// (FPGA registers, FPGA memory, I2C devices, vendor requests, bulk transfers) and answers reads with
+// (FPGA registers, FPGA memory, I2C devices, GPIO pins, vendor requests, bulk transfers) and answers reads with
 // it; FPGA, flash and SDRAM images are taken from files that must exist. Its capture FPGA captures
 // at once when started (register 0x140, bit 1: status 0x14A reports done and ready), and captured
 // data (FPGA memory or a user command never written) are counting 16-bit words.
@@ -62,6 +62,11 @@ namespace sdpApi1
         }
 
         internal bool FpgaLoaded { get; set; }
+
+        /// <summary>The connector GPIO port: the pin levels and the pins that are outputs.</summary>
+        internal byte GpioData { get; set; }
+
+        internal byte GpioOutputs { get; set; }
 
         internal object Sync
         {

@@ -12,6 +12,14 @@ using DortaTor.Csa.Evaluation.Analyzers.Settings;
 using DortaTor.Csa.Evaluation.Data.Analysis;
 using DortaTor.Csa.Evaluation.Data.Analysis.Interfaces;
 using DortaTor.Csa.Plugins.Extensions;
+using System.Collections.Generic;
+using DortaTor.Csa.Evaluation.Chips.Data;
+using DortaTor.Csa.Evaluation.Boards;
+using DortaTor.Csa.Evaluation.Control;
+using DortaTor.Csa.Hardware;
+using DortaTor.Csa.Hardware.Protocol;
+using DortaTor.Csa.Hardware.VirtualSupport.Protocol;
+using DortaTor.Csa;
 using Xunit;
 
 namespace Boards.Tests
@@ -83,6 +91,49 @@ namespace Boards.Tests
             Assert.Equal(BigInteger.One, reset.Data);
             sdp.Data = 0;
             Assert.Equal(BigInteger.Zero, reset.Data);
+        }
+
+        // The chip's Reset pulses its !RESET pin, which GPIO 2 of the board's SDP port drives, low and high on the
+        // controller (through the chip's WriteGpios). Three channels of a simultaneous capture make a sequencer of two
+        // steps, which ConfigureChannels writes only after that reset.
+        [Fact]
+        public void AD7616ResetPulsesGpio2OfTheSdpPortAndPrecedesALongerSequence()
+        {
+            var host = BoardHost.Load(
+                c =>
+                {
+                    CaptureServices(c);
+                    c.Register(
+                        Component.For<StandardWriteGpiosSequence>().Named(typeof(StandardWriteGpiosSequence).ComponentName()).LifestyleTransient(),
+                        Component.For<WriteGpioTransaction>().LifestyleTransient(),
+                        Component.For<SetBoolParameterTransaction>().LifestyleTransient(),
+                        Component.For<SetRegisterTransaction>().LifestyleTransient(),
+                        Component.For<ProtocolHandler>().ImplementedBy<GpioDirectionHandler>().Named("Hardware.VirtualSupport.GpioDirection").LifestyleTransient(),
+                        Component.For<ProtocolHandler>().ImplementedBy<GpioWriteHandler>().Named("Hardware.VirtualSupport.GpioWrite").LifestyleTransient(),
+                        Component.For<ProtocolHandler>().ImplementedBy<GpioReadHandler>().Named("Hardware.VirtualSupport.GpioRead").LifestyleTransient());
+                },
+                "Chip.AD7616",
+                "Board.AD7616");
+            var board = host.Board("AD7616");
+            var chip = (StandardCaptureChip)board.Children.OfType<ChipBase>().Single();
+            var sdp = board.Ports.Single();
+            var levels = new List<BigInteger>();
+            foreach (var pin in sdp.PortParameters)
+            {
+                pin.DataChanged += (s, e) => levels.Add(sdp.Data);
+            }
+
+            BoardHost.Run(chip, "@Reset");
+            Assert.Equal(new[] { BigInteger.Zero, new BigInteger(4) }, levels.Distinct());
+
+            chip.ChannelConfiguration.AutoSequence = true;
+            foreach (var channel in chip.Channels)
+            {
+                channel.CaptureSettings.IsEnabled = channel.Name == "VA0" || channel.Name == "VA1" || channel.Name == "VB0";
+            }
+
+            BoardHost.Run(chip, "@ConfigureChannels");
+            Assert.Equal(new[] { "VA0", "VB0", "VA1", "Dummy" }, chip.ChannelConfiguration.ChannelSequence.Select(c => c.Name));
         }
 
         /// <summary>
