@@ -149,7 +149,7 @@ namespace Board.AD9680
                 {
                     // The three parameters are set before the variant and grade are matched, so
                     // they stay set even when an unknown grade or chip later throws.
-                    using (chip.AccessControl.GetAccess())
+                    using (chip.AccessControl.GetAccess(DortaTor.Csa.ThreadSafe.AccessLevel.Write))
                     {
                         ((IDeviceParameter<int>)chip.Parameters[@"virtual-parameter-speedGrade"]).Data = speedGrade;
                         ((IDeviceParameter<decimal>)chip.Parameters[@"virtual-parameter-ClockInput"]).Data = speedGrade * 1000000m;

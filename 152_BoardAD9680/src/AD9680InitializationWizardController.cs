@@ -6,10 +6,8 @@ using DortaTor.Csa.Evaluation.Wizard.ViewModels;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Control;
-using DortaTor.Csa.Devices;
 using DortaTor.Csa.Evaluation.Devices.ViewModels;
 using DortaTor.Csa.Evaluation.Devices;
-using DortaTor.Csa.Communications;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 
 namespace Board.AD9680

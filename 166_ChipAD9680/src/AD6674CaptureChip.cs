@@ -147,12 +147,12 @@ namespace Chip.AD9680
                     if (s.GetFirst<BigInteger>() > (BigInteger) Math.Pow(2, 20))
                     {
                         t.SetData(useStreaming.UniqueId, true);
-                        t.SetData(updateMode.UniqueId, (int) CaptureUpdateMode.SdramTransfer);
+                        t.SetData(updateMode.UniqueId, (int) CaptureUpdateMode.Blocking);
                     }
                     else
                     {
                         t.SetData(useStreaming.UniqueId, false);
-                        t.SetData(updateMode.UniqueId, (int) CaptureUpdateMode.BramTransfer);
+                        t.SetData(updateMode.UniqueId, (int) CaptureUpdateMode.Refresh);
                     }
                 },
                 (t, s) =>
@@ -182,7 +182,7 @@ namespace Chip.AD9680
                 }
             );
             InternalParameters.Add(new VirtualParameter<int>("M Converter (FullBandwidth)", "jtx_quick_cfg_M_FullBW", 2,
-                jsSelectValidator, Widgets.RadioButtonsHorizontalParameterWidget));
+                jsSelectValidator, Widgets.RadioButton));
             speedGrade = new VirtualParameter<int>("speedGrade", "speedGrade", 0);
             InternalParameters.Add(speedGrade);
             fsParameter = new VirtualParameter<decimal>("Fs", "Fs", 0M, new ActionValidator<decimal>(SampleFreq_Validator));
@@ -271,7 +271,7 @@ namespace Chip.AD9680
             {
                 new EnumerationElement<bool>("On", true),
                 new EnumerationElement<bool>("Off", false)
-            }), Widgets.RadioButtonsHorizontalParameterWidget));
+            }), Widgets.RadioButton));
 
             InternalParameterBindings.CreateBinding(operatingMode, chipAppMode,
                 new ActionConverter((source, target) =>
@@ -415,8 +415,8 @@ namespace Chip.AD9680
             GlobalCaptureSettings.SetDefaultValue("samplecount", 65536);
             GlobalCaptureSettings.SetDefaultValue("bytespersample", 2);
             GlobalCaptureSettings.SetDefaultValue("resolution", 16);
-            GlobalCaptureSettings.SetDefaultValue("updatemode", CaptureUpdateMode.BramTransfer);
-            GlobalCaptureSettings.SetDefaultValue("displayunits", Units.UnitAdc);
+            GlobalCaptureSettings.SetDefaultValue("updatemode", CaptureUpdateMode.Refresh);
+            GlobalCaptureSettings.SetDefaultValue("displayunits", Units.Codes);
             GlobalCaptureSettings.SetDefaultValue("displayscale", 0.1);
             GlobalCaptureSettings.SetDefaultValue("encoding", BinaryNumberFormat.TwosComplement);
             GlobalCaptureSettings.SetDefaultValue("bitoffset", 0);
@@ -439,7 +439,7 @@ namespace Chip.AD9680
                 });
 
             IDeviceParameter ddc_sel = InternalParameters.Add(new VirtualParameter<int>("DDC Select", "ddc_select", 0,
-                ddcSelectValidator, Widgets.RadioButtonsHorizontalParameterWidget));
+                ddcSelectValidator, Widgets.RadioButton));
 
             //Create a virtual parameter that controls the visibility of the NSR and VDR for DDC 0.
 
@@ -483,9 +483,9 @@ namespace Chip.AD9680
             IDeviceParameter ddc_nsr_right1 = InternalParameters.Add(new VirtualParameter<decimal>(
                 "NSR Right Frequency ChannelB", "nsr_right_freq_1", 0));
             var nsr_tw0 = InternalParameters.Add(new VirtualParameter<byte>("NSR Tuning Word Channel A",
-                "nsr_tw_0", 0, new ActionValidator<byte>(NSR_TW0_Validator), Widgets.StepperParameterWidget));
+                "nsr_tw_0", 0, new ActionValidator<byte>(NSR_TW0_Validator), Widgets.NumericUpDown));
             var nsr_tw1 = InternalParameters.Add(new VirtualParameter<byte>("NSR Tuning Word Channel B",
-                "nsr_tw_1", 0, new ActionValidator<byte>(NSR_TW1_Validator), Widgets.StepperParameterWidget));
+                "nsr_tw_1", 0, new ActionValidator<byte>(NSR_TW1_Validator), Widgets.NumericUpDown));
 
             IPagedDeviceParameter ddc_dec2_enable = (IPagedDeviceParameter) Parameters.FirstOrDefault(x => x.UniqueId == "nsr_dec2_en");
             IPagedDeviceParameter nsr_bw = (IPagedDeviceParameter) Parameters.FirstOrDefault(x => x.UniqueId == "nsr_bw_mode");
@@ -551,9 +551,9 @@ namespace Chip.AD9680
                 "VDR Right Frequency ChannelB", "vdr_right_freq_1", 0));
 
             var vdr_tw0 = InternalParameters.Add(new VirtualParameter<byte>("VDR Tuning Word Channel A", "vdr_tw_0", 0,
-                new ActionValidator<byte>(VDR_TW_Validator), Widgets.StepperParameterWidget));
+                new ActionValidator<byte>(VDR_TW_Validator), Widgets.NumericUpDown));
             var vdr_tw1 = InternalParameters.Add(new VirtualParameter<byte>("VDR Tuning Word Channel B", "vdr_tw_1", 0,
-                new ActionValidator<byte>(VDR_TW_Validator), Widgets.StepperParameterWidget));
+                new ActionValidator<byte>(VDR_TW_Validator), Widgets.NumericUpDown));
 
             var vdr_wideband = Parameters.FirstOrDefault(x => x.UniqueId == "vdr_sel_wideband");
             var vdr_complex = Parameters.FirstOrDefault(x => x.UniqueId == "vdr_complex_en");
@@ -702,7 +702,7 @@ namespace Chip.AD9680
 
             var sampleCountValidator = new VirtualEnumerationValidator<BigInteger>(values);
             InternalParameters.Add(new VirtualParameter<BigInteger>("Sample Count", "SampleCount", 65536, sampleCountValidator,
-                Widgets.RadioButtonsHorizontalParameterWidget));
+                Widgets.RadioButton));
             InternalParameterBindings.CreateBinding(GlobalCaptureSettings["samplecount"], Parameters[p + "SampleCount"],
                 new ActionConverter(
                     (provider, consumer) =>
@@ -718,7 +718,7 @@ namespace Chip.AD9680
                     new EnumerationElement<int>("Offset Binary", (int) BinaryNumberFormat.OffsetBinary)
                 });
             InternalParameters.Add(new VirtualParameter<int>("Encoding", "captureEncoding",
-                (int) BinaryNumberFormat.TwosComplement, eValidator, Widgets.RadioButtonsHorizontalParameterWidget));
+                (int) BinaryNumberFormat.TwosComplement, eValidator, Widgets.RadioButton));
             InternalParameterBindings.CreateBinding(GlobalCaptureSettings["encoding"], Parameters[p + "captureEncoding"],
                 new ActionConverter(
                     (provider, consumer) =>
@@ -730,7 +730,7 @@ namespace Chip.AD9680
                     }));
 
             InternalParameters.Add(new VirtualParameter<bool>("External Trigger", "ExternalTrigger", false,
-                Widgets.TriggerParameterWidget));
+                Widgets.Button));
 
             var trigSourceValidator = new VirtualEnumerationValidator<int>(
                 new[]
@@ -740,7 +740,7 @@ namespace Chip.AD9680
                 }
             );
             InternalParameters.Add(new VirtualParameter<int>("REFCLK Source", "REFCLKSource", 0, trigSourceValidator,
-                Widgets.RadioButtonsHorizontalParameterWidget));
+                Widgets.RadioButton));
 
             var memorySelectValidator = new VirtualEnumerationValidator<int>(
                 new[]
@@ -750,7 +750,7 @@ namespace Chip.AD9680
                 });
 
             InternalParameters.Add(new VirtualParameter<int>("Memory Select", "MemorySelect", 1,
-                memorySelectValidator, Widgets.RadioButtonsHorizontalParameterWidget));
+                memorySelectValidator, Widgets.RadioButton));
         }
 
         private IEnumerable<double> StoreAddtionalSettings(IEnumerable<double> convertFrom,
@@ -886,7 +886,7 @@ namespace Chip.AD9680
                 // 58 in mode 0 and 0 to 43 in mode 1. Other modes accept any byte.
                 if (TW < 0 || TW > 58)
                 {
-                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.InvalidValue,
+                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid,
                         "Value must be between 0 to 58.");
                 }
             }
@@ -895,7 +895,7 @@ namespace Chip.AD9680
             {
                 if (TW < 0 || TW > 43)
                 {
-                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.InvalidValue,
+                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid,
                         "Value must be between 0 to 43.");
                 }
             }
@@ -912,7 +912,7 @@ namespace Chip.AD9680
             {
                 if (TW < 0 || TW > 58)
                 {
-                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.InvalidValue,
+                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid,
                         "Value must be between 0 to 58.");
                 }
             }
@@ -921,7 +921,7 @@ namespace Chip.AD9680
             {
                 if (TW < 0 || TW > 43)
                 {
-                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.InvalidValue,
+                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid,
                         "Value must be between 0 to 43.");
                 }
             }
@@ -938,7 +938,7 @@ namespace Chip.AD9680
                 // setting accepts every value.
                 if (TW < 2 || TW > 6)
                 {
-                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.InvalidValue,
+                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid,
                         "For real mode, value must be between 2 to 6.");
                 }
             }
@@ -947,7 +947,7 @@ namespace Chip.AD9680
             {
                 if (TW < 0 || TW > 15)
                 {
-                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.InvalidValue,
+                    return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid,
                         "For complex mode, value must be between 0 to 15.");
                 }
             }

@@ -160,10 +160,10 @@ namespace Chip.AD9680
                 // always set together so they cannot disagree.
                 if (s.GetFirst<BigInteger>() > BigInteger.Pow(2, 20)){
                     t.SetData(useStreaming.UniqueId, true);
-                    t.SetData(updateMode.UniqueId, (int)CaptureUpdateMode.Streaming);
+                    t.SetData(updateMode.UniqueId, (int)CaptureUpdateMode.Blocking);
                 } else{
                     t.SetData(useStreaming.UniqueId, false);
-                    t.SetData(updateMode.UniqueId, (int)CaptureUpdateMode.Triggered);
+                    t.SetData(updateMode.UniqueId, (int)CaptureUpdateMode.Refresh);
                 }
             }, (t, s) => { }));
 
@@ -189,7 +189,7 @@ namespace Chip.AD9680
             });
 
             // See "JESD_M_FullBW" register in datasheet
-            InternalParameters.Add(new VirtualParameter<int>("M Converter (FullBandwidth)", "jtx_quick_cfg_M_FullBW", 2, atm, Widgets.EnumList));
+            InternalParameters.Add(new VirtualParameter<int>("M Converter (FullBandwidth)", "jtx_quick_cfg_M_FullBW", 2, atm, Widgets.DropDown));
 
 
             // A speed grade of 0 is the default.
@@ -240,7 +240,7 @@ namespace Chip.AD9680
                     new ActionValidator<decimal>(Clkin_Validator))
                 ) as VirtualParameter<decimal>;
 
-            InternalParameterBindings.CreateBinding(fsParameter, new[]{
+            InternalParameterBindings.CreateBinding(fsParameter, new IDeviceParameter[]{
                     clk,
                     clkDiv
                 }, new ActionConverter((source, target) => {
@@ -260,7 +260,7 @@ namespace Chip.AD9680
 
             InternalParameterBindings.CreateBinding(
                 VirtFout,
-                new[]{
+                new IDeviceParameter[]{
                     fsParameter,
                     chipDecimationRatio
                 },
@@ -303,7 +303,7 @@ namespace Chip.AD9680
                 new EnumerationElement<bool>("Off", false),
             });
             var v_FullBandwidthMode = InternalParameters.Add(new VirtualParameter<bool>("FullBandwidthMode (readonly)",
-                "FullBandwidthMode", false, enumFullScale, Widgets.EnumList));
+                "FullBandwidthMode", false, enumFullScale, Widgets.DropDown));
             InternalParameterBindings.CreateBinding(
                 v_FullBandwidthMode,
                 chipAppMode,
@@ -436,7 +436,7 @@ namespace Chip.AD9680
             // Two bytes hold each 16-bit sample.
             GlobalCaptureSettings.SetDefaultValue("bytespersample", 2);
             GlobalCaptureSettings.SetDefaultValue("resolution", 16);
-            GlobalCaptureSettings.SetDefaultValue("updatemode", CaptureUpdateMode.Triggered);
+            GlobalCaptureSettings.SetDefaultValue("updatemode", CaptureUpdateMode.Refresh);
             GlobalCaptureSettings.SetDefaultValue("displayunits", Units.dBFS);
             GlobalCaptureSettings.SetDefaultValue("displayscale", 0.1);
             GlobalCaptureSettings.SetDefaultValue("encoding", BinaryNumberFormat.TwosComplement);
@@ -501,7 +501,7 @@ namespace Chip.AD9680
             var samplecountValidator = new VirtualEnumerationValidator<BigInteger>(validSampleCounts);
             // The default of 65536 must be one of the listed powers of two for the validator to
             // accept it.
-            InternalParameters.Add(new VirtualParameter<BigInteger>("Sample Count", "SampleCount", 65536, samplecountValidator, Widgets.EnumList));
+            InternalParameters.Add(new VirtualParameter<BigInteger>("Sample Count", "SampleCount", 65536, samplecountValidator, Widgets.DropDown));
             InternalParameterBindings.CreateBinding(GlobalCaptureSettings["samplecount"],
                 Parameters[p + "SampleCount"],
                 new ActionConverter((provider, consumer) =>
@@ -515,7 +515,7 @@ namespace Chip.AD9680
                 new EnumerationElement<int>("Offset Binary", 6),
             });
 
-            InternalParameters.Add(new VirtualParameter<int>("Encoding", "captureEncoding", 2, encodingMethod, Widgets.EnumList));
+            InternalParameters.Add(new VirtualParameter<int>("Encoding", "captureEncoding", 2, encodingMethod, Widgets.DropDown));
             InternalParameterBindings.CreateBinding(GlobalCaptureSettings["encoding"],
                 Parameters["virtual-parameter-captureEncoding"],
                 new ActionConverter((provider, consumer) => {
@@ -524,19 +524,19 @@ namespace Chip.AD9680
                 })
             );
 
-            InternalParameters.Add(new VirtualParameter<bool>("External Trigger", "ExternalTrigger", false, Widgets.EnumToggleButtons));
+            InternalParameters.Add(new VirtualParameter<bool>("External Trigger", "ExternalTrigger", false, Widgets.RadioButton));
 
             var refClkSourceEnumValidator = new VirtualEnumerationValidator<int>(new[]{
                 new EnumerationElement<int>("From Evaluation Board (J804)", 0),
                 new EnumerationElement<int>("From ADS7-V2 (J3)", 2),
             });
-            InternalParameters.Add(new VirtualParameter<int>("REFCLK Source", "REFCLKSource", 0, refClkSourceEnumValidator, Widgets.EnumList));
+            InternalParameters.Add(new VirtualParameter<int>("REFCLK Source", "REFCLKSource", 0, refClkSourceEnumValidator, Widgets.DropDown));
 
             var memorySelectEnumValidator = new VirtualEnumerationValidator<int>(new[]{
                 new EnumerationElement<int>("BRAM", 0),
                 new EnumerationElement<int>("SDRAM", 1),
             });
-            InternalParameters.Add(new VirtualParameter<int>("Memory Select", "MemorySelect", 1, memorySelectEnumValidator, Widgets.EnumList));
+            InternalParameters.Add(new VirtualParameter<int>("Memory Select", "MemorySelect", 1, memorySelectEnumValidator, Widgets.DropDown));
         }
 
         /// <summary>
@@ -608,7 +608,7 @@ namespace Chip.AD9680
             decimal MaxADCFreq = 1250;
             // Accepts 300 MHz through 1250 MHz inclusive, with both values in Hz.
             if (SampleFreq > MaxADCFreq * 1000000 || SampleFreq < 300000000){
-                return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.InvalidValue,
+                return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid,
                     "Value must be between " + 300 + " MHz to " + 1250 + " MHz.");
             }
 
@@ -623,7 +623,7 @@ namespace Chip.AD9680
         private ValidationResult Clkin_Validator(decimal Clkin){
             // Accepts 300 MHz through 4 GHz inclusive, with both values in Hz.
             if (Clkin > 4000M * 1000000 || Clkin < 300000000){
-                return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.InvalidValue,
+                return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid,
                     "Value must be between " + 300 + " MHz to " + "4 GHz.");
             }
 

@@ -168,7 +168,7 @@ namespace Chip.AD9680
                     new EnumerationElement<bool>("On", true),
                     new EnumerationElement<bool>("Off", false)
                 }),
-                Widgets.IsEnabledFalse));
+                Widgets.Label));
             this.InternalParameterBindings.CreateBinding(fullBandwidthModeParameter, chipAppMode,
                 new ActionConverter((source, target) =>
                 {
@@ -336,7 +336,7 @@ namespace Chip.AD9680
                 if (this.MemoryMap.Parameters.TryGetParameter("ddc_{0}_c2r_en".FormatInvariant(i),
                     out ddcEnableParameter))
                 {
-                    this.EnableHierarchy.AddEnable(enable, ddcEnableParameter);
+                    this.EnableHierarchy.AddEnable(enable, ddcEnableParameter, false);
                 }
             }
         }

@@ -16,15 +16,15 @@ using DortaTor.Csa.Transactions;
 namespace AdcCaptureChips.Tests
 {
     /// <summary>
-    /// An FPGA carrier controller (ADS7-V2 / ADS8-V1) whose protocol handlers record what the board sequences hand
-    /// them: the handler, the FPGA chip component id and whether the image load is forced. Each handler answers
+    /// An FPGA carrier controller (ADS7-V2 / ADS8-V1) with the SPI bus to the converter (the chip tests' SPI device), whose
+    /// other protocol handlers record what the board sequences hand them: the handler, the FPGA chip component id and whether the image load is forced. Each handler answers
     /// <see cref="Answer"/> (true unless a test sets another answer for it).
     /// </summary>
     internal sealed class FpgaController : IController
     {
         public FpgaController()
         {
-            var ids = new[] { typeof(IFpgaImageCheckHandler).ContextComponentName(), typeof(IFpgaImageLoadHandler).ContextComponentName() }
+            var ids = new[] { typeof(IFpgaImageCheckHandler).ContextComponentName(), typeof(IFpgaImageLoadHandler).ContextComponentName(), typeof(ISpiWriteReadHandler).ContextComponentName() }
                 .Concat(Enum.GetNames(typeof(StandardHandlerId)).Skip(12)).ToArray();
             this.ProtocolHandlerManager = new ProtocolHandlerManager(this, "Fpga", new TransactionBroker(new HandlerFactory(this), null, new TransactionPropertyParser()), ids);
         }
@@ -100,7 +100,9 @@ namespace AdcCaptureChips.Tests
 
             public TService Create<TService>() => (TService)Activator.CreateInstance(typeof(TService));
 
-            public TService GetById<TService>(string id) => (TService)(object)new FpgaHandler(this.controller, id.Substring("Fpga.".Length));
+            public TService GetById<TService>(string id) => id == "Fpga." + typeof(ISpiWriteReadHandler).ContextComponentName()
+                ? (TService)(object)new Chips.Tests.GpioSpiDevice()
+                : (TService)(object)new FpgaHandler(this.controller, id.Substring("Fpga.".Length));
 
             public void Release<TService>(TService instance)
             {

@@ -64,6 +64,6 @@ namespace Board.AD9680.Sequences
         }
 
         private readonly AssertExceptionArgs<HardwareState>
-            unknownState = new AssertExceptionArgs<HardwareState>(HardwareState.UnknownState);
+            unknownState = new AssertExceptionArgs<HardwareState>(HardwareState.Unknown);
     }        
 }

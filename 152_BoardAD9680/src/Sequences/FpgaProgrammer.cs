@@ -8,7 +8,6 @@ using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Protocol;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.UI.Services;
-using DortaTor.Csa.UI.WorkspaceTemplates.Attributes;
 
 namespace Board.AD9680.Sequences
 {

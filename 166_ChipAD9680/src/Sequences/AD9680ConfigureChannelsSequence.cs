@@ -137,7 +137,7 @@ namespace Chip.AD9680.Sequences
                 if (jesdValid == JesdValidation.UnsupportedChip)
                 {
                     this.Validation.AddError(new ValidationMessage(Context.ToString(), this,
-                        "Setting Error", ValidationMessageType.Error, ValidationMessageCode.Value,
+                        "Setting Error", ValidationMessageType.Error, ValidationMessageCode.ValueInvalid,
                         "Invalid JESD204B parameter combination"));
                     // An unknown combination stops the sequence before any settings are applied.
                     throw new OperationCanceledException();
@@ -147,7 +147,7 @@ namespace Chip.AD9680.Sequences
                     // A combination the chip supports but the capture board does not is only a
                     // warning, and the sequence carries on.
                     this.Validation.AddError(new ValidationMessage(Context.ToString(), this,
-                        "JESD204B FPGA Support", ValidationMessageType.Warning, ValidationMessageCode.Value,
+                        "JESD204B FPGA Support", ValidationMessageType.Warning, ValidationMessageCode.ValueInvalid,
                         "JESD204B parameters are not supported by your FPGA board"));
                 }
 
@@ -156,7 +156,7 @@ namespace Chip.AD9680.Sequences
                 if (jesd_params.LaneLineRate < 3125000000M || jesd_params.LaneLineRate > 12500000000M)
                 {
                     this.Validation.AddError(new ValidationMessage(Context.ToString(), this,
-                        "Lane Rate Error", ValidationMessageType.Error, ValidationMessageCode.Value,
+                        "Lane Rate Error", ValidationMessageType.Error, ValidationMessageCode.ValueInvalid,
                         "Lane line rate must be between {0}MHz and {1}MHz".FormatCurrent(3125M, 12500M)));
                     throw new OperationCanceledException();
                 }

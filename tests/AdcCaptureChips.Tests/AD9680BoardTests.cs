@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using Boards.Tests;
+using DortaTor.Csa.Evaluation.Boards;
+using DortaTor.Csa.Evaluation.Chips;
+using DortaTor.Csa.Evaluation.Chips.Standard;
+using DortaTor.Csa.Evaluation.Devices.Parameters;
+using Xunit;
+
+namespace AdcCaptureChips.Tests
+{
+    public class AD9680BoardTests
+    {
+        private static (BoardBase Board, FpgaControllerBoard Carrier) Board(string componentId) =>
+            AdcHost.Load("Chip.GenericFpga", "Chip.AD9680", "Board.AD9680").BoardOnCarrier(componentId, "ADS7-V2", "Chip.AD9680.AD9680FpgaChip");
+
+        // The 500 MSPS board sets the chip's speed grade, clock and sample rate, and writes that grade's input
+        // termination, buffer and full-scale settings (on both channel pages) and its JESD204B quick configuration.
+        [Fact]
+        public void SpeedGradeOfTheBoardSetsClockAndInputSettings()
+        {
+            var chip = (StandardMemoryChip)Board("AD9680-500").Board.Children.OfType<ChipBase>().Single();
+
+            Assert.Equal(500, ((IDeviceParameter<int>)chip.Parameters["virtual-parameter-speedGrade"]).Data);
+            Assert.Equal(500e6m, ((IDeviceParameter<decimal>)chip.Parameters["virtual-parameter-Fs"]).Data);
+            var registers = chip.MemoryMap.RegisterMaps.SelectMany(m => m.Registers).ToDictionary(r => r.UniqueId, r => (int)r.Data);
+            Assert.Equal(new[] { 0xC, 0x20, 0x60, 0x0A, 0x0C, 0x04, 0x49 },
+                new[] { "INPUT_TERMINATION", "INPUT_BUFFER_1", "INPUT_BUFFER_2", "INPUT_BUFFER_3", "INPUT_FULL_SCALE_RANGE", "INPUT_FULL_SCALE_CONTROL", "JESD_QUICK_CONFIG" }.Select(r => registers[r]));
+        }
+
+        // Reset resets the carrier's FPGA without forcing a reload and loads its image again, then looks for the
+        // chip's Boot sequence, which no part holds.
+        [Fact]
+        public void ResetReloadsTheCarrierFpgaBeforeTheChip()
+        {
+            var (board, carrier) = Board("AD9680-1000");
+
+            var error = Assert.ThrowsAny<Exception>(() => BoardHost.Run(board, "@Reset"));
+
+            Assert.Contains("Reset Sequence for AD9680 chip could not be resolved", error.InnerException.Message);
+            Assert.Equal(new[] { "FpgaReset", "FpgaImageLoad" }, carrier.FpgaController.Calls.Select(c => c.Id));
+            Assert.False(carrier.FpgaController.Calls[0].ForceReload);
+        }
+    }
+}
