@@ -154,10 +154,12 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9
             evalBoardUserControl.Dock = DockStyle.None;
 
             // Split width is both panels plus 10 px of slack; e.g. a 700 px board with the 274 px
-            // controller gives 984.
-            splitContainer1.Width = evalBoardUserControl.Width + deviceControllerView.Width + 10;
+            // controller gives 984. The controller's width is taken before the split container's resize
+            // scales its panels.
+            int controllerWidth = deviceControllerView.Width;
+            splitContainer1.Width = evalBoardUserControl.Width + controllerWidth + 10;
             splitContainer1.Height = evalBoardUserControl.Height;
-            splitContainer1.SplitterDistance = deviceControllerView.Width - 10;
+            splitContainer1.SplitterDistance = controllerWidth - 10;
             
             splitContainer1.Panel2.Controls.Add(evalBoardUserControl);
             // The panel never shrinks below its parent's width, and the split container's current

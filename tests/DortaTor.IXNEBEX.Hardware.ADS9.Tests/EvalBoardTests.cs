@@ -62,7 +62,11 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9.Tests
             var board = (IConfigurableEvalBoardInterface)item.Interface;
             Assert.Null(board.FpgaRegisterIo);
 
-            ((Button)panel.Controls.Find("button_fpgaConfigure", true).Single()).PerformClick();
+            // the controller keeps its width beside the board's panel
+            var configure = (Button)panel.Controls.Find("button_fpgaConfigure", true).Single();
+            Assert.True(configure.Parent.Width >= configure.Right);
+
+            configure.PerformClick();
             DateTime end = DateTime.Now.AddSeconds(10);
             while (!done(board) && DateTime.Now < end)
                 Application.DoEvents();
