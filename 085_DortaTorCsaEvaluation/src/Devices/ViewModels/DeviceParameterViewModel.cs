@@ -255,6 +255,12 @@ namespace DortaTor.Csa.Evaluation.Devices.ViewModels
             this.OnPropertyChanged("ParameterValue");
         }
 
+        /// <summary>
+        /// Reads the parameter's value into the view again (a wizard controller does so after a change that moves
+        /// derived values).
+        /// </summary>
+        public void PerformRead() => this.RefreshParameterValue();
+
         protected virtual void RefreshParameterValue()
         {
             this.OnPropertyChanged("ParameterValue");
