@@ -284,7 +284,7 @@ namespace Chip.AD9694
             var ddcReset = this.CreateParameter("DDC Soft Reset", "ddc_soft_reset", false);
             var dataReset = this.CreateParameter("Data Path Reset", "chip_soft_reset", false);
 
-            this.CreateParameter("Diagnostics", "diagnostic_options_en", false, Widgets.Capture);
+            this.CreateParameter("Diagnostics", "diagnostic_options_en", false, Widgets.CheckBox);
             this.CreateParameterEnum<int>("Input Full Scale", "input_full_scale", 0, ChipProperties.InputFullScale);
             this.CreateParameterEnum<int>("Buffer Control 1", "buffer_control1", 0, ChipProperties.InputBufferControl);
             this.CreateParameterEnum<int>("Buffer Control 2", "buffer_control2", 0, ChipProperties.InputBufferControl);
@@ -494,7 +494,7 @@ namespace Chip.AD9694
             var validatedSampleCount = this.CreateParameterEnum<BigInteger>("Sample Count", "validatedSampleCount",
                                 ChipProperties.Cap_SampleCount,
                                 SampleCountChoices,
-                                Widgets.BitFlags);
+                                Widgets.RadioButton);
 
             // The sample count is limited to the listed choices, from 32 up to 4M (4,194,304), and
             // is kept in step with the global samplecount.
@@ -513,11 +513,11 @@ namespace Chip.AD9694
                 }));
 
             var refClockSource = new VirtualEnumerationValidator<int>(new[] { new EnumerationElement<int>("From Eval-Board (J201)", (int)0), new EnumerationElement<int>("From ADS Board (J3)", (int)1) });
-            InternalParameters.Add(new VirtualParameter<int>("REFCLK Source", "REFCLKSource", 1, refClockSource, Widgets.BitFlags));
+            InternalParameters.Add(new VirtualParameter<int>("REFCLK Source", "REFCLKSource", 1, refClockSource, Widgets.RadioButton));
 
             this.CreateParameter("BandwidthPerDDC", "BandwidthPerDDC", 0M);
 
-            var encoding = this.CreateParameterEnum<int>("Encoding", "captureEncoding", 2, new[] { new EnumerationElement<int>("Two's Complement", 2), new EnumerationElement<int>("Offset Binary", 6) }, Widgets.BitFlags);
+            var encoding = this.CreateParameterEnum<int>("Encoding", "captureEncoding", 2, new[] { new EnumerationElement<int>("Two's Complement", 2), new EnumerationElement<int>("Offset Binary", 6) }, Widgets.RadioButton);
             // The two encoding choices carry the values 2 and 6 and are bound to the prefixed
             // encoding setting.
             this.CreateBinding<int>(Parameters[$"{VirtualParameterPrefix}encoding"], encoding);

@@ -7,19 +7,15 @@ using System.Threading;
 using DortaTor.Csa;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Chips;
-using DortaTor.Csa.Evaluation.Chips.Data.Import;
 using DortaTor.Csa.Evaluation.Chips.Interfaces;
 using DortaTor.Csa.Evaluation.Chips.Standard;
 using DortaTor.Csa.Evaluation.Control;
-using DortaTor.Csa.Evaluation.Control.Fpga;
 using DortaTor.Csa.Evaluation.Data.Analysis;
-using DortaTor.Csa.Evaluation.Data.Analysis.FFT;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Objects;
-using Chip.AD9694.Properties;
 using Microsoft.Win32;
 using sdpApi1;
 using sdpApi1.Peripherals;
@@ -213,7 +209,7 @@ namespace Chip.AD9694
             if (fpga == null)
             {
                 IEvalConnector usbEval = null;
-                ctrl = chip.Parent.ResolveController(null, ref usbEval);
+                ctrl = chip.Parent.ResolveController(null, out usbEval);
                 // The controller is held locked while interfaces are queried so other users cannot
                 // interleave. The finally block always releases it.
                 ctrl.Lock(1000);

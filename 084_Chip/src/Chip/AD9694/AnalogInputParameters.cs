@@ -1,7 +1,6 @@
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.ViewModels;
 using Support.PluginExtensions;
-using Support.PluginExtensions.BindingModels;
 
 namespace Chip.AD9694
 {

@@ -3,21 +3,13 @@ using System.Threading;
 using System.Xml.Serialization;
 using System.Linq;
 
-using DortaTor.Csa.Devices.Interfaces;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Parameters.Converters;
 using DortaTor.Csa.Evaluation.Devices;
-using DortaTor.Csa.Evaluation.Devices.PhyConfigurations.DataModels;
-using DortaTor.Csa.Evaluation.Runtime;
-using DortaTor.Csa.Evaluation.Widgets;
 using DortaTor.Csa.UI;
 using DortaTor.Csa.Classes;
-using DortaTor.Csa.Classes.ValueTypes;
-using DortaTor.Csa.Evaluation.Analyzers.Analyzers.Parameters;
-using DortaTor.Csa.Evaluation.Analyzers.DataModels;
-using DortaTor.Csa.Evaluation.Analyzers.Analyzers;
 using Support.PluginExtensions;
 
 namespace Chip.AD9694
@@ -439,7 +431,7 @@ namespace Chip.AD9694
         public VirtualParameterEx<T> CreateParamEnum<T>(string name, T def, params EnumerationElement<T>[] options)
         where T : IEquatable<T>, IComparable<T>
         {
-            var vp = new VirtualParameterEx<T>(name ?? "", PairName + "-" + name, def, options, Widgets.ListBox);
+            var vp = new VirtualParameterEx<T>(name ?? "", PairName + "-" + name, def, options, Widgets.DropDown);
             Chip.PrivateParameters.Add(vp);
             return vp;
         }
@@ -467,7 +459,7 @@ namespace Chip.AD9694
         where TT : IEquatable<TT>, IComparable<TT>
         where ST : IEquatable<ST>, IComparable<ST>
         {
-            var ddd = new VirtualParameterEx<TT>(name ?? "", PairName + "-" + name, def, options, Widgets.ListBox);
+            var ddd = new VirtualParameterEx<TT>(name ?? "", PairName + "-" + name, def, options, Widgets.DropDown);
             Chip.PrivateParameters.Add(ddd);
             Chip.PrivateParameterBindings.CreateBinding(
                 bindParam, ddd, new ActionConverter(

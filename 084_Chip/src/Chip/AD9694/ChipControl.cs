@@ -12,7 +12,10 @@ namespace Chip.AD9694 {
     /// These numbers match the raw chip_app_mode values; NSR = 7 is the mode the FFT analyser
     /// checks for.
     /// </summary>
-    public enum ChipAppMode { FullBandwidth = 0, DDC0 = 1, DDC01 = 2, NSR = 7, VDR = 8 }
+    public enum ChipAppMode { FullBandwidth = 0, DDC0 = 1, DDC01 = 2, NSR = 7, VDR = 8,
+        // The names that the DDC power-down, the JESD204B control and the wizard give the modes: no DDC (full bandwidth
+        // receive) and the last DDC mode.
+        Off = FullBandwidth, RX = FullBandwidth, Trans = FullBandwidth, DDC1 = DDC01 }
     public enum IFMode { Variable, ZeroHz, Fs4, Test }
     /// <summary>
     /// The values behave like bit flags: fine delay is 4, super-fine delay is 2 or 3, and BothDelay

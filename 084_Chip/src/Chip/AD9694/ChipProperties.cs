@@ -48,15 +48,15 @@ namespace Chip.AD9694
         /// </summary>
         public static int Cap_BytesPerSample { get { return 2; } }
         public static int Cap_Resolution { get { return 16; } }
-        public static CaptureUpdateMode Cap_UpdateMode { get { return CaptureUpdateMode.Auto; } }
-        public static Units Cap_Units { get { return Units.ADCCode; } }
+        public static CaptureUpdateMode Cap_UpdateMode { get { return CaptureUpdateMode.Refresh; } }
+        public static Units Cap_Units { get { return Units.Codes; } }
         public static double Cap_DisplayScale { get { return 0.1; } }
 
         /// <summary>
         /// Captured codes are read as signed two's complement, so 16-bit samples range from -32768
         /// to 32767.
         /// </summary>
-        public static BinaryNumberFormat Cap_Encoding { get { return BinaryNumberFormat.Signed2sComplement; } }
+        public static BinaryNumberFormat Cap_Encoding { get { return BinaryNumberFormat.TwosComplement; } }
         public static bool Cap_UseGlobalCaptureParameters { get { return false; } }
         public static bool Cap_AutoSequence { get { return false; } }
         public static bool Cap_Interleaved { get { return true; } }

@@ -6,7 +6,7 @@ namespace Chip.AD9694
 {
     public class DdcControl : ControlBase
     {
-        public Support.PluginExtensions.DdcParameters Parameters;
+        public DdcParameters Parameters;
         public event Action IOnlyChanged;
         public ControlBase Parent { get; private set; }
         public int Id { get; private set; }
@@ -149,7 +149,7 @@ namespace Chip.AD9694
         public DdcControl(IChipControl parent, int id) : base(parent)
         {
             Id = id;
-            Parameters = new Support.PluginExtensions.DdcParameters(parent, id);
+            Parameters = new DdcParameters(parent, id);
 
             // Only DDC 1 adds the separator parameter, so it is created once, not once per DDC.
             if (Id == 1)

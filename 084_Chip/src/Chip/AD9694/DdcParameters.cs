@@ -2,7 +2,6 @@ using DortaTor.Csa.Classes;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.ViewModels;
 using Support.PluginExtensions;
-using Support.PluginExtensions.BindingModels;
 
 namespace Chip.AD9694
 {

@@ -2,15 +2,12 @@ using System;
 using System.Linq;
 using System.Numerics;
 using DortaTor.Csa.Evaluation.Analyzers;
-using DortaTor.Csa.Evaluation.Analyzers.Csv;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.Capture.Standard;
-using DortaTor.Csa.Evaluation.Control.Interfaces;
 using DortaTor.Csa.Evaluation.Data.Analysis;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Parameters.Converters;
-using DortaTor.Csa.Evaluation.EventArgs;
 using Chip.AD9694;
 using Support.PluginExtensions;
 

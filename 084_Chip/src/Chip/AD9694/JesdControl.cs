@@ -3,7 +3,6 @@ using System.Linq;
 using DortaTor.Csa;
 using DortaTor.Csa.Logging;
 using DortaTor.Csa.Validation;
-using DortaTor.Csa.Devices;
 using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Capture.Standard;

@@ -12,7 +12,6 @@ using DortaTor.Csa.Objects;
 using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Logging;
-using DortaTor.Csa.Wizard;
 using DortaTor.Csa.Validation;
 using DortaTor.Csa.Evaluation.Wizard;
 using Support.PluginExtensions;

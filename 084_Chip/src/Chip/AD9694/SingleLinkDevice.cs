@@ -1,14 +1,11 @@
 using DortaTor.Csa;
-using DortaTor.Csa.MemoryMaps;
 using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Capture;
 using DortaTor.Csa.Evaluation.Capture.Standard;
-using DortaTor.Csa.Evaluation.Boards.Interfaces;
 using DortaTor.Csa.Evaluation.Chips.Interfaces;
 using DortaTor.Csa.Evaluation.Boards;
-using DortaTor.Csa.Evaluation.Hardware;
 using System.Collections.Generic;
 using DortaTor.Csa.Evaluation.Capture.Interfaces;
 using DortaTor.Csa.Objects;

@@ -80,7 +80,7 @@ namespace Chip.AD9694
 
             // Caps the app-mode choices by chip name: AD9694 allows values below 7, AD9094 only 0,
             // and any other chip values below 9.
-            appMode.Validator.As<EnumerationValidationViewModel<int>>().ValueChoicesFilter = (EnumerationElement<int> element) => ChipParam.Name.Contains("AD9694") ? element.Value<7 :
+            ((EnumerationValidationViewModel<int>)appMode.Validator).ValueChoicesFilter = (EnumerationElement<int> element) => ChipParam.Name.Contains("AD9694") ? element.Value<7 :
              ChipParam.Name.Contains("AD9094") ? element.Value < 1 :  element.Value < 9;
 
             // Throws if no parameter has the id "system-setup", so every wizard this controller
@@ -286,7 +286,7 @@ namespace Chip.AD9694
                 {
                     var value = parameter.ParameterViewModel.ParameterDisplayValue;
                     jesdValidationMessage = parameter.Validation.AddError("Validation", PairName + " Validation",
-                        ValidationMessageCode.InvalidValue, value);
+                        ValidationMessageCode.ValueInvalid, value);
                 }
 
             }

@@ -49,5 +49,10 @@ namespace Support.PluginExtensions
 		///     Executes reads of all device chip registers.
 		/// </summary>
 		void ReadFromChip();
+
+		/// <summary>
+		///     The device's parameters (the same collection that IDeviceEx and IDevice both name).
+		/// </summary>
+		new IDeviceParameterCollection Parameters { get; }
 	}
 }

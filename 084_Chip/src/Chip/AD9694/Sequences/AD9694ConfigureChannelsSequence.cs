@@ -58,7 +58,7 @@ namespace Chip.AD9694.Sequences
                 ChipAppMode chan0Mode, chan1Mode;
                 // In Master mode a single control set feeds both pairs, so channels 2 and 3 reuse
                 // DDC0 and DDC1 and both links share the same JESD settings.
-                if (chip.SystemSetup == SystemSetting.Master)
+                if ((SystemSetting)chip.SystemSetup == SystemSetting.Master)
                 {
                     j0 = chip.masterControl.Jesd;
                     j1 = chip.masterControl.Jesd;
@@ -134,25 +134,25 @@ namespace Chip.AD9694.Sequences
                 var ab_state = chip.abControl.Jesd.ErrorJesd;
                 if (ab_state == JesdState.UnsupportedChip)
                 {
-                    Validation.AddError(new ValidationMessage(chip.ToString(), this, "AB JESD204B Configuration", ValidationMessageType.Error, ValidationMessageCode.HardwareError, "AB Invalid JESD204B parameter combination"));
+                    Validation.AddError(new ValidationMessage(chip.ToString(), this, "AB JESD204B Configuration", ValidationMessageType.Error, ValidationMessageCode.DeviceOperation, "AB Invalid JESD204B parameter combination"));
                     // An invalid chip JESD combination stops the whole sequence, while an
                     // FPGA-unsupported one is only a warning and the sequence continues.
                     throw new OperationCanceledException();
                 }
                 if (ab_state == JesdState.UnsupportedCapture)
                 {
-                    Validation.AddError(new ValidationMessage(chip.ToString(), this, "AB JESD204B FPGA Support", ValidationMessageType.Warning, ValidationMessageCode.HardwareError, "AB JESD204B parameters are not supported by your FPGA board"));
+                    Validation.AddError(new ValidationMessage(chip.ToString(), this, "AB JESD204B FPGA Support", ValidationMessageType.Warning, ValidationMessageCode.DeviceOperation, "AB JESD204B parameters are not supported by your FPGA board"));
                 }
                 
                 var cd_state = chip.cdControl.Jesd.ErrorJesd;
                 if (cd_state == JesdState.UnsupportedChip)
                 {
-                    Validation.AddError(new ValidationMessage(chip.ToString(), this, "CD JESD204B Configuration", ValidationMessageType.Error, ValidationMessageCode.HardwareError, "CD Invalid JESD204B parameter combination"));
+                    Validation.AddError(new ValidationMessage(chip.ToString(), this, "CD JESD204B Configuration", ValidationMessageType.Error, ValidationMessageCode.DeviceOperation, "CD Invalid JESD204B parameter combination"));
                     throw new OperationCanceledException();
                 }
                 if (cd_state == JesdState.UnsupportedCapture)
                 {
-                    Validation.AddError(new ValidationMessage(chip.ToString(), this, "CD JESD204B FPGA Support", ValidationMessageType.Warning, ValidationMessageCode.HardwareError, "CD JESD204B parameters are not supported by your FPGA board"));
+                    Validation.AddError(new ValidationMessage(chip.ToString(), this, "CD JESD204B FPGA Support", ValidationMessageType.Warning, ValidationMessageCode.DeviceOperation, "CD JESD204B parameters are not supported by your FPGA board"));
                 }
 
                 // The capture sequence is kept in ChannelId order, unlike the LinkId order used
