@@ -1,6 +1,4 @@
-using DortaTor.IXNEBEX.Common;
 using DortaTor.IXNEBEX.Hardware;
-using DortaTor.IXNEBEX.ApplicationSettings;
 
 namespace DortaTor.IXNEBEX.EvalBoard.AD9986
 {

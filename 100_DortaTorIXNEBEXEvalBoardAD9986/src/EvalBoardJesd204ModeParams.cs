@@ -2,7 +2,6 @@ using System;
 
 namespace DortaTor.IXNEBEX.EvalBoard.AD9986
 {
-    using CSA.Logic;
     using Enumerations;
     using HsxEvalPack.Jesd204Lib;
     /// <summary>

@@ -3,8 +3,6 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9986
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using CSA.Logic;
-    using Functions;
     using HsxEvalPack.Jesd204Lib;
     using HsxEvalPack.Jesd204Lib.Tx;
     using Interfaces;

@@ -7,6 +7,15 @@ namespace DortaTor.HsxEvalPack.Jesd204Lib
     {
         JESD204B,
         JESD204C,
+        /// <summary>
+        /// The names of the AD9986 board (100): the revisions by letter, and the data protocols of its FPGA (octets or
+        /// PCM samples) and the base JESD204 protocol.
+        /// </summary>
+        B = JESD204B,
+        C = JESD204C,
+        Octets,
+        PCM,
+        BASE_JESD204R2,
     }
 
     /// <summary>
@@ -17,6 +26,15 @@ namespace DortaTor.HsxEvalPack.Jesd204Lib
         High,
         Low,
         Toggling,
-        Unknown
+        Unknown,
+        /// <summary>
+        /// The link states of the AD9986 board (100): running (synchronized), group sync found with a frame phase
+        /// missing, waiting for code group sync, or a configuration the link cannot run.
+        /// </summary>
+        NominalOperation,
+        Synchronized = NominalOperation,
+        CgsPhase,
+        WaitingForCgsInput,
+        InvalidConfig
     }
 }
