@@ -1,8 +1,10 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using DortaTor.IXNEBEX.Interfaces;
 using DortaTor.IXNEBEX.UI;
+using Microsoft.Win32;
 using Xunit;
 
 namespace IXNEBEXDownloader.Tests
@@ -67,6 +69,37 @@ namespace IXNEBEXDownloader.Tests
 
             Assert.Empty(Form1.ConnectedControllers);
             Assert.True(control.IsDisposed);
+        }
+
+        [Fact]
+        public void TheUnitOnUsbIsShownInThePanelOfItsHardwarePlugin()
+        {
+            const string Key = @"HKEY_LOCAL_MACHINE\SOFTWARE\DortaTor\IXNEBEX\";
+            object previousPath = Registry.GetValue(Key, "Path", null);
+            Registry.SetValue(Key, "Path", AppDomain.CurrentDomain.BaseDirectory);
+            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", "ADS9V2");
+            try
+            {
+                form.Show();
+                DateTime end = DateTime.Now.AddSeconds(10);
+                while (Form1.ConnectedControllers.Count == 0 && DateTime.Now < end)
+                    Application.DoEvents();
+
+                ConnectedController unit = Assert.Single(Form1.ConnectedControllers);
+                Assert.Equal("ADS9-V2", unit.Device.FriendlyName);
+                Assert.IsType<DortaTor.IXNEBEX.Hardware.ADS9.IndividualUnitPlugin>(unit.Control);
+                Assert.Same(form, unit.Control.TopLevelControl);
+                Assert.Equal("1 hardware plug-in(s) ADS9 Series Interface; 1 unit(s) connected", form.Controls.OfType<StatusStrip>().Single().Items[0].Text);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", null);
+                if (previousPath != null)
+                    Registry.SetValue(Key, "Path", previousPath);
+                else
+                    using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\DortaTor\IXNEBEX", true))
+                        key?.DeleteValue("Path", false);
+            }
         }
 
         [Fact]
