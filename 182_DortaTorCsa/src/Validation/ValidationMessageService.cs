@@ -183,7 +183,9 @@ namespace DortaTor.Csa.Validation
             var removedEntries = SafeValidationMessages.Where(m => m.MessageType == ValidationMessageType.Error).ToList();
             var affectedOwners = removedEntries.Select(m => m.Owner).Distinct().ToList();
 
-            removedEntries.ForEach(e => messages.Remove(e));
+            // Analyzers that share this provider clear it from parallel analysis jobs; a removal finds the index
+            // of its entry before it removes it, so removals are taken one at a time.
+            lock (messages) removedEntries.ForEach(e => messages.Remove(e));
             // Notification runs after removal so a screen model that re-reads its errors sees the
             // cleared state. An owner already collected comes through as null and is ignored by
             // OnErrorChanged.
@@ -204,7 +206,7 @@ namespace DortaTor.Csa.Validation
             // Nothing is removed and nobody is notified when the owner has no messages.
             if (removedEntries.Any())
             {
-                removedEntries.ForEach(e => messages.Remove(e));
+                lock (messages) removedEntries.ForEach(e => messages.Remove(e));
                 OnErrorChanged(owner);
             }
         }
@@ -221,7 +223,7 @@ namespace DortaTor.Csa.Validation
                                                              owner.Equals(m.Owner) && m.Name.Equals(propertyName, StringComparison.OrdinalIgnoreCase)).ToList();
             if (removedEntries.Any())
             {
-                removedEntries.ForEach(e => messages.Remove(e));
+                lock (messages) removedEntries.ForEach(e => messages.Remove(e));
                 OnErrorChanged(owner);
             }
         }
@@ -247,7 +249,7 @@ namespace DortaTor.Csa.Validation
             var removedEntries = SafeValidationMessages.Where(m => owner.Equals(m.Owner) && m.Name.Equals(propertyName, StringComparison.OrdinalIgnoreCase)).ToList();
             if (removedEntries.Any())
             {
-                removedEntries.ForEach(e => messages.Remove(e));
+                lock (messages) removedEntries.ForEach(e => messages.Remove(e));
                 OnErrorChanged(owner);
             }
         }
@@ -265,7 +267,7 @@ namespace DortaTor.Csa.Validation
                                                              owner.Equals(m.Owner) && m.Name.Equals(propertyName, StringComparison.OrdinalIgnoreCase)).ToList();
             if (removedEntries.Any())
             {
-                removedEntries.ForEach(e => messages.Remove(e));
+                lock (messages) removedEntries.ForEach(e => messages.Remove(e));
                 OnErrorChanged(owner);
             }
         }
