@@ -2,10 +2,9 @@
 // initialization wizard compares against and sets.
 namespace Board.AD6684
 {
-    /// <summary>chip_app_mode: full bandwidth (no DDC), one DDC, two DDCs, variable IF.</summary>
+    /// <summary>chip_app_mode: one DDC, two DDCs, variable IF (0 is full bandwidth, no DDC).</summary>
     public enum ChipAppMode
     {
-        FullBandwidth = 0,
         SingleA = 1,
         ComplexA = 2,
         VariableIf = 3
@@ -17,13 +16,12 @@ namespace Board.AD6684
         Bypass = 0
     }
 
-    /// <summary>The clock divider (ClkDivBuffer): divide by one, two, four or eight.</summary>
+    /// <summary>The clock divider (ClkDivBuffer): divide by one, two, four (7: eight).</summary>
     public enum ClkDivSetting
     {
         Div_1 = 0,
         Div_2 = 1,
-        Div_4 = 3,
-        Div_8 = 7
+        Div_4 = 3
     }
 
     /// <summary>ddc_N_c2r_en: the DDC's complex-to-real conversion.</summary>
@@ -33,12 +31,10 @@ namespace Board.AD6684
         Enabled = 1
     }
 
-    /// <summary>chan_pwr_mode: a channel's power mode.</summary>
+    /// <summary>chan_pwr_mode: a channel's power mode (0 on, 3 powered down).</summary>
     public enum ChanPowerModeSetting
     {
-        PowerOn = 0,
-        Standby = 2,
-        PowerDown = 3
+        Standby = 2
     }
 
     /// <summary>ddc_N_i_sel / ddc_N_q_sel: the converter input of the DDC's I or Q path.</summary>
@@ -57,19 +53,15 @@ namespace Board.AD6684
         EightConverters = 3
     }
 
-    /// <summary>jtx_np_cfg: the JESD204B bits per sample N' less one.</summary>
+    /// <summary>jtx_np_cfg: the JESD204B bits per sample N' less one (15: sixteen).</summary>
     public enum BitsPerSample
     {
-        Eight_8_bits_per_sample = 7,
-        Sixteen_16_bits_per_sample = 15
+        Eight_8_bits_per_sample = 7
     }
 
-    /// <summary>ddc_N_dec_sel: the DDC decimation select; Div16's code counts as no decimation step.</summary>
+    /// <summary>ddc_N_dec_sel: the DDC decimation select (0 to 2: one to three steps); Div16's code counts as none.</summary>
     public enum DecimationSelectSetting
     {
-        Div2 = 0,
-        Div4 = 1,
-        Div8 = 2,
         Div16 = 3
     }
 }
