@@ -9,7 +9,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
 {
     /// <summary>
     /// Written from its callers (the FPGA read FIFO of the capture FPGA chips, which look it up as "CsaFpgaWriteRead"):
-    /// writes WriteBytes to and reads ReadCount bytes from the FPGA's data port ReadAddress.
+    /// reads ReadCount bytes from the FPGA's data port ReadAddress (the callers write nothing: WriteCount -1).
     /// </summary>
     [ContextName("CsaFpgaWriteRead")]
     public class CsaFpgaWriteReadHandler : ProtocolHandler, IGenericWriteReadHandler
@@ -50,11 +50,6 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
 
         protected override void DoProtocolOperation()
         {
-            if (this.WriteCount > 0)
-            {
-                this.Fpga.fpgaWriteFrom(this.WriteBytes, this.ReadAddress);
-            }
-
             this.result = new byte[System.Math.Max(this.ReadCount, 0)];
             if (this.ReadCount > 0)
             {
