@@ -8,14 +8,14 @@ namespace DortaTor.HsxEvalPack.Jesd204Lib
         JESD204B,
         JESD204C,
         /// <summary>
-        /// The names of the AD9986 board (100): the revisions by letter, and the data protocols of its FPGA (octets or
-        /// PCM samples) and the base JESD204 protocol.
+        /// The names of the AD9986 board (100): the revisions by letter, and the same two as its FPGA's data protocol
+        /// register knows them: octets (the 8b/10b base protocol, whose links report code group sync) or PCM.
         /// </summary>
         B = JESD204B,
         C = JESD204C,
-        Octets,
-        PCM,
-        BASE_JESD204R2,
+        Octets = JESD204B,
+        BASE_JESD204R2 = JESD204B,
+        PCM = JESD204C,
     }
 
     /// <summary>

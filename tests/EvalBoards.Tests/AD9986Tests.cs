@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using DortaTor.IXNEBEX.Hardware.ADS9;
+using DortaTor.IXNEBEX.Interfaces;
+using DortaTor.IXNEBEX.PluginFinder;
+using DortaTor.Vector.Common;
+using Xunit;
+using AD9986 = DortaTor.IXNEBEX.EvalBoard.AD9986;
+
+namespace EvalBoards.Tests
+{
+    /// <summary>AD9986 (100) as the ADS9-V2 unit's plug-in (045) finds it: JESD204 modes and the chunked vector download.</summary>
+    public class AD9986Tests : IDisposable
+    {
+        private readonly Units units = new Units();
+
+        public void Dispose()
+        {
+            units.Dispose();
+        }
+
+        [Fact]
+        public void TheBoardIsFoundItsModeProgramsTheLinksAndAChosenVectorDownloads()
+        {
+            var device = (Ads9SeriesDevice)units.Register("ADS9", "ADS9V2");
+            string image = System.IO.Path.GetTempFileName();
+            Assert.True(device.LoadFpgaImage(image));
+            System.IO.File.Delete(image);
+            var board = new PluginFinder<IConfigurableEvalBoardInterface>("DortaTor.IXNEBEX.EvalBoard.", new object[] { device }).Plugins.OfType<AD9986.EvalBoardInterface>().Single();
+            string unit = device.FriendlyName + @"\Unit" + device.DeviceIndex + @"\";
+            EvalBoardRef found = board.GetAttachedEvalBoards(new[] { unit + @"P1\AD9986-FMC-EBZ" }).Single();
+            Assert.Equal("AD9986", found.DisplayName);
+            Assert.Throws<ArgumentException>(() => AD9986.EvalBoardDeviceModesFactory.GetInstance().CreateEvalBoardDeviceModes("AD9999"));
+
+            var shown = new List<string>();
+            using (var window = new Form())
+            using (var closer = new Timer { Interval = 50 })
+            {
+                // a message box the panel shows is noted and closed
+                closer.Tick += (s, e) =>
+                {
+                    foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f != window).ToArray())
+                    {
+                        shown.Add(open.Text);
+                        open.Close();
+                    }
+                };
+                closer.Start();
+                var ui = board.GenerateUI(found, Units.ShowPanel(device, window));
+                window.Controls.Add(ui);
+                ui.DataFilesI = new IDataVector[0];
+                ui.InitializePanelAfterFpgaImageIsLoaded();
+                ui.Enabled = true;
+                var modes = Units.Find<ComboBox>(ui, "comboBox_jesdMode");
+                var status = Units.Find<TextBox>(ui, "textBox_jesdParamsHw");
+                Units.WaitFor(() => modes.Items.Count > 0 && status.Text.Length > 1);
+                // the link as the unit starts (all registers 0) is no mode of the board's table, which the panel reports
+                var message = Units.Find<Control>(ui, "textBox_bottomMsgBar");
+                Assert.Equal("Unknown JESD204 configuration.", message.Text);
+
+                // a mode chosen in the panel programs both links with the parameters of its table row
+                var mode = modes.Items.Cast<AD9986.EvalBoardJesd204ModeParams>().First(m => m.L > 1 && !m.IsDualLink);
+                modes.SelectedIndex = modes.Items.IndexOf(mode);
+                typeof(AD9986.AD9986UserControl).GetMethod("comboBox_jesdMode_SelectionChangeCommitted", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(ui, new object[] { modes, EventArgs.Empty });
+                Units.WaitFor(() => status.Text.StartsWith("M:" + mode.M + "  L:" + mode.L + "  S:" + mode.S + "  F:" + mode.F + "  K:" + mode.K));
+                Assert.Equal("", message.Text);
+
+                // a vector chosen for the converters downloads in chunks to the pattern memory
+                var ramp = new DataGenerated { DisplayName = "ramp", DisplayIndex = 1 };
+                ramp.DataNeeded += () => Enumerable.Range(0, 4096).Select(i => (double)i).ToArray();
+                ramp.SetCount(4096);
+                ui.DataFilesI = new IDataVector[] { ramp };
+                var vectors = Units.Find<AD9986.VectorSelectionArray>(ui, "vectorSelectionArray1");
+                vectors.SelectedDataVectors = Enumerable.Repeat(ui.DataFilesI.Single(), 4).ToArray();
+                Units.Find<Button>(ui, "button_download").PerformClick();
+                Units.WaitFor(() => ui.Enabled && device.FpgaMemoryIo.ReadMemory(0x0C018000, 1)[0] != 0);
+                Assert.Equal(new uint[] { 0x00010000, 0x00030002, 0x00050004 }, device.FpgaMemoryIo.ReadMemory(0x0C018000, 3));
+                Assert.Empty(shown);
+            }
+        }
+    }
+}
