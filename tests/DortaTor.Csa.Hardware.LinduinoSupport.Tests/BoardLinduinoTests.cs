@@ -139,5 +139,13 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
 
             Assert.Contains("tabcdefghijklmnopqrsxyzuvZ", this.board.Received.ToString());
         }
+
+        [Fact]
+        public void RunCustomCommandGetsThePingReplyAsBytesAndAsALine()
+        {
+            BoardHost.Run(this.AcquiredBoard(), "@RunCustomCommand");
+
+            Assert.Contains("PZPZ", this.board.Received.ToString());
+        }
     }
 }
