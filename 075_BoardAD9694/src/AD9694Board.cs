@@ -99,7 +99,7 @@ namespace Board.AD9694
                     // because only ChipBase exposes Parameters.
                     if (chip is ChipBase)
                     {
-                        (chip as ChipBase).Parameters["virtual-parameter-fpgaName"].CastAndSetData(controller.Name);
+                        ((IDeviceParameter<string>)(chip as ChipBase).Parameters["virtual-parameter-fpgaName"]).Data = controller.Name;
                     }
                 }
             }

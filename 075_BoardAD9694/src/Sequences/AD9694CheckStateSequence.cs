@@ -68,7 +68,7 @@ namespace Board.AD9694.Sequences
                     // The reload handler gets the current flag (false) and writes its answer back
                     // into forceReload, which then tells the image loader whether to force a
                     // reload.
-                    if (!board.TryExecuteHandler<bool>(StandardHandlerId.FpgaMemoryMapReload, "ForceReload=" + forceReload, null, ref forceReload))
+                    if (!board.TryExecuteHandler<bool>(StandardHandlerId.FpgaMemoryMapReload, "ForceReload=" + forceReload, null, out forceReload))
                     {
                         throw new InvalidOperationException(">> Could not reset controller and load firmware!");
                     }

@@ -40,7 +40,7 @@ namespace Board.AD9694.Sequences
                     {
                         var transaction = TransactionManager.TransactionBroker.Create<NavigateToPathTransaction>();
                         // If the controller has no memory map, the navigation context is null.
-                        transaction.Context = controller.Children.OfType<IMemoryMap>().FirstOrDefault();
+                        transaction.Context = controller.Children.OfType<IMemoryMap>().FirstOrDefault() as DortaTor.Csa.Objects.IObjectNode;
                         TransactionManager.ExecuteTransaction(transaction);
                     }
                 }

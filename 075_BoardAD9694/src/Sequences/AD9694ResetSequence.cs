@@ -29,7 +29,7 @@ namespace Board.AD9694.Sequences
             {
                 // The reload handler writes its answer into wasReloaded, and that answer becomes
                 // the loader's ForceReload setting.
-                if (!Context.TryExecuteHandler(StandardHandlerId.FpgaMemoryMapReload, "ForceReload=False", null, ref wasReloaded))
+                if (!Context.TryExecuteHandler(StandardHandlerId.FpgaMemoryMapReload, "ForceReload=False", null, out wasReloaded))
                 {
                     throw new InvalidOperationException("Could not execute firmware load handler!");
                 }
@@ -54,7 +54,7 @@ namespace Board.AD9694.Sequences
             }
 
             DeviceSequenceTransaction reset = null;
-            chip.Sequences.TryGetSequence(DeviceSequenceId.ResetChip, ref reset);
+            chip.Sequences.TryGetSequence(DeviceSequenceId.ResetChip, out reset);
 
             if (reset == null)
             {

@@ -1,0 +1,41 @@
+using System;
+using System.Linq;
+using Boards.Tests;
+using DortaTor.Csa.Evaluation.Chips;
+using DortaTor.Csa.Evaluation.Devices.Parameters;
+using Xunit;
+
+namespace AdcCaptureChips.Tests
+{
+    public class AD9694BoardTests
+    {
+        // The AD9094 board makes the chip an AD9094 at 1000 MSPS and binds it to the carrier's FPGA chip, named
+        // after the carrier.
+        [Fact]
+        public void BoardSetsTheChipVariantAndBindsItToTheCarrierFpga()
+        {
+            var host = AdcHost.Load("Chip.GenericFpga", "Chip.AD9694", "Board.AD9694");
+            var (board, _) = host.BoardOnCarrier("AD9094-1000", "ADS8-V1", "Chip.AD9694.AD9694Fpga_ADS8");
+            var chip = board.Children.OfType<ChipBase>().Single();
+
+            Assert.Equal(9094, ((IDeviceParameter<int>)chip.Parameters["virtual-parameter-chip-id"]).Data);
+            Assert.Equal(1000, ((IDeviceParameter<int>)chip.Parameters["virtual-parameter-speedGrade"]).Data);
+            Assert.Equal("ADS8-V1", ((IDeviceParameter<string>)chip.Parameters["virtual-parameter-fpgaName"]).Data);
+        }
+
+        // Reset reloads the carrier's FPGA memory map (without forcing it) and its image, then looks for the chip's
+        // ResetChip sequence, which no part holds.
+        [Fact]
+        public void ResetReloadsTheCarrierFpgaBeforeTheChip()
+        {
+            var host = AdcHost.Load("Chip.GenericFpga", "Chip.AD9694", "Board.AD9694");
+            var (board, carrier) = host.BoardOnCarrier("AD9694-500", "ADS7-V2", "Chip.AD9694.AD9694Fpga_ADS7");
+
+            var error = Assert.ThrowsAny<Exception>(() => BoardHost.Run(board, "@Reset"));
+
+            Assert.Contains("Reset Sequence for AD9694 chip could not be resolved", error.InnerException.Message);
+            Assert.Equal(new[] { "FpgaMemoryMapReload", "FpgaImageLoad" }, carrier.FpgaController.Calls.Select(c => c.Id));
+            Assert.False(carrier.FpgaController.Calls[0].ForceReload);
+        }
+    }
+}
