@@ -13,6 +13,7 @@ using DortaTor.IXNEBEX.Interfaces.Enumerations;
 using DortaTor.IXNEBEX.UI;
 using DortaTor.Vector.Common;
 using NationalInstruments.UI;
+using Action = System.Action;
 
 namespace DortaTor.IXNEBEX.EvalBoard.AD9144wIXNEBEX3
 {
@@ -298,13 +299,13 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9144wIXNEBEX3
 
             switch (jesd204.Framers[UIFramerIdx].Subclass)
             {
-                case SubclassMode.JESD204_SC_0:
+                case SubclassMode.Subclass0:
                     numericEdit_subclass_cfg.Value = 0;
                     break;
-                case SubclassMode.JESD204_SC_1:
+                case SubclassMode.Subclass1:
                     numericEdit_subclass_cfg.Value = 1;
                     break;
-                case SubclassMode.JESD204_SC_2:
+                case SubclassMode.Subclass2:
                     numericEdit_subclass_cfg.Value = 2;
                     break;
             }
@@ -429,13 +430,13 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9144wIXNEBEX3
             {
                 // In SubordinateSoftwareSync mode the play and stop buttons give way to a status
                 // icon, because the timer controls playback. Every other mode shows the buttons.
-                if (newMode == SynchronizationMode.SubordinateSoftwareSync)
+                if (newMode == SynchronizationMode.Slave)
                 {
                     button_play.Visible = false;
                     button_stop.Visible = false;
                     panel_slaveStatus.Visible = true;
                 }
-                else if (newMode == SynchronizationMode.MainSoftwareSync)
+                else if (newMode == SynchronizationMode.Master)
                 {
                     button_play.Visible = true;
                     button_stop.Visible = true;
@@ -489,7 +490,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9144wIXNEBEX3
                     }
 
                     // Handle slave mode playback
-                    if (syncMode == SynchronizationMode.SubordinateSoftwareSync)
+                    if (syncMode == SynchronizationMode.Slave)
                     {
                         if (isPlaying)
                         {
@@ -687,15 +688,15 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9144wIXNEBEX3
         {
             if (numericEdit_subclass_cfg.Value == 0)
             {
-                jesd204.Framers[UIFramerIdx].Subclass = SubclassMode.JESD204_SC_0;
+                jesd204.Framers[UIFramerIdx].Subclass = SubclassMode.Subclass0;
             }
             else if (numericEdit_subclass_cfg.Value == 1)
             {
-                jesd204.Framers[UIFramerIdx].Subclass = SubclassMode.JESD204_SC_1;
+                jesd204.Framers[UIFramerIdx].Subclass = SubclassMode.Subclass1;
             }
             else if (numericEdit_subclass_cfg.Value == 2)
             {
-                jesd204.Framers[UIFramerIdx].Subclass = SubclassMode.JESD204_SC_2;
+                jesd204.Framers[UIFramerIdx].Subclass = SubclassMode.Subclass2;
             }
         }
         
