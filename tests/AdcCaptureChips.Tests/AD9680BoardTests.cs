@@ -41,5 +41,19 @@ namespace AdcCaptureChips.Tests
             Assert.Equal(new[] { "FpgaReset", "FpgaImageLoad" }, carrier.FpgaController.Calls.Select(c => c.Id));
             Assert.False(carrier.FpgaController.Calls[0].ForceReload);
         }
+    
+        // The AD9234, AD9690 and AD6674 boards carry their chip variant (the AD6674 with its noise shaping and
+        // variable dynamic range settings) and set its speed grade.
+        [Theory]
+        [InlineData("AD9234-500", "AD9234", 500)]
+        [InlineData("AD9690-1000", "AD9690", 1000)]
+        [InlineData("AD6674-750", "AD6674", 750)]
+        public void VariantBoardsCarryTheirChipAtTheirSpeedGrade(string boardId, string chipName, int speedGrade)
+        {
+            var chip = Board(boardId).Board.Children.OfType<ChipBase>().Single();
+
+            Assert.Equal(chipName, chip.Name);
+            Assert.Equal(speedGrade, ((IDeviceParameter<int>)chip.Parameters["virtual-parameter-speedGrade"]).Data);
+        }
     }
 }
