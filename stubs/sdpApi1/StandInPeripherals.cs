@@ -3,9 +3,10 @@
 // (SDP-H1, ADS7) an address with bit 15 set for a read above 8 or 16 data bits; on the ADS8 an
 // address above a write flag (0x100) and 8 data bits; on the ADS9 a two-word header (register
 // write 0x2, register read 0x3, stream write 0x086, stream read 0x186, with the count less one)
-// and the address. Registers and memory answer with what was written; on the Blackfin boards a
-// bulk write moves the DDR buffer pointer PBUF_0 (registers 0x180 to 0x183, high byte first) on
-// by the bytes it carries, as their FPGA does.
+// and the address; on the FX3 boards also the commands of the FPGA register IO (0x20000000, address,
+// data to write; 0x30000000, address to read; several in one call). Registers and memory answer with
+// what was written; on the Blackfin boards a bulk write moves the DDR buffer pointer PBUF_0 (registers
+// 0x180 to 0x183, high byte first) on by the bytes it carries, as their FPGA does.
 using System;
 using System.IO;
 using System.Linq;
@@ -66,9 +67,11 @@ namespace sdpApi1
         {
             lock (unit.Sync)
             {
-                readData = unit.Kind.StartsWith("ADS9", StringComparison.Ordinal)
-                    ? HeaderControl(writeData, readLength)
-                    : WordControl(writeData, readLength);
+                readData = unit.IsFx3 && IsFx3RegisterCommands(writeData)
+                    ? Fx3RegisterControl(writeData, readLength)
+                    : unit.Kind.StartsWith("ADS9", StringComparison.Ordinal)
+                        ? HeaderControl(writeData, readLength)
+                        : WordControl(writeData, readLength);
             }
 
             return 0;
@@ -200,6 +203,41 @@ namespace sdpApi1
                 else
                 {
                     unit.WriteRegister(address, data);
+                }
+            }
+
+            return read;
+        }
+
+        /// <summary>
+        /// The FX3 register commands of the FPGA register IO: a write is 0x20000000, address, data; a read is
+        /// 0x30000000, address; several of them in one call.
+        /// </summary>
+        private static bool IsFx3RegisterCommands(uint[] words)
+        {
+            return words.Length >= 2
+                && ((words[0] == 0x20000000 && words.Length % 3 == 0) || (words[0] == 0x30000000 && words.Length % 2 == 0));
+        }
+
+        private uint[] Fx3RegisterControl(uint[] words, int readLength)
+        {
+            uint[] read = new uint[readLength];
+            int r = 0;
+            for (int i = 0; i + 1 < words.Length;)
+            {
+                if (words[i] == 0x20000000 && i + 2 < words.Length)
+                {
+                    unit.WriteRegister(words[i + 1], words[i + 2]);
+                    i += 3;
+                }
+                else
+                {
+                    if (r < read.Length)
+                    {
+                        read[r++] = unit.ReadRegister(words[i + 1]);
+                    }
+
+                    i += 2;
                 }
             }
 
@@ -345,6 +383,18 @@ namespace sdpApi1
         public int dataRead(out byte data)
         {
             data = unit.GpioData;
+            return 0;
+        }
+    }
+
+    /// <summary>
+    /// The SPI port of the connector with no device on its bus: the words go out, and each word clocked in reads 0.
+    /// </summary>
+    internal sealed class StandInSpi : ISpi
+    {
+        public int writeRead(uint[] writeData, out uint[] readData)
+        {
+            readData = new uint[writeData.Length];
             return 0;
         }
     }

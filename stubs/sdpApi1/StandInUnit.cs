@@ -124,10 +124,11 @@ namespace sdpApi1
         internal void WriteRegister(uint address, uint value)
         {
             registers[address] = value;
-            if (address == CaptureControl && (value & CaptureStart) != 0)
+            if ((address & 0xFFFF) == CaptureControl && (value & CaptureStart) != 0)
             {
-                // The capture FPGA's capture ends at once: done (bit 2) and FIFO ready (bit 3).
-                registers[CaptureStatus] = ReadRegister(CaptureStatus) | 0xC;
+                // The capture FPGA's capture ends at once: done (bit 2) and FIFO ready (bit 3), in the same map.
+                uint status = (address & 0xFFFF0000) | CaptureStatus;
+                registers[status] = ReadRegister(status) | 0xC;
             }
         }
 
