@@ -62,6 +62,8 @@ namespace sdpApi1
             {
                 throw NotConnected();
             }
+
+            spi = new StandInSpi();
         }
 
         public void newGpio(ref IGpio gpio)

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using DortaTor.Csa;
 using Castle.MicroKernel.Registration;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
@@ -8,6 +10,8 @@ using DortaTor.Csa.Factories;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Extensions;
 using DortaTor.Csa.Hardware.Interfaces;
+using DortaTor.Csa.Hardware.SdpSupport;
+using DortaTor.Csa.Hardware.SdpSupport.Protocol;
 using DortaTor.Csa.Hardware.VirtualSupport;
 using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.ThreadSafe;
@@ -75,21 +79,24 @@ namespace Boards.Tests
         }
 
         [Fact]
-        public void OverrideTimeoutTestNeedsTheTransportSettingsThatAVirtualControllerLacks()
+        public void OverrideTimeoutTestRunsItsTransferUnderATemporaryTimeoutOfTheSdpController()
         {
-            // The controller board as a session holds it: through the controller manager, with the controller acquired.
-            ((BoardInfo)this.host.Repository.ComponentInfoCollection.Single(i => i.ComponentId == "SDPH1")).VirtualSubsystem = "SDPH1";
-            var factory = this.host.Container.Resolve<IGenericFactory>();
-            var finder = new VirtualFinder(this.host.Repository, TransactionManager.TransactionBroker, new VirtualizerExtensionPoint(factory));
-            var manager = new ControllerManager(new AggregateFinder(factory, new IControllerFinder[] { finder }, this.host.Repository, TransactionManager.TransactionBroker));
-            manager.RefreshControllerList();
-            var board = (ControllerBoardBase)((BoardLoader)this.host.Repository.GetComponent("SDPH1")).Load(new AccessProvider(AccessLevel.WriteRead));
-            new EvalSubsystem(new EventMediator()).AddComponent(board);
-            board.Acquirer.Acquire(manager.ControllerList.Single());
+            // The SDP-H1 that 161's finder reports for the unit of the SDP API stand-in, acquired by its controller
+            // board as a session holds it, with the SPI handler that the SDP installer registers.
+            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", "SDPH1");
+            this.host.Container.Register(Component.For<ProtocolHandler>().ImplementedBy<CsaSpiWriteReadHandler>().Named("CsaController." + typeof(CsaSpiWriteReadHandler).ComponentName()).LifestyleTransient());
+            using (var finder = new CsaControllerFinder(this.host.Repository, TransactionManager.TransactionBroker))
+            using (var manager = new ControllerManager(new AggregateFinder(this.host.Container.Resolve<IGenericFactory>(), new IControllerFinder[] { finder }, this.host.Repository, TransactionManager.TransactionBroker)))
+            {
+                manager.RefreshControllerList();
+                var board = (ControllerBoardBase)((BoardLoader)this.host.Repository.GetComponent("SDPH1")).Load(new AccessProvider(AccessLevel.WriteRead));
+                new EvalSubsystem(new EventMediator()).AddComponent(board);
+                board.Acquirer.Acquire(manager.ControllerList.Single());
 
-            Assert.True(board.Sequences.TryGetSequence("@OverrideTimeoutTest", out var test));
-            TransactionManager.ExecuteTransaction(test);
-            Assert.Equal("Could not resolve ITransportSettings", test.ErrorCause.Message);
+                // The sequence checks the controller's transport timeout itself: unset before, 10 s while its 2M-word SPI
+                // transfer runs, unset again after; it fails without transport settings or SPI handler.
+                BoardHost.Run(board, "@OverrideTimeoutTest");
+            }
         }
     }
 }

@@ -23,6 +23,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport
     {
         private readonly object syncObj = new object();
         private readonly SdpBase sdp;
+        private readonly StandardTransportSettings transportSettings = new StandardTransportSettings();
         private IEvalSystemInfo systemInfo;
         private IFpga fpga;
         private int lockCnt;
@@ -140,12 +141,12 @@ namespace DortaTor.Csa.Hardware.SdpSupport
         }
 
         /// <summary>
-        /// Hands out the controller's own interfaces, the SDP board, its FPGA and its asynchronous
-        /// parallel port; a board without an FPGA gives none.
+        /// Hands out the controller's own interfaces, its transport settings (the timeout that its handlers
+        /// wait for it), the SDP board, its FPGA and its asynchronous parallel port; a board without an FPGA gives none.
         /// </summary>
         public bool TryGetInterface<T>(out T target) where T : class
         {
-            target = this as T ?? this.sdp as T;
+            target = this as T ?? this.sdp as T ?? this.transportSettings as T;
             if (target == null && typeof(T) == typeof(IFpga))
             {
                 lock (this.syncObj)
@@ -178,6 +179,16 @@ namespace DortaTor.Csa.Hardware.SdpSupport
             }
 
             return target != null;
+        }
+
+        /// <summary>
+        /// The SDP board of <paramref name="controller"/>, which an acquired controller (a proxy that hands out
+        /// interfaces only) reaches through the controller's descriptor interface.
+        /// </summary>
+        internal static bool TryGetSdp(IController controller, out SdpBase sdp)
+        {
+            sdp = controller.TryGetInterface(out ISdpSystemDescriptorProvider provider) ? (provider as CsaController)?.sdp : null;
+            return sdp != null;
         }
 
         internal void Detach()

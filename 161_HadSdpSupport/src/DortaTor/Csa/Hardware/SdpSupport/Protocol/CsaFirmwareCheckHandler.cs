@@ -31,7 +31,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
         protected override void OnLocked()
         {
             SdpBase sdp;
-            if (!Controller.TryGetInterface<SdpBase>(out sdp))
+            if (!CsaController.TryGetSdp(Controller, out sdp))
             {
                 throw new Exception<ProtocolExceptionArgs>(new ProtocolExceptionArgs(), "Could not get the SDP object!");
             }
