@@ -22,7 +22,7 @@ namespace EvalBoards.Tests
         }
 
         [Fact]
-        public void TheBoardIsFoundItsModeProgramsTheLinksAndAChosenVectorDownloads()
+        public void TheBoardIsFoundItsModeProgramsTheLinksAChosenVectorDownloadsAndItsDebugPanelWritesRegisters()
         {
             var device = (Ads9SeriesDevice)units.Register("ADS9", "ADS9V2");
             string image = System.IO.Path.GetTempFileName();
@@ -78,6 +78,17 @@ namespace EvalBoards.Tests
                 Units.Find<Button>(ui, "button_download").PerformClick();
                 Units.WaitFor(() => ui.Enabled && device.FpgaMemoryIo.ReadMemory(0x0C018000, 1)[0] != 0);
                 Assert.Equal(new uint[] { 0x00010000, 0x00030002, 0x00050004 }, device.FpgaMemoryIo.ReadMemory(0x0C018000, 3));
+
+                // in development mode the debug panel pokes an FPGA register, and a SPI write to the part goes through
+                // the FPGA's SPI master: chip select, 24-bit transfer, address word, then the data byte in bits 8..15
+                ((AD9986.AD9986UserControl)ui).SetDevelopmentMode(true);
+                Units.Find<TextBox>(ui, "textBox_registerAddress").Text = "100";
+                Units.Find<TextBox>(ui, "textBox_registerWriteVal").Text = "CAFE";
+                Units.Find<Button>(ui, "button_WriteReg").PerformClick();
+                Assert.Equal(0xCAFEu, device.ReadRegister(0x08000100));
+                Units.Find<Button>(ui, "button_initSpiMaster").PerformClick();
+                const uint spiMaster = 0x11280000;
+                Assert.Equal(new uint[] { 0, 0x18, 0x1800, 1 }, new[] { device.ReadRegister(0x08000901), device.ReadRegister(spiMaster + 0x225), device.ReadRegister(spiMaster + 0x22A), device.ReadRegister(spiMaster + 0x22B) });
                 Assert.Empty(shown);
             }
         }
