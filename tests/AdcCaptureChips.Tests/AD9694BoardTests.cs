@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Boards.Tests;
 using DortaTor.Csa.Evaluation.Chips;
+using DortaTor.Csa.Evaluation.Chips.Data;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using Xunit;
 
@@ -36,6 +37,25 @@ namespace AdcCaptureChips.Tests
             Assert.Contains("Reset Sequence for AD9694 chip could not be resolved", error.InnerException.Message);
             Assert.Equal(new[] { "FpgaMemoryMapReload", "FpgaImageLoad" }, carrier.FpgaController.Calls.Select(c => c.Id));
             Assert.False(carrier.FpgaController.Calls[0].ForceReload);
+        }
+    
+        // At full bandwidth ConfigureChannels takes the four converters as real captures, and hands the carrier's
+        // FPGA the reference clock source chosen on the chip (the board's J201 here).
+        [Fact]
+        public void ConfigureChannelsTakesTheFourConvertersAndTheReferenceClockSource()
+        {
+            var host = AdcHost.Load("Chip.GenericFpga", "Chip.AD9694", "Board.AD9694");
+            var (board, carrier) = host.BoardOnCarrier("AD9694-500", "ADS7-V2", "Chip.AD9694.AD9694Fpga_ADS7");
+            var chip = (StandardCaptureChip)board.Children.OfType<ChipBase>().Single();
+            var fpga = carrier.Children.OfType<ChipBase>().Single();
+            ((IDeviceParameter<int>)chip.Parameters["virtual-parameter-REFCLKSource"]).Data = 0;
+            ((IDeviceParameter<int>)fpga.Parameters["mgt_refclk_sel"]).Data = 1;
+
+            BoardHost.Run(chip, "@ConfigureChannels");
+
+            Assert.Equal(new[] { "Channel A", "Channel B", "Channel C", "Channel D" }, chip.ChannelConfiguration.ChannelSequence.Select(c => c.Name));
+            Assert.All(chip.ChannelConfiguration.ChannelSequence, c => Assert.False(c.CaptureSettings.IsComplex));
+            Assert.Equal(0, ((IDeviceParameter<int>)fpga.Parameters["mgt_refclk_sel"]).Data);
         }
     }
 }
