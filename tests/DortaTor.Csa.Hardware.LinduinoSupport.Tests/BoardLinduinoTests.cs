@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using Boards.Tests;
 using DortaTor.Csa;
@@ -32,6 +34,8 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
         private readonly BoardHost host;
         private readonly AcquiringFinder finder;
         private readonly ControllerManager manager;
+        private readonly TransactionBroker broker;
+        private readonly SerialPortConfiguration serialSettings = new SerialPortConfiguration();
 
         public BoardLinduinoTests()
         {
@@ -40,15 +44,16 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
                 parameters.SetValue("PortName", this.board.PortName);
             }
 
-            var settings = new ConfigurationSettingsManager(new NamedFactory(), new ISettingsProvider[] { new SerialPortConfiguration() });
-            var handlers = new NamedFactory().Add("Hardware.LinduinoSupport.LinduinoCustomCommand", typeof(LinduinoCustomCommandHandler));
+            var settings = new ConfigurationSettingsManager(new NamedFactory(), new ISettingsProvider[] { this.serialSettings });
+            var handlers = new NamedFactory().Add("Hardware.LinduinoSupport.LinduinoCustomCommand", typeof(LinduinoCustomCommandHandler))
+                .Add("Hardware.LinduinoSupport.FirmwareLoad", () => new LinduinoFirmwareLoadHandler(new NoMessageBox(), settings));
             foreach (var type in new[] { typeof(LinduinoSpiWriteReadHandler), typeof(LinduinoSpiWriteHandler), typeof(LinduinoSpiReadHandler), typeof(LinduinoGpioWriteHandler), typeof(LinduinoFirmwareCheckHandler) })
             {
                 handlers.Add("Hardware.LinduinoSupport." + type.Name.Replace("Linduino", string.Empty).Replace("Handler", string.Empty), type);
             }
 
             this.host = BoardHost.Load("Board.Linduino");
-            var broker = new TransactionBroker(handlers, null, new TransactionPropertyParser());
+            var broker = this.broker = new TransactionBroker(handlers, null, new TransactionPropertyParser());
             this.finder = new AcquiringFinder(this.host.Repository, broker, new NoUsbNotifier(), settings);
             this.manager = new ControllerManager(new AggregateFinder(this.host.Container.Resolve<IGenericFactory>(), new IControllerFinder[] { this.finder }, this.host.Repository, broker));
             this.manager.RefreshControllerList();
@@ -146,6 +151,49 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
             BoardHost.Run(this.AcquiredBoard(), "@RunCustomCommand");
 
             Assert.Contains("PZPZ", this.board.Received.ToString());
+        }
+
+        [Fact]
+        public void LoadFirmwareProgramsTheSketchThatTheBoardNamesAndTheBoardComesBackReset()
+        {
+            // The firmware comes from a protocol setting of the board XML (FirmwareLoad's FirmwarePath, a file of the
+            // plug-in folder); no board of this commit names one, so the test installs the plug-in with one that names
+            // its sketch. avrdude as in LinduinoTests.
+            var plugin = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "Board.Linduino");
+            var tools = Path.Combine(Path.GetDirectoryName(plugin), "tools");
+            Directory.CreateDirectory(plugin);
+            Directory.CreateDirectory(tools);
+            foreach (var file in Directory.GetFiles(Path.Combine(BoardHost.PluginsFolder, "Board.Linduino")))
+            {
+                File.Copy(file, Path.Combine(plugin, Path.GetFileName(file)));
+            }
+
+            var manifest = Path.Combine(plugin, "Board.Linduino.extensions.xml");
+            File.WriteAllText(manifest, File.ReadAllText(manifest).Replace("          <Sequence Name=\"Board.Linduino.CheckFirmware\" />", "          <ProtocolConfig Targets=\"FirmwareLoad\"><Setting Name=\"FirmwarePath\" Value=\"sketch.hex\" /></ProtocolConfig>\n          <Sequence Name=\"Board.Linduino.CheckFirmware\" />"));
+            File.WriteAllText(Path.Combine(plugin, "sketch.hex"), ":100000000C945C000C946E000C946E000C946E00CA\n:00000001FF\n");
+            Process.Start("ln", $"-s /usr/bin/avrdude \"{tools}/avrdude\"").WaitForExit();
+            Process.Start("ln", $"-s /etc/avrdude.conf \"{tools}/..\\etc\\avrdude.conf\"").WaitForExit();
+            // The board resolves the setting to "<plug-in folder>\\sketch.hex", which avrdude takes as one file name.
+            Process.Start("ln", $"-s \"{plugin}/sketch.hex\" \"{plugin}\\sketch.hex\"").WaitForExit();
+            this.serialSettings.AvrDudePath = Path.Combine(tools, "avrdude");
+            try
+            {
+                // The sequence stores a marker on the board, has it programmed and asks for the marker back.
+                var boards = BoardHost.Load(plugin);
+                var manager = new ControllerManager(new AggregateFinder(boards.Container.Resolve<IGenericFactory>(), new IControllerFinder[] { this.finder }, boards.Repository, this.broker));
+                manager.RefreshControllerList();
+                var linduino = (ControllerBoardBase)((BoardLoader)boards.Repository.GetComponent("LinduinoBoard")).Load(new AccessProvider(AccessLevel.WriteRead));
+                new EvalSubsystem(new EventMediator()).AddComponent(linduino);
+                linduino.Acquirer.Acquire(manager.ControllerList.Single());
+                BoardHost.Run(linduino, "@LoadFirmware");
+
+                Assert.Contains("tababababuPZ", this.board.Received.ToString());
+                Assert.Equal(new byte[] { 0x0C, 0x94, 0x5C, 0x00 }, this.board.Flash(4));
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(plugin), true);
+            }
         }
     }
 }

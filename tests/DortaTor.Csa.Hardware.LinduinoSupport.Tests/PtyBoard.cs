@@ -232,6 +232,8 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
 
         private void Bootload(Func<char> next)
         {
+            // The reset that starts the bootloader clears what the sketch held.
+            this.recording.Clear();
             Func<int, byte[]> read = count => Enumerable.Range(0, count).Select(i => (byte)next()).ToArray();
             for (char command = '0'; ; command = next())
             {
