@@ -296,6 +296,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Data
             if (xmlLoader != null)
             {
                 AddXmlAnalysisNodes(xmlLoader);
+                xmlLoader = null;
             }
 
             InitializeCaptureParameters();
