@@ -19,11 +19,11 @@ namespace Chip.AD9680
         {
             // Each lookup yields null if the id is absent or the view model has another value
             // type; later writes assume all are present.
-            fundamentalBins = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.Id == "virtual-parameter-FFT-UseCustomBandCalculation-FundamentalBins")?.ParameterViewModel as DeviceParameterViewModel<int>;
-            harmonicBins = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.Id == "virtual-parameter-FFT-UseCustomBandCalculation-HarmonicBins")?.ParameterViewModel as DeviceParameterViewModel<int>;
-            dcBins = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.Id == "virtual-parameter-FFT-UseCustomBandCalculation-DcBins")?.ParameterViewModel as DeviceParameterViewModel<int>;
-            worstOtherBins = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.Id == "virtual-parameter-FFT-UseCustomBandCalculation-WorstOtherBins")?.ParameterViewModel as DeviceParameterViewModel<int>;
-            preset = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.Id == "virtual-parameter-FFT-Preset")?.ParameterViewModel as DeviceParameterViewModel<string>;
+            fundamentalBins = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.UniqueId == "virtual-parameter-FFT-UseCustomBandCalculation-FundamentalBins")?.ParameterViewModel as DeviceParameterViewModel<int>;
+            harmonicBins = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.UniqueId == "virtual-parameter-FFT-UseCustomBandCalculation-HarmonicBins")?.ParameterViewModel as DeviceParameterViewModel<int>;
+            dcBins = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.UniqueId == "virtual-parameter-FFT-UseCustomBandCalculation-DcBins")?.ParameterViewModel as DeviceParameterViewModel<int>;
+            worstOtherBins = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.UniqueId == "virtual-parameter-FFT-UseCustomBandCalculation-WorstOtherBins")?.ParameterViewModel as DeviceParameterViewModel<int>;
+            preset = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.UniqueId == "virtual-parameter-FFT-Preset")?.ParameterViewModel as DeviceParameterViewModel<string>;
             twoToneStep = wizard.Steps.FirstOrDefault(s => s.Name == "Two Tone Analysis");
             // The wizard opens with the two-tone step disabled until a parameter change evaluates
             // the preset.

@@ -37,11 +37,11 @@ namespace ADC.Controllers
         public void Initialize(WizardViewModel wizard)
         {
             //Get the parameters we control from the wizard
-            fundamentalBins = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.Id == "virtual-parameter-FFT-UseCustomBandCalculation-FundamentalBins").ParameterViewModel as DeviceParameterViewModel<int>;
-            harmonicBins = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.Id == "virtual-parameter-FFT-UseCustomBandCalculation-HarmonicBins").ParameterViewModel as DeviceParameterViewModel<int>;
-            dcBins = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.Id == "virtual-parameter-FFT-UseCustomBandCalculation-DcBins").ParameterViewModel as DeviceParameterViewModel<int>;
-            worstOtherBins = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.Id == "virtual-parameter-FFT-UseCustomBandCalculation-WorstOtherBins").ParameterViewModel as DeviceParameterViewModel<int>;
-            preset = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.Id == "virtual-parameter-FFT-Preset").ParameterViewModel as DeviceParameterViewModel<string>;
+            fundamentalBins = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.UniqueId == "virtual-parameter-FFT-UseCustomBandCalculation-FundamentalBins").ParameterViewModel as DeviceParameterViewModel<int>;
+            harmonicBins = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.UniqueId == "virtual-parameter-FFT-UseCustomBandCalculation-HarmonicBins").ParameterViewModel as DeviceParameterViewModel<int>;
+            dcBins = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.UniqueId == "virtual-parameter-FFT-UseCustomBandCalculation-DcBins").ParameterViewModel as DeviceParameterViewModel<int>;
+            worstOtherBins = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.UniqueId == "virtual-parameter-FFT-UseCustomBandCalculation-WorstOtherBins").ParameterViewModel as DeviceParameterViewModel<int>;
+            preset = wizard.Steps.SelectMany(s => s.Parameters).FirstOrDefault(p => p.UniqueId == "virtual-parameter-FFT-Preset").ParameterViewModel as DeviceParameterViewModel<string>;
             // The step names must match exactly; a missing step leaves the field null and the next
             // line throws.
             twoToneStep = wizard.Steps.FirstOrDefault(s => s.Name == "Two Tone Analysis");

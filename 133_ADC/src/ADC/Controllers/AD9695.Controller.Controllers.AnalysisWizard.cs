@@ -34,7 +34,7 @@ namespace ADC.Controllers
         /// </summary>
         private DeviceParameterViewModel<T> FindParam<T>(string id) where T : IEquatable<T>, IComparable<T>
         {
-            var param = parameters.FirstOrDefault(p => p.Id == id);
+            var param = parameters.FirstOrDefault(p => p.UniqueId == id);
 
             return param?.ParameterViewModel as DeviceParameterViewModel<T>;
         }

@@ -25,32 +25,32 @@ namespace ADC.Controllers
 			this.fundamentalBins =
 				wizard.Steps
 					.SelectMany(s => s.Parameters)
-					.Where(p => p.Id == "virtual-parameter-FFT-UseCustomBandCalculation-FundamentalBins")
+					.Where(p => p.UniqueId == "virtual-parameter-FFT-UseCustomBandCalculation-FundamentalBins")
 					.FirstOrDefault().ParameterViewModel
 				as DeviceParameterViewModel<int>;
 			this.harmonicBins =
 				wizard.Steps
 					.SelectMany(s => s.Parameters)
-					.Where(p => p.Id == "virtual-parameter-FFT-UseCustomBandCalculation-HarmonicBins")
+					.Where(p => p.UniqueId == "virtual-parameter-FFT-UseCustomBandCalculation-HarmonicBins")
 					.FirstOrDefault().ParameterViewModel
 				as DeviceParameterViewModel<int>;
 			this.dcBins =
 				wizard.Steps
 					.SelectMany(s => s.Parameters)
-					.Where(p => p.Id == "virtual-parameter-FFT-UseCustomBandCalculation-DcBins")
+					.Where(p => p.UniqueId == "virtual-parameter-FFT-UseCustomBandCalculation-DcBins")
 					.FirstOrDefault().ParameterViewModel
 				as DeviceParameterViewModel<int>;
 			this.worstOtherBins =
 				wizard.Steps
 					.SelectMany(s => s.Parameters)
-					.Where(p => p.Id == "virtual-parameter-FFT-UseCustomBandCalculation-WorstOtherBins")
+					.Where(p => p.UniqueId == "virtual-parameter-FFT-UseCustomBandCalculation-WorstOtherBins")
 					.FirstOrDefault().ParameterViewModel
 				as DeviceParameterViewModel<int>;
 
 			this.preset =
 				wizard.Steps
 				.SelectMany(s => s.Parameters)
-				.Where(p => p.Id == "virtual-parameter-FFT-Preset")
+				.Where(p => p.UniqueId == "virtual-parameter-FFT-Preset")
 				.FirstOrDefault().ParameterViewModel
 				as DeviceParameterViewModel<string>;
 			this.twoToneStep =
