@@ -9,6 +9,7 @@ using DortaTor.Csa.Transactions;
 
 using sdpApi1;
 using sdpApi1.Descriptor;
+using sdpApi1.Enum;
 using sdpApi1.Exceptions;
 using sdpApi1.Peripherals;
 
@@ -142,7 +143,8 @@ namespace DortaTor.Csa.Hardware.SdpSupport
 
         /// <summary>
         /// Hands out the controller's own interfaces, its transport settings (the timeout that its handlers
-        /// wait for it), the SDP board, its FPGA and its asynchronous parallel port; a board without an FPGA gives none.
+        /// wait for it), the SDP board, its FPGA, its asynchronous parallel port and an I2C port; a board without an
+        /// FPGA gives none.
         /// </summary>
         public bool TryGetInterface<T>(out T target) where T : class
         {
@@ -176,6 +178,20 @@ namespace DortaTor.Csa.Hardware.SdpSupport
                 }
 
                 target = port as T;
+            }
+            else if (target == null && typeof(T) == typeof(II2c))
+            {
+                // The caller sets the bus, connector, slave address and clock of the port it gets.
+                II2c i2c = null;
+                try
+                {
+                    this.sdp.newI2c(SdpConnector.ANY, 0, 0, 400, this.DefaultMilliTimeout, ref i2c);
+                }
+                catch (SdpException)
+                {
+                }
+
+                target = i2c as T;
             }
 
             return target != null;
