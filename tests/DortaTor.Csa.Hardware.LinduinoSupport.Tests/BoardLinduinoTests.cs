@@ -110,6 +110,15 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
         }
 
         [Fact]
+        public void SpiWriteManyU16SendsTheWords0To63EachInItsOwnFrame()
+        {
+            BoardHost.Run(this.AcquiredBoard(), "@SpiWriteManyU16");
+
+            // Each word, high byte first, between chip select low and high; the board acknowledges each frame.
+            Assert.Contains(string.Concat(Enumerable.Range(0, 64).Select(i => $"xS00S{i:X2}XZ")), this.board.Received.ToString());
+        }
+
+        [Fact]
         public void SpiReadAndWriteReadSequencesReadTheirWordsBackOverALoopbackOnly()
         {
             var linduino = this.AcquiredBoard();
@@ -128,6 +137,12 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
         public void GpioWriteManyLeavesTheLevelsOfItsLastWrites()
         {
             BoardHost.Run(this.AcquiredBoard(), "@GpioWriteMany");
+
+            // GPIO writes are not acknowledged: wait until the board has taken them all.
+            for (var length = -1; length != this.board.Received.Length; System.Threading.Thread.Sleep(100))
+            {
+                length = this.board.Received.Length;
+            }
 
             // The walk ends on bit 99 % 6 = 3 of the shield pins; the QuikEval GPIO toggles last to 1.
             Assert.Equal(new[] { false, false, false, true, false, false }, this.board.ShieldPins);

@@ -55,7 +55,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
                     for (int i = (dataPerWordBytes -1 ); i >= 0; i--)
                     {
                         exchangeBuilder.Append(SketchCommands.SendByte);
-                        exchangeBuilder.AppendFormat("{0:X2}", WriteBytes[writeWordIndex * dataPerWordBytes + i]);
+                        exchangeBuilder.AppendFormat("{0:X2}", WriteBytes[loopExchangeCounter * dataPerWordBytes + i]);
                     }
 
                     exchangeBuilder.Append(csInverse);
