@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using DortaTor.Csa;
 using DortaTor.IXNEBEX.Interfaces;
+using DortaTor.IXNEBEX.EvalBoard.AD9779A;
 
 namespace DortaTor.IXNEBEX.EvalBoard.AD9788
 {

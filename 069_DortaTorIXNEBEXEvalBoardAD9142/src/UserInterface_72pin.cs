@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Diagnostics;
 
 using DortaTor.IXNEBEX.Interfaces;
+using Enumerations = DortaTor.IXNEBEX.Interfaces.Enumerations;
 using DortaTor.Csa;
 using DortaTor.Vector.Common;
 using System.Linq;
@@ -208,11 +209,13 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9142
   /// </summary>
   protected override void Dispose(bool disposing)
   {
-   // lvdsInterface is only set in InitializePanelAfterFpgaImageIsLoaded. Disposing the control
-   // before that call throws here.
+   // lvdsInterface is only set in InitializePanelAfterFpgaImageIsLoaded.
+   if (lvdsInterface != null)
+   {
    lvdsInterface.DownloadDataVectorAsyncCompleted -= new DownloadDataVectorCompletedEventHandler(device_DownloadDataVectorAsyncCompleted);
    lvdsInterface.DownloadDataVectorStatusUpdate -= new DownloadDataVectorStatusUpdateEventHandler(device_DownloadDataVectorStatusUpdate);
    lvdsInterface.DownloadDataVectorError -= new DownloadDataVectorErrorEventHandler(device_DownloadDataVectorError);
+   }
 
    if (disposing && (components != null))
    {
@@ -305,7 +308,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9142
     if (evalBoardResourceName.Contains("AD9138-DUAL") || evalBoardResourceName.Contains("AD9139-DUAL"))
     {
      //set LVDS width to 16 bits per channel
-     lvdsInterface.LVDSPortWidth = Enumerations.LVDSPortWidth.PortA16AndPortB16;
+     lvdsInterface.LVDSPortWidth = Enumerations.LVDSPortWidth.Bit16;
     }
 
     if (evalBoardResourceName.Contains("AD9138"))
@@ -1226,11 +1229,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9142
    this.vectorSelectionBoxI.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
 			this.vectorSelectionBoxI.Location = new System.Drawing.Point(82, 3);
    this.vectorSelectionBoxI.Name = "vectorSelectionBoxI";
-			this.vectorSelectionBoxI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.Int16;
+			this.vectorSelectionBoxI.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
    this.vectorSelectionBoxI.Resolution = 16;
 			this.vectorSelectionBoxI.SampleFrequency = 0;
 			this.vectorSelectionBoxI.SampleFrequencyTolerance = 0;
-			nullVector3.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.Int16;
+			nullVector3.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
 			nullVector3.Resolution = 2147483647;
 			nullVector3.SampleRate = double.NaN;
 			nullVector3.SubIndex = "";
@@ -1253,11 +1256,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9142
    this.vectorSelectionBoxQ.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
 			this.vectorSelectionBoxQ.Location = new System.Drawing.Point(82, 30);
    this.vectorSelectionBoxQ.Name = "vectorSelectionBoxQ";
-			this.vectorSelectionBoxQ.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.Int16;
+			this.vectorSelectionBoxQ.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
    this.vectorSelectionBoxQ.Resolution = 16;
 			this.vectorSelectionBoxQ.SampleFrequency = 0;
 			this.vectorSelectionBoxQ.SampleFrequencyTolerance = 0;
-			nullVector4.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.Int16;
+			nullVector4.NumberFormat = DortaTor.Vector.Common.DataVectorNumberFormat.TwosCompliment;
 			nullVector4.Resolution = 2147483647;
 			nullVector4.SampleRate = double.NaN;
 			nullVector4.SubIndex = "";

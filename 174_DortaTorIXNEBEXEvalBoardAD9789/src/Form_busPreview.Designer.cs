@@ -23,27 +23,27 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9789
 
             // Channels
             DortaTor.UI.BusDiagram.SingleChannel channelDCO = new DortaTor.UI.BusDiagram.SingleChannel();
-            channelDCO.ChannelMode = DortaTor.UI.BusDiagram.SingleChannel.eChannelMode.Clocks;
+            channelDCO.ChannelMode = DortaTor.UI.BusDiagram.SingleChannel.eChannelMode.Single;
             channelDCO.Text = "DCO";
 
             DortaTor.UI.BusDiagram.SingleChannel channelFS = new DortaTor.UI.BusDiagram.SingleChannel();
-            channelFS.ChannelMode = DortaTor.UI.BusDiagram.SingleChannel.eChannelMode.Clocks;
+            channelFS.ChannelMode = DortaTor.UI.BusDiagram.SingleChannel.eChannelMode.Single;
             channelFS.Text = "FS";
 
             DortaTor.UI.BusDiagram.SingleChannel channelD0123 = new DortaTor.UI.BusDiagram.SingleChannel();
-            channelD0123.ChannelMode = DortaTor.UI.BusDiagram.SingleChannel.eChannelMode.Clocks;
+            channelD0123.ChannelMode = DortaTor.UI.BusDiagram.SingleChannel.eChannelMode.Single;
             channelD0123.Text = "D[3:0]";
 
             DortaTor.UI.BusDiagram.SingleChannel channelD4567 = new DortaTor.UI.BusDiagram.SingleChannel();
-            channelD4567.ChannelMode = DortaTor.UI.BusDiagram.SingleChannel.eChannelMode.Clocks;
+            channelD4567.ChannelMode = DortaTor.UI.BusDiagram.SingleChannel.eChannelMode.Single;
             channelD4567.Text = "D[7:4]";
 
             DortaTor.UI.BusDiagram.SingleChannel channelD89AB = new DortaTor.UI.BusDiagram.SingleChannel();
-            channelD89AB.ChannelMode = DortaTor.UI.BusDiagram.SingleChannel.eChannelMode.Clocks;
+            channelD89AB.ChannelMode = DortaTor.UI.BusDiagram.SingleChannel.eChannelMode.Single;
             channelD89AB.Text = "D[11:8]";
 
             DortaTor.UI.BusDiagram.SingleChannel channelDCDEF = new DortaTor.UI.BusDiagram.SingleChannel();
-            channelDCDEF.ChannelMode = DortaTor.UI.BusDiagram.SingleChannel.eChannelMode.Clocks;
+            channelDCDEF.ChannelMode = DortaTor.UI.BusDiagram.SingleChannel.eChannelMode.Single;
             channelDCDEF.Text = "D[15:12]";
 
             this.busDiagram1.Channels.Add(channelDCO);
