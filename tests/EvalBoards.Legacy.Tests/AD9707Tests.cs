@@ -1,6 +1,8 @@
 using System.Linq;
 using DortaTor.IXNEBEX.EvalBoard.AD9707;
 using DortaTor.IXNEBEX.HardwareControl;
+using DortaTor.IXNEBEX.Interfaces;
+using DortaTor.IXNEBEX.Interfaces.Enumerations;
 using Xunit;
 
 namespace EvalBoards.Legacy.Tests
@@ -20,6 +22,8 @@ namespace EvalBoards.Legacy.Tests
                 Assert.Equal("AD9705", item.Device.DisplayName);
                 var board = host.Show<DortaTor.IXNEBEX.EvalBoard.AD9707.UserControl>(item);
                 board.InitializePanelAfterFpgaImageIsLoaded();
+                // the panel leaves the LVDS port width as the unit has it (other tests may have widened it)
+                ((ILvds)host.Device.ConverterInterface).LVDSPortWidth = LVDSPortWidth.Bit8;
 
                 UnitHost.Download(board, "vectorSelectionBoxI", 256);
 
