@@ -118,14 +118,17 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9963
 
         /// <summary>
         /// Unsubscribing with a new delegate of the same target and method removes the earlier one.
-        /// lvdsInterface is null if InitializePanelAfterFpgaImageIsLoaded never ran, so these lines
-        /// would throw in that case.
+        /// lvdsInterface is null if InitializePanelAfterFpgaImageIsLoaded never ran (the FPGA image
+        /// did not load), and then there is nothing to unsubscribe.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            lvdsInterface.DownloadDataVectorAsyncCompleted -= new DownloadDataVectorCompletedEventHandler(device_DownloadDataVectorAsyncCompleted);
-            lvdsInterface.DownloadDataVectorStatusUpdate -= new DownloadDataVectorStatusUpdateEventHandler(device_DownloadDataVectorStatusUpdate);
-            lvdsInterface.DownloadDataVectorError -= new DownloadDataVectorErrorEventHandler(device_DownloadDataVectorError);
+            if (lvdsInterface != null)
+            {
+                lvdsInterface.DownloadDataVectorAsyncCompleted -= new DownloadDataVectorCompletedEventHandler(device_DownloadDataVectorAsyncCompleted);
+                lvdsInterface.DownloadDataVectorStatusUpdate -= new DownloadDataVectorStatusUpdateEventHandler(device_DownloadDataVectorStatusUpdate);
+                lvdsInterface.DownloadDataVectorError -= new DownloadDataVectorErrorEventHandler(device_DownloadDataVectorError);
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
