@@ -122,7 +122,7 @@ namespace EvalBoards.Legacy.Tests
             }
         }
 
-        /// <summary>Runs ACT on the first dialog of type T (named NAME) that opens while OPEN runs, then closes it.</summary>
+        /// <summary>Runs ACT on the first dialog of type T (named NAME) shown while OPEN runs, then closes it.</summary>
         private static void OnDialog<T>(Action open, Action<T> act, string name = null) where T : Form
         {
             Exception failure = null;
@@ -130,7 +130,7 @@ namespace EvalBoards.Legacy.Tests
             {
                 timer.Tick += (s, e) =>
                 {
-                    var dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => name == null || f.GetType().Name == name);
+                    var dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && (name == null || f.GetType().Name == name));
                     if (dialog == null)
                         return;
                     timer.Stop();
