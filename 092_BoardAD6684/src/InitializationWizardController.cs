@@ -90,12 +90,12 @@ namespace Board.AD6684
                     ValidationMessageCode.ValueInvalid,
                     "Out of the JESD204B range for Pair CD"));
 
-            // Steps 2 to 4 hold pair AB parameters and steps 5 to 7 hold pair CD parameters. Ids
-            // must be unique within each group or ToDictionary throws.
+            // Steps 2 to 4 hold pair AB parameters and steps 5 to 7 hold pair CD parameters, keyed by their ids
+            // without the virtual prefix (BaseId). Ids must be unique within each group or ToDictionary throws.
             wizardParameters = new[]
             {
-                wizard.Steps.Skip(1).Take(3).SelectMany(s => s.Parameters).ToDictionary(p => p.Parameter.UniqueId),
-                wizard.Steps.Skip(4).Take(3).SelectMany(s => s.Parameters).ToDictionary(p => p.Parameter.UniqueId)
+                wizard.Steps.Skip(1).Take(3).SelectMany(s => s.Parameters).ToDictionary(p => p.Parameter.BaseId()),
+                wizard.Steps.Skip(4).Take(3).SelectMany(s => s.Parameters).ToDictionary(p => p.Parameter.BaseId())
             };
 
             // The clock input is assumed to be the first parameter of the first step.
