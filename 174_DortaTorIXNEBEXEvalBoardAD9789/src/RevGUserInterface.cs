@@ -244,8 +244,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9789
             if (this.vectorSelectionBoxI.SelectedVector.Count() == 0)
             {
                 MessageBox.Show("Please select at least one valid data vector to download", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                // The download button stays disabled until a vector change in either box enables
-                // it again.
+                // The download button stays disabled until a vector is chosen again.
                 this.button_download.Enabled = false;
                 this.Cursor = Cursors.Default;
                 return;
