@@ -358,7 +358,10 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
               // Progress is capped at 100 percent; in chunked mode the chunk start offset is added
               // to the bytes already sent.
               DownloadAsyncProgress = Math.Min(100, ((progressDone + asyncDownloadedBytes) / (double)Math.Max(progressTotal, asyncTotalBytes)) * 100);
-              DownloadDataVectorStatusUpdate?.Invoke((int)DownloadAsyncProgress);
+              // Raised off this thread: the controller lock is held here, and a panel that invokes onto its UI
+              // thread while that thread waits for the lock (e.g. to set PlayStartAddress) would never return.
+              int percent = (int)DownloadAsyncProgress;
+              ThreadPool.QueueUserWorkItem(_ => DownloadDataVectorStatusUpdate?.Invoke(percent));
             }
           }
           Thread.Sleep(100);
