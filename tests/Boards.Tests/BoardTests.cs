@@ -95,7 +95,7 @@ namespace Boards.Tests
 
         // The chip's Reset pulses its !RESET pin, which GPIO 2 of the board's SDP port drives, low and high on the
         // controller (through the chip's WriteGpios). Three channels of a simultaneous capture make a sequencer of two
-        // steps, which ConfigureChannels writes only after that reset.
+        // steps, which ConfigureChannels writes only after that reset, pulsing the SDP port the same way.
         [Fact]
         public void AD7616ResetPulsesGpio2OfTheSdpPortAndPrecedesALongerSequence()
         {
@@ -132,8 +132,11 @@ namespace Boards.Tests
                 channel.CaptureSettings.IsEnabled = channel.Name == "VA0" || channel.Name == "VA1" || channel.Name == "VB0";
             }
 
+            levels.Clear();
             BoardHost.Run(chip, "@ConfigureChannels");
             Assert.Equal(new[] { "VA0", "VB0", "VA1", "Dummy" }, chip.ChannelConfiguration.ChannelSequence.Select(c => c.Name));
+            // It runs the reset with the chip's bindings off; the pulse reaches the SDP port all the same.
+            Assert.Equal(new[] { BigInteger.Zero, new BigInteger(4) }, levels.Distinct());
         }
 
         /// <summary>

@@ -1,5 +1,7 @@
 // Written from its callers (the AD7616 and AD7616P ConfigureChannels sequences, which reset the chip before they write
 // a sequencer of more than two steps): a hardware reset through the chip's !RESET pin.
+using System.Linq;
+using DortaTor.Csa.Evaluation.Device.Interfaces;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Transactions;
@@ -15,6 +17,9 @@ namespace Chip.AD7616.Sequences
     {
         protected override void DoInvoke()
         {
+            // The pin reaches the board's port through the port's pin binding; ConfigureChannels runs this reset with the
+            // chip's bindings, its port's included, off (it turns them all on again after its map write).
+            ((IGpioPortProvider)Context).Ports.Single(p => p.Name == "Port 5").EnableBindings();
             foreach (var level in new[] { false, true })
             {
                 var writePin = TransactionManager.TransactionBroker.Create<WriteGpioTransaction>();
