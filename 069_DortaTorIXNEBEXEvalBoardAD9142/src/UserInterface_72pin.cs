@@ -848,9 +848,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9142
   {
    if (progressBar_downloadProgress.InvokeRequired == true)
    {
-    // Not waited for: the unit raises this while it holds itself locked, and the UI thread may be waiting for that
-    // lock (the play start address is written right after the download starts).
-    progressBar_downloadProgress.BeginInvoke(new Action(() => progressBar_downloadProgress.Value = percentComplete));
+    progressBar_downloadProgress.Invoke(new Action(() => progressBar_downloadProgress.Value = percentComplete));
     return;
    }
    progressBar_downloadProgress.Value = percentComplete;
