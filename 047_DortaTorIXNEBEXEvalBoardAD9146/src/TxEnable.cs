@@ -1,16 +1,28 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Windows.Forms;
 using DortaTor.Csa.Numerics;
+using DortaTor.IXNEBEX.Interfaces;
 
 namespace DortaTor.IXNEBEX.EvalBoard.AD9146
 {
+	/// <summary>
+	/// The panel members that the TX ENABLE designer reads and sets: the I and Q vector boxes and the TX ENABLE vector.
+	/// </summary>
+	public interface ITxEnablePanel
+	{
+		VectorSelectionBox vectorSelectionBoxI { get; }
+		VectorSelectionBox vectorSelectionBoxQ { get; }
+		List<double> TxEnableVector { get; }
+	}
+
 	/// <summary>
 	/// Summary description for Form_txenable.
 	/// </summary>
 	public class TxEnable : Form
 	{
-		private UserInterface48pin parent;
+		private ITxEnablePanel parent;
 		double[] dataI;
 		private System.ComponentModel.IContainer components = null;
 		private NationalInstruments.UI.WindowsForms.WaveformGraph waveformGraph1;
@@ -25,7 +37,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9146
 		private System.Windows.Forms.DataGridViewTextBoxColumn transitions;
 		private Label label1;
 
-		public TxEnable(UserInterface48pin parent)
+		public TxEnable(ITxEnablePanel parent)
 		{
 			InitializeComponent();
 			  

@@ -14,7 +14,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9146
     /// <summary>
     /// IXNEBEX evaluation board control for the AD9146 EVAL boards
     /// </summary>
-    public partial class UserInterface48pin : EvalBoardDeviceUserControl
+    public partial class UserInterface48pin : EvalBoardDeviceUserControl, ITxEnablePanel
     {
 #region Class Members
         private List<IDataVector> availableFilesI = new List<IDataVector>();
@@ -29,6 +29,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9146
         #region Properties
 
         internal List<double> TxEnableVector { get; set; } = new List<double>();
+
+        VectorSelectionBox ITxEnablePanel.vectorSelectionBoxI => this.vectorSelectionBoxI;
+        VectorSelectionBox ITxEnablePanel.vectorSelectionBoxQ => this.vectorSelectionBoxQ;
+        List<double> ITxEnablePanel.TxEnableVector => this.TxEnableVector;
 
         #endregion
 

@@ -12,7 +12,7 @@ using System.Drawing;
 
 namespace DortaTor.IXNEBEX.EvalBoard.AD9142
 {
- internal class UserInterface_72pin : EvalBoardDeviceUserControl
+ internal class UserInterface_72pin : EvalBoardDeviceUserControl, AD9146.ITxEnablePanel
  {
   #region Private Fields
   private IControllerDevice device;
@@ -26,6 +26,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9142
   private string evalBoardResourceName = String.Empty;
 
   internal List<double> TxEnableVector { get; set; } = new List<double>();
+
+  VectorSelectionBox AD9146.ITxEnablePanel.vectorSelectionBoxI => this.vectorSelectionBoxI;
+  VectorSelectionBox AD9146.ITxEnablePanel.vectorSelectionBoxQ => this.vectorSelectionBoxQ;
+  List<double> AD9146.ITxEnablePanel.TxEnableVector => this.TxEnableVector;
   #endregion
 
   #region Form Controls
@@ -758,7 +762,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9142
 
   private void button_txe_designer_Click(object sender, EventArgs e)
   {
-    var form = new TxEnable(this);
+    var form = new AD9146.TxEnable(this);
     form.ShowDialog(this);
   }
 
