@@ -26,6 +26,10 @@ namespace Chip.AD9680.Sequences
     [ContextName("ConfigureChannels")]
     public class AD9680ConfigureChannelsSequence : DeviceSequenceTransaction
     {
+        public AD9680ConfigureChannelsSequence() : base(true)
+        {
+        }
+
         ChipBase chip = null;
 
         protected override void DoInvoke()

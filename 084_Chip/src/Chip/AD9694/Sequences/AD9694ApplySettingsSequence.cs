@@ -7,6 +7,10 @@ namespace Chip.AD9694.Sequences
     [ContextName("ApplySettings")]
     public sealed class AD9694ApplySettingsSequence : DeviceSequenceTransaction
     {
+        public AD9694ApplySettingsSequence() : base(true)
+        {
+        }
+
         /// <summary>
         /// Pushes every cached setting to the chip; the context must be an AD9694CaptureChip.
         /// </summary>

@@ -19,6 +19,10 @@ namespace Chip.AD9694.Sequences
 	[ContextName("ConfigureChannels")]
     public class AD9694ConfigureChannelsSequence : DeviceSequenceTransaction
     {
+        public AD9694ConfigureChannelsSequence() : base(true)
+        {
+        }
+
         /// <summary>
         /// Sets the capture channels from the wizard settings, reports JESD errors and then runs
         /// ApplySettings.

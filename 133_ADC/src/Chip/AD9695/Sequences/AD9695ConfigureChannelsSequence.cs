@@ -18,6 +18,10 @@ namespace Chip.AD9695.Sequences
     [ContextName("ConfigureChannels")]
     public class AD9695ConfigureChannelsSequence : DeviceSequenceTransaction
     {
+        public AD9695ConfigureChannelsSequence() : base(true)
+        {
+        }
+
         protected override void DoInvoke()
         {
             // Both error categories are cleared on each run so messages from an earlier failed run

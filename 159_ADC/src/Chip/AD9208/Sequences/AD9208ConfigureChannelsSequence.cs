@@ -21,6 +21,10 @@ namespace Chip.AD9208.Sequences
     [ContextName("ConfigureChannels")]
     public class AD9208ConfigureChannelsSequence : DeviceSequenceTransaction
     {
+        public AD9208ConfigureChannelsSequence() : base(true)
+        {
+        }
+
         public ChipBase chip;
         protected override void DoInvoke()
         {

@@ -1,12 +1,16 @@
 using System;
 using System.Linq;
+using System.Numerics;
 using System.Reflection;
 using Castle.MicroKernel.Registration;
 using DortaTor.Csa;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.Chips;
+using DortaTor.Csa.Evaluation.Capture;
 using DortaTor.Csa.Evaluation.Chips.Data;
+using DortaTor.Csa.Evaluation.Data.Interfaces;
+using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Events;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Interfaces;
@@ -17,20 +21,21 @@ using Xunit;
 
 namespace AdcCaptureChips.Tests
 {
-    public class FifoCaptureTests
+    public class CaptureTests
     {
-        // The AD9208 and its ADS8-V1 FPGA chip on the ADS8-V1 of the SDP API stand-in: the chip's capture controller
-        // starts the FPGA FIFO over the FX3 register commands, finds it ready, and reads it through the SDP controller's
-        // FPGA data port (CsaFpgaWriteRead) after the FX3 data-path header: the stand-in's counting words.
+        // The program's DataCaptureToStore on the AD9208 with its ADS8-V1 FPGA chip, on the ADS8-V1 of the SDP API
+        // stand-in: ConfigureChannels runs on the capture task, the capture controller fills the FPGA FIFO over the
+        // FX3 register commands and reads it through the SDP FPGA data port (the stand-in's counting words), and
+        // the channel's samples reach a data set of the chip's analysis node.
         [Fact]
-        public void CaptureFifoOfTheAdcsFpgaChipIsReadThroughTheSdpDataPort()
+        public void CaptureToStoreReadsTheFpgaFifoIntoTheAnalysisNode()
         {
             Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", "ADS8V1");
             var host = AdcHost.Load("Chip.GenericFpga", "Chip.AD9208");
             host.Container.Register(
-                Component.For<ProtocolHandler>().ImplementedBy<CsaFpgaWriteReadHandler>().Named("CsaController." + typeof(CsaFpgaWriteReadHandler).ComponentName()).LifestyleTransient());
+                Component.For<ProtocolHandler>().ImplementedBy<CsaFpgaWriteReadHandler>().Named("CsaController." + typeof(CsaFpgaWriteReadHandler).ComponentName()).LifestyleTransient(),
+                Component.For<ProtocolHandler>().ImplementedBy<CsaSpiWriteReadHandler>().Named("CsaController." + typeof(CsaSpiWriteReadHandler).ComponentName()).LifestyleTransient());
             var chip = (StandardCaptureChip)host.Chip("Chip.AD9208.AD9208");
-            var fpga = host.Chip("Chip.AD9208.AD9208FpgaADS8");
             var carrier = new SdpCarrier(host.Container.Resolve<IChipFactory>());
             using (var finder = new CsaControllerFinder(new CarrierRepository(carrier), TransactionManager.TransactionBroker))
             {
@@ -38,23 +43,24 @@ namespace AdcCaptureChips.Tests
                 var item = finder.ControllerList.Single();
                 carrier.Controller = (IController)item.GetType().GetProperty("RealController", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item);
                 new EvalSubsystem(new EventMediator()).AddComponent(carrier);
-                carrier.Add(fpga);
+                carrier.Add(host.Chip("Chip.AD9208.AD9208FpgaADS8"));
                 carrier.Add(chip);
             }
 
-            // The chip's capture controller finds the FPGA chip on the controller that offers the data port, and reads
-            // its FIFO (054's HadDataCaptureController and HadFpgaReadFifo; their steps are protected).
-            var controller = chip.CaptureController;
-            var fpgaChip = controller.GetType().GetMethod("GetFpgaChip", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(controller, null);
-            Assert.Same(fpga, fpgaChip);
-            var fifo = controller.GetType().GetMethod("CreateFpgaFifo", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(controller, new[] { fpgaChip });
-            var fifoType = fifo.GetType();
-            fifoType.GetMethod("StartFillBytes", new[] { typeof(long) }).Invoke(fifo, new object[] { 64L });
-            Assert.True((bool)fifoType.GetProperty("IsReadyForRead").GetValue(fifo));
-            var bytes = (byte[])fifoType.GetMethod("ReadBytes", new[] { typeof(int), typeof(int) }).Invoke(fifo, new object[] { 0, 64 });
+            // One converter on eight lanes, N' 16 (L 8, M 1, F 1).
+            ((IDeviceParameter<int>)chip.Parameters["jtx_np_cfg"]).Data = 15;
+            ((IDeviceParameter<BigInteger>)chip.Parameters["virtual-parameter-validatedSampleCount"]).Data = 8192;
+            var capture = TransactionManager.TransactionBroker.Create<DataCaptureToStoreTransaction>();
+            capture.Context = chip;
+            TransactionManager.ExecuteTransaction(capture);
+            capture.TryThrow();
 
-            Assert.Equal(64, bytes.Length);
-            Assert.Equal(new ushort[] { 0, 1, 2, 31 }, new[] { 0, 1, 2, 31 }.Select(i => BitConverter.ToUInt16(bytes, 2 * i)));
+            var dataSet = chip.Children.OfType<DataAnalysisNode>().Single().History.Single();
+            var source = dataSet.SeriesSources.Single();
+            Assert.EndsWith(".Channel A", source);
+            var samples = dataSet.GetSeries<ISampleData>(source, "RawSamples");
+            Assert.Equal(8192, samples.SampleCount);
+            Assert.Equal(new[] { 0.0, 1, 8191 }, new[] { samples[0], samples[1], samples[8191] });
         }
 
         private sealed class CarrierRepository : IEvalComponentRepository
