@@ -252,22 +252,22 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9779A
         #endregion Component Designer generated code
 
         #region Variable Declarations
-        private System.Windows.Forms.GroupBox groupBox_dataPlayback;
+        protected System.Windows.Forms.GroupBox groupBox_dataPlayback;
         private System.Windows.Forms.Button button_stop;
         private System.Windows.Forms.ProgressBar progressBar_downloadProgress;
         private System.Windows.Forms.Label label9;
-        private System.Windows.Forms.Label label_Idatavector;
+        protected System.Windows.Forms.Label label_Idatavector;
         private System.Windows.Forms.Button button_download;
         private System.Windows.Forms.Button button_pause;
         private System.Windows.Forms.Button button_play;
         private System.Windows.Forms.Timer timer_dcoDetect;
         private System.Windows.Forms.Button button_idlePattern;
-        private System.Windows.Forms.Label label1;
+        protected System.Windows.Forms.Label label1;
         private System.Windows.Forms.Label label3;
         private NationalInstruments.UI.WindowsForms.NumericEdit numericEdit_DCOfreq;
 
         #endregion Variable Declarations
-        private Interfaces.VectorSelectionBox vectorSelectionBoxQ;
-        private Interfaces.VectorSelectionBox vectorSelectionBoxI;
+        protected Interfaces.VectorSelectionBox vectorSelectionBoxQ;
+        protected Interfaces.VectorSelectionBox vectorSelectionBoxI;
     }
 }

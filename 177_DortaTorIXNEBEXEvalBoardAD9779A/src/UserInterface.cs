@@ -106,12 +106,52 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9779A
 
             // The frame sync mode is set once here, after the FPGA image is loaded and before any
             // download.
-            this.lvdsInterface.FrameSyncMode = Enumerations.FrameSyncMode.Frame_Sync;
+            this.SetFrameSyncMode(this.lvdsInterface);
 
             this.timer_dcoDetect.Enabled = true;
         }
 
         #endregion Public Methods
+
+        /// <summary>
+        /// Sets the unit's frame sync mode for the board.
+        /// </summary>
+        protected virtual void SetFrameSyncMode(ILvds lvds)
+        {
+            lvds.FrameSyncMode = Enumerations.FrameSyncMode.Frame_Sync;
+        }
+
+        /// <summary>
+        /// Sets the port width and starts the download of the I and Q vectors (an empty channel as zeros).
+        /// </summary>
+        protected virtual void DownloadVectors(ILvds lvds, IDataVector vectorI, IDataVector vectorQ)
+        {
+            lvds.LVDSPortWidth = Enumerations.LVDSPortWidth.Bit8;
+
+            var vectorDataI = vectorI.Data;
+            var vectorDataQ = vectorQ.Data;
+            int[,] data = new int[2, Math.Max(vectorDataI.Length, vectorDataQ.Length)];
+            for (int k = 0; k < data.GetLength(1); k++)
+            {
+                if (k < vectorDataQ.Length)
+                {
+                    data[1, k] = Convert.ToInt32(vectorDataQ[k]);
+                }
+                else
+                {
+                    data[1, k] = 0;
+                }
+                if (k < vectorDataI.Length)
+                {
+                    data[0, k] = Convert.ToInt32(vectorDataI[k]);
+                }
+                else
+                {
+                    data[0, k] = 0;
+                }
+            }
+            lvds.DownloadDataVectorAsync<int>(data);
+        }
 
         protected override void Dispose(bool disposing)
         {
@@ -275,31 +315,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9779A
 
             try
             {
-                this.lvdsInterface.LVDSPortWidth = Enumerations.LVDSPortWidth.Bit8;
-
-                var vectorDataI = this.vectorSelectionBoxI.SelectedVector.Data;
-                var vectorDataQ = this.vectorSelectionBoxQ.SelectedVector.Data;
-                int[,] data = new int[2, Math.Max(vectorDataI.Length, vectorDataQ.Length)];
-                for (int k = 0; k < data.GetLength(1); k++)
-                {
-                    if (k < vectorDataQ.Length)
-                    {
-                        data[1, k] = Convert.ToInt32(vectorDataQ[k]);
-                    }
-                    else
-                    {
-                        data[1, k] = 0;
-                    }
-                    if (k < vectorDataI.Length)
-                    {
-                        data[0, k] = Convert.ToInt32(vectorDataI[k]);
-                    }
-                    else
-                    {
-                        data[0, k] = 0;
-                    }
-                }
-                lvdsInterface.DownloadDataVectorAsync<int>(data);
+                this.DownloadVectors(this.lvdsInterface, this.vectorSelectionBoxI.SelectedVector, this.vectorSelectionBoxQ.SelectedVector);
             }
             catch (Exception ex)
             {
