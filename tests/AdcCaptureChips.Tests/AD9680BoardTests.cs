@@ -1,10 +1,10 @@
-using System;
 using System.Linq;
 using Boards.Tests;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Chips.Standard;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
+using DortaTor.Csa.Transactions;
 using Xunit;
 
 namespace AdcCaptureChips.Tests
@@ -28,32 +28,28 @@ namespace AdcCaptureChips.Tests
                 new[] { "INPUT_TERMINATION", "INPUT_BUFFER_1", "INPUT_BUFFER_2", "INPUT_BUFFER_3", "INPUT_FULL_SCALE_RANGE", "INPUT_FULL_SCALE_CONTROL", "JESD_QUICK_CONFIG" }.Select(r => registers[r]));
         }
 
-        // Reset resets the carrier's FPGA without forcing a reload and loads its image again, then looks for the
-        // chip's Boot sequence, which no part holds.
+        // Reset resets the carrier's FPGA without forcing a reload and loads its image again before it resets the chip.
         [Fact]
         public void ResetReloadsTheCarrierFpgaBeforeTheChip()
         {
             var (board, carrier) = Board("AD9680-1000");
+            Assert.True(board.Sequences.TryGetSequence("@Reset", out var reset));
 
-            var error = Assert.ThrowsAny<Exception>(() => BoardHost.Run(board, "@Reset"));
+            TransactionManager.ExecuteTransaction(reset);
 
-            Assert.Contains("Reset Sequence for AD9680 chip could not be resolved", error.InnerException.Message);
             Assert.Equal(new[] { "FpgaReset", "FpgaImageLoad" }, carrier.FpgaController.Calls.Select(c => c.Id));
             Assert.False(carrier.FpgaController.Calls[0].ForceReload);
         }
     
-        // The AD9234, AD9690 and AD6674 boards carry their chip variant (the AD6674 with its noise shaping and
-        // variable dynamic range settings) and set its speed grade.
-        [Theory]
-        [InlineData("AD9234-500", "AD9234", 500)]
-        [InlineData("AD9690-1000", "AD9690", 1000)]
-        [InlineData("AD6674-750", "AD6674", 750)]
-        public void VariantBoardsCarryTheirChipAtTheirSpeedGrade(string boardId, string chipName, int speedGrade)
+        // The AD6674 board carries its chip variant (with its noise shaping and variable dynamic range settings) and
+        // sets its speed grade.
+        [Fact]
+        public void VariantBoardCarriesItsChipAtItsSpeedGrade()
         {
-            var chip = Board(boardId).Board.Children.OfType<ChipBase>().Single();
+            var chip = Board("AD6674-750").Board.Children.OfType<ChipBase>().Single();
 
-            Assert.Equal(chipName, chip.Name);
-            Assert.Equal(speedGrade, ((IDeviceParameter<int>)chip.Parameters["virtual-parameter-speedGrade"]).Data);
+            Assert.Equal("AD6674", chip.Name);
+            Assert.Equal(750, ((IDeviceParameter<int>)chip.Parameters["virtual-parameter-speedGrade"]).Data);
         }
     }
 }

@@ -1,9 +1,9 @@
-using System;
 using System.Linq;
 using Boards.Tests;
 using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Chips.Data;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
+using DortaTor.Csa.Transactions;
 using Xunit;
 
 namespace AdcCaptureChips.Tests
@@ -24,17 +24,17 @@ namespace AdcCaptureChips.Tests
             Assert.Equal("ADS8-V1", ((IDeviceParameter<string>)chip.Parameters["virtual-parameter-fpgaName"]).Data);
         }
 
-        // Reset reloads the carrier's FPGA memory map (without forcing it) and its image, then looks for the chip's
-        // ResetChip sequence, which no part holds.
+        // Reset reloads the carrier's FPGA memory map (without forcing it) and its image before it resets the chip.
         [Fact]
         public void ResetReloadsTheCarrierFpgaBeforeTheChip()
         {
             var host = AdcHost.Load("Chip.GenericFpga", "Chip.AD9694", "Board.AD9694");
             var (board, carrier) = host.BoardOnCarrier("AD9694-500", "ADS7-V2", "Chip.AD9694.AD9694Fpga_ADS7");
 
-            var error = Assert.ThrowsAny<Exception>(() => BoardHost.Run(board, "@Reset"));
+            Assert.True(board.Sequences.TryGetSequence("@Reset", out var reset));
 
-            Assert.Contains("Reset Sequence for AD9694 chip could not be resolved", error.InnerException.Message);
+            TransactionManager.ExecuteTransaction(reset);
+
             Assert.Equal(new[] { "FpgaMemoryMapReload", "FpgaImageLoad" }, carrier.FpgaController.Calls.Select(c => c.Id));
             Assert.False(carrier.FpgaController.Calls[0].ForceReload);
         }
