@@ -147,7 +147,7 @@ namespace Chip.AD9680
                     if (s.GetFirst<BigInteger>() > (BigInteger) Math.Pow(2, 20))
                     {
                         t.SetData(useStreaming.UniqueId, true);
-                        t.SetData(updateMode.UniqueId, (int) CaptureUpdateMode.Blocking);
+                        t.SetData(updateMode.UniqueId, (int) CaptureUpdateMode.Append);
                     }
                     else
                     {

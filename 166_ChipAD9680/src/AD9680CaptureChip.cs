@@ -160,7 +160,7 @@ namespace Chip.AD9680
                 // always set together so they cannot disagree.
                 if (s.GetFirst<BigInteger>() > BigInteger.Pow(2, 20)){
                     t.SetData(useStreaming.UniqueId, true);
-                    t.SetData(updateMode.UniqueId, (int)CaptureUpdateMode.Blocking);
+                    t.SetData(updateMode.UniqueId, (int)CaptureUpdateMode.Append);
                 } else{
                     t.SetData(useStreaming.UniqueId, false);
                     t.SetData(updateMode.UniqueId, (int)CaptureUpdateMode.Refresh);
