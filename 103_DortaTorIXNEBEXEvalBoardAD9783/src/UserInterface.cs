@@ -5,8 +5,8 @@ using DortaTor.Vector.Common;
 namespace DortaTor.IXNEBEX.EvalBoard.AD9783
 {
     /// <summary>
-    /// The board panel: 177's panel with I and Q vectors downloaded on the 16-bit LVDS port, I and Q words in turn,
-    /// and the unit's frame sync left as it is.
+    /// The board panel: the AD9779A panel with I and Q vectors downloaded on the 16-bit LVDS port, I and Q words in
+    /// turn, and the unit's frame sync left as it is.
     /// </summary>
     public class UserInterface : AD9779A.UserInterface
     {

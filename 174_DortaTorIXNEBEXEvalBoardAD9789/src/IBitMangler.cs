@@ -1,5 +1,3 @@
-// Written for this part: the interface that BitManglerBase implements was missing; its members are the two that
-// BitManglerBase declares.
 namespace DortaTor.IXNEBEX.EvalBoard.AD9789
 {
     /// <summary>Forms the unit's two LVDS data rows from the words of the DAC's data bus, or from I and Q.</summary>

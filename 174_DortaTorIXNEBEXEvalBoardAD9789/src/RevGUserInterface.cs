@@ -7,9 +7,9 @@ using DortaTor.Vector.Common;
 namespace DortaTor.IXNEBEX.EvalBoard.AD9789
 {
     /// <summary>
-    /// The board panel: 177's panel with one vector of the DAC's data-bus words, spread by the board's bit mangler
-    /// over the unit's 16-bit LVDS port, the bus width in place of the Q vector, and the bus preview; the unit's frame
-    /// sync is left as it is.
+    /// The board panel: the AD9779A panel with one vector of the DAC's data-bus words, spread by the board's bit
+    /// mangler over the unit's 16-bit LVDS port, the bus width in place of the Q vector, and the bus preview; the
+    /// unit's frame sync is left as it is.
     /// </summary>
     public partial class RevGUserInterface : AD9779A.UserInterface
     {

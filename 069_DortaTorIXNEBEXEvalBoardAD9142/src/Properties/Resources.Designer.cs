@@ -1,4 +1,3 @@
-// Written for this part: its Properties.Resources class (the panel's button images) was missing; the images are blank placeholders in Resources.resx.
 namespace DortaTor.IXNEBEX.EvalBoard.AD9142.Properties {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
