@@ -1,7 +1,7 @@
-// The designer half of Form_XilinxJESD204debug, which the part lacks, written from the fields, handlers and register
-// writes of its other halves: every control in a plain flow layout on its tab (transceivers, framers, lane mapping),
-// each input captioned with its register field, the combo boxes listing the register values (the DRP targets by the
-// names the read and write handlers switch on), and each handler wired to the controls whose values it writes.
+// The designer half of Form_XilinxJESD204debug: every control in a plain flow layout on its tab (transceivers,
+// framers, lane mapping), each input captioned with its register field, the combo boxes listing the register values
+// (the DRP targets by the names the read and write handlers switch on), and each handler wired to the controls whose
+// values it writes.
 namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 {
     using System.Windows.Forms;
