@@ -29,6 +29,7 @@ using DortaTor.Csa.Preferences;
 using DortaTor.Csa.UI;
 using DortaTor.Csa.UI.Dialogs;
 using DortaTor.Csa.UI.Management;
+using DortaTor.Csa.UI.Themes;
 using DortaTor.Csa.Utilities;
 
 namespace DortaTor.Csa.App.Wpf
@@ -251,6 +252,10 @@ namespace DortaTor.Csa.App.Wpf
                 Splasher.CloseSplash();
                 return;
             }
+
+            // The core has loaded the UI assemblies by now, so the theme dictionaries they hold merge into the
+            // application resources before any view looks a style up.
+            ThemeSelector.ApplyPreferredTheme();
 
             // WPF treats the first window created as MainWindow, and that may be the signing
             // dialog. This mode is switched on only after the dialog is gone, and MainWindow is
