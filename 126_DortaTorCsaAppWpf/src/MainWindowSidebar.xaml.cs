@@ -5,14 +5,15 @@ namespace DortaTor.Csa.App.Wpf
     using System.Linq;
     using System.Windows;
     using System.Windows.Threading;
+    using DortaTor.Csa.App.UI.Views;
     using DortaTor.Csa.App.Wpf.ViewModels;
     using DortaTor.Csa.Hardware.UI;
     using DortaTor.Csa.UI;
     using DortaTor.Csa.UI.Management;
 
     /// <summary>
-    /// The main shell window: a side bar with the tools, start, help and recent sessions beside the docking
-    /// area, and the hardware monitor and status-bar icons below.
+    /// The main shell window: a side bar with the tools, start, sessions, plug-ins, help and recent sessions beside
+    /// the navigation toolbar and the docking area, and the hardware monitor and status-bar icons below.
     /// </summary>
     public partial class MainWindowSidebar : IShell, IDisposable
     {
@@ -24,13 +25,15 @@ namespace DortaTor.Csa.App.Wpf
         private IToolView hardwareMonitor;
         private bool disposed;
 
-        public MainWindowSidebar(MainWindowSidebarViewModel viewModel, IDockingAdapter dockingAdapter, UserSettings userSettings, UsbAttachmentNotifier usbNotifier)
+        public MainWindowSidebar(MainWindowSidebarViewModel viewModel, IDockingAdapter dockingAdapter, UserSettings userSettings, UsbAttachmentNotifier usbNotifier,
+            NavigationToolbarView navigationToolbar)
         {
             this.InitializeComponent();
             this.viewModel = viewModel;
             this.userSettings = userSettings;
             this.usbNotifier = usbNotifier;
             this.DataContext = viewModel;
+            this.NavigationToolbarContent.Content = navigationToolbar;
             this.DockingAdapter = dockingAdapter;
             this.HardwareMonitor = viewModel.ToolViewStore.GetToolView(HardwareMonitorViewId);
             // Keeps the side bar's tool toggles in step with the tool tabs, however they are opened or closed.
