@@ -21,7 +21,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
     /// User control to generate DOCSIS 3.0 signals. Carrier lists are managed through an interal TreeView.
     /// Inherits from System.Windows.Forms.UserControl and implements IVectorGeneratorUI.
     /// </summary>
-    public partial class VectorGeneratorUI_CIFR : VectorGeneratorControl, IVectorGeneratorUI
+    public partial class VectorGeneratorUI_CIFR : VectorGeneratorScreen, IVectorGeneratorUI
     {
         /// <summary>
         /// Enumeration to describe the output format of the raw data returned from Generate().
@@ -80,6 +80,14 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
         #endregion
 
         #region Constructor/In/Out
+        public VectorGeneratorUI_CIFR(IVectorGeneratorParent parent)
+            : this()
+        {
+            Join(parent, "Cable Infrastructure", Generate, () => SampleRate, () => Resolution, () => GenerateComplex);
+            MouseClicked += Clicked;
+            VectorChanged += Changed;
+        }
+
         /// <summary>
         /// Constructor.
         /// </summary>

@@ -22,7 +22,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
     /// Settings panel for point-to-point channels. It holds the carrier list and global rates, and
     /// builds scaled I/Q vectors through the embedded Python wrappers.
     /// </summary>
-    public partial class VectorGeneratorUI_PtP : VectorGeneratorControl, IVectorGeneratorUI
+    public class VectorGeneratorUI_PtP : VectorGeneratorScreen, IVectorGeneratorUI
     {
         public delegate void dClicked(Keys modiferKeys);
         public delegate void dVectorChanged();
@@ -51,6 +51,14 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
         PyMethod pyMethod_BuildTxSystem;
         PyMethod pyMethod_GetProperties;
         PythonInterpreter PyInterpreter;
+
+        public VectorGeneratorUI_PtP(IVectorGeneratorParent parent)
+            : this()
+        {
+            Join(parent, "Point to Point", Generate, () => SampleRate, () => Resolution, () => GenerateComplex);
+            MouseClicked += Clicked;
+            VectorChanged += Changed;
+        }
 
         public VectorGeneratorUI_PtP()
         {

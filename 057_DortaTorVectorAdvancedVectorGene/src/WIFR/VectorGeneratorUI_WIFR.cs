@@ -24,7 +24,7 @@ using DortaTor.Vector.AdvancedVectorGenerator.WIFR.WiMAX;
 
 namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
 {
-    public partial class VectorGeneratorUI_WIFR : VectorGeneratorControl, IVectorGeneratorUI
+    public partial class VectorGeneratorUI_WIFR : VectorGeneratorScreen, IVectorGeneratorUI
     {
         public delegate void dVectorChanged();
         public event dVectorChanged VectorChanged;
@@ -84,6 +84,14 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
 
 
         #region DECLARATIONS
+
+        public VectorGeneratorUI_WIFR(IVectorGeneratorParent parent)
+            : this()
+        {
+            Join(parent, "Wireless Infrastructure", Generate, () => SampleRate, () => Resolution, () => GenerateComplex);
+            MouseClicked += Clicked;
+            VectorChanged += Changed;
+        }
 
         public VectorGeneratorUI_WIFR()
         {
