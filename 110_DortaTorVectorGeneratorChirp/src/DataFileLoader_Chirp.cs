@@ -1,8 +1,6 @@
 using System;
 using System.Drawing;
-using System.Globalization;
 using System.Windows.Forms;
-using System.Xml;
 using DortaTor.Vector.Common;
 using NationalInstruments.UI;
 using NationalInstruments.UI.WindowsForms;
@@ -13,118 +11,45 @@ namespace DortaTor.Vector.Generator.Chirp
     /// Panel of a chirp in the DataFileLoader: its start and stop frequencies and the other
     /// parameters, and its vector (I, or I and Q when complex). Saved as a Chirp element.
     /// </summary>
-    public class DataFileLoader_Chirp : VectorGeneratorControl
+    public class DataFileLoader_Chirp : VectorGeneratorPanel
     {
-        private const string ChirpName = "Chirp";
         private readonly Chirp generator;
-        private readonly IVectorGeneratorParent parent;
-        private readonly DataGenerated vectorI = new DataGenerated();
-        private readonly DataGenerated vectorQ = new DataGenerated();
-        private readonly balloonPopup popup = new balloonPopup { IsBalloon = true, ToolTipTitle = "Value refused" };
-        private bool loading;
 
-        private Label label_displayIndex;
-        private Label label_name;
-        private Label label_actual;
-        private Label label_resolution;
         private NumericEdit numericEdit_startFrequency;
         private NumericEdit numericEdit_stopFrequency;
         private NumericEdit numericEdit_amplitude;
         private NumericEdit numericEdit_phase;
         private NumericEdit numericEdit_offset;
-        private NumericEdit numericEdit_sampleRate;
-        private NumericEdit numericEdit_samples;
-        private NumericEdit numericEdit_resolution;
-        private CheckBox checkBox_unsigned;
         private CheckBox checkBox_allowEven;
-        private CheckBox checkBox_complex;
 
         public DataFileLoader_Chirp(Chirp generator, IVectorGeneratorParent parent)
+            : base("Chirp", "Chirp", parent, new balloonPopup { IsBalloon = true, ToolTipTitle = "Value refused" }, 104,
+                  generator.GenerateI, generator.GenerateQ, () => generator.NumberOfSamples)
         {
             this.generator = generator;
-            this.parent = parent;
             InitializeComponent();
-
-            vectorI.DataNeeded += generator.GenerateI;
-            vectorQ.DataNeeded += generator.GenerateQ;
-            foreach (DataGenerated v in new[] { vectorI, vectorQ })
-            {
-                v.DisplayName = ChirpName;
-                v.CountUpdateRequested += s => ((DataGenerated)s).SetCount(generator.NumberOfSamples);
-                // A board that needs another number format or resolution sets it on the vector.
-                v.NumberFormatChanged += s => checkBox_unsigned.Checked = s.NumberFormat == DataVectorNumberFormat.Unsigned;
-                v.ResolutionChanged += s => { if (numericEdit_resolution.Value != s.Resolution) numericEdit_resolution.Value = s.Resolution; };
-            }
             ApplyParameters();
         }
 
         private void InitializeComponent()
         {
             SuspendLayout();
-            BackColor = SystemColors.Window;
-            BorderStyle = BorderStyle.FixedSingle;
-            Size = new Size(900, 104);
-
-            label_displayIndex = new Label { Location = new Point(3, 3), AutoSize = true, Font = new Font(Font, FontStyle.Bold), Cursor = Cursors.Hand };
-            label_displayIndex.MouseClick += (s, e) => parent?.ControlClicked(this, ModifierKeys);
-            label_name = new Label { Location = new Point(40, 3), AutoSize = true, Text = ChirpName };
-            label_name.MouseClick += (s, e) => parent?.ControlClicked(this, ModifierKeys);
-            Controls.Add(label_displayIndex);
-            Controls.Add(label_name);
-
-            numericEdit_startFrequency = AddEdit("Start", 0, 26, 1e6, NumericFormatMode.CreateEngineeringMode("S6'Hz'", true));
-            numericEdit_stopFrequency = AddEdit("Stop", 1, 26, 10e6, NumericFormatMode.CreateEngineeringMode("S6'Hz'", true));
+            numericEdit_startFrequency = AddEdit("Start", 0, 26, 1e6, NumericFormatMode.CreateEngineeringMode("S6'Hz'", true), "StartFrequency");
+            numericEdit_stopFrequency = AddEdit("Stop", 1, 26, 10e6, NumericFormatMode.CreateEngineeringMode("S6'Hz'", true), "StopFrequency");
             numericEdit_amplitude = AddEdit("Amplitude", 2, 26, 0, NumericFormatMode.CreateGenericMode("0.0## 'dB'"));
             numericEdit_offset = AddEdit("Offset", 3, 26, 0, NumericFormatMode.CreateSimpleDoubleMode());
-            numericEdit_sampleRate = AddEdit("Sample Rate", 0, 52, 100e6, NumericFormatMode.CreateEngineeringMode("S6'Hz'", true));
-            numericEdit_samples = AddEdit("Samples", 1, 52, 4096, NumericFormatMode.CreateGenericMode("F0"));
             numericEdit_phase = AddEdit("Phase", 4, 26, 0, NumericFormatMode.CreateGenericMode("0.0 '°'"));
-            numericEdit_resolution = AddEdit("Resolution", 2, 52, 16, NumericFormatMode.CreateGenericMode("0 'bits'"));
-            label_resolution = (Label)Controls[Controls.Count - 2];
-            numericEdit_sampleRate.Range = new Range(double.Epsilon, double.MaxValue);
-            numericEdit_samples.Range = new Range(1, int.MaxValue);
-            numericEdit_resolution.Range = new Range(1, 32);
-            ShowResolutionControl = false;
-
-            checkBox_unsigned = AddCheck("Unsigned", 3, 52);
-            checkBox_allowEven = AddCheck("Allow even cycles", 4, 52);
-            checkBox_complex = AddCheck("Complex (I/Q)", 3, 78);
-
-            label_actual = new Label { Location = new Point(6, 80), AutoSize = true };
-            Controls.Add(label_actual);
+            AddSampling(new Point(0, 52), new Point(1, 52), new Point(2, 52), new Point(3, 52));
+            checkBox_allowEven = AddCheck("Allow even cycles", "AllowEvenCycles", 4, 52);
+            checkBox_complex = AddCheck("Complex (I/Q)", "Complex", 3, 78);
             ResumeLayout(false);
-        }
-
-        private NumericEdit AddEdit(string text, int column, int y, double value, NumericFormatMode format)
-        {
-            Controls.Add(new Label { Text = text + ":", Location = new Point(6 + column * 180, y + 3), Size = new Size(78, 16) });
-            var edit = new NumericEdit { Location = new Point(84 + column * 180, y), Size = new Size(92, 20), FormatMode = format, Value = value };
-            edit.AfterChangeValue += (s, e) => ParameterChanged();
-            Controls.Add(edit);
-            return edit;
-        }
-
-        private CheckBox AddCheck(string text, int column, int y)
-        {
-            var check = new CheckBox { Text = text, Location = new Point(6 + column * 180, y), AutoSize = true };
-            check.CheckedChanged += (s, e) => ParameterChanged();
-            Controls.Add(check);
-            return check;
-        }
-
-        private void ParameterChanged()
-        {
-            if (loading || generator == null)
-                return;
-            ApplyParameters();
-            parent?.RefreshLoadedFiles();
         }
 
         /// <summary>
         /// Hands the values of the panel to the generator; a start or stop frequency above half the
         /// sample rate is refused and reported.
         /// </summary>
-        private void ApplyParameters()
+        protected override void ApplyParameters()
         {
             generator.ScalingMode = Chirp.ScalingModes.Resolution;
             generator.Resolution = (int)numericEdit_resolution.Value;
@@ -138,122 +63,20 @@ namespace DortaTor.Vector.Generator.Chirp
             // The offset of unsigned data takes the amplitude of the moment, so it comes after it.
             generator.Unsigned = checkBox_unsigned.Checked;
             generator.Offset = numericEdit_offset.Value;
-
-            foreach (DataGenerated v in new[] { vectorI, vectorQ })
-            {
-                v.SampleRate = generator.SampleRate;
-                v.Resolution = generator.Resolution;
-            }
-            vectorI.SubIndex = checkBox_complex.Checked ? "I" : string.Empty;
-            vectorQ.SubIndex = "Q";
+            SetVectors(generator.SampleRate, generator.Resolution);
 
             var hz = new FormatString(FormatStringMode.Engineering, "S'Hz'");
             double highest = Math.Max(Math.Abs(generator.StartFrequency), Math.Abs(generator.EndFrequency));
             if (highest > generator.SampleRate / 2.0)
             {
-                label_actual.ForeColor = Color.Red;
-                label_actual.Text = "Sample Rate should be ≥ " + hz.FormatDouble(highest * 2.0);
-                if (IsHandleCreated)
-                    popup.Show(label_actual.Text, numericEdit_stopFrequency, 0, numericEdit_stopFrequency.Height, 3000);
+                ShowStatus("Sample Rate should be ≥ " + hz.FormatDouble(highest * 2.0), true);
+                Refuse(Status, numericEdit_stopFrequency);
             }
             else
             {
-                label_actual.ForeColor = SystemColors.ControlText;
-                label_actual.Text = "Sweep: " + hz.FormatDouble(generator.StartFrequency) + " to " + hz.FormatDouble(generator.EndFrequency)
-                    + " in " + generator.NumberOfSamples + " samples";
+                ShowStatus("Sweep: " + hz.FormatDouble(generator.StartFrequency) + " to " + hz.FormatDouble(generator.EndFrequency)
+                    + " in " + generator.NumberOfSamples + " samples", false);
             }
-        }
-
-        /// <summary>
-        /// The status line: the sweep, or why the values are refused.
-        /// </summary>
-        public string Status => label_actual.Text;
-
-        public override IDataVector[] Vectors =>
-            checkBox_complex.Checked ? new IDataVector[] { vectorI, vectorQ } : new IDataVector[] { vectorI };
-
-        public override int DisplayIndex
-        {
-            get { return vectorI.DisplayIndex; }
-            set
-            {
-                vectorI.DisplayIndex = value;
-                vectorQ.DisplayIndex = value;
-                label_displayIndex.Text = value.ToString();
-            }
-        }
-
-        public override bool Selected
-        {
-            get { return BackColor.ToKnownColor() == KnownColor.ActiveCaption; }
-            set { BackColor = Color.FromKnownColor(value ? KnownColor.ActiveCaption : KnownColor.Window); }
-        }
-
-        public override bool ShowResolutionControl
-        {
-            get { return numericEdit_resolution.Visible; }
-            set { numericEdit_resolution.Visible = value; label_resolution.Visible = value; }
-        }
-
-        public override void SaveXMLConfig(XmlWriter xml)
-        {
-            xml.WriteStartElement(ChirpName.Replace(" ", string.Empty));
-            Write(xml, "StartFrequency", numericEdit_startFrequency.Value);
-            Write(xml, "StopFrequency", numericEdit_stopFrequency.Value);
-            Write(xml, "Amplitude", numericEdit_amplitude.Value);
-            Write(xml, "Phase", numericEdit_phase.Value);
-            Write(xml, "Offset", numericEdit_offset.Value);
-            Write(xml, "SampleRate", numericEdit_sampleRate.Value);
-            Write(xml, "Samples", numericEdit_samples.Value);
-            Write(xml, "Resolution", numericEdit_resolution.Value);
-            xml.WriteAttributeString("Unsigned", XmlConvert.ToString(checkBox_unsigned.Checked));
-            xml.WriteAttributeString("AllowEvenCycles", XmlConvert.ToString(checkBox_allowEven.Checked));
-            xml.WriteAttributeString("Complex", XmlConvert.ToString(checkBox_complex.Checked));
-            xml.WriteEndElement();
-        }
-
-        public override void LoadXMLConfig(XmlReader xml)
-        {
-            xml.MoveToContent();
-            loading = true;
-            try
-            {
-                Read(xml, "StartFrequency", numericEdit_startFrequency);
-                Read(xml, "StopFrequency", numericEdit_stopFrequency);
-                Read(xml, "Amplitude", numericEdit_amplitude);
-                Read(xml, "Phase", numericEdit_phase);
-                Read(xml, "Offset", numericEdit_offset);
-                Read(xml, "SampleRate", numericEdit_sampleRate);
-                Read(xml, "Samples", numericEdit_samples);
-                Read(xml, "Resolution", numericEdit_resolution);
-                checkBox_unsigned.Checked = xml.GetAttribute("Unsigned") == "true";
-                checkBox_allowEven.Checked = xml.GetAttribute("AllowEvenCycles") == "true";
-                checkBox_complex.Checked = xml.GetAttribute("Complex") == "true";
-            }
-            finally
-            {
-                loading = false;
-            }
-            ParameterChanged();
-        }
-
-        private static void Write(XmlWriter xml, string name, double value)
-        {
-            xml.WriteAttributeString(name, value.ToString("R", CultureInfo.InvariantCulture));
-        }
-
-        private static void Read(XmlReader xml, string name, NumericEdit edit)
-        {
-            string value = xml.GetAttribute(name);
-            if (value != null)
-                edit.Value = double.Parse(value, CultureInfo.InvariantCulture);
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-                popup.Dispose();
-            base.Dispose(disposing);
         }
     }
 }
