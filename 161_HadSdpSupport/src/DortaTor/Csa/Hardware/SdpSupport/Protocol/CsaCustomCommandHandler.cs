@@ -1,5 +1,3 @@
-using DortaTor.Csa.Exceptions;
-using DortaTor.Csa.Hardware.Exceptions;
 using DortaTor.Csa.Hardware.Protocol;
 using DortaTor.Csa.Transactions;
 
@@ -12,7 +10,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
     /// bytes back; the chips' capture controllers look it up as "CsaCustomCommand".
     /// </summary>
     [ContextName("CsaCustomCommand")]
-    public class CsaCustomCommandHandler : ProtocolHandler, IGenericWriteReadHandler
+    public class CsaCustomCommandHandler : CsaHandlerBase<SdpBase>, IGenericWriteReadHandler
     {
         private byte[] result;
 
@@ -28,31 +26,9 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
 
         byte[] ITransactionResult<byte[]>.Result => this.result;
 
-        protected SdpBase Sdp { get; private set; }
-
-        protected override void OnLocked()
-        {
-            SdpBase sdp;
-            if (!CsaController.TryGetSdp(Controller, out sdp))
-            {
-                throw new Exception<ProtocolExceptionArgs>(new ProtocolExceptionArgs(), "Could not get the SDP object!");
-            }
-
-            this.Sdp = sdp;
-        }
-
-        protected override void CreateValidators()
-        {
-        }
-
-        protected override void OnUnlocking()
-        {
-            this.Sdp = null;
-        }
-
         protected override void DoProtocolOperation()
         {
-            this.Sdp.userCmdU8(this.CommandId, this.Parameters ?? new uint[0], this.WriteBytes ?? new byte[0], this.ReadCount, out this.result);
+            this.Peripheral.userCmdU8(this.CommandId, this.Parameters ?? new uint[0], this.WriteBytes ?? new byte[0], this.ReadCount, out this.result);
         }
     }
 }

@@ -1,7 +1,5 @@
 using System;
 
-using DortaTor.Csa.Exceptions;
-using DortaTor.Csa.Hardware.Exceptions;
 using DortaTor.Csa.Hardware.Protocol;
 using DortaTor.Csa.Transactions;
 
@@ -13,7 +11,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
     /// Compares the firmware version of the SDP with the one required (the same, or at least it).
     /// </summary>
     [ContextName(typeof(IFirmwareCheckHandler))]
-    public class CsaFirmwareCheckHandler : ProtocolHandler, IFirmwareCheckHandler
+    public class CsaFirmwareCheckHandler : CsaHandlerBase<SdpBase>, IFirmwareCheckHandler
     {
         private bool result;
 
@@ -26,31 +24,9 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
 
         bool ITransactionResult<bool>.Result => this.result;
 
-        protected SdpBase Sdp { get; private set; }
-
-        protected override void OnLocked()
-        {
-            SdpBase sdp;
-            if (!CsaController.TryGetSdp(Controller, out sdp))
-            {
-                throw new Exception<ProtocolExceptionArgs>(new ProtocolExceptionArgs(), "Could not get the SDP object!");
-            }
-
-            this.Sdp = sdp;
-        }
-
-        protected override void CreateValidators()
-        {
-        }
-
-        protected override void OnUnlocking()
-        {
-            this.Sdp = null;
-        }
-
         protected override void DoProtocolOperation()
         {
-            this.result = IsVersionMet(this.Sdp, this.Version, this.ExactMatch);
+            this.result = IsVersionMet(this.Peripheral, this.Version, this.ExactMatch);
         }
 
         /// <summary>

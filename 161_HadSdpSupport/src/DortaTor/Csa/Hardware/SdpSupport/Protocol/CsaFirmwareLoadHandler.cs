@@ -18,13 +18,13 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
 
         protected override void DoProtocolOperation()
         {
-            if (!this.ForceReload && IsVersionMet(this.Sdp, this.Version, true))
+            if (!this.ForceReload && IsVersionMet(this.Peripheral, this.Version, true))
             {
                 this.loaded = true;
                 return;
             }
 
-            this.Sdp.programSdramChecked(this.FirmwarePath, true, out bool valid);
+            this.Peripheral.programSdramChecked(this.FirmwarePath, true, out bool valid);
             this.loaded = valid;
         }
     }

@@ -1,5 +1,3 @@
-using DortaTor.Csa.Exceptions;
-using DortaTor.Csa.Hardware.Exceptions;
 using DortaTor.Csa.Hardware.Protocol;
 using DortaTor.Csa.Transactions;
 
@@ -11,7 +9,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
     /// Whether the FPGA of the controller board holds a configuration.
     /// </summary>
     [ContextName(typeof(IFpgaImageCheckHandler))]
-    public class CsaFpgaCheckHandler : ProtocolHandler, IFpgaImageCheckHandler
+    public class CsaFpgaCheckHandler : CsaHandlerBase<IFpga>, IFpgaImageCheckHandler
     {
         private bool result;
 
@@ -24,28 +22,6 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
 
         bool ITransactionResult<bool>.Result => this.result;
 
-        protected IFpga Fpga { get; private set; }
-
-        protected override void OnLocked()
-        {
-            IFpga fpga;
-            if (!Controller.TryGetInterface<IFpga>(out fpga))
-            {
-                throw new Exception<ProtocolExceptionArgs>(new ProtocolExceptionArgs(), "Could not get the IFpga object!");
-            }
-
-            this.Fpga = fpga;
-        }
-
-        protected override void CreateValidators()
-        {
-        }
-
-        protected override void OnUnlocking()
-        {
-            this.Fpga = null;
-        }
-
         protected override void DoProtocolOperation()
         {
             this.result = this.IsConfigured();
@@ -54,7 +30,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
         protected bool IsConfigured()
         {
             bool loaded = false;
-            this.Fpga.fpgaConfigStatus(ref loaded);
+            this.Peripheral.fpgaConfigStatus(ref loaded);
             return loaded;
         }
     }

@@ -24,7 +24,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
                 return;
             }
 
-            this.loaded = this.Fpga.programFpga(this.ImagePath) == 0 && this.IsConfigured();
+            this.loaded = this.Peripheral.programFpga(this.ImagePath) == 0 && this.IsConfigured();
         }
     }
 }

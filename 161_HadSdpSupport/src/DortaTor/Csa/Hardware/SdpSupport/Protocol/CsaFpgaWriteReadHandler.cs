@@ -1,5 +1,3 @@
-using DortaTor.Csa.Exceptions;
-using DortaTor.Csa.Hardware.Exceptions;
 using DortaTor.Csa.Hardware.Protocol;
 using DortaTor.Csa.Transactions;
 
@@ -12,7 +10,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
     /// reads ReadCount bytes from the FPGA's data port ReadAddress (the callers write nothing: WriteCount -1).
     /// </summary>
     [ContextName("CsaFpgaWriteRead")]
-    public class CsaFpgaWriteReadHandler : ProtocolHandler, IGenericWriteReadHandler
+    public class CsaFpgaWriteReadHandler : CsaHandlerBase<IFpga>, IGenericWriteReadHandler
     {
         private byte[] result;
 
@@ -26,34 +24,12 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
 
         byte[] ITransactionResult<byte[]>.Result => this.result;
 
-        protected IFpga Fpga { get; private set; }
-
-        protected override void OnLocked()
-        {
-            IFpga fpga;
-            if (!Controller.TryGetInterface<IFpga>(out fpga))
-            {
-                throw new Exception<ProtocolExceptionArgs>(new ProtocolExceptionArgs(), "Could not get the FPGA object!");
-            }
-
-            this.Fpga = fpga;
-        }
-
-        protected override void CreateValidators()
-        {
-        }
-
-        protected override void OnUnlocking()
-        {
-            this.Fpga = null;
-        }
-
         protected override void DoProtocolOperation()
         {
             this.result = new byte[System.Math.Max(this.ReadCount, 0)];
             if (this.ReadCount > 0)
             {
-                this.Fpga.fpgaReadTo(this.ReadCount, this.result, this.ReadAddress);
+                this.Peripheral.fpgaReadTo(this.ReadCount, this.result, this.ReadAddress);
             }
         }
     }

@@ -1,8 +1,6 @@
 using System.Numerics;
 
 using DortaTor.Csa.Config;
-using DortaTor.Csa.Exceptions;
-using DortaTor.Csa.Hardware.Exceptions;
 using DortaTor.Csa.Hardware.Protocol;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.Validation;
@@ -15,7 +13,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
     /// <summary>
     /// The port and pin mask of the SDP's GPIO handlers (one 8-pin port), and its GPIO peripheral while locked.
     /// </summary>
-    public abstract class CsaGpioBaseHandler : ProtocolHandler, IGpioBaseHandler
+    public abstract class CsaGpioBaseHandler : CsaHandlerBase<SdpBase>, IGpioBaseHandler
     {
         [TransactionProperties(IsScriptable = true, ScriptOrder = 0)]
         public int Port { get; set; }
@@ -27,19 +25,15 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
 
         protected override void OnLocked()
         {
-            SdpBase sdp;
-            if (!CsaController.TryGetSdp(Controller, out sdp))
-            {
-                throw new Exception<ProtocolExceptionArgs>(new ProtocolExceptionArgs(), "Could not get the SDP object!");
-            }
-
+            base.OnLocked();
             IGpio gpio = null;
-            sdp.newGpio(ref gpio);
+            this.Peripheral.newGpio(ref gpio);
             this.Gpio = gpio;
         }
 
         protected override void OnUnlocking()
         {
+            base.OnUnlocking();
             this.Gpio = null;
         }
 

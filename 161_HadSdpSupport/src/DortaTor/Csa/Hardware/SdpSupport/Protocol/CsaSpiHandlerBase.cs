@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 
-using DortaTor.Csa.Exceptions;
-using DortaTor.Csa.Hardware.Exceptions;
 using DortaTor.Csa.Hardware.Protocol;
 using DortaTor.Csa.Transactions;
 
@@ -16,7 +14,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
     /// The SPI settings of the SDP's SPI handlers, and the word transfer through the SDP's SPI port that they share.
     /// Words go out most significant byte first, as the handlers' byte buffers hold them.
     /// </summary>
-    public abstract class CsaSpiHandlerBase : ProtocolHandler, ISpiHandler
+    public abstract class CsaSpiHandlerBase : CsaHandlerBase<SdpBase>, ISpiHandler
     {
         public int SerialClockHz { get; set; } = 1000000;
         public int CSDelayCycles { get; set; }
@@ -27,28 +25,6 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
         public bool Cpha { get; set; }
         public bool Cpol { get; set; }
         public int BitsPerTransfer { get; set; } = 8;
-
-        protected SdpBase Sdp { get; private set; }
-
-        protected override void OnLocked()
-        {
-            SdpBase sdp;
-            if (!CsaController.TryGetSdp(Controller, out sdp))
-            {
-                throw new Exception<ProtocolExceptionArgs>(new ProtocolExceptionArgs(), "Could not get the SDP object!");
-            }
-
-            this.Sdp = sdp;
-        }
-
-        protected override void CreateValidators()
-        {
-        }
-
-        protected override void OnUnlocking()
-        {
-            this.Sdp = null;
-        }
 
         /// <summary>
         /// Clocks the words of <paramref name="writeBytes"/> out, <paramref name="bits"/> bits a word, and returns the
@@ -67,7 +43,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
             }
 
             ISpi spi = null;
-            this.Sdp.newSpi(SdpConnector.ANY, SpiSel.DEFAULT, bits, this.Cpol, this.Cpha, false, this.SerialClockHz, 0, ref spi);
+            this.Peripheral.newSpi(SdpConnector.ANY, SpiSel.DEFAULT, bits, this.Cpol, this.Cpha, false, this.SerialClockHz, 0, ref spi);
             uint[] read;
             spi.writeRead(words, out read);
 
