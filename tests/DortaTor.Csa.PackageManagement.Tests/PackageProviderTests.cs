@@ -52,9 +52,17 @@ namespace DortaTor.Csa.PackageManagement.Tests
         public PackageProviderTests()
         {
             this.AddSource("Custom Plug-in Sources", "CustomPluginSource", this.feed);
+            this.provider = this.NewProvider();
+        }
+
+        /// <summary>
+        /// A provider over the program's plug-in folder, as the program makes one when it starts.
+        /// </summary>
+        private PackageProvider NewProvider()
+        {
             var cache = new PluginXmlCache();
             var repository = new PluginRepository(new NugetPackagePluginFactory(cache), new NugetPluginFolderInfoFactory(), new NoExtensionPointManager(), cache);
-            this.provider = new PackageProvider(this.configuration, repository, this.licenses, cache);
+            return new PackageProvider(this.configuration, repository, this.licenses, cache);
         }
 
         /// <summary>
@@ -193,6 +201,23 @@ namespace DortaTor.Csa.PackageManagement.Tests
             Assert.True(this.licenses.CheckLicense(installed));
             File.AppendAllText(installed.LicenseUri.LocalPath, " altered");
             Assert.False(this.licenses.CheckLicense(installed));
+        }
+
+        [Fact]
+        public void PackageHeldForItsLicenceIsOfferedAgainAfterARestart()
+        {
+            this.Pack("Board.Held", "1.0.0", license: "Licence " + Guid.NewGuid());
+            this.provider.PerformAction(PackageProviderAction.Install, this.Packages(PackageState.Available));
+
+            using (var restarted = this.NewProvider())
+            {
+                List<IPackageLicense> asked = null;
+                restarted.UpdatedLicenses += (s, e) => asked = e.Data;
+                restarted.Refresh(null).Wait();
+                restarted.AcceptLicense(Assert.Single(asked), true);
+            }
+
+            Assert.True(Directory.Exists(Installed("Board.Held", "1.0.0")));
         }
 
         [Fact]

@@ -34,6 +34,7 @@ namespace DortaTor.Csa.PackageManagement.Package
         private readonly SemaphoreSlim busy = new SemaphoreSlim(1, 1);
         private readonly CsaPackageSource allSource;
         private readonly Dictionary<string, string> heldPackages = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private readonly string heldPath;
         private bool allowPreRelease;
         private bool showObsolete;
         private bool showBoards = true;
@@ -55,6 +56,8 @@ namespace DortaTor.Csa.PackageManagement.Package
             this.licenseManager = licenseManager;
             this.installedReader = new InstalledPackageSourceReader(pluginRepository, xmlCache);
             this.InstallPath = this.installedReader.Source.Source;
+            // Held beside the plug-in folder, where no plug-in is loaded from, until the licence is accepted.
+            this.heldPath = this.InstallPath.TrimEnd('\\', '/') + ".unaccepted";
             // The "All" entry that the plug-in manager's filters show first: every source, and the installed plug-ins.
             this.allSource = new CsaPackageSource(this.InstallPath, "All");
             this.Sources.Add(this.allSource);
@@ -141,6 +144,15 @@ namespace DortaTor.Csa.PackageManagement.Package
             }
 
             this.PackageListUpdated?.Invoke(this, EventArgs.Empty);
+
+            // Packages that an earlier run held, whose licence was not answered, are asked about again.
+            var project = new CsaFolderNugetProject(this.heldPath);
+            var held = project.GetInstalledPackages().Where(p => p.LicenseUrl != null && !this.heldPackages.ContainsKey(p.Identity.Id)).ToList();
+            held.ForEach(p => this.heldPackages[p.Identity.Id] = ((CsaPackagePathResolver)project.PackagePathResolver).GetInstalledPath(p.PackageIdentity));
+            if (held.Any())
+            {
+                new EventArgs<List<IPackageLicense>>(held.Select(p => (IPackageLicense)new PackageLicense(p, this.heldPackages[p.Identity.Id])).ToList()).Raise(this, ref this.UpdatedLicenses);
+            }
         }
 
         /// <summary>Cancels the reads under way.</summary>
@@ -326,8 +338,7 @@ namespace DortaTor.Csa.PackageManagement.Package
                             var license = new PackageLicense(package, path);
                             if (!this.licenseManager.CheckLicense(license))
                             {
-                                // Held beside the plug-in folder, where no plug-in is loaded from, until the licence is accepted.
-                                string held = Path.Combine(this.InstallPath.TrimEnd('\\', '/') + ".unaccepted", Path.GetFileName(path));
+                                string held = Path.Combine(this.heldPath, Path.GetFileName(path));
                                 if (Directory.Exists(held))
                                 {
                                     Directory.Delete(held, true);
