@@ -186,6 +186,7 @@ namespace Vector.Common
             {
                 IsComplex = createComplexData,
                 Resolution = resolution,
+                // Real values (codes or volts, unsigned data offset to mid-scale) until quantized to whole codes below.
                 Format = BinaryNumberFormat.FloatingPoint,
                 BytesPerSample = 4,
                 SourceId = 0,
