@@ -463,6 +463,7 @@ namespace DortaTor.Vector.Common
 			newFile.BringToFront();
 
 			panel_parent.Refresh();
+			LoadedFilesChanged?.Invoke();
 			panel_parent.ScrollControlIntoView(newFile);
 			panel_parent.Focus();
 		}

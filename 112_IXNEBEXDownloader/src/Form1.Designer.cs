@@ -35,6 +35,8 @@ namespace IXNEBEXDownloader
             this.aboutToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.panel_units = new System.Windows.Forms.FlowLayoutPanel();
             this.label_noDevices = new System.Windows.Forms.Label();
+            this.dataFileLoader = new DortaTor.Vector.Common.DataFileLoader();
+            this.splitter_loader = new System.Windows.Forms.Splitter();
             this.statusStrip1 = new System.Windows.Forms.StatusStrip();
             this.toolStripStatusLabel1 = new System.Windows.Forms.ToolStripStatusLabel();
             this.menuStrip1.SuspendLayout();
@@ -48,7 +50,7 @@ namespace IXNEBEXDownloader
             this.helpToolStripMenuItem});
             this.menuStrip1.Location = new System.Drawing.Point(0, 0);
             this.menuStrip1.Name = "menuStrip1";
-            this.menuStrip1.Size = new System.Drawing.Size(584, 24);
+            this.menuStrip1.Size = new System.Drawing.Size(1080, 24);
             this.menuStrip1.TabIndex = 0;
             // 
             // fileToolStripMenuItem
@@ -83,9 +85,9 @@ namespace IXNEBEXDownloader
             this.panel_units.Dock = System.Windows.Forms.DockStyle.Fill;
             this.panel_units.FlowDirection = System.Windows.Forms.FlowDirection.TopDown;
             this.panel_units.WrapContents = false;
-            this.panel_units.Location = new System.Drawing.Point(0, 24);
+            this.panel_units.Location = new System.Drawing.Point(464, 24);
             this.panel_units.Name = "panel_units";
-            this.panel_units.Size = new System.Drawing.Size(584, 315);
+            this.panel_units.Size = new System.Drawing.Size(616, 575);
             this.panel_units.TabIndex = 1;
             // 
             // label_noDevices
@@ -96,13 +98,30 @@ namespace IXNEBEXDownloader
             this.label_noDevices.Text = "No IXNEBEX hardware found. Connect a device to the computer.";
             this.label_noDevices.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
+            // dataFileLoader
+            // 
+            this.dataFileLoader.Dock = System.Windows.Forms.DockStyle.Left;
+            this.dataFileLoader.Location = new System.Drawing.Point(0, 24);
+            this.dataFileLoader.Name = "dataFileLoader";
+            this.dataFileLoader.Size = new System.Drawing.Size(460, 575);
+            this.dataFileLoader.TabIndex = 3;
+            this.dataFileLoader.VectorsChanged += new System.EventHandler(this.dataFileLoader_VectorsChanged);
+            // 
+            // splitter_loader
+            // 
+            this.splitter_loader.Location = new System.Drawing.Point(460, 24);
+            this.splitter_loader.Name = "splitter_loader";
+            this.splitter_loader.Size = new System.Drawing.Size(4, 575);
+            this.splitter_loader.TabIndex = 4;
+            this.splitter_loader.TabStop = false;
+            // 
             // statusStrip1
             // 
             this.statusStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.toolStripStatusLabel1});
-            this.statusStrip1.Location = new System.Drawing.Point(0, 339);
+            this.statusStrip1.Location = new System.Drawing.Point(0, 599);
             this.statusStrip1.Name = "statusStrip1";
-            this.statusStrip1.Size = new System.Drawing.Size(584, 22);
+            this.statusStrip1.Size = new System.Drawing.Size(1080, 22);
             this.statusStrip1.TabIndex = 2;
             // 
             // toolStripStatusLabel1
@@ -114,9 +133,11 @@ namespace IXNEBEXDownloader
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.ClientSize = new System.Drawing.Size(584, 361);
+            this.ClientSize = new System.Drawing.Size(1080, 621);
             this.Controls.Add(this.panel_units);
             this.Controls.Add(this.label_noDevices);
+            this.Controls.Add(this.splitter_loader);
+            this.Controls.Add(this.dataFileLoader);
             this.Controls.Add(this.statusStrip1);
             this.Controls.Add(this.menuStrip1);
             this.MainMenuStrip = this.menuStrip1;
@@ -143,6 +164,8 @@ namespace IXNEBEXDownloader
         private System.Windows.Forms.ToolStripMenuItem aboutToolStripMenuItem;
         private System.Windows.Forms.FlowLayoutPanel panel_units;
         private System.Windows.Forms.Label label_noDevices;
+        private DortaTor.Vector.Common.DataFileLoader dataFileLoader;
+        private System.Windows.Forms.Splitter splitter_loader;
         private System.Windows.Forms.StatusStrip statusStrip1;
         private System.Windows.Forms.ToolStripStatusLabel toolStripStatusLabel1;
     }

@@ -14,7 +14,8 @@ using IXNEBEXDownloader.DeviceConnections;
 namespace IXNEBEXDownloader
 {
     /// <summary>
-    /// Main window: one panel per connected IXNEBEX unit. Connect and disconnect events go into a
+    /// Main window: one panel per connected IXNEBEX unit, beside the vector loader whose vectors
+    /// every unit panel offers to its board. Connect and disconnect events go into a
     /// queue that a background processor turns into jobs, which call back through
     /// IMainIxnebexPanel; every such call is carried over to the UI thread.
     /// </summary>
@@ -110,6 +111,7 @@ namespace IXNEBEXDownloader
             IndividualUnitControl control = device.UnitControl();
             ConnectedControllers.Add(new ConnectedController { Control = control, Device = device });
             unitControlManager.AddPanel(control);
+            HandVectorsTo(control);
             UpdateStatus();
         }
 
@@ -154,6 +156,24 @@ namespace IXNEBEXDownloader
                 paths = connectedDevicePaths.ToArray();
             }
             ConnectedControllers[index].Control.RefreshEvalBoards(paths);
+        }
+
+        private void dataFileLoader_VectorsChanged(object sender, EventArgs e)
+        {
+            foreach (ConnectedController connected in ConnectedControllers)
+            {
+                HandVectorsTo(connected.Control);
+            }
+        }
+
+        /// <summary>
+        /// Every vector of the loader is offered for both I and Q; the unit panel hands them on to
+        /// its board's panel.
+        /// </summary>
+        private void HandVectorsTo(IndividualUnitControl control)
+        {
+            control.DataFilesI = dataFileLoader.LoadedFiles;
+            control.DataFilesQ = dataFileLoader.LoadedFiles;
         }
 
         public IEnumerable<IHardwareInterface> GetHardwareInterfaces()

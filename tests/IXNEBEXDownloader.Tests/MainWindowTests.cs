@@ -1,9 +1,14 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using DortaTor.IXNEBEX.Interfaces;
+using DortaTor.IXNEBEX.PluginFinder;
 using DortaTor.IXNEBEX.UI;
+using DortaTor.Vector.Common;
+using DortaTor.Vector.Common.DataVectorExtension;
 using Microsoft.Win32;
 using Xunit;
 
@@ -26,11 +31,17 @@ namespace IXNEBEXDownloader.Tests
             }
         }
 
-        private readonly Form1 form = new Form1();
+        private const string Key = @"HKEY_LOCAL_MACHINE\SOFTWARE\DortaTor\IXNEBEX\";
+        private readonly object previousPath = Registry.GetValue(Key, "Path", null);
+        private readonly Form1 form;
 
         public MainWindowTests()
         {
             Form1.ConnectedControllers.Clear();
+            // the test's folder as the program's /alienAssemblyFolder, given before the window (and its
+            // vector loader) is made: the board and vector file plug-ins are found there
+            PluginFinderBase.AddPluginRepositories(new[] { AppDomain.CurrentDomain.BaseDirectory });
+            form = new Form1();
         }
 
         public void Dispose()
@@ -38,6 +49,31 @@ namespace IXNEBEXDownloader.Tests
             form.Close();
             form.Dispose();
             Form1.ConnectedControllers.Clear();
+            // a unit stays open until its plug-in lets it go, and the stand-in lists no open unit
+            foreach (IHardwareInterface hardware in form.GetHardwareInterfaces())
+                foreach (IControllerDevice device in hardware.GetRegisteredDevices())
+                    hardware.UnregisterDevice(device);
+            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", null);
+            if (previousPath != null)
+                Registry.SetValue(Key, "Path", previousPath);
+            else
+                using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\DortaTor\IXNEBEX", true))
+                    key?.DeleteValue("Path", false);
+        }
+
+        /// <summary>
+        /// Shows the window with the test's folder as the installed IXNEBEX folder and one ADS9-V2
+        /// unit of the SDP API stand-in on USB; waits until the condition holds.
+        /// </summary>
+        private ConnectedController ShowAds9Unit(Func<bool> shown)
+        {
+            Registry.SetValue(Key, "Path", AppDomain.CurrentDomain.BaseDirectory);
+            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", "ADS9V2");
+            form.Show();
+            DateTime end = DateTime.Now.AddSeconds(10);
+            while (!shown() && DateTime.Now < end)
+                Application.DoEvents();
+            return Assert.Single(Form1.ConnectedControllers);
         }
 
         private static void FromWorker(Action call)
@@ -74,31 +110,38 @@ namespace IXNEBEXDownloader.Tests
         [Fact]
         public void TheUnitOnUsbIsShownInThePanelOfItsHardwarePlugin()
         {
-            const string Key = @"HKEY_LOCAL_MACHINE\SOFTWARE\DortaTor\IXNEBEX\";
-            object previousPath = Registry.GetValue(Key, "Path", null);
-            Registry.SetValue(Key, "Path", AppDomain.CurrentDomain.BaseDirectory);
-            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", "ADS9V2");
+            ConnectedController unit = ShowAds9Unit(() => Form1.ConnectedControllers.Count > 0);
+
+            Assert.Equal("ADS9-V2", unit.Device.FriendlyName);
+            Assert.IsType<DortaTor.IXNEBEX.Hardware.ADS9.IndividualUnitPlugin>(unit.Control);
+            Assert.Same(form, unit.Control.TopLevelControl);
+            Assert.Equal("1 hardware plug-in(s) ADS9 Series Interface; 1 unit(s) connected", form.Controls.OfType<StatusStrip>().Single().Items[0].Text);
+        }
+
+        [Fact]
+        public void AVectorFileAddedInTheLoaderReachesTheUnitPanelAndItsBoardPanel()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "ixnebex-vector-" + Guid.NewGuid().ToString("N") + ".txt");
+            File.WriteAllLines(file, new[] { "0", "100", "-100" });
             try
             {
-                form.Show();
-                DateTime end = DateTime.Now.AddSeconds(10);
-                while (Form1.ConnectedControllers.Count == 0 && DateTime.Now < end)
-                    Application.DoEvents();
+                ConnectedController unit = ShowAds9Unit(() => Form1.ConnectedControllers.Count > 0
+                    && Form1.ConnectedControllers[0].Control.Controls.Find("AD9986UserControl", true).Any());
+                var board = (EvalBoardDeviceUserControl)unit.Control.Controls.Find("AD9986UserControl", true).Single();
+                DataFileLoader loader = form.Controls.OfType<DataFileLoader>().Single();
 
-                ConnectedController unit = Assert.Single(Form1.ConnectedControllers);
-                Assert.Equal("ADS9-V2", unit.Device.FriendlyName);
-                Assert.IsType<DortaTor.IXNEBEX.Hardware.ADS9.IndividualUnitPlugin>(unit.Control);
-                Assert.Same(form, unit.Control.TopLevelControl);
-                Assert.Equal("1 hardware plug-in(s) ADS9 Series Interface; 1 unit(s) connected", form.Controls.OfType<StatusStrip>().Single().Items[0].Text);
+                // The handler behind drag and drop and the open-file button.
+                typeof(DataFileLoader).GetMethod("LoadVectorFileControls", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(loader, new object[] { new[] { file } });
+
+                IDataVector vector = Assert.Single(loader.LoadedFiles);
+                Assert.Same(vector, unit.Control.DataFilesI.Single());
+                Assert.Same(vector, unit.Control.DataFilesQ.Single());
+                Assert.Same(vector, ((DataVectorX)board.DataFilesI.Single()).DataVectors.Single());
             }
             finally
             {
-                Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", null);
-                if (previousPath != null)
-                    Registry.SetValue(Key, "Path", previousPath);
-                else
-                    using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\DortaTor\IXNEBEX", true))
-                        key?.DeleteValue("Path", false);
+                File.Delete(file);
             }
         }
 
