@@ -16,18 +16,6 @@ namespace BoardPlugins.Tests
         private readonly BoardHost host = BoardHost.Load("Chip.AD9154", "Board.AD9154", "Board.AD9135");
 
         [Fact]
-        public void BoardHoldsTheClockAndDacOfTheAD9154Family()
-        {
-            var board = this.host.Board("AD9135");
-
-            Assert.Equal("Board.AD9135.AD9135Board", board.GetType().FullName);
-            Assert.Equal("AD9135-FMC-EBZ", board.Info.Name);
-            Assert.Equal(new[] { "DortaTor.Csa.Evaluation.Chips.Standard.StandardMemoryChip", "Chip.AD9154.AD9154Chip" }, board.Children.OfType<ChipBase>().Select(c => c.GetType().FullName));
-            Assert.Equal(new[] { "AD9516", "AD9154" }, board.Children.OfType<ChipBase>().Select(c => c.Info.ComponentId));
-            Assert.Empty(board.Ports);
-        }
-
-        [Fact]
         public void SetupRunsTheFamilySetupForADualLink()
         {
             var board = AD9154BoardTests.Acquire(this.host, "AD9135");

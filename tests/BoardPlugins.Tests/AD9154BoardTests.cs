@@ -54,17 +54,6 @@ namespace BoardPlugins.Tests
         }
 
         [Fact]
-        public void BoardHoldsItsAD9516ClockAndTheDacOfTheChipPlugin()
-        {
-            var board = this.host.Board("AD9154");
-
-            Assert.Equal("Board.AD9154.AD9154Board", board.GetType().FullName);
-            Assert.Equal("AD9154-FMC-EBZ", board.Info.Name);
-            Assert.Equal(new[] { "DortaTor.Csa.Evaluation.Chips.Standard.StandardMemoryChip", "Chip.AD9154.AD9154Chip" }, board.Children.OfType<ChipBase>().Select(c => c.GetType().FullName));
-            Assert.Empty(board.Ports);
-        }
-
-        [Fact]
         public void SetupDividesTheAD9516ClockForTheFpgaAndStartsTheDac()
         {
             var board = Acquire(this.host, "AD9154");

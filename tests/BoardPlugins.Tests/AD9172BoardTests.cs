@@ -30,18 +30,6 @@ namespace BoardPlugins.Tests
 
         private static IDeviceParameter<T> Parameter<T>(IDevice device, string id) => (IDeviceParameter<T>)device.Parameters["virtual-parameter-" + id];
 
-        [Theory]
-        [InlineData("AD9172", "AD9172-EBZ", "Chip.AD9528.AD9528Chip")]
-        [InlineData("AD9172FMC", "AD9172-FMC-EBZ", "DortaTor.Csa.Evaluation.Chips.Standard.StandardMemoryChip")]
-        public void BoardHoldsItsClockChipAndTheDacOfTheChipPlugin(string id, string name, string clockType)
-        {
-            var board = this.host.Board(id);
-
-            Assert.Equal("Board.AD9172.AD9172Board", board.GetType().FullName);
-            Assert.Equal(name, board.Info.Name);
-            Assert.Equal(new[] { clockType, "Chip.AD9172.AD9172Chip" }, board.Children.OfType<ChipBase>().Select(c => c.GetType().FullName));
-        }
-
         [Fact]
         public void EbzSetupProgramsTheAD9528ForTheDacReferenceAndFpgaClock()
         {

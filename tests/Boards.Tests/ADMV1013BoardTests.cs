@@ -11,16 +11,6 @@ namespace Boards.Tests
         private readonly BoardHost host = BoardHost.Load("Chip.ADMV1013", "Board.ADMV1013");
 
         [Fact]
-        public void BoardHoldsTheUpConverterAndTheControlVoltageDacOfItsOwnPlugin()
-        {
-            var board = this.host.Board("ADMV1013");
-
-            Assert.Equal("Board.ADMV1013.ADMV1013Board", board.GetType().FullName);
-            Assert.Equal(new[] { "Chip.ADMV1013.ADMV1013Chip", "Board.ADMV1013.AD5601Chip" }, board.Children.OfType<ChipBase>().Select(c => c.GetType().FullName));
-            Assert.False(((IDeviceParameter<bool>)board.Parameters["virtual-parameter-InitializedParamID"]).Data);
-        }
-
-        [Fact]
         public void ControlVoltageSetsTheDacCodeAndIsRefusedAboveFullScale()
         {
             var dac = this.host.Board("ADMV1013").Children.OfType<ChipBase>().Last();

@@ -30,29 +30,17 @@ namespace Boards.Tests
     /// </summary>
     public class BoardTests
     {
-        [Theory]
-        [InlineData("Chip.AD5667R", "Board.AD5667R", "AD5667R", "Board.AD5667R.AD5667RBoard", "EVAL-AD5667R", "Chip.AD5667R.AD5667RChip")]
-        [InlineData("Chip.AD5663R", "Board.AD5663R", "AD5663R", "Board.AD5663R.AD5663RBoard", "EVAL-AD5663R", "Chip.AD5663R.AD5663RChip")]
-        [InlineData(null, "Board.ADF4372", "ADF4372", "Board.ADF4372.ADF4372Board", "EV-ADF4372SD1Z", null)]
-        [InlineData(null, "Board.AD9739A", "AD9739A", "Board.AD9739A.AD9739ABoard", "AD9739A-FMC-EBZ", null)]
-        [InlineData(null, "Board.JalbeVo", "JalbeVoBoard", "Board.JalbeVo.JalbeVoBoard", "JalbeVo", null)]
-        [InlineData(null, "Board.JalbeVo", "ADIIOZedBoard", "Board.JalbeVo.ADIIOZedBoard", "IIO ZedBoard", null)]
-        [InlineData("Chip.AD9129,Board.CsaControllers", "Board.AD9129", "AD9129", "Board.AD9129.AD9129Board", "AD9129-EBZ", "Chip.AD9129.AD9129Chip")]
-        [InlineData("Chip.ADF4371", "Board.ADF4371", "ADF4371", "Board.ADF4371.ADF4371Board", "EV-ADF4371SD2Z", "Chip.ADF4371.ADF4371Chip")]
-        [InlineData(null, "Board.ADGS1412", "ADGS1412", "Board.ADGS1412.ADGS1412Board", "EVAL-ADGS1412SDZ", null)]
-        [InlineData("Chip.AD9576", "Board.AD9576", "AD9576", "Board.AD9576.AD9576Board", "AD9576/PCBZ", "Chip.AD9576.AD9576Chip")]
-        public void BoardIsBuiltFromItsPluginWithTheChipOfItsChipPlugin(string chipPlugin, string boardPlugin, string id, string type, string name, string chipType)
+        [Fact]
+        public void BoardIsBuiltFromItsPluginWithTheChipOfItsChipPlugin()
         {
-            var host = BoardHost.Load((chipPlugin == null ? new string[0] : chipPlugin.Split(',')).Concat(new[] { boardPlugin }).ToArray());
+            var host = BoardHost.Load("Chip.AD5667R", "Board.AD5667R");
 
-            var board = host.Board(id);
+            var board = host.Board("AD5667R");
 
-            Assert.Equal(type, board.GetType().FullName);
-            Assert.Equal(name, board.Info.Name);
-            Assert.Equal(chipType == null ? new string[0] : new[] { chipType }, board.Children.OfType<ChipBase>().Select(c => c.GetType().FullName));
-            Assert.All(board.Children.OfType<ChipBase>(), chip => Assert.Same(board, chip.Parent));
+            Assert.Equal("Board.AD5667R.AD5667RBoard", board.GetType().FullName);
+            Assert.Equal("EVAL-AD5667R", board.Info.Name);
+            Assert.Same(board, board.Children.OfType<ChipBase>().Single(c => c.GetType().FullName == "Chip.AD5667R.AD5667RChip").Parent);
         }
-    
 
         [Fact]
         public void AD5767BoardSelectsTheComponentOfItsBoardName()

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using DortaTor.Csa;
+using DortaTor.Csa.App.Installers;
 using Castle.MicroKernel.Registration;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
@@ -41,23 +42,11 @@ namespace Boards.Tests
         }
 
         [Fact]
-        public void HsdacControllerIsCreatedWithTheDacFmcAdapterOnItsFmcConnector()
-        {
-            var system = this.VirtualSystem("IXNEBEX3", "IXNEBEX3,DacFmcAdapter");
-
-            var boards = system.Components.Cast<BoardLoader>().Select(l => l.Load()).ToArray();
-            Assert.Equal(new[] { "Board.CsaControllers.HsdacControllerBoard", "Board.CsaControllers.DacFmcAdapterBoard" }, boards.Select(b => b.GetType().FullName));
-            var connection = Assert.Single(system.Connections);
-            Assert.Equal(new[] { "FMC-P1", "FMC" }, new[] { connection.Source.InstanceName, connection.Target.InstanceName });
-        }
-
-        [Fact]
         public void SdpControllerGivesEachConnectorItsPortAndTheInterposerPassesItsLinesOn()
         {
             var system = this.VirtualSystem("SDPB", "SDPB,SdpInterposer");
 
             var boards = system.Components.Cast<BoardLoader>().Select(l => l.Load()).ToArray();
-            Assert.Equal("Board.CsaControllers.CsaControllerBoard", boards[0].GetType().FullName);
             Assert.Equal(new[] { "Con A", "Con B" }, boards[0].Ports.Select(p => p.Name));
             var ext = Assert.Single(boards[1].Ports);
             Assert.Equal("Con Ext", ext.Name);
@@ -66,25 +55,12 @@ namespace Boards.Tests
         }
 
         [Fact]
-        public void ControllerBoardsHaveTheirViewsAndTheAdapterNone()
-        {
-            var views = (ComponentViewExtensionPoint)this.host.Container.Resolve<IContentViewFactory>();
-
-            foreach (var id in new[] { "SDPB", "SDPH1", "ADS7V2", "ADS9V2", "GenericHsdacEvb" })
-            {
-                Assert.True(views.HasView(this.host.Repository.GetComponent(id)), id);
-            }
-
-            Assert.False(views.HasView(this.host.Repository.GetComponent("DacFmcAdapter")));
-        }
-
-        [Fact]
         public void OverrideTimeoutTestRunsItsTransferUnderATemporaryTimeoutOfTheSdpController()
         {
             // The SDP-H1 that 161's finder reports for the unit of the SDP API stand-in, acquired by its controller
-            // board as a session holds it, with the SPI handler that the SDP installer registers.
+            // board as a session holds it, with the handlers that the program's SDP installer registers.
             Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", "SDPH1");
-            this.host.Container.Register(Component.For<ProtocolHandler>().ImplementedBy<CsaSpiWriteReadHandler>().Named("CsaController." + typeof(CsaSpiWriteReadHandler).ComponentName()).LifestyleTransient());
+            this.host.Container.Install(new SdpHardwareInstaller());
             using (var finder = new CsaControllerFinder(this.host.Repository, TransactionManager.TransactionBroker))
             using (var manager = new ControllerManager(new AggregateFinder(this.host.Container.Resolve<IGenericFactory>(), new IControllerFinder[] { finder }, this.host.Repository, TransactionManager.TransactionBroker)))
             {

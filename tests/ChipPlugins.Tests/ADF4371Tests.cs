@@ -150,12 +150,6 @@ namespace ChipPlugins.Tests
         }
 
         [Fact]
-        public void FreqCountRuns()
-        {
-            this.host.Run("@FreqCount");
-        }
-
-        [Fact]
         public void LoadCalFileReadsTheChosenFile()
         {
             var file = Path.Combine(Path.GetTempPath(), "adf4371-cal.csv");

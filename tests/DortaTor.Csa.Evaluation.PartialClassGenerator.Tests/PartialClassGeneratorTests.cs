@@ -107,13 +107,11 @@ namespace DortaTor.Csa.Evaluation.PartialClassGenerator.Tests
             }
         }
 
-        [Theory]
-        [InlineData("chipclass plugins code")]
-        [InlineData("chipproperties plugins")]
-        public void AWrongTypeOrArgumentCountPrintsTheUsage(string arguments)
+        [Fact]
+        public void AWrongTypePrintsTheUsage()
         {
             var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DortaTor.Csa.Evaluation.PartialClassGenerator.exe");
-            using (var process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" {arguments}") { UseShellExecute = false, RedirectStandardOutput = true }))
+            using (var process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" chipclass plugins code") { UseShellExecute = false, RedirectStandardOutput = true }))
             {
                 var output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();

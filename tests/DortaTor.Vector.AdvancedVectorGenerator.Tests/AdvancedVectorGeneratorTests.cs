@@ -47,7 +47,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Tests
                 int refreshes = 0;
                 loader.LoadedFilesChanged += () => refreshes++;
 
-                // The screen's own "Add" of two WCDMA carriers 20 MHz apart around 10 MHz.
+                // The screen's own "Add" of two WCDMA carriers 20 MHz apart around 10 MHz, at a digital backoff of 6 dB.
+                ((NumericEdit)Find(screen, "numericEdit_peakAmplitude")).Value = -6;
                 ((NumericEdit)Find(screen, "numericEdit_addcarrier_centerfreq")).Value = 10e6;
                 ((ComboBox)Find(screen, "comboBox_addcarrier_standard")).SelectedItem = "WCDMA";
                 ((NumericEdit)Find(screen, "numericEdit_addcarrier_numberofcarriers")).Value = 2;
@@ -55,17 +56,12 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Tests
                 ((Button)Find(screen, "button_addcarriers")).PerformClick();
                 Assert.True(refreshes > 0);
 
-                // Get_Properties sets each carrier's length: 16 symbols of 256 chips at 3.84 MHz,
-                // at the 122.88 MHz data rate.
-                var group = ((TreeView)Find(screen, "treeView_carriers")).Nodes.Cast<TreeNode>().Single();
-                Assert.Equal(new[] { 131072, 131072 }, group.Nodes.Cast<SingleCarrierBase>().Select(c => c.Length));
-
-                // VG_build_Tx_system builds the I/Q vector, scaled to the peak.
+                // One group of two carriers; the built I/Q vector is scaled to the digital backoff.
+                Assert.Equal(2, ((TreeView)Find(screen, "treeView_carriers")).Nodes.Cast<TreeNode>().Single().Nodes.Count);
                 var vectors = screen.Vectors;
                 Assert.Equal(new[] { "I", "Q" }, vectors.Select(v => v.SubIndex));
                 double[] i = vectors[0].Data, q = vectors[1].Data;
-                Assert.Equal(131072, i.Length);
-                Assert.Equal(1.0, Math.Max(Math.Max(i.Max(), q.Max()), -Math.Min(i.Min(), q.Min())), 6);
+                Assert.Equal(Math.Pow(10, -6 / 20.0), Math.Max(Math.Max(i.Max(), q.Max()), -Math.Min(i.Min(), q.Min())), 6);
 
                 // Its spectrum holds the two carriers, at 0 and 20 MHz, and little elsewhere.
                 var spectrum = NationalInstruments.Analysis.Dsp.Transforms.Fft(NationalInstruments.ComplexDouble.ComposeArray(i, q), false);

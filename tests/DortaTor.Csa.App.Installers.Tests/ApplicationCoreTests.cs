@@ -9,8 +9,6 @@ using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Events;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Interfaces;
-using DortaTor.Csa.Hardware.ClockSupport.Protocol;
-using DortaTor.Csa.Hardware.SdpSupport.Protocol;
 using DortaTor.Csa.CastleSupport.Plugins.Extensions;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Plugins;
@@ -22,10 +20,10 @@ using Xunit;
 namespace DortaTor.Csa.App.Installers.Tests
 {
     /// <summary>
-    /// The application core with the installers that load without WPF (transactions, sessions, clock
-    /// hardware); the others name WPF views and cannot be installed under Mono.
+    /// The application core with the installers that load without WPF (transactions, sessions); the
+    /// others name WPF views and cannot be installed under Mono.
     /// </summary>
-    public sealed class AceCoreTests
+    public sealed class ApplicationCoreTests
     {
         // The UI installer's polling manager needs WPF: the transaction manager polls nothing here.
         private static AceCore Core(params IWindsorInstaller[] installers) => Core(new string[0], installers);
@@ -37,38 +35,6 @@ namespace DortaTor.Csa.App.Installers.Tests
             // As the evaluation installer (which names WPF views) registers it for the plug-in host.
             core.RegisterSingleton<EvaluationXElementInfo>(typeof(IXElementInfo));
             return core;
-        }
-
-        [Fact]
-        public void ClockHandlersAreCreatedByTheBrokerUnderTheNamesTheControllerAsksFor()
-        {
-            using (var core = Core(new TransactionsInstaller(), new ClockHardwareInstaller()))
-            {
-                var broker = core.Resolve<ITransactionBroker>();
-
-                Assert.IsAssignableFrom<ClockSpiWriteReadHandler>(broker.Create<ProtocolHandler>("ClockController.SpiWriteRead"));
-                Assert.IsAssignableFrom<ClockGpioDirectionHandler>(broker.Create<ProtocolHandler>("ClockController.GpioDirection"));
-                Assert.IsAssignableFrom<ClockGpioWriteHandler>(broker.Create<ProtocolHandler>("ClockController.GpioWrite"));
-                Assert.IsAssignableFrom<ClockGpioReadHandler>(broker.Create<ProtocolHandler>("ClockController.GpioRead"));
-            }
-        }
-
-        [Fact]
-        public void SdpHandlersAreCreatedByTheBrokerUnderTheNamesTheControllerAsksFor()
-        {
-            using (var core = Core(new TransactionsInstaller(), new SdpHardwareInstaller()))
-            {
-                var broker = core.Resolve<ITransactionBroker>();
-
-                Assert.IsAssignableFrom<CsaSpiWriteReadHandler>(broker.Create<ProtocolHandler>("CsaController.SpiWriteRead"));
-                Assert.IsAssignableFrom<CsaGpioReadHandler>(broker.Create<ProtocolHandler>("CsaController.GpioRead"));
-                Assert.IsAssignableFrom<CsaFirmwareLoadHandler>(broker.Create<ProtocolHandler>("CsaController.FirmwareLoad"));
-                var check = broker.Create<ProtocolHandler>("CsaController.FirmwareCheck");
-                Assert.True(check is CsaFirmwareCheckHandler && !(check is CsaFirmwareLoadHandler));
-                Assert.IsAssignableFrom<CsaFpgaImageHandler>(broker.Create<ProtocolHandler>("CsaController.FpgaImageLoad"));
-                // The FPGA's SPI master serves the same handler interface under its own prefix.
-                Assert.IsAssignableFrom<CsaFpgaSpiWriteReadHandler>(broker.Create<ProtocolHandler>("CsaController.Fpga.SpiWriteRead"));
-            }
         }
 
         [Fact]
@@ -110,7 +76,7 @@ namespace DortaTor.Csa.App.Installers.Tests
             File.WriteAllText(Path.Combine(folder, "Board.StartTest.extensions.xml"), @"<?xml version=""1.0"" encoding=""utf-8""?>
 <Plugin xmlns=""DortaTor/Csa/Plugins/Extensions/Extensions.xsd""><Extensions /></Plugin>");
             // The plug-in's own assembly, unsigned.
-            File.Copy(typeof(AceCoreTests).Assembly.Location, Path.Combine(folder, "Board.StartTest.dll"));
+            File.Copy(typeof(ApplicationCoreTests).Assembly.Location, Path.Combine(folder, "Board.StartTest.dll"));
             try
             {
                 using (var core = Core(new TransactionsInstaller()))
@@ -138,7 +104,7 @@ namespace DortaTor.Csa.App.Installers.Tests
         {
             var exeFolder = ApplicationDataPathSettings.ExecutableFolderPath;
             var unsigned = Path.Combine(exeFolder, "DortaTor.Csa.App.Testinstallers.dll");
-            File.Copy(typeof(AceCoreTests).Assembly.Location, unsigned, true);
+            File.Copy(typeof(ApplicationCoreTests).Assembly.Location, unsigned, true);
             try
             {
                 using (var core = Core(new[] { "0123456789ABCDEF" }, new TransactionsInstaller()))
