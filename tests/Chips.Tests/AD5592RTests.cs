@@ -35,7 +35,7 @@ namespace Chips.Tests
         [Fact]
         public void ReadGpioTakesTheInputPinsFromTheReadbackOverSpi()
         {
-            var host = ChipHost.Load("Chip.AD5592R", "AD5592R", (controller, chips) => new ChipHost.ControllerNode(new SpiController()));
+            var host = ChipHost.Load("Chip.AD5592R", "AD5592R", (controller, chips) => new ChipHost.ControllerNode(new SpiController(typeof(GpioSpiDevice))));
             GpioSpiDevice.InputPins = 0x05;
             GpioSpiDevice.Written.Clear();
 

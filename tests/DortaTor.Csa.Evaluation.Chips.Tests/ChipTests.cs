@@ -8,6 +8,7 @@ using Castle.MicroKernel.Registration;
 using Castle.MicroKernel.Resolvers;
 using Castle.MicroKernel.Resolvers.SpecializedResolvers;
 using Castle.Windsor;
+using Chips.Tests;
 using DortaTor.Csa.CastleSupport;
 using DortaTor.Csa.CastleSupport.Plugins.Extensions;
 using DortaTor.Csa.Evaluation.Chips.Interfaces;
@@ -204,8 +205,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Tests
             var register = memoryChip.MemoryMap.RegisterMaps.Single().Registers.Single(r => r.Address == 0x10);
 
             // On a controller with an SPI handler, register access becomes SPI transfers.
-            var broker = new TransactionBroker(new NamedFactory("Spi." + typeof(SpiDevice).ComponentName(), typeof(SpiDevice)), null, new TransactionPropertyParser());
-            chip.Parent = new ControllerNode(new SpiController(broker));
+            chip.Parent = new ControllerNode(new SpiController(typeof(SpiDevice)));
             ((IDeviceParameter<bool>)memoryChip.MemoryMap.Parameters["bf-enable"]).Data = true;
             ((IDeviceParameter<BigInteger>)memoryChip.MemoryMap.Parameters["bf-gain"]).Data = 5;
             var mapController = memoryChip.MemoryMap.RegisterMaps.Single().MapController;
@@ -223,8 +223,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Tests
         public void SpiControllerRefusesARegisterWiderThanItsDataWord()
         {
             var chip = (StandardMemoryChip)this.LoadChip();
-            var broker = new TransactionBroker(new NamedFactory("Spi." + typeof(SpiDevice).ComponentName(), typeof(SpiDevice)), null, new TransactionPropertyParser());
-            chip.Parent = new ControllerNode(new SpiController(broker));
+            chip.Parent = new ControllerNode(new SpiController(typeof(SpiDevice)));
             var map = chip.MemoryMap.RegisterMaps.Single();
             var level = map.Registers.Single(r => r.Address == 0x20);
 
@@ -274,93 +273,6 @@ namespace DortaTor.Csa.Evaluation.Chips.Tests
             public bool IsPolling(Transaction task) => false;
 
             public bool IsPolling(int taskId) => false;
-        }
-
-        private sealed class NamedFactory : IGenericFactory
-        {
-            private readonly string name;
-            private readonly Type type;
-
-            public NamedFactory(string name, Type type)
-            {
-                this.name = name;
-                this.type = type;
-            }
-
-            public TService Create<TService>() => (TService)Activator.CreateInstance(typeof(TService));
-
-            public TService GetById<TService>(string id) => id == this.name ? (TService)Activator.CreateInstance(this.type) : throw new KeyNotFoundException(id);
-
-            public void Release<TService>(TService instance)
-            {
-            }
-        }
-
-        /// <summary>
-        /// A controller whose only protocol handler is the SPI bus to the chip.
-        /// </summary>
-        private sealed class SpiController : IController
-        {
-            public SpiController(ITransactionBroker broker)
-            {
-                this.ProtocolHandlerManager = new ProtocolHandlerManager(this, "Spi", broker, "SpiWriteRead");
-            }
-
-            public event EventHandler<AttachmentEventArgs> AttachmentStateChanged;
-
-            public event EventHandler SystemInfoChanged;
-
-            public ControllerAttachmentCategory AttachmentCategory => ControllerAttachmentCategory.Usb;
-
-            public ControllerAttachmentState AttachmentState => ControllerAttachmentState.Attached;
-
-            public IComponentInfo ControllerComponentInfo => null;
-
-            public string HardwareId => "spi-1";
-
-            public IProtocolHandlerManager ProtocolHandlerManager { get; }
-
-            public IOperationMonitor Status { get; } = new SimpleOperationMonitor();
-
-            public IEvalSystemComparer SystemComparer { get; } = new SimpleEvalSystemComparer();
-
-            public IEvalSystemInfo SystemInfo { get; } = new SimpleEvalSystemInfo();
-
-            public bool IsHidden => false;
-
-            public bool IsLocked => false;
-
-            public int DefaultMilliTimeout { get; set; } = 1000;
-
-            public void Detach()
-            {
-            }
-
-            public void Identify()
-            {
-            }
-
-            public bool TryGetInterface<T>(out T target) where T : class
-            {
-                target = null;
-                return false;
-            }
-
-            public void RefreshSystemInfo()
-            {
-            }
-
-            public void Lock()
-            {
-            }
-
-            public void Lock(int milliTimeout)
-            {
-            }
-
-            public void Unlock()
-            {
-            }
         }
 
         private sealed class ControllerNode : ObjectNode<IObjectNode, IObjectNode>, IControllerComponent

@@ -6,6 +6,7 @@ using DortaTor.IXNEBEX.Hardware.SDPH1;
 using DortaTor.IXNEBEX.HardwareControl;
 using DortaTor.IXNEBEX.Interfaces;
 using DortaTor.Vector.Common;
+using EvalBoards.Tests;
 using Xunit;
 
 namespace EvalBoards.Legacy.Tests
@@ -67,7 +68,7 @@ namespace EvalBoards.Legacy.Tests
                 board.DataFilesQ = new[] { q };
                 ((CheckBox)board.Controls.Find("checkBox_txe", true).Single()).Checked = true;
 
-                OnDialog<TxEnable>(((Button)board.Controls.Find("button_txe_designer", true).Single()).PerformClick,
+                Units.OnDialog<TxEnable>(((Button)board.Controls.Find("button_txe_designer", true).Single()).PerformClick,
                     dialog => ((Button)dialog.Controls.Find("button_auto", true).Single()).PerformClick());
 
                 var download = (Button)board.Controls.Find("button_download", true).Single();
@@ -90,25 +91,6 @@ namespace EvalBoards.Legacy.Tests
             vector.DataNeeded += () => samples;
             vector.SetCount(samples.Length);
             return vector;
-        }
-
-        /// <summary>Runs ACT on the first modal dialog of type T that opens while OPEN runs, then closes it.</summary>
-        private static void OnDialog<T>(Action open, Action<T> act) where T : Form
-        {
-            using (var timer = new Timer { Interval = 50 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    var dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Modal);
-                    if (dialog == null)
-                        return;
-                    timer.Stop();
-                    act(dialog);
-                    dialog.Close();
-                };
-                timer.Start();
-                open();
-            }
         }
     }
 }

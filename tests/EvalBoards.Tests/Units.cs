@@ -20,7 +20,7 @@ namespace EvalBoards.Tests
     /// The test's output folder as the installed IXNEBEX folder (hardware plug-ins) and as the eval-board plug-in
     /// folder, and one unit asked of the SDP API stand-in, as the downloader finds it.
     /// </summary>
-    public sealed class Units : IDisposable
+    public sealed partial class Units : IDisposable
     {
         private const string Key = @"HKEY_LOCAL_MACHINE\SOFTWARE\DortaTor\IXNEBEX\";
         private readonly object previousPath = Registry.GetValue(Key, "Path", null);
@@ -90,24 +90,6 @@ namespace EvalBoards.Tests
                 Thread.Sleep(10);
             }
             Assert.True(condition());
-        }
-
-        /// <summary>Runs ACT on the first modal dialog of type T that opens while OPEN runs.</summary>
-        public static void OnDialog<T>(Action open, Action<T> act) where T : Form
-        {
-            var timer = new System.Windows.Forms.Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                var dialog = Application.OpenForms.OfType<T>().FirstOrDefault();
-                if (dialog == null)
-                    return;
-                timer.Stop();
-                act(dialog);
-                dialog.Close();
-            };
-            timer.Start();
-            open();
-            timer.Dispose();
         }
 
         public void Dispose()
