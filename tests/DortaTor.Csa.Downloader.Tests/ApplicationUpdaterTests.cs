@@ -22,7 +22,7 @@ namespace DortaTor.Csa.Downloader.Tests
     public sealed class ApplicationUpdaterTests : IDisposable
     {
         private const int Port = 18731;
-        private const string AceKey = @"Software\Example Vendor\ACE";
+        private const string ProgramKey = @"Software\Example Vendor\ACE";
 
         private readonly string served = Path.Combine(Path.GetTempPath(), "upd-src-" + Guid.NewGuid().ToString("N"));
         private readonly string installed = Path.Combine(Path.GetTempPath(), "upd-app-" + Guid.NewGuid().ToString("N"));
@@ -33,7 +33,7 @@ namespace DortaTor.Csa.Downloader.Tests
         {
             Directory.CreateDirectory(this.served);
             Directory.CreateDirectory(this.installed);
-            Registry.LocalMachine.CreateSubKey(AceKey).SetValue("Path", this.installed);
+            Registry.LocalMachine.CreateSubKey(ProgramKey).SetValue("Path", this.installed);
 
             // The updater takes UpdateDirector.exe from the program folder, as the installed program holds it.
             var director = Path.Combine(ApplicationDataPathSettings.ExecutableFolderPath, "UpdateDirector.exe");
@@ -69,7 +69,7 @@ namespace DortaTor.Csa.Downloader.Tests
             this.server.Kill();
             this.server.WaitForExit();
             this.server.Dispose();
-            Registry.LocalMachine.DeleteSubKeyTree(AceKey, false);
+            Registry.LocalMachine.DeleteSubKeyTree(ProgramKey, false);
             Directory.Delete(this.served, true);
             Directory.Delete(this.installed, true);
         }

@@ -47,7 +47,7 @@ namespace Vector.File.Tests
                 Component.For<IFileFormatter>().ImplementedBy<SampleDataImporter>().Named(typeof(SampleDataImporter).ComponentName()).LifestyleTransient(),
                 Component.For<IFileFormatter>().ImplementedBy<GenericSampleDataImporter>().Named(typeof(GenericSampleDataImporter).ComponentName()).LifestyleTransient(),
                 Component.For<ExtensionPoint, FileFormatterFactory>().ImplementedBy<FileFormatterFactory>().LifestyleSingleton()));
-            Assert.Contains("File.Ace", host.Repository.VectorInfoCollection.Select(i => i.ComponentId));
+            Assert.Contains("File.SampleData", host.Repository.VectorInfoCollection.Select(i => i.ComponentId));
 
             // A capture saved as the program saves sample data: a CSV text file with its meta data.
             var exporter = (IAggregateFileExporter<ISampleData>)host.Container.Resolve<FileFormatterFactory>().GetExporter<ISampleData>("ace-sampledata-csv");
@@ -56,7 +56,7 @@ namespace Vector.File.Tests
             exporter.ProcessMultiple(new ISampleData[] { new SampleData(new DataMetaInformation { SourcePath = "Dev.ChA" }, Values, 1000000M) });
             var file = Path.Combine(this.folder, "capture.csv");
 
-            var vector = host.Add("File.Ace", "Capture");
+            var vector = host.Add("File.SampleData", "Capture");
             FilePath(vector).Data = file;
             Assert.False(vector.HasBuildError);
             Assert.Equal(Values, Samples(vector));
@@ -76,7 +76,7 @@ namespace Vector.File.Tests
             // A file of a format that no importer reads gives a build error.
             var notes = Path.Combine(this.folder, "notes.dat");
             System.IO.File.WriteAllText(notes, "1 2 3");
-            var other = host.Add("File.Ace", "Notes");
+            var other = host.Add("File.SampleData", "Notes");
             Assert.Throws<InvalidOperationException>(() => FilePath(other).Data = notes);
             Assert.True(other.HasBuildError);
             Assert.StartsWith("An error occurred building ACE File Vector!", other.BuildErrorMessage);

@@ -109,7 +109,7 @@ namespace Support.ScriptRunner.Tests
         }
     }
 
-    public sealed class AceHexScriptTests : IDisposable
+    public sealed class HexScriptTests : IDisposable
     {
         private const string ModuleXml = @"<?xml version=""1.0""?>
 <Module>
@@ -130,12 +130,12 @@ namespace Support.ScriptRunner.Tests
   </MemoryMap>
 </Module>";
 
-        private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "acehex-" + Guid.NewGuid().ToString("N"))).FullName;
+        private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "hexscript-" + Guid.NewGuid().ToString("N"))).FullName;
 
         public void Dispose() => Directory.Delete(this.folder, true);
 
         [Fact]
-        public void AceHexScriptOfTheManagerWritesAndReadsAChipRegisterAndReportsABadLine()
+        public void HexScriptOfTheManagerWritesAndReadsAChipRegisterAndReportsABadLine()
         {
             // The container as the core and its scripting and evaluation installers set it up.
             var container = new WindsorContainer();
