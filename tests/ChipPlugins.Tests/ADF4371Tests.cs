@@ -67,19 +67,6 @@ namespace ChipPlugins.Tests
         }
     
         [Fact]
-        public void EachSweepStepMovesTheVcoFrequencyOnByTheSpacingAndAppliesIt()
-        {
-            this.host.Parameter<int>("virtual-parameter-SweepTimeDelay").Data = 1;
-
-            this.host.Run("@SweepStep");
-            Assert.Equal(5001000000M, this.host.Parameter<decimal>("virtual-parameter-SweepCurrFreq").Data);
-            this.host.Run("@SweepStep");
-
-            Assert.Equal(5002000000M, this.host.Parameter<decimal>("virtual-parameter-SweepCurrFreq").Data);
-            Assert.Equal(5002000000M, this.host.Parameter<decimal>("virtual-parameter-VCOfreq").Data);
-        }
-    
-        [Fact]
         public void HalfPfdDoublesTheRCounterAbove125MHzAndReverseHalfPfdWritesItBackHalved()
         {
             this.host.Parameter<decimal>("virtual-parameter-RefFreq").Data = 200000000M;
@@ -170,11 +157,12 @@ namespace ChipPlugins.Tests
         }
 
         [Fact]
-        public void StartStopSweepStartsTheSweepAtItsStartFrequencyAndStopsItOnTheNextRun()
+        public void StartStopSweepStartsTheSweepAtItsStartFrequencyPollsTheStepThatMovesItOnAndStopsOnTheNextRun()
         {
             var polling = new Polling();
             new TransactionManager(TransactionManager.TransactionBroker, polling);
             this.host.Parameter<decimal>("virtual-parameter-VCOstartfreq").Data = 4800000000M;
+            this.host.Parameter<int>("virtual-parameter-SweepTimeDelay").Data = 1;
             this.host.Chip.Sequences.TryGetSequence("SweepStep", out var step);
 
             this.host.Run("@StartStopSweep");
@@ -182,15 +170,22 @@ namespace ChipPlugins.Tests
             Assert.Equal(4800000000M, this.host.Parameter<decimal>("virtual-parameter-VCOfreq").Data);
             Assert.True(polling.IsPolling(step));
 
+            // Each polled step moves the VCO frequency on by the spacing and applies it.
+            this.host.Run("@SweepStep");
+            Assert.Equal(4801000000M, this.host.Parameter<decimal>("virtual-parameter-SweepCurrFreq").Data);
+            Assert.Equal(4801000000M, this.host.Parameter<decimal>("virtual-parameter-VCOfreq").Data);
+
             this.host.Run("@StartStopSweep");
             Assert.False(polling.IsPolling(step));
         }
 
         [Fact]
-        public void StartStopWriteDataPutsTheVcoInTestModeAndPollsTheTableWrite()
+        public void StartStopWriteDataPutsTheVcoInTestModeAndPollsTheTableWriteThatAppliesEachRow()
         {
             var polling = new Polling();
             new TransactionManager(TransactionManager.TransactionBroker, polling);
+            this.host.Chip.Parameters.OfType<CsvParameter>().Single().Data = Table;
+            this.host.Parameter<int>("virtual-parameter-SweepTimeDelay").Data = 1;
             this.host.Parameter<int>("virtual-parameter-CalCurrIt").Data = 3;
             this.host.Chip.Sequences.TryGetSequence("VCOCalSortWrite", out var write);
 
@@ -200,6 +195,14 @@ namespace ChipPlugins.Tests
             Assert.Equal(BigInteger.Zero, this.host.Read("reg_sd") & 4);
             Assert.Equal(BigInteger.One, this.host.Read("reg_fsm") & 7);
             Assert.True(polling.IsPolling(write));
+
+            // The polled write applies the table's rows in turn.
+            var bands = new List<BigInteger>();
+            this.host.Register("reg_si_band").DataChanged += (s, e) => bands.Add(this.host.Register("reg_si_band").Data);
+            this.host.Run("@VCOCalSortWrite");
+            Assert.Contains(new BigInteger(130), bands);
+            Assert.Equal(new BigInteger(140), this.host.Read("reg_si_band"));
+            Assert.Equal(5200000000M, this.host.Parameter<decimal>("virtual-parameter-VCOfreq").Data);
         }
 
         [Fact]
@@ -214,21 +217,6 @@ namespace ChipPlugins.Tests
             Assert.Equal(new BigInteger(0x78), this.host.Read("reg_si_vco"));
             Assert.Equal(new BigInteger(140), this.host.Read("reg_si_band"));
             Assert.Equal(2, this.host.Parameter<int>("virtual-parameter-CalCurrIt").Data);
-        }
-
-        [Fact]
-        public void VcoCalSortWriteAppliesEachRowFromTheCurrentIterationOn()
-        {
-            this.host.Chip.Parameters.OfType<CsvParameter>().Single().Data = Table;
-            this.host.Parameter<int>("virtual-parameter-SweepTimeDelay").Data = 1;
-            var bands = new List<BigInteger>();
-            this.host.Register("reg_si_band").DataChanged += (s, e) => bands.Add(this.host.Register("reg_si_band").Data);
-
-            this.host.Run("@VCOCalSortWrite");
-
-            Assert.Equal(new BigInteger(140), this.host.Read("reg_si_band"));
-            Assert.Contains(new BigInteger(130), bands);
-            Assert.Equal(5200000000M, this.host.Parameter<decimal>("virtual-parameter-VCOfreq").Data);
         }
 
         private const string Table = "VCO Frequency,VCO Core,VCO Band,VCO Bias\n5100000000,2,130,5\n5200000000,4,140,7\n";
