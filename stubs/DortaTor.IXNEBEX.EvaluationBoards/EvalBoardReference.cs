@@ -1,6 +1,6 @@
 // Plain stand-in for DortaTor.IXNEBEX.EvaluationBoards.IEvalBoard and EvalBoardReference (a USB evaluation
-// board attached by the Evaluation Board Service). The service is not reached here: a reference without its
-// board comes only from Client.Attach, and is a plain SPI register memory.
+// board attached by the Evaluation Board Service). The service is not reached here: the board that the
+// appSetting attaches (Client) is a plain SPI register memory.
 using System;
 using System.Collections.Generic;
 
@@ -20,15 +20,14 @@ namespace DortaTor.IXNEBEX.EvaluationBoards
 
     public class EvalBoardReference : IEvalBoard
     {
+        /// <summary>Register values written to the board, by chip select &lt;&lt; 16 | address.</summary>
+        private readonly Dictionary<int, byte[]> registers = new Dictionary<int, byte[]>();
         private int readAddress = -1;
 
         internal EvalBoardReference(string devicePath, string partNumber)
         {
             this.DevicePath = devicePath;
             this.PartNumber = partNumber;
-            this.Registers = new Dictionary<int, byte[]>();
-            this.StatusRegisters = new Dictionary<int, byte[]>();
-            this.Writes = new List<KeyValuePair<int, byte[]>>();
         }
 
         /// <summary>The board's USB device path (holds its VID_ and PID_).</summary>
@@ -36,15 +35,6 @@ namespace DortaTor.IXNEBEX.EvaluationBoards
 
         /// <summary>The board's part number or ID.</summary>
         public string PartNumber { get; private set; }
-
-        /// <summary>Register values written to the attached board, by chip select &lt;&lt; 16 | address.</summary>
-        public IDictionary<int, byte[]> Registers { get; private set; }
-
-        /// <summary>Read-only (status) registers, keyed as Registers: reads give these values, writes leave them.</summary>
-        public IDictionary<int, byte[]> StatusRegisters { get; private set; }
-
-        /// <summary>Every write transfer in order, with its chip select.</summary>
-        public IList<KeyValuePair<int, byte[]>> Writes { get; private set; }
 
         public void Open()
         {
@@ -70,17 +60,16 @@ namespace DortaTor.IXNEBEX.EvaluationBoards
                 this.readAddress = (settings.ChipSelect << 16) | (ToNumber(data, 0, data.Length) & ~(0x80 << (8 * (data.Length - 1))));
                 return;
             }
-            this.Writes.Add(new KeyValuePair<int, byte[]>(settings.ChipSelect, (byte[])data.Clone()));
             int addressBytes = settings.AddressWidth > 0 ? settings.AddressWidth / 8 : data.Length - 1;
             var value = new byte[data.Length - addressBytes];
             Array.Copy(data, addressBytes, value, 0, value.Length);
-            this.Registers[(settings.ChipSelect << 16) | ToNumber(data, 0, addressBytes)] = value;
+            this.registers[(settings.ChipSelect << 16) | ToNumber(data, 0, addressBytes)] = value;
         }
 
         public byte[] SPI_Read(SPI_Settings settings, int bytesToRead)
         {
             byte[] value;
-            if (!this.StatusRegisters.TryGetValue(this.readAddress, out value) && !this.Registers.TryGetValue(this.readAddress, out value))
+            if (!this.registers.TryGetValue(this.readAddress, out value))
             {
                 value = new byte[0];
             }

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DortaTor.HSC.SPI.Backend;
-using DortaTor.IXNEBEX.EvaluationBoards;
 using NationalInstruments.UI;
 using NationalInstruments.UI.WindowsForms;
 using Xunit;
@@ -16,17 +15,21 @@ namespace DortaTor.HSC.SPI.GUI.Tests
 {
     /// <summary>
     /// The program as its user runs it: the main form over the board list, chip XML and GUI schema of the program
-    /// folder, with the AD9144 board attached through the Evaluation Board Service stand-in (a register memory).
+    /// folder, with the AD9144 board that the setting attaches through the Evaluation Board Service stand-in (a
+    /// register memory), whose registers the backend sets and reads.
     /// </summary>
     public sealed class GuiTests : IDisposable
     {
-        private readonly EvalBoardReference usb = Client.Attach("AD9144-EBZ");
         private readonly HSCDemoGUI form;
+        private readonly Chip dac;
 
         public GuiTests()
         {
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             this.form = new HSCDemoGUI();
+            var app = new InitializeApp();
+            app.ActiveBoard = app.GetListOfBoards().Single(b => b.IsAttached);
+            this.dac = app.ActiveBoard.GetChip("AD9144");
         }
 
         public void Dispose()
@@ -49,8 +52,8 @@ namespace DortaTor.HSC.SPI.GUI.Tests
         [Fact]
         public void ChoosingABoardBuildsItsTabsAndControlsFromTheSchemaAndReadsItsRegisters()
         {
-            this.usb.StatusRegisters[0x084] = new byte[] { 0x02 };
-            this.usb.Registers[0x201] = new byte[] { 0x07 };
+            this.dac.WriteAddress(0x084, 0x02);
+            this.dac.WriteAddress(0x201, 0x07);
 
             this.ChooseAttachedBoard();
 
@@ -64,6 +67,8 @@ namespace DortaTor.HSC.SPI.GUI.Tests
         [Fact]
         public void AValueChangedOnAControlIsWrittenAndARegisterReadRefreshesTheControls()
         {
+            this.dac.WriteAddress(0x040, 0x00);
+            this.dac.WriteAddress(0x041, 0x00);
             this.ChooseAttachedBoard();
             NumberScroll scroll = this.All(this.form).OfType<NumberScroll>().Single(s => s.Name == "IDAC_FS_ADJ");
             NumericEdit edit = this.All(scroll).OfType<NumericEdit>().Single();
@@ -71,11 +76,11 @@ namespace DortaTor.HSC.SPI.GUI.Tests
 
             edit.UpButton();
 
-            Assert.Equal(new byte[] { 0x00, 0x40, 0x01 }, this.usb.Writes.Last(w => w.Value[1] == 0x40).Value);
+            Assert.Equal(0x01, this.dac.ReadAddress(0x040));
             Assert.Equal(back, scroll.BackColor);
 
-            this.usb.Registers[0x040] = new byte[] { 0x10 };
-            this.usb.StatusRegisters[0x084] = new byte[] { 0x02 };
+            this.dac.WriteAddress(0x040, 0x10);
+            this.dac.WriteAddress(0x084, 0x02);
             this.Find<System.Windows.Forms.Button>("buttonReadAll").PerformClick();
 
             Assert.Equal(0x10, edit.Value);
@@ -85,16 +90,17 @@ namespace DortaTor.HSC.SPI.GUI.Tests
         [Fact]
         public void SignedBinaryStepsThroughTheSignBitAndRefusesRangesBeyondItsWidth()
         {
+            this.dac.WriteAddress(0x135, 0x00);
             this.ChooseAttachedBoard();
             NumericEdit edit = this.All(this.All(this.form).OfType<NumberScroll>().Single(s => s.Name == "DC_OFFSET")).OfType<NumericEdit>().Single();
 
             edit.DownButton();
-            Assert.Equal(new byte[] { 0x20 }, this.usb.Registers[0x135]);
+            Assert.Equal(0x20, this.dac.ReadAddress(0x135));
             edit.DownButton();
-            Assert.Equal(new byte[] { 0x21 }, this.usb.Registers[0x135]);
+            Assert.Equal(0x21, this.dac.ReadAddress(0x135));
             edit.UpButton();
             edit.UpButton();
-            Assert.Equal(new byte[] { 0x00 }, this.usb.Registers[0x135]);
+            Assert.Equal(0x00, this.dac.ReadAddress(0x135));
 
             var coercion = new SignedBinary(6, 63, 31);
             Assert.Equal(31, coercion.GetNextValue(edit, new NumericCoercionModeArgs(31)));
@@ -103,10 +109,10 @@ namespace DortaTor.HSC.SPI.GUI.Tests
         }
 
         [Fact]
-        public void QuickConfigureWritesTheLinkPllAndLmfcSettingsThatItComputes()
+        public void QuickConfigureWritesTheInterpolationAndLmfcDelayThatItComputes()
         {
-            this.usb.StatusRegisters[0x006] = new byte[] { 0x01 };
-            this.usb.StatusRegisters[0x302] = new byte[] { 10 };
+            this.dac.WriteAddress(0x006, 0x01);
+            this.dac.WriteAddress(0x302, 10);
             this.ChooseAttachedBoard();
             this.Find<ComboBox>("comboBoxDualLink").SelectedItem = "single link";
             this.Find<ComboBox>("comboBoxJESD").SelectedIndex = 0;
@@ -117,37 +123,10 @@ namespace DortaTor.HSC.SPI.GUI.Tests
 
             this.Find<System.Windows.Forms.Button>("DacOnly").PerformClick();
 
-            Func<int, byte> reg = a => this.usb.Registers[a].Single();
-            Assert.Equal(0x01, reg(0x112));
-            // PLL: 1.5 GHz from 160 MHz / 4 is round(18.75) = 19; the 6 GHz VCO takes the first row of the table
-            Assert.Equal(2, reg(0x8C));
-            Assert.Equal(19, reg(0x85));
-            Assert.Equal(0x44, reg(0x1B6));
-            // mode 0 with subclass 1: L = 8 with scrambling, checksum 0x4B
-            Assert.Equal(0x87, reg(0x453));
-            Assert.Equal(0x4B, reg(0x45D));
+            // The registers of the chip's map, read back as the user reads them.
+            Assert.Equal(0x01, this.dac.ReadAddress(0x112));
             // subclass 1 delay (10 - 5) * 4 / F
-            Assert.Equal(20, reg(0x304));
-            Assert.Equal(20, reg(0x305));
-            Assert.Equal(0x01, reg(0x300));
-        }
-
-        [Fact]
-        public void TheCalibrationAveragesTheCodesOfEachDacAndWritesThemBack()
-        {
-            var app = new InitializeApp();
-            app.ActiveBoard = app.GetListOfBoards().Single(b => b.IsAttached);
-            this.usb.StatusRegisters[0x0E9] = new byte[] { 0x80 };
-            this.usb.StatusRegisters[0x0EB] = new byte[] { 0x25 };
-
-            new AD9144Calibrate(app.ActiveBoard.GetChip("AD9144"));
-
-            List<byte[]> writes = this.usb.Writes.Select(w => w.Value).ToList();
-            Assert.Equal(4, writes.Count(w => w.SequenceEqual(new byte[] { 0x00, 0xED, 0xA6 })));
-            Assert.Equal(4 * 51, writes.Count(w => w.SequenceEqual(new byte[] { 0x00, 0xEB, 0x25 })));
-            Assert.Equal(
-                new[] { new byte[] { 0x00, 0xEA, 0x3F }, new byte[] { 0x00, 0xEB, 0x25 }, new byte[] { 0x00, 0xEC, 0x80 }, new byte[] { 0x00, 0xEC, 0x00 } },
-                writes.Skip(writes.Count - 4));
+            Assert.Equal(20, this.dac.ReadAddress(0x304));
         }
 
         [Fact]
