@@ -37,6 +37,7 @@ using DortaTor.Csa.ThreadSafe;
 using DortaTor.Csa.Transactions;
 using Xunit;
 
+using DortaTor.Csa.Tests;
 using static Chips.Tests.ChipHost;
 
 namespace Boards.Tests

@@ -36,6 +36,7 @@ using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.ThreadSafe;
 using DortaTor.Csa.Transactions;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace Chips.Tests
 {
@@ -274,31 +275,6 @@ namespace Chips.Tests
 
             public IController Acquire(string hardwareId) =>
                 this.TryLookupController(hardwareId, out IController controller) ? controller : null;
-        }
-
-        internal sealed class NoPolling : IPollingManager
-        {
-            public event EventHandler<PollingEventArgs> PollingStatusChanged;
-
-            public int UIMilliInterval { get; set; }
-
-            public int UILoadMillis => 0;
-
-            public bool Enabled { get; set; }
-
-            public int MaxLimitViolation { get; set; }
-
-            public int StartUISafePolling(Transaction task, bool immediate) => throw new NotSupportedException();
-
-            public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
-
-            public void StopPolling(Transaction task) => throw new NotSupportedException();
-
-            public void StopPolling(int taskId) => throw new NotSupportedException();
-
-            public bool IsPolling(Transaction task) => false;
-
-            public bool IsPolling(int taskId) => false;
         }
 
         internal sealed class ControllerNode : ObjectNode<IObjectNode, IObjectNode>, IControllerComponent

@@ -16,6 +16,7 @@ using DortaTor.Csa.Security;
 using DortaTor.Csa.Sessions;
 using DortaTor.Csa.Transactions;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.App.Installers.Tests
 {
@@ -134,34 +135,5 @@ namespace DortaTor.Csa.App.Installers.Tests
     public sealed class MarkerInstaller : IWindsorInstaller
     {
         public void Install(IWindsorContainer container, IConfigurationStore store) => container.Register(Component.For<Marker>());
-    }
-
-    public sealed class NoPolling : IPollingManager
-    {
-        public event EventHandler<PollingEventArgs> PollingStatusChanged { add { } remove { } }
-
-        public int UIMilliInterval { get; set; }
-
-        public int UILoadMillis => 0;
-
-        public bool Enabled { get; set; }
-
-        public int MaxLimitViolation { get; set; }
-
-        public int StartUISafePolling(Transaction task, bool immediate) => throw new NotSupportedException();
-
-        public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
-
-        public void StopPolling(Transaction task)
-        {
-        }
-
-        public void StopPolling(int taskId)
-        {
-        }
-
-        public bool IsPolling(Transaction task) => false;
-
-        public bool IsPolling(int taskId) => false;
     }
 }

@@ -5,6 +5,7 @@ using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Transactions;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.App.UI.Tests
 {

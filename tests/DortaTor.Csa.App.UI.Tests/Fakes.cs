@@ -7,6 +7,7 @@ using DortaTor.Csa.Dialogs;
 using DortaTor.Csa.Sessions;
 using DortaTor.Csa.Transactions;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -104,31 +105,5 @@ namespace DortaTor.Csa.App.UI.Tests
         public bool Enabled => true;
 
         public void LogUsage(IUsageMetric metric) => this.Metrics.Add(metric);
-    }
-
-    /// <summary>The transaction manager needs a polling service; nothing here polls.</summary>
-    internal sealed class NoPolling : IPollingManager
-    {
-        public event EventHandler<PollingEventArgs> PollingStatusChanged;
-
-        public int UIMilliInterval { get; set; }
-
-        public int UILoadMillis => 0;
-
-        public bool Enabled { get; set; }
-
-        public int MaxLimitViolation { get; set; }
-
-        public int StartUISafePolling(Transaction task, bool immediate) => throw new NotSupportedException();
-
-        public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
-
-        public void StopPolling(Transaction task) => throw new NotSupportedException();
-
-        public void StopPolling(int taskId) => throw new NotSupportedException();
-
-        public bool IsPolling(Transaction task) => false;
-
-        public bool IsPolling(int taskId) => false;
     }
 }

@@ -15,6 +15,7 @@ using DortaTor.Csa.UI.Navigation;
 using DortaTor.Csa.UI.Navigation.Interfaces;
 using DortaTor.Csa.UI.Transactions;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.App.UI.Tests
 {

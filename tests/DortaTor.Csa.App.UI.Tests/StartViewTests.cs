@@ -22,6 +22,7 @@ using DortaTor.Csa.Sessions.Transactions;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.UI.Commands;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.App.UI.Tests
 {

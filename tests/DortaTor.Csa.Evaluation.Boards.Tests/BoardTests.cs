@@ -22,6 +22,7 @@ using DortaTor.Csa.Plugins;
 using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.Transactions;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Evaluation.Boards.Tests
 {
@@ -230,31 +231,6 @@ namespace DortaTor.Csa.Evaluation.Boards.Tests
             public void Dispose()
             {
             }
-        }
-
-        private sealed class NoPolling : IPollingManager
-        {
-            public event EventHandler<PollingEventArgs> PollingStatusChanged;
-
-            public int UIMilliInterval { get; set; }
-
-            public int UILoadMillis => 0;
-
-            public bool Enabled { get; set; }
-
-            public int MaxLimitViolation { get; set; }
-
-            public int StartUISafePolling(Transaction task, bool immediate) => throw new NotSupportedException();
-
-            public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
-
-            public void StopPolling(Transaction task) => throw new NotSupportedException();
-
-            public void StopPolling(int taskId) => throw new NotSupportedException();
-
-            public bool IsPolling(Transaction task) => false;
-
-            public bool IsPolling(int taskId) => false;
         }
     }
 }

@@ -12,6 +12,7 @@ using DortaTor.Csa.ThreadSafe;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.Validation;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Evaluation.Control.Tests
 {

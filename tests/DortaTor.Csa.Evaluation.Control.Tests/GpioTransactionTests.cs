@@ -5,6 +5,7 @@ using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Remoting;
 using DortaTor.Csa.Transactions;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Evaluation.Control.Tests
 {

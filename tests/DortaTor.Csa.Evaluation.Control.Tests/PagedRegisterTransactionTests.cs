@@ -11,6 +11,7 @@ using DortaTor.Csa.Evaluation.MemoryMap.Yoda;
 using DortaTor.Csa.ThreadSafe;
 using DortaTor.Csa.Transactions;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Evaluation.Control.Tests
 {

@@ -9,6 +9,7 @@ using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Factories;
 using DortaTor.Csa.Transactions;
 using Support.Transactions.AnalysisComparisonTransactions;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Evaluation.Data.UI.Tests
 {
@@ -55,35 +56,6 @@ namespace DortaTor.Csa.Evaluation.Data.UI.Tests
         public void Release<TService>(TService instance)
         {
         }
-    }
-
-    internal sealed class NoPolling : IPollingManager
-    {
-        public event EventHandler<PollingEventArgs> PollingStatusChanged { add { } remove { } }
-
-        public int UIMilliInterval { get; set; }
-
-        public int UILoadMillis => 0;
-
-        public bool Enabled { get; set; }
-
-        public int MaxLimitViolation { get; set; }
-
-        public int StartUISafePolling(Transaction task, bool immediate) => throw new NotSupportedException();
-
-        public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
-
-        public void StopPolling(Transaction task)
-        {
-        }
-
-        public void StopPolling(int taskId)
-        {
-        }
-
-        public bool IsPolling(Transaction task) => false;
-
-        public bool IsPolling(int taskId) => false;
     }
 
     /// <summary>Dialogs nobody answers: the comparison jobs tested open none.</summary>

@@ -6,6 +6,7 @@ using DortaTor.Csa.Evaluation.Transactions;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Transactions;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Evaluation.Tests
 {

@@ -3,6 +3,7 @@ using System.Linq;
 using DortaTor.Csa.Dialogs;
 using DortaTor.Csa.Factories;
 using DortaTor.Csa.Transactions;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Evaluation.UI.Tests
 {
@@ -63,30 +64,5 @@ namespace DortaTor.Csa.Evaluation.UI.Tests
         public bool ShowSaveFileDialog(SaveFileDialogParameters parameters) => throw new InvalidOperationException("no dialog in a test");
 
         public bool ShowFolderBrowserDialog(FolderBrowserDialogParameters parameters) => throw new InvalidOperationException("no dialog in a test");
-    }
-
-    internal sealed class NoPolling : IPollingManager
-    {
-        public event EventHandler<PollingEventArgs> PollingStatusChanged;
-
-        public int UIMilliInterval { get; set; }
-
-        public int UILoadMillis => 0;
-
-        public bool Enabled { get; set; }
-
-        public int MaxLimitViolation { get; set; }
-
-        public int StartUISafePolling(Transaction task, bool immediate) => throw new NotSupportedException();
-
-        public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
-
-        public void StopPolling(Transaction task) => throw new NotSupportedException();
-
-        public void StopPolling(int taskId) => throw new NotSupportedException();
-
-        public bool IsPolling(Transaction task) => false;
-
-        public bool IsPolling(int taskId) => false;
     }
 }

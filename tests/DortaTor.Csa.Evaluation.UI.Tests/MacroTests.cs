@@ -12,6 +12,7 @@ using DortaTor.Csa.Evaluation.UI.ViewModels;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Transactions;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Evaluation.UI.Tests
 {

@@ -14,6 +14,7 @@ using DortaTor.Csa.Objects;
 using DortaTor.Csa.ThreadSafe;
 using DortaTor.Csa.Transactions;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Evaluation.UI.Tests
 {

@@ -1,6 +1,7 @@
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.UI.ViewModels;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Evaluation.UI.Tests
 {

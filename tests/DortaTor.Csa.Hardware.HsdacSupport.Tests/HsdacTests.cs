@@ -7,6 +7,7 @@ using DortaTor.Csa.Hardware.HsdacSupport.Protocol;
 using DortaTor.Csa.Transactions;
 using DortaTor.IXNEBEX.EvaluationBoards;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Hardware.HsdacSupport.Tests
 {

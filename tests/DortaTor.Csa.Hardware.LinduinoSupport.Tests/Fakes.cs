@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Factories;
 using DortaTor.Csa.Hardware.Interfaces;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
 {
@@ -69,34 +70,6 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
 namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
 {
     using DortaTor.Csa.Transactions;
-
-    /// <summary>
-    /// The transaction manager needs a polling service; nothing here polls.
-    /// </summary>
-    internal sealed class NoPolling : IPollingManager
-    {
-        public event EventHandler<PollingEventArgs> PollingStatusChanged;
-
-        public int UIMilliInterval { get; set; }
-
-        public int UILoadMillis => 0;
-
-        public bool Enabled { get; set; }
-
-        public int MaxLimitViolation { get; set; }
-
-        public int StartUISafePolling(Transaction task, bool immediate) => throw new NotSupportedException();
-
-        public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
-
-        public void StopPolling(Transaction task) => throw new NotSupportedException();
-
-        public void StopPolling(int taskId) => throw new NotSupportedException();
-
-        public bool IsPolling(Transaction task) => false;
-
-        public bool IsPolling(int taskId) => false;
-    }
 }
 
 namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests

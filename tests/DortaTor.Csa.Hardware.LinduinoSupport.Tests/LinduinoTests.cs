@@ -11,6 +11,7 @@ using DortaTor.Csa.Transactions;
 using Boards.Tests;
 using Microsoft.Win32;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
 {

@@ -5,6 +5,7 @@ using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Interfaces;
 using DortaTor.Csa.Factories;
 using DortaTor.Csa.Transactions;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Hardware.UI.Tests
 {
@@ -40,34 +41,6 @@ namespace DortaTor.Csa.Hardware.UI.Tests
             public void Dispose()
             {
             }
-        }
-
-        /// <summary>
-        /// The transaction manager needs a polling service; nothing here polls.
-        /// </summary>
-        internal sealed class NoPolling : IPollingManager
-        {
-            public event EventHandler<PollingEventArgs> PollingStatusChanged;
-
-            public int UIMilliInterval { get; set; }
-
-            public int UILoadMillis => 0;
-
-            public bool Enabled { get; set; }
-
-            public int MaxLimitViolation { get; set; }
-
-            public int StartUISafePolling(Transaction task, bool immediate) => throw new NotSupportedException();
-
-            public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
-
-            public void StopPolling(Transaction task) => throw new NotSupportedException();
-
-            public void StopPolling(int taskId) => throw new NotSupportedException();
-
-            public bool IsPolling(Transaction task) => false;
-
-            public bool IsPolling(int taskId) => false;
         }
     }
 }

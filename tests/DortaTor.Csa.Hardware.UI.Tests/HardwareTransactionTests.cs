@@ -23,6 +23,7 @@ using DortaTor.Csa.Plugins;
 using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.Transactions;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Hardware.UI.Tests
 {
@@ -78,7 +79,7 @@ namespace DortaTor.Csa.Hardware.UI.Tests
             this.container.Register(Component.For<IEvalComponentFactory>().ImplementedBy<Fakes.ComponentFactory>());
             this.container.Register(Component.For<ExtensionPoint, IEvalComponentRepository>().ImplementedBy<BoardRepository>().LifestyleSingleton());
             var broker = new TransactionBroker(this.container.Resolve<IGenericFactory>(), null, new TransactionPropertyParser());
-            new TransactionManager(broker, new Fakes.NoPolling());
+            new TransactionManager(broker, new NoPolling());
 
             var pluginFolder = Path.Combine(this.folder, "Board.Test.1.0.0");
             Directory.CreateDirectory(pluginFolder);

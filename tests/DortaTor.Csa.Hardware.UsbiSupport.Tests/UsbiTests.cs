@@ -3,6 +3,7 @@ using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Hardware.UsbiSupport.Protocol;
 using DortaTor.Csa.Transactions;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Hardware.UsbiSupport.Tests
 {

@@ -9,6 +9,7 @@ using DortaTor.Csa.Hardware.Protocol;
 using DortaTor.Csa.Hardware.VirtualSupport.Protocol;
 using DortaTor.Csa.Transactions;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Hardware.VirtualSupport.Tests
 {

@@ -12,6 +12,7 @@ using DortaTor.Csa.Hardware.VirtualSupport.Protocol;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Transactions;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Hardware.VirtualSupport.Tests
 {

@@ -7,6 +7,7 @@ using DortaTor.Csa.Objects;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.UI.Management;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -167,31 +168,6 @@ namespace DortaTor.Csa.UI.Tests
         public void Release(T instance)
         {
         }
-    }
-
-    internal sealed class NoPolling : IPollingManager
-    {
-        public event EventHandler<PollingEventArgs> PollingStatusChanged;
-
-        public int UIMilliInterval { get; set; }
-
-        public int UILoadMillis => 0;
-
-        public bool Enabled { get; set; }
-
-        public int MaxLimitViolation { get; set; }
-
-        public int StartUISafePolling(Transaction task, bool immediate) => throw new NotSupportedException();
-
-        public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
-
-        public void StopPolling(Transaction task) => throw new NotSupportedException();
-
-        public void StopPolling(int taskId) => throw new NotSupportedException();
-
-        public bool IsPolling(Transaction task) => false;
-
-        public bool IsPolling(int taskId) => false;
     }
 
     internal sealed class Generic : IGenericFactory

@@ -14,6 +14,7 @@ using DortaTor.Csa.VectorGenerator.Interfaces;
 using DortaTor.Csa.VectorGenerator.Sessions;
 using DortaTor.Csa.VectorGenerator.Transactions;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.VectorGenerator.Tests
 {
@@ -110,31 +111,6 @@ namespace DortaTor.Csa.VectorGenerator.Tests
             public void Release<TService>(TService instance)
             {
             }
-        }
-
-        private sealed class NoPolling : IPollingManager
-        {
-            public event EventHandler<PollingEventArgs> PollingStatusChanged;
-
-            public int UIMilliInterval { get; set; }
-
-            public int UILoadMillis => 0;
-
-            public bool Enabled { get; set; }
-
-            public int MaxLimitViolation { get; set; }
-
-            public int StartUISafePolling(Transaction task, bool immediate) => throw new NotSupportedException();
-
-            public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
-
-            public void StopPolling(Transaction task) => throw new NotSupportedException();
-
-            public void StopPolling(int taskId) => throw new NotSupportedException();
-
-            public bool IsPolling(Transaction task) => false;
-
-            public bool IsPolling(int taskId) => false;
         }
 
         private static VectorRepository Repository()

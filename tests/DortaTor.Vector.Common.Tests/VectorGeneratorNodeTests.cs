@@ -11,6 +11,7 @@ using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.Transactions;
 using DortaTor.Vector.Common.Transactions;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace DortaTor.Vector.Common.Tests
 {
@@ -41,31 +42,6 @@ namespace DortaTor.Vector.Common.Tests
             public void Release<TService>(TService instance)
             {
             }
-        }
-
-        private sealed class NoPolling : IPollingManager
-        {
-            public event EventHandler<PollingEventArgs> PollingStatusChanged;
-
-            public int UIMilliInterval { get; set; }
-
-            public int UILoadMillis => 0;
-
-            public bool Enabled { get; set; }
-
-            public int MaxLimitViolation { get; set; }
-
-            public int StartUISafePolling(Transaction task, bool immediate) => throw new NotSupportedException();
-
-            public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
-
-            public void StopPolling(Transaction task) => throw new NotSupportedException();
-
-            public void StopPolling(int taskId) => throw new NotSupportedException();
-
-            public bool IsPolling(Transaction task) => false;
-
-            public bool IsPolling(int taskId) => false;
         }
 
         /// <summary>Hands on the vectors it holds, as the generator's hosted control does.</summary>

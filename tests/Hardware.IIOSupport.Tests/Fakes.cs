@@ -4,6 +4,7 @@ using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Factories;
 using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Transactions;
+using DortaTor.Csa.Tests;
 
 namespace Hardware.IIOSupport.Tests
 {
@@ -35,34 +36,6 @@ namespace Hardware.IIOSupport.Tests
         public void Release<TService>(TService instance)
         {
         }
-    }
-
-    /// <summary>
-    /// The transaction manager needs a polling service; nothing here polls.
-    /// </summary>
-    internal sealed class NoPolling : IPollingManager
-    {
-        public event EventHandler<PollingEventArgs> PollingStatusChanged;
-
-        public int UIMilliInterval { get; set; }
-
-        public int UILoadMillis => 0;
-
-        public bool Enabled { get; set; }
-
-        public int MaxLimitViolation { get; set; }
-
-        public int StartUISafePolling(Transaction task, bool immediate) => throw new NotSupportedException();
-
-        public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
-
-        public void StopPolling(Transaction task) => throw new NotSupportedException();
-
-        public void StopPolling(int taskId) => throw new NotSupportedException();
-
-        public bool IsPolling(Transaction task) => false;
-
-        public bool IsPolling(int taskId) => false;
     }
 
     /// <summary>

@@ -9,6 +9,7 @@ using DortaTor.Csa.Settings;
 using DortaTor.Csa.Transactions;
 using Microsoft.Win32;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace Hardware.IIOSupport.Tests
 {

@@ -17,34 +17,10 @@ using DortaTor.Csa.Scripting.Transactions;
 using DortaTor.Csa.Settings;
 using DortaTor.Csa.Transactions;
 using Xunit;
+using DortaTor.Csa.Tests;
 
 namespace Support.IronPython.Tests
 {
-    internal sealed class NoPolling : IPollingManager
-    {
-        public event EventHandler<PollingEventArgs> PollingStatusChanged;
-
-        public int UIMilliInterval { get; set; }
-
-        public int UILoadMillis => 0;
-
-        public bool Enabled { get; set; }
-
-        public int MaxLimitViolation { get; set; }
-
-        public int StartUISafePolling(Transaction task, bool immediate) => throw new NotSupportedException();
-
-        public int StartPolling(IPollingTask pollTask) => throw new NotSupportedException();
-
-        public void StopPolling(Transaction task) => throw new NotSupportedException();
-
-        public void StopPolling(int taskId) => throw new NotSupportedException();
-
-        public bool IsPolling(Transaction task) => false;
-
-        public bool IsPolling(int taskId) => false;
-    }
-
     /// <summary>
     /// The installed IronPython plug-in, run as the script view runs a script: the script manager adds it and
     /// RunScript runs it in process.
