@@ -11,6 +11,7 @@ using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Hardware.Protocol;
 using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.Transactions;
+using Chips.Tests;
 using Xunit;
 
 namespace Boards.Tests
@@ -49,84 +50,18 @@ namespace Boards.Tests
         /// A controller with a firmware loader and a controller reset, which record their runs; the reset answers
         /// <see cref="Reloaded"/>.
         /// </summary>
-        private sealed class ResetController : IController
+        private sealed class ResetController : StandInController
         {
             public ResetController()
+                : base("Test", "reset-1", typeof(IFirmwareLoadHandler).ContextComponentName(), StandardHandlerId.ResetController.ToString())
             {
-                var ids = new[] { typeof(IFirmwareLoadHandler).ContextComponentName(), StandardHandlerId.ResetController.ToString() };
-                this.ProtocolHandlerManager = new ProtocolHandlerManager(this, "Test", new TransactionBroker(new HandlerFactory(this), null, new TransactionPropertyParser()), ids);
             }
-
-            public event EventHandler<AttachmentEventArgs> AttachmentStateChanged { add { } remove { } }
-
-            public event EventHandler SystemInfoChanged { add { } remove { } }
 
             public bool Reloaded { get; set; }
 
             public List<Handler> Calls { get; } = new List<Handler>();
 
-            public ControllerAttachmentCategory AttachmentCategory => ControllerAttachmentCategory.Usb;
-
-            public ControllerAttachmentState AttachmentState => ControllerAttachmentState.Attached;
-
-            public IComponentInfo ControllerComponentInfo => null;
-
-            public string HardwareId => "reset-1";
-
-            public IProtocolHandlerManager ProtocolHandlerManager { get; }
-
-            public IOperationMonitor Status { get; } = new SimpleOperationMonitor();
-
-            public IEvalSystemComparer SystemComparer { get; } = new SimpleEvalSystemComparer();
-
-            public IEvalSystemInfo SystemInfo { get; } = new SimpleEvalSystemInfo();
-
-            public bool IsHidden => false;
-
-            public bool IsLocked => false;
-
-            public int DefaultMilliTimeout { get; set; } = 1000;
-
-            public void Identify()
-            {
-            }
-
-            public bool TryGetInterface<T>(out T target) where T : class
-            {
-                target = null;
-                return false;
-            }
-
-            public void RefreshSystemInfo()
-            {
-            }
-
-            public void Lock()
-            {
-            }
-
-            public void Lock(int milliTimeout)
-            {
-            }
-
-            public void Unlock()
-            {
-            }
-
-            private sealed class HandlerFactory : IGenericFactory
-            {
-                private readonly ResetController controller;
-
-                public HandlerFactory(ResetController controller) => this.controller = controller;
-
-                public TService Create<TService>() => (TService)Activator.CreateInstance(typeof(TService));
-
-                public TService GetById<TService>(string id) => (TService)(object)new Handler(this.controller, id.Substring("Test.".Length));
-
-                public void Release<TService>(TService instance)
-                {
-                }
-            }
+            protected override object CreateHandler(string id) => new Handler(this, id.Substring("Test.".Length));
         }
 
         private sealed class Handler : ProtocolHandler, IFirmwareLoadHandler

@@ -13,21 +13,20 @@ using DortaTor.Csa.Transactions;
 namespace Chips.Tests
 {
     /// <summary>
-    /// A controller whose only protocol handler is the SPI bus to the chip.
+    /// An attached controller without hardware: its protocol handlers, under the prefix and names it is given, are the
+    /// ones that <see cref="CreateHandler"/> makes for each transfer.
     /// </summary>
-    internal sealed class SpiController : IController
+    internal abstract class StandInController : IController
     {
-        /// <summary>
-        /// The bus to a device of type <paramref name="device"/>, a new one for each transfer.
-        /// </summary>
-        public SpiController(Type device)
+        protected StandInController(string prefix, string hardwareId, params string[] handlerNames)
         {
-            this.ProtocolHandlerManager = new ProtocolHandlerManager(this, "Spi", new TransactionBroker(new HandlerFactory(device), null, new TransactionPropertyParser()), "SpiWriteRead");
+            this.HardwareId = hardwareId;
+            this.ProtocolHandlerManager = new ProtocolHandlerManager(this, prefix, new TransactionBroker(new HandlerFactory(this), null, new TransactionPropertyParser()), handlerNames);
         }
 
-        public event EventHandler<AttachmentEventArgs> AttachmentStateChanged;
+        public event EventHandler<AttachmentEventArgs> AttachmentStateChanged { add { } remove { } }
 
-        public event EventHandler SystemInfoChanged;
+        public event EventHandler SystemInfoChanged { add { } remove { } }
 
         public ControllerAttachmentCategory AttachmentCategory => ControllerAttachmentCategory.Usb;
 
@@ -35,7 +34,7 @@ namespace Chips.Tests
 
         public IComponentInfo ControllerComponentInfo => null;
 
-        public string HardwareId => "spi-1";
+        public string HardwareId { get; }
 
         public IProtocolHandlerManager ProtocolHandlerManager { get; }
 
@@ -81,20 +80,42 @@ namespace Chips.Tests
         {
         }
 
+        /// <summary>
+        /// The handler that the broker asks for by its id (prefix, a dot and the handler name).
+        /// </summary>
+        protected abstract object CreateHandler(string id);
+
         private sealed class HandlerFactory : IGenericFactory
         {
-            private readonly Type device;
+            private readonly StandInController controller;
 
-            public HandlerFactory(Type device) => this.device = device;
+            public HandlerFactory(StandInController controller) => this.controller = controller;
 
             public TService Create<TService>() => (TService)Activator.CreateInstance(typeof(TService));
 
-            public TService GetById<TService>(string id) =>
-                id == "Spi." + this.device.ComponentName() ? (TService)Activator.CreateInstance(this.device) : throw new KeyNotFoundException(id);
+            public TService GetById<TService>(string id) => (TService)this.controller.CreateHandler(id);
 
             public void Release<TService>(TService instance)
             {
             }
         }
+    }
+
+    /// <summary>
+    /// A controller whose only protocol handler is the SPI bus to the chip: a new device of the given type for each
+    /// transfer.
+    /// </summary>
+    internal sealed class SpiController : StandInController
+    {
+        private readonly Type device;
+
+        public SpiController(Type device)
+            : base("Spi", "spi-1", "SpiWriteRead")
+        {
+            this.device = device;
+        }
+
+        protected override object CreateHandler(string id) =>
+            id == "Spi." + this.device.ComponentName() ? Activator.CreateInstance(this.device) : throw new KeyNotFoundException(id);
     }
 }
