@@ -14,6 +14,8 @@ using DortaTor.Csa.Evaluation.Data;
 using DortaTor.Csa.Evaluation.Data.Exporters;
 using DortaTor.Csa.Evaluation.Data.Importers;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
+using DortaTor.Csa.Evaluation.Data.UI.ViewProviders;
+using DortaTor.Csa.Evaluation.Data.UI.Wizard.Views;
 using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
@@ -121,7 +123,14 @@ namespace DortaTor.Csa.App.Installers
                 Component.For<IContentViewFactory>().ImplementedBy<EvalSystemViewFactory>(),
                 Component.For<IContentViewFactory>().ImplementedBy<MemoryMapViewFactory>(),
                 Component.For<IContentViewFactory>().ImplementedBy<SubDeviceViewFactory>(),
-                Component.For<ExtensionPoint, IContentViewFactory>().ImplementedBy<ComponentViewExtensionPoint>());
+                Component.For<ExtensionPoint, IContentViewFactory>().ImplementedBy<ComponentViewExtensionPoint>(),
+                Component.For<IContentViewFactory>().ImplementedBy<WizardNodeViewFactory>());
+
+            // View - wizard node.
+            container.Register(
+                Component.For<IObjectNodeView>().ImplementedBy<WizardNodeView>()
+                    .Named("workview.wizardnode")
+                    .LifeStyle.Transient);
 
             // View - memorymap:fluent mode.
             container.Register(

@@ -47,9 +47,9 @@ namespace DortaTor.Csa.Evaluation.UI.Extensions
         /// <returns>Whether the object is supported.</returns>
         public bool Supports(IObjectNode objectNode)
         {
-            // Support is decided by type alone; HasView tells whether a view is actually
-            // registered for the component.
-            return objectNode is IComponentInfoProvider;
+            // Only a component with a registered view is supported, so the factories after this
+            // one get the other nodes.
+            return HasView(objectNode);
         }
 
         /// <summary>

@@ -22,7 +22,7 @@ namespace DortaTor.Csa.Evaluation.UI.ViewProviders
 
         public bool Supports(IObjectNode objectNode)
         {
-            return objectNode is IDevice;
+            return objectNode is IDevice device && device.DeviceBlock != null;
         }
 
         public object GetView(IObjectNode objectNode)
