@@ -3,22 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Castle.MicroKernel.Registration;
-using Castle.MicroKernel.Resolvers;
-using Castle.MicroKernel.Resolvers.SpecializedResolvers;
-using Castle.Windsor;
 using DeviceViewDesigner.Communication;
 using DeviceViewDesigner.ViewModels;
 using DeviceViewDesigner.Views;
 using DortaTor.Csa;
-using DortaTor.Csa.CastleSupport;
-using DortaTor.Csa.CastleSupport.Plugins.Extensions;
-using DortaTor.Csa.Evaluation;
-using DortaTor.Csa.Evaluation.UI.Device;
-using DortaTor.Csa.Factories;
-using DortaTor.Csa.Interfaces;
-using DortaTor.Csa.Plugins;
-using DortaTor.Csa.Plugins.Extensions;
 
 namespace DeviceViewDesigner
 {
@@ -34,23 +22,8 @@ namespace DeviceViewDesigner
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
-            var container = new WindsorContainer();
-            container.InitializeTypeFactory().InitializeInstanceTracking().InitializeSafeConfigurables();
-            container.Kernel.Resolver.AddSubResolver(new CollectionResolver(container.Kernel, true));
-            container.Register(Component.For<IXmlCache, PluginXmlCache>().ImplementedBy<PluginXmlCache>().LifestyleSingleton());
-            container.Register(Component.For<PluginFactoryBase>().ImplementedBy<NugetPackagePluginFactory>());
-            container.Register(Component.For<ExtensionPointManager>().ImplementedBy<WindsorExtensionPointManager>());
-            container.Register(Component.For<CompositeExtensionLoader, ILazyComponentLoader>().ImplementedBy<CompositeExtensionLoader>());
-            container.Register(Component.For<IXElementInfo>().ImplementedBy<EvaluationXElementInfo>());
-            var repository = new PluginRepository(container.Resolve<PluginFactoryBase>(), null, container.Resolve<ExtensionPointManager>(), container.Resolve<PluginXmlCache>());
             var pluginsFolder = Path.Combine(ApplicationDataPathSettings.ExecutableFolderPath, "Plugins");
-            foreach (var pluginFolder in Directory.Exists(pluginsFolder) ? Directory.GetDirectories(pluginsFolder) : new string[0])
-            {
-                repository.LoadPlugin(new PluginFolderInfo(pluginFolder));
-            }
-
-            Func<DeviceViewDesignerViewModel> createViewModel = () => new DeviceViewDesignerViewModel(
-                repository.Plugins.SelectMany(p => p.Extensions), new DiagramDeviceBlockFactory(), container.Resolve<IGenericFactory>());
+            var createViewModel = PluginHost.Load(Directory.Exists(pluginsFolder) ? Directory.GetDirectories(pluginsFolder) : new string[0]);
 
             var pipe = e.Args.FirstOrDefault(a => a.StartsWith("/pipe=", StringComparison.OrdinalIgnoreCase));
             if (pipe != null)

@@ -3,19 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using Castle.MicroKernel.Registration;
-using Castle.MicroKernel.Resolvers;
-using Castle.MicroKernel.Resolvers.SpecializedResolvers;
-using Castle.Windsor;
 using DeviceViewDesigner.Communication;
 using DeviceViewDesigner.DataObjects;
 using DeviceViewDesigner.ViewModels;
-using DortaTor.Csa.CastleSupport;
-using DortaTor.Csa.CastleSupport.Plugins.Extensions;
-using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.UI.Device;
-using DortaTor.Csa.Interfaces;
-using DortaTor.Csa.Plugins;
 using DortaTor.Csa.Plugins.Extensions;
 using Xunit;
 
@@ -54,35 +45,43 @@ namespace DeviceViewDesigner.Tests
         public void Dispose() => Directory.Delete(this.folder, true);
 
         /// <summary>
-        /// The board plug-in's extensions, loaded by the plug-in repository as the designer's start loads them.
+        /// The test board's plug-in folder.
         /// </summary>
-        private IEnumerable<Extension> LoadBoardPlugin()
+        private string WriteBoardPlugin()
         {
             var pluginFolder = Path.Combine(this.folder, "Board.Test.1.0.0");
             Directory.CreateDirectory(pluginFolder);
             File.WriteAllText(Path.Combine(pluginFolder, "Board.Test.nuspec"), @"<?xml version=""1.0""?>
 <package xmlns=""http://schemas.microsoft.com/packaging/2013/05/nuspec.xsd""><metadata><id>Board.Test</id><version>1.0.0</version><authors>DortaTor</authors><description>Board.Test</description></metadata></package>");
             File.WriteAllText(Path.Combine(pluginFolder, "Board.Test.extensions.xml"), BoardManifest);
-            var container = new WindsorContainer();
-            container.InitializeTypeFactory().InitializeInstanceTracking().InitializeSafeConfigurables();
-            container.Kernel.Resolver.AddSubResolver(new CollectionResolver(container.Kernel, true));
-            container.Register(Component.For<IXmlCache, PluginXmlCache>().ImplementedBy<PluginXmlCache>().LifestyleSingleton());
-            container.Register(Component.For<PluginFactoryBase>().ImplementedBy<NugetPackagePluginFactory>());
-            container.Register(Component.For<ExtensionPointManager>().ImplementedBy<WindsorExtensionPointManager>());
-            container.Register(Component.For<CompositeExtensionLoader, ILazyComponentLoader>().ImplementedBy<CompositeExtensionLoader>());
-            container.Register(Component.For<IXElementInfo>().ImplementedBy<EvaluationXElementInfo>());
-            var repository = new PluginRepository(container.Resolve<PluginFactoryBase>(), null, container.Resolve<ExtensionPointManager>(), container.Resolve<PluginXmlCache>());
-            repository.LoadPlugin(new PluginFolderInfo(pluginFolder));
-            return repository.Plugins.SelectMany(p => p.Extensions).ToList();
+            return pluginFolder;
+        }
+
+        /// <summary>
+        /// An installed plug-in folder: bin/Plugins of the checkout.
+        /// </summary>
+        private static string InstalledPlugin(string id)
+        {
+            var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!File.Exists(Path.Combine(folder.FullName, "DortaTor.slnx")))
+            {
+                folder = folder.Parent;
+            }
+
+            return Path.Combine(folder.FullName, "bin", "Plugins", id);
         }
 
         [Fact]
         public void TheDesignerLoadsABoardsDeviceViewAndSavesItWithTheChangesMade()
         {
-            var viewModel = new DeviceViewDesignerViewModel(this.LoadBoardPlugin(), new DiagramDeviceBlockFactory(), null);
+            // The designer's start loads a shipped board plug-in (no device view) and one whose board holds its view.
+            var viewModel = PluginHost.Load(new[] { InstalledPlugin("Board.ADA2200"), this.WriteBoardPlugin() })();
             var sequence = viewModel.SubDeviceSequence;
 
-            Assert.Equal(new[] { "(none)", "Board.Test.TESTBOARD" }, viewModel.Devices.Select(d => d.Name));
+            Assert.Equal(new[] { "(none)", "Board.ADA2200.ADA2200", "Board.Test.TESTBOARD" }, viewModel.Devices.Select(d => d.Name));
+            viewModel.SelectDevice("Board.ADA2200.ADA2200");
+            Assert.Equal("Board.ADA2200.ADA2200EvalBoard", viewModel.GetDevice("Board.ADA2200.ADA2200").GetType().FullName);
+            Assert.Empty(viewModel.DeviceBlock.SubDeviceSequence);
             viewModel.SelectDevice("Board.Test.TESTBOARD");
 
             Assert.Equal("TESTBOARD", viewModel.DeviceBlock.Component);

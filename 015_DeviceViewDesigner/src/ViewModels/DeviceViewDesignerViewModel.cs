@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using DortaTor.Csa;
+using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.UI.Device.Blocks;
 using DortaTor.Csa.Evaluation.UI.Device.Models;
@@ -14,8 +15,8 @@ using DortaTor.Csa.Plugins.Extensions;
 namespace DeviceViewDesigner.ViewModels
 {
     /// <summary>
-    /// The designer's view model: the devices whose plug-in extension holds a device view (a DeviceModel element),
-    /// the device block of the one selected, built from its device view, the diagram that shows it, and the grid;
+    /// The designer's view model: the boards of the plug-ins, the device block of the one selected, built from the
+    /// device view its extension holds (a DeviceModel element; empty if it holds none), the diagram that shows it, and the grid;
     /// the device view is saved as a DeviceModel element, as board and chip XML hold it.
     /// </summary>
     public class DeviceViewDesignerViewModel : ViewModelBase
@@ -38,7 +39,7 @@ namespace DeviceViewDesigner.ViewModels
             blockFactory.AssertNotNull(nameof(blockFactory));
             this.blockFactory = blockFactory;
             this.factory = factory;
-            this.extensions = extensions.Where(e => GetDeviceModel(e) != null).ToDictionary(e => e.ExtensionId);
+            this.extensions = extensions.Where(e => e.IsService(typeof(IEvalComponent))).ToDictionary(e => e.ExtensionId);
             Devices = new ObservableCollection<DeviceInfo>(new[] { new DeviceInfo() }.Concat(this.extensions.Values.Select(e => new DeviceInfo(e))));
             selectedDevice = Devices[0];
             SubDeviceSequence = new SubDeviceSequenceItemsViewModel(this);
@@ -153,7 +154,7 @@ namespace DeviceViewDesigner.ViewModels
 
         public IDevice GetDevice(string extensionId)
         {
-            return factory.GetById<IDevice>(extensionId);
+            return factory.GetById<IEvalComponent>(extensionId) as IDevice;
         }
 
         public void ReleaseDevice(IDevice device)
