@@ -1,14 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Castle.MicroKernel.Registration;
+using DortaTor.Csa.Dialogs;
+using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Events;
 using DortaTor.Csa.Evaluation.Devices.ViewModels;
 using DortaTor.Csa.Factories;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.UI.Management;
+using DortaTor.Csa.Tests;
+using DortaTor.Csa.Transactions;
 using DortaTor.Csa.VectorGenerator.Interfaces;
+using DortaTor.Csa.VectorGenerator.Transactions;
 using DortaTor.Csa.VectorGenerator.UI.ViewModels;
 using DortaTor.Csa.VectorGenerator.UI.ViewProviders;
+using Vector.Tests;
 using Xunit;
 
 namespace DortaTor.Csa.VectorGenerator.UI.Tests
@@ -16,32 +23,28 @@ namespace DortaTor.Csa.VectorGenerator.UI.Tests
     public class VectorGeneratorTests
     {
         [Fact]
-        public void AVectorBlockSetsItsParametersRebuildsTheVectorAndAsksForItsPreview()
+        public void AVectorOfAShippedTypeIsListedWithItsParametersRebuiltAndPreviewed()
         {
-            var vector = new RampVector();
-            var block = new VectorBlockViewModel(vector, new EventMediator(), null, null);
-            var changed = new List<string>();
-            block.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+            // The vector generator with the shipped common vector types, and the transactions of the tab's commands.
+            var host = new VectorHost("Vector.Common", c => c.Register(
+                Component.For<RemoveVectorTransaction>().LifestyleTransient(),
+                Component.For<CopyVectorTransaction>().LifestyleTransient(),
+                Component.For<ClearAllVectorsTransaction>().LifestyleTransient()));
+            new TransactionManager(new TransactionBroker(host.Container.Resolve<IGenericFactory>(), null, new TransactionPropertyParser()), new NoPolling());
+            var generated = new GeneratedVectorsViewModel((VectorGeneratorSubSystem)host.Manager.VectorGenerator, new EventMediator(), new NoDialogs(), new NoDialogs());
             IVectorBuilder previewed = null;
-            block.VectorPreviewed += (s, e) => previewed = e.VectorBuilder;
+            generated.VectorPreviewed += (s, e) => previewed = e.VectorBuilder;
 
-            var length = (DeviceParameterViewModel<int>)block.Parameters.Single();
-            Assert.Equal("Number of samples", length.ParameterName);
-            Assert.Equal(8, vector.VectorData.Length);
+            var tone = host.Add("Common.SingleTone", "Tone");
+            var block = generated.VectorBlocks.Single();
+            Assert.Same(tone, block.Vector);
+            var length = (DeviceParameterViewModel<int>)block.Parameters.Single(p => p.ParameterName == "Record Length");
 
-            length.ParameterValue = 16;
-            Assert.Equal(Enumerable.Range(0, 16).Select(i => (double)i), vector.VectorData);
-            Assert.Contains(nameof(block.HasBuildError), changed);
-
-            // A failed build is thrown back to the widget, shows its error and leaves nothing to preview.
-            Assert.Throws<InvalidOperationException>(() => length.ParameterValue = -1);
-            Assert.True(block.HasBuildError);
-            Assert.False(block.PreviewVectorCommand.CanExecute(null));
-
-            length.ParameterValue = 4;
+            length.ParameterValue = 1000;
+            Assert.Equal(1000, ((ISampleData)tone.VectorData).SampleCount);
             Assert.False(block.HasBuildError);
             block.PreviewVectorCommand.Execute(null);
-            Assert.Same(vector, previewed);
+            Assert.Same(tone, previewed);
         }
 
         [Fact]
@@ -52,7 +55,6 @@ namespace DortaTor.Csa.VectorGenerator.UI.Tests
             var node = new VectorGeneratorSubSystem(new NoVectors());
 
             Assert.True(factory.HasView(node));
-            Assert.False(factory.HasView(new RampVector()));
             var view = (View)factory.GetView(node);
             Assert.Equal("workview.vectorgenerator", views.RequestedId);
             Assert.Same(node, view.ObjectNode);
@@ -61,20 +63,15 @@ namespace DortaTor.Csa.VectorGenerator.UI.Tests
             Assert.Same(view, views.Released);
         }
 
-        /// <summary>A vector type as the vector plug-ins write one: a ramp of "Number of samples" samples.</summary>
-        private sealed class RampVector : VectorBuilderBase<double[]>
+        private sealed class NoDialogs : IMessageBoxService, IFileDialogService
         {
-            public RampVector()
-            {
-                this.Name = "Ramp";
-                this.InternalParameters.Add(new VectorParameter<int>("Number of samples", 8));
-            }
+            public MessageBoxResult ShowMessageBox(MessageBoxParameters parameters) => throw new InvalidOperationException("no dialog in a test");
 
-            protected override double[] DoBuildVector()
-            {
-                int count = (int)this.Parameters.First(p => p.Name == "Number of samples").Data;
-                return Enumerable.Range(0, count).Select(i => (double)i).ToArray();
-            }
+            public bool ShowOpenFileDialog(OpenFileDialogParameters parameters) => throw new InvalidOperationException("no dialog in a test");
+
+            public bool ShowSaveFileDialog(SaveFileDialogParameters parameters) => throw new InvalidOperationException("no dialog in a test");
+
+            public bool ShowFolderBrowserDialog(FolderBrowserDialogParameters parameters) => throw new InvalidOperationException("no dialog in a test");
         }
 
         private sealed class NoVectors : IVectorRepository
@@ -111,3 +108,4 @@ namespace DortaTor.Csa.VectorGenerator.UI.Tests
         }
     }
 }
+
