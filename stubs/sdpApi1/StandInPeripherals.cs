@@ -5,9 +5,11 @@
 // write 0x2, register read 0x3, stream write 0x086, stream read 0x186, with the count less one)
 // and the address; on the FX3 boards also the commands of the FPGA register IO (0x20000000, address,
 // data to write; 0x30000000, address to read; several in one call). Registers and memory answer with
-// what was written; on the Blackfin boards a bulk write moves the DDR buffer pointer PBUF_0 (registers
+// what was written, and an FPGA image's lines "ADDRESS VALUE" (hex) are registers that its FPGA reports once
+// loaded (its identity, the clocks it counts); on the Blackfin boards a bulk write moves the DDR buffer pointer PBUF_0 (registers
 // 0x180 to 0x183, high byte first) on by the bytes it carries, as their FPGA does.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -50,6 +52,16 @@ namespace sdpApi1
         public int programFpga(string programFilePath)
         {
             StandInUnit.RequireFile(programFilePath);
+            // The image's lines "ADDRESS VALUE" (hex) are registers its FPGA reports once loaded, such as its identity.
+            foreach (string[] pair in File.ReadLines(programFilePath).Select(l => l.Split(' ')).Where(p => p.Length == 2))
+            {
+                uint address, value;
+                if (uint.TryParse(pair[0], NumberStyles.HexNumber, null, out address) && uint.TryParse(pair[1], NumberStyles.HexNumber, null, out value))
+                {
+                    unit.WriteRegister(address, value);
+                }
+            }
+
             unit.FpgaLoaded = true;
             return 0;
         }
