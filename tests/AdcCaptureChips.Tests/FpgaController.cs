@@ -20,18 +20,13 @@ namespace AdcCaptureChips.Tests
     /// other protocol handlers record what the board sequences hand them: the handler, the FPGA chip component id and whether the image load is forced. Each handler answers
     /// <see cref="Answer"/> (true unless a test sets another answer for it).
     /// </summary>
-    internal sealed class FpgaController : IController
+    internal sealed class FpgaController : Chips.Tests.StandInController
     {
         public FpgaController()
+            : base("Fpga", "fpga-1", new[] { typeof(IFpgaImageCheckHandler).ContextComponentName(), typeof(IFpgaImageLoadHandler).ContextComponentName(), typeof(ISpiWriteReadHandler).ContextComponentName() }
+                .Concat(Enum.GetNames(typeof(StandardHandlerId)).Skip(12)).ToArray())
         {
-            var ids = new[] { typeof(IFpgaImageCheckHandler).ContextComponentName(), typeof(IFpgaImageLoadHandler).ContextComponentName(), typeof(ISpiWriteReadHandler).ContextComponentName() }
-                .Concat(Enum.GetNames(typeof(StandardHandlerId)).Skip(12)).ToArray();
-            this.ProtocolHandlerManager = new ProtocolHandlerManager(this, "Fpga", new TransactionBroker(new HandlerFactory(this), null, new TransactionPropertyParser()), ids);
         }
-
-        public event EventHandler<AttachmentEventArgs> AttachmentStateChanged;
-
-        public event EventHandler SystemInfoChanged;
 
         /// <summary>
         /// The handlers run, in order.
@@ -40,74 +35,9 @@ namespace AdcCaptureChips.Tests
 
         public Dictionary<string, bool> Answer { get; } = new Dictionary<string, bool>();
 
-        public ControllerAttachmentCategory AttachmentCategory => ControllerAttachmentCategory.Usb;
-
-        public ControllerAttachmentState AttachmentState => ControllerAttachmentState.Attached;
-
-        public IComponentInfo ControllerComponentInfo => null;
-
-        public string HardwareId => "fpga-1";
-
-        public IProtocolHandlerManager ProtocolHandlerManager { get; }
-
-        public IOperationMonitor Status { get; } = new SimpleOperationMonitor();
-
-        public IEvalSystemComparer SystemComparer { get; } = new SimpleEvalSystemComparer();
-
-        public IEvalSystemInfo SystemInfo { get; } = new SimpleEvalSystemInfo();
-
-        public bool IsHidden => false;
-
-        public bool IsLocked => false;
-
-        public int DefaultMilliTimeout { get; set; } = 1000;
-
-        public void Detach()
-        {
-        }
-
-        public void Identify()
-        {
-        }
-
-        public bool TryGetInterface<T>(out T target) where T : class
-        {
-            target = null;
-            return false;
-        }
-
-        public void RefreshSystemInfo()
-        {
-        }
-
-        public void Lock()
-        {
-        }
-
-        public void Lock(int milliTimeout)
-        {
-        }
-
-        public void Unlock()
-        {
-        }
-
-        private sealed class HandlerFactory : IGenericFactory
-        {
-            private readonly FpgaController controller;
-
-            public HandlerFactory(FpgaController controller) => this.controller = controller;
-
-            public TService Create<TService>() => (TService)Activator.CreateInstance(typeof(TService));
-
-            public TService GetById<TService>(string id) => id == "Fpga." + typeof(ISpiWriteReadHandler).ContextComponentName()
-                ? (TService)(object)new Chips.Tests.GpioSpiDevice()
-                : (TService)(object)new FpgaHandler(this.controller, id.Substring("Fpga.".Length));
-
-            public void Release<TService>(TService instance)
-            {
-            }
-        }
+        protected override object CreateHandler(string id) => id == "Fpga." + typeof(ISpiWriteReadHandler).ContextComponentName()
+            ? new Chips.Tests.GpioSpiDevice()
+            : (object)new FpgaHandler(this, id.Substring("Fpga.".Length));
     }
 
     /// <summary>
