@@ -63,9 +63,11 @@ namespace EvalBoards.Legacy.Tests
             return Board<T>();
         }
 
-        /// <summary>The board control that the panel shows for its selected board.</summary>
+        /// <summary>The board control that the panel shows for its selected board, once the panel's FPGA image load has ended.</summary>
         public T Board<T>() where T : EvalBoardDeviceUserControl
         {
+            var loading = Panel.Controls.Find("fpgaLoadProgressBar", true).Single();
+            Until(() => !loading.Visible);
             return AllControls(Panel).OfType<T>().Single();
         }
 
