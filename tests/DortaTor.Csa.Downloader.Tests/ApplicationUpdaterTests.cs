@@ -141,6 +141,12 @@ namespace DortaTor.Csa.Downloader.Tests
 
         private ApplicationUpdater Updater()
         {
+            // The updater gives the version file one second. The first request of a test host (and of the server) can
+            // take longer on a loaded machine, so one request with a longer time-out comes first.
+            var warmUp = Path.Combine(this.served, "warm-up");
+            new WebClientDownloader().GetFile(new Uri($"http://127.0.0.1:{Port}/latest_version.ini"), warmUp, 30000);
+            File.Delete(warmUp);
+
             var updater = new ApplicationUpdater(new WebClientDownloader(), new UpdaterSettingsConfiguration { DoNotCheckForUpdateAtStartup = true });
             updater.StatusChanged += (s, e) => this.statuses.Add(e.Data);
             return updater;

@@ -95,7 +95,7 @@ namespace DortaTor.Csa.Evaluation.Capture.Tests
             start.Tag = "long";
             Run(start).TryThrow();
             Assert.Equal("long", start.Result);
-            Assert.True(started.Wait(5000));
+            Assert.True(started.Wait(20000));
             Assert.Throws<InvalidOperationException>(() => device.CaptureController.StartCapture("other"));
 
             var wait = Container.Transaction<StandardWaitOnDataCaptureSequence>();

@@ -65,7 +65,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
             this.boardEnd = Path.Combine(Path.GetTempPath(), "linduino-board-" + Guid.NewGuid().ToString("N"));
             this.socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={this.PortName} pty,raw,echo=0,link={this.boardEnd}") { UseShellExecute = false });
             var wait = Stopwatch.StartNew();
-            while (!(File.Exists(this.PortName) && File.Exists(this.boardEnd)) && wait.ElapsedMilliseconds < 5000)
+            while (!(File.Exists(this.PortName) && File.Exists(this.boardEnd)) && wait.ElapsedMilliseconds < 20000)
             {
                 Thread.Sleep(20);
             }

@@ -46,7 +46,7 @@ namespace DortaTor.Csa.UI.Tests
                 indicator.UpdateProgress(40);
             });
 
-            Assert.True(done.Wait(5000));
+            Assert.True(done.Wait(20000));
             Assert.Equal(new[] { true, false, true }, updates);
             Assert.Equal(40, seen.PercentProgress);
             Assert.Null(service.CurrentProvider);

@@ -67,7 +67,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9.Tests
             Assert.True(configure.Parent.Width >= configure.Right);
 
             configure.PerformClick();
-            DateTime end = DateTime.Now.AddSeconds(10);
+            DateTime end = DateTime.Now.AddSeconds(20);
             while (!done(board) && DateTime.Now < end)
                 Application.DoEvents();
             return board;

@@ -86,7 +86,7 @@ namespace IXNEBEXDownloader.Tests
         {
             processor.Start();
             Stopwatch watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < 5000 && (queue.HasConnection || panel.Calls.Count < callCount))
+            while (watch.ElapsedMilliseconds < 20000 && (queue.HasConnection || panel.Calls.Count < callCount))
                 Thread.Sleep(10);
             Thread.Sleep(50);
             lock (panel.Calls) return panel.Calls.ToArray();

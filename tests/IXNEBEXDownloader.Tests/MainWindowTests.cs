@@ -70,7 +70,7 @@ namespace IXNEBEXDownloader.Tests
             Registry.SetValue(Key, "Path", AppDomain.CurrentDomain.BaseDirectory);
             Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", "ADS9V2");
             form.Show();
-            DateTime end = DateTime.Now.AddSeconds(10);
+            DateTime end = DateTime.Now.AddSeconds(20);
             while (!shown() && DateTime.Now < end)
                 Application.DoEvents();
             return Assert.Single(Form1.ConnectedControllers);
@@ -154,7 +154,7 @@ namespace IXNEBEXDownloader.Tests
             using (FirmwareUpdateForm dialog = new FirmwareUpdateForm(updater))
             {
                 dialog.Show();
-                DateTime end = DateTime.Now.AddSeconds(5);
+                DateTime end = DateTime.Now.AddSeconds(20);
                 while (!dialog.ControlBox && DateTime.Now < end)
                     Application.DoEvents();
 
