@@ -24,7 +24,6 @@ namespace EvalBoards.Legacy.Tests
                 Assert.Equal("AD9129 2.7", items.Single().Device.DisplayName);
                 var board = host.Show<GenericUserInterface>(items.Single());
 
-                board.InitializePanelAfterFpgaImageIsLoaded();
                 UnitHost.Download(board, "vectorSelectionBox1", 256);
 
                 new DeviceController(host.UnitPath).FpgaRead(4, out byte[] memory);

@@ -2,6 +2,7 @@ using System.Linq;
 using DortaTor.IXNEBEX.EvalBoard.AD9142;
 using DortaTor.IXNEBEX.HardwareControl;
 using DortaTor.IXNEBEX.Interfaces;
+using DortaTor.IXNEBEX.Interfaces.Enumerations;
 using Xunit;
 
 namespace EvalBoards.Legacy.Tests
@@ -17,9 +18,8 @@ namespace EvalBoards.Legacy.Tests
             var item = host.ListBoards(path).Single(b => b.Interface is AD9142);
             var board = host.Show<EvalBoardDeviceUserControl>(item);
             Assert.Equal("UserInterface_72pin", board.GetType().Name);
-            // the unit's LVDS port left at 16 bits (both rows go out), then the panel's step once the image is in
-            host.Device.WriteRegister(0x388, 4);
-            board.InitializePanelAfterFpgaImageIsLoaded();
+            // the panel leaves the LVDS port width as the unit has it (other tests may have narrowed it): 16 bits, both rows
+            ((ILvds)host.Device.ConverterInterface).LVDSPortWidth = LVDSPortWidth.Bit16;
             return board;
         }
 

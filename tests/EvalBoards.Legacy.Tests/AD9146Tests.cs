@@ -23,7 +23,6 @@ namespace EvalBoards.Legacy.Tests
             var item = host.ListBoards(path).Single(b => b.Interface is AD9146);
             Assert.Equal(part, item.Device.DisplayName);
             var board = host.Show<UserInterface48pin>(item);
-            board.InitializePanelAfterFpgaImageIsLoaded();
             return board;
         }
 

@@ -17,7 +17,6 @@ namespace EvalBoards.Legacy.Tests
             {
                 var item = host.ListBoards(@"USB\VID_0456&PID_7024\AD9148").Single(b => b.Interface is AD9148);
                 var board = host.Show<UserInterface>(item);
-                board.InitializePanelAfterFpgaImageIsLoaded();
                 var mode = (ComboBox)board.Controls.Find("comboBox_interfaceMode", true).Single();
                 mode.SelectedItem = "Two Port Mode";
 

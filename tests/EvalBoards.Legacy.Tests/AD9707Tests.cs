@@ -21,7 +21,6 @@ namespace EvalBoards.Legacy.Tests
                 var item = host.ListBoards(@"USB\VID_0456&PID_7024\AD9705").Single(b => b.Interface is AD9707);
                 Assert.Equal("AD9705", item.Device.DisplayName);
                 var board = host.Show<DortaTor.IXNEBEX.EvalBoard.AD9707.UserControl>(item);
-                board.InitializePanelAfterFpgaImageIsLoaded();
                 // the panel leaves the LVDS port width as the unit has it (other tests may have widened it)
                 ((ILvds)host.Device.ConverterInterface).LVDSPortWidth = LVDSPortWidth.Bit8;
 

@@ -20,7 +20,6 @@ namespace EvalBoards.Legacy.Tests
                 var item = host.ListBoards(@"USB\VID_0456&PID_7024\AD9716").Single(b => b.Interface is AD9717);
                 Assert.Equal("AD9716", item.Device.DisplayName);
                 var board = host.Show<DortaTor.IXNEBEX.EvalBoard.AD9717.UserControl>(item);
-                board.InitializePanelAfterFpgaImageIsLoaded();
                 ((ComboBox)board.Controls.Find("comboBox_TX_QFIRST", true).Single()).SelectedIndex = 1;
 
                 UnitHost.Download(board, "vectorSelectionBoxI", 256);

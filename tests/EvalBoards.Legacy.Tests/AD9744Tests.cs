@@ -25,7 +25,6 @@ namespace EvalBoards.Legacy.Tests
                 var board = host.Board<UserInterface>();
 
                 // the panel's step once the FPGA image is in: 16-bit registers, frame sync mode to the FPGA
-                board.InitializePanelAfterFpgaImageIsLoaded();
                 var device = (SDPH1Device)host.Device;
                 Assert.Equal(1u, device.ReadRegister(0x360) & 3);
 

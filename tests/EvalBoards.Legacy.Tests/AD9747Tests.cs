@@ -17,7 +17,6 @@ namespace EvalBoards.Legacy.Tests
                 var item = host.ListBoards(@"USB\VID_0456&PID_7024\AD9745").Single(b => b.Interface is AD9747);
                 Assert.Equal("AD9745 RevB", item.Device.DisplayName);
                 var board = host.Show<TwoChannelUI>(item);
-                board.InitializePanelAfterFpgaImageIsLoaded();
 
                 UnitHost.Download(board, "comboBox_dataVectorI", 128);
 

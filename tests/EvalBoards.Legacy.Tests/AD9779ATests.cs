@@ -18,7 +18,6 @@ namespace EvalBoards.Legacy.Tests
                 var item = items.Single(b => b.Interface is AD9779A);
                 Assert.Equal("AD9778A", item.Device.DisplayName);
                 var board = host.Show<UserInterface>(item);
-                board.InitializePanelAfterFpgaImageIsLoaded();
 
                 UnitHost.Download(board, "vectorSelectionBoxI", 128);
 

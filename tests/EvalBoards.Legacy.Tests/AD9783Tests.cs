@@ -20,7 +20,6 @@ namespace EvalBoards.Legacy.Tests
                 var item = host.ListBoards(@"USB\VID_0456&PID_7024\AD9781").Single(b => b.Interface is AD9783);
                 Assert.Equal("AD9781", item.Device.DisplayName);
                 var board = host.Show<UserInterface>(item);
-                board.InitializePanelAfterFpgaImageIsLoaded();
 
                 UnitHost.Download(board, "vectorSelectionBoxI", 128);
 

@@ -20,7 +20,6 @@ namespace EvalBoards.Legacy.Tests
                 var item = host.ListBoards(@"USB\VID_0456&PID_7024\AD9787").Single(b => b.Interface is AD9788);
                 Assert.Equal("AD9787", item.Device.DisplayName);
                 var board = host.Show<DortaTor.IXNEBEX.EvalBoard.AD9779A.UserInterface>(item);
-                board.InitializePanelAfterFpgaImageIsLoaded();
                 var device = (SDPH1Device)host.Device;
                 Assert.Equal(1u, device.ReadRegister(0x360) & 3);
 

@@ -19,7 +19,6 @@ namespace EvalBoards.Legacy.Tests
                 var item = host.ListBoards(@"USB\VID_0456&PID_7024\AD9789").Single(b => b.Interface is RevG);
                 Assert.Equal("AD9789", item.Device.DisplayName);
                 var board = host.Show<RevGUserInterface>(item);
-                board.InitializePanelAfterFpgaImageIsLoaded();
 
                 UnitHost.Download(board, "vectorSelectionBoxI", 128);
 

@@ -21,7 +21,6 @@ namespace EvalBoards.Legacy.Tests
                 var item = host.ListBoards(@"USB\VID_0456&PID_7024\HSC09010").Single(b => b.Interface is AD9963);
                 Assert.Equal("AD9963", item.Device.DisplayName);
                 var board = host.Show<UserInterface>(item);
-                board.InitializePanelAfterFpgaImageIsLoaded();
                 ((ComboBox)board.Controls.Find("comboBox_Bus", true).Single()).SelectedIndex = 1;
 
                 UnitHost.Download(board, "vectorSelectionBoxI", 256);

@@ -14,7 +14,7 @@ namespace EvalBoards.Legacy.Tests
             {
                 var item = host.ListBoards(@"USB\VID_0456&PID_7024\AD9993", @"USB\VID_0456&PID_7025\AD9993").Single(b => b.Interface is AD9993);
                 Assert.Equal(@"USB\VID_0456&PID_7024\AD9993", item.Device.ResourceName);
-                host.Show<UserInterface72pin>(item).InitializePanelAfterFpgaImageIsLoaded();
+                host.Show<UserInterface72pin>(item);
             }
         }
     }

@@ -19,7 +19,6 @@ namespace EvalBoards.Legacy.Tests
                 var board = host.Show<UserInterface>(item);
 
                 // once the FPGA image is in, the panel drives frame sync from the FPGA
-                board.InitializePanelAfterFpgaImageIsLoaded();
                 var device = (SDPH1Device)host.Device;
                 Assert.Equal(1u, device.ReadRegister(0x360) & 3);
 

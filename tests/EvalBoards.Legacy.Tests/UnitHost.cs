@@ -29,6 +29,9 @@ namespace EvalBoards.Legacy.Tests
 
         public UnitHost(string hardware, string unit)
         {
+            // The program's UI thread: the panel's FPGA image load ends (and initializes the board) on this thread's
+            // message loop, not on a thread of the test runner.
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             Registry.SetValue(Key, "Path", AppDomain.CurrentDomain.BaseDirectory);
             PluginFinderBase.AddPluginRepositories(new[] { AppDomain.CurrentDomain.BaseDirectory });
             Environment.SetEnvironmentVariable(UnitSetting, unit);

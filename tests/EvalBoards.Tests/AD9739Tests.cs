@@ -39,9 +39,8 @@ namespace EvalBoards.Tests
                     board = board.Parent;
                 Assert.Equal("GenericUserInterface", board.GetType().Name);
 
-                // as the unit panel does once the FPGA image is loaded
-                ((EvalBoardDeviceUserControl)board).InitializePanelAfterFpgaImageIsLoaded();
-                board.Enabled = true;
+                // the unit panel loads the board's FPGA image, then initializes and enables the board
+                Units.WaitFor(() => board.Enabled);
 
                 double[] samples = Enumerable.Range(0, 256).Select(i => (double)(i * 3 - 100)).ToArray();
                 var vector = new DataGenerated { DisplayName = "ramp" };
