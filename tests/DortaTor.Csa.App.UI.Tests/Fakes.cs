@@ -9,8 +9,6 @@ using DortaTor.Csa.Transactions;
 using Xunit;
 using DortaTor.Csa.Tests;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace DortaTor.Csa.App.UI.Tests
 {
     /// <summary>

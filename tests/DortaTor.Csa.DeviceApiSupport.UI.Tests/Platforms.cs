@@ -12,9 +12,6 @@ using DortaTor.EvalClient.Tests;
 using DortaTor.Peitho;
 using Xunit;
 
-// The program opens validation message providers from one thread; so do these tests.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace DortaTor.Csa.DeviceApiSupport.UI.Tests
 {
     [Client(ClientTypeId = "TestBoard")]

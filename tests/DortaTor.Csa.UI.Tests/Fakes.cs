@@ -9,8 +9,6 @@ using DortaTor.Csa.UI.Management;
 using Xunit;
 using DortaTor.Csa.Tests;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace DortaTor.Csa.UI.Tests
 {
     /// <summary>

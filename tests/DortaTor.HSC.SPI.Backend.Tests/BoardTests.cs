@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace DortaTor.HSC.SPI.Backend.Tests
 {
     /// <summary>

@@ -9,8 +9,6 @@ using NationalInstruments.UI;
 using NationalInstruments.UI.WindowsForms;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace DortaTor.HSC.SPI.GUI.Tests
 {
     /// <summary>

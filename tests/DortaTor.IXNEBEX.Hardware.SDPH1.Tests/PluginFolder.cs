@@ -9,9 +9,6 @@ using Microsoft.CSharp;
 using Microsoft.Win32;
 using Xunit;
 
-// The tests share the stand-in's unit setting and the plug-in's registered units.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace DortaTor.IXNEBEX.Hardware.SDPH1.Tests
 {
     /// <summary>

@@ -9,9 +9,6 @@ using DortaTor.IXNEBEX.UI;
 using Microsoft.Win32;
 using Xunit;
 
-// The tests share the stand-in's unit setting and the plug-ins' registered units.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace EvalBoards.Legacy.Tests
 {
     /// <summary>

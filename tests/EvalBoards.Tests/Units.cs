@@ -11,9 +11,6 @@ using DortaTor.IXNEBEX.UI;
 using Microsoft.Win32;
 using Xunit;
 
-// The tests share the stand-in's unit setting, the plug-in's registered units and the plug-in folders.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace EvalBoards.Tests
 {
     /// <summary>
