@@ -7,6 +7,7 @@ using DeviceViewDesigner.Communication;
 using DeviceViewDesigner.ViewModels;
 using DeviceViewDesigner.Views;
 using DortaTor.Csa;
+using DortaTor.Csa.UI.Themes;
 
 namespace DeviceViewDesigner
 {
@@ -24,6 +25,9 @@ namespace DeviceViewDesigner
             base.OnStartup(e);
             var pluginsFolder = Path.Combine(ApplicationDataPathSettings.ExecutableFolderPath, "Plugins");
             var createViewModel = PluginHost.Load(Directory.Exists(pluginsFolder) ? Directory.GetDirectories(pluginsFolder) : new string[0]);
+            // As in the main program: the theme dictionaries of the loaded UI assemblies (the block sizes and styles
+            // that the device view's blocks look up) merge into the application resources.
+            ThemeSelector.ApplyPreferredTheme();
 
             var pipe = e.Args.FirstOrDefault(a => a.StartsWith("/pipe=", StringComparison.OrdinalIgnoreCase));
             if (pipe != null)

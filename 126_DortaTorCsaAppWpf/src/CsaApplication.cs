@@ -253,10 +253,6 @@ namespace DortaTor.Csa.App.Wpf
                 return;
             }
 
-            // The core has loaded the UI assemblies by now, so the theme dictionaries they hold merge into the
-            // application resources before any view looks a style up.
-            ThemeSelector.ApplyPreferredTheme();
-
             // WPF treats the first window created as MainWindow, and that may be the signing
             // dialog. This mode is switched on only after the dialog is gone, and MainWindow is
             // assigned explicitly below.
@@ -272,6 +268,11 @@ namespace DortaTor.Csa.App.Wpf
             // Started before the shell is resolved, so plug-ins load on their own long-running
             // thread while the GUI is built.
             Task pluginLoaderTask = LoadPluginsAsync();
+
+            // The core's container starts at its first Resolve (the settings, else the plug-in auto-loader just
+            // above), and its installers load the UI assemblies; their theme dictionaries merge into the
+            // application resources now, before the shell or any view looks a style up.
+            ThemeSelector.ApplyPreferredTheme();
 
             Splasher.ReceiveMessage("ACE is initializing the GUI...");
             LaunchMetric.AppendBenchmark("ComponentRegistrationTime", () =>
