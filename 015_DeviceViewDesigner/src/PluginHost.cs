@@ -13,6 +13,7 @@ using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Chips.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.UI.Device;
+using DortaTor.Csa.Evaluation.UI.Extensions;
 using DortaTor.Csa.Factories;
 using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.Plugins;
@@ -22,8 +23,9 @@ namespace DeviceViewDesigner
 {
     /// <summary>
     /// The designer's container: the plug-in host (which finds a plug-in's dependencies beside it) and the evaluation
-    /// services that a board takes (the chip factory with its device block and register controller factories); it
-    /// loads the plug-in folders given and makes the designer's view models over their extensions.
+    /// services that a board takes (the chip factory with its device block and register controller factories) and the
+    /// extension point of the plug-ins' user-defined blocks; it loads the plug-in folders given and makes the designer's
+    /// view models over their extensions.
     /// </summary>
     public static class PluginHost
     {
@@ -40,6 +42,7 @@ namespace DeviceViewDesigner
             container.Register(Component.For<IDeviceBlockFactory>().ImplementedBy<DiagramDeviceBlockFactory>());
             container.Register(Component.For<ExtensionPoint, IChipFactory>().ImplementedBy<ChipExtensionPoint>());
             container.Register(Component.For<ExtensionPoint, IRegisterControllerFactory>().ImplementedBy<RegisterControllerExtensionPoint>());
+            container.Register(Component.For<ExtensionPoint, IUserDefinedBlockFactory, UserDefinedBlockExtensionPoint>().ImplementedBy<UserDefinedBlockExtensionPoint>());
             var repository = new PluginRepository(container.Resolve<PluginFactoryBase>(), new DortaTor.Csa.PackageManagement.Plugins.NugetPluginFolderInfoFactory(), container.Resolve<ExtensionPointManager>(), container.Resolve<PluginXmlCache>());
             foreach (var pluginFolder in pluginFolders)
             {
@@ -47,7 +50,8 @@ namespace DeviceViewDesigner
             }
 
             return () => new DeviceViewDesignerViewModel(
-                repository.Plugins.SelectMany(p => p.Extensions), container.Resolve<IDeviceBlockFactory>(), container.Resolve<IGenericFactory>());
+                repository.Plugins.SelectMany(p => p.Extensions), container.Resolve<IDeviceBlockFactory>(), container.Resolve<IGenericFactory>(),
+                container.Resolve<UserDefinedBlockExtensionPoint>());
         }
     }
 }

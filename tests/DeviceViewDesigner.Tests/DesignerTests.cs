@@ -7,6 +7,7 @@ using DeviceViewDesigner.Communication;
 using DeviceViewDesigner.DataObjects;
 using DeviceViewDesigner.ViewModels;
 using DortaTor.Csa.Evaluation.UI.Device;
+using DortaTor.Csa.Evaluation.UI.Device.Blocks;
 using DortaTor.Csa.Plugins.Extensions;
 using Xunit;
 
@@ -14,7 +15,8 @@ namespace DeviceViewDesigner.Tests
 {
     public class DesignerTests : IDisposable
     {
-        // A board plug-in whose board holds its device view: a diagram and the sub-devices it steps through.
+        // A board plug-in whose board holds its device view (a diagram and the sub-devices it steps through), and that
+        // brings a user-defined block.
         private const string BoardManifest = @"<?xml version=""1.0"" encoding=""utf-8""?>
 <Plugin xmlns=""DortaTor/Csa/Plugins/Extensions/Extensions.xsd"">
   <Extensions>
@@ -32,6 +34,7 @@ namespace DeviceViewDesigner.Tests
         </Board>
       </Configuration>
     </Extension>
+    <Extension Id=""GAINBLOCK"" Service=""DortaTor.Csa.Evaluation.Devices.Block, DortaTor.Csa.Evaluation"" Implementation=""DortaTor.Csa.Evaluation.UI.Device.Blocks.GainBlock, DortaTor.Csa.Evaluation.UI"" />
   </Extensions>
 </Plugin>";
 
@@ -96,10 +99,22 @@ namespace DeviceViewDesigner.Tests
             var saved = XElement.Load(file);
             Assert.Equal("DeviceModel", saved.Name.LocalName);
             Assert.Contains(saved.Elements(), e => e.Name.LocalName == "RadDiagram");
-            var reopened = new DeviceViewDesignerViewModel(Enumerable.Empty<Extension>(), new DiagramDeviceBlockFactory(), null);
+            var reopened = new DeviceViewDesignerViewModel(Enumerable.Empty<Extension>(), new DiagramDeviceBlockFactory(), null, null);
             reopened.OpenFile(file);
             Assert.Equal(new[] { "DAC", "ADC" }, reopened.DeviceBlock.SubDeviceSequence.Select(i => i.SubDeviceId));
             Assert.Equal("TESTBOARD", reopened.DeviceBlock.Component);
+        }
+
+        [Fact]
+        public void TheBlockGalleryListsTheEvaluationBlocksAndThePluginsUserDefinedBlocksEachOfWhichCreatesItsBlock()
+        {
+            var gallery = PluginHost.Load(new[] { this.WriteBoardPlugin() })().BlockGallery;
+
+            Assert.Equal(gallery.Count, gallery.Select(i => i.Name).Distinct().Count());
+            Assert.IsType<ADCBlock>(gallery.Single(i => i.Name == "ADCBlock").CreateBlock());
+            // The plug-in's block comes last, through the user-defined block extension point.
+            Assert.Equal("Board.Test.GAINBLOCK", gallery.Last().Name);
+            Assert.IsType<GainBlock>(gallery.Last().CreateBlock());
         }
 
         [Fact]

@@ -7,8 +7,10 @@ using System.Xml.Linq;
 using DortaTor.Csa;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
+using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.UI.Device.Blocks;
 using DortaTor.Csa.Evaluation.UI.Device.Models;
+using DortaTor.Csa.Evaluation.UI.Extensions;
 using DortaTor.Csa.Factories;
 using DortaTor.Csa.Plugins.Extensions;
 
@@ -17,7 +19,8 @@ namespace DeviceViewDesigner.ViewModels
     /// <summary>
     /// The designer's view model: the boards of the plug-ins, the device block of the one selected, built from the
     /// device view its extension holds (a DeviceModel element; empty if it holds none), the diagram that shows it, and the grid;
-    /// the device view is saved as a DeviceModel element, as board and chip XML hold it.
+    /// the device view is saved as a DeviceModel element, as board and chip XML hold it. Its block gallery lists the
+    /// blocks that a device view can hold: the evaluation UI's block types and the user-defined blocks of the plug-ins.
     /// </summary>
     public class DeviceViewDesignerViewModel : ViewModelBase
     {
@@ -33,7 +36,7 @@ namespace DeviceViewDesigner.ViewModels
         private double? gridWidth = 10;
         private double? gridHeight = 10;
 
-        public DeviceViewDesignerViewModel(IEnumerable<Extension> extensions, IDeviceBlockFactory blockFactory, IGenericFactory factory)
+        public DeviceViewDesignerViewModel(IEnumerable<Extension> extensions, IDeviceBlockFactory blockFactory, IGenericFactory factory, UserDefinedBlockExtensionPoint userDefinedBlocks)
         {
             extensions.AssertNotNull(nameof(extensions));
             blockFactory.AssertNotNull(nameof(blockFactory));
@@ -43,6 +46,11 @@ namespace DeviceViewDesigner.ViewModels
             Devices = new ObservableCollection<DeviceInfo>(new[] { new DeviceInfo() }.Concat(this.extensions.Values.Select(e => new DeviceInfo(e))));
             selectedDevice = Devices[0];
             SubDeviceSequence = new SubDeviceSequenceItemsViewModel(this);
+            BlockGallery = BlockFactory.GetBlockTypes(typeof(DiagramDeviceBlock).Assembly).OrderBy(t => t.Name)
+                .Select(t => new BlockGalleryItem(t.Name, () => BlockFactory.GetBlock(t.ComponentName())))
+                .Concat((userDefinedBlocks?.Extensions ?? Enumerable.Empty<Extension>())
+                    .Select(e => new BlockGalleryItem(e.ExtensionId, () => userDefinedBlocks.GetUserDefinedBlock(e.ExtensionId))))
+                .ToList();
         }
 
         public event EventHandler GridDimensionsChanged;
@@ -50,6 +58,11 @@ namespace DeviceViewDesigner.ViewModels
         public ObservableCollection<DeviceInfo> Devices { get; }
 
         public DiagramDeviceBlock DeviceBlock => deviceBlock;
+
+        /// <summary>
+        /// Gets the blocks of the block gallery, one item each, which a drag adds to the diagram.
+        /// </summary>
+        public IReadOnlyList<BlockGalleryItem> BlockGallery { get; }
 
         /// <summary>
         /// Gets the sub-devices that the device view steps through, which the properties pane edits.

@@ -48,6 +48,9 @@ namespace DeviceViewDesigner.Views
             
             this.DeviceBlockControl.Diagram.ItemsChanged += OnDiagramItemsChanged;
             this.DeviceBlockControl.Diagram.SelectionChanged += this.DiagramOnSelectionChanged;
+            // A block of the gallery that is dropped on the diagram is added where it is dropped.
+            this.DeviceBlockControl.Diagram.AllowDrop = true;
+            this.DeviceBlockControl.Diagram.Drop += this.OnDiagramDrop;
             ScrollViewer.SetHorizontalScrollBarVisibility(this.DeviceBlockControl.Diagram, ScrollBarVisibility.Auto);
             ScrollViewer.SetVerticalScrollBarVisibility(this.DeviceBlockControl.Diagram, ScrollBarVisibility.Auto);
             // Applies the view model's current grid size once at start-up; later changes arrive
@@ -92,6 +95,7 @@ namespace DeviceViewDesigner.Views
             this.DeviceBlockControl.Diagram.ItemsChanged -= OnDiagramItemsChanged;
             this.IsVisibleChanged -= this.OnDesignerViewVisibleChanged;
             this.DeviceBlockControl.Diagram.SelectionChanged -= this.DiagramOnSelectionChanged;
+            this.DeviceBlockControl.Diagram.Drop -= this.OnDiagramDrop;
             this.viewmodel.GridDimensionsChanged -= this.OnGridDimensionsChanged;
         }
 
@@ -201,6 +205,15 @@ namespace DeviceViewDesigner.Views
                 {
                     this.ShowPropertiesEditor(lastNewShape);
                 }
+            }
+        }
+
+        private void OnDiagramDrop(object sender, DragEventArgs e)
+        {
+            var block = (e.Data.GetData(typeof(BlockGalleryItem)) as BlockGalleryItem)?.CreateBlock();
+            if (block != null)
+            {
+                this.DeviceBlockControl.Diagram.Items.Add(new BlockShape { Block = block, Position = e.GetPosition(this.DeviceBlockControl.Diagram) });
             }
         }
 

@@ -41,25 +41,30 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
             block?.Dispose();
         }
 
+        /// <summary>
+        /// Gets the block types of an assembly that a diagram can create (those whose types load).
+        /// </summary>
+        public static IEnumerable<Type> GetBlockTypes(Assembly assembly)
+        {
+            Type[] exported;
+            try
+            {
+                exported = assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                exported = ex.Types.Where(t => t != null).ToArray();
+            }
+
+            return exported.Where(IsCreatableBlock);
+        }
+
         private static Dictionary<string, Type> FindBlockTypes()
         {
             var types = new Dictionary<string, Type>();
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic))
+            foreach (var type in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(GetBlockTypes))
             {
-                Type[] exported;
-                try
-                {
-                    exported = assembly.GetTypes();
-                }
-                catch (ReflectionTypeLoadException ex)
-                {
-                    exported = ex.Types.Where(t => t != null).ToArray();
-                }
-
-                foreach (var type in exported.Where(IsCreatableBlock))
-                {
-                    types[type.ComponentName()] = type;
-                }
+                types[type.ComponentName()] = type;
             }
 
             return types;
