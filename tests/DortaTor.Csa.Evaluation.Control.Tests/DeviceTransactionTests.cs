@@ -16,20 +16,6 @@ using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Evaluation.Control.Tests
 {
-    /// <summary>
-    /// The host's dialogs; a script run never opens one.
-    /// </summary>
-    internal sealed class NoDialogs : IMessageBoxService, IFileDialogService
-    {
-        public MessageBoxResult ShowMessageBox(MessageBoxParameters parameters) => throw new InvalidOperationException("no dialog in a script run");
-
-        public bool ShowOpenFileDialog(OpenFileDialogParameters parameters) => throw new InvalidOperationException("no dialog in a script run");
-
-        public bool ShowSaveFileDialog(SaveFileDialogParameters parameters) => throw new InvalidOperationException("no dialog in a script run");
-
-        public bool ShowFolderBrowserDialog(FolderBrowserDialogParameters parameters) => throw new InvalidOperationException("no dialog in a script run");
-    }
-
     public class DeviceTransactionTests
     {
         private readonly VirtualDevice device = new VirtualDevice();

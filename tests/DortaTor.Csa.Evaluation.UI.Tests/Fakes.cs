@@ -54,15 +54,4 @@ namespace DortaTor.Csa.Evaluation.UI.Tests
         {
         }
     }
-
-    internal sealed class NoDialogs : IMessageBoxService, IFileDialogService
-    {
-        public MessageBoxResult ShowMessageBox(MessageBoxParameters parameters) => throw new InvalidOperationException("no dialog in a test");
-
-        public bool ShowOpenFileDialog(OpenFileDialogParameters parameters) => throw new InvalidOperationException("no dialog in a test");
-
-        public bool ShowSaveFileDialog(SaveFileDialogParameters parameters) => throw new InvalidOperationException("no dialog in a test");
-
-        public bool ShowFolderBrowserDialog(FolderBrowserDialogParameters parameters) => throw new InvalidOperationException("no dialog in a test");
-    }
 }

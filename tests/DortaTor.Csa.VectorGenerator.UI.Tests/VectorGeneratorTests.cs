@@ -63,17 +63,6 @@ namespace DortaTor.Csa.VectorGenerator.UI.Tests
             Assert.Same(view, views.Released);
         }
 
-        private sealed class NoDialogs : IMessageBoxService, IFileDialogService
-        {
-            public MessageBoxResult ShowMessageBox(MessageBoxParameters parameters) => throw new InvalidOperationException("no dialog in a test");
-
-            public bool ShowOpenFileDialog(OpenFileDialogParameters parameters) => throw new InvalidOperationException("no dialog in a test");
-
-            public bool ShowSaveFileDialog(SaveFileDialogParameters parameters) => throw new InvalidOperationException("no dialog in a test");
-
-            public bool ShowFolderBrowserDialog(FolderBrowserDialogParameters parameters) => throw new InvalidOperationException("no dialog in a test");
-        }
-
         private sealed class NoVectors : IVectorRepository
         {
             public event EventHandler VectorCollectionChanged;
