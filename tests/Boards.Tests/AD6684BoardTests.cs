@@ -19,8 +19,7 @@ namespace Boards.Tests
     public class AD6684BoardTests
     {
         // BoardRepository builds the FMC board with the AD6684 chip and its Reset sequence. Reset has the controller
-        // reset itself (not forced) and load the firmware again when the reset says it reloaded, then resets the chip,
-        // whose plug-in holds no Reset sequence.
+        // reset itself (not forced) and load the firmware again when the reset says it reloaded, then resets the chip.
         [Fact]
         public void ResetReloadsTheFirmwareWhenTheControllerResetSaysSoThenResetsTheChip()
         {
@@ -29,11 +28,10 @@ namespace Boards.Tests
             var board = host.Board("AD6684", controller);
             Assert.Equal("AD6684", board.Children.OfType<ChipBase>().Single().Info.Name);
 
-            var error = Assert.ThrowsAny<Exception>(() => BoardHost.Run(board, "Reset"));
+            BoardHost.Run(board, "Reset");
 
             Assert.Equal(new[] { "ResetController", "FirmwareLoad" }, controller.Calls.Select(c => c.Id));
             Assert.True(controller.Calls.Last().ForceReload);
-            Assert.Contains("Reset Sequence for AD6684 chip could not be resolved", error.InnerException?.Message ?? error.Message);
         }
 
         // Without the controller's reset handler (the virtual controller has none) nothing is loaded.
