@@ -141,6 +141,9 @@ namespace DortaTor.Csa.App.Installers
                 Component.For<ListAvailableContextsTransaction>()
                     .Named(typeof(ListAvailableContextsTransaction).AddStandard(DortaTor.Csa.Transactions.StandardTransactionId.ListAvailableContexts)),
 
+                Component.For<GetDevicesTransaction>()
+                    .Named(typeof(GetDevicesTransaction).AddStandard(DortaTor.Csa.Transactions.StandardTransactionId.GetDevices)),
+
                 Component.For<AcquireFirstControllerTransaction>()
                     .Named(typeof(AcquireFirstControllerTransaction).ComponentName()),
 

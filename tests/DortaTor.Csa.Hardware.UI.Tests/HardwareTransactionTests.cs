@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Castle.MicroKernel.Registration;
@@ -11,6 +12,7 @@ using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Interfaces;
+using DortaTor.Csa.Evaluation.Remoting;
 using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.Factories;
 using DortaTor.Csa.Hardware.Enumerations;
@@ -78,7 +80,7 @@ namespace DortaTor.Csa.Hardware.UI.Tests
             this.container.Register(Component.For<IDeviceBlockFactory>().ImplementedBy<Fakes.NoDeviceBlocks>());
             this.container.Register(Component.For<IEvalComponentFactory>().ImplementedBy<Fakes.ComponentFactory>());
             this.container.Register(Component.For<ExtensionPoint, IEvalComponentRepository>().ImplementedBy<BoardRepository>().LifestyleSingleton());
-            var broker = new TransactionBroker(this.container.Resolve<IGenericFactory>(), null, new TransactionPropertyParser());
+            var broker = new TransactionBroker(this.container.Resolve<IGenericFactory>(), new StandardIds(), new TransactionPropertyParser());
             new TransactionManager(broker, new NoPolling());
 
             var pluginFolder = Path.Combine(this.folder, "Board.Test.1.0.0");
@@ -105,7 +107,8 @@ namespace DortaTor.Csa.Hardware.UI.Tests
                 Component.For<ListAddedVirtualPluginsTransaction>().LifestyleTransient(),
                 Component.For<ReleaseControllerTransaction>().LifestyleTransient(),
                 Component.For<AcquireFirstControllerTransaction>().LifestyleTransient(),
-                Component.For<RefreshControllersTransaction>().LifestyleTransient());
+                Component.For<RefreshControllersTransaction>().LifestyleTransient(),
+                Component.For<GetDevicesTransaction>().Named(typeof(GetDevicesTransaction).ComponentName()));
 
             Run<RefreshControllersTransaction>(t => { });
         }
@@ -114,6 +117,17 @@ namespace DortaTor.Csa.Hardware.UI.Tests
         {
             this.container.Dispose();
             Directory.Delete(this.folder, true);
+        }
+
+        /// <summary>
+        /// The standard transaction ids as the hardware installer adds them.
+        /// </summary>
+        private sealed class StandardIds : IStandardTransactionIdLookup
+        {
+            public Dictionary<StandardTransactionId, string> TransactionsDict { get; } =
+                new Dictionary<StandardTransactionId, string> { [StandardTransactionId.GetDevices] = typeof(GetDevicesTransaction).ComponentName() };
+
+            public string this[StandardTransactionId transactionName] => this.TransactionsDict[transactionName];
         }
 
         private static T Run<T>(Action<T> configure)
@@ -142,6 +156,20 @@ namespace DortaTor.Csa.Hardware.UI.Tests
             Assert.Equal(controller.HardwareId, controllerBoard.Controller.HardwareId);
             Assert.True(this.controllerManager.IsControllerAcquired(controller));
             Assert.Equal(new[] { "Test Daughter" }, Run<ListAddedVirtualPluginsTransaction>(t => { }).Result);
+        }
+
+        [Fact]
+        public void RemoteSetContextByNumberTakesTheDeviceAtThatPositionOfTheDeviceList()
+        {
+            Run<AddVirtualPluginTransaction>(t => { t.EvalBoard = "Test Daughter"; t.AddAll = true; });
+            var executor = new RequestExecutor(TransactionManager.TransactionBroker, this.store, new DefaultScriptParser());
+
+            var answer = executor.ProcessRequest(1, "SET CONTEXT 1");
+
+            // The boards of the subsystem (no chips): the controller board, then the daughter board.
+            var daughter = this.systemManager.System.Children.Single().Components.ElementAt(1);
+            Assert.Equal(daughter.Name + " (" + daughter.GetScriptingPath() + ")", Run<GetDevicesTransaction>(t => { }).Result.ElementAt(1));
+            Assert.Equal("Context set to " + daughter.GetScriptingPath(), answer);
         }
 
         [Fact]
