@@ -31,6 +31,9 @@ namespace DortaTor.Csa.App.Installers
             // SPI
             container.Register(Component.For<ProtocolHandler>().ImplementedBy<ClockSpiWriteReadHandler>().Named(String.Concat("ClockController.", typeof(ClockSpiWriteReadHandler).ComponentName())));
 
+            // I2C
+            container.Register(Component.For<ProtocolHandler>().ImplementedBy<ClockI2CWriteReadHandler>().Named(String.Concat("ClockController.", typeof(ClockI2CWriteReadHandler).ComponentName())));
+
             // GPIO
             container.Register(Component.For<ProtocolHandler>().ImplementedBy<ClockGpioDirectionHandler>().Named(String.Concat("ClockController.", typeof(ClockGpioDirectionHandler).ComponentName())));
             // Every handler is a ProtocolHandler keyed "ClockController." plus its component name,

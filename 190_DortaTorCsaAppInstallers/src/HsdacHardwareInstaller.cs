@@ -33,17 +33,23 @@ namespace DortaTor.Csa.App.Installers
                 .ImplementedBy<HsdacControllerFinder>()
                 .LifeStyle.Transient);
 
-            // Both handlers are registered under the same ProtocolHandler service. Their names
-            // differ only by type, and each keeps the "HsdacSupport." prefix.
+            // The handlers are registered under the same ProtocolHandler service. Their names
+            // differ only by type, and each keeps the "Hardware.HsdacSupport." prefix that
+            // HsdacEvbController's handler manager asks for.
             container.Register(Component
                 .For<ProtocolHandler>()
                 .ImplementedBy<HsdacSpiWriteReadHandler>()
-                .Named(string.Concat("HsdacSupport.", typeof(HsdacSpiWriteReadHandler).ComponentName())));
+                .Named(string.Concat("Hardware.HsdacSupport.", typeof(HsdacSpiWriteReadHandler).ComponentName())));
 
             container.Register(Component
                 .For<ProtocolHandler>()
                 .ImplementedBy<HsdacGpioWriteHandler>()
-                .Named(string.Concat("HsdacSupport.", typeof(HsdacGpioWriteHandler).ComponentName())));
+                .Named(string.Concat("Hardware.HsdacSupport.", typeof(HsdacGpioWriteHandler).ComponentName())));
+
+            container.Register(Component
+                .For<ProtocolHandler>()
+                .ImplementedBy<HsdacGpioDirectionHandler>()
+                .Named(string.Concat("Hardware.HsdacSupport.", typeof(HsdacGpioDirectionHandler).ComponentName())));
         }
     }
 }
