@@ -355,6 +355,10 @@ namespace DortaTor.Csa.App.Installers
                     Component.For<NavigateToPathTransaction>().Named("navigate.topath"),
                     Component.For<NavigateForwardTransaction>().Named("navigate.forward"),
                     Component.For<NavigateBackwardTransaction>().Named("navigate.backward"),
+                    // Scripts and remote commands ask for them by their component names.
+                    Component.For<NavigateToPathTransaction>().Named(typeof(NavigateToPathTransaction).ComponentName()),
+                    Component.For<NavigateForwardTransaction>().Named(typeof(NavigateForwardTransaction).ComponentName()),
+                    Component.For<NavigateBackwardTransaction>().Named(typeof(NavigateBackwardTransaction).ComponentName()),
                     Component.For<NavigateToRelativePathTransaction>().Named(typeof(NavigateToRelativePathTransaction).ComponentName()),
                     Component.For<PauseTransaction>().Named(typeof(PauseTransaction).ComponentName()),
                     Component.For<ShowToolTabTransaction>().Named(typeof(ShowToolTabTransaction).ComponentName()),

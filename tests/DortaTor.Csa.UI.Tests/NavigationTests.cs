@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
+using DortaTor.Csa.Evaluation.Remoting;
 using DortaTor.Csa.Objects;
+using DortaTor.Csa.Tests;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.UI.Management;
 using DortaTor.Csa.UI.Navigation;
@@ -49,6 +51,27 @@ namespace DortaTor.Csa.UI.Tests
             Assert.Equal("Root::Board", this.docking.Work.Single().View.ViewId);
             Assert.True(navigation.CanNavigateBack);
             Assert.False(navigation.CanNavigateForward);
+        }
+
+        [Fact]
+        public void ARemoteCommandRunsANavigationTransactionByItsScriptName()
+        {
+            var navigation = new NavigationService(this.docking, new ViewStore(this.store, new[] { new Provider() }, this.docking));
+            navigation.NavigateTo("Root::System", NavigationMode.NewTab);
+            navigation.NavigateTo("Root::Board", NavigationMode.CurrentTab);
+            // Named as the UI installer registers it besides "navigate.backward" (it names WPF views, so it cannot run here).
+            var broker = new TransactionBroker(new Generic().Add(typeof(NavigateBackwardTransaction).ComponentName(), () => new NavigateBackwardTransaction(navigation)), null, new TransactionPropertyParser());
+            new TransactionManager(broker, new NoPolling());
+
+            // The parser lists the scriptable transactions of the loaded assemblies; Mono loads none of this WPF assembly's
+            // types, so its transaction is listed as the parser lists it where WPF loads.
+            var parser = new DefaultScriptParser();
+            parser.TransactionInfo.Add(new TransactionInfo(typeof(NavigateBackwardTransaction)));
+
+            var answer = new RequestExecutor(broker, this.store, parser).ProcessRequest(1, "RUN NavigateBackward");
+
+            Assert.DoesNotContain("ERROR", answer);
+            Assert.Equal("Root::System", this.docking.Work.Single().View.ViewId);
         }
 
         [Fact]
