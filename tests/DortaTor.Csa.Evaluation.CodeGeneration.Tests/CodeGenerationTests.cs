@@ -201,10 +201,13 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Tests
             Assert.Equal(code, File.ReadAllText(Path.Combine(project, "GeneratedMacroCommands.cs")));
             var csproj = XDocument.Load(Path.Combine(project, "RegisterMacro.csproj"));
             var projectGuid = csproj.Descendants("ProjectGuid").Single().Value;
-            var clientFolder = Path.Combine(Path.GetDirectoryName(typeof(CodeGeneratorFactory).Assembly.Location), "Client");
-            Assert.Equal(
-                new[] { clientFolder + @"\DortaTor.Csa.Remoting.Clients.dll", clientFolder + @"\DortaTor.Csa.Remoting.Contracts.dll" },
-                csproj.Descendants("HintPath").Select(h => h.Value));
+            // The program compiles against the references the project names, from the program folder.
+            var references = csproj.Descendants("HintPath").Select(h => h.Value).ToArray();
+            Assert.Equal(new[] { Path.Combine(Path.GetDirectoryName(typeof(CodeGeneratorFactory).Assembly.Location), "DortaTor.Csa.dll") }, references);
+            var built = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromFile(
+                new System.CodeDom.Compiler.CompilerParameters(references.Concat(new[] { "System.dll" }).ToArray(), Path.Combine(folder, "RegisterMacro.exe")) { GenerateExecutable = true },
+                Path.Combine(project, "GeneratedMacroCommands.cs"));
+            Assert.False(built.Errors.HasErrors, string.Join("\n", built.Errors.Cast<System.CodeDom.Compiler.CompilerError>()));
             var sln = File.ReadAllText(Path.Combine(solution, "RegisterMacro.sln"));
             Assert.Contains("= \"RegisterMacro\", \"RegisterMacro\\RegisterMacro.csproj\", \"" + projectGuid + "\"", sln);
             Assert.Equal("configuration", XDocument.Load(Path.Combine(project, "App.config")).Root.Name);

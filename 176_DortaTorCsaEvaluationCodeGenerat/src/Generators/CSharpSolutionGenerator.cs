@@ -129,13 +129,12 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Generators
                 var fileData = reader.ReadToEnd();
                 if (fileExtension.Equals(".csproj", StringComparison.OrdinalIgnoreCase))
                 {
-                    // The client library paths point to the Client folder next to this assembly,
-                    // so the project references the installed libraries on this machine.
-                    var nugetClientPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), @"Client\DortaTor.Csa.Remoting.Clients.dll");
-                    var nugetContractsPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), @"Client\DortaTor.Csa.Remoting.Contracts.dll");
-                    // The .csproj template takes {0} the project id, {1} the client path and {2}
-                    // the contracts path.
-                    fileData = fileData.FormatInvariant(guid.ToString(), nugetClientPath, nugetContractsPath);
+                    // The client library path points to DortaTor.Csa.dll next to this assembly (it
+                    // holds the clients and their contract), so the project references the
+                    // installed library on this machine.
+                    var nugetClientPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "DortaTor.Csa.dll");
+                    // The .csproj template takes {0} the project id and {1} the client path.
+                    fileData = fileData.FormatInvariant(guid.ToString(), nugetClientPath);
                     File.WriteAllText(localPath, fileData);
                 }
                 else if (fileExtension.Equals(".sln", StringComparison.OrdinalIgnoreCase))

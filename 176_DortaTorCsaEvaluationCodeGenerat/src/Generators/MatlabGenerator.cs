@@ -53,10 +53,10 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Generators
 
         private string CreateScriptBody(string body)
         {
-            // The client library paths come from where this assembly is installed, so the script
-            // only runs on a machine with the same layout.
-            return $@"NET.addAssembly('{Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)}\Client\DortaTor.Csa.Remoting.Clients.dll');
-NET.addAssembly('{Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)}\Client\DortaTor.Csa.Remoting.Contracts.dll');
+            // The client library path (DortaTor.Csa.dll, which holds the clients and their
+            // contract) comes from where this assembly is installed, so the script only runs on a
+            // machine with the same layout.
+            return $@"NET.addAssembly('{Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)}\DortaTor.Csa.dll');
 
 % Copyright © {DateTime.Now.Year} by DortaTor, Inc.  All rights reserved.  This software is proprietary to DortaTor, Inc. and its licensors.
 % This software is provided on an “as is” basis without any representations, warranties, guarantees or liability of any kind.

@@ -67,13 +67,12 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Generators
 
 
 import sys
-sys.path.append(r'{Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)}\Client')
+sys.path.append(r'{Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)}')
 
 # noinspection SpellCheckingInspection
 import clr  # noqa
 # noinspection SpellCheckingInspection
-clr.AddReference('DortaTor.Csa.Remoting.Clients')
-clr.AddReference('DortaTor.Csa.Remoting.Contracts')
+clr.AddReference('DortaTor.Csa')
 
 # noinspection PyUnresolvedReferences,SpellCheckingInspection
 from DortaTor.Csa.Remoting.Clients import ClientManager  #noqa
