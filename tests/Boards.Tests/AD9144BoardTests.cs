@@ -1,9 +1,13 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using Castle.MicroKernel.Registration;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.Chips.Standard;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
+using DortaTor.Csa.Plugins;
 using DortaTor.Csa.Transactions;
 using Xunit;
 
@@ -56,6 +60,58 @@ namespace Boards.Tests
             Assert.Equal(new ulong[] { 0x00, 0xFF, fpgaDivider, 0x20, 0x80 }, new ushort[] { 0x19C, 0x199, 0x19E, 0x1A1, 0x191 }.Select(a => Read(chips[0], a)));
             // The DAC (revision register 0: the older sync) ends with link A enabled.
             Assert.Equal(1UL, Read(chips[1], 0x300));
+        }
+
+        [Fact]
+        public void StartIxnebexStartsThePatternGeneratorWithTheProgramAndPluginFolders()
+        {
+            // The program folder, as the main program sets EXEDIR, holds the plug-in folder that the configuration lists.
+            var exeDir = Path.Combine(Path.GetTempPath(), "ixnebex-start-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(exeDir, "Plugins"));
+            var programExeDir = Environment.GetEnvironmentVariable("EXEDIR");
+            Environment.SetEnvironmentVariable("EXEDIR", exeDir);
+            try
+            {
+                var host = BoardHost.Load(c => c.Register(Component.For<PluginFolderConfiguration>().LifestyleSingleton()), "Chip.AD9144", "Board.AD9144");
+                var pluginArgument = "/alienAssemblyFolder=" + exeDir + @"\Plugins";
+
+                BoardHost.Run(host.Board("AD9144-FMC"), "StartIxnebex");
+
+                // The started program, found by its arguments.
+                string[] arguments = null;
+                var pid = 0;
+                var watch = Stopwatch.StartNew();
+                while (pid == 0 && watch.Elapsed < TimeSpan.FromSeconds(20))
+                {
+                    foreach (var process in Directory.GetDirectories("/proc").Select(Path.GetFileName).Where(d => d.All(char.IsDigit)))
+                    {
+                        try
+                        {
+                            arguments = File.ReadAllText("/proc/" + process + "/cmdline").Split('\0');
+                        }
+                        catch (IOException)
+                        {
+                            continue;
+                        }
+
+                        if (arguments.Contains(pluginArgument))
+                        {
+                            pid = int.Parse(process);
+                            break;
+                        }
+                    }
+                }
+
+                Assert.NotEqual(0, pid);
+                Process.GetProcessById(pid).Kill();
+                Assert.EndsWith("IXNEBEXDownloader.exe", arguments.First(a => a.EndsWith(".exe")));
+                Assert.Contains("/alienAssemblyFolder=" + AppDomain.CurrentDomain.BaseDirectory, arguments);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("EXEDIR", programExeDir);
+                Directory.Delete(exeDir, true);
+            }
         }
 
         [Fact]
