@@ -1,37 +1,78 @@
 using System;
-using System.Collections.Generic;
+using System.Linq;
+using Boards.Tests;
+using Castle.MicroKernel.Registration;
+using DortaTor.Csa.Dialogs;
 using DortaTor.Csa.Evaluation;
-using DortaTor.Csa.Factories;
+using DortaTor.Csa.Evaluation.Boards;
+using DortaTor.Csa.Events;
 using DortaTor.Csa.Hardware.Interfaces;
-using DortaTor.Csa.Tests;
+using DortaTor.Csa.Hardware.Settings;
+using DortaTor.Csa.Plugins.Extensions;
+using DortaTor.Csa.Settings;
+using DortaTor.Csa.ThreadSafe;
+using DortaTor.Csa.Transactions;
+using Microsoft.Win32;
 
 namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
 {
     /// <summary>
-    /// Creates components by the names the program's container registers them under.
+    /// A Linduino on a pseudo-terminal, listed as the FTDI driver lists its USB serial adapter, and the main program's
+    /// hardware host: what the hardware and UI installers register for the finder and its handlers, and the plug-ins
+    /// Hardware.LinduinoSupport (the finder for AggregateFinder and the handlers) and Board.Linduino from bin/Plugins.
     /// </summary>
-    internal sealed class NamedFactory : IGenericFactory
+    internal sealed class LinduinoHost : IDisposable
     {
-        private readonly Dictionary<string, Func<object>> types = new Dictionary<string, Func<object>>(StringComparer.OrdinalIgnoreCase);
+        private readonly string deviceKey;
 
-        public NamedFactory Add(string name, Type type)
+        public LinduinoHost(string serialNumber)
         {
-            this.types[name] = () => Activator.CreateInstance(type);
-            return this;
+            this.deviceKey = @"SYSTEM\CurrentControlSet\Enum\FTDIBUS\VID_0403+PID_6001+" + serialNumber;
+            using (var parameters = Registry.LocalMachine.CreateSubKey(this.deviceKey + @"\0000\Device Parameters"))
+            {
+                parameters.SetValue("PortName", this.Board.PortName);
+            }
+
+            this.Host = BoardHost.Load(
+                c => c.Register(
+                    Component.For<ControllerManager>().LifestyleSingleton(),
+                    Component.For<ExtensionPoint, AggregateFinder>().LifestyleSingleton(),
+                    Component.For<ITransactionBroker>().UsingFactoryMethod(() => TransactionManager.TransactionBroker),
+                    Component.For<ISettingsProvider, SerialPortConfiguration>().Instance(this.SerialSettings),
+                    Component.For<ExtensionPoint, ConfigurationSettingsManager>().LifestyleSingleton(),
+                    Component.For<IUsbAttachmentNotifier>().Instance(new NoUsbNotifier()),
+                    Component.For<IMessageBoxService>().Instance(new NoMessageBox())),
+                "Hardware.LinduinoSupport",
+                "Board.Linduino");
+            this.Manager = this.Host.Container.Resolve<ControllerManager>();
+            this.Manager.RefreshControllerList();
         }
 
-        public NamedFactory Add(string name, Func<object> create)
+        public PtyBoard Board { get; } = new PtyBoard();
+
+        public SerialPortConfiguration SerialSettings { get; } = new SerialPortConfiguration();
+
+        public BoardHost Host { get; }
+
+        public ControllerManager Manager { get; }
+
+        /// <summary>
+        /// A controller board of the plug-in as a session holds it: in a subsystem, with the found Linduino acquired.
+        /// </summary>
+        public ControllerBoardBase AcquiredBoard(string componentId = "LinduinoBoard")
         {
-            this.types[name] = create;
-            return this;
+            var controllerBoard = (ControllerBoardBase)((BoardLoader)this.Host.Repository.GetComponent(componentId)).Load(new AccessProvider(AccessLevel.WriteRead));
+            new EvalSubsystem(new EventMediator()).AddComponent(controllerBoard);
+            controllerBoard.Acquirer.Acquire(this.Manager.ControllerList.Single());
+            return controllerBoard;
         }
 
-        public TService Create<TService>() => (TService)Activator.CreateInstance(typeof(TService));
-
-        public TService GetById<TService>(string id) => (TService)this.types[id]();
-
-        public void Release<TService>(TService instance)
+        public void Dispose()
         {
+            this.Manager.Dispose();
+            this.Host.Container.Dispose();
+            Registry.LocalMachine.DeleteSubKeyTree(this.deviceKey, false);
+            this.Board.Dispose();
         }
     }
 
@@ -45,36 +86,6 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
         {
         }
     }
-}
-
-namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
-{
-    using DortaTor.Csa.Settings;
-    using DortaTor.Csa.Transactions;
-
-    /// <summary>
-    /// The finder, with the lookup of the real controller behind a listed one (what an acquirer gets).
-    /// </summary>
-    internal sealed class AcquiringFinder : LinduinoControllerFinder
-    {
-        public AcquiringFinder(IEvalComponentRepository repo, ITransactionBroker handlerBroker, IUsbAttachmentNotifier usbNotifier, ConfigurationSettingsManager settingsManager)
-            : base(repo, handlerBroker, usbNotifier, settingsManager)
-        {
-        }
-
-        public LinduinoController Acquire(string hardwareId) =>
-            this.TryLookupController(hardwareId, out LinduinoController controller) ? controller : null;
-    }
-}
-
-namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
-{
-    using DortaTor.Csa.Transactions;
-}
-
-namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
-{
-    using DortaTor.Csa.Dialogs;
 
     internal sealed class NoMessageBox : IMessageBoxService
     {
