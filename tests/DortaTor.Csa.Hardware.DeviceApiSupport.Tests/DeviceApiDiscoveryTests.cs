@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Castle.MicroKernel.Registration;
+using Castle.Windsor;
 using DortaTor.Csa.DeviceApiSupport;
 using DortaTor.Csa.DeviceApiSupport.Factories;
 using DortaTor.Csa.DeviceApiSupport.Resources;
@@ -12,7 +14,9 @@ using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Factories;
 using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Hardware.Settings;
+using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.Settings;
+using DortaTor.Csa.Tests;
 using DortaTor.Csa.Transactions;
 using DortaTor.EvalClient;
 using DortaTor.EvalClient.Tests;
@@ -81,6 +85,20 @@ namespace DortaTor.Csa.Hardware.DeviceApiSupport.Tests
                 new ServerManagerExtensionPoint(factory), new ClientInitializerExtensionPoint(factory), new PlatformUpdaterExtensionPoint(factory));
         }
 
+        /// <summary>
+        /// The finders of the plug-in Hardware.DeviceApiSupport with what the hardware and DeviceApi installers register
+        /// for them (AggregateFinder, the connection settings, the platform services) and the board repository stand-in.
+        /// </summary>
+        private static WindsorContainer InstallPlugin(EthernetServerConfiguration ethernet, SerialPortConfiguration serial) =>
+            PluginContainer.Install(
+                "Hardware.DeviceApiSupport",
+                Component.For<ExtensionPoint, AggregateFinder>().LifestyleSingleton(),
+                Component.For<IEvalComponentRepository>().Instance(new Repository()),
+                Component.For<ITransactionBroker>().Instance(TransactionBroker.Empty()),
+                Component.For<EthernetServerConfiguration>().Instance(ethernet),
+                Component.For<SerialPortConfiguration>().Instance(serial),
+                Component.For<PlatformProviderServices>().Instance(Services()));
+
         [Fact]
         public void SystemInfoJoinsTheReportedBoardToTheController()
         {
@@ -129,8 +147,9 @@ namespace DortaTor.Csa.Hardware.DeviceApiSupport.Tests
                 var attached = new ManualResetEventSlim();
                 IController found = null;
 
-                using (var finder = new EthernetControllerFinder(new Repository(), TransactionBroker.Empty(), configuration, Services()))
+                using (var container = InstallPlugin(configuration, new SerialPortConfiguration()))
                 {
+                    var finder = container.Resolve<AggregateFinder>().Finders.OfType<EthernetControllerFinder>().Single();
                     finder.ControllerAttached += (s, e) => { found = e.ControllerSource; attached.Set(); };
                     finder.Refresh();
 
@@ -157,8 +176,11 @@ namespace DortaTor.Csa.Hardware.DeviceApiSupport.Tests
                 var attached = new ManualResetEventSlim();
                 IController found = null;
 
-                using (var finder = new SerialControllerFinder(new Repository(), TransactionBroker.Empty(), configuration, Services()))
+                var ethernet = new EthernetServerConfiguration(new IPlatformValidatorProvider[] { PropertiesManager });
+                ethernet.Settings.Items.GetSetting("EthernetEnabled").Value = "False";
+                using (var container = InstallPlugin(ethernet, configuration))
                 {
+                    var finder = container.Resolve<AggregateFinder>().Finders.OfType<SerialControllerFinder>().Single();
                     finder.ControllerAttached += (s, e) => { found = e.ControllerSource; attached.Set(); };
                     finder.Refresh();
 

@@ -11,28 +11,6 @@ using DortaTor.Csa.Tests;
 namespace DortaTor.Csa.Hardware.UsbiSupport.Tests
 {
     /// <summary>
-    /// Resolves handlers by the names the controller's handler manager asks for.
-    /// </summary>
-    internal sealed class NamedFactory : IGenericFactory
-    {
-        private readonly Dictionary<string, Type> types = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
-
-        public NamedFactory Add(string name, Type type)
-        {
-            this.types[name] = type;
-            return this;
-        }
-
-        public TService Create<TService>() => (TService)Activator.CreateInstance(typeof(TService));
-
-        public TService GetById<TService>(string id) => (TService)Activator.CreateInstance(this.types[id]);
-
-        public void Release<TService>(TService instance)
-        {
-        }
-    }
-
-    /// <summary>
     /// A USBi adapter that records each transfer the handlers send and answers reads from a queue.
     /// </summary>
     internal sealed class RecordingUsbi : IADIUSBi

@@ -1,5 +1,6 @@
 using System;
 using DortaTor.Csa.Exceptions;
+using DortaTor.Csa.Factories;
 using DortaTor.Csa.Hardware.UsbiSupport.Protocol;
 using DortaTor.Csa.Transactions;
 using Xunit;
@@ -15,9 +16,8 @@ namespace DortaTor.Csa.Hardware.UsbiSupport.Tests
 
         public UsbiTests()
         {
-            var handlers = new NamedFactory()
-                .Add("Hardware.UsbiSupport.SpiWriteRead", typeof(UsbiSpiWriteReadHandler))
-                .Add("Hardware.UsbiSupport.I2CWriteRead", typeof(UsbiI2CWriteReadHandler));
+            // The handlers that the plug-in Hardware.UsbiSupport registers under the names the controller asks for.
+            var handlers = PluginContainer.Install("Hardware.UsbiSupport").Resolve<IGenericFactory>();
             this.broker = new TransactionBroker(handlers, null, new TransactionPropertyParser());
             new TransactionManager(this.broker, new NoPolling());
             this.controller = new AdapterController(this.adapter, this.broker, "SpiWriteRead", "I2CWriteRead");
