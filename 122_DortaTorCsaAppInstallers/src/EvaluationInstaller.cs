@@ -14,6 +14,7 @@ using DortaTor.Csa.Evaluation.Data;
 using DortaTor.Csa.Evaluation.Data.Exporters;
 using DortaTor.Csa.Evaluation.Data.Importers;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
+using DortaTor.Csa.Evaluation.Data.Transactions;
 using DortaTor.Csa.Evaluation.Data.UI.ViewProviders;
 using DortaTor.Csa.Evaluation.Data.UI.Wizard.Views;
 using DortaTor.Csa.Evaluation.Devices;
@@ -176,7 +177,9 @@ namespace DortaTor.Csa.App.Installers
                 Component.For<IFileFormatter>().ImplementedBy<SampleDataImporter>().Named(typeof(SampleDataImporter).ComponentName()).LifestyleTransient(),
                 Component.For<IFileFormatter>().ImplementedBy<GenericSampleDataImporter>().Named(typeof(GenericSampleDataImporter).ComponentName()).LifestyleTransient(),
                 Component.For<IFileFormatter>().ImplementedBy<DataSetImporter>().Named(typeof(DataSetImporter).ComponentName()).LifestyleTransient(),
-                Component.For<ExtensionPoint, FileFormatterFactory>().ImplementedBy<FileFormatterFactory>().LifestyleSingleton());
+                Component.For<ExtensionPoint, FileFormatterFactory>().ImplementedBy<FileFormatterFactory>().LifestyleSingleton(),
+                // The generic file import that the comparison tool's import (Support.Transactions) creates by type.
+                Component.For<ImportGenericDataTransaction>().Named(typeof(ImportGenericDataTransaction).ComponentName()).LifestyleTransient());
 
             // Capture temp files: started with the container, so that DeviceDataSource finds
             // TempCaptureFileProvider.Instance.

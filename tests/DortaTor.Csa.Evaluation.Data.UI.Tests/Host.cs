@@ -1,61 +1,43 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Castle.MicroKernel.Registration;
 using DortaTor.Csa;
 using DortaTor.Csa.Dialogs;
 using DortaTor.Csa.Evaluation.Data;
 using DortaTor.Csa.Evaluation.Data.Importers;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
+using DortaTor.Csa.Evaluation.Data.Transactions;
 using DortaTor.Csa.Factories;
+using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.Transactions;
-using Support.Transactions.AnalysisComparisonTransactions;
 using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Evaluation.Data.UI.Tests
 {
     /// <summary>
-    /// Stands for the program's container: one comparison manager, the file formatters, and the comparison
-    /// transactions of Support.Transactions found by the script names the tool asks for.
+    /// The program's container as far as the comparison tool needs it: the comparison manager (UI installer), the
+    /// generic file importer, the formatter factory and the generic data import (evaluation installer), and the plug-in Support.Transactions
+    /// installed from bin/Plugins, whose transactions the tool creates by their script names through the broker.
     /// </summary>
-    internal sealed class Host : IGenericFactory
+    internal sealed class Host
     {
         public static readonly Host Instance = new Host();
 
-        private readonly TransactionBroker broker;
-
         private Host()
         {
-            Formatters = new FileFormatterFactory(this, new IFileFormatter[] { new GenericSampleDataImporter(new SampleDataImporterSettings()) });
-            broker = new TransactionBroker(this, null, new TransactionPropertyParser());
-            new TransactionManager(broker, new NoPolling());
+            var container = PluginContainer.Install(
+                "Support.Transactions",
+                Component.For<ComparisonManager>().LifestyleSingleton(),
+                Component.For<IFileImporterSettings, SampleDataImporterSettings>().ImplementedBy<SampleDataImporterSettings>().LifestyleSingleton(),
+                Component.For<IFileFormatter>().ImplementedBy<GenericSampleDataImporter>().Named(typeof(GenericSampleDataImporter).ComponentName()).LifestyleTransient(),
+                Component.For<ExtensionPoint, FileFormatterFactory>().ImplementedBy<FileFormatterFactory>().LifestyleSingleton(),
+                Component.For<ImportGenericDataTransaction>().Named(typeof(ImportGenericDataTransaction).ComponentName()).LifestyleTransient());
+            new TransactionManager(new TransactionBroker(container.Resolve<IGenericFactory>(), null, new TransactionPropertyParser()), new NoPolling());
+            this.Comparison = container.Resolve<ComparisonManager>();
         }
 
-        public ComparisonManager Comparison { get; } = new ComparisonManager();
-
-        public FileFormatterFactory Formatters { get; }
-
-        public TService Create<TService>()
-        {
-            var ctor = typeof(TService).GetConstructors().Single();
-            var services = new object[] { Comparison, Formatters };
-            return (TService)ctor.Invoke(ctor.GetParameters().Select(p => services.First(p.ParameterType.IsInstanceOfType)).ToArray());
-        }
-
-        public TService GetById<TService>(string id)
-        {
-            var byName = new Dictionary<string, Func<object>>(StringComparer.OrdinalIgnoreCase)
-            {
-                ["Support.Transactions.ImportGenericDataToComparison"] = () => new ImportGenericDataToComparisonTransaction(Comparison),
-                ["Support.Transactions.ClearDataSetComparison"] = () => new ClearDataSetComparisonTransaction(Comparison),
-            };
-            return byName.TryGetValue(id, out var make)
-                ? (TService)make()
-                : (TService)(object)new GenericSampleDataImporter(new SampleDataImporterSettings());
-        }
-
-        public void Release<TService>(TService instance)
-        {
-        }
+        public ComparisonManager Comparison { get; }
     }
 
     /// <summary>Dialogs nobody answers: the comparison jobs tested open none.</summary>
