@@ -16,6 +16,7 @@ using DortaTor.Csa.CastleSupport.Plugins.Extensions;
 using DortaTor.Csa.Evaluation.Usage;
 using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.PackageManagement.Package;
+using DortaTor.Csa.Plugins;
 using DortaTor.Csa.PluginManagement.ViewModels;
 using DortaTor.Csa.PluginManagement.Views;
 using DortaTor.Csa.Remoting;
@@ -50,7 +51,11 @@ namespace DortaTor.Csa.App.Wpf
 
             // Registered as a singleton, so the loader that OnStartup resolves is the only
             // instance in the container.
-            container.Register(Component.For<PluginAutoLoader>().LifestyleSingleton());
+            // With the plug-in folder settings registered, Windsor builds the loader with them, so it loads the
+            // first configured folder, and their page is among the settings.
+            container.Register(
+                Component.For<ISettingsProvider, PluginFolderConfiguration>().ImplementedBy<PluginFolderConfiguration>().LifestyleSingleton(),
+                Component.For<PluginAutoLoader>().LifestyleSingleton());
 
             // Package Management
             container.Register(

@@ -14,6 +14,7 @@ using DortaTor.Csa.Objects;
 using DortaTor.Csa.Plugins;
 using DortaTor.Csa.Security;
 using DortaTor.Csa.Sessions;
+using DortaTor.Csa.Settings;
 using DortaTor.Csa.Transactions;
 using Xunit;
 using DortaTor.Csa.Tests;
@@ -67,9 +68,9 @@ namespace DortaTor.Csa.App.Installers.Tests
         }
 
         [Fact]
-        public void AtStartThePluginsOfTheProgramFolderAreLoadedAndAnUnsignedOneStaysUnverified()
+        public void AtStartThePluginsOfTheConfiguredFolderAreLoadedAndAnUnsignedOneStaysUnverified()
         {
-            var plugins = Path.Combine(ApplicationDataPathSettings.ExecutableFolderPath, "Plugins");
+            var plugins = Path.Combine(Path.GetTempPath(), "plugins-" + Guid.NewGuid().ToString("N"));
             var folder = Path.Combine(plugins, "Board.StartTest.1.0.0");
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "Board.StartTest.nuspec"), @"<?xml version=""1.0""?>
@@ -82,9 +83,16 @@ namespace DortaTor.Csa.App.Installers.Tests
             {
                 using (var core = Core(new TransactionsInstaller()))
                 {
-                    // As the main program's installers register them (both name WPF views, so they cannot run here).
-                    core.RegisterSingleton<PluginFolderConfiguration>();
+                    // As CsaApplicationInstaller registers them, the settings as a settings provider (its Install
+                    // names WPF views, so it cannot run here).
+                    core.RegisterSingleton<PluginFolderConfiguration>(typeof(ISettingsProvider), typeof(PluginFolderConfiguration));
                     core.RegisterSingleton<PluginAutoLoader>();
+
+                    // The folder that the user adds on the settings page of plug-in folders.
+                    var row = new ConfigurationSetting("Folder");
+                    row.AddItem(new ConfigurationSetting("Plug-in Folder", plugins));
+                    row.AddItem(new ConfigurationSetting("Enabled", "True"));
+                    core.Resolve<PluginFolderConfiguration>().Settings.Items.GetSetting("Folders").AddItem(row);
 
                     // CsaApplication starts the loader once the main window is up.
                     core.Resolve<PluginAutoLoader>().Start();
