@@ -47,14 +47,6 @@ namespace Chips.Tests
         }
 
         [Fact]
-        public void SetupSpiSwitchesTheBoardsChipToFourWireMode()
-        {
-            this.host.Run("@SetupSPI");
-
-            Assert.Equal(new BigInteger(0x24), this.host.Read("SPI_CONFIG"));
-        }
-
-        [Fact]
         public void SpiSoftResetPulsesTheResetBitsAndRestoresTheConfiguration()
         {
             this.host.Parameter<BigInteger>("SPI_CONFIG_A").Data = 0x24;
@@ -94,7 +86,8 @@ namespace Chips.Tests
         }
 
         /// <summary>
-        /// The chip's own board: the chip keeps its board, and SetupSPI acts only on the "AD9576 Board".
+        /// A board for the chip, which takes its parent for its board, named as Board.AD9576 names it (SetupSPI runs on the
+        /// shipped board: Boards.Tests AD9576BoardTests).
         /// </summary>
         private sealed class Board : ControllerBoardBase
         {
