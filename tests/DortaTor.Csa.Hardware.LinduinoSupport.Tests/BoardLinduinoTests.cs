@@ -23,16 +23,8 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
     public sealed class BoardLinduinoTests : IDisposable
     {
         private readonly LinduinoHost host = new LinduinoHost("LT0002A");
-        private readonly ControllerBoardBase linduino;
 
-        public BoardLinduinoTests()
-        {
-            this.linduino = this.host.AcquiredBoard();
-
-            // The controller closes its port 100 ms after the last unlock, and a later lock that opens it again
-            // reads what is pending; under Mono that read times out on a quiet port, so the test keeps it open.
-            this.linduino.Controller.Lock(1000);
-        }
+        private ControllerBoardBase linduino => this.host.Linduino;
 
         public void Dispose() => this.host.Dispose();
 

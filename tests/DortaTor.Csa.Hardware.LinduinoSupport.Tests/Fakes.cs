@@ -45,7 +45,16 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
                 "Hardware.LinduinoSupport",
                 "Board.Linduino");
             this.Manager = this.Host.Container.Resolve<ControllerManager>();
+
+            // The Linduino board of the plug-in as a session holds it: in a subsystem, with the found Linduino acquired.
+            this.Linduino = (ControllerBoardBase)((BoardLoader)this.Host.Repository.GetComponent("LinduinoBoard")).Load(new AccessProvider(AccessLevel.WriteRead));
+            new EvalSubsystem(new EventMediator()).AddComponent(this.Linduino);
             this.Manager.RefreshControllerList();
+            this.Linduino.Acquirer.Acquire(this.Manager.ControllerList.Single());
+
+            // The controller closes its port 100 ms after the last unlock, and a later lock that opens it again
+            // reads what is pending; under Mono that read times out on a quiet port, so the test keeps it open.
+            this.Linduino.Controller.Lock(1000);
         }
 
         public PtyBoard Board { get; } = new PtyBoard();
@@ -56,16 +65,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
 
         public ControllerManager Manager { get; }
 
-        /// <summary>
-        /// A controller board of the plug-in as a session holds it: in a subsystem, with the found Linduino acquired.
-        /// </summary>
-        public ControllerBoardBase AcquiredBoard(string componentId = "LinduinoBoard")
-        {
-            var controllerBoard = (ControllerBoardBase)((BoardLoader)this.Host.Repository.GetComponent(componentId)).Load(new AccessProvider(AccessLevel.WriteRead));
-            new EvalSubsystem(new EventMediator()).AddComponent(controllerBoard);
-            controllerBoard.Acquirer.Acquire(this.Manager.ControllerList.Single());
-            return controllerBoard;
-        }
+        public ControllerBoardBase Linduino { get; }
 
         public void Dispose()
         {

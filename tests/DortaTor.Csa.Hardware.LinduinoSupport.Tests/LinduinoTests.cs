@@ -35,7 +35,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
         [Fact]
         public void SpiRegisterWriteReachesTheBoardAndReadsBack()
         {
-            var controller = this.linduino.AcquiredBoard().Controller;
+            var controller = this.linduino.Linduino.Controller;
 
             var write = (LinduinoSpiWriteReadHandler)controller.ProtocolHandlerManager.GetHandler("SpiWriteRead", null);
             write.BitsPerTransfer = 16;
@@ -59,7 +59,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
         [Fact]
         public void I2cWriteThenWriteReadAddressTheDeviceAndANackFailsTheTransfer()
         {
-            var controller = this.linduino.AcquiredBoard().Controller;
+            var controller = this.linduino.Linduino.Controller;
 
             var write = (LinduinoI2cWriteReadHandler)controller.ProtocolHandlerManager.GetHandler("I2cWriteRead", null);
             write.SlaveAddress = PtyBoard.I2cAddress;
