@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml.Linq;
 using DortaTor.Csa.Evaluation.Chips.Data;
 using DortaTor.Csa.Evaluation.Data;
+using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Extensions;
 using DortaTor.Csa.Exceptions;
@@ -18,8 +19,8 @@ namespace DortaTor.Csa.VectorGenerator
     /// </summary>
     public class VectorGeneratorSubSystem :
         ObjectNode<IObjectNode, IVectorBuilder>,
-        IVectorGeneratorSystem
-        
+        IVectorGeneratorSystem,
+        IDataStore
     {
         /// <summary>
         /// Generator-wide overrides, built up by OverrideParameter and ApplyParameterOverrides.

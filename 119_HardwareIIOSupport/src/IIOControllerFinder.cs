@@ -437,10 +437,10 @@ namespace Hardware.IIOSupport
                 return Enumerable.Empty<string>();
             }
 
-            // Each explicit IIO server becomes a URI of the form "ip:" followed by its host.
+            // Each explicit IIO server becomes a URI of the form "ip:host:port", as libiio takes it.
             return this.ethernetConfigurationProvider
                 .GetExplicitServers(ControllerProtocolNames.IIO)
-                .Select(ctrl => "ip:" + ctrl.Host);
+                .Select(ctrl => "ip:" + ctrl.Host + ":" + ctrl.Port);
         }
 
         private IEnumerable<string> GetControllerInformationFromSerialPortSettings()

@@ -35,7 +35,7 @@ namespace DortaTor.Csa.VectorGenerator.UI.Tests
             IVectorBuilder previewed = null;
             generated.VectorPreviewed += (s, e) => previewed = e.VectorBuilder;
 
-            var tone = host.Add("Common.SingleTone", "Tone");
+            var tone = host.Add("Common.SingleToneVector", "Tone");
             var block = generated.VectorBlocks.Single();
             Assert.Same(tone, block.Vector);
             var length = (DeviceParameterViewModel<int>)block.Parameters.Single(p => p.ParameterName == "Record Length");

@@ -33,13 +33,16 @@ namespace Support.IIO.Tests
 {
     /// <summary>
     /// An IIO target made for the run: Debian's iiod serves the context that libiio builds from an XML description
-    /// (`iiod -u xml:FILE`), and socat passes the IIO network protocol from 127.0.0.1:30431 (libiio's port, where the
-    /// finder's ethernet setting points) to it and shows what goes over the wire. libiio's XML context lists devices,
+    /// (`iiod -u xml:FILE`), and socat passes the IIO network protocol from 127.0.0.1:30433 (not libiio's port 30431;
+    /// the finder's ethernet setting points there) to it and shows what goes over the wire. libiio's XML context lists devices,
     /// channels and attributes but refuses attribute reads and writes (ENOSYS), and iiod hands that answer back.
     /// </summary>
     public sealed class IIOTargetTests : IDisposable
     {
-        private const string ContextXml =
+        /// <summary>
+        /// The system configuration device, and a DAC whose output channel plays buffered samples.
+        /// </summary>
+        internal const string ContextXml =
             "<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
             "<!DOCTYPE context [<!ELEMENT context (context-attribute*,device*)><!ELEMENT context-attribute EMPTY><!ELEMENT device (channel*,attribute*,debug-attribute*)><!ELEMENT channel (scan-element?,attribute*)><!ELEMENT attribute EMPTY><!ELEMENT scan-element EMPTY><!ELEMENT debug-attribute EMPTY><!ATTLIST context name CDATA #REQUIRED description CDATA #IMPLIED><!ATTLIST context-attribute name CDATA #REQUIRED value CDATA #REQUIRED><!ATTLIST device id CDATA #REQUIRED name CDATA #IMPLIED><!ATTLIST channel id CDATA #REQUIRED type (input|output) #REQUIRED name CDATA #IMPLIED><!ATTLIST scan-element index CDATA #REQUIRED format CDATA #REQUIRED scale CDATA #IMPLIED><!ATTLIST attribute name CDATA #REQUIRED filename CDATA #IMPLIED><!ATTLIST debug-attribute name CDATA #REQUIRED>]>" +
             "<context name=\"xml\" description=\"IIO target of the test\">" +
@@ -48,6 +51,8 @@ namespace Support.IIO.Tests
             "<channel id=\"voltage0\" type=\"input\"><scan-element index=\"0\" format=\"le:u12/16&gt;&gt;0\" /><attribute name=\"raw\" filename=\"in_voltage0_raw\" /></channel>" +
             "<attribute name=\"sampling_frequency\" />" +
             "<attribute name=\"reconfigure_system\" />" +
+            "</device><device id=\"iio:device1\" name=\"dac\">" +
+            "<channel id=\"voltage0\" type=\"output\"><scan-element index=\"0\" format=\"le:s12/16&gt;&gt;0\" /><attribute name=\"raw\" filename=\"out_voltage0_raw\" /></channel>" +
             "</device></context>";
 
         private const string UsbDevicesKey = @"SYSTEM\CurrentControlSet\Enum\USB";
@@ -61,12 +66,6 @@ namespace Support.IIO.Tests
         public IIOTargetTests()
         {
             Directory.CreateDirectory(this.folder);
-            var xml = Path.Combine(this.folder, "context.xml");
-            File.WriteAllText(xml, ContextXml);
-            this.Start("iiod", $"-u xml:{xml} -p 30432", null);
-            WaitForPort(30432);
-            this.Start("socat", "-v TCP-LISTEN:30431,bind=127.0.0.1,reuseaddr,fork TCP:127.0.0.1:30432", this.wire);
-            WaitForPort(30431);
             Trace.Listeners.Add(this.trace);
 
             // Windows always has this key; the finder looks under it for the COM ports of tinyiiod boards.
@@ -77,36 +76,15 @@ namespace Support.IIO.Tests
         [Fact]
         public void TheFinderFindsTheContext_ItsBoardAndChipComeFromThePlugins_AndTheChipReachesTheContext()
         {
-            // The IIO server row of the ethernet settings points at this machine; the finder that the plug-in
-            // registers with AggregateFinder scans it when the plug-in is loaded.
-            var host = BoardHost.Load(
-                c =>
-                {
-                    c.Register(
-                        Component.For<ControllerManager>().LifestyleSingleton(),
-                        Component.For<ExtensionPoint, AggregateFinder>().LifestyleSingleton(),
-                        Component.For<ITransactionBroker>().UsingFactoryMethod(() => TransactionManager.TransactionBroker),
-                        Component.For<EthernetServerConfiguration>().LifestyleSingleton(),
-                        Component.For<SerialPortConfiguration>().LifestyleSingleton(),
-                        Component.For<IUsbAttachmentNotifier>().Instance(new NoUsbNotifier()),
-                        Component.For<IMessageBoxService>().Instance(new OkMessageBox()),
-                        Component.For<ExtensionPoint, IAnalyzerFactory>().ImplementedBy<SampleAnalyzerExtensionPoint>());
-                    var server = c.Resolve<EthernetServerConfiguration>().Settings.Items.GetSetting("Servers").Items.Single();
-                    server.Items.GetSetting("HostIP").Value = "127.0.0.1";
-                    server.Items.GetSetting("Protocol").Value = "1";
-                },
-                "Hardware.IIOSupport",
-                "Support.IIO");
-
+            this.Serve("test carrier");
+            var host = this.Find("Hardware.IIOSupport", "Support.IIO");
             var manager = host.Container.Resolve<ControllerManager>();
             var finder = host.Container.Resolve<AggregateFinder>().Finders.OfType<IIOControllerFinder>().Single();
-            manager.RefreshControllerList();
-            Assert.True(WaitFor(() => manager.ControllerList.Any()), string.Join("\n", this.trace.Lines));
             var controller = finder.AttachedControllers.Single();
-            Assert.Equal("ip:127.0.0.1", controller.Identifier);
+            Assert.Equal("ip:127.0.0.1:30433", controller.Identifier);
 
             // The system of the controller: the generic IIO controller board of the Hardware.IIOSupport plug-in, and
-            // the context's device, for which no board plug-in is installed.
+            // the context's devices, for which no board plug-in is installed.
             var components = controller.SystemInfo.Components.ToArray();
             Assert.Equal("IIOControllerBoardGeneric", components[0].Info.ComponentId);
             Assert.IsAssignableFrom<IEvalUnknownComponent>(components[1]);
@@ -140,6 +118,61 @@ namespace Support.IIO.Tests
             this.AssertOnTheWire("WRITE iio:device0 sampling_frequency 6");
             this.AssertOnTheWire("48000");
             Assert.Contains(this.trace.Lines, l => l.StartsWith("Failed to write value 48000 to attribute: sampling_frequency", StringComparison.Ordinal) && l.Contains("-38 (Function not implemented"));
+        }
+
+        [Fact]
+        public void TheControllerOfAZedBoardContextIsTheZedBoardOfItsPlugin()
+        {
+            this.Serve("Xilinx Zynq ZED");
+            var host = this.Find("Hardware.IIOSupport", "Board.JalbeVo");
+            var finder = host.Container.Resolve<AggregateFinder>().Finders.OfType<IIOControllerFinder>().Single();
+
+            var board = finder.AttachedControllers.Single().SystemInfo.Components.First();
+            Assert.Equal("IIOControllerBoardZedBoard", board.Info.ComponentId);
+            Assert.Equal("Board.JalbeVo.ADIIOZedBoard", ((BoardLoader)board).Load(new AccessProvider(AccessLevel.WriteRead)).GetType().FullName);
+        }
+
+        /// <summary>
+        /// The plug-ins installed; the IIO server row of the ethernet settings points at the target, and the finder
+        /// that the plug-in registers with AggregateFinder scans it when the plug-in is loaded.
+        /// </summary>
+        private BoardHost Find(params string[] pluginIds)
+        {
+            var host = BoardHost.Load(
+                c =>
+                {
+                    c.Register(
+                        Component.For<ControllerManager>().LifestyleSingleton(),
+                        Component.For<ExtensionPoint, AggregateFinder>().LifestyleSingleton(),
+                        Component.For<ITransactionBroker>().UsingFactoryMethod(() => TransactionManager.TransactionBroker),
+                        Component.For<EthernetServerConfiguration>().LifestyleSingleton(),
+                        Component.For<SerialPortConfiguration>().LifestyleSingleton(),
+                        Component.For<IUsbAttachmentNotifier>().Instance(new NoUsbNotifier()),
+                        Component.For<IMessageBoxService>().Instance(new OkMessageBox()),
+                        Component.For<ExtensionPoint, IAnalyzerFactory>().ImplementedBy<SampleAnalyzerExtensionPoint>());
+                    var server = c.Resolve<EthernetServerConfiguration>().Settings.Items.GetSetting("Servers").Items.Single();
+                    server.Items.GetSetting("HostIP").Value = "127.0.0.1";
+                    server.Items.GetSetting("Port").Value = "30433";
+                    server.Items.GetSetting("Protocol").Value = "1";
+                },
+                pluginIds);
+            var manager = host.Container.Resolve<ControllerManager>();
+            manager.RefreshControllerList();
+            Assert.True(WaitFor(() => manager.ControllerList.Any()), string.Join("\n", this.trace.Lines));
+            return host;
+        }
+
+        /// <summary>
+        /// Serves the context of the carrier <paramref name="carrier"/> on 127.0.0.1:30433.
+        /// </summary>
+        private void Serve(string carrier)
+        {
+            var xml = Path.Combine(this.folder, "context.xml");
+            File.WriteAllText(xml, ContextXml.Replace("test carrier", carrier));
+            this.Start("iiod", $"-u xml:{xml} -p 30432", null);
+            WaitForPort(30432);
+            this.Start("socat", "-v TCP-LISTEN:30433,bind=127.0.0.1,reuseaddr,fork TCP:127.0.0.1:30432", this.wire);
+            WaitForPort(30433);
         }
 
         public void Dispose()

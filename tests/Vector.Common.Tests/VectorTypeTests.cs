@@ -26,9 +26,9 @@ namespace Vector.Common.Tests
         public void ToneOfThePluginIsBuiltFromItsParametersAndKeepsThemThroughASavedSession()
         {
             var host = new VectorHost("Vector.Common");
-            Assert.Contains("Common.SingleTone", host.Repository.VectorInfoCollection.Select(i => i.ComponentId));
+            Assert.Contains("Common.SingleToneVector", host.Repository.VectorInfoCollection.Select(i => i.ComponentId));
 
-            var tone = host.Add("Common.SingleTone", "Tone");
+            var tone = host.Add("Common.SingleToneVector", "Tone");
             tone.DeferBuild = true;
             Set(tone, "Data Rate", 1e6);
             Set(tone, "Desired Frequency", 3e3);

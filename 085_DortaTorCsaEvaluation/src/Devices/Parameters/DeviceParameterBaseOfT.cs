@@ -55,8 +55,9 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters
 
         /// <summary>
         /// Sets the data of one level when the validator accepts it; a refused value leaves the data as it was.
+        /// Protected, so that the public TrySetData, which VectorBuilderBase looks up by name, is the only one.
         /// </summary>
-        public bool TrySetData(DeviceDataLevel level, TData data, out ValidationResult result)
+        protected bool TrySetData(DeviceDataLevel level, TData data, out ValidationResult result)
         {
             result = this.Validator?.Validate(data) ?? ValidationResult.Success;
             if (result.IsError)
