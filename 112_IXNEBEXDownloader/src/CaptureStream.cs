@@ -14,10 +14,10 @@ namespace IXNEBEXDownloader
         /// Capture, timeout check and serialization all run here, so the whole capture sits in
         /// memory before any byte is read.
         /// </summary>
-        public CaptureStream(IHardwareDevice ixnebexDevice, UInt32 numSamples, UInt32 msTimeout)
+        public CaptureStream(IJESD204Core jesd204Core, UInt32 numSamples, UInt32 msTimeout)
         {
             // capture
-            bool isTimedOut = ixnebexDevice.Jesd204Core.Rx.ReadCapture(0, numSamples, msTimeout, out dacData);
+            bool isTimedOut = jesd204Core.Rx.ReadCapture(0, numSamples, msTimeout, out dacData);
             // A timeout becomes a FaultException so the client receives it as a service fault
             // instead of an empty stream.
             if (isTimedOut)

@@ -10,7 +10,7 @@ namespace IXNEBEXDownloader
     public class IXNEBEXService : IDPGService, IJesd204CoreService
     {
         // helper to fetch access to API
-        private IHardwareDevice IxnebexDevice
+        private IControllerDevice IxnebexDevice
         {
             // Only the first connected controller is ever used, even when more are listed. Null
             // means no controller is connected, and every wrapper below checks for that before
@@ -23,8 +23,15 @@ namespace IXNEBEXDownloader
                 if (Form1.ConnectedControllers.Count <= 0)
                     return null;
                 else
-                    return Form1.ConnectedControllers[0].Device as IHardwareDevice;
+                    return Form1.ConnectedControllers[0].Device;
             }
+        }
+
+        // The JESD204 core of that unit, null where it has none (an LVDS unit): the JESD204 calls
+        // below then answer as with no unit connected.
+        private IJESD204Core Jesd204Core
+        {
+            get { return IxnebexDevice?.ConverterInterface as IJESD204Core; }
         }
 
         // Expose on the interface
@@ -33,23 +40,23 @@ namespace IXNEBEXDownloader
         // AutoPllSelect Property will allow User to Select what PLL to be used
         public void SetAutoPllSelect(bool enable)
         {
-            if (IxnebexDevice != null)
-                IxnebexDevice.Jesd204Core.Clocks.AutoPllSelect = enable;
+            if (Jesd204Core != null)
+                Jesd204Core.Clocks.AutoPllSelect = enable;
         }
 
         // AutoPllSelect Property will allow User to Select what PLL to be used
         public bool GetAutoPllSelect()
         {
-            if (IxnebexDevice == null)
+            if (Jesd204Core == null)
                 return false;
-            return IxnebexDevice.Jesd204Core.Clocks.AutoPllSelect;
+            return Jesd204Core.Clocks.AutoPllSelect;
         }
 
         // PllType Property will allow User to Select which PLL to be used
         public void ConfigureClocks(Jesd204XcvrType xcvrType, Jesd204PllType pllType, int refClockNum)
         {
-            if (IxnebexDevice != null)
-                IxnebexDevice.Jesd204Core.Clocks.Configure(xcvrType, pllType, refClockNum);
+            if (Jesd204Core != null)
+                Jesd204Core.Clocks.Configure(xcvrType, pllType, refClockNum);
         }
 
 
@@ -64,14 +71,14 @@ namespace IXNEBEXDownloader
             const uint numSamples = 1024;
             const uint msTimeout = 1000;
 
-            if (IxnebexDevice == null)
+            if (Jesd204Core == null)
                 return "FAIL: no IXNEBEX device connected.";
             if (numLanes <= 0)
                 return "FAIL: invalid lane count " + numLanes + ".";
 
             try
             {
-                IJESD204Core core = IxnebexDevice.Jesd204Core;
+                IJESD204Core core = Jesd204Core;
                 core.Tx.L = numLanes;
                 core.Rx.L = numLanes;
                 if (!core.Clocks.SyncClocks(true))
@@ -110,16 +117,16 @@ namespace IXNEBEXDownloader
 
         public void ResetTx()
         {
-            if (IxnebexDevice != null)
-                IxnebexDevice.Jesd204Core.Tx.Reset();
+            if (Jesd204Core != null)
+                Jesd204Core.Tx.Reset();
         }
 
         // Expose on the interface
         // JESD Rx Xcvr Configuration SYS_JESD_XCVR_RX_RST
         public void ResetRx()
         {
-            if (IxnebexDevice != null)
-                IxnebexDevice.Jesd204Core.Rx.Reset();
+            if (Jesd204Core != null)
+                Jesd204Core.Rx.Reset();
         }
 
         /// <summary>
@@ -127,22 +134,22 @@ namespace IXNEBEXDownloader
         /// </summary>
         public void ResetClocks()
         {
-            if (IxnebexDevice != null)
-                IxnebexDevice.Jesd204Core.Clocks.Reset();
+            if (Jesd204Core != null)
+                Jesd204Core.Clocks.Reset();
         }
 
         // Expose on the interface
         // JESD Tx JESD Framer 0 SYNC STATUS
         public SyncState GetSyncState(Jesd204XcvrType xcvrType, int framerNum)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 // Any xcvrType other than JESD_TX is treated as Rx. This rule holds in every
                 // method below that branches on the transceiver type.
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.Framers[framerNum].SyncState;
+                    return Jesd204Core.Tx.Framers[framerNum].SyncState;
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.Framers[framerNum].SyncState;
+                    return Jesd204Core.Rx.Framers[framerNum].SyncState;
             }
             // SyncState.Unknown is the value reported when no device is connected.
             return SyncState.Unknown;
@@ -152,12 +159,12 @@ namespace IXNEBEXDownloader
         // JESD Tx Xcvr Configuration JESD_XCVR_Tx_STATUS
         public string GetStatus(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.GetStatus();
+                    return Jesd204Core.Tx.GetStatus();
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.GetStatus();
+                    return Jesd204Core.Rx.GetStatus();
             }
 
             // An empty string means no device is connected.
@@ -168,9 +175,9 @@ namespace IXNEBEXDownloader
         // Download the DAC Tx. Stuff your data samples into the data array and send it
         public void DownloadData(UInt16[][] data)
         {
-            // This method has no null guard, unlike the setters. With no controller connected, the
-            // call fails instead of being silently ignored.
-            IxnebexDevice.Jesd204Core.Tx.DownloadVector(data.Select(d => (IVectorChunker)new DataChunker(d)).ToArray());
+            // This method has no null guard, unlike the setters. With no controller (or no JESD204
+            // core) connected, the call fails instead of being silently ignored.
+            Jesd204Core.Tx.DownloadVector(data.Select(d => (IVectorChunker)new DataChunker(d)).ToArray());
         }
 
         // Access arbitrary device registers
@@ -246,56 +253,56 @@ namespace IXNEBEXDownloader
 
         /// <summary>
         /// This overload has no null guard and fails when no controller is connected. The text it
-        /// returns is the device name followed by " FPGA: " and the current configuration.
+        /// returns is the device name followed by " FPGA: " and whether its FPGA image is loaded.
         /// </summary>
         public string GetStatus()
         {
-            return IxnebexDevice.FriendlyName + " FPGA: " + IxnebexDevice.CurrentConfiguration;
+            return IxnebexDevice.FriendlyName + " FPGA: " + (IxnebexDevice.IsFpgaImageLoaded ? "loaded" : "not loaded");
         }
 
         public void Reset(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    IxnebexDevice.Jesd204Core.Tx.Reset();
+                    Jesd204Core.Tx.Reset();
                 else
-                    IxnebexDevice.Jesd204Core.Rx.Reset();
+                    Jesd204Core.Rx.Reset();
             }
         }
 
         public void SetFramerCount(Jesd204XcvrType xcvrType, int numFramers)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    IxnebexDevice.Jesd204Core.Tx.FramerCount = numFramers;
+                    Jesd204Core.Tx.FramerCount = numFramers;
                 else
-                    IxnebexDevice.Jesd204Core.Rx.FramerCount = numFramers;
+                    Jesd204Core.Rx.FramerCount = numFramers;
             }
         }
 
         public int GetFramerCount(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.FramerCount;
+                    return Jesd204Core.Tx.FramerCount;
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.FramerCount;
+                    return Jesd204Core.Rx.FramerCount;
             }
             return 0;
         }
 
         public JESD204CoreFramer[] GetFramers(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 IJESD204CoreInterface jesd204 = null;
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    jesd204 = IxnebexDevice.Jesd204Core.Tx;
+                    jesd204 = Jesd204Core.Tx;
                 else
-                    jesd204 = IxnebexDevice.Jesd204Core.Rx;
+                    jesd204 = Jesd204Core.Rx;
 
                 // The array is sized from FramerCount, but it is filled by enumerating Framers. If
                 // Framers yields more items than FramerCount, the index runs past the end of the
@@ -317,36 +324,36 @@ namespace IXNEBEXDownloader
 
         public void SetLaneCount(Jesd204XcvrType xcvrType, int numLanes)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    IxnebexDevice.Jesd204Core.Tx.L = numLanes;
+                    Jesd204Core.Tx.L = numLanes;
                 else
-                    IxnebexDevice.Jesd204Core.Rx.L = numLanes;
+                    Jesd204Core.Rx.L = numLanes;
             }
         }
 
         public int GetLaneCount(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.LaneCount;
+                    return Jesd204Core.Tx.LaneCount;
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.LaneCount;
+                    return Jesd204Core.Rx.LaneCount;
             }
             return 0;
         }
 
         public JESD204CoreLane[] GetLanes(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 IJESD204CoreInterface jesd204 = null;
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    jesd204 = IxnebexDevice.Jesd204Core.Tx;
+                    jesd204 = Jesd204Core.Tx;
                 else
-                    jesd204 = IxnebexDevice.Jesd204Core.Rx;
+                    jesd204 = Jesd204Core.Rx;
 
                 // This is sized from LaneCount and filled from Lanes, with the same sizing rule as
                 // GetFramers.
@@ -364,13 +371,13 @@ namespace IXNEBEXDownloader
 
         public void SetJESD204Lane(Jesd204XcvrType xcvrType, int laneNum, JESD204CoreLane l)
         {
-            if(IxnebexDevice != null)
+            if(Jesd204Core != null)
             {
                 IJESD204CoreInterface jesd204 = null;
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    jesd204 = IxnebexDevice.Jesd204Core.Tx;
+                    jesd204 = Jesd204Core.Tx;
                 else
-                    jesd204 = IxnebexDevice.Jesd204Core.Rx;
+                    jesd204 = Jesd204Core.Rx;
                 // laneNum indexes Lanes directly. An index outside the current lane count is not
                 // checked here. LogicalLane is written before InvertPolarity.
                 IJESD204CoreLane jLane = jesd204.Lanes[laneNum];
@@ -389,13 +396,13 @@ namespace IXNEBEXDownloader
                 InvertPolarity = false
             };
 
-            if(IxnebexDevice != null)
+            if(Jesd204Core != null)
             {
                 IJESD204CoreInterface jesd204 = null;
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    jesd204 = IxnebexDevice.Jesd204Core.Tx;
+                    jesd204 = Jesd204Core.Tx;
                 else
-                    jesd204 = IxnebexDevice.Jesd204Core.Rx;
+                    jesd204 = Jesd204Core.Rx;
 
                 var lane = jesd204.Lanes[laneNum];
 
@@ -408,23 +415,23 @@ namespace IXNEBEXDownloader
 
         public void SetDDRMemory(Jesd204XcvrType xcvrType, DDRMemorySelect memSelect)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    IxnebexDevice.Jesd204Core.Tx.DDRMemory = memSelect;
+                    Jesd204Core.Tx.DDRMemory = memSelect;
                 else
-                    IxnebexDevice.Jesd204Core.Rx.DDRMemory = memSelect;
+                    Jesd204Core.Rx.DDRMemory = memSelect;
             }
         }
 
         public DDRMemorySelect GetDDRMemory(Jesd204XcvrType xcvrType)
         {
-            if(IxnebexDevice != null)
+            if(Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.DDRMemory;
+                    return Jesd204Core.Tx.DDRMemory;
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.DDRMemory;
+                    return Jesd204Core.Rx.DDRMemory;
             }
             // DDR1 is what is reported when there is no device, not a value read from hardware.
             return DDRMemorySelect.DDR1;
@@ -432,23 +439,23 @@ namespace IXNEBEXDownloader
 
         public void SetSignalLAPort(Jesd204XcvrType xcvrType, string signalName, int pinLocation)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    IxnebexDevice.Jesd204Core.Tx.SetSignalLAPort(signalName, pinLocation);
+                    Jesd204Core.Tx.SetSignalLAPort(signalName, pinLocation);
                 else
-                    IxnebexDevice.Jesd204Core.Rx.SetSignalLAPort(signalName, pinLocation);
+                    Jesd204Core.Rx.SetSignalLAPort(signalName, pinLocation);
             }
         }
 
         public int GetSignalLAPort(Jesd204XcvrType xcvrType, string signalName)
         {
-            if(IxnebexDevice != null)
+            if(Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.GetSignalLAPort(signalName);
+                    return Jesd204Core.Tx.GetSignalLAPort(signalName);
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.GetSignalLAPort(signalName);
+                    return Jesd204Core.Rx.GetSignalLAPort(signalName);
             }
 
             // -1 means no device is connected. It is not a pin location.
@@ -457,23 +464,23 @@ namespace IXNEBEXDownloader
 
         public void SetEnableSysRefSourcing(Jesd204XcvrType xcvrType, bool enable)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    IxnebexDevice.Jesd204Core.Tx.EnableSysRefSourcing = enable;
+                    Jesd204Core.Tx.EnableSysRefSourcing = enable;
                 else
-                    IxnebexDevice.Jesd204Core.Rx.EnableSysRefSourcing = enable;
+                    Jesd204Core.Rx.EnableSysRefSourcing = enable;
             }
         }
 
         public bool GetEnableSysRefSourcing(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.EnableSysRefSourcing;
+                    return Jesd204Core.Tx.EnableSysRefSourcing;
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.EnableSysRefSourcing;
+                    return Jesd204Core.Rx.EnableSysRefSourcing;
             }
 
             return false;
@@ -486,32 +493,32 @@ namespace IXNEBEXDownloader
         /// <returns></returns>
         public bool SyncClocks(bool force)
         {
-            if (IxnebexDevice == null)
+            if (Jesd204Core == null)
                 return false;
             // The result comes straight from the device call. False also means no device is
             // connected.
-            return IxnebexDevice.Jesd204Core.Clocks.SyncClocks(force);
+            return Jesd204Core.Clocks.SyncClocks(force);
         }
 
         public void SetEnable(Jesd204XcvrType xcvrType, bool enable)
         {
-            if(IxnebexDevice != null)
+            if(Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    IxnebexDevice.Jesd204Core.Tx.Enable = enable;
+                    Jesd204Core.Tx.Enable = enable;
                 else
-                    IxnebexDevice.Jesd204Core.Rx.Enable = enable;
+                    Jesd204Core.Rx.Enable = enable;
             }
         }
 
         public bool GetEnable(Jesd204XcvrType xcvrType)
         {
-            if(IxnebexDevice != null)
+            if(Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.Enable;
+                    return Jesd204Core.Tx.Enable;
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.Enable;
+                    return Jesd204Core.Rx.Enable;
             }
 
             return false;
@@ -519,12 +526,12 @@ namespace IXNEBEXDownloader
 
         public double GetLineRate(Jesd204XcvrType xcvrType)
         {
-            if(IxnebexDevice != null)
+            if(Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.LineRate;
+                    return Jesd204Core.Tx.LineRate;
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.LineRate;
+                    return Jesd204Core.Rx.LineRate;
             }
 
             // A rate of 0.0 means no device is connected.
@@ -533,12 +540,12 @@ namespace IXNEBEXDownloader
 
         public JESD204Revision GetJESD204Revision(Jesd204XcvrType xcvrType)
         {
-            if(IxnebexDevice != null)
+            if(Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return ToRevision(IxnebexDevice.Jesd204Core.Tx as JESD204CoreInterface);
+                    return ToRevision(Jesd204Core.Tx as JESD204CoreInterface);
                 else
-                    return ToRevision(IxnebexDevice.Jesd204Core.Rx as JESD204CoreInterface);
+                    return ToRevision(Jesd204Core.Rx as JESD204CoreInterface);
             }
 
             // Revision B is reported when no device is connected.
@@ -554,23 +561,23 @@ namespace IXNEBEXDownloader
 
         public void SetL(Jesd204XcvrType xcvrType, int val)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    IxnebexDevice.Jesd204Core.Tx.L = val;
+                    Jesd204Core.Tx.L = val;
                 else
-                    IxnebexDevice.Jesd204Core.Rx.L = val;
+                    Jesd204Core.Rx.L = val;
             }
         }
 
         public int GetL(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.L;
+                    return Jesd204Core.Tx.L;
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.L;
+                    return Jesd204Core.Rx.L;
             }
 
             return 0;
@@ -578,23 +585,23 @@ namespace IXNEBEXDownloader
 
         public void SetF(Jesd204XcvrType xcvrType, int val)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    IxnebexDevice.Jesd204Core.Tx.F = val;
+                    Jesd204Core.Tx.F = val;
                 else
-                    IxnebexDevice.Jesd204Core.Rx.F = val;
+                    Jesd204Core.Rx.F = val;
             }
         }
 
         public int GetF(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.F;
+                    return Jesd204Core.Tx.F;
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.F;
+                    return Jesd204Core.Rx.F;
             }
 
             return 0;
@@ -602,23 +609,23 @@ namespace IXNEBEXDownloader
 
         public void SetK(Jesd204XcvrType xcvrType, int val)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    IxnebexDevice.Jesd204Core.Tx.K = val;
+                    Jesd204Core.Tx.K = val;
                 else
-                    IxnebexDevice.Jesd204Core.Rx.K = val;
+                    Jesd204Core.Rx.K = val;
             }
         }
 
         public int GetK(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.K;
+                    return Jesd204Core.Tx.K;
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.K;
+                    return Jesd204Core.Rx.K;
             }
 
             return 0;
@@ -626,23 +633,23 @@ namespace IXNEBEXDownloader
 
         public void SetN(Jesd204XcvrType xcvrType, int val)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    IxnebexDevice.Jesd204Core.Tx.N = val;
+                    Jesd204Core.Tx.N = val;
                 else
-                    IxnebexDevice.Jesd204Core.Rx.N = val;
+                    Jesd204Core.Rx.N = val;
             }
         }
 
         public int GetN(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.N;
+                    return Jesd204Core.Tx.N;
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.N;
+                    return Jesd204Core.Rx.N;
             }
 
             return 0;
@@ -650,23 +657,23 @@ namespace IXNEBEXDownloader
 
         public void SetNp(Jesd204XcvrType xcvrType, int val)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    IxnebexDevice.Jesd204Core.Tx.Np = val;
+                    Jesd204Core.Tx.Np = val;
                 else
-                    IxnebexDevice.Jesd204Core.Rx.Np = val;
+                    Jesd204Core.Rx.Np = val;
             }
         }
 
         public int GetNp(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.Np;
+                    return Jesd204Core.Tx.Np;
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.Np;
+                    return Jesd204Core.Rx.Np;
             }
 
             return 0;
@@ -674,23 +681,23 @@ namespace IXNEBEXDownloader
 
         public void SetM(Jesd204XcvrType xcvrType, int val)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    IxnebexDevice.Jesd204Core.Tx.M = val;
+                    Jesd204Core.Tx.M = val;
                 else
-                    IxnebexDevice.Jesd204Core.Rx.M = val;
+                    Jesd204Core.Rx.M = val;
             }
         }
 
         public int GetM(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.M;
+                    return Jesd204Core.Tx.M;
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.M;
+                    return Jesd204Core.Rx.M;
             }
 
             return 0;
@@ -698,23 +705,23 @@ namespace IXNEBEXDownloader
 
         public void SetS(Jesd204XcvrType xcvrType, int val)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    IxnebexDevice.Jesd204Core.Tx.S = val;
+                    Jesd204Core.Tx.S = val;
                 else
-                    IxnebexDevice.Jesd204Core.Rx.S = val;
+                    Jesd204Core.Rx.S = val;
             }
         }
 
         public int GetS(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.S;
+                    return Jesd204Core.Tx.S;
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.S;
+                    return Jesd204Core.Rx.S;
             }
 
             return 0;
@@ -722,23 +729,23 @@ namespace IXNEBEXDownloader
 
         public void SetHD(Jesd204XcvrType xcvrType, bool val)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    IxnebexDevice.Jesd204Core.Tx.HD = val;
+                    Jesd204Core.Tx.HD = val;
                 else
-                    IxnebexDevice.Jesd204Core.Rx.HD = val;
+                    Jesd204Core.Rx.HD = val;
             }
         }
 
         public bool GetHD(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.HD;
+                    return Jesd204Core.Tx.HD;
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.HD;
+                    return Jesd204Core.Rx.HD;
             }
 
             return false;
@@ -746,23 +753,23 @@ namespace IXNEBEXDownloader
 
         public void SetScrambling(Jesd204XcvrType xcvrType, bool val)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    IxnebexDevice.Jesd204Core.Tx.Scrambling = val;
+                    Jesd204Core.Tx.Scrambling = val;
                 else
-                    IxnebexDevice.Jesd204Core.Rx.Scrambling = val;
+                    Jesd204Core.Rx.Scrambling = val;
             }
         }
 
         public bool GetScrambling(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.Scrambling;
+                    return Jesd204Core.Tx.Scrambling;
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.Scrambling;
+                    return Jesd204Core.Rx.Scrambling;
             }
 
             return false;
@@ -770,23 +777,23 @@ namespace IXNEBEXDownloader
 
         public void SetCF(Jesd204XcvrType xcvrType, int val)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    IxnebexDevice.Jesd204Core.Tx.CF = val;
+                    Jesd204Core.Tx.CF = val;
                 else
-                    IxnebexDevice.Jesd204Core.Rx.CF = val;
+                    Jesd204Core.Rx.CF = val;
             }
         }
 
         public int GetCF(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.CF;
+                    return Jesd204Core.Tx.CF;
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.CF;
+                    return Jesd204Core.Rx.CF;
             }
 
             return 0;
@@ -794,23 +801,23 @@ namespace IXNEBEXDownloader
 
         public void SetCS(Jesd204XcvrType xcvrType, int val)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    IxnebexDevice.Jesd204Core.Tx.CS = val;
+                    Jesd204Core.Tx.CS = val;
                 else
-                    IxnebexDevice.Jesd204Core.Rx.CS = val;
+                    Jesd204Core.Rx.CS = val;
             }
         }
 
         public int GetCS(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.CS;
+                    return Jesd204Core.Tx.CS;
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.CS;
+                    return Jesd204Core.Rx.CS;
             }
 
             return 0;
@@ -819,13 +826,13 @@ namespace IXNEBEXDownloader
 
         public JESD204Params GetJESD204Params(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 IJESD204CoreInterface jesd204 = null;
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    jesd204 = IxnebexDevice.Jesd204Core.Tx;
+                    jesd204 = Jesd204Core.Tx;
                 else
-                    jesd204 = IxnebexDevice.Jesd204Core.Rx;
+                    jesd204 = Jesd204Core.Rx;
 
                 // Subclass crosses the interface as an int and is cast back to SubclassMode in
                 // SetJESD204Params. The numeric values of the enum must therefore stay stable
@@ -857,13 +864,13 @@ namespace IXNEBEXDownloader
         /// </summary>
         public void SetJESD204Params(Jesd204XcvrType xcvrType, JESD204Params p)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 IJESD204CoreInterface jesd204 = null;
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    jesd204 = IxnebexDevice.Jesd204Core.Tx;
+                    jesd204 = Jesd204Core.Tx;
                 else
-                    jesd204 = IxnebexDevice.Jesd204Core.Rx;
+                    jesd204 = Jesd204Core.Rx;
 
                 jesd204.M = p.M;
                 jesd204.L = p.L;
@@ -884,23 +891,23 @@ namespace IXNEBEXDownloader
 
         public void SetSubclass(Jesd204XcvrType xcvrType, SubclassMode subclass)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    IxnebexDevice.Jesd204Core.Tx.Subclass = subclass;
+                    Jesd204Core.Tx.Subclass = subclass;
                 else
-                    IxnebexDevice.Jesd204Core.Rx.Subclass = subclass;
+                    Jesd204Core.Rx.Subclass = subclass;
             }
         }
 
         public SubclassMode GetSubclass(Jesd204XcvrType xcvrType)
         {
-            if (IxnebexDevice != null)
+            if (Jesd204Core != null)
             {
                 if (xcvrType == Jesd204XcvrType.Tx)
-                    return IxnebexDevice.Jesd204Core.Tx.Subclass;
+                    return Jesd204Core.Tx.Subclass;
                 else
-                    return IxnebexDevice.Jesd204Core.Rx.Subclass;
+                    return Jesd204Core.Rx.Subclass;
             }
 
             // Subclass0 is the value reported when no device is connected.
@@ -912,15 +919,15 @@ namespace IXNEBEXDownloader
         /// </summary>
         public void SetEnableSyncSourcingRx(bool enable)
         {
-            if (IxnebexDevice != null)
-                IxnebexDevice.Jesd204Core.Rx.EnableSyncSourcing = enable;
+            if (Jesd204Core != null)
+                Jesd204Core.Rx.EnableSyncSourcing = enable;
         }
 
         public bool GetEnableSyncSourcingRx()
         {
-            if (IxnebexDevice == null)
+            if (Jesd204Core == null)
                 return false;
-            return IxnebexDevice.Jesd204Core.Rx.EnableSyncSourcing;
+            return Jesd204Core.Rx.EnableSyncSourcing;
         }
 
         /// <summary>
@@ -930,38 +937,38 @@ namespace IXNEBEXDownloader
         /// </summary> 
         public void SetupCapture(uint address, uint numSamples)
         {
-            if (IxnebexDevice != null)
-                IxnebexDevice.Jesd204Core.Rx.SetupCapture(address, numSamples);
+            if (Jesd204Core != null)
+                Jesd204Core.Rx.SetupCapture(address, numSamples);
         }
 
         public void StartCapture(CaptureMode captureMode)
         {
-            if (IxnebexDevice != null)
-                IxnebexDevice.Jesd204Core.Rx.StartCapture(captureMode);
+            if (Jesd204Core != null)
+                Jesd204Core.Rx.StartCapture(captureMode);
         }
 
         public void StopCapture()
         {
-            if (IxnebexDevice != null)
-                IxnebexDevice.Jesd204Core.Rx.StopCapture();
+            if (Jesd204Core != null)
+                Jesd204Core.Rx.StopCapture();
         }
 
         public CaptureState GetCaptureStatus()
         {
             // Done is the value reported when no device is connected.
-            if (IxnebexDevice != null)
-                return IxnebexDevice.Jesd204Core.Rx.CaptureStatus;
+            if (Jesd204Core != null)
+                return Jesd204Core.Rx.CaptureStatus;
             else
                 return CaptureState.Done;
         }
 
         /// <summary>
         /// The address argument is not passed to CaptureStream, so only numSamples and the timeout
-        /// reach it. IxnebexDevice is passed even when it is null.
+        /// reach it. Jesd204Core is passed even when it is null.
         /// </summary>
         public Stream CaptureStream(uint address, uint numSamples, uint msTimeout)
         {
-            return new CaptureStream(IxnebexDevice, numSamples, msTimeout);
+            return new CaptureStream(Jesd204Core, numSamples, msTimeout);
         }
     }
 }

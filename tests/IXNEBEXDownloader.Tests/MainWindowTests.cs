@@ -1,7 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.ServiceModel;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using DortaTor.IXNEBEX.Interfaces;
@@ -62,13 +65,13 @@ namespace IXNEBEXDownloader.Tests
         }
 
         /// <summary>
-        /// Shows the window with the test's folder as the installed IXNEBEX folder and one ADS9-V2
-        /// unit of the SDP API stand-in on USB; waits until the condition holds.
+        /// Shows the window with the test's folder as the installed IXNEBEX folder and one unit of
+        /// the SDP API stand-in on USB (ADS9-V2 unless named); waits until the condition holds.
         /// </summary>
-        private ConnectedController ShowAds9Unit(Func<bool> shown)
+        private ConnectedController ShowAds9Unit(Func<bool> shown, string unit = "ADS9V2")
         {
             Registry.SetValue(Key, "Path", AppDomain.CurrentDomain.BaseDirectory);
-            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", "ADS9V2");
+            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", unit);
             form.Show();
             DateTime end = DateTime.Now.AddSeconds(20);
             while (!shown() && DateTime.Now < end)
@@ -115,7 +118,60 @@ namespace IXNEBEXDownloader.Tests
             Assert.Equal("ADS9-V2", unit.Device.FriendlyName);
             Assert.IsType<DortaTor.IXNEBEX.Hardware.ADS9.IndividualUnitPlugin>(unit.Control);
             Assert.Same(form, unit.Control.TopLevelControl);
-            Assert.Equal("1 hardware plug-in(s) ADS9 Series Interface; 1 unit(s) connected", form.Controls.OfType<StatusStrip>().Single().Items[0].Text);
+            string status = form.Controls.OfType<StatusStrip>().Single().Items[0].Text;
+            Assert.StartsWith("2 hardware plug-in(s) ", status);
+            Assert.Contains("ADS9 Series Interface", status);
+            Assert.EndsWith("; 1 unit(s) connected", status);
+        }
+
+        /// <summary>
+        /// The remote service, over net.tcp as other programs call it, on the ADS7-V2 unit that the
+        /// window connected: registers and the JESD204 core of its FPGA image reach the unit, and
+        /// before the image is loaded (no JESD204 core) the JESD204 calls answer as with no unit.
+        /// </summary>
+        [Fact]
+        public void TheRemoteServiceReachesTheConnectedUnit()
+        {
+            ConnectedController unit = ShowAds9Unit(() => Form1.ConnectedControllers.Count > 0, "ADS7V2 1.5.1440.52 2017-07-01");
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string address = "net.tcp://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/IXNEBEX";
+            probe.Stop();
+            ServiceHost host = Program.OpenServiceHost(address);
+            NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+            try
+            {
+                // The host serves its calls on the window's thread, as in the program: the client
+                // calls from a worker while this thread pumps the window messages.
+                using (var dpg = new ChannelFactory<IDPGService>(binding, address + "/DPG"))
+                using (var jesd204 = new ChannelFactory<IJesd204CoreService>(binding, address + "/Jesd204Core"))
+                {
+                    IDPGService service = dpg.CreateChannel();
+                    IJesd204CoreService core = jesd204.CreateChannel();
+                    FromWorker(() => Assert.Equal("ADS7-V2 FPGA: not loaded", service.GetStatus()));
+                    FromWorker(() => core.WriteRegister(0x1F0, 0x5A));
+                    Assert.Equal(0x5Au, unit.Device.ReadRegister(0x1F0));
+                    FromWorker(() => Assert.Equal(0, core.GetL(Jesd204XcvrType.Tx)));
+
+                    Assert.True(unit.Device.LoadFpgaImage(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FpgaImages", "ADS7V2_JESD.bin")));
+                    FromWorker(() => Assert.Equal(0x96u, core.ReadRegister(0x316)));
+                    IJESD204Core jesd204Core = (IJESD204Core)unit.Device.ConverterInterface;
+                    FromWorker(() => Assert.Equal(jesd204Core.Tx.M, core.GetM(Jesd204XcvrType.Tx)));
+                    ushort[][] sent = Enumerable.Range(0, jesd204Core.Tx.M).Select(i => Enumerable.Range(i, 64).Select(x => (ushort)(x * 3)).ToArray()).ToArray();
+                    FromWorker(() => core.DownloadData(sent));
+                    // the unit's pattern memory (DDR 1, from address 0), where the JESD204 transmitter puts
+                    // the converter's samples as big-endian words
+                    var device = (DortaTor.IXNEBEX.Hardware.ADS72.Ads7SeriesDevice)unit.Device;
+                    var memory = (DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7.Ads7FpgaMemIoBlackfin)device.Ads7SeriesIoFactory.CreateMemIo(device.RegIo, 0);
+                    byte[] bytes = memory.ReadMemory(0, 128);
+                    ushort[] read = Enumerable.Range(0, 64).Select(i => (ushort)(bytes[2 * i] << 8 | bytes[2 * i + 1])).ToArray();
+                    Assert.Equal(sent[0], read);
+                }
+            }
+            finally
+            {
+                host.Abort();
+            }
         }
 
         [Fact]

@@ -65,7 +65,7 @@ namespace IXNEBEXDownloader.Tests
             IJESD204CoreInterfaceClocks clocks = Fake.Of<IJESD204CoreInterfaceClocks>((name, args) => name == "SyncClocks" ? (object)true : null);
             IJESD204Core core = Fake.Of<IJESD204Core>((name, args) =>
                 name == "get_Tx" ? tx : name == "get_Rx" ? rx : name == "get_Clocks" ? (object)clocks : null);
-            IControllerDevice device = Fake.Of<IControllerDevice>((name, args) => name == "get_Jesd204Core" ? core : null);
+            IControllerDevice device = Fake.Of<IControllerDevice>((name, args) => name == "get_ConverterInterface" ? core : null);
             Form1.ConnectedControllers.Add(new ConnectedController { Device = device });
         }
 
