@@ -22,20 +22,24 @@ namespace DortaTor.Csa.Evaluation
         }
 
         /// <summary>
-        /// Makes a subsystem holding the components and connections of a system description.
+        /// Makes a subsystem holding the loaded components of a system description (a loader that loads
+        /// nothing, and an unknown component, stay as they are) and its connections between their connectors.
         /// </summary>
         public EvalSubsystem(IEvalSystemInfo systemInfo, EventMediator mediator)
             : this(mediator)
         {
             systemInfo.AssertNotNull(nameof(systemInfo));
-            foreach (var component in systemInfo.Components)
+            var loaded = systemInfo.Components.ToDictionary(c => c, c => c is IEvalComponentLoader loader && !(c is IEvalUnknownComponent) ? loader.Load() ?? c : c);
+            foreach (var component in loaded.Values)
             {
                 this.AddComponent(component);
             }
 
+            IEvalConnector Loaded(IEvalConnector connector) => loaded.TryGetValue(connector.ParentComponent, out var component) && component != connector.ParentComponent
+                ? component.Connectors.First(c => c.InstanceName == connector.InstanceName) : connector;
             foreach (var connection in systemInfo.Connections)
             {
-                this.AddConnection(connection);
+                this.CreateConnection(Loaded(connection.Source), Loaded(connection.Target));
             }
         }
 

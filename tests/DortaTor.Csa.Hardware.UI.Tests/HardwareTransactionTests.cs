@@ -78,6 +78,8 @@ namespace DortaTor.Csa.Hardware.UI.Tests
             this.container.Register(Component.For<IDeviceBlockFactory>().ImplementedBy<Fakes.NoDeviceBlocks>());
             this.container.Register(Component.For<IEvalComponentFactory>().ImplementedBy<Fakes.ComponentFactory>());
             this.container.Register(Component.For<ExtensionPoint, IEvalComponentRepository>().ImplementedBy<BoardRepository>().LifestyleSingleton());
+            this.container.Register(Component.For<ExtensionPoint, DortaTor.Csa.Evaluation.Chips.IChipFactory>().ImplementedBy<DortaTor.Csa.Evaluation.Chips.ChipExtensionPoint>());
+            this.container.Register(Component.For<ExtensionPoint, DortaTor.Csa.Evaluation.Chips.Interfaces.IRegisterControllerFactory>().ImplementedBy<DortaTor.Csa.Evaluation.Chips.RegisterControllerExtensionPoint>());
             var broker = new TransactionBroker(this.container.Resolve<IGenericFactory>(), null, new TransactionPropertyParser());
             new TransactionManager(broker, new NoPolling());
 
