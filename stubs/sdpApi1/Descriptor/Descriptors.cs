@@ -1,7 +1,10 @@
 // Plain stand-in for the descriptor types of the SDP API (sdpApi1.Descriptor): a controller's
 // system description (its daughter boards and their EEPROMs) and one SDP board EEPROM
-// descriptor. Reading the description needs the board: without one Refresh throws SdpApiErrEx;
-// the stand-in's unit carries no daughter board, so the lists stay empty.
+// descriptor. Reading the description needs the board: without one Refresh throws SdpApiErrEx.
+// The stand-in's unit carries the one daughter board that the setting SDPAPI1_STANDIN_DAUGHTER
+// (environment) names, as "NAME CONNECTOR" (CONNECTOR: an SdpConnector such as FMC1), read as from its
+// EEPROM when the description is made or refreshed; without the setting the lists stay empty.
+using System;
 using System.Collections.Generic;
 
 using sdpApi1.Enum;
@@ -23,6 +26,7 @@ namespace sdpApi1.Descriptor
         internal SystemDesc(StandInUnit unit)
         {
             this.unit = unit;
+            Refresh();
         }
 
         public IEnumerable<DaughterBoardDesc> DaughterBoards
@@ -44,6 +48,13 @@ namespace sdpApi1.Descriptor
             {
                 throw SdpBase.NotConnected();
             }
+
+            daughterBoards.Clear();
+            string[] parts = (Environment.GetEnvironmentVariable("SDPAPI1_STANDIN_DAUGHTER") ?? string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length > 0)
+            {
+                daughterBoards.Add(new DaughterBoardDesc { Name = parts[0], ConnectorPath = (SdpConnector)System.Enum.Parse(typeof(SdpConnector), parts[1], true) });
+            }
         }
     }
 
@@ -52,9 +63,9 @@ namespace sdpApi1.Descriptor
     /// </summary>
     public class DaughterBoardDesc
     {
-        public string Name { get; protected set; }
+        public string Name { get; protected internal set; }
 
-        public SdpConnector ConnectorPath { get; protected set; }
+        public SdpConnector ConnectorPath { get; protected internal set; }
 
         public object EepromContents { get; protected set; }
     }

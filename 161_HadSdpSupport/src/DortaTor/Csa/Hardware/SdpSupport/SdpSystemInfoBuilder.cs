@@ -60,7 +60,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport
                 var board = repo.GetComponent(info.ComponentId);
                 components.Add(board);
                 var target = board.Connectors.FirstOrDefault(c => c.Direction == ConnectorDirection.Target);
-                var source = controller.Connectors.FirstOrDefault(c => c.InstanceName.EndsWith(daughter.ConnectorPath.ToString(), StringComparison.OrdinalIgnoreCase));
+                var source = controller.Connectors.FirstOrDefault(c => c.InstanceName.Replace("-P", string.Empty).EndsWith(daughter.ConnectorPath.ToString(), StringComparison.OrdinalIgnoreCase));
                 if (target != null && source != null && source.IsConnectable(target))
                     connections.Add(new EvalConnection(source, target));
             }
