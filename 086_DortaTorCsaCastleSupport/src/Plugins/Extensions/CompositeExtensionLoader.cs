@@ -81,18 +81,22 @@ namespace DortaTor.Csa.CastleSupport.Plugins.Extensions
         public void AddLoader(ILazyComponentLoader loader)
         {
             // On a duplicate ExtensionId the first loader is kept. The second is logged and
-            // dropped, and it is not added to the general list either.
-            if (loader is Extension extension)
+            // dropped, and it is not added to the general list either. Plug-ins load in parallel:
+            // one loader at a time is checked and added.
+            lock (optimizedLoaders)
             {
-                if (optimizedLoaders.TryGetValue(extension.ExtensionId, out ILazyComponentLoader alreadyExists))
+                if (loader is Extension extension)
                 {
-                    TraceLogger.WriteLine($"Extension Load Error: Duplicate loader will not be added for extension with ID {extension.ExtensionId} loaded from {extension.LoadedFromPath}! An item with this ID already exists.");
+                    if (optimizedLoaders.TryGetValue(extension.ExtensionId, out ILazyComponentLoader alreadyExists))
+                    {
+                        TraceLogger.WriteLine($"Extension Load Error: Duplicate loader will not be added for extension with ID {extension.ExtensionId} loaded from {extension.LoadedFromPath}! An item with this ID already exists.");
+                        return;
+                    }
+                    optimizedLoaders.Add(extension.ExtensionId, loader);
                     return;
                 }
-                optimizedLoaders.Add(extension.ExtensionId, loader);
-                return;
+                loaders.Add(loader);
             }
-            loaders.Add(loader);
         }
 
         /// <summary>

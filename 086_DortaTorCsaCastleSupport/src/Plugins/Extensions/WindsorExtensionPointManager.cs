@@ -102,8 +102,10 @@ namespace DortaTor.Csa.CastleSupport.Plugins.Extensions
                 }
             }
 
-            // Stored even when empty, and it replaces any earlier entry for the same path.
-            pluginExtensions[plugin.ExtensionsPath] = extensions;
+            // Stored even when empty, and it replaces any earlier entry for the same path; plug-ins
+            // load in parallel.
+            lock (pluginExtensions)
+                pluginExtensions[plugin.ExtensionsPath] = extensions;
             return extensions.AsReadOnly();
         }
 

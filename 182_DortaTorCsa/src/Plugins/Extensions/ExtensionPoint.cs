@@ -56,21 +56,25 @@ namespace DortaTor.Csa.Plugins.Extensions
         {
             extension.AssertNotNull(nameof(extension));
 
-            Extension existingExtension;
-            // The first extension with a given ID is kept. Later duplicates are logged and
-            // skipped, and DoProcess is never called for them.
-            if (extensions.TryGetValue(extension.ExtensionId, out existingExtension))
+            // Plug-ins load in parallel: one extension at a time is checked, processed and added.
+            lock (extensions)
             {
-                TraceLogger.WriteLine("Extension Load Error: Duplicate extension will not be added for extension with ID " +
-                    extension.ExtensionId + " loaded from " + extension.LoadedFromPath + "!" +
-                    " An extension with this ID already exists and was loaded from " + existingExtension.LoadedFromPath + ".");
-                return;
-            }
+                Extension existingExtension;
+                // The first extension with a given ID is kept. Later duplicates are logged and
+                // skipped, and DoProcess is never called for them.
+                if (extensions.TryGetValue(extension.ExtensionId, out existingExtension))
+                {
+                    TraceLogger.WriteLine("Extension Load Error: Duplicate extension will not be added for extension with ID " +
+                        extension.ExtensionId + " loaded from " + extension.LoadedFromPath + "!" +
+                        " An extension with this ID already exists and was loaded from " + existingExtension.LoadedFromPath + ".");
+                    return;
+                }
 
-            // The extension is recorded only after DoProcess succeeds, so one that throws can be
-            // offered again.
-            DoProcess(extension);
-            extensions.Add(extension.ExtensionId, extension);
+                // The extension is recorded only after DoProcess succeeds, so one that throws can be
+                // offered again.
+                DoProcess(extension);
+                extensions.Add(extension.ExtensionId, extension);
+            }
         }
 
         /// <summary>
