@@ -8,12 +8,21 @@ using DortaTor.Csa.Evaluation.Chips.Custom;
 using DortaTor.Csa.Evaluation.Chips.Interfaces;
 using DortaTor.Csa.Evaluation.Chips.Standard;
 using DortaTor.Csa.Evaluation.CodeGeneration.Interfaces;
+using DortaTor.Csa.Evaluation.Analyzers;
+using DortaTor.Csa.Evaluation.Analyzers.CommonFFT;
+using DortaTor.Csa.Evaluation.Analyzers.Settings;
 using DortaTor.Csa.Evaluation.Capture;
+using DortaTor.Csa.Evaluation.Capture.Standard;
+using DortaTor.Csa.Evaluation.Chips.Data.Transactions;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Data;
 using DortaTor.Csa.Evaluation.Data.Exporters;
+using DortaTor.Csa.Evaluation.Data.Analysis;
+using DortaTor.Csa.Evaluation.Data.Analysis.Interfaces;
+using DortaTor.Csa.Evaluation.Data.Analysis.Transactions;
 using DortaTor.Csa.Evaluation.Data.Importers;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
+using DortaTor.Csa.Evaluation.Data.Transactions;
 using DortaTor.Csa.Evaluation.Data.UI.ViewProviders;
 using DortaTor.Csa.Evaluation.Data.UI.Wizard.Views;
 using DortaTor.Csa.Evaluation.Devices;
@@ -51,6 +60,7 @@ using Castle.MicroKernel.Registration;
 using Castle.MicroKernel.SubSystems.Configuration;
 using Castle.Windsor;
 using System.Diagnostics.CodeAnalysis;
+using System.Linq;
 using System.Numerics;
 
 namespace DortaTor.Csa.App.Installers
@@ -178,11 +188,7 @@ namespace DortaTor.Csa.App.Installers
                 Component.For<IFileFormatter>().ImplementedBy<DataSetImporter>().Named(typeof(DataSetImporter).ComponentName()).LifestyleTransient(),
                 Component.For<ExtensionPoint, FileFormatterFactory>().ImplementedBy<FileFormatterFactory>().LifestyleSingleton());
 
-            // Capture temp files: started with the container, so that DeviceDataSource finds
-            // TempCaptureFileProvider.Instance.
-            container.Register(
-                Component.For<ISettingsProvider, ApplicationCaptureSettings>().ImplementedBy<ApplicationCaptureSettings>().LifestyleSingleton(),
-                Component.For<TempCaptureFileProvider>().LifestyleSingleton().Start());
+            InstallCapture(container);
 
             // All Transactions
             container.Register(
@@ -750,6 +756,47 @@ namespace DortaTor.Csa.App.Installers
             container.Register(Component.For<DortaTor.Csa.Evaluation.CodeGeneration.Interfaces.ICodeGenerator>().ImplementedBy<DortaTor.Csa.Evaluation.CodeGeneration.Generators.MacroGenerator>().Named(typeof(DortaTor.Csa.Evaluation.CodeGeneration.Generators.MacroGenerator).ComponentName()));
             container.Register(Component.For<DortaTor.Csa.Evaluation.CodeGeneration.Interfaces.ICodeGenerator>().ImplementedBy<DortaTor.Csa.Evaluation.CodeGeneration.Generators.MatlabGenerator>().Named(typeof(DortaTor.Csa.Evaluation.CodeGeneration.Generators.MatlabGenerator).ComponentName()));
             container.Register(Component.For<DortaTor.Csa.Evaluation.CodeGeneration.Interfaces.ICodeGenerator>().ImplementedBy<DortaTor.Csa.Evaluation.CodeGeneration.Generators.PythonGenerator>().Named(typeof(DortaTor.Csa.Evaluation.CodeGeneration.Generators.PythonGenerator).ComponentName()));
+        }
+
+        /// <summary>
+        /// The capture, data and analysis services that capture chips and their sequences take from the container or
+        /// create through the transaction broker (by type, or by name from scripts and remote control). None of them
+        /// names a WPF type, so they also install where WPF does not load.
+        /// </summary>
+        /// <param name="container">The container.</param>
+        public static void InstallCapture(IWindsorContainer container)
+        {
+            // Capture temp files: started with the container, so that DeviceDataSource finds
+            // TempCaptureFileProvider.Instance.
+            container.Register(
+                Component.For<ISettingsProvider, ApplicationCaptureSettings>().ImplementedBy<ApplicationCaptureSettings>().LifestyleSingleton(),
+                Component.For<TempCaptureFileProvider>().LifestyleSingleton().Start());
+
+            // The analyzer factory, and the analyzers under the ids that the chips' XML and the analyzers ask for:
+            // each request gets a new analyzer with its own settings.
+            container.Register(
+                Component.For<ExtensionPoint, IAnalyzerFactory>().ImplementedBy<SampleAnalyzerExtensionPoint>().LifestyleSingleton(),
+                Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new CommonFFTAnalyzer(new FFTSettings())).Named("FFT").LifestyleTransient(),
+                Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new HistogramAnalyzer(new HistogramSettings())).Named("Histogram").LifestyleTransient(),
+                Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new WaveformAnalyzer(new WaveformSettings())).Named("Waveform").LifestyleTransient(),
+                Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new INLAnalyzer(new LinearAnalysisSettings())).Named("INL").LifestyleTransient(),
+                Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new DNLAnalyzer(new LinearAnalysisSettings())).Named("DNL").LifestyleTransient());
+
+            // The capture, data-store and analysis transactions: created by type inside the capture chain and by the
+            // results wizard, and by their component name from scripts and the remote-control client. The capture
+            // sequence that DataCaptureTransactionBase creates by type stands otherwise only as the chips' manifest
+            // extensions.
+            container.Register(new[]
+            {
+                typeof(DataCaptureToStoreTransaction), typeof(PullAllCaptureDataToStoreTransaction), typeof(DataCaptureToFileTransaction),
+                typeof(PullAllCaptureDataToFileTransaction), typeof(PullCaptureDataToFileTransaction), typeof(WaitOnRawCaptureToFileTransaction),
+                typeof(AsyncRawCaptureToFileTransaction), typeof(StandardAsyncDataCaptureSequence),
+                typeof(ClearStoreTransaction), typeof(ListDataSetsTransaction), typeof(RemoveDataSetTransaction), typeof(SetActiveDataTransaction),
+                typeof(ExportStoreDataToFileTransaction), typeof(ImportStoreDataFromFileTransaction), typeof(ImportSampleDataTransaction),
+                typeof(StartAnalysisTransaction), typeof(StopAnalysisTransaction), typeof(WaitOnAnalysisTransaction), typeof(SetAnalysisEnabledTransaction),
+                typeof(AddCustomSpurTransaction), typeof(EnableCustomSpurTransaction), typeof(RemoveCustomSpurTransaction),
+                typeof(GetDataSeriesTransaction), typeof(GetSeriesTypeIdsTransaction), typeof(GetSourcePathsTransaction),
+            }.Select(t => Component.For(t).Named(t.ComponentName())).ToArray<IRegistration>());
         }
     }
 }

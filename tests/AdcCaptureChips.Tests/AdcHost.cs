@@ -3,27 +3,21 @@ using Castle.MicroKernel.Registration;
 using Castle.Windsor;
 using Chips.Tests;
 using System.Linq;
+using DortaTor.Csa.App.Installers;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Events;
 using DortaTor.Csa.Dialogs;
-using DortaTor.Csa.Evaluation.Analyzers;
-using DortaTor.Csa.Evaluation.Analyzers.CommonFFT;
-using DortaTor.Csa.Evaluation.Analyzers.Settings;
-using DortaTor.Csa.Evaluation.Capture;
 using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Control;
-using DortaTor.Csa.Evaluation.Data.Analysis;
-using DortaTor.Csa.Evaluation.Data.Analysis.Interfaces;
-using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.ThreadSafe;
 using Xunit;
 
 namespace AdcCaptureChips.Tests
 {
     /// <summary>
-    /// The board host with what capture chips take from the program's container: the analyzer factory with the
-    /// analyzers by their extension ids, the message box service, the parameter and capture transactions.
+    /// The board host with what capture chips take from the program's container: the capture services as the evaluation
+    /// installer registers them, the message box service and the parameter transactions.
     /// </summary>
     internal static class AdcHost
     {
@@ -79,16 +73,14 @@ namespace AdcCaptureChips.Tests
             return (board, controller);
         }
 
-        private static void CaptureServices(IWindsorContainer container) => container.Register(
-            Component.For<ExtensionPoint, IAnalyzerFactory>().ImplementedBy<SampleAnalyzerExtensionPoint>(),
-            Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new CommonFFTAnalyzer(new FFTSettings())).Named("FFT").LifestyleTransient(),
-            Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new HistogramAnalyzer(new HistogramSettings())).Named("Histogram").LifestyleTransient(),
-            Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new WaveformAnalyzer(new WaveformSettings())).Named("Waveform").LifestyleTransient(),
-            Component.For<IMessageBoxService>().Instance(new OkMessageBox()),
-            Component.For<SetBoolParameterTransaction>().LifestyleTransient(),
-            Component.For<SetRegisterTransaction>().LifestyleTransient(),
-            Component.For<DataCaptureToStoreTransaction>().LifestyleTransient(),
-            Component.For<PullAllCaptureDataToStoreTransaction>().LifestyleTransient());
+        private static void CaptureServices(IWindsorContainer container)
+        {
+            EvaluationInstaller.InstallCapture(container);
+            container.Register(
+                Component.For<IMessageBoxService>().Instance(new OkMessageBox()),
+                Component.For<SetBoolParameterTransaction>().LifestyleTransient(),
+                Component.For<SetRegisterTransaction>().LifestyleTransient());
+        }
 
         /// <summary>
         /// The controller's end of a board connector.

@@ -1,17 +1,12 @@
 using System.Linq;
 using System.Numerics;
+using DortaTor.Csa.App.Installers;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Device.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Chips;
 using Castle.MicroKernel.Registration;
 using Castle.Windsor;
-using DortaTor.Csa.Evaluation.Analyzers;
-using DortaTor.Csa.Evaluation.Analyzers.CommonFFT;
-using DortaTor.Csa.Evaluation.Analyzers.Settings;
-using DortaTor.Csa.Evaluation.Data.Analysis;
-using DortaTor.Csa.Evaluation.Data.Analysis.Interfaces;
-using DortaTor.Csa.Plugins.Extensions;
 using System.Collections.Generic;
 using DortaTor.Csa.Evaluation.Chips.Data;
 using DortaTor.Csa.Evaluation.Boards;
@@ -130,12 +125,6 @@ namespace Boards.Tests
         /// <summary>
         /// A capture chip takes the analyzer factory and its analyzers from the program's container.
         /// </summary>
-        private static void CaptureServices(IWindsorContainer c) => c.Register(
-            Component.For<ExtensionPoint, IAnalyzerFactory>().ImplementedBy<SampleAnalyzerExtensionPoint>(),
-            Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new CommonFFTAnalyzer(new FFTSettings())).Named("FFT").LifestyleTransient(),
-            Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new HistogramAnalyzer(new HistogramSettings())).Named("Histogram").LifestyleTransient(),
-            Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new INLAnalyzer(new LinearAnalysisSettings())).Named("INL").LifestyleTransient(),
-            Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new DNLAnalyzer(new LinearAnalysisSettings())).Named("DNL").LifestyleTransient(),
-            Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new WaveformAnalyzer(new WaveformSettings())).Named("Waveform").LifestyleTransient());
+        private static void CaptureServices(IWindsorContainer c) => EvaluationInstaller.InstallCapture(c);
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using DortaTor.Csa;
+using DortaTor.Csa.App.Installers;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Hardware;
@@ -14,20 +15,13 @@ using DortaTor.Csa.Events;
 using Castle.MicroKernel.Registration;
 using Chips.Tests;
 using DortaTor.Csa.Dialogs;
-using DortaTor.Csa.Evaluation.Analyzers;
-using DortaTor.Csa.Evaluation.Analyzers.CommonFFT;
-using DortaTor.Csa.Evaluation.Analyzers.Settings;
-using DortaTor.Csa.Evaluation.Capture;
 using DortaTor.Csa.Evaluation.Control;
-using DortaTor.Csa.Evaluation.Data.Analysis;
-using DortaTor.Csa.Evaluation.Data.Analysis.Interfaces;
-using DortaTor.Csa.Plugins.Extensions;
 
 namespace CaptureChips.Tests
 {
     /// <summary>
-    /// What capture chips take from the program's container beside ChipHost's services: the analyzer factory with
-    /// the analyzers by their extension ids, the message box service, the parameter and capture transactions.
+    /// What capture chips take from the program's container beside ChipHost's services: the capture services as the
+    /// evaluation installer registers them, the message box service and the parameter transactions.
     /// </summary>
     internal static class CaptureHost
     {
@@ -38,19 +32,15 @@ namespace CaptureChips.Tests
 
         public static ChipHost Load(string pluginId, string chipId)
         {
-            ChipHost.Services = container => (Container = container).Register(
-                Component.For<ExtensionPoint, IAnalyzerFactory>().ImplementedBy<SampleAnalyzerExtensionPoint>(),
-                Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new CommonFFTAnalyzer(new FFTSettings())).Named("FFT").LifestyleTransient(),
-                Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new HistogramAnalyzer(new HistogramSettings())).Named("Histogram").LifestyleTransient(),
-                Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new INLAnalyzer(new LinearAnalysisSettings())).Named("INL").LifestyleTransient(),
-                Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new DNLAnalyzer(new LinearAnalysisSettings())).Named("DNL").LifestyleTransient(),
-                Component.For<ISampleAnalyzer>().UsingFactoryMethod(() => new WaveformAnalyzer(new WaveformSettings())).Named("Waveform").LifestyleTransient(),
-                Component.For<ProtocolHandler>().ImplementedBy<CsaCustomCommandHandler>().Named("CsaController." + typeof(CsaCustomCommandHandler).ComponentName()).LifestyleTransient(),
-                Component.For<IMessageBoxService>().Instance(new OkMessageBox()),
-                Component.For<SetBoolParameterTransaction>().LifestyleTransient(),
-                Component.For<SetRegisterTransaction>().LifestyleTransient(),
-                Component.For<DataCaptureToStoreTransaction>().LifestyleTransient(),
-                Component.For<PullAllCaptureDataToStoreTransaction>().LifestyleTransient());
+            ChipHost.Services = container =>
+            {
+                EvaluationInstaller.InstallCapture(Container = container);
+                container.Register(
+                    Component.For<ProtocolHandler>().ImplementedBy<CsaCustomCommandHandler>().Named("CsaController." + typeof(CsaCustomCommandHandler).ComponentName()).LifestyleTransient(),
+                    Component.For<IMessageBoxService>().Instance(new OkMessageBox()),
+                    Component.For<SetBoolParameterTransaction>().LifestyleTransient(),
+                    Component.For<SetRegisterTransaction>().LifestyleTransient());
+            };
             return ChipHost.Load(pluginId, chipId);
         }
 

@@ -7,13 +7,12 @@ using System.Net.Sockets;
 using System.Threading;
 using Castle.MicroKernel.Registration;
 using DortaTor.Csa;
+using DortaTor.Csa.App.Installers;
 using DortaTor.Csa.Dialogs;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.Capture;
 using DortaTor.Csa.Evaluation.Chips;
-using DortaTor.Csa.Evaluation.Data.Analysis;
-using DortaTor.Csa.Evaluation.Data.Analysis.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Events;
 using DortaTor.Csa.Hardware;
@@ -89,8 +88,8 @@ namespace Support.IIO.Tests
                         Component.For<EthernetServerConfiguration>().LifestyleSingleton(),
                         Component.For<SerialPortConfiguration>().LifestyleSingleton(),
                         Component.For<IUsbAttachmentNotifier>().Instance(new NoUsbNotifier()),
-                        Component.For<IMessageBoxService>().Instance(new OkMessageBox()),
-                        Component.For<ExtensionPoint, IAnalyzerFactory>().ImplementedBy<SampleAnalyzerExtensionPoint>());
+                        Component.For<IMessageBoxService>().Instance(new OkMessageBox()));
+                    EvaluationInstaller.InstallCapture(c);
                     var server = c.Resolve<EthernetServerConfiguration>().Settings.Items.GetSetting("Servers").Items.Single();
                     server.Items.GetSetting("HostIP").Value = "127.0.0.1";
                     server.Items.GetSetting("Protocol").Value = "1";
