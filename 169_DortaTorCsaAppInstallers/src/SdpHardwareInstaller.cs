@@ -2,9 +2,11 @@ namespace DortaTor.Csa.App.Installers {
     using Castle.MicroKernel.Registration;
     using Castle.MicroKernel.SubSystems.Configuration;
     using Castle.Windsor;
+    using System.Linq;
 
     using DortaTor.Csa.Hardware;
     using DortaTor.Csa.Hardware.Interfaces;
+    using DortaTor.Csa.Hardware.Protocol;
     using DortaTor.Csa.Hardware.SdpSupport;
     using DortaTor.Csa.Hardware.SdpSupport.Protocol;
 
@@ -78,6 +80,9 @@ namespace DortaTor.Csa.App.Installers {
                 Component
                     .For<ProtocolHandler>()
                     .ImplementedBy<CsaFpgaSpiWriteReadHandler>().Named("CsaController.Fpga." + typeof(CsaFpgaSpiWriteReadHandler).ComponentName()));
+
+            // The controller handlers that the capture boards' sequences run by id, each under its id.
+            container.Register(CsaController.BoardHandlers.Select(h => Component.For<ProtocolHandler>().ImplementedBy(h.Value).Named("CsaController." + h.Key.AsIdString())).ToArray<IRegistration>());
 
         }
     }

@@ -1,4 +1,5 @@
 using System.Runtime.CompilerServices;
 
-// DortaTor.Csa.Hardware.VirtualSupport calls BoardBase.LoadChip.
+// DortaTor.Csa.Hardware.VirtualSupport and DortaTor.Csa.Hardware.SdpSupport call BoardBase.LoadChip.
 [assembly: InternalsVisibleTo("DortaTor.Csa.Hardware.VirtualSupport")]
+[assembly: InternalsVisibleTo("DortaTor.Csa.Hardware.SdpSupport")]

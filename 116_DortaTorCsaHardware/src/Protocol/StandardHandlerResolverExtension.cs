@@ -30,7 +30,21 @@ namespace DortaTor.Csa.Hardware.Protocol
             [StandardHandlerId.SpiWrite] = Csa.ComponentNameExtensions.ContextComponentName(typeof(ISpiWriteHandler)),
             [StandardHandlerId.SpiWriteRead] = Csa.ComponentNameExtensions.ContextComponentName(typeof(ISpiWriteReadHandler)),
 
-            [StandardHandlerId.I2CWriteRead] = Csa.ComponentNameExtensions.ContextComponentName(typeof(II2CWriteReadHandler))
+            [StandardHandlerId.I2CWriteRead] = Csa.ComponentNameExtensions.ContextComponentName(typeof(II2CWriteReadHandler)),
+
+            // The controller handlers that the capture boards' sequences run by id have no interface of their own: their
+            // id is their name, as TryExecuteHandler looks them up.
+            [StandardHandlerId.ResetController] = nameof(StandardHandlerId.ResetController),
+            [StandardHandlerId.ControllerRecycle] = nameof(StandardHandlerId.ControllerRecycle),
+            [StandardHandlerId.ControllerReset] = nameof(StandardHandlerId.ControllerReset),
+            [StandardHandlerId.FpgaReset] = nameof(StandardHandlerId.FpgaReset),
+            [StandardHandlerId.FpgaCheck] = nameof(StandardHandlerId.FpgaCheck),
+            [StandardHandlerId.FpgaMemoryMapReload] = nameof(StandardHandlerId.FpgaMemoryMapReload),
+            [StandardHandlerId.FpgaMemoryMapCheck] = nameof(StandardHandlerId.FpgaMemoryMapCheck),
+            [StandardHandlerId.ConnectionCheck] = nameof(StandardHandlerId.ConnectionCheck),
+            [StandardHandlerId.ControllerPowerCheck] = nameof(StandardHandlerId.ControllerPowerCheck),
+            [StandardHandlerId.DetectHardware] = nameof(StandardHandlerId.DetectHardware),
+            [StandardHandlerId.HardwareDetection] = nameof(StandardHandlerId.HardwareDetection),
         };
 
         /// <summary>
@@ -53,7 +67,7 @@ namespace DortaTor.Csa.Hardware.Protocol
             // AsIdString.
             var handlerIdString = handlerId.ToString();
 
-            return node.TryExecuteHandler(handlerIdString, out result);
+            return node.TryExecuteHandler(handlerIdString, props, target, out result);
         }
 
         /// <summary>

@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Hardware.Enumerations;
 using DortaTor.Csa.Hardware.Interfaces;
+using DortaTor.Csa.Hardware.Protocol;
 using DortaTor.Csa.Transactions;
 
 using sdpApi1;
@@ -39,6 +41,25 @@ namespace DortaTor.Csa.Hardware.SdpSupport
         }
 
         /// <summary>
+        /// The controller handlers that the capture boards' sequences run by id, with the handler that serves each id
+        /// (registered under "CsaController." and the id by SdpHardwareInstaller).
+        /// </summary>
+        public static readonly IReadOnlyDictionary<StandardHandlerId, Type> BoardHandlers = new Dictionary<StandardHandlerId, Type>
+        {
+            [StandardHandlerId.ResetController] = typeof(Protocol.CsaControllerResetHandler),
+            [StandardHandlerId.ControllerRecycle] = typeof(Protocol.CsaControllerResetHandler),
+            [StandardHandlerId.ControllerReset] = typeof(Protocol.CsaControllerResetHandler),
+            [StandardHandlerId.FpgaReset] = typeof(Protocol.CsaControllerResetHandler),
+            [StandardHandlerId.FpgaMemoryMapReload] = typeof(Protocol.CsaControllerResetHandler),
+            [StandardHandlerId.FpgaCheck] = typeof(Protocol.CsaFpgaCheckHandler),
+            [StandardHandlerId.FpgaMemoryMapCheck] = typeof(Protocol.CsaFpgaCheckHandler),
+            [StandardHandlerId.ConnectionCheck] = typeof(Protocol.CsaControllerCheckHandler),
+            [StandardHandlerId.ControllerPowerCheck] = typeof(Protocol.CsaControllerCheckHandler),
+            [StandardHandlerId.HardwareDetection] = typeof(Protocol.CsaControllerCheckHandler),
+            [StandardHandlerId.DetectHardware] = typeof(Protocol.CsaControllerCheckHandler),
+        };
+
+        /// <summary>
         /// The handlers registered under "CsaController." (SdpHardwareInstaller), by the names they are looked up under.
         /// </summary>
         private static readonly string[] HandlerNames = new[]
@@ -47,7 +68,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport
             typeof(Protocol.CsaFpgaCheckHandler), typeof(Protocol.CsaSpiWriteHandler), typeof(Protocol.CsaSpiReadHandler),
             typeof(Protocol.CsaSpiWriteReadHandler), typeof(Protocol.CsaGpioDirectionHandler), typeof(Protocol.CsaGpioWriteHandler),
             typeof(Protocol.CsaGpioReadHandler), typeof(Protocol.CsaCustomCommandHandler), typeof(Protocol.CsaFpgaWriteReadHandler)
-        }.Select(t => t.ComponentName()).ToArray();
+        }.Select(t => t.ComponentName()).Concat(BoardHandlers.Keys.Select(id => id.AsIdString())).ToArray();
 
         public event EventHandler<AttachmentEventArgs> AttachmentStateChanged;
 

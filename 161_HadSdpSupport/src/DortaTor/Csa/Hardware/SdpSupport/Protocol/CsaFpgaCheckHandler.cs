@@ -1,3 +1,8 @@
+using System;
+using System.Linq;
+
+using DortaTor.Csa.Evaluation.Boards;
+using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Hardware.Protocol;
 using DortaTor.Csa.Transactions;
 
@@ -6,7 +11,8 @@ using sdpApi1.Peripherals;
 namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
 {
     /// <summary>
-    /// Whether the FPGA of the controller board holds a configuration.
+    /// Whether the FPGA of the controller board holds a configuration and, when a chip is named (ChipComponentId), whether
+    /// the controller board holds that FPGA chip, which the image load puts there with its image.
     /// </summary>
     [ContextName(typeof(IFpgaImageCheckHandler))]
     public class CsaFpgaCheckHandler : CsaHandlerBase<IFpga>, IFpgaImageCheckHandler
@@ -22,9 +28,16 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
 
         bool ITransactionResult<bool>.Result => this.result;
 
+        /// <summary>
+        /// The controller board of this handler's controller that the context reaches.
+        /// </summary>
+        protected BoardBase Carrier => this.Context.ResolveControllerComponents(null).Where(p => p.Key.Controller == this.Controller).Select(p => p.Key).OfType<BoardBase>().FirstOrDefault()
+            ?? throw new ArgumentException("Could not find an FPGA ControllerBoard from the supplied context.", nameof(this.Context));
+
         protected override void DoProtocolOperation()
         {
-            this.result = this.IsConfigured();
+            this.result = this.IsConfigured() && (string.IsNullOrWhiteSpace(this.ChipComponentId)
+                || this.Carrier.Children.OfType<ChipBase>().Any(c => c.Info.ComponentId.EqualsOrdinal(this.ChipComponentId, true)));
         }
 
         protected bool IsConfigured()
