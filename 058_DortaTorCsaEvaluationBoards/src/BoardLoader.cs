@@ -245,9 +245,13 @@ namespace DortaTor.Csa.Evaluation.Boards
             }
         }
 
+        /// <summary>
+        /// Loads the board with an access provider of its own, as its chips and sequences take access to their
+        /// parameters (a found controller's subsystem loads its boards so).
+        /// </summary>
         public virtual BoardBase Load()
         {
-            return Load(null);
+            return Load(new AccessProvider(AccessLevel.WriteRead));
         }
 
         /// <summary>

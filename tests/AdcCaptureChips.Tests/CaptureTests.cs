@@ -1,21 +1,22 @@
 using System;
 using System.Linq;
 using System.Numerics;
-using System.Reflection;
 using Castle.MicroKernel.Registration;
-using DortaTor.Csa;
+using DortaTor.Csa.App;
+using DortaTor.Csa.App.Installers;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
-using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Capture;
+using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Chips.Data;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
-using DortaTor.Csa.Events;
+using DortaTor.Csa.Factories;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Interfaces;
+using DortaTor.Csa.Hardware.Protocol;
 using DortaTor.Csa.Hardware.SdpSupport;
-using DortaTor.Csa.Hardware.SdpSupport.Protocol;
+using DortaTor.Csa.Hardware.UI.Transactions;
 using DortaTor.Csa.Transactions;
 using Xunit;
 
@@ -23,78 +24,78 @@ namespace AdcCaptureChips.Tests
 {
     public class CaptureTests
     {
-        // The program's DataCaptureToStore on the AD9208 with its ADS8-V1 FPGA chip, on the ADS8-V1 of the SDP API
-        // stand-in: ConfigureChannels runs on the capture task, the capture controller fills the FPGA FIFO over the
-        // FX3 register commands and reads it through the SDP FPGA data port (the stand-in's counting words), and
-        // the channel's samples reach a data set of the chip's analysis node.
+        // A capture through the program's path: 161's finder reports the ADS8-V1 of the SDP API stand-in with the
+        // AD9208 board on FMC1, AddAttachedHardware makes their subsystem, and the SDP installer's handlers and the
+        // evaluation installer's capture services serve it. The board's FPGA image load, configured as FpgaProgrammer
+        // does it (whose WPF wait cursor Mono cannot load), follows the controller recycle, which asks for the image as
+        // the stand-in's FPGA holds none: it loads the ADS8-V1 FPGA chip onto the carrier, to which the board binds its
+        // converter, and programs the chip's image. DataCaptureToStore then reads the FPGA FIFO (the stand-in's
+        // counting words) into a data set of the chip's analysis node, and the analyzers of the chip's XML run on it.
         [Fact]
-        public void CaptureToStoreReadsTheFpgaFifoIntoTheAnalysisNode()
+        public void CaptureFromAFoundCarrierReachesTheAnalysisNode()
         {
-            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", "ADS8V1");
-            var host = AdcHost.Load("Chip.GenericFpga", "Chip.AD9208");
-            host.Container.Register(
-                Component.For<ProtocolHandler>().ImplementedBy<CsaFpgaWriteReadHandler>().Named("CsaController." + typeof(CsaFpgaWriteReadHandler).ComponentName()).LifestyleTransient(),
-                Component.For<ProtocolHandler>().ImplementedBy<CsaSpiWriteReadHandler>().Named("CsaController." + typeof(CsaSpiWriteReadHandler).ComponentName()).LifestyleTransient());
-            var chip = (StandardCaptureChip)host.Chip("Chip.AD9208.AD9208");
-            var carrier = new SdpCarrier(host.Container.Resolve<IChipFactory>());
-            using (var finder = new CsaControllerFinder(new CarrierRepository(carrier), TransactionManager.TransactionBroker))
+            // A unit of its own (the stand-in keeps a unit, and the daughter board read when it was made, while the
+            // setting stays the same).
+            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", "ADS8V1 0.0.0.0");
+            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_DAUGHTER", "AD9208-3000EBZ FMC1");
+            var host = AdcHost.Load("Board.CsaControllers", "Chip.GenericFpga", "Chip.AD9208", "Board.AD9208");
+            host.Container.Install(new SdpHardwareInstaller());
+            using (var finder = new CsaControllerFinder(host.Repository, TransactionManager.TransactionBroker))
+            using (var manager = new ControllerManager(new AggregateFinder(host.Container.Resolve<IGenericFactory>(), new IControllerFinder[] { finder }, host.Repository, TransactionManager.TransactionBroker)))
             {
-                finder.Refresh();
-                var item = finder.ControllerList.Single();
-                carrier.Controller = (IController)item.GetType().GetProperty("RealController", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item);
-                new EvalSubsystem(new EventMediator()).AddComponent(carrier);
-                carrier.Add(host.Chip("Chip.AD9208.AD9208FpgaADS8"));
-                carrier.Add(chip);
+                host.Container.Register(
+                    Component.For<ControllerManager>().Instance(manager),
+                    Component.For<IEvalSystemManager>().Instance(new EvalSystemManager { System = new EvalSystem() }),
+                    Component.For<AddAttachedHardwareTransaction>().LifestyleTransient());
+                manager.RefreshControllerList();
+                var add = TransactionManager.TransactionBroker.Create<AddAttachedHardwareTransaction>();
+                add.Controller = manager.ControllerList.Single();
+                TransactionManager.ExecuteTransaction(add);
+                add.TryThrow();
+                var subsystem = add.Result;
+                var carrier = subsystem.Components.OfType<ControllerBoardBase>().Single();
+                var board = subsystem.Components.OfType<BoardBase>().Single(b => b != carrier);
+
+                Assert.True(board.TryLookupHandler(StandardHandlerId.FpgaImageLoad, out var load));
+                load.TryConfigure<IFpgaImageLoadHandler>(h => h.ChipComponentId = "Chip.AD9208.AD9208FpgaADS8");
+                Assert.True(board.TryExecuteHandler(StandardHandlerId.ControllerRecycle, "ForceReload=False", null, out bool reload));
+                Assert.True(reload);
+                ((IFpgaImageLoadHandler)load).ForceReload = reload;
+                TransactionManager.ExecuteTransaction(load);
+                load.TryThrow();
+                Assert.True(load.TryGetResult(out bool loaded) && loaded);
+
+                // Configured now, the FPGA is loaded again only when asked; the image check finds the carrier's chip.
+                Assert.True(board.TryExecuteHandler(StandardHandlerId.ControllerRecycle, "ForceReload=False", null, out reload) && !reload);
+                Assert.True(board.TryExecuteHandler(StandardHandlerId.ControllerRecycle, "ForceReload=True", null, out reload) && reload);
+                Assert.True(board.TryLookupHandler(StandardHandlerId.FpgaImageCheck, out var check));
+                check.TryConfigure<IFpgaImageCheckHandler>(h => h.ChipComponentId = "Chip.AD9208.AD9208FpgaADS8");
+                TransactionManager.ExecuteTransaction(check);
+                Assert.True(check.TryGetResult(out bool holdsChip) && holdsChip);
+
+                var chip = (StandardCaptureChip)board.Children.OfType<ChipBase>().Single();
+                Assert.Equal("ADS8-V1", ((IDeviceParameter<string>)chip.Parameters["virtual-parameter-fpgaName"]).Data);
+
+                // One converter on eight lanes, N' 16 (L 8, M 1, F 1).
+                ((IDeviceParameter<int>)chip.Parameters["jtx_np_cfg"]).Data = 15;
+                ((IDeviceParameter<BigInteger>)chip.Parameters["virtual-parameter-validatedSampleCount"]).Data = 8192;
+                var capture = TransactionManager.TransactionBroker.Create<DataCaptureToStoreTransaction>();
+                capture.Context = chip;
+                TransactionManager.ExecuteTransaction(capture);
+                capture.TryThrow();
+
+                var analysis = chip.Children.OfType<DataAnalysisNode>().Single();
+                var dataSet = analysis.History.Single();
+                var source = dataSet.SeriesSources.Single();
+                Assert.EndsWith(".Channel A", source);
+                var samples = dataSet.GetSeries<ISampleData>(source, "RawSamples");
+                Assert.Equal(8192, samples.SampleCount);
+                Assert.Equal(new[] { 0.0, 1, 8191 }, new[] { samples[0], samples[1], samples[8191] });
+
+                analysis.Runner.StartAnalysis(analysis, dataSet.Name, "All", false);
+                Assert.True(analysis.Runner.WaitOnAnalysis(analysis, dataSet.Name, "All", 30000));
+                Assert.All(analysis.AnalyzerIds, id => Assert.NotEmpty(dataSet.GetResults(source, id)));
             }
-
-            // One converter on eight lanes, N' 16 (L 8, M 1, F 1).
-            ((IDeviceParameter<int>)chip.Parameters["jtx_np_cfg"]).Data = 15;
-            ((IDeviceParameter<BigInteger>)chip.Parameters["virtual-parameter-validatedSampleCount"]).Data = 8192;
-            var capture = TransactionManager.TransactionBroker.Create<DataCaptureToStoreTransaction>();
-            capture.Context = chip;
-            TransactionManager.ExecuteTransaction(capture);
-            capture.TryThrow();
-
-            var dataSet = chip.Children.OfType<DataAnalysisNode>().Single().History.Single();
-            var source = dataSet.SeriesSources.Single();
-            Assert.EndsWith(".Channel A", source);
-            var samples = dataSet.GetSeries<ISampleData>(source, "RawSamples");
-            Assert.Equal(8192, samples.SampleCount);
-            Assert.Equal(new[] { 0.0, 1, 8191 }, new[] { samples[0], samples[1], samples[8191] });
-        }
-
-        private sealed class CarrierRepository : IEvalComponentRepository
-        {
-            private readonly SdpCarrier carrier;
-
-            public CarrierRepository(SdpCarrier carrier) => this.carrier = carrier;
-
-            public System.Collections.Generic.IEnumerable<IComponentInfo> ComponentInfoCollection => Enumerable.Empty<IComponentInfo>();
-
-            public IEvalComponentLoader GetComponent(string componentId) => this.carrier;
-        }
-
-        /// <summary>
-        /// The FPGA carrier's controller board on the SDP controller that the stand-in lists, holding the chips.
-        /// </summary>
-        private sealed class SdpCarrier : ControllerBoardBase, IControllerComponent, IEvalComponentLoader
-        {
-            public SdpCarrier(IChipFactory chips)
-                : base(chips)
-            {
-                this.AllowsRename = true;
-                this.SetName("ADS8-V1");
-            }
-
-            public IController Controller { get; set; }
-
-            public IEvalComponentLoader Clone() => this;
-
-            public IEvalComponent Load() => this;
-
-            IControllerAcquirer IControllerComponent.Acquirer => null;
-
-            public void Add(ChipBase chip) => this.AddChild(chip);
         }
     }
 }

@@ -34,10 +34,14 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
         protected BoardBase Carrier => this.Context.ResolveControllerComponents(null).Where(p => p.Key.Controller == this.Controller).Select(p => p.Key).OfType<BoardBase>().FirstOrDefault()
             ?? throw new ArgumentException("Could not find an FPGA ControllerBoard from the supplied context.", nameof(this.Context));
 
+        /// <summary>
+        /// The controller board's chip named by ChipComponentId (a chip's own id is the last part of its extension id), or null.
+        /// </summary>
+        protected ChipBase LoadedChip => this.Carrier.Children.OfType<ChipBase>().FirstOrDefault(c => c.Info.ComponentId.EqualsOrdinal(this.ChipComponentId.Split('.').Last(), true));
+
         protected override void DoProtocolOperation()
         {
-            this.result = this.IsConfigured() && (string.IsNullOrWhiteSpace(this.ChipComponentId)
-                || this.Carrier.Children.OfType<ChipBase>().Any(c => c.Info.ComponentId.EqualsOrdinal(this.ChipComponentId, true)));
+            this.result = this.IsConfigured() && (string.IsNullOrWhiteSpace(this.ChipComponentId) || this.LoadedChip != null);
         }
 
         protected bool IsConfigured()

@@ -25,7 +25,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
             var imagePath = this.ImagePath;
             if (!string.IsNullOrWhiteSpace(this.ChipComponentId))
             {
-                var chip = this.Carrier.LoadChip(this.ChipComponentId, this.SelectionGroupId, false);
+                var chip = this.LoadedChip ?? this.Carrier.LoadChip(this.ChipComponentId, this.SelectionGroupId, false);
                 if (string.IsNullOrWhiteSpace(imagePath) && chip is IFpgaImageProvider provider && this.Context is IEvalComponent board)
                 {
                     provider.TryGetImagePath(this.Controller.ControllerComponentInfo.ComponentId, board.Info.ComponentId, out imagePath);
