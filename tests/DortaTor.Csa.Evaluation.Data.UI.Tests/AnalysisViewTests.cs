@@ -1,16 +1,14 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using DortaTor.Csa.Evaluation.Analyzers;
-using DortaTor.Csa.Evaluation.Analyzers.CommonFFT;
+using Castle.Windsor;
+using DortaTor.Csa.App.Installers;
+using DortaTor.Csa.CastleSupport;
 using DortaTor.Csa.Evaluation.Analyzers.Interfaces;
-using DortaTor.Csa.Evaluation.Analyzers.Settings;
 using DortaTor.Csa.Evaluation.Chips.Data;
 using DortaTor.Csa.Evaluation.Data.Analysis;
 using DortaTor.Csa.Evaluation.Data.Analysis.Interfaces;
 using DortaTor.Csa.Evaluation.Data.Enumerations;
 using DortaTor.Csa.Evaluation.Data.UI.ViewModels;
-using DortaTor.Csa.Factories;
 using Xunit;
 
 namespace DortaTor.Csa.Evaluation.Data.UI.Tests
@@ -22,8 +20,10 @@ namespace DortaTor.Csa.Evaluation.Data.UI.Tests
         [Fact]
         public void ACaptureOfADataAnalysisNodeIsAnalyzedByTheAnalysesItNamesAndTheirResultsShown()
         {
-            // The node of a capture chip with the analyses its plug-in names, as SampleAnalyzerExtensionPoint creates them.
-            var node = new DataAnalysisNode(new DataAnalysisNodeDependencies(new SampleAnalyzerExtensionPoint(new Analyzers())));
+            // The node of a capture chip with the analyses its plug-in names, from the analyzer factory the program registers.
+            var container = new WindsorContainer().InitializeTypeFactory();
+            EvaluationInstaller.InstallCapture(container);
+            var node = new DataAnalysisNode(new DataAnalysisNodeDependencies(container.Resolve<IAnalyzerFactory>()));
             node.InitializeAnalyzers(new[] { "FFT", "Histogram", "INL", "DNL", "Waveform" }.Select(id => new AnalysisItem { Id = id, ExtensionId = id }));
             node.SetEnabled("DNL", false);
             var viewModel = new AnalysisViewModel(node, new DortaTor.Csa.Events.EventMediator());
@@ -44,27 +44,6 @@ namespace DortaTor.Csa.Evaluation.Data.UI.Tests
             var histogram = viewModel.Analyses.Single(a => a.AnalysisId == "Histogram");
             Assert.Equal(N, Convert.ToDouble(histogram.Results.Single(r => r.Name == "# of Hits").Parameter.Data));
             Assert.NotEmpty(viewModel.Analyses.Single(a => a.AnalysisId == "INL").Results);
-        }
-
-        /// <summary>The analyzers that the analyzer plug-in registers, by their extension ids.</summary>
-        private sealed class Analyzers : IGenericFactory
-        {
-            private readonly Dictionary<string, Func<object>> makers = new Dictionary<string, Func<object>>
-            {
-                ["FFT"] = () => new CommonFFTAnalyzer(new FFTSettings()),
-                ["Histogram"] = () => new HistogramAnalyzer(new HistogramSettings()),
-                ["INL"] = () => new INLAnalyzer(new LinearAnalysisSettings()),
-                ["DNL"] = () => new DNLAnalyzer(new LinearAnalysisSettings()),
-                ["Waveform"] = () => new WaveformAnalyzer(new WaveformSettings()),
-            };
-
-            public TService Create<TService>() => throw new NotSupportedException();
-
-            public TService GetById<TService>(string id) => (TService)makers[id]();
-
-            public void Release<TService>(TService instance)
-            {
-            }
         }
     }
 }
