@@ -173,21 +173,6 @@ namespace DortaTor.Csa.App.Installers
                     .ImplementedBy<UserDefinedBlockExtensionPoint>()
                     .LifestyleSingleton());
 
-            // Data file formats: the core formatters, their settings, and the extension point
-            // that adds the plug-ins' formatters. Core formatters are named by ComponentName(),
-            // the id FileFormatterFactory gives them.
-            container.Register(
-                Component.For<IFileExporterSettings, FileExporterSettings>().ImplementedBy<FileExporterSettings>().LifestyleSingleton(),
-                Component.For<DataSetExporterSettings>().LifestyleSingleton(),
-                Component.For<IFileImporterSettings, SampleDataImporterSettings>().ImplementedBy<SampleDataImporterSettings>().LifestyleSingleton(),
-                Component.For<IFileFormatter>().ImplementedBy<SampleDataExporter>().Named(typeof(SampleDataExporter).ComponentName()).LifestyleTransient(),
-                Component.For<IFileFormatter>().ImplementedBy<DataSetExporter>().Named(typeof(DataSetExporter).ComponentName()).LifestyleTransient(),
-                Component.For<IFileFormatter>().ImplementedBy<DataMetaInformationExporter>().Named(typeof(DataMetaInformationExporter).ComponentName()).LifestyleTransient(),
-                Component.For<IFileFormatter>().ImplementedBy<SampleDataImporter>().Named(typeof(SampleDataImporter).ComponentName()).LifestyleTransient(),
-                Component.For<IFileFormatter>().ImplementedBy<GenericSampleDataImporter>().Named(typeof(GenericSampleDataImporter).ComponentName()).LifestyleTransient(),
-                Component.For<IFileFormatter>().ImplementedBy<DataSetImporter>().Named(typeof(DataSetImporter).ComponentName()).LifestyleTransient(),
-                Component.For<ExtensionPoint, FileFormatterFactory>().ImplementedBy<FileFormatterFactory>().LifestyleSingleton());
-
             InstallCapture(container);
 
             // All Transactions
@@ -766,6 +751,21 @@ namespace DortaTor.Csa.App.Installers
         /// <param name="container">The container.</param>
         public static void InstallCapture(IWindsorContainer container)
         {
+            // Data file formats: the core formatters, their settings, and the extension point
+            // that adds the plug-ins' formatters. Core formatters are named by ComponentName(),
+            // the id FileFormatterFactory gives them.
+            container.Register(
+                Component.For<IFileExporterSettings, FileExporterSettings>().ImplementedBy<FileExporterSettings>().LifestyleSingleton(),
+                Component.For<DataSetExporterSettings>().LifestyleSingleton(),
+                Component.For<IFileImporterSettings, SampleDataImporterSettings>().ImplementedBy<SampleDataImporterSettings>().LifestyleSingleton(),
+                Component.For<IFileFormatter>().ImplementedBy<SampleDataExporter>().Named(typeof(SampleDataExporter).ComponentName()).LifestyleTransient(),
+                Component.For<IFileFormatter>().ImplementedBy<DataSetExporter>().Named(typeof(DataSetExporter).ComponentName()).LifestyleTransient(),
+                Component.For<IFileFormatter>().ImplementedBy<DataMetaInformationExporter>().Named(typeof(DataMetaInformationExporter).ComponentName()).LifestyleTransient(),
+                Component.For<IFileFormatter>().ImplementedBy<SampleDataImporter>().Named(typeof(SampleDataImporter).ComponentName()).LifestyleTransient(),
+                Component.For<IFileFormatter>().ImplementedBy<GenericSampleDataImporter>().Named(typeof(GenericSampleDataImporter).ComponentName()).LifestyleTransient(),
+                Component.For<IFileFormatter>().ImplementedBy<DataSetImporter>().Named(typeof(DataSetImporter).ComponentName()).LifestyleTransient(),
+                Component.For<ExtensionPoint, FileFormatterFactory>().ImplementedBy<FileFormatterFactory>().LifestyleSingleton());
+
             // Capture temp files: started with the container, so that DeviceDataSource finds
             // TempCaptureFileProvider.Instance.
             container.Register(
