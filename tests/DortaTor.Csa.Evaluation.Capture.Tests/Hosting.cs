@@ -3,11 +3,15 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Castle.MicroKernel.Registration;
+using Castle.MicroKernel.Resolvers.SpecializedResolvers;
+using Castle.Windsor;
+using DortaTor.Csa.App.Installers;
+using DortaTor.Csa.CastleSupport;
 using DortaTor.Csa.Evaluation.Capture.Interfaces;
 using DortaTor.Csa.Evaluation.Capture.Standard;
 using DortaTor.Csa.Evaluation.Chips.Data;
 using DortaTor.Csa.Evaluation.Data;
-using DortaTor.Csa.Evaluation.Data.Exporters;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
@@ -19,36 +23,29 @@ using DortaTor.Csa.Tests;
 namespace DortaTor.Csa.Evaluation.Capture.Tests
 {
     /// <summary>
-    /// Stands for the program's container: creates transactions (those that export get the formatter factory
-    /// holding the core sample data exporter) through a transaction broker, as scripts do.
+    /// The program's container with the capture services that the evaluation installer registers, and the standard
+    /// capture sequences that a capture chip's manifest names; transactions come through a transaction broker over it,
+    /// as scripts get them.
     /// </summary>
-    internal sealed class Container : IGenericFactory
+    internal static class Container
     {
-        public static readonly Container Instance = new Container();
+        private static readonly TransactionBroker Broker = CreateBroker();
 
-        private readonly TransactionBroker broker;
+        public static T Transaction<T>() where T : Transaction => Broker.Create<T>();
 
-        private Container()
+        private static TransactionBroker CreateBroker()
         {
-            Formatters = new FileFormatterFactory(this, new List<IFileFormatter> { new SampleDataExporter(new FileExporterSettings()) });
-            broker = new TransactionBroker(this, null, new TransactionPropertyParser());
+            var container = new WindsorContainer().InitializeTypeFactory();
+            container.Kernel.Resolver.AddSubResolver(new CollectionResolver(container.Kernel, true));
+            EvaluationInstaller.InstallCapture(container);
+            container.Register(
+                Component.For<StandardConfigureChannelsSequence>(),
+                Component.For<StandardDataCaptureSequence>(),
+                Component.For<StandardWaitOnDataCaptureSequence>(),
+                Component.For<StandardStopDataCaptureSequence>());
+            var broker = new TransactionBroker(container.Resolve<IGenericFactory>(), null, new TransactionPropertyParser());
             new TransactionManager(broker, new NoPolling());
-        }
-
-        public FileFormatterFactory Formatters { get; }
-
-        public static T Transaction<T>() where T : Transaction => Instance.broker.Create<T>();
-
-        public TService Create<TService>()
-        {
-            var ctor = typeof(TService).GetConstructor(new[] { typeof(FileFormatterFactory) });
-            return (TService)(ctor?.Invoke(new object[] { Formatters }) ?? Activator.CreateInstance(typeof(TService)));
-        }
-
-        public TService GetById<TService>(string id) => (TService)(object)new SampleDataExporter(new FileExporterSettings());
-
-        public void Release<TService>(TService instance)
-        {
+            return broker;
         }
     }
 
