@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Castle.MicroKernel.Resolvers.SpecializedResolvers;
+using Castle.Windsor;
+using DortaTor.Csa.App.Installers;
+using DortaTor.Csa.CastleSupport;
 using DortaTor.Csa.Evaluation.Chips.Data;
-using DortaTor.Csa.Evaluation.Data.Exporters;
-using DortaTor.Csa.Evaluation.Data.Importers;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Factories;
 using DortaTor.Csa.Interfaces;
@@ -15,47 +17,29 @@ using DortaTor.Csa.Tests;
 namespace DortaTor.Csa.Evaluation.Data.Tests
 {
     /// <summary>
-    /// Stands for the program's container: resolves the core file formatters by component name (every request
-    /// gets a new formatter with its own settings) and creates transactions with the formatter factory they ask for.
+    /// The program's container with the data file formats and data-store transactions that the evaluation installer
+    /// registers; transactions come through a transaction broker over it, as scripts get them.
     /// </summary>
-    internal sealed class Container : IGenericFactory
+    internal sealed class Container
     {
         public static readonly Container Instance = new Container();
 
-        private readonly List<Func<IFileFormatter>> makers = new List<Func<IFileFormatter>>
-        {
-            () => new SampleDataExporter(new FileExporterSettings()),
-            () => new DataSetExporter(new DataSetExporterSettings()),
-            () => new SampleDataImporter(new SampleDataImporterSettings()),
-            () => new GenericSampleDataImporter(new SampleDataImporterSettings()),
-        };
+        private readonly TransactionBroker broker;
 
         private Container()
         {
-            Formatters = new FileFormatterFactory(this, makers.Select(m => m()).ToList());
-            broker = new TransactionBroker(this, null, new TransactionPropertyParser());
+            var container = new WindsorContainer().InitializeTypeFactory();
+            container.Kernel.Resolver.AddSubResolver(new CollectionResolver(container.Kernel, true));
+            EvaluationInstaller.InstallCapture(container);
+            Formatters = container.Resolve<FileFormatterFactory>();
+            broker = new TransactionBroker(container.Resolve<IGenericFactory>(), null, new TransactionPropertyParser());
             new TransactionManager(broker, new NoPolling());
         }
-
-        private readonly TransactionBroker broker;
 
         /// <summary>Creates a transaction as a script asks for it, through the broker.</summary>
         public static T Transaction<T>() where T : Transaction => Instance.broker.Create<T>();
 
         public FileFormatterFactory Formatters { get; }
-
-        public TService Create<TService>()
-        {
-            var ctor = typeof(TService).GetConstructor(new[] { typeof(FileFormatterFactory) });
-            return (TService)(ctor?.Invoke(new object[] { Formatters }) ?? Activator.CreateInstance(typeof(TService)));
-        }
-
-        public TService GetById<TService>(string id) =>
-            (TService)this.makers.Select(m => m()).First(f => f.GetType().ComponentName().EqualsIgnoreCase(id));
-
-        public void Release<TService>(TService instance)
-        {
-        }
     }
 
     /// <summary>The board a capture's data store hangs under; the export names it in the data set file.</summary>
