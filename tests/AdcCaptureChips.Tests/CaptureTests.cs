@@ -40,22 +40,8 @@ namespace AdcCaptureChips.Tests
             Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_DAUGHTER", "AD9208-3000EBZ FMC1");
             var host = AdcHost.Load("Board.CsaControllers", "Chip.GenericFpga", "Chip.AD9208", "Board.AD9208");
             host.Container.Install(new SdpHardwareInstaller());
-            using (var finder = new CsaControllerFinder(host.Repository, TransactionManager.TransactionBroker))
-            using (var manager = new ControllerManager(new AggregateFinder(host.Container.Resolve<IGenericFactory>(), new IControllerFinder[] { finder }, host.Repository, TransactionManager.TransactionBroker)))
+            FoundControllerTests.AddFound(host, (manager, subsystem, carrier, board) =>
             {
-                host.Container.Register(
-                    Component.For<ControllerManager>().Instance(manager),
-                    Component.For<IEvalSystemManager>().Instance(new EvalSystemManager { System = new EvalSystem() }),
-                    Component.For<AddAttachedHardwareTransaction>().LifestyleTransient());
-                manager.RefreshControllerList();
-                var add = TransactionManager.TransactionBroker.Create<AddAttachedHardwareTransaction>();
-                add.Controller = manager.ControllerList.Single();
-                TransactionManager.ExecuteTransaction(add);
-                add.TryThrow();
-                var subsystem = add.Result;
-                var carrier = subsystem.Components.OfType<ControllerBoardBase>().Single();
-                var board = subsystem.Components.OfType<BoardBase>().Single(b => b != carrier);
-
                 Assert.True(board.TryLookupHandler(StandardHandlerId.FpgaImageLoad, out var load));
                 load.TryConfigure<IFpgaImageLoadHandler>(h => h.ChipComponentId = "Chip.AD9208.AD9208FpgaADS8");
                 Assert.True(board.TryExecuteHandler(StandardHandlerId.ControllerRecycle, "ForceReload=False", null, out bool reload));
@@ -95,7 +81,7 @@ namespace AdcCaptureChips.Tests
                 analysis.Runner.StartAnalysis(analysis, dataSet.Name, "All", false);
                 Assert.True(analysis.Runner.WaitOnAnalysis(analysis, dataSet.Name, "All", 30000));
                 Assert.All(analysis.AnalyzerIds, id => Assert.NotEmpty(dataSet.GetResults(source, id)));
-            }
+            });
         }
     }
 }

@@ -28,6 +28,26 @@ namespace AdcCaptureChips.Tests
             Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", "ADS8V1");
             Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_DAUGHTER", "AD9694-500EBZ FMC1");
             var host = AdcHost.Load("Board.CsaControllers", "Chip.GenericFpga", "Chip.AD9694", "Board.AD9694");
+            AddFound(host, (manager, subsystem, carrier, board) =>
+            {
+                Assert.Equal("Board.AD9694.AD9694Board", board.GetType().FullName);
+                var controller = manager.ControllerList.Single();
+                Assert.True(manager.IsControllerAcquired(controller));
+                Assert.Equal(controller.HardwareId, carrier.Controller.HardwareId);
+                var connection = subsystem.Connections.Single();
+                Assert.Equal(new object[] { carrier, "FMC-P1", board }, new object[] { connection.Source.ParentComponent, connection.Source.InstanceName, connection.Target.ParentComponent });
+
+                BoardHost.Run(board, "@CheckPll");
+                Assert.True(board.Children.OfType<ChipBase>().Single().Parameters.FindParameter<bool>("check-status").Data);
+            });
+        }
+
+        /// <summary>
+        /// Adds the one controller that 161's finder reports on the SDP API stand-in through AddAttachedHardware, and
+        /// runs the test on the subsystem's carrier and board while the controller manager holds them.
+        /// </summary>
+        internal static void AddFound(BoardHost host, Action<ControllerManager, EvalSubsystem, ControllerBoardBase, BoardBase> test)
+        {
             using (var finder = new CsaControllerFinder(host.Repository, TransactionManager.TransactionBroker))
             using (var manager = new ControllerManager(new AggregateFinder(host.Container.Resolve<IGenericFactory>(), new IControllerFinder[] { finder }, host.Repository, TransactionManager.TransactionBroker)))
             {
@@ -43,15 +63,7 @@ namespace AdcCaptureChips.Tests
 
                 var subsystem = add.Result;
                 var carrier = subsystem.Components.OfType<ControllerBoardBase>().Single();
-                var board = subsystem.Components.OfType<BoardBase>().Single(b => b != carrier);
-                Assert.Equal("Board.AD9694.AD9694Board", board.GetType().FullName);
-                Assert.True(manager.IsControllerAcquired(add.Controller));
-                Assert.Equal(add.Controller.HardwareId, carrier.Controller.HardwareId);
-                var connection = subsystem.Connections.Single();
-                Assert.Equal(new object[] { carrier, "FMC-P1", board }, new object[] { connection.Source.ParentComponent, connection.Source.InstanceName, connection.Target.ParentComponent });
-
-                BoardHost.Run(board, "@CheckPll");
-                Assert.True(board.Children.OfType<ChipBase>().Single().Parameters.FindParameter<bool>("check-status").Data);
+                test(manager, subsystem, carrier, subsystem.Components.OfType<BoardBase>().Single(b => b != carrier));
             }
         }
     }
