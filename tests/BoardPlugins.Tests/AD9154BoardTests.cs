@@ -32,14 +32,13 @@ namespace BoardPlugins.Tests
         /// </summary>
         internal static ControllerBoardBase Acquire(BoardHost host, string id)
         {
-            ((BoardInfo)host.Repository.ComponentInfoCollection.Single(i => i.ComponentId == id)).VirtualSubsystem = id;
             var factory = host.Container.Resolve<IGenericFactory>();
             var finder = new VirtualFinder(host.Repository, TransactionManager.TransactionBroker, new VirtualizerExtensionPoint(factory));
             var manager = new ControllerManager(new AggregateFinder(factory, new IControllerFinder[] { finder }, host.Repository, TransactionManager.TransactionBroker));
             manager.RefreshControllerList();
             var board = (ControllerBoardBase)((BoardLoader)host.Repository.GetComponent(id)).Load(new AccessProvider(AccessLevel.WriteRead));
             new EvalSubsystem(new EventMediator()).AddComponent(board);
-            board.Acquirer.Acquire(manager.ControllerList.Single());
+            board.Acquirer.Acquire(manager.ControllerList.Single(c => c.ControllerComponentInfo.ComponentId == id));
             return board;
         }
 

@@ -33,7 +33,6 @@ namespace Boards.Tests
         public void SetupProgramsTheClockDividersAndTheDacInterpolation()
         {
             // The board as a session holds it, on the controller that 167's finder gives for it.
-            ((BoardInfo)this.host.Repository.ComponentInfoCollection.Single(i => i.ComponentId == "AD9142A")).VirtualSubsystem = "AD9142A";
             var factory = this.host.Container.Resolve<IGenericFactory>();
             var finder = new VirtualFinder(this.host.Repository, TransactionManager.TransactionBroker, new VirtualizerExtensionPoint(factory));
             var manager = new ControllerManager(new AggregateFinder(factory, new IControllerFinder[] { finder }, this.host.Repository, TransactionManager.TransactionBroker));

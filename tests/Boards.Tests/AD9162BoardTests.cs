@@ -36,7 +36,6 @@ namespace Boards.Tests
         /// </summary>
         private ControllerBoardBase Board()
         {
-            ((BoardInfo)this.host.Repository.ComponentInfoCollection.Single(i => i.ComponentId == "AD9162")).VirtualSubsystem = "AD9162";
             var factory = this.host.Container.Resolve<IGenericFactory>();
             var finder = new VirtualFinder(this.host.Repository, TransactionManager.TransactionBroker, new VirtualizerExtensionPoint(factory));
             var manager = new ControllerManager(new AggregateFinder(factory, new IControllerFinder[] { finder }, this.host.Repository, TransactionManager.TransactionBroker));
