@@ -70,10 +70,8 @@ namespace Boards.Tests
             Assert.Equal(ControllerAttachmentState.Attached, carrier.Controller.AttachmentState);
             Assert.Same(carrier, Assert.Single(subsystem.Connections).Source.ParentComponent);
             Input(subsystem).Data = 0xBEEF;
-            var register = ((RegisterChipBase)Chip(subsystem)).MemoryMap.RegisterMaps.SelectMany(m => m.Registers).Single(r => r.UniqueId == "DAC_INPUT_B_REG");
-            register.Data = 0;
-            ((RegisterChipBase)Chip(subsystem)).MemoryMap.RegisterMaps.Single(m => m.Registers.Contains(register)).MapController.ReadRegister(register, true);
-            Assert.Equal(new BigInteger(0xBEEF), register.Data);
+            var map = ((RegisterChipBase)Chip(subsystem)).MemoryMap.RegisterMaps.Single(m => m.Registers.Any(r => r.UniqueId == "DAC_INPUT_B_REG"));
+            Assert.Equal(new BigInteger(0xBEEF), map.MapController.ReadRegister(map.Registers.Single(r => r.UniqueId == "DAC_INPUT_B_REG").Address, true));
         }
 
         [Fact]
