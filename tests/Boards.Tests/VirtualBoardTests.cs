@@ -78,13 +78,16 @@ namespace Boards.Tests
         public void ReopenedSessionHoldsItsBoardsWithTheirRegisterValues()
         {
             var systems = new EvalSystemManager();
+            var controllers = new ControllerSessionElement("Controllers", 1, systems);
             var sessions = new SessionManager(new SessionRootElement(new ISessionElement[]
             {
                 new EvalSystemSessionElement("EvalSystem", 0, systems, new ObjectStore(), this.host.Container.Resolve<IGenericFactory>()),
-                new ControllerSessionElement("Controllers", 1, systems),
+                controllers,
             }));
             sessions.OpenSession();
-            Input(this.AddVirtualBoard(systems)).Data = 0xBEEF;
+            var added = this.AddVirtualBoard(systems);
+            Input(added).Data = 0xBEEF;
+            var hardwareId = added.Components.OfType<IControllerComponent>().Single().Controller.HardwareId;
             var file = Path.GetTempFileName();
 
             sessions.SaveActiveSessionAs(file);
@@ -94,6 +97,8 @@ namespace Boards.Tests
             Assert.Equal(new[] { "SDPB", "AD5667R" }, subsystem.Components.Cast<BoardBase>().Select(b => b.Info.ComponentId));
             Assert.Same(subsystem.Components.First(), Assert.Single(subsystem.Connections).Source.ParentComponent);
             Assert.Equal(new BigInteger(0xBEEF), Input(subsystem).Data);
+            // The controller is acquired again by the hardware id saved for the controller board's path.
+            Assert.Equal(hardwareId, controllers[subsystem.Components.OfType<IControllerComponent>().Single().GetPath()]);
             File.Delete(file);
         }
     }
