@@ -4,6 +4,7 @@ using System.Linq;
 using DortaTor.Csa.Evaluation.Enumerations;
 using DortaTor.Csa.Events;
 using DortaTor.Csa.Objects;
+using DortaTor.Csa.ThreadSafe;
 
 namespace DortaTor.Csa.Evaluation
 {
@@ -24,12 +25,13 @@ namespace DortaTor.Csa.Evaluation
         /// <summary>
         /// Makes a subsystem holding the loaded components of a system description (a loader that loads
         /// nothing, and an unknown component, stay as they are) and its connections between their connectors.
+        /// A loader that takes access control loads its component with its own, which its chips and parameters share.
         /// </summary>
         public EvalSubsystem(IEvalSystemInfo systemInfo, EventMediator mediator)
             : this(mediator)
         {
             systemInfo.AssertNotNull(nameof(systemInfo));
-            var loaded = systemInfo.Components.ToDictionary(c => c, c => c is IEvalComponentLoader loader && !(c is IEvalUnknownComponent) ? loader.Load() ?? c : c);
+            var loaded = systemInfo.Components.ToDictionary(c => c, c => c is IEvalComponentLoader loader && !(c is IEvalUnknownComponent) ? Load(loader) ?? c : c);
             foreach (var component in loaded.Values)
             {
                 this.AddComponent(component);
@@ -103,6 +105,9 @@ namespace DortaTor.Csa.Evaluation
                 component.Dispose();
             }
         }
+
+        private static IEvalComponent Load(IEvalComponentLoader loader) =>
+            loader is ISafeEvalComponentLoader safe ? safe.Load(new AccessProvider(AccessLevel.ReadWrite)) : loader.Load();
 
         private void AddConnection(EvalConnection connection)
         {
