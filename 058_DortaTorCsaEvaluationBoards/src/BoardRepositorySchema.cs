@@ -172,7 +172,7 @@ namespace DortaTor.Csa.Evaluation.Boards
         /// <returns>ControllerBoardBase.</returns>
         public override BoardBase Load()
         {
-            return this.Load(new AccessProvider(AccessLevel.WriteRead));
+            return this.Load(null);
         }
 
         /// <summary>
