@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Numerics;
-using Castle.MicroKernel.Registration;
-using DortaTor.Csa.App;
 using DortaTor.Csa.App.Installers;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
@@ -11,12 +9,8 @@ using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Chips.Data;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
-using DortaTor.Csa.Factories;
-using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Hardware.Protocol;
-using DortaTor.Csa.Hardware.SdpSupport;
-using DortaTor.Csa.Hardware.UI.Transactions;
 using DortaTor.Csa.Transactions;
 using Xunit;
 
