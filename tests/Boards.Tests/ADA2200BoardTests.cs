@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Castle.MicroKernel.Registration;
 using DortaTor.Csa;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
@@ -11,7 +10,7 @@ using DortaTor.Csa.Factories;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Hardware.SdpSupport;
-using DortaTor.Csa.Hardware.SdpSupport.Protocol;
+using DortaTor.Csa.App.Installers;
 using DortaTor.Csa.ThreadSafe;
 using sdpApi1.Peripherals;
 using DortaTor.Csa.Evaluation.Chips;
@@ -57,10 +56,10 @@ namespace Boards.Tests
         public void WriteBootWritesTheSettingsWithTheirChecksumToTheBootEepromOverTheSdpI2c()
         {
             // The board on the SDP-H1 that 161's finder reports for the unit of the SDP API stand-in, acquired by its
-            // controller board, with the GPIO handler that the SDP installer registers.
+            // controller board, with the handlers of the program's SDP installer.
             Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", "SDPH1");
             var host = BoardHost.Load(
-                c => c.Register(Component.For<ProtocolHandler>().ImplementedBy<CsaGpioWriteHandler>().Named("CsaController." + typeof(CsaGpioWriteHandler).ComponentName()).LifestyleTransient()),
+                c => c.Install(new SdpHardwareInstaller()),
                 "Board.CsaControllers",
                 "Chip.ADA2200",
                 "Board.ADA2200");

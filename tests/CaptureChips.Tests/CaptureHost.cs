@@ -9,7 +9,6 @@ using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Hardware.SdpSupport;
-using DortaTor.Csa.Hardware.SdpSupport.Protocol;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.Events;
 using Castle.MicroKernel.Registration;
@@ -20,8 +19,9 @@ using DortaTor.Csa.Evaluation.Control;
 namespace CaptureChips.Tests
 {
     /// <summary>
-    /// What capture chips take from the program's container beside ChipHost's services: the capture services as the
-    /// evaluation installer registers them, the message box service and the parameter transactions.
+    /// What capture chips take from the program's container beside ChipHost's services: the evaluation installer's
+    /// capture services and the SDP installer's handlers (both installed), the message box service and the parameter
+    /// transactions.
     /// </summary>
     internal static class CaptureHost
     {
@@ -35,8 +35,8 @@ namespace CaptureChips.Tests
             ChipHost.Services = container =>
             {
                 EvaluationInstaller.InstallCapture(Container = container);
+                container.Install(new SdpHardwareInstaller());
                 container.Register(
-                    Component.For<ProtocolHandler>().ImplementedBy<CsaCustomCommandHandler>().Named("CsaController." + typeof(CsaCustomCommandHandler).ComponentName()).LifestyleTransient(),
                     Component.For<IMessageBoxService>().Instance(new OkMessageBox()),
                     Component.For<SetBoolParameterTransaction>().LifestyleTransient(),
                     Component.For<SetRegisterTransaction>().LifestyleTransient());

@@ -2,23 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Castle.MicroKernel.Registration;
-using DortaTor.Csa;
+using DortaTor.Csa.App.Installers;
 using DortaTor.Csa.Dialogs;
-using DortaTor.Csa.Evaluation.Data;
-using DortaTor.Csa.Evaluation.Data.Importers;
-using DortaTor.Csa.Evaluation.Data.Interfaces;
-using DortaTor.Csa.Evaluation.Data.Transactions;
 using DortaTor.Csa.Factories;
-using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.Tests;
 
 namespace DortaTor.Csa.Evaluation.Data.UI.Tests
 {
     /// <summary>
-    /// The program's container as far as the comparison tool needs it: the comparison manager (UI installer), the
-    /// generic file importer, the formatter factory and the generic data import (evaluation installer), and the plug-in Support.Transactions
-    /// installed from bin/Plugins, whose transactions the tool creates by their script names through the broker.
+    /// The program's container as far as the comparison tool needs it: the comparison manager, copied from the UI
+    /// installer (it names WPF views, so it cannot be installed here), the evaluation installer's capture, data and
+    /// analysis services (its InstallCapture), and the plug-in Support.Transactions installed from bin/Plugins, whose
+    /// transactions the tool creates by their script names through the broker.
     /// </summary>
     internal sealed class Host
     {
@@ -26,13 +22,8 @@ namespace DortaTor.Csa.Evaluation.Data.UI.Tests
 
         private Host()
         {
-            var container = PluginContainer.Install(
-                "Support.Transactions",
-                Component.For<ComparisonManager>().LifestyleSingleton(),
-                Component.For<IFileImporterSettings, SampleDataImporterSettings>().ImplementedBy<SampleDataImporterSettings>().LifestyleSingleton(),
-                Component.For<IFileFormatter>().ImplementedBy<GenericSampleDataImporter>().Named(typeof(GenericSampleDataImporter).ComponentName()).LifestyleTransient(),
-                Component.For<ExtensionPoint, FileFormatterFactory>().ImplementedBy<FileFormatterFactory>().LifestyleSingleton(),
-                Component.For<ImportGenericDataTransaction>().Named(typeof(ImportGenericDataTransaction).ComponentName()).LifestyleTransient());
+            var container = PluginContainer.Install("Support.Transactions", Component.For<ComparisonManager>().LifestyleSingleton());
+            EvaluationInstaller.InstallCapture(container);
             new TransactionManager(new TransactionBroker(container.Resolve<IGenericFactory>(), null, new TransactionPropertyParser()), new NoPolling());
             this.Comparison = container.Resolve<ComparisonManager>();
         }

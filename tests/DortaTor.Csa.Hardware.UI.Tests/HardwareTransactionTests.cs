@@ -24,6 +24,7 @@ using DortaTor.Csa.Objects;
 using DortaTor.Csa.Plugins;
 using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.Transactions;
+using DortaTor.Csa.App.Installers;
 using Xunit;
 using DortaTor.Csa.Tests;
 
@@ -68,7 +69,8 @@ namespace DortaTor.Csa.Hardware.UI.Tests
             var programFolder = ApplicationDataPathSettings.ExecutableFolderPath;
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BoardRepository.xml"), Path.Combine(programFolder, "BoardRepository.xml"), true);
 
-            // The container as the application core, its evaluation and hardware installers set it up.
+            // The plug-in host and the evaluation installer's board repository and chip extension points, as the application
+            // core and that installer set them up; the device blocks (the installer's are WPF) and the component factory are the test's.
             this.container = new WindsorContainer();
             this.container.InitializeTypeFactory().InitializeInstanceTracking().InitializeSafeConfigurables();
             this.container.Kernel.Resolver.AddSubResolver(new CollectionResolver(this.container.Kernel, true));
@@ -82,8 +84,12 @@ namespace DortaTor.Csa.Hardware.UI.Tests
             this.container.Register(Component.For<ExtensionPoint, IEvalComponentRepository>().ImplementedBy<BoardRepository>().LifestyleSingleton());
             this.container.Register(Component.For<ExtensionPoint, DortaTor.Csa.Evaluation.Chips.IChipFactory>().ImplementedBy<DortaTor.Csa.Evaluation.Chips.ChipExtensionPoint>());
             this.container.Register(Component.For<ExtensionPoint, DortaTor.Csa.Evaluation.Chips.Interfaces.IRegisterControllerFactory>().ImplementedBy<DortaTor.Csa.Evaluation.Chips.RegisterControllerExtensionPoint>());
-            var broker = new TransactionBroker(this.container.Resolve<IGenericFactory>(), new StandardIds(), new TransactionPropertyParser());
-            new TransactionManager(broker, new NoPolling());
+            // The transaction services of the program's TransactionsInstaller, with its standard-id lookup; the manager is
+            // started as the core's startable facility starts it, and polls nothing (the UI installer's polling needs WPF).
+            this.container.Register(Component.For<IPollingManager>().Instance(new NoPolling()));
+            this.container.Install(new TransactionsInstaller());
+            var broker = this.container.Resolve<ITransactionBroker>();
+            this.container.Resolve<TransactionManager>();
 
             var pluginFolder = Path.Combine(this.folder, "Board.Test.1.0.0");
             Directory.CreateDirectory(pluginFolder);
@@ -102,7 +108,6 @@ namespace DortaTor.Csa.Hardware.UI.Tests
                 Component.For<ControllerManager>().Instance(this.controllerManager),
                 Component.For<IEvalSystemManager>().Instance(this.systemManager),
                 Component.For<ObjectStore>().Instance(this.store),
-                Component.For<ITransactionBroker>().Instance(broker),
                 Component.For<AddVirtualPluginTransaction>().LifestyleTransient(),
                 Component.For<AddAttachedHardwareTransaction>().LifestyleTransient(),
                 Component.For<ListHardwareIdsTransaction>().LifestyleTransient(),
@@ -110,7 +115,7 @@ namespace DortaTor.Csa.Hardware.UI.Tests
                 Component.For<ReleaseControllerTransaction>().LifestyleTransient(),
                 Component.For<AcquireFirstControllerTransaction>().LifestyleTransient(),
                 Component.For<RefreshControllersTransaction>().LifestyleTransient(),
-                Component.For<GetDevicesTransaction>().Named(typeof(GetDevicesTransaction).ComponentName()));
+                Component.For<GetDevicesTransaction>().Named(GetDevicesName));
 
             Run<RefreshControllersTransaction>(t => { });
         }
@@ -121,16 +126,10 @@ namespace DortaTor.Csa.Hardware.UI.Tests
             Directory.Delete(this.folder, true);
         }
 
-        /// <summary>
-        /// The standard transaction ids as the hardware installer adds them.
-        /// </summary>
-        private sealed class StandardIds : IStandardTransactionIdLookup
-        {
-            public Dictionary<StandardTransactionId, string> TransactionsDict { get; } =
-                new Dictionary<StandardTransactionId, string> { [StandardTransactionId.GetDevices] = typeof(GetDevicesTransaction).ComponentName() };
-
-            public string this[StandardTransactionId transactionName] => this.TransactionsDict[transactionName];
-        }
+        // HardwareInstaller's GetDevices registration, copied (it names WPF views, so it cannot be installed here): its
+        // AddStandard enters the standard id in TransactionsInstaller's lookup, which takes an id once a process, as the
+        // program installs once; so it runs once for all these tests.
+        private static readonly string GetDevicesName = typeof(GetDevicesTransaction).AddStandard(DortaTor.Csa.Transactions.StandardTransactionId.GetDevices);
 
         private static T Run<T>(Action<T> configure)
             where T : Transaction

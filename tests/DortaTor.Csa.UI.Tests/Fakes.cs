@@ -170,20 +170,9 @@ namespace DortaTor.Csa.UI.Tests
 
     internal sealed class Generic : IGenericFactory
     {
-        private readonly Dictionary<string, Func<object>> named = new Dictionary<string, Func<object>>();
-
-        /// <summary>
-        /// Creates the component named <paramref name="id"/> with <paramref name="create"/>.
-        /// </summary>
-        public Generic Add(string id, Func<object> create)
-        {
-            this.named[id] = create;
-            return this;
-        }
-
         public TService Create<TService>() => throw new NotSupportedException();
 
-        public TService GetById<TService>(string id) => this.named.TryGetValue(id, out var create) ? (TService)create() : throw new NotSupportedException();
+        public TService GetById<TService>(string id) => throw new NotSupportedException();
 
         public void Release<TService>(TService instance)
         {

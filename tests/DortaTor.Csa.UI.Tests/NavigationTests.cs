@@ -1,6 +1,10 @@
 using System;
 using System.Linq;
+using Castle.MicroKernel.Registration;
+using Castle.Windsor;
+using DortaTor.Csa.CastleSupport;
 using DortaTor.Csa.Evaluation.Remoting;
+using DortaTor.Csa.Factories;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Tests;
 using DortaTor.Csa.Transactions;
@@ -59,8 +63,20 @@ namespace DortaTor.Csa.UI.Tests
             var navigation = new NavigationService(this.docking, new ViewStore(this.store, new[] { new Provider() }, this.docking));
             navigation.NavigateTo("Root::System", NavigationMode.NewTab);
             navigation.NavigateTo("Root::Board", NavigationMode.CurrentTab);
-            // Named as the UI installer registers it besides "navigate.backward" (it names WPF views, so it cannot run here).
-            var broker = new TransactionBroker(new Generic().Add(typeof(NavigateBackwardTransaction).ComponentName(), () => new NavigateBackwardTransaction(navigation)), null, new TransactionPropertyParser());
+            var container = new WindsorContainer().InitializeTypeFactory();
+            container.Register(Component.For<NavigationService>().Instance(navigation), Component.For<ObjectStore>().Instance(this.store));
+            // The navigation transactions, copied from UIInstaller (it names WPF views, so it cannot be installed here).
+            container.Register
+                (
+                    Component.For<NavigateToPathTransaction>().Named("navigate.topath"),
+                    Component.For<NavigateForwardTransaction>().Named("navigate.forward"),
+                    Component.For<NavigateBackwardTransaction>().Named("navigate.backward"),
+                    // Scripts and remote commands ask for them by their component names.
+                    Component.For<NavigateToPathTransaction>().Named(typeof(NavigateToPathTransaction).ComponentName()),
+                    Component.For<NavigateForwardTransaction>().Named(typeof(NavigateForwardTransaction).ComponentName()),
+                    Component.For<NavigateBackwardTransaction>().Named(typeof(NavigateBackwardTransaction).ComponentName()),
+                    Component.For<NavigateToRelativePathTransaction>().Named(typeof(NavigateToRelativePathTransaction).ComponentName()));
+            var broker = new TransactionBroker(container.Resolve<IGenericFactory>(), null, new TransactionPropertyParser());
             new TransactionManager(broker, new NoPolling());
 
             // The parser lists the scriptable transactions of the loaded assemblies; Mono loads none of this WPF assembly's

@@ -2,14 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using Castle.MicroKernel.Registration;
 using DortaTor.Csa;
+using DortaTor.Csa.App.Installers;
 using DortaTor.Csa.Evaluation.Data;
-using DortaTor.Csa.Evaluation.Data.Exporters;
-using DortaTor.Csa.Evaluation.Data.Importers;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
-using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.VectorGenerator.Interfaces;
 using Vector.Tests;
 using Xunit;
@@ -38,15 +35,9 @@ namespace Vector.File.Tests
         [Fact]
         public void SampleFileVectorOfThePluginReadsItsFileAndKeepsItThroughASavedSession()
         {
-            // The data file formats, as the program's evaluation installer registers them; each request gets its own
+            // The data file formats of the evaluation installer's capture services (installed); each request gets its own
             // formatter, which the formatter factory initializes once.
-            var host = new VectorHost("Vector.File", c => c.Register(
-                Component.For<IFileExporterSettings, FileExporterSettings>().ImplementedBy<FileExporterSettings>().LifestyleSingleton(),
-                Component.For<IFileImporterSettings, SampleDataImporterSettings>().ImplementedBy<SampleDataImporterSettings>().LifestyleSingleton(),
-                Component.For<IFileFormatter>().ImplementedBy<SampleDataExporter>().Named(typeof(SampleDataExporter).ComponentName()).LifestyleTransient(),
-                Component.For<IFileFormatter>().ImplementedBy<SampleDataImporter>().Named(typeof(SampleDataImporter).ComponentName()).LifestyleTransient(),
-                Component.For<IFileFormatter>().ImplementedBy<GenericSampleDataImporter>().Named(typeof(GenericSampleDataImporter).ComponentName()).LifestyleTransient(),
-                Component.For<ExtensionPoint, FileFormatterFactory>().ImplementedBy<FileFormatterFactory>().LifestyleSingleton()));
+            var host = new VectorHost("Vector.File", EvaluationInstaller.InstallCapture);
             Assert.Contains("File.SampleData", host.Repository.VectorInfoCollection.Select(i => i.ComponentId));
 
             // A capture saved as the program saves sample data: a CSV text file with its meta data.
