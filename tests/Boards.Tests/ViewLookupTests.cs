@@ -22,8 +22,8 @@ namespace Boards.Tests
         [Fact]
         public void EachNodeOfABoardGetsTheWorkViewOfTheFirstFactoryThatCanShowIt()
         {
-            // The content view factories in the order the evaluation and UI installers register them; the views
-            // (WPF) by the names the factories ask for.
+            // Of the content view factories that the evaluation and UI installers register, those for a board, its wizards
+            // and its analysis, in the installers' order; the views (WPF) are stand-ins under the names the factories ask for.
             var host = BoardHost.Load(
                 c => c.Register(
                     Component.For<IContentViewFactory>().ImplementedBy<SubDeviceViewFactory>(),

@@ -42,8 +42,9 @@ namespace Chips.Tests
 {
     /// <summary>
     /// The main program's plug-in host for one chip: the container as the core and evaluation installers set it
-    /// up, the chip installed from its folder in bin/Plugins, and the chip placed on the controller of a
-    /// virtual board, whose VirtualRegisterController keeps the register values.
+    /// up (no device blocks in place of the installer's diagram block factory, which is WPF), the chip installed from
+    /// its folder in bin/Plugins, and the chip placed on the controller of a virtual board, whose
+    /// VirtualRegisterController keeps the register values.
     /// </summary>
     internal sealed class ChipHost
     {

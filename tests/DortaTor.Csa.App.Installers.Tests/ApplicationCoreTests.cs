@@ -47,7 +47,8 @@ namespace DortaTor.Csa.App.Installers.Tests
             using (var core = Core(new TransactionsInstaller(), new SessionInstaller()))
             {
                 core.RegisterSingleton<ObjectStore>();
-                // The UI installer registers a dispatcher-bound mediator for the subsystems.
+                // The subsystems' mediator: the plain EventMediator, where the UI installer (WPF) registers its
+                // dispatcher-bound UISafeEventMediator.
                 core.Register<EventMediator>();
                 var element = core.Resolve<ISessionElement>();
                 var manager = core.Resolve<IEvalSystemManager>();

@@ -20,8 +20,9 @@ using DortaTor.Csa.Tests;
 namespace DortaTor.Csa.App.UI.Tests
 {
     /// <summary>
-    /// The navigation toolbar's breadcrumbs, over the shell's object store, view store and navigation service as
-    /// the UI installer registers them.
+    /// The navigation toolbar's breadcrumbs, over the object store, view store, navigation service and navigation
+    /// transactions under the services and names that the app, UI and evaluation installers give them; the docking and
+    /// the view provider are the test's own.
     /// </summary>
     public sealed class NavigationToolbarTests : IDisposable
     {

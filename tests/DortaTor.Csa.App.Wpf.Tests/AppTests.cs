@@ -110,7 +110,8 @@ namespace DortaTor.Csa.App.Wpf.Tests
             config.Settings.Items.Single(i => i.Name == "Enable Remote Control").Value = "True";
             config.Settings.Items.Single(i => i.Name == "Remote Control Port").Value = port.ToString();
 
-            // The program's request executor, as the evaluation installer registers it.
+            // The program's request executor (the evaluation installer registers it), over a broker that creates nothing:
+            // no request reaches it here.
             var executor = new RequestExecutor(new TransactionBroker(null, null, new TransactionPropertyParser()), new ObjectStore(), new DefaultScriptParser());
             using (new RemotingServerManager(executor, config))
             using (var clients = ClientManager.Create())

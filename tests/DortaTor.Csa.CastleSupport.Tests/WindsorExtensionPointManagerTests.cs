@@ -63,7 +63,8 @@ namespace DortaTor.Csa.CastleSupport.Tests
         }
 
         /// <summary>
-        /// The container as the application core sets it up, with the plug-in host components it registers.
+        /// The container as the application core sets it up, with the plug-in host components it registers; the element
+        /// info, which the evaluation installer registers, is the test's.
         /// </summary>
         private static IWindsorContainer CreateContainer()
         {

@@ -77,7 +77,8 @@ namespace DortaTor.Csa.Evaluation.Boards.Tests
         public void Dispose() => Directory.Delete(this.folder, true);
 
         /// <summary>
-        /// The container as the application core and its evaluation installer set it up.
+        /// The container as the application core and its evaluation installer set it up, with no device blocks in place
+        /// of the installer's diagram block factory (WPF) and the test's component factory in place of EvalComponentFactory.
         /// </summary>
         private static IWindsorContainer CreateContainer()
         {

@@ -77,7 +77,8 @@ namespace DortaTor.Csa.Evaluation.PartialClassGenerator.Tests
             File.WriteAllText(Path.Combine(pluginFolder, "Chip.Test.extensions.xml"), Manifest);
             File.WriteAllText(Path.Combine(pluginFolder, "testchip.space"), SpaceFile);
 
-            // The plug-in host as the generator's registrar and the evaluation installer set it up.
+            // The plug-in host as the generator's registrar and the evaluation installer set it up, with no device blocks in
+            // place of the installer's diagram block factory (WPF).
             var container = new WindsorContainer();
             container.InitializeTypeFactory();
             container.Kernel.Resolver.AddSubResolver(new CollectionResolver(container.Kernel, true));

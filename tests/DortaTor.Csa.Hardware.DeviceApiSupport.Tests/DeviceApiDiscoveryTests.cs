@@ -86,8 +86,9 @@ namespace DortaTor.Csa.Hardware.DeviceApiSupport.Tests
         }
 
         /// <summary>
-        /// The finders of the plug-in Hardware.DeviceApiSupport with what the hardware and DeviceApi installers register
-        /// for them (AggregateFinder, the connection settings, the platform services) and the board repository stand-in.
+        /// The finders of the plug-in Hardware.DeviceApiSupport with the hardware installer's AggregateFinder line, copied,
+        /// and, for what the hardware and DeviceApi installers register for them, the test's connection settings and
+        /// platform services and stand-ins for the broker and the board repository.
         /// </summary>
         private static WindsorContainer InstallPlugin(EthernetServerConfiguration ethernet, SerialPortConfiguration serial) =>
             PluginContainer.Install(

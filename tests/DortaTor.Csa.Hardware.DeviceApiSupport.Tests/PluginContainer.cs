@@ -15,7 +15,8 @@ namespace DortaTor.Csa.Tests
 {
     /// <summary>
     /// The main program's plug-in host: the container as the application core sets it up for plug-ins, with the services
-    /// that a test registers as the installers do, and a plug-in installed from its folder in bin/Plugins of the checkout.
+    /// that a test registers (installer lines it copies, or its stand-ins: each test says which), and a plug-in installed
+    /// from its folder in bin/Plugins of the checkout.
     /// </summary>
     internal static class PluginContainer
     {

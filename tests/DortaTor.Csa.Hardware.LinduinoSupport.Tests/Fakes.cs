@@ -18,8 +18,10 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
 {
     /// <summary>
     /// A Linduino on a pseudo-terminal, listed as the FTDI driver lists its USB serial adapter, and the main program's
-    /// hardware host: what the hardware and UI installers register for the finder and its handlers, and the plug-ins
-    /// Hardware.LinduinoSupport (the finder for AggregateFinder and the handlers) and Board.Linduino from bin/Plugins.
+    /// hardware host: the hardware installer's ControllerManager and AggregateFinder lines and the UI installer's settings
+    /// manager line, copied; the test's serial settings and stand-ins for the rest that the finder and its handlers take
+    /// (the broker, a USB notifier that reports nothing, message boxes); and the plug-ins Hardware.LinduinoSupport (the
+    /// finder for AggregateFinder and the handlers) and Board.Linduino from bin/Plugins.
     /// </summary>
     internal sealed class LinduinoHost : IDisposable
     {

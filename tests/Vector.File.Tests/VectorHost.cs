@@ -21,8 +21,9 @@ using DortaTor.Csa.VectorGenerator.Sessions;
 namespace Vector.Tests
 {
     /// <summary>
-    /// The vector generator as the program sets it up (the vector generator installer's registrations), with one
-    /// vector plug-in installed from its folder under bin/Plugins.
+    /// The vector generator: the repository, manager, builder factory and subsystem registrations of the vector generator
+    /// installer (it names WPF views), copied but for the subsystem, made anew for each request here; the session element
+    /// made by the test; and one vector plug-in installed from its folder under bin/Plugins.
     /// </summary>
     internal sealed class VectorHost
     {
