@@ -1,8 +1,17 @@
 using System.Linq;
 using Boards.Tests;
+using Castle.MicroKernel.Registration;
+using DortaTor.Csa.Evaluation;
+using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Chips.Data;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
+using DortaTor.Csa.Events;
+using DortaTor.Csa.Factories;
+using DortaTor.Csa.Hardware;
+using DortaTor.Csa.Hardware.Extensions;
+using DortaTor.Csa.Hardware.Interfaces;
+using DortaTor.Csa.Hardware.VirtualSupport;
 using DortaTor.Csa.Transactions;
 using Xunit;
 
@@ -22,6 +31,29 @@ namespace AdcCaptureChips.Tests
             Assert.Equal(9094, ((IDeviceParameter<int>)chip.Parameters["virtual-parameter-chip-id"]).Data);
             Assert.Equal(1000, ((IDeviceParameter<int>)chip.Parameters["virtual-parameter-speedGrade"]).Data);
             Assert.Equal("ADS8-V1", ((IDeviceParameter<string>)chip.Parameters["virtual-parameter-fpgaName"]).Data);
+        }
+
+        // The AD6684-500's virtual subsystem (ADS8-V1, then the board) made a subsystem as AddAttachedHardware makes it:
+        // the board holds the chip's AD6684 extension, which makes the noise-shaping parameters that the chip id 6684,
+        // set by the board, takes into the analysis parameters (under the AD9694 name the board never initialized).
+        [Fact]
+        public void AD6684BoardIsBuiltOnItsVirtualSubsystemWithItsNsrParameters()
+        {
+            var host = AdcHost.Load("Board.CsaControllers", "Chip.GenericFpga", "Chip.AD9694", "Board.AD9694");
+            host.Container.Register(Component.For<EventMediator>().LifestyleTransient());
+            var factory = host.Container.Resolve<IGenericFactory>();
+            var finder = new VirtualFinder(host.Repository, TransactionManager.TransactionBroker, new VirtualizerExtensionPoint(factory));
+            var manager = new ControllerManager(new AggregateFinder(factory, new IControllerFinder[] { finder }, host.Repository, TransactionManager.TransactionBroker));
+            manager.RefreshControllerList();
+            var info = manager.ControllerList.Cast<IEvalSystemInfoProvider>().Select(c => c.SystemInfo).Single(s => s.Components.Any(c => c.Info.ComponentId == "AD6684-500"));
+
+            var subsystem = new EvalSystem(factory).CreateSubsystem(info);
+
+            var board = subsystem.Components.OfType<BoardBase>().Single(b => b.Info.ComponentId == "AD6684-500");
+            var chip = board.Children.OfType<ChipBase>().Single();
+            Assert.Equal(6684, ((IDeviceParameter<int>)chip.Parameters["virtual-parameter-chip-id"]).Data);
+            Assert.True(((IDeviceParameter<bool>)chip.Parameters["virtual-parameter-ad6684-enable"]).Data);
+            Assert.Contains(chip.Parameters, p => p.UniqueId.Contains("nsr_bw_mode"));
         }
 
         // Reset reloads the carrier's FPGA memory map (without forcing it) and its image before it resets the chip.
