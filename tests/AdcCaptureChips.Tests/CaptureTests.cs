@@ -77,5 +77,35 @@ namespace AdcCaptureChips.Tests
                 Assert.All(analysis.AnalyzerIds, id => Assert.NotEmpty(dataSet.GetResults(source, id)));
             });
         }
+
+        // The AD9695 board found on the stand-in's ADS8-V1: the image load that its FPGA programming configures loads
+        // the ADS8-V1 FPGA chip with the image that the chip's plug-in ships, and a capture is stored in the analysis
+        // node of the board's chip.
+        [Fact]
+        public void AD9695CaptureFromAFoundCarrierIsStored()
+        {
+            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", "ADS8V1 0.0.0.1");
+            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_DAUGHTER", "AD9695-1300EBZ FMC1");
+            var host = AdcHost.Load("Board.CsaControllers", "Chip.GenericFpga", "Chip.AD9695", "Board.AD9695");
+            host.Container.Install(new SdpHardwareInstaller());
+            FoundControllerTests.AddFound(host, (manager, subsystem, carrier, board) =>
+            {
+                Assert.True(board.TryLookupHandler(StandardHandlerId.FpgaImageLoad, out var load));
+                load.TryConfigure<IFpgaImageLoadHandler>(h => h.ChipComponentId = "Chip.AD9695.AD9695FpgaADS8");
+                TransactionManager.ExecuteTransaction(load);
+                load.TryThrow();
+                Assert.True(load.TryGetResult(out bool loaded) && loaded);
+
+                // One converter on four lanes, N' 16 (L 4, M 1, F 1).
+                var chip = (StandardCaptureChip)board.Children.OfType<ChipBase>().Single();
+                ((IDeviceParameter<int>)chip.Parameters["jtx_l_cfg"]).Data = 3;
+                ((IDeviceParameter<int>)chip.Parameters["jtx_np_cfg"]).Data = 15;
+                var capture = TransactionManager.TransactionBroker.Create<DataCaptureToStoreTransaction>();
+                capture.Context = chip;
+                TransactionManager.ExecuteTransaction(capture);
+                capture.TryThrow();
+                Assert.Single(chip.Children.OfType<DataAnalysisNode>().Single().History);
+            });
+        }
     }
 }
