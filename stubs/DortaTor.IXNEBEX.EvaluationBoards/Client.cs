@@ -17,7 +17,7 @@ namespace DortaTor.IXNEBEX.EvaluationBoards
             string partNumber = ConfigurationManager.AppSettings["AttachedEvalBoard"];
             if (!string.IsNullOrEmpty(partNumber))
             {
-                attached.Add(new EvalBoardReference("usb#vid_0456&pid_ee1f#" + partNumber, partNumber));
+                attached.Add(new EvalBoardReference("usb#vid_0456&pid_7024#" + partNumber, partNumber));
             }
         }
 

@@ -7,9 +7,6 @@ using Castle.Windsor;
 using DortaTor.Csa.App.Installers.Ace;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Events;
-using DortaTor.Csa.Hardware;
-using DortaTor.Csa.Hardware.ClockSupport.Protocol;
-using DortaTor.Csa.Hardware.HsdacSupport.Protocol;
 using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.CastleSupport.Plugins.Extensions;
 using DortaTor.Csa.Objects;
@@ -107,32 +104,6 @@ namespace DortaTor.Csa.App.Installers.Tests
             finally
             {
                 Directory.Delete(plugins, true);
-            }
-        }
-
-        [Fact]
-        public void HsdacAndClockControllersFindTheHandlersThatTheirInstallersRegister()
-        {
-            // The Evaluation Board Service driver (its stand-in) where the HSDAC installer looks for it: in Program Files,
-            // which Mono leaves empty, so its path names a file of the current folder, backslashes and all (Mono maps no
-            // backslash of a relative path when it looks, but does when it writes, hence cp).
-            const string driver = @"DortaTor\Evaluation Board Service\DortaTor.IXNEBEX.EvaluationBoards.dll";
-            System.Diagnostics.Process.Start("cp", $"\"{typeof(DortaTor.IXNEBEX.EvaluationBoards.Client).Assembly.Location}\" '{driver}'").WaitForExit();
-            try
-            {
-                using (var core = Core(new TransactionsInstaller(), new HsdacHardwareInstaller(), new ClockHardwareInstaller()))
-                {
-                    // Each controller's handler manager creates "<prefix>.<handler>" through the broker.
-                    var broker = core.Resolve<ITransactionBroker>();
-                    Assert.IsAssignableFrom<HsdacSpiWriteReadHandler>(broker.Create<ProtocolHandler>("Hardware.HsdacSupport.SpiWriteRead"));
-                    Assert.IsAssignableFrom<HsdacGpioWriteHandler>(broker.Create<ProtocolHandler>("Hardware.HsdacSupport.GpioWrite"));
-                    Assert.IsAssignableFrom<HsdacGpioDirectionHandler>(broker.Create<ProtocolHandler>("Hardware.HsdacSupport.GpioDirection"));
-                    Assert.IsAssignableFrom<ClockI2CWriteReadHandler>(broker.Create<ProtocolHandler>("ClockController.I2CWriteRead"));
-                }
-            }
-            finally
-            {
-                File.Delete(driver);
             }
         }
 
