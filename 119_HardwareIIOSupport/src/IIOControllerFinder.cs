@@ -437,10 +437,10 @@ namespace Hardware.IIOSupport
                 return Enumerable.Empty<string>();
             }
 
-            // Each explicit IIO server becomes a URI of the form "ip:host:port", as libiio takes it.
+            // Each explicit IIO server becomes a URI of the form "ip:" followed by its host.
             return this.ethernetConfigurationProvider
                 .GetExplicitServers(ControllerProtocolNames.IIO)
-                .Select(ctrl => "ip:" + ctrl.Host + ":" + ctrl.Port);
+                .Select(ctrl => "ip:" + ctrl.Host);
         }
 
         private IEnumerable<string> GetControllerInformationFromSerialPortSettings()

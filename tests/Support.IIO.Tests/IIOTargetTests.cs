@@ -32,9 +32,10 @@ namespace Support.IIO.Tests
 {
     /// <summary>
     /// An IIO target made for the run: Debian's iiod serves the context that libiio builds from an XML description
-    /// (`iiod -u xml:FILE`), and socat passes the IIO network protocol from 127.0.0.1:30433 (not libiio's port 30431;
-    /// the finder's ethernet setting points there) to it and shows what goes over the wire. libiio's XML context lists devices,
-    /// channels and attributes but refuses attribute reads and writes (ENOSYS), and iiod hands that answer back.
+    /// (`iiod -u xml:FILE`, moved to port 30432), and socat passes the IIO network protocol from libiio's port 30431
+    /// on 127.0.0.1, which the finder's ethernet setting reaches, on to it and shows what goes over the wire. libiio's
+    /// XML context lists devices, channels and attributes but refuses attribute reads and writes (ENOSYS), and iiod
+    /// hands that answer back.
     /// </summary>
     public sealed class IIOTargetTests : IDisposable
     {
@@ -80,7 +81,7 @@ namespace Support.IIO.Tests
             var manager = host.Container.Resolve<ControllerManager>();
             var finder = host.Container.Resolve<AggregateFinder>().Finders.OfType<IIOControllerFinder>().Single();
             var controller = finder.AttachedControllers.Single();
-            Assert.Equal("ip:127.0.0.1:30433", controller.Identifier);
+            Assert.Equal("ip:127.0.0.1", controller.Identifier);
 
             // The system of the controller: the generic IIO controller board of the Hardware.IIOSupport plug-in, and
             // the context's devices, for which no board plug-in is installed.
@@ -132,8 +133,9 @@ namespace Support.IIO.Tests
         }
 
         /// <summary>
-        /// The plug-ins installed; the IIO server row of the ethernet settings points at the target, and the finder
-        /// that the plug-in registers with AggregateFinder scans it when the plug-in is loaded.
+        /// The plug-ins installed; the IIO server row of the ethernet settings points at the target's host (its port
+        /// left at the row's default), and the finder that the plug-in registers with AggregateFinder scans it when the
+        /// plug-in is loaded.
         /// </summary>
         private BoardHost Find(params string[] pluginIds)
         {
@@ -151,7 +153,6 @@ namespace Support.IIO.Tests
                     EvaluationInstaller.InstallCapture(c);
                     var server = c.Resolve<EthernetServerConfiguration>().Settings.Items.GetSetting("Servers").Items.Single();
                     server.Items.GetSetting("HostIP").Value = "127.0.0.1";
-                    server.Items.GetSetting("Port").Value = "30433";
                     server.Items.GetSetting("Protocol").Value = "1";
                 },
                 pluginIds);
@@ -162,7 +163,7 @@ namespace Support.IIO.Tests
         }
 
         /// <summary>
-        /// Serves the context of the carrier <paramref name="carrier"/> on 127.0.0.1:30433.
+        /// Serves the context of the carrier <paramref name="carrier"/> on 127.0.0.1:30431.
         /// </summary>
         private void Serve(string carrier)
         {
@@ -170,8 +171,8 @@ namespace Support.IIO.Tests
             File.WriteAllText(xml, ContextXml.Replace("test carrier", carrier));
             this.Start("iiod", $"-u xml:{xml} -p 30432", null);
             WaitForPort(30432);
-            this.Start("socat", "-v TCP-LISTEN:30433,bind=127.0.0.1,reuseaddr,fork TCP:127.0.0.1:30432", this.wire);
-            WaitForPort(30433);
+            this.Start("socat", "-v TCP-LISTEN:30431,bind=127.0.0.1,reuseaddr,fork TCP:127.0.0.1:30432", this.wire);
+            WaitForPort(30431);
         }
 
         public void Dispose()
