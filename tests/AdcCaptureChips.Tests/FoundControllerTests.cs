@@ -1,17 +1,17 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Numerics;
 using Boards.Tests;
-using Castle.MicroKernel.Registration;
-using DortaTor.Csa.App;
+using DortaTor.Csa.App.Installers;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
-using DortaTor.Csa.Factories;
 using DortaTor.Csa.Hardware;
-using DortaTor.Csa.Hardware.Interfaces;
-using DortaTor.Csa.Hardware.SdpSupport;
+using DortaTor.Csa.Hardware.Enumerations;
 using DortaTor.Csa.Hardware.UI.Transactions;
+using DortaTor.Csa.Sessions;
 using DortaTor.Csa.Transactions;
 using Xunit;
 
@@ -28,6 +28,7 @@ namespace AdcCaptureChips.Tests
             Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", "ADS8V1");
             Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_DAUGHTER", "AD9694-500EBZ FMC1");
             var host = AdcHost.Load("Board.CsaControllers", "Chip.GenericFpga", "Chip.AD9694", "Board.AD9694");
+            host.Container.Install(new SdpHardwareInstaller());
             AddFound(host, (manager, subsystem, carrier, board) =>
             {
                 Assert.Equal("Board.AD9694.AD9694Board", board.GetType().FullName);
@@ -42,19 +43,51 @@ namespace AdcCaptureChips.Tests
             });
         }
 
+        // A session saved with the found ADS8-V1 and its AD9208 board, then opened from its file: the session manager runs
+        // the required actions that SessionInstaller registers, whose controller restore facilitator acquires the
+        // controller again by the hardware id that the session saved for the carrier. The register written before
+        // saving keeps its value in the rebuilt chip, which reaches the device through that controller again (the SDP
+        // stand-in's SPI bus holds no device: each word clocked in reads 0).
+        [Fact]
+        public void ReopenedSessionAttachesItsFoundCarrierAgain()
+        {
+            // A unit of its own (the stand-in keeps a unit while the setting stays the same).
+            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", "ADS8V1 0.0.0.1");
+            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_DAUGHTER", "AD9208-3000EBZ FMC1");
+            var host = AdcHost.Load("Board.CsaControllers", "Chip.GenericFpga", "Chip.AD9208", "Board.AD9208");
+            host.Container.Install(new SdpHardwareInstaller());
+            AddFound(host, (manager, subsystem, carrier, board) =>
+            {
+                ((IDeviceParameter<int>)board.Children.OfType<ChipBase>().Single().Parameters["jtx_np_cfg"]).Data = 15;
+                var sessions = host.Container.Resolve<ISessionManager>();
+                var file = Path.GetTempFileName();
+                sessions.SaveActiveSessionAs(file);
+                sessions.OpenSession(file);
+                File.Delete(file);
+
+                var reopened = Assert.Single(host.Container.Resolve<IEvalSystemManager>().System.Children);
+                var controller = reopened.Components.OfType<ControllerBoardBase>().Single();
+                Assert.NotSame(carrier, controller);
+                Assert.Equal(ControllerAttachmentState.Attached, controller.Controller.AttachmentState);
+                Assert.Equal(carrier.Controller.HardwareId, controller.Controller.HardwareId);
+                var chip = (RegisterChipBase)reopened.Components.OfType<BoardBase>().Single(b => b != controller).Children.OfType<ChipBase>().Single();
+                Assert.Equal(15, ((IDeviceParameter<int>)chip.Parameters["jtx_np_cfg"]).Data);
+                var map = chip.MemoryMap.RegisterMaps.Single(m => m.Registers.Any(r => r.UniqueId == "JTX_NP_CFG"));
+                Assert.Equal(BigInteger.Zero, map.MapController.ReadRegister(map.Registers.Single(r => r.UniqueId == "JTX_NP_CFG").Address, true));
+            });
+        }
+
         /// <summary>
-        /// Adds the one controller that 161's finder reports on the SDP API stand-in through AddAttachedHardware, and
-        /// runs the test on the subsystem's carrier and board while the controller manager holds them.
+        /// Adds the one controller that 161's finder (registered by the SDP installer, which the caller installs) reports
+        /// on the SDP API stand-in through AddAttachedHardware, in a new session of the program's sessions, and runs the
+        /// test on the subsystem's carrier and board while the controller manager holds them.
         /// </summary>
         internal static void AddFound(BoardHost host, Action<ControllerManager, EvalSubsystem, ControllerBoardBase, BoardBase> test)
         {
-            using (var finder = new CsaControllerFinder(host.Repository, TransactionManager.TransactionBroker))
-            using (var manager = new ControllerManager(new AggregateFinder(host.Container.Resolve<IGenericFactory>(), new IControllerFinder[] { finder }, host.Repository, TransactionManager.TransactionBroker)))
+            using (host.Container)
             {
-                host.Container.Register(
-                    Component.For<ControllerManager>().Instance(manager),
-                    Component.For<IEvalSystemManager>().Instance(new EvalSystemManager { System = new EvalSystem() }),
-                    Component.For<AddAttachedHardwareTransaction>().LifestyleTransient());
+                SessionHost.OpenNewSession(host.Container);
+                var manager = host.Container.Resolve<ControllerManager>();
                 manager.RefreshControllerList();
                 var add = TransactionManager.TransactionBroker.Create<AddAttachedHardwareTransaction>();
                 add.Controller = manager.ControllerList.Single();

@@ -2,21 +2,18 @@ using System.IO;
 using System.Linq;
 using System.Numerics;
 using Castle.MicroKernel.Registration;
-using DortaTor.Csa.App;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.UI;
-using DortaTor.Csa.Events;
-using DortaTor.Csa.Factories;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Enumerations;
 using DortaTor.Csa.Hardware.Extensions;
 using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Hardware.UI.Transactions;
 using DortaTor.Csa.Hardware.VirtualSupport;
-using DortaTor.Csa.Objects;
+using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.Sessions;
 using DortaTor.Csa.Transactions;
 using Xunit;
@@ -26,28 +23,35 @@ namespace Boards.Tests
     /// <summary>
     /// A board that runs without hardware: the virtual controller that 167's finder lists for the virtual subsystem
     /// of its shipped board XML (the SDP-B, then the AD5667R), added as the attached-hardware view adds it, and
-    /// kept in a session of the program's session elements.
+    /// kept in a session of the program's session registrations.
     /// </summary>
     public class VirtualBoardTests
     {
-        // The subsystems' event mediators as the UI installer registers them.
-        private readonly BoardHost host = BoardHost.Load(
-            c => c.Register(Component.For<EventMediator>().LifestyleTransient()), "Chip.AD5667R", "Board.CsaControllers", "Board.AD5667R");
+        private readonly BoardHost host = BoardHost.Load("Chip.AD5667R", "Board.CsaControllers", "Board.AD5667R");
+        private readonly ISessionManager sessions;
         private readonly ControllerManager manager;
 
         public VirtualBoardTests()
         {
-            var factory = this.host.Container.Resolve<IGenericFactory>();
-            var finder = new VirtualFinder(this.host.Repository, TransactionManager.TransactionBroker, new VirtualizerExtensionPoint(factory));
-            this.manager = new ControllerManager(new AggregateFinder(factory, new IControllerFinder[] { finder }, this.host.Repository, TransactionManager.TransactionBroker));
+            // Copied from HardwareInstaller (it names WPF types): the virtual boards' finder.
+            this.host.Container.Register(
+                Component.For<ExtensionPoint, VirtualizerExtensionPoint>().LifestyleSingleton()
+                );
+            this.host.Container.Register(
+                Component.For<IControllerFinder>().ImplementedBy<VirtualFinder>().LifestyleSingleton()
+                );
+            this.sessions = SessionHost.OpenNewSession(this.host.Container);
+            this.manager = this.host.Container.Resolve<ControllerManager>();
             this.manager.RefreshControllerList();
         }
 
-        private EvalSubsystem AddVirtualBoard(IEvalSystemManager systems)
+        private IEvalSystemManager Systems => this.host.Container.Resolve<IEvalSystemManager>();
+
+        private EvalSubsystem AddVirtualBoard()
         {
-            var controller = this.manager.ControllerList.Single(c => c.AttachmentCategory == ControllerAttachmentCategory.Virtual
+            var add = TransactionManager.TransactionBroker.Create<AddAttachedHardwareTransaction>();
+            add.Controller = this.manager.ControllerList.Single(c => c.AttachmentCategory == ControllerAttachmentCategory.Virtual
                 && ((IEvalSystemInfoProvider)c).SystemInfo.Components.Any(b => ((IComponentInfoProvider)b).Info.ComponentId == "AD5667R"));
-            var add = new AddAttachedHardwareTransaction(systems, this.manager) { Controller = controller };
             TransactionManager.ExecuteTransaction(add);
             add.TryThrow();
             return add.Result;
@@ -61,9 +65,7 @@ namespace Boards.Tests
         [Fact]
         public void VirtualBoardIsBuiltOnItsVirtualControllerWhoseRegistersItsChipWrites()
         {
-            var systems = new EvalSystemManager { System = new EvalSystem(this.host.Container.Resolve<IGenericFactory>()) };
-
-            var subsystem = this.AddVirtualBoard(systems);
+            var subsystem = this.AddVirtualBoard();
 
             var carrier = subsystem.Components.OfType<ControllerBoardBase>().Single();
             Assert.Equal("SDPB", carrier.Info.ComponentId);
@@ -77,28 +79,20 @@ namespace Boards.Tests
         [Fact]
         public void ReopenedSessionHoldsItsBoardsWithTheirRegisterValues()
         {
-            var systems = new EvalSystemManager();
-            var controllers = new ControllerSessionElement("Controllers", 1, systems);
-            var sessions = new SessionManager(new SessionRootElement(new ISessionElement[]
-            {
-                new EvalSystemSessionElement("EvalSystem", 0, systems, new ObjectStore(), this.host.Container.Resolve<IGenericFactory>()),
-                controllers,
-            }));
-            sessions.OpenSession();
-            var added = this.AddVirtualBoard(systems);
+            var added = this.AddVirtualBoard();
             Input(added).Data = 0xBEEF;
-            var hardwareId = added.Components.OfType<IControllerComponent>().Single().Controller.HardwareId;
             var file = Path.GetTempFileName();
+            // The controller restore facilitator asks the user which controller a reopened virtual board takes, in a WPF
+            // dialog that Mono cannot show: it is off here.
+            ((ControllerRestoreFacilitator)this.host.Container.Resolve<ISessionRequiredAction>()).Enabled = false;
 
-            sessions.SaveActiveSessionAs(file);
-            sessions.OpenSession(file);
+            this.sessions.SaveActiveSessionAs(file);
+            this.sessions.OpenSession(file);
 
-            var subsystem = Assert.Single(systems.System.Children);
+            var subsystem = Assert.Single(this.Systems.System.Children);
             Assert.Equal(new[] { "SDPB", "AD5667R" }, subsystem.Components.Cast<BoardBase>().Select(b => b.Info.ComponentId));
             Assert.Same(subsystem.Components.First(), Assert.Single(subsystem.Connections).Source.ParentComponent);
             Assert.Equal(new BigInteger(0xBEEF), Input(subsystem).Data);
-            // The controller is acquired again by the hardware id saved for the controller board's path.
-            Assert.Equal(hardwareId, controllers[subsystem.Components.OfType<IControllerComponent>().Single().GetPath()]);
             File.Delete(file);
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
@@ -10,21 +11,24 @@ namespace DortaTor.Csa.Sessions
 {
     /// <summary>
     /// Opens, saves and closes the sessions of the program. A session file holds the XML that the
-    /// <see cref="SessionRootElement"/> writes for all session elements.
+    /// <see cref="SessionRootElement"/> writes for all session elements. Once a session has been opened from a file,
+    /// the actions that it requires (<see cref="ISessionRequiredAction"/>, as the installers register them) are run.
     /// </summary>
     public class SessionManager : ISessionManager
     {
         internal const string SessionElementName = "Session";
 
         private readonly SessionRootElement root;
+        private readonly IEnumerable<ISessionRequiredAction> requiredActions;
         private Session activeSession;
         private Session stagedSession;
         private XElement stagedElement;
 
-        public SessionManager(SessionRootElement root)
+        public SessionManager(SessionRootElement root, IEnumerable<ISessionRequiredAction> requiredActions = null)
         {
             root.AssertParameterNotNull(nameof(root));
             this.root = root;
+            this.requiredActions = requiredActions ?? Enumerable.Empty<ISessionRequiredAction>();
         }
 
         public event EventHandler ActiveSessionChanged;
@@ -132,6 +136,13 @@ namespace DortaTor.Csa.Sessions
             this.activeSession = session;
             TraceLogger.WriteLine("Opened session {0}", session.GetTitleString());
             this.OnActiveSessionChanged();
+            if (element != null)
+            {
+                foreach (var action in this.requiredActions)
+                {
+                    action.Execute();
+                }
+            }
         }
 
         public void CloseActiveSession()

@@ -1,0 +1,88 @@
+using Castle.MicroKernel.Registration;
+using Castle.Windsor;
+using DortaTor.Csa;
+using DortaTor.Csa.App.Installers;
+using DortaTor.Csa.Evaluation.PartialClassGenerator;
+using DortaTor.Csa.Evaluation.UI.Models;
+using DortaTor.Csa.Events;
+using DortaTor.Csa.Hardware;
+using DortaTor.Csa.Hardware.UI.Transactions;
+using DortaTor.Csa.Objects;
+using DortaTor.Csa.Plugins.Extensions;
+using DortaTor.Csa.Sessions;
+using DortaTor.Csa.Transactions;
+using DortaTor.Csa.UI.Management;
+using DortaTor.Csa.UI.Navigation;
+using DortaTor.Csa.UI.Navigation.Interfaces;
+using DortaTor.Csa.UI.Transactions;
+
+namespace Boards.Tests
+{
+    /// <summary>
+    /// The program's sessions on a board host's container: SessionInstaller, with what its session elements and its
+    /// required action (the controller restore facilitator) take from installers that name WPF types, whose lines
+    /// are copied here.
+    /// </summary>
+    internal static class SessionHost
+    {
+        /// <summary>
+        /// Installs the sessions and opens a new session, as the program's new-session transaction does.
+        /// </summary>
+        public static ISessionManager OpenNewSession(IWindsorContainer container)
+        {
+            container.Install(new SessionInstaller());
+
+            // Copied from HardwareInstaller (it names WPF types): the controller manager over the registered finders, and the transactions
+            // that add found hardware and acquire a controller.
+            container.Register(
+                Component.For<ControllerManager>().LifestyleSingleton()
+                );
+            container.Register(
+                Component.For<ExtensionPoint, AggregateFinder>().LifestyleSingleton()
+                );
+            container.Register(
+                Component.For<AcquireControllerTransaction>()
+                    .Named(typeof(AcquireControllerTransaction).ComponentName()),
+                Component.For<AddAttachedHardwareTransaction>()
+                    .Named(typeof(AddAttachedHardwareTransaction).ComponentName()));
+
+            // Copied from AppInstaller (it names WPF types).
+            container.Register(Component.For<ObjectStore>().LifestyleSingleton());
+
+            // Copied from UIInstaller (it names WPF types): the macro manager and the navigation that the facilitator
+            // takes. The subsystems' mediator that it registers, UISafeEventMediator, raises on the WPF dispatcher, which
+            // Mono lacks: its base class stands here.
+            container.Register(
+                Component.For<MacroManager>()
+                    .LifestyleSingleton());
+            container.Register(
+                Component.For<NavigateToPathTransaction>().Named("navigate.topath"),
+                Component.For<NavigationService>()
+                    .LifestyleSingleton(),
+                Component.For<EventMediator>().LifestyleTransient());
+
+            // The program's docking adapter is a WPF view (RadInstaller): the windowless one that the partial class
+            // generator's Registrar registers, with no work view open. UIInstaller's navigation resolver, ViewStore,
+            // follows the object store on the WPF dispatcher: here no object has a work view.
+            container.Register(Component.For<IDockingAdapter, ISessionWorkspaceManager>().ImplementedBy<DummyDockingAdapter>().LifeStyle.Singleton);
+            container.Resolve<ISessionWorkspaceManager>().WorkspaceElements = new string[0];
+            container.Register(Component.For<INavigationResolver>().ImplementedBy<NoWorkViews>());
+
+            // The broker of the host's transaction manager (TransactionsInstaller registers the program's).
+            container.Register(Component.For<ITransactionBroker>().Instance(TransactionManager.TransactionBroker));
+
+            var sessions = container.Resolve<ISessionManager>();
+            sessions.OpenSession();
+            return sessions;
+        }
+
+        private sealed class NoWorkViews : INavigationResolver
+        {
+            public bool IsViewable(string path) => false;
+
+            public IWorkView Resolve(string path) => null;
+
+            public IObjectNode Resolve(IWorkView workView) => null;
+        }
+    }
+}
