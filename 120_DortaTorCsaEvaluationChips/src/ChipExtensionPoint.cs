@@ -56,8 +56,9 @@ namespace DortaTor.Csa.Evaluation.Chips
 			ChipBase chip = null;
 			Extension extension;
 
-			// An unknown component id leaves chip null, so callers must handle a null result.
-			if (TryGetExtension(componentId, out extension))
+			// An unknown component id leaves chip null, so callers must handle a null result. A chip's own id
+			// (Info.ComponentId, which a session saves) is the last part of its extension id, after the plug-in id.
+			if (TryGetExtension(componentId, out extension) || (extension = this.Extensions.FirstOrDefault(e => e.ExtensionId.EndsWithOrdinal("." + componentId, true))) != null)
 			{
 				chip = this.factory.GetById<ChipBase>(extension.ExtensionId);
 				chip.SourcePlugin = extension.SourcePlugin;

@@ -10,6 +10,7 @@ using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Enumerations;
+using DortaTor.Csa.Hardware.Protocol;
 using DortaTor.Csa.Hardware.UI.Transactions;
 using DortaTor.Csa.Sessions;
 using DortaTor.Csa.Transactions;
@@ -47,7 +48,9 @@ namespace AdcCaptureChips.Tests
         // the required actions that SessionInstaller registers, whose controller restore facilitator acquires the
         // controller again by the hardware id that the session saved for the carrier. The register written before
         // saving keeps its value in the rebuilt chip, which reaches the device through that controller again (the SDP
-        // stand-in's SPI bus holds no device: each word clocked in reads 0).
+        // stand-in's SPI bus holds no device: each word clocked in reads 0). The FPGA chip that the board's image load
+        // added to the carrier stands on the reopened carrier: the session saves it by its own id, which the chip
+        // extension point takes as the last part of the chip's extension id.
         [Fact]
         public void ReopenedSessionAttachesItsFoundCarrierAgain()
         {
@@ -59,6 +62,10 @@ namespace AdcCaptureChips.Tests
             AddFound(host, (manager, subsystem, carrier, board) =>
             {
                 ((IDeviceParameter<int>)board.Children.OfType<ChipBase>().Single().Parameters["jtx_np_cfg"]).Data = 15;
+                Assert.True(board.TryLookupHandler(StandardHandlerId.FpgaImageLoad, out var load));
+                load.TryConfigure<IFpgaImageLoadHandler>(h => h.ChipComponentId = "Chip.AD9208.AD9208FpgaADS8");
+                TransactionManager.ExecuteTransaction(load);
+                load.TryThrow();
                 var sessions = host.Container.Resolve<ISessionManager>();
                 var file = Path.GetTempFileName();
                 sessions.SaveActiveSessionAs(file);
@@ -70,6 +77,7 @@ namespace AdcCaptureChips.Tests
                 Assert.NotSame(carrier, controller);
                 Assert.Equal(ControllerAttachmentState.Attached, controller.Controller.AttachmentState);
                 Assert.Equal(carrier.Controller.HardwareId, controller.Controller.HardwareId);
+                Assert.Equal("AD9208FpgaADS8", controller.Children.OfType<ChipBase>().Single().Info.ComponentId);
                 var chip = (RegisterChipBase)reopened.Components.OfType<BoardBase>().Single(b => b != controller).Children.OfType<ChipBase>().Single();
                 Assert.Equal(15, ((IDeviceParameter<int>)chip.Parameters["jtx_np_cfg"]).Data);
                 var map = chip.MemoryMap.RegisterMaps.Single(m => m.Registers.Any(r => r.UniqueId == "JTX_NP_CFG"));
