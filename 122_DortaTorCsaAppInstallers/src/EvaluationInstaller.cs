@@ -723,10 +723,11 @@ namespace DortaTor.Csa.App.Installers
             container.Register(
                 Component.For<IRequestExecutor>().ImplementedBy<RequestExecutor>().LifeStyle.Singleton);
 
-            // This name is a fixed string, unlike the type-derived names used elsewhere. Renaming
-            // the class does not change how it is looked up.
+            // The navigation toolbar asks for it by a fixed name; recorded macros and scripts name
+            // it by its component name.
             container.Register(
-                Component.For<NavigateToChipAndMemoryMapTransaction>().Named("navigate.tochipandmm"));
+                Component.For<NavigateToChipAndMemoryMapTransaction>().Named("navigate.tochipandmm"),
+                Component.For<NavigateToChipAndMemoryMapTransaction>().Named(typeof(NavigateToChipAndMemoryMapTransaction).ComponentName()));
 
             // Code Generator
             container.Register(

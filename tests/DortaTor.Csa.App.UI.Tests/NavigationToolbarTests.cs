@@ -7,6 +7,7 @@ using Castle.Windsor;
 using DortaTor.Csa.App.UI.ViewModels;
 using DortaTor.Csa.CastleSupport;
 using DortaTor.Csa.Evaluation.UI.MemoryMap.Transactions;
+using DortaTor.Csa.Evaluation.UI.Models;
 using DortaTor.Csa.Factories;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Transactions;
@@ -42,7 +43,9 @@ namespace DortaTor.Csa.App.UI.Tests
                 Component.For<ViewProviderBase>().Instance(new Provider("Hidden")),
                 Component.For<INavigationResolver, ViewStore>().ImplementedBy<ViewStore>(),
                 Component.For<NavigateToPathTransaction>().Named("navigate.topath"),
+                // Under both names, as the evaluation installer registers it (it names WPF views, so it cannot run here).
                 Component.For<NavigateToChipAndMemoryMapTransaction>().Named("navigate.tochipandmm"),
+                Component.For<NavigateToChipAndMemoryMapTransaction>().Named(typeof(NavigateToChipAndMemoryMapTransaction).ComponentName()),
                 Component.For<NavigationService>(),
                 Component.For<NavigationToolbarViewModel>());
             new TransactionManager(new TransactionBroker(this.container.Resolve<IGenericFactory>(), null, new TransactionPropertyParser()), new NoPolling());
@@ -66,6 +69,15 @@ namespace DortaTor.Csa.App.UI.Tests
 
             Assert.Equal("Root::Board", this.docking.ActiveTab.View.ViewId);
             Assert.Equal(@"Start\Board", toolbar.BreadcrumbPath);
+        }
+
+        [Fact]
+        public void ARecordedLineFindsTheSideBySideNavigationByItsComponentName()
+        {
+            // As a macro or script names it, played before the toolbar has asked for it by its fixed name.
+            var line = new MacroCommand(typeof(NavigateToChipAndMemoryMapTransaction).ComponentName() + "();");
+
+            Assert.IsType<NavigateToChipAndMemoryMapTransaction>(line.Transaction);
         }
     }
 

@@ -203,6 +203,9 @@ namespace DortaTor.Csa.Evaluation.Remoting
                             if (int.TryParse(s, out int index))
                             {
                                 var getDevices = this.transactionBroker.Create(StandardTransactionId.GetDevices);
+                                // The lookup is the executor's own step, not the user's: silent, it stays
+                                // out of a macro being recorded.
+                                getDevices.IsSilent = true;
                                 getDevices.Command.Execute(null);
                                 // A numeric value is a zero-based position in the GetDevices
                                 // result. An out-of-range number throws here and is reported as

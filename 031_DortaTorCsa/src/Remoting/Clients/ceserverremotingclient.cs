@@ -541,7 +541,7 @@ namespace DortaTor.Csa.Remoting.Clients
             if (string.IsNullOrEmpty(request))
                 throw new ArgumentNullException("request", "Request cannot be null.");
 
-            return SendRequest(string.IsNullOrEmpty(request) ? null : "RUN " + request);
+            return SendRequest(string.IsNullOrEmpty(request) ? null : "RUN " + request, true);
         }
 
         /// <summary>
@@ -555,7 +555,7 @@ namespace DortaTor.Csa.Remoting.Clients
             if (string.IsNullOrEmpty(request))
                 throw new ArgumentNullException("request", "Request cannot be null.");
 
-            RemotingResponse response = SendRequest(request);
+            RemotingResponse response = SendRequest(request, true);
             // The first non-null part wins, in this order: plain text, single result, multiple
             // results, XML result. Any other parts of the same response are ignored.
             if (response.Text?.Value != null)
