@@ -85,6 +85,9 @@ namespace DortaTor.Csa.Remoting.Clients.Tests
             Assert.Contains("Transaction ran successfully.", this.client.WriteRegister(1, 0xBEEF));
             Assert.Contains("Value=\"0beef\"", this.client.ReadRegister(1));
 
+            this.client.DebuggingEnabled = true;
+            Assert.True(this.client.DebuggingEnabled);
+
             var refused = Assert.Throws<AceOperationException>(() => this.client.ContextPath = "99");
             Assert.Equal("Error setting context to \"99\".", refused.Message);
         }

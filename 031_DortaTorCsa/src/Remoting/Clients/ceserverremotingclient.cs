@@ -496,8 +496,8 @@ namespace DortaTor.Csa.Remoting.Clients
         {
             get
             {
-                // Any reply other than exactly "debugging is true" (ignoring case) reads as false.
-                return SendRequest("GET DEBUG /OUTPUT=XML").Result.Value.Equals("debugging is true", StringComparison.OrdinalIgnoreCase);
+                // The server answers "Debugging is ON" or "Debugging is OFF"; any other reply reads as false.
+                return SendRequest("GET DEBUG /OUTPUT=XML").Result.Value.Equals("debugging is on", StringComparison.OrdinalIgnoreCase);
             }
             set
             {
