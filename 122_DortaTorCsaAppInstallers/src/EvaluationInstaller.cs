@@ -723,8 +723,9 @@ namespace DortaTor.Csa.App.Installers
             container.Register(
                 Component.For<IRequestExecutor>().ImplementedBy<RequestExecutor>().LifeStyle.Singleton);
 
-            // The navigation toolbar asks for it by a fixed name; recorded macros and scripts name
-            // it by its component name.
+            // This name is a fixed string, unlike the type-derived names used elsewhere. Renaming
+            // the class does not change how it is looked up. Recorded macros and scripts name it by
+            // its component name, as the navigation transactions of the UI installer.
             container.Register(
                 Component.For<NavigateToChipAndMemoryMapTransaction>().Named("navigate.tochipandmm"),
                 Component.For<NavigateToChipAndMemoryMapTransaction>().Named(typeof(NavigateToChipAndMemoryMapTransaction).ComponentName()));

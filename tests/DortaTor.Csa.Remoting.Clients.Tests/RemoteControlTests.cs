@@ -10,7 +10,6 @@ using DortaTor.Csa.Evaluation.Remoting;
 using DortaTor.Csa.Evaluation.UI.Models;
 using DortaTor.Csa.Evaluation.UI.ViewModels;
 using DortaTor.Csa.Events;
-using DortaTor.Csa.Factories;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Extensions;
 using DortaTor.Csa.Hardware.Interfaces;
@@ -18,6 +17,7 @@ using DortaTor.Csa.Hardware.UI.Transactions;
 using DortaTor.Csa.Hardware.VirtualSupport;
 using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.Objects;
+using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.Remoting;
 using DortaTor.Csa.Remoting.Clients;
 using DortaTor.Csa.Sessions;
@@ -48,6 +48,11 @@ namespace DortaTor.Csa.Remoting.Clients.Tests
                 c.Register(Component.For<WriteRegisterTransaction>().Named(typeof(WriteRegisterTransaction).ComponentName()), Component.For<ReadRegisterTransaction>().Named(typeof(ReadRegisterTransaction).ComponentName()));
                 c.Register(Component.For<GetDevicesTransaction>().Named(typeof(GetDevicesTransaction).ComponentName()));
                 c.Resolve<IStandardTransactionIdLookup>().TransactionsDict[StandardTransactionId.GetDevices] = typeof(GetDevicesTransaction).ComponentName();
+                // Copied from HardwareInstaller (it names WPF types): the virtual boards' finder, the controller manager over
+                // the registered finders, and the transaction that adds found hardware.
+                c.Register(Component.For<ExtensionPoint, VirtualizerExtensionPoint>().LifestyleSingleton(), Component.For<IControllerFinder>().ImplementedBy<VirtualFinder>().LifestyleSingleton());
+                c.Register(Component.For<ControllerManager>().LifestyleSingleton(), Component.For<ExtensionPoint, AggregateFinder>().LifestyleSingleton());
+                c.Register(Component.For<AddAttachedHardwareTransaction>().Named(typeof(AddAttachedHardwareTransaction).ComponentName()));
             },
             "Chip.AD5667R", "Board.CsaControllers", "Board.AD5667R");
 
@@ -59,14 +64,10 @@ namespace DortaTor.Csa.Remoting.Clients.Tests
         {
             this.transactions = this.host.Container.Resolve<TransactionManager>();
             this.host.Container.Resolve<ISessionElement>().Open();
-            var factory = this.host.Container.Resolve<IGenericFactory>();
-            var finder = new VirtualFinder(this.host.Repository, TransactionManager.TransactionBroker, new VirtualizerExtensionPoint(factory));
-            var manager = new ControllerManager(new AggregateFinder(factory, new IControllerFinder[] { finder }, this.host.Repository, TransactionManager.TransactionBroker));
+            var manager = this.host.Container.Resolve<ControllerManager>();
             manager.RefreshControllerList();
-            var add = new AddAttachedHardwareTransaction(this.host.Container.Resolve<IEvalSystemManager>(), manager)
-            {
-                Controller = manager.ControllerList.Single(c => ((IEvalSystemInfoProvider)c).SystemInfo.Components.Any(b => ((IComponentInfoProvider)b).Info.ComponentId == "AD5667R")),
-            };
+            var add = TransactionManager.TransactionBroker.Create<AddAttachedHardwareTransaction>();
+            add.Controller = manager.ControllerList.Single(c => ((IEvalSystemInfoProvider)c).SystemInfo.Components.Any(b => ((IComponentInfoProvider)b).Info.ComponentId == "AD5667R"));
             TransactionManager.ExecuteTransaction(add);
             add.TryThrow();
             this.subsystem = add.Result;
