@@ -1,17 +1,12 @@
 using System.Linq;
 using Boards.Tests;
-using Castle.MicroKernel.Registration;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Chips.Data;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
-using DortaTor.Csa.Events;
-using DortaTor.Csa.Factories;
 using DortaTor.Csa.Hardware;
-using DortaTor.Csa.Hardware.Extensions;
-using DortaTor.Csa.Hardware.Interfaces;
-using DortaTor.Csa.Hardware.VirtualSupport;
+using DortaTor.Csa.Hardware.UI.Transactions;
 using DortaTor.Csa.Transactions;
 using Xunit;
 
@@ -33,21 +28,22 @@ namespace AdcCaptureChips.Tests
             Assert.Equal("ADS8-V1", ((IDeviceParameter<string>)chip.Parameters["virtual-parameter-fpgaName"]).Data);
         }
 
-        // The AD6684-500's virtual subsystem (ADS8-V1, then the board) made a subsystem as AddAttachedHardware makes it:
-        // the board holds the chip's AD6684 extension, which makes the noise-shaping parameters that the chip id 6684,
-        // set by the board, takes into the analysis parameters (under the AD9694 name the board never initialized).
+        // The AD6684-500's virtual subsystem (ADS8-V1, then the board), added as the attached-hardware view adds it: the
+        // board holds the chip's AD6684 extension, which makes the noise-shaping parameters that the chip id 6684, set by
+        // the board, takes into the analysis parameters (under the AD9694 name the board never initialized).
         [Fact]
         public void AD6684BoardIsBuiltOnItsVirtualSubsystemWithItsNsrParameters()
         {
             var host = AdcHost.Load("Board.CsaControllers", "Chip.GenericFpga", "Chip.AD9694", "Board.AD9694");
-            host.Container.Register(Component.For<EventMediator>().LifestyleTransient());
-            var factory = host.Container.Resolve<IGenericFactory>();
-            var finder = new VirtualFinder(host.Repository, TransactionManager.TransactionBroker, new VirtualizerExtensionPoint(factory));
-            var manager = new ControllerManager(new AggregateFinder(factory, new IControllerFinder[] { finder }, host.Repository, TransactionManager.TransactionBroker));
+            SessionHost.RegisterVirtualFinder(host.Container);
+            SessionHost.OpenNewSession(host.Container);
+            var manager = host.Container.Resolve<ControllerManager>();
             manager.RefreshControllerList();
-            var info = manager.ControllerList.Cast<IEvalSystemInfoProvider>().Select(c => c.SystemInfo).Single(s => s.Components.Any(c => c.Info.ComponentId == "AD6684-500"));
-
-            var subsystem = new EvalSystem(factory).CreateSubsystem(info);
+            var add = TransactionManager.TransactionBroker.Create<AddAttachedHardwareTransaction>();
+            add.Controller = manager.ControllerList.Single(c => ((IEvalSystemInfoProvider)c).SystemInfo.Components.Any(b => b.Info.ComponentId == "AD6684-500"));
+            TransactionManager.ExecuteTransaction(add);
+            add.TryThrow();
+            var subsystem = add.Result;
 
             var board = subsystem.Components.OfType<BoardBase>().Single(b => b.Info.ComponentId == "AD6684-500");
             var chip = board.Children.OfType<ChipBase>().Single();

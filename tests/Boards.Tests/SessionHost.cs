@@ -6,6 +6,9 @@ using DortaTor.Csa.Evaluation.PartialClassGenerator;
 using DortaTor.Csa.Evaluation.UI.Models;
 using DortaTor.Csa.Events;
 using DortaTor.Csa.Hardware;
+using DortaTor.Csa.Hardware.Extensions;
+using DortaTor.Csa.Hardware.Interfaces;
+using DortaTor.Csa.Hardware.VirtualSupport;
 using DortaTor.Csa.Hardware.UI.Transactions;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Plugins.Extensions;
@@ -74,6 +77,19 @@ namespace Boards.Tests
             var sessions = container.Resolve<ISessionManager>();
             sessions.OpenSession();
             return sessions;
+        }
+
+        /// <summary>
+        /// Copied from HardwareInstaller (it names WPF types): the virtual boards' finder.
+        /// </summary>
+        public static void RegisterVirtualFinder(IWindsorContainer container)
+        {
+            container.Register(
+                Component.For<ExtensionPoint, VirtualizerExtensionPoint>().LifestyleSingleton()
+                );
+            container.Register(
+                Component.For<IControllerFinder>().ImplementedBy<VirtualFinder>().LifestyleSingleton()
+                );
         }
 
         private sealed class NoWorkViews : INavigationResolver

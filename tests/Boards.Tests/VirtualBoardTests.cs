@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using System.Numerics;
-using Castle.MicroKernel.Registration;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.Chips;
@@ -9,11 +8,7 @@ using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.UI;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Enumerations;
-using DortaTor.Csa.Hardware.Extensions;
-using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Hardware.UI.Transactions;
-using DortaTor.Csa.Hardware.VirtualSupport;
-using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.Sessions;
 using DortaTor.Csa.Transactions;
 using Xunit;
@@ -33,13 +28,7 @@ namespace Boards.Tests
 
         public VirtualBoardTests()
         {
-            // Copied from HardwareInstaller (it names WPF types): the virtual boards' finder.
-            this.host.Container.Register(
-                Component.For<ExtensionPoint, VirtualizerExtensionPoint>().LifestyleSingleton()
-                );
-            this.host.Container.Register(
-                Component.For<IControllerFinder>().ImplementedBy<VirtualFinder>().LifestyleSingleton()
-                );
+            SessionHost.RegisterVirtualFinder(this.host.Container);
             this.sessions = SessionHost.OpenNewSession(this.host.Container);
             this.manager = this.host.Container.Resolve<ControllerManager>();
             this.manager.RefreshControllerList();
