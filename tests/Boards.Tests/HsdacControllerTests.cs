@@ -2,18 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Numerics;
-using Castle.MicroKernel.Registration;
 using DortaTor.Csa.App.Installers;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.Chips.Standard;
 using DortaTor.Csa.Events;
-using DortaTor.Csa.Factories;
 using DortaTor.Csa.Hardware;
-using DortaTor.Csa.Hardware.HsdacSupport;
-using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.ThreadSafe;
-using DortaTor.Csa.Transactions;
 using Xunit;
 
 namespace Boards.Tests
@@ -34,12 +29,11 @@ namespace Boards.Tests
             try
             {
                 var host = BoardHost.Load("Board.CsaControllers", "Chip.AD9129", "Board.AD9129");
-                // The handler broker, which the transactions installer registers: the board host's.
-                host.Container.Register(Component.For<ITransactionBroker>().Instance(TransactionManager.TransactionBroker));
                 host.Container.Install(new HsdacHardwareInstaller());
-                using (var finder = (HsdacControllerFinder)host.Container.Resolve<IControllerFinder>())
-                using (var manager = new ControllerManager(new AggregateFinder(host.Container.Resolve<IGenericFactory>(), new IControllerFinder[] { finder }, host.Repository, TransactionManager.TransactionBroker)))
+                using (host.Container)
                 {
+                    SessionHost.OpenNewSession(host.Container);
+                    var manager = host.Container.Resolve<ControllerManager>();
                     manager.RefreshControllerList();
                     Assert.Equal("AD9129", manager.ControllerList.Single().ControllerComponentInfo.ComponentId);
 
