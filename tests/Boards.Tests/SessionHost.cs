@@ -34,20 +34,10 @@ namespace Boards.Tests
         public static ISessionManager OpenNewSession(IWindsorContainer container)
         {
             container.Install(new SessionInstaller());
-
-            // Copied from HardwareInstaller (it names WPF types): the controller manager over the registered finders, and the transactions
-            // that add found hardware and acquire a controller.
-            container.Register(
-                Component.For<ControllerManager>().LifestyleSingleton()
-                );
-            container.Register(
-                Component.For<ExtensionPoint, AggregateFinder>().LifestyleSingleton()
-                );
-            container.Register(
-                Component.For<AcquireControllerTransaction>()
-                    .Named(typeof(AcquireControllerTransaction).ComponentName()),
-                Component.For<AddAttachedHardwareTransaction>()
-                    .Named(typeof(AddAttachedHardwareTransaction).ComponentName()));
+            if (!container.Kernel.HasComponent(typeof(ControllerManager)))
+            {
+                RegisterHardware(container);
+            }
 
             // Copied from AppInstaller (it names WPF types).
             container.Register(Component.For<ObjectStore>().LifestyleSingleton());
@@ -71,12 +61,33 @@ namespace Boards.Tests
             container.Resolve<ISessionWorkspaceManager>().WorkspaceElements = new string[0];
             container.Register(Component.For<INavigationResolver>().ImplementedBy<NoWorkViews>());
 
-            // The broker of the host's transaction manager (TransactionsInstaller registers the program's).
-            container.Register(Component.For<ITransactionBroker>().Instance(TransactionManager.TransactionBroker));
-
             var sessions = container.Resolve<ISessionManager>();
             sessions.OpenSession();
             return sessions;
+        }
+
+        /// <summary>
+        /// What the finders take, registered before the plug-ins load (as in the program) where a plug-in's manifest
+        /// registers a finder, since the aggregate finder is the extension point that takes it.
+        /// </summary>
+        public static void RegisterHardware(IWindsorContainer container)
+        {
+            // Copied from HardwareInstaller (it names WPF types): the controller manager over the registered finders, and the transactions
+            // that add found hardware and acquire a controller.
+            container.Register(
+                Component.For<ControllerManager>().LifestyleSingleton()
+                );
+            container.Register(
+                Component.For<ExtensionPoint, AggregateFinder>().LifestyleSingleton()
+                );
+            container.Register(
+                Component.For<AcquireControllerTransaction>()
+                    .Named(typeof(AcquireControllerTransaction).ComponentName()),
+                Component.For<AddAttachedHardwareTransaction>()
+                    .Named(typeof(AddAttachedHardwareTransaction).ComponentName()));
+
+            // The broker of the host's transaction manager (TransactionsInstaller registers the program's).
+            container.Register(Component.For<ITransactionBroker>().UsingFactoryMethod(() => TransactionManager.TransactionBroker));
         }
 
         /// <summary>

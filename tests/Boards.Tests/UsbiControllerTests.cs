@@ -1,0 +1,57 @@
+using System;
+using System.Linq;
+using DortaTor.Csa.Evaluation.Boards;
+using DortaTor.Csa.Hardware;
+using DortaTor.Csa.Hardware.Protocol;
+using DortaTor.Csa.Hardware.UI.Transactions;
+using DortaTor.Csa.Transactions;
+using Xunit;
+
+namespace Boards.Tests
+{
+    public class UsbiControllerTests
+    {
+        // The finder that the USBi plug-in's manifest registers (in the aggregate finder, registered before the plug-ins
+        // load) finds the device that the CyUSB stand-in lists for the setting CYUSB_STANDIN_DEVICE on the USBi's USB ids;
+        // AddAttachedHardware, as the attached-hardware view runs it, makes the subsystem of its UsbiGeneric controller
+        // board, which acquires the controller. A register (16-bit address, 8-bit data) written through the controller's
+        // SPI handler reads back through it.
+        [Fact]
+        public void FoundUsbiBecomesItsControllerBoardWhoseSpiHandlerReadsBackAWrittenRegister()
+        {
+            Environment.SetEnvironmentVariable("CYUSB_STANDIN_DEVICE", "0456 7031");
+            try
+            {
+                var host = BoardHost.Load(SessionHost.RegisterHardware, "Hardware.UsbiSupport");
+                using (host.Container)
+                {
+                    SessionHost.OpenNewSession(host.Container);
+                    var manager = host.Container.Resolve<ControllerManager>();
+                    manager.RefreshControllerList();
+                    var add = TransactionManager.TransactionBroker.Create<AddAttachedHardwareTransaction>();
+                    add.Controller = manager.ControllerList.Single();
+                    TransactionManager.ExecuteTransaction(add);
+                    add.TryThrow();
+
+                    var carrier = add.Result.Components.OfType<ControllerBoardBase>().Single();
+                    Assert.Equal("UsbiGeneric", carrier.Info.ComponentId);
+                    Assert.True(carrier.TryLookupHandler(StandardHandlerId.SpiWriteRead, out var spi));
+                    spi.TryConfigure<ISpiWriteReadHandler>(s => s.HalfDuplex = true, s => s.BitsPerWriteWord = 24, s => s.WriteBytes = new byte[] { 0x5A, 0x12, 0x00 });
+                    TransactionManager.ExecuteTransaction(spi);
+                    spi.TryThrow();
+                    spi.TryConfigure<ISpiWriteReadHandler>(s => s.BitsPerWriteWord = 16, s => s.BitsPerReadWord = 8, s => s.WriteBytes = new byte[] { 0x12, 0x80 },
+                        s => s.WriteWordCount = 1, s => s.ReadWordCount = 1);
+                    TransactionManager.ExecuteTransaction(spi);
+                    spi.TryThrow();
+
+                    Assert.True(spi.TryGetResult(out byte[] read));
+                    Assert.Equal(new byte[] { 0x5A }, read);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("CYUSB_STANDIN_DEVICE", null);
+            }
+        }
+    }
+}
