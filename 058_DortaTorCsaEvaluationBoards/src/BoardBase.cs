@@ -748,11 +748,12 @@ namespace DortaTor.Csa.Evaluation.Boards
             this.chips.Add(chip);
             if (string.IsNullOrWhiteSpace(selectionGroupId))
             {
-                this.AddChild(chip);
                 if (this.AccessControl != null)
                 {
                     chip.InitAccessControl(this.AccessControl);
                 }
+
+                this.AddChild(chip);
 
                 if (this.Ports.Any() && chip.Ports.Any())
                 {

@@ -44,6 +44,33 @@ namespace AdcCaptureChips.Tests
             });
         }
 
+        // The AD9694 boards found on the ADS8-V1 (the AD6684-500 too, which 092's plug-in, installed first, also holds):
+        // the board's image load puts the FPGA chip, with the image that 084 ships, on the carrier, and the board binds
+        // its chip to it as it joins the carrier, naming it after the carrier.
+        [Theory]
+        [InlineData("AD9694-500EBZ", "ADS8V1 0.0.0.2")]
+        [InlineData("AD6684-500EBZ", "ADS8V1 0.0.0.3")]
+        public void FoundAD9694BoardBindsItsChipToTheLoadedFpgaChip(string daughter, string unit)
+        {
+            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", unit);
+            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_DAUGHTER", daughter + " FMC1");
+            var host = AdcHost.Load("Board.CsaControllers", "Chip.GenericFpga", "Chip.AD6684", "Board.AD6684", "Chip.AD9694", "Board.AD9694");
+            host.Container.Install(new SdpHardwareInstaller());
+            AddFound(host, (manager, subsystem, carrier, board) =>
+            {
+                Assert.Equal("Board.AD9694.AD9694Board", board.GetType().FullName);
+                Assert.True(board.TryLookupHandler(StandardHandlerId.FpgaImageLoad, out var load));
+                load.TryConfigure<IFpgaImageLoadHandler>(h => h.ChipComponentId = "Chip.AD9694.AD9694Fpga_ADS8");
+                TransactionManager.ExecuteTransaction(load);
+                load.TryThrow();
+                Assert.True(load.TryGetResult(out bool loaded) && loaded);
+
+                Assert.Equal("AD9694Fpga_ADS8", carrier.Children.OfType<ChipBase>().Single().Info.ComponentId);
+                var chip = board.Children.OfType<ChipBase>().Single();
+                Assert.Equal("ADS8-V1", ((IDeviceParameter<string>)chip.Parameters["virtual-parameter-fpgaName"]).Data);
+            });
+        }
+
         // A session saved with the found ADS8-V1 and its AD9208 board, then opened from its file: the session manager runs
         // the required actions that SessionInstaller registers, whose controller restore facilitator acquires the
         // controller again by the hardware id that the session saved for the carrier. The register written before
