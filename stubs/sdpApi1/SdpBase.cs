@@ -63,7 +63,7 @@ namespace sdpApi1
                 throw NotConnected();
             }
 
-            spi = new StandInSpi();
+            spi = new StandInSpi(unit, wordSize);
         }
 
         public void newGpio(ref IGpio gpio)

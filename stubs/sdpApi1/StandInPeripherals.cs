@@ -1,4 +1,4 @@
-// Plain stand-in for the FPGA, GPIO, I2C and asynchronous parallel ports of the SDP API, on the unit that the stand-in lists
+// Plain stand-in for the FPGA, GPIO, SPI, I2C and asynchronous parallel ports of the SDP API, on the unit that the stand-in lists
 // (StandInUnit). FPGA control words are taken as the callers form them: on the Blackfin boards
 // (SDP-H1, ADS7) an address with bit 15 set for a read above 8 or 16 data bits; on the ADS8 an
 // address above a write flag (0x100) and 8 data bits; on the ADS9 a two-word header (register
@@ -400,13 +400,48 @@ namespace sdpApi1
     }
 
     /// <summary>
-    /// The SPI port of the connector with no device on its bus: the words go out, and each word clocked in reads 0.
+    /// The SPI port of the connector. On the ADS7 and SDP-H1 boards it holds the unit's FPGA registers (the map of the
+    /// FPGA control words) for words of 17 to 32 bits: the top 16 bits are the command (bit 15 the read flag, the rest
+    /// the address), a write keeps the low bits as the register's value, a read answers them. The port has no chip
+    /// select, so this one register file serves the whole bus. Shorter words, and the other units, read 0.
     /// </summary>
     internal sealed class StandInSpi : ISpi
     {
+        private readonly StandInUnit unit;
+        private readonly int wordSize;
+
+        internal StandInSpi(StandInUnit unit, int wordSize)
+        {
+            this.unit = unit;
+            this.wordSize = wordSize;
+        }
+
         public int writeRead(uint[] writeData, out uint[] readData)
         {
             readData = new uint[writeData.Length];
+            if (wordSize <= 16 || wordSize > 32 || !(unit.Kind.StartsWith("ADS7", StringComparison.Ordinal) || unit.Kind == "SDPH1"))
+            {
+                return 0;
+            }
+
+            int dataBits = wordSize - 16;
+            uint dataMask = (uint)((1UL << dataBits) - 1);
+            lock (unit.Sync)
+            {
+                for (int i = 0; i < writeData.Length; i++)
+                {
+                    uint command = (writeData[i] >> dataBits) & 0xFFFF;
+                    if ((command & 0x8000) != 0)
+                    {
+                        readData[i] = unit.ReadRegister(command & 0x7FFF) & dataMask;
+                    }
+                    else
+                    {
+                        unit.WriteRegister(command, writeData[i] & dataMask);
+                    }
+                }
+            }
+
             return 0;
         }
     }

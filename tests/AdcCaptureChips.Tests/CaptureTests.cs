@@ -78,6 +78,41 @@ namespace AdcCaptureChips.Tests
             });
         }
 
+        // The same board found on the stand-in's ADS7-V2: the FPGA chip that the image load puts on the carrier reaches
+        // its registers through the carrier's SPI handler (161), whose words the stand-in's SPI port takes as FPGA
+        // register commands; the capture's start and done status go the same way.
+        [Fact]
+        public void CaptureFromAFoundAds7V2GoesThroughItsSpiPort()
+        {
+            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", "ADS7V2");
+            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_DAUGHTER", "AD9208-3000EBZ FMC1");
+            var host = AdcHost.Load("Board.CsaControllers", "Chip.GenericFpga", "Chip.AD9208", "Board.AD9208");
+            host.Container.Install(new SdpHardwareInstaller());
+            FoundControllerTests.AddFound(host, (manager, subsystem, carrier, board) =>
+            {
+                Assert.True(board.TryLookupHandler(StandardHandlerId.FpgaImageLoad, out var load));
+                load.TryConfigure<IFpgaImageLoadHandler>(h => h.ChipComponentId = "Chip.AD9208.AD9208Fpga");
+                TransactionManager.ExecuteTransaction(load);
+                load.TryThrow();
+
+                var fpga = (RegisterChipBase)carrier.Children.OfType<ChipBase>().Single();
+                var map = fpga.MemoryMap.RegisterMaps.Single(m => m.Registers.Any(r => r.UniqueId == "LINK0_M_PARAM"));
+                int address = map.Registers.Single(r => r.UniqueId == "LINK0_M_PARAM").Address;
+                map.MapController.WriteRegister(address, 0x1234);
+                Assert.Equal(new BigInteger(0x1234), map.MapController.ReadRegister(address, true));
+
+                var chip = (StandardCaptureChip)board.Children.OfType<ChipBase>().Single();
+                ((IDeviceParameter<int>)chip.Parameters["jtx_np_cfg"]).Data = 15;
+                var capture = TransactionManager.TransactionBroker.Create<DataCaptureToStoreTransaction>();
+                capture.Context = chip;
+                TransactionManager.ExecuteTransaction(capture);
+                capture.TryThrow();
+                var dataSet = chip.Children.OfType<DataAnalysisNode>().Single().History.Single();
+                var samples = dataSet.GetSeries<ISampleData>(dataSet.SeriesSources.Single(), "RawSamples");
+                Assert.Equal(new[] { 0.0, 1, 2 }, new[] { samples[0], samples[1], samples[2] });
+            });
+        }
+
         // The AD9695 board found on the stand-in's ADS8-V1: the image load that its FPGA programming configures loads
         // the ADS8-V1 FPGA chip with the image that the chip's plug-in ships, and a capture is stored in the analysis
         // node of the board's chip.

@@ -12,7 +12,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
 {
     /// <summary>
     /// The SPI settings of the SDP's SPI handlers, and the word transfer through the SDP's SPI port that they share.
-    /// Words go out most significant byte first, as the handlers' byte buffers hold them.
+    /// The handlers' byte buffers hold each word least significant byte first, as the register controllers build them.
     /// </summary>
     public abstract class CsaSpiHandlerBase : CsaHandlerBase<SdpBase>, ISpiHandler
     {
@@ -38,7 +38,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
             {
                 for (int b = 0; b < bytesPerWord; b++)
                 {
-                    words[i] = (words[i] << 8) | writeBytes[i * bytesPerWord + b];
+                    words[i] |= (uint)writeBytes[i * bytesPerWord + b] << (8 * b);
                 }
             }
 
@@ -52,7 +52,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
             {
                 for (int b = 0; b < bytesPerWord; b++)
                 {
-                    readBytes[i * bytesPerWord + b] = (byte)(read[i] >> (8 * (bytesPerWord - 1 - b)));
+                    readBytes[i * bytesPerWord + b] = (byte)(read[i] >> (8 * b));
                 }
             }
 

@@ -53,7 +53,8 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
                 return;
             }
 
-            // Write-then-read: a frame is the written word followed by the read word, under one chip select.
+            // Write-then-read: a frame is the written word followed by the read word, under one chip select; least
+            // significant byte first, its buffer holds the read word's bytes, then the written word's.
             this.BitsPerTransfer = this.BitsPerWriteWord + this.BitsPerReadWord;
             int frameBytes = BytesPerWord(this.BitsPerTransfer);
             int frames = Math.Max(writeCount, this.ReadWordCount);
@@ -61,8 +62,8 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
             byte[] frameBuffer = new byte[frames * frameBytes];
             for (int i = 0; i < frames; i++)
             {
-                Array.Copy(write, i * writeBytesPerWord, frameBuffer, i * frameBytes, writeBytesPerWord);
-                for (int b = writeBytesPerWord; b < frameBytes; b++)
+                Array.Copy(write, i * writeBytesPerWord, frameBuffer, (i + 1) * frameBytes - writeBytesPerWord, writeBytesPerWord);
+                for (int b = 0; b < frameBytes - writeBytesPerWord; b++)
                 {
                     frameBuffer[i * frameBytes + b] = this.MosiIdleHigh ? (byte)0xFF : (byte)0;
                 }
@@ -71,7 +72,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
             byte[] frameRead = this.Transfer(frameBuffer, this.BitsPerTransfer);
             for (int i = 0; i < this.ReadWordCount; i++)
             {
-                Array.Copy(frameRead, i * frameBytes + frameBytes - readBytesPerWord, this.ReadBytes, i * readBytesPerWord, readBytesPerWord);
+                Array.Copy(frameRead, i * frameBytes, this.ReadBytes, i * readBytesPerWord, readBytesPerWord);
             }
         }
 
