@@ -15,17 +15,17 @@ namespace AdcCaptureChips.Tests
     public class AD9694BoardTests
     {
         // The AD9094 board makes the chip an AD9094 at 1000 MSPS and binds it to the carrier's FPGA chip, named
-        // after the carrier.
+        // after the carrier (an ADS7-V2, whose FPGA registers go over the SPI bus that the recording controller has).
         [Fact]
         public void BoardSetsTheChipVariantAndBindsItToTheCarrierFpga()
         {
             var host = AdcHost.Load("Chip.GenericFpga", "Chip.AD9694", "Board.AD9694");
-            var (board, _) = host.BoardOnCarrier("AD9094-1000", "ADS8-V1", "Chip.AD9694.AD9694Fpga_ADS8");
+            var (board, _) = host.BoardOnCarrier("AD9094-1000", "ADS7-V2", "Chip.AD9694.AD9694Fpga_ADS7");
             var chip = board.Children.OfType<ChipBase>().Single();
 
             Assert.Equal(9094, ((IDeviceParameter<int>)chip.Parameters["virtual-parameter-chip-id"]).Data);
             Assert.Equal(1000, ((IDeviceParameter<int>)chip.Parameters["virtual-parameter-speedGrade"]).Data);
-            Assert.Equal("ADS8-V1", ((IDeviceParameter<string>)chip.Parameters["virtual-parameter-fpgaName"]).Data);
+            Assert.Equal("ADS7-V2", ((IDeviceParameter<string>)chip.Parameters["virtual-parameter-fpgaName"]).Data);
         }
 
         // The AD6684-500's virtual subsystem (ADS8-V1, then the board), added as the attached-hardware view adds it: the

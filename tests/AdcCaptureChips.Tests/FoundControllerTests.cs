@@ -6,7 +6,9 @@ using Boards.Tests;
 using DortaTor.Csa.App.Installers;
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.Boards;
+using DortaTor.Csa.Evaluation.Capture;
 using DortaTor.Csa.Evaluation.Chips;
+using DortaTor.Csa.Evaluation.Chips.Data;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Enumerations;
@@ -46,7 +48,8 @@ namespace AdcCaptureChips.Tests
 
         // The AD9694 boards found on the ADS8-V1 (the AD6684-500 too, which 092's plug-in, installed first, also holds):
         // the board's image load puts the FPGA chip, with the image that 084 ships, on the carrier, and the board binds
-        // its chip to it as it joins the carrier, naming it after the carrier.
+        // its chip to it as it joins the carrier, naming it after the carrier. A capture, whose FPGA registers go over the
+        // carrier's IFpga control port, stores the four channels in the chip's analysis node.
         [Theory]
         [InlineData("AD9694-500EBZ", "ADS8V1 0.0.0.2")]
         [InlineData("AD6684-500EBZ", "ADS8V1 0.0.0.3")]
@@ -68,6 +71,13 @@ namespace AdcCaptureChips.Tests
                 Assert.Equal("AD9694Fpga_ADS8", carrier.Children.OfType<ChipBase>().Single().Info.ComponentId);
                 var chip = board.Children.OfType<ChipBase>().Single();
                 Assert.Equal("ADS8-V1", ((IDeviceParameter<string>)chip.Parameters["virtual-parameter-fpgaName"]).Data);
+
+                var capture = TransactionManager.TransactionBroker.Create<DataCaptureToStoreTransaction>();
+                capture.Context = chip;
+                TransactionManager.ExecuteTransaction(capture);
+                capture.TryThrow();
+                var dataSet = chip.Children.OfType<DataAnalysisNode>().Single().History.Single();
+                Assert.Equal(4, dataSet.SeriesSources.Count());
             });
         }
 

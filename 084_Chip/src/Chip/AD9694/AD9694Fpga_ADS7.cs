@@ -84,7 +84,10 @@ namespace Chip.AD9694
         DortaTor.Csa.Evaluation.Chips.Standard.StandardMemoryChip,
         DortaTor.Csa.Evaluation.Chips.Interfaces.IFpgaImageProvider, Support.PluginExtensions.IDeviceExChip
     {
-        public AD9694Fpga_ADS8() : base(new RaldarenSpiRegisterController(16, 16))
+        /// <summary>
+        /// On the ADS8-V1 the FPGA registers are reached through the carrier's IFpga control port.
+        /// </summary>
+        public AD9694Fpga_ADS8() : base(new ADS7FpgaRegisterController())
         {
         }
 
