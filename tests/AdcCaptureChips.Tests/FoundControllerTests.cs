@@ -13,7 +13,6 @@ using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Enumerations;
 using DortaTor.Csa.Hardware.Protocol;
-using DortaTor.Csa.Hardware.UI.Transactions;
 using DortaTor.Csa.Sessions;
 using DortaTor.Csa.Transactions;
 using Xunit;
@@ -131,17 +130,9 @@ namespace AdcCaptureChips.Tests
         {
             using (host.Container)
             {
-                SessionHost.OpenNewSession(host.Container);
-                var manager = host.Container.Resolve<ControllerManager>();
-                manager.RefreshControllerList();
-                var add = TransactionManager.TransactionBroker.Create<AddAttachedHardwareTransaction>();
-                add.Controller = manager.ControllerList.Single();
-                TransactionManager.ExecuteTransaction(add);
-                add.TryThrow();
-
-                var subsystem = add.Result;
+                var subsystem = SessionHost.AddFoundController(host.Container);
                 var carrier = subsystem.Components.OfType<ControllerBoardBase>().Single();
-                test(manager, subsystem, carrier, subsystem.Components.OfType<BoardBase>().Single(b => b != carrier));
+                test(host.Container.Resolve<ControllerManager>(), subsystem, carrier, subsystem.Components.OfType<BoardBase>().Single(b => b != carrier));
             }
         }
     }

@@ -1,7 +1,9 @@
+using System.Linq;
 using Castle.MicroKernel.Registration;
 using Castle.Windsor;
 using DortaTor.Csa;
 using DortaTor.Csa.App.Installers;
+using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Evaluation.PartialClassGenerator;
 using DortaTor.Csa.Evaluation.UI.Models;
 using DortaTor.Csa.Events;
@@ -88,6 +90,22 @@ namespace Boards.Tests
 
             // The broker of the host's transaction manager (TransactionsInstaller registers the program's).
             container.Register(Component.For<ITransactionBroker>().UsingFactoryMethod(() => TransactionManager.TransactionBroker));
+        }
+
+        /// <summary>
+        /// Opens a new session and adds the one controller that the registered finders report through AddAttachedHardware,
+        /// as the attached-hardware view adds it; returns the subsystem that the transaction made.
+        /// </summary>
+        public static EvalSubsystem AddFoundController(IWindsorContainer container)
+        {
+            OpenNewSession(container);
+            var manager = container.Resolve<ControllerManager>();
+            manager.RefreshControllerList();
+            var add = TransactionManager.TransactionBroker.Create<AddAttachedHardwareTransaction>();
+            add.Controller = manager.ControllerList.Single();
+            TransactionManager.ExecuteTransaction(add);
+            add.TryThrow();
+            return add.Result;
         }
 
         /// <summary>

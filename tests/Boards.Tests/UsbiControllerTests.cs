@@ -3,7 +3,6 @@ using System.Linq;
 using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Hardware;
 using DortaTor.Csa.Hardware.Protocol;
-using DortaTor.Csa.Hardware.UI.Transactions;
 using DortaTor.Csa.Transactions;
 using Xunit;
 
@@ -25,15 +24,7 @@ namespace Boards.Tests
                 var host = BoardHost.Load(SessionHost.RegisterHardware, "Hardware.UsbiSupport");
                 using (host.Container)
                 {
-                    SessionHost.OpenNewSession(host.Container);
-                    var manager = host.Container.Resolve<ControllerManager>();
-                    manager.RefreshControllerList();
-                    var add = TransactionManager.TransactionBroker.Create<AddAttachedHardwareTransaction>();
-                    add.Controller = manager.ControllerList.Single();
-                    TransactionManager.ExecuteTransaction(add);
-                    add.TryThrow();
-
-                    var carrier = add.Result.Components.OfType<ControllerBoardBase>().Single();
+                    var carrier = SessionHost.AddFoundController(host.Container).Components.OfType<ControllerBoardBase>().Single();
                     Assert.Equal("UsbiGeneric", carrier.Info.ComponentId);
                     Assert.True(carrier.TryLookupHandler(StandardHandlerId.SpiWriteRead, out var spi));
                     spi.TryConfigure<ISpiWriteReadHandler>(s => s.HalfDuplex = true, s => s.BitsPerWriteWord = 24, s => s.WriteBytes = new byte[] { 0x5A, 0x12, 0x00 });
