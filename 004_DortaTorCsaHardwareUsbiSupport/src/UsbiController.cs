@@ -286,7 +286,7 @@ namespace DortaTor.Csa.Hardware.UsbiSupport
         /// <summary>
         /// These are the handler names passed to ProtocolHandlerManager.
         /// </summary>
-        private static readonly string[] SupportedHandlers = {"SpiWriteRead", "GpioWrite"};
+        private static readonly string[] SupportedHandlers = {"SpiWriteRead", "I2CWriteRead", "GpioWrite"};
         /// <summary>
         /// A single comparer is shared by every controller instance.
         /// </summary>
