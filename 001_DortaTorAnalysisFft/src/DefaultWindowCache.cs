@@ -14,7 +14,7 @@ namespace DortaTor.Analysis.Fft {
 		/// While this event is unset, IsCaching is true, and callers in WindowingRoutineBase
 		/// compute the window directly instead of using the cache.
 		/// </summary>
-		private ManualResetEventSlim isCacheIdle = new ManualResetEventSlim();
+		private ManualResetEventSlim isCacheIdle = new ManualResetEventSlim(true);
 
 		public virtual long MaxWindowLength {
 			get { return 8388608; }
@@ -32,9 +32,9 @@ namespace DortaTor.Analysis.Fft {
 		}
 
 		public virtual void Clear() {
-			// Clear and StoreWindow lock cachedWindows, but TryApplyWindow and ApplyAndStoreWindow
-			// lock lockObj. The two groups of methods do not exclude each other.
-			lock (this.cachedWindows) {
+			// Clear, StoreWindow, TryApplyWindow and ApplyAndStoreWindow all
+			// lock lockObj. The methods exclude each other.
+			lock (this.lockObj) {
 				this.cachedWindows.Clear();
 			}
 		}
@@ -50,7 +50,7 @@ namespace DortaTor.Analysis.Fft {
 				new Tuple<string, bool>(windowName, false),
 				new Tuple<string, bool>(windowName, true),
 			};
-			lock (this.cachedWindows) {
+			lock (this.lockObj) {
 				foreach (var key in keys) {
 					this.cachedWindows.Remove(key);
 				}
@@ -67,7 +67,7 @@ namespace DortaTor.Analysis.Fft {
 			if (length < 0)
 				throw new ArgumentOutOfRangeException("length", String.Format("{0} must be greater than or equal 0, but was {1}", "length", length));
 
-			lock (this.cachedWindows) {
+			lock (this.lockObj) {
 				this.cachedWindows[new Tuple<string, bool>(windowName, isCgScaled)] = new Tuple<double[], long>(window, length);
 			}
 		}
