@@ -30,6 +30,7 @@ namespace DortaTor.Csa.App.Manage.Plugins.DataProvider
         internal const int PluginRepositoryTimeoutInSecondsDefault = 30;
         static private ManualResetEvent startProcessingNugetOutputStream = new ManualResetEvent(false);
         static private ManualResetEvent finishedProcessingODataFeed = new ManualResetEvent(false);
+        static private ManualResetEvent odataReaderExited = new ManualResetEvent(false);
         static private ConcurrentQueue<Package> odataListQueue = new ConcurrentQueue<Package>();
         static private BlockingCollection<string> outputPackageInstall = new BlockingCollection<string>();
         static private string nugetConfigurationPath = null;
@@ -130,7 +131,7 @@ namespace DortaTor.Csa.App.Manage.Plugins.DataProvider
         {
             get
             {
-                return string.Format(" -o {0}", NuGetPackagesDataProvider.OutputDirectory);
+                return string.Format(" -o \"{0}\"", NuGetPackagesDataProvider.OutputDirectory.TrimEnd('\\', '/'));
             }
         }
 
@@ -252,12 +253,13 @@ namespace DortaTor.Csa.App.Manage.Plugins.DataProvider
         /// <param name="packageName">Name of package.</param>
         static internal void RemoveLocalPackage(string packageName)
         {
-            // Every directory whose path contains the name is deleted recursively, so a short name
-            // can remove several packages at once.
+            // Each directory named after the package, exactly or followed by a version, is deleted
+            // recursively.
             packageName = packageName.ToLower();
             foreach (string packageDirectory in Directory.GetDirectories(OutputDirectory))
             {
-                if (packageDirectory.ToLower().Contains(packageName))
+                string directoryName = Path.GetFileName(packageDirectory).ToLower();
+                if (directoryName == packageName || (directoryName.StartsWith(packageName + ".", StringComparison.Ordinal) && directoryName.Length > packageName.Length + 1 && char.IsDigit(directoryName[packageName.Length + 1])))
                 {
                     Directory.Delete(packageDirectory, true);
                 }
@@ -352,9 +354,9 @@ namespace DortaTor.Csa.App.Manage.Plugins.DataProvider
                 do
                 {
                     Package package = null;
-                    // Polling continues until finishedProcessingODataFeed is set by
-                    // ReadODataInfo's finally block, so a subscriber that never exits keeps this
-                    // loop spinning.
+                    // Polling continues until finishedProcessingODataFeed is set, by
+                    // ReadODataInfo's finally block or when the reader fails to launch, and the
+                    // queue is drained.
                     if (odataListQueue.TryDequeue(out package))
                     {
                         string packageDirectory = OutputDirectory + package.PackageName + "." + package.Version;
@@ -370,7 +372,7 @@ namespace DortaTor.Csa.App.Manage.Plugins.DataProvider
                         packageReturn.Add(package);
                     }
                 }
-                while (!finishedProcessingODataFeed.WaitOne(0));
+                while (!finishedProcessingODataFeed.WaitOne(0) || !odataListQueue.IsEmpty);
             }
             finally
             {
@@ -389,6 +391,7 @@ namespace DortaTor.Csa.App.Manage.Plugins.DataProvider
             Task.Factory.StartNew(() =>
             {
                 DebugTrace("GetWebODataViaWinProcess()");
+                odataReaderExited.Reset();
                 using (Process proc = new Process())
                 {
                     try
@@ -425,6 +428,11 @@ namespace DortaTor.Csa.App.Manage.Plugins.DataProvider
                     catch (Exception e)
                     {
                         Trace.WriteLine("Failed to launch 'PluginOdataReader.exe'. Error=" + e.Message);
+                        finishedProcessingODataFeed.Set();
+                    }
+                    finally
+                    {
+                        odataReaderExited.Set();
                     }
                 }
             });
@@ -477,6 +485,12 @@ namespace DortaTor.Csa.App.Manage.Plugins.DataProvider
                             DebugTrace("OData Received:" + odataStreamPackageRaw);
                             if (string.IsNullOrWhiteSpace(odataStreamPackageRaw))
                             {
+                                // The reader process has ended without sending the exit marker.
+                                if (odataReaderExited.WaitOne(0))
+                                {
+                                    return;
+                                }
+
                                 Thread.Sleep(1);
                             }
                             else
@@ -488,10 +502,9 @@ namespace DortaTor.Csa.App.Manage.Plugins.DataProvider
                                 }
 
                                 // Records are "$"-separated in the order id, version, title, tags,
-                                // description, dependencies. Empty fields are removed by the
-                                // split, so a blank field shifts every later field one position
-                                // left.
-                                string[] fields = odataStreamPackageRaw.Split(NuGetPackagesDataProvider.FieldDelimiters, StringSplitOptions.RemoveEmptyEntries);
+                                // description, dependencies. Empty fields are kept by the split,
+                                // so every field stays in its position.
+                                string[] fields = odataStreamPackageRaw.Split(NuGetPackagesDataProvider.FieldDelimiters, StringSplitOptions.None);
                                 int fieldCount = fields.Length;
 
                                 // Check for field overflow given the delimiters.
@@ -698,26 +711,22 @@ namespace DortaTor.Csa.App.Manage.Plugins.DataProvider
 
             try
             {
-                // The loop stops at the first non-null output line, so this method returns after
-                // the first line of NuGet output, not after installation finishes; result is
-                // always empty.
+                // The loop collects every line of NuGet output and ends once the install process
+                // has exited and its output has been drained.
                 while (!outputPackageInstall.IsCompleted)
                 {
                     string nugetPackageInstallMessage = null;
                     if (outputPackageInstall.TryTake(out nugetPackageInstallMessage))
                     {
-                        if (!IsPackageLoaded(packageName))
-                        {
-                            // The package is recorded as loaded as soon as any output appears,
-                            // before the install has completed or succeeded.
-                            LoadedPackages.Add(packageName.ToLower(), 1);
-                        }
-
-                        if (nugetPackageInstallMessage != null)
-                        {
-                            break;
-                        }
+                        result.Add(nugetPackageInstallMessage);
                     }
+                }
+
+                // The package is recorded as loaded once the install has finished and the
+                // package directory exists.
+                if (!IsPackageLoaded(packageName) && IsInstalled(packageName))
+                {
+                    LoadedPackages.Add(packageName.ToLower(), 1);
                 }
 
                 return result;
@@ -1031,7 +1040,7 @@ namespace DortaTor.Csa.App.Manage.Plugins.DataProvider
                                 break;
                         }
                         line = outStreamServiceQiUri.ReadLine();
-                    } while (!(outStreamServiceQiUri.EndOfStream) && !string.IsNullOrEmpty(line));
+                    } while (!string.IsNullOrEmpty(line));
                     index = 0;
                 }
             }
@@ -1207,7 +1216,7 @@ namespace DortaTor.Csa.App.Manage.Plugins.DataProvider
                 nupkgEnclosingDirectory = nupkgEnclosingDirectory + @"\";
             }
 
-            using (System.IO.Packaging.Package nugetMetadata = System.IO.Packaging.Package.Open(nupkgPath))
+            using (System.IO.Packaging.Package nugetMetadata = System.IO.Packaging.Package.Open(nupkgPath, FileMode.Open, FileAccess.Read))
             {
 
                 foreach (System.IO.Packaging.PackagePart pack in nugetMetadata.GetParts())
@@ -1262,8 +1271,8 @@ namespace DortaTor.Csa.App.Manage.Plugins.DataProvider
         /// <returns>NuGet standard arguments for installing plugins.</returns>
         static private string NuGetInstallArguments(string packageName)
         {
-            // The package name is quoted so names with spaces stay one argument; OutputDirectory
-            // is not quoted and must not contain spaces.
+            // The package name and OutputDirectory are quoted so values with spaces stay one
+            // argument each.
             return @"install """ + packageName + @"""" + ConfigFileArgument + OutputDirectoryArgument;
         }
 
