@@ -106,23 +106,23 @@ namespace DortaTor.Csa.App.Manage.Plugins.NuGetPackageLib
         {
             foreach (var item in repository)
             {
-                // Matching is case-insensitive here, but the loop below uses case-sensitive
-                // Contains, so a name differing only in case counts as found yet updates nothing.
+                // Matching is by whole name, ignoring case, both here and in the loop below.
                 var bFoundName = FindPackageName(item.PackageName, packagesToUpdate);
                 if (bFoundName)
                 {
                     foreach (var oldItem in packagesToUpdate)
                     {
-                        // Substring match: "Core" also updates an existing "Core.Extras".
-                        if (oldItem.PackageName.Contains(item.PackageName))
+                        // Whole-name match: "Core" does not update an existing "Core.Extras".
+                        if (oldItem.PackageName.ToLower() == item.PackageName.ToLower())
                         {
+                            bool isNewer = CompareVersions(oldItem.Version, item.Version) < 0;
                             if ((oldItem.IsInstalled != item.IsInstalled) ||
                                 (oldItem.IsNewVersionAvailable != item.IsNewVersionAvailable) ||
                                 (!oldItem.Version.Equals(item.Version)))
                             {
-                                // Versions compare as ordinal strings, so "10.0" sorts before
-                                // "9.0" and is not taken as newer.
-                                if (oldItem.Version.CompareTo(item.Version) < 0)
+                                // Versions compare numerically when both parse, so "10.0" is
+                                // taken as newer than "9.0".
+                                if (isNewer)
                                 {
                                     oldItem.Version = item.Version;
                                     oldItem.IsInstalled = item.IsInstalled;
@@ -130,10 +130,9 @@ namespace DortaTor.Csa.App.Manage.Plugins.NuGetPackageLib
                                 }
                             }
 
-                            // Version was raised just above when it was lower, so this is false
-                            // after that step; details are copied only when the status flags and
-                            // version all matched but the version still compared lower.
-                            if (oldItem.Version.CompareTo(item.Version) < 0)
+                            // Details are copied whenever the repository version was newer
+                            // before the step above.
+                            if (isNewer)
                             {
                                 oldItem.Dependencies = item.Dependencies;
                                 oldItem.Description = item.Description;
@@ -155,7 +154,17 @@ namespace DortaTor.Csa.App.Manage.Plugins.NuGetPackageLib
         private static bool FindPackageName(string packageName, Packages packageList)
         {
             var target = packageName.ToLower();
-            return packageList.Any(item => item.PackageName.ToLower().Contains(target));
+            return packageList.Any(item => item.PackageName.ToLower() == target);
+        }
+
+        private static int CompareVersions(string left, string right)
+        {
+            Version leftVersion, rightVersion;
+            if (Version.TryParse(left, out leftVersion) && Version.TryParse(right, out rightVersion))
+            {
+                return leftVersion.CompareTo(rightVersion);
+            }
+            return string.CompareOrdinal(left, right);
         }
     }
 }
