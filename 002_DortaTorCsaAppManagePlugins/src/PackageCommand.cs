@@ -73,10 +73,9 @@ namespace DortaTor.Csa.App.Manage.Plugins
         {
             var packageList = new Packages();
 
-            // The name pre-filter is case-sensitive and needs the pattern inside the name, so
-            // matches on description, tags or dependencies alone are dropped here. An empty
-            // pattern keeps every named package.
-            var items = packages.FindAll(p => p.PackageName != null && p.PackageName.Contains(searchPattern));
+            // The pre-filter keeps every named package; IsMatch then tests the pattern against
+            // name, description, tags, dependencies and version.
+            var items = packages.FindAll(p => p.PackageName != null);
 
             foreach (var package in items)
             {
@@ -156,6 +155,17 @@ namespace DortaTor.Csa.App.Manage.Plugins
         private static bool IsSearchForAny(string searchTerms)
         {
             return string.IsNullOrWhiteSpace(GetSearchPattern(searchTerms));
+        }
+
+        private static int CompareVersions(string left, string right)
+        {
+            global::System.Version leftVersion, rightVersion;
+            if (global::System.Version.TryParse(left, out leftVersion) && global::System.Version.TryParse(right, out rightVersion))
+            {
+                return leftVersion.CompareTo(rightVersion);
+            }
+
+            return left.CompareTo(right);
         }
         #endregion
 
@@ -306,9 +316,9 @@ namespace DortaTor.Csa.App.Manage.Plugins
                     {
                         // what version is installed?
                         var localPackage = NuGetPackagesDataProvider.GetLocallyInstalledPackage(package.PackageName);
-                        // Ordinal string comparison, so "10.0" is not seen as newer than "9.0". A
+                        // Versions are compared numerically when both parse, else as text. A
                         // package whose version has not been read is skipped.
-                        if (localPackage.Version != null && localPackage.Version.CompareTo(package.Version) < 0)
+                        if (localPackage.Version != null && CompareVersions(localPackage.Version, package.Version) < 0)
                         {
                             Trace.WriteLine("New version(s) available ? *yes*");
                             return true;
