@@ -35,8 +35,8 @@ namespace DortaTor.Csa.App.Manage.Plugins
 
         public static Packages Deserialize(string xml)
         {
-            // The text is encoded as ASCII, so non-ASCII characters become '?' before parsing.
-            using (var textMemoryStream = new MemoryStream(Encoding.ASCII.GetBytes(xml)))
+            // The text is encoded as UTF-8, so non-ASCII characters are preserved before parsing.
+            using (var textMemoryStream = new MemoryStream(Encoding.UTF8.GetBytes(xml)))
             {
                 var xmlSerializer = new XmlSerializer(typeof(Packages));
                 // DTDs and external resolution are turned off, so XML containing a DTD fails to
