@@ -146,7 +146,7 @@ namespace DortaTor.Csa.Hardware.UsbiSupport.Protocol
                         ArrayExtensions.Fill<byte>(this.writeBytes, 0xFF, writeByteSize);
                     }
                     int index;
-                    for (index = 0; index < writeWordCount; index++)
+                    for (index = 0; index < readWordCount; index++)
                     {
                         Array.Copy(this.writeBytes, index * writeBuffer.Length, writeBuffer, 0, writeBuffer.Length);
                         Array.Reverse(writeBuffer);
