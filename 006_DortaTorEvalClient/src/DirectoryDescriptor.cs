@@ -30,16 +30,16 @@ namespace DortaTor.EvalClient
 			{
 				if (this.IsLocal)
 				{
-					// Returns true when the directory has files, the opposite of what the name
-					// suggests; the local branch ignores subdirectories.
-					return Directory.GetFiles(this.FullPath).Count() > 0;
+					// Returns true when the directory has no files; the local branch ignores
+					// subdirectories.
+					return Directory.GetFiles(this.FullPath).Count() == 0;
 				}
 				else
 				{
 					var sftpclient = SftpClientFactory.Get(this.Host, this.Username, this.Password);
-					// The remote listing counts every entry, including directories and any "." or
-					// ".." entries the server returns.
-					return sftpclient.ListDirectory(this.FullPath, null).Count() > 0;
+					// The remote listing counts every entry, including directories, but not the "."
+					// or ".." entries the server returns.
+					return sftpclient.ListDirectory(this.FullPath, null).Count(f => f.Name != "." && f.Name != "..") == 0;
 				}
 			}
 		}
