@@ -97,9 +97,8 @@ namespace DortaTor.EvalClient
             // Exclude files that already exist at the destination
             foreach (string srcFile in srcFiles) {
                 // The destination path is the source path with the source root swapped for the
-                // destination root. Replace removes every occurrence of the root, not just the
-                // leading one.
-                string dstFile = dstDir.FullPath + srcFile.Replace(srcDir.FullPath, String.Empty);
+                // destination root. Only the leading occurrence of the root is removed.
+                string dstFile = dstDir.FullPath + (srcFile.StartsWith(srcDir.FullPath, StringComparison.Ordinal) ? srcFile.Substring(srcDir.FullPath.Length) : srcFile.Replace(srcDir.FullPath, String.Empty));
                 FileDescriptor src = new FileDescriptor(srcFile, srcDir.Host, srcDir.Username, srcDir.Password);
                 FileDescriptor dst = new FileDescriptor(dstFile, dstDir.Host, dstDir.Username, dstDir.Password);
 
@@ -119,27 +118,28 @@ namespace DortaTor.EvalClient
                 // Sizes are read through the local file system, so this sum assumes the source
                 // files are local.
                 long numBytesToCopy = filesToCopy.Select(fileName => new System.IO.FileInfo(fileName).Length).Sum();
-                SshClient client = new SshClient(dstDir.Host, dstDir.Username, dstDir.Password);
-                client.Connect();
-                // Get disk usage on the target (df -h)
-                // -h:
-                //  "Human-readable output.Use unit suffixes: Byte, Kibibyte(K),
-                //  Mebibyte(M), Gibibyte(G), Tebibyte(T), Pebibyte(P), Exbibyte(E),
-                //  Zebibyte(Z), Yobibyte(Y)."
-                //  Defaults to units of 1,024 bytes (1 kB)
-                //
-                // Sample output of "df -h /":
-                //Filesystem             Size   Used  Avail Use% Mounted on
-                // /dev/sda6              25G   13G   11G  53% /
-                //
-                // The option -P is supposed to make parsing easier, but does not work on DT1
-                var cmd = client.CreateCommand("df -h /home/analog | tail -1");
-                cmd.Execute();
-                // If df fails, the check is skipped and the copy goes ahead.
-                if (cmd.ExitStatus == 0) {
-                    var bytesFree = DiskUsageParser.ParseDiskUsage(cmd.Result);
-                    if (bytesFree < numBytesToCopy) {
-                        return false;
+                using (SshClient client = new SshClient(dstDir.Host, dstDir.Username, dstDir.Password)) {
+                    client.Connect();
+                    // Get disk usage on the target (df -h)
+                    // -h:
+                    //  "Human-readable output.Use unit suffixes: Byte, Kibibyte(K),
+                    //  Mebibyte(M), Gibibyte(G), Tebibyte(T), Pebibyte(P), Exbibyte(E),
+                    //  Zebibyte(Z), Yobibyte(Y)."
+                    //  Defaults to units of 1,024 bytes (1 kB)
+                    //
+                    // Sample output of "df -h /":
+                    //Filesystem             Size   Used  Avail Use% Mounted on
+                    // /dev/sda6              25G   13G   11G  53% /
+                    //
+                    // The option -P is supposed to make parsing easier, but does not work on DT1
+                    var cmd = client.CreateCommand("df -h /home/analog | tail -1");
+                    cmd.Execute();
+                    // If df fails, the check is skipped and the copy goes ahead.
+                    if (cmd.ExitStatus == 0) {
+                        var bytesFree = DiskUsageParser.ParseDiskUsage(cmd.Result);
+                        if (bytesFree < numBytesToCopy) {
+                            return false;
+                        }
                     }
                 }
             }
@@ -147,7 +147,7 @@ namespace DortaTor.EvalClient
             // Descriptors are built again here, because only the path strings were kept from the
             // first pass.
             foreach (var srcFile in filesToCopy) {
-                string dstFile = dstDir.FullPath + srcFile.Replace(srcDir.FullPath, String.Empty);
+                string dstFile = dstDir.FullPath + (srcFile.StartsWith(srcDir.FullPath, StringComparison.Ordinal) ? srcFile.Substring(srcDir.FullPath.Length) : srcFile.Replace(srcDir.FullPath, String.Empty));
                 FileDescriptor src = new FileDescriptor(srcFile, srcDir.Host, srcDir.Username, srcDir.Password);
                 FileDescriptor dst = new FileDescriptor(dstFile, dstDir.Host, dstDir.Username, dstDir.Password);
 
