@@ -30,7 +30,7 @@ namespace DortaTor.EvalClient
                     serverPath = new DirectoryDescriptor(ServerDir, "localhost", "", "").GetLatestFileVersion(ServerName);
                 }
 
-                var process = new Process();
+                using (var process = new Process()) {
                 ProcessStartInfo startInfo = new ProcessStartInfo(serverPath, "--version");
                 startInfo.UseShellExecute = false;
                 startInfo.RedirectStandardOutput = true;
@@ -40,6 +40,7 @@ namespace DortaTor.EvalClient
                 // the pipe and stop the process.
                 process.WaitForExit();
                 version = process.StandardOutput.ReadToEnd();
+                }
 
                 // [PLTF-2270] This only works if we have all four parts, make sure we do before we create the object
                 while ((version).Split('.').Length < 4) {
