@@ -88,6 +88,10 @@ namespace DortaTor.EvalClient
                 return output;
             } else {
                 // We need to recursively clone every public field in the class
+                // A class without a public parameterless constructor cannot be copied this way,
+                // so it is returned as it is.
+                if (objType.GetConstructor(Type.EmptyTypes) == null)
+                    return obj;
                 var temp = Activator.CreateInstance(objType);
                 foreach (var f in obj.GetType().GetFields()) {
                     var tempFieldVal = f.GetValue(obj);
