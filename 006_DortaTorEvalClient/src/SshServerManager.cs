@@ -22,8 +22,9 @@ namespace DortaTor.EvalClient
             get {
                 // PLTF-2264 switch to "netstat -tulpn" instead of "lsof -i4tcp"
                 string pid = RunCommand("pgrep -f " + ShellQuote(ServerName), true);
+                pid = string.Join("|", pid.Split(new[] { '\n', '\r', ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries));
                 bool run1 = pid.Length > 0;
-                pid = RunCommand("netstat -tulpn | grep "+pid, true);
+                pid = RunCommand("netstat -tulpn | grep -E " + ShellQuote("[[:space:]](" + pid + ")/"), true);
                 bool run2 = pid.Length > 0;
                 return (run1 && run2);
             }
@@ -122,8 +123,10 @@ namespace DortaTor.EvalClient
             }
 
             SshClient client = new SshClient(Host, Username, Password);
+            SshCommand cmd = null;
+            try {
             client.Connect();
-            SshCommand cmd = client.CreateCommand(command);
+            cmd = client.CreateCommand(command);
 
             if (synchronous) {
                 cmd.Execute();
@@ -135,6 +138,12 @@ namespace DortaTor.EvalClient
             client.Disconnect();
 
             return cmd.Result;
+            } finally {
+                if (cmd != null) {
+                    cmd.Dispose();
+                }
+                client.Dispose();
+            }
         }
     }
 }
