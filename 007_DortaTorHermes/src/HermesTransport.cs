@@ -207,7 +207,7 @@ namespace DortaTor.Hermes
                 {
                     bufferWrapper.Clear();
 
-                    // When the size is rejected, the payload stays unread on the stream and
+                    // When the size is rejected, the payload is read and discarded and
                     // BufferOverrun is returned.
                     if (bufferWrapper.SafeToAdvance(messageSize))
                     {
@@ -216,6 +216,13 @@ namespace DortaTor.Hermes
                     }
                     else
                     {
+                        var scratch = new byte[Math.Max(1, Math.Min(bufferWrapper.Buffer.Length, (long)messageSize))];
+                        for (long remaining = messageSize; remaining > 0; )
+                        {
+                            int chunk = (int)Math.Min(remaining, scratch.Length);
+                            ReadFromStream(stream, scratch, chunk);
+                            remaining -= chunk;
+                        }
                         receiveStatus = ErpcStatus.kErpcStatus_BufferOverrun;
                     }
                 }
