@@ -174,11 +174,11 @@ namespace DortaTor.Peitho
         /// </summary>
         public void TrackParentValues()
         {
-            // Clearing the fields makes a child's getters fall back to its parent; the timeout is
-            // left as it is.
+            // Clearing the fields makes a child's getters fall back to its parent.
             if(!this.IsRoot)
             {
                 this.ipEndPoint = null;
+                this.timeout_ms = null;
                 this.errorHandler = null;
                 this.errorRetriever = null;
                 this.logger = null;
