@@ -78,7 +78,7 @@ namespace DortaTor.Peitho
                 return hash;
             }
             // Only public fields, then public properties; cyclic references recurse without end,
-            // and indexed properties throw.
+            // and indexed properties are skipped.
             FieldInfo[] myFields = obj.GetType().GetFields();
             foreach (FieldInfo fi in myFields)
             {
@@ -87,6 +87,10 @@ namespace DortaTor.Peitho
             PropertyInfo[] myProperties = obj.GetType().GetProperties();
             foreach (PropertyInfo pi in myProperties)
             {
+                if (pi.GetIndexParameters().Length > 0)
+                {
+                    continue;
+                }
                 hash = Hash(hash, Hash(pi.GetValue(obj)));
             }
             return hash;
