@@ -71,7 +71,7 @@ namespace DortaTor.Rosetta.ArrayShapeDiscriminators
                 {
                     // Each element is turned into a double so zero can be tested the same way for
                     // every primitive and enum type; an element that cannot convert throws.
-                    satisfactionCount = all.Count(e => 0d == (double)Convert.ChangeType(e, typeof(double)));
+                    satisfactionCount = all.Count(e => 0d == (e is char ? (double)(char)e : (double)Convert.ChangeType(e, typeof(double))));
                     if (CheckSatisfied(satisfactionCount, length))
                     {
                         return ArrayShapes.Vertical;
@@ -185,6 +185,10 @@ namespace DortaTor.Rosetta.ArrayShapeDiscriminators
             else if (elementType.IsEnum)
             {
                 return Enum.Parse(elementType, "0");
+            }
+            else if (elementType.IsValueType && !typeof(IConvertible).IsAssignableFrom(elementType))
+            {
+                return Activator.CreateInstance(elementType);
             }
             // Gives a zero of the element type itself, so 0 becomes 0.0 for a double and 0 for a
             // byte.
