@@ -16,6 +16,21 @@ namespace DortaTor.Rosetta.CodeProviders
         protected TcpServerProperties ServerProperties { get; }
         protected SnippetProvider SnippetProvider { get; }
 
+        private string EscapeLiteral(string value, string delimiter)
+        {
+            if (value == null)
+            {
+                return value;
+            }
+            // MATLAB takes backslashes literally and doubles a quote inside a char literal.
+            if (this.SnippetProvider is MatlabSnippetProvider)
+            {
+                return value.Replace(delimiter, delimiter + delimiter);
+            }
+            var escaped = value.Replace("\\", "\\\\");
+            return string.IsNullOrEmpty(delimiter) ? escaped : escaped.Replace(delimiter, "\\" + delimiter);
+        }
+
         protected virtual void WriteCreateServerManagerCode(StringBuilder builder)
         {
             // Virtual so that a language can emit a different constructor call. The argument names
@@ -31,9 +46,9 @@ namespace DortaTor.Rosetta.CodeProviders
             var declaration = this.SnippetProvider._declaration;
             var s_delim = this.SnippetProvider._stringDelimiter;
 
-            builder.AppendLine(prefix + declaration + "username = " + s_delim + this.ServerProperties._username + s_delim + suffix);
-            // The password is written verbatim into the generated script as a string literal.
-            builder.AppendLine(prefix + declaration + "password = " + s_delim + this.ServerProperties._password + s_delim + suffix);
+            builder.AppendLine(prefix + declaration + "username = " + s_delim + EscapeLiteral(this.ServerProperties._username, s_delim) + s_delim + suffix);
+            // The password is written into the generated script as an escaped string literal.
+            builder.AppendLine(prefix + declaration + "password = " + s_delim + EscapeLiteral(this.ServerProperties._password, s_delim) + s_delim + suffix);
             // Backslashes are turned into forward slashes so the path needs no escaping inside the
             // target language's string literal.
             builder.AppendLine(prefix + declaration + "serverLocation = " + s_delim + this.ServerProperties._server_path.Replace('\\', '/') + s_delim + suffix);
@@ -54,7 +69,7 @@ namespace DortaTor.Rosetta.CodeProviders
     }
 
     /// <summary>
-    /// Immutable after construction. All values are kept as strings and emitted verbatim, without
+    /// Immutable after construction. All values are kept as strings and emitted without
     /// validation.
     /// </summary>
     public sealed class TcpServerProperties
