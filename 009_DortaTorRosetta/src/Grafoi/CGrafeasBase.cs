@@ -124,7 +124,7 @@ namespace DortaTor.Rosetta.Grafoi
             builder.Append($"{Environment.NewLine}#define AUTOGENERATOR_ERROR_HANDLER(errorCode) {CustomErrorHandling}{Environment.NewLine}");
             // sizeof(buffer) gives the full size only when buffer is a true array in scope, not a
             // pointer.
-            builder.Append($"{Environment.NewLine}#define READ_BINARY_FILE(filename, buffer) {{ FILE *ptr; ptr = fopen(filename, \"rb\"); fread(buffer, sizeof(buffer), sizeof(char), ptr); }}{Environment.NewLine}");
+            builder.Append($"{Environment.NewLine}#define READ_BINARY_FILE(filename, buffer) {{ FILE *ptr; ptr = fopen(filename, \"rb\"); if (ptr != NULL) {{ fread(buffer, sizeof(buffer), sizeof(char), ptr); fclose(ptr); }} }}{Environment.NewLine}");
             codeBuilder.AddCodeSnippet(new CodeSnippet(builder.ToString(), CodeSnippetType.UtilityFunction));
         }
 
@@ -405,14 +405,25 @@ namespace DortaTor.Rosetta.Grafoi
             if (null == asBytes)
                 throw new Exception($"Tried to write {obj} as string. Object was type {type.FullName} but must be byte array.");
 
-            // NUL bytes are dropped, so the literal holds only the visible characters, e.g. {65,0}
-            // becomes { 'A' }.
-            string value = $"{{ {string.Join(", ", asBytes.Select(x => (char)x).Where(x => x != '\0').Select(x => $"'{x}'"))} }}";
-
-            if (IsoCppCompliant)
-                value = Regex.Replace(value, "'\\\\'", "'\\\\'");
+            // Every byte becomes an escaped char literal, NUL bytes included, e.g. {65,0}
+            // becomes { 'A', '\0' }.
+            string value = $"{{ {string.Join(", ", asBytes.Select(x => (char)x).Select(CharLiteral))} }}";
 
             return value;
+        }
+
+        private static string CharLiteral(char c)
+        {
+            switch (c)
+            {
+                case '\0': return "'\\0'";
+                case '\\': return "'\\\\'";
+                case '\'': return "'\\''";
+                case '\n': return "'\\n'";
+                case '\r': return "'\\r'";
+                case '\t': return "'\\t'";
+                default: return $"'{c}'";
+            }
         }
 
         protected override string FieldInitializer(string fieldName, string fieldValue)
