@@ -322,7 +322,7 @@ namespace DortaTor.Rosetta.Grafoi
         }
 
         protected override void WriteInvokeTask(ProcedureCallCodeBuilder main, ICodeTask task, Dictionary<object, string> namedDevices) {
-            var writeString = $"{Indenter.Indent(3)}{task.Name}Class.{task.Name}({DevicesToInvocation(task, namedDevices)});" + Environment.NewLine;
+            var writeString = $"{Indenter.Indent(3)}{GetCsClassNameForTask(task)}.{task.Name}({DevicesToInvocation(task, namedDevices)});" + Environment.NewLine;
             main.AddCodeSnippet(new CodeSnippet(writeString, CodeSnippetType.MethodInvocation));            
         }
 
@@ -366,7 +366,7 @@ namespace DortaTor.Rosetta.Grafoi
         protected override string StructOpener(Type type, object obj) => $"new {base.StructOpener(type, obj)}";
         protected override string PrimitiveToExplicitValue(Type type, object obj) {
             if (obj == null)
-                return "NULL";
+                return "null";
             // C# needs lower-case literals, but bool.ToString gives "True"/"False".
             if (obj is bool || obj is bool?)
                 return obj.ToString().ToLower();
