@@ -226,10 +226,10 @@ namespace DortaTor.Rosetta.Grafoi {
 					builtString.AppendLine(PrintFStringVariableName + " = \"[ \"" + concatenator + PrintStringConcatenator + Dereference(type.GetElementType(), array.GetValue(0), indexStr) + LineSuffix());
 					string indexerVariableName = mainvariableStr + "_indexer";
 					// The loop index stands in for every element after the first, so the
-					// per-element text is taken from element 1 only; all elements are assumed to
+					// per-element text is taken from element 1 (element 0 if alone); all elements are assumed to
 					// print alike.
 					indexStr = mainvariableStr + ArrayDereference(indexerVariableName);
-					int j = 1;
+					int j = array.Length > 1 ? 1 : 0;
 					// The loop runs from index 1 up to the length, since index 0 was already
 					// appended above.
 					builtString.AppendLine(ForLoop(indexerVariableName, 1, (obj as Array).Length));
