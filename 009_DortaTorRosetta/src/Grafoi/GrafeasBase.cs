@@ -1187,7 +1187,7 @@ namespace DortaTor.Rosetta.Grafoi
             // Struct fields are written recursively, one per line at one deeper indent, each named
             // after its field. Anything that is not a struct falls back to the human-readable
             // value.
-            if (IsStruct(type, obj))
+            if (obj != null && IsStruct(type, obj))
             {
                 builder.Append(StructOpener(type, obj));
                 foreach (var field in StructFieldProvider.FieldEnumerator(type))
@@ -1400,10 +1400,11 @@ namespace DortaTor.Rosetta.Grafoi
                 // for an object not yet seen is numbered too.
                 if (isFirstDeclaration || !namesByObject.ContainsKey(obj))
                 {
-                    // The suffix comes from the number of objects recorded under this base name,
+                    // The suffix comes from the number of names recorded under this base name,
                     // not from the indexer. Names therefore depend on the order in which
                     // declarations happen.
                     variableName = $"{variableName}_{namesByObject.Count + 1}";
+                    if (namesByObject.TryGetValue(obj, out var previousName)) namesByObject[new object()] = previousName;
                     namesByObject[obj] = variableName;
                 }
                 else
