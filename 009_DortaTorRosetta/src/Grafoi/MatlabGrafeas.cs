@@ -306,7 +306,7 @@ namespace DortaTor.Rosetta.Grafoi
             // String buffers are rebuilt at their full byte length with trailing NUL characters
             // dropped from the literal.
             if (IsString(obj))
-                return string.Format("build_str_buff({0}, '{1}')", (obj as byte[]).Length, // Buffer Size
+                return string.Format("build_str_buff({0}, {{'{1}'}})", (obj as byte[]).Length, // Buffer Size
                     Encoding.Default.GetString(obj as byte[]).Trim('\0'));                 // String Assignment within buffer
             return obj.ToString();
         }
@@ -409,7 +409,7 @@ namespace DortaTor.Rosetta.Grafoi
             string CLIENT_DIRECTORY = GetClientDirectory(assemblyList);
             var imports = new List<string> { "clr", "System", "sys", "os", "time" };
             imports.ForEach((x) => builder.AppendLine("import " + x));
-            builder.AppendLine("from System import Array, Enum, Boolean, SByte, Byte, Int16, UInt16, Int32, UInt32, Int64, UInt64");
+            builder.AppendLine("from System import Array, Enum, Boolean, SByte, Byte, Int16, UInt16, Int32, UInt32, Int64, UInt64, Single, Double");
             builder.AppendLine();
             builder.AppendLine($"INSTALL_DIRECTORY = '{INSTALL_DIRECTORY}'");
             builder.AppendLine($"CLIENT_DIRECTORY = '{CLIENT_DIRECTORY}'");
