@@ -11,9 +11,18 @@ namespace DortaTor.Rosetta
         public static bool IsZero(this object self)
         {
             // Accepts any IConvertible, so false and the string "0" count as zero; null gives
-            // false, and a non-numeric string throws during the conversion.
-            return self is IConvertible doubleLike &&
-                   0.0 == (double)System.Convert.ChangeType(doubleLike, typeof(double));
+            // false, and a value that cannot be converted, such as a non-numeric string, gives false.
+            if (!(self is IConvertible doubleLike))
+                return false;
+
+            try
+            {
+                return 0.0 == (double)System.Convert.ChangeType(doubleLike, typeof(double));
+            }
+            catch (Exception e) when (e is InvalidCastException || e is FormatException || e is OverflowException)
+            {
+                return false;
+            }
         }
 
         public static bool IsDefaultConstructor(this object self, Type type)
