@@ -142,7 +142,7 @@ namespace DortaTor.Rosetta
         {
             var codeSnippets = this.CodeSnippets.OrderBy(x =>
             {
-                x.Code.Trim();
+                x.Code?.Trim();
                 // OrderBy is stable, so snippets of the same ordering keep their insertion order.
                 return -GetCodeSnippetTypeOrdering(x.SnippetType);
             }).ToList();
