@@ -45,7 +45,7 @@ namespace DortaTor.Rosetta.VariableNameProviders
             if (VariableNameElements.HasFlag(VariableNameElements.EnumParameterValues))
                 // only care about enum parameters
                 elements.AddRange(logEntry.ArgumentsBefore
-                        .Where(a => a.Key.ParameterType?.IsEnum == true)
+                        .Where(a => a.Key.ParameterTypeNotByRef()?.IsEnum == true)
                         .Select(a =>
                         {
                             var enumPrefix = LongestCommonPrefix(a.Key.ParameterTypeNotByRef());
