@@ -515,9 +515,9 @@ namespace Chip.AD9576
                     }
                     else
                     {
-                        // An R0 of 0 read from the register would divide by zero here. The R0
-                        // virtual parameter itself limits entries to 1–63.
-                        div = vco_d / r0_div;
+                        // An R0 of 0 read from the register is reported as 0 Hz rather than
+                        // dividing. The R0 virtual parameter itself limits entries to 1–63.
+                        div = r0_div == 0 ? 0 : vco_d / r0_div;
                     }
                     target.SetData(Fin_pfd.UniqueId, div);
 
