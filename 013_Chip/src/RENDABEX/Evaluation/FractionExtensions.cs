@@ -104,8 +104,8 @@ namespace RENDABEX.Evaluation
             }
             else if (value.Reduced.Denominator == 1)
             {
-                // This prints the unreduced numerator. For example, 4/2 prints as "4", not "2".
-                s = value.Numerator.ToString();
+                // This prints the reduced numerator. For example, 4/2 prints as "2".
+                s = value.Reduced.Numerator.ToString();
             }
             else if ((value.Numerator > value.Denominator) && ((fmt == fractionStringFormat.Mixed_Number)))
             {
