@@ -170,6 +170,11 @@ namespace RENDABEX.Evaluation
             // Equality compares the stored terms, not the values. So 1/2 == 2/4 is false unless
             // both sides have been reduced first. Operations that return Reduced results compare
             // consistently.
+            if (ReferenceEquals(f1, null))
+            {
+                return ReferenceEquals(f2, null);
+            }
+
             return f1.Equals(f2);
         }
 
