@@ -128,11 +128,24 @@ namespace DeviceViewDesigner.Communication
         
         private void EndTask()
         {
+            if (this.task == null)
+            {
+                return;
+            }
+
             this.tokenSource.Cancel();
 
             // Closing the pipe is what unblocks WaitForConnection or ReadLine in the server
             // thread, because the loop only checks the token after an exception.
             this.server.Close();     //Will force exception in server thread
+
+            if (this.task.Id == Task.CurrentId)
+            {
+                this.tokenSource.Dispose();
+                this.tokenSource = null;
+                this.task = null;
+                return;
+            }
 
             try
             {
@@ -161,6 +174,8 @@ namespace DeviceViewDesigner.Communication
             {
                 this.tokenSource.Dispose();
                 this.task.Dispose();
+                this.tokenSource = null;
+                this.task = null;
             }
         }
 
