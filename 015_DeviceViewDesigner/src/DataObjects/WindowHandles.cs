@@ -55,9 +55,8 @@ namespace DeviceViewDesigner.DataObjects
 
         public override int GetHashCode()
         {
-            // Mixes in the reference-based base hash, so two instances with equal handles may
-            // still hash differently.
-            return base.GetHashCode().CombineHash(MainViewHandle.GetHashCode()).CombineHash(ToolbarHandle.GetHashCode());
+            // Combines only the handle hashes, so two instances with equal handles hash alike.
+            return MainViewHandle.GetHashCode().CombineHash(ToolbarHandle.GetHashCode());
         }
     }
 }
