@@ -270,10 +270,9 @@ namespace DeviceViewDesigner.Views
             }
             else
             {
-                var type = focusedElement.GetType();
                 // TextBox and combo boxes keep the wheel for their own use; any other focused
                 // element lets the ScrollViewer scroll instead.
-                if (!type.IsInstanceOfType(new TextBox()) && !type.IsInstanceOfType(new RadComboBox()) && !type.IsInstanceOfType(new RadComboBoxItem()))
+                if (!(focusedElement is TextBox) && !(focusedElement is RadComboBox) && !(focusedElement is RadComboBoxItem))
                 {
                     this.ScrollWheel(scrollViewer, e);
                 }
