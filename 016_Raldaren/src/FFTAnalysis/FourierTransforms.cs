@@ -58,12 +58,14 @@ namespace FFTAnalysis
             int length
             , ref double input
             , ref double output
-            , int forwardOrReverse
             , uint flags
             );
 
         [DllImport("libfftw3-3-32.dll", CallingConvention = CallingConvention.Cdecl)]
         protected static extern void fftw_execute(System.IntPtr plan);
+
+        [DllImport("libfftw3-3-32.dll", CallingConvention = CallingConvention.Cdecl)]
+        private static extern void fftw_destroy_plan(System.IntPtr plan);
 
         /// <summary>
         /// Input is interleaved real, imaginary pairs; output holds one squared magnitude per
@@ -88,6 +90,8 @@ namespace FFTAnalysis
                 int forwardOrReverse = (int)fftw_direction.FFTW_FORWARD; // forward is -1, reverse is 1
 
                 //http://www.fftw.org/fftw3_doc/Complex-One_002dDimensional-DFTs.html#Complex-One_002dDimensional-DFTs
+                GCHandle inputHandle = GCHandle.Alloc(input, GCHandleType.Pinned);
+                GCHandle outputHandle = GCHandle.Alloc(output, GCHandleType.Pinned);
                 System.IntPtr plan = fftw_plan_dft_1d(length / 2, ref input[0], ref output[0], forwardOrReverse, FFTW_FLAGS);
 
                 // popul plan
@@ -98,6 +102,9 @@ namespace FFTAnalysis
 
                 // run plan
                 fftw_execute(plan);
+                fftw_destroy_plan(plan);
+                inputHandle.Free();
+                outputHandle.Free();
 
                 // The squared magnitude is left as power, which is why dB uses 10*log10.
                 for (int idx = 0; idx < length / 2; ++idx)
@@ -128,12 +135,9 @@ namespace FFTAnalysis
                 // writes.
                 double[] output = new double[(length * 2) + 1];
                 
-                //http://www.fftw.org/fftw3_doc/Complex_002dformat-DFTs.html#Complex_002dformat-DFTs
-                int forwardOrReverse = (int)fftw_direction.FFTW_BACKWARD; // forward is -1, reverse is 1
-
                 //http://www.fftw.org/fftw3_doc/Real_002ddata-DFTs.html#Real_002ddata-DFTs
                 //http://www.fftw.org/fftw3_doc/Planner-Flags.html#Planner-Flags
-                System.IntPtr plan = fftw_plan_dft_r2c_1d(length, ref input[0], ref output[0], forwardOrReverse, FFTW_FLAGS);
+                System.IntPtr plan = fftw_plan_dft_r2c_1d(length, ref input[0], ref output[0], FFTW_FLAGS);
 
                 // popul plan
                 //http://www.fftw.org/fftw3_doc/Dummy-Arrays.html#Dummy-Arrays
@@ -143,6 +147,7 @@ namespace FFTAnalysis
 
                 // run plan
                 fftw_execute(plan);
+                fftw_destroy_plan(plan);
 
                 //http://www.fftw.org/fftw3_doc/DFTs-of-Real-Data.html
                 //    output[0] was 32bit int cast as double, meaning it was DC aka 0 Hz
