@@ -65,11 +65,11 @@ namespace FFTAnalysis
         /// </summary>
         public static int IndexOfMaxValue(double[] array, IEnumerable<int> iterator)
         {
-            // Only bins in the iterator are checked, but array[0] is the starting maximum, so 0
-            // wins if nothing there is larger.
+            // Only bins in the iterator are checked; 0 is returned if the iterator yields no
+            // larger value than negative infinity.
             if (0 == array.Length)
                 return 0;
-            double tempMax = array[0];
+            double tempMax = double.NegativeInfinity;
             int result = 0;
             foreach (int o in iterator)
             {
