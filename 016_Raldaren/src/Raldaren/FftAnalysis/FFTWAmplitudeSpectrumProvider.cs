@@ -61,7 +61,7 @@ namespace Raldaren.FftAnalysis
             {
                 if (getPhaseSpectrum)
                 {
-                    phaseSpecturm = new double[amplitudeSpectrum.Length];
+                    phaseSpecturm = new double[timeDomainData.Length / 2];
                     amplitudeSpectrum = FourierTransforms.ComplexFFTW(timeDomainData, phaseSpecturm);
                 }
                 else
@@ -73,7 +73,7 @@ namespace Raldaren.FftAnalysis
             {
                 if (getPhaseSpectrum)
                 {
-                    phaseSpecturm = new double[amplitudeSpectrum.Length];
+                    phaseSpecturm = new double[timeDomainData.Length];
                     amplitudeSpectrum = FourierTransforms.RealFFTW(timeDomainData, phaseSpecturm);
                 }
                 else
