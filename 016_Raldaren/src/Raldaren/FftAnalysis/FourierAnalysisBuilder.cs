@@ -449,6 +449,7 @@ namespace Raldaren.FftAnalysis
                 inconstantErrorCalc = inconstantErrorCalc, 
                 
                 isComplexToReal = isComplexToReal, 
+                isPhaseInfoProvided = isPhaseInfoProvided, 
                 isSampleDataComplex = isSampleDataComplex, 
                 
                 largestSpurCalc = largestSpurCalc, 
