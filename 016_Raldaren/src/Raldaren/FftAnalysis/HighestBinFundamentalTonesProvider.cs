@@ -36,8 +36,8 @@ namespace Raldaren.FftAnalysis
             for (int j = 0; j < numberOfTones; j++)
             {
                 int maxBin = SpectralAnalysis.IndexOfMaxExcept(fftAnalysis, exceptions.ToArray());
-                ISpur maxSpur = new AmplitudelessSpur(fftAnalysis, maxBin, "Temp", SpurTypes.Fundamental);
                 double rawFrequency = fftAnalysis.BinLocationToFrequency(maxBin);
+                ISpur maxSpur = new AmplitudelessSpur(fftAnalysis, rawFrequency, "Temp", SpurTypes.Fundamental);
                 // The bin frequency is mapped back through the inverse transform, so tones are
                 // reported on the input side, like the fixed provider's tones.
                 double maxUntransformedFrequency = fftAnalysis.InverseTransform(rawFrequency);
