@@ -143,8 +143,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9122
                 else
                 {
                     // A resource that matches no known name and is not a generic NI-VISA entry
-                    // ends the whole scan, leaving later resources unchecked.
-                    return;
+                    // is skipped, and the scan goes on with later resources.
+                    continue;
                 }
 			}
 		}
