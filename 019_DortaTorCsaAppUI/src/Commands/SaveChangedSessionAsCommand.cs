@@ -41,9 +41,10 @@ namespace DortaTor.Csa.App.UI.Commands
 
             var result = HandleUnsavedTransaction(saveSessionAsTransaction, dialogService);
 
-            // The user declining or cancelling the prompt sets Abort, so a caller such as a close
-            // or open flow can stop.
-            if (result == MessageBoxResult.No || result == MessageBoxResult.Cancel)
+            // The user declining or cancelling the prompt, or a save that did not complete, sets
+            // Abort, so a caller such as a close or open flow can stop.
+            if (result == MessageBoxResult.No || result == MessageBoxResult.Cancel
+                || (result == MessageBoxResult.Yes && (ActiveSession.HasChanged || saveSessionAsTransaction.HasException)))
             {
                 Abort = true;
             }
