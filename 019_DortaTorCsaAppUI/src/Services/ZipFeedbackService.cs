@@ -87,21 +87,25 @@ namespace DortaTor.Csa.App.UI.Services
                 }
             }
 
-            new Action(() =>
+            try
             {
-                // Copies keep only the file name, so two attachments with the same name collide
-                // and File.Copy throws.
-                attachments?.ToList().ForEach(a => File.Copy(a, Path.Combine(tempDir, Path.GetFileName(a))));
-                ZipFile.CreateFromDirectory(tempDir, filePath, CompressionLevel.Fastest, includeBaseDirectory: false);
-            }).ThrowOnError(inner =>
+                new Action(() =>
+                {
+                    // Copies keep only the file name, so two attachments with the same name collide
+                    // and File.Copy throws.
+                    attachments?.ToList().ForEach(a => File.Copy(a, Path.Combine(tempDir, Path.GetFileName(a))));
+                    ZipFile.CreateFromDirectory(tempDir, filePath, CompressionLevel.Fastest, includeBaseDirectory: false);
+                }).ThrowOnError(inner =>
+                {
+                    TraceLogger.WriteLine("Error zipping report: {0}", inner);
+                    return new InvalidOperationException("Could not zip issue report.", inner);
+                });
+            }
+            finally
             {
-                TraceLogger.WriteLine("Error zipping report: {0}", inner);
-                return new InvalidOperationException("Could not zip issue report.", inner);
-            });
-
-            // Runs only when zipping succeeded. If ThrowOnError throws, this line is never reached
-            // and the temp folder stays behind.
-            ApplicationDataPathSettings.DeleteTempDirectory(tempDir);
+                // Runs whether or not zipping succeeded, so the temp folder does not stay behind.
+                ApplicationDataPathSettings.DeleteTempDirectory(tempDir);
+            }
         }
         #endregion
 
