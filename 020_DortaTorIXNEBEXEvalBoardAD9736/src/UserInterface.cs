@@ -228,8 +228,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9736
             device.RunIfType<IDPGControllerDevice>(
                 d =>
                 {
-                    Form_idlePattern form = new Form_idlePattern(d);
-                    form.ShowDialog(this);
+                    using (Form_idlePattern form = new Form_idlePattern(d))
+                    {
+                        form.ShowDialog(this);
+                    }
                 }
             );
         }
