@@ -69,6 +69,12 @@ namespace DortaTor.IXNEBEX.PluginFinder {
                                         "\n" + e.StackTrace);
                         continue;
                     }
+                    catch (FileLoadException e) {
+                        Trace.WriteLine("Attempted to load dll " + assemblyPath +
+                                        " failed, the file could not be loaded\n " + e.Message +
+                                        "\n" + e.StackTrace);
+                        continue;
+                    }
                     // Keyed by simple name: the first file seen with a given name wins.
                     AssemblyReferences.TryGetValue(reference.Name, out existingReference);
                     // Same simple name with a different full name, such as another version or key,
