@@ -382,7 +382,7 @@ namespace DortaTor.Csa.Hardware.UnifiedSpiMaster.HsdacSpiMaster
                 : 4u + (uint)EnforceBlockSize(this.readBytesPerTransfer, 4);
 
             // get the # of images we can transfer in the BRAM block
-            var transferImageMax = (int)(EnforceLowerBlockSize((long)this.MaxBufferByteSize, this.FpgaMemory.MinBlockByteSize) / transferSize) - 1;
+            var transferImageMax = Math.Max(1, (int)(EnforceLowerBlockSize((long)this.MaxBufferByteSize, this.FpgaMemory.MinBlockByteSize) / transferSize) - 1);
 
             // loop doing bounded writes to HSDAC of ImageSize * Count
             long writeIndex = 0;
