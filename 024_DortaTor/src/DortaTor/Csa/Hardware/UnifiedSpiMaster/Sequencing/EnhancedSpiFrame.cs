@@ -167,9 +167,8 @@ namespace DortaTor.Csa.Hardware.UnifiedSpiMaster.Sequencing
 
         public EnhancedSpiFrame SetupDummyPhase(int byteCount, WireMode sdioWidth, bool ddrMode)
         {
-            // Same 2^26 limit as the data phase, although dummy_phs_length is only 2 bits wide;
-            // counts above 4 do not fit that field.
-            byteCount.AssertInRange(0, (int) Math.Pow(2, 26), nameof(byteCount));
+            // dummy_phs_length is only 2 bits wide holding count minus one, so 0..4 is the range.
+            byteCount.AssertInRange(0, 4, nameof(byteCount));
             return this.SetupPhase(this.dummyPhase, byteCount, sdioWidth, ddrMode);
         }
 
