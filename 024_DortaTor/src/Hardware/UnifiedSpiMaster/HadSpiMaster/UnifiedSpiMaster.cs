@@ -344,9 +344,13 @@ namespace Hardware.UnifiedSpiMaster.HadSpiMaster
             // Update the polarity
             if (peripheralSettings.ChipSelectPolarity == SpiChipSelectPolarity.ActiveHigh)
             {
-                // Only active-high sets the bit; re-registering an active-high index as active-low
-                // leaves the old bit set, because the bit is never cleared here.
+                // Active-high sets the bit; active-low clears it, so re-registering replaces the
+                // old polarity.
                 this.chipPolarity = this.SetBit(this.chipPolarity, index);
+            }
+            else
+            {
+                this.chipPolarity = this.ClearBit(this.chipPolarity, index);
             }
         }
 
@@ -774,10 +778,10 @@ namespace Hardware.UnifiedSpiMaster.HadSpiMaster
             uint[] controlWords = new uint[TransactionControlWordLength];
             int index = 0;
             uint[] controlWordsPeripheral;
-            // TransferCount and TransferDelay are ORed without masking, so values above 0xFFFF
-            // spill into the address bits.
-            controlWords[index++] = spiAddress.SpiTransferCount | this.TransferCount;
-            controlWords[index++] = spiAddress.SpiTransferDelay | this.TransferDelay;
+            // TransferCount and TransferDelay are truncated to 16 bits, so they stay out of the
+            // address bits.
+            controlWords[index++] = spiAddress.SpiTransferCount | (this.TransferCount & 0xffff);
+            controlWords[index++] = spiAddress.SpiTransferDelay | (this.TransferDelay & 0xffff);
             // This check applies only to an Fx3SpiAddress, whose MSB register shares its address
             // with the scratch register.
             if (this.ChipSelectCount > 65535 && spiAddress is Fx3SpiAddress)
