@@ -79,7 +79,7 @@ namespace DortaTor.HSC.SPI.Backend
                 return null;
             }
 
-            foreach (var p in parameterField)
+            foreach (var p in parameterField ?? new Parameter[0])
             {
                 if (p.Name.Equals(parameterName.ToUpper()) || p.Name.Equals(parameterName))
                 {
@@ -116,7 +116,7 @@ namespace DortaTor.HSC.SPI.Backend
                         }
                         catch (KeyNotFoundException)
                         {
-                            break;
+                            continue;
                         }
                         ReadRegister(reg);
                     }
