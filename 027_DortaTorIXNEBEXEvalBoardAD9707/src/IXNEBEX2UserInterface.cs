@@ -376,9 +376,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9707
                 if (!device.DataClockDetected)
                 {
                     MessageBox.Show("No Data Clock was detected. Slave download cannot finish.", "Data Clock Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    return;
                 }
-
+                else
                 try
                 {
                     device.StartPlayback();
