@@ -392,24 +392,43 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9707
             progressBar_downloadProgress.Value = progressBar_downloadProgress.Minimum;
 
             // Popup style is the auto-play flag, toggled by right-clicking play. Any exception
-            // from the automatic start is swallowed.
+            // from the automatic start is reported to the user.
             if (button_play.FlatStyle == FlatStyle.Popup)
             {
                 try
                 {
                     button_play_Click(button_play, null);
                 }
-                catch
-                { }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("An error occurred while attempting to start playback!\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    button_play.Enabled = true;
+                }
             }
+        }
+
+        private void RestoreControlsAfterFailedDownload()
+        {
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new Action(RestoreControlsAfterFailedDownload));
+                return;
+            }
+
+            this.Cursor = Cursors.Default;
+            this.timer_dcoDetect.Enabled = true;
+            button_play.Enabled = true;
+            button_download.Enabled = true;
+            vectorSelectionBoxI.Enabled = true;
+            progressBar_downloadProgress.Value = progressBar_downloadProgress.Minimum;
         }
 
         void device_DownloadDataVectorError(Exception ex)
         {
             MessageBox.Show("An error occured while attempting to download the data vector:\n\n" + ex.Message + "\n\nMany errors can be resolved by re-selecting the Port Configuration of the IXNEBEX, or by power-cycling the IXNEBEX.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-            // Run the completion handler so the controls and the timer come back after a failed
-            // download.
-            device_DownloadDataVectorAsyncCompleted();
+            // Restore the controls and the timer after a failed download without starting
+            // playback.
+            RestoreControlsAfterFailedDownload();
         }
 
         private void button_play_MouseUp(object sender, MouseEventArgs e)
