@@ -127,9 +127,9 @@ namespace DortaTor.Vector.Common
                         item = (short)item;
                         break;
                     case BitwiseOperations.ToUnsigned:
-                        // Convert.ToUInt16 range-checks instead of truncating: negative values or
-                        // values above 65535 throw OverflowException.
-                        item = Convert.ToUInt16(item);
+                        // Reinterprets the low 16 bits as unsigned, e.g. -1 becomes 0xFFFF
+                        // (65535); higher bits are dropped.
+                        item = unchecked((ushort)item);
                         break;
 
                 }
