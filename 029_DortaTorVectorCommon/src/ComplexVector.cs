@@ -27,9 +27,9 @@ namespace DortaTor.Vector.Common
         public override double[] GetACSpectrumAmplitudes()
         {
             var avg = data.Average(d => d.Real);
-            // The real-part mean is subtracted from both the real and imaginary parts before the
+            // The real-part mean is subtracted from the real parts only before the
             // transform; an empty array throws at the average.
-            var fft = Transforms.Fft(data.Select(d => d.Subtract(new ComplexDouble(avg, avg))).ToArray(data.Length), true);
+            var fft = Transforms.Fft(data.Select(d => d.Subtract(new ComplexDouble(avg, 0))).ToArray(data.Length), true);
             return fft.Select(c => c.Magnitude / data.Length).ToArray(fft.Length);
         }
     }
