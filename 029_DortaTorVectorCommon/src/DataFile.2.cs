@@ -216,6 +216,8 @@ namespace DortaTor.Vector.Common
             // Walks the MAT file header and its top-level data elements.
             System.IO.FileStream fs = new System.IO.FileStream(FilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             System.IO.BinaryReader reader = new System.IO.BinaryReader(fs);
+            try
+            {
 
             // Grab header 
             byte[] headerTextBytes = reader.ReadBytes(116);
@@ -247,12 +249,12 @@ namespace DortaTor.Vector.Common
                     byte[] compressedData = reader.ReadBytes(numberOfBytes);
                     byte[] HeaderdData = new byte[2 + compressedData.Length];
                     compressedData.CopyTo(HeaderdData, 2);
-                    // Prefixes the two gzip magic bytes to the compressed payload before handing
-                    // it to GZipStream.
+                    // Prefixes the two gzip magic bytes to the compressed payload; the payload,
+                    // minus its two-byte zlib header, is handed to DeflateStream.
                     HeaderdData[0] = 0x1f;
                     HeaderdData[1] = 0x8b;
-                    System.IO.MemoryStream decompressMS = new System.IO.MemoryStream(HeaderdData);
-                    System.IO.Compression.GZipStream dcGZ = new System.IO.Compression.GZipStream(decompressMS, System.IO.Compression.CompressionMode.Decompress);
+                    System.IO.MemoryStream decompressMS = new System.IO.MemoryStream(compressedData, 2, compressedData.Length - 2);
+                    System.IO.Compression.DeflateStream dcGZ = new System.IO.Compression.DeflateStream(decompressMS, System.IO.Compression.CompressionMode.Decompress);
                     compressedData = new byte[1024];
                     dcGZ.Read(compressedData, 0, 63);
                 }
@@ -272,8 +274,12 @@ namespace DortaTor.Vector.Common
                     string name = System.Text.Encoding.ASCII.GetString(nameData, 0, nameData.Length);
                 }
             }
-            reader.Close();
-            fs.Close();
+            }
+            finally
+            {
+                reader.Close();
+                fs.Close();
+            }
         }
 
         public override string DataFormat { get { return "MAT-File"; } }
