@@ -292,6 +292,7 @@ namespace DortaTor.Vector.Common
 		private void toolStripButton_removeAll_Click(object sender, EventArgs e)
 		{
 			panel_parent.Controls.Clear();
+			loadedFiles.ForEach(f => f.Dispose());
 			loadedFiles.Clear();
 			LoadedFilesChanged?.Invoke();
 		}
@@ -305,6 +306,7 @@ namespace DortaTor.Vector.Common
 				{
 					panel_parent.Controls.Remove(f);
 					loadedFiles.Remove(f);
+					f.Dispose();
 				}
 				LoadedFilesChanged?.Invoke();
 			}
@@ -443,7 +445,7 @@ namespace DortaTor.Vector.Common
 				string ext = Path.GetExtension(file);
 				// The first plugin whose filter text contains the extension wins; files with no
 				// match are skipped and not recorded.
-				var maker = plugins.FirstOrDefault(p => p.FileExtensionFilter.Contains(ext));
+				var maker = plugins.FirstOrDefault(p => p.FileExtensionFilter.IndexOf(ext, StringComparison.OrdinalIgnoreCase) >= 0);
 				if (maker != null)
 				{
 					VectorGeneratorControl newControl = maker.GenerateControl(file, this);
