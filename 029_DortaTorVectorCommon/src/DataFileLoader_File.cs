@@ -389,6 +389,7 @@ namespace DortaTor.Vector.Common
             Form_graph graph = new Form_graph();
             graph.LoadVector(this.vect.Data, this.vect.DisplayName);
             graph.ShowDialog(this);
+            graph.Dispose();
             base.Cursor = Cursors.Default;
         }
 
