@@ -16,6 +16,7 @@ namespace DortaTor.Vector.Common
         {
             // draw rotated label by drawing rotated string
             float rot = rotation % 360;
+            if (rot < 0) rot += 360;
             // Size of the text as drawn level; each branch uses it to shift the rotated string
             // back into view.
             SizeF strSize = e.Graphics.MeasureString(Text, Font);
@@ -23,8 +24,8 @@ namespace DortaTor.Vector.Common
             // e.g. width w*cos + h*sin.
             if (AutoSize)
             {
-                int width = (int)(strSize.Width * Math.Cos(rot*Math.PI/180) + strSize.Height * Math.Sin(rot*Math.PI/180));
-                int height = (int)(strSize.Width*Math.Sin(rot*Math.PI/180) + strSize.Height*Math.Cos(rot*Math.PI/180));
+                int width = (int)(strSize.Width * Math.Abs(Math.Cos(rot*Math.PI/180)) + strSize.Height * Math.Abs(Math.Sin(rot*Math.PI/180)));
+                int height = (int)(strSize.Width*Math.Abs(Math.Sin(rot*Math.PI/180)) + strSize.Height*Math.Abs(Math.Cos(rot*Math.PI/180)));
                 // Minimum and maximum size are set to the same values, so the control takes
                 // exactly the computed box.
                 UpdateBounds(Location.X, Location.Y, width, height, width, height);
@@ -36,7 +37,8 @@ namespace DortaTor.Vector.Common
                 float dx = (float)(strSize.Height / 2.0) * (float)Math.Sin(2 * rot * (Math.PI / 180));
                 float dy = -strSize.Height * (float)Math.Sin(rot * Math.PI / 180);
                 e.Graphics.RotateTransform(rot);
-                e.Graphics.DrawString(Text, Font, new SolidBrush(ForeColor), new PointF(dx, dy));
+                using (Brush brush = new SolidBrush(ForeColor))
+                    e.Graphics.DrawString(Text, Font, brush, new PointF(dx, dy));
             }
             else if (rot > 90 && rot <= 180)
             {
@@ -46,7 +48,8 @@ namespace DortaTor.Vector.Common
                 float dy = -strSize.Height * (float)Math.Sin(rot * Math.PI / 180);
                 float dx = -strSize.Width * (float)Math.Sin(rot * Math.PI / 180);
                 e.Graphics.RotateTransform(rot+90);
-                e.Graphics.DrawString(Text, Font, new SolidBrush(ForeColor), new PointF(dx, dy));
+                using (Brush brush = new SolidBrush(ForeColor))
+                    e.Graphics.DrawString(Text, Font, brush, new PointF(dx, dy));
             }
             else if (rot > 180 && rot <= 270)
             {
@@ -58,7 +61,19 @@ namespace DortaTor.Vector.Common
                 e.Graphics.RotateTransform(rot+180);
                 // The computed values are passed as (x, y) = (dy, dx), swapped relative to the
                 // other branches.
-                e.Graphics.DrawString(Text, Font, new SolidBrush(ForeColor), new PointF(dy, dx));
+                using (Brush brush = new SolidBrush(ForeColor))
+                    e.Graphics.DrawString(Text, Font, brush, new PointF(dy, dx));
+            }
+            else if (rot > 270 && rot < 360)
+            {
+                // Offsets move the rotated string down by its width times the sine of the
+                // remaining angle to 360.
+                float rad = (360 - rot) * (float)(Math.PI / 180);
+                float dx = -strSize.Width * (float)(Math.Sin(rad) * Math.Sin(rad));
+                float dy = strSize.Width * (float)(Math.Sin(rad) * Math.Cos(rad));
+                e.Graphics.RotateTransform(rot);
+                using (Brush brush = new SolidBrush(ForeColor))
+                    e.Graphics.DrawString(Text, Font, brush, new PointF(dx, dy));
             }
         }
 
