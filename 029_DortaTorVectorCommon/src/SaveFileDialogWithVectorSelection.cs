@@ -300,6 +300,10 @@ namespace DortaTor.Vector.Common
             // Win32 filters are pairs separated by NUL and ended by a double NUL; "Text|*.txt"
             // becomes "Text\0*.txt\0" and the marshaller appends the final NUL.
             OFN.lpstrFilter = m_Filter.Replace('|', '\0') + '\0';
+            if (n_FilterIndex > 0)
+            {
+                OFN.nFilterIndex = n_FilterIndex;
+            }
             // Pads the buffer with 512 spaces so the dialog has room to write a longer path;
             // nMaxFile is that padded length.
             OFN.lpstrFile = m_FileName + new string(' ', 512);
