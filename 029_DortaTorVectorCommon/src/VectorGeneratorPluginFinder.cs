@@ -18,7 +18,7 @@ namespace DortaTor.Vector.Common
             string SearchPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
             // The registry path wins when present; otherwise the folder of this assembly is the
             // default.
-            string LibPath = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\DortaTor\IXNEBEX\", "Path", SearchPath);
+            string LibPath = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\DortaTor\IXNEBEX\", "Path", SearchPath) ?? SearchPath;
             return FindPlugins(LibPath);    
         }
 
