@@ -347,7 +347,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
         public bool DownloadInterleavedVectorInt2D(int[,] data, int channels, bool ShowProgress)
         {
 
-            int[,] interleavedData = new int[channels, data.Length / channels];
+            int[,] interleavedData = new int[channels, Math.Max(data.GetLength(0), data.GetLength(1)) / channels];
             eIndexOrdering RowColOrder = eIndexOrdering.ColumnFirst;
 
             // A taller-than-wide array is read down column 0. Otherwise it is read along row 0.
@@ -492,9 +492,9 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
         /// <param name="showProgress">Displays a progress bar.</param>
         public void DownloadDataVectorAsyncInt2D(int[,] data, bool ShowProgress)
         {
-            // Only one background operation at a time is allowed. A thread that has finished, or
-            // that has not yet been scheduled, does not count as Running.
-            if ((AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running))
+            // Only one background operation at a time is allowed. A thread that has finished does
+            // not count; one that is sleeping or blocked does.
+            if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartAsyncDownload));
                 AsyncDownloadThread.Name = "DownloadDataVectorAsyncInt2D Thread";
@@ -777,7 +777,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartInterleavedAsyncDownload));
                 AsyncDownloadThread.Name = "DownloadInterleavedVectorAsyncDouble2D Thread";
-                AsyncDownloadThread.Start(new object[] { data, channels});
+                AsyncDownloadThread.Start(new object[] { data, channels, ShowProgress });
             }
             else
                 throw new InvalidOperationException("An asynchronous operation is already in progress");
@@ -1209,6 +1209,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
                     // Register writes inside this block also take lock(usb). That is allowed
                     // because Monitor is reentrant for the same thread.
                     usb.Lock();
+                    try
+                    {
 
                     StopPlayback();
 
@@ -1234,7 +1236,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
                     Async_TotalBytes = length;
                     // i advances per I/Q pair, and each pair adds 4 bytes to the chunk. A
                     // 0x4000-byte V2 chunk therefore holds 4096 pairs.
-                    for (int i = 0; i < (Async_TotalBytes / 2); )
+                    for (int i = 0; i < Async_TotalBytes; )
                     {
                         // A full-size buffer is always sent, so the final chunk is padded with
                         // zeros up to bulkTransferSize.
@@ -1471,7 +1473,11 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
                             throw ex;
                     }
 
-                    usb.Unlock();
+                    }
+                    finally
+                    {
+                        usb.Unlock();
+                    }
 
                 }
                 if (ShowProgressPopup) {dlprog.Dispose();}
@@ -1481,6 +1487,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
             catch (Exception e)
             {
                 if ((dlprog != null) && !dlprog.IsDisposed) dlprog.Dispose();
+                IsShuttingDown = false;
+                StartPollingThread("Started from DownloadAnyVectorType");
                 throw e;
             }
 
@@ -2608,7 +2616,12 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
                 catch (Exception ex_cf)
                 {
                     MessageBox.Show("The FMC power supplies could not be enabled. Please power-cycle the ADS7 and try again.", "FMC Supply Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    return;
+                    if (isAsync && DownloadConfigurationAsyncError != null)
+                    {
+                        DownloadConfigurationAsyncError(ex_cf);
+                        return;
+                    }
+                    throw;
                 }
 
             }
@@ -2780,7 +2793,11 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
                     if (isAsync && DownloadConfigurationAsyncError != null)
                         DownloadConfigurationAsyncError(new Exception("SODIMM did not start correctly"));
                     else
+                    {
+                        usb.Unlock();
+                        Monitor.Exit(usb);
                         throw new Exception("SODIMM did not start correctly");
+                    }
                 }
             }
 
