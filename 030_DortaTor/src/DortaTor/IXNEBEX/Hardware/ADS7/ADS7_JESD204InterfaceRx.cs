@@ -696,9 +696,9 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
                 Np = (byte)(Np + 1)
             };
 
-            // Bytes per sample is Np / 8 with integer division; Np = 16 gives 2, Np = 12 gives 1.
-            int BytesInConverter = p.Np / 8;
-            uint numBytes = (uint)(numSamples * BytesInConverter * numConverters);
+            // Samples are packed at Np bits each; Np = 16 gives 2 bytes a sample, Np = 12 gives 3
+            // bytes for two samples.
+            uint numBytes = (uint)((numSamples * p.Np * numConverters + 7) / 8);
             byte[] buf = device.ReadMemory(address, (uint)numBytes, 1);
             // The read may return more than asked, so the buffer is trimmed to exactly numBytes.
             buf = buf.Take((int)numBytes).ToArray();
