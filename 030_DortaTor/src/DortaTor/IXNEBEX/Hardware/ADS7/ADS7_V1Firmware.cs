@@ -25,7 +25,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
                 {
                     // Requests a 32-byte reply. Bytes 8..18 hold an 11-character ASCII date and
                     // bytes 20..27 an 8-character time, which are joined with a space and parsed
-                    // using the current culture.
+                    // using the invariant culture.
                     byte[] ret = this.parent.usb.SDPCommand(DortaTor.IXNEBEX.USB.CSA_USB.sdp_Command.RALDAREN_SDP_CMD_GET_FW_VERSION, 0, 32, true);
                     byte major1 = ret[0];
                     byte major2 = ret[1];
@@ -48,7 +48,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
                     String dateString = Encoding.ASCII.GetString(date);
                     String timeString = Encoding.ASCII.GetString(time);
                     String dateTimeString = dateString + " " + timeString;
-                    return DateTime.Parse(dateTimeString);
+                    return DateTime.Parse(dateTimeString, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch (Exception ex)
                 {
