@@ -35,38 +35,53 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
                 int[] ret = new int[8];
 
                 // The lock keeps the eight reads together, so another caller cannot take words
-                // from the middle of the sequence. An exception from ReadRegister leaves the lock
-                // held.
+                // from the middle of the sequence. The lock is released even if ReadRegister
+                // throws.
                 parent.usb.Lock();
-                ret[0] = parent.ReadRegister(0x10);
-                ret[1] = parent.ReadRegister(0x10);
-                ret[2] = parent.ReadRegister(0x10);
-                ret[3] = parent.ReadRegister(0x10);
-                ret[4] = parent.ReadRegister(0x10);
-                ret[5] = parent.ReadRegister(0x10);
-                ret[6] = parent.ReadRegister(0x10);
-                ret[7] = parent.ReadRegister(0x10);
-                parent.usb.Unlock();
+                try
+                {
+                    ret[0] = parent.ReadRegister(0x10);
+                    ret[1] = parent.ReadRegister(0x10);
+                    ret[2] = parent.ReadRegister(0x10);
+                    ret[3] = parent.ReadRegister(0x10);
+                    ret[4] = parent.ReadRegister(0x10);
+                    ret[5] = parent.ReadRegister(0x10);
+                    ret[6] = parent.ReadRegister(0x10);
+                    ret[7] = parent.ReadRegister(0x10);
+                }
+                finally
+                {
+                    parent.usb.Unlock();
+                }
                 return ret;
             }
             set
             {
-                // Unlike SetPatternInt1D, this writes value.Length words without taking the lock,
-                // so other traffic can interleave. Passing more or fewer than eight words shifts
+                // Unlike SetPatternInt1D, this writes value.Length words, under the lock so other
+                // traffic cannot interleave. Passing more or fewer than eight words shifts
                 // where the next sequence starts.
-                for (int i = 0; i < value.Length; i++)
-                    parent.WriteRegister(0x10, (uint)value[i]);
+                parent.usb.Lock();
+                try
+                {
+                    for (int i = 0; i < value.Length; i++)
+                        parent.WriteRegister(0x10, (uint)value[i]);
+                }
+                finally
+                {
+                    parent.usb.Unlock();
+                }
             }
         }
 
         /// <summary>
         /// Exactly the first eight elements are written. A shorter array throws partway through
-        /// with the lock still held.
+        /// and the lock is released.
         /// </summary>
         public void SetPatternInt1D(int[] pattern)
         {
             parent.usb.Lock();
-
+            try
+            {
             parent.WriteRegister(0x10, (uint)pattern[0]);
             parent.WriteRegister(0x10, (uint)pattern[1]);
             parent.WriteRegister(0x10, (uint)pattern[2]);
@@ -75,13 +90,17 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
             parent.WriteRegister(0x10, (uint)pattern[5]);
             parent.WriteRegister(0x10, (uint)pattern[6]);
             parent.WriteRegister(0x10, (uint)pattern[7]);
-
-            parent.usb.Unlock();
+            }
+            finally
+            {
+                parent.usb.Unlock();
+            }
         }
         public void SetPatternInt2D(int[,] pattern)
         {
             parent.usb.Lock();
-
+            try
+            {
             // The longer dimension is taken as the eight words. A 2x8 array uses row 0 and an 8x2
             // array uses column 0. A square array falls to the else branch.
             if (pattern.GetLength(0) > pattern.GetLength(1))
@@ -106,7 +125,11 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
                 parent.WriteRegister(0x10, (uint)pattern[0, 6]);
                 parent.WriteRegister(0x10, (uint)pattern[0, 7]);
             }
-            parent.usb.Unlock();
+            }
+            finally
+            {
+                parent.usb.Unlock();
+            }
         }
         #endregion
     }
