@@ -575,14 +575,14 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
                 device.ReadRegister(ddrBase | FPGARegisterMap.DDR.BE_ADDR1.Address) << 8 |
                 device.ReadRegister(ddrBase | FPGARegisterMap.DDR.BE_ADDR0.Address));
             UInt64 esynd = (UInt64)
-                (device.ReadRegister(ddrBase | FPGARegisterMap.DDR.BE_SYND7.Address) << 24 |
-                device.ReadRegister(ddrBase | FPGARegisterMap.DDR.BE_SYND6.Address) << 16 |
-                device.ReadRegister(ddrBase | FPGARegisterMap.DDR.BE_SYND5.Address) << 8 |
-                device.ReadRegister(ddrBase | FPGARegisterMap.DDR.BE_SYND4.Address) |
-                 device.ReadRegister(ddrBase | FPGARegisterMap.DDR.BE_SYND3.Address) << 24 |
-                device.ReadRegister(ddrBase | FPGARegisterMap.DDR.BE_SYND2.Address) << 16 |
-                device.ReadRegister(ddrBase | FPGARegisterMap.DDR.BE_SYND1.Address) << 8 |
-                device.ReadRegister(ddrBase | FPGARegisterMap.DDR.BE_SYND0.Address));
+                ((UInt64)device.ReadRegister(ddrBase | FPGARegisterMap.DDR.BE_SYND7.Address) << 56 |
+                (UInt64)device.ReadRegister(ddrBase | FPGARegisterMap.DDR.BE_SYND6.Address) << 48 |
+                (UInt64)device.ReadRegister(ddrBase | FPGARegisterMap.DDR.BE_SYND5.Address) << 40 |
+                (UInt64)device.ReadRegister(ddrBase | FPGARegisterMap.DDR.BE_SYND4.Address) << 32 |
+                 (UInt64)device.ReadRegister(ddrBase | FPGARegisterMap.DDR.BE_SYND3.Address) << 24 |
+                (UInt64)device.ReadRegister(ddrBase | FPGARegisterMap.DDR.BE_SYND2.Address) << 16 |
+                (UInt64)device.ReadRegister(ddrBase | FPGARegisterMap.DDR.BE_SYND1.Address) << 8 |
+                (UInt64)device.ReadRegister(ddrBase | FPGARegisterMap.DDR.BE_SYND0.Address));
             UInt32 pbuf_0 = (UInt32)(device.ReadRegister(ddrBase | FPGARegisterMap.DDR.PBUF_0_3.Address) << 24 |
                 device.ReadRegister(ddrBase | FPGARegisterMap.DDR.PBUF_0_2.Address) << 16 |
                 device.ReadRegister(ddrBase | FPGARegisterMap.DDR.PBUF_0_1.Address) << 8 |
@@ -657,18 +657,28 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
                 numericUpDown_PBUF_0.ValueChanged -= numericUpDown_PBUF_0_ValueChanged;
                 numericUpDown_PBUF_0.Value = (decimal)pbuf_0;
                 numericUpDown_PBUF_0.ValueChanged += numericUpDown_PBUF_0_ValueChanged;
-                numericUpDown_PBUF_1.ValueChanged -= numericUpDown_PBUF_0_ValueChanged;
+                numericUpDown_PBUF_1.ValueChanged -= numericUpDown_PBUF_1_ValueChanged;
                 numericUpDown_PBUF_1.Value = (decimal)pbuf_1;
-                numericUpDown_PBUF_1.ValueChanged += numericUpDown_PBUF_0_ValueChanged;
-                numericUpDown_PBUF_2.ValueChanged -= numericUpDown_PBUF_0_ValueChanged;
+                numericUpDown_PBUF_1.ValueChanged += numericUpDown_PBUF_1_ValueChanged;
+                numericUpDown_PBUF_2.ValueChanged -= numericUpDown_PBUF_2_ValueChanged;
                 numericUpDown_PBUF_2.Value = (decimal)pbuf_2;
-                numericUpDown_PBUF_2.ValueChanged += numericUpDown_PBUF_0_ValueChanged;
-                numericUpDown_PBUF_3.ValueChanged -= numericUpDown_PBUF_0_ValueChanged;
+                numericUpDown_PBUF_2.ValueChanged += numericUpDown_PBUF_2_ValueChanged;
+                numericUpDown_PBUF_3.ValueChanged -= numericUpDown_PBUF_3_ValueChanged;
                 numericUpDown_PBUF_3.Value = (decimal)pbuf_3;
-                numericUpDown_PBUF_3.ValueChanged += numericUpDown_PBUF_0_ValueChanged;
+                numericUpDown_PBUF_3.ValueChanged += numericUpDown_PBUF_3_ValueChanged;
             }
             catch (Exception)
             {
+                numericUpDown_MSize.ValueChanged -= numericUpDown_MSize_ValueChanged;
+                numericUpDown_MSize.ValueChanged += numericUpDown_MSize_ValueChanged;
+                numericUpDown_PBUF_0.ValueChanged -= numericUpDown_PBUF_0_ValueChanged;
+                numericUpDown_PBUF_0.ValueChanged += numericUpDown_PBUF_0_ValueChanged;
+                numericUpDown_PBUF_1.ValueChanged -= numericUpDown_PBUF_1_ValueChanged;
+                numericUpDown_PBUF_1.ValueChanged += numericUpDown_PBUF_1_ValueChanged;
+                numericUpDown_PBUF_2.ValueChanged -= numericUpDown_PBUF_2_ValueChanged;
+                numericUpDown_PBUF_2.ValueChanged += numericUpDown_PBUF_2_ValueChanged;
+                numericUpDown_PBUF_3.ValueChanged -= numericUpDown_PBUF_3_ValueChanged;
+                numericUpDown_PBUF_3.ValueChanged += numericUpDown_PBUF_3_ValueChanged;
             }
             // DCNTR is multiplied by 10 and shown in MHz. For example, a count of 20,000,000 reads
             // as 200 MHz.
