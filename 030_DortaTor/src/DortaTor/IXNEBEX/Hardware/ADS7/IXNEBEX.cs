@@ -63,6 +63,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
                 catch (ArgumentException TooManyMethodCalls)
                 {
                     // The cache is cleared so stale devices are not reported.
+                    foreach (ADS7Device cachedDevice in attachedDevices)
+                        cachedDevice.Dispose();
                     attachedDevices.Clear();
                     return new IHardwareDevice[0];
                 }
