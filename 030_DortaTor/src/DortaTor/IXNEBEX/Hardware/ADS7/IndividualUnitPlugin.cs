@@ -577,7 +577,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
 
         public override void Global_KeyDown(Object sender, KeyEventArgs e)
         {
-            EvalBoard.GlobalKeyDown(this, e);
+            if (EvalBoard != null)
+                EvalBoard.GlobalKeyDown(this, e);
         }
 
         private void checkBox_hideDisconnected_CheckedChanged(object sender, EventArgs e)
