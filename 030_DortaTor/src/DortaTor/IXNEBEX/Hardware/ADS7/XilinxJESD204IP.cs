@@ -476,12 +476,12 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
             for (int lane = 0; lane < L; lane++)
             {
                 // Each lane gets frames/L × F bytes. If the frame count is not a multiple of L,
-                // the last lanes would index past this array.
+                // the trailing frames that do not fill every lane are dropped.
                 value[lane] = new byte[TLtx.GetLength(0)/L*F];
 
                 int channel_index = 0;
                 int j = lane;
-                while (j < TLtx.GetLength(0))
+                while (j < TLtx.GetLength(0) / L * L)
                 {
                     for (int k = 0; k < TLtx.GetLength(1); k++)
                     {
