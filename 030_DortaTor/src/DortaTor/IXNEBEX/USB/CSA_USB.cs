@@ -203,6 +203,9 @@ namespace DortaTor.IXNEBEX.USB
             sdpApi1.SdpErr sdpErr = sdpApi1.CsaImports.DevLock(devPath, out devIndex, 1000);
             if (sdpErr != sdpApi1.SdpErr.Success) throw new Exception("CsaErr: " + sdpErr.ToString());
 
+            string data_ret;
+            try
+            {
             byte[] data = ControlIn(devPath,
                 (short)0x80,//Standard device-to-host request
                 (short)6,//GET_DESCRIPTOR
@@ -217,10 +220,13 @@ namespace DortaTor.IXNEBEX.USB
                 (short)data[0]);//Length
             // Substring(1) drops the first UTF-16 char, which is the descriptor length and type
             // bytes.
-            string data_ret = Encoding.Unicode.GetString(data).Substring(1);
+            data_ret = Encoding.Unicode.GetString(data).Substring(1);
             if (sdpErr != sdpApi1.SdpErr.Success) throw new Exception("CsaErr: " + sdpErr.ToString());
-
-            sdpApi1.CsaImports.DevUnlock(devIndex);
+            }
+            finally
+            {
+                sdpApi1.CsaImports.DevUnlock(devIndex);
+            }
             return data_ret;
         }
 
@@ -319,6 +325,7 @@ namespace DortaTor.IXNEBEX.USB
         int timeout = 1000;
         int bulk_out_endpoint = 1;
         int bulk_in_endpoint = 1;
+        List<KeyValuePair<int, System.Runtime.InteropServices.GCHandle>> pendingWriteHandles = new List<KeyValuePair<int, System.Runtime.InteropServices.GCHandle>>();
 
 
 
@@ -326,7 +333,7 @@ namespace DortaTor.IXNEBEX.USB
         {
             DevPath = DevicePath;
             disconnect_event = DisconnectEvent;
-            // Each instance stays subscribed to the static handler for its lifetime, which keeps
+            // Each instance stays subscribed to the static handler until Dispose, which keeps
             // it reachable.
             cleanUpHandler.DeviceEventHandler += new sdpApi1.DeviceEvent(this.handleEvents);
         }
@@ -351,6 +358,7 @@ namespace DortaTor.IXNEBEX.USB
         /// </summary>
         public void Dispose()
         {
+            cleanUpHandler.DeviceEventHandler -= new sdpApi1.DeviceEvent(this.handleEvents);
             sdpApi1.CsaImports.BindDeviceEvent(null);
         }
 
@@ -400,8 +408,8 @@ namespace DortaTor.IXNEBEX.USB
 
 
         /// <summary>
-        /// Instance version of ControlIn that uses DevPath. Errors are swallowed, so a failure
-        /// returns an empty array because bytesTransferred stays 0.
+        /// Instance version of ControlIn that uses DevPath. A lock or transfer failure throws,
+        /// after the device is unlocked and the buffer freed.
         /// </summary>
         public byte[] ControlIn(short requestType, short request, ushort wValue,
                 ushort wIndex, short length)  
@@ -427,6 +435,7 @@ namespace DortaTor.IXNEBEX.USB
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -479,8 +488,8 @@ namespace DortaTor.IXNEBEX.USB
             }
         }
         /// <summary>
-        /// Sends data as the control data stage, pinned in place. Lock and transfer errors are
-        /// swallowed.
+        /// Sends data as the control data stage, pinned in place. Lock and transfer errors
+        /// throw.
         /// </summary>
         public void ControlOut(short requestType, short request, ushort wValue,
             ushort wIndex, byte[] data)
@@ -496,11 +505,13 @@ namespace DortaTor.IXNEBEX.USB
             sdpErr = sdpApi1.CsaImports.DevLock(DevPath, out devNum, timeout);
             try
             {
+                if (sdpErr != sdpApi1.SdpErr.Success) throw new Exception(sdpErr.ToString());
                 sdpErr = sdpApi1.CsaImports.ControlTransfer(devNum, (byte)requestType, (byte)request, wValue, wIndex, gch.AddrOfPinnedObject(), data.Length, out bytesTransferred);
                 if (sdpErr != sdpApi1.SdpErr.Success) throw new Exception(sdpErr.ToString());
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -590,8 +601,8 @@ namespace DortaTor.IXNEBEX.USB
             IntPtr buffPointer;
             int iTransferred = 0;
 
-            // Packs count bytes from offset into words. The pinned copy is freed on return, even
-            // though the transfer may still be pending.
+            // Packs count bytes from offset into words. The pinned copy stays pinned until
+            // EndWrite drains the endpoint.
             uint[] IOarray = new uint[Math.Max(128, (int)Math.Ceiling((double)count / 4))];
             for (int x = 0; x < count; x++)
             {
@@ -628,12 +639,10 @@ namespace DortaTor.IXNEBEX.USB
             }
             catch (Exception)
             {
+                gch.Free();
                 throw;
             }
-            finally
-            {
-                gch.Free();
-            }
+            lock (pendingWriteHandles) pendingWriteHandles.Add(new KeyValuePair<int, System.Runtime.InteropServices.GCHandle>(devNum, gch));
 
             IOarray = null;//Make sure weaknref disappears
             GC.Collect();
@@ -661,13 +670,29 @@ namespace DortaTor.IXNEBEX.USB
                     case sdpApi1.SdpErr.Success:
                     case sdpApi1.SdpErr.NoXferPending:
                         if (sdpErr == sdpApi1.SdpErr.NoXferPending)
+                        {
+                            ReleaseWriteHandles(devInfo.devNum);
                             return;
+                        }
                         break;
                     default:
                         throw new Exception(sdpErr.ToString());
                 }
             }
 
+        }
+
+        private void ReleaseWriteHandles(int devNum)
+        {
+            lock (pendingWriteHandles)
+            {
+                for (int i = pendingWriteHandles.Count - 1; i >= 0; i--)
+                {
+                    if (pendingWriteHandles[i].Key != devNum) continue;
+                    pendingWriteHandles[i].Value.Free();
+                    pendingWriteHandles.RemoveAt(i);
+                }
+            }
         }
         /// <summary>
         /// Bulk IN straight into a new byte array of count bytes. A short read still returns count
@@ -710,6 +735,9 @@ namespace DortaTor.IXNEBEX.USB
             if (sdpErr != sdpApi1.SdpErr.Success) throw new Exception("CsaErr: " + sdpErr.ToString());
 
 
+            string data_ret;
+            try
+            {
             byte[] data = ControlIn((short)0x80,//Standard device-to-host request
                 (short)6,//GET_DESCRIPTOR
                 (ushort)((3 << 8) + 3),
@@ -720,11 +748,13 @@ namespace DortaTor.IXNEBEX.USB
                 (ushort)((3 << 8) + 3),
                 0,
                 (short)data[0]);//Length
-            string data_ret = Encoding.Unicode.GetString(data).Substring(1);
+            data_ret = Encoding.Unicode.GetString(data).Substring(1);
             if (sdpErr != sdpApi1.SdpErr.Success) throw new Exception("CsaErr: " + sdpErr.ToString());
-
-
-            sdpApi1.CsaImports.DevUnlock(devIndex);
+            }
+            finally
+            {
+                sdpApi1.CsaImports.DevUnlock(devIndex);
+            }
             return data_ret;
             }
         }
@@ -802,7 +832,10 @@ namespace DortaTor.IXNEBEX.USB
             }
             // Holding the lock across write and read keeps other callers from interleaving
             // packets. Unlock releases it.
+            byte[] response = null;
             Lock();//Lock usb connection so we don't get data interruptions
+            try
+            {
             Write(buffer);
             if (DownBytes != null && DownByteCount>0) {
                 if (DownByteCount<=512) {
@@ -817,7 +850,6 @@ namespace DortaTor.IXNEBEX.USB
                 }
             }
 
-            byte[] response = null;
             if (ExpectResponse) {
                 if (UpByteCount <= 512)
                     response = Read(512);
@@ -825,7 +857,11 @@ namespace DortaTor.IXNEBEX.USB
                     response = Read((uint)(Math.Ceiling((float)(UpByteCount) / 512) * 512));
             }
 
-            Unlock();//Unlock usb
+            }
+            finally
+            {
+                Unlock();//Unlock usb
+            }
 
             return response;
         }
