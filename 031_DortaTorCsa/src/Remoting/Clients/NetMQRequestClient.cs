@@ -63,6 +63,7 @@ namespace DortaTor.Csa.Remoting.Clients
                     socketCleanUp.Change(Timeout.Infinite, Timeout.Infinite);
                 }
 
+                bool completed = false;
                 try
                 {
                     // SendTimeout and ReceiveTimeout are in milliseconds.
@@ -73,13 +74,14 @@ namespace DortaTor.Csa.Remoting.Clients
                     if(!socket.TryReceiveFrameString(TimeSpan.FromMilliseconds(ReceiveTimeout), out response))
                         throw new TimeoutException("Read from server timed out.");
 
+                    completed = true;
                     return response;
                 }
                 finally
                 {
-                    // If a keep alive is set, start the clean up countdown
+                    // If a keep alive is set and the exchange completed, start the clean up countdown
                     // If not, close the socket
-                    if(socketPersistMillis != 0)
+                    if(completed && socketPersistMillis != 0)
                         socketCleanUp.Change(socketPersistMillis, Timeout.Infinite);
                     else
                         CloseSocket();
