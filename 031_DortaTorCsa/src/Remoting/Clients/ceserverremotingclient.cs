@@ -64,6 +64,7 @@ namespace DortaTor.Csa.Remoting.Clients
     public abstract class ClientManager : IDisposable
     {
         private readonly List<RequestClient> clients = new List<RequestClient>();
+        private EventHandler unloadHandler;
 
         protected abstract RequestClient DoCreateRequestClient(int port, string host);
         protected abstract RequestClient DoCreateRequestClient(int port, string host, int connectionTimeout, int sendTimeout, int receiveTimeout);
@@ -91,11 +92,12 @@ namespace DortaTor.Csa.Remoting.Clients
         /// <returns>Manager instance to manager remote ACE clients.</returns>
         public static ClientManager Create(int socketPersistMillis)
         {
-            var manager = new RemotingClientManager();
-            // The handler keeps the manager reachable until the AppDomain unloads, and disposes it
-            // then if the caller has not. Dispose can therefore run twice. In this class that is
-            // harmless, because the client list is cleared after the first call.
-            AppDomain.CurrentDomain.DomainUnload += (sender, args) => manager.Dispose();
+            ClientManager manager = new RemotingClientManager();
+            // The handler keeps the manager reachable until it is disposed or the AppDomain unloads,
+            // and disposes it then if the caller has not. Dispose removes the handler again. A
+            // repeated Dispose is harmless, because the client list is cleared after the first call.
+            manager.unloadHandler = (sender, args) => manager.Dispose();
+            AppDomain.CurrentDomain.DomainUnload += manager.unloadHandler;
             return manager;
         }
 
@@ -209,6 +211,7 @@ namespace DortaTor.Csa.Remoting.Clients
                 // Dispose does nothing.
                 clients.ForEach(x => x.Dispose());
                 clients.Clear();
+                AppDomain.CurrentDomain.DomainUnload -= unloadHandler;
             }
         }
     }
@@ -297,7 +300,15 @@ namespace DortaTor.Csa.Remoting.Clients
             client = new RemotingServiceClient(tcpBinding, new EndpointAddress(address));
             // The channel is opened eagerly, so an unreachable server makes the constructor throw.
             // That exception is not wrapped as a RemotingException.
-            client.Open();
+            try
+            {
+                client.Open();
+            }
+            catch
+            {
+                client.Abort();
+                throw;
+            }
         }
 
         #region C-tor & Overrides
