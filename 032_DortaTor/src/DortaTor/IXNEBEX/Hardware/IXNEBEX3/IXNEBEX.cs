@@ -66,7 +66,9 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
                 catch (ArgumentException)
                 {
                     // An ArgumentException from the listing is treated as no devices at all, so
-                    // the cache is cleared without disposing its entries.
+                    // the cached entries are disposed and the cache is cleared.
+                    foreach (IXNEBEX3Device cachedDevice in attachedDevices)
+                        cachedDevice.Dispose();
                     attachedDevices.Clear();
                     return new IControllerDevice[0];
                 }
