@@ -103,8 +103,8 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
             {
                 try
                 {
-                    // A nonzero index is cached after the first read; the setter does not update
-                    // this cache.
+                    // A nonzero index is cached after the first read; the setter updates this
+                    // cache.
                     if (cachedDeviceIndex < 1)
                     {
                         byte[] bytes = Controller.ReadDataFromDevice(RequestSystem, 0, RegisterDeviceIndex, 1);
@@ -118,6 +118,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
             set
             {
                 Controller.WriteDataToDevice(RequestSystem, (ushort)value, RegisterDeviceIndex, null);
+                cachedDeviceIndex = value;
             }
         }
 
@@ -218,8 +219,10 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
         {
             get
             {
-                Controller.Lock(10000);
                 ushort[] values = new ushort[8];
+                Controller.Lock(10000);
+                try
+                {
                 // Indexes 8 to 15 of the config-bits register hold the build date text, one ushort
                 // per index.
                 WriteRegister(RegisterConfigBits, 8);
@@ -238,9 +241,12 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
                 values[6] = (ushort)ReadRegister(RegisterConfigBits);
                 WriteRegister(RegisterConfigBits, 15);
                 values[7] = (ushort)ReadRegister(RegisterConfigBits);
-                // Released before parsing, but an exception in the reads above would leave the
-                // lock held.
-                Controller.Unlock();
+                }
+                finally
+                {
+                    // Released before parsing.
+                    Controller.Unlock();
+                }
                 try
                 {
                     string S = String.Empty;
@@ -291,8 +297,10 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
                 //The timer seems to be necessary or false information is acquired.
                 System.Threading.Thread.Sleep(10);
 
-                Controller.Lock(10000);
                 ushort[] values = new ushort[8];
+                Controller.Lock(10000);
+                try
+                {
                 // Indexes 0 to 7 hold the configuration name, 16 characters packed two per word.
                 WriteRegister(RegisterConfigBits, 0);
                 values[0] = (ushort)ReadRegister(RegisterConfigBits);
@@ -310,6 +318,11 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
                 values[6] = (ushort)ReadRegister(RegisterConfigBits);
                 WriteRegister(RegisterConfigBits, 7);
                 values[7] = (ushort)ReadRegister(RegisterConfigBits);
+                }
+                finally
+                {
+                    Controller.Unlock();
+                }
                 string S = String.Empty;
                 for (int i = 0; i < values.Length; i++)
                 {
@@ -320,7 +333,6 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
                 }
 
 
-                Controller.Unlock();
 
                 // Pads with NUL characters, which are trimmed before the name is compared.
                 string finalS = S.Trim((char)0x00);
@@ -406,11 +418,17 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
         {
             get
             {
+                ushort intMajorMinor, intBuildDayMonth;
                 Controller.Lock(10000);
-
-                ushort intMajorMinor = (ushort)ReadRegister(RegisterBuildBits01);
-                ushort intBuildDayMonth = (ushort)ReadRegister(RegisterBuildBits23);
-                Controller.Unlock();
+                try
+                {
+                    intMajorMinor = (ushort)ReadRegister(RegisterBuildBits01);
+                    intBuildDayMonth = (ushort)ReadRegister(RegisterBuildBits23);
+                }
+                finally
+                {
+                    Controller.Unlock();
+                }
 
                 // Version fields are taken as major, minor, day, month; for example 0x0102 and
                 // 0x0F0B give 1.2.15.11.
@@ -431,12 +449,19 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
             {
                 try
                 {
+                    byte[] data;
                     Controller.Lock(10000);
-                    // Writing 1 to I2C address 'P' selects the name block, which is then read back
-                    // as 64 bytes.
-                    I2C_Write('P', new byte[] { 1 });
-                    byte[] data = I2C_Read('P', 64);
-                    Controller.Unlock();
+                    try
+                    {
+                        // Writing 1 to I2C address 'P' selects the name block, which is then read back
+                        // as 64 bytes.
+                        I2C_Write('P', new byte[] { 1 });
+                        data = I2C_Read('P', 64);
+                    }
+                    finally
+                    {
+                        Controller.Unlock();
+                    }
 
                     // A first byte below 32 is a control character, which counts as no board
                     // attached.
@@ -598,6 +623,8 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
             double[,] data = new double[2, points];
             // Switches the device into upload-memory mode; the read loop depends on being in it.
             Controller.WriteDataToDevice(RequestConfigControl, UploadMemoryMode, RegisterConfigUpload, null);
+            try
+            {
             // Four bytes per point, read in chunks of at most 8192 bytes (2048 points); for
             // example 3000 points are 12000 bytes, read as 8192 + 3808.
             for (int u = 0; u < 4 * points; u += 8192)
@@ -612,9 +639,12 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
                     i += 4;
                 }
             }
-            // Restores normal mode only when every read succeeds; an exception leaves the device
-            // in upload mode.
-            Controller.WriteDataToDevice(RequestConfigControl, NormalMode, RegisterConfigNormal, null);
+            }
+            finally
+            {
+                // Restores normal mode whether or not the reads succeed.
+                Controller.WriteDataToDevice(RequestConfigControl, NormalMode, RegisterConfigNormal, null);
+            }
             return data;
         }
         #endregion
