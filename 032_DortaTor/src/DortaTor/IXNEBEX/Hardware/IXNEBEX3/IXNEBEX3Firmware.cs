@@ -24,9 +24,11 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
         {
             get
             {
+                bool locked = false;
                 try
                 {
                     parent.usb.Lock();
+                    locked = true;
 
                     //LOCATION 0 (high order address bytes): read *.BIN DATE word (e.g. Mmm dd yyyy)
                     DateTime dDate;
@@ -40,13 +42,16 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
                     string str2 = Encoding.ASCII.GetString(data_time);
                     dTime = DateTime.Parse(str2);
 
-                    parent.usb.Unlock();
-
                     return new DateTime(dDate.Year, dDate.Month, dDate.Day, dTime.Hour, dTime.Minute, dTime.Second);
                 }
                 catch (Exception ex)
                 {
                     throw new Exception("The firmware revision could not be read from the IXNEBEX3", ex);
+                }
+                finally
+                {
+                    if (locked)
+                        parent.usb.Unlock();
                 }
             }
         }
@@ -70,23 +75,29 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
             parent.usb.Timeout = 5000;
 
             parent.usb.Lock();
-            if (address % 0x10000 == 0)
+            try
             {
-                parent.usb.ControlOut(0x40, 0xF0, (ushort)0xBEEF, (ushort)0xABCD, new byte[] { (byte)(address >> 16), (byte)(address >> 8), (byte)(address) });
+                if (address % 0x10000 == 0)
+                {
+                    parent.usb.ControlOut(0x40, 0xF0, (ushort)0xBEEF, (ushort)0xABCD, new byte[] { (byte)(address >> 16), (byte)(address >> 8), (byte)(address) });
+                    while ((parent.usb.ControlIn(0xC0, 0xF0, 0x0000, 0x0001, 1)[0] & 0x01) > 0)
+                        Thread.Sleep(100);
+                }
+                // Command 0x01 sets the write address, using the same wIndex packing as Read. The data
+                // then goes out over the bulk pipe.
+                parent.usb.ControlOut(0x40, 0xF0, (ushort)address, (ushort)(((address >> 16) << 8) | 0x01));
+
+                parent.usb.Write(data);
+                // A control request with wValue and wIndex both zero is sent after the data, and the
+                // board is polled until bit 0 of the status clears.
+                parent.usb.ControlOut(0x40, 0xF0, (ushort)0x0000, (ushort)0x0000);
                 while ((parent.usb.ControlIn(0xC0, 0xF0, 0x0000, 0x0001, 1)[0] & 0x01) > 0)
                     Thread.Sleep(100);
             }
-            // Command 0x01 sets the write address, using the same wIndex packing as Read. The data
-            // then goes out over the bulk pipe.
-            parent.usb.ControlOut(0x40, 0xF0, (ushort)address, (ushort)(((address >> 16) << 8) | 0x01));
-
-            parent.usb.Write(data);
-            // A control request with wValue and wIndex both zero is sent after the data, and the
-            // board is polled until bit 0 of the status clears.
-            parent.usb.ControlOut(0x40, 0xF0, (ushort)0x0000, (ushort)0x0000);
-            while ((parent.usb.ControlIn(0xC0, 0xF0, 0x0000, 0x0001, 1)[0] & 0x01) > 0)
-                Thread.Sleep(100);
-            parent.usb.Unlock();		
+            finally
+            {
+                parent.usb.Unlock();
+            }
         }
 
         /// <summary>
@@ -108,9 +119,16 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
             get 
             {
                 parent.usb.Lock();
-                byte[] serialLength = parent.usb.ControlIn(0x80, 6, 0x0303, 0x0000, 2);
-                byte[] serialBytes = parent.usb.ControlIn(0x80, 6, 0x0303, 0x0000, serialLength[0]);
-                parent.usb.Unlock();
+                byte[] serialBytes;
+                try
+                {
+                    byte[] serialLength = parent.usb.ControlIn(0x80, 6, 0x0303, 0x0000, 2);
+                    serialBytes = parent.usb.ControlIn(0x80, 6, 0x0303, 0x0000, serialLength[0]);
+                }
+                finally
+                {
+                    parent.usb.Unlock();
+                }
                 return System.Text.Encoding.Unicode.GetString(serialBytes).Substring(1);
             }
         }
