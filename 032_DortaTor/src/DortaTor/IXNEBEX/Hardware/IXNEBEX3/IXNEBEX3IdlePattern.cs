@@ -42,6 +42,8 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
                 // Eight successive accesses to the same register 0x10 move through the pattern
                 // slots in order, so the lock keeps other callers from interleaving.
                 parent.Controller.Lock(10000);
+                try
+                {
                 retValue[0] = parent.ReadRegister(0x10);
                 retValue[1] = parent.ReadRegister(0x10);
                 retValue[2] = parent.ReadRegister(0x10);
@@ -50,7 +52,11 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
                 retValue[5] = parent.ReadRegister(0x10);
                 retValue[6] = parent.ReadRegister(0x10);
                 retValue[7] = parent.ReadRegister(0x10);
-                parent.Controller.Unlock();
+                }
+                finally
+                {
+                    parent.Controller.Unlock();
+                }
 
                 return retValue;
             }
@@ -70,6 +76,8 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
         {
             // Needs at least eight elements; any beyond the eighth are ignored.
             parent.Controller.Lock(10000);
+            try
+            {
             parent.WriteRegister(0x10, (UInt32)pattern[0]);
             parent.WriteRegister(0x10, (UInt32)pattern[1]);
             parent.WriteRegister(0x10, (UInt32)pattern[2]);
@@ -78,7 +86,11 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
             parent.WriteRegister(0x10, (UInt32)pattern[5]);
             parent.WriteRegister(0x10, (UInt32)pattern[6]);
             parent.WriteRegister(0x10, (UInt32)pattern[7]);
-            parent.Controller.Unlock();
+            }
+            finally
+            {
+                parent.Controller.Unlock();
+            }
         }
         /// <summary>
         /// Sets the pattern int2 d.
@@ -87,6 +99,8 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
         public void SetPatternInt2D(int[,] pattern)
         {
             parent.Controller.Lock(10000);
+            try
+            {
             // The longer dimension is read as the eight values: the first column when it is taller
             // than wide, otherwise the first row.
             if (pattern.GetLength(0) > pattern.GetLength(1))
@@ -111,7 +125,11 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
                 parent.WriteRegister(0x10, (UInt32)pattern[0, 6]);
                 parent.WriteRegister(0x10, (UInt32)pattern[0, 7]);
             }
-            parent.Controller.Unlock();
+            }
+            finally
+            {
+                parent.Controller.Unlock();
+            }
         }
     }
 }
