@@ -48,7 +48,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
                 {
                     // Removes from the end so the remaining framers keep indexes 0 to value-1; a
                     // value of zero or less empties the list.
-                    for (int i = this.framers.Count - 1; i >= value; i--)
+                    for (int i = this.framers.Count - 1; i >= Math.Max(value, 0); i--)
                     {
                         this.framers.Remove(this.framers[i]);
                     }
