@@ -68,8 +68,9 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
                     default:
                         throw new ArgumentOutOfRangeException("Unsupported Frame Sync Mode");
                 }
-                // The whole register is overwritten, so every bit outside the field is cleared.
-                this.controller.WriteRegister(FPGA_CFG_DATA, (uint)(val << 8));
+                // Only the field is updated; every bit outside the field is kept.
+                var reg = this.controller.ReadRegister(FPGA_CFG_DATA);
+                this.controller.WriteRegister(FPGA_CFG_DATA, (uint)(((uint)reg & ~0x00000700u) | ((uint)val << 8)));
             }
         }
 
