@@ -606,7 +606,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
             for (uint i = 0; i < L; i++)
             {
                 //Determine lane depth
-                lane[i] = new byte[(framesPerConverter.Length / L) * (uint)F];
+                lane[i] = new byte[((framesPerConverter.Length + L - 1 - i) / L) * (uint)F];
                 int index = 0;
                 for (uint j = i; j < framesPerConverter.Length; j += L)
                 {
