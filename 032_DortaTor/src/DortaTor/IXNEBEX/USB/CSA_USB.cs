@@ -141,7 +141,10 @@ namespace DortaTor.IXNEBEX.USB
                         csaErr = CsaImports.GetDevInfo(devList[i], CsaDevInfo.DevicePath, out IsBlackListed);
                         CsaImports.DevUnlock(devList[i]);
 
-                        TrimmedDevList.Add(IsBlackListed);
+                        if (csaErr == SdpErr.Success)
+                        {
+                            TrimmedDevList.Add(IsBlackListed);
+                        }
                     }
 
             }
@@ -169,18 +172,24 @@ namespace DortaTor.IXNEBEX.USB
                 throw new Exception("CsaErr: " + csaErr.ToString());
             }
 
-            // bmRequestType 0x80 with bRequest 6 is the standard USB GET_DESCRIPTOR. wValue 0x0303
-            // means string descriptor index 3.
-            byte[] serialLength = ControlIn(devPath, 0x80, 6, 0x0303, 0x0000, 2);
-            // serialLength[0] is bLength, the size of the whole descriptor including its 2-byte
-            // header.
-            byte[] serialBytes = ControlIn(devPath, 0x80, 6, 0x0303, 0x0000, serialLength[0]);
-            msDeviceSerNum = System.Text.Encoding.Unicode.GetString(serialBytes).Substring(1);
-            if (csaErr != SdpErr.Success)
+            try
             {
-                throw new Exception("CsaErr: " + csaErr.ToString());
+                // bmRequestType 0x80 with bRequest 6 is the standard USB GET_DESCRIPTOR. wValue 0x0303
+                // means string descriptor index 3.
+                byte[] serialLength = ControlIn(devPath, 0x80, 6, 0x0303, 0x0000, 2);
+                // serialLength[0] is bLength, the size of the whole descriptor including its 2-byte
+                // header.
+                byte[] serialBytes = ControlIn(devPath, 0x80, 6, 0x0303, 0x0000, serialLength[0]);
+                msDeviceSerNum = System.Text.Encoding.Unicode.GetString(serialBytes).Substring(1);
+                if (csaErr != SdpErr.Success)
+                {
+                    throw new Exception("CsaErr: " + csaErr.ToString());
+                }
             }
-            CsaImports.DevUnlock(devNum);
+            finally
+            {
+                CsaImports.DevUnlock(devNum);
+            }
             return msDeviceSerNum;
         }
 
@@ -235,7 +244,7 @@ namespace DortaTor.IXNEBEX.USB
             return returned_data;
         }
         /// <summary>
-        /// Subscribes this instance to device events. The subscription is never removed, so the
+        /// Subscribes this instance to device events. Until Dispose removes the subscription, the
         /// instance stays referenced by the static handler.
         /// </summary>
         public CSA_USB(string DevicePath, EventHandler DisconnectEvent)
@@ -265,16 +274,15 @@ namespace DortaTor.IXNEBEX.USB
         }
 
         /// <summary>
-        /// Unbinds the native callback for the whole process, not just for this instance.
+        /// Removes this instance's subscription to device events. The native callback stays bound.
         /// </summary>
         public void Dispose()
         {
-            CsaImports.BindDeviceEvent(null);
+            cleanUpHandler.DeviceEventHandler -= new DeviceEvent(this.handleEvents);
         }
 
         /// <summary>
-        /// Any lock or transfer failure is swallowed. The caller then receives an empty array, or
-        /// the bytes already transferred, instead of an exception.
+        /// Any lock or transfer failure throws, after the device is unlocked and the buffer freed.
         /// </summary>
         public byte[] ControlIn(short requestType, short request, ushort wValue, ushort wIndex, short length)
         {
@@ -301,7 +309,7 @@ namespace DortaTor.IXNEBEX.USB
               }
             catch (Exception ex1)
             {
-
+                throw;
             }
             finally
             {
@@ -324,7 +332,7 @@ namespace DortaTor.IXNEBEX.USB
         }
 
         /// <summary>
-        /// Sends a control request with no data stage. Errors are swallowed.
+        /// Sends a control request with no data stage. Errors throw.
         /// </summary>
         public void ControlOut(short requestType, short request, ushort wValue, ushort wIndex)
         {
@@ -351,7 +359,7 @@ namespace DortaTor.IXNEBEX.USB
             }
              catch (Exception ex1)
             {
-
+                throw;
             }
             finally
             {
@@ -360,7 +368,7 @@ namespace DortaTor.IXNEBEX.USB
             }
         }
         /// <summary>
-        /// Sends data in the control data stage. The lock result is not checked before the
+        /// Sends data in the control data stage. The lock result is checked before the
         /// transfer.
         /// </summary>
         public void ControlOut(short requestType, short request, ushort wValue, ushort wIndex, byte[] data)
@@ -373,6 +381,10 @@ namespace DortaTor.IXNEBEX.USB
 
             try
             {
+                if (csaErr != SdpErr.Success)
+                {
+                    throw new Exception(csaErr.ToString());
+                }
                 csaErr = CsaImports.ControlTransfer(devNum, (byte)requestType, (byte)request, wValue, wIndex, pinnedData.AddrOfPinnedObject(), data.Length, out bytesXfered);
                 if (csaErr != SdpErr.Success)
                 {
@@ -381,7 +393,7 @@ namespace DortaTor.IXNEBEX.USB
             }
             catch (Exception ex1)
             {
-
+                throw;
             }
 
             finally
@@ -456,7 +468,7 @@ namespace DortaTor.IXNEBEX.USB
         }
 
         /// <summary>
-        /// Blocking bulk read of points bytes. Unlike Write, it does not unlock after the transfer.
+        /// Blocking bulk read of points bytes. Like Write, it unlocks after the transfer.
         /// </summary>
         public byte[] Read(int points)
         {
@@ -473,6 +485,7 @@ namespace DortaTor.IXNEBEX.USB
             address = pinnedData.AddrOfPinnedObject();
             CsaImports.DevLock(DevPath, out lockNum, timeout);
             csaErr = CsaImports.XferIn(lockNum, bulk_endpoint, address, points, out xfered);
+            CsaImports.DevUnlock(lockNum);
             pinnedData.Free();
             // A short read is still sized here, but the check below throws before it is filled.
             byte[] returned_data = new byte[xfered];
@@ -661,14 +674,20 @@ namespace DortaTor.IXNEBEX.USB
                     throw new Exception("CsaErr: " + csaErr.ToString());
                 }
 
-                byte[] serialLength = ControlIn(0x80, 6, 0x0303, 0x0000, 2);
-                byte[] serialBytes = ControlIn(0x80, 6, 0x0303, 0x0000, serialLength[0]);
-                msDeviceSerNum = System.Text.Encoding.Unicode.GetString(serialBytes).Substring(1);
-                if (csaErr != SdpErr.Success)
+                try
                 {
-                    throw new Exception("CsaErr: " + csaErr.ToString());
+                    byte[] serialLength = ControlIn(0x80, 6, 0x0303, 0x0000, 2);
+                    byte[] serialBytes = ControlIn(0x80, 6, 0x0303, 0x0000, serialLength[0]);
+                    msDeviceSerNum = System.Text.Encoding.Unicode.GetString(serialBytes).Substring(1);
+                    if (csaErr != SdpErr.Success)
+                    {
+                        throw new Exception("CsaErr: " + csaErr.ToString());
+                    }
                 }
-                CsaImports.DevUnlock(devNum);
+                finally
+                {
+                    CsaImports.DevUnlock(devNum);
+                }
                 return msDeviceSerNum;
             }
         }
