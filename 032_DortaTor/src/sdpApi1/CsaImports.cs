@@ -98,7 +98,7 @@ namespace sdpApi1
         [DllImport("csaDriverInterface.dll", EntryPoint = "?GetDevInfo@CSANative@@YAHHHQADH@Z", CallingConvention = CallingConvention.Cdecl)]
         private static extern SdpErr GetDevInfo([In] int devNum, [In] CsaDevInfo infoType, [Out, MarshalAs(UnmanagedType.LPArray, ArraySubType=UnmanagedType.I1, SizeParamIndex=3)] byte[] infoBuff, [In] int buffSize);
         [DllImport("csaDriverInterface.dll", EntryPoint = "?GetErrorString@CSANative@@YAHHQADH@Z", CallingConvention = CallingConvention.Cdecl)]
-        private static extern SdpErr GetErrorString([In] SdpErr error, [Out, MarshalAs(UnmanagedType.LPStr, SizeParamIndex=2)] IntPtr strBuff, [In] int buffSize);
+        private static extern SdpErr GetErrorString([In] SdpErr error, [In] IntPtr strBuff, [In] int buffSize);
         /// <summary>
         /// Reads a device property as text and returns the native error code. infoStr is still set
         /// when the call fails, possibly to an empty string.
@@ -120,10 +120,10 @@ namespace sdpApi1
                     break;
                 }
             }
-            // Keeps one extra byte. If a NUL was found it ends up inside the string, and if none
-            // was found the array grows by one zero byte. For example, "abc\0..." becomes 4 bytes,
-            // "abc\0".
-            Array.Resize<byte>(ref infoBuff, length + 1);
+            // Keeps only the bytes before the first NUL, or the whole buffer if none was found.
+            // For example, "abc\0..." becomes 3 bytes,
+            // "abc".
+            Array.Resize<byte>(ref infoBuff, length);
             infoStr = Encoding.ASCII.GetString(infoBuff);
             return csaErr;
         }
