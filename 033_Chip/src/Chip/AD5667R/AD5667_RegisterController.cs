@@ -104,7 +104,7 @@ namespace Chip.AD5667R
                                 i2C => i2C.Bus = (byte)0,
                                 i2C => i2C.WriteBytes = data,
                                 i2C => i2C.WriteCount = 3,
-                                i2C => i2C.ReadCount = 3
+                                i2C => i2C.ReadCount = 0
                             });
 
 
