@@ -111,6 +111,17 @@ namespace DortaTor.Csa.Evaluation.Chips.Data
             adaptor.ParameterListChanged += OnParameterListChanged;
             // Removing before adding replaces any earlier adaptor for the same id instead of
             // throwing on a duplicate key.
+            if (adaptors.TryGetValue(analyzerId, out var oldAdaptor))
+            {
+                oldAdaptor.ParameterListChanged -= OnParameterListChanged;
+                foreach (var old in oldAdaptor.Parameters)
+                {
+                    this.parameters.Remove(old.UniqueId);
+                }
+
+                oldAdaptor.Dispose();
+            }
+
             adaptors.Remove(analyzerId);
             adaptors.Add(analyzerId, adaptor);
             foreach (var item in adaptor.Parameters)
@@ -162,9 +173,9 @@ namespace DortaTor.Csa.Evaluation.Chips.Data
             analysisId.AssertNotNullOrEmpty(nameof(analysisId));
 
             var settings = GetSettings(analysisId);
-            var isEnabled = settings.Items.GetSetting("IsEnabled");
+            var isEnabled = settings?.Items.GetSetting("IsEnabled");
             // A missing or unparsable "IsEnabled" value counts as enabled.
-            if (bool.TryParse(isEnabled.Value, out var isHistEnabled))
+            if (bool.TryParse(isEnabled?.Value, out var isHistEnabled))
             {
                 return isHistEnabled;
             }
@@ -233,7 +244,8 @@ namespace DortaTor.Csa.Evaluation.Chips.Data
             List<string> removeIds = new List<string>();
             // Only parameters carrying this adaptor's id prefix are candidates for removal. Other
             // analyzers' parameters are left alone.
-            foreach (var self in parameters.Where(n => Regex.IsMatch(n.UniqueId, "^virtual-parameter-" + adaptor.Id)))
+            foreach (var self in parameters.Where(n => Regex.IsMatch(n.UniqueId, "^virtual-parameter-" + adaptor.Id)
+                && !adaptors.Values.Any(a => a != adaptor && a.Parameters.Any(p => p.UniqueId == n.UniqueId))))
             {
                 if (adaptor.Parameters.All(p => p.UniqueId != self.UniqueId))
                 {
