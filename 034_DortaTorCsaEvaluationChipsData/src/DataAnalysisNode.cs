@@ -162,6 +162,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Data
                 // this guard is reached.
                 if (!isDisposed)
                 {
+                    Finder?.Dispose();
                     Finder = new DeviceFinder(Parent, true);
                 }
 
