@@ -66,11 +66,15 @@ namespace DortaTor.Csa.Evaluation.Chips.Data
         /// <inheritdoc cref="ObjectNodeServiceFinderBase{T}"/>
         public override int Compare(IDevice dev1, IDevice dev2)
         {
-            // When a name filter is set, ordering uses only the component name, and the capture
-            // preference is ignored.
+            // When a name filter is set, ordering uses the component name first, then the capture
+            // preference for devices that compare equal by name.
             if (!string.IsNullOrEmpty(this.deviceNameFilter))
             {
-                return this.CheckComponentName(dev1, dev2);
+                var byName = this.CheckComponentName(dev1, dev2);
+                if (byName != 0)
+                {
+                    return byName;
+                }
             }
 
             return this.CheckDevicePreference(dev1, dev2);
