@@ -15,8 +15,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Data.Exceptions
         [SuppressMessage("Microsoft.Performance", "CA1823:AvoidUnusedPrivateFields", Justification = "Reviewed, potentially used for dependency injection.")]
         private readonly System.Exception innerException;
         /// <summary>
-        /// Details returns only this field, so it keeps the default text unless the single-argument
-        /// constructor set it.
+        /// Details returns only this field; each constructor sets it to the given message.
         /// </summary>
         private string msg = "Error occured when creating analyzer.";
 
@@ -39,9 +38,10 @@ namespace DortaTor.Csa.Evaluation.Chips.Data.Exceptions
         public ResolveAnalyzerExceptionArgs(string message, System.Exception innerException)
             : base()
         {
-            // The two-argument constructor fills the separate message field instead of msg, so
-            // Details still returns the default text for exceptions created this way, including
+            // The two-argument constructor fills msg as well as the separate message field, so
+            // Details returns the given text for exceptions created this way, including
             // every one raised by Throw.
+            this.msg = message;
             this.message = message;
             this.innerException = innerException;
         }
