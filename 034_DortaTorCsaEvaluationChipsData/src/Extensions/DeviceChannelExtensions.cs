@@ -10,6 +10,7 @@ using DortaTor.Csa.Numerics;
 using DortaTor.Csa.Plugins;
 using DortaTor.Csa.Validation;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Numerics;
 
@@ -360,16 +361,16 @@ namespace DortaTor.Csa.Evaluation.Chips.Data.Extensions
                     captureParameters.SetDefaultValue("bytespersample", int.Parse(capParam.DefaultValue));
                     break;
                 case Enumerate.DisplayScale:
-                    // double.Parse and decimal.Parse use the current culture, so the decimal
-                    // separator in the configuration must match the machine's settings.
-                    captureParameters.SetDefaultValue("displayscale", double.Parse(capParam.DefaultValue));
+                    // double.Parse and decimal.Parse use the invariant culture, so the decimal
+                    // separator in the configuration is a dot whatever the machine's settings.
+                    captureParameters.SetDefaultValue("displayscale", double.Parse(capParam.DefaultValue, CultureInfo.InvariantCulture));
                     break;
                 case Enumerate.SampleCount:
                     // BigInteger permits sample counts beyond the range of long.
                     captureParameters.SetDefaultValue("samplecount", BigInteger.Parse(capParam.DefaultValue));
                     break;
                 case Enumerate.SampleFreq:
-                    captureParameters.SetDefaultValue("samplefreq", decimal.Parse(capParam.DefaultValue));
+                    captureParameters.SetDefaultValue("samplefreq", decimal.Parse(capParam.DefaultValue, CultureInfo.InvariantCulture));
                     break;
                 case Enumerate.DisplayUnits:
                     captureParameters.SetDefaultValue("displayunits", (Units)Enum.Parse(typeof(Units), capParam.DefaultValue));
@@ -384,7 +385,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Data.Extensions
                     captureParameters.SetDefaultValue("encoding", (Evaluation.Data.Enumerations.BinaryNumberFormat)Enum.Parse(typeof(Evaluation.Data.Enumerations.BinaryNumberFormat), capParam.DefaultValue));
                     break;
                 case Enumerate.TimeOffset:
-                    captureParameters.SetDefaultValue("timeoffset", double.Parse(capParam.DefaultValue));
+                    captureParameters.SetDefaultValue("timeoffset", double.Parse(capParam.DefaultValue, CultureInfo.InvariantCulture));
                     break;
                 case Enumerate.ContinuousCaptureLimit:
                     // These two ids are not in CaptureParameterIds, so they are never bound to
@@ -398,7 +399,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Data.Extensions
                     captureParameters.SetDefaultValue("captureinterval", int.Parse(capParam.DefaultValue));
                     break;
                 case Enumerate.DisplayOffset:
-                    captureParameters.SetDefaultValue("displayoffset", double.Parse(capParam.DefaultValue));
+                    captureParameters.SetDefaultValue("displayoffset", double.Parse(capParam.DefaultValue, CultureInfo.InvariantCulture));
                     break;
                 case Enumerate.Timeout:
                     captureParameters.SetDefaultValue("timeout", int.Parse(capParam.DefaultValue));
