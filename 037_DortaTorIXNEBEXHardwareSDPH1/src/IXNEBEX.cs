@@ -25,10 +25,10 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
     private bool InitFailed;
 
     /// <summary>
-    /// Static, so registrations are shared by every IXNEBEX instance, but lockObject is per instance.
+    /// Static, so registrations are shared by every IXNEBEX instance, and so is lockObject.
     /// </summary>
     private static readonly Dictionary<string, SDPH1Device> registeredDevices = new Dictionary<string, SDPH1Device>();
-    private readonly object lockObject = new object();
+    private static readonly object lockObject = new object();
     private readonly List<SDPH1Device> attachedDevices = new List<SDPH1Device>();
 
     /// <inheritdoc/>
