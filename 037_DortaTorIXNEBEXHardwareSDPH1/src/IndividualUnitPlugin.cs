@@ -38,10 +38,10 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
 
             this.device = (SDPH1Device)device;
 
-            // Old firmware makes construction throw, so no panel exists for that unit.
+            // Old firmware marks the unit as needing a firmware update before boards can be used.
             if (!this.device.IsFirmwareVersionValid())
             {
-                throw new System.Exception("SDP-H1 firmware version is old");
+                this.firmwareUpdateRequired = true;
             }
         }
 
@@ -258,9 +258,9 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
                     return;
                 }
 
-                // Restoring is attempted only when exactly one board is listed. Boards are matched
+                // Restoring is attempted whenever at least one board is listed. Boards are matched
                 // by ResourceName.
-                if (selectedEvalBoard != null && comboBox_evalBoard.Items.Count == 1)
+                if (selectedEvalBoard != null && comboBox_evalBoard.Items.Count > 0)
                 {
                     // restore selected eval board if possible (detected again or is the unconnected board)
                     foreach (EvalBoardComboBoxItem item in comboBox_evalBoard.Items)
@@ -503,7 +503,7 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
                     return this.device.LoadFpgaImage(fpgaFilePath);
                     });
                 }
-                catch (AggregateException ae)
+                catch (Exception ae)
                 {
                     System.Diagnostics.Trace.WriteLine("Something went wrong during firmware update:" + Environment.NewLine + ae.Message);
                     success = false;
@@ -563,8 +563,10 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
             // halt our fpga load and other sdpsys communication during this window
             this.stopCommunication = true;
 
-            Form_advancedDebug form = new Form_advancedDebug(this.device);
-            form.ShowDialog(this);
+            using (Form_advancedDebug form = new Form_advancedDebug(this.device))
+            {
+                form.ShowDialog(this);
+            }
 
             // resume normal communication
             this.stopCommunication = false;
