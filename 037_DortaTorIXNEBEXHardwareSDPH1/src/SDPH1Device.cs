@@ -142,17 +142,16 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
             // Bit 15 set marks a read. The address sits above the data field, so it is shifted by
             // the register data width. Example: 0x0301 at width 8 gives 0x830100.
             controller.FpgaControl(new[] { ((address | 0x8000) << (registerDataWidth)) }, 1, out data);
-            // Only the low 8 bits are returned, even when RegisterDataWidth is 16.
-            return (data[0] & 0xFF);
+            // Only the low RegisterDataWidth bits are returned.
+            return (data[0] & ((1u << registerDataWidth) - 1));
         }
 
         public void WriteRegister(uint address, uint value)
         {
             uint[] dummy;
-            // The value is masked to 8 bits before it is packed under the shifted address. Bit 15
-            // is clear, so the word is a write. At width 16 any bits of value above 0xFF are
-            // dropped.
-            controller.FpgaControl(new[] { (address << (registerDataWidth) | value & 0xFF) }, 0, out dummy);
+            // The value is masked to the register data width before it is packed under the shifted
+            // address. Bit 15 is clear, so the word is a write.
+            controller.FpgaControl(new[] { (address << (registerDataWidth) | value & ((1u << registerDataWidth) - 1)) }, 0, out dummy);
         }
 
         public void SetVoltage(string config)
@@ -333,13 +332,19 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
             if (!IsFirmwareVersionValid())
             {
                 Form_SDRAMdelay f = new Form_SDRAMdelay();
-                f.Show();
-                f.Refresh();
+                try
+                {
+                    f.Show();
+                    f.Refresh();
 
-                ResetPending = true;
-                programSdram();
-
-                f.Close();
+                    ResetPending = true;
+                    programSdram();
+                }
+                finally
+                {
+                    f.Close();
+                    f.Dispose();
+                }
             }
 
             // The version is checked again after reloading. If it is still invalid, construction
