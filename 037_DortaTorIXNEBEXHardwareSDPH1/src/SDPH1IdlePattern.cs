@@ -52,22 +52,36 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
             }
             set
             {
-                // Writes one word per element of the given array, with no USB lock held across the
+                // Writes the first eight words of the given array, with the USB lock held across the
                 // sequence.
-                for (int i = 0; i < value.Length; i++)
+                if (value.Length < 8)
                 {
-                    this.parent.WriteRegister(16, value[i]);
+                    throw new ArgumentException("Pattern needs eight words.", "value");
+                }
+                this.parent.usb.Lock(10000);
+                try
+                {
+                    for (int i = 0; i < 8; i++)
+                    {
+                        this.parent.WriteRegister(16, value[i]);
+                    }
+                }
+                finally
+                {
+                    this.parent.usb.Unlock();
                 }
             }
         }
 
         /// <summary>
         /// Needs at least eight elements, and only the first eight are written; a shorter array
-        /// throws before the lock is released.
+        /// throws.
         /// </summary>
         public void SetPatternInt1D(Int32[] pattern)
         {
             this.parent.usb.Lock(10000);
+            try
+            {
             this.parent.WriteRegister(16, (UInt32)pattern[0]);
             this.parent.WriteRegister(16, (UInt32)pattern[1]);
             this.parent.WriteRegister(16, (UInt32)pattern[2]);
@@ -76,12 +90,18 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
             this.parent.WriteRegister(16, (UInt32)pattern[5]);
             this.parent.WriteRegister(16, (UInt32)pattern[6]);
             this.parent.WriteRegister(16, (UInt32)pattern[7]);
-            this.parent.usb.Unlock();
+            }
+            finally
+            {
+                this.parent.usb.Unlock();
+            }
         }
 
         public void SetPatternInt2D(Int32[,] pattern)
         {
             this.parent.usb.Lock(10000);
+            try
+            {
             // A taller array is read down its first column, and a square or wider one along its
             // first row. Either way that dimension needs at least eight entries.
             if (pattern.GetLength(0) > pattern.GetLength(1))
@@ -106,7 +126,11 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
                 this.parent.WriteRegister(16, (UInt32)pattern[0, 6]);
                 this.parent.WriteRegister(16, (UInt32)pattern[0, 7]);
             }
-            this.parent.usb.Unlock();
+            }
+            finally
+            {
+                this.parent.usb.Unlock();
+            }
         }
     }
 }
