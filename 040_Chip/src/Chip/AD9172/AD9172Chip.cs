@@ -537,8 +537,15 @@ namespace Chip.AD9172
                         (IDeviceParameterDataProvider provider, IDeviceParameterDataConsumer consumer) =>
                         {
                             // A code of 2048 is 0 dB. For example, 4096 gives +6.02 dB and 1024
-                            // gives −6.02 dB. A code of 0 gives -Infinity before rounding.
-                            double gainDbValue = Math.Log10(provider.GetFirst<double>() / 2048) * 20.0;
+                            // gives −6.02 dB.
+                            double gainCode = provider.GetFirst<double>();
+                            // A code of 0 has no logarithm, so it is shown as 0.4999, which
+                            // rounds back to 0 when written.
+                            if (gainCode < 1.0)
+                            {
+                                gainCode = 0.4999;
+                            }
+                            double gainDbValue = Math.Log10(gainCode / 2048) * 20.0;
                             gainDbValue = Math.Round(gainDbValue, 2);
                             consumer.SetFirst<double>(gainDbValue);
                         },
