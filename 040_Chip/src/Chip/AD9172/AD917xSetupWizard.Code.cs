@@ -74,19 +74,19 @@ namespace Chip.AD9172
             {
                 filepath = "AD9173_R2_Modes.txt";
             }
+            // The AD9175, AD9174 and AD9176 files are checked before the AD9171 file. A name
+            // matching none of the part numbers keeps the AD9172 file.
+            else if (dev.Name.Contains("AD9175"))
+            {
+                filepath = "AD9175_R3_Modes.txt";
+            }
+            else if((dev.Name.Contains("AD9174")) || (dev.Name.Contains("AD9176")))
+            {
+                filepath = "AD9174_6_R3_Modes.txt";
+            }
             else if (dev.Name.Contains("AD9171"))
             {
                 filepath = "AD9171_R2_Modes.txt";
-                // The AD9175, AD9174 and AD9176 files are only reached when the name also contains
-                // AD9171. A name with only AD9175 in it falls back to the AD9172 file.
-                if (dev.Name.Contains("AD9175"))
-                {
-                    filepath = "AD9175_R3_Modes.txt";
-                }
-                else if((dev.Name.Contains("AD9174")) || (dev.Name.Contains("AD9176")))
-                {
-                    filepath = "AD9174_6_R3_Modes.txt";
-                }
             }
 
             // The file name is resolved against the plugin directory, so only the file name above
@@ -166,8 +166,12 @@ namespace Chip.AD9172
 
             // Look up table and filter tips and values for JESD link mode
             LookupTableBasedLinkMode();
-            // The JESD choices are only re-filtered when the link mode changes (see the switch).
-            // Here only the stage table is rebuilt.
+            // The JESD choices are only re-filtered when the link mode changes, before the stage
+            // table is rebuilt.
+            if (name == "SetupLinkMode")
+            {
+                SetTipsForJESDmode();
+            }
             LookupTableBasedJESDmode();
 
             // Look up table and filter tips and values for channel interpolation
