@@ -769,11 +769,11 @@ namespace Chip.AD9172.Sequences
             System.Threading.Thread.Sleep(1);
             c.WriteAddress(0x792, 0x00); //PLL Update System
             System.Threading.Thread.Sleep(1);
-            // The lock bit read here is stored but is not checked anywhere in this class.
+            // The lock bit read here is stored and only used to decide on one more read.
             pll_lock = (c.ReadAddress(0x7b5) & 0x02) >> 1; //DACPLL Lock Detect
-            // pll_lock was already shifted down to bit 0, so masking with 0x2 is always 0 and the
-            // second read always happens.
-            if((pll_lock & 0x2)!=0x2)
+            // pll_lock is already shifted down to bit 0, so the second read happens only when it
+            // is not 1.
+            if(pll_lock != 0x1)
             {
                 System.Threading.Thread.Sleep(1);
                 pll_lock = (c.ReadAddress(0x7b5) & 0x02) >> 1; //DACPLL Lock Detect
