@@ -443,7 +443,12 @@ namespace Vector.File
             // Count() and later enumerations each run the parser again; this stops the same errors
             // being shown twice.
             if (wasErrorReported)
+            {
+                lineWithInvalidSamples.Clear();
+                isInterleavedFileInvalid = false;
+                isTabSeparatedFileInvalid = false;
                 return;
+            }
 
             var errorList = new List<string>();
             var traceMessage = "HexFileVector: Error parsing hex file for vector generation";
