@@ -484,6 +484,9 @@ namespace Vector.File
 			// Generic error encountered whilst parsing - likely incorrect file format.
 			if (wasErrorReported)
 			{
+				lineWithInvalidSamples.Clear();
+				isInterleavedFileInvalid = false;
+				isTabSeparatedFileInvalid = false;
 				// Only one report per build. Without this, every further pass over the lazy sample
 				// sequence would add the same validation errors and show the message box again.
 				return;
