@@ -125,7 +125,7 @@ namespace DortaTor.Csa.UI.Rad.Controls.Views
 
             // Right-side callouts measure the tip from the popup's right edge, so the balloon
             // extends leftward from the target centre.
-            return popupSize.Width - CalloutMiddleDistance - targetSize.Width / 2;
+            return popupSize.Width - 2 * GridMargin - CalloutMiddleDistance - targetSize.Width / 2;
         }
 
          private double CalculateYDelta(Size popupSize, Size targetSize)
