@@ -275,13 +275,12 @@ namespace DortaTor.Csa.UI.Rad.Management
 			if (startTab != null)
 			{
 				int startPosition = workTabGroup.Items.IndexOf(startTab);
-				if (startPosition == 0)
+				if (startPosition != 0)
 				{
-					return;
+					workTabGroup.Items.RemoveAt(startPosition);
+					workTabGroup.Items.Insert(0, startTab);
 				}
 
-				workTabGroup.Items.RemoveAt(startPosition);
-				workTabGroup.Items.Insert(0, startTab);
 				// The reorder handler puts Start back at index 0 whenever the user drags tabs; it
 				// is detached in CloseView when the Root:: view closes.
 				workTabGroup.ItemReordered += WorkTabGroupItemsReordered;
@@ -385,12 +384,11 @@ namespace DortaTor.Csa.UI.Rad.Management
 				if (splitGroup != null)
 				{
 					// assume this call is for creating a side by side tab and not replacing the existing workview tab with a different workview
-					var radTab = new RadTab<IWorkView>();
-					var radPane = ConfigureRadPane(tabState, workView, true);
-
 					// don't add the same workView tab another time
-					if (!splitGroup.Items.Contains(radPane))
+					if (!WorkspaceTabs.Any(t => t.View == workView))
 					{
+						var radTab = new RadTab<IWorkView>();
+						var radPane = ConfigureRadPane(tabState, workView, true);
 						radTab.RadPane = radPane;
 						radTab.View = workView;
 						radTab.TabState = tabState;
@@ -530,6 +528,7 @@ namespace DortaTor.Csa.UI.Rad.Management
 				if (radSplitContainer == null)
 				{
 					hostDock.DocumentHost = workContainer;
+					radSplitContainer = workContainer;
 				}
 				else
 				{
