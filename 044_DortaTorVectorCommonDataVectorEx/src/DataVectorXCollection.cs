@@ -14,7 +14,10 @@ namespace DortaTor.Vector.Common.DataVectorExtension
         {
             get
             {
-                return dataVectorXs;
+                lock (lockObj)
+                {
+                    return dataVectorXs.ToArray();
+                }
             }
         }
 
