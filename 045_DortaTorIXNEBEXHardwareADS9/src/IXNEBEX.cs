@@ -15,10 +15,9 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9
     public class IXNEBEX : IHardwareInterface
     {
         /// <summary>
-        /// Per instance, while both lists are static, so two IXNEBEX instances do not hold each other
-        /// off.
+        /// Static like both lists, so all IXNEBEX instances share one lock.
         /// </summary>
-        object lockObject = new object();
+        static readonly object lockObject = new object();
         static readonly string ADS9V1Desc = "VID_0456&PID_B62F";
         static readonly string ADS9V2Desc = "VID_0456&PID_B666";
         //To be used for simulated HW
@@ -67,9 +66,14 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9
                     catch (System.ArgumentException)
                     {
                         // nothing to do - no devices of the designated type connected
+                        foreach (var dev in attachedDevices)
+                        {
+                            dev.Dispose();
+                            Ads9SeriesDeviceManager.Remove(dev);
+                        }
                         attachedDevices.Clear();
-                        // If listing throws ArgumentException, every tracked device is dropped
-                        // from the list without being disposed or removed from the cache.
+                        // If listing throws ArgumentException, every tracked device is disposed,
+                        // removed from the cache and dropped from the list.
                         return new IControllerDevice[0];
                     }
 
@@ -245,10 +249,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9
                 }
 
                 var controller = registeredDevices[devicePath];
-                // The device is disposed and taken out of the cache, but may still sit in the
-                // attached list until the next scan.
+                // The device is disposed and taken out of the cache and the attached list.
                 controller.Dispose();
                 Ads9SeriesDeviceManager.Remove(controller);
+                attachedDevices.Remove(controller);
 
                 registeredDevices.Remove(devicePath);
 
