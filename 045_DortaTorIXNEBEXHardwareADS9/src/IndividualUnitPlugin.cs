@@ -52,11 +52,9 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9
             if (activeEvalBoardInterface != null)
             {
                 AssignIoTypes(activeEvalBoardInterface);
+                // The version is only updated once a board has been selected.
+                deviceControllerView.FpgaConfigurationVersion = activeEvalBoardInterface.FpgaConfigurationVersion;
             }
-
-            // This dereferences activeEvalBoardInterface even when it is null, so the event must
-            // only fire once a board has been selected.
-            deviceControllerView.FpgaConfigurationVersion = activeEvalBoardInterface.FpgaConfigurationVersion;
             if (evalBoardUserControl != null)
             {
                 evalBoardUserControl.InitializePanelAfterFpgaImageIsLoaded();
@@ -136,14 +134,15 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9
                 Parent.Resize -= Parent_Resize;
             }
 
-            // Parent must be non-null here; the handler is attached before the interface check, so
-            // a throw below leaves it attached.
-            Parent.Resize += Parent_Resize;
+            // Parent must be non-null here; the handler is attached after the interface check, so
+            // a throw below leaves it detached.
             activeEvalBoardInterface = ebci.Interface as IConfigurableEvalBoardInterface;
             if (activeEvalBoardInterface == null)
             {
                 throw new InvalidOperationException("Unecpected evalboard interface!");
             }
+            Parent.Resize -= Parent_Resize;
+            Parent.Resize += Parent_Resize;
             this.label_noEvalBoardsFound.Visible = false;
             evalBoardUserControl = ((IEvalBoardInterface)activeEvalBoardInterface).GenerateUI(ebci.Device, this);
             evalBoardUserControl.SizeChanged += EvalBoardUserControl_SizeChanged;
@@ -295,6 +294,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && Parent != null)
+            {
+                Parent.Resize -= Parent_Resize;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
