@@ -25,8 +25,8 @@ namespace Board.AD9142A
             wizardParameters = wizard.Steps.SelectMany(s => s.Parameters).ToList();
             
             // The dependent controls start disabled. configDLL below re-enables DLL_PHASE_OFFSET
-            // if the DLL is already on, but the PLL-dependent ones stay off until PLL_ENABLE
-            // changes.
+            // if the DLL is already on, and configPLLSession re-enables the PLL-dependent ones
+            // if the PLL is already on.
             wizardParameters.GetDeviceParameterViewModel<BigInteger>("DLL_PHASE_OFFSET").ParameterIsEnabled = false;        
             wizardParameters.GetDeviceParameterViewModel<int>       ("LOOP_DIVIDER").ParameterIsEnabled = false;
             wizardParameters.GetDeviceParameterViewModel<int>       ("VCO_DIVIDER").ParameterIsEnabled = false;
@@ -38,6 +38,11 @@ namespace Board.AD9142A
             // consistent values.
             calDataRateAndDciRate();
             configDLL();
+            configPLLSession();
+            if (wizardParameters.GetDeviceParameterViewModel<Boolean>("PLL_ENABLE").ParameterValue)
+            {
+                calRefClkAndVCOFrequency();
+            }
         }
 
         public void Dispose(WizardViewModel wizard)
@@ -164,6 +169,7 @@ namespace Board.AD9142A
             wizardParameters.GetDeviceParameterViewModel<Int32>("LOOP_DIVIDER").ParameterIsEnabled = pllEnable;
             wizardParameters.GetDeviceParameterViewModel<decimal>("RefClk").ParameterIsEnabled = pllEnable;
             wizardParameters.GetDeviceParameterViewModel<Int32>("AUTO_MANUAL_SEL").ParameterIsEnabled = pllEnable;
+            enableVCOBandSel();
         }
 
 
