@@ -139,9 +139,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9146
 		{
 			if(e.KeyCode==Keys.Delete && dataGridView1.SelectedRows.Count>0)
 			{
-				// Removing rows shrinks SelectedRows while i climbs, so some selected rows can
-				// remain after one press.
-				for(int i=0;i<dataGridView1.SelectedRows.Count;i++)
+				// Removing rows shrinks SelectedRows, so walk it from the end.
+				for(int i=dataGridView1.SelectedRows.Count-1;i>=0;i--)
 				{
 					dataGridView1.Rows.Remove(dataGridView1.SelectedRows[i]);
 				}
