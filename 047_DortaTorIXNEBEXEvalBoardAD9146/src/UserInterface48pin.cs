@@ -52,9 +52,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9146
             if (!String.IsNullOrEmpty(resourceName))
                 this.resourceName = resourceName;
 
-            // When resourceName is null, the null check above does not protect this call, and it
-            // throws.
-            if (resourceName.Contains("AD80225", true))
+            // When resourceName is null or empty, the data width stays enabled.
+            if (!String.IsNullOrEmpty(resourceName) && resourceName.Contains("AD80225", true))
                 comboBox_dataWidth.Enabled = false;
 
             vectorSelectionBoxI.Initialize(this.device.FriendlyName);
@@ -276,7 +275,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9146
 
             // if the play button is a strange color then do the same thing that would occur if the play button were pushed
             if (button_play.FlatStyle == FlatStyle.Popup)
-            { try { button_play_Click(this.button_play, null); } catch { } }
+            { try { button_play_Click(this.button_play, null); } catch (Exception ex) { MessageBox.Show("An error occured while attempting to start playback!\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error); this.button_play.Enabled = true; } }
         }
 
         private void device_SynchronizationModeChanged(SynchronizationMode newMode)
@@ -311,10 +310,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9146
 
         private void ResizeTxEnableVector()
         {
-            if (!vectorSelectionBoxI.NoneVectorSelected && !vectorSelectionBoxQ.NoneVectorSelected)
+            if (!vectorSelectionBoxI.NoneVectorSelected || !vectorSelectionBoxQ.NoneVectorSelected)
             {
-                var length = Math.Max(vectorSelectionBoxI.SelectedVector.Count(),
-                    vectorSelectionBoxQ.SelectedVector.Count());
+                var length = Math.Max(vectorSelectionBoxI.SelectedVector?.Count() ?? 0,
+                    vectorSelectionBoxQ.SelectedVector?.Count() ?? 0);
 
                 if (length > TxEnableVector.Count)
                 {
@@ -710,6 +709,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9146
             }
             catch(Exception ex)
             {
+                this.Cursor = Cursors.Default;
                 MessageBox.Show("An error occured while attempting to download vectors into the IXNEBEX:\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 this.device_DownloadDataVectorAsyncCompleted();
             }
@@ -751,8 +751,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9146
 
         private void button_txe_designer_Click(object sender, EventArgs e)
         {
-            var txe = new TxEnable(this);
-            txe.ShowDialog(this);
+            using (var txe = new TxEnable(this))
+                txe.ShowDialog(this);
         }
 
         private void comboBox_dataWidth_SelectionChangeCommitted(object sender, EventArgs e)
