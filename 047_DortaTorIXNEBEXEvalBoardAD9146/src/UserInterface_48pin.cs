@@ -98,14 +98,13 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9146
 		private void device_DownloadDataVectorAsyncCompleted()
 		{
             // In slave mode playback starts right after the download, because the play buttons are
-            // hidden. If no data clock is seen, the method returns before any control is
+            // hidden. If no data clock is seen, a warning is shown and the controls are still
             // re-enabled.
             if (device.SynchronizationMode == SynchronizationModeE.Slave)
             {
                 if (!device.DataClockDetected)
                 {
                     MessageBox.Show("No Data Clock was detected. Slave download cannot finish.", "Data Clock Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    return;
                 }
                 else
                 {
@@ -719,6 +718,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9146
 			{
                 MessageBox.Show("An error occured while attempting to download vectors into the IXNEBEX:\n\n" + ex.Message,
                     "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                this.Cursor = Cursors.Default;
 
 				// Any failure while packing or sending goes through the completion handler, so the
 				// UI is never left with its controls disabled.
