@@ -100,10 +100,10 @@ namespace DortaTor.Csa.PackageManagement
         public bool PrefixReserved => false;
 
         /// <inheritdoc/>
-        public Uri ReadmeUrl => new Uri(string.Empty);
+        public Uri ReadmeUrl => null;
 
         /// <inheritdoc/>
-        public Uri PackageDetailsUrl => new Uri(string.Empty);
+        public Uri PackageDetailsUrl => null;
 
         /// <inheritdoc/>
         public LicenseMetadata LicenseMetadata => this.nuspecReader.GetLicenseMetadata();
