@@ -219,7 +219,7 @@ namespace DortaTor.Csa.PackageManagement
         private static string GetPackageString(PackageIdentity packageIdentity)
         {
             string id = packageIdentity.Id;
-            string version = packageIdentity.Version.ToNormalizedString();
+            string version = packageIdentity.HasVersion ? packageIdentity.Version.ToNormalizedString() : null;
 
             // Versionless packages are keyed by Id alone, e.g. "Foo"; others as "Foo.1.2.0" using
             // the normalized version.
