@@ -106,7 +106,17 @@ namespace DortaTor.Csa.PackageManagement.Package
             {
                 // Each assignment of a zip path extracts it again into a new temporary folder. The
                 // stored Source is that folder, not the zip.
+                var previousSource = base.Source;
+                var previousWasZip = this.isAceZip;
                 base.Source = CheckSource(value);
+                this.isAceZip =
+                    value.EndsWithOrdinal(".acezip", true) ||
+                    value.EndsWithOrdinal(".zip", true);
+                // The folder extracted for the previous zip Source is no longer used.
+                if (previousWasZip && !string.IsNullOrEmpty(previousSource) && Directory.Exists(previousSource))
+                {
+                    Directory.Delete(Path.GetDirectoryName(previousSource), true);
+                }
             }
         }
 
