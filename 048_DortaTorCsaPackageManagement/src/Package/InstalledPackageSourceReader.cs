@@ -47,9 +47,8 @@ namespace DortaTor.Csa.PackageManagement.Package
             {
                 lock (this.installedPackages)
                 {
-                    // Unlike InstalledPackages, this returns the live key collection rather than a
-                    // copy.
-                    return this.installedPackages.Keys;
+                    // Like InstalledPackages, this returns a snapshot copied while the lock is held.
+                    return this.installedPackages.Keys.ToList();
                 }
             }
         }
@@ -119,8 +118,13 @@ namespace DortaTor.Csa.PackageManagement.Package
             {
                 if (plugin != null)
                 {
-                    // The indexer throws KeyNotFoundException for a plugin that is not registered.
-                    var package = this.installedPackages[plugin].WrappedPackage;
+                    // A plugin that is not registered is reported as not removed.
+                    PackageManagement.Package.Package entry;
+                    if (!this.installedPackages.TryGetValue(plugin, out entry))
+                    {
+                        return false;
+                    }
+                    var package = entry.WrappedPackage;
                     return this.installedPackages.Remove(plugin) && base.Remove(package);
                 }
                 return false;
@@ -231,9 +235,8 @@ namespace DortaTor.Csa.PackageManagement.Package
                 // this ensures all the cached nuspecs have been updated to disk.
                 fileStoreTask?.Wait();
                 TraceLogger.WriteLine("InstalledPackageSourceReader is finished finding plug-ins for installed packages in {0:0.###}ms", stopWatch.Elapsed.TotalMilliseconds);
-                // The result is a deferred query over the live dictionary. It is evaluated when
-                // the caller enumerates it.
-                return Task.FromResult(this.installedPackages.Values.Select(ip => ip.WrappedPackage));
+                // The result is a snapshot copied while the lock is held.
+                return Task.FromResult(this.installedPackages.Values.Select(ip => ip.WrappedPackage).ToList().AsEnumerable());
             }
         }
 
