@@ -31,9 +31,11 @@ namespace DortaTor.Csa.PackageManagement.Plugins
       Repository = repository;
       ExtensionsPath = extensionsFilePath;
       // Keys compare case-insensitively, so dependency ids differing only by case map to one
-      // entry; ToDictionary throws if the package lists the same id twice, across groups or within
-      // one.
-      dependenciesSpecs = nuspec.GetDependencyGroups().SelectMany(g => g.Packages).ToDictionary(d => d.Id, StringComparer.OrdinalIgnoreCase);
+      // entry; when the package lists the same id more than once, across groups or within one,
+      // the first entry is kept.
+      dependenciesSpecs = nuspec.GetDependencyGroups().SelectMany(g => g.Packages)
+        .GroupBy(d => d.Id, StringComparer.OrdinalIgnoreCase)
+        .ToDictionary(g => g.Key, g => g.First(), StringComparer.OrdinalIgnoreCase);
       string[] dependencyList = dependenciesSpecs.Keys.ToArray();
       // Dependencies must be loaded before the extensions below, because LoadExtensions runs after
       // this and the private constructor leaves Extensions empty until then.
