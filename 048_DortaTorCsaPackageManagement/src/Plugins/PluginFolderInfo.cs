@@ -187,6 +187,7 @@ namespace DortaTor.Csa.PackageManagement.Plugins
           //Then attempt to find the assembly in the binaries folder (packageFolder\\build\\*.dll),
           //if that fails (or if we're debug mode), look within the root folder of the package.
 
+          CheckPluginFilesInit();
           bool pluginLoaded = isDebug
             ? TryFindIfFolderExists(Folder, searchQueries, false, out assemblyPaths)
             : TryFindIfFolderExists(Path.Combine(Folder, "lib"), searchQueries, true, out assemblyPaths) ||
@@ -289,10 +290,9 @@ namespace DortaTor.Csa.PackageManagement.Plugins
       {
         Regex matcher = string.Join(",", searchQueries).GetRegexFromCsv(RegexOptions.IgnoreCase);
 
-        // Recursive matching is by path prefix, so any entry whose path starts with the folder
-        // text matches, including sibling folders that share that prefix.
+        // Recursive matching is by path prefix, so any entry below the folder matches.
         files = recursive
-          ? pluginFiles.Where(f => f.StartsWithOrdinal(folder, true) && matcher.IsMatch(Path.GetFileName(f)))
+          ? pluginFiles.Where(f => f.StartsWithOrdinal(folder + Path.DirectorySeparatorChar, true) && matcher.IsMatch(Path.GetFileName(f)))
           : pluginFiles.Where(f => Path.GetDirectoryName(f).EqualsOrdinal(folder, true) && matcher.IsMatch(Path.GetFileName(f)));
 
         return true;
@@ -317,10 +317,10 @@ namespace DortaTor.Csa.PackageManagement.Plugins
 
           // Runs before Folder is added to the set, and also records the primary assembly path as
           // a side effect.
-          isDebug = TrySetPrimaryAssemblyPath(pluginFiles.Where(f => Path.GetDirectoryName(f).EqualsOrdinal(Folder, true) && matcher.IsMatch(f)));
+          isDebug = TrySetPrimaryAssemblyPath(pluginFiles.Where(f => Path.GetDirectoryName(f).EqualsOrdinal(Folder.TrimEnd(Path.DirectorySeparatorChar), true) && matcher.IsMatch(f)));
 
           //Add the main folder to the cache (to eliminate incorrect searching of parent folders)
-          pluginFiles.Add(Folder);
+          pluginFiles.Add(Folder.TrimEnd(Path.DirectorySeparatorChar));
         }
       }
       catch(Exception e)
