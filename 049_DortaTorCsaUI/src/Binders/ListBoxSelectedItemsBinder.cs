@@ -65,6 +65,8 @@ namespace DortaTor.Csa.UI.Binders
 
                 this.collection.RunIfNotNull(x => x.CollectionChanged -= this.CollectionOnCollectionChanged);
 
+                this.applyingChanges.Dispose();
+
                 this.list = null;
                 this.listBox = null;
                 this.collection = null;
