@@ -27,7 +27,14 @@ namespace DortaTor.Csa.UI.Controls
             this.moveStart = e.GetPosition(null);
             // Captured in the preview event, before the press changes the selection, so a
             // multi-row selection can be dragged from any of its rows.
-            this.moveItems = this.parentListView.SelectedItems.Cast<object>().ToList();
+            if (this.IsSelected)
+            {
+                this.moveItems = this.parentListView.SelectedItems.Cast<object>().ToList();
+            }
+            else
+            {
+                this.moveItems = new object[] { this.parentListView.ItemContainerGenerator.ItemFromContainer(this) };
+            }
         }
 
         private void MouseMoveEventHandler(object sender, MouseEventArgs e)
