@@ -95,10 +95,10 @@ namespace DortaTor.Csa.UI.Controls
         {
             // ToList copies the matches so Items can change inside the loop. Removal is reported
             // while the entry is still in Items.
-            foreach (var item in this.Items.OfType<ObjectNodeTreeItem>().Where(i => Object.Equals(child, i.objectnode)).ToList())
+            foreach (var item in GetChildItems(this).Where(i => Object.Equals(child, i.objectnode)).ToList())
             {
                 this.OnItemRemoved(item);
-                this.Items.Remove(item);
+                (item.Parent as ItemsControl)?.Items.Remove(item);
                 item.Dispose();
             }
         }
@@ -142,13 +142,31 @@ namespace DortaTor.Csa.UI.Controls
         {
             // Every change triggers a full comparison: entries whose node is gone are removed,
             // then children without an entry are added.
-            var childrenItems = this.Items.OfType<ObjectNodeTreeItem>().ToList();
+            var childrenItems = GetChildItems(this).ToList();
             childrenItems.Where(item => !this.objectnode.Children.Contains(item.objectnode)).ForEach(item =>
             {
                 // Invoke method to verify if there are any child nodes that should be destroyed as well.
                 this.RemoveChildNode(item.objectnode);
             });
             this.objectnode.Children.Where(child => !childrenItems.Any(x => child.Equals(x.objectnode))).ForEach(this.AddChildNode);
+        }
+
+        private static IEnumerable<ObjectNodeTreeItem> GetChildItems(TreeViewItem parent)
+        {
+            foreach (var entry in parent.Items)
+            {
+                if (entry is ObjectNodeTreeItem childItem)
+                {
+                    yield return childItem;
+                }
+                else if (entry is NodeGroupTreeItem group)
+                {
+                    foreach (var groupedItem in GetChildItems(group))
+                    {
+                        yield return groupedItem;
+                    }
+                }
+            }
         }
 
         private void OnItemAdded(ObjectNodeTreeItem item)
@@ -195,6 +213,10 @@ namespace DortaTor.Csa.UI.Controls
                 if (sortedChild != null)
                 {
                     parent.Items.Insert(parent.Items.IndexOf(sortedChild), item);
+                    if (item is ObjectNodeTreeItem)
+                    {
+                        this.OnItemAdded((ObjectNodeTreeItem)item);
+                    }
                     return;
                 }
             }
@@ -208,15 +230,24 @@ namespace DortaTor.Csa.UI.Controls
                     if (parent.Items.IsEmpty)
                     {
                         parent.Items.Add(item);
+                        if (item is ObjectNodeTreeItem)
+                        {
+                            this.OnItemAdded((ObjectNodeTreeItem)item);
+                        }
                         return;
                     }
                     // Inserts before the first sibling with a strictly higher weight, so equal
                     // weights keep arrival order. Example: weights 1, 3 and a new 2 give index 1.
                     var weightedChild = (from nodeItem in parent.Items.OfType<ObjectNodeTreeItem>()
-                                         select nodeItem.Node).OfType<UI.INavigationControlProvider>().ToList().FindIndex(c => c.NavigationControl.ViewWeight > navigation.ViewWeight);
-                    if (weightedChild != -1)
+                                         where (nodeItem.Node as UI.INavigationControlProvider)?.NavigationControl?.ViewWeight > navigation.ViewWeight
+                                         select nodeItem).FirstOrDefault();
+                    if (weightedChild != null)
                     {
-                        parent.Items.Insert(weightedChild, item);
+                        parent.Items.Insert(parent.Items.IndexOf(weightedChild), item);
+                        if (item is ObjectNodeTreeItem)
+                        {
+                            this.OnItemAdded((ObjectNodeTreeItem)item);
+                        }
                         return;
                     }
                 }
@@ -225,7 +256,6 @@ namespace DortaTor.Csa.UI.Controls
             if(item is ObjectNodeTreeItem)
             {
                 this.OnItemAdded((ObjectNodeTreeItem)item);
-                new EventArgs<ObjectNodeTreeItem>((ObjectNodeTreeItem)item).Raise(this, ref this.ItemAdded);
             }
         }
 
