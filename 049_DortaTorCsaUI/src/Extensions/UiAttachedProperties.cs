@@ -176,8 +176,8 @@ namespace DortaTor.Csa.UI.Extensions
                                                DependencyPropertyChangedEventArgs
                                                    propertyChangedEventArgs)
         {
-            // Null text set through SetBusyContent throws here.
-            var busyContent = propertyChangedEventArgs.NewValue.ToString();
+            // Null text set through SetBusyContent is passed on as null.
+            var busyContent = propertyChangedEventArgs.NewValue?.ToString();
             IBusyIndicator busyIndicator;
             if(TryAcquireBusyIndicator((UIElement) dependencyObject, out busyIndicator))
             {
@@ -196,6 +196,23 @@ namespace DortaTor.Csa.UI.Extensions
             {
                 busyIndicator.BusyContent = GetBusyContent(target);
                 busyIndicator.IsBusy = isBusy;
+            }
+            else if(isBusy && target is FrameworkElement frameworkElement && !frameworkElement.IsLoaded)
+            {
+                frameworkElement.Loaded -= ApplyBusyOnLoaded;
+                frameworkElement.Loaded += ApplyBusyOnLoaded;
+            }
+        }
+
+        private static void ApplyBusyOnLoaded(object sender, RoutedEventArgs e)
+        {
+            var element = (FrameworkElement) sender;
+            element.Loaded -= ApplyBusyOnLoaded;
+            IBusyIndicator busyIndicator;
+            if(TryAcquireBusyIndicator(element, out busyIndicator))
+            {
+                busyIndicator.BusyContent = GetBusyContent(element);
+                busyIndicator.IsBusy = GetIsBusy(element);
             }
         }
 
@@ -221,9 +238,6 @@ namespace DortaTor.Csa.UI.Extensions
             {
                 busyIndicator = GetBusyIndicatorFactory(element)
                     .CreateBusyIndicator(GetBusyIndicatorType(element));
-                // The element becomes the wrapper's content, so it must be detached from its
-                // parent below by replacing the parent's content or child.
-                busyIndicator.Content = element;
                 busyIndicator.OverlayStyle = Application.Current.TryFindResource(GetOverlayStyle(element)) as Style;
                 if(parent is ContentPresenter contentPresenter)
                 {
@@ -248,6 +262,10 @@ namespace DortaTor.Csa.UI.Extensions
                     throw new ArgumentException(
                         $"The parent type {parent.GetType()} is not currently supported for the busy wrapper attached property.");
                 }
+
+                // The element becomes the wrapper's content once it is detached from its parent
+                // above by replacing the parent's content or child.
+                busyIndicator.Content = element;
             }
 
             return true;
@@ -256,6 +274,10 @@ namespace DortaTor.Csa.UI.Extensions
         private static bool TryGetBusyIndicator(UIElement element, out IBusyIndicator busyIndicator)
         {
             busyIndicator = element.VisualParent<IBusyIndicator>();
+            if(!ReferenceEquals(LogicalTreeHelper.GetParent(element), busyIndicator))
+            {
+                busyIndicator = null;
+            }
             return busyIndicator != null;
         }
 
@@ -370,8 +392,15 @@ namespace DortaTor.Csa.UI.Extensions
             var styleName = isError ? GetErrorStyle(element) : GetDefaultStyle(element);
 
             element.Style = Application.Current.TryFindResource(styleName) as Style;
-            // The tooltip is set in both states, so it stays after the error clears.
-            element.ToolTip = GetErrorTooltip(element);
+            // The tooltip is set while the error shows and cleared when it goes.
+            if(isError)
+            {
+                element.ToolTip = GetErrorTooltip(element);
+            }
+            else
+            {
+                element.ClearValue(FrameworkElement.ToolTipProperty);
+            }
         }
 
         #endregion methods
