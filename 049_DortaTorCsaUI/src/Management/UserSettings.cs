@@ -2,6 +2,7 @@ namespace DortaTor.Csa.UI.Management
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Reflection;
@@ -179,7 +180,7 @@ namespace DortaTor.Csa.UI.Management
                     "<Session FilePath=\"{0}\"/>",
                     SecurityElement.Escape(s.FilePath)));
 
-            var scripts = this.scriptManager.RecentScripts.Select(
+            var scripts = this.scriptManager?.RecentScripts.Select(
                 s =>
                 {
                     var sb = new StringBuilder();
@@ -205,7 +206,7 @@ namespace DortaTor.Csa.UI.Management
             // ignores this whitespace.
             xml.ChildNodes[1].InnerXml += "\r\n" +
                   "  <ScriptManager>\r\n" +
-                  "    <Scripts>" + string.Join(string.Empty, scripts) + "\r\n" +
+                  "    <Scripts>" + string.Join(string.Empty, scripts ?? Enumerable.Empty<string>()) + "\r\n" +
                   "    </Scripts>\r\n" +
                   "  </ScriptManager>\r\n";
 
@@ -361,7 +362,7 @@ namespace DortaTor.Csa.UI.Management
 
                 // height
                 var att = container.Attributes("FloatingHeight")
-                    .FirstOrDefault(a => double.TryParse(a.Value, out height));
+                    .FirstOrDefault(a => double.TryParse(a.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out height));
 
                 // The first FloatingHeight that parses wins. If none parses, both the height and
                 // FloatingY are left untouched.
@@ -374,7 +375,7 @@ namespace DortaTor.Csa.UI.Management
 
                     // position
                     att = container.Attributes("FloatingY")
-                        .FirstOrDefault(a => double.TryParse(a.Value, out val));
+                        .FirstOrDefault(a => double.TryParse(a.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out val));
                     if (att != null)
                     {
                         // For example, screen 1080, height 600, Y 700 gives 1300 > 1080, so Y =
@@ -386,7 +387,7 @@ namespace DortaTor.Csa.UI.Management
 
                 // width
                 att = container.Attributes("FloatingWidth")
-                    .FirstOrDefault(a => double.TryParse(a.Value, out width));
+                    .FirstOrDefault(a => double.TryParse(a.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out width));
                 if (att != null)
                 {
                     // The width is capped at the primary screen width and only then used to check
@@ -396,7 +397,7 @@ namespace DortaTor.Csa.UI.Management
 
                     // position
                     att = container.Attributes("FloatingX")
-                        .FirstOrDefault(a => double.TryParse(a.Value, out val));
+                        .FirstOrDefault(a => double.TryParse(a.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out val));
                     if (att != null)
                     {
                         val = val + width > maxScreenWidth ? (maxScreenWidth - width) / 2 : val;
