@@ -195,6 +195,27 @@ namespace DortaTor.Csa.UI.Management
                     RemoveNode(node);
                 }
             }
+            if (args.Action == NotifyCollectionChangedAction.Reset)
+            {
+                // A reset carries no old items, so views of nodes no longer in the tree are dropped.
+                var reachable = new HashSet<IObjectNode>();
+                CollectReachable(objectStore.RootNode, reachable);
+                foreach (var view in viewCollection.Where(v => !reachable.Contains(v.ObjectNode)).ToList())
+                {
+                    RemoveNode(view.ObjectNode);
+                }
+            }
+        }
+
+        private static void CollectReachable(IObjectNode node, HashSet<IObjectNode> reachable)
+        {
+            if (node != null && reachable.Add(node) && node.Children != null)
+            {
+                foreach (var child in node.Children)
+                {
+                    CollectReachable(child, reachable);
+                }
+            }
         }
 
         private void AddNode(IObjectNode node)
