@@ -75,7 +75,7 @@ namespace DortaTor.Csa.UI.Management
         /// <summary>
         /// Gets the DataContext object
         /// </summary>
-        public object DataContext => this.realView.ContentDataContext;
+        public object DataContext => this.realView?.ContentDataContext;
 
         #endregion IWorkView members
 
