@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using DortaTor.Csa.UI.Management;
 
 namespace DortaTor.Csa.UI.Navigation
@@ -131,12 +132,12 @@ namespace DortaTor.Csa.UI.Navigation
 
             clone.currentPath = this.currentPath;
 
-            foreach (string item in this.backHistory)
+            foreach (string item in this.backHistory.Reverse())
             {
                 clone.backHistory.Push(item);
             }
 
-            foreach (string item in this.forwardHistory)
+            foreach (string item in this.forwardHistory.Reverse())
             {
                 clone.forwardHistory.Push(item);
             }
