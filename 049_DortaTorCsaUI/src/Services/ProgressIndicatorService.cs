@@ -22,28 +22,33 @@ namespace DortaTor.Csa.UI.Services
                 ProgressIndicator provider = new ProgressIndicator();
                 // Only the newest indicator stays subscribed, so only its progress reaches the
                 // screen.
-                if (CurrentProvider != null)
-                    CurrentProvider.Updated -= CurrentProviderOnUpdated;
                 lock (providers)
                 {
+                    if (CurrentProvider != null)
+                        CurrentProvider.Updated -= CurrentProviderOnUpdated;
                     providers.Add(provider);
+                    provider.Updated += CurrentProviderOnUpdated;
                     RaiseUpdatedEvent(true);
                 }                
 
-                CurrentProvider.Updated += CurrentProviderOnUpdated;
-                progressAction(provider);
-                CurrentProvider.Updated -= CurrentProviderOnUpdated;
-
-                lock (providers)
+                try
                 {
-                    providers.Remove(provider);
-                    RaiseUpdatedEvent(true);
+                    progressAction(provider);
                 }
-
-                // Once this job's indicator is gone, the one beneath it becomes newest again and
-                // resumes forwarding progress.
-                if (CurrentProvider != null)
-                    CurrentProvider.Updated += CurrentProviderOnUpdated;
+                finally
+                {
+                    lock (providers)
+                    {
+                        // Once this job's indicator is gone, the one beneath it becomes newest again and
+                        // resumes forwarding progress.
+                        bool wasNewest = CurrentProvider == provider;
+                        provider.Updated -= CurrentProviderOnUpdated;
+                        providers.Remove(provider);
+                        if (wasNewest && CurrentProvider != null)
+                            CurrentProvider.Updated += CurrentProviderOnUpdated;
+                        RaiseUpdatedEvent(true);
+                    }
+                }
             });
             Task.Factory.StartNew(action);
         }
