@@ -400,8 +400,11 @@ namespace DortaTor.Csa.UI.Services
                 // Requeued only when the run raised no exception, the violation limit is not
                 // exceeded, Stop has not removed it from pendingTasks, and it has no timer of its
                 // own.
-                if (transaction != null && !transaction.HasException && task.LimitViolationCount <= MaxLimitViolation && pendingTasks.Contains(task) && !pollingTimers.ContainsKey(task))
-                    tasks.Add(task);
+                if (transaction != null && !transaction.HasException && task.LimitViolationCount <= MaxLimitViolation && pendingTasks.Contains(task))
+                {
+                    if (!pollingTimers.ContainsKey(task))
+                        tasks.Add(task);
+                }
                 else
                 {
                     isRemoved = true;
@@ -416,7 +419,7 @@ namespace DortaTor.Csa.UI.Services
             }
 
             if (isRemoved)
-                OnTaskRemoved(task, true);
+                OnTaskRemoved(task, transaction.HasException || task.LimitViolationCount > MaxLimitViolation);
         }
 
         private ManualResetEventSlim RegisterWait(PollingTask pollTask)
@@ -499,7 +502,11 @@ namespace DortaTor.Csa.UI.Services
                     }
 
                     if (immediate)
+                    {
+                        tasks.Remove(found);
+                        pendingTasks.Add(found);
                         Application.Current.Dispatcher.BeginInvoke(new Action<PollingTask>(DoPollWork), DispatcherPriority.Background, found);
+                    }
                     addedTask = true;
                 }
             }
@@ -538,6 +545,11 @@ namespace DortaTor.Csa.UI.Services
                         // Removing a running task from pendingTasks keeps DoPollWork from
                         // requeuing it; the caller then blocks until that run ends.
                         pendingTasks.Remove(found);
+                        if (pollingTimers.TryGetValue(found, out var runTimer))
+                        {
+                            runTimer.Dispose();
+                            pollingTimers.Remove(found);
+                        }
                         waitOnTask = RegisterWait(found);
                     }
                     else
