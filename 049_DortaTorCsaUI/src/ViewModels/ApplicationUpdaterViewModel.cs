@@ -346,9 +346,11 @@ namespace DortaTor.Csa.UI.ViewModels
                 DownloadUpdateCommand?.Dispose();
                 CancelDownloadCommand?.Dispose();
                 ApplyUpdateCommand?.Dispose();
+                ShowInstallerCommand?.Dispose();
 
 
                 CheckForUpdateCommand = null;
+                ShowInstallerCommand = null;
                 ShowActionsCommand = null;
                 DownloadUpdateCommand = null;
                 CancelDownloadCommand = null;
