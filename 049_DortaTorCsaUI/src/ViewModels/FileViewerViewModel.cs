@@ -138,7 +138,8 @@ namespace DortaTor.Csa.UI.ViewModels
                             range.Load(fStream, System.Windows.DataFormats.Rtf);
                             break;
                         case FileViewerFileFormat.Html:
-                            range.Load(fStream, System.Windows.DataFormats.Html);
+                            // TextRange cannot load Html, so its markup is shown as plain text.
+                            range.Load(fStream, System.Windows.DataFormats.Text);
                             break;
                         // Any format other than Rtf and Html is loaded as plain text.
                         default:
