@@ -145,6 +145,10 @@ namespace DortaTor.Csa.UI.ViewModels
                 OkCommand = null;
                 CancelCommand?.Dispose();
                 CancelCommand = null;
+                SaveCommand?.Dispose();
+                SaveCommand = null;
+                DontSaveCommand?.Dispose();
+                DontSaveCommand = null;
             }
 
             base.Dispose(disposing);
