@@ -24,6 +24,9 @@ namespace Support.ScriptRunner.ScriptRunners
         // The written regex pattern to use on lines from the script
         private readonly Regex aceHexCommandPattern = new Regex(@"(.*(?=\s(?=W|R)))\s((?<=\s)W|R)(.*)");
 
+        // Set when the last script read produced an exception or a command error
+        private Boolean executionErrorOccurred;
+
         /// <summary>
         /// Gets a value indicating whether this instance can execute script locally (in process)
         /// </summary>
@@ -120,6 +123,10 @@ namespace Support.ScriptRunner.ScriptRunners
                     {
                         // Parse and handle the AceHex style command
                         this.ParseAceHexCommandString(trimmedCommand, out String commandOutput);
+                        if(commandOutput.StartsWithOrdinal("ERROR"))
+                        {
+                            this.executionErrorOccurred = true;
+                        }
 
                         // Write whatever output we produced
                         if(!String.IsNullOrEmpty(commandOutput))
@@ -134,6 +141,7 @@ namespace Support.ScriptRunner.ScriptRunners
             catch(Exception e)
             {
                 // Write the error to the terminal
+                this.executionErrorOccurred = true;
                 output?.WriteLine("An error occurred executing script: " + e.RootExceptionMessage().Replace(Environment.NewLine, " "));
             }
             catch
@@ -183,8 +191,16 @@ namespace Support.ScriptRunner.ScriptRunners
                 {
                     // The call that reads the stream reports its own errors to output and does not
                     // rethrow them. Its return value is passed straight back to the caller.
-                    return this.Execute(readStream, output, libraryPaths, true);
+                    this.executionErrorOccurred = false;
+                    Object result = this.Execute(readStream, output, libraryPaths, true);
+                    encounteredError = this.executionErrorOccurred;
+                    return result;
                 }
+            }
+            catch
+            {
+                encounteredError = true;
+                throw;
             }
             finally
             {
@@ -348,10 +364,16 @@ namespace Support.ScriptRunner.ScriptRunners
                 String writeData = commandComponents[1];
 
                 // Convert ints
-                Int32.TryParse(readAddress, NumberStyles.HexNumber, new NumberFormatInfo(), out intAddress);
+                if(!Int32.TryParse(readAddress, NumberStyles.HexNumber, new NumberFormatInfo(), out intAddress))
+                {
+                    throw new FormatException("Invalid write address: " + readAddress);
+                }
                 // Values are parsed as hex without a "0x" prefix. Example: "10" gives 16 and "FF"
                 // gives 255, so the message reads "Write 255 to address 16 successful!".
-                Int32.TryParse(writeData, NumberStyles.HexNumber, new NumberFormatInfo(), out intWriteData);
+                if(!Int32.TryParse(writeData, NumberStyles.HexNumber, new NumberFormatInfo(), out intWriteData))
+                {
+                    throw new FormatException("Invalid write data: " + writeData);
+                }
 
                 // Address and data
                 writeRegisterTransaction.Context = context;
@@ -395,7 +417,10 @@ namespace Support.ScriptRunner.ScriptRunners
                 String readAddress = commandStringMatch.Groups[3].Value; // commandComponent2 is the regex ref for W/R, 3 is the R/W address
 
                 //Convert the command string provided to dec hex and bin values
-                Int32.TryParse(readAddress, NumberStyles.HexNumber, new NumberFormatInfo(), out intAddress);
+                if(!Int32.TryParse(readAddress, NumberStyles.HexNumber, new NumberFormatInfo(), out intAddress))
+                {
+                    throw new FormatException("Invalid read address: " + readAddress);
+                }
 
                 // Ensure address is written
                 readRegisterTransaction.Context = context;
