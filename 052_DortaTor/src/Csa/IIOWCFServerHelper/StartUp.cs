@@ -113,10 +113,17 @@ namespace DortaTor.Csa.IIOWCFServerHelper
             finally
             {
 
-                // Every registered host is closed, including one whose open call failed.
+                // Every registered host is closed; one whose open call faulted is aborted instead.
                 serviceUtilities.ForEach((service) =>
                 {
-                    service.Host.Close();
+                    if (service.Host.State == CommunicationState.Faulted)
+                    {
+                        service.Host.Abort();
+                    }
+                    else
+                    {
+                        service.Host.Close();
+                    }
                 });
             }
         }
