@@ -38,8 +38,8 @@ namespace DortaTor.Csa.Evaluation.Analyzers
 			// Mid level is the integer mean of max and min; an empty sample makes Max throw.
 			int midCodePoint = (int)(sampleValues.Max() + sampleValues.Min()) / 2;
 
-			// The last sample is never tested as a crossing end.
-			for (int i = 0; i < sampleValues.Length - 2; i++)
+			// Every sample after the first is tested as a crossing end.
+			for (int i = 0; i < sampleValues.Length - 1; i++)
 			{
 				var currentStateIndex = i + 1;
 				bool currentPoint = sampleValues[currentStateIndex] > midCodePoint;
@@ -52,14 +52,14 @@ namespace DortaTor.Csa.Evaluation.Analyzers
 				}
 			}
 
-			// With no rising crossing there is no period, so nothing is returned and length stays
-			// 0.
-			if (crossings.Count == 0)
+			// With fewer than two rising crossings there is no period, so nothing is returned and
+			// length stays 0.
+			if (crossings.Count < 2)
 			{
 				return Enumerable.Empty<double>();
 			}
 
-			// A single crossing divides by zero to NaN; the integer division also truncates, e.g.
+			// At least two crossings are present here; the integer division also truncates, e.g.
 			// crossings 10 and 115 give 105 not 52.5 when count is 3.
 			double period = (crossings[crossings.Count - 1] - crossings[0]) / (crossings.Count - 1);
 
