@@ -50,6 +50,23 @@ namespace DortaTor.Csa.Hardware.UsbiSupport.Tests
         }
 
         [Fact]
+        public void SpiWriteReadOfMoreWordsThanWrittenPadsWithIdleHighWordsAndReadsThemAll()
+        {
+            var spi = this.Spi(8);
+            spi.WriteBytes = new byte[] { 0x12 };
+            spi.ReadWordCount = 2;
+            spi.MosiIdleHigh = true;
+            this.adapter.Answers.Enqueue(new byte[] { 0xAA });
+            this.adapter.Answers.Enqueue(new byte[] { 0xBB });
+
+            TransactionManager.ExecuteTransaction(spi);
+            spi.TryThrow();
+
+            Assert.Equal(new[] { "spi write-read cs1 12 1", "spi write-read cs1 FF 1" }, this.adapter.Transfers);
+            Assert.Equal(new byte[] { 0xAA, 0xBB }, ((ITransactionResult<byte[]>)spi).Result);
+        }
+
+        [Fact]
         public void SpiWriteWithoutDataSendsIdleHighWordsWhenMosiIdlesHigh()
         {
             var spi = this.Spi(8);
