@@ -240,7 +240,7 @@ namespace DortaTor.Csa.Hardware.HsdacSupport.Protocol
                 }
 
                 // Do Write
-                for (int i = 0; i < this.writeWordCount; i++)
+                for (int i = 0; i < readWordsCount; i++)
                 {
                     Array.Copy(this.writeBytes, i * writeBytesPerWord, wordBytes, 0, wordBytes.Length);
 
