@@ -137,6 +137,30 @@ namespace DortaTor.Hermes.Tests
         }
 
         [Fact]
+        public void ReplyLargerThanTheBufferLimitIsSkippedSoTheNextReplyIsRead()
+        {
+            var replies = 0;
+            var (listener, server) = Serve(request => ++replies == 1
+                ? Frame(ReplyHeader(request), new byte[100])
+                : Frame(ReplyHeader(request), BitConverter.GetBytes(42)));
+            var client = new HermesClient(new HermesBufferManager(64u, 64u, 60));
+            using (var transport = Connect(listener))
+            {
+                transport.Timeout = 2000;
+                client.BuildHeader(ErpcMessageType.kInvocationMessage, 0, 1);
+                var ex = Assert.Throws<HermesException>(() => client.PerformRequest(transport, true));
+                client.BuildHeader(ErpcMessageType.kInvocationMessage, 0, 1);
+                client.PerformRequest(transport, true);
+                int result = 0;
+                client.Read<int>(ref result);
+
+                Assert.Contains("kErpcStatus_BufferOverrun", ex.Message);
+                Assert.Equal(42, result);
+            }
+            listener.Stop();
+        }
+
+        [Fact]
         public void ReadingPastTheReplyRaisesBufferOverrun()
         {
             var client = NewClient();
