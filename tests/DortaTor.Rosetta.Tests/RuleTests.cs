@@ -41,6 +41,16 @@ namespace DortaTor.Rosetta.Tests
         }
 
         [Fact]
+        public void TextBuffersKeepTheirWholeLengthInCAndMatlab()
+        {
+            var c = new CGrafeas { ClientSideMethodNameProvider = ClientNames(), ServerSideMethodNameProvider = ServerNames(), StringDiscriminator = new LengthBasedStringDiscriminator(8, 8) };
+            var matlab = new MatlabGrafeas { StringDiscriminator = new LengthBasedStringDiscriminator(8, 8) };
+
+            Assert.Contains("{ 'a', 'd', 'c', '0', '\\0', '\\0', '\\0', '\\0' }", c.BuildModule(task).CodeBuilder.ToString());
+            Assert.Contains("build_str_buff(8, {'adc0'})", matlab.BuildModule(task).CodeBuilder.ToString());
+        }
+
+        [Fact]
         public void MatlabRefusesStandAloneModules()
         {
             Assert.Throws<NotSupportedException>(() => new MatlabGrafeas().StandAloneDiscriminator = new NumberOfFieldsStandAloneDiscriminator(4));
