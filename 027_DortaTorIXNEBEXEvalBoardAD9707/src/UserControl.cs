@@ -174,8 +174,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9707
             {
                 var data = vectorSelectionBoxI.SelectedVector.Data;
                 // Row 0 carries the converted samples and row 1 stays all zeros. A failed
-                // conversion or download start lands in the catch, which runs the completion
-                // handler to restore the controls.
+                // conversion or download start lands in the catch, which restores the controls
+                // without starting playback.
                 var packedData = new int[2, data.Length];
 
                 for (int i = 0; i < packedData.GetLength(1); i++)
@@ -188,7 +188,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9707
             catch (Exception ex)
             {
                 MessageBox.Show("An error occurred while attempting to download vectors into the IXNEBEX:\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                device_DownloadDataVectorAsyncCompleted();
+                RestoreControlsAfterFailedDownload();
             }
         }
 
@@ -350,8 +350,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9707
 
         void device_DownloadDataVectorAsyncCompleted()
         {
-            // Both the driver event and the error paths call this. Invoke re-enters it on the UI
-            // thread, so all control updates happen there.
+            // The driver event calls this. Invoke re-enters it on the UI thread, so all control
+            // updates happen there.
             if (this.InvokeRequired)
             {
                 this.Invoke(new Action(()=>{device_DownloadDataVectorAsyncCompleted();}));
