@@ -93,9 +93,8 @@ namespace DortaTor.VectorFile.Legacy
                     break;
 
                 case BitwiseOperationType.ToUnsigned:
-                    // This checks the value rather than reinterpreting its bits, so -1 or anything
-                    // above 65535 throws OverflowException.
-                    item = Convert.ToUInt16(item);
+                    // This keeps the low 16 bits as unsigned, so -1 becomes 0xFFFF (65535).
+                    item = unchecked((UInt16)(item));
                     break;
                 default:
                     break;
