@@ -195,8 +195,9 @@ namespace DortaTor.Csa.Evaluation.Chips.Data
                 var l = new DeviceParameterCollection();
 
                 // Only parameters whose UniqueId starts with "virtual-parameter-" followed by this
-                // analyzer id belong to this adaptor.
-                Parameters.Where(p => Regex.IsMatch(p.UniqueId, "^virtual-parameter-" + key)).ForEach(p => l.Add(p));
+                // analyzer id, and that no other adaptor holds, belong to this adaptor.
+                Parameters.Where(p => Regex.IsMatch(p.UniqueId, "^virtual-parameter-" + key)
+                    && !adaptors.Values.Any(a => a.Id != key && a.Parameters.Any(o => o.UniqueId == p.UniqueId))).ForEach(p => l.Add(p));
                 adaptors[key].RestoreSettingsFromParameters(l);
             }
         }
