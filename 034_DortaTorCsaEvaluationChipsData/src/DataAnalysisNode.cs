@@ -393,7 +393,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Data
 
             // A missing or unparsable "IsEnabled" value counts as enabled. Only a value that
             // parses to false, such as "False", disables the analysis.
-            return !bool.TryParse(settings.Items.GetSetting("IsEnabled").Value, out var isEnabled) || isEnabled;
+            return !bool.TryParse(settings.Items.GetSetting("IsEnabled")?.Value, out var isEnabled) || isEnabled;
         }
 
         /// <summary>
