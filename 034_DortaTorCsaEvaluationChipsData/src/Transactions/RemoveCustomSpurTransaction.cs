@@ -115,7 +115,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Data.Transactions
 				var userDefinedSpurs = analysisSettingsManager.GetSettings(settingsId).Items.GetSetting("UseCustomBandCalculation").Items.GetSetting("UserDefinedSpurs");
 
 				// first spur named SpurName, could be big spurs - named $SpurName_Parent, so try those first
-				var spur = userDefinedSpurs.Items.FirstOrDefault(setting => setting.Items.GetSetting("Name").Value.EqualsOrdinal(SpurName + "_Parent")) ??
+				var spur = userDefinedSpurs.Items.FirstOrDefault(setting => setting.Name.EqualsOrdinal(SpurName + "_Parent")) ??
 							userDefinedSpurs.Items.FirstOrDefault(setting => setting.Items.GetSetting("Name").Value.EqualsOrdinal(SpurName ?? ""));
 
 				// If spur could not be found, abort without removing anything.
