@@ -64,6 +64,21 @@ namespace DortaTor.VectorFile.Legacy.Tests
         }
 
         [Fact]
+        public void DataFileLoaderLoadsAFileWhoseExtensionIsUpperCase()
+        {
+            string txt = Write("TONE.TXT", "1", "2");
+            PluginFinderBase.AddPluginRepositories(new[] { AppDomain.CurrentDomain.BaseDirectory });
+
+            using (var loader = new DataFileLoader())
+            {
+                typeof(DataFileLoader).GetMethod("LoadVectorFileControls", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(loader, new object[] { new[] { txt } });
+
+                Assert.Equal(new double[] { 1, 2 }, Assert.Single(loader.LoadedFiles).Data);
+            }
+        }
+
+        [Fact]
         public void LinesThatAreNotSamplesAreSkipped()
         {
             var txt = new LegacyTxtFile(Write("a.txt", "1", "abc", "2", "", "3"));
