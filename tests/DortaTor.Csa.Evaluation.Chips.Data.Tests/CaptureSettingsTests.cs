@@ -5,6 +5,8 @@ using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Factories;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
 using Xunit;
 
 namespace DortaTor.Csa.Evaluation.Chips.Data.Tests
@@ -33,6 +35,32 @@ namespace DortaTor.Csa.Evaluation.Chips.Data.Tests
             var settings = chip.GlobalCaptureSettings;
             Assert.Equal(1000m, ((IDeviceParameter<decimal>)settings["samplefreq"]).GetData(DeviceDataLevel.UserDefault));
             Assert.True(((IDeviceParameter<bool>)settings["iscomplex"]).GetData(DeviceDataLevel.FactoryDefault));
+        }
+
+        // The configuration writes decimals with a dot, whatever the machine's culture.
+        [Fact]
+        public void GlobalCaptureParametersReadDotDecimalsOnACommaCultureMachine()
+        {
+            var chip = new StandardCaptureChip(new SampleAnalyzerExtensionPoint(new NoFactory()));
+            var definitions = new DeviceChannelDefinitions
+            {
+                GlobalCaptureParameters = new CaptureParamsDef
+                {
+                    CaptureParameters = new[] { new CaptureParamsDefCaptureParameters { Id = CaptureParameterOptions.DisplayScale, DefaultValue = "0.5" } }
+                }
+            };
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                definitions.ConfigureGlobalCaptureSettings(chip);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Equal(0.5, ((IDeviceParameter<double>)chip.GlobalCaptureSettings["displayscale"]).GetData(DeviceDataLevel.UserDefault));
         }
     }
 
