@@ -354,12 +354,11 @@ namespace DortaTor.IXNEBEX.USB
 
 
         /// <summary>
-        /// Unbinds device events for the whole process, not just this instance.
+        /// Removes this instance's subscription to device events. The native callback stays bound.
         /// </summary>
         public void Dispose()
         {
             cleanUpHandler.DeviceEventHandler -= new sdpApi1.DeviceEvent(this.handleEvents);
-            sdpApi1.CsaImports.BindDeviceEvent(null);
         }
 
         /// <summary>
@@ -453,7 +452,7 @@ namespace DortaTor.IXNEBEX.USB
             return tempArray;
         }
         /// <summary>
-        /// Zero-length OUT control transfer. Errors are swallowed.
+        /// Zero-length OUT control transfer. Errors throw.
         /// </summary>
         public void ControlOut(short requestType, short request, ushort wValue, ushort wIndex)
         {
@@ -480,6 +479,7 @@ namespace DortaTor.IXNEBEX.USB
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
