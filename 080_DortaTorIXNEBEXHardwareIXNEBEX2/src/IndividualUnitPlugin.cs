@@ -457,7 +457,8 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
         }
         public override void Global_KeyDown(object sender, KeyEventArgs e)
         {
-            EvalBoard.GlobalKeyDown(this, e);
+            if (EvalBoard != null)
+                EvalBoard.GlobalKeyDown(this, e);
         }
         #endregion
 

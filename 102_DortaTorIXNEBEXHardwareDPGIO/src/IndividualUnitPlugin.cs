@@ -398,8 +398,8 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
 
         public override void Global_KeyDown(object sender, KeyEventArgs e)
         {            
-            // This expects a board to be selected.
-            EvalBoard.GlobalKeyDown(this, e);
+            if (EvalBoard != null)
+                EvalBoard.GlobalKeyDown(this, e);
         }
 
         private void checkBox_hideDisconnected_CheckedChanged(object sender, EventArgs e)
