@@ -631,7 +631,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
         {
             // For a single-row or single-column 2-D input, only row 0 or column 0 is read. The
             // interleaved values must lie along that one line.
-            int[,] dataTmp = new int[channels, data.Length / channels];
+            int[,] dataTmp = new int[channels, Math.Max(data.GetLength(0), data.GetLength(1)) / channels];
             eIndexOrdering indexing = eIndexOrdering.ColumnFirst;
             if (data.GetLength(0) > data.GetLength(1))
                 indexing = eIndexOrdering.RowFirst;
