@@ -35,12 +35,12 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
                     DateTime dTime;
                     byte[] data = parent.usb.ControlIn(0xC0, 4, 0x0000, 0x0000, 12);
                     string str = Encoding.ASCII.GetString(data);
-                    dDate = DateTime.Parse(str);
+                    dDate = DateTime.Parse(str, System.Globalization.CultureInfo.InvariantCulture);
 
                     //LOCATION 1 (low order address bytes): read *.BIN TIME word (e.g. hh:mm:ss)
                     byte[] data_time = parent.usb.ControlIn(0xC0, 4, 0x0000, 0x0001, 12);
                     string str2 = Encoding.ASCII.GetString(data_time);
-                    dTime = DateTime.Parse(str2);
+                    dTime = DateTime.Parse(str2, System.Globalization.CultureInfo.InvariantCulture);
 
                     return new DateTime(dDate.Year, dDate.Month, dDate.Day, dTime.Hour, dTime.Minute, dTime.Second);
                 }

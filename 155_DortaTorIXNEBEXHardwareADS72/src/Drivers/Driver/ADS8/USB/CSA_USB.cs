@@ -1465,7 +1465,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8.USB
                         xferFrom(32, out dataRx);
 
                         // The date is 11 ASCII bytes at offset 8 and the time is 8 bytes at offset
-                        // 20 of the 32-byte reply; both are joined and parsed with the current
+                        // 20 of the 32-byte reply; both are joined and parsed with the invariant
                         // culture.
                         byte[] Day = new byte[11];
                         for (int i = 0; i < 11; i++) Day[i] = dataRx[8 + i];
@@ -1479,7 +1479,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8.USB
                         string displayDateTime = displayDate + " " + displayTime;
 
                         // Return the valid DateTime value
-                        return DateTime.Parse(displayDateTime);
+                        return DateTime.Parse(displayDateTime, System.Globalization.CultureInfo.InvariantCulture);
 
                     }
                     catch (Exception ex)
