@@ -512,7 +512,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
         /// <param name="showProgress">Displays a progress bar.</param>
         public void DownloadDataVectorAsyncDouble2D(double[,] data, bool ShowProgress)
         {
-            if ((AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running))
+            if ((AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive))
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartAsyncDownload));
                 AsyncDownloadThread.Name = "DownloadDataVectorAsyncDouble2D Thread";
@@ -529,7 +529,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
         /// <param name="showProgress">Displays a progress bar.</param>
         public void DownloadDataVectorAsyncInt1D(int[] data, bool ShowProgress)
         {
-            if ((AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running))
+            if ((AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive))
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartAsyncDownload));
                 AsyncDownloadThread.Name = "DownloadDataVectorAsyncInt1D Thread";
@@ -546,7 +546,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
         /// <param name="showProgress">Displays a progress bar.</param>
         public void DownloadDataVectorAsyncDouble1D(double[] data, bool ShowProgress)
         {
-            if ((AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running))
+            if ((AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive))
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartAsyncDownload));
                 AsyncDownloadThread.Name = "DownloadDataVectorAsyncDouble1D Thread";
@@ -569,7 +569,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
             // are copied into one 2×N array, with the shorter channel padded with zeros.
             if ((vectorI.Count() > (0x5 << 20)) || (vectorQ.Count() > (0x5 << 20)))
             {
-                if ((AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running))
+                if ((AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive))
                 {
                     AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartAsyncChunkDownload));
                     AsyncDownloadThread.Name = "DownloadDataVectorAsync Thread";
@@ -597,7 +597,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
                         data[1, i] = 0;
 
                 }
-                if ((AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running))
+                if ((AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive))
                 {
                     AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartAsyncDownload));
                     AsyncDownloadThread.Name = "DownloadDataVectorAsync Thread";
@@ -717,7 +717,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
         public void DownloadInterleavedVectorAsyncInt1D(int[] data, int channels, bool ShowProgress)
         {
 
-            if ((AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running))
+            if ((AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive))
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartInterleavedAsyncDownload));
                 AsyncDownloadThread.Name = "DownloadInterleavedVectorAsyncInt1D Thread";
@@ -736,7 +736,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
         public void DownloadInterleavedVectorAsyncInt2D(int[,] data, int channels, bool ShowProgress)
         {
 
-            if ((AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running))
+            if ((AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive))
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartInterleavedAsyncDownload));
                 AsyncDownloadThread.Name = "DownloadInterleavedVectorAsyncInt2D Thread";
@@ -755,7 +755,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
         public void DownloadInterleavedVectorAsyncDouble1D(double[] data, int channels, bool ShowProgress)
         {
 
-            if ((AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running))
+            if ((AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive))
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartInterleavedAsyncDownload));
                 AsyncDownloadThread.Name = "DownloadInterleavedVectorAsyncDouble1D Thread";
@@ -773,7 +773,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
         /// <param name="showProgress">Displays a progress bar.</param>
         public void DownloadInterleavedVectorAsyncDouble2D(double[,] data, int channels, bool ShowProgress)
         {
-            if ((AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running))
+            if ((AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive))
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartInterleavedAsyncDownload));
                 AsyncDownloadThread.Name = "DownloadInterleavedVectorAsyncDouble2D Thread";
@@ -797,7 +797,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
 
             if (vector.Count() > (0x5 << 21))
             {
-                if ((AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running))
+                if ((AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive))
                 {
                     AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartInterleavedAsyncChunkDownload));
                     AsyncDownloadThread.Name = "StartInterleavedAsyncChunkDownload Thread";
@@ -823,7 +823,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
                 }
 
 
-                if ((AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running))
+                if ((AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive))
                 {
                     AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartAsyncDownload));
                     AsyncDownloadThread.Name = "Async Data Download Thread";
@@ -920,7 +920,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
 
         public void DownloadRawDataAsynchronously(byte[] data, bool ShowProgress)
         {
-            if ((AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running))
+            if ((AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive))
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartRawDataDownload));
                 AsyncDownloadThread.Name = "DownloadRawDataAsynchronously Thread";
@@ -1101,7 +1101,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
         {
             get
             {
-                if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+                if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
                     return true;
                 return false;
             }
@@ -2517,7 +2517,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
                 chunk_start = dataCounter + 4;
             }
 
-            if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+            if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartConfig));
 
