@@ -275,10 +275,9 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
                 Np = (byte)Np,
             };
 
-            // Integer division; Np below 8 gives zero bytes per sample and so a zero-length read,
-            // and an Np that is not a multiple of 8 drops the remainder.
-            var bytesPerSample = jp.Np / 8;
-            var numBytesCaptured = (uint)(numSamples * bytesPerSample * framerCount);
+            // Samples are packed at Np bits each: Np 16 gives 2 bytes a sample, Np 12 gives 3
+            // bytes for two samples.
+            var numBytesCaptured = (uint)((numSamples * jp.Np * framerCount + 7) / 8);
             // Rounds the byte count up to a whole multiple of 4 bytes per lane, so the read covers
             // complete 32-bit words on every lane. With L=4 and 1000 bytes captured, 1000/16
             // rounds up to 63, so 1008 bytes are read.
