@@ -131,5 +131,37 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Tests
                 File.Delete(image);
             }
         }
+
+        [Fact]
+        public void ACaptureOfTwelveBitSamplesReadsEverySampleAskedFor()
+        {
+            IHardwareInterface plugin = folder.FindPlugin("ADS72");
+            var device = (Ads7SeriesDevice)plugin.RegisterDevice(folder.AttachUnit("ADS7V2 1.5.1440.52 2017-08-01"));
+            string image = Path.GetTempFileName();
+            try
+            {
+                device.WriteRegister(0xFF, 0x02);
+                device.WriteRegister(0x300, 0x01);
+                device.WriteRegister(0xFC, 0x04);
+                device.WriteRegister(0xFD, 0x29);
+                device.WriteRegister(0xFE, 0x16);
+                Assert.True(device.LoadFpgaImage(image));
+                IJESD204CoreInterfaceRx rx = ((IJESD204Core)device.ConverterInterface).Rx;
+                // one converter on one lane, two 12-bit samples packed in each 3-byte frame
+                rx.M = 1; rx.L = 1; rx.F = 3; rx.S = 2; rx.N = 12; rx.Np = 12;
+
+                Assert.False(rx.ReadCapture(0, 64, uint.MaxValue, out ushort[][] captured));
+
+                // the unit's capture memory reads as counting 16-bit words; 64 samples fill 96 bytes
+                byte[] memory = Enumerable.Range(0, 96).Select(i => (byte)(i / 2 >> 8 * (i % 2))).ToArray();
+                var link = new Jesd204Params { M = 1, L = 1, F = 3, S = 2, N = 12, Np = 12 };
+                Assert.Equal(((ushort[][])new SamplesRx(new FramesRx(new LaneConverterRx(link, memory))).FormatData())[0], captured[0]);
+            }
+            finally
+            {
+                plugin.UnregisterDevice(device);
+                File.Delete(image);
+            }
+        }
     }
 }
