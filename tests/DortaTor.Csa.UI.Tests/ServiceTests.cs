@@ -54,6 +54,26 @@ namespace DortaTor.Csa.UI.Tests
         }
 
         [Fact]
+        public void TheIndicatorOfAProgressActionThatFailsGoesAwayToo()
+        {
+            var service = new ProgressIndicatorService();
+            var removed = new ManualResetEventSlim();
+            var updates = 0;
+            service.CurrentProviderUpdated += (s, e) =>
+            {
+                if (Interlocked.Increment(ref updates) == 2)
+                {
+                    removed.Set();
+                }
+            };
+
+            service.StartProgressAction(indicator => throw new InvalidOperationException("The board did not answer."));
+
+            Assert.True(removed.Wait(20000));
+            Assert.Null(service.CurrentProvider);
+        }
+
+        [Fact]
         public void TheContextOfTheViewNavigatedToGoesToEveryContextAwareConsumer()
         {
             Transactions.Start();
