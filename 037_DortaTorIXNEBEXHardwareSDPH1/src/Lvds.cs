@@ -123,7 +123,7 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
     public double DownloadAsyncProgress { get; private set; }
 
     private bool IsDownloadNotRunning
-    { get { return asyncDownloadThread == null || asyncDownloadThread.ThreadState != System.Threading.ThreadState.Running; } }
+    { get { return asyncDownloadThread == null || !asyncDownloadThread.IsAlive; } }
 
     public void SetPlayLength(ulong length)
     {

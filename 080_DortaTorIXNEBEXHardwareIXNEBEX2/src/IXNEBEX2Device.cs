@@ -510,10 +510,9 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
             config_file_object.Close();
 
             // Only one background operation is allowed at a time across configuration and vector
-            // downloads, because they share one thread field. A thread that has not started yet or
-            // is sleeping is not Running, so a call made very soon after another may not be
-            // refused.
-            if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+            // downloads, because they share one thread field. A thread that has finished does not
+            // count; one that is sleeping or blocked does.
+            if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(this.StartAsyncConfig));
                 AsyncDownloadThread.Start(configbytes);
@@ -527,7 +526,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
 
         public void DownloadConfigurationBytesAsync(byte[] config)
         {
-            if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+            if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(this.StartAsyncConfig));
                 AsyncDownloadThread.Start(config);
@@ -713,7 +712,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
 
         public void DownloadDataVectorAsyncInt2D(int[,] data, bool ShowProgress)
         {
-            if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+            if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(this.StartAsyncDownload));
                 AsyncDownloadThread.Start(new object[] { data, ShowProgress });
@@ -726,7 +725,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
 
         public void DownloadDataVectorAsyncDouble2D(double[,] data, bool ShowProgress)
         {
-            if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+            if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(this.StartAsyncDownload));
                 AsyncDownloadThread.Start(new object[] { data, ShowProgress });
@@ -739,7 +738,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
 
         public void DownloadDataVectorAsyncInt1D(int[] data, bool ShowProgress)
         {
-            if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+            if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(this.StartAsyncDownload));
                 AsyncDownloadThread.Start(new object[] { data, ShowProgress });
@@ -751,7 +750,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
         }
         public void DownloadDataVectorAsyncDouble1D(double[] data, bool ShowProgress)
         {
-            if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+            if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(this.StartAsyncDownload));
                 AsyncDownloadThread.Start(new object[] { data, ShowProgress });
@@ -771,7 +770,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
         {
             if (vectorI.Count() > 5 * 1024 * 1024 || vectorQ.Count() > 5 * 1024 * 1024)
             {
-                if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+                if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
                 {
                     AsyncDownloadThread = new Thread(new ParameterizedThreadStart(this.StartAsyncChunkDownload));
                     AsyncDownloadThread.Start(new object[] { vectorI, vectorQ });
@@ -800,7 +799,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
                     else
                         combinedData[1, i] = 0;
                 }
-                if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+                if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
                 {
                     AsyncDownloadThread = new Thread(new ParameterizedThreadStart(this.StartAsyncDownload));
                     AsyncDownloadThread.Start(new object[] { combinedData, false });
@@ -896,7 +895,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
 
         public void DownloadInterleavedVectorAsyncInt1D(int[] data, int channels, bool ShowProgress)
         {
-            if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+            if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(this.StartInterleavedAsyncDownload));
                 AsyncDownloadThread.Start(new object[] { data, channels, ShowProgress });
@@ -909,7 +908,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
 
         public void DownloadInterleavedVectorAsyncInt2D(int[,] data, int channels, bool ShowProgress)
         {
-            if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+            if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(this.StartInterleavedAsyncDownload));
                 AsyncDownloadThread.Start(new object[] { data, channels, ShowProgress });
@@ -922,7 +921,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
 
         public void DownloadInterleavedVectorAsyncDouble1D(double[] data, int channels, bool ShowProgress)
         {
-            if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+            if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(this.StartInterleavedAsyncDownload));
                 AsyncDownloadThread.Start(new object[] { data, channels, ShowProgress });
@@ -935,7 +934,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
 
         public void DownloadInterleavedVectorAsyncDouble2D(double[,] data, int channels, bool ShowProgress)
         {
-            if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+            if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(this.StartInterleavedAsyncDownload));
                 // ShowProgress is not passed, so this path never shows the popup.
@@ -955,7 +954,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
         {
             if (vector.Count() > 5 * 1024 * 1024 * 2)
             {
-                if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+                if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
                 {
                     AsyncDownloadThread = new Thread(new ParameterizedThreadStart(this.StartInterleavedAsyncChunkDownload));
                     AsyncDownloadThread.Start(new object[] { vector });
@@ -981,7 +980,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
                     }
                 }
 
-                if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+                if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
                 {
                     AsyncDownloadThread = new Thread(new ParameterizedThreadStart(this.StartAsyncDownload));
                     AsyncDownloadThread.Start(new object[] { dataTmp, false });
@@ -1090,9 +1089,8 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
         {
             get
             {
-                // Complete means no thread is Running, which includes a thread that has not
-                // started yet or is sleeping.
-                if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+                // Complete means no thread is alive; a sleeping or blocked thread is not complete.
+                if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
                     return true;
                 else
                     return false;

@@ -294,7 +294,7 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
             // Only one background operation may run at a time, and a second request while the
             // thread is running throws. Configuration and data downloads share this one thread
             // slot.
-            if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+            if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartAsyncConfig));
                 AsyncDownloadThread.Start(bytes);
@@ -471,7 +471,7 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
 
         public void DownloadDataVectorAsyncInt2D(int[,] data, bool ShowProgress)
         {
-            if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+            if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartAsyncDownload));
                 AsyncDownloadThread.Start(new object[] { data, ShowProgress });
@@ -482,7 +482,7 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
 
         public void DownloadDataVectorAsyncDouble2D(double[,] data, bool ShowProgress)
         {
-            if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+            if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartAsyncDownload));
                 AsyncDownloadThread.Start(new object[] { data, ShowProgress });
@@ -508,7 +508,7 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
 
         public void DownloadInterleavedVectorAsyncInt2D(int[,] data, int channels, bool ShowProgress)
         {
-            if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+            if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
             {
                 AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartInterleavedAsyncDownload));
                 AsyncDownloadThread.Start(new object[] { data, channels, ShowProgress });
@@ -544,7 +544,7 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
             // are dropped.
             if (vector.Count() > 10485760)
             {
-                if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+                if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
                 {
                     AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartInterleavedAsyncChunkDownload));
                     AsyncDownloadThread.Start(new object[] { vector });
@@ -566,7 +566,7 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
                         k++;
                     }
                 }
-                if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+                if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
                 {
                     AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartAsyncDownload));
                     AsyncDownloadThread.Start(new object[] { data_interleaved, false });
@@ -681,7 +681,7 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
             // packed into a single 2-row array and downloaded in one pass.
             if (vectorI.Count() > 5 * 1048576 || vectorQ.Count() > 5 * 1048576)
             {
-                if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+                if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
                 {
                     AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartAsyncChunkDownload));
                     AsyncDownloadThread.Start(new object[] { vectorI, vectorQ });
@@ -709,7 +709,7 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
                     else
                         data[1, i] = 0;
                 }
-                if (AsyncDownloadThread == null || AsyncDownloadThread.ThreadState != ThreadState.Running)
+                if (AsyncDownloadThread == null || !AsyncDownloadThread.IsAlive)
                 {
                     AsyncDownloadThread = new Thread(new ParameterizedThreadStart(StartAsyncDownload));
                     AsyncDownloadThread.Start(new object[] { data, false });

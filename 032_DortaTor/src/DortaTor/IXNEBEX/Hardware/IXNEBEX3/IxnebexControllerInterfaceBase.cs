@@ -271,7 +271,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
         {
             // Only one background download may run at a time. The check is not atomic, so two
             // threads calling at once can both pass it.
-            if (this.downloadThread == null || this.downloadThread.ThreadState != System.Threading.ThreadState.Running)
+            if (this.downloadThread == null || !this.downloadThread.IsAlive)
             {
                 this.downloadThread = new System.Threading.Thread(this.StartAsyncDownload);
                 this.downloadThread.Name = "DownloadDataVectorAsyncDouble2D Thread";
@@ -288,7 +288,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
             // If the number of total points is too much for the device to hold we need to break it up
             if (vectorI.Count() > 5242880 || vectorQ.Count() > 5242880)
             {
-                if (this.downloadThread == null || this.downloadThread.ThreadState != System.Threading.ThreadState.Running)
+                if (this.downloadThread == null || !this.downloadThread.IsAlive)
                 {
                     this.downloadThread = new System.Threading.Thread(this.StartAsyncChunkDownload);
                     this.downloadThread.Name = "DownloadDataVectorAsync Thread";
@@ -326,7 +326,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
                     }
                 }
 
-                if (this.downloadThread == null || this.downloadThread.ThreadState != System.Threading.ThreadState.Running)
+                if (this.downloadThread == null || !this.downloadThread.IsAlive)
                 {
                     this.downloadThread = new System.Threading.Thread(this.StartAsyncDownload);
                     this.downloadThread.Name = "DownloadDataVectorAsync Thread";
@@ -348,7 +348,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
         /// <param name="data">A 1 dimensional array containing interleaved 'I' and 'Q' sample pairs.</param>
         public void DownloadInterleavedVectorAsync<T>(T[] data) where T : struct
         {
-            if (this.downloadThread == null || this.downloadThread.ThreadState != System.Threading.ThreadState.Running)
+            if (this.downloadThread == null || !this.downloadThread.IsAlive)
             {
                 this.downloadThread = new System.Threading.Thread(this.StartInterleavedAsyncDownload);
                 this.downloadThread.Name = "DownloadInterleavedVectorAsyncDouble1D Thread";
