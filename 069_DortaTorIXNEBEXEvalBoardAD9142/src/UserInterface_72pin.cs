@@ -883,9 +883,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9142
 
   private void ResizeTxEnableVector()
   {
-   if (!vectorSelectionBoxI.NoneVectorSelected && !vectorSelectionBoxQ.NoneVectorSelected)
+   if (!vectorSelectionBoxI.NoneVectorSelected || !vectorSelectionBoxQ.NoneVectorSelected)
    {
-    var newSize = Math.Max(vectorSelectionBoxI.SelectedVector.Count(), vectorSelectionBoxQ.SelectedVector.Count());
+    var newSize = Math.Max(vectorSelectionBoxI.SelectedVector?.Count() ?? 0, vectorSelectionBoxQ.SelectedVector?.Count() ?? 0);
 
     if (newSize > TxEnableVector.Count)
     {
