@@ -330,13 +330,13 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9146
 		/// <summary>
 		/// This keeps tx_enable_vector at the longer selected length. It pads with zeros, meaning
 		/// TX ENABLE is off, and trims the tail. Existing entries are kept. It does nothing unless
-		/// both channels have a selection.
+		/// a channel has a selection.
 		/// </summary>
 		private void ResizeTxEnableVector()
 		{
-			if (!vectorSelectionBoxI.NoneVectorSelected && !vectorSelectionBoxQ.NoneVectorSelected)
+			if (!vectorSelectionBoxI.NoneVectorSelected || !vectorSelectionBoxQ.NoneVectorSelected)
 			{
-				int max_size = Math.Max(vectorSelectionBoxI.SelectedVector.Count(), vectorSelectionBoxQ.SelectedVector.Count());
+				int max_size = Math.Max(vectorSelectionBoxI.SelectedVector?.Count() ?? 0, vectorSelectionBoxQ.SelectedVector?.Count() ?? 0);
 
 				if (max_size > tx_enable_vector.Count)
 				{
