@@ -166,5 +166,51 @@ namespace Support.ScriptRunner.Tests
             Assert.Equal("Read from address 17 successful: 165", lines[1]);
             Assert.StartsWith("ERROR: Command not a command is not in the ACE Hex format", lines[2]);
         }
+
+        [Fact]
+        public void HexScriptWritesNothingForADataFieldThatIsNotHexAndEndsFailed()
+        {
+            var container = new WindsorContainer();
+            container.InitializeTypeFactory().InitializeInstanceTracking().InitializeSafeConfigurables();
+            container.Kernel.Resolver.AddSubResolver(new CollectionResolver(container.Kernel, true));
+            container.Register(
+                Component.For<IXmlCache, PluginXmlCache>().ImplementedBy<PluginXmlCache>().LifestyleSingleton(),
+                Component.For<PluginFactoryBase>().ImplementedBy<NugetPackagePluginFactory>(),
+                Component.For<ExtensionPointManager>().ImplementedBy<WindsorExtensionPointManager>(),
+                Component.For<CompositeExtensionLoader, ILazyComponentLoader>().ImplementedBy<CompositeExtensionLoader>(),
+                Component.For<IXElementInfo>().ImplementedBy<EvaluationXElementInfo>(),
+                Component.For<ObjectStore>().LifestyleSingleton(),
+                Component.For<ScriptingConfiguration>().LifestyleSingleton(),
+                Component.For<ExtensionPoint, ScriptRunnerExtensionPoint>().LifestyleSingleton(),
+                Component.For<IScriptManager, ScriptManager>().ImplementedBy<ScriptManager>().LifestyleSingleton(),
+                Component.For<WriteRegisterTransaction>().LifestyleTransient(),
+                Component.For<RawReadRegisterTransaction>().LifestyleTransient());
+            new TransactionManager(new TransactionBroker(container.Resolve<IGenericFactory>(), null, new TransactionPropertyParser()), new NoPolling());
+            var repository = new PluginRepository(container.Resolve<PluginFactoryBase>(), null, container.Resolve<ExtensionPointManager>(), container.Resolve<PluginXmlCache>());
+            var pluginFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "bin", "Plugins", "Support.ScriptRunner"));
+            Assert.NotNull(repository.LoadPlugin(new PluginFolderInfo(pluginFolder)));
+            container.Register(Component.For<PluginRepository>().Instance(repository));
+
+            var file = Path.Combine(this.folder, "testchip.xml");
+            File.WriteAllText(file, ModuleXml);
+            var bus = new RegisterBus { Hardware = { [0x11] = 0x3C } };
+            var chip = new TestChip(bus, new YodaMemoryMapFactory().CreateMemoryMap("Chip.Test", file, null));
+            chip.InitAccessControl(new AccessProvider(AccessLevel.WriteRead));
+            var board = new BoardNode();
+            container.Resolve<ObjectStore>().AddAsChild(board);
+            board.Add(chip);
+
+            // "A5" mistyped as "G5": the line is reported, the register keeps its value and the run ends Failed.
+            var script = Path.Combine(this.folder, "typo.acehex");
+            File.WriteAllText(script, chip.GetPath() + " W 11 G5\n");
+            var node = container.Resolve<IScriptManager>().AddScript(new Uri(script), "ACE Hex");
+            node.InProcess = true;
+            var output = new StringWriter();
+            node.ScriptRunner.Execute(node, output);
+
+            Assert.StartsWith("ERROR: Could not execute write command", output.ToString());
+            Assert.Equal(new BigInteger(0x3C), bus.Hardware[0x11]);
+            Assert.Equal(ScriptRunnerStatus.Failed, node.ScriptRunner.Status);
+        }
     }
 }
