@@ -52,6 +52,23 @@ namespace Boards.Tests
             Assert.False(((IDeviceParameter<byte>)parameters.Single(p => p.Id == "PLL_MANUAL_BAND").Parameter).TrySetData(64, out _));
         }
 
+        [Fact]
+        public void SetupWizardOpenedWithThePllOnOpensThePllSettingsAndGivesTheReferenceClock()
+        {
+            var board = BoardHost.Load("Chip.AD9142A", "Board.AD9142A").Board("AD9142A");
+            ((IDeviceParameter<bool>)board.Parameters["virtual-parameter-pll_enable"]).Data = true;
+            ((IDeviceParameter<decimal>)board.Children.OfType<ChipBase>().Last().Parameters["virtual-parameter-FDac"]).Data = 1000000000m;
+            var wizard = board.Wizards.Single(w => w.Id == "AD9142ASetup");
+            var viewModel = new WizardViewModel(board, wizard, new NoMessageBox(), new EventMediator());
+            var parameters = viewModel.Steps.SelectMany(s => s.Parameters).ToList();
+
+            // The PLL settings are open at once, and the reference is 1 GHz / 2^(1 + 1).
+            Assert.True(parameters.GetDeviceParameterViewModel<bool>("PLL_ENABLE").ParameterValue);
+            Assert.True(parameters.GetDeviceParameterViewModel<int>("LOOP_DIVIDER").ParameterIsEnabled);
+            Assert.True(parameters.GetDeviceParameterViewModel<decimal>("RefClk").ParameterIsEnabled);
+            Assert.Equal(250000000m, parameters.GetDeviceParameterViewModel<decimal>("RefClk").ParameterValue);
+        }
+
         private static void Change<T>(DortaTor.Csa.Evaluation.Wizard.Wizard wizard, WizardStepParameterViewModel parameter, T value)
             where T : System.IEquatable<T>, System.IComparable<T>
         {
