@@ -232,13 +232,13 @@ namespace DortaTor.Csa.App.Manage.Plugins.DataProvider
         /// <returns></returns>
         static internal bool IsInstalled(string packageName)
         {
-            // Matching is a case-insensitive substring test on the full directory path, so a name
-            // that is contained in another package's name, or in OutputDirectory itself, also
-            // counts as installed.
+            // A directory named after the package, exactly or followed by a version, counts as
+            // installed.
             packageName = packageName.ToLower();
             foreach (string packageDirectory in Directory.GetDirectories(OutputDirectory))
             {
-                if (packageDirectory.ToLower().Contains(packageName))
+                string directoryName = Path.GetFileName(packageDirectory).ToLower();
+                if (directoryName == packageName || (directoryName.StartsWith(packageName + ".", StringComparison.Ordinal) && directoryName.Length > packageName.Length + 1 && char.IsDigit(directoryName[packageName.Length + 1])))
                 {
                     return true;
                 }
