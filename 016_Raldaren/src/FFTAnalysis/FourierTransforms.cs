@@ -137,6 +137,8 @@ namespace FFTAnalysis
                 
                 //http://www.fftw.org/fftw3_doc/Real_002ddata-DFTs.html#Real_002ddata-DFTs
                 //http://www.fftw.org/fftw3_doc/Planner-Flags.html#Planner-Flags
+                GCHandle inputHandle = GCHandle.Alloc(input, GCHandleType.Pinned);
+                GCHandle outputHandle = GCHandle.Alloc(output, GCHandleType.Pinned);
                 System.IntPtr plan = fftw_plan_dft_r2c_1d(length, ref input[0], ref output[0], FFTW_FLAGS);
 
                 // popul plan
@@ -148,6 +150,8 @@ namespace FFTAnalysis
                 // run plan
                 fftw_execute(plan);
                 fftw_destroy_plan(plan);
+                inputHandle.Free();
+                outputHandle.Free();
 
                 //http://www.fftw.org/fftw3_doc/DFTs-of-Real-Data.html
                 //    output[0] was 32bit int cast as double, meaning it was DC aka 0 Hz
