@@ -41,6 +41,8 @@ namespace DortaTor.Analysis.Fft {
 		protected static extern IntPtr fftw_plan_dft_r2c_1d_32(int length, ref Double input, ref Double output, UInt32 flags);
 		[DllImport("lib/libfftw3-3-32.dll", EntryPoint = "fftw_execute", CallingConvention = CallingConvention.Cdecl)]
 		protected static extern void fftw_execute_32(IntPtr plan);
+		[DllImport("lib/libfftw3-3-32.dll", EntryPoint = "fftw_destroy_plan", CallingConvention = CallingConvention.Cdecl)]
+		protected static extern void fftw_destroy_plan_32(IntPtr plan);
 		#endregion /* 32-bit */
 
 		#region 64-bit
@@ -50,6 +52,8 @@ namespace DortaTor.Analysis.Fft {
 		protected static extern IntPtr fftw_plan_dft_r2c_1d_64(int length, ref Double input, ref Double output, UInt32 flags);
 		[DllImport("lib/libfftw3-3-64.dll", EntryPoint = "fftw_execute", CallingConvention = CallingConvention.Cdecl)]
 		protected static extern void fftw_execute_64(IntPtr plan);
+		[DllImport("lib/libfftw3-3-64.dll", EntryPoint = "fftw_destroy_plan", CallingConvention = CallingConvention.Cdecl)]
+		protected static extern void fftw_destroy_plan_64(IntPtr plan);
 		#endregion /* 64-bit */
 		#endregion "FFTW -- External Methods"
 
@@ -84,6 +88,8 @@ namespace DortaTor.Analysis.Fft {
 				int direction = -1;
 
 				IntPtr plan;
+				GCHandle inputHandle = GCHandle.Alloc(input, GCHandleType.Pinned);
+				GCHandle outputHandle = GCHandle.Alloc(output, GCHandleType.Pinned);
 
 				if (Is64Bit()) {
 					// The plan is tied to the input and output arrays, so the data must be copied
@@ -101,9 +107,13 @@ namespace DortaTor.Analysis.Fft {
 
 				if (Is64Bit()) {
 					fftw_execute_64(plan);
+					fftw_destroy_plan_64(plan);
 				} else {
 					fftw_execute_32(plan);
+					fftw_destroy_plan_32(plan);
 				}
+				inputHandle.Free();
+				outputHandle.Free();
 
 				for (int i = 0; i < length / 2; i++) {
 					double realPart = output[2 * i];
@@ -137,6 +147,8 @@ namespace DortaTor.Analysis.Fft {
 				double[] output = bufferProvider != null ? bufferProvider.GetBuffer(length * 2 + 1, true) : new double[length * 2 + 1];
 
 				IntPtr plan;
+				GCHandle inputHandle = GCHandle.Alloc(input, GCHandleType.Pinned);
+				GCHandle outputHandle = GCHandle.Alloc(output, GCHandleType.Pinned);
 				if (Is64Bit()) {
 					plan = fftw_plan_dft_r2c_1d_64(length, ref input[0], ref output[0], FFTW_FLAGS);
 				} else {
@@ -149,9 +161,13 @@ namespace DortaTor.Analysis.Fft {
 
 				if (Is64Bit()) {
 					fftw_execute_64(plan);
+					fftw_destroy_plan_64(plan);
 				} else {
 					fftw_execute_32(plan);
+					fftw_destroy_plan_32(plan);
 				}
+				inputHandle.Free();
+				outputHandle.Free();
 
 				//Corrects DC and Nyquist Zone component amplitude
 				
