@@ -183,7 +183,7 @@ namespace RENDABEX.Evaluation
         /// </summary>
         public static bool operator !=(fraction f1, fraction f2)
         {
-            return !f1.Equals(f2);
+            return !(f1 == f2);
         }
 
         /// <summary>
