@@ -38,7 +38,8 @@ namespace DortaTor.Csa.App.UI.Commands
                 {
                     MessageBoxResult result = HandleUnsavedTransaction(saveSessionTransaction);
 
-                    if (result == MessageBoxResult.No || result == MessageBoxResult.Cancel)
+                    if (result == MessageBoxResult.No || result == MessageBoxResult.Cancel
+                        || (result == MessageBoxResult.Yes && saveSessionTransaction.HasException))
                     {
                         Abort = true;
                     }
