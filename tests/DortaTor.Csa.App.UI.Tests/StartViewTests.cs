@@ -149,6 +149,22 @@ namespace DortaTor.Csa.App.UI.Tests
             Assert.Contains("unsaved notes", File.ReadAllText(this.fileDialogs.Path));
         }
 
+        [Fact]
+        public void ChangedSessionWithoutAFileStopsTheNextStepWhenYesIsFollowedByACancelledSaveDialog()
+        {
+            this.manager.OpenSession();
+            this.container.Resolve<EvalSystemManager>().System = new EvalSystem();
+            this.notes.Write("unsaved notes");
+            var saveChanged = this.container.Resolve<SaveChangedSessionCommand>();
+
+            this.messageBoxes.Answer = MessageBoxResult.Yes;
+            this.fileDialogs.Path = null;
+            saveChanged.Execute(null);
+
+            Assert.True(saveChanged.Abort);
+            Assert.True(this.manager.ActiveSession.HasChanged);
+        }
+
         private string SaveSession(string name, string text)
         {
             var path = Path.Combine(this.folder, name);
