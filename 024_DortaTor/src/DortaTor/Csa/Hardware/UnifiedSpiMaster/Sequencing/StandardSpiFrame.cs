@@ -108,9 +108,8 @@ namespace DortaTor.Csa.Hardware.UnifiedSpiMaster.Sequencing
         /// <param name="read">The indication as to whether the phase is a read phase or not. Must be <c>false</c> if <paramref name="byteCount" /> is <c>0</c>.</param>
         public StandardSpiFrame SetupDummyPhase(int byteCount, bool read)
         {
-            // The upper bound is 2^26 = 67,108,864; it is inclusive, as AssertInRange is used with
-            // 0 to 4 elsewhere to mean a closed range.
-            byteCount.AssertInRange(0, (int)Math.Pow(2, 26), nameof(byteCount));
+            // dummy_phs_length is only 2 bits wide holding count minus one, so 0..4 is the range.
+            byteCount.AssertInRange(0, 4, nameof(byteCount));
 
             return this.SetupPhase(this.dummyPhase, byteCount, read);
         }
