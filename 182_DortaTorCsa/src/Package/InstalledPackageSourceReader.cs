@@ -55,10 +55,8 @@ namespace DortaTor.Csa.Package
             {
                 lock (installedPackages)
                 {
-                    // The lock covers only fetching the key collection; callers enumerate the live
-                    // keys after it is released, so a concurrent Update or read can invalidate
-                    // their enumeration.
-                    return installedPackages.Keys;
+                    // A snapshot copied while the lock is held.
+                    return installedPackages.Keys.ToList();
                 }
             }
         }
@@ -135,9 +133,13 @@ namespace DortaTor.Csa.Package
             {
                 if (plugin != null)
                 {
-                    // The indexer throws KeyNotFoundException when the plug-in is not in the
-                    // dictionary, so callers should pass only plug-ins they got from this reader.
-                    var wrappedPackage = installedPackages[plugin].WrappedPackage;
+                    // A plug-in that is not registered is reported as not removed.
+                    Package entry;
+                    if (!installedPackages.TryGetValue(plugin, out entry))
+                    {
+                        return false;
+                    }
+                    var wrappedPackage = entry.WrappedPackage;
                     // The base removal only runs if the dictionary entry was actually removed.
                     return installedPackages.Remove(plugin) && base.Remove(wrappedPackage);
                 }
@@ -268,9 +270,8 @@ namespace DortaTor.Csa.Package
                     }
                 }
                 TraceLogger.WriteLine("InstalledPackageSourceReader is finished finding plug-ins for installed packages in {0:0.###}ms", watch.Elapsed.TotalMilliseconds);
-                // The returned sequence is lazy and reads the live dictionary after the lock is
-                // released, so it shows entries as they are when enumerated.
-                return installedPackages.Values.Select(ip => ip.WrappedPackage);
+                // The result is a snapshot copied while the lock is held.
+                return installedPackages.Values.Select(ip => ip.WrappedPackage).ToList();
             }
         }
 
