@@ -1027,8 +1027,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9122
         {
             device.RunIfType<IDPGControllerDevice>(d =>
             {
-                Form_idlePattern idlePattern = new Form_idlePattern(d);
-                idlePattern.ShowDialog(this);
+                using (Form_idlePattern idlePattern = new Form_idlePattern(d))
+                {
+                    idlePattern.ShowDialog(this);
+                }
             });
         }
     }
