@@ -1008,10 +1008,12 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
 
         private void button_idlePattern_Click(object sender, EventArgs e)
         {
-            Form_idlePattern idlePdialog = new Form_idlePattern(device);
-            openWindows.Add(idlePdialog);
-            idlePdialog.ShowDialog(this);
-            openWindows.Remove(idlePdialog);
+            using (Form_idlePattern idlePdialog = new Form_idlePattern(device))
+            {
+                openWindows.Add(idlePdialog);
+                idlePdialog.ShowDialog(this);
+                openWindows.Remove(idlePdialog);
+            }
         }
 
         private void IndividualUnitControl_MouseClick(object sender, MouseEventArgs e)
