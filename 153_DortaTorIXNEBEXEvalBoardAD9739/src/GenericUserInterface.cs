@@ -303,8 +303,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9739
         {
             (device).RunIfType<IDPGControllerDevice>((d) =>
             {
-                Form_idlePattern temp = new Form_idlePattern(d);
-                temp.ShowDialog(this);
+                using (Form_idlePattern temp = new Form_idlePattern(d))
+                {
+                    temp.ShowDialog(this);
+                }
             });
         }
         #endregion
