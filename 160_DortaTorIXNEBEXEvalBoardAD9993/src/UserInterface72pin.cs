@@ -533,8 +533,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9993
         {
             device.RunIfType<IDPGControllerDevice>((d) =>
             {
-                Form_idlePattern form_IdlePattern = new Form_idlePattern(d);
-                form_IdlePattern.ShowDialog(this);
+                using (Form_idlePattern form_IdlePattern = new Form_idlePattern(d))
+                {
+                    form_IdlePattern.ShowDialog(this);
+                }
             });
         }
         #endregion
