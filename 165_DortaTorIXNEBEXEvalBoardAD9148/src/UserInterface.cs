@@ -310,8 +310,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9148
         {
             device.RunIfType((IDPGControllerDevice d) =>
             {
-                Form_idlePattern f = new Form_idlePattern(d);
-                f.ShowDialog(this);
+                using (Form_idlePattern f = new Form_idlePattern(d))
+                {
+                    f.ShowDialog(this);
+                }
             });
         }
 
