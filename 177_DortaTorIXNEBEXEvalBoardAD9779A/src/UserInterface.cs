@@ -281,8 +281,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9779A
         {
             device.RunIfType<IDPGControllerDevice>(d =>
                 {
-                    var form = new Form_idlePattern(d);
-                    form.ShowDialog(this);
+                    using (var form = new Form_idlePattern(d))
+                    {
+                        form.ShowDialog(this);
+                    }
                 });
         }
 
