@@ -526,8 +526,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
 
             private void button_idlePattern_Click(object sender, EventArgs e)
             {
-                Form_idlePattern form_idlePattern = new Form_idlePattern(device);
-                form_idlePattern.ShowDialog(this);
+                using (Form_idlePattern form_idlePattern = new Form_idlePattern(device))
+                {
+                    form_idlePattern.ShowDialog(this);
+                }
             }
 
             private void radioButton_indepVectors_CheckedChanged(object sender, EventArgs e)
