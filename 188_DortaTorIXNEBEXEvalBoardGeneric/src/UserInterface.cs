@@ -277,8 +277,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
         {
             device.RunIfType<IDPGControllerDevice>(d =>
             {
-                Form_idlePattern f_idlePattern = new Form_idlePattern(d);
-                f_idlePattern.ShowDialog(this);
+                using (Form_idlePattern f_idlePattern = new Form_idlePattern(d))
+                {
+                    f_idlePattern.ShowDialog(this);
+                }
             });
         }
 
