@@ -53,6 +53,18 @@ namespace DortaTor.HSC.SPI.Backend.Tests
         }
 
         [Fact]
+        public void ARegisterRangeIsReadPastTheAddressesTheChipLeavesUndefined()
+        {
+            this.dac.WriteAddress(0x084, 0x02);
+
+            // 0x012 to 0x03F are not registers of the chip
+            this.dac.ReadRegisterRange(new[] { "011-084" });
+
+            Assert.Equal(1UL, this.dac.GetParameterByName("PLL_LOCK").CurrentValue);
+            this.dac.WriteAddress(0x084, 0x00);
+        }
+
+        [Fact]
         public void ConstraintsRefuseValuesOutOfRangeOrNotAmongTheOptions()
         {
             this.dac.WriteAddress(0x304, 0x05);
