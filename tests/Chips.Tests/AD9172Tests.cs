@@ -125,6 +125,19 @@ namespace Chips.Tests
             Assert.Equal(BigInteger.Zero, this.host.Read("DLL_CTRL"));
         }
 
+        [Fact]
+        public void AChannelGainCodeOfZeroReadsAsTheLowestGainAndIsWrittenBackAsZero()
+        {
+            this.Page<BigInteger>("CHNL_GAIN", 0).Data = 2048;
+            this.Page<BigInteger>("CHNL_GAIN", 0).Data = 0;
+
+            var gain = this.host.Parameter<decimal>("virtual-parameter-ChannelGain_0");
+            Assert.Equal(-72.25m, gain.Data);
+            gain.Data = 0m;
+            gain.Data = -72.25m;
+            Assert.Equal(BigInteger.Zero, this.Page<BigInteger>("CHNL_GAIN", 0).Data);
+        }
+
         private sealed class NoMessageBox : IMessageBoxService
         {
             public MessageBoxResult ShowMessageBox(MessageBoxParameters parameters) => MessageBoxResult.Ok;

@@ -81,5 +81,23 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1.Tests
                 plugin.UnregisterDevice(device);
             }
         }
+
+        [Fact]
+        public void ASixteenBitRegisterIsWrittenAndReadWhole()
+        {
+            IHardwareInterface plugin = folder.FindPlugin("SDPH1");
+            var device = (SDPH1Device)plugin.RegisterDevice(folder.AttachUnit("SDPH1 1.5.0.0 2016-03-01"));
+            try
+            {
+                // the AD9148 and AD9744 boards switch the unit to 16-bit registers
+                device.RegisterDataWidth = 16;
+                device.WriteRegister(0x100, 0x1234);
+                Assert.Equal(0x1234u, device.ReadRegister(0x100));
+            }
+            finally
+            {
+                plugin.UnregisterDevice(device);
+            }
+        }
     }
 }
