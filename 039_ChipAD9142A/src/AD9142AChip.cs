@@ -389,7 +389,12 @@ namespace Chip.AD9142A
                 {
                     double inputData = (double)provider.GetFirst<BigInteger>();
                     // Example: a code of 64 reads as 6.0206 dB after rounding to four places. A
-                    // code of 0 gives Log10(0), which is negative infinity.
+                    // code of 0 has no logarithm, so it is shown as 0.4999, which rounds back to 0
+                    // when written.
+                    if (inputData < 1.0)
+                    {
+                        inputData = 0.4999;
+                    }
                     double outputData = 20 * Math.Log10((inputData / 32));
                     outputData = Math.Round(outputData, 4, MidpointRounding.AwayFromZero);
                     consumer.SetFirst<double>(outputData);
@@ -407,6 +412,10 @@ namespace Chip.AD9142A
                 new ActionConverter((provider, consumer) =>
                 {
                     double inputData = (double)provider.GetFirst<BigInteger>();
+                    if (inputData < 1.0)
+                    {
+                        inputData = 0.4999;
+                    }
                     double outputData = 20 * Math.Log10((inputData / 32));
                     outputData = Math.Round(outputData, 4, MidpointRounding.AwayFromZero);
                     consumer.SetFirst<double>(outputData);
