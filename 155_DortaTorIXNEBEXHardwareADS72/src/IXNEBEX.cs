@@ -24,14 +24,14 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
         private static readonly string ADS8V1Desc = "VID_0456&PID_B663";
         private static readonly string ADS8V1Desc2 = "VID_0456&PID_B651";
         /// <summary>
-        /// Both collections are static, so all IXNEBEX instances share them while each instance has its
-        /// own lock object; they are guarded only within one instance.
+        /// Both collections are static, and so is the lock object, so all IXNEBEX instances share
+        /// them and one lock guards them.
         /// </summary>
         static List<Ads7SeriesDevice> attachedDevices = new List<Ads7SeriesDevice>();
         static Dictionary<string, Ads7SeriesDevice> registeredDevices = new Dictionary<string, Ads7SeriesDevice>();
         bool InitFailed = false ;
 
-        private object lockObject = new object();
+        private static readonly object lockObject = new object();
         /// <summary>
         /// Constructor for the IXNEBEX class
         /// </summary>
@@ -87,8 +87,13 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
                     }
                     catch (System.ArgumentException)
                     {
-                        // A listing failure clears the tracked list without disposing or removing
-                        // the devices from the manager.
+                        // A listing failure disposes the tracked devices, removes them from the
+                        // manager and clears the list.
+                        foreach (var ads7_device in attachedDevices)
+                        {
+                            ads7_device.Dispose();
+                            Ads7SeriesDeviceManager.Remove(ads7_device);
+                        }
                         attachedDevices.Clear();
                         return new IControllerDevice[0];
                     }
@@ -229,11 +234,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
                     throw new System.Exception("The device " + devicePath + " has not been registered. No device to remove.");
                 }
                 Ads7SeriesDevice ret = registeredDevices[devicePath];
-                // The device is disposed and removed from the manager even if the attached list
-                // still holds it; the next AttachedDevices call then finds the path listed and
-                // keeps the disposed object.
+                // The device is disposed and removed from the manager and the attached list.
                 ret.Dispose();
                 Ads7SeriesDeviceManager.Remove(ret);
+                attachedDevices.Remove(ret);
                 registeredDevices.Remove(devicePath);
                 return ret;
             }
