@@ -274,7 +274,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
                     }
                 }
             // restore highlighted selection as much as possible on redetect:
-            if (selectedEvalBoard != null && comboBox_evalBoard.Items.Count == 1)
+            if (selectedEvalBoard != null && comboBox_evalBoard.Items.Count > 0)
             {
                 foreach (EvalBoardComboBoxItem eb in comboBox_evalBoard.Items)
                 {
