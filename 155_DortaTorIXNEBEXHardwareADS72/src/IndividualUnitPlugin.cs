@@ -395,7 +395,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
                 loaded = await Task.Run<bool>(new Func<bool>(() =>
                 device.LoadFpgaImage(fpgaFilePath))).ConfigureAwait(true);
             }
-            catch (AggregateException excep)
+            catch (Exception excep)
             {
                 Trace.WriteLine("Something went wrong during firmware update:" + Environment.NewLine + excep.Message);
                 loaded = false;
