@@ -218,15 +218,32 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9122
         }
         #region Asynchronous Download Callback Functions
         /// <summary>
-        /// Errors still go through the completion path so that the controls and the timer are
-        /// restored. That path marshals itself onto the UI thread.
+        /// Errors restore the controls and the timer without starting playback. That path
+        /// marshals itself onto the UI thread.
         /// </summary>
         private void device_DownloadDataVectorError(Exception ex)
         {
             MessageBox.Show("An error occurred while attempting to download the data vector:\n\n"+ex.Message +
                 "\n\nMany errors can be resolved by re-selecting the Port Configuration of the IXNEBEX, or by power-cycling the IXNEBEX.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             System.Diagnostics.Trace.WriteLine(ex);
-            device_DownloadDataVectorAsyncCompleted();
+            RestoreControlsAfterFailedDownload();
+        }
+        private void RestoreControlsAfterFailedDownload()
+        {
+            if (InvokeRequired)
+            {
+                Invoke(new Action(RestoreControlsAfterFailedDownload));
+                return;
+            }
+            Cursor = Cursors.Default;
+            button_play.Enabled = true;
+            button_download.Enabled = true;
+            vectorSelectionBoxI.Enabled = true;
+            vectorSelectionBoxQ.Enabled = true;
+            numericUpDown_startOffset.Enabled = true;
+            progressBar_downloadProgress.Value = progressBar_downloadProgress.Minimum;
+            comboBox_playMode.Enabled = true;
+            timer_dcoDetect.Enabled = true;
         }
         private void device_DownloadDataVectorStatusUpdate(int percentComplete)
         {
@@ -290,15 +307,19 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9122
                 timer_dcoDetect.Enabled = true;
 
                 // The Popup style is toggled by right-clicking the play button, and it acts as an
-                // auto-play flag. Any failure from this automatic play is swallowed so that
-                // completion itself still finishes.
+                // auto-play flag. Any failure from this automatic play is reported to the user.
                 if (button_play.FlatStyle == FlatStyle.Popup)
                 {
                     try
                     {
                         button_play_Click(button_play, null);
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show("An error occured while attempting to start playback!\n\n" + ex.Message,
+                                        "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        button_play.Enabled = true;
+                    }
                 }
             }
         }
@@ -811,8 +832,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9122
                 }
 
                 // The download runs asynchronously. The controls disabled above stay disabled
-                // until DownloadDataVectorAsyncCompleted runs, either from the interface event or
-                // directly from the error paths.
+                // until DownloadDataVectorAsyncCompleted runs from the interface event, or until
+                // an error path restores them.
                 lvdsInterface.DownloadDataVectorAsync<int>(data);
                 // The start address is set after the download has been queued, so it applies to
                 // this vector's playback rather than the previous one.
@@ -824,10 +845,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9122
                 MessageBox.Show("An error occured while attempting to download vectors into the IXNEBEX:\n\n" + ex.Message,
                                 "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Cursor = Cursors.Default;
-                // Calling the completion handler from here re-enables the controls and the clock
-                // timer after a failure during packing. Without this call the panel would stay
-                // locked.
-                device_DownloadDataVectorAsyncCompleted();
+                // This re-enables the controls and the clock timer after a failure during packing,
+                // without starting playback. Without this call the panel would stay locked.
+                RestoreControlsAfterFailedDownload();
             }
             
         }
@@ -1020,8 +1040,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9122
         }
         private void button_filtertool_Click(object sender, EventArgs e)
         {
-            Form_filtertoolcontrol ftool = new Form_filtertoolcontrol(vectorSelectionBoxI.SelectedVector, vectorSelectionBoxQ.SelectedVector);
-            ftool.ShowDialog(this);
+            using (Form_filtertoolcontrol ftool = new Form_filtertoolcontrol(vectorSelectionBoxI.SelectedVector, vectorSelectionBoxQ.SelectedVector))
+                ftool.ShowDialog(this);
         }
         private void button_idlePattern_Click(object sender, EventArgs e)
         {
