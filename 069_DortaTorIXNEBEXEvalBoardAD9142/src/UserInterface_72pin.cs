@@ -596,7 +596,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9142
     #endregion
 
     // The download is asynchronous. The controls disabled above are turned back on in
-    // device_DownloadDataVectorAsyncCompleted, which runs on completion or after an error.
+    // device_DownloadDataVectorAsyncCompleted on completion, or in RestoreControlsAfterFailedDownload
+    // after an error.
     lvdsInterface.DownloadDataVectorAsync<Int32>(lvds_dataI);
     lvdsInterface.PlayStartAddress = (ulong)numericUpDown_startOffset.Value;
 
@@ -609,9 +610,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9142
 
 
     this.Cursor = Cursors.Default;
-    // Re-enables the controls after a packing failure, using the same path that runs when a
-    // download completes.
-    device_DownloadDataVectorAsyncCompleted();
+    // Re-enables the controls after a packing failure, without starting playback.
+    RestoreControlsAfterFailedDownload();
    }
 
   }
@@ -693,8 +693,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9142
   {
    device.RunIfType<IDPGControllerDevice>(d =>
    {
-    var idleForm = new IdlePatternTool.Form_idlePattern(d);
-    idleForm.ShowDialog(this);
+    using (var idleForm = new IdlePatternTool.Form_idlePattern(d))
+     idleForm.ShowDialog(this);
    });
   }
 
@@ -762,8 +762,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9142
 
   private void button_txe_designer_Click(object sender, EventArgs e)
   {
-    var form = new AD9146.TxEnable(this);
-    form.ShowDialog(this);
+    using (var form = new AD9146.TxEnable(this))
+     form.ShowDialog(this);
   }
 
   private void checkBox_txe_CheckedChanged(object sender, EventArgs e)
@@ -788,8 +788,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9142
   }
 
   /// <summary>
-  /// Marshals to the UI thread because the interface may raise this event from a worker thread. It
-  /// is also called directly after errors.
+  /// Marshals to the UI thread because the interface may raise this event from a worker thread.
   /// </summary>
   private void device_DownloadDataVectorAsyncCompleted()
   {
@@ -836,8 +835,30 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9142
    if (button_play.FlatStyle == FlatStyle.Popup)
    {
     try { button_play_Click(button_play, null); }
-    catch { }
+    catch (Exception ex)
+    {
+     MessageBox.Show("An error occurred while attempting to start playback!\n\n" + ex.Message,
+      "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+     button_play.Enabled = true;
+    }
    }
+  }
+  private void RestoreControlsAfterFailedDownload()
+  {
+   if (this.InvokeRequired == true)
+   {
+    this.Invoke(new Action(RestoreControlsAfterFailedDownload));
+    return;
+   }
+   this.Cursor = Cursors.Default;
+   button_play.Enabled = true;
+   button_download.Enabled = true;
+   vectorSelectionBoxI.Enabled = true;
+   vectorSelectionBoxQ.Enabled = true;
+   numericUpDown_startOffset.Enabled = true;
+   progressBar_downloadProgress.Value = progressBar_downloadProgress.Minimum;
+   comboBox_playMode.Enabled = true;
+   timer_dcoDetect.Enabled = true;
   }
   private void device_DownloadDataVectorError(Exception ex)
   {
@@ -846,7 +867,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9142
     "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
    Trace.WriteLine(ex);
-   this.device_DownloadDataVectorAsyncCompleted();
+   this.RestoreControlsAfterFailedDownload();
   }
   private void device_DownloadDataVectorStatusUpdate(int percentComplete)
   {
