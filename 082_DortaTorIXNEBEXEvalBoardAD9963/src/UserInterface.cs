@@ -210,6 +210,24 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9963
             this.Cursor = Cursors.Default;
         }
 
+        private void RestoreControlsAfterFailedDownload()
+        {
+            if (this.InvokeRequired)
+            {
+                this.Invoke((Action)(() => RestoreControlsAfterFailedDownload()));
+                return;
+            }
+
+            button_play.Enabled = true;
+            button_download.Enabled = true;
+            vectorSelectionBoxI.Enabled = true;
+            vectorSelectionBoxQ.Enabled = true;
+            progressBar_downloadProgress.Value = progressBar_downloadProgress.Minimum;
+            timer_dcoDetect.Enabled = true;
+
+            this.Cursor = Cursors.Default;
+        }
+
         private void device_DownloadDataVectorError(Exception ex)
         {
 
@@ -220,7 +238,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9963
 
             // The error handler does not marshal to the UI thread itself. Its MessageBox runs on
             // whatever thread raised the event, and only the control reset is marshalled.
-            device_DownloadDataVectorAsyncCompleted(); // Re-initialize controls
+            RestoreControlsAfterFailedDownload(); // Re-initialize controls without starting playback
 
         }
 
@@ -371,7 +389,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9963
                     ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 // This restores the controls if building the array or starting the async download
                 // throws, since no completion event will follow in that case.
-                device_DownloadDataVectorAsyncCompleted(); // Re-initialize controls
+                RestoreControlsAfterFailedDownload(); // Re-initialize controls without starting playback
             }
         }
 
