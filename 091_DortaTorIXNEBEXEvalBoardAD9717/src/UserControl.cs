@@ -218,9 +218,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9717
       catch (Exception ex)
       {
         MessageBox.Show("An error occured while attempting to download vectors into the IXNEBEX:\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-        // Calling the completion handler here restores the cursor, the timer and the controls
-        // after a synchronous failure.
-        device_DownloadDataVectorAsyncCompleted();
+        // This restores the cursor, the timer and the controls after a synchronous failure,
+        // without starting playback.
+        RestoreControlsAfterFailedDownload();
       }
     }
     /// <summary>
@@ -385,16 +385,34 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9717
         if (button_play.FlatStyle == FlatStyle.Popup)
         {
           // When right-click has switched the play button to Popup style, playback restarts after
-          // each download. Any exception from that restart is discarded.
+          // each download. Any exception from that restart is reported to the user.
           try
           {
             button_play_Click(button_play, null);
           }
-          catch
+          catch (Exception ex)
           {
+            MessageBox.Show("An error occured while attempting to start playback!\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            button_play.Enabled = true;
           }
         }
       }
+    }
+
+    private void RestoreControlsAfterFailedDownload()
+    {
+      if (InvokeRequired)
+      {
+        Invoke(new Action(RestoreControlsAfterFailedDownload));
+        return;
+      }
+      Cursor = Cursors.Default;
+      timer_dcoDetect.Enabled = true;
+      button_play.Enabled = true;
+      button_download.Enabled = true;
+      vectorSelectionBoxI.Enabled = true;
+      vectorSelectionBoxQ.Enabled = true;
+      progressBar_downloadProgress.Value = progressBar_downloadProgress.Minimum;
     }
 
     private void device_DownloadDataVectorError(Exception ex)
@@ -402,7 +420,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9717
       MessageBox.Show("An error occured while attempting to download the data vector:\n\n" + ex.Message +
         "\n\nMany errors can be resolved by re-selecting the Port Configuration of the IXNEBEX, or by power-cycling the IXNEBEX.",
         "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-      device_DownloadDataVectorAsyncCompleted();
+      RestoreControlsAfterFailedDownload();
     }
 
     private void button_play_MouseUp(object sender, MouseEventArgs e)
