@@ -297,16 +297,35 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9747
         }
 
         /// <summary>
-        /// Errors go through the completion handler so the controls and cursor are restored the
-        /// same way as on success. That handler marshals itself to the UI thread, but this message
-        /// box does not.
+        /// Errors restore the controls and cursor as on success, but start no playback. The
+        /// restore marshals itself to the UI thread, but this message box does not.
         /// </summary>
         private void device_DownloadDataVectorError(Exception ex)
         {
             MessageBox.Show("An error occured while attempting to download the data vector:\n\n" + ex.Message +
                 "\n\nMany errors can be resolved by re-selecting the Port Configuration of the IXNEBEX, or by power-cycling the IXNEBEX.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
-            device_DownloadDataVectorAsyncCompleted();
+            RestoreControlsAfterFailedDownload();
+        }
+
+        private void RestoreControlsAfterFailedDownload()
+        {
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new Action(RestoreControlsAfterFailedDownload));
+                return;
+            }
+            button_play.Enabled = true;
+            button_download.Enabled = true;
+            comboBox_dataVectorI.Enabled = true;
+            comboBox_dataVectorQ.Enabled = true;
+            numericUpDown_startOffset.Enabled = true;
+            progressBar_downloadProgress.Value = progressBar_downloadProgress.Minimum;
+            comboBox_playMode.Enabled = true;
+            numericUpDown_dataWidth.Enabled = true;
+            timer_dcoDetect.Enabled = true;
+
+            this.Cursor = Cursors.Default;
         }
 
         /// <summary>
@@ -408,8 +427,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9747
                     data[1, i] = (i < countQ ? Convert.ToInt32(dataQ[i]) : 0) << shift;
                 }
                 // The download runs asynchronously. The controls disabled above come back only
-                // through device_DownloadDataVectorAsyncCompleted, which is reached on success
-                // and, through device_DownloadDataVectorError, on failure.
+                // through device_DownloadDataVectorAsyncCompleted on success, or through
+                // device_DownloadDataVectorError on failure.
                 lvdsInterface.DownloadDataVectorAsync(data);
 
                 // The start address is written again here because the offset control was disabled,
