@@ -189,10 +189,27 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9739A
         private void device_DownloadDataVectorError(Exception ex)
         {
             MessageBox.Show("An error occured while attempting to download the data vector:\n\n" + ex.Message + "\n\nMany errors can be resolved by re-selecting the Port Configuration of the IXNEBEX, or by power-cycling the IXNEBEX.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-            // The completion handler is reused so that a failed download re-enables the same
-            // controls a successful one does. In Slave mode it also reaches the clock check and
-            // StartPlayback.
-            this.device_DownloadDataVectorAsyncCompleted();
+            // A failed download re-enables the same controls a successful one does, but starts no
+            // playback.
+            this.RestoreControlsAfterFailedDownload();
+        }
+
+        private void RestoreControlsAfterFailedDownload()
+        {
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new Action(RestoreControlsAfterFailedDownload));
+                return;
+            }
+            button_play.Enabled = true;
+            button_download.Enabled = true;
+            vectorSelectionBox1.Enabled = true;
+            numericUpDown_startOffset.Enabled = true;
+            progressBar_downloadProgress.Value = progressBar_downloadProgress.Minimum;
+            comboBox_playMode.Enabled = true;
+            timer_dcoDetect.Enabled = true;
+
+            panel1.Enabled = true;
         }
 
         private void timer_dcoDetect_Tick(object sender, EventArgs e)
