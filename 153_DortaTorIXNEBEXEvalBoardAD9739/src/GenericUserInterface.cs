@@ -261,9 +261,26 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9739
         {
             MessageBox.Show("An error occurred while attempting to download the data vector:\n\n" + ex.Message + "\n\nMany errors can be resolved by re-selecting the Port Configuration of the IXNEBEX, or by power-cycling the IXNEBEX.",
                 "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-            // Error and success share one cleanup path, so the panel is usable again after a
-            // failed download.
-            device_DownloadDataVectorAsyncCompleted();
+            // The panel is usable again after a failed download, and no playback starts.
+            RestoreControlsAfterFailedDownload();
+        }
+
+        private void RestoreControlsAfterFailedDownload()
+        {
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new Action(RestoreControlsAfterFailedDownload));
+                return;
+            }
+            this.button_play.Enabled = true;
+            this.button_download.Enabled = true;
+            (this.vectorSelectionBox1).Enabled = true;
+            this.numericUpDown_startOffset.Enabled = true;
+            this.progressBar_downloadProgress.Value = this.progressBar_downloadProgress.Minimum;
+            this.comboBox_playMode.Enabled = true;
+            this.button_idlePattern.Enabled = true;
+            this.timer_dcoDetect.Enabled = true;
+            this.panel1.Enabled = true;
         }
 
         private void timer_dcoDetect_Tick(object sender, EventArgs e)
