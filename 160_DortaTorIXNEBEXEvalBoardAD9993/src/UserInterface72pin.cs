@@ -142,9 +142,25 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9993
         private void device_DownloadDataVectorError(Exception ex)
         {
             MessageBox.Show("An error occured while attempting to download the data vector:\n\n" + ex.Message + "\n\nMany errors can be resolved by re-selecting the Port Configuration of the IXNEBEX, or by power-cycling the IXNEBEX.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-            // An error ends the download the same way a completion does, so the controls are
-            // restored either way.
-            device_DownloadDataVectorAsyncCompleted();
+            // An error restores the controls as a completion does, but starts no playback.
+            RestoreControlsAfterFailedDownload();
+        }
+
+        private void RestoreControlsAfterFailedDownload()
+        {
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new Action(RestoreControlsAfterFailedDownload));
+                return;
+            }
+            button_play.Enabled = true;
+            button_download.Enabled = true;
+            this.vectorSelectionBoxI.Enabled = true;
+            this.vectorSelectionBoxQ.Enabled = true;
+            this.numericUpDown_startOffset.Enabled = true;
+            progressBar_downloadProgress.Value = progressBar_downloadProgress.Minimum;
+            comboBox_playMode.Enabled = true;
+            timer_dcoDetect.Enabled = true;
         }
 
         private void device_DownloadDataVectorStatusUpdate(int percentComplete)
@@ -218,7 +234,12 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9993
                     {
                         button_play_Click(button_play, null);
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show("An error occured while attempting to start playback!" +
+                                        "\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        button_play.Enabled = true;
+                    }
                 }
             }
         }
@@ -466,9 +487,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9993
             {
                 MessageBox.Show("An error occurred while attempting to download vectors into the IXNEBEX:\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 this.Cursor = Cursors.Default;
-                // A failure here goes through the same completion path as a finished download, so
-                // the controls disabled above are enabled again.
-                device_DownloadDataVectorAsyncCompleted();
+                // A failure here enables the controls disabled above again, without starting
+                // playback.
+                RestoreControlsAfterFailedDownload();
             }
         }
 

@@ -60,9 +60,26 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9993
                 "Error",
                 MessageBoxButtons.OK,
                 MessageBoxIcon.Error);
-            // The error path reuses the completion handler so the controls are re-enabled the same
-            // way as after a successful download.
-            device_DownloadDataVectorAsyncCompleted();
+            // The controls are re-enabled the same way as after a successful download, but no
+            // playback starts.
+            RestoreControlsAfterFailedDownload();
+        }
+
+        private void RestoreControlsAfterFailedDownload()
+        {
+            if (this.InvokeRequired == true)
+            {
+                this.Invoke((MethodInvoker)RestoreControlsAfterFailedDownload);
+                return;
+            }
+            button_play.Enabled = true;
+            button_download.Enabled = true;
+            vectorSelectionBoxI.Enabled = true;
+            vectorSelectionBoxQ.Enabled = true;
+            numericUpDown_startOffset.Enabled = true;
+            this.progressBar_downloadProgress.Value = this.progressBar_downloadProgress.Minimum;
+            this.comboBox_playMode.Enabled = true;
+            this.timer_dcoDetect.Enabled = true;
         }
 
         private void device_DownloadDataVectorStatusUpdate(int percentComplete)
@@ -88,15 +105,14 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9993
             // because the play, pause and stop buttons are hidden in that mode.
             if (device.SynchronizationMode == HardwareDeviceTypes.SynchronizationModeE.SlaveMode)
             {
-                // Returning here leaves every control disabled from the download, so the user
-                // cannot start another download until a clock is present.
+                // Without a data clock only a warning is shown, and the controls are still
+                // re-enabled below.
                 if (device.DataClockDetected == false)
                 {
                     MessageBox.Show("No Data Clock was detected. Slave download cannot finish.", "Data Clock Error",
                         MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    return;
                 }
-
+                else
                 try
                 {
                     device.StartPlayback();
@@ -209,11 +225,16 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9993
 
             // The Popup style on the play button acts as an auto-play flag, toggled by
             // right-clicking the button. When it is set, playback starts right after each
-            // download. Any exception from that start is ignored.
+            // download. Any exception from that start is reported to the user.
             if (this.button_play.FlatStyle == FlatStyle.Popup)
             {
                 try { this.Invoke((MethodInvoker)delegate() { this.button_play_Click(this.button_play, null); }); }
-                catch (Exception) { }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("An error occured while attempting to start playback!\n\n" + ex.Message, "Error",
+                        MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    this.Invoke((MethodInvoker)delegate() { this.button_play.Enabled = true; });
+                }
             }
         }
 
@@ -613,9 +634,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9993
                 MessageBox.Show("An error occurred while attempting to download vectors into the IXNEBEX:\n\n" + ex.Message, "Error",
                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                 this.Cursor = Cursors.Default;
-                // Calling the completion handler here re-enables the controls that were disabled
-                // for the download, so the panel is not left locked after a failure.
-                device_DownloadDataVectorAsyncCompleted();
+                // This re-enables the controls that were disabled for the download, so the panel is
+                // not left locked after a failure, and starts no playback.
+                RestoreControlsAfterFailedDownload();
             }
         }
 
@@ -687,8 +708,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9993
         {
             // The idle pattern dialog works on the same device object and is modal, so the panel
             // cannot be used while it is open.
-            Hardware.IXNEBEX2.Form_idlePattern idlePatternForm = new Hardware.IXNEBEX2.Form_idlePattern(device);
-            idlePatternForm.ShowDialog(this);
+            using (Hardware.IXNEBEX2.Form_idlePattern idlePatternForm = new Hardware.IXNEBEX2.Form_idlePattern(device))
+                idlePatternForm.ShowDialog(this);
         }
     }
 }
