@@ -262,8 +262,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9148
         }
 
         /// <summary>
-        /// This routes through the completion handler so the UI leaves its disabled download state
-        /// after an error.
+        /// This restores the controls so the UI leaves its disabled download state after an
+        /// error, without starting playback.
         /// </summary>
         private void device_DownloadDataVectorError(Exception ex)
         {
@@ -271,7 +271,29 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9148
             Trace.WriteLine(ex);
             MessageBox.Show("An error occured while attempting to download the data vector:\n\n" + ex.Message + "\n\nMany errors can be resolved by re-selecting the Port Configuration of the IXNEBEX, or by power-cycling the IXNEBEX.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
-            device_DownloadDataVectorAsyncCompleted();
+            RestoreControlsAfterFailedDownload();
+        }
+
+        private void RestoreControlsAfterFailedDownload()
+        {
+            if (InvokeRequired)
+            {
+                Invoke(new Action(RestoreControlsAfterFailedDownload));
+                return;
+            }
+
+            button_play.Enabled = true;
+            button_download.Enabled = true;
+            vectorSelectionBox1.Enabled = true;
+            vectorSelectionBox2.Enabled = true;
+            vectorSelectionBox3.Enabled = true;
+            vectorSelectionBox4.Enabled = true;
+            numericUpDown_startOffset.Enabled = true;
+            progressBar_downloadProgress.Value = progressBar_downloadProgress.Minimum;
+            comboBox_playMode.Enabled = true;
+            button_idlePattern.Enabled = true;
+            timer_dcoDetect.Enabled = true;
+            Cursor = Cursors.Default;
         }
 
         #region EventHandlers
@@ -454,9 +476,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9148
             catch (Exception ex)
             {
                 MessageBox.Show("An error occured while attempting to download vectors into the IXNEBEX:\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                // This reuses the completion handler to re-enable the controls and timer and to
-                // restore the cursor after a failed start.
-                device_DownloadDataVectorAsyncCompleted();
+                // This re-enables the controls and timer and restores the cursor after a failed
+                // start, without starting playback.
+                RestoreControlsAfterFailedDownload();
             }
         }
 
