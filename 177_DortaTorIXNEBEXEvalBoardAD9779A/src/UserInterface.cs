@@ -241,9 +241,29 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9779A
         void device_DownloadDataVectorError(Exception ex)
         {
             MessageBox.Show("An error occurred while attempting to download the data vector:\n\n" + ex.Message + "\n\nMany errors can be resolved by re-selecting the Port Configuration of the IXNEBEX, or by power-cycling the IXNEBEX.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-            // Runs the completion handler to restore the controls and cursor that the download
-            // disabled.
-            this.device_DownloadDataVectorAsyncCompleted();
+            // Restores the controls and cursor that the download disabled, without starting
+            // playback.
+            this.RestoreControlsAfterFailedDownload();
+        }
+
+        private void RestoreControlsAfterFailedDownload()
+        {
+            if (this.InvokeRequired)
+            {
+                this.Invoke((Action)(() => { this.RestoreControlsAfterFailedDownload(); }));
+                return;
+            }
+
+            this.button_play.Enabled = true;
+            this.button_download.Enabled = true;
+            this.vectorSelectionBoxI.Enabled = true;
+            this.vectorSelectionBoxQ.Enabled = true;
+
+            this.progressBar_downloadProgress.Value = this.progressBar_downloadProgress.Minimum;
+            this.button_idlePattern.Enabled = true;
+
+            this.timer_dcoDetect.Enabled = true;
+            this.Cursor = Cursors.Default;
         }
 
         private void timer_dcoDetect_Tick(object sender, EventArgs e)
@@ -304,8 +324,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9779A
                 return;
             }
 
-            // The clock poll is stopped for the whole download; only the completion handler turns
-            // it back on, and the error path reaches it through that handler too.
+            // The clock poll is stopped for the whole download; only the completion handler or
+            // the error path turns it back on.
             timer_dcoDetect.Enabled = false;
 
             this.button_pause.Enabled = false;
@@ -323,8 +343,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9779A
             {
                 MessageBox.Show("An error occurred while attempting to download vectors into the IXNEBEX:\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 // A failure before the async download starts never raises the completion event, so
-                // the handler is called directly to undo the disabled state.
-                this.device_DownloadDataVectorAsyncCompleted();
+                // the disabled state is undone here, without starting playback.
+                this.RestoreControlsAfterFailedDownload();
             }
         }
 
