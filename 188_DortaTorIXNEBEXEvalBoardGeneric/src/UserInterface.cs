@@ -172,7 +172,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
         }
 
         /// <summary>
-        /// Also serves as the shared cleanup path after errors, so it re-enters itself on the UI
+        /// The completion event can arrive off the UI thread, so it re-enters itself on the UI
         /// thread before touching any controls.
         /// </summary>
         private void device_DownloadDataVectorAsyncCompleted()
@@ -227,8 +227,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
         }
 
         /// <summary>
-        /// Runs the completion path after reporting, so the controls disabled at the start of the
-        /// download are re-enabled.
+        /// Re-enables the controls disabled at the start of the download after reporting, without
+        /// starting playback.
         /// </summary>
         void device_DownloadDataVectorError(Exception ex)
         {
@@ -237,7 +237,25 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
                    "Configuration of the IXNEBEX, or by power-cycling the IXNEBEX.",
                    "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
-            device_DownloadDataVectorAsyncCompleted();
+            RestoreControlsAfterFailedDownload();
+        }
+
+        private void RestoreControlsAfterFailedDownload()
+        {
+            if (InvokeRequired)
+            {
+                Invoke(new Action(RestoreControlsAfterFailedDownload));
+                return;
+            }
+
+            button_play.Enabled = true;
+            button_download.Enabled = true;
+            this.vectorSelectionBoxI.Enabled = true;
+            this.vectorSelectionBoxQ.Enabled = true;
+            this.progressBar_downloadProgress.Value = this.progressBar_downloadProgress.Minimum;
+            button_idlePattern.Enabled = true;
+            this.timer_dcoDetect.Enabled = true;
+            this.Cursor = Cursors.Default;
         }
 
         #endregion
@@ -323,8 +341,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
                     "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
                 // If the asynchronous call fails to start, no completion event arrives, so the UI
-                // is restored directly.
-                device_DownloadDataVectorAsyncCompleted();
+                // is restored directly, without starting playback.
+                RestoreControlsAfterFailedDownload();
             }
         }
 
