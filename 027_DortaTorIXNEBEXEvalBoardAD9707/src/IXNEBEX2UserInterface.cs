@@ -193,9 +193,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9707
 			{
 				
 				MessageBox.Show("An error occurred while attempting to download vectors into the IXNEBEX:\n\n" + except.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-				// Reuses the completion handler to re-enable the controls and the clock timer
-				// after a failure.
-				device_DownloadDataVectorAsyncCompleted();
+				// Re-enables the controls and the clock timer after a failure, without starting
+				// playback.
+				RestoreControlsAfterFailedDownload();
 			}
 		}
 
@@ -415,7 +415,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9707
                 this.progressBar_downloadProgress.Value = this.progressBar_downloadProgress.Minimum;
 
             // A Popup flat style is the auto-play flag set by right-clicking Play. Any failure of
-            // the automatic start is swallowed.
+            // the automatic start is reported to the user.
             if (this.button_play.FlatStyle == System.Windows.Forms.FlatStyle.Popup)
                 try
                 {
@@ -424,16 +424,34 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9707
                         button_play_Click(button_play, null);
                     }));
                 }
-                catch (Exception)
-                { }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("An error occured while attempting to start playback!\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    this.Invoke(new MethodInvoker(delegate { this.button_play.Enabled = true; }));
+                }
             
+        }
+
+        private void RestoreControlsAfterFailedDownload()
+        {
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new MethodInvoker(RestoreControlsAfterFailedDownload));
+                return;
+            }
+            this.Cursor = Cursors.Default;
+            this.timer_dcoDetect.Enabled = true;
+            this.button_play.Enabled = true;
+            this.button_download.Enabled = true;
+            this.vectorSelectionBoxI.Enabled = true;
+            this.progressBar_downloadProgress.Value = this.progressBar_downloadProgress.Minimum;
         }
 
         void device_DownloadDataVectorError(Exception ex)
         {
-            // After reporting the error, the completion handler restores the UI state.
+            // After reporting the error, the controls are restored without starting playback.
             MessageBox.Show("An error occured while attempting to download the data vector:\n\n" + ex.Message + "\n\nMany errors can be resolved by re-selecting the Port Configuration of the IXNEBEX, or by power-cycling the IXNEBEX.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-            device_DownloadDataVectorAsyncCompleted();
+            RestoreControlsAfterFailedDownload();
         }
         #endregion
 
