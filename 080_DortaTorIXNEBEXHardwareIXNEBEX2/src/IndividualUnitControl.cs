@@ -370,8 +370,8 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
             this.progressBar_downloadProgress.Invoke((MethodInvoker)(() => this.progressBar_downloadProgress.Value = percentComplete));
         }
         /// <summary>
-        /// Runs when a vector download ends. The error handler also calls it, so it re-enables the
-        /// controls that button_download_Click disabled.
+        /// Runs when a vector download ends, and re-enables the controls that button_download_Click
+        /// disabled.
         /// </summary>
         private void device_DownloadDataVectorAsyncCompleted()
         {
@@ -396,10 +396,9 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
                 }
                 else //data clock wasn't detected
                 {
-                    // Returning here skips the re-enable block below, so the controls disabled for
-                    // the download stay disabled.
+                    // Only a warning is shown; the controls disabled for the download are still
+                    // re-enabled below.
                     MessageBox.Show("No Data Clock was detected. Slave download cannot finish.", "Data Clock Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    return;
                 }
             }
 
@@ -424,13 +423,38 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
         }
 
         /// <summary>
-        /// Shows the error, then runs the normal completion path so the panel leaves its
-        /// downloading state. In Slave mode that path also checks the clock and may start playback.
+        /// Shows the error, then re-enables the controls so the panel leaves its downloading state,
+        /// without starting playback.
         /// </summary>
         private void device_DownloadDataVectorError(Exception ex)
         {
             MessageBox.Show("An error occured while attempting to download the data vector:\n\n" + ex.Message + "\n\nMany errors can be resolved by re-selecting the Port Configuration of the IXNEBEX, or by power-cycling the IXNEBEX.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-            device_DownloadDataVectorAsyncCompleted();
+            RestoreControlsAfterFailedDownload();
+        }
+
+        private void RestoreControlsAfterFailedDownload()
+        {
+            if (this.InvokeRequired)
+            {
+                this.Invoke((MethodInvoker)RestoreControlsAfterFailedDownload);
+                return;
+            }
+            this.button_play.Enabled = true;
+            this.button_download.Enabled = true;
+            this.comboBox_portConfiguration.Enabled = true;
+            this.comboBox_dataVectorI.Enabled = true;
+            this.comboBox_dataVectorQ.Enabled = true;
+            this.numericUpDown_startOffset.Enabled = true;
+            this.groupBox_spi.Enabled = true;
+            this.progressBar_downloadProgress.Value = progressBar_downloadProgress.Minimum;
+            this.comboBox_playMode.Enabled = true;
+            this.comboBox_multiBoardSync.Enabled = true;
+            this.button_idlePattern.Enabled = true;
+            this.numericUpDown_dataWidth.Enabled = true;
+            this.comboBox_dataAlignment.Enabled = true;
+            this.timer_dcoDetect.Enabled = true;
+            this.comboBox_framesync_mode.Enabled = true;
+            this.panel1.Enabled = true;
         }
 
         private void device_DownloadConfigurationStatusUpdate(int percentComplete)
@@ -625,7 +649,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
         }
         /// <summary>
         /// Starts an asynchronous vector download. The controls disabled here are re-enabled only
-        /// by device_DownloadDataVectorAsyncCompleted, or directly by the error handler through it.
+        /// by device_DownloadDataVectorAsyncCompleted, or by the error handler.
         /// </summary>
         private void button_download_Click(object sender, EventArgs e)
         {
@@ -848,10 +872,12 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
         /// </summary>
         private void button_advancedDebug_Click(object sender, EventArgs e)
         {
-            Form_advancedDebug advDebug = new Form_advancedDebug(device);
-            openWindows.Add(advDebug);
-            advDebug.ShowDialog(this);
-            openWindows.Remove(advDebug);
+            using (Form_advancedDebug advDebug = new Form_advancedDebug(device))
+            {
+                openWindows.Add(advDebug);
+                advDebug.ShowDialog(this);
+                openWindows.Remove(advDebug);
+            }
         }
 
         /// <summary>
