@@ -361,9 +361,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9963
             catch (Exception ex)
             {
                 MessageBox.Show("An error occured while attempting to download vectors into the IXNEBEX:\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                // A failure while building the pattern reuses the completion path, so the cursor,
-                // buttons and timer are restored just as after a real download.
-                device_DownloadDataVectorAsyncCompleted();
+                // A failure while building the pattern restores the cursor, buttons and timer
+                // without starting playback.
+                RestoreControlsAfterFailedDownload();
             }
         }
 
@@ -550,11 +550,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9963
                 if (!device.DataClockDetected)
                 {
                     MessageBox.Show("No Data Clock was detected. Slave download cannot finish.", "Data Clock Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    // This early return skips re-enabling the buttons, resetting the progress bar
-                    // and restarting the clock timer.
-                    return;
                 }
-
+                else
                 try
                 {
                     device.StartPlayback();
@@ -617,7 +614,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9963
                         button_play_Click(button_play, null);
                     });
                 }
-                catch (Exception) { }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("An error occured while attempting to start playback!\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    this.Invoke((MethodInvoker)delegate() { button_play.Enabled = true; });
+                }
             }
 
             // This always goes through Invoke, unlike the calls above, so it also works when the
@@ -629,13 +630,30 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9963
         }
 
         /// <summary>
-        /// Errors from the device go through the same clean-up as a normal completion.
+        /// Errors from the device restore the controls as a normal completion does, but start no
+        /// playback.
         /// </summary>
         void device_DownloadDataVectorError(Exception ex)
         {
             MessageBox.Show("An error occured while attempting to download the data vector:\n\n" + ex.Message + "\n\nMany errors can be resolved by re-selecting the Port Configuration of the IXNEBEX, or by power-cycling the IXNEBEX.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
-            device_DownloadDataVectorAsyncCompleted();
+            RestoreControlsAfterFailedDownload();
+        }
+
+        private void RestoreControlsAfterFailedDownload()
+        {
+            if (this.InvokeRequired)
+            {
+                this.Invoke((MethodInvoker)RestoreControlsAfterFailedDownload);
+                return;
+            }
+            this.Cursor = Cursors.Default;
+            button_play.Enabled = true;
+            button_download.Enabled = true;
+            comboBox_dataVectorI.Enabled = true;
+            comboBox_dataVectorQ.Enabled = true;
+            progressBar_downloadProgress.Value = progressBar_downloadProgress.Minimum;
+            timer_dcoDetect.Enabled = true;
         }
 
         /// <summary>
