@@ -264,9 +264,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9717
                 catch (Exception exception)
                 {
                     MessageBox.Show("An error occured while attempting to download vectors into the IXNEBEX:\n\n" + exception.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                    // Calling the completion handler directly restores the controls, cursor and
-                    // timer after a failure, just as a finished download would.
-                    this.device_DownloadDataVectorAsyncCompleted();
+                    // This restores the controls, cursor and timer after a failure, without
+                    // starting playback.
+                    this.RestoreControlsAfterFailedDownload();
                 }
             }
         }
@@ -402,15 +402,15 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9717
             {
                 this.Cursor = Cursors.Default;
             }
-            // In slave mode, finishing a download immediately arms playback; returning early on a
-            // missing data clock leaves the buttons and combo boxes disabled.
+            // In slave mode, finishing a download immediately arms playback; a missing data clock
+            // only gives a warning, and the buttons and combo boxes are still re-enabled.
             if (this.device.SynchronizationMode == DortaTor.IXNEBEX.Interfaces.HardwareDeviceTypes.SynchronizationModeE.SLAVE)
             {
                 if (!this.device.DataClockDetected)
                 {
                     MessageBox.Show("No Data Clock was detected. Slave download cannot finish.", "Data Clock Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                    return;
                 }
+                else
                 try
                 {
                     this.device.StartPlayback();
@@ -476,8 +476,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9717
                 this.progressBar_downloadProgress.Value = this.progressBar_downloadProgress.Minimum;
             }
             // A Popup-style play button, toggled by right-clicking it, means auto-play after every
-            // download. Exceptions from the posted click are swallowed so that the timer is still
-            // re-enabled below.
+            // download. Exceptions from the posted click are reported to the user, and the timer is
+            // still re-enabled below.
             if (this.button_play.FlatStyle == FlatStyle.Popup)
             {
                 try
@@ -487,17 +487,38 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9717
                         this.button_play_Click(this.button_play, null);
                     }));
                 }
-                catch (Exception)
+                catch (Exception exception)
                 {
+                    MessageBox.Show("An error occured while attempting to start playback!\n\n" + exception.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    base.Invoke(new MethodInvoker(() =>
+                    {
+                        this.button_play.Enabled = true;
+                    }));
                 }
             }
             this.timer_dcoDetect.Enabled = true;
         }
 
+        private void RestoreControlsAfterFailedDownload()
+        {
+            if (base.InvokeRequired)
+            {
+                base.Invoke(new MethodInvoker(this.RestoreControlsAfterFailedDownload));
+                return;
+            }
+            this.Cursor = Cursors.Default;
+            this.timer_dcoDetect.Enabled = true;
+            this.button_play.Enabled = true;
+            this.button_download.Enabled = true;
+            this.comboBox_dataVectorI.Enabled = true;
+            this.comboBox_dataVectorQ.Enabled = true;
+            this.progressBar_downloadProgress.Value = this.progressBar_downloadProgress.Minimum;
+        }
+
         private void device_DownloadDataVectorError(Exception ex)
         {
             MessageBox.Show("An error occured while attempting to download the data vector:\n\n" + ex.Message + "\n\nMany errors can be resolved by re-selecting the Port Configuration of the IXNEBEX, or by power-cycling the IXNEBEX.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-            this.device_DownloadDataVectorAsyncCompleted();
+            this.RestoreControlsAfterFailedDownload();
         }
 
         private void device_DownloadDataVectorStatusUpdate(int percentComplete)
