@@ -288,9 +288,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
             
 
             /// <summary>
-            /// Runs when a download finishes, and also from the error handler and the download
-            /// catch block, so it must leave the panel usable in every case. It can run on a device
-            /// thread, which is why each control is touched through Invoke when InvokeRequired.
+            /// Runs when a download finishes, so it must leave the panel usable in every case. It can
+            /// run on a device thread, which is why each control is touched through Invoke when
+            /// InvokeRequired.
             /// </summary>
             private void device_DownloadDataVectorAsyncCompleted()
             {
@@ -298,8 +298,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
                 if (device.SynchronizationMode == SynchronizationModeE.Slave)
                 {
                     // In slave mode playback is started here instead of from the Play button,
-                    // which is hidden in that mode. Without a data clock, the early return below
-                    // leaves every control disabled until another completion arrives.
+                    // which is hidden in that mode. Without a data clock, only a warning is shown and
+                    // the controls are still re-enabled below.
                     if (device.DataClockDetected)
                     {
                         try
@@ -317,7 +317,6 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
                     else
                     {
                         MessageBox.Show("No Data Clock was detected. Slave download cannot finish.", "Data Clock Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                        return;
                     }
 
                 }
@@ -403,9 +402,32 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
             private void device_DownloadDataVectorError( Exception ex)
             {
                 MessageBox.Show("An error occurred while attempting to download the data vector:\n\n" + ex.Message + "\n\n" + "Many errors can be resolved by re-selecting the Port Configuration of the IXNEBEX, or by power-cycling the IXNEBEX.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                // Reuses the completion path so the controls disabled by the download are enabled
-                // again after an error.
-                device_DownloadDataVectorAsyncCompleted();
+                // The controls disabled by the download are enabled again after an error, without
+                // starting playback.
+                RestoreControlsAfterFailedDownload();
+            }
+
+            private void RestoreControlsAfterFailedDownload()
+            {
+                if (this.InvokeRequired)
+                {
+                    this.Invoke(new MethodInvoker(RestoreControlsAfterFailedDownload));
+                    return;
+                }
+                button_play.Enabled = true;
+                button_download.Enabled = true;
+                vectorSelectionBoxI.Enabled = true;
+                vectorSelectionBoxQ.Enabled = true;
+                numericUpDown_startOffset.Enabled = true;
+                progressBar_downloadProgress.Value = (int)progressBar_downloadProgress.Minimum;
+                comboBox_playMode.Enabled = true;
+                comboBox_multiBoardSync.Enabled = true;
+                button_idlePattern.Enabled = true;
+                numericUpDown_dataWidth.Enabled = true;
+                comboBox_dataAlignment.Enabled = true;
+                timer_dcoDetect.Enabled = true;
+                comboBox_framesync_mode.Enabled = true;
+                panel1.Enabled = true;
             }
 
             /// <summary>
@@ -653,8 +675,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
                 {
                     MessageBox.Show("An error occurred while attempting to download vectors into the IXNEBEX:\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     // If the asynchronous download cannot be started, no completion event follows,
-                    // so the controls are re-enabled here by calling the handler directly.
-                    this.device_DownloadDataVectorAsyncCompleted();
+                    // so the controls are re-enabled here, without starting playback.
+                    this.RestoreControlsAfterFailedDownload();
                 }
             }
 

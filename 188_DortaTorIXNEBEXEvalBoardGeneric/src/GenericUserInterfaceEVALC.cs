@@ -235,8 +235,6 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
                 {
                     MessageBox.Show("No Data Clock was detected. Slave download cannot finish.", "Data Clock Error",
                                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                    // Returning here skips the re-enabling block below.
-                    return;
                 }
                 else
                 {
@@ -361,9 +359,29 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
                 ex.Message + "\n\nMany errors can be resolved by re-selecting the Port Configuration of the IXNEBEX, or by power-cycling the IXNEBEX.",
                 "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
-            // The error path reuses the completion handler so the controls disabled by the
-            // download button are turned back on.
-            device_DownloadDataVectorAsyncCompleted();
+            // The controls disabled by the download button are turned back on, without starting
+            // playback.
+            RestoreControlsAfterFailedDownload();
+        }
+
+        private void RestoreControlsAfterFailedDownload()
+        {
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new MethodInvoker(RestoreControlsAfterFailedDownload));
+                return;
+            }
+            button_play.Enabled = true;
+            button_download.Enabled = true;
+            vectorSelectionBoxI.Enabled = true;
+            vectorSelectionBoxQ.Enabled = true;
+            numericUpDown_startOffset.Enabled = true;
+            progressBar_downloadProgress.Value = progressBar_downloadProgress.Minimum;
+            comboBox_playMode.Enabled = true;
+            numericUpDown_dataWidth.Enabled = true;
+            comboBox_dataAlignment.Enabled = true;
+            timer_dcoDetect.Enabled = true;
+            panel1.Enabled = true;
         }
 
 
@@ -646,8 +664,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
             {
                 MessageBox.Show("An error occured while attempting to download vectors into the IXNEBEX:\n\n" + error.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 // A synchronous failure never raises the device completion event, so the controls
-                // are restored by calling the handler directly.
-                device_DownloadDataVectorAsyncCompleted();
+                // are restored here, without starting playback.
+                RestoreControlsAfterFailedDownload();
             }
         }
 
