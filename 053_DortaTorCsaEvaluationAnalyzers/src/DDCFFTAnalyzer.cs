@@ -496,9 +496,10 @@ namespace DortaTor.Csa.Evaluation.Analyzers
         {
             // Bin width in MHz: the SampleFreq result was stored in MHz by AddSamples, so this
             // relies on AddSamples running before AddCalcBands. Example: 100 MHz sample rate with
-            // 4096 power bins gives 100 / 2 / 2048, about 0.0244 MHz per bin. FirstOrDefault
+            // 4096 complex power bins gives 100 / 2 / 2048, about 0.0244 MHz per bin, while 4096
+            // real power bins span only up to half the rate, giving 100 / 2 / 4096. FirstOrDefault
             // returns null if SampleFreq was never added, which would throw here.
-            double binWidth = (double)ResultsCollection.FirstOrDefault(r => r.UniqueId.EndsWith(StandardResults.SampleFreq.UniqueId)).Data / 2 / (resultData.Length / 2);
+            double binWidth = (double)ResultsCollection.FirstOrDefault(r => r.UniqueId.EndsWith(StandardResults.SampleFreq.UniqueId)).Data / 2 / (isComplex ? resultData.Length / 2 : resultData.Length);
             var group = calc_band.Bins;
 
             if (!isComplex)
