@@ -710,13 +710,13 @@ namespace DortaTor.Csa.Evaluation.Analyzers
 				}
 			}
 
-			dmi.TryGetMetaInfo("MinInterModPower", out minInterModPower);
-			dmi.TryGetMetaInfo("MaxInterModLevel", out maxInterModLevel);
+			if (dmi.TryGetMetaInfo("MinInterModPower", out double tmpPower)) minInterModPower = tmpPower;
+			if (dmi.TryGetMetaInfo("MaxInterModLevel", out int tmpLevel)) maxInterModLevel = tmpLevel;
 
 			if (usePercent) //User used Percent instead of Frequency Band
 			{
-				dmi.TryGetMetaInfo("MinInterModPercent", out minInterModPercent);
-				dmi.TryGetMetaInfo("MaxInterModPercent", out maxInterModPercent);
+				if (dmi.TryGetMetaInfo("MinInterModPercent", out double tmpMinPct)) minInterModPercent = tmpMinPct;
+				if (dmi.TryGetMetaInfo("MaxInterModPercent", out double tmpMaxPct)) maxInterModPercent = tmpMaxPct;
 			}
 
 			dmi.TryGetMetaInfo("ClearFundamentals", out clearFundamentals);
@@ -729,8 +729,8 @@ namespace DortaTor.Csa.Evaluation.Analyzers
 		private void GetSingleToneBoundaries(IDataMetaInformation dmi)
 		{
 			dmi.TryGetMetaInfo("UserInputFund1SglToneMHz", out userInputFund1SglToneMHz);
-			dmi.TryGetMetaInfo("ClearFundamental", out clearFundamental);
-			dmi.TryGetMetaInfo("FundSearchSSB", out fundSearchSSB);
+			if (dmi.TryGetMetaInfo("ClearFundamental", out bool tmpClear)) clearFundamental = tmpClear;
+			if (dmi.TryGetMetaInfo("FundSearchSSB", out double tmpSearch)) fundSearchSSB = tmpSearch;
 		}
 
 		/// <summary>
@@ -835,8 +835,8 @@ namespace DortaTor.Csa.Evaluation.Analyzers
 
 				if (isComplex)
 				{
-					boundaries.MinLowerInterModFreqMHz = boundaries.NegLowerFund - boundaries.LowerBoundaryMHz;
-					boundaries.MaxLowerInterModFreqMHz = boundaries.NegUpperFund + boundaries.UpperBoundaryMHz;
+					boundaries.MinLowerInterModFreqMHz = boundaries.NegUpperFund - boundaries.UpperBoundaryMHz;
+					boundaries.MaxLowerInterModFreqMHz = boundaries.NegLowerFund + boundaries.LowerBoundaryMHz;
 				}
 			}
 
@@ -869,7 +869,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
 			// stored one by more than one bin width.
 			if (Math.Abs(boundaries.FundSingleMHz - tmpSglMHz) > megaHertzDelta && !isDDC)
 			{
-				boundaries.Fund1MHz = tmpSglMHz;
+				boundaries.FundSingleMHz = tmpSglMHz;
 			}
 		}
 
