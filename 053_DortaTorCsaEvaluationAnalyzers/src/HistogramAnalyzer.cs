@@ -161,9 +161,8 @@ namespace DortaTor.Csa.Evaluation.Analyzers
                 this.increment = increment;
                 if(bins != histData.Length)
                     ArrayExtensions.ResizeLarge(ref histData, bins);
-                // Bin positions are left in unscaled code units even though binning used scaled
-                // limits.
-                histBins = Enumerable.Range(0, histData.Length).Select(i => minCode + i * increment);
+                // Bin positions use the same scaled limits as the binning.
+                histBins = Enumerable.Range(0, histData.Length).Select(i => minCode * scale + i * increment);
             }
             else
             {
