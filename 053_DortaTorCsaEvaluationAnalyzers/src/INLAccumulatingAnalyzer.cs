@@ -31,7 +31,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
         private ISampleData activeSampleData;
         /// <summary>
         /// Keyed by metaData.SourceId, so each channel sums its own histogram across captures;
-        /// Reset does not clear this map.
+        /// Reset clears this map.
         /// </summary>
         private readonly Dictionary<int, int[]> histogramData = new Dictionary<int, int[]>();
         private Dictionary<string, IDeviceParameterCollection> resultsDictionary = new Dictionary<string, IDeviceParameterCollection>();
@@ -101,6 +101,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
         public void Reset()
         {
             accumulationManager.Reset();
+            histogramData.Clear();
             resultData.Clear();
             resultsDictionary.Clear();
             paths.Clear();
