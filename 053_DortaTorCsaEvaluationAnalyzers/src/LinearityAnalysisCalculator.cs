@@ -126,6 +126,11 @@ namespace DortaTor.Csa.Evaluation.Analyzers
                 .Append(sum)                      // add back in the full scale
                 .ToArray();
 
+            if ((normalizedHist.Length - 1) < settings.Truncation * 2)
+            {
+                throw new ArgumentOutOfRangeException($"Truncation value: {settings.Truncation} must be less then half the size of the number of codes {normalizedHist.Length}");
+            }
+
             // There is one transition per adjacent pair, less Truncation at each end. With 4
             // trimmed entries and Truncation 0, this gives 3.
             double[] transitions = new double[normalizedHist.Length - 1 - settings.Truncation * 2];
@@ -186,7 +191,11 @@ namespace DortaTor.Csa.Evaluation.Analyzers
         private IEnumerable<double> CumulativeSum(IEnumerable<double> input)
         {
             double sum = 0;
-            return input.Select(w => sum += w);
+            foreach (var w in input)
+            {
+                sum += w;
+                yield return sum;
+            }
         }
     }
 }
