@@ -77,8 +77,11 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Settings
             {
                 SignalWindowingMode result = SignalWindowingMode.BH7;
                 // Enum.TryParse overwrites result with the enum's zero value when parsing fails,
-                // so the initial value is not the fallback.
-                Enum.TryParse(window.Value, out result);
+                // so BH7 is set again as the fallback.
+                if (!Enum.TryParse(window.Value, out result))
+                {
+                    result = SignalWindowingMode.BH7;
+                }
                 return result;
             }
             set
