@@ -42,8 +42,9 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Settings
                 bool defaultValue = true;
                 // Returns the parsed value when the stored text is "True" or "False", ignoring
                 // case.
-                var result = Boolean.TryParse(useDigitalLine.Value, out defaultValue);
-                return defaultValue;
+                bool parsedValue;
+                var result = Boolean.TryParse(useDigitalLine.Value, out parsedValue);
+                return result ? parsedValue : defaultValue;
             }
             set
             {
