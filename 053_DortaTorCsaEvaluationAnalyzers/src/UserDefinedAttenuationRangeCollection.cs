@@ -83,7 +83,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
 
         #region IEnumerable Members
         /// <summary>
-        /// Rows that have an empty name, an empty filter or unparseable numbers are skipped without
+        /// Rows that have an empty name or unparseable numbers are skipped without
         /// error. Parsing uses the current culture.
         /// </summary>
         public IEnumerator<UserDefinedAttenuationRange> GetEnumerator()
@@ -94,9 +94,9 @@ namespace DortaTor.Csa.Evaluation.Analyzers
                 string channelFilter = row.GetValue(ChannelFilterSettingName);
                 string name = row.GetValue(NameSettingName);
 
-                // A blank channel filter is skipped here, even though the instructions say blank
-                // applies to all channels.
-                if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(channelFilter) || !double.TryParse(row.GetValue(LowerBoundSettingName), out lowerBound) ||
+                // A blank channel filter is kept, as the instructions say blank applies to all
+                // channels.
+                if (string.IsNullOrEmpty(name) || !double.TryParse(row.GetValue(LowerBoundSettingName), out lowerBound) ||
                      !double.TryParse(row.GetValue(UpperBoundSettingName), out upperBound) || !double.TryParse(row.GetValue(AttenuationSettingName), out attenuation))
                     continue;
 
@@ -136,9 +136,11 @@ namespace DortaTor.Csa.Evaluation.Analyzers
         private void RemoveRowAction(string setting)
         {
             // The name is released so the namer can issue it again.
+            string filter = parent.Items.GetSetting(setting)?.Items.GetSetting(ChannelFilterSettingName)?.Value;
             parent.RemoveItem(setting);
             namer.RemoveName(setting);
-            channelActiveDictionary[setting] = false;
+            if (filter != null && channelActiveDictionary.ContainsKey(filter))
+                channelActiveDictionary[filter] = false;
         }
 
         /// <summary>
