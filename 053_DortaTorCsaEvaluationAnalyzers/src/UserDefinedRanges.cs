@@ -77,7 +77,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
       // int are skipped silently, so the sequence can be shorter than the row list.
       foreach (var row in this.parent.Items)
       {
-        var channelName = row.GetValue(ChannelNameSettingName);
+        var channelName = row.GetValue("Name");
 
         if (string.IsNullOrEmpty(channelName))
         {
@@ -148,11 +148,14 @@ namespace DortaTor.Csa.Evaluation.Analyzers
 
     private void RemoveRowAction(string setting)
     {
+      var channel = this.parent.Items.FirstOrDefault(x => string.Equals(x.Name, setting, StringComparison.Ordinal))?.GetValue("Name");
       this.parent.RemoveItem(setting);
       this.namer.RemoveName(setting);
-      // The indexer assignment adds the key when it is absent, so removing a row whose name is not
-      // a channel still leaves an entry here.
-      this.channelActiveDictionary[setting] = false;
+      // The channel selected by the removed row is marked inactive; unknown channels add no entry.
+      if (channel != null && this.channelActiveDictionary.ContainsKey(channel))
+      {
+        this.channelActiveDictionary[channel] = false;
+      }
     }
 
     private void RestoreRow(ConfigurationSetting row)
