@@ -207,10 +207,15 @@ namespace DortaTor.Csa.Evaluation.Analyzers
     /// </param>
     private void RemoveRowAction(string setting)
     {
-      this.parent.RemoveItem(this.parent.Items.GetSetting(setting));
-      // The spur name is freed in the namer, but its entries in the three caches stay keyed by
-      // parent row name.
-      this.namer.RemoveName(setting);
+      var row = this.parent.Items.GetSetting(setting);
+      var spurName = row.Items.GetSetting("Name").Value;
+      this.parent.RemoveItem(row);
+      // The spur name is freed in the namer, and the row's entries in the three caches, keyed by
+      // parent row name, are dropped.
+      this.namer.RemoveName(spurName);
+      this.spurUnits.Remove(setting);
+      this.spurSsbValues.Remove(setting);
+      this.spurNames.Remove(setting);
     }
 
     /// <summary>
@@ -274,7 +279,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
         this.parent.Items.Select(x => x.Items.GetSetting("Name"))
           .Where(y => !Equals(y, setting) && s.EqualsOrdinal(y.Value))
         ;
-      if (rows.Any())
+      if ((setting.Name.EqualsOrdinal("Name") || setting.Parent.Name.EqualsOrdinal("UserDefinedSpurs")) && rows.Any())
       {
         return new ValidationResult(
           ValidationMessageType.Error,
@@ -305,7 +310,8 @@ namespace DortaTor.Csa.Evaluation.Analyzers
       if (setting.Name.EqualsOrdinal("Name"))
       {
         // The row's own cached name is removed first so it cannot clash with itself, then put back
-        // with the new value whether or not it clashes.
+        // with the new value when it does not clash, or with the previous value when it does.
+        this.spurNames.TryGetValue(parentName, out var previousName);
         this.spurNames.Remove(parentName);
 
         foreach (var entry in this.spurNames)
@@ -315,7 +321,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
             continue;
           }
 
-          this.spurNames.Add(parentName, s);
+          this.spurNames.Add(parentName, previousName);
 
           return new ValidationResult(
             ValidationMessageType.Error,
