@@ -3,6 +3,7 @@ using System.IO;
 using System.Threading;
 using System.Linq;
 using System.Numerics;
+using System.Diagnostics;
 
 using DortaTor.Csa;
 using DortaTor.Csa.Evaluation;
@@ -209,22 +210,31 @@ namespace Chip.GenericFpga.HadFpgaSupport
          token.WaitHandle.WaitOne( this.captureTimeEstimateMs );
          token.ThrowIfCancellationRequested();
 
+         int timeout = this.Parent.GlobalCaptureSettings.Timeout;
+         Stopwatch pollTimer = Stopwatch.StartNew();
+
          int pollCount = 0;
          int attempt = 1;
          while( !fifo.IsReadyForRead )
          {
             // JESD204B errors are only examined after 100 polls of 10 ms (about one second); an
-            // error restarts the fill and resets the counter. There is no retry limit, so only
-            // readiness or cancellation ends the loop.
+            // error restarts the fill and resets the counter and the timer. There is no retry
+            // limit; an attempt whose link shows no error ends at the capture timeout.
             if( pollCount >= 100 && fifo.HasJesd204BError )
             {
                TraceLogger.WriteLine( string.Format( "{0} reported JESD204B errors. Retry Capture Attempt {1}. Check link signal integrity.", fpgaChip?.Name, attempt ) );
                fifo.StartFillBytes( this.bytesToCapture );
                pollCount = 0;
                attempt++;
+               pollTimer.Restart();
             }
 
             token.ThrowIfCancellationRequested();
+            if( pollCount >= 100 && timeout >= 0 && pollTimer.ElapsedMilliseconds > timeout )
+            {
+               throw new TimeoutException( "The FPGA read fifo did not become ready within the capture timeout." );
+            }
+
             Thread.Sleep( 10 );
             pollCount++;
          }
