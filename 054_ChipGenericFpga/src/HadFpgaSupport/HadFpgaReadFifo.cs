@@ -340,10 +340,9 @@ namespace Chip.GenericFpga.HadFpgaSupport
                         }
                         if (readByteLength != 0)
                         {
-                            // The tail read still configures the data path for a full MaxChunk,
-                            // not for the remaining length. Only the fpgaReadTo call uses the
-                            // smaller count.
-                            ConfigureFx3DataPath(MaxChunk, fpgaController);
+                            // The tail read configures the data path for the remaining length,
+                            // matching the count used by the fpgaReadTo call.
+                            ConfigureFx3DataPath(readByteLength, fpgaController);
                             fpga.fpgaReadTo(readByteLength, target, address);
                         }
                     }
