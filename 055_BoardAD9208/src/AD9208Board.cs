@@ -27,6 +27,11 @@ namespace Board.AD9208
         public ProtocolHandler ImageCheckHandler { get; set; }
 
         /// <summary>
+        /// The controller board whose collection changes are currently being watched.
+        /// </summary>
+        private ControllerBoardBase watchedController;
+
+        /// <summary>
         /// Creates an instance of AD9208Board
         /// </summary>
         /// <param name="chipFactory">
@@ -48,10 +53,14 @@ namespace Board.AD9208
             // Only the first controller board among the siblings is watched; if none is present
             // yet, no handler is attached and binding never happens from here.
             var parent = Parent.Children.OfType<ControllerBoardBase>().FirstOrDefault();
+            if (watchedController != null)
+            {
+                watchedController.CollectionChanged -= OnControllerCollectionChanged;
+            }
+            watchedController = parent;
             if (parent != null)
             {
-                // Each connection change adds another subscription, so repeated changes run the
-                // bind handler once per subscription.
+                // Only one subscription is kept, on the current controller board.
                 parent.CollectionChanged += OnControllerCollectionChanged;
             }
 
