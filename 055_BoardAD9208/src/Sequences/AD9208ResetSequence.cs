@@ -45,13 +45,18 @@ namespace Board.AD9208.Sequences
                     if (fpgaReset != null)
                     {
                         // Bindings are disabled during the FPGA reset so the converter does not
-                        // react to the FPGA's state changes. If that reset throws, they stay
-                        // disabled.
+                        // react to the FPGA's state changes. They are enabled again even if that
+                        // reset throws.
                         chip.DisableBindings();
 
-                        TransactionManager.ExecuteTransaction(fpgaReset);
-
-                        chip.EnableBindings();
+                        try
+                        {
+                            TransactionManager.ExecuteTransaction(fpgaReset);
+                        }
+                        finally
+                        {
+                            chip.EnableBindings();
+                        }
                     }
                 }
             }
