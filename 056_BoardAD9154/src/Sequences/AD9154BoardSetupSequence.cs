@@ -1133,7 +1133,7 @@ namespace Board.AD9154.Sequences
             double adjustPulse = 3.5;
             // Example: RAS B 10, RAS C 12, quartl 16, f 2 gives ((11 - 3.5) % 16) = 7.5, which
             // Convert.ToInt16 rounds to 8, times 2 = 16.
-            var skew_adj = Convert.ToInt16((((ras_b + ras) * 0.5) - adjustPulse)%quartl)*(4/f);
+            var skew_adj = Convert.ToInt16(((((ras_b + ras) * 0.5) - adjustPulse)%quartl + quartl)%quartl)*(4/f);
             c.WriteAddress(0x304, Convert.ToUInt32(skew_adj));
             c.WriteAddress(0x305, Convert.ToUInt32(skew_adj));
             syncOld(dualLink, true);
