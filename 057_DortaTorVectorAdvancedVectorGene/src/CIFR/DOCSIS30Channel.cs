@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows.Forms;
 using System.Xml;
 using DortaTor.Vector.Scripting;
@@ -38,11 +39,11 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
 			xml.WriteStartElement("Channel");
 			// LO is written from actual_freq, not CenterFrequency, with six decimals and a "*Hz"
 			// unit suffix.
-			xml.WriteAttributeString("LO", actual_freq.ToString("F6") + "*Hz");
+			xml.WriteAttributeString("LO", actual_freq.ToString("F6", CultureInfo.InvariantCulture) + "*Hz");
 			xml.WriteAttributeString("MT", this.mt);
 			xml.WriteAttributeString("Source", this.source);
 			xml.WriteAttributeString("Seed", this.seed);
-			xml.WriteAttributeString("PL", this.PowerLevel.ToString());
+			xml.WriteAttributeString("PL", this.PowerLevel.ToString(CultureInfo.InvariantCulture));
 			xml.WriteEndElement();
 		}
 
