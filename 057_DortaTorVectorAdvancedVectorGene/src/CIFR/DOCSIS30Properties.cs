@@ -247,7 +247,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
 			this.comboBox_mt.FormattingEnabled = true;
 			this.comboBox_mt.Items.AddRange(new object[] {
             "16QAM",
-            "32 QAM",
+            "32QAM",
             "64QAM",
             "128QAM",
             "256QAM"});
