@@ -26,11 +26,13 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
 		}
 
         /// <summary>
-        /// Closing only hides the window, so the same instance and its plot can be shown again.
+        /// Closing by the user only hides the window, so the same instance and its plot can be shown again.
         /// Close() from code hides it too.
         /// </summary>
         private void Form_graph_FormClosing(object sender, FormClosingEventArgs e)
         {
+            if (e.CloseReason != CloseReason.UserClosing && e.CloseReason != CloseReason.None)
+                return;
             e.Cancel = true;
             this.Visible = false;
         }
