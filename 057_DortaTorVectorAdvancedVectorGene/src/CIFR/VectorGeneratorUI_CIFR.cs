@@ -44,6 +44,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
         private PyMethod pyMethod_GetProperties;
         private PythonInterpreter PyInterpreter;
         private bool vectorNeedsRegen = true;
+        private double[] lastI = null;
+        private double[] lastQ = null;
         private long overall_length = 256;
         private Form_graph graphing = new Form_graph();
         private int _lastSeed = 0;
@@ -374,6 +376,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
                 // anything overlapping the control at that moment is captured too.
                 graph.CopyFromScreen(p, new Point(0, 0), s);
                 pb.Image = MakeGrayscale(screen);
+                graph.Dispose();
+                screen.Dispose();
                 pb.BringToFront();
                 // This second Refresh paints the grey overlay now, because the script call that
                 // follows runs on the UI thread and no painting happens until it returns.
@@ -414,6 +418,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
                         PyArray pQ = (PyArray)IQ[1];
                         I = (double[])pI.ToArray();
                         Q = (double[])pQ.ToArray();
+                        lastI = (double[])I.Clone();
+                        lastQ = (double[])Q.Clone();
                         // The Python wrapper objects are disposed as soon as their data has been
                         // copied into managed arrays.
                         IQ.Dispose();
@@ -431,6 +437,11 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
                     {
                         throw new Exception("There was no data in the resulting vector. Add carriers to the vector and try again");
                     }
+                }
+                else if (lastI != null && lastQ != null)
+                {
+                    I = (double[])lastI.Clone();
+                    Q = (double[])lastQ.Clone();
                 }
 
                 try
@@ -476,6 +487,9 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
                 // The overlay is removed here so that it never outlives the call, whether or not
                 // the call succeeded.
                 Controls.Remove(pb);
+                if (pb.Image != null)
+                    pb.Image.Dispose();
+                pb.Dispose();
                 Refresh();
                 Cursor = Cursors.Default;
                 if (I != null && Q != null)
@@ -528,6 +542,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
             // Baud is read from that element, where GenerateXML writes it.
             numericEdit_modrate.Value = Common.ParseXMLfrequency(xmltxt.GetAttribute("Baud"), USNumberFormat);
 
+            treeView_carriers.Nodes.Clear();
+            label_nochannels.Visible = true;
             while (xmltxt.IsStartElement())
             {
                 // Each child is handed over as its own subtree, and ReadEndElement then moves the
@@ -665,11 +681,17 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
             if (e.Node.IsSelected)
             {
                 foreColorBrush = Brushes.White;
-                e.Graphics.FillRectangle(new SolidBrush(Color.FromName("Highlight")), 0, e.Node.Bounds.Y, treeView_carriers.ClientRectangle.Width, e.Node.Bounds.Height);
+                using (SolidBrush highlightBrush = new SolidBrush(Color.FromName("Highlight")))
+                {
+                    e.Graphics.FillRectangle(highlightBrush, 0, e.Node.Bounds.Y, treeView_carriers.ClientRectangle.Width, e.Node.Bounds.Height);
+                }
             }
             SingleChannel dc = (SingleChannel)e.Node;
             int pos = e.Bounds.Left;
-            pos = DrawStringAndShift(e.Graphics, dc.StandardName, new Font(treeView_carriers.Font, FontStyle.Bold), foreColorBrush, pos, e.Bounds.Top);
+            using (Font boldFont = new Font(treeView_carriers.Font, FontStyle.Bold))
+            {
+                pos = DrawStringAndShift(e.Graphics, dc.StandardName, boldFont, foreColorBrush, pos, e.Bounds.Top);
+            }
             // The fixed offsets of 80, 350 and 470 pixels set the column positions that the
             // double-click handler tests against with its 90–350 and 360–480 ranges.
             pos = DrawStringAndShift(e.Graphics, "Center: " + string.Format(EngineeringFormatInfo.Default, "{0:S6'Hz'}", dc.CenterFrequency), treeView_carriers.Font, foreColorBrush, e.Bounds.Left + 80, e.Bounds.Top);
@@ -1073,9 +1095,9 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
             xmltxt.WriteAttributeString("Type", "CIFR");
             // Frequencies are written with one decimal and a "*Hz" suffix, which LoadXML parses
             // back with ParseXMLfrequency.
-            xmltxt.WriteAttributeString("Fsamp", numericEdit_clockFreq.Value.ToString("F1") + "*Hz");
-            xmltxt.WriteAttributeString("Resolution", numericEdit_dacResolution.Value.ToString());
-            xmltxt.WriteAttributeString("Backoff", numericEdit_peakAmplitude.Value.ToString());
+            xmltxt.WriteAttributeString("Fsamp", numericEdit_clockFreq.Value.ToString("F1", USNumberFormat) + "*Hz");
+            xmltxt.WriteAttributeString("Resolution", numericEdit_dacResolution.Value.ToString(USNumberFormat));
+            xmltxt.WriteAttributeString("Backoff", numericEdit_peakAmplitude.Value.ToString(USNumberFormat));
             xmltxt.WriteAttributeString("Unsigned", comboBox_unsigned.SelectedItem.ToString());
             xmltxt.WriteStartElement("Carriers");
 
