@@ -22,7 +22,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator
                 double factor = 1;
 
                 if (parts.Length == 1)
-                    return Convert.ToDouble(parts[0]);
+                    return Convert.ToDouble(parts[0], formatProvider);
 
                 // The unit match is case-sensitive: "mHz" is millihertz and "MHz" is megahertz. An
                 // unknown unit keeps factor 1.
@@ -102,7 +102,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator
                     if (aboveExecSubKey == null)
                         aboveExecSubKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\DortaTor\\Common");
 
-                    basePath = (string)aboveExecSubKey.GetValue("Path") + "\\FenviRa26\\";
+                    using (aboveExecSubKey)
+                        basePath = (string)aboveExecSubKey.GetValue("Path") + "\\FenviRa26\\";
 
                     return interpreterObjects[x].interpreter;
                 }
