@@ -61,7 +61,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
             // The name is expected as one prefix character followed by the index, e.g. "C2" gives
             // 2.
             int index = Convert.ToInt16( xmltxt.GetAttribute( "Name" ).Substring( 1 ), formatProvider );
-            // Nsym is parsed but not passed on, so the channel keeps nsym at 2048.
+            // Nsym is parsed here and applied to the channel once it is created.
             int nSym = Convert.ToInt16( xmltxt.GetAttribute( "Nsym" ), formatProvider );
             double baud = Common.ParseXMLfrequency( xmltxt.GetAttribute( "Baud" ), formatProvider );
             double bandwidth = Common.ParseXMLfrequency( xmltxt.GetAttribute( "Bandwidth" ), formatProvider );
@@ -74,9 +74,11 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
             xmltxt.ReadStartElement( "Tx" );
             xmltxt.ReadStartElement( "Frame" );
             string mt = xmltxt.GetAttribute( "MT" );
-            // Source is read but the new channel keeps its default "Rand".
+            // Source is read here and applied to the channel once it is created.
             string source = xmltxt.GetAttribute( "Source" );
             PtPChannel c = new PtPChannel( fsamp, frequency, power_level, index, bandwidth, baud, interpolation, mt, alpha );
+            c.nsym = nSym;
+            c.source = source;
             // Steps past the Frame element before closing Frame and Tx.
             xmltxt.Read();
             xmltxt.ReadEndElement(); // Frame
