@@ -39,6 +39,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
         eOutputFormat output_format = eOutputFormat.Binary;
         bool vectorNeedsRegen = true;
         long overall_length = 256;
+        double[] cached_I;
+        double[] cached_Q;
 
         string DefaultMT = "64QAM";
 
@@ -264,17 +266,23 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
                 // of it as a busy overlay. The Refresh calls before and after the capture make
                 // sure the screen holds the current paint when it is copied.
                 Size sz = new Size(this.Width, this.Height);
-                Bitmap bmp = new Bitmap(this.Width, this.Height);
-                Graphics.FromImage(bmp).CopyFromScreen(this.PointToScreen(new System.Drawing.Point(0, 0)), new System.Drawing.Point(0, 0), sz);
+                using (Bitmap bmp = new Bitmap(this.Width, this.Height))
+                {
+                    using (Graphics g = Graphics.FromImage(bmp))
+                        g.CopyFromScreen(this.PointToScreen(new System.Drawing.Point(0, 0)), new System.Drawing.Point(0, 0), sz);
 
-                pb.Image = MakeGrayscale(bmp);
+                    pb.Image = MakeGrayscale(bmp);
+                }
                 pb.BringToFront();
                 Refresh();
 
                 //
                 // This is the procedure that the user is supposed to redefine
-                if (vectorNeedsRegen)
+                if (vectorNeedsRegen || cached_I == null)
                 {
+                    if (treeView_carriers.Nodes.Count == 0)
+                        throw new Exception("There was no data in the resulting vector. Add carriers to the vector and try again");
+
                     // The Python side receives the same XML that SaveXML writes, so the saved file
                     // and the generator input share one schema.
                     string xmlstr = GenerateXML();
@@ -282,6 +290,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
                     PyTuple retTupleObj = null;
                     PyString pyXMLstring = null;
                     PyTuple args = null;
+                    PyArray pyArrayI = null;
+                    PyArray pyArrayQ = null;
 
                     try
                     {
@@ -298,18 +308,22 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
                     catch (Exception e)
                     {
                         MessageBox.Show("An external library call failed while attempting to generate the vector:\n\n" + e.Message + "\n\nThis application will need to be restarted to continue.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        if (args != null) args.Dispose();
+                        if (pyXMLstring != null) pyXMLstring.Dispose();
+                        throw;
                     }
                     
                     try
                     {
-                        // When the Python call failed above, retTupleObj is still null and this
-                        // throws. The catch below then reports it as an empty vector, even though
-                        // the cause was the library call.
-                        PyArray pyArrayI = retTupleObj[0] as PyArray;
-                        PyArray pyArrayQ = retTupleObj[1] as PyArray;
+                        // The Python call succeeded above, so retTupleObj is set. A failure to
+                        // read the result here is reported by the catch below as an empty vector.
+                        pyArrayI = retTupleObj[0] as PyArray;
+                        pyArrayQ = retTupleObj[1] as PyArray;
 
                         gen_I = (double[])pyArrayI.ToArray();
                         gen_Q = (double[])pyArrayQ.ToArray();
+                        cached_I = (double[])gen_I.Clone();
+                        cached_Q = (double[])gen_Q.Clone();
 
                         retTupleObj.Dispose();
                         retTupleObj = null;
@@ -328,6 +342,19 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
 
                         throw new Exception("There was no data in the resulting vector. Add carriers to the vector and try again");
                     }
+                    finally
+                    {
+                        if (retTupleObj != null) retTupleObj.Dispose();
+                        if (pyArrayI != null) pyArrayI.Dispose();
+                        if (pyArrayQ != null) pyArrayQ.Dispose();
+                        if (args != null) args.Dispose();
+                        if (pyXMLstring != null) pyXMLstring.Dispose();
+                    }
+                }
+                else
+                {
+                    gen_I = (double[])cached_I.Clone();
+                    gen_Q = (double[])cached_Q.Clone();
                 }
 
                 //
@@ -371,6 +398,9 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
                 //
                 // Restore the UI as before generation process
                 this.Controls.Remove(pb);
+                if (pb.Image != null)
+                    pb.Image.Dispose();
+                pb.Dispose();
                 this.Refresh();
                 this.Cursor = System.Windows.Forms.Cursors.Default;
                 if (gen_I != null && gen_Q != null)
@@ -403,6 +433,9 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
             // stay as they are.
             if ((string)xmltxt.GetAttribute("Type") != "PtP")
                 return;
+
+            treeView_carriers.Nodes.Clear();
+            label_nochannels.Visible = true;
 
             numericEdit_clockFreq.Value = Common.ParseXMLfrequency(xmltxt.GetAttribute("Fsamp"), USNumberFormat);
             // Resolution is parsed as a 16-bit integer before being widened. Non-integer text
@@ -517,7 +550,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
             if (e.Node.IsSelected)
             {
                 current_brush = Brushes.White;
-                e.Graphics.FillRectangle(new SolidBrush(Color.FromName("Highlight")), 0, e.Node.Bounds.Y, treeView_carriers.ClientRectangle.Width, e.Node.Bounds.Height);
+                using (SolidBrush highlightBrush = new SolidBrush(Color.FromName("Highlight")))
+                    e.Graphics.FillRectangle(highlightBrush, 0, e.Node.Bounds.Y, treeView_carriers.ClientRectangle.Width, e.Node.Bounds.Height);
             }
 
             // Cast the node type
@@ -526,7 +560,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
             int next_left = e.Bounds.Left;
 
             // Draw standard name
-            next_left = DrawStringAndShift(e.Graphics, sc.StandardName, new Font(treeView_carriers.Font, FontStyle.Bold), current_brush, next_left, e.Bounds.Top);
+            using (Font boldFont = new Font(treeView_carriers.Font, FontStyle.Bold))
+                next_left = DrawStringAndShift(e.Graphics, sc.StandardName, boldFont, current_brush, next_left, e.Bounds.Top);
 
             // Draw other information
             next_left = DrawStringAndShift(e.Graphics, "Center: " + String.Format(NationalInstruments.EngineeringFormatInfo.Default, "{0:S6'Hz'}", sc.CenterFrequency), treeView_carriers.Font, current_brush, e.Bounds.Left + 80, e.Bounds.Top);
@@ -567,6 +602,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
                 // past the end once the node is removed.
                 treeView_carriers.Nodes.Insert(index - 1, node);
                 treeView_carriers.SelectedNode = node;
+                VectorHasChanged();
             }
         }
 
@@ -579,6 +615,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
                 treeView_carriers.Nodes.Remove(node);
                 treeView_carriers.Nodes.Insert(index + 1, node);
                 treeView_carriers.SelectedNode = node;
+                VectorHasChanged();
             }
         }
 
@@ -589,6 +626,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
             if (numericEdit_doubleClickEdit != null && numericEdit_doubleClickEdit.Visible)
             {
                 treeView_carriers.Controls.Remove(numericEdit_doubleClickEdit);
+                numericEdit_doubleClickEdit.Dispose();
                 numericEdit_doubleClickEdit = null;
             }
 
@@ -797,16 +835,23 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
             xmltxt.WriteAttributeString("Type", "PtP");
             // Frequencies are written as the value to one decimal place with an "*Hz" suffix. This
             // is the same form that LoadXML parses back with ParseXMLfrequency.
-            xmltxt.WriteAttributeString("Fsamp", numericEdit_clockFreq.Value.ToString("F1") + "*Hz");
-            xmltxt.WriteAttributeString("Resolution", numericEdit_dacResolution.Value.ToString());
-            xmltxt.WriteAttributeString("Backoff", numericEdit_peakAmplitude.Value.ToString());
+            xmltxt.WriteAttributeString("Fsamp", numericEdit_clockFreq.Value.ToString("F1", USNumberFormat) + "*Hz");
+            xmltxt.WriteAttributeString("Resolution", numericEdit_dacResolution.Value.ToString(USNumberFormat));
+            xmltxt.WriteAttributeString("Backoff", numericEdit_peakAmplitude.Value.ToString(USNumberFormat));
             xmltxt.WriteAttributeString("Unsigned", comboBox_unsigned.SelectedItem.ToString());
 
             // Write Tx Channel Portion
             xmltxt.WriteStartElement("Carriers");
 
+            if (treeView_carriers.Nodes.Count == 0)
+            {
+                xmltxt.WriteEndElement();
+                xmltxt.WriteEndElement();
+                return;
+            }
+
             // Rate, symbol count, power level and Rx settings are all taken from the first carrier
-            // alone. An empty carrier list throws here.
+            // alone, so they are written only when at least one carrier exists.
             xmltxt.WriteStartElement("PtP");
             xmltxt.WriteAttributeString("Name", "C0");
             xmltxt.WriteAttributeString("Nsym", (treeView_carriers.Nodes[0] as PtPChannel).nsym.ToString());
@@ -1029,6 +1074,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
                 {
                     (node as PtPChannel).mt = DefaultMT;
                 }
+                VectorHasChanged();
             }
         }
 
