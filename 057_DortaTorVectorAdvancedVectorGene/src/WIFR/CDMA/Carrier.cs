@@ -143,8 +143,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.CDMA
 
 		/// <summary>
 		/// Reads the element layout written by GenerateXML in strict order: CDMA attributes, then
-		/// Tx, then Frame with its User elements; an Rx element between Tx and Frame makes
-		/// ReadStartElement("Frame") throw.
+		/// Tx, then Frame with its User elements; an Rx element between Tx and Frame is skipped.
 		/// </summary>
 		public static SingleCarrierBase CreateFromXML(XmlReader xmltxt, double Fsamp, bool ShowRxGenerateControls, IFormatProvider FormatProvider)
 		{
@@ -172,6 +171,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.CDMA
 			int interpolation = Convert.ToInt16(xmltxt.GetAttribute("L"), FormatProvider);
 			double power_level = Convert.ToDouble(xmltxt.GetAttribute("PL"), FormatProvider);
 			xmltxt.ReadStartElement("Tx");
+			if (xmltxt.IsStartElement("Rx"))
+				xmltxt.Skip();
 
             // The carrier type comes from exact equality on the parsed chip rate; any other rate
             // falls back to WCDMA but keeps the read fchip below.
@@ -190,6 +191,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.CDMA
 			c.Interpolation = interpolation;
 			c.users.Clear();
 
+			bool emptyFrame = xmltxt.IsStartElement("Frame") && xmltxt.IsEmptyElement;
 			xmltxt.ReadStartElement("Frame");
 			// Stops at the first node not named User, which is expected to be the Frame end tag.
 			while (xmltxt.Name == "User")
@@ -210,7 +212,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.CDMA
 			
 			//</Frame>
 			//</CDMA>
-			xmltxt.ReadEndElement();	
+			if (!emptyFrame)
+				xmltxt.ReadEndElement();	
 			xmltxt.ReadEndElement();
 
 			return c;
