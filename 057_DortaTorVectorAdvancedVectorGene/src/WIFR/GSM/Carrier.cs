@@ -192,8 +192,10 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.GSM
 			int L = Convert.ToInt16(xmltxt.GetAttribute("L"), FormatProvider);
 			double power_level = Convert.ToDouble(xmltxt.GetAttribute("PL"), FormatProvider);
 			// This only steps past Tx when Tx is an empty element. If an Rx element was written,
-			// it is not skipped, and the next ReadStartElement("Frame") fails.
+			// it is skipped so that the reader reaches Frame.
 			xmltxt.ReadStartElement("Tx");
+			if(xmltxt.MoveToContent() == XmlNodeType.Element && xmltxt.LocalName == "Rx")
+				xmltxt.Skip();
 			
 			Carrier newCarrier = new Carrier(Fsamp, freq, power_level, priority, ShowRxGenerateControls);
 			// Overrides the fixed 192 set by the constructor, so the saved interpolation wins.
