@@ -170,6 +170,10 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.GSM
 
             //start transmit filed
             xmltxt.ReadStartElement("Tx");
+            if (xmltxt.IsStartElement("Rx"))
+            {
+                xmltxt.ReadStartElement("Rx");
+            }
 
             // Reads Tx only; any Rx element written by GenerateXML is not parsed here, and the Rx
             // settings keep their defaults.
@@ -177,6 +181,10 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.GSM
             // The constructor sets Interpolation to 192, so the saved value must be applied
             // afterwards to override it.
             retVal.Interpolation = interpolation;
+            if (cWindowed)
+            {
+                retVal.Windowed = eWindowedMode.Yes;
+            }
 
             //start frame data
             xmltxt.ReadStartElement("Frame");
