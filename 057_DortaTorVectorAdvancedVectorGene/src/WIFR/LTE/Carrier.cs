@@ -114,7 +114,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
             xml.WriteAttributeString("Alpha", "0.16");
             xml.WriteAttributeString("L", Interpolation.ToString(FormatProvider));
 			xml.WriteAttributeString("SP", SP.ToString(FormatProvider));
-			xml.WriteAttributeString("TT", TT.ToString("e", FormatProvider));
+			xml.WriteAttributeString("TT", TT.ToString("e16", FormatProvider));
             xml.WriteAttributeString("FilledSlotCount", FilledSlotCount.ToString(FormatProvider));
 			xml.WriteEndElement();
 
@@ -181,8 +181,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
 							
 							xml.WriteAttributeString("RBs", rbs);
 							xml.WriteAttributeString("MT", payload.MT);
-							// The payload power keeps two decimals here, but it is read back
-							// without FormatProvider.
+							// The payload power keeps two decimals here, and it is read back
+							// with FormatProvider.
 							xml.WriteAttributeString("PL", payload.PL.ToString("F2", FormatProvider));
 							xml.WriteEndElement();
 						}
@@ -270,6 +270,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
 			double tt = Convert.ToDouble(xmltxt.GetAttribute("TT"), FormatProvider);
             int FilledSlotCount = Convert.ToInt16(xmltxt.GetAttribute("FilledSlotCount"), FormatProvider);
 			xmltxt.ReadStartElement("Tx");
+			if (xmltxt.Name == "Rx") xmltxt.Skip();
 
 			string frame_type = xmltxt.GetAttribute("Type");
 			string link = xmltxt.GetAttribute("Link");
@@ -316,9 +317,9 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
 						Payload newpayload = new Payload(ID, Slot, ArrayMinimum(RBs), ArrayMaximum(RBs));
 						newpayload.Source = xmltxt.GetAttribute("Source");
                         newpayload.MT = xmltxt.GetAttribute("MT");
-						// Read without FormatProvider, while GenerateXML wrote PL with
+						// Read with FormatProvider, as GenerateXML wrote PL with
 						// FormatProvider.
-						newpayload.PL = Convert.ToDouble(xmltxt.GetAttribute("PL"));
+						newpayload.PL = Convert.ToDouble(xmltxt.GetAttribute("PL"), FormatProvider);
 						newCarrier.payloads.Add(newpayload);
 						
 						// Expects Payload to be an empty element.
