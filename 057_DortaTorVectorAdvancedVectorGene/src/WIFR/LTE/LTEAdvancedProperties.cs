@@ -108,6 +108,10 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE {
             }
 
             checkBox_SP.Checked = this.carrier.SP;
+            checkBox_de.Checked = this.carrier.demodulation_enable;
+            numericEdit_tune.Value = this.carrier.rx_tune;
+            textBox_RFn.Text = this.carrier.rx_rfn;
+            checkBox_enableRx.Checked = this.carrier.generateRx;
             // Setting this fires numericUpDown_slots_ValueChanged, which also sets DisabledSlots
             // on the map. The value must be in the control's range of 1 to 20.
             numericUpDown_slots.Value = this.carrier.FilledSlotCount;
