@@ -108,6 +108,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
             double tt = Convert.ToDouble( xmltxt.GetAttribute( "TT" ), formatProvider );
             int filled_slots = Convert.ToInt16( xmltxt.GetAttribute( "FilledSlotCount" ), formatProvider );
             xmltxt.ReadStartElement( "Tx" );
+            if( xmltxt.IsStartElement( "Rx" ) )
+                xmltxt.Skip();
             // Reads the attribute and discards it; Link is looked up on this element while the
             // writer puts it on Frame.
             xmltxt.GetAttribute( "Type" );
@@ -123,6 +125,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
                 FilledSlotCount = filled_slots
             };
 
+            bool frameIsEmpty = xmltxt.IsStartElement( "Frame" ) && xmltxt.IsEmptyElement;
             xmltxt.ReadStartElement( "Frame" );
             // Every subframe sets CP, so the last subframe read decides the carrier's single CP
             // value; an unknown code leaves the previous value.
@@ -163,7 +166,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
                 }
                 xmltxt.ReadEndElement();
             }
-            xmltxt.ReadEndElement();
+            if( !frameIsEmpty )
+                xmltxt.ReadEndElement();
             xmltxt.ReadEndElement();
             return c;
         }
