@@ -55,6 +55,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
         #region Drawing
         private void ResourceMap_Paint(object sender, PaintEventArgs e)
         {
+            ppu_x = (double)GraphBounds.Width / x_max;
+            ppu_y = (double)GraphBounds.Height / y_max;
             foreach (Payload p in this.payloads)
             {
                 // Floor on the left edge and Ceiling on the right edge widen each block to whole
@@ -66,7 +68,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
                 // below the axis.
                 double bottom = Math.Ceiling(GraphBounds.Bottom - Math.Max(p.StartRB, 0) * ppu_y);
 
-                Brush brush = new SolidBrush(Color.Green);
+                Brush brush = Brushes.Green;
 
                 e.Graphics.FillRectangle(brush, (int)left, (int)top, (int)(right - left), (int)(bottom - top));
             }
@@ -151,7 +153,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
 
                 index++;
             }
-            e.Graphics.DrawString("Slot", defaultFont, Brushes.Black, (GraphBounds.Right - GraphBounds.Left) / 2, GraphBounds.Bottom + 15, new StringFormat() { Alignment = StringAlignment.Center });
+            e.Graphics.DrawString("Slot", defaultFont, Brushes.Black, GraphBounds.Left + (GraphBounds.Right - GraphBounds.Left) / 2, GraphBounds.Bottom + 15, new StringFormat() { Alignment = StringAlignment.Center });
 
             v.LineAlignment = StringAlignment.Center;
             v.Alignment = StringAlignment.Far;
@@ -212,8 +214,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
                         double y_draw1 = GraphBounds.Bottom - (y + 1) * ppu_y;
                         double y_draw2 = GraphBounds.Bottom - (y) * ppu_y;
 
-                        e.Graphics.DrawLine(new Pen(Brushes.Red, 1), (int)x_draw1 + 1, (int)y_draw1 + 1, (int)x_draw2 - 1, (int)y_draw2 - 1);
-                        e.Graphics.DrawLine(new Pen(Brushes.Red, 1), (int)x_draw2 - 1, (int)y_draw1 + 1, (int)x_draw1 + 1, (int)y_draw2 - 1);
+                        e.Graphics.DrawLine(Pens.Red, (int)x_draw1 + 1, (int)y_draw1 + 1, (int)x_draw2 - 1, (int)y_draw2 - 1);
+                        e.Graphics.DrawLine(Pens.Red, (int)x_draw2 - 1, (int)y_draw1 + 1, (int)x_draw1 + 1, (int)y_draw2 - 1);
                     }
                 }
             }
@@ -401,6 +403,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
             // hint label. Left and Top stay fixed at 30 and 13.
             this.GraphBounds.Width = this.Width - 40;
             this.GraphBounds.Height = this.Height - 50;
+            this.Invalidate();
         }
 
         #region Payload Adding, Edditing, Deleting
