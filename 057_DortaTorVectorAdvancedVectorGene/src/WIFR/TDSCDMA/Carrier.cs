@@ -175,6 +175,18 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.TDSCDMA
 			newCarrier.fchip = fchip;
 			newCarrier.sf = sf;
 			newCarrier.tx_alpha = alpha;
+			newCarrier.Windowed = windowed ? eWindowedMode.Yes : eWindowedMode.No;
+
+			// Read the optional Rx step
+			if (xmltxt.IsStartElement("Rx"))
+			{
+				newCarrier.generateRx = true;
+				newCarrier.rx_rfn = xmltxt.GetAttribute("RFn");
+				newCarrier.rx_users = Convert.ToInt32(xmltxt.GetAttribute("Users"), FormatProvider);
+				newCarrier.rx_tune = Common.ParseXMLfrequency(xmltxt.GetAttribute("Tune"), FormatProvider);
+				newCarrier.demodulation_enable = Convert.ToBoolean(xmltxt.GetAttribute("DE"));
+				xmltxt.ReadStartElement("Rx");
+			}
 			
 			// Read the frame
 			xmltxt.ReadStartElement("Frame");
