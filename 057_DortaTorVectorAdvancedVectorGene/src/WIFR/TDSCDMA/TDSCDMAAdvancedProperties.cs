@@ -70,6 +70,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.TDSCDMA
             numericUpDown_L.Value = sc.Interpolation;
             numericEdit1.Value = sc.Sf;
             checkBox_enableRx.Checked = sc.generateRx;
+            checkBox_de.Checked = sc.DemodulationEnable;
             textBox_RFn.Text = sc.RxRfn;
             // NumericUpDown throws ArgumentOutOfRangeException when the value is outside its
             // range. Here that range is 0 to 1000, and numericUpDown_L above allows 0 to 100000,
@@ -253,10 +254,14 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.TDSCDMA
                 if (u.Number == userIndex)
                 {
                     // The model entry is found by user number, not by row position, and the grid
-                    // row is dropped only after a match. Deleting a user does not turn Add User
-                    // back on until the timeslot is selected again.
+                    // row is dropped only after a match. Deleting a user turns Add User back on
+                    // when the timeslot drops below the limit.
                     sc.Timeslots[listBox_timeslots.SelectedIndex].Users.Remove(u);
                     this.dataGridView_users.Rows.Remove(this.dataGridView_users.Rows[index]);
+                    if (dataGridView_users.Rows.Count < sc.Sf)
+                    {
+                        button_addUser.Enabled = true;
+                    }
                     return;
                 }
             }
