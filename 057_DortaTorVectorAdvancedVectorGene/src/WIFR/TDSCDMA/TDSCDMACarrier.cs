@@ -91,8 +91,16 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.TDSCDMA
             carr.Sf = sf;
             carr.TxAlpha = alpha;
 
-            // The Rx element is not expected here; a file written with generateRx set has an Rx
-            // element at this position and ReadStartElement("Frame") would throw.
+            // A file written with generateRx set has an Rx element at this position.
+            if (xmltxt.IsStartElement("Rx"))
+            {
+                carr.RxRfn = xmltxt.GetAttribute("RFn");
+                carr.RxUsers = Convert.ToInt32(xmltxt.GetAttribute("Users"), formatProvider);
+                carr.RxTune = Common.ParseXMLfrequency(xmltxt.GetAttribute("Tune"), formatProvider);
+                carr.DemodulationEnable = Convert.ToBoolean(xmltxt.GetAttribute("DE"));
+                carr.generateRx = true;
+                xmltxt.ReadStartElement("Rx");
+            }
             xmltxt.ReadStartElement("Frame");
             xmltxt.ReadStartElement("Subframe");
             for (int i = 0; i < 7; i++)
@@ -101,6 +109,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.TDSCDMA
                 // Link is read before moving inside the Timeslot element, for the same reason as
                 // the carrier attributes.
                 carr.Timeslots[i].Direction = xmltxt.GetAttribute("Link");
+                bool emptyTimeslot = xmltxt.IsEmptyElement;
                 xmltxt.ReadStartElement("Timeslot");
                 // Drops the default user 0 that every Timeslot constructor adds, so only the
                 // stored users remain; an empty timeslot ends up with no users.
@@ -114,7 +123,10 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.TDSCDMA
                 }
                 // Closes Timeslot; the three calls below close Subframe, Frame and TDSCDMA in that
                 // order.
-                xmltxt.ReadEndElement();
+                if (!emptyTimeslot)
+                {
+                    xmltxt.ReadEndElement();
+                }
             }
             xmltxt.ReadEndElement();
             xmltxt.ReadEndElement();
@@ -199,8 +211,10 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.TDSCDMA
 
         public override void ShowAdvancedProperties(IWin32Window owner)
         {
-            TDSCDMAAdvancedProperties dlg = new TDSCDMAAdvancedProperties(this, showRx);
-            dlg.ShowDialog(owner);
+            using (TDSCDMAAdvancedProperties dlg = new TDSCDMAAdvancedProperties(this, showRx))
+            {
+                dlg.ShowDialog(owner);
+            }
         }
 
     }
