@@ -286,14 +286,14 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
         /// </summary>
         public ComplexData Generate()
         {
+            if (treeView_carriers.Nodes.Count < 1)
+                throw new Exception("Please add at least one carrier to the vector before generating");
+
             Cursor = Cursors.WaitCursor;
 
             // While generation runs, the control shows a grayscale screenshot of itself in a
             // PictureBox on top. The finally block always removes it and restores the cursor.
             PictureBox panel = new PictureBox();
-
-            if (treeView_carriers.Nodes.Count < 1)
-                throw new Exception("Please add at least one carrier to the vector before generating");
 
             try
             {
@@ -315,6 +315,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
                 // is why Refresh is called before the copy.
                 graphics.CopyFromScreen(PointToScreen(new Point(0, 0)), new Point(0, 0), size);
                 panel.Image = MakeGrayscale(bmp);
+                graphics.Dispose();
+                bmp.Dispose();
 
                 panel.BringToFront();
                 Refresh();
@@ -348,6 +350,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
                             "Error",
                             MessageBoxButtons.OK,
                             MessageBoxIcon.Error);
+                        throw;
                     }
 
 
@@ -411,7 +414,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
                     throw new Exception("There was an error calculating the peak-to-average ratio");
                 }
 
-                return new ComplexData() { I = LastGenI, Q = LastGenQ };    
+                return new ComplexData() { I = (double[])LastGenI.Clone(), Q = (double[])LastGenQ.Clone() };    
             }
 
             finally
@@ -419,6 +422,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
                 Controls.Remove(panel);
                 Refresh();
                 Cursor = Cursors.Default;
+                if (panel.Image != null) panel.Image.Dispose();
+                panel.Dispose();
             }
 
         }
@@ -869,7 +874,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
             if (e.Node.IsSelected)
             {
                 textBrush = Brushes.White;
-                e.Graphics.FillRectangle(new SolidBrush(Color.FromName("Highlight")), 0, e.Node.Bounds.Y, treeView_carriers.ClientRectangle.Width, e.Node.Bounds.Height);
+                using (SolidBrush highlightBrush = new SolidBrush(Color.FromName("Highlight")))
+                    e.Graphics.FillRectangle(highlightBrush, 0, e.Node.Bounds.Y, treeView_carriers.ClientRectangle.Width, e.Node.Bounds.Height);
             }
 
 
@@ -879,7 +885,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
 
                 int x = e.Bounds.Left;
 
-                x = DrawStringAndShift(e.Graphics, g.StandardName + " Group", new Font(treeView_carriers.Font, FontStyle.Bold), textBrush, x, e.Bounds.Top);
+                using (Font boldFont = new Font(treeView_carriers.Font, FontStyle.Bold))
+                    x = DrawStringAndShift(e.Graphics, g.StandardName + " Group", boldFont, textBrush, x, e.Bounds.Top);
                 x = DrawStringAndShift(e.Graphics, g.Nodes.Count.ToString() + " Carriers", treeView_carriers.Font, textBrush, x + 20, e.Bounds.Top);
 
                 x = DrawStringAndShift(e.Graphics, "Center: " + String.Format(NationalInstruments.EngineeringFormatInfo.Default, "{0:S6'Hz'}", g.CenterFrequency), treeView_carriers.Font, textBrush, e.Bounds.Left + 170, e.Bounds.Top);
@@ -896,7 +903,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
 
                 int x = e.Bounds.Left;
 
-                x = DrawStringAndShift(e.Graphics, sc.StandardName, new Font(treeView_carriers.Font, FontStyle.Bold), textBrush, x, e.Bounds.Top);
+                using (Font boldFont = new Font(treeView_carriers.Font, FontStyle.Bold))
+                    x = DrawStringAndShift(e.Graphics, sc.StandardName, boldFont, textBrush, x, e.Bounds.Top);
                 x = DrawStringAndShift(e.Graphics, "Center: " + String.Format(NationalInstruments.EngineeringFormatInfo.Default, "{0:S6'Hz'}", sc.CenterFrequency), treeView_carriers.Font, textBrush, e.Bounds.Left + 80, e.Bounds.Top);
                 x = DrawStringAndShift(e.Graphics, "Actual: " + String.Format(NationalInstruments.EngineeringFormatInfo.Default, "{0:S6'Hz'}", sc.ActualCenterFrequency), treeView_carriers.Font, Brushes.DarkGray, x, e.Bounds.Top);
                 x = DrawStringAndShift(e.Graphics, "Amplitude: " + sc.PowerLevel.ToString("F2") + " dB", treeView_carriers.Font, textBrush, e.Bounds.Left + 350, e.Bounds.Top);
@@ -926,7 +934,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
         private int DrawStringAndShift(Graphics graphics, string text, Font textFont, Brush textBrush, int left, int top)
         {
             graphics.DrawString(text, textFont, textBrush, left, top);
-            return left + (int)Math.Ceiling(graphics.MeasureString(text, Font).Width);
+            return left + (int)Math.Ceiling(graphics.MeasureString(text, textFont).Width);
         }
 
         private void treeView_carriers_SizeChanged(object sender, EventArgs e)
@@ -942,8 +950,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
 
             TreeNode n = treeView_carriers.SelectedNode;
             // Only top-level nodes move, and only within the top level. A carrier inside a group
-            // has an index within its group but is removed from the top-level collection.
-            if (n != null && n.Index > 0)
+            // is left where it is.
+            if (n != null && n.Parent == null && n.Index > 0)
             {
                 int insertpoint = n.Index;
                 treeView_carriers.Nodes.Remove(n);
@@ -986,7 +994,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
             if (MouseClicked != null) MouseClicked(Control.ModifierKeys);
 
             TreeNode n = treeView_carriers.SelectedNode;
-            if (n != null && n.Index < treeView_carriers.Nodes.Count - 1)
+            if (n != null && n.Parent == null && n.Index < treeView_carriers.Nodes.Count - 1)
             {
                 int insertpoint = n.Index;
                 treeView_carriers.Nodes.Remove(n);
@@ -1003,6 +1011,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
             if ((numericEdit_doubleClickEdit != null) && numericEdit_doubleClickEdit.Visible)
             {
                 treeView_carriers.Controls.Remove(numericEdit_doubleClickEdit);
+                numericEdit_doubleClickEdit.Dispose();
                 numericEdit_doubleClickEdit = null;
             }
 
@@ -1129,6 +1138,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
         private void numericEdit_doubleClickEdit_EnterKeyDown()
         {
             treeView_carriers.Controls.Remove(numericEdit_doubleClickEdit);
+            BeginInvoke(new MethodInvoker(numericEdit_doubleClickEdit.Dispose));
             numericEdit_doubleClickEdit = null;
         }
 
@@ -1320,6 +1330,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
             //Calculate the overall length and determine the Fs max and min
             if (treeView_carriers.Nodes.Count == 0)
             {
+                overall_length = 0;
                 numericEdit_clockFreq.CoercionIntervalBase = 0;
                 numericEdit_clockFreq.CoercionInterval = 1e6;
                 numericEdit_clockFreq.CoercionMode = NumericCoercionMode.None;
