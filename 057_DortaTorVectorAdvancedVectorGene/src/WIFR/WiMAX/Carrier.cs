@@ -256,8 +256,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.WiMAX
 
 		public override void ShowAdvancedProperties(IWin32Window owner)
 		{
-			WiMaxAdvancedProperties f = new WiMaxAdvancedProperties(this, showRx);
-			f.ShowDialog(owner);
+			using (WiMaxAdvancedProperties f = new WiMaxAdvancedProperties(this, showRx))
+				f.ShowDialog(owner);
 		}
 	}
 }
