@@ -140,9 +140,8 @@ namespace DortaTor.Csa.Evaluation.Boards
 
         public override int GetHashCode()
         {
-            // Mixes in the base hash, which is per-instance, so two instances equal by ComponentId
-            // can still hash differently.
-            return base.GetHashCode().CombineHash(this.ComponentId.GetHashCode());
+            // Hashes only ComponentId, so instances equal by ComponentId hash the same.
+            return this.ComponentId.GetHashCode();
         }
     }
 }
