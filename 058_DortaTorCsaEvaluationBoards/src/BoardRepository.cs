@@ -168,15 +168,15 @@ namespace DortaTor.Csa.Evaluation.Boards
         {
             // Only IDs that came from plugins are in this lookup; bundled boards have no entry
             // here.
-            Extension extension = this.extensionLookup[id];
+            this.extensionLookup.TryGetValue(id, out Extension extension);
             if (extension != null)
             {
                 var states = extension.ExtensionPresence;
             }
 
-            // This runs even when no extension was found, so an ID without a plugin entry fails
-            // here.
-            IEvalComponent board = this.factory.GetById(extension.ExtensionId);
+            // This runs even when no extension was found; an ID without a plugin entry is passed
+            // to the factory as given.
+            IEvalComponent board = this.factory.GetById(extension != null ? extension.ExtensionId : id);
             if (extension != null && extension.SourcePlugin != null)
             {
                 board.RunIfType<EvalComponentBase>(b =>
@@ -269,26 +269,27 @@ namespace DortaTor.Csa.Evaluation.Boards
         /// <returns>True if success.</returns>
         protected override bool DoRemoveExtension(Extension extension)
         {
-            // This uses the same last-segment rule as DoProcess. An extension whose XML gave an
-            // explicit, different ID is not found by this key.
-            string boardId = extension.ExtensionId.Split('.').Last();
+            // The board is found through the extension recorded for it, so an explicit ID in the
+            // XML is handled as well.
+            string boardId = this.extensionLookup.FirstOrDefault(p => p.Value == extension).Key;
             BoardLoader container;
-            if (this.boards.TryGetValue(boardId, out container))
+            if (boardId != null && this.boards.TryGetValue(boardId, out container))
             {
                 container.Dispose();
                 this.boards.Remove(boardId);
+                this.extensionLookup.Remove(boardId);
             }
 
-            this.extensionLookup.Remove(boardId);
             return true;
         }
 
         /// <summary>
-        /// Compared ordinally and case-insensitively against extension IDs recorded by DoProcess.
+        /// Compared ordinally and case-insensitively against the extension IDs recorded by DoProcess
+        /// and against their last segment, the component ID DoProcess would have given.
         /// </summary>
         private bool IsBoardInvalid(string boardId)
         {
-            return this.badBoardIds.Any(id => id.EqualsOrdinal(boardId, true));
+            return this.badBoardIds.Any(id => id.EqualsOrdinal(boardId, true) || id.Split('.').Last().EqualsOrdinal(boardId, true));
         }
 
         /// <summary>

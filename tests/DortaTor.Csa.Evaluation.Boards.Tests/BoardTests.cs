@@ -157,6 +157,7 @@ namespace DortaTor.Csa.Evaluation.Boards.Tests
             var boards = container.Resolve<IEvalComponentRepository>();
 
             Assert.Null(boards.GetComponent("Board.Bad.TESTBOARD"));
+            Assert.Null(boards.GetComponent("TESTBOARD"));
             Assert.DoesNotContain(boards.ComponentInfoCollection, i => i.ComponentId == "TESTBOARD");
         }
 
