@@ -56,7 +56,7 @@ namespace DortaTor.Csa.Evaluation.Boards
             }
             set
             {
-                protocolConfigs = value;
+                protocolConfigs = value == null ? null : value.Where(c => !translatedNamedProtocolConfigurations.Any(t => ReferenceEquals(t, c))).ToArray();
             }
         }
 
