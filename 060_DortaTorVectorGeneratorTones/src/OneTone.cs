@@ -73,7 +73,7 @@ namespace DortaTor.Vector.Generator.Tones
                         return "Actual: " + hz.FormatDouble(bfgI.Frequency) + ", " + NumberOfCycles.ToString() + " cycles, NCO: " + hz.FormatDouble(NcoOffsetFreq) + ", Loc: " + hz.FormatDouble(bfgI.Frequency + NcoOffsetFreq);
                 else
                     if (desiredFrequency < 0)
-                        return "Actual: " + hz.FormatDouble(-1.0 * bfgI.Frequency + NcoOffsetFreq) + ", " + NumberOfCycles.ToString() + " cycles";
+                        return "Actual: " + hz.FormatDouble(-1.0 * bfgI.Frequency) + ", " + NumberOfCycles.ToString() + " cycles";
                     else
                         return "Actual: " + hz.FormatDouble(bfgI.Frequency) + ", " + NumberOfCycles.ToString() + " cycles";
             }
@@ -263,8 +263,8 @@ namespace DortaTor.Vector.Generator.Tones
         /// <returns></returns>
         public OneTone Copy(OneTone src, OneTone dest)
         {
-            dest.bfgI = src.bfgI;
-            dest.bfgQ = src.bfgQ;
+            dest.bfgI = new SineSignal { Frequency = src.bfgI.Frequency, Amplitude = src.bfgI.Amplitude, Phase = src.bfgI.Phase };
+            dest.bfgQ = new SineSignal { Frequency = src.bfgQ.Frequency, Amplitude = src.bfgQ.Amplitude, Phase = src.bfgQ.Phase };
             dest.desiredFrequency = src.desiredFrequency;
             dest.NcoOffsetFreq = src.NcoOffsetFreq;
             dest.NcoOffsetFreqEnabled = src.NcoOffsetFreqEnabled;
