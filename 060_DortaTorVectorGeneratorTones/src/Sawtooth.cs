@@ -57,9 +57,9 @@ namespace DortaTor.Vector.Generator.Tones
             {
                 amplitude = value;
 
-                if (scalingMode == ScalingMode.User)
+                if (scalingMode == ScalingMode.Fractional)
                 {
-                    // User mode: 0 dB gives a peak of 1.0.
+                    // Fractional mode: 0 dB gives a peak of 1.0.
                     bfg.Amplitude = 1.0 * Math.Pow(10.0, amplitude / 20.0);
                 }
                 else
@@ -141,7 +141,7 @@ namespace DortaTor.Vector.Generator.Tones
                 // changing resolution.
                 resolution = value;
 
-                if (scalingMode == ScalingMode.User)
+                if (scalingMode == ScalingMode.Fractional)
                 {
                     bfg.Amplitude = 1.0 * Math.Pow(10.0, amplitude / 20.0);
                 }
@@ -160,7 +160,7 @@ namespace DortaTor.Vector.Generator.Tones
             {
                 scalingMode = value;
 
-                if (scalingMode == ScalingMode.User)
+                if (scalingMode == ScalingMode.Fractional)
                 {
                     bfg.Amplitude = 1.0 * Math.Pow(10.0, amplitude / 20.0);
                 }

@@ -25,7 +25,7 @@ namespace DortaTor.Vector.Generator.Tones
     {
         Fractional,
         Resolution,
-        // The square, sawtooth and triangle generators call the fractional scaling User.
+        // The square and triangle generators call the fractional scaling User.
         User = Fractional
     }
     public class SingleTone : IBasicFunctionGenerator
