@@ -185,9 +185,10 @@ namespace DortaTor.Vector.Generator.Tones
             get { return resolution; }
             set
             {
-                // Resolution changes both the amplitude here and the unsigned mid-scale, but the
-                // offset is only recomputed when Offset or Unsigned is set.
+                // Resolution changes both the amplitude and the unsigned mid-scale, so the
+                // offset is recomputed here as well.
                 resolution = value;
+                this.Offset = this.offset;
 
                 if (this.scalingMode == ScalingMode.User)
                 {
