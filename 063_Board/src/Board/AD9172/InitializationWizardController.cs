@@ -172,6 +172,7 @@ namespace Board.AD9172
                         }
                         CalculateSysrefClk();
                         SetupDCTestMode();
+                        CalculateMNdividers();
                         break;
                     }
             }
