@@ -727,7 +727,9 @@ namespace Board.AD9172.Sequences
             if (DAC_SYSREF!=0) {
             ad9528ConfigureOutput(1, DAC_SYSREF, controlRegDig, controlRegAna, "pll2");
             }
+            if (LOGIC_FPGA_SYSREF != 0) {
             ad9528ConfigureOutput( 9, LOGIC_FPGA_SYSREF,controlRegDig, controlRegAna, "pll2");
+            }
             if (setupsubclass == 1)
             {
                 if (sysrefsrc == 1)
@@ -738,9 +740,10 @@ namespace Board.AD9172.Sequences
                 }
                 else
                 {
-                    ad9528ConfigureOutput(3, SYSREF,controlRegDig, controlRegAna, "pll2");
-                    ad9528ConfigureOutput(4, SYSREF,controlRegDig, controlRegAna, "pll2");
-                    ad9528ConfigureOutput(12, SYSREF,controlRegDig, controlRegAna, "pll2");
+                    var sysOutSrc = sysClkRate >= sd5VcoMin ? "pll2" : "sysBlock";
+                    ad9528ConfigureOutput(3, SYSREF,controlRegDig, controlRegAna, sysOutSrc);
+                    ad9528ConfigureOutput(4, SYSREF,controlRegDig, controlRegAna, sysOutSrc);
+                    ad9528ConfigureOutput(12, SYSREF,controlRegDig, controlRegAna, sysOutSrc);
                 }
                 var sysrefsrcstr = "int";
                 if (sysrefsrc==1)
