@@ -55,6 +55,7 @@ namespace Board.AD9172.Sequences
         private int dirDacClkSource;
         private readonly int HMC_OUT_DIVIDER_MAX = 4094;
         private readonly double HMC_FPFD2 = 245760000.0;
+        private static int debugListenersAdded;
 
         public double DacRefClkin
         {
@@ -1220,10 +1221,13 @@ namespace Board.AD9172.Sequences
                 Thread.Sleep(500);
             }
 
-            // A new pair of listeners is added on every call, so repeated setups write each debug
-            // line once per earlier call.
-            var listeners = new[] { new TextWriterTraceListener(@"C:\Temp\log.txt"), new TextWriterTraceListener(Console.Out) };
-            Debug.Listeners.AddRange(listeners);
+            // The pair of listeners is added only on the first call in the process, so repeated
+            // setups write each debug line once.
+            if (Interlocked.Exchange(ref debugListenersAdded, 1) == 0)
+            {
+                var listeners = new[] { new TextWriterTraceListener(@"C:\Temp\log.txt"), new TextWriterTraceListener(Console.Out) };
+                Debug.Listeners.AddRange(listeners);
+            }
         }
 
         /// <summary>
