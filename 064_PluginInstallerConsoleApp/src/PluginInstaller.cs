@@ -35,6 +35,8 @@ namespace PluginInstallerConsoleApp
 
             var TraceListener = new TextWriterTraceListener(File.Create(TempDataFolder + @"NuGetPluginInstaller.log"));
             Trace.Listeners.Add(TraceListener);
+            try
+            {
 
             var availableSources = packageSourcePaths.Select((s) => new CsaPackageSource(Path.GetFullPath(s), s)).ToList();
             var currentSources = new PackageSourceProvider(NullSettings.Instance, availableSources);
@@ -76,6 +78,7 @@ namespace PluginInstallerConsoleApp
                 {
                     System.Console.WriteLine(string.Format("Error installing package {0}.", package.Identity));
                     System.Console.WriteLine(e);
+                    returnCode = -1;
                 }
             };
             try
@@ -90,6 +93,12 @@ namespace PluginInstallerConsoleApp
             }
             Trace.Flush();
             return returnCode;
+            }
+            finally
+            {
+                Trace.Listeners.Remove(TraceListener);
+                TraceListener.Dispose();
+            }
         }
 
         private void SetPermissions(string folderPath)
