@@ -113,10 +113,10 @@ namespace DortaTor.Csa.Evaluation.Control
         {
             get
             {
-                // Matches by prefix, so PinName "P1" also matches "P10"; the first parameter in
-                // PortParameters order wins. A parameter that is not a bool one yields null rather
-                // than throwing.
-                return this.Port.PortParameters.FirstOrDefault(p => p.Name.StartsWith(this.PinName) && !p.Name.Contains("Direction")) as IVirtualParameter<bool>;
+                // Matches by prefix not followed by a digit, so PinName "P1" does not match "P10";
+                // the first parameter in PortParameters order wins. A parameter that is not a bool
+                // one yields null rather than throwing.
+                return this.Port.PortParameters.FirstOrDefault(p => this.MatchesPin(p.Name) && !p.Name.Contains("Direction")) as IVirtualParameter<bool>;
             }
         }
 
@@ -126,8 +126,14 @@ namespace DortaTor.Csa.Evaluation.Control
             {
                 // Same prefix match as PinData, but only parameters whose name contains
                 // "Direction", so the data and direction entries of one pin never collide.
-                return this.Port.PortParameters.FirstOrDefault(p => p.Name.StartsWith(this.PinName) && p.Name.Contains("Direction")) as IVirtualParameter<bool>;
+                return this.Port.PortParameters.FirstOrDefault(p => this.MatchesPin(p.Name) && p.Name.Contains("Direction")) as IVirtualParameter<bool>;
             }
+        }
+
+        private bool MatchesPin(string name)
+        {
+            string pin = this.PinName;
+            return name.StartsWith(pin) && (name.Length == pin.Length || !char.IsDigit(name[pin.Length]));
         }
     }
 }
