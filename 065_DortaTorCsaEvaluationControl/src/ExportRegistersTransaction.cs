@@ -271,6 +271,7 @@ namespace DortaTor.Csa.Evaluation.Control
         private void WriteRegisterContentToFile()
         {
             var fileStreamProvider = new FileStreamProvider();
+            exportCancelled = false;
 
             if(string.IsNullOrWhiteSpace(this.csvPath))
             {
