@@ -66,9 +66,9 @@ namespace DortaTor.Csa.Evaluation.Control
                 if (sort)
                 {
                     if (!String.IsNullOrEmpty(contains))
-                        result = MemoryMap.BitFields.Where(bf => bf.Name.Contains(contains)).Select(bf => bf.Name + " : " + bf.UniqueId).OrderBy(bf => bf);
+                        result = MemoryMap.BitFields.Where(bf => bf.Name.Contains(contains)).Select(bf => bf.Name + " : " + bf.UniqueId).OrderBy(bf => bf).ToList();
                     else
-                        result = MemoryMap.BitFields.Select(bf => bf.Name + " : " + bf.UniqueId).OrderBy(bf => bf);
+                        result = MemoryMap.BitFields.Select(bf => bf.Name + " : " + bf.UniqueId).OrderBy(bf => bf).ToList();
                 }
                 else
                 {
