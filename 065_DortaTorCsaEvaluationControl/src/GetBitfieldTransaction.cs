@@ -99,7 +99,7 @@ namespace DortaTor.Csa.Evaluation.Control
                         bitfieldToRead.Target = value;
                         // A null value throws here, but only after the target has already been
                         // cleared.
-                        bitfieldName = value.Name;
+                        bitfieldName = value.UniqueId;
                     }
                 }
             }
@@ -124,13 +124,13 @@ namespace DortaTor.Csa.Evaluation.Control
 
             if (paged != null)
             {
-                // This replaces -1 in the field itself, so later runs keep reading the page that
-                // was active the first time, until PageIndex is set again.
-                if (pageIndex == -1)
-                    pageIndex = paged.PageGroup.ActivePageIndex;
+                // A value of -1 reads the page that is active at the time of each run.
+                int page = pageIndex;
+                if (page == -1)
+                    page = paged.PageGroup.ActivePageIndex;
                 // A page index that is out of range for this page group is passed straight to
                 // GetData with no check here.
-                result = paged.GetData(pageIndex, DeviceDataLevel.Software);
+                result = paged.GetData(page, DeviceDataLevel.Software);
             }
             else 
                     result = bitfield.GetData(DeviceDataLevel.Software);
