@@ -125,11 +125,11 @@ namespace DortaTor.Csa.Evaluation.Control
 
             if (paged != null)
             {
-                // This replaces -1 in the field itself, so later runs keep reading the page that
-                // was active the first time, until PageIndex is set again.
-                if (pageIndex == -1)
-                    pageIndex = paged.PageGroup.ActivePageIndex;
-                result = paged.GetData(pageIndex, DeviceDataLevel.Software);
+                // A PageIndex of -1 reads the page that is active at the time of each run.
+                int page = pageIndex;
+                if (page == -1)
+                    page = paged.PageGroup.ActivePageIndex;
+                result = paged.GetData(page, DeviceDataLevel.Software);
             }
             else
                 result = register.GetData(DeviceDataLevel.Software);
