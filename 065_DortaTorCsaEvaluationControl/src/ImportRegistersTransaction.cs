@@ -29,8 +29,8 @@ namespace DortaTor.Csa.Evaluation.Control
         private readonly IMessageBoxService messageBoxService;
         private IFileDialogService fileDialogService;
         /// <summary>
-        /// Set by any failed row or by a parse failure. It is never reset here, so it decides which
-        /// message is shown or returned at the end of the run.
+        /// Set by any failed row or by a parse failure. It is cleared at the start of each run, and
+        /// decides which message is shown or returned at the end of the run.
         /// </summary>
         private bool hasException;
         private bool isToolbarTransaction;
@@ -105,6 +105,9 @@ namespace DortaTor.Csa.Evaluation.Control
                     }
 
                     timer.Start();
+
+                    this.hasException = false;
+                    this.result = string.Empty;
 
                     ParseFile(this.csvPath);
 
@@ -260,7 +263,7 @@ namespace DortaTor.Csa.Evaluation.Control
             }
             catch (Exception ex)
             {
-                TraceLogger.WriteLine(String.Format("Couldn't update register {0} during import with data {1}! Exited with exception: {2}", fields[0], fields[1], ex));
+                TraceLogger.WriteLine(String.Format("Couldn't update register {0} during import with data {1}! Exited with exception: {2}", fields.Length > 0 ? fields[0] : string.Empty, fields.Length > 1 ? fields[1] : string.Empty, ex));
                 this.hasException = true;
             }
         }
