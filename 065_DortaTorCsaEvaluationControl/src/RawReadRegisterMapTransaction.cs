@@ -197,7 +197,7 @@ namespace DortaTor.Csa.Evaluation.Control
         void DoReadMemoryMap()
         {
             // Iterate all the register maps
-            bool readGlobal = PageGroupName.Equals("All", StringComparison.OrdinalIgnoreCase) || (string.IsNullOrWhiteSpace(PageGroupName));
+            bool readGlobal = (string.IsNullOrWhiteSpace(PageGroupName)) || PageGroupName.Equals("All", StringComparison.OrdinalIgnoreCase);
             List<IRegisterMap> regmaps = MemoryMap.RegisterMaps.Where(map =>
                                             string.IsNullOrWhiteSpace(MapName) ||
                                             MapName.EqualsOrdinal("All", true) ||
