@@ -175,15 +175,16 @@ namespace DortaTor.Csa.Evaluation.Control
             {
                 if (bitfield is IPagedBitField field)
                 {
-                    // A -1 page index is replaced by the active page and stored, so later runs of
-                    // this instance keep writing that page.
-                    if (pageIndex == -1)
+                    // A -1 page index is replaced by the active page for this run only, so later
+                    // runs of this instance use the page that is active then.
+                    int index = pageIndex;
+                    if (index == -1)
                     {
-                        pageIndex= field.PageGroup.ActivePageIndex;
+                        index = field.PageGroup.ActivePageIndex;
                     }
                     // Only the software value is set here; no registers are written to the
                     // hardware.
-                    field.SetData(pageIndex, data);
+                    field.SetData(index, data);
                 }
                 else
                 {
