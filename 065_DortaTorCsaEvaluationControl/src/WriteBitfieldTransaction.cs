@@ -44,8 +44,8 @@ namespace DortaTor.Csa.Evaluation.Control
 					{
 						this.bitfieldToWrite.Target = value;
 						// Keeps the name in step with the bitfield, since DoInvoke looks the
-						// bitfield up by name rather than using this reference.
-						this.bitfieldName = value.Name;
+						// bitfield up by unique id rather than using this reference.
+						this.bitfieldName = value?.UniqueId ?? String.Empty;
 					}
 				}
 			}
@@ -169,10 +169,10 @@ namespace DortaTor.Csa.Evaluation.Control
 				{
 					if (this.pageIndex == -1 || this.pageIndex == pBitfield.PageGroup.ActivePageIndex)
 					{
-						// Records the resolved page, so a -1 is replaced with the actual active
-						// index after the first run.
-						this.pageIndex = pBitfield.PageGroup.ActivePageIndex;
-						pBitfield.SetData(this.pageIndex, this.data);
+						// Resolves the page for this run only, so a -1 keeps following the
+						// active page on later runs.
+						int activePageIndex = pBitfield.PageGroup.ActivePageIndex;
+						pBitfield.SetData(activePageIndex, this.data);
 						map.MapController.WriteRegisters(registers);
 					}
 					else
@@ -186,13 +186,18 @@ namespace DortaTor.Csa.Evaluation.Control
 						// Throws if selecting the page failed, so data is never written to the
 						// wrong page.
 						SelectPageSubTransaction.TryThrow();
-						pBitfield.SetData(this.pageIndex, this.data);
-						map.MapController.WriteRegisters(registers);
-						// Restores the original page. If the write throws, this step is skipped
-						// and the requested page stays active.
-						SelectPageSubTransaction.PageIndex = oldPageIndex;
-						TransactionManager.ExecuteTransaction(SelectPageSubTransaction);
-						SelectPageSubTransaction.TryThrow();
+						try
+						{
+							pBitfield.SetData(this.pageIndex, this.data);
+							map.MapController.WriteRegisters(registers);
+						}
+						finally
+						{
+							// Restores the original page, also when the write throws.
+							SelectPageSubTransaction.PageIndex = oldPageIndex;
+							TransactionManager.ExecuteTransaction(SelectPageSubTransaction);
+							SelectPageSubTransaction.TryThrow();
+						}
 					}
 				}
 				else
