@@ -164,6 +164,7 @@ namespace DortaTor.Csa.Evaluation.Control
             {
                 eventMediator.ResumeEvents();
                 WriteRegisterSubTransaction = null;
+                WriteBitfieldSubTransaction = null;
                 SelectPageSubTransaction = null;
             }
         }
@@ -173,8 +174,9 @@ namespace DortaTor.Csa.Evaluation.Control
         {
             base.InitializeClone(clone);
             var registerMapTransactionClone = (WriteRegisterMapTransaction)clone;
-            registerMapTransactionClone.excludedAddresses = (int[])excludedAddresses.Clone();
+            registerMapTransactionClone.excludedAddresses = (int[])excludedAddresses?.Clone();
             registerMapTransactionClone.WriteRegisterSubTransaction = null;
+            registerMapTransactionClone.WriteBitfieldSubTransaction = null;
             registerMapTransactionClone.SelectPageSubTransaction = null;
         }
 
