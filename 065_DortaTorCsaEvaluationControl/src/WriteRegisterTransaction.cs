@@ -47,6 +47,9 @@ namespace DortaTor.Csa.Evaluation.Control {
                 } else {
                     // The given register is written through whichever map contains it.
                     IRegisterMap regMap = MemoryMap.RegisterMaps.FirstOrDefault(rmap => rmap.Registers.Contains(regToWrite));
+                    if(regMap == null) {
+                        throw new Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.RegisterAddressNotFound), "Register not found at address 0x{0:X4}".FormatCurrent(regToWrite.Address));
+                    }
 
                     DoWrite(regMap, regToWrite);
                 }
