@@ -195,13 +195,16 @@ namespace Chip.AD9163
                        // or below the exact value.
                        Decimal mainFTW_Convert = Math.Floor((mainFTW_Value_User / FDAC) * (decimal)Math.Pow(2, 48));
                        // The next steps find the fraction that the integer word drops and write it
-                       // as delta/modulus in lowest terms. new BigInteger(decimal) truncates, so
-                       // any fractional hertz are lost here.
-                       BigInteger gcd_Convert = BigInteger.GreatestCommonDivisor(new BigInteger(mainFTW_Value_User), new BigInteger(FDAC));
+                       // as delta/modulus in lowest terms. Both values are scaled by the same power
+                       // of ten so that fractional hertz are kept exactly.
+                       int decimalScale = Math.Max(DecimalScale(mainFTW_Value_User), DecimalScale(FDAC));
+                       BigInteger userScaled = ScaledInteger(mainFTW_Value_User, decimalScale);
+                       BigInteger fdacScaled = ScaledInteger(FDAC, decimalScale);
+                       BigInteger gcd_Convert = BigInteger.GreatestCommonDivisor(userScaled, fdacScaled);
                        // Dividing by the GCD reduces f/FDAC to num/den. For example, f = 1 GHz and
                        // FDAC = 3 GHz give a GCD of 1e9 and the fraction 1/3.
-                       BigInteger mainFTW_ConvertNumerator = new BigInteger(mainFTW_Value_User) / gcd_Convert;
-                       BigInteger FDAC_Denominator = new BigInteger(FDAC) / gcd_Convert;
+                       BigInteger mainFTW_ConvertNumerator = userScaled / gcd_Convert;
+                       BigInteger FDAC_Denominator = fdacScaled / gcd_Convert;
                        // num4 is the exact numerator of f * 2^48 / FDAC over den.
                        BigInteger num4 = mainFTW_ConvertNumerator * new BigInteger((Math.Pow(2, 48)));
                        // num3 is the integer word scaled to the same denominator. The difference
@@ -222,6 +225,19 @@ namespace Chip.AD9163
                        consumer.SetData("ACC_MODULUS", (BigInteger)value5);
                        consumer.SetData("ACC_DELTA", (BigInteger)value6);
                    }));
+        }
+
+        private static int DecimalScale(decimal value)
+        {
+            return (decimal.GetBits(value)[3] >> 16) & 0xFF;
+        }
+
+        private static BigInteger ScaledInteger(decimal value, int scale)
+        {
+            int[] bits = decimal.GetBits(value);
+            BigInteger mantissa = ((BigInteger)(uint)bits[2] << 64) | ((BigInteger)(uint)bits[1] << 32) | (BigInteger)(uint)bits[0];
+            BigInteger result = mantissa * BigInteger.Pow(10, scale - DecimalScale(value));
+            return bits[3] < 0 ? -result : result;
         }
         #endregion
         #region DIG_DATAPATH Parameters Initialization
