@@ -153,7 +153,7 @@ namespace DortaTor.Csa.Evaluation.Control
       protected override void DoInvoke()
       {
          // Blank or "All" means every page group is read and restored.
-         var readAllPages = PageGroupName.Equals("All", StringComparison.OrdinalIgnoreCase) || string.IsNullOrWhiteSpace(PageGroupName);
+         var readAllPages = string.IsNullOrWhiteSpace(PageGroupName) || PageGroupName.Equals("All", StringComparison.OrdinalIgnoreCase);
          var maps         = from map in MemoryMap.RegisterMaps
                             where string.IsNullOrWhiteSpace(MapName)                  ||
                                   MapName.Equals("All", StringComparison.OrdinalIgnoreCase)  ||
