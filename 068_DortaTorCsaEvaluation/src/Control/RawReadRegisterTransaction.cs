@@ -88,7 +88,7 @@ namespace DortaTor.Csa.Evaluation.Control
             if(regToRead.Target != value)
             {
                regToRead.Target = value;
-               address = value.Address;
+               if(value != null) address = value.Address;
             }
          }
       }
