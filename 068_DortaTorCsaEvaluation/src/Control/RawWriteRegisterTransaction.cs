@@ -47,8 +47,11 @@ namespace DortaTor.Csa.Evaluation.Control
                 if (registerToWrite.Target != value)
                 {
                     registerToWrite.Target = value;
-                    this.address = value.Address;
-                    this.data = value.Data;
+                    if (value != null)
+                    {
+                        this.address = value.Address;
+                        this.data = value.Data;
+                    }
                 }
             }
         }
@@ -92,6 +95,9 @@ namespace DortaTor.Csa.Evaluation.Control
             }
 
             IRegisterMap mapToWrite = this.MemoryMap.RegisterMaps.FirstOrDefault(rmap => rmap.Registers.Contains(regToWrite));
+
+            if (mapToWrite == null)
+                mapToWrite = this.MemoryMap.RegisterMaps.FirstOrDefault(rmap => rmap.Registers.Any(reg => reg.Address == regToWrite.Address)) ?? this.MemoryMap.RegisterMaps.First();
 
             mapToWrite.MapController.WriteRegister(regToWrite.Address, this.data);
         }
