@@ -158,8 +158,8 @@ namespace DortaTor.Csa.Evaluation.Control
         protected override void DoInvoke()
         {
             // "All" in any case, or a null, empty or whitespace name, selects every page group.
-            // Note that a null name throws on Equals before the whitespace check runs.
-            bool allPageGroups = (this.PageGroupName.Equals("All", StringComparison.OrdinalIgnoreCase) || String.IsNullOrWhiteSpace(this.PageGroupName));
+            // The whitespace check runs first, so a null name never reaches Equals.
+            bool allPageGroups = (String.IsNullOrWhiteSpace(this.PageGroupName) || this.PageGroupName.Equals("All", StringComparison.OrdinalIgnoreCase));
 
             // Groups are handled in name order, so page-select registers are written in a fixed
             // sequence between runs. A name matching no group gives an empty list and nothing is
