@@ -93,9 +93,9 @@ namespace DortaTor.Csa.Evaluation.Control
                 if (this.bitfieldToWrite.Target != value)
                 {
                     this.bitfieldToWrite.Target = value;
-                    // Keeps the name in step with the chosen field, so value must not be null
-                    // here.
-                    this.bitfieldName = value.Name; 
+                    // Keeps the name in step with the chosen field; clearing the field keeps the
+                    // current name.
+                    this.bitfieldName = value != null ? value.Name : this.bitfieldName; 
                 }
             }
         }
@@ -170,14 +170,14 @@ namespace DortaTor.Csa.Evaluation.Control
 
                 if (bitfield is IPagedBitField)
                 {
+                    int page = this.pageIndex;
                     if (this.pageIndex == -1)
                     {
-                        // Resolving -1 writes the active page back into pageIndex, so a later
-                        // invoke of this same object reuses that page even if the active page has
-                        // changed.
-                        this.pageIndex = ((IPagedBitField)bitfield).PageGroup.ActivePageIndex;
+                        // Resolving -1 uses the active page for this invoke only; pageIndex keeps
+                        // -1, so a later invoke follows the then active page.
+                        page = ((IPagedBitField)bitfield).PageGroup.ActivePageIndex;
                     }
-                    ((IPagedBitField)bitfield).SetData(this.pageIndex, this.data);
+                    ((IPagedBitField)bitfield).SetData(page, this.data);
                 }
                 else
                 {
