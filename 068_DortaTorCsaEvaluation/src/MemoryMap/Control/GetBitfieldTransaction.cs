@@ -112,7 +112,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Control
 					bitfieldToRead.Target = value;
                     // Setting a non-null bitfield also rewrites the name used for lookup; a null
                     // value would throw here.
-                    bitfieldName = value.Name;
+                    bitfieldName = value.UniqueId;
 				}
 			}
 		}
@@ -131,17 +131,17 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Control
 				var bitfield = MemoryMap.BitFields.Where(bf => bf.UniqueId == bitfieldName).First();
 				if (bitfield is IPagedBitField)
 				{
-                    // -1 means "use the active page"; the resolved index is stored back, so later
-                    // invokes keep reading that page.
-                    if (pageIndex == -1)
+                    // -1 means "use the active page"; the active page is resolved on each invoke.
+                    var index = pageIndex;
+                    if (index == -1)
                     {
-                        pageIndex = ((IPagedBitField)bitfield).PageGroup.ActivePageIndex;
+                        index = ((IPagedBitField)bitfield).PageGroup.ActivePageIndex;
                     }
 					// If the active page is also -1, no read happens and the previous result is
 					// returned.
-					if (pageIndex != -1)
+					if (index != -1)
                     {
-						result = ((IPagedBitField)bitfield).GetData(pageIndex, DeviceDataLevel.Software);
+						result = ((IPagedBitField)bitfield).GetData(index, DeviceDataLevel.Software);
                     }
 				}
 				else
