@@ -229,19 +229,19 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Control
                 {
                     if (regToRead is IPagedRegister)
                     {
-                        // -1 means "use the active page". The resolved index is written back into
-                        // the field, so later invocations of this instance stay on that page even
-                        // after the group's active page changes.
-                        if (pageIndex == -1)
+                        // -1 means "use the active page". The resolved index is kept local, so
+                        // each invocation of this instance follows the group's current active page.
+                        int page = pageIndex;
+                        if (page == -1)
                         {
-                            pageIndex = (regToRead as IPagedRegister).PageGroup.ActivePageIndex;
+                            page = (regToRead as IPagedRegister).PageGroup.ActivePageIndex;
                         }
 
                         // Still -1 when the page group itself reports no active page; result then
                         // keeps its previous value.
-                        if (pageIndex != -1)
+                        if (page != -1)
                         {
-                            result = (regToRead as IPagedRegister).GetData(pageIndex, DeviceDataLevel.ACE_Device);
+                            result = (regToRead as IPagedRegister).GetData(page, DeviceDataLevel.ACE_Device);
                         }
                     }
                     else
