@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Numerics;
 
@@ -112,16 +113,15 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Control
 							data = ((IBitElement)r).GetData(DeviceDataLevel.Software);
 							regData = "0x" + data.ToString("X");
 						}
-						// Addresses are not zero-padded here, so a sorted list puts "0x10" before
-						// "0x2".
+						// Addresses are not zero-padded here, so sorting parses them back to numbers.
 						regs.Add("0x" + r.Address.ToString("X") + " : " + r.Name + " : " + regData);
 					}
 				}
 				result = regs;
 				if (sort == true)
 				{
-					// Sorting is on by default and compares whole lines as strings.
-					result = regs.OrderBy(s => s);
+					// Sorting is on by default and orders lines by numeric address, then as strings.
+					result = regs.OrderBy(s => BigInteger.Parse("0" + s.Substring(2, s.IndexOf(' ') - 2), NumberStyles.AllowHexSpecifier)).ThenBy(s => s);
 				}
             }
 
