@@ -119,7 +119,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Control
                     bitfieldToRead.Target = value;
                     // Throws on a null value; selecting a bitfield also sets BitfieldName, which
                     // is what the lookup in DoInvokeForResult actually uses.
-                    bitfieldName = value.Name;
+                    bitfieldName = value.UniqueId;
                 }
             }
         }
@@ -216,12 +216,16 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Control
                         {
                             if (bitfield is IPagedBitField)
                             {
-                                // Unlike GetRegister, -1 is not resolved to the active page here;
-                                // a paged bitfield with no page given leaves result at its
-                                // previous value.
+                                // Unlike GetRegister, -1 is not resolved to a page index here;
+                                // a paged bitfield with no page given is read through the
+                                // unpaged GetData.
                                 if (pageIndex != -1)
                                 {
                                     result = ((IPagedBitField)bitfield).GetData(pageIndex, DeviceDataLevel.ACE_Device);
+                                }
+                                else
+                                {
+                                    result = bitfield.GetData(DeviceDataLevel.ACE_Device);
                                 }
                             }
                             else
