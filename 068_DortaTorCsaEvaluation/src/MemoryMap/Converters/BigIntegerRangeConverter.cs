@@ -98,8 +98,9 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Converters
                 // BigInteger % keeps the sign of the dividend, so below IncrementStart offset is
                 // negative.
                 BigInteger offset = (toInc - this.IncrementStart) % this.Increment;
-                // With a negative offset the step goes past the next boundary, e.g. start 10,
-                // increment 4, value 7: offset -3 gives 7+3+4 = 14, skipping 11.
+                if (offset < 0) offset += this.Increment;
+                // The offset is kept non-negative, so the step lands on the next boundary, e.g.
+                // start 10, increment 4, value 7: offset 1 gives 7-1+4 = 10.
                 BigInteger result = toInc - offset + this.Increment;
                 return result > this.Max ? this.Max : result;
             }
@@ -114,6 +115,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Converters
             try
             {
                 BigInteger offset = (toDec - this.IncrementStart) % this.Increment;
+                if (offset < 0) offset += this.Increment;
                 // On a boundary it steps a full increment down, otherwise it drops by the
                 // remainder, e.g. start 0, increment 4: 9 becomes 8, 8 becomes 4.
                 BigInteger result = offset == 0 ? toDec - this.Increment : toDec - offset;
@@ -127,9 +129,8 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Converters
 
         protected override bool IsValueIncrementallyValid(BigInteger data)
         {
-            // Absolute values are compared, so a negative value is measured from zero rather than
-            // from IncrementStart.
-            return (BigInteger.Abs(data) - BigInteger.Abs(this.IncrementStart)) % this.Increment == 0;
+            // The value is measured from IncrementStart, whatever its sign.
+            return (data - this.IncrementStart) % this.Increment == 0;
         }
     }
 }
