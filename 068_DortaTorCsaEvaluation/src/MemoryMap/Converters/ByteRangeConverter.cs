@@ -24,7 +24,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Converters
         {
             // The subtraction is done in int and the quotient truncated before being cast to one
             // byte, e.g. offset 10, scale 5, value 27 gives 3.
-            return new BigInteger(new byte[] { (byte)((data - this.DisplayOffset) / this.DisplayScale) });
+            return new BigInteger(new byte[] { (byte)((data - this.DisplayOffset) / this.DisplayScale), 0 });
         }
 
         /// <summary>
