@@ -116,9 +116,9 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Converters
 
         protected override bool IsValueIncrementallyValid(decimal data)
         {
-            // Absolute values are compared, so a negative value is checked by its distance from
-            // zero rather than from IncrementStart.
-            return (Math.Abs(data) - Math.Abs(this.IncrementStart)) % this.Increment == 0;
+            // The signed distance from IncrementStart is compared, so a negative value is checked
+            // on the same step grid as a positive one.
+            return (data - this.IncrementStart) % this.Increment == 0;
         }
     }
 }
