@@ -354,8 +354,9 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Converters
             // pass.
             data = Math.Abs(data);
 
-            // Use modulo to determine if the value is a multiple of the displayed increment.
-            return (data - incrementStart) % Increment == 0;
+            // Determine if the value is a whole number of displayed increments, allowing for floating-point rounding.
+            var steps = (data - incrementStart) / Increment;
+            return Math.Abs(steps - Math.Round(steps)) < 1e-9;
         }
     }
 }
