@@ -43,7 +43,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap
         /// <param name="pageIndex">The device memory map page index. If it's negative, the event arguments will apply to the global unpaged data.</param>
         [Obsolete("The modified levels should be specified")]
         public DeviceTargetDataChangedEventArgs(bool dataChanged, bool operationChanged, int pageIndex)
-            : this(dataChanged, operationChanged, -1, DeviceDataLevel.SoftwareData)
+            : this(dataChanged, operationChanged, pageIndex, DeviceDataLevel.SoftwareData)
         {
         }
 
