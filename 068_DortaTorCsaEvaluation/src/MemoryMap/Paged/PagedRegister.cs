@@ -272,9 +272,8 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Paged
             List<int> destinationIndices = destinationIndexCollection == null
                 ? new List<int>() : destinationIndexCollection.ToList();
 
-            // Deferred query: the notifiers are created only when enumerated, which happens after
-            // the data has been copied.
-            var enumerateNotifiers = destinationIndices.Select(x => new BitSliceChangeNotifier(Slices.OfType<IPagedBitSlice>(), x));
+            // The notifiers are created here, before the data has been copied.
+            var enumerateNotifiers = destinationIndices.Select(x => new BitSliceChangeNotifier(Slices.OfType<IPagedBitSlice>(), x)).ToList();
 
             bool changed = false;
             bool opChanged = false;
@@ -445,13 +444,13 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Paged
         /// </summary>
         private bool SetLastOperation(int pageIndex, BitOperation operation)
         {
-            // Compares against the stored history entry, not against LastOperation.
+            // Compares against the stored history entry, or against LastOperation for the active page.
             var changed = pagedOperationHistory[pageIndex] != operation;
 
             pagedOperationHistory[pageIndex] = operation;
             if (pageIndex.Equals(pagedDataStore.ActivePageIndex))
             {
-                SetLastOperation(operation);
+                changed = SetLastOperation(operation);
             }
             return changed;
         }
