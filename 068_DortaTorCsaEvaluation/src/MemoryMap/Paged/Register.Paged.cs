@@ -296,10 +296,10 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Paged
                     (info.AttributeValue("Name", string.Empty) == this.name) ||
                     (info.AttributeValue("Name", string.Empty) == this.uniqueId))  // Legacy support of storage that held the unique ID in the Name attribute.
                 {
-                    // The stored index is written straight to the field, so it is not
-                    // range-checked and registers, the selector and listeners are not notified; if
-                    // the attribute is missing the current index is kept.
-                    this.activePageIndex = info.AttributeValue("ActivePageIndex", this.activePageIndex);
+                    // The stored index goes through ActivePageIndex, so it is range-checked and
+                    // registers, the selector and listeners are notified; if the attribute is
+                    // missing the current index is kept.
+                    this.ActivePageIndex = info.AttributeValue("ActivePageIndex", this.activePageIndex);
                 }
             }
         }
