@@ -41,11 +41,11 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Standard
                 BigInteger deviceData = this.DoGetData(DeviceDataLevel.Actual);
 
                 // Dirty means the user value differs from the device value. When they match, the
-                // slice is InSync only if it also equals the map value, otherwise Default.
+                // slice is Default if it also equals the map value, otherwise InSync.
                 if (user.Equals(deviceData))
                 {
                     BigInteger map = this.DoGetData(DeviceDataLevel.Map);
-                    state = user.Equals(map) ? BitElementState.InSync : BitElementState.Default;
+                    state = user.Equals(map) ? BitElementState.Default : BitElementState.InSync;
                 }
                 else
                 {
