@@ -45,13 +45,13 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda.Serialization
         }
         public ModuleFunctionalGroup DeepCopy(string uid, string[] regUIDs, string[] fieldUIDs, string[] grpUIDs)
         {
-            if(regUIDs.Length == 0 || regUIDs.Length != this.FG_RegisterRef.Length)
+            if(regUIDs.Length != (this.FG_RegisterRef?.Length ?? 0))
             {
-                throw new System.ArgumentOutOfRangeException(regUIDs.ToString(), regUIDs.Length, "regUID.Length != " + this.FG_RegisterRef.Length);
+                throw new System.ArgumentOutOfRangeException(regUIDs.ToString(), regUIDs.Length, "regUID.Length != " + (this.FG_RegisterRef?.Length ?? 0));
             }
             var copy = this.ShallowCopy();
             copy.UID = uid;
-            if(this.FG_RegisterRef.Length != 0)
+            if(this.FG_RegisterRef != null && this.FG_RegisterRef.Length != 0)
             {
                 var rrefs = new ModuleFunctionalGroupFG_RegisterRef[this.FG_RegisterRef.Length];
                 int index = 0;
@@ -60,8 +60,9 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda.Serialization
                     rrefs[index] = entry.ShallowCopy();
                     index++;
                 }
+                copy.FG_RegisterRef = rrefs;
             }
-            if (this.FG_FieldRef.Length != 0)
+            if (this.FG_FieldRef != null && this.FG_FieldRef.Length != 0)
             {
                 var frefs = new ModuleFunctionalGroupFG_FieldRef[this.FG_FieldRef.Length];
                 int index = 0;
@@ -70,8 +71,9 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda.Serialization
                     frefs[index] = entry.ShallowCopy();
                     index++;
                 }
+                copy.FG_FieldRef = frefs;
             }
-            if (this.FG_GroupRef.Length != 0)
+            if (this.FG_GroupRef != null && this.FG_GroupRef.Length != 0)
             {
                 var grefs = new ModuleFunctionalGroupFG_GroupRef[this.FG_GroupRef.Length];
                 int index = 0;
@@ -80,6 +82,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda.Serialization
                     grefs[index] = entry.ShallowCopy();
                     index++;
                 }
+                copy.FG_GroupRef = grefs;
             }
             return copy;
         }
