@@ -115,11 +115,6 @@ public abstract class YodaBaseBitfieldFactory
                 bitField.Name = "Not set";
             }
 
-            if (string.IsNullOrWhiteSpace(bitField.UID))
-            {
-                this.ReportDataError("UID is missing");
-            }
-
             if (string.IsNullOrWhiteSpace(bitField.DefaultValue))
             {
                 this.ReportDataError("DefaultValue is missing");
