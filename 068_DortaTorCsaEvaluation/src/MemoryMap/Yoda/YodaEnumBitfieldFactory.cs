@@ -147,8 +147,8 @@ public class YodaEnumBitfieldFactory : YodaBaseBitfieldFactory
         }
 
         // This is the largest value that fits in width bits. For example, width 3 gives 7. A shift
-        // count of 32 or more wraps in C#, so widths above 31 give wrong limits.
-        int maxWidth = (1 << width) - 1;
+        // count of 32 or more wraps in C#, so widths of 31 or more use int.MaxValue instead.
+        int maxWidth = width >= 31 ? int.MaxValue : (1 << width) - 1;
         foreach (var enumElement in bitField.EnumElements)
         {
             string? swName = enumElement.SWName;
