@@ -91,7 +91,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda
             var isStraightBinary = rangeDataFormatType == RangeDataFormatType.StraightBinary;
 
             // For a width of 8 the unsigned range is 0..255. Two's complement gives -128..127.
-            // Sign magnitude gives -255..127, because the minimum is taken from the full width.
+            // Sign magnitude gives -127..127, because one bit holds the sign.
             var absoluteMax = ((BigInteger.One << width) - 1);
 
             var absoluteMin = BigInteger.Zero;
@@ -104,7 +104,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda
             else if (rangeDataFormatType == RangeDataFormatType.SignMagnitude)
             {
                 absoluteMax >>= 1;
-                absoluteMin = -((BigInteger.One << width) - 1);
+                absoluteMin = -((BigInteger.One << (width - 1)) - 1);
             }
 
             // Checks run in a fixed order: parse, then the sign rule, then the lower bound, then
@@ -218,9 +218,9 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda
             var uiScaleTrimmed = TryRemoveVerilogPrefix(bitField.UIScale, out var scaleTrimmed) ? scaleTrimmed : bitField.UIScale;
 
             double uiScale;
-            // The parse uses the current culture and only sets the default text; it does not
+            // The parse uses the invariant culture and only sets the default text; it does not
             // re-check the trimmed value against the straight-binary rule.
-            if (!double.TryParse(uiScaleTrimmed, out uiScale))
+            if (!double.TryParse(uiScaleTrimmed, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out uiScale))
             {
                 bitField.UIScale = DefaultUiScale;
                 ReportDataWarning("Invalid UIScale value, defaulted to 1. YODA format may be incorrect, only 'd is supported!.");
@@ -236,7 +236,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda
             var uiOffsetTrimmed = TryRemoveVerilogPrefix(bitField.UIOffset, out var offsetTrimmed) ? offsetTrimmed : bitField.UIOffset;
 
             double uiOffset;
-            if (!double.TryParse(uiOffsetTrimmed, out uiOffset))
+            if (!double.TryParse(uiOffsetTrimmed, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out uiOffset))
             {
                 bitField.UIOffset = DefaultUiOffset;
                 ReportDataWarning("Invalid UIOffset value, defaulted to 0. YODA format may be incorrect, only 'd is supported!.");
@@ -280,10 +280,10 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda
 
         private static IDeviceParameter DoCreatePagedBitfield(ModuleMemoryMapBitField bitField, PageGroup pageGroup, string uiOffsetTrimmed, string uiScaleTrimmed, BigInteger max, bool isSigned, int width, BigInteger min, BigInteger increment, BigInteger incStart, RangeDataFormatType rangeDataFormatType)
         {
-            // No sign style is allowed, so a negative offset or scale here throws a
-            // FormatException.
-            var displayOffset = double.Parse(uiOffsetTrimmed, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.InvariantCulture);
-            var displayScale = double.Parse(uiScaleTrimmed, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.InvariantCulture);
+            // A leading sign is allowed, so a negative offset or scale is accepted for signed
+            // formats.
+            var displayOffset = double.Parse(uiOffsetTrimmed, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.InvariantCulture);
+            var displayScale = double.Parse(uiScaleTrimmed, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.InvariantCulture);
 
             var displayMax = ((double)max * displayScale) + displayOffset;
 
@@ -328,7 +328,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda
                 // rounding them through double.
                 var offsetText = TryRemoveVerilogPrefix(bitField.UIOffset, out var offset) ? offset : bitField.UIOffset;
                 var scaleText = TryRemoveVerilogPrefix(bitField.UIScale, out var scale) ? scale : bitField.UIScale;
-                var decimalRangeConverter = new DecimalRangeConverter(width, min, max, increment, incStart, decimal.Parse(offsetText, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.InvariantCulture), decimal.Parse(scaleText, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.InvariantCulture), GetPrefix(bitField.UIPrefix), GetUnit(bitField.UIUnits), rangeDataFormatType);
+                var decimalRangeConverter = new DecimalRangeConverter(width, min, max, increment, incStart, decimal.Parse(offsetText, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.InvariantCulture), decimal.Parse(scaleText, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.InvariantCulture), GetPrefix(bitField.UIPrefix), GetUnit(bitField.UIUnits), rangeDataFormatType);
 
                 return CreateBitField(bitField, width, decimalRangeConverter, pageGroup);
             }
