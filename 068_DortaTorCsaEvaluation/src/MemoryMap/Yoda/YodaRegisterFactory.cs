@@ -78,8 +78,8 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda
         private static string CheckForUnspecified(string value, int address)
         {
             var valueToReturn = value;
-            // Any value containing an x in either case counts as unspecified, not just a lone "x".
-            if (value == "Unspecified" || value.Contains("X", ignoreCase: true))
+            // Only a lone x in either case counts as unspecified, so hex values with an 0x prefix are kept.
+            if (value == "Unspecified" || value == "x" || value == "X")
             {
                 TraceLogger.WriteLine($"The Yoda default value for register address {address.ToString()} is not specified and is substituted with '0'");
                 valueToReturn = "0";
