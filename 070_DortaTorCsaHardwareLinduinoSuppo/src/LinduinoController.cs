@@ -503,7 +503,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport
 									ackData = port.ReadLine();
 
                                 stopWatch.Stop();
-								TraceLogger.WriteLine("Time for Linduino int {0}ms", stopWatch.Elapsed.Milliseconds);
+								TraceLogger.WriteLine("Time for Linduino int {0}ms", stopWatch.ElapsedMilliseconds);
 							}
 							catch (TimeoutException)
 							{
@@ -675,9 +675,17 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport
             {
                 // Wait returns true if the event is set within 100 ms, so a re-lock in that window
                 // keeps the port open.
-                if (lazyCloseCanceller.Wait(100))
+                try
                 {
-                    // Close was cancelled
+                    if (lazyCloseCanceller.Wait(100))
+                    {
+                        // Close was cancelled
+                        return;
+                    }
+                }
+                catch (ObjectDisposedException)
+                {
+                    // Controller was disposed, which already closed the port
                     return;
                 }
 
@@ -686,7 +694,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport
                 lock (this.syncObj)
                 {
                     // Double-check we weren't cancelled while waiting for lock
-                    if (lazyCloseCanceller.IsSet)
+                    if (this.disposed || lazyCloseCanceller.IsSet)
                     {
                         return;
                     }
