@@ -167,7 +167,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport
                 // Explicit ports absent from the registry are keyed by their own port name, so
                 // later Key == Value marks them as configured rather than detected.
                 explicitPorts.Select(p => p.PortName)
-                    .Where(p => !regPorts.ContainsKey(p))
+                    .Where(p => !regPorts.ContainsKey(p) && !regPorts.Values.Any(v => v.EqualsOrdinal(p, true)))
                     .ForEach(p => regPorts.Add(p, p));
 
                 foreach (var port in regPorts)
@@ -404,17 +404,15 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport
                 // starts with it.
                 var controller = string.IsNullOrWhiteSpace(hardwareId) ? null : realControllers.FirstOrDefault(c => c.HardwareId.StartsWithOrdinal(hardwareId));
 
-                // A known device changing state is removed directly; anything else, including
-                // arrivals, waits for a refresh 100 ms later.
+                // A known device changing state is removed directly; a refresh 100 ms later then
+                // attaches whatever is present, including arrivals.
                 if (controller != null)
                 {
                     realControllers.Remove(controller);
                     Detach(controller);
                 }
-                else
-                {
-                    asyncRefresher.Change(100, Timeout.Infinite);
-                }
+
+                asyncRefresher.Change(100, Timeout.Infinite);
             }
         }
 
