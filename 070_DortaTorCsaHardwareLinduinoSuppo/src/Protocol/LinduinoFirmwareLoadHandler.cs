@@ -162,6 +162,11 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
                 // Programming is allowed 30 seconds. If the process is still running after that,
                 // it is treated as a failure.
                 var success = avrDudeProcess.WaitForExit(30000);
+                if (success)
+                {
+                    // Waits for the redirected output callbacks to finish.
+                    avrDudeProcess.WaitForExit();
+                }
 
                 if (success && avrDudeProcess.ExitCode == 0)
                 {
@@ -199,7 +204,11 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
                 avrDudeProcess.ErrorDataReceived -= handler;
                 avrDudeProcess.OutputDataReceived -= handler;
                 // Captured avrdude output is traced on both success and failure.
-                outputLines.ForEach(line => TraceLogger.WriteLine(line));
+                lock (outputLines)
+                {
+                    outputLines.ForEach(line => TraceLogger.WriteLine(line));
+                }
+                avrDudeProcess.Dispose();
                 this.Port.ReadTimeout = reset_timeout;
                 Port.DtrEnable = false;
                 // The port is left open in every case, including when avrdude failed, so later
