@@ -57,14 +57,14 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
 
                                                      if (Port == 0)
                                                      {
-                                                         // Port 0 data is limited to 0 through 31. Port 1
+                                                         // Port 0 data is limited to 0 through 63. Port 1
                                                          // data is limited to 0 or 1. No other port number
                                                          // gets a range check.
-                                                         if (data > 31 || data < 0)
+                                                         if (data > 63 || data < 0)
                                                          {
                                                              return new ValidationResult(ValidationMessageType.Error,
                                                                                          ValidationMessageCode.ValueInvalid,
-                                                                                         "The data must be less than '0x1F' or greater than '0'");
+                                                                                         "The data must be less than '0x3F' or greater than '0'");
                                                          }
                                                      }
 
