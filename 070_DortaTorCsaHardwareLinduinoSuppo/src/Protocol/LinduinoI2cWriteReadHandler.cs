@@ -218,12 +218,12 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
             // This is the 7-bit address with the write bit clear. Example: 0x50 is sent as "A0".
             builder.AppendFormat("{0:X2}", (this.SlaveAddress << 1));
 
-            for (var i = 0; i < this.WriteBytes.Length; i++)
+            for (var i = 0; i < Math.Min(this.WriteCount, this.WriteBytes.Length); i++)
             {
                 // When the command nears bufferSize, the chunk is closed with "Z", sent, and its
                 // reply is checked for a NACK before more bytes are added. This keeps each chunk
                 // within the controller's buffer.
-                if (builder.Length >= (bufferSize - 1))
+                if (builder.Length >= (bufferSize - 4))
                 {
                     builder.Append("Z");
                     port.Write(builder.ToString());
