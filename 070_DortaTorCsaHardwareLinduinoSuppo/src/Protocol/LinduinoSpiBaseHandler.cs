@@ -94,7 +94,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
         /// <inheritdoc />
         protected override void CreateValidators()
         {
-            // Snaps the clock to one of four supported rates by range: 2 MHz and above gives 4
+            // Snaps the clock to one of four supported rates by range: above 2 MHz gives 4
             // MHz; above 1 MHz up to 2 MHz gives 2 MHz; above 500 kHz up to 1 MHz gives 1 MHz;
             // anything else, including zero and negative values, gives 500 kHz. For example, 1.5
             // MHz is coerced to 2 MHz.
@@ -103,9 +103,8 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
             {
                 int serialClock = item.GetValue<int>();
 
-                // Exactly 2 MHz lands in this branch and is coerced to 4 MHz, so 2 MHz is never
-                // accepted as set.
-                if (serialClock >= 2000000)
+                // Rates above 2 MHz land in this branch and are coerced to 4 MHz.
+                if (serialClock > 2000000)
                 {
                     return (serialClock == 4000000) ? ValidationResult.Success : new CoercedValidationResult("Clock frequency set to 4MHz", 4000000);
                 }
@@ -169,8 +168,17 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
             else
             {
                 // Words wider than 8 bytes are parsed as BigInteger, whose ToByteArray is also
-                // little-endian but sized to the value rather than to the word.
-                return (res) => BigInteger.Parse(res, NumberStyles.AllowHexSpecifier).ToByteArray();
+                // little-endian but sized to the value, so it is padded to at least the word size.
+                // The leading "0" keeps a set top bit from parsing as a negative value.
+                return (res) =>
+                {
+                    byte[] bytes = BigInteger.Parse("0" + res, NumberStyles.AllowHexSpecifier).ToByteArray();
+                    if (bytes.Length < bytesPerReadWord)
+                    {
+                        Array.Resize(ref bytes, bytesPerReadWord);
+                    }
+                    return bytes;
+                };
             }                      
         }
 
