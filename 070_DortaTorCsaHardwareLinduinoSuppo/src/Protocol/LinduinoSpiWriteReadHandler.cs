@@ -72,7 +72,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
             var dataPerWordBytes = (int)Math.Ceiling((double)this.BitsPerTransfer / 8.0);
             var dataPerWriteWordByte = (int)Math.Ceiling((double)this.BitsPerWriteWord / 8.0);
             var dataPerReadWordByte = (int)Math.Ceiling((double)this.BitsPerReadWord / 8.0);
-            readBytes = new byte[(int)Math.Ceiling((double)this.BitsPerTransfer / 8.0) * this.ReadWordCount];
+            readBytes = new byte[dataPerReadWordByte * this.ReadWordCount];
 
             
             var writeParser = this.GetResponseParser(dataPerWordBytes);
