@@ -64,8 +64,11 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Settings
         {
             get
             {
-                int BaudRate = 115200;
-                int.TryParse(defaultBaudrate.Value, out BaudRate);
+                int BaudRate;
+                if (!int.TryParse(defaultBaudrate.Value, out BaudRate))
+                {
+                    BaudRate = 115200;
+                }
                 return BaudRate;
             }
             set { defaultBaudrate.Value = value.ToString(); }
@@ -74,8 +77,11 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Settings
         {
             get
             {
-                int bufferSize = 64;
-                int.TryParse(defaultBufferSize.Value, out bufferSize);
+                int bufferSize;
+                if (!int.TryParse(defaultBufferSize.Value, out bufferSize))
+                {
+                    bufferSize = 64;
+                }
                 return bufferSize;
             }
             set { defaultBufferSize.Value = value.ToString(); }
@@ -251,6 +257,8 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Settings
                 portSetting.Items.GetSetting("Number").RunIfType<ConfigurationSetting>(x => x.SetUnserializedProperties(Widgets.TextBox, portNumberValidator));
                 portSetting.Items.GetSetting("Baudrate").RunIfType<ConfigurationSetting>(x => x.SetUnserializedProperties(Widgets.TextBox, baudrateValidator));
                 portSetting.Items.GetSetting("Enabled").RunIfType<ConfigurationSetting>(x => x.SetUnserializedProperties(Widgets.CheckBox, new EmptyValidator<bool>()));
+                portSetting.Items.GetSetting("Buffer Size").RunIfType<ConfigurationSetting>(x => x.SetUnserializedProperties(Widgets.TextBox, new EmptyValidator<int>()));
+                portSetting.Items.GetSetting("Protocol").RunIfType<ConfigurationSetting>(x => x.SetUnserializedProperties(Widgets.ComboBox, protocolValidator));
             }
         }
         
