@@ -428,7 +428,7 @@ namespace Chip.AD9154
                 {
                     var degrees = provider.GetFirst<double>();
                     // Example: 7 degrees gives 7 / 14 * 4096 = 2048.
-                    var phaseHex = (BigInteger)Math.Round(degrees / 14 * Math.Pow(2, 12), 0, MidpointRounding.AwayFromZero);
+                    var phaseHex = (BigInteger)Math.Min(Math.Round(degrees / 14 * Math.Pow(2, 12), 0, MidpointRounding.AwayFromZero), Math.Pow(2, 12) - 1);
                     consumer.SetFirst(phaseHex);
                 });
         }
