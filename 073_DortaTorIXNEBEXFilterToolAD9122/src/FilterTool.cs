@@ -110,7 +110,7 @@ namespace DortaTor.IXNEBEX.FilterTool.AD9122
             double[] filter1_spectrum = new double[0];
             double[] filter2_spectrum = new double[0];
             double[] filter3_spectrum = new double[0];
-            double spectrum_freq_inc = 0;
+            double spectrum_freq_inc = numericEdit_afterFilter1freq.Value / filter1_output.Length;
             if (checkBox_filter1_enable.Checked == true)          // Post this state to the screen
             {
                 double[] amplitudes;
@@ -332,7 +332,7 @@ namespace DortaTor.IXNEBEX.FilterTool.AD9122
             }
             waveformPlot_sinx.PlotY(sinxresponse, -8 * numericEdit_sampleFrequency.Value, spectrum_freq_inc);
 
-            if (comboBox_dataSource.SelectedIndex > 0)
+            if (comboBox_dataSource.SelectedIndex > 0 && !((((string)comboBox_dataSource.SelectedItem) == "I Data Vector" && IDataVector == null) || (((string)comboBox_dataSource.SelectedItem) == "Q Data Vector" && QDataVector == null)))
             {
                 if (((string)comboBox_dataSource.SelectedItem) == "I Data Vector")
                 {
@@ -356,9 +356,10 @@ namespace DortaTor.IXNEBEX.FilterTool.AD9122
                 double[] amplitudes;
                 double[] phases;
                 double[] rawspectrum;
-                // This overwrites spectrum_freq_inc. The passband search and the overall plot
-                // below then use this data spectrum's bin spacing instead of filter 1's.
-                Measurements.AmplitudePhaseSpectrum(data, false, (2 / numericEdit_samplerate.Value), out amplitudes, out phases, out spectrum_freq_inc);
+                double data_freq_inc;
+                // The data spectrum keeps its own bin spacing, so the passband search and the
+                // overall plot below still use filter 1's.
+                Measurements.AmplitudePhaseSpectrum(data, false, (2 / numericEdit_samplerate.Value), out amplitudes, out phases, out data_freq_inc);
                 rawspectrum = new double[amplitudes.Length * 32];
                 // Pads the spectrum with -infinity on both sides, 16 times its length each side,
                 // so it sits at the right of centre on the shared axis that starts at -8 times the
@@ -376,7 +377,7 @@ namespace DortaTor.IXNEBEX.FilterTool.AD9122
                 {
                     rawspectrum[j] = Double.NegativeInfinity;
                 }
-                waveformPlot_data.PlotY(rawspectrum, -8 * numericEdit_sampleFrequency.Value, spectrum_freq_inc);
+                waveformPlot_data.PlotY(rawspectrum, -8 * numericEdit_sampleFrequency.Value, data_freq_inc);
             }
 
             // Overall response WITHOUT sin(x)/x response
