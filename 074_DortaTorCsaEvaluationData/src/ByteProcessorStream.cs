@@ -127,6 +127,11 @@ namespace DortaTor.Csa.Evaluation.Data
                 throw new System.IO.IOException("The streaming operation was cancelled!");
             }
 
+            if (count == 0)
+            {
+                return;
+            }
+
             // The processor takes whole arrays, so any slice is copied into an exactly sized array
             // first; for example offset 4 and count 10 on a 64-byte buffer gives a new 10-byte
             // array.
