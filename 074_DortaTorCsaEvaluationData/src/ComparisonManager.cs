@@ -236,7 +236,7 @@ namespace DortaTor.Csa.Evaluation.Data
             // The out value is always a new data set, even when the method returns false.
             replacedDataSet = new DataSet();
 
-            if (readOnlySample != null)
+            if (readOnlySample != null && readOnlySample.Any())
             {
                 replacedDataSet.Name = readOnlyDataSet.Name;
                 foreach (var sample in readOnlySample)
@@ -273,7 +273,7 @@ namespace DortaTor.Csa.Evaluation.Data
                     if (seriesName.EqualsOrdinal(name, true) || complex && seriesName.StartsWithOrdinal(name, true))
                     {
                         // Captured through the closure; the last sample that matches wins.
-                        dataSetSourcePath = s.DataHistory.FirstOrDefault().SourcePath;
+                        dataSetSourcePath = s.DataHistory.FirstOrDefault()?.SourcePath;
                         return true;
                     }
                     return false;
