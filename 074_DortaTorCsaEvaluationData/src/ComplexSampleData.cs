@@ -185,7 +185,7 @@ namespace DortaTor.Csa.Evaluation.Data
         {
             if (valueType.Equals(ComplexSample.InPhase))
             {
-                return base.GetData(index * 2);
+                return IsComplex ? base.GetData(index * 2) : base.GetData(index);
             }
             else
             {
