@@ -559,7 +559,7 @@ namespace DortaTor.Csa.Evaluation.Data
             // fallback it tries the en-US general "G" form, read as UTC. The "o" form also accepts
             // strings carrying an offset and converts them to UTC.
             return DateTime.TryParseExact(value, "o", DateTimeFormatInfo.InvariantInfo, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out date) ||
-                   DateTime.TryParseExact(value, "G", new CultureInfo("en-US"), DateTimeStyles.AssumeUniversal, out date);
+                   DateTime.TryParseExact(value, "G", new CultureInfo("en-US"), DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out date);
         }
 
         private DateTime GetDateTime(object value)
