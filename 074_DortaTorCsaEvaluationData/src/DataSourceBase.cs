@@ -165,6 +165,10 @@ namespace DortaTor.Csa.Evaluation.Data
                         // available and maxCount 1000 gives 500.
                         int count = (int)Math.Min(ContinuousDataItemCount, maxCount);
                         ret = DoPullData(count, sourceFilter);
+                        if (ContinuousDataItemCount > 0)
+                        {
+                            SignalDataAvailable();
+                        }
                     }
                 }
                 catch (System.Exception ex)
