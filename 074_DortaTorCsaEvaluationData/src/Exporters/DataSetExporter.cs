@@ -84,10 +84,16 @@ namespace DortaTor.Csa.Evaluation.Data.Exporters
             {
                 var sourceSeries = data.SeriesSources.Where((ss) => !data.IsFiltered(ss, typeId)).ToArray();
                 // Picks the type of the first non-null series; if every source is filtered or
-                // empty, First throws.
-                var dataTypeToExport = sourceSeries.Select((s) => data.GetSeries<object>(s, typeId))
-                                                   .Where((d) => d != null)
-                                                   .First().GetType().StripProxyTypes();
+                // empty, the type is skipped with a log entry.
+                var firstSeries = sourceSeries.Select((s) => data.GetSeries<object>(s, typeId))
+                                              .Where((d) => d != null)
+                                              .FirstOrDefault();
+                if(firstSeries == null)
+                {
+                    TraceLogger.WriteLine("No series found with type ID: {0} in DataSet={1}", typeId, data.Name);
+                    continue;
+                }
+                var dataTypeToExport = firstSeries.GetType().StripProxyTypes();
                 var preferredExt = series;
                 // The samples format only covers raw samples, so other series types are written as
                 // csv.
