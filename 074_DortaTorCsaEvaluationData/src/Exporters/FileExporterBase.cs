@@ -286,11 +286,21 @@ namespace DortaTor.Csa.Evaluation.Data.Exporters
             // Directory.Move also moves files, and it keeps the move a rename on the same volume.
             Directory.Move(actualPath, appendPath);
             GZipStream stream = new GZipStream(new FileStream(actualPath, FileMode.Create, FileAccess.Write), CompressionMode.Compress);
-            using (GZipStream previous = new GZipStream(new FileStream(appendPath, FileMode.Open, FileAccess.Read), CompressionMode.Decompress))
+            try
             {
-                // The old content is decompressed and recompressed into the new stream before the
-                // caller writes. The result is one continuous gzip stream holding both parts.
-                previous.CopyTo(stream);
+                using (GZipStream previous = new GZipStream(new FileStream(appendPath, FileMode.Open, FileAccess.Read), CompressionMode.Decompress))
+                {
+                    // The old content is decompressed and recompressed into the new stream before the
+                    // caller writes. The result is one continuous gzip stream holding both parts.
+                    previous.CopyTo(stream);
+                }
+            }
+            catch
+            {
+                stream.Dispose();
+                File.Delete(actualPath);
+                Directory.Move(appendPath, actualPath);
+                throw;
             }
 
             File.Delete(appendPath);
@@ -300,14 +310,19 @@ namespace DortaTor.Csa.Evaluation.Data.Exporters
         private String CreateUniqueFileName(String actualPath)
         {
             String extension = Path.GetExtension(actualPath);
+            if (extension.Equals(".gz", StringComparison.InvariantCultureIgnoreCase))
+            {
+                extension = Path.GetExtension(Path.ChangeExtension(actualPath, null)) + extension;
+            }
+
             // The loop repeats until no file exists at the candidate path.
             while (File.Exists(actualPath))
             {
                 // The extension is removed before renaming so the suffix lands before it. It is
                 // added back afterwards, so "data.csv" can become a renamed "data" plus ".csv".
-                String sanitizedPath = Path.ChangeExtension(actualPath, String.Empty).TrimEnd('.');
+                String sanitizedPath = actualPath.Substring(0, actualPath.Length - extension.Length);
                 String uniquePath = uniqueNamer.CheckAndRename(sanitizedPath);
-                actualPath = Path.ChangeExtension(uniquePath, extension);
+                actualPath = uniquePath + extension;
             }
 
             return actualPath;
