@@ -40,9 +40,12 @@ namespace DortaTor.Csa.Evaluation.Data.Exporters
                 AddExportMethod<ComplexSampleData>(formatName, formatName.Split('-').Last());
             }
 
-            // This overwrites any format already present in the shared settings, so the first
+            // A format already chosen in the shared settings is kept; otherwise the first
             // format becomes the default.
-            settings.Format = FormatNames.First();
+            if (!FormatNames.Contains(settings.Format))
+            {
+                settings.Format = FormatNames.First();
+            }
         }
 
         /// <summary>
