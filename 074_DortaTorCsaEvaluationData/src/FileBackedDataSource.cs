@@ -387,8 +387,8 @@ namespace DortaTor.Csa.Evaluation.Data
             }
 
             // In streaming mode a new stub with a tag that already exists joins the end of that
-            // tag's last chain instead of becoming a new entry. A zero-byte stub is dropped, but
-            // its buffer or file is not released.
+            // tag's last chain instead of becoming a new entry. A zero-byte stub is dropped, and
+            // its buffer or file is released.
             if (IsStreaming)
             {
                 var current = stubList.LastOrDefault();
@@ -399,6 +399,10 @@ namespace DortaTor.Csa.Evaluation.Data
                     {
                         current.Last().Next = stub;
                     }
+                    else if (!stub.IsCached)
+                    { ReleaseFile(stub.FilePath, stub.TotalBytes); }
+                    else
+                    { ReleaseBuffer(stub.RawData); }
                     return;
                 }
             }
@@ -457,7 +461,7 @@ namespace DortaTor.Csa.Evaluation.Data
         }
         private long CalcCacheSize()
         {
-            return sampleDataStubs.Values.SelectMany(l => l).Where(s => s.IsCached).Sum(s => s.TotalBytes);
+            return sampleDataStubs.Values.SelectMany(l => l).SelectMany(s => s).Where(s => s.IsCached).Sum(s => s.TotalBytes);
         }
 
         public abstract IDataMetaInformation GenerateMetaInfo();
@@ -529,7 +533,7 @@ namespace DortaTor.Csa.Evaluation.Data
             var fileStream = File.OpenWrite(FilePath);
 
             if (append)
-            { fileStream.Seek(ConsumedBytes, SeekOrigin.Begin); }
+            { fileStream.Seek(0, SeekOrigin.End); }
 
             return fileStream;
         }
