@@ -218,6 +218,7 @@ namespace DortaTor.Csa.Evaluation.Data
                 // Each descriptor is removed by equality once per occurrence, so a descriptor also
                 // declared by another formatter loses only one of its entries.
                 remove.Key.SupportedFormats.ToList().ForEach(f => this.fileFormats.Remove(f));
+                this.factory.Release(remove.Key);
             }
 
             // Always reports success, even when no cached instance carried this extension id.
