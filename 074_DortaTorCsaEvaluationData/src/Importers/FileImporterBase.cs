@@ -119,10 +119,10 @@ namespace DortaTor.Csa.Evaluation.Data.Importers
 
 
             // Any extension ending in "gz" (case-insensitive) is opened through a decompressing
-            // stream; the file itself is opened read/write.
+            // stream; the file itself is opened for reading.
             if (ext.EndsWith("gz", true, CultureInfo.InvariantCulture))
             {
-                return new GZipStream(new FileStream(pathName, FileMode.Open, FileAccess.ReadWrite), System.IO.Compression.CompressionMode.Decompress);
+                return new GZipStream(new FileStream(pathName, FileMode.Open, FileAccess.Read, FileShare.Read), System.IO.Compression.CompressionMode.Decompress);
             }
 
 
@@ -130,7 +130,7 @@ namespace DortaTor.Csa.Evaluation.Data.Importers
             pathName = Path.ChangeExtension(pathName, ext);
 
 
-            return new FileStream(pathName, FileMode.Open, FileAccess.ReadWrite);
+            return new FileStream(pathName, FileMode.Open, FileAccess.Read, FileShare.Read);
         }
 
 
