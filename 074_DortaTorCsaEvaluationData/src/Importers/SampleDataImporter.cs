@@ -411,7 +411,7 @@ namespace DortaTor.Csa.Evaluation.Data.Importers
             metaFiles = files.Select(f =>
             {
                 var fileName = Path.GetFileName(f);
-                var pathExt = CsvOrMeta(fileName, "_meta", ImportSettings.Path);
+                var pathExt = CsvOrMeta(fileName, "_meta", Environment.ExpandEnvironmentVariables(ImportSettings.Path));
                 var cleanedPath = CleanPath(fileName, "_meta");
                 var metaPath = Path.Combine(Environment.ExpandEnvironmentVariables(ImportSettings.Path), Path.GetFileNameWithoutExtension(cleanedPath) + pathExt);
                 if (!File.Exists(metaPath))
