@@ -1057,16 +1057,18 @@ namespace DortaTor.Csa.Evaluation.Data
         {
             using (var sampleEnumerator = samples.GetEnumerator())
             {
-                // Exactly expected values are yielded, whatever the source length. The result of
-                // MoveNext is not checked, so a shorter source yields Current past its end instead
-                // of stopping.
+                // Exactly expected values are yielded. A shorter source fails at the index of the
+                // first missing value.
                 for (long i = 0; i < expected; i++)
                 {
                     try
                     {
                         // A failure raised while pulling a value is rethrown with the zero-based
                         // index i, so the caller can see which sample failed.
-                        sampleEnumerator.MoveNext();
+                        if (!sampleEnumerator.MoveNext())
+                        {
+                            throw new InvalidOperationException("The sample source ended before the expected sample count.");
+                        }
                     }
                     catch (Exception ex)
                     {
