@@ -116,7 +116,10 @@ namespace DortaTor.Csa.Evaluation.Data.Transactions
                 // Context's parent must provide component info; a parent without it throws an
                 // invalid cast here.
                 var ctx = (IComponentInfoProvider)Context.Parent;
-                s.Mode = ExportMode;
+                if(Directory.Exists(ExportPath))
+                {
+                    s.Mode = ExportMode;
+                }
                 s.SourceComponentId = ctx.Info.ComponentId;
                 // Only a single series type can be selected; blank or "all" leaves the selection
                 // empty so every series is exported.
