@@ -27,6 +27,8 @@ namespace Board.AD9694
         /// </summary>
         public ChipBase FpgaChip { get; private set; }
 
+        private ControllerBoardBase subscribedController;
+
         /// <summary>
         /// Initializes a new instance of the <see cref="AD9694Board"/> class.
         /// </summary>
@@ -54,10 +56,14 @@ namespace Board.AD9694
         /// <param name="connected">The connector on another object to which the local is connected.</param>
         protected override void OnConnectionChanged(IEvalConnector local, IEvalConnector connected)
         {
-            // Each connection change adds another CollectionChanged subscription to the first
-            // controller board under the same parent, so repeated connections make the handler run
-            // more than once per change.
+            // Each connection change moves the single CollectionChanged subscription to the first
+            // controller board under the same parent.
             ControllerBoardBase parent = Parent.Children.OfType<ControllerBoardBase>().FirstOrDefault();
+            if (subscribedController != null)
+            {
+                subscribedController.CollectionChanged -= OnControllerCollectionChanged;
+            }
+            subscribedController = parent;
             if (parent != null)
             {
                 // Binding waits for the controller's collection to change, because its child
