@@ -149,9 +149,11 @@ namespace Board.AD9694.Sequences
                         TransactionManager.ExecuteTransaction(writer);
                         reader.Address = 0x577;
                         TransactionManager.ExecuteTransaction(reader);
+                        if (ReadFailed(initBuses)) return;
                         int aData = (int)reader.Result;
                         reader.Address = 0x11B;
                         TransactionManager.ExecuteTransaction(reader);
+                        if (ReadFailed(initBuses)) return;
 
                         int aClk = (int)reader.Result;
                         SetState("AB-PLL_lock", aData, 7);
@@ -161,9 +163,11 @@ namespace Board.AD9694.Sequences
                         TransactionManager.ExecuteTransaction(writer);
                         reader.Address = 0x577;
                         TransactionManager.ExecuteTransaction(reader);
+                        if (ReadFailed(initBuses)) return;
                         int bData = (int)reader.Result;
                         reader.Address = 0x11B;
                         TransactionManager.ExecuteTransaction(reader);
+                        if (ReadFailed(initBuses)) return;
 
                         int bClk = (int)reader.Result;
                         SetState("CD-PLL_lock", bData, 7);
@@ -219,6 +223,18 @@ namespace Board.AD9694.Sequences
             var status = chip.Parameters.FindParameter<bool>(name);
             // The named status flag is set from one bit, e.g. val=0x80, bit=7 gives true.
             status.Data = (val & (1 << bit)) != 0;
+        }
+
+        private bool ReadFailed(int initBuses)
+        {
+            // On a failed read the channel pair selection is put back and no further flags are set.
+            if (!reader.HasException)
+            {
+                return false;
+            }
+            writer.Data = initBuses;
+            TransactionManager.ExecuteTransaction(writer);
+            return true;
         }
 
         private void CheckImage()
