@@ -156,8 +156,11 @@ namespace EvalDAC.Blocks
           this.NodeVectors[i].SampleRate = 0;
         }
       }
-      this.EvalBoard.DataFilesI = this.NodeVectors.ToArray();
-      this.EvalBoard.DataFilesQ = this.NodeVectors.ToArray();
+      if (this.EvalBoard != null)
+      {
+        this.EvalBoard.DataFilesI = this.NodeVectors.ToArray();
+        this.EvalBoard.DataFilesQ = this.NodeVectors.ToArray();
+      }
 
       return true;
     }
@@ -178,6 +181,11 @@ namespace EvalDAC.Blocks
       var notificationReceiver = new InvisibleNotificationReceiver();
       notificationReceiver.DeviceChange += usb_DeviceChange;
       notificationReceiver.Show();
+      this.Disposed += (s, args) =>
+      {
+        notificationReceiver.DeviceChange -= usb_DeviceChange;
+        notificationReceiver.Dispose();
+      };
 
     }
 
@@ -298,6 +306,8 @@ namespace EvalDAC.Blocks
       // Clear first so that only the selected device's control is shown.
       this.panel_container.Controls.Clear();
       var uiControl = ((ConnectedDevice)toolStripComboBox_connectedDevices.SelectedItem).control;
+      uiControl.SizeChanged -= ui_SizeChanged;
+      uiControl.EvaluationBoardChanged -= ui_EvaluationBoardChanged;
       uiControl.SizeChanged += ui_SizeChanged;
       uiControl.EvaluationBoardChanged += ui_EvaluationBoardChanged;
       this.panel_container.Controls.Add(uiControl);
