@@ -420,7 +420,7 @@ namespace EvalDAC.Blocks
                     int[] raw = this.device.Rx.Receive();
                     // Samples arrive interleaved as A,B,A,B; each output gets half the raw length.
                     // For an odd length the integer division drops one slot, so the loop reads
-                    // raw[i + 1] past the end on the last pair and the catch-all swallows the
+                    // raw[i + 1] past the end on the last pair and the catch-all reports the
                     // error.
                     double[] channelA = new double[raw.Length / 2];
                     double[] channelB = new double[raw.Length / 2];
@@ -454,8 +454,8 @@ namespace EvalDAC.Blocks
                     outputA.set_SampleFreq(Constants.FreqUnits.Hz, this.SampleFrequency);
                     outputB.set_SampleFreq(Constants.FreqUnits.Hz, this.SampleFrequency);
                     this._output_samples = new WireData[] { outputA, outputB };
-                    // The previous status is restored only on success; after an exception the busy
-                    // or error message stays up.
+                    // The previous status is restored only on success; after an exception the error
+                    // message stays up.
                     base.StatusNotify.SetMessage(previous);
                     success = true;
                 }
@@ -464,8 +464,9 @@ namespace EvalDAC.Blocks
             {
                 base.StatusNotify.SetMessage(new StatusMessage("DPGI/O Data Capture: " + exception.Message, StatusConstants.Error));
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                base.StatusNotify.SetMessage(new StatusMessage("DPGI/O Data Capture: " + exception.Message, StatusConstants.Error));
             }
             return success;
         }
