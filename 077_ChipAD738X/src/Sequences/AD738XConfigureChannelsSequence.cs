@@ -138,7 +138,7 @@ namespace Chip.AD738X.Sequences
 						{
 							captureDevice.GlobalCaptureSettings.Resolution = 16;
 							captureDevice.GlobalCaptureSettings.BytesPerSample = 2;
-							captureDevice.ChannelConfiguration.ChannelSequence = new DeviceDataSource[4] { adc0Chan0, adc0Chan1, adc1Chan0, adc1Chan1 };
+							captureDevice.ChannelConfiguration.ChannelSequence = new DeviceDataSource[4] { adc0Chan0, nullChannel, adc1Chan0, nullChannel };
 							if (captureDevice.connectedBoard == "AD7386" || captureDevice.connectedBoard == "AD7388")
 							{
 								if ((int)captureDevice.Parameters["SEQ"].Data == 1)
@@ -147,10 +147,9 @@ namespace Chip.AD738X.Sequences
 								}
 								else if ((int)captureDevice.Parameters["CH"].Data == 1)
 								{
-									// With CH set, the order puts the second channel of each ADC
-									// before the first, so the first and second channels swap
-									// slots.
-									captureDevice.ChannelConfiguration.ChannelSequence = new DeviceDataSource[4] { adc0Chan1, adc0Chan0, adc1Chan1, adc1Chan0 };
+									// With CH set, only the second channel of each ADC is captured,
+									// each followed by a null slot.
+									captureDevice.ChannelConfiguration.ChannelSequence = new DeviceDataSource[4] { adc0Chan1, nullChannel, adc1Chan1, nullChannel };
 								}
 							}
 						}
