@@ -503,6 +503,12 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
                 {
                     label_configVersion.Text = "";
                     comboBox_portConfiguration.Enabled = true;
+                    comboBox_evalBoard.Enabled = true;
+                    checkBox_hideDisconnected.Enabled = true;
+                    button_advancedDebug.Enabled = true;
+                    button_viewMemory.Enabled = true;
+                    EvalBoard.Enabled = true;
+                    comboBox_multiBoardSync.Enabled = true;
                 }
             }
             else
@@ -544,7 +550,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
         }
         /// <summary>
         /// Undoes the lock set in comboBox_portConfiguration_SelectionChangeCommitted and shows the
-        /// loaded version and build date. button_viewMemory is not re-enabled here.
+        /// loaded version and build date.
         /// </summary>
         private void doneLoadConfig(System.Version ConfigVersion, DateTime ConfigBuildDate)
         {
@@ -554,6 +560,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
             EvalBoard.Enabled = true;
             checkBox_hideDisconnected.Enabled = true;
             button_advancedDebug.Enabled = true;
+            button_viewMemory.Enabled = true;
             comboBox_evalBoard.Enabled = true;
             comboBox_portConfiguration.Enabled = true;
             // IndexOf returns -1 when the device's mode text is not one of the designer items, and
@@ -576,8 +583,10 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
             // StopCommunicating reads true while the modal debug form is open. ShowDialog blocks
             // until that form closes.
             stopCommunication = true;
-            Form_advancedDebug adv = new Form_advancedDebug(device);
-            adv.ShowDialog(this);
+            using (Form_advancedDebug adv = new Form_advancedDebug(device))
+            {
+                adv.ShowDialog(this);
+            }
             stopCommunication = false;
         }
 
@@ -642,15 +651,21 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
         {
             try
             {
-                // Any exception from the memory view is swallowed. If one is thrown before the
-                // flag is reset, StopCommunicating stays true.
+                // Any exception from the memory view is reported, and the flag is reset either
+                // way.
                 stopCommunication = true;
-                Form_viewMemory adv = new Form_viewMemory(device);
-                adv.ShowDialog(this);
-                stopCommunication = false;
+                using (Form_viewMemory adv = new Form_viewMemory(device))
+                {
+                    adv.ShowDialog(this);
+                }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(this, ex.Message);
+            }
+            finally
+            {
+                stopCommunication = false;
             }
         }
 
