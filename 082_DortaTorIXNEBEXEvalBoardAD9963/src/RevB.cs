@@ -17,19 +17,19 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9963
 			this.ixnebex_device = ixnebex_device;
 		}
 		
-		public override string FriendlyName
+		public string FriendlyName
 		{
 			get { return "AD9963 Evaluation Board Interface"; }
 		}
 		
-		public override string[] CompatiblePatternGenerators
+		public string[] CompatiblePatternGenerators
 		{
 			get {
 				return new string[] {"IXNEBEX2", "DPGIO"};
 			}
 		}
 		
-		public override EvalBoardRef[] AttachedEvalBoards
+		public EvalBoardRef[] AttachedEvalBoards
 		{
 			get {
 				List<EvalBoardRef> boards = new List<EvalBoardRef>();
@@ -74,14 +74,14 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9963
 			}
 		}
 		
-		public override EvalBoardRef UnconnectedEvalBoard
+		public EvalBoardRef UnconnectedEvalBoard
 		{
 			get {
 				return new EvalBoardRef(ixnebex_device, "", "AD9963 R2");
 			}
 		}
 
-		public override IEvalBoardDevice GenerateUI(EvalBoardRef eval_brd, DortaTor.IXNEBEX.UI.IndividualUnitControl parent_control)
+		public IEvalBoardDevice GenerateUI(EvalBoardRef eval_brd, DortaTor.IXNEBEX.UI.IndividualUnitControl parent_control)
 		{
 			// Only "AD9963 R1" gets the older panel; every other name, including the unconnected
 			// "AD9963 R2", gets UserInterfaceR2. Both panels start disabled.
