@@ -47,9 +47,10 @@ namespace Chip.ADA2200.Sequences
         {
             // Buffer to hold the coefficient data
             byte[] coeffData = new byte[ExpectedCoeffCount];
-            // For text files this counts accepted lines, not distinct addresses, so a repeated
-            // address also counts toward 23.
+            // For text files this counts distinct accepted addresses, so a repeated address
+            // counts toward 23 only once.
             int acount = 0;
+            bool[] seen = new bool[ExpectedCoeffCount];
 
             // Get the memory map that we'll assign the coefficients to
             IRegisterMap coMap = ((IMemoryMapDevice)Context).MemoryMap.RegisterMaps.First();
@@ -94,12 +95,14 @@ namespace Chip.ADA2200.Sequences
                         {
                             // Values above 255 are truncated to their low byte.
                             coeffData[coeffpair[0] - CoeffStartAddress] = (byte)coeffpair[1];
-                            acount++;
+                            if (!seen[coeffpair[0] - CoeffStartAddress])
+                                acount++;
+                            seen[coeffpair[0] - CoeffStartAddress] = true;
                         }
                     }
                 }
             }
-            else if (filepath.EndsWith(".bin"))
+            else if (filepath.EndsWith(".bin", StringComparison.InvariantCultureIgnoreCase))
             {
                 // Binary
                 using (FileStream fs = new FileStream(filepath, FileMode.Open, FileAccess.Read))
