@@ -537,10 +537,10 @@ namespace Chip.AD9694
                         {
                             decimal[] NcoFreq = { abControl.Ddc0.NcoFreq, abControl.Ddc1.NcoFreq, cdControl.Ddc0.NcoFreq, cdControl.Ddc1.NcoFreq };
                             bool[] isComplexIn = { abControl.Ddc0.C2R, abControl.Ddc1.C2R, cdControl.Ddc0.C2R, cdControl.Ddc1.C2R };
-                            bool[] isDDCEn = { (abControl.AppMode != ChipAppMode.NSR) || (abControl.AppMode != ChipAppMode.VDR),
-                                                (abControl.AppMode != ChipAppMode.NSR) || (abControl.AppMode != ChipAppMode.VDR),
-                                                (cdControl.AppMode != ChipAppMode.NSR) || (cdControl.AppMode != ChipAppMode.VDR),
-                                                (cdControl.AppMode != ChipAppMode.NSR) || (cdControl.AppMode != ChipAppMode.VDR) };
+                            bool[] isDDCEn = { (abControl.AppMode != ChipAppMode.NSR) && (abControl.AppMode != ChipAppMode.VDR),
+                                                (abControl.AppMode != ChipAppMode.NSR) && (abControl.AppMode != ChipAppMode.VDR),
+                                                (cdControl.AppMode != ChipAppMode.NSR) && (cdControl.AppMode != ChipAppMode.VDR),
+                                                (cdControl.AppMode != ChipAppMode.NSR) && (cdControl.AppMode != ChipAppMode.VDR) };
                             decimal[] fs = { abControl.Fs, abControl.Fs, cdControl.Fs, cdControl.Fs };
                             int[] chipDec = { abControl.ChipDecimationRatio, abControl.ChipDecimationRatio, cdControl.ChipDecimationRatio, cdControl.ChipDecimationRatio };
                             var convToMetaInfo = convertToInfo as DataMetaInformation;
