@@ -38,7 +38,7 @@ namespace Chip.AD9694
         /// band boundary in LaneRateControl_enum.
         /// </summary>
         public static decimal MinLaneRate { get; set; } = 1687500000M;
-        public static decimal MaxLaneRate { get; set; } = 16000000000M;
+        public static decimal MaxLaneRate { get; set; } = 15000000000M;
 
         //  capture
         public static int Cap_SampleCount { get { return 65536; } }
