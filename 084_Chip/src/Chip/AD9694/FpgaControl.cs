@@ -162,31 +162,31 @@ namespace Chip.AD9694
 
             Controller.Bind(Find<byte>("link0_l_param"), ab.Jesd.Parameters.L, f => (byte)f, r => r);
             Controller.Bind(Find<bool>("link0_scr_param"), ab.Jesd.Parameters.SCR);
-            Controller.Bind(rm0, ab.Jesd.Parameters.M, f => (byte)(Math.Pow(2, f) - 1), r => r);
+            Controller.Bind(rm0, ab.Jesd.Parameters.M, f => (byte)(Math.Pow(2, f) - 1), r => (int)Math.Log(r + 1, 2));
             Controller.Bind(Find<byte>("link0_f_param"), ab.Jesd.Parameters.F, f => (byte)(Math.Pow(2, f) - 1),
-                r => r);
+                r => (int)Math.Log(r + 1, 2));
             Controller.Bind(Find<byte>("link0_np_param"), ab.Jesd.Parameters.NP, f => (byte)f, r => r);
             Controller.Bind(Find<byte>("link0_k_param"), ab.Jesd.Parameters.K, f => (byte)f, r => r);
 
             Controller.Bind(Find<byte>("link1_l_param"), cd.Jesd.Parameters.L, f => (byte)f, r => r);
             Controller.Bind(Find<bool>("link1_scr_param"), cd.Jesd.Parameters.SCR);
-            Controller.Bind(rm1, cd.Jesd.Parameters.M, f => (byte)(Math.Pow(2, f) - 1), r => r);
+            Controller.Bind(rm1, cd.Jesd.Parameters.M, f => (byte)(Math.Pow(2, f) - 1), r => (int)Math.Log(r + 1, 2));
             Controller.Bind(Find<byte>("link1_f_param"), cd.Jesd.Parameters.F, f => (byte)(Math.Pow(2, f) - 1),
-                r => r);
+                r => (int)Math.Log(r + 1, 2));
             Controller.Bind(Find<byte>("link1_np_param"), cd.Jesd.Parameters.NP, f => (byte)f, r => r);
             Controller.Bind(Find<byte>("link1_k_param"), cd.Jesd.Parameters.K, f => (byte)f, r => r);
 
 
-            // link0 and link1 dividers are bound a second time to maDivider on Controller, the
-            // same controller that already binds them to abDivider and cdDivider.
-            Controller.Bind(Find<int>("link0_div_ratio"), Parameters.maDivider, v => v - 1, v => v + 1);
-            Controller.Bind(Find<int>("link1_div_ratio"), Parameters.maDivider, v => v - 1, v => v + 1);
+            // link0 and link1 dividers are bound to maDivider on ControllerMA, the controller
+            // that commits in master mode.
+            ControllerMA.Bind(Find<int>("link0_div_ratio"), Parameters.maDivider, v => v - 1, v => v + 1);
+            ControllerMA.Bind(Find<int>("link1_div_ratio"), Parameters.maDivider, v => v - 1, v => v + 1);
 
             ControllerMA.Bind(Find<byte>("link0_l_param"), master.Jesd.Parameters.L, f => (byte)f, r => r);
             ControllerMA.Bind(Find<bool>("link0_scr_param"), master.Jesd.Parameters.SCR);
-            ControllerMA.Bind(rm0, master.Jesd.Parameters.M, f => (byte)(Math.Pow(2, f) - 1), r => r);
-            // Only this binding has a reverse conversion that undoes the exponent. For r = 3 it
-            // gives log2(4) = 2. The other F and M bindings pass r back unchanged.
+            ControllerMA.Bind(rm0, master.Jesd.Parameters.M, f => (byte)(Math.Pow(2, f) - 1), r => (int)Math.Log(r + 1, 2));
+            // The F and M bindings have a reverse conversion that undoes the exponent. For r = 3 it
+            // gives log2(4) = 2.
             ControllerMA.Bind(Find<byte>("link0_f_param"), master.Jesd.Parameters.F, f => (byte)(Math.Pow(2, f) - 1),
                 r => (int)Math.Log(r + 1, 2));
             ControllerMA.Bind(Find<byte>("link0_np_param"), master.Jesd.Parameters.NP, f => (byte)f, r => r);
@@ -197,9 +197,9 @@ namespace Chip.AD9694
             // both links get identical L, SCR, M, F, NP and K.
             ControllerMA.Bind(Find<byte>("link1_l_param"), master.Jesd.Parameters.L, f => (byte)f, r => r);
             ControllerMA.Bind(Find<bool>("link1_scr_param"), master.Jesd.Parameters.SCR);
-            ControllerMA.Bind(rm1, master.Jesd.Parameters.M, f => (byte)(Math.Pow(2, f) - 1), r => r);
+            ControllerMA.Bind(rm1, master.Jesd.Parameters.M, f => (byte)(Math.Pow(2, f) - 1), r => (int)Math.Log(r + 1, 2));
             ControllerMA.Bind(Find<byte>("link1_f_param"), master.Jesd.Parameters.F, f => (byte)(Math.Pow(2, f) - 1),
-                r => r);
+                r => (int)Math.Log(r + 1, 2));
             ControllerMA.Bind(Find<byte>("link1_np_param"), master.Jesd.Parameters.NP, f => (byte)f, r => r);
             ControllerMA.Bind(Find<byte>("link1_k_param"), master.Jesd.Parameters.K, f => (byte)f, r => r);
 
