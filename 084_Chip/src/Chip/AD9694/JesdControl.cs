@@ -26,10 +26,16 @@ public class JesdControl : ControlBase
         public Int32 L { get => Parameters.L.Data + 1; set => Parameters.L.Data = value - 1; }
         /// <summary>
         /// M is stored as a power-of-two exponent: reading data 2 gives 1 &lt;&lt; 2 = 4. The
-        /// setter stores value &gt;&gt; 1, which inverts that only for M = 1, 2 and 4; setting 8
-        /// stores 4, which then reads back as 16.
+        /// setter stores the base-two exponent of value, so setting 8 stores 3.
         /// </summary>
-        public Int32 M { get => 1 << Parameters.M.Data; set => Parameters.M.Data = (value >> 1); }
+        public Int32 M { get => 1 << Parameters.M.Data; set => Parameters.M.Data = Log2(value); }
+
+        private static int Log2(int value)
+        {
+            int e = 0;
+            while ((value >>= 1) > 0) e++;
+            return e;
+        }
         public Int32 F { get => Parameters.F.Data + 1; set => Parameters.F.Data = value - 1; }
         public Int32 N { get => Parameters.N.Data + 1; set => Parameters.N.Data = value - 1; }
         public Int32 NP { get => Parameters.NP.Data + 1; set => Parameters.NP.Data = value - 1; }
