@@ -74,11 +74,11 @@ namespace Chip.AD9694
                     //such as requesting zig zag
                     StandardMultiChannelDemuxer stdDemux = new StandardMultiChannelDemuxer(new SingleLinkDevice(parent, channelGroup));
 
-                    // One deinterleaver and buffer per channel, each starting at LinkId * 2; with
+                    // One deinterleaver and buffer per link, each starting at LinkId * 2; with
                     // links 0 and 1 the starting offsets are 0 and 2.
-                    foreach (var channel in channelGroup)
+                    foreach (var channel in channelGroup.Take(1))
                     {
-                        //create a deinterleaver for each channel in the current link
+                        //create a single deinterleaver for the current link
                         //Link0 [0,1] and Link1 [2,3] 
                         //each link adds samplecount i.e. (0 * 2) + {0, 1} then (1 * 2) + {0, 1}
                         //these strides only take into account the sub-device index, the actual strides keep the address intact and skip 64 byte segments
