@@ -114,6 +114,10 @@ namespace Chip.AD9694.Plugin.Analyzers {
             }
             else {
                 dataMetaInformation = null;
+                foreach (IDeviceParameter analysisResult in base.GetAnalysisResults()) {
+                    this.results.Add(analysisResult);
+                }
+                return;
             }
             VirtualRangeValidator<decimal> frequencyValidator = new VirtualRangeValidator<decimal>(decimal.MinValue, decimal.MaxValue, decimal.One, Prefixes.Auto, Units.Hertz);
             VirtualRangeValidator<double> hertzValidator = new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.Auto, Units.Hertz);
