@@ -45,10 +45,9 @@ namespace Support.PluginExtensions
                     param = pthis.PrivateParameters.FirstOrDefault(p => p.UniqueId == name);
                     if (param == null)
                     {
-                        // First, not FirstOrDefault: when no parameter matches under any of the
-                        // four lookups, this throws InvalidOperationException instead of returning
-                        // null.
-                        param = pthis.Parameters.First(p => p.UniqueId == name);
+                        // When no parameter matches under any of the four lookups, this leaves
+                        // param null, so null is returned.
+                        param = pthis.Parameters.FirstOrDefault(p => p.UniqueId == name);
                     }
                 }
             }
