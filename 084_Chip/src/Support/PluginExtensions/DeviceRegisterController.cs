@@ -283,7 +283,7 @@ namespace Support.PluginExtensions
             }
             // A constant field: it always contributes value, and data read back for it is
             // discarded.
-            reg.Add(offset, width, () => value, val => { });
+            reg.Add(offset, width, () => (long)value << offset, val => { });
 
             return reg;
         }
@@ -356,6 +356,12 @@ namespace Support.PluginExtensions
 
         public void Read()
         {
+            foreach (var reg in registers)
+            {
+                // Reads every byte address the register spans.
+                reg.Value.Read(Owner);
+            }
+
             // Bindings are disabled while these pairs are applied, so the SDK bindings do not
             // react to each intermediate write.
             Owner.PrivateParameterBindings.DisableBindings();
@@ -364,14 +370,6 @@ namespace Support.PluginExtensions
 
             // After the pairs are applied, the refresh brings bound parameters up to date once.
             Owner.PrivateParameterBindings.RefreshBindings();
-
-            foreach (var reg in registers)
-            {
-                // Reads only the base address, so multi-byte registers receive just their first
-                // byte on this path.
-                var val = Owner.ReadRegister(reg.Key);
-                reg.Value.Data = val;
-            }
         }
 
         public void Commit()
