@@ -90,9 +90,9 @@ namespace Support.PluginExtensions
         public static void WriteRegisterMirrorBits(this IDevice chip, int address, int offset, int width, byte data)
         {
             Initialize();
-            // offset + width may be at most 3, so the bit positions used are 0..2 and their
-            // mirrors 7..5. The mirror pairs never overlap.
-            if (offset + width > 3)
+            // offset + width may be at most 4, so the bit positions used are 0..3 and their
+            // mirrors 7..4. The mirror pairs never overlap.
+            if (offset + width > 4)
             {
                 throw new ArgumentException(string.Format("Cannot mirror more than 4 bits: addr = {0}; offset = {1}; width = {2}; data = {3}", address, offset, width, data));
             }
