@@ -1,5 +1,6 @@
 using DortaTor.Csa.Evaluation;
 using DortaTor.Csa.Plugins;
+using System;
 using System.Collections.Generic;
 
 namespace DortaTor.Csa.Evaluation
@@ -43,7 +44,7 @@ namespace DortaTor.Csa.Evaluation
                 return obj.Info.ComponentId.CombineHash(sourcePlugin);
             }
 
-            return obj.Info.ComponentId.GetHashCode();
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Info.ComponentId);
         }
     }
 }
