@@ -28,7 +28,7 @@ namespace DortaTor.Csa.Evaluation.Devices
             if( info.Name != "SubDevice" )
                 return;
             var name = info.AttributeValue( "Name", string.Empty );
-            Name.Equals(name);
+            Name = name;
         }
     }
 }
