@@ -136,7 +136,7 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters.Adaptors
 
         internal void AddTrailingSettings(IDeviceParameter parameter)
         {
-            var name = Regex.Replace(parameter.Name, Id + "-", string.Empty);
+            var name = Regex.Replace(parameter.Name, Regex.Escape(Id + "-"), string.Empty);
             var value = parameter.Data.ToString();
             var setting = FindRootSetting(name);
             if (setting == null)
@@ -148,7 +148,7 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters.Adaptors
             // The name after the last "<root name>-" is split into new child names, each nested
             // under the one before. E.g. "Power-Rail-Limit" with a known root "Rail" adds "Limit"
             // under "Rail".
-            var segments = Regex.Split(name, $"(^|-){setting.Name}-").Last().Split(new[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
+            var segments = Regex.Split(name, $"(^|-){Regex.Escape(setting.Name)}-").Last().Split(new[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var segment in segments)
             {
                 setting = setting.AddItem(new ConfigurationSetting(segment));
@@ -275,7 +275,15 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters.Adaptors
                 if (settings.All(s => s.Id != parameter.Name))
                     removal.Add(parameter.UniqueId);
             }
-            removal.ForEach(x => Parameters.Remove(x));
+            removal.ForEach(x =>
+            {
+                if (Parameters.TryGetParameter(x, out var removed))
+                {
+                    removed.DataChanged -= OnParameterDataChanged;
+                    parameterLookup.Remove(removed);
+                }
+                Parameters.Remove(x);
+            });
 
             // Additions raise this event in UpdateSetting. Here it fires only when something was
             // removed.
@@ -297,8 +305,14 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters.Adaptors
                 lock (lockObject)
                 {
                     suspendParameterUpdate = true;
-                    existing.Data = Convert.ChangeType(setting.Setting.Value, existing.DataType);
-                    suspendParameterUpdate = false;
+                    try
+                    {
+                        existing.Data = Convert.ChangeType(setting.Setting.Value, existing.DataType);
+                    }
+                    finally
+                    {
+                        suspendParameterUpdate = false;
+                    }
                 }
             }
             else
