@@ -50,10 +50,10 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters {
               // below.
               fields[columnIndex] = data.ToString();
 
-              strBuilder.AppendLine(string.Join(",", fields));
+              strBuilder.AppendLine(JoinCsvFields(fields));
             } else {
               string[] fields = textFieldParser.ReadFields();
-              strBuilder.AppendLine(string.Join(",", fields));
+              strBuilder.AppendLine(JoinCsvFields(fields));
             }
           } // while
 
@@ -71,6 +71,17 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters {
         }
       }
     } // SetCellData
+
+    private static string JoinCsvFields( string[] fields) {
+      var quoted = new string[fields.Length];
+      for( int i = 0; i < fields.Length; i++) {
+        string field = fields[i] ?? string.Empty;
+        quoted[i] = field.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0
+          ? "\"" + field.Replace("\"", "\"\"") + "\""
+          : field;
+      }
+      return string.Join(",", quoted);
+    } // JoinCsvFields
 
   } // CsvParameter
 
