@@ -122,6 +122,7 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters
             if (!this.disposed && disposing)
             {
                 this.lookups.ForEach(c => { c.IsDirtyChanged -= this.CollectionOnIsDirtyChanged; });
+                this.lookups.ForEach(c => { c.ParameterDataChanged -= this.CollectionOnParameterDataChanged; });
             }
         }
 
