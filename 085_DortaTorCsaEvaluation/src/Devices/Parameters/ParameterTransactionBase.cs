@@ -143,7 +143,7 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters {
       // original's cached parameter.
       typedClone.context = new WeakReference( this.Context);
       typedClone.parameter = new WeakReference( this.Parameter);
-      typedClone.ParameterId = this.ParameterId;
+      typedClone.parameterId = this.ParameterId;
       typedClone.PageIndex = this.PageIndex;
     } // InitializeClone
 
