@@ -66,6 +66,7 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters
         public void Dispose()
         {
             this.wrappedCollection.IsDirtyChanged -= this.WrappedCollectionOnIsDirtyChanged;
+            this.wrappedCollection.ParameterDataChanged -= this.WrappedCollectionOnParameterDataChanged;
         }
 
         /// <inheritdoc/>
