@@ -184,6 +184,14 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters
                     this.Sync();
                 }
 
+                if (this.autoSync && !value)
+                {
+                    lock (this.AccessControl)
+                    {
+                        this.deviceData = this.softwareData;
+                    }
+                }
+
                 this.autoSync = value;
             }
         }
