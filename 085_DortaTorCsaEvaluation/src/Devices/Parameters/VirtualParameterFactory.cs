@@ -72,9 +72,10 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters
         /// <returns>The virtual parameter instance.</returns>
         public static IDeviceParameter CreateVirtualParameter(Type dataType, string name, string uniqueId, dynamic defaultValue, Widgets widgets = Widgets.None)
         {
-            // Overload for parameters without a check rule; it supplies an EmptyValidator<object>
-            // and defers everything else to the full overload.
-            return CreateVirtualParameter(dataType, name, uniqueId, defaultValue, new EmptyValidator<object>(), widgets);
+            // Overload for parameters without a check rule; it supplies an EmptyValidator of the
+            // parameter data type and defers everything else to the full overload.
+            var validator = (IValidator)Activator.CreateInstance(typeof(EmptyValidator<>).MakeGenericType(dataType));
+            return CreateVirtualParameter(dataType, name, uniqueId, defaultValue, validator, widgets);
         }
 
         /// <summary>
