@@ -37,6 +37,7 @@ namespace DortaTor.Csa.Evaluation.Devices.ViewModels
                         // A new maximum below the current minimum makes the pushed range collapse
                         // to a single point. For example, with a minimum of 5, setting the maximum
                         // to 3 pushes 3 to 3.
+                        parameterValue.Min = value;
                         TrySetParameterValue(new InputRange<T>(value, value));
                     }
                 }
@@ -60,6 +61,7 @@ namespace DortaTor.Csa.Evaluation.Devices.ViewModels
                         // A new minimum above the current maximum makes the pushed range collapse
                         // to a single point. For example, with a maximum of 4, setting the minimum
                         // to 9 pushes 9 to 9.
+                        parameterValue.Max = value;
                         TrySetParameterValue(new InputRange<T>(value, value));
                     }
                 }
