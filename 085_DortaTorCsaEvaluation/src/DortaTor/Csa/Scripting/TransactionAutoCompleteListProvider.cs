@@ -132,7 +132,7 @@ namespace DortaTor.Csa.Scripting
                 MethodInfo[] clientMethods = typeof(EvaluationRequestClient).GetMethods();
                 // Dropping names with "_" removes property and event accessors such as get_X.
                 // Distinct collapses overloads sharing a name.
-                allAvailableTransactions = clientMethods.Select(cm => cm.Name).Where(x => !x.Contains("_")).Append(transactionsToAdd).OrderBy(x => x).Distinct();
+                allAvailableTransactions = clientMethods.Select(cm => cm.Name).Where(x => !x.Contains("_")).Concat(transactionsToAdd).OrderBy(x => x).Distinct();
             }
         }
     }
