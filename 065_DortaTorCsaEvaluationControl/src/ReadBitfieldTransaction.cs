@@ -62,7 +62,7 @@ namespace DortaTor.Csa.Evaluation.Control
                         bitfieldToRead.Target = value;
                         // A null value throws here. It is rejected only when the current target is
                         // not already null.
-                        bitfieldName = value.Name;
+                        bitfieldName = value.UniqueId;
                     }
                 }
             }
@@ -206,15 +206,13 @@ namespace DortaTor.Csa.Evaluation.Control
             {
                 if (bitField is IPagedBitField field)
                 {
-                    // A PageIndex of -1 is overwritten with the active index, so the stored
-                    // property changes after the first run. A later run then reads that page even
-                    // if another page has become active since.
+                    // A PageIndex of -1 reads the page that is active at the time of each run.
                     if (pageIndex == -1 || pageIndex == field.PageGroup.ActivePageIndex)
                     {
-                        pageIndex = field.PageGroup.ActivePageIndex;
+                        int activePageIndex = field.PageGroup.ActivePageIndex;
 
                         rmap.MapController.ReadRegisters(regs, false);
-                        result = field.GetData(pageIndex, DeviceDataLevel.Cached);
+                        result = field.GetData(activePageIndex, DeviceDataLevel.Cached);
                     }
                     else
                     {
