@@ -200,18 +200,19 @@ namespace DortaTor.Csa.Evaluation.Control
         {
             if (reg is IPagedRegister pagedReg)
             {
-                // Once resolved, the page index persists in the field for later invokes of this
-                // same instance.
-                if (this.pageIndex == -1)
+                // A -1 page index is resolved for this invoke only, so later invokes of this
+                // same instance use the page that is active then.
+                int index = this.pageIndex;
+                if (index == -1)
                 {
-                    this.pageIndex = pagedReg.PageGroup.ActivePageIndex;
+                    index = pagedReg.PageGroup.ActivePageIndex;
                 }
 
-                if (this.pageIndex != -1)
+                if (index != -1)
                 {
                     // The whole value is written to one page; other pages of the group are
                     // untouched.
-                    pagedReg.SetData(this.pageIndex, this.data);
+                    pagedReg.SetData(index, this.data);
                 }
             }
             else
