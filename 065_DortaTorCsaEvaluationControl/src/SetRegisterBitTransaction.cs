@@ -241,21 +241,22 @@ namespace DortaTor.Csa.Evaluation.Control
         {
             if (reg is IPagedRegister pagedReg)
             {
-                // Resolving -1 stores the page into the field, so a reused instance keeps writing
-                // that page even after the active page changes.
-                if (this.pageIndex == -1)
+                // Resolving -1 is for this invoke only, so a reused instance follows the active
+                // page.
+                int index = this.pageIndex;
+                if (index == -1)
                 {
-                    this.pageIndex = pagedReg.PageGroup.ActivePageIndex;
+                    index = pagedReg.PageGroup.ActivePageIndex;
                 }
 
                 // Still -1 only if the page group reports no active page; then nothing is written.
-                if (this.pageIndex != -1)
+                if (index != -1)
                 {
                     // Reads the software-level value so only the chosen bit changes, e.g. 0x0F
                     // with bit 4 set to true becomes 0x1F.
-                    data = pagedReg.GetData(this.pageIndex, DeviceDataLevel.Software);
+                    data = pagedReg.GetData(index, DeviceDataLevel.Software);
                     data = data.SetBit(BitIndex, BitValue ? BigInteger.One : BigInteger.Zero);
-                    pagedReg.SetData(this.pageIndex, data);
+                    pagedReg.SetData(index, data);
                 }
             }
             else
