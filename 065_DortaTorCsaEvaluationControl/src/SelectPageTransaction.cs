@@ -129,7 +129,7 @@ namespace DortaTor.Csa.Evaluation.Control
             // An empty, whitespace-only or "All" name (in any case) selects every page group. Any
             // other name must match exactly; an unknown name gives an empty list, and nothing is
             // written.
-            List<PageGroup> pagegroups = PageGroupName.Equals("All", StringComparison.OrdinalIgnoreCase) || String.IsNullOrWhiteSpace(PageGroupName) ? MemoryMap.PageGroups.OrderBy((pg) => pg.Name).ToList() : MemoryMap.PageGroups.Where((pg) => pg.Name == PageGroupName).OrderBy((pg) => pg.Name).ToList();
+            List<PageGroup> pagegroups = String.IsNullOrWhiteSpace(PageGroupName) || PageGroupName.Equals("All", StringComparison.OrdinalIgnoreCase) ? MemoryMap.PageGroups.OrderBy((pg) => pg.Name).ToList() : MemoryMap.PageGroups.Where((pg) => pg.Name == PageGroupName).OrderBy((pg) => pg.Name).ToList();
 
             using (MemoryMap.AccessControl.GetAccess(AccessLevel.ReadWrite))
             {
