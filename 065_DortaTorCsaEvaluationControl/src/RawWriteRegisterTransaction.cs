@@ -115,9 +115,11 @@ namespace DortaTor.Csa.Evaluation.Control
                     regMap.MapController.WriteRegister(address, data);
                     return;
                 }
-                // Null when the register belongs to no map of this memory map, and the next line
-                // then throws.
                 var ownerMap = MemoryMap.RegisterMaps.FirstOrDefault(rmap => rmap.Registers.Contains(regToWrite));
+                if (ownerMap == null)
+                {
+                    throw new Exception<RegisterOperationExceptionArgs>(new RegisterOperationExceptionArgs(RegisterOperationError.RegisterAddressNotFound), "Register not found at address 0x{0:X4}".FormatCurrent(regToWrite.Address));
+                }
 
                 ownerMap.MapController.WriteRegister(regToWrite.Address, data);
             }
