@@ -112,13 +112,13 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Control
 				{
 					if (!string.IsNullOrEmpty(contains))
 					{
-						// The sorted result is a deferred query, so the bitfields are enumerated
-						// again when the response is built, not at invoke time.
-						result = MemoryMap.BitFields.Where(bf => bf.Name.Contains(contains)).Select(bf => bf.Name + " : " + bf.UniqueId).OrderBy(bf => bf);
+						// The sorted result is listed at invoke time, so the response shows the
+						// bitfields of this invocation.
+						result = MemoryMap.BitFields.Where(bf => bf.Name.Contains(contains)).Select(bf => bf.Name + " : " + bf.UniqueId).OrderBy(bf => bf).ToList();
 					}
 					else
 					{
-						result = MemoryMap.BitFields.Select(bf => bf.Name + " : " + bf.UniqueId).OrderBy(bf => bf);
+						result = MemoryMap.BitFields.Select(bf => bf.Name + " : " + bf.UniqueId).OrderBy(bf => bf).ToList();
 					}
 				}
 				else
