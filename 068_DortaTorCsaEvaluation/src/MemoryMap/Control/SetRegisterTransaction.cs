@@ -211,16 +211,17 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Control
                 {
                     if (regToWrite is IPagedRegister)
                     {
-                        // -1 resolves to the group's active page and is stored, so later runs of
-                        // this instance keep writing that page.
-                        if (pageIndex == -1)
+                        // -1 resolves to the group's active page for this run only, so later runs
+                        // of this instance write the page that is active then.
+                        var page = pageIndex;
+                        if (page == -1)
                         {
-                            pageIndex = (regToWrite as IPagedRegister).PageGroup.ActivePageIndex;
+                            page = (regToWrite as IPagedRegister).PageGroup.ActivePageIndex;
                         }
 
-                        if (pageIndex != -1)
+                        if (page != -1)
                         {
-                            (regToWrite as IPagedRegister).SetData(pageIndex, data);
+                            (regToWrite as IPagedRegister).SetData(page, data);
                         }
                     }
                     else
