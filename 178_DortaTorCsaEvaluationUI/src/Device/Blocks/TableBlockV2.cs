@@ -558,7 +558,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
                         if (parser.LineNumber == 1)
                         {
                             fields = parser.ReadFields();
-                            sb.AppendLine(string.Join(",", fields));
+                            sb.AppendLine(JoinCsvFields(fields));
                         }
                         else
                         {
@@ -577,10 +577,9 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
                                 this.table.Rows.Add(newDataRow);
                             }
 
-                            // The text is rebuilt by joining fields with commas and no quoting. A
-                            // field that contains a comma will therefore split into extra fields
-                            // the next time it is parsed.
-                            sb.AppendLine(string.Join(",", fields));
+                            // The text is rebuilt by joining fields with commas, quoting a field
+                            // that needs it, so it stays one field the next time it is parsed.
+                            sb.AppendLine(JoinCsvFields(fields));
                         }
                     }
 
@@ -622,17 +621,25 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
         {
             StringBuilder sb = new StringBuilder();
             IEnumerable<string> columns = this.table.Columns.Cast<DataColumn>().Select(column => column.ColumnName);
-            sb.AppendLine(string.Join(",", columns));
+            sb.AppendLine(JoinCsvFields(columns));
 
             foreach (DataRow row in this.table.Rows)
             {
                 IEnumerable<String> fields = row.ItemArray.Select(field => field.ToString());
-                sb.AppendLine(string.Join(",", fields));
+                sb.AppendLine(JoinCsvFields(fields));
             }
             // TableData is set here as a side effect, before UpdateTableData rebuilds and stores
             // it again.
             this.TableData = sb.ToString();
             return this.TableData;
+        }
+
+        private static string JoinCsvFields(IEnumerable<string> fields)
+        {
+            // A field holding a comma, a quote or a line break is quoted, so it reads back as one field.
+            return string.Join(",", fields.Select(field => field != null && field.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0
+                ? "\"" + field.Replace("\"", "\"\"") + "\""
+                : field));
         }
 
         private void ImportTableData(string csvData)
