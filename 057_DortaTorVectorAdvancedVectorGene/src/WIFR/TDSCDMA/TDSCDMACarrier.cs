@@ -177,9 +177,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.TDSCDMA
                 xml.WriteStartElement("Rx");
                 xml.WriteAttributeString("RFn", RxRfn);
                 xml.WriteAttributeString("Users", RxUsers.ToString(formatProvider));
-                // Uses the current culture rather than formatProvider, unlike the other numeric
-                // attributes.
-                xml.WriteAttributeString("Tune", RxTune.ToString("F1") + "*Hz");
+                xml.WriteAttributeString("Tune", RxTune.ToString("F1", formatProvider) + "*Hz");
                 xml.WriteAttributeString("DE", DemodulationEnable.ToString());
                 xml.WriteEndElement();
             }
