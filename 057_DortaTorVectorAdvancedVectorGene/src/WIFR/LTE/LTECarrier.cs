@@ -202,7 +202,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
             xml.WriteAttributeString( "L", Interpolation.ToString( formatProvider ) );
             xml.WriteAttributeString( "SP", SP.ToString( formatProvider ) );
             // Exponential format keeps the small TT value from losing digits.
-            xml.WriteAttributeString( "TT", TT.ToString( "e", formatProvider ) );
+            xml.WriteAttributeString( "TT", TT.ToString( "e16", formatProvider ) );
             xml.WriteAttributeString( "FilledSlotCount", FilledSlotCount.ToString( formatProvider ) );
             xml.WriteEndElement();
             if( generateRx )
