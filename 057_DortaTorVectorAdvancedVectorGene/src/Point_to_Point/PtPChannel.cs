@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows.Forms;
 using System.Xml;
 
@@ -40,12 +41,12 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
         {
             xml.WriteStartElement( "Channel" );
             // Writes the actual LO frequency, not the requested center frequency; numbers here use
-            // the current culture.
-            xml.WriteAttributeString( "LO", actual_freq.ToString( "F6" ) + "*Hz" );
+            // the invariant culture, as the loader reads them.
+            xml.WriteAttributeString( "LO", actual_freq.ToString( "F6", CultureInfo.InvariantCulture ) + "*Hz" );
             xml.WriteAttributeString( "MT", mt );
             xml.WriteAttributeString( "L", interpolation.ToString() );
             xml.WriteAttributeString( "Source", source );
-            xml.WriteAttributeString( "PL", PowerLevel.ToString() );
+            xml.WriteAttributeString( "PL", PowerLevel.ToString( CultureInfo.InvariantCulture ) );
             xml.WriteEndElement();
         }
 
