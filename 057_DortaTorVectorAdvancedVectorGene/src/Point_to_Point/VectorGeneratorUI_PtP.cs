@@ -855,16 +855,16 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
             xmltxt.WriteStartElement("PtP");
             xmltxt.WriteAttributeString("Name", "C0");
             xmltxt.WriteAttributeString("Nsym", (treeView_carriers.Nodes[0] as PtPChannel).nsym.ToString());
-            xmltxt.WriteAttributeString("Baud", (treeView_carriers.Nodes[0] as PtPChannel).baud.ToString("F1") + "*Hz");
-            xmltxt.WriteAttributeString("Bandwidth", numericEdit_Bandwidth.Value.ToString("F1") + "*Hz");
+            xmltxt.WriteAttributeString("Baud", (treeView_carriers.Nodes[0] as PtPChannel).baud.ToString("F1", USNumberFormat) + "*Hz");
+            xmltxt.WriteAttributeString("Bandwidth", numericEdit_Bandwidth.Value.ToString("F1", USNumberFormat) + "*Hz");
 
             xmltxt.WriteStartElement("Tx");
             // The Tx frequency is always written as 0. Per-carrier center frequencies are carried
             // only inside the Frame element.
             xmltxt.WriteAttributeString("Freq", "0");
             xmltxt.WriteAttributeString("L", Convert.ToInt32(numericEdit_L.SelectedItem).ToString());
-            xmltxt.WriteAttributeString("PL", (treeView_carriers.Nodes[0] as PtPChannel).PowerLevel.ToString());
-            xmltxt.WriteAttributeString("Alpha", numericEdit_alpha.Value.ToString());
+            xmltxt.WriteAttributeString("PL", (treeView_carriers.Nodes[0] as PtPChannel).PowerLevel.ToString(USNumberFormat));
+            xmltxt.WriteAttributeString("Alpha", numericEdit_alpha.Value.ToString(USNumberFormat));
             xmltxt.WriteEndElement();
 
             if ((treeView_carriers.Nodes[0] as PtPChannel).generateRx)
@@ -872,7 +872,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
                 xmltxt.WriteStartElement("Rx");
                 xmltxt.WriteAttributeString("RFn", (treeView_carriers.Nodes[0] as PtPChannel).rx_rfn);
                 xmltxt.WriteAttributeString("Users", (treeView_carriers.Nodes[0] as PtPChannel).rx_users.ToString());
-                xmltxt.WriteAttributeString("Tune", (treeView_carriers.Nodes[0] as PtPChannel).rx_tune.ToString("F1") + "*Hz");
+                xmltxt.WriteAttributeString("Tune", (treeView_carriers.Nodes[0] as PtPChannel).rx_tune.ToString("F1", USNumberFormat) + "*Hz");
                 xmltxt.WriteAttributeString("DE", (treeView_carriers.Nodes[0] as PtPChannel).demodulation_enable.ToString());
                 xmltxt.WriteEndElement();
             }
