@@ -1108,7 +1108,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
             // The block header takes nsym, baud, L, power and alpha from the first carrier, so at
             // least one carrier must exist; ModifyL gives all carriers the same baud and L.
             xmltxt.WriteAttributeString("Nsym", ((DOCSIS30Channel)treeView_carriers.Nodes[0]).nsym.ToString());
-            xmltxt.WriteAttributeString("Baud", ((DOCSIS30Channel)treeView_carriers.Nodes[0]).baud.ToString("F1") + "*Hz");
+            xmltxt.WriteAttributeString("Baud", ((DOCSIS30Channel)treeView_carriers.Nodes[0]).baud.ToString("F1", USNumberFormat) + "*Hz");
 
             // Tx header
             xmltxt.WriteStartElement("Tx");
@@ -1116,8 +1116,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
             // written in its Frame entry.
             xmltxt.WriteAttributeString("Freq", "0");
             xmltxt.WriteAttributeString("L", ((DOCSIS30Channel)treeView_carriers.Nodes[0]).tx_l.ToString());
-            xmltxt.WriteAttributeString("PL", ((DOCSIS30Channel)treeView_carriers.Nodes[0]).PowerLevel.ToString());
-            xmltxt.WriteAttributeString("Alpha", ((DOCSIS30Channel)treeView_carriers.Nodes[0]).tx_alpha.ToString());
+            xmltxt.WriteAttributeString("PL", ((DOCSIS30Channel)treeView_carriers.Nodes[0]).PowerLevel.ToString(USNumberFormat));
+            xmltxt.WriteAttributeString("Alpha", ((DOCSIS30Channel)treeView_carriers.Nodes[0]).tx_alpha.ToString(USNumberFormat));
             xmltxt.WriteEndElement();
 
             // Rx header
@@ -1126,7 +1126,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
                 xmltxt.WriteStartElement("Rx");
                 xmltxt.WriteAttributeString("RFn", ((DOCSIS30Channel)treeView_carriers.Nodes[0]).rx_rfn);
                 xmltxt.WriteAttributeString("Users", ((DOCSIS30Channel)treeView_carriers.Nodes[0]).rx_users.ToString());
-                xmltxt.WriteAttributeString("Tune", ((DOCSIS30Channel)treeView_carriers.Nodes[0]).rx_tune.ToString("F1") + "*Hz");
+                xmltxt.WriteAttributeString("Tune", ((DOCSIS30Channel)treeView_carriers.Nodes[0]).rx_tune.ToString("F1", USNumberFormat) + "*Hz");
                 xmltxt.WriteAttributeString("DE", ((DOCSIS30Channel)treeView_carriers.Nodes[0]).demodulation_enable.ToString());
                 xmltxt.WriteEndElement();
             }
