@@ -387,6 +387,9 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
                 // skipped and this flag stays false until VectorHasChanged sets it again.
                 if (vectorNeedsRegen)
                 {
+                    if (treeView_carriers.Nodes.Count == 0)
+                        throw new Exception("There was no data in the resulting vector. Add carriers to the vector and try again");
+
                     // build the xml string to send to python
                     string xml = GenerateXML();
 
@@ -394,6 +397,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
                     PyTuple IQ = null;
                     PyString pXmlString = null;
                     PyTuple pParameters = null;
+                    PyArray pI = null;
+                    PyArray pQ = null;
                     try
                     {
                         pXmlString = PyInterpreter.CreatePyString(xml);
@@ -406,16 +411,19 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
                     catch (Exception e)
                     {
                         MessageBox.Show("An external library call failed while attempting to generate the vector:\n\n" + e.Message + "\n\nThis application will need to be restarted to continue.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        if (pParameters != null) pParameters.Dispose();
+                        if (pXmlString != null) pXmlString.Dispose();
+                        throw;
                     }
 
 
                     // convert results to arrays
                     try
                     {
-                        // If the script call failed, IQ is still null here and indexing it throws,
-                        // which the catch below reports as an empty vector.
-                        PyArray pI = (PyArray)IQ[0];
-                        PyArray pQ = (PyArray)IQ[1];
+                        // The script call succeeded above, so IQ is set. A failure to read the
+                        // result here is reported by the catch below as an empty vector.
+                        pI = (PyArray)IQ[0];
+                        pQ = (PyArray)IQ[1];
                         I = (double[])pI.ToArray();
                         Q = (double[])pQ.ToArray();
                         lastI = (double[])I.Clone();
@@ -436,6 +444,14 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
                     catch
                     {
                         throw new Exception("There was no data in the resulting vector. Add carriers to the vector and try again");
+                    }
+                    finally
+                    {
+                        if (IQ != null) IQ.Dispose();
+                        if (pI != null) pI.Dispose();
+                        if (pQ != null) pQ.Dispose();
+                        if (pParameters != null) pParameters.Dispose();
+                        if (pXmlString != null) pXmlString.Dispose();
                     }
                 }
                 else if (lastI != null && lastQ != null)
@@ -539,8 +555,10 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
 
             xmltxt.ReadStartElement("Carriers");
             // After ReadStartElement("Carriers") the reader sits on the first DOCSIS child, and
-            // Baud is read from that element, where GenerateXML writes it.
-            numericEdit_modrate.Value = Common.ParseXMLfrequency(xmltxt.GetAttribute("Baud"), USNumberFormat);
+            // Baud is read from that element, where GenerateXML writes it. A file saved without
+            // carriers has no such child.
+            if (xmltxt.IsStartElement())
+                numericEdit_modrate.Value = Common.ParseXMLfrequency(xmltxt.GetAttribute("Baud"), USNumberFormat);
 
             treeView_carriers.Nodes.Clear();
             label_nochannels.Visible = true;
@@ -1101,12 +1119,19 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
             xmltxt.WriteAttributeString("Unsigned", comboBox_unsigned.SelectedItem.ToString());
             xmltxt.WriteStartElement("Carriers");
 
+            if (treeView_carriers.Nodes.Count == 0)
+            {
+                xmltxt.WriteEndElement();
+                xmltxt.WriteEndElement();
+                return;
+            }
+
             // Carrier Block header
             xmltxt.WriteStartElement("DOCSIS");
             xmltxt.WriteAttributeString("Name", "C0");
             xmltxt.WriteAttributeString("Ver", "3.0");
-            // The block header takes nsym, baud, L, power and alpha from the first carrier, so at
-            // least one carrier must exist; ModifyL gives all carriers the same baud and L.
+            // The block header takes nsym, baud, L, power and alpha from the first carrier, so it
+            // is written only when a carrier exists; ModifyL gives all carriers the same baud and L.
             xmltxt.WriteAttributeString("Nsym", ((DOCSIS30Channel)treeView_carriers.Nodes[0]).nsym.ToString());
             xmltxt.WriteAttributeString("Baud", ((DOCSIS30Channel)treeView_carriers.Nodes[0]).baud.ToString("F1", USNumberFormat) + "*Hz");
 
