@@ -778,6 +778,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
                 treeView_carriers.Nodes.Insert(old_pos - 1, selected_node);
                 // Selection is set again because removing the node clears it.
                 treeView_carriers.SelectedNode = selected_node;
+                VectorHasChanged();
             }
         }
 
@@ -797,6 +798,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
                 treeView_carriers.Nodes.Remove(selected_node);
                 treeView_carriers.Nodes.Insert(old_pos + 1, selected_node);
                 treeView_carriers.SelectedNode = selected_node;
+                VectorHasChanged();
             }
         }
 
@@ -1350,6 +1352,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
                 {
                     dc.mt = DefaultMT;
                 }
+                VectorHasChanged();
             }
         }
         #endregion
