@@ -813,6 +813,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
             if (numericEdit_doubleClickEdit != null && numericEdit_doubleClickEdit.Visible == true)
             {
                 treeView_carriers.Controls.Remove(numericEdit_doubleClickEdit);
+                numericEdit_doubleClickEdit.Dispose();
                 numericEdit_doubleClickEdit = null;
             }
 
@@ -954,6 +955,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
         private void numericEdit_doubleClickEdit_EnterKeyDown()
         {
             treeView_carriers.Controls.Remove(numericEdit_doubleClickEdit);
+            BeginInvoke(new MethodInvoker(numericEdit_doubleClickEdit.Dispose));
             numericEdit_doubleClickEdit = null;
         }
 
