@@ -725,6 +725,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
         private void numericEdit_doubleClickEdit_EnterKeyDown()
         {
             treeView_carriers.Controls.Remove(numericEdit_doubleClickEdit);
+            BeginInvoke(new MethodInvoker(numericEdit_doubleClickEdit.Dispose));
             numericEdit_doubleClickEdit = null;
         }
 
