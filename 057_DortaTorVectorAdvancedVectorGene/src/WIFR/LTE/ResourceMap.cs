@@ -123,9 +123,12 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
                 }
             }
 
-            e.Graphics.DrawLine(new Pen(Brushes.Black, 2), GraphBounds.Left - 1, GraphBounds.Top, GraphBounds.Right + 2, GraphBounds.Top); // Top horizontal line
-            e.Graphics.DrawLine(new Pen(Brushes.Black, 2), GraphBounds.Left - 1, GraphBounds.Bottom, GraphBounds.Right + 2, GraphBounds.Bottom); // Bottom horizontal line
-            e.Graphics.DrawLine(new Pen(Brushes.Black, 2), GraphBounds.Right + 1, GraphBounds.Top - 1, GraphBounds.Right + 1, GraphBounds.Bottom + 1); // Right vertical line
+            using (Pen borderPen = new Pen(Brushes.Black, 2))
+            {
+                e.Graphics.DrawLine(borderPen, GraphBounds.Left - 1, GraphBounds.Top, GraphBounds.Right + 2, GraphBounds.Top); // Top horizontal line
+                e.Graphics.DrawLine(borderPen, GraphBounds.Left - 1, GraphBounds.Bottom, GraphBounds.Right + 2, GraphBounds.Bottom); // Bottom horizontal line
+                e.Graphics.DrawLine(borderPen, GraphBounds.Right + 1, GraphBounds.Top - 1, GraphBounds.Right + 1, GraphBounds.Bottom + 1); // Right vertical line
+            }
 
             StringFormat sf = new StringFormat();
             StringFormat v = new StringFormat();
@@ -147,7 +150,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
                     brush = Brushes.Gray;
                 }
                 
-                e.Graphics.DrawLine(new Pen(brush, 2), (int)xPoint, GraphBounds.Bottom, (int)xPoint, GraphBounds.Bottom + 12);
+                using (Pen tickPen = new Pen(brush, 2))
+                    e.Graphics.DrawLine(tickPen, (int)xPoint, GraphBounds.Bottom, (int)xPoint, GraphBounds.Bottom + 12);
                 if (x >= x_max - x_invalid) brush = Brushes.Gray;
                 e.Graphics.DrawString(index.ToString(), defaultFont, brush, (float)xPoint, GraphBounds.Bottom + 1, sf);
 
@@ -181,7 +185,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
                 {
                     penBrush = Brushes.Gray;
                 }
-                e.Graphics.DrawLine(new Pen(penBrush, 2), (int)xPoint, GraphBounds.Top + 1, (int)xPoint, GraphBounds.Bottom - 1);
+                using (Pen slotPen = new Pen(penBrush, 2))
+                    e.Graphics.DrawLine(slotPen, (int)xPoint, GraphBounds.Top + 1, (int)xPoint, GraphBounds.Bottom - 1);
 
                 if (x >= x_max - x_invalid)
                 {
@@ -190,7 +195,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
                 for (int s = 1; s < x_symbols; s++)
                 {
                     double xSymPoint = xPoint + s * ppu_x_symbols;
-                    e.Graphics.DrawLine(new Pen(penBrush, 1), (int)xSymPoint, GraphBounds.Top + 1, (int)xSymPoint, GraphBounds.Bottom - 2);
+                    using (Pen symbolPen = new Pen(penBrush, 1))
+                        e.Graphics.DrawLine(symbolPen, (int)xSymPoint, GraphBounds.Top + 1, (int)xSymPoint, GraphBounds.Bottom - 2);
                 }
             }
 
