@@ -437,14 +437,16 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
 
         /// <summary>
         /// Reads settings saved by SaveXML. It returns without change if the root Type is not
-        /// "WIFR". Carriers are added to the nodes already present in the tree, not in place of
-        /// them.
+        /// "WIFR". The loaded carriers replace the nodes already present in the tree.
         /// </summary>
         public void LoadXML(XmlReader xmltxt)
         {
             xmltxt.ReadToFollowing("RALDAREN_Comms");
 
             if (xmltxt.GetAttribute("Type") != "WIFR") return;
+
+            treeView_carriers.Nodes.Clear();
+            label_nocarriers.Visible = true;
 
             numericEdit_clockFreq.Value = Common.ParseXMLfrequency(xmltxt.GetAttribute("Fsamp"), USNumberFormat);
             // The saved resolution is parsed with the "en" culture to match how it was written.
