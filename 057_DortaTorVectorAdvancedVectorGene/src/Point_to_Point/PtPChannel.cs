@@ -52,8 +52,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
 
         public override void ShowAdvancedProperties( IWin32Window owner )
         {
-            var form = new PtPProperties( this );
-            form.ShowDialog( owner );
+            using( var form = new PtPProperties( this ) )
+                form.ShowDialog( owner );
         }
 
         public static SingleChannel CreateFromXML( XmlReader xmltxt, double fsamp, IFormatProvider formatProvider )
