@@ -49,8 +49,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
 
 		public override void ShowAdvancedProperties(IWin32Window owner)
 		{
-			DOCSIS30Properties properties = new DOCSIS30Properties(this);
-			properties.ShowDialog(owner);
+			using (DOCSIS30Properties properties = new DOCSIS30Properties(this))
+				properties.ShowDialog(owner);
 		}
 
 		public static List<SingleChannel> CreateFromXML(XmlReader xmltxt, double fsamp, IFormatProvider formatProvider)
