@@ -239,8 +239,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.CDMA
         {
             // The dialog edits this carrier directly. showRx decides whether its Rx generation
             // controls appear.
-            CDMAAdvancedProperties cap = new CDMAAdvancedProperties(this, this.showRx);
-            cap.ShowDialog(owner);
+            using (CDMAAdvancedProperties cap = new CDMAAdvancedProperties(this, this.showRx))
+                cap.ShowDialog(owner);
         }
     }
 }
