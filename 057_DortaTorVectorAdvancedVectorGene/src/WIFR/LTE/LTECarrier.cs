@@ -276,8 +276,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
 
         public override void ShowAdvancedProperties( IWin32Window owner )
         {
-            var form = new LTEAdvancedProperties( this, showRx );
-            form.ShowDialog( owner );
+            using( var form = new LTEAdvancedProperties( this, showRx ) )
+                form.ShowDialog( owner );
         }
 
         private static Direction ConvertToDirection( string direction )
