@@ -221,8 +221,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.GSM
 
         public override void ShowAdvancedProperties(IWin32Window owner)
         {
-            GSMAdvancedProperties props = new GSMAdvancedProperties(this, showRx);
-            props.ShowDialog(owner);
+            using (GSMAdvancedProperties props = new GSMAdvancedProperties(this, showRx))
+                props.ShowDialog(owner);
         }
     }
 }
