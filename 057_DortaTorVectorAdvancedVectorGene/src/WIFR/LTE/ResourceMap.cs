@@ -573,8 +573,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE
                 // row is opened. An empty cell does nothing.
                 if (eX == p.Slot && eY >= p.StartRB && eY <= p.EndRB)
                 {
-                    PayloadProperties pp = new PayloadProperties(p);
-                    pp.ShowDialog(this);
+                    using (PayloadProperties pp = new PayloadProperties(p))
+                        pp.ShowDialog(this);
                     return;
                 }
             }
