@@ -183,9 +183,11 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.CDMA
             int interpol = Convert.ToInt16(xmltxt.GetAttribute("L"), formatProvider);
             double pl = Convert.ToDouble(xmltxt.GetAttribute("PL"), formatProvider);
 
-            // After this the reader is on the element that follows Tx, which is expected to be
-            // Frame.
+            // After this the reader is on the element that follows Tx: Frame, or the Rx element
+            // written when generateRx is set, which is skipped.
             xmltxt.ReadStartElement("Tx");
+            if (xmltxt.IsStartElement("Rx"))
+                xmltxt.Skip();
             CDMAType cdmaT = CDMAType.WCDMA;
             // Only the two exact standard chip rates select a type. Any other rate falls back to
             // WCDMA, but line 174 still keeps the file's rate.
@@ -200,9 +202,12 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.CDMA
             theCDMA.sf = sfi;
 
             theCDMA.Interpolation = interpol;
+            if (wi)
+                theCDMA.Windowed = eWindowedMode.Yes;
             // The constructor's default users are dropped so that only the file's users remain.
             theCDMA.users.Clear();
 
+            bool emptyFrame = xmltxt.IsStartElement("Frame") && xmltxt.IsEmptyElement;
             xmltxt.ReadStartElement("Frame");
             // The loop reads consecutive User elements and stops at the first node with another
             // name. Each pass must advance the reader, or the loop never ends.
@@ -227,9 +232,10 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.CDMA
                 User c = new User() { Code = code, MT = mt, Source = source, SineFreq = freq, SinePO = po };
                 theCDMA.users.Add(c);
             }
-            // The first call closes Frame and the second closes CDMA, which leaves the reader
-            // after this carrier.
-            xmltxt.ReadEndElement();
+            // The first call closes Frame (an empty Frame has no end tag) and the second closes
+            // CDMA, which leaves the reader after this carrier.
+            if (!emptyFrame)
+                xmltxt.ReadEndElement();
             xmltxt.ReadEndElement();
 
             return theCDMA;
