@@ -71,9 +71,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.TDSCDMA
             double fchip = Common.ParseXMLfrequency(xmltxt.GetAttribute("Fchip"), formatProvider);
             // Parsed as Int16, so SF values above 32767 throw OverflowException.
             int sf = Convert.ToInt16(xmltxt.GetAttribute("SF"), formatProvider);
-            // The windowed flag is only parsed here, so a malformed value still throws, but the
-            // result is not applied to the carrier.
-            Convert.ToBoolean(xmltxt.GetAttribute("W"));
+            bool windowed = Convert.ToBoolean(xmltxt.GetAttribute("W"));
 
             // Attributes must be read before ReadStartElement, which moves the reader past this
             // element's attributes.
@@ -90,6 +88,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.TDSCDMA
             carr.Fchip = fchip;
             carr.Sf = sf;
             carr.TxAlpha = alpha;
+            if (windowed)
+                carr.Windowed = eWindowedMode.Yes;
 
             // A file written with generateRx set has an Rx element at this position.
             if (xmltxt.IsStartElement("Rx"))
