@@ -41,8 +41,12 @@ namespace DortaTor.Csa.Evaluation.Data.Exporters
                 AddExportMethod<DataSet>(fmtName, fmtName.Split('-').Last());
                 AddExportMethod<IDataSet>(fmtName, fmtName.Split('-').Last());
             }
-            // The samples format is the default until a caller chooses another.
-            settings.Format = FormatNames.First();
+            // A format already chosen in the shared settings is kept; otherwise the samples
+            // format becomes the default.
+            if(!FormatNames.Contains(settings.Format))
+            {
+                settings.Format = FormatNames.First();
+            }
         }
 
         /// <summary>
