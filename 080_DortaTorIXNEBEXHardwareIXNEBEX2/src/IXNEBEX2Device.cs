@@ -142,12 +142,12 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
         }
 
         /// <summary>
-        /// Equality compares VISA resource names, but the hash stays the object's identity hash, so
-        /// two equal devices can give different hashes.
+        /// Equality compares VISA resource names, and the hash comes from the same name, so two
+        /// equal devices give the same hash.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (resource_string ?? "").GetHashCode();
         }
 
         public override string ToString()
@@ -1189,8 +1189,8 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
                         indexing = eIndexOrdering.RowFirst;
                 }
 
-                // The progress form is always created, but it is shown and disposed on the success
-                // path only when ShowProgressPopup is set.
+                // The progress form is always created and disposed, but it is shown only when
+                // ShowProgressPopup is set.
                 dlprog = new Form_downloadProgress();
                 if (ShowProgressPopup)
                     dlprog.Show();
@@ -1377,7 +1377,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
                         // Progress is measured in samples, not bytes, despite the name. In chunked
                         // mode progressDone and progressTotal scale it against the whole vector,
                         // and the result is capped at 100.
-                        Async_DownloadedBytes = samples_written + Math.Min(length - samples_written, 8 * 1024);
+                        Async_DownloadedBytes = samples_written;
                         AsyncProgress = (Math.Min(100, (((double)(progressDone + Async_DownloadedBytes) / (double)Math.Max(progressTotal, Async_TotalBytes)) * 100)));
                         if (DownloadDataVectorStatusUpdate != null)
                             DownloadDataVectorStatusUpdate((int)AsyncProgress);
@@ -1385,7 +1385,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
 
                     if (ShowProgressPopup)
                     {
-                        Async_DownloadedBytes = samples_written + Math.Min(length - samples_written, 8 * 1024);
+                        Async_DownloadedBytes = samples_written;
                         AsyncProgress = (Math.Min(100, ((((double)Async_DownloadedBytes / (double)Async_TotalBytes) * 100))));
                         if (dlprog.InvokeRequired)
                         {
@@ -1407,7 +1407,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
                 usb.EndWrite(ar);
                 Thread.Sleep(10);
                 usb.ControlOut(0x40, 2, 0, 0);
-                if (ShowProgressPopup)
+                if (dlprog != null)
                     dlprog.Dispose();
             }
             catch (Exception exc)
