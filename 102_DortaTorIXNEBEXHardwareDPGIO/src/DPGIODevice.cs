@@ -112,7 +112,7 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return (resource_string ?? "").GetHashCode();
         }
 
         public string FriendlyName
@@ -943,7 +943,7 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
 
                     if (isAsync)
                     {
-                        Async_DownloadedBytes = total + Math.Min(length - total, chunkSize);
+                        Async_DownloadedBytes = total;
                         // Progress combines the samples already sent in earlier chunks with this
                         // chunk, over the larger of the overall and chunk totals, capped at 100.
                         // For example, if 1000 were done before and 500 are sent of a total of
@@ -955,7 +955,7 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
 
                     if (ShowProgressPopup)
                     {
-                        Async_DownloadedBytes = total + Math.Min(length - total, chunkSize);
+                        Async_DownloadedBytes = total;
                         AsyncProgress = Math.Min(100,(((double)Async_DownloadedBytes) / Async_TotalBytes) * 100);
                         // The popup is updated through Invoke when this runs on a thread other
                         // than the one that owns the popup.
@@ -976,7 +976,7 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
 
                 System.Threading.Thread.Sleep(10);
 
-                if (ShowProgressPopup)
+                if (dlprog != null)
                 {
                     dlprog.Dispose();
                 }
