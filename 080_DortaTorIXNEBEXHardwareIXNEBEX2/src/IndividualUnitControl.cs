@@ -649,7 +649,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
         }
         /// <summary>
         /// Starts an asynchronous vector download. The controls disabled here are re-enabled only
-        /// by device_DownloadDataVectorAsyncCompleted, or by the error handler.
+        /// by device_DownloadDataVectorAsyncCompleted, or by the error handler and the catch below.
         /// </summary>
         private void button_download_Click(object sender, EventArgs e)
         {
@@ -709,6 +709,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX2
                 catch (Exception ex)
                 {
                     MessageBox.Show("An error occured while attempting to download vectors into the IXNEBEX:\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    RestoreControlsAfterFailedDownload();
                 }
             }
         }
