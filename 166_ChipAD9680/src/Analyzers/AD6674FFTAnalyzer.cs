@@ -123,6 +123,14 @@ namespace Chip.AD9680.Analyzers
             DataMetaInformation metaInfo = null;
             if (data.DataHistory != null && data.DataHistory.Any())
                 metaInfo = new DataMetaInformation(data.DataHistory.First());
+            else
+            {
+                foreach (var item in base.GetAnalysisResults())
+                {
+                    results.Add(item);
+                }
+                return;
+            }
 
             var freq = new VirtualRangeValidator<decimal>(decimal.MinValue, decimal.MaxValue, decimal.One, Prefixes.Extras, Units.Hertz);
             var samplesValidator = new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, double.Epsilon, Prefixes.None, Units.None);
