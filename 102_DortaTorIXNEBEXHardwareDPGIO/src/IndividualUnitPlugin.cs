@@ -442,9 +442,15 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
                 }
                 else
                 {
-                    // On cancel, only the port combo is re-enabled, so the user can pick again.
-                    // The rest stays disabled until a load completes.
+                    // On cancel, the controls disabled above are re-enabled, so the user can pick
+                    // again.
                     comboBox_portConfiguration.Enabled = true;
+                    comboBox_evalBoard.Enabled = true;
+                    checkBox_hideDisconnected.Enabled = true;
+                    button_advancedDebug.Enabled = true;
+                    numericEdit_timingTuning.Enabled = true;
+                    button_viewMemory.Enabled = true;
+                    EvalBoard.Enabled = true;
                 }
             }
             else
@@ -505,8 +511,10 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
             // StopCommunicating reports true while the modal debug dialog is open. It goes back to
             // false once the dialog closes.
             stopCommunication = true;
-            Form_advancedDebug ad = new Form_advancedDebug(device);
-            ad.ShowDialog(this);
+            using (Form_advancedDebug ad = new Form_advancedDebug(device))
+            {
+                ad.ShowDialog(this);
+            }
             stopCommunication = false;
         }
 
@@ -557,16 +565,21 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
         {
             try
             {
-                // The flag is set for the time the memory view is open. It is cleared only if the
-                // dialog returns normally.
+                // The flag is set for the time the memory view is open. Any exception from the
+                // memory view is reported, and the flag is cleared either way.
                 stopCommunication = true;
-                Form_viewMemory form = new Form_viewMemory(device);
-                form.ShowDialog(this);
-                stopCommunication = false;
+                using (Form_viewMemory form = new Form_viewMemory(device))
+                {
+                    form.ShowDialog(this);
+                }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                
+                MessageBox.Show(this, ex.Message);
+            }
+            finally
+            {
+                stopCommunication = false;
             }
         }
 
