@@ -48,6 +48,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Converters
                 // offset is how far toInc sits past the last step boundary counted from
                 // IncrementStart, e.g. start 0, increment 10, value 23 gives 3.
                 int offset = checked(toInc - this.IncrementStart) % this.Increment;
+                if (offset < 0) offset += this.Increment;
                 // Moves to the next boundary: 23 - 3 + 10 = 33, capped at Max.
                 int result = checked(toInc - offset + this.Increment);
                 return result > this.Max ? this.Max : checked((byte)result);
@@ -63,6 +64,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Converters
             try
             {
                 int offset = checked(toDec - this.IncrementStart) % this.Increment;
+                if (offset < 0) offset += this.Increment;
                 // On a boundary it steps a full increment down; otherwise it drops to the boundary
                 // below, e.g. 23 becomes 20 and 20 becomes 10.
                 int result = offset == 0 ? checked(toDec - this.Increment) : checked(toDec - offset);
