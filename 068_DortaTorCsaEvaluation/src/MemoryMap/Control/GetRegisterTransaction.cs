@@ -186,9 +186,9 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Control
                 if (registerToRead.Target != value)
                 {
                     registerToRead.Target = value;
-                    // Throws if value is null, because Address is read before any check; setting
-                    // the register also makes Address follow it.
-                    address = value.Address;
+                    // Setting a register also makes Address follow it; clearing it with null
+                    // keeps the current Address.
+                    if (value != null) address = value.Address;
                 }
             }
         }
