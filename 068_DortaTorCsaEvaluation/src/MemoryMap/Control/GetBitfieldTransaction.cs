@@ -111,8 +111,8 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Control
 				{
 					bitfieldToRead.Target = value;
                     // Setting a non-null bitfield also rewrites the name used for lookup; a null
-                    // value would throw here.
-                    bitfieldName = value.UniqueId;
+                    // value keeps the current name.
+                    if (value != null) bitfieldName = value.UniqueId;
 				}
 			}
 		}
