@@ -117,9 +117,9 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Control
                 if (bitfieldToRead.Target != value)
                 {
                     bitfieldToRead.Target = value;
-                    // Throws on a null value; selecting a bitfield also sets BitfieldName, which
-                    // is what the lookup in DoInvokeForResult actually uses.
-                    bitfieldName = value.UniqueId;
+                    // A null value keeps the name; selecting a bitfield also sets BitfieldName,
+                    // which is what the lookup in DoInvokeForResult actually uses.
+                    if (value != null) bitfieldName = value.UniqueId;
                 }
             }
         }
