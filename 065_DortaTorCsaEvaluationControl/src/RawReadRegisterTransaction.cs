@@ -43,9 +43,9 @@ namespace DortaTor.Csa.Evaluation.Control
                     if (regToRead.Target != value)
                     {
                         regToRead.Target = value;
-                        // Setting the register also copies its address; value must not be null or
-                        // this throws.
-                        address = value.Address;
+                        // Setting the register also copies its address; a null value clears the
+                        // register and keeps the address.
+                        if (value != null) address = value.Address;
                     }
                 }
             }
