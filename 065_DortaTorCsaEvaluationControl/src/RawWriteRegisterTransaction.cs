@@ -42,10 +42,10 @@ namespace DortaTor.Csa.Evaluation.Control
                     {
                         registerToWrite.Target = value;
                         // Setting a register copies its address and current data, replacing any
-                        // Data set before; value must not be null.
-                        address = value.Address;
+                        // Data set before; a null value clears the register and keeps both.
+                        if (value != null) address = value.Address;
                     }
-                    data = value.Data;
+                    if (value != null) data = value.Data;
                 }
             }
         }
