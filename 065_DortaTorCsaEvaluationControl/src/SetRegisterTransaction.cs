@@ -57,10 +57,13 @@ namespace DortaTor.Csa.Evaluation.Control
                     if (!ReferenceEquals(this.registerToWrite.Target, value))
                     {
                         this.registerToWrite.Target = value;
-                        this.address = value.Address;
                         // Seeding Data from the register makes a later invoke rewrite its current
-                        // value unless Data is set afterwards; a null value throws here.
-                        this.data = value.Data;
+                        // value unless Data is set afterwards; a null value keeps both.
+                        if (value != null)
+                        {
+                            this.address = value.Address;
+                            this.data = value.Data;
+                        }
                     }
                 }
             }
