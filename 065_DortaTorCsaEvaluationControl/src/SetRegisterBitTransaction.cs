@@ -67,8 +67,8 @@ namespace DortaTor.Csa.Evaluation.Control
                     if (!ReferenceEquals(this.registerToWrite.Target, value))
                     {
                         this.registerToWrite.Target = value;
-                        // Assigning null throws here, after Target has already been cleared.
-                        this.address = value.Address;
+                        // Assigning null clears Target and keeps the address.
+                        if (value != null) this.address = value.Address;
                     }
                 }
             }
