@@ -100,9 +100,8 @@ namespace DortaTor.Csa.Evaluation.Control
                     if (registerToRead.Target != value)
                     {
                         registerToRead.Target = value;
-                        // A null value throws here, but only after the target has already been
-                        // cleared.
-                        address = value.Address;
+                        // A null value clears the target and keeps the address.
+                        if (value != null) address = value.Address;
                     }
                 }
             }
