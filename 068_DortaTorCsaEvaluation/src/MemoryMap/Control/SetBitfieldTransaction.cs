@@ -192,11 +192,15 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Control
                 {
                     if (bitfield is IPagedBitField)
                     {
-                        // A paged bitfield with PageIndex left at -1 is silently not written; the
-                        // active page is not used as a fallback.
+                        // A paged bitfield with PageIndex left at -1 is written through the
+                        // unpaged Data, which sets the active page.
                         if (pageIndex != -1)
                         {
                             ((IPagedBitField)bitfield).SetData(pageIndex, data);
+                        }
+                        else
+                        {
+                            bitfield.Data = data;
                         }
                     }
                     else
