@@ -95,7 +95,7 @@ namespace DortaTor.Csa.Evaluation.Control
                     this.bitfieldToWrite.Target = value;
                     // Keeps the name in step with the chosen field; clearing the field keeps the
                     // current name.
-                    this.bitfieldName = value != null ? value.Name : this.bitfieldName; 
+                    this.bitfieldName = value != null ? value.UniqueId : this.bitfieldName; 
                 }
             }
         }
