@@ -719,11 +719,11 @@ namespace DortaTor.Csa.Evaluation.Analyzers
 				if (dmi.TryGetMetaInfo("MaxInterModPercent", out double tmpMaxPct)) maxInterModPercent = tmpMaxPct;
 			}
 
-			dmi.TryGetMetaInfo("ClearFundamentals", out clearFundamentals);
+			if (dmi.TryGetMetaInfo("ClearFundamentals", out bool tmpClear)) clearFundamentals = tmpClear;
 			dmi.TryGetMetaInfo("OpenFrequencyBoundaries", out openFrequencyBoundaries);
 			dmi.TryGetMetaInfo("UserInputFund1MHz", out userInputFund1MHz);
 			dmi.TryGetMetaInfo("UserInputFund2MHz", out userInputFund2MHz);
-			dmi.TryGetMetaInfo("FundSearchSSB", out fundSearchSSB);
+			if (dmi.TryGetMetaInfo("FundSearchSSB", out double tmpSearch)) fundSearchSSB = tmpSearch;
 		}
 
 		private void GetSingleToneBoundaries(IDataMetaInformation dmi)
