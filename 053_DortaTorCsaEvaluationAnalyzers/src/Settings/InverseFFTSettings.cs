@@ -85,9 +85,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Settings
         {
             get
             {
-                var value = SignalWindowingMode.BH7;
-                Enum.TryParse(this.window.Value, out value);
-                return value;
+                return Enum.TryParse(this.window.Value, out SignalWindowingMode value) ? value : SignalWindowingMode.BH7;
             }
 
             set
