@@ -25,6 +25,7 @@ namespace Board.AD9695
         /// in place of the standard image-check handler when it is set.
         /// </summary>
         public ProtocolHandler ImageCheckHandler { get; set; }
+        private ControllerBoardBase subscribedController;
         public AD9695Board(DortaTor.Csa.Evaluation.Chips.IChipFactory chipFactory) : base(chipFactory)
         {
         }
@@ -34,6 +35,11 @@ namespace Board.AD9695
             // Subscribes to the first controller board under the same parent; with no controller
             // present nothing is bound until a later connection change finds one.
             var c = Parent.Children.OfType<ControllerBoardBase>().FirstOrDefault();
+            if (subscribedController != null)
+            {
+                subscribedController.CollectionChanged -= OnControllerCollectionChanged;
+            }
+            subscribedController = c;
             if (c != null)
             {
                 c.CollectionChanged += OnControllerCollectionChanged;
