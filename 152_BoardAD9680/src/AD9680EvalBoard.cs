@@ -14,16 +14,22 @@ namespace Board.AD9680
 {
     public class AD9680EvalBoard : BoardBase
     {
+        private ControllerBoardBase subscribedController;
+
         public AD9680EvalBoard(IChipFactory chipFactory) : base(chipFactory)
         {
         }
 
         protected override void OnConnectionChanged(IEvalConnector local, IEvalConnector connected)
         {
-            // Only the first controller board among the siblings is watched. Each connection
-            // change adds another handler to it, so the binding below can run more than once per
-            // collection change.
+            // Only the first controller board among the siblings is watched, with one handler;
+            // each connection change moves it there.
             var hwController = Parent.Children.OfType<ControllerBoardBase>().FirstOrDefault();
+            if (subscribedController != null)
+            {
+                subscribedController.CollectionChanged -= OnControllerCollectionChanged;
+            }
+            subscribedController = hwController;
 
             if (hwController != null)
             {
