@@ -19,6 +19,8 @@ namespace Board.AD9689
     /// </summary>
     public class AD9689Board : BoardBase
     {
+        private ControllerBoardBase subscribedController;
+
         /// <summary>
         /// Initializes a new instance of the <see cref="AD9689Board"/> class.
         /// </summary>
@@ -38,11 +40,15 @@ namespace Board.AD9689
             // Only the first controller among the parent's children is watched; with none present,
             // no handler is attached and the chip is never bound.
             ControllerBoardBase controller = this.Parent.Children.OfType<ControllerBoardBase>().FirstOrDefault();
+            if (this.subscribedController != null)
+            {
+                this.subscribedController.CollectionChanged -= this.OnControllerCollectionChanged;
+            }
 
+            this.subscribedController = controller;
             if (controller != null)
             {
-                // Each connection change subscribes again without unsubscribing, so repeated calls
-                // make this handler run once per subscription.
+                // Only one subscription is kept, on the current controller board.
                 controller.CollectionChanged += this.OnControllerCollectionChanged;
             }
 
