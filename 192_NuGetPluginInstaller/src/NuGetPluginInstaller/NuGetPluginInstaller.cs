@@ -30,6 +30,8 @@ namespace NuGetPluginInstaller
             FileStream fileTarget = File.Create(Path.GetTempPath() + "NuGetPLuginInstaller.log");
             TextWriterTraceListener textTarget = new TextWriterTraceListener(fileTarget);
             Trace.Listeners.Add(textTarget);
+            try
+            {
 
             PackageRepositoryFactory factory = new PackageRepositoryFactory();
 
@@ -108,6 +110,12 @@ namespace NuGetPluginInstaller
 
             Trace.Flush();
             return returnCode;
+            }
+            finally
+            {
+                Trace.Listeners.Remove(textTarget);
+                textTarget.Dispose();
+            }
         }
 
         private void updatepackage(IPackage p)
