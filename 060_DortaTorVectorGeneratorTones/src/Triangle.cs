@@ -137,9 +137,10 @@ namespace DortaTor.Vector.Generator.Tones
             get { return resolution; }
             set
             {
-                // Changing resolution does not update the unsigned offset until Offset or Unsigned
-                // is set again.
+                // The unsigned mid-scale depends on the resolution, so the offset is recomputed
+                // here as well.
                 resolution = value;
+                Offset = offset;
 
                 if (scalingMode == ScalingMode.User)
                 {
