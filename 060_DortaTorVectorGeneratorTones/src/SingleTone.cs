@@ -98,8 +98,6 @@ namespace DortaTor.Vector.Generator.Tones
         public bool Unsigned
         {
             get { return unsigned; }
-            // Only Unsigned recomputes the offset; a later Resolution change leaves the mid-scale
-            // offset at its old value.
             set { unsigned = value; if (unsigned)bfg.Offset = offset + (Math.Pow(2, resolution) - 1) / 2; else bfg.Offset = offset; }
         }
         public int Resolution
@@ -107,8 +105,10 @@ namespace DortaTor.Vector.Generator.Tones
             get { return resolution; }
             set
             {
-                // Amplitude is recomputed because the full-scale value depends on the resolution.
+                // Amplitude and offset are recomputed because the full-scale value and the
+                // unsigned mid-scale depend on the resolution.
                 resolution = value;
+                Offset = offset;
                 if (scalingMode == ScalingMode.Fractional)
                     bfg.Amplitude = 1 * Math.Pow(10, amplitude / 20);
                 else
