@@ -137,9 +137,10 @@ namespace DortaTor.Vector.Generator.Tones
             get { return resolution; }
             set
             {
-                // The unsigned offset is not refreshed here; set Offset or Unsigned again after
-                // changing resolution.
+                // The unsigned mid-scale depends on the resolution, so the offset is recomputed
+                // here as well.
                 resolution = value;
+                Offset = offset;
 
                 if (scalingMode == ScalingMode.Fractional)
                 {
