@@ -160,7 +160,7 @@ namespace DortaTor.IXNEBEX.FilterTool
             double[] spectrum2 = new double[0];
             double[] spectrum3 = new double[0];
 
-            double df = 0;
+            double df = numericEdit_afterFilter1freq.Value / output1.Length;
 
             if (checkBox_filter1_enable.Checked)
             {
