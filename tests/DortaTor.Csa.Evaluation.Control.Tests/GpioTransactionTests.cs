@@ -10,13 +10,14 @@ using DortaTor.Csa.Tests;
 namespace DortaTor.Csa.Evaluation.Control.Tests
 {
     /// <summary>
-    /// A chip with one GPIO port, PortA, of pins RESET and LED.
+    /// A chip with GPIO ports PortA, of pins RESET and LED, and PortB, of pins P10 and P1.
     /// </summary>
     public class GpioChip : ChipBase
     {
         public GpioChip()
         {
             this.AddPort(new GpioPort(this, 0, "PortA", "porta", "RESET", "LED"));
+            this.AddPort(new GpioPort(this, 1, "PortB", "portb", "P10", "P1"));
         }
 
         protected override void InitializeParameters()
@@ -59,6 +60,19 @@ namespace DortaTor.Csa.Evaluation.Control.Tests
 
             Assert.Equal("True", ((SingleValueResultItem)get.GetResult()).Value);
             Assert.False(this.chip.Parameters.FindParameter<bool>("reset-data-porta").Data);
+        }
+
+        [Fact]
+        public void SetGpioOfPinP1LeavesPinP10()
+        {
+            var set = TransactionManager.TransactionBroker.Create<SetGpioTransaction>();
+            set.Context = this.chip;
+            set.SetScriptableProperties("PortB, P1, true");
+            TransactionManager.ExecuteTransaction(set);
+            set.TryThrow();
+
+            Assert.True(this.chip.Parameters.FindParameter<bool>("p1-data-portb").Data);
+            Assert.False(this.chip.Parameters.FindParameter<bool>("p10-data-portb").Data);
         }
 
         [Fact]
