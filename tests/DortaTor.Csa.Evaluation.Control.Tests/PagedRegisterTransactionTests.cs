@@ -106,6 +106,31 @@ namespace DortaTor.Csa.Evaluation.Control.Tests
         }
 
         [Fact]
+        public void WriteBitfieldWithoutPageWritesThePageActiveAtEachRun()
+        {
+            var write = this.broker.Create<WriteBitfieldTransaction>();
+            write.MemoryMap = this.map;
+            write.BitfieldName = "gain";
+            write.Data = 5;
+            TransactionManager.ExecuteTransaction(write);
+            write.TryThrow();
+
+            var select = this.broker.Create<SelectPageTransaction>();
+            select.MemoryMap = this.map;
+            select.PageGroupName = "channel";
+            select.PageIndex = 1;
+            TransactionManager.ExecuteTransaction(select);
+            select.TryThrow();
+            write.Data = 6;
+            TransactionManager.ExecuteTransaction(write);
+            write.TryThrow();
+
+            var gain = (IPagedBitField)this.map.BitFields.Single(b => b.UniqueId == "gain");
+            Assert.Equal(new BigInteger(5), gain.GetData(0, DeviceDataLevel.Software));
+            Assert.Equal(new BigInteger(6), gain.GetData(1, DeviceDataLevel.Software));
+        }
+
+        [Fact]
         public void ReadRegisterMapReadsEveryPageAndSelectsTheActivePageAgain()
         {
             // CONFIG reads GAIN 3 on channel A and GAIN 5 on channel B.
