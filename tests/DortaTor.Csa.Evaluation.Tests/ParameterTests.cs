@@ -94,6 +94,14 @@ namespace DortaTor.Csa.Evaluation.Tests
         }
 
         [Fact]
+        public void FactoryWithoutValidatorCreatesTheParameterOfTheType()
+        {
+            var count = (IDeviceParameter<int>)VirtualParameterFactory.CreateVirtualParameter(typeof(int), "Count", "count", "5");
+
+            Assert.Equal(5, count.Data);
+        }
+
+        [Fact]
         public void StringConverterRoundTripsEngineeringText()
         {
             var text = new VirtualParameter<string>("Frequency", "freq-text", "1");
