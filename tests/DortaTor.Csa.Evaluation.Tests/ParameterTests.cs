@@ -102,6 +102,18 @@ namespace DortaTor.Csa.Evaluation.Tests
         }
 
         [Fact]
+        public void AutoSyncTurnedOffKeepsTheSyncedValueAsDeviceValue()
+        {
+            var gain = new VirtualParameter<int>("Gain", "gain", 0);
+            gain.Data = 5;
+
+            gain.AutoSync = false;
+
+            Assert.Equal(5, gain.GetData(DeviceDataLevel.Device));
+            Assert.False(gain.IsDirty);
+        }
+
+        [Fact]
         public void StringConverterRoundTripsEngineeringText()
         {
             var text = new VirtualParameter<string>("Frequency", "freq-text", "1");
