@@ -114,6 +114,18 @@ namespace DortaTor.Csa.Evaluation.Tests
         }
 
         [Fact]
+        public void SettingACellKeepsAQuotedFieldWithAComma()
+        {
+            var table = new CsvParameter("Table", "table", "Name,Value\r\n\"a,b\",1\r\n");
+
+            table.SetCellData(1, 1, 2);
+
+            var csv = table.GetCsvTable();
+            Assert.Equal("a,b", csv.GetCellData<string>("Name", 0));
+            Assert.Equal(2, csv.GetCellData<int>("Value", 0));
+        }
+
+        [Fact]
         public void StringConverterRoundTripsEngineeringText()
         {
             var text = new VirtualParameter<string>("Frequency", "freq-text", "1");
