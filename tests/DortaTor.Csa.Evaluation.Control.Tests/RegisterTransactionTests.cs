@@ -153,6 +153,21 @@ namespace DortaTor.Csa.Evaluation.Control.Tests
         }
 
         [Fact]
+        public void WriteOfARegisterOfAnotherMemoryMapFailsWithRegisterNotFound()
+        {
+            var otherMap = new YodaMemoryMapFactory().CreateMemoryMap("Chip.Other", this.file, null);
+            var write = this.broker.Create<WriteRegisterTransaction>();
+            write.MemoryMap = this.map;
+            write.RegisterToWrite = otherMap.RegisterMaps.Single().Registers.Single(r => r.Address == 0x10);
+
+            TransactionManager.ExecuteTransaction(write);
+
+            var error = Assert.IsType<Exception<RegisterOperationExceptionArgs>>(write.ErrorCause);
+            Assert.Equal(RegisterOperationError.RegisterAddressNotFound, error.Args.Error);
+            Assert.Empty(this.bus.Writes);
+        }
+
+        [Fact]
         public void RawReadTakesTheChipValueAsDeviceDataOnlyAndReadAlsoIntoSoftware()
         {
             this.bus.Hardware[0x10] = 0x3C;
