@@ -82,7 +82,7 @@ namespace DortaTor.Csa.Evaluation.Control.Tests
     <BitFields>
       <BitField><Name>ENABLE</Name><UID>enable</UID><SWName>enable</SWName><SWDescription>Enables the chip</SWDescription><Access>RW</Access><DefaultValue>1</DefaultValue><UIUIType>Bool</UIUIType><Width>1</Width></BitField>
       <BitField><Name>GAIN</Name><UID>gain</UID><SWName>gain</SWName><SWDescription>Gain step</SWDescription><Access>RW</Access><DefaultValue>0</DefaultValue><UIUIType>Default</UIUIType><Width>3</Width></BitField>
-      <BitField><Name>MODE</Name><UID>mode</UID><SWName>mode</SWName><SWDescription>Mode</SWDescription><Access>RW</Access><DefaultValue>0</DefaultValue><UIUIType>Default</UIUIType><Width>8</Width></BitField>
+      <BitField><Name>MODE</Name><UID>mode</UID><SWName>Mode</SWName><SWDescription>Mode</SWDescription><Access>RW</Access><DefaultValue>0</DefaultValue><UIUIType>Default</UIUIType><Width>8</Width></BitField>
     </BitFields>
     <RegisterMaps>
       <RegisterMap><Name>Main</Name><UID>rm-main</UID><SWName>main</SWName><Address>0x0</Address>
@@ -204,6 +204,21 @@ namespace DortaTor.Csa.Evaluation.Control.Tests
 
             // 5 << 4 | the register's default bit 0.
             Assert.Equal((0x10, new BigInteger(0x51)), this.bus.Writes.Single());
+        }
+
+        [Fact]
+        public void WriteBitfieldGivenByReferenceWritesIt()
+        {
+            var write = this.broker.Create<WriteBitfieldTransaction>();
+            write.MemoryMap = this.map;
+            // As the register view does: the bitfield itself, whose name (Mode) is not its id (mode).
+            write.BitfieldToWrite = this.map.BitFields.Single(b => b.UniqueId == "mode");
+            write.Data = 0x2A;
+
+            TransactionManager.ExecuteTransaction(write);
+            write.TryThrow();
+
+            Assert.Equal((0x11, new BigInteger(0x2A)), this.bus.Writes.Single());
         }
 
         [Fact]
