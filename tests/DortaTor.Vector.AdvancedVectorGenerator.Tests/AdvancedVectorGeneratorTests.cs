@@ -1,13 +1,19 @@
 using System;
+using System.Collections;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Xml;
 using DortaTor.IXNEBEX.PluginFinder;
 using System.Windows.Forms;
 using DortaTor.Vector.AdvancedVectorGenerator.WIFR;
+using DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point;
+using DortaTor.Vector.AdvancedVectorGenerator.WIFR.CDMA;
 using DortaTor.Vector.AdvancedVectorGenerator.WIFR.GSM;
+using DortaTor.Vector.AdvancedVectorGenerator.WIFR.LTE;
+using DortaTor.Vector.AdvancedVectorGenerator.WIFR.TDSCDMA;
 using Microsoft.Win32;
 using NationalInstruments.UI.WindowsForms;
 using DortaTor.Vector.Common;
@@ -124,6 +130,28 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Tests
                 Assert.Equal(10e6, read.CenterFrequency);
                 Assert.Equal(-3, read.PowerLevel);
                 Assert.Equal("8PSK", read.Modulation);
+            }
+        }
+
+        [Fact]
+        public void AVectorOnceGeneratedKeepsItsValuesWhenTheBackoffChanges()
+        {
+            using (var form = new Form())
+            using (var loader = new DataFileLoader { Dock = DockStyle.Fill })
+            {
+                form.Controls.Add(loader);
+                form.Show();
+                var screen = new VectorGeneratorUI_WIFR(loader);
+                Find(loader, "panel_parent").Controls.Add(screen);
+                ((NumericEdit)Find(screen, "numericEdit_addcarrier_centerfreq")).Value = 10e6;
+                ((ComboBox)Find(screen, "comboBox_addcarrier_standard")).SelectedItem = "WCDMA";
+                ((Button)Find(screen, "button_addcarriers")).PerformClick();
+
+                ((NumericEdit)Find(screen, "numericEdit_peakAmplitude")).Value = -6;
+                double[] first = screen.Generate().I, kept = (double[])first.Clone();
+                ((NumericEdit)Find(screen, "numericEdit_peakAmplitude")).Value = -12;
+                screen.Generate();
+                Assert.Equal(kept, first);
             }
         }
 
