@@ -155,6 +155,50 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Tests
             }
         }
 
+        [Fact]
+        public void GsmAndCdmaCarriersSavedWithRxGenerationAndWindowingLoadBack()
+        {
+            var gsm = new GSMCarrier(100e6, 10e6, -3, 1, true) { Windowed = SingleCarrierBase.eWindowedMode.Yes };
+            var cdma = new CDMACarrier(CDMAType.WCDMA, 100e6, 20e6, -3, 2, true) { Windowed = SingleCarrierBase.eWindowedMode.Yes };
+            ((IList)Member(cdma, "users")).Clear();
+            foreach (var carrier in new SingleCarrierBase[] { gsm, cdma })
+            {
+                GenerateRx(carrier);
+                Assert.Equal(SingleCarrierBase.eWindowedMode.Yes, Reloaded(carrier).Windowed);
+            }
+        }
+
+        private static object Member(object owner, string name)
+        {
+            const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+            var field = owner.GetType().GetField(name, flags);
+            return field != null ? field.GetValue(owner) : owner.GetType().GetProperty(name, flags).GetValue(owner);
+        }
+
+        private static void GenerateRx(SingleCarrierBase carrier)
+        {
+            typeof(SingleCarrierBase).GetField("generateRx", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(carrier, true);
+        }
+
+        private static string Saved(SingleCarrierBase carrier)
+        {
+            var text = new StringBuilder();
+            using (var xml = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
+                carrier.GenerateXML(xml, CultureInfo.InvariantCulture);
+            return text.ToString();
+        }
+
+        /// <summary>The carrier as the screen loads it back from its saved element.</summary>
+        private static SingleCarrierBase Reloaded(SingleCarrierBase carrier)
+        {
+            using (var reader = XmlReader.Create(new StringReader(Saved(carrier))))
+            {
+                reader.MoveToContent();
+                return (SingleCarrierBase)carrier.GetType().GetMethod("CreateFromXML").Invoke(null,
+                    new object[] { reader.ReadSubtree(), 100e6, true, CultureInfo.InvariantCulture });
+            }
+        }
+
         private static XmlElement XElementOf(string xml)
         {
             var doc = new XmlDocument();
