@@ -168,6 +168,16 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Tests
             }
         }
 
+        [Fact]
+        public void ATdscdmaCarrierWithRxGenerationAndAnEmptyTimeslotReadsBackAsSaved()
+        {
+            var carrier = new TDSCDMACarrier(100e6, 10e6, -3, 1, true) { Windowed = SingleCarrierBase.eWindowedMode.Yes };
+            GenerateRx(carrier);
+            var timeslot = ((Array)Member(carrier, "Timeslots")).GetValue(3);
+            ((IList)Member(timeslot, "Users")).Clear();
+            Assert.Equal(Saved(carrier), Saved(Reloaded(carrier)));
+        }
+
         private static object Member(object owner, string name)
         {
             const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
