@@ -178,6 +178,14 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Tests
             Assert.Equal(Saved(carrier), Saved(Reloaded(carrier)));
         }
 
+        [Fact]
+        public void AnLteCarrierSavedWithRxGenerationLoadsBackWithItsTransmissionTime()
+        {
+            var carrier = new LTECarrier(100e6, 10e6, -3, 1, true, Direction.Downlink);
+            GenerateRx(carrier);
+            Assert.Equal(Member(carrier, "TT"), Member(Reloaded(carrier), "TT"));
+        }
+
         private static object Member(object owner, string name)
         {
             const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
