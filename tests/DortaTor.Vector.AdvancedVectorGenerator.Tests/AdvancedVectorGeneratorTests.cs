@@ -186,6 +186,21 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Tests
             Assert.Equal(Member(carrier, "TT"), Member(Reloaded(carrier), "TT"));
         }
 
+        [Fact]
+        public void APtPChannelKeepsItsSymbolCountAndSource()
+        {
+            const string saved = "<PtP Name=\"C0\" Nsym=\"4096\" Baud=\"50000000.0*Hz\" Bandwidth=\"56000000.0*Hz\">"
+                + "<Tx Freq=\"0\" L=\"4\" PL=\"-3\" Alpha=\"0.12\" /><Frame>"
+                + "<Channel LO=\"10000000.000000*Hz\" MT=\"64QAM\" L=\"4\" Source=\"PRBS9\" PL=\"-3\" /></Frame></PtP>";
+            using (var reader = XmlReader.Create(new StringReader(saved)))
+            {
+                reader.MoveToContent();
+                var channel = PtPChannel.CreateFromXML(reader.ReadSubtree(), 100e6, CultureInfo.InvariantCulture);
+                Assert.Equal(4096, Member(channel, "nsym"));
+                Assert.Equal("PRBS9", Member(channel, "source"));
+            }
+        }
+
         private static object Member(object owner, string name)
         {
             const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
