@@ -179,6 +179,26 @@ namespace DortaTor.Csa.Evaluation.Data.Tests
         }
 
         [Fact]
+        public void AWaitedPartialPullLeavesTheRestOfTheSeriesPullable()
+        {
+            var factory = Container.Instance.Formatters;
+            using (var folder = new TempFolder())
+            {
+                var exporter = (IAggregateFileExporter<ISampleData>)factory.GetExporter<ISampleData>("ace-sampledata-csv");
+                exporter.ExportSettings.Path = folder.Path;
+                exporter.ExportSettings.FileNameOverride = "capture";
+                exporter.ProcessMultiple(new ISampleData[] { Samples("Dev.ChA", ChannelA), Samples("Dev.ChB", ChannelB) });
+                var importer = (IMultiDataSource<ISampleData>)factory.GetImporter<ISampleData>("ace-sampledata-csv");
+                ((IFileImporter)importer).ImportSettings.Path = folder.Path;
+                ((IFileImporter)importer).ImportSettings.FileName = "capture.csv";
+                ((IFileImporter)importer).Load();
+
+                Assert.Equal(ChannelB.Take(3), importer.WaitForAndPullData("ChB", 3, 1000).YData);
+                Assert.Equal(ChannelB.Skip(3), importer.PullData("ChB").YData);
+            }
+        }
+
+        [Fact]
         public void DeinterleaverAndSplitterPickChannelBytes()
         {
             // Two 2-byte channels interleaved: A0 A1 B0 B1 A2 A3 B2 B3 ...
