@@ -199,6 +199,32 @@ namespace DortaTor.Csa.Evaluation.Data.Tests
         }
 
         [Fact]
+        public void IteratedGzipExportKeepsTheInnerExtension()
+        {
+            using (var folder = new TempFolder())
+            {
+                var exporter = Container.Instance.Formatters.GetExporter<ISampleData>("ace-sampledata-csv");
+                exporter.ExportSettings.Path = folder.Path;
+                exporter.ExportSettings.FileNameOverride = "capture";
+                // The settings are shared by the exporters, so they are put back afterwards.
+                exporter.ExportSettings.Compress = CompressionMode.GZip;
+                exporter.ExportSettings.Mode = ExportMode.Iterate;
+                try
+                {
+                    exporter.ProcessData(Samples("Dev.ChA", ChannelA));
+                    exporter.ProcessData(Samples("Dev.ChA", ChannelB));
+                }
+                finally
+                {
+                    exporter.ExportSettings.Compress = CompressionMode.None;
+                    exporter.ExportSettings.Mode = ExportMode.Create;
+                }
+
+                Assert.Equal(new[] { "capture.csv.gz", "capture_0.csv.gz" }, exporter.FileHistory.Select(h => Path.GetFileName(h.RootFile)).Reverse());
+            }
+        }
+
+        [Fact]
         public void DeinterleaverAndSplitterPickChannelBytes()
         {
             // Two 2-byte channels interleaved: A0 A1 B0 B1 A2 A3 B2 B3 ...
