@@ -225,6 +225,34 @@ namespace DortaTor.Csa.Evaluation.Data.Tests
         }
 
         [Fact]
+        public void ExportToANamedFileOverwritesItOnTheNextExport()
+        {
+            var store = new StoreNode();
+            new BoardNode(store);
+            store.Add(Capture("Capture"));
+            using (var folder = new TempFolder())
+            {
+                try
+                {
+                    for (var i = 0; i < 2; i++)
+                    {
+                        var export = Container.Transaction<ExportStoreDataToFileTransaction>();
+                        export.Context = store;
+                        export.ExportPath = Path.Combine(folder.Path, "capture.xml");
+                        TransactionManager.ExecuteTransaction(export);
+                        export.TryThrow();
+                        Assert.Equal(Path.Combine(folder.Path, "capture.xml"), export.Result[0]);
+                    }
+                }
+                finally
+                {
+                    // The export passes its mode on to the series exporters' shared settings.
+                    Container.Instance.Formatters.GetExporter<ISampleData>("ace-sampledata-csv").ExportSettings.Mode = ExportMode.Create;
+                }
+            }
+        }
+
+        [Fact]
         public void DeinterleaverAndSplitterPickChannelBytes()
         {
             // Two 2-byte channels interleaved: A0 A1 B0 B1 A2 A3 B2 B3 ...
