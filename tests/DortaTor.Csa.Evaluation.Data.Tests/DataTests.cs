@@ -253,6 +253,16 @@ namespace DortaTor.Csa.Evaluation.Data.Tests
         }
 
         [Fact]
+        public void PullingIntoTheComparisonKeepsACaptureWithoutReadOnlySamples()
+        {
+            var comparison = new ComparisonManager();
+            comparison.DataStore.Add(Capture("Pulled"));
+            comparison.AddPulledData();
+
+            Assert.Equal(ChannelA, comparison.DataStore.History.First().GetSeries<ISampleData>("Dev.ChA", "RawSamples").YData);
+        }
+
+        [Fact]
         public void DeinterleaverAndSplitterPickChannelBytes()
         {
             // Two 2-byte channels interleaved: A0 A1 B0 B1 A2 A3 B2 B3 ...
