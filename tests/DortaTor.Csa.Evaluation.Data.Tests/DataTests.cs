@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DortaTor.Csa.Evaluation.Data.Enumerations;
+using DortaTor.Csa.Evaluation.Data.Exceptions;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Evaluation.Data.Transactions;
+using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Transactions;
 using Xunit;
 
@@ -260,6 +262,13 @@ namespace DortaTor.Csa.Evaluation.Data.Tests
             comparison.AddPulledData();
 
             Assert.Equal(ChannelA, comparison.DataStore.History.First().GetSeries<ISampleData>("Dev.ChA", "RawSamples").YData);
+        }
+
+        [Fact]
+        public void ASourceShorterThanTheSampleCountFailsInsteadOfPadding()
+        {
+            var samples = new SampleData(new DataMetaInformation(), new List<double> { 1, 2 }, 3, 1M);
+            Assert.Throws<Exception<ConvertSamplesExceptionArgs>>(() => samples.YData.ToArray());
         }
 
         [Fact]
