@@ -272,6 +272,13 @@ namespace DortaTor.Csa.Evaluation.Data.Tests
         }
 
         [Fact]
+        public void RealSamplesInAComplexContainerIndexEveryValueInPhase()
+        {
+            var real = new ComplexSampleData(new DataMetaInformation(), ChannelA, 1M, false);
+            Assert.Equal(ChannelA, Enumerable.Range(0, real.SampleCount).Select(i => real[i, ComplexSample.InPhase]));
+        }
+
+        [Fact]
         public void DeinterleaverAndSplitterPickChannelBytes()
         {
             // Two 2-byte channels interleaved: A0 A1 B0 B1 A2 A3 B2 B3 ...
