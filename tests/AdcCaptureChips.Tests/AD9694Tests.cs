@@ -32,5 +32,22 @@ namespace AdcCaptureChips.Tests
             Assert.True(Down("ddc1"));
             Assert.True(((IDeviceParameter<bool>)chip.Parameters["virtual-parameter-AB-full-bandwidth"]).Data);
         }
+
+        // With independent AB/CD links ApplySettings writes each link's FPGA clock divider from its own pair: an AB
+        // divider of 2 puts 1 (ratio minus one) in link 0's divider.
+        [Fact]
+        public void ApplySettingsWritesTheAbDividerIntoLinkZero()
+        {
+            var host = AdcHost.Load("Chip.GenericFpga", "Chip.AD9694");
+            var chip = ((StandardCaptureChip)host.Chip("Chip.AD9694.AD9694")).OnController();
+            var fpga = host.Chip("Chip.AD9694.AD9694Fpga_ADS7");
+            ((IBindableChip)chip).Bind(fpga);
+            ((IDeviceParameter<int>)chip.Parameters["virtual-parameter-system-setup"]).Data = 3;
+            ((IDeviceParameter<int>)chip.Parameters["virtual-parameter-FPGA-AB_ref_clock_div"]).Data = 2;
+
+            Boards.Tests.BoardHost.Run(chip, "@ApplySettings");
+
+            Assert.Equal(1, ((IDeviceParameter<int>)fpga.Parameters["link0_div_ratio"]).Data);
+        }
     }
 }
