@@ -142,5 +142,35 @@ namespace AdcCaptureChips.Tests
                 Assert.Single(chip.Children.OfType<DataAnalysisNode>().Single().History);
             });
         }
+
+        // An AD9694 capture found on the stand-in's ADS8-V1 with the AB pair in NSR mode, which bypasses the DDCs:
+        // the samples of channel A carry the metadata that their DDC is off.
+        [Fact]
+        public void AD9694CaptureInNsrModeSaysTheDdcIsOff()
+        {
+            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_UNIT", "ADS8V1 0.0.0.2");
+            Environment.SetEnvironmentVariable("SDPAPI1_STANDIN_DAUGHTER", "AD9694-500EBZ FMC1");
+            var host = AdcHost.Load("Board.CsaControllers", "Chip.GenericFpga", "Chip.AD9694", "Board.AD9694");
+            host.Container.Install(new SdpHardwareInstaller());
+            FoundControllerTests.AddFound(host, (manager, subsystem, carrier, board) =>
+            {
+                Assert.True(board.TryLookupHandler(StandardHandlerId.FpgaImageLoad, out var load));
+                load.TryConfigure<IFpgaImageLoadHandler>(h => h.ChipComponentId = "Chip.AD9694.AD9694Fpga_ADS8");
+                TransactionManager.ExecuteTransaction(load);
+                load.TryThrow();
+
+                var chip = (StandardCaptureChip)board.Children.OfType<ChipBase>().Single();
+                ((IDeviceParameter<int>)chip.Parameters["virtual-parameter-AB-chip_app_mode"]).Data = 7;
+                var capture = TransactionManager.TransactionBroker.Create<DataCaptureToStoreTransaction>();
+                capture.Context = chip;
+                TransactionManager.ExecuteTransaction(capture);
+                capture.TryThrow();
+
+                var dataSet = chip.Children.OfType<DataAnalysisNode>().Single().History.Single();
+                var samples = dataSet.GetSeries<ISampleData>(dataSet.SeriesSources.Single(s => s.EndsWith(".Channel A")), "RawSamples");
+                Assert.True(samples.DataHistory.First().TryGetMetaInfo("IsDDCOn", out bool ddcOn));
+                Assert.False(ddcOn);
+            });
+        }
     }
 }
