@@ -6,8 +6,13 @@ using System.Numerics;
 using DortaTor.Csa.Evaluation.Control;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.MemoryMap;
+using DortaTor.Csa.Evaluation.MemoryMap.Control;
+using DortaTor.Csa.Evaluation.MemoryMap.Converters;
 using DortaTor.Csa.Evaluation.MemoryMap.Yoda;
+using DortaTor.Csa.Numerics;
 using DortaTor.Csa.Objects;
+using DortaTor.Csa.Tests;
+using DortaTor.Csa.Transactions;
 using Xunit;
 
 namespace DortaTor.Csa.Evaluation.Tests
@@ -126,6 +131,20 @@ namespace DortaTor.Csa.Evaluation.Tests
             var map = new YodaMemoryMapFactory().CreateMemoryMap("Chip.Test", Path.Combine(this.folder, "none.xml"), null);
 
             Assert.True(map.IsEmpty);
+        }
+
+        [Fact]
+        public void GetRegistersListsTheRegistersInAddressOrder()
+        {
+            var path = Path.Combine(this.folder, "testchip.xml");
+            File.WriteAllText(path, ModuleXml.Replace("{0}", string.Empty).Replace("</Registers>", "<Register><Name>ID</Name><UID>reg-id</UID><SWName>id</SWName><Address>0x2</Address><Width>8</Width><ResetValue>0</ResetValue></Register></Registers>"));
+            new TransactionManager(new TransactionBroker(new NamedTypeFactory(), null, new TransactionPropertyParser()), new NoPolling());
+            var get = new GetRegistersTransaction { MemoryMap = new YodaMemoryMapFactory().CreateMemoryMap("Chip.Test", path, null) };
+
+            TransactionManager.ExecuteTransaction(get);
+            get.TryThrow();
+
+            Assert.Equal(new[] { "0x2", "0x10" }, get.Result.Select(line => line.Split(' ')[0]));
         }
     }
 }
