@@ -146,5 +146,15 @@ namespace DortaTor.Csa.Evaluation.Tests
 
             Assert.Equal(new[] { "0x2", "0x10" }, get.Result.Select(line => line.Split(' ')[0]));
         }
+
+        [Fact]
+        public void RangeValueBelowIncrementStartStepsToTheNeighbouringBoundaries()
+        {
+            // Steps of 4 from 10: 7 lies between the boundaries 6 and 10.
+            var converter = new BigIntegerRangeConverter(8, 0, 255, 4, 10, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.StraightBinary);
+
+            Assert.Equal(new BigInteger(10), converter.ApplyIncrement(7));
+            Assert.Equal(new BigInteger(6), converter.ApplyDecrement(7));
+        }
     }
 }
