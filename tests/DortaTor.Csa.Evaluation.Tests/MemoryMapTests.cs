@@ -156,5 +156,13 @@ namespace DortaTor.Csa.Evaluation.Tests
             Assert.Equal(new BigInteger(10), converter.ApplyIncrement(7));
             Assert.Equal(new BigInteger(6), converter.ApplyDecrement(7));
         }
+
+        [Fact]
+        public void ByteRangeValueAbove127KeepsItsBits()
+        {
+            var converter = new ByteRangeConverter(0, 255, 1, 0, 0, 1, Prefixes.None, Units.None, RangeDataFormatType.StraightBinary);
+
+            Assert.Equal(new BigInteger(200), converter.ConvertToBigInteger(200));
+        }
     }
 }
