@@ -164,5 +164,13 @@ namespace DortaTor.Csa.Evaluation.Tests
 
             Assert.Equal(new BigInteger(200), converter.ConvertToBigInteger(200));
         }
+
+        [Fact]
+        public void SlicesOfAFreshlyLoadedMapAreInTheirDefaultState()
+        {
+            var map = LoadMap(this.folder);
+
+            Assert.All(map.RegisterMaps.Single().Registers.Single().Slices, slice => Assert.Equal(BitElementState.Default, slice.State));
+        }
     }
 }
