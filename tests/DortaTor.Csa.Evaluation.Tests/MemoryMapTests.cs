@@ -172,5 +172,13 @@ namespace DortaTor.Csa.Evaluation.Tests
 
             Assert.All(map.RegisterMaps.Single().Registers.Single().Slices, slice => Assert.Equal(BitElementState.Default, slice.State));
         }
+
+        [Fact]
+        public void SignedRangeFieldWithANegativeOffsetIsBuilt()
+        {
+            var map = LoadMap(this.folder, "<BitField><Name>TEMP</Name><UID>bf-temp</UID><SWName>temp</SWName><SWDescription>Temperature</SWDescription><Access>R</Access><DefaultValue>0</DefaultValue><UIUIType>Range</UIUIType><UIDataFormat>TwosComplement</UIDataFormat><UIOffset>-40</UIOffset><UIScale>1</UIScale><Width>8</Width></BitField>");
+
+            Assert.Contains(map.BitFields, b => b.UniqueId == "bf-temp");
+        }
     }
 }
