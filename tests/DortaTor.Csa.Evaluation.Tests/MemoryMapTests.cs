@@ -180,5 +180,16 @@ namespace DortaTor.Csa.Evaluation.Tests
 
             Assert.Contains(map.BitFields, b => b.UniqueId == "bf-temp");
         }
+
+        [Fact]
+        public void ResetValueWrittenInHexIsTheRegistersDefault()
+        {
+            var path = Path.Combine(this.folder, "testchip.xml");
+            File.WriteAllText(path, ModuleXml.Replace("{0}", string.Empty).Replace("<ResetValue>0x00<", "<ResetValue>0x0B<"));
+
+            var map = new YodaMemoryMapFactory().CreateMemoryMap("Chip.Test", path, null);
+
+            Assert.Equal(new BigInteger(0x0B), map.RegisterMaps.Single().Registers.Single().GetData(DeviceDataLevel.Default));
+        }
     }
 }
