@@ -150,5 +150,19 @@ namespace DortaTor.Csa.Evaluation.Control.Tests
             Assert.Equal(0, this.map.PageGroups.Single().ActivePageIndex);
             Assert.Equal(new BigInteger(1), this.bus.Hardware[0x00]);
         }
+
+        [Fact]
+        public void GetBitfieldWithNoPageGivenReadsThePageActiveAtEachRun()
+        {
+            ((IPagedBitField)this.map.BitFields.Single(b => b.UniqueId == "gain")).SetData(1, 5);
+            var get = new MemoryMap.Control.GetBitfieldTransaction { MemoryMap = this.map, BitfieldName = "gain" };
+            TransactionManager.ExecuteTransaction(get);
+
+            this.map.PageGroups.Single().ActivePageIndex = 1;
+            TransactionManager.ExecuteTransaction(get);
+            get.TryThrow();
+
+            Assert.Equal(new BigInteger(5), get.Result);
+        }
     }
 }
