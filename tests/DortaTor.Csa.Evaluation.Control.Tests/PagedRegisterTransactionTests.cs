@@ -164,5 +164,17 @@ namespace DortaTor.Csa.Evaluation.Control.Tests
 
             Assert.Equal(new BigInteger(5), get.Result);
         }
+
+        [Fact]
+        public void ReadBitfieldWithNoPageGivenAnswersTheBitsReadFromTheChip()
+        {
+            this.bus.Hardware[0x10] = 0x30;
+            var read = new MemoryMap.Control.ReadBitfieldTransaction { MemoryMap = this.map, BitfieldName = "gain" };
+
+            TransactionManager.ExecuteTransaction(read);
+            read.TryThrow();
+
+            Assert.Equal(new BigInteger(3), read.Result);
+        }
     }
 }
