@@ -176,5 +176,20 @@ namespace DortaTor.Csa.Evaluation.Control.Tests
 
             Assert.Equal(new BigInteger(3), read.Result);
         }
+
+        [Fact]
+        public void CopyingAPageTellsTheBitFieldsOfTheChange()
+        {
+            var gain = (IPagedBitField)this.map.BitFields.Single(b => b.UniqueId == "gain");
+            gain.SetData(0, 5);
+            var changes = 0;
+            ((IBitElement)gain).DataChanged += (sender, e) => changes++;
+
+            var config = (IPagedRegister)this.map.RegisterMaps.Single().Registers.Single(r => r.Address == 0x10);
+            config.CopyPageData(config.PageGroup, 0, new[] { 1 });
+
+            Assert.Equal(new BigInteger(5), gain.GetData(1, DeviceDataLevel.Software));
+            Assert.NotEqual(0, changes);
+        }
     }
 }
