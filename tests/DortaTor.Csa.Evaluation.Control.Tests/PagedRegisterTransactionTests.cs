@@ -191,5 +191,18 @@ namespace DortaTor.Csa.Evaluation.Control.Tests
             Assert.Equal(new BigInteger(5), gain.GetData(1, DeviceDataLevel.Software));
             Assert.NotEqual(0, changes);
         }
+
+        [Fact]
+        public void RestoredActivePageIsShownByItsRegisters()
+        {
+            var config = (IPagedRegister)this.map.RegisterMaps.Single().Registers.Single(r => r.Address == 0x10);
+            config.SetData(1, 0x50);
+            var stored = config.PageGroup.SerializeNode();
+            stored.SetAttributeValue("ActivePageIndex", 1);
+
+            config.PageGroup.DeSerializeNode(stored);
+
+            Assert.Equal(new BigInteger(0x50), config.GetData(DeviceDataLevel.Software));
+        }
     }
 }
