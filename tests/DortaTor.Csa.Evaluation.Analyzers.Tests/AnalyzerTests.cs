@@ -73,6 +73,20 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Tests
         }
 
         [Fact]
+        public void HistogramAnalyzerPlacesTheBinsOfScaledFloatingDataAtTheirValues()
+        {
+            // The same ramp as floating data shown at half a unit per code: the bins start at -256 and reach 0 at code 0.
+            var values = Enumerable.Range(0, N).Select(i => (i / 8 - 512) * 0.5).ToArray();
+            var info = new DataMetaInformation { SourcePath = "Board.Chip.Ch0", Resolution = 10, Format = Data.Enumerations.BinaryNumberFormat.FloatingPoint, DisplayScale = 0.5, SampleCount = N };
+            var analyzer = (ISampleAnalyzer<IXyAnalysisData>)container.Factory.GetAnalyzer("Histogram");
+
+            analyzer.ProcessData(new SampleData(info, values, Fs));
+
+            var bins = analyzer.GetAnalyzedData().XData.ToArray();
+            Assert.Equal(new[] { -256.0, 0 }, new[] { bins[0], bins[512] });
+        }
+
+        [Fact]
         public void AccumulatingHistogramAnalyzerPoolsTheLastCaptures()
         {
             var analyzer = (IAccumulatingHistogramAnalyzer)container.Factory.GetAnalyzer("AccumulatingHistogram");
