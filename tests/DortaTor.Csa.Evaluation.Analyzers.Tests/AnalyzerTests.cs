@@ -171,6 +171,23 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Tests
         }
 
         [Fact]
+        public void DnlAccumulatingAnalyzerStartsOverWhenItsIterationsChange()
+        {
+            // After a round over both halves of the scale, the upper half alone misses the codes below it.
+            var analyzer = (ILinearAccumulatingAnalyzer)container.Factory.GetAnalyzer("DNLAccumulating");
+            var settings = (LinearAnalysisSettings)analyzer.Settings;
+            settings.AveragingIterations = 2;
+            analyzer.ProcessMultiple(new[] { Real(Sine(N, Cycles, 262, offset: 250), 10) });
+            analyzer.ProcessMultiple(new[] { Real(Sine(N, Cycles, 262, offset: -262), 10) });
+
+            settings.AveragingIterations = 1;
+            analyzer.ProcessMultiple(new[] { Real(Sine(N, Cycles, 262, offset: 250), 10) });
+
+            Assert.Equal(0, analyzer.RemainingAccumulatedCaptures);
+            Assert.InRange(Result(analyzer, "MissedCodes"), 400, 600);
+        }
+
+        [Fact]
         public void WaveformAnalyzerGivesTheStatisticsOfTheSamples()
         {
             var analyzer = container.Factory.GetAnalyzer("Waveform");
