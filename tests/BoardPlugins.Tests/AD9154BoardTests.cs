@@ -76,6 +76,23 @@ namespace BoardPlugins.Tests
             Assert.Equal(new ulong[] { 0x01, 0x01 }, new ushort[] { 0x1E1, 0x300 }.Select(a => Read(chips[1], a)));
         }
 
+        // Chip version 0 with both RAS readings 0: the LMFC skew (0 - 3.5) wraps into the quarter period instead of
+        // going negative, and the setup ends.
+        [Fact]
+        public void SetupOfASubclass1LinkOnTheFirstSiliconEnds()
+        {
+            var board = Acquire(this.host, "AD9154");
+
+            Assert.True(board.Sequences.TryGetSequence("@Setup", out var setup));
+            dynamic properties = setup;
+            properties.JesdMode = (short)4;
+            properties.Interp = (byte)2;
+            properties.Fdac = 1e9;
+            properties.Subclass1 = true;
+            TransactionManager.ExecuteTransaction(setup);
+            setup.TryThrow();
+        }
+
         [Fact]
         public void SerdesStatusReadsTheStatusOfBothLinksAndEndsOnLink1()
         {
