@@ -86,5 +86,25 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
             Assert.True(absent.HasException);
             Assert.Equal(0x3C, this.linduino.Board.I2cRegister(0x10));
         }
+
+        [Fact]
+        public void GpioWriteOfPort0DrivesAllSixShieldPinsHigh()
+        {
+            var gpio = (LinduinoGpioWriteHandler)this.linduino.Linduino.Controller.ProtocolHandlerManager.GetHandler("GpioWrite", null);
+            gpio.Port = 0;
+            gpio.PortMask = 0x3F;
+            // Configured as a script configures it, through the handler's validation.
+            gpio.Configure("Data", new System.Numerics.BigInteger(0x3F));
+            TransactionManager.ExecuteTransaction(gpio);
+            gpio.TryThrow();
+
+            // GPIO writes are not acknowledged: give the board up to 5 s to take the six pins.
+            for (var wait = 0; wait < 50 && !this.linduino.Board.ShieldPins.All(pin => pin); wait++)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+
+            Assert.All(this.linduino.Board.ShieldPins, Assert.True);
+        }
     }
 }
