@@ -63,6 +63,27 @@ namespace ChipPlugins.Tests
         }
 
         [Fact]
+        public void CustomBinaryFilterFileWithAnUpperCaseExtensionLoads()
+        {
+            var file = Path.GetTempFileName() + ".BIN";
+            File.WriteAllBytes(file, Enumerable.Range(1, 23).Select(i => (byte)i).ToArray());
+            try
+            {
+                this.host.Parameter<int>("virtual-parameter-PredefinedFilterOption").Data = int.MaxValue;
+                this.host.Parameter<string>("virtual-parameter-FilterFilePath").Data = file;
+
+                this.host.Run("@LoadFilter");
+
+                Assert.Equal(new BigInteger(1), this.host.Register("reg_coeff_17").Data);
+                Assert.Equal(new BigInteger(23), this.host.Register("reg_coeff_39").Data);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void FilterOptionOutsideTheListIsRefused()
         {
             Assert.False(this.host.Parameter<int>("virtual-parameter-PredefinedFilterOption").TrySetData(6, out ValidationResult result));
