@@ -49,6 +49,23 @@ namespace BoardPlugins.Tests
         }
 
         [Fact]
+        public void EbzSetupCompletesInDcTestMode()
+        {
+            var board = AD9154BoardTests.Acquire(this.host, "AD9172");
+            var dac = board.Children.OfType<StandardMemoryChip>().ToArray()[1];
+            Parameter<int>(board, "SetupBrdRefClk").Data = 3;
+            Parameter<decimal>(board, "SetupSysrefClk").Data = 960000m;
+            Parameter<decimal>(dac, "SetupDACCLK").Data = 5898240000m;
+            Parameter<decimal>(dac, "SetupLaneRate").Data = 9830400000m;
+            Parameter<bool>(dac, "SetupEnablePLL").Data = true;
+            Parameter<decimal>(dac, "SetupRealRefClk").Data = 245760000m;
+            Parameter<bool>(dac, "SetupDCTestModeEn").Data = true;
+
+            // DC test mode has no FPGA clock, so the AD9528 output that feeds it is left unset.
+            BoardHost.Run(board, "@AD9172-EBZSetup");
+        }
+
+        [Fact]
         public void FmcSetupProgramsTheHmc7044AndSelectsTheClockSourceByGpio()
         {
             var board = AD9154BoardTests.Acquire(this.host, "AD9172FMC");
