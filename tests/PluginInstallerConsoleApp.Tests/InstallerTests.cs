@@ -96,6 +96,17 @@ namespace PluginInstallerConsoleApp.Tests
         }
 
         [Fact]
+        public void APluginWhoseDependencyNoFeedHoldsIsReportedAsAFailure()
+        {
+            this.Pack(this.feedA, "Board.Alpha", "1.0.0", "Hardware.Missing");
+
+            var (code, output) = this.Run(this.feedA, this.dest);
+
+            Assert.NotEqual(0, code);
+            Assert.False(this.Installed("Board.Alpha", "1.0.0"), output);
+        }
+
+        [Fact]
         public void WrongArgumentCountPrintsUsageAndFails()
         {
             var (code, output) = this.Run(this.feedA);
