@@ -26,6 +26,19 @@ namespace Chips.Tests
         }
 
         [Fact]
+        public void NcoFrequencyWithFractionalHertzKeepsTheFractionInDeltaAndModulus()
+        {
+            // 1000000000.5 Hz at 3 GHz: the word is floor(2000000001 / 6e9 * 2^48), and the dropped fraction is
+            // 1620023/1953125.
+            this.host.Parameter<decimal>("virtual-parameter-FDAC").Data = 3000000000m;
+            this.host.Parameter<decimal>("virtual-parameter-MainFTW").Data = 1000000000.5m;
+
+            Assert.Equal(new BigInteger(93824992283797), this.host.Parameter<BigInteger>("FTW").Data);
+            Assert.Equal(new BigInteger(1953125), this.host.Parameter<BigInteger>("ACC_MODULUS").Data);
+            Assert.Equal(new BigInteger(1620023), this.host.Parameter<BigInteger>("ACC_DELTA").Data);
+        }
+
+        [Fact]
         public void NcoFrequencyAboveHalfTheDacRateIsRefusedWithoutTheDdrFilter()
         {
             var frequency = this.host.Parameter<decimal>("virtual-parameter-MainFTW");
