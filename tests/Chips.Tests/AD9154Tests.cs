@@ -24,6 +24,14 @@ namespace Chips.Tests
         }
 
         [Fact]
+        public void HighestPhaseAdjustTheRangeTakesGivesTheHighestPositiveCode()
+        {
+            this.host.Parameter<double>("virtual-parameter-PhaseAdj0").Data = 13.999;
+
+            Assert.Equal(new BigInteger(4095), ((IDeviceParameter<BigInteger>)((IPagedDeviceParameter)this.host.Chip.Parameters["phase_adj"]).Wrappers[0]).Data);
+        }
+
+        [Fact]
         public void DisabledSerdesLanePowersItsPhyDown()
         {
             this.host.Parameter<bool>("virtual-parameter-EN_SERDIN3").Data = false;
