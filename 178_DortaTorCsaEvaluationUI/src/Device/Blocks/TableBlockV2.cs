@@ -634,7 +634,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
             return this.TableData;
         }
 
-        private static string JoinCsvFields(IEnumerable<string> fields)
+        internal static string JoinCsvFields(IEnumerable<string> fields)
         {
             // A field holding a comma, a quote or a line break is quoted, so it reads back as one field.
             return string.Join(",", fields.Select(field => field != null && field.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0

@@ -182,7 +182,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
                                 headers.Add(colHeader);
                             });
 
-                            sb.AppendLine(JoinCsvFields(fields));
+                            sb.AppendLine(TableBlockV2.JoinCsvFields(fields));
                         }
                         else
                         {
@@ -199,7 +199,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
                             table.Rows.Add(tableRow);
                             // Fields are re-joined with quotes where needed, so a cell that held a
                             // comma inside quotes stays one column when this text is parsed again.
-                            sb.AppendLine(JoinCsvFields(fields));
+                            sb.AppendLine(TableBlockV2.JoinCsvFields(fields));
                         }
                     }
                     // Set only after every line parses, so a failure part way leaves the previous
@@ -251,24 +251,16 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
 
             // Writes the header line first so that the output can be read back by UpdateTableData.
             var columnNames = table.Columns.Cast<DataColumn>().Select(column => column.ColumnName);
-            sb.AppendLine(JoinCsvFields(columnNames));
+            sb.AppendLine(TableBlockV2.JoinCsvFields(columnNames));
 
             foreach (DataRow row in table.Rows)
             {
                 // Null cells become empty strings through ToString on DBNull; values are quoted
                 // only where they need it.
                 var fields = row.ItemArray.Select(field => field.ToString());
-                sb.AppendLine(JoinCsvFields(fields));
+                sb.AppendLine(TableBlockV2.JoinCsvFields(fields));
             }
             TableData = sb.ToString();
-        }
-
-        private static string JoinCsvFields(IEnumerable<string> fields)
-        {
-            // A field holding a comma, a quote or a line break is quoted, so it reads back as one field.
-            return string.Join(",", fields.Select(field => field != null && field.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0
-                ? "\"" + field.Replace("\"", "\"\"") + "\""
-                : field));
         }
 
         private void OpenCsv()
