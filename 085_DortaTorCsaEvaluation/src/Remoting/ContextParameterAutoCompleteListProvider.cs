@@ -142,7 +142,7 @@ namespace DortaTor.Csa.Evaluation.Remoting
             }
 
             // Check is this a context transaction for devices. "@Transaction(adc_count,dac_count)"
-            if (this.updatedExpression[methodStartIndex - 1].Equals('@') && this.contextTransactions.Contains("@" + transactionName))
+            if (methodStartIndex > 0 && this.updatedExpression[methodStartIndex - 1].Equals('@') && this.contextTransactions.Contains("@" + transactionName))
             {
                 var matchedTransactions =
                     this.GetAllContexts()
@@ -201,7 +201,7 @@ namespace DortaTor.Csa.Evaluation.Remoting
                 {
                     var returnString = string.Format("string{0}", stringCount++);
 
-                    if (m.Name.EqualsOrdinal(matchWithPosition.Name) && m.Value.EqualsOrdinal(matchWithPosition.Value))
+                    if (m.Index == matchWithPosition.Index && m.Value.EqualsOrdinal(matchWithPosition.Value))
                     {
                         positionString = returnString;
                     }
@@ -265,7 +265,7 @@ namespace DortaTor.Csa.Evaluation.Remoting
 
         private void ReplaceInternalMethods(Dictionary<int, string> methodDictionary, KeyValuePair<int, string> currentMethod, int currentMethodEnd)
         {
-            var internalMethods = methodDictionary.Where(m => m.Key > currentMethod.Key && m.Key < currentMethodEnd).ToList();
+            var internalMethods = methodDictionary.Where(m => m.Key > currentMethod.Key && m.Key < currentMethodEnd).OrderByDescending(m => m.Key).ToList();
 
             if (internalMethods.Any())
             {
@@ -277,11 +277,11 @@ namespace DortaTor.Csa.Evaluation.Remoting
                         // The cursor only moves when it lies at or past the nested call's ")"; it
                         // shifts by the length change from the collapsed text to method_N.
                         this.updatedPosition = this.updatedPosition >= currentMethodLength ?
-                            this.updatedPosition - (currentMethodLength - m.Key - newText.Length) :
+                            this.updatedPosition - (currentMethodLength + 1 - m.Key - newText.Length) :
                             this.updatedPosition;
                         // The keys in methodDictionary still hold positions from before the first
-                        // collapse, so they are only valid while earlier collapses do not shift
-                        // later calls.
+                        // collapse, so calls are collapsed from right to left and no collapse
+                        // shifts a call still to come.
                         this.updatedExpression = this.updatedExpression.Remove(m.Key, currentMethodLength + 1 - m.Key).Insert(m.Key, newText);
                     });
             }
@@ -347,7 +347,7 @@ namespace DortaTor.Csa.Evaluation.Remoting
             var parameters = method.GetParameters();
             // No highlight is set when the cursor is past the method's last parameter, so the
             // values reset in HasOptions stay.
-            if (parameters.Length > currentParameterIndex)
+            if (currentParameterIndex >= 0 && parameters.Length > currentParameterIndex)
             {
                 var parameter = parameters[currentParameterIndex];
                 var parameterString = parameter.ParameterType.Name + " " + parameter.Name;
@@ -400,10 +400,10 @@ namespace DortaTor.Csa.Evaluation.Remoting
 
         private IEnumerable<string> GetDeviceSequenceParameters(IEnumerable<Transaction> matchedContextTransactions, int parameterIndex, int parameterCount)
         {
-            matchedContextTransactions = matchedContextTransactions.ToList();
+            matchedContextTransactions = matchedContextTransactions.Where(t => t != null).ToList();
 
-            var propertyDictionary = matchedContextTransactions.SelectMany(t => this.GetTransactionProperties(t.GetType())).ToDictionary(pair => pair.Key, pair => pair.Value);
-            var returnDictionary = matchedContextTransactions.SelectMany(t => this.CreateToolTipString(propertyDictionary, t.Name)).ToDictionary(pair => pair.Key, pair => pair.Value);
+            var propertyDictionary = matchedContextTransactions.SelectMany(t => this.GetTransactionProperties(t.GetType())).GroupBy(pair => pair.Key).ToDictionary(g => g.Key, g => g.First().Value);
+            var returnDictionary = matchedContextTransactions.SelectMany(t => this.CreateToolTipString(propertyDictionary, t.Name)).GroupBy(pair => pair.Key).ToDictionary(g => g.Key, g => g.First().Value);
 
             return this.SetContextParameterHighlight(returnDictionary, propertyDictionary, parameterIndex, parameterCount);
         }
@@ -427,12 +427,12 @@ namespace DortaTor.Csa.Evaluation.Remoting
 
             // No highlight when the cursor parameter is beyond the known properties; the full list
             // is still returned.
-            if (propertyDictionary.Count <= parameterIndex)
+            if (parameterIndex < 0 || propertyDictionary.Count <= parameterIndex)
             {
                 return returnDictionary.Keys;
             }
 
-            var pairKey = propertyDictionary.ElementAt(parameterIndex).Key;
+            var pairKey = propertyDictionary.OrderBy(p => p.Value.ScriptOrder).ElementAt(parameterIndex).Key;
             if (pairKey == null)
             {
                 return new List<string>();
