@@ -98,9 +98,11 @@ namespace DortaTor.Csa.Evaluation.Remoting
 
         private bool BreakdownExpression(string expression, int position)
         {
-            // RunForResponse wins when both markers are present, because "client.Run(" does not
-            // match inside "client.RunForResponse(".
-            int start = expression.Contains(this.runForResponseTransactionText) ? expression.IndexOf(this.runForResponseTransactionText) + this.runForResponseTransactionText.Length : expression.IndexOf(this.runTransactionText) + this.runTransactionText.Length;
+            // The call nearest before the caret is used; "client.Run(" does not match inside
+            // "client.RunForResponse(".
+            int runIndex = expression.Substring(0, position).LastIndexOf(this.runTransactionText);
+            int responseIndex = expression.Substring(0, position).LastIndexOf(this.runForResponseTransactionText);
+            int start = responseIndex > runIndex ? responseIndex + this.runForResponseTransactionText.Length : runIndex + this.runTransactionText.Length;
             // Example: with start 11 and the caret at 15, expressionLength is 3, which skips the
             // character just after the bracket.
             int expressionLength = position - start - 1;
