@@ -125,7 +125,7 @@ namespace DortaTor.Csa.Evaluation.Remoting
                     var data = command.Substring(index + 1).Trim().Trim(';');
                     // The closing ')' is dropped only after a '(' split. For example, "Write(0x10,
                     // 2);" gives data "0x10, 2".
-                    data = (d == '(' && data.EndsWithOrdinal(")") && data.Length > 1 ? data.Remove(data.Length - 1) : data);
+                    data = (d == '(' && data.EndsWithOrdinal(")") && data.Length > 0 ? data.Remove(data.Length - 1) : data);
                     if (data.EqualsOrdinal("()"))
                     {
                         data = string.Empty;
