@@ -102,7 +102,7 @@ namespace DortaTor.Csa.Evaluation.Remoting
             {
                 debug?.AddLine($"Looking for commandline switch\"{sw.Key}\".");
                 var index = command.IndexOfOrdinal(sw.Key, true);
-                if (index > 0)
+                if (index >= 0)
                 {
                     debug?.AddLine($"Applying switch \"{sw.Key}\".");
                     command = command.Remove(index, sw.Key.Length).Trim();
