@@ -71,7 +71,16 @@ namespace DortaTor.Csa.Evaluation.Remoting
         /// <summary>
         /// Returns the list of keys of the active remoting clients.
         /// </summary>
-        public IEnumerable<int> ClientKeys => this.clientStates.Keys.OrderBy(k => k);
+        public IEnumerable<int> ClientKeys
+        {
+            get
+            {
+                lock (this.syncObject)
+                {
+                    return this.clientStates.Keys.OrderBy(k => k).ToList();
+                }
+            }
+        }
 
         /// <summary>
         /// Reserve the key of the specified remoting client.
