@@ -42,6 +42,11 @@ namespace DortaTor.Csa.Evaluation.Remoting
             }
 
             transactionInfo.Where(x => x.ScriptedName.Contains(".")).ToList().ForEach(x => errs.AppendLine($"Invalid ScriptedName \"{x.ScriptedName}\" for \"{x.TransactionType.ToString()}\"."));
+
+            if (errs.Length > 0)
+            {
+                throw new InvalidDataException("Transaction ScriptedNames are not valid.\r\n" + errs.ToString());
+            }
             
         }
 
