@@ -56,7 +56,7 @@ namespace DortaTor.Csa.Evaluation.Serialization {
         private static readonly Dictionary<Type, System.Reflection.PropertyInfo[]> Properties = new Dictionary<Type, System.Reflection.PropertyInfo[]>();
 
         private static RangeValidatorType GetRangeValidator(IDeviceParameter parameter) {
-            var datatype = parameter.GetType();
+            var datatype = ((object)parameter.Data)?.GetType() ?? typeof(object);
             var validatortype = parameter.Validator.GetType();
             return new RangeValidatorType {
                     Min = GetPropertyValue(validatortype, "Min", parameter.Validator)?.ToString() ?? GetPropertyValue(datatype, "MinValue", parameter.Data)?.ToString() ?? string.Empty,
