@@ -16,10 +16,30 @@ public sealed class UsageLogger : IDisposable
     {
         provider.AssertNotNull(nameof(provider));
         realProvider = provider;
-        realProvider.UsageMetricSent += UsageMetricSent;
-        realProvider.UsageMetricSendFailed += UsageMetricSendFailed;
-        realProvider.UsageMetricsSent += UsageMetricsSent;
-        realProvider.UsageMetricsSendFailed += UsageMetricsSendFailed;
+        realProvider.UsageMetricSent += OnUsageMetricSent;
+        realProvider.UsageMetricSendFailed += OnUsageMetricSendFailed;
+        realProvider.UsageMetricsSent += OnUsageMetricsSent;
+        realProvider.UsageMetricsSendFailed += OnUsageMetricsSendFailed;
+    }
+
+    private static void OnUsageMetricSent(object sender, EventArgs<IUsageMetric> e)
+    {
+        UsageMetricSent?.Invoke(sender, e);
+    }
+
+    private static void OnUsageMetricSendFailed(object sender, EventArgs<IUsageMetric> e)
+    {
+        UsageMetricSendFailed?.Invoke(sender, e);
+    }
+
+    private static void OnUsageMetricsSent(object sender, EventArgs<IEnumerable<IUsageMetric>> e)
+    {
+        UsageMetricsSent?.Invoke(sender, e);
+    }
+
+    private static void OnUsageMetricsSendFailed(object sender, EventArgs<IEnumerable<IUsageMetric>> e)
+    {
+        UsageMetricsSendFailed?.Invoke(sender, e);
     }
 
     public static event EventHandler<EventArgs<IUsageMetric>> UsageMetricSent;
@@ -60,10 +80,10 @@ public sealed class UsageLogger : IDisposable
     {
         if (realProvider != null)
         {
-            realProvider.UsageMetricSent -= UsageMetricSent;
-            realProvider.UsageMetricSendFailed -= UsageMetricSendFailed;
-            realProvider.UsageMetricsSent -= UsageMetricsSent;
-            realProvider.UsageMetricsSendFailed -= UsageMetricsSendFailed;
+            realProvider.UsageMetricSent -= OnUsageMetricSent;
+            realProvider.UsageMetricSendFailed -= OnUsageMetricSendFailed;
+            realProvider.UsageMetricsSent -= OnUsageMetricsSent;
+            realProvider.UsageMetricsSendFailed -= OnUsageMetricsSendFailed;
             // Afterwards LogUsage takes the missing-provider path.
             realProvider = null;
         }
