@@ -152,8 +152,13 @@ namespace DortaTor.Csa.Evaluation.Wizard.ViewModels
 
         private void AddWizardStep()
         {
+            var firstParameter = Device.Parameters.FirstOrDefault();
+            if (firstParameter == null)
+            {
+                return;
+            }
             var newStep = new WizardStep("New Step", Loader.StepExpandedPreference.Expanded, String.Empty,
-                new WizardStepParameter[] { new WizardStepParameter(Device.Parameters.FirstOrDefault().UniqueId, Device.Parameters.FirstOrDefault().Name, "None", false, 3.ToString()) });
+                new WizardStepParameter[] { new WizardStepParameter(firstParameter.UniqueId, firstParameter.Name, "None", false, 3.ToString()) });
             var newStepViewModel = new WizardStepViewModel(this, newStep);
 
             steps.Add(newStepViewModel);
