@@ -536,7 +536,7 @@ namespace DortaTor.Csa.Evaluation.Wizard.ViewModels
                 if (this.parameters != null)
                 {
                     this.parameters.ForEach(x => x.PropertyChanged -= this.ParameterOnPropertyChanged);
-                    this.parameters.ForEach(x => x.PropertyChanged -= this.OnWizardStepParameterUpdated);
+                    this.parameters.ForEach(x => x.WizardStepParameterUpdated -= this.OnWizardStepParameterUpdated);
                     this.parameters.ForEach(p => p.Dispose());
                     this.parameters.Clear();
                 }
