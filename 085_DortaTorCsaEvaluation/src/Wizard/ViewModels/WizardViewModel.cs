@@ -440,7 +440,7 @@ namespace DortaTor.Csa.Evaluation.Wizard.ViewModels
 
             set
             {
-                if (!wizard.IsInitializationWizard == value) return;
+                if (wizard.IsInitializationWizard == value) return;
                 wizard.IsInitializationWizard = value;
                 OnPropertyChanged(nameof(IsInitializationWizard));
                 OnPropertyChanged("IsInitializationWizard");
@@ -518,6 +518,7 @@ namespace DortaTor.Csa.Evaluation.Wizard.ViewModels
                 width = value;
 
                 IsExpanded = Width > 0;
+                if (isExpanded) width = value;
                 OnPropertyChanged(nameof(Width));
                 OnWizardUpdated();
             }
@@ -823,6 +824,7 @@ namespace DortaTor.Csa.Evaluation.Wizard.ViewModels
                 {
                     MaxVisitedStepIndex = 0;
                     steps.ForEach(s => s.IsExpanded = false);
+                    currentStep = null;
                     // First throws InvalidOperationException when no step is enabled.
                     CurrentStepIndex = steps.IndexOf(EnabledSteps.First());
                 }
