@@ -25,8 +25,11 @@ namespace DortaTor.Csa.CastleSupport
         public static IWindsorContainer InitializeTypeFactory(this IWindsorContainer container)
         {
             // remove this inspector to stop Castle from auto-populating properties while creating components (in particular, TypedFactories). Relying on Castle's auto-resolution of properties can result in odd bugs 
-            container.Kernel.ComponentModelBuilder.RemoveContributor(
-                container.Kernel.ComponentModelBuilder.Contributors.OfType<PropertiesDependenciesModelInspector>().Single());
+            var propertiesInspector = container.Kernel.ComponentModelBuilder.Contributors.OfType<PropertiesDependenciesModelInspector>().SingleOrDefault();
+            if (propertiesInspector != null)
+            {
+                container.Kernel.ComponentModelBuilder.RemoveContributor(propertiesInspector);
+            }
 
             // the typed factory facility is required in order to load components that use the TypedFactory attribute
             if (!container.Kernel.GetFacilities().Any(f => f.GetType() == typeof(TypedFactoryFacility)))
