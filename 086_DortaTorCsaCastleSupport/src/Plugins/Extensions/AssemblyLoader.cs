@@ -197,9 +197,9 @@ namespace DortaTor.Csa.CastleSupport.Plugins.Extensions
                     reference = assemblyReferences.Values.FirstOrDefault(a => a.FullName.Split(',').First().EqualsOrdinal(asmName));
                 }
 
-                // Native dependencies are looked up by the requested name, not by the key of an
-                // entry found through the fallback.
-                nativeDependencies.TryGetValue(asmName, out nativePaths);
+                // Native dependencies are looked up by the key of the entry that was found, which
+                // may differ from the requested name when the fallback matched.
+                nativeDependencies.TryGetValue(reference?.Name ?? asmName, out nativePaths);
             }
             if (reference == null)
             {
