@@ -45,7 +45,7 @@ namespace DortaTor.Csa.CastleSupport.Threadsafe
 
                     // This check comes after the services are added, so a non-public type keeps
                     // those services but gets no interceptor or selector.
-                    if (!type.IsPublic)
+                    if (!type.IsVisible)
                     {
                         // Can't proxy non-public types. Log error.
                         string failedMsg = $"The type {type.FullName} implements IConfigurable, DeviceSequenceTransaction or ProtocolHandler but is not marked as public and cannot be proxied!";
