@@ -83,7 +83,7 @@ namespace DortaTor.Csa.CastleSupport.Threadsafe
         public void ClientSafeInvocation(IInvocation invocation, MethodInfoHelper methodInfo)
         {
             // Get the unwrapped object bound to this method (the target class we should invoke with)
-            object ultimateTarget = invocation.MethodInvocationTarget ?? invocation.Proxy;
+            object ultimateTarget = invocation.InvocationTarget ?? invocation.Proxy;
 
             // Check for well known service invokes that we don't want the client to perform itself
             if (ultimateTarget is IConfigurable)
