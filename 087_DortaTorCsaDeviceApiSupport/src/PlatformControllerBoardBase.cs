@@ -205,8 +205,9 @@ namespace DortaTor.Csa.DeviceApiSupport
             {
                 if (Controller != null)
                 {
-                    // Each state change with a controller adds the handler again, so repeated
-                    // changes can subscribe more than once.
+                    // Removing the handler before adding it keeps a single subscription across
+                    // repeated state changes.
+                    Controller.AttachmentStateChanged -= ControllerAttachmentStateChanged;
                     Controller.AttachmentStateChanged += ControllerAttachmentStateChanged;
                 }
             }
