@@ -22,9 +22,11 @@ namespace DortaTor.Csa.DeviceApiSupport
         {
             get
             {
-                // Read-only view of the live list rather than a copy, so it changes as providers
-                // are added or removed.
-                return platformProviders.AsReadOnly();
+                // Read-only copy taken under the lock, so later adds or removes do not affect it.
+                lock (lockObject)
+                {
+                    return new List<IPlatformProvider>(platformProviders).AsReadOnly();
+                }
             }
         }
 
