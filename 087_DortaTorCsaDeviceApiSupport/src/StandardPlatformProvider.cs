@@ -237,8 +237,17 @@ namespace DortaTor.Csa.DeviceApiSupport
 
                 // The client is initialized and the updater looked up before the wrapper is
                 // published, so PlatformChanged handlers see a ready client.
-                TryInitializeClient(wrapper);
-                platformUpdater = GetPlatformUpdater(wrapper);
+                try
+                {
+                    TryInitializeClient(wrapper);
+                    platformUpdater = GetPlatformUpdater(wrapper);
+                }
+                catch
+                {
+                    platform.Transport.RunIfType<IDisposable>(t => t.Dispose());
+                    platformProviderServices.PlatformBuilder.Release(platform);
+                    throw;
+                }
 
                 PlatformWrapper = wrapper;
             }
