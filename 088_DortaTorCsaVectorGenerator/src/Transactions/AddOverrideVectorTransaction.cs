@@ -68,10 +68,15 @@ namespace DortaTor.Csa.VectorGenerator.Transactions
             System.Text.RegularExpressions.MatchCollection matches = VectorParameterOverrideRegex.Matches(VectorOverrideParameters);
             for (int i = 0; i < matches.Count; i++)
             {
-                // Values are not trimmed, so "Freq, 10" stores " 10". Text after a second comma is
-                // dropped. An entry with no comma makes pair[1] throw.
+                // Names and values are trimmed, so "Freq, 10" stores "10". Text after a second comma is
+                // dropped. An entry with no comma is rejected.
                 var pair = System.Text.RegularExpressions.Regex.Split(matches[i].Value, ",");
-                overridenParameters.Add(pair[0], pair[1]);
+                if (pair.Length < 2)
+                {
+                    throw new System.ArgumentException("Each override entry must be in the form {ParameterName, ParamValue}", nameof(VectorOverrideParameters));
+                }
+
+                overridenParameters.Add(pair[0].Trim(), pair[1].Trim());
             }
 
             // A blank VectorName keeps the generated name.
