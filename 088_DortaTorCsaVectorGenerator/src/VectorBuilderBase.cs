@@ -183,11 +183,7 @@ namespace DortaTor.Csa.VectorGenerator
             wereParamsChanged = false;
 
             // reset the vector                
-            if (vectorData is IDisposable disposableVector)
-            {
-                // The old vector is disposed before its replacement is built.
-                disposableVector.Dispose();
-            }
+            var oldVector = vectorData;
 
             try
             {
@@ -203,6 +199,10 @@ namespace DortaTor.Csa.VectorGenerator
                     // The inner exception keeps the builder's original failure.
                     return new InvalidOperationException("Could not generate the Vector", ex);
                 });
+
+                // The old vector is disposed once its replacement is built, so a failed build
+                // leaves the previous vector in place and usable.
+                (oldVector as IDisposable)?.Dispose();
             }
             finally
             {
