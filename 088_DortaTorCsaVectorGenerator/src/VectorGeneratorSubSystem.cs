@@ -181,6 +181,10 @@ namespace DortaTor.Csa.VectorGenerator
             // Counts existing copies case-insensitively. With "Sine - Copy#1" and "Sine - Copy#2"
             // present, nb is 3 and the copy is named "Sine - Copy#3".
             int nb = Children.Count(v => v.Name.StartsWithOrdinal(vectorName + " - Copy", true)) + 1;
+            while (Children.Any(v => v.Name.EqualsIgnoreCase(vectorName + $" - Copy#{nb}")))
+            {
+                nb++;
+            }
             // Null when the source vector is not IXElementSerializable; the copy then starts from
             // its default parameters.
             XElement state = (vector as IXElementSerializable)?.SerializeNode();          
@@ -276,6 +280,7 @@ namespace DortaTor.Csa.VectorGenerator
             if (Children.Contains(vector))
             {
                 vector.VectorChanged -= OnVectorDataChange;
+                vector.NameChanged -= OnVectorNameChange;
                 dataSet.RemoveSeries(vector.GetPath(), "RawSamples");
                 RemoveChild(vector);
                 // The vector is disposed before VectorRemoved is raised, so handlers receive a
