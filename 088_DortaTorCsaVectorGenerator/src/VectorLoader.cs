@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Serialization;
 using DortaTor.Csa.Evaluation;
@@ -133,16 +134,16 @@ namespace DortaTor.Csa.VectorGenerator
                                         p = new VectorParameter<byte>(name, byvalue, widget);
                                         break;
                                     case ParameterType.Decimal:
-                                        // Decimal and double defaults are parsed with the current
+                                        // Decimal and double defaults are parsed with the invariant
                                         // culture's number format.
-                                        if (!decimal.TryParse(defaultValue, out decimal dvalue))
+                                        if (!decimal.TryParse(defaultValue, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal dvalue))
                                         {
                                             System.Diagnostics.Trace.WriteLine("Default value for vector " + Info.ComponentId + " parameter " + name + " is invalid : " + defaultValue);
                                         }
                                         p = new VectorParameter<decimal>(name, dvalue, widget);
                                         break;
                                     case ParameterType.Double:
-                                        if (!double.TryParse(defaultValue, out double froatvalue))
+                                        if (!double.TryParse(defaultValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double froatvalue))
                                         {
                                             System.Diagnostics.Trace.WriteLine("Default value for vector " + Info.ComponentId + " parameter " + name + " is invalid : " + defaultValue);
                                         }
