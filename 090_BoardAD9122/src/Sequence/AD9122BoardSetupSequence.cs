@@ -398,7 +398,7 @@ namespace Board.AD9122.Sequence
                 ad9516.WriteAddress(0x19C, 0b00110000);
                 ad9516.WriteAddress(0x19B, 0b10011010);
             }
-            else if (refDiv > 1 && divN1 < 33)
+            else if (refDiv > 1 && refDiv < 33)
             {
                 ad9516.WriteAddress(0x19B, 0b0);
                 ad9516.WriteAddress(0x19C, 0b00100000);
