@@ -89,6 +89,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9717
                     }
                     catch ( VisaException ) { }
                     catch ( Exception ) { }
+                    finally { usb_dev.Dispose ( ); }
                 }
                 return eval_brd.ToArray ( );
             }
