@@ -84,10 +84,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9747 {
                         ret.Add(new EvalBoardRef(ixnebex, s, "AD9741 RevB"));
                         break;
                     }
-                    // Any non-matching name that lacks "NI-VISA" ends the whole loop, not just
-                    // this iteration, so terminals after it are never examined.
+                    // Any non-matching name that lacks "NI-VISA" is skipped, and the scan moves
+                    // on to the next terminal.
                     if (!s.Contains("NI-VISA"))
-                        break; //cannot check the actual board unless it is NI-VISA driver
+                        continue; //cannot check the actual board unless it is NI-VISA driver
                     pal = null;
                     try {
                         pal = new UsbRaw(s);
