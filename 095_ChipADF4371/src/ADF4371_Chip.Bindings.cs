@@ -241,9 +241,8 @@ namespace Chip.ADF4371
             // Holds each intermediate register value before clamping and narrowing to a byte.
             decimal offset_20; //VCO_Band_Division divided by 2.4 MHz fRef
 
-            // A PFD of exactly 125 MHz matches neither branch, so all four outputs keep their
-            // previous values.
-            if (PFDFreqHz < 125000000)
+            // A PFD of exactly 125 MHz is handled by the first branch, without halving.
+            if (PFDFreqHz <= 125000000)
             {
                 // Rounded up and clamped to 1..255. Example: a 100 MHz PFD gives ceil(41.67) = 42.
                 offset_20 = Math.Ceiling(PFDFreqHz / 2400000);
@@ -461,8 +460,8 @@ namespace Chip.ADF4371
             // The ADC clock divider is (PFD/100 kHz - 2)/4, rounded half away from zero; the PFD
             // is halved first when above 125 MHz.
             decimal PFD = PFDFreq.Data;
-            // A PFD of exactly 125 MHz matches neither branch and leaves the divider unchanged.
-            if (PFD < (decimal)1.25E8)
+            // A PFD of exactly 125 MHz is handled by the first branch, without halving.
+            if (PFD <= (decimal)1.25E8)
             {
                 // Example: a 100 MHz PFD gives (1000 - 2)/4 = 249.5, which rounds to 250. Below
                 // 200 kHz the result is negative and the byte cast throws.
@@ -715,9 +714,16 @@ namespace Chip.ADF4371
             tempVCOfreq = tempVCOfreq + frac1_s;
             tempVCOfreq = tempVCOfreq / ((Decimal)Math.Pow(2, 25));
             tempVCOfreq = tempVCOfreq + int_s;
-            // VCO = PFD * (INT + (FRAC1 + FRAC2/MOD2)/2^25). This is the inverse of the word
-            // calculation in auto mode.
+            // VCO = PFD * (INT + (FRAC1 + FRAC2/MOD2)/2^25), times the output divider when
+            // FB_SEL = 0. This is the inverse of the word calculation in auto mode.
             tempVCOfreq = tempVCOfreq * PFD;
+            if (fb_sel.Data == 0)
+            {
+                int outDiv = out_div.Data;
+                if (outDiv == 7)
+                    outDiv = 0;
+                tempVCOfreq = tempVCOfreq * (decimal)Math.Pow(2, outDiv);
+            }
 
             //write back VCO frequency
             VCOfreq.Data = tempVCOfreq;
