@@ -30,9 +30,8 @@ namespace Chip.ADF4371.Sequences
             // The int parameters are cast to decimal here, for use in decimal arithmetic.
             var currentIterationData = (decimal)currentIt.Data;
             var numbOfBands = (IDeviceParameter<decimal>)chip.Parameters.FindParameter("NumbOfBands", true);
-            // numOfBandsData is read from currentIt, not from numbOfBands, so both locals hold the
-            // current iteration.
-            var numOfBandsData = (decimal)currentIt.Data;
+            // numOfBandsData is read from numbOfBands, so it holds the band count.
+            var numOfBandsData = (decimal)numbOfBands.Data;
 
            
         }
