@@ -39,7 +39,7 @@ namespace Chip.ADF4371.Sequences
                         //Delimit by spaces or commas
                         //Each data point should be on a seperate new line, or the line itself should be delimited by , or space
                         //Delimiting by new line is most preferred here
-                        string[] values = line.Split(new char[] { ' ', ',' }, 2, StringSplitOptions.RemoveEmptyEntries);
+                        string[] values = line.Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
 
                         // ushort.Parse throws on a token that is not an unsigned 16-bit number,
                         // which stops the whole load; a blank line yields an empty array.
