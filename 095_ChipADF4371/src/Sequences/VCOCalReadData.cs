@@ -136,6 +136,8 @@ namespace Chip.ADF4371.Sequences
             strTableFileData = (from f in new DirectoryInfo(this.Context.GetPluginDir()).GetFiles("VCOCalibrationBypassReadbackData.csv", SearchOption.AllDirectories) select f.FullName).FirstOrDefault();
 
 
+            if (strTableFileData != null)
+            {
             StreamWriter sw = new StreamWriter(strTableFileData, true);
 
             // The newline comes before the row, so the file is expected to end without a trailing
@@ -153,6 +155,7 @@ namespace Chip.ADF4371.Sequences
             sw.Write(",");
             sw.Write("\"" + ((decimal)VCOvBiasreadback).ToString() + "\"");
             sw.Close();
+            }
 
             // Replaces the table contents with the whole file, so the table always shows every row
             // logged so far.
