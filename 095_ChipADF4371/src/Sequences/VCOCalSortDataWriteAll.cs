@@ -78,11 +78,12 @@ namespace Chip.ADF4371.Sequences
             List<int> SI_VCO_BIAS_CODE_try_list = SI_VCO_BIAS_CODE_list.ToList();
 
 
-            // The counter is set to 1 before the loop and then increments alongside CalIt, so it
-            // tracks the loop only when the start index was 0.
-            CalCurrIt.Data = 1;//VCfreqcal 1 step start current
-
             int count = Apply_VCOfreqData_try_list.Count;
+
+            // The counter is set to the start index before the loop and then increments alongside
+            // CalIt, so it always holds the next row to apply; past the last row it goes back to
+            // 0, so the next run (the next poll) starts again from the first row.
+            CalCurrIt.Data = CalIt < count ? CalIt : 0;//VCfreqcal 1 step start current
 
             // Rows are applied from CalIt up to the last row; if CalIt is already at or past the
             // row count, nothing is written.
