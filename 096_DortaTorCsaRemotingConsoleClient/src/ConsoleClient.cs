@@ -37,7 +37,7 @@ namespace DortaTor.Csa.Remoting.ConsoleClient
         /// </summary>
         public void Run()
         {
-            // Run never returns; the process ends only through the exit command.
+            // Run returns only when standard input ends; otherwise the process ends through the exit command.
             for (; ; )
             {
                 // show a message if client was not yet connected
@@ -51,7 +51,13 @@ namespace DortaTor.Csa.Remoting.ConsoleClient
 
                 // read a command and process it
                 Console.Write("> ");
-                ProcessCommand(Console.ReadLine());
+                string line = Console.ReadLine();
+                if (line == null)
+                {
+                    return;
+                }
+
+                ProcessCommand(line);
             }
         }
 

@@ -28,7 +28,7 @@ namespace DortaTor.Csa.Remoting.ConsoleClient
                 Environment.Exit(-1);
             }
 
-            // Run never returns.
+            // Run returns only when standard input ends.
             new ConsoleClient(args).Run();
         }
     }
