@@ -52,11 +52,11 @@ namespace Chip.AD9129
                   {
                       var memoryValue = provider.GetFirst<double>();
                       // Maps the raw register value linearly onto 9.4 to 34.17 mA. Example: 1023
-                      // gives 24.21875 * 1.023 + 9.4 = 34.175, shown as 34.17 after rounding to
-                      // two places.
+                      // gives 24.21875 * 1.023 + 9.4 = 34.1758, shown as 34.17 after rounding to
+                      // two places and holding at the 34.17 maximum.
                       var gainControlValue = 24.21875 * (memoryValue / 1000 ) + 9.4;
 
-                      consumer.SetFirst(Math.Round(gainControlValue, 2));
+                      consumer.SetFirst(Math.Min(Math.Round(gainControlValue, 2), 34.17));
                   }),
                   ((provider, consumer) =>
                   {
