@@ -72,7 +72,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
                         return new EvalBoardRef[] { new EvalBoardRef(ixnebexDevice, devicePath, "AD9166") };
                     if (evalBoardPath.Contains("DRFV1", true))
                         return new EvalBoardRef[] { new EvalBoardRef(ixnebexDevice, devicePath, "DRFv1") };
-                    if (evalBoardPath.Contains("DRF3", true))
+                    if (evalBoardPath.Contains("DRFV3", true) || evalBoardPath.Contains("DRF3", true))
                         return new EvalBoardRef[] { new EvalBoardRef(ixnebexDevice, devicePath, "DRFv3") };
                     if (evalBoardPath.Contains("ADEXR", true))
                         return new EvalBoardRef[] { new EvalBoardRef(ixnebexDevice, devicePath, "ADEXR") };
