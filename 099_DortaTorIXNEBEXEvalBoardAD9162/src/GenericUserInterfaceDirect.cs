@@ -422,7 +422,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
             {
                 ushort[][] vectors = null;
                 int vectorIcount = vectorSelectionBox1.SelectedVector.Count();
-                int vectorQcount = vectorSelectionBox2.SelectedVector.Count();
+                int vectorQcount = (operatingMode == "1X") ? 0 : vectorSelectionBox2.SelectedVector.Count();
                 bool userAbort = false;
                 bool downloadInfoOrWarning = false;
                 string downloadInfoMsg = "";
@@ -511,7 +511,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
                     {
                         // bgw_DoWork sets Result to "OK" on success or to the exception message on
                         // failure.
-                        if ((string)e1.Result != "OK")
+                        bool downloadOk = (string)e1.Result == "OK";
+                        if (!downloadOk)
                             MessageBox.Show((string)e1.Result, "IXNEBEXDownloader",
                                 MessageBoxButtons.OK, MessageBoxIcon.Hand);
 
@@ -519,9 +520,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
                             this.progressBar_downloadProgress.Maximum;
                         this.holdProgressPending = true;
                         this.holdProgress = 2;
-                        label8.Text = "Done";
+                        label8.Text = downloadOk ? "Done" : "Failed";
                         this.Cursor = System.Windows.Forms.Cursors.Default;
-                        PostVectorDownloadHandling(false);
+                        PostVectorDownloadHandling(!downloadOk);
                         return;
                     }
                 );
@@ -532,6 +533,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
                 MessageBox.Show("An error occurred while attempting to download vectors into the IXNEBEX:\n\n" + ex.Message,
                     "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 
+                this.Cursor = System.Windows.Forms.Cursors.Default;
+                label8.Text = "";
                 PostVectorDownloadHandling(true);
             }
         }
@@ -552,19 +555,19 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
                 // Starts reporting at 33, the value the bar was set to before the download.
                 device.Jesd204Core.Tx.DownloadVector(0,
                 chunkers, (BackgroundWorker)sender, 33, 2 / 3.0);
+
+                // If Tx was already running, it is restarted so output uses the newly downloaded
+                // vector.
+                if (((JESD204CoreInterface)device.Jesd204Core.Tx).Enable == true)
+                {
+                    ((JESD204CoreInterface)device.Jesd204Core.Tx).Enable = false;
+                    ((JESD204CoreInterface)device.Jesd204Core.Tx).Enable = true;
+                }
             }
             catch (Exception exc)
             {
                 e.Result = exc.Message;
                 return;
-            }
-
-            // If Tx was already running, it is restarted so output uses the newly downloaded
-            // vector.
-            if (((JESD204CoreInterface)device.Jesd204Core.Tx).Enable == true)
-            {
-                ((JESD204CoreInterface)device.Jesd204Core.Tx).Enable = false;
-                ((JESD204CoreInterface)device.Jesd204Core.Tx).Enable = true;
             }
             e.Result = stat;
         }
@@ -1074,8 +1077,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
             StringBuilder sb = new StringBuilder();
             string operatingMode = (string)comboBox_operatingMode.SelectedItem;
             sb.Append(operatingMode);
-            // Appends the sum of the cached framer fields, not each field separately.
-            sb.Append(this.M + this.L + this.F + this.F + this.S + this.Np);
+            // Appends each cached framer field separately.
+            sb.Append(this.M + "," + this.L + "," + this.F + "," + this.S + "," + this.Np);
             DataVector dm1V1 = vectorSelectionBox1.SelectedVector;
             sb.Append(CreateDataVectorStateKey(dm1V1));
             DataVector dmV2 = vectorSelectionBox2.SelectedVector;
