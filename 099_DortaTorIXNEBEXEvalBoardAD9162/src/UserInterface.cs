@@ -99,6 +99,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
         /// </summary>
         public override void InitializePanelAfterFpgaImageIsLoaded()
         {
+            bool initialized = false;
             try
             {
                 // The panel works only with a JESD204 converter interface. Without one, the
@@ -133,6 +134,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
 
                 jesd204Core.Tx.TriggerOutMode = TriggerOutMode.Pulse;
                 checkBox_SyncOut.Checked = false;
+                initialized = true;
             }
             catch (Exception ex)
             {
@@ -140,8 +142,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
             }
             finally
             {
-                // The first vector box is enabled even when initialization failed.
-                this.vectorSelectionBox1.Enabled = true;
+                // The first vector box is enabled only when initialization succeeded.
+                this.vectorSelectionBox1.Enabled = initialized;
             }
         }
 
@@ -317,7 +319,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
 
             // The status timer is stopped for the whole download. It is restarted in
             // PostVectorDownloadHandling, both on success and on error. If validation fails it
-            // returns early without restarting the timer.
+            // restarts the timer before returning early.
             this.timer_dcoDetect.Enabled = false;
             string operatingMode = (string)this.comboBox_operatingMode.SelectedItem; // 1X or >1X
 
@@ -325,6 +327,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
             {
                 MessageBox.Show("Please select a valid data vector to download", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 this.Cursor = Cursors.Default;
+                this.timer_dcoDetect.Enabled = true;
                 return;
             }
 
@@ -340,7 +343,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
             {
                 ushort[][] dataVector = null;
                 var vectorI = this.vectorSelectionBox1.SelectedVector.Count();
-                var vectorQ = this.vectorSelectionBox2.SelectedVector.Count();
+                var vectorQ = operatingMode == "1X" ? 0 : this.vectorSelectionBox2.SelectedVector.Count();
                 bool hasVectorWarning = false;
                 string downloadStatusMessages = string.Empty;
                 string vectorValidationError;
@@ -413,9 +416,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
                     this.progressBar_downloadProgress.Value = this.progressBar_downloadProgress.Maximum;
                     this.holdProgressPending = true;
                     this.holdProgress = 2;
-                    this.lDownloadProgress.Text = "Done";
+                    this.lDownloadProgress.Text = (string)e1.Result != "OK" ? "Failed" : "Done";
                     this.Cursor = Cursors.Default;
-                    this.PostVectorDownloadHandling(false);
+                    this.PostVectorDownloadHandling((string)e1.Result != "OK");
                 };
                 bgw.RunWorkerAsync(dataFiles);
             }
@@ -596,9 +599,13 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
 
         private void UpdateVectorStatus()
         {
-            // In ">1X" mode both selection boxes must have a SelectedVector, because Count() is
-            // called on both.
+            // In ">1X" mode Count() is called on both only when both selection boxes have a
+            // SelectedVector.
             if ((string)this.comboBox_operatingMode.SelectedItem == "1X")
+            {
+                this.labelSelectedVectorsStatus.Hide();
+            }
+            else if (this.vectorSelectionBox1.SelectedVector == null || this.vectorSelectionBox2.SelectedVector == null)
             {
                 this.labelSelectedVectorsStatus.Hide();
             }
@@ -868,10 +875,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
             var stateBuilder = new System.Text.StringBuilder();
             var opMode = (string)this.comboBox_operatingMode.SelectedItem;
             stateBuilder.Append(opMode); // 1X or >1X
-            // The six values are summed into one number before it is appended, so different link
-            // settings with the same total give the same key. For example, m=2, l=4, f=1, s=1,
-            // np=16 yields 2+4+1+1+1+16 = 25.
-            stateBuilder.Append(m + l + f + f + s + np);
+            // The link values are appended separated by commas, so different link settings give
+            // different keys.
+            stateBuilder.Append("|" + string.Join(",", m, l, f, s, np) + "|");
 
             var dvI = vectorSelectionBox1.SelectedVector;
             stateBuilder.Append(CreateDataVectorStateKey(dvI));
