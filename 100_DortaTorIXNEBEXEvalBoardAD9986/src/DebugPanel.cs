@@ -79,7 +79,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9986
 					success = await Task.Run(() =>
 						device.LoadFpgaImage(configFile)).ConfigureAwait(true);
 				}
-				catch (AggregateException aggrEx)
+				catch (Exception aggrEx)
 				{
 					System.Diagnostics.Trace.WriteLine("Something went wrong during firmware update:" + Environment.NewLine + aggrEx.Message);
 				}
@@ -277,7 +277,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9986
 			{
 				progressBar_SpiRdWrRepeat.Value = 0;
 				progressBar_SpiRdWrRepeat.Enabled = false;
-				this.currentBgw = null;
+				if (this.currentBgw == s)
+					this.currentBgw = null;
 				button_spiRdWrRepeatCancel.Hide();
 			};
 			worker.DoWork += this.Bgw_DoSpiRdRepeat;
@@ -288,6 +289,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9986
 				Address = rdAddr
 			};
 
+			if (this.currentBgw != null)
+				return;
 			this.currentBgw = worker;
 			worker.RunWorkerAsync(rdWrParams);
 		}
@@ -338,6 +341,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9986
 				WrVal = wrValue
 			};
 
+			if (this.currentBgw != null)
+				return;
 			this.currentBgw = worker;
 			worker.RunWorkerAsync(rdWrParams);
 		}
