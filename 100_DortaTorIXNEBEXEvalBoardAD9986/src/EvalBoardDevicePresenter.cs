@@ -533,13 +533,17 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9986
 		/// </summary>
 		private void Bgw_RunWorkerCompleted_IsComplex(object sender, RunWorkerCompletedEventArgs e)
 		{
-			// On error nothing is shown, but the lock is still released.
+			// On error the message is shown, and the lock is still released.
 			if (e.Error == null)
 			{
 				// The vector list is refreshed first because Bgw_IsComplex changed the complex
 				// mode of the collection.
 				View.RefreshDataVectorSelections(dataVectorXCollection.DataVectorXs.ToArray());
 				View.ShowDeviceStatus(e.Result as DeviceStatusViewModel);
+			}
+			else
+			{
+				View.ShowMessage(e.Error.Message);
 			}
 			ReleaseLock();
 		}
