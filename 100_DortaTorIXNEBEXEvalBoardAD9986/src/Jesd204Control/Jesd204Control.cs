@@ -697,7 +697,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9986.Jesd204Control
 							// written as zero, so shorter lanes are zero-filled to the common
 							// block count.
 							if (((laneDataIdx + byteIdx) < numBytesPerLane) &&
-								((laneDataIdx + byteIdx) < laneData[laneIdx].Length))
+								((laneDataIdx + byteIdx) < laneData[(linkIdx * numLanesPerLink) + laneIdx].Length))
 							{
 								formattedData[dataIdx] = laneData[(linkIdx * numLanesPerLink) + laneIdx][laneDataIdx + byteIdx];
 							}
