@@ -64,6 +64,8 @@ namespace DortaTor.EvalClient.Installers
                 // uninitialized and a retry is possible.
                 directoryPath.AssertDirectoryFound();
 
+                if (container != null)
+                    container.Dispose();
                 container = new WindsorContainer();
 
                 container.Register(Component.For<PlatformBuilder>().LifestyleSingleton());
