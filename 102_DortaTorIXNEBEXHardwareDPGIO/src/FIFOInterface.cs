@@ -227,13 +227,14 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
             // Command
             byte[] buffer = new byte[2];
             buffer[0] = CMD_SET_FIFO_OW;
-            // The firmware takes 0xFF for 18-bit width and 0x00 otherwise. _output_width is not
-            // changed here.
+            // The firmware takes 0xFF for 18-bit width and 0x00 otherwise. _output_width is
+            // updated once the command has been sent.
             buffer[1] = (mode == FifoOutputWidth.FIFO_OW_18) ? (byte)(0xff) : (byte)(0x00);
 
             // Send
             usb.BulkOutPipe = 0x01;
             usb.Write(buffer);
+            _output_width = mode;
         }
 
         internal bool GetFIFOFullFlag(short FIFOChannel)
@@ -641,7 +642,7 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
                     }
 
                     usb.BulkOutPipe = 0x01;
-                    usb.Write(buffer);
+                    usb.Write(buffer.Take(inst_length + count).ToArray());
                 }
             }
             else
@@ -660,7 +661,7 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
                     }
 
                     usb.BulkOutPipe = 0x01;
-                    usb.Write(buffer);
+                    usb.Write(buffer.Take(inst_length + count).ToArray());
                 }
             }
         }
