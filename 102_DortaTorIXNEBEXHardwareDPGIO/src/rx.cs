@@ -171,8 +171,8 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
             get
             {
                 byte[] bytes = new byte[4];
-                // Each byte is read with a separate one-byte SPI transfer on whatever chip select
-                // is active at the time.
+                Select(SPIChipSelect.CS_FPGA);
+                // Each byte is read with a separate one-byte SPI transfer on the FPGA chip select.
                 bytes[3] = FIFO.SPI_Read(RA_RX_CLK_FREQ_3, 1)[0];
                 bytes[2] = FIFO.SPI_Read(RA_RX_CLK_FREQ_2, 1)[0];
                 bytes[1] = FIFO.SPI_Read(RA_RX_CLK_FREQ_1, 1)[0];
