@@ -93,7 +93,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9739A
                 // Slave mode hides the transport buttons because playback is then started from the
                 // download completion handler.
                 bool enable = !(d.SynchronizationMode == Enumerations.SynchronizationMode.Slave);
-                button_pause.Visible = enable;
+                button_pause.Visible = enable && lvdsInterface is IConverterInterfaceIxnebexExtended;
                 button_play.Visible = enable;
                 button_stop.Visible = enable;
             });
@@ -344,6 +344,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9739A
             catch (Exception ex)
             {
                 MessageBox.Show("An error occurred while attempting to download vectors into the IXNEBEX:\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                this.RestoreControlsAfterFailedDownload();
             }
         }
 
