@@ -59,9 +59,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9739A
                 adpEnabled = true;
             }
             {
-                // In a regular C# literal "\\\\" is two backslashes, so this matches paths where
-                // the separators after USB and after the product ID are doubled.
-                string dacSubstring = "USB\\\\VID_0456&PID_7024\\\\".ToUpper();
+                // In a regular C# literal "\\" is one backslash, so this matches paths where
+                // the separators after USB and after the product ID are single.
+                string dacSubstring = "USB\\VID_0456&PID_7024\\".ToUpper();
                 foreach (string device in devicePaths)
                 {
                     //Locate strings that start with the USB vendor and product ID of the board
