@@ -26,7 +26,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon.DataFormatters
 		{
 			// Validate number of vector sizes
 			int numberOfDacs = vector.GetLength(0);
-			int samplesPerDac = vector[0].Length;
+			int samplesPerDac = numberOfDacs > 0 ? vector[0].Length : 0;
 
 			if (numberOfDacs != jesd204Params.M)
 			{
