@@ -171,12 +171,12 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon.Lvds
 
             if (data is double[,])
             {
-                if (((double[,])data).GetLength(0) > ((double[,])data).GetLength(1))
+                if (((double[,])data).GetLength(0) > ((double[,])data).GetLength(1) && ((double[,])data).GetLength(1) >= 2)
                     ordering = eIndexOrdering.RowFirst;
             }
             else if (data is int[,])
             {
-                if (((int[,])data).GetLength(0) > ((int[,])data).GetLength(1))
+                if (((int[,])data).GetLength(0) > ((int[,])data).GetLength(1) && ((int[,])data).GetLength(1) >= 2)
                     ordering = eIndexOrdering.RowFirst;
             }
             else
