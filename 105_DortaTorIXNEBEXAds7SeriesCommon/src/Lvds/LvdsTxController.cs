@@ -92,7 +92,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon.Lvds
             UInt32 dataBlocks = 1; // This controls how much data should be written to the FPGA at a time. For instance a 20x2 data block will create a 20 (consecutive samples) by 2 (# of lanes) data block.
             // Each loop step takes one value from each lane. For example, 1000 samples give 500
             // steps.
-            UInt32 numDataBlockLoops = sampleCount / 2 / dataBlocks; // This will organize data on a pet lane basis
+            UInt32 numDataBlockLoops = (sampleCount + 1) / 2 / dataBlocks; // This will organize data on a pet lane basis
             // Memory is written in 16 KiB chunks. Each step adds 4 bytes (2 lanes x 2 bytes), so a
             // chunk holds 4096 steps.
             UInt32 blockSize = 1024 * 16;
