@@ -68,6 +68,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             PllSubSystem.CPll.SetRefClk(PllController.RefClk.RefClk0);
             PllSubSystem.QPll.SetRefClk(PllController.RefClk.RefClk0);
             // Forcing the reset makes the PLL and SerDes restart even if they already look locked.
+            this.RefClockNum = 0;
             AutoSelectPll(true);
                         
             // DdrSelect has to be set before the next line, because memIo is still null until it
@@ -90,9 +91,9 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             }
             Links.Clear();
             ConfigureHwNumLinks(numLinks);
-            // The value 2 writes 0x23 to TX_PAGE, meaning 2 links with page mask 0b11; bit 0 of
-            // CSR_4 is then cleared there, so both links stop before they are rebuilt.
-            EnableLinks(2, false);
+            // At least 2 links are paged (0x23 for 2 links, 0x4F for 4); bit 0 of CSR_4 is then
+            // cleared there, so those links stop before they are rebuilt.
+            EnableLinks(Math.Max(numLinks, 2), false);
             // Integer division: with 2 links, link 0 gets lanes 0..3 and link 1 gets lanes 4..7.
             int numLanesPerLink = 8 / numLinks;
             for (int linkNum = 0; linkNum < numLinks; linkNum++)
