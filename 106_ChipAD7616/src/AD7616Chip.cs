@@ -283,13 +283,13 @@ namespace Chip.AD7616
                     (burstEn.Data || Channels.Count((ch) => { return (ch.CaptureSettings.IsEnabled); }) != 1)) ?
                     a / (seqSteps.Data * 2) : a;
 
-                // The value is stored before the range check, so an out-of-range request is
-                // written through and then reported by the exception.
-                sampleCount.Data = validatedSampleCount.Data;
+                // The value is stored only after the range check, so an out-of-range request is
+                // reported by the exception and not written through.
                 if (validatedSampleCount.Data > maxSamples)
                 {
-                    throw new ArgumentOutOfRangeException(sampleCount.Name, sampleCount.Data, "As more channels are enabled the max sample count per channel reduces, max is {0}".FormatCurrent(maxSamples));
+                    throw new ArgumentOutOfRangeException(sampleCount.Name, validatedSampleCount.Data, "As more channels are enabled the max sample count per channel reduces, max is {0}".FormatCurrent(maxSamples));
                 }
+                sampleCount.Data = validatedSampleCount.Data;
             }));
         }
 
