@@ -226,7 +226,7 @@ namespace Chip.AD7616
 
                 foreach (IRegister reg in this.sequenceRegs)
                 {
-                    var ch1 = capChannels.FirstOrDefault(ch => ch.ChannelId == ((int)reg.Data & 0xF)) ?? nullCh;
+                    var ch1 = capChannels.FirstOrDefault(ch => ch.ChannelId < 8 && ch.ChannelId == ((int)reg.Data & 0xF)) ?? nullCh;
                     // The high nibble selects from the second bank, so 8 is added; a nibble with
                     // no matching channel, such as 0xF, maps to the null channel.
                     var ch2 = capChannels.FirstOrDefault(ch => ch.ChannelId == (((int)reg.Data >> 4) & 0xF) + 8) ?? nullCh;
@@ -263,7 +263,7 @@ namespace Chip.AD7616
                 NullDeviceDataSource nullCh = capChannels.OfType<NullDeviceDataSource>().First();
                 capChannels.ForEach(ch => ch.CaptureSettings.IsEnabled = false);
 
-                var ch1 = capChannels.FirstOrDefault(ch => ch.ChannelId == ((int)this.channelReg.Data & 0xF)) ?? nullCh;
+                var ch1 = capChannels.FirstOrDefault(ch => ch.ChannelId < 8 && ch.ChannelId == ((int)this.channelReg.Data & 0xF)) ?? nullCh;
                 // The channel register uses the same nibble layout as the sequence registers: low
                 // nibble for the first bank, high nibble plus 8 for the second.
                 var ch2 = capChannels.FirstOrDefault(ch => ch.ChannelId == (((int)this.channelReg.Data >> 4) & 0xF) + 8) ?? nullCh;
