@@ -27,8 +27,7 @@ namespace Chip.AD7616.SdpSupport
         {
             // Initialize the result arrays.
             var tempBytes = new UInt16[0];
-            // If a read fails partway, the remaining entries keep their default of zero, because
-            // the exception is caught below.
+            // If a read fails partway, the exception is logged below and passed on to the caller.
             var results = new BigInteger[registers.Length];
             var index = 0;
 
@@ -41,8 +40,8 @@ namespace Chip.AD7616.SdpSupport
             // Lock the control to execute the transaction.
             ((IResourceLocker)ctrl).Lock(1000);
 
-            // Any failure inside this block is only written to the console, and the caller still
-            // gets a full-length array back.
+            // Any failure inside this block is written to the console and then passed on to the
+            // caller.
             try
             {
                 // Acquire an async parallel interface.
@@ -66,9 +65,10 @@ namespace Chip.AD7616.SdpSupport
             }
             catch (Exception exc)
             {
-                // The exception is swallowed here, so callers cannot tell a failed read from a
-                // register whose value is zero.
+                // The exception is logged here and passed on, so callers can tell a failed read
+                // from a register whose value is zero.
                 Console.WriteLine(exc.ToString());
+                throw;
             }
             finally
             {
@@ -109,8 +109,8 @@ namespace Chip.AD7616.SdpSupport
             // Lock the control to execute the transaction.
             ((IResourceLocker)ctrl).Lock(1000);
 
-            // Unlike the read path, write failures are not caught here and reach the caller, but
-            // the controller is still unlocked first.
+            // Write failures are not caught here and reach the caller, but the controller is
+            // still unlocked first.
             try
             {
                 // Acquire an async parallel interface.
