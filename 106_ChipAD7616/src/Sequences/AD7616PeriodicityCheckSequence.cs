@@ -49,11 +49,11 @@ namespace Chip.AD7616.Sequences
             using (memoryMapDevice.MemoryMap.AccessControl.GetAccess(DortaTor.Csa.ThreadSafe.AccessLevel.WriteRead, 1000))
             {  
                 // Slots are read in order until the first slot whose SSREN is 1. That slot is
-                // included, and the arrays allow at most 31 slots.
+                // included, and the arrays hold all 32 slots.
                 int len = 0;
-                int[] A = new int[31];
-                int[] B = new int[31];
-                int[] C = new int[31];
+                int[] A = new int[32];
+                int[] B = new int[32];
+                int[] C = new int[32];
                 IDeviceParameter<int> varAParameter = (IDeviceParameter<int>)captureDevice.Parameters["ASEL0"];
                 A[0] = varAParameter.Data;
                 IDeviceParameter<int> varBParameter = (IDeviceParameter<int>)captureDevice.Parameters["BSEL0"];
@@ -62,7 +62,7 @@ namespace Chip.AD7616.Sequences
                 C[0] = varCParameter.Data;
                 len++;
 
-                while (C[len - 1] != 1)
+                while (len < C.Length && C[len - 1] != 1)
                 {
                     string varAname = "ASEL" + len;
                     varAParameter = (IDeviceParameter<int>)captureDevice.Parameters[varAname];
@@ -178,7 +178,7 @@ namespace Chip.AD7616.Sequences
         private int[] findSeqErr(int[] SEQ_ERR, int[] SEQ_SEL, int[] SEQ_SPACING)
         {
             int i;
-            int j = 0; //There are maximum 16 different channels
+            int j = SEQ_ERR.Length; //There are maximum 16 different channels
             int z;
             int x;
             int space = -1;
