@@ -95,6 +95,8 @@ namespace DortaTor.IXNEBEX.FilterTool
             InitializeComponent();
             IDataVector = Ivector;
             QDataVector = Qvector;
+            comboBox_dataSource.Items.Add("I Data Vector");
+            comboBox_dataSource.Items.Add("Q Data Vector");
             comboBox_dataSource.SelectedIndex = 0;
         }
 
