@@ -222,6 +222,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
                 catch (Exception ex)
                 {
                     MessageBox.Show(ex.Message, "IXNEBEXDownloader", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    progressBar1.Visible = false;
+                    progressBar1.Value = progressBar1.Minimum;
+                    timer1.Enabled = true;
                     DeviceStatusViewModel dsvm = evalBoardDeviceModel.DeviceStatus;
                     UpdateView(dsvm);
                     label_statusInfo.Text = ex.Message;
@@ -336,6 +339,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
             if (e.Error != null)
             {
                 label_statusInfo.Text = "Error: " + e.Error.Message;
+                timer1.Enabled = true;
                 return;
             }
             else if (e.Cancelled)
@@ -375,8 +379,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
                         textBox_jesdParamsHw.Text = dsvm.JESD204Params;
                     });
             }
-            // The timer is not restarted on error, so a failed poll ends background polling until
-            // another worker completes and enables it.
+            // The timer is also restarted on error, so a failed poll does not end background polling.
             timer1.Enabled = true;
         }
 
@@ -482,7 +485,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
             // until then.
             if (this.Enabled)
             {
-                if (!backgroundWorker2.IsBusy)
+                if (!backgroundWorker2.IsBusy && !backgroundWorker1.IsBusy)
                 {
                     var vm = new GetStatusViewModel()
                     {
