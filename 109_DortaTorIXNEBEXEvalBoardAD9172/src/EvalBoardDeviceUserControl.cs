@@ -340,12 +340,15 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
                 }
                 catch (Exception ex)
                 {
-                    // On this path the worker never starts. UpdateView re-enables the panel, but
-                    // timer1 stays off.
+                    // On this path the worker never starts. UpdateView re-enables the panel, and
+                    // the bar is hidden and timer1 restarted here.
                     MessageBox.Show(ex.Message, "IXNEBEXDownloader", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     DeviceStatusViewModel dsmv = evalBoardDeviceModel.DeviceStatus;
                     UpdateView(dsmv);
                     label_statusInfo.Text = ex.Message;
+                    progressBar1.Visible = false;
+                    progressBar1.Value = progressBar1.Minimum;
+                    timer1.Enabled = true;
                 }
             }
 
@@ -500,7 +503,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
                     textBox_jesdParamsHw.Text = dsmv.JESD204Params;
                 }
             }
-            timer1.Enabled = true;
+            if (!backgroundWorker1.IsBusy && !backgroundWorker3.IsBusy)
+            {
+                timer1.Enabled = true;
+            }
         }
 
         void backgroundWorker3_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
@@ -667,7 +673,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
                             pb.Image = null;
                             pb.Enabled = false;
                         }
-                        pb.Enabled = true;
+                        pb.Enabled = pb.Image != null;
                     }
                 }
                 catch (Exception)
