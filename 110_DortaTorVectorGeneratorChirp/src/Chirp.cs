@@ -62,6 +62,7 @@ namespace DortaTor.Vector.Generator.Chirp
                         amplitude = Math.Floor((Math.Pow(2, resolution) - 1) / 2) * Math.Pow(10, value / 20);
                         break;
                 }
+                this.Offset = uiOffset;
             }
         }
 
@@ -158,6 +159,7 @@ namespace DortaTor.Vector.Generator.Chirp
                         amplitude = Math.Floor((Math.Pow(2, resolution) - 1) / 2) * Math.Pow(10, uiAmplitude / 20);
                         break;
                 }
+                this.Offset = uiOffset;
 
             }
         }
@@ -179,6 +181,7 @@ namespace DortaTor.Vector.Generator.Chirp
                         amplitude = Math.Floor((Math.Pow(2, resolution) - 1) / 2) * Math.Pow(10, uiAmplitude / 20);
                         break;
                 }
+                this.Offset = uiOffset;
             }
         }
 
