@@ -31,6 +31,9 @@ namespace IXNEBEXDownloader
 			{
 				e.Graphics.DrawLine(textPen, 4, 2, 4, 6);
 			}
+
+			background.Dispose();
+			textPen.Dispose();
 		}
 
 		bool expandable = false;
