@@ -91,12 +91,13 @@ namespace IXNEBEXDownloader.DeviceConnections
                         else
                         {
                             // Any failure, including a QUERY_NIVISA action the factory rejects, is
-                            // swallowed so the loop keeps running; that action is lost.
+                            // traced and skipped so the loop keeps running; that action is lost.
                             throw new Exception("Invalid connection action " + action.ToString());
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        System.Diagnostics.Trace.TraceError("Device connection action failed: " + ex);
                     }
                 }
 
