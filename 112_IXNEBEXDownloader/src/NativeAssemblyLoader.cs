@@ -76,9 +76,7 @@ namespace IXNEBEXDownloader
                 return false;
             }
 
-            LoadLibrary(assemblyPath);
-
-            return true;
+            return LoadLibrary(assemblyPath) != IntPtr.Zero;
         }
 
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
