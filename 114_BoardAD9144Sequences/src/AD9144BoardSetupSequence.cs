@@ -389,12 +389,12 @@ namespace Board.AD9144.Sequences
                 real_bitrate = 2;
                 real_bitrate_config = 2;
             }
-            else if (bitrate < 5.52e9) //JESD1,3,2,4
+            else if ((1.42e9 < bitrate) & (bitrate < 5.52e9)) //JESD1,3,2,4
             {
                 real_bitrate = 0;
                 real_bitrate_config = 1;
             }
-            else if (bitrate < 12.5e9) //JESD0,7,8
+            else if ((1.42e9 < bitrate) & (bitrate < 12.5e9)) //JESD0,7,8
             {
                 placeHolder = (byte)(placeHolder + 32);
                 real_bitrate = 0;
@@ -579,7 +579,7 @@ namespace Board.AD9144.Sequences
                 byte dividerVal = 16;
                 // These modes use a 32-frame multiframe; all others use 16. The value matches the
                 // last ModeDict column.
-                if (JESDMode == 0 | JESDMode == 4 | JESDMode == 8 | JESDMode == 9)
+                if (JESDMode == 0 | JESDMode == 4 | JESDMode == 8 | JESDMode == 9 | JESDMode == 11 | JESDMode == 12)
                 {
                     dividerVal = 32;
                 }
