@@ -121,7 +121,7 @@ namespace Support.HsdacFpga
 						throw new InvalidOperationException("Could not retrieve an IFpga interface!");
 					}
 
-					fpgaIo = new DynamicFpgaRegisterIo(8, controller);
+					fpgaIo = new DynamicFpgaRegisterIo(this.registerWidth, controller);
 				}
 
 				operation();
