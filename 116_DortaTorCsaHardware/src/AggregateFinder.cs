@@ -346,6 +346,10 @@ namespace DortaTor.Csa.Hardware
                 }
                 else
                 {
+                   TraceLogger.WriteLine(
+                        "AggregateFinder.DoProcess error while registering {0}: {1}",
+                        extension.ExtensionId,
+                        ex.ToString());
                    LoadPluginValidationProvider.AddMessage(
                         extension.ExtensionId,
                         ValidationMessageType.Information,
