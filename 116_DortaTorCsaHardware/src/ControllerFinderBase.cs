@@ -109,7 +109,10 @@ namespace DortaTor.Csa.Hardware
             {
                 // Callers see the ControllerItem wrappers, never the real controllers, so they
                 // cannot use a controller without acquiring it.
-                return this.controllerList.AsReadOnly();
+                lock (this.syncObj)
+                {
+                    return this.controllerList.ToList().AsReadOnly();
+                }
             }
         }
 
