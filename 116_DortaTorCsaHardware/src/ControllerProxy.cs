@@ -497,11 +497,12 @@ namespace DortaTor.Csa.Hardware
         bool IControllerAcquirer.TryUpdateHardwareId(string hardwareId)
         {
             // The id is changed only while nothing is acquired, and the list is marked stale so
-            // compatibility is recomputed; the method still always returns false.
+            // compatibility is recomputed; true is returned only when the id was changed.
             if (this.realController == null)
             {
                 this.storedHardwareId = hardwareId;
                 this.listStale = true;
+                return true;
             }
 
             return false;
