@@ -201,6 +201,7 @@ namespace DortaTor.Csa.Hardware
 
                 if (evalComp != null && evalComp.Parent != null)
                 {
+                    var queuedBefore = controllers.Count;
                     if (currentTarget == null)
                         currentTarget = evalComp.Connectors.Where(c => c.Direction == ConnectorDirection.Target).OrderBy(c => !evalComp.Parent.Connections.Any(ctn => ctn.Target == c) ? 1 : 0).FirstOrDefault();
 
@@ -215,9 +216,9 @@ namespace DortaTor.Csa.Hardware
                             controllers.Enqueue(new Tuple<IObjectNode, IEvalConnector, IEvalConnector>(sourceComponent, sourceComponent.Connectors.FirstOrDefault(c => c.Direction == ConnectorDirection.Target), connection.Source));
                         });
 
-                    // If anything is queued, the parent is skipped for this node. The check covers
-                    // the whole queue, not just what this node added.
-                    if (controllers.Any())
+                    // If this node queued anything, the parent is skipped for this node. The check
+                    // covers only what this node added.
+                    if (controllers.Count > queuedBefore)
                         continue;
                 }
 
@@ -297,7 +298,7 @@ namespace DortaTor.Csa.Hardware
                     configurators.Add(configurator);
                 }
 
-                evalComp.Parent.Connections.Where(c =>
+                evalComp.Parent?.Connections.Where(c =>
                     evalComp.Connectors.Contains(c.Target) &&
                     c.Target == currentTarget).ForEach(connection =>
                         {
