@@ -214,7 +214,7 @@ namespace DortaTor.Csa.Hardware.Infrastructure
         {
             // This is a linear scan, so each Attach costs O(n) for n attached controllers; the
             // callers hold the lock while it runs.
-            foreach (var item in this.controllerList)
+            foreach (ControllerItem item in this.controllerList)
             {
                 // switch to next if this does not match
                 if (item.RealController != real)
