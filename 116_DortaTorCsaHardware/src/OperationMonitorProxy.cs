@@ -138,36 +138,48 @@ namespace DortaTor.Csa.Hardware
 
         public void Cancel()
         {
+            IOperationMonitor monitor;
+
             lock ( syncObj )
             {
-                if ( realMonitor != null )
-                {
-                    realMonitor.Cancel();
-                }
+                monitor = realMonitor;
+            }
+
+            if ( monitor != null )
+            {
+                monitor.Cancel();
             }
         }
 
 
         public void ClearException()
         {
+            IOperationMonitor monitor;
+
             lock ( syncObj )
             {
-                if ( realMonitor != null )
-                {
-                    realMonitor.ClearException();
-                }
+                monitor = realMonitor;
+            }
+
+            if ( monitor != null )
+            {
+                monitor.ClearException();
             }
         }
 
 
         public void ClearAllExceptions()
         {
+            IOperationMonitor monitor;
+
             lock ( syncObj )
             {
-                if ( realMonitor != null )
-                {
-                    realMonitor.ClearAllExceptions();
-                }
+                monitor = realMonitor;
+            }
+
+            if ( monitor != null )
+            {
+                monitor.ClearAllExceptions();
             }
         }
 
@@ -175,6 +187,7 @@ namespace DortaTor.Csa.Hardware
         public void UpdateOperationState( ControllerOperationState state, string message )
         {
             OperationEventArgs eventArgs = null;
+            IOperationMonitor monitor = null;
 
             lock ( syncObj )
             {
@@ -183,7 +196,7 @@ namespace DortaTor.Csa.Hardware
                     // When a real monitor is attached, the local state changes only through
                     // HandleRealOperationStateChanged, which echoes the real monitor's event.
                     // Raising here as well would notify subscribers twice.
-                    realMonitor.UpdateOperationState( state, message );
+                    monitor = realMonitor;
                 }
                 else
                 {
@@ -191,6 +204,11 @@ namespace DortaTor.Csa.Hardware
                     this.message = message;
                     operationState = state;
                 }
+            }
+
+            if ( monitor != null )
+            {
+                monitor.UpdateOperationState( state, message );
             }
 
             if ( eventArgs != null )
@@ -216,7 +234,14 @@ namespace DortaTor.Csa.Hardware
                                 ( e.State == ControllerOperationState.Canceled ) ||
                                 ( e.State == ControllerOperationState.Idle ) )
                         {
-                            operationStatusUpdated.Set();
+                            try
+                            {
+                                operationStatusUpdated.Set();
+                            }
+                            catch ( ObjectDisposedException )
+                            {
+                                // Wait has already returned.
+                            }
                         }
                     };
             this.OperationStateChanged += localHandler;
@@ -238,6 +263,7 @@ namespace DortaTor.Csa.Hardware
             // Always detach the local handler, on success and on timeout, so repeated Wait calls
             // do not pile up handlers.
             OperationStateChanged -= localHandler;
+            operationStatusUpdated.Dispose();
 
             return ( status );
         }
@@ -251,15 +277,22 @@ namespace DortaTor.Csa.Hardware
         public Exception PostOperationException( Exception ex, string message )
         {
             OperationEventArgs eventArgs = null;
+            IOperationMonitor monitor = null;
 
             lock ( syncObj )
             {
-                if ( realMonitor != null )
-                {
-                    // The real monitor owns the exception, so the proxy's state is updated only
-                    // through the forwarded event.
-                    return realMonitor.PostOperationException( ex, message );
-                }
+                monitor = realMonitor;
+            }
+
+            if ( monitor != null )
+            {
+                // The real monitor owns the exception, so the proxy's state is updated only
+                // through the forwarded event.
+                return monitor.PostOperationException( ex, message );
+            }
+
+            lock ( syncObj )
+            {
 
                 this.message = message;
                 operationState = ControllerOperationState.ErrorOccurred;
