@@ -158,6 +158,13 @@ namespace DortaTor.Csa.Hardware
                 {
                     if ( target != value )
                     {
+                        // A locked handler is holding the resolved controller, so the target is kept
+                        // fixed until unlock.
+                        if ( Locker.IsLocked )
+                        {
+                            throw new InvalidOperationException( "Target connector cannot be changed while the Handler is Locked" );
+                        }
+
                         target = value;
                         // The controller depends on the target connector, so it is forced to
                         // resolve again.
@@ -715,7 +722,8 @@ namespace DortaTor.Csa.Hardware
             var name = this.Name.TrimStart( '@' );
             // Picks the first controller that supports this handler. If none does, resolved is
             // default and both Key and source become null.
-            var resolved = context.ResolveControllers( target ).FirstOrDefault( c => c.Key.ProtocolHandlerManager.IsHandlerSupported( name, c.Value ) );
+            var resolved = context.ResolveControllers( target ).FirstOrDefault( c => ( c.Key.AttachmentState == Enumerations.ControllerAttachmentState.Attached ) &&
+                                                                                      c.Key.ProtocolHandlerManager.IsHandlerSupported( name, c.Value ) );
 
             source = resolved.Value;
             return resolved.Key;
