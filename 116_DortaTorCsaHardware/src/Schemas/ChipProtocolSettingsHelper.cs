@@ -40,10 +40,15 @@ namespace DortaTor.Csa.Hardware.Schemas
                     from f in Directory.GetFiles(Path.Combine(binariespath, @"Plugins"), "DortaTor.Csa.Hardware.*.dll", SearchOption.AllDirectories)
                     select GetAssembly(f);
 
-                // GetAssembly returns null when LoadFrom throws NotSupportedException. That null
-                // reaches GetTypes here.
+                // GetAssembly returns null when LoadFrom throws NotSupportedException. Such a file
+                // is skipped here.
                 foreach (var assembly in assemblies)
                 {
+                    if (assembly == null)
+                    {
+                        continue;
+                    }
+
                     // Only concrete public types that are both a ProtocolHandler and IConfigurable
                     // provide settings.
                     var types = assembly.GetTypes().Where(t => t.IsPublic && !t.IsAbstract && typeof(ProtocolHandler).IsAssignableFrom(t) && typeof(IConfigurable).IsAssignableFrom(t));
