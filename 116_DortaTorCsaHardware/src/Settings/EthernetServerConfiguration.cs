@@ -214,8 +214,15 @@ namespace DortaTor.Csa.Hardware.Settings
             {
                 if (enabled && int.TryParse(server.GetValue(SettingNamePort), out var port))
                 {
-                    var uriBuilder = new UriBuilder { Scheme = Uri.UriSchemeHttp, Host = server.GetValue(SettingNameHostIP), Port = port };
-                    uri = uriBuilder.Uri;
+                    try
+                    {
+                        var uriBuilder = new UriBuilder { Scheme = Uri.UriSchemeHttp, Host = server.GetValue(SettingNameHostIP), Port = port };
+                        uri = uriBuilder.Uri;
+                    }
+                    catch (UriFormatException)
+                    {
+                        uri = null;
+                    }
                 }
             }
 
@@ -317,9 +324,9 @@ namespace DortaTor.Csa.Hardware.Settings
         private ConfigurationSetting AddRowFunction(IEnumerable<ConfigurationSetting> currentItems)
         {
             var next = 0;
-            // Ports are sorted as strings in descending order, so "999" sorts before "1300" and
-            // the highest number is not always picked.
-            var used = currentItems.Select(x => x.GetValue(SettingNamePort)).OrderByDescending(x => x).ToArray();
+            // Ports are sorted by numeric value in descending order; values that do not parse
+            // sort last.
+            var used = currentItems.Select(x => x.GetValue(SettingNamePort)).OrderByDescending(x => int.TryParse(x, out var p) ? p : int.MinValue).ToArray();
             // The first port that parses becomes the base and the new row gets that port plus one.
             // If none parses, the search runs from 1234 to the first number not in use; with an
             // empty list that is 1234.
