@@ -139,7 +139,14 @@ namespace DortaTor.Csa.Hardware
             {
                 if (e.State == ControllerOperationState.Complete || e.State == ControllerOperationState.ErrorOccurred || e.State == ControllerOperationState.Canceled || e.State == ControllerOperationState.Idle)
                 {
-                    operationStatusUpdated.Set();
+                    try
+                    {
+                        operationStatusUpdated.Set();
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        // The wait has already returned; nothing is waiting on this handle.
+                    }
                 }
 
             });
@@ -161,6 +168,7 @@ namespace DortaTor.Csa.Hardware
 
             // Unsubscribe on every path so the handler does not keep firing on later changes.
             OperationStateChanged -= operationDidEnd;
+            operationStatusUpdated.Dispose();
             return success;
         }
 
