@@ -42,6 +42,7 @@ namespace Board.AD9695
             subscribedController = c;
             if (c != null)
             {
+                c.CollectionChanged -= OnControllerCollectionChanged;
                 c.CollectionChanged += OnControllerCollectionChanged;
             }
 
