@@ -25,7 +25,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1 {
             if (ixnebex_device.FriendlyName == "IXNEBEX3") {
                 // A IXNEBEX3 is matched by a fixed USB vendor and product prefix rather than by its
                 // unit index.
-                prefix = ("USB\\\\VID_0456&PID_7024\\\\".ToUpper());
+                prefix = ("USB\\VID_0456&PID_7024\\".ToUpper());
             } else {
                 // Example: a device named ADS7-V2 with index 1 gives the prefix "ADS7-V2\UNIT1\".
                 prefix = (ixnebex_device.FriendlyName + "\\Unit" + ixnebex_device.DeviceIndex.ToString() + "\\").ToUpper();
