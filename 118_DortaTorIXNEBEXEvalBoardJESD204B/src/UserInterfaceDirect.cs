@@ -652,9 +652,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1
                         pictureBox.Enabled = false;
                     }
 
-                    // This runs after every branch, so the unknown-state case also leaves the
-                    // indicator enabled.
-                    pictureBox.Enabled = true;
+                    // This runs after every branch; only the unknown-state case, which clears the
+                    // image, leaves the indicator disabled.
+                    pictureBox.Enabled = pictureBox.Image != null;
                 }
             }
             catch (Exception)
@@ -794,6 +794,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1
             // every link at Np bits each. Example: chunkSize 16384, M 2, two framers, Np 16 gives
             // 16384*2*2*16/8 = 131072 bytes per write.
             uint offsetToNextLink = (uint) ((chunkSize * M * numFramers * ixnebexM.Np) / 8);
+            try
+            {
             for (int ctr = 0; ctr < numMemoryWrites; ctr++)
             {
                 List<byte[][]> formattedDataBuffers = new List<byte[][]>();
@@ -853,10 +855,13 @@ namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1
             // 2. Example: 32768 extended samples and 4 vectors gives 262144.
             int maxExtended = vectorChunkers.Max(t => t.NumSamplesExtended) * totalVectors * 2;
             device.Jesd204Core.Tx.SetupVectorToPlay(baseAddress, (uint) maxExtended);
-
-            foreach (IVectorChunker chunker in vectorChunkers)
+            }
+            finally
             {
-                chunker.Close();
+                foreach (IVectorChunker chunker in vectorChunkers)
+                {
+                    chunker.Close();
+                }
             }
 
             return "OK";
@@ -1128,11 +1133,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1
                 comboBox_jesdmode.SelectedItem = currMode;
             }
 
-            // The mode is written before FramerCount grows. So when going from one link to two,
-            // only framer 0 gets these settings in this call.
-            SetHwDeviceForMode(currMode, false);
-
+            // FramerCount is set before the mode is written. So when going from one link to two,
+            // both framers get these settings in this call.
             device.JESD204.FramerCount = newLinkCnt;
+
+            SetHwDeviceForMode(currMode, false);
             UpdateConverterCount();
 
             suspendUpdates = false;
