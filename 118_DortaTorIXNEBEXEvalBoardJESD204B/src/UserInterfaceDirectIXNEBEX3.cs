@@ -417,13 +417,14 @@ namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1
         private void device_DownloadDataVectorAsyncCompleted()
         {
             // A nonzero index means framer 0 of a 2x4 download has just finished and framer 1 is
-            // still pending. The index is cleared after the second download is queued, so the next
+            // still pending. The index is cleared before the second download is queued, so the next
             // completion event falls through to re-enabling the controls.
             if (DownloadFramerIndex > 0)
             {
                 // if more than one framer, download to next
-                this.Invoke(new MethodInvoker(delegate { DownloadVectorsToAFramer(DownloadFramerIndex); }));
+                int nextFramer = DownloadFramerIndex;
                 DownloadFramerIndex = 0;
+                this.Invoke(new MethodInvoker(delegate { DownloadVectorsToAFramer(nextFramer); }));
             }
             else
             {
@@ -653,11 +654,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1
             {
                 // A "2X4" configuration downloads to framer 0 first. The completion handler then
                 // sends framer 1 because DownloadFramerIndex is 1. In this branch the index is set
-                // only after the call returns.
+                // before the download starts.
                 if (device.CurrentConfiguration.ToUpper().Contains("2X4"))
                 {
-                    DownloadVectorsToAFramer(0);
                     DownloadFramerIndex = 1;
+                    DownloadVectorsToAFramer(0);
                 }
                 else
                 {
@@ -690,6 +691,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1
             catch (System.Exception ex)
             {
                 MessageBox.Show("An error occurred while attempting to download vectors into the IXNEBEX:\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                DownloadFramerIndex = 0;
                 device_DownloadDataVectorAsyncCompleted();
             }
         }
@@ -902,14 +904,20 @@ namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1
             if ((CurrentDataVector.Count()) % 256 > 0)
             {
                 //Draw Red X
-                e.Graphics.DrawLine(new Pen(Color.Red, 2), 2, e.Bounds.Top + 1, 12, e.Bounds.Top + 14);  //Lower Left to Upper Right
-                e.Graphics.DrawLine(new Pen(Color.Red, 2), 2, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);  //Upper Left to Lower Right
+                using (Pen redPen = new Pen(Color.Red, 2))
+                {
+                    e.Graphics.DrawLine(redPen, 2, e.Bounds.Top + 1, 12, e.Bounds.Top + 14);  //Lower Left to Upper Right
+                    e.Graphics.DrawLine(redPen, 2, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);  //Upper Left to Lower Right
+                }
             }
             else
             {
                 //Draw Green Check
-                e.Graphics.DrawLine(new Pen(Color.LimeGreen, 2), 1, e.Bounds.Top + 8, 6, e.Bounds.Top + 14);
-                e.Graphics.DrawLine(new Pen(Color.LimeGreen, 2), 6, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                using (Pen greenPen = new Pen(Color.LimeGreen, 2))
+                {
+                    e.Graphics.DrawLine(greenPen, 1, e.Bounds.Top + 8, 6, e.Bounds.Top + 14);
+                    e.Graphics.DrawLine(greenPen, 6, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                }
             }
 
             //Upe fonts and colors according to selected or not
@@ -925,6 +933,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1
             {
                 e.Graphics.DrawString(CurrentDataVector.ToString(), MyFont, Brushes.Black, new RectangleF(e.Bounds.X + 14, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height));
             }
+
+            MyFont.Dispose();
 
             //Finish
             e.DrawFocusRectangle();
