@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 
 namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1.VectorChunker {
 
@@ -41,11 +42,14 @@ namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1.VectorChunker {
             string line;
             try {
                 for (int i = 0; i < ChunkSize; i++) {
-                    // On end of file the chunk comes back early without advancing NumSamplesRead,
-                    // and slots past the last line keep values from the previous call.
-                    if ((line = streamReader.ReadLine()) == null) { return chunk; }
+                    // On end of file the slots past the last line are zero-filled
+                    // and the chunk still counts toward NumSamplesRead.
+                    if ((line = streamReader.ReadLine()) == null) {
+                        Array.Clear(chunk, i, ChunkSize - i);
+                        break;
+                    }
 
-                    chunk[i] = Convert.ToDouble(line);
+                    chunk[i] = Convert.ToDouble(line, CultureInfo.InvariantCulture);
                 }
                 NumSamplesRead += ChunkSize;
             }
