@@ -91,12 +91,15 @@ namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1 {
 					// the lists shrink.
 					for (int ii = selectionBoxes.Count - 1; ii >= value; ii--) {
 						this.Controls.Remove(selectionBoxes[ii]);
+						selectionBoxes[ii].Dispose();
 						selectionBoxes.Remove(selectionBoxes[ii]);
 
 						this.Controls.Remove(labels[ii]);
+						labels[ii].Dispose();
 						labels.Remove(labels[ii]);
 
                         this.Controls.Remove(dc_offsets[ii]);
+                        dc_offsets[ii].Dispose();
                         dc_offsets.Remove(dc_offsets[ii]);
                     }
 				}
