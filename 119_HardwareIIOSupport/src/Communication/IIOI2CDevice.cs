@@ -88,6 +88,9 @@ namespace Hardware.IIOSupport.Communication
                     throw new InvalidOperationException("Can't continue the operation - either ContextInformation or DeviceInfo is null.");
                 }
                 this.RefreshAttributesInfo();
+                this.currenSlaveAddress = Convert.ToByte(this.slaveAddress.Read(), 16);
+                this.currentSpeed = int.Parse(this.speed.Read());
+                this.supportedSpeed = ActiveChannel.Attributes.FirstOrDefault(a => string.Equals(a.Name, "speed_available")).Read().Split(' ').Select(s => int.Parse(s)).ToList();
             }
         }
 
