@@ -77,6 +77,7 @@ namespace Hardware.IIOSupport.Communication
                 }
 
                 RefreshAttributesInfo();   
+                currentPulseWidth = int.Parse(pulseWidth.Read());
             }
         }
 
@@ -140,6 +141,11 @@ namespace Hardware.IIOSupport.Communication
             {
                 bus = value;
                 interfaceName = $"{DeviceInfo.Name.ToLower()}{value}";
+                if(ActiveChannel != null)
+                {
+                    RefreshAttributesInfo();
+                    currentPulseWidth = int.Parse(pulseWidth.Read());
+                }
             }
         }
 

@@ -48,6 +48,7 @@ namespace Hardware.IIOSupport.Protocol
 
         protected override void DoProtocolOperation()
         {
+            communicationInterface.TargetBus = this.Bus;
             communicationInterface.IdleState = IdleState;
             // A negative WritePulse is a no-op that sends nothing and leaves Result false or
             // unchanged. IdleState is still applied in that case.
@@ -56,7 +57,6 @@ namespace Hardware.IIOSupport.Protocol
                 communicationInterface.PulseWidth = this.PulseWidth;
                 communicationInterface.StartBit = this.StartBit;
                 communicationInterface.StopBit = this.StopBit;
-                communicationInterface.TargetBus = this.Bus;
 
                 // Only the low byte of WritePulse is sent, so 256 goes out as 0. The register
                 // argument is fixed at 0.
