@@ -96,7 +96,7 @@ namespace Hardware.IIOSupport
             RefreshSystemInfo();
             // An SDP-K1 takes its ID from the USB unique ID. Otherwise hw_session_id is used when
             // present, and the URI is the last fallback.
-            hardwareId = ControllerComponentInfo.ComponentId.EqualsOrdinal("ADIIOSDPK1Board") ? GetSDPK1HardwareID() : HasHwSessionId ? context.Attributes["hw_session_id"] : Identifier;
+            hardwareId = ControllerComponentInfo?.ComponentId.EqualsOrdinal("ADIIOSDPK1Board") == true ? GetSDPK1HardwareID() : HasHwSessionId ? context.Attributes["hw_session_id"] : Identifier;
             // Reading the property opens the SSH session up front on network boards. On USB boards
             // it only logs and returns null.
             _ = SSHClient;
@@ -148,6 +148,7 @@ namespace Hardware.IIOSupport
                         }
 
                         var conInfo = new PasswordConnectionInfo(ip, "root", "<ssh-password>");
+                        sshClient?.Dispose();
                         sshClient = new SshClient(conInfo);
                         sshClient.Connect();
                     }
@@ -631,8 +632,11 @@ namespace Hardware.IIOSupport
             // CheckDeviceIsAvailable then rebuilds it.
             if (e.HardwareId.EqualsOrdinal(hardwareId))
             {
-                Context.Dispose();
-                Context = null;
+                lock (syncObj)
+                {
+                    // The setter disposes the current context.
+                    Context = null;
+                }
             }
         }
 
