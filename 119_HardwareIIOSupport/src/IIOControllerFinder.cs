@@ -173,6 +173,11 @@ namespace Hardware.IIOSupport
                     TraceLogger.WriteLine("Starting IIO Controller search");
                     try
                     {
+                        if (this.disposed)
+                        {
+                            return;
+                        }
+
                         var uris = this.GetControllersUri();
 
                         // Find detached controllers
@@ -290,7 +295,7 @@ namespace Hardware.IIOSupport
                             System.Collections.Generic.IEnumerable<IIOContext> contextsObject;
                             try
                             {
-                                contextsObject = contexts.Select(u => IIOContextScanner.CreateContext(u));
+                                contextsObject = contexts.Select(u => IIOContextScanner.CreateContext(u)).ToList();
                             }
                             catch (Exception ex)
                             {
@@ -314,6 +319,8 @@ namespace Hardware.IIOSupport
                                     controller.IsWaitingForIp = false;
                                 }
                             }
+
+                            contextsObject.ForEach(c => c.Dispose());
 
                             // Matched controllers are dropped so later rounds only look for the
                             // rest.
@@ -346,7 +353,7 @@ namespace Hardware.IIOSupport
         private void Attach(IIOController controller)
         {
             base.Attach(controller);
-            DeveloperLog.Write($"\n-----Attaching IIOController-----\nURI: {controller.Identifier}, HardwareID: {controller.HardwareId}\n" + controller.Context.Xml + "\n");
+            DeveloperLog.Write($"\n-----Attaching IIOController-----\nURI: {controller.Identifier}, HardwareID: {controller.HardwareId}\n" + controller.Context?.Xml + "\n");
         }
 
         private void Detach(IIOController controller)
@@ -574,7 +581,12 @@ namespace Hardware.IIOSupport
                         this.serialConfigurationProvider.Settings.SettingsUpdated -= this.ConfigurationProviderSettingsUpdated;
                         this.serialConfigurationProvider = null;
 
-                        this.ipSearchCancellationToken.Cancel();
+                        this.ipSearchCancellation.Cancel();
+
+                        if (this.isRegistered && this.usbNotifier != null)
+                        {
+                            DeviceGuid.ForEach(d => this.usbNotifier.Deregister(d, this.HandleDeviceStateChanged));
+                        }
                         
                         // Attached controllers are disposed before the list is cleared.
                         this.AttachedControllers.ForEach(c => c.Dispose());
