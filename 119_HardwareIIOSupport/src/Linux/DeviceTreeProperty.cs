@@ -112,7 +112,7 @@ namespace Hardware.IIOSupport.Linux
         /// <summary>
         /// The value of a property (if specified as an enum and has a name)
         /// </summary>
-        public string ValueFriendlyName => FriendlyNameLookup[Data];
+        public string ValueFriendlyName => FriendlyNameLookup != null && Data != null && FriendlyNameLookup.TryGetValue(Data, out var name) ? name : null;
 
         /// <summary>
         /// Tables of friendly names indexed by the property's contents. This is used to specify
