@@ -31,7 +31,7 @@ namespace Hardware.IIOSupport.Linux
             var cmdStr = EmbeddedPaths.ScriptPaths.GetSha1Sum + " " + path1;
 
             var out1 = WriteRead(client, cmdStr);
-            return CompareFileToHash(client, path2, out1);
+            return out1.EqualsOrdinal("Error") ? false : CompareFileToHash(client, path2, out1);
         }
 
         /// <summary>
