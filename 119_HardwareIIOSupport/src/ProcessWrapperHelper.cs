@@ -74,7 +74,7 @@ namespace Hardware.IIOSupport
         private static bool StartWrapperProcess(string path)
         {
             // The "-n" argument is passed to the helper unchanged; the window starts minimized.
-            var startInfo = new Process
+            using (var startInfo = new Process
             {
                 StartInfo =
                 {
@@ -82,10 +82,12 @@ namespace Hardware.IIOSupport
                     Arguments = "-n",
                     WindowStyle = ProcessWindowStyle.Minimized
                 }
-            };
-            // Process.Start returns false when no new process was started, for example when an
-            // existing one is reused.
-            return startInfo.Start();
+            })
+            {
+                // Process.Start returns false when no new process was started, for example when an
+                // existing one is reused.
+                return startInfo.Start();
+            }
         }
 
         /// <summary>
