@@ -111,9 +111,9 @@ namespace Support.IIO.Tests
             Assert.Empty(chip.AttributesInfo);
 
             // A write as an attribute parameter makes it: it goes over the wire to the context, and libiio's
-            // refusal is logged as the write handler reports it.
+            // refusal is logged and reaches the caller as the write handler reports it.
             var attribute = chip.DeviceInfo.Attributes.Single(a => a.Name == "sampling_frequency");
-            chip.AttributeController.WriteAttributeValue(attribute, "48000");
+            Assert.ThrowsAny<Exception>(() => chip.AttributeController.WriteAttributeValue(attribute, "48000"));
             // (the length counts the closing NUL)
             this.AssertOnTheWire("WRITE iio:device0 sampling_frequency 6");
             this.AssertOnTheWire("48000");

@@ -134,9 +134,10 @@ namespace Hardware.IIOSupport.Protocol
             }
             catch (Exception e)
             {
-                // Write failures are only logged, so the transaction completes without raising an
+                // Write failures are logged and then passed on, so the transaction raises the
                 // error.
                 TraceLogger.WriteLine($"Failed to write value {this.WriteValue} to attribute: {this.Attribute.FileName}.\nError: {e}");
+                throw;
             }
         }
     }
