@@ -79,6 +79,7 @@ namespace Hardware.IIOSupport.Protocol
 
         protected override void DoProtocolOperation()
         {
+            bool completed = false;
             try
             {
                 // Flashing happens only on a mismatch or when forced; the finally block still runs
@@ -121,17 +122,24 @@ namespace Hardware.IIOSupport.Protocol
                     if (drive.EqualsOrdinal("Drive Not Found"))
                     {
                         TraceLogger.WriteLine("Failed to find Drive in FirmwareLoad");
-                        // Returning here still runs the finally block, which looks up the COM port
+                        // Throwing here still runs the finally block, which looks up the COM port
                         // again and refreshes.
-                        return;
+                        throw new Exception("Failed to load firmware: Could not find the drive of the controller board.");
                     }
 
-                    this.firmwareUtility.TryCopyFileToDrive(this.firmwarePath, drive);
+                    if (!this.firmwareUtility.TryCopyFileToDrive(this.firmwarePath, drive))
+                    {
+                        throw new Exception("Failed to load firmware: Could not copy the firmware file to the drive of the controller board.");
+                    }
+
+                    this.wasReloaded = true;
 
                     // Gives the board time to take the new image and re-enumerate before its COM
                     // port is looked up again.
                     Thread.Sleep(5000);
                 }
+
+                completed = true;
             }
             finally
             {
@@ -143,10 +151,10 @@ namespace Hardware.IIOSupport.Protocol
                     this.Controller.TryGetInterface(out IContextInfoProvider contextInfoProvider);
                     contextInfoProvider.Identifier = contextInfoProvider.Identifier.Replace(this.ComPort, comPort);
                 }
-                else
+                else if (completed)
                 {
-                    // This throw in finally replaces any exception already thrown from the try
-                    // block.
+                    // This throw in finally is only reached when the try block finished without
+                    // an exception.
                     throw new Exception("ACE could not find the Com port of the controller board after flashing firmware");
                 }
                 this.Controller.RefreshSystemInfo();
