@@ -118,7 +118,7 @@ namespace Hardware.IIOSupport.Protocol
             // May be "Drive Not Found". That text is passed on to the copy unchanged.
             string drive = driveFinder.GetSDPK1Drive(comPort);
             this.firmwarePath = this.Parameter.Data;
-            firmwareUtility.TryCopyFileToDrive(this.firmwarePath, drive);
+            this.wasReloaded = firmwareUtility.TryCopyFileToDrive(this.firmwarePath, drive);
             Thread.Sleep(SDPK1ReloadTime);
         }      
 
