@@ -74,11 +74,12 @@ namespace Hardware.IIOSupport.Protocol
                 throw new InvalidOperationException($"Unable to perform Read action due to {e.Message}", e);
             }
 
-            // A null result is only logged here; the conversion below then returns null for string
-            // and throws for value types.
+            // A null result is logged and reported as a failed read before any conversion.
             if (null == response.Result)
             {
-                TraceLogger.WriteLine($"Failed to read value from controller {ControllerIdentifier} due to {response.ErrorMessage}");
+                var error = $"Failed to read value from controller {ControllerIdentifier} due to {response.ErrorMessage}";
+                TraceLogger.WriteLine(error);
+                throw new InvalidOperationException(error);
             }
 
             // Convert.ChangeType needs the result to be IConvertible; a long result of 5 read as
