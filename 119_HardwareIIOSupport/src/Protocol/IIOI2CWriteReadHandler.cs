@@ -139,7 +139,7 @@ namespace Hardware.IIOSupport.Protocol
         protected override void DoProtocolOperation()
         {
             // Convert.ToByte throws OverflowException for addresses above 255 or below zero; the
-            // validator only rejects values above 127.
+            // validator rejects values outside 0 to 127.
             byte i2CSlaveAddr = Convert.ToByte(this.SlaveAddress);
 
             this.success = true;
@@ -175,15 +175,15 @@ namespace Hardware.IIOSupport.Protocol
                 this.success = this.communicationInterface.TryWriteBytes(write, i2CSlaveAddr, register);
             }
 
-            // When both a write and a read run, success holds only the read's outcome, so a failed
-            // write is hidden if the read succeeds.
+            // When both a write and a read run, success holds the combined outcome, so a failed
+            // write is reported even if the read succeeds.
             if (this.ReadCount > 0)
             {
                 byte[] read = new byte[this.ReadCount];
 
                 // The read result replaces the buffer with a new array sized from the returned hex
                 // text, so its length can differ from ReadCount.
-                this.success = this.communicationInterface.TryReadBytes(ref read, i2CSlaveAddr, register);
+                this.success = this.communicationInterface.TryReadBytes(ref read, i2CSlaveAddr, register) && this.success;
 
                 this.result = read;
             }
@@ -201,16 +201,16 @@ namespace Hardware.IIOSupport.Protocol
             // The cast throws InvalidCastException if the provider returns any other I2C interface
             // type.
             this.communicationInterface = (IIOI2CDevice)proProvider.GetCommunicationInterface(CommunicationProtocol.I2C);
-            // ActiveContext is set first because it reloads the attributes that the speed and
-            // address setters write to.
+            // TargetBus only renames the channel and does not reload attributes, so a bus change
+            // after the context is set keeps the old channel's attributes.
+            this.communicationInterface.TargetBus = this.Bus;
+            // ActiveContext is set before speed and address because it reloads the attributes
+            // that the speed and address setters write to.
             this.communicationInterface.ActiveContext = this.ActiveContext;
             // TargetSpeed throws ArgumentException for a speed missing from the device's
             // speed_available list, and a zero SerialClockHz fails unless zero is listed.
             this.communicationInterface.TargetSpeed = this.serialClockHz;
             this.communicationInterface.TargetAddress = this.SlaveAddress;
-            // TargetBus only renames the channel and does not reload attributes, so a bus change
-            // after the context is set keeps the old channel's attributes.
-            this.communicationInterface.TargetBus = this.Bus;
         }
 
         /// <inheritdoc />
@@ -232,9 +232,8 @@ namespace Hardware.IIOSupport.Protocol
             this.ApplyValidator(() => this.SlaveAddress, (item) =>
             {
                 var value = item.GetValue<int>();
-                // Negative addresses pass this check but then make Convert.ToByte throw at
-                // operation time.
-                if (value > 127)
+                // Addresses outside 0 to 127 are reported as validation errors.
+                if (value > 127 || value < 0)
                 {
                     return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.Error, string.Format("Slave Address 0x{0:X} is invalid, must be between 0x0 and 0x7F.", value));
                 }
