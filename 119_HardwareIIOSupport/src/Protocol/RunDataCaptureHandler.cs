@@ -114,7 +114,7 @@ namespace Hardware.IIOSupport.Protocol
         /// The capture routine.  Once the buffer is created on the IIO device, keep refilling it and reading
         /// the channel data until the requested number of samples per channel has been read.
         /// </summary>
-        protected override async void DoProtocolOperation()
+        protected override void DoProtocolOperation()
         {
             // Channel ids from the capture settings are matched against each IIO channel's
             // position in Device.Channels, so both lists must share the same ordering.
