@@ -132,19 +132,13 @@ namespace DortaTor.Csa.Evaluation.Chips
             {
                 if (this.parameters == null)
                 {
-                    // The collection is built once here and only this first instance gets the
-                    // dirty-state handler; the return below builds a fresh collection on every
-                    // read, so callers never hold the instance that raises dirty notifications.
-                    // NotifyDirtyState and ParametersOnIsDirtyChanged read the cached field, not
-                    // this return value.
+                    // The collection is built once here and gets the dirty-state handler; every
+                    // read returns this same cached instance.
                     this.parameters = this.GetParameterCollection();
                     this.parameters.IsDirtyChanged += this.ParametersOnIsDirtyChanged;
                 }
 
-                // Each read of Parameters creates another wrapper from GetParameterCollection, so
-                // two reads do not return the same object and reference comparisons between them
-                // fail.
-                return this.GetParameterCollection();
+                return this.parameters;
             }
         }
 
@@ -630,8 +624,7 @@ namespace DortaTor.Csa.Evaluation.Chips
                 {
                     if (this.parameters != null)
                     {
-                        // Detaches from the cached collection only; wrappers handed out by later
-                        // reads of Parameters never had a handler attached.
+                        // Detaches the dirty-state handler from the cached collection.
                         this.parameters.IsDirtyChanged -= this.ParametersOnIsDirtyChanged;
                     }
                     // Dispose managed asset
