@@ -24,11 +24,11 @@ namespace DortaTor.Csa.Evaluation.Chips.Custom
 
 		/// <summary>
 		/// The word carries a trailing parity bit, so the data is shifted right by one after
-		/// masking to the payload width.
+		/// masking to the payload width plus the parity bit.
 		/// </summary>
 		protected override BigInteger ProcessRawReadData(IRegister reg, byte[] wordBytes)
 		{
-			var resultBigInt = new BigInteger(wordBytes) & ((1 << this.PayloadWidth) - 1);
+			var resultBigInt = new BigInteger(wordBytes) & ((1 << (this.PayloadWidth + 1)) - 1);
 			// When the masked word has even parity, bit 16 is set before the shift.
 			if (resultBigInt.ToByteArray().GetOddParity() == 0)
 				resultBigInt |= (0x1 << 16);
