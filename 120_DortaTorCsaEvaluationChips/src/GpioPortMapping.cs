@@ -51,6 +51,7 @@ namespace DortaTor.Csa.Evaluation.Chips
             // (case-insensitive), so each source and each target pin appears in at most one
             // mapping.
             var newMapping = this.mappings.FirstOrDefault(m => m.SourcePin.Equals(sourcePin, StringComparison.OrdinalIgnoreCase) || m.TargetPin.Equals(targetPin, StringComparison.OrdinalIgnoreCase));
+            this.mappings.RemoveAll(m => m != newMapping && (m.SourcePin.Equals(sourcePin, StringComparison.OrdinalIgnoreCase) || m.TargetPin.Equals(targetPin, StringComparison.OrdinalIgnoreCase)));
 
             if (newMapping == null)
             {
