@@ -78,8 +78,8 @@ namespace DortaTor.Csa.Evaluation.Chips
         {
             get
             {
-                var datedWrappedMemoryMap = this.wrappedMemoryMap as IDatedElement;
                 this.CheckInitialized();
+                var datedWrappedMemoryMap = this.wrappedMemoryMap as IDatedElement;
                 return datedWrappedMemoryMap != null ? datedWrappedMemoryMap.BuildDate : MemoryMap.MemoryMap.SpaceFileBuildDate;
             }
         }
@@ -197,6 +197,7 @@ namespace DortaTor.Csa.Evaluation.Chips
             this.CheckInitialized();
 
             registerController.Parent = this;
+            this.virtualRegisterController?.Dispose();
             this.virtualRegisterController = new Standard.VirtualRegisterController(registerController);
             this.wrappedMemoryMap.InitializeRegisterController(this.virtualRegisterController);
         }
