@@ -261,7 +261,7 @@ namespace DortaTor.Csa.Evaluation.Chips
 
                 // A failing controller is logged and swallowed, so the chip still loads without
                 // it; exceptions for which RequiresThrow is true are rethrown.
-                TraceLogger.WriteLine($"Error Initializing Register controller {ctrl.GetType().StripProxyTypes()} /n" + $"  Exception message : {ex.Message}");
+                TraceLogger.WriteLine($"Error Initializing Register controller {ctrl.GetType().StripProxyTypes()} \n" + $"  Exception message : {ex.Message}");
             }
         }
 
