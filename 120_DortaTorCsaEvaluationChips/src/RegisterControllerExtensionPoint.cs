@@ -118,8 +118,9 @@ namespace DortaTor.Csa.Evaluation.Chips
         {
             try
             {
-                // Any parse failure makes the removal report false. The lazy reference list is
-                // left untouched.
+                // Any parse failure makes the removal report false. The lazy reference is
+                // removed first.
+                lazyRegisterControllerReferences.Remove(extension.ExtensionId);
                 var reference = registerControllerSerializer.Deserialize(extension.ExtensionConfiguration.Element.CreateReader()) as RegisterControllerReference;
                 regCtrlrs.Remove(reference.RegisterControllerId);
                 return true;
@@ -156,8 +157,8 @@ namespace DortaTor.Csa.Evaluation.Chips
             XElement xmlInfo = new XElement("RegisterControllerReference");
             xmlInfo.SetAttributeValue("RegisterControllerId", RegisterControllerId);
             // Each setting becomes an attribute named after it; a later setting with the same name
-            // overwrites the earlier one, and a null Settings array throws.
-            Settings.ForEach(setting =>
+            // overwrites the earlier one, and a null Settings array adds no attributes.
+            Settings?.ForEach(setting =>
                     {
                         xmlInfo.SetAttributeValue(setting.Name, setting.Value);
                     });
