@@ -249,7 +249,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
 			byte[] dataBytes = reg.Data.ToByteArray();
 
 			// Calculate raw register address bytes
-			byte[] addressBytes = BitConverter.GetBytes(reg.Address & ((1 << this.AddressWidth) - 1)); // Mask out bits higher than the addressing capability.
+			byte[] addressBytes = BitConverter.GetBytes(this.AddressWidth >= 32 ? reg.Address : reg.Address & ((1 << this.AddressWidth) - 1)); // Mask out bits higher than the addressing capability.
 
 			// Discard unneeded data and address bytes (Since we're using a little-endian ordering, the desired bytes are at the front of each array)
 			Array.Resize(ref addressBytes, this.addressWidth / 8);
