@@ -114,8 +114,8 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
                     if (packedRegisterDataBytes > 1)
                     {
                         // Multi-byte registers are flipped back to little-endian, leaving the sign
-                        // byte in front.
-                        Array.Reverse(rawBytes, 1, rawBytes.Length - 1);
+                        // byte at the end.
+                        Array.Reverse(rawBytes, 0, packedRegisterDataBytes);
                     }
 
                     values[i] = ProcessRawReadData(registers[i], rawBytes);
