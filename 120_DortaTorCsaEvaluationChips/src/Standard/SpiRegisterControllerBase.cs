@@ -198,11 +198,16 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
         {
             var regWidth = element.AttributeValue("RegisterWidth", 16);
             var addrWidth = element.AttributeValue("AddressWidth", 8);
-            // Widths come from attributes with defaults of 16 and 8; the duplex flag set in the
-            // constructor is not recomputed here.
+            // Widths come from attributes with defaults of 16 and 8; the duplex flag is
+            // recomputed from them here.
             ReadCommandWidth = regWidth;
-            WriteCommandWidth = addrWidth;
+            WriteCommandWidth = regWidth;
             PayloadWidth = addrWidth;
+            duplexReadRequired = ((ReadCommandWidth%8 != 0) || (PayloadWidth%8 != 0));
+            if ((WriteCommandWidth + PayloadWidth)%8 != 0)
+            {
+                throw new ArgumentException("PayloadWidth and CommandWidth should add up to a multiple of 8 bits. Very few Micros will support this in hardware for SPI.");
+            }
         }
 
         #endregion IXElementSerializable Implementation
