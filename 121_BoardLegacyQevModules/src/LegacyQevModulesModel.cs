@@ -203,6 +203,8 @@ namespace Board.LegacyQevModules
                 {
                     namedMutex.Dispose();
                     externalProcess?.Dispose();
+                    downloader?.CancelAsync();
+                    downloader?.Dispose();
                 }
 
                 disposedValue = true;
@@ -215,6 +217,11 @@ namespace Board.LegacyQevModules
 
         private void SetState(State state, Exception<QevExceptionArgs> error = null)
         {
+            if (disposedValue)
+            {
+                return;
+            }
+
             currentState = state;
 
             try
@@ -471,6 +478,9 @@ namespace Board.LegacyQevModules
 
         private void NewVersionDownloadFinished(object sender, AsyncCompletedEventArgs e)
         {
+            downloader.Dispose();
+            downloader = null;
+
             if (e.Cancelled)
             {
                 SetState(State.GuUpdateCancelled);
