@@ -65,7 +65,7 @@ namespace Board.LegacyQevModules
             }
 
             var localFileInfo = FileVersionInfo.GetVersionInfo(modulePath);
-            var onFile = new Version(localFileInfo.FileMajorPart, localFileInfo.FileMinorPart, localFileInfo.FileBuildPart);
+            var onFile = new Version(localFileInfo.FileMajorPart, localFileInfo.FileMinorPart, localFileInfo.FileBuildPart, localFileInfo.FilePrivatePart);
 
             return newVersion.CompareTo(onFile) > 0;
         }
