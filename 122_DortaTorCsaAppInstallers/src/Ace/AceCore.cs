@@ -82,6 +82,7 @@ namespace DortaTor.Csa.App.Installers.Ace
                 if (inputs.Any())
                 {
                     unsafeInstallers.Clear();
+                    int alreadyQueued = installers.Count;
                     foreach (var dll in inputs)
                     {
                         string installer = Path.GetFileName(dll);
@@ -104,9 +105,9 @@ namespace DortaTor.Csa.App.Installers.Ace
                     }
                     // Before startup, accepted installers wait in installers for Initialize;
                     // afterwards they go straight into the container.
-                    if (initialized && installers.Any())
+                    if (initialized && installers.Count > alreadyQueued)
                     {
-                        RegisterComponents(installers);
+                        RegisterComponents(installers.Skip(alreadyQueued).ToList());
                     }
                 }
             }
@@ -119,7 +120,7 @@ namespace DortaTor.Csa.App.Installers.Ace
                 if (HasSigningIssues)
                 {
                     var register = unsafeInstallers.Select(i => Installer.FromAssembly.InDirectory(new AssemblyFilter(exedir, i)));
-                    verifiedInstallers.AddRange(unsafeInstallers);
+                    verifiedInstallers.AddRange(unsafeInstallers.Select(i => Path.Combine(exedir, i)));
                     if (initialized)
                     {
                         RegisterComponents(register);
