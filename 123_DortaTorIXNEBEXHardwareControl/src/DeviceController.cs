@@ -946,13 +946,13 @@ namespace DortaTor.IXNEBEX.HardwareControl
 
         /// <summary>
         /// Width 16 sets 32-bit control words and any other width sets 24; no FPGA means this
-        /// returns, except on SDPH1, which still uses fpga.
+        /// returns.
         /// </summary>
         public void SetFpgaRegisterDataWidth(int registerDataWidth)
         {
-            if (fpga == null && controllerType != SupportedController.SDPH1)
+            if (fpga == null)
             {
-                // no fpga and not a SDPH1? This controller always is 16 bit registers
+                // no fpga? There is no control word size to set
                 return;
             }
 
