@@ -376,15 +376,15 @@ namespace DortaTor.Csa.Evaluation.Capture
         public string CaptureImmediate(string tag)
         {
             Task toWaitFor;
+            // StartCapture runs outside the lock so status handlers that take it cannot deadlock;
+            // the entry may already be gone if the capture was stopped in between.
+            tag = StartCapture(tag);
             lock (lockObj) {
-                // The lock is re-entrant, so StartCapture's own locking is fine here; holding it
-                // keeps the new entry from being removed before it is read.
-                tag = StartCapture(tag);
-                toWaitFor = captureTasks[tag];
+                captureTasks.TryGetValue(tag, out toWaitFor);
             }
             // Waits outside the lock; a failed or cancelled capture surfaces here as an
             // AggregateException, and the entry stays until it is waited on or stopped.
-            toWaitFor.Wait();
+            toWaitFor?.Wait();
             return tag;
         }
 
@@ -747,6 +747,7 @@ namespace DortaTor.Csa.Evaluation.Capture
         private void CaptureNonParallel(CancellationToken token, string tag)
         {
             var autoSeqHolder = Parent.ChannelConfiguration.AutoSequence;
+            var seqHolder = Parent.ChannelConfiguration.ChannelSequence.ToList();
             // With auto sequencing, every enabled channel is captured in device order; otherwise
             // the configured sequence is used.
             var holder = Parent.ChannelConfiguration.AutoSequence ?
@@ -774,7 +775,7 @@ namespace DortaTor.Csa.Evaluation.Capture
                 // The caller's auto-sequence flag and channel list are restored even if a pass
                 // fails or is cancelled.
                 Parent.ChannelConfiguration.AutoSequence = autoSeqHolder;
-                Parent.ChannelConfiguration.ChannelSequence = holder;
+                Parent.ChannelConfiguration.ChannelSequence = seqHolder;
             }
         }
     }
