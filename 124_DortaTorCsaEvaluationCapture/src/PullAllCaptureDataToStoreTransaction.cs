@@ -239,9 +239,9 @@ public class PullAllCaptureDataToStoreTransaction : Transaction<string>, IContex
         }
         else
         {
-            // Names match case-insensitively against the raw DataSetName; when it is blank this
-            // fails to match datasets stored under the "DataSet" default.
-            var oldDataSet = store.History.FirstOrDefault(d => d.Name.EqualsIgnoreCase(DataSetName));
+            // Names match case-insensitively against the defaulted dataset name, so a blank
+            // DataSetName matches datasets stored under the "DataSet" default.
+            var oldDataSet = store.History.FirstOrDefault(d => d.Name.EqualsIgnoreCase(dataSetName));
             if (oldDataSet == null)
             {
                 // Store the current configuration under the root EvalSubsystem
