@@ -138,9 +138,8 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
                 {
                     while(File.Exists(sessionPath))
                     {
-                        // Regex.Split treats the dot as "any character", so the split may not cut
-                        // only at the literal extension.
-                        string[] split = Regex.Split(sessionPath, ".cso");
+                        // The split cuts only at the literal .cso extension at the end of the path.
+                        string[] split = Regex.Split(sessionPath, @"\.cso$");
                         string nextUnique = uniqueNamer.CheckAndRename(split[0]);
                         sessionPath = String.Join(string.Empty, new string[] { nextUnique, ".cso" });
                     }
