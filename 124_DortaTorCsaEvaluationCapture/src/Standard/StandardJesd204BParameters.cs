@@ -614,8 +614,8 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
             validator = new VirtualEnumerationValidator<bool>(
                 new[]
                 {
-                    new EnumerationElement<bool>("Use Registers", false),
-                    new EnumerationElement<bool>("Use Fields", true)
+                    new EnumerationElement<bool>("Use Registers", true),
+                    new EnumerationElement<bool>("Use Fields", false)
                 });
             // IsByRegister starts as true, so by default the checksum uses the shifted register
             // layout.
