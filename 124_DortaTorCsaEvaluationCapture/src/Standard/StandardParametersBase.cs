@@ -27,7 +27,7 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
         /// <summary>
         /// Disposed flag.
         /// </summary>
-        private readonly bool disposed;
+        private bool disposed;
 
         /// <summary>
         /// Creates a new <see cref="StandardParametersBase"/>.
@@ -224,6 +224,7 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
                 // change raised during disposal reaches this object.
                 this.parameters.IsDirtyChanged -= this.ParametersOnIsDirtyChanged;
                 this.parameters.Dispose();
+                this.disposed = true;
             }
         }
 
