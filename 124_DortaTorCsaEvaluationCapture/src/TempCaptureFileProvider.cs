@@ -99,6 +99,7 @@ namespace DortaTor.Csa.Evaluation.Capture
                         // check. This keeps a reused file from being counted twice. A new file
                         // starts at 0 bytes.
                         usedTempBytes -= fs.Length;
+                        fs.SetLength(0);
                         AssertFreeSpace(TempSessionFolder, expectedBytes);
                         fs.SetLength(expectedBytes);
                         usedTempBytes += expectedBytes;
@@ -173,9 +174,10 @@ namespace DortaTor.Csa.Evaluation.Capture
                     if (Instance == this)
                     {
                         Instance = null;
-                        Settings.Settings.SettingsUpdated -= HandleCaptureSettingsUpdated;
                         Settings = null;
                     }
+
+                    CaptureSettings.Settings.SettingsUpdated -= HandleCaptureSettingsUpdated;
 
                     // Files still in use are deleted too at this point.
                     CleanUp(false);
