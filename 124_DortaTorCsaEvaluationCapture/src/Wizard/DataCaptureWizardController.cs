@@ -382,7 +382,11 @@ namespace DortaTor.Csa.Evaluation.Capture.Wizard
 
                 TransactionManager.ExecuteTransaction(asyncCapture);
                 // Failures from the start are thrown to the caller of ExecuteWizardAction. The
-                // status handler added just before is then left attached.
+                // status handler and suspender are released before that.
+                if (asyncCapture.HasException)
+                {
+                    CleanUp();
+                }
                 asyncCapture.TryThrow();
 
                 if (captureWizardVM.RunContinuous)
@@ -652,6 +656,7 @@ namespace DortaTor.Csa.Evaluation.Capture.Wizard
             captureWizardVM?.FinishCapture();
             // Resetting this makes the next start recompute append mode and generate a new tag.
             isFirstCapture = true;
+            completedCaptureCount = 0;
         }
 
         #endregion Private Methods
