@@ -312,6 +312,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.LegacyFFT.Analysis
             calcNsd = MathFunctions.DBSq(calcNsd);
 
             // Save the results now into the dictionary so they can be retrieved later
+            this.resultLookup.Clear();
             this.resultLookup.Add(StandardCalculations.Nsd, this.avgBinNoise);
             this.resultLookup.Add(StandardCalculations.NoiseSpectralDensity, calcNsd);
             this.resultLookup.Add(StandardCalculations.Snr, displayNsd);
@@ -797,9 +798,9 @@ namespace DortaTor.Csa.Evaluation.Analyzers.LegacyFFT.Analysis
                 }
             }
 
-            // The summed reference power is multiplied by the count of Reference bands. Example:
-            // two bands of 0.5 each give (0.5 + 0.5) × 2 = 2.0.
-            refPower *= ref_count;
+            // The summed power is averaged over the number of Reference bands. For
+            // example, two Reference bands of 0.4 and 0.6 give a reference of 0.5.
+            refPower /= ref_count;
 
             return refPower;
         }
@@ -935,11 +936,10 @@ namespace DortaTor.Csa.Evaluation.Analyzers.LegacyFFT.Analysis
             }
 
             // Here the Harmonic and SpurInclude bands also count as other spurs. The general peak
-            // search runs only when no band outside Reference, SpurExclude and Remove exists.
+            // search runs only when no Harmonic or SpurInclude band exists.
             if (this.CalcBands.FirstOrDefault(band => 
-                    band.Calc != PowerCalculationMode.Reference 
-                    && band.Calc != PowerCalculationMode.SpurExclude 
-                         && band.Calc != PowerCalculationMode.Remove) == null)
+                    band.Calc == PowerCalculationMode.Harmonic 
+                    || band.Calc == PowerCalculationMode.SpurInclude) == null)
             {
                 // No "other spur to fund" calculations, so use the general process;
                 // initialize the bin group representing all potentially significant peaks
