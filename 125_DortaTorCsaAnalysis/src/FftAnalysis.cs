@@ -455,9 +455,9 @@ namespace DortaTor.Csa.Analysis
                     ref_count = ref_count + 1;
                 }
             }
-            // The summed power is multiplied by the number of Normal bands, not averaged. For
-            // example, two Normal bands of 0.4 and 0.6 give a reference of 2.0, not 1.0.
-            refPower *= ref_count;
+            // The summed power is averaged over the number of Normal bands. For
+            // example, two Normal bands of 0.4 and 0.6 give a reference of 0.5.
+            refPower /= ref_count;
             return refPower;
         }
         private void CalculatePower(double[] fftData, BinGroup[] bg_all, ExpressionEvaluator expressionEval)
