@@ -159,7 +159,7 @@ namespace DortaTor.Csa.App.Wpf
                         // The first check comes after 1 s. Later waits are set by the retry loop.
                         WaitTime = TimeSpan.FromMilliseconds(1000),
                     };
-                    DispatcherUtility.BeginInvoke(
+                    Dispatcher.Invoke(
                         new Action(() =>
                     {
                         SigningWarningView view = new SigningWarningView(vm);
