@@ -116,7 +116,7 @@ namespace DortaTor.Csa.App.Wpf
             get
             {
                 // Developer Note:  Change format description value to change what displays in AboutAceTextBox of the AboutWindow
-                return ProductName + CopyrightPrefix + ProductVersion;
+                return ProductName + " " + ProductVersion;
             }
         }
 
