@@ -335,14 +335,17 @@ namespace DortaTor.Csa.App.Wpf.ManagePlugins
                 // first, clear the temp folder
                 ClearFolder(PluginSettings.PluginInstallPath);
 
-                // The flag is cleared before the copy, so a failed or partial copy is not retried
-                // on the next call.
-                PluginsAltered = false;
+                // The flag is cleared only after a completed copy, so a failed or partial copy is
+                // retried on the next call.
 
                 // copy installer plugins into the plugin directory
                 using (Process process = Xcopy(PluginInstallCache, PluginSettings.PluginInstallPath))
                 {
                     process.WaitForExit();
+                    if (process.ExitCode <= 1)
+                    {
+                        PluginsAltered = false;
+                    }
                 }
             }
         }
@@ -424,14 +427,15 @@ namespace DortaTor.Csa.App.Wpf.ManagePlugins
             List<Models.PluginItemDetail> list = new List<Models.PluginItemDetail>();
 
             // find the available plugin repository packages
+            Packages packages = packageCommand.ListPackagesInRepository(GetSearchOperand(searchText));
             if (Repository == null)
             {
-                // Repository is filled only once; a later call with different search text reuses
-                // the first result and ignores the new text.
-                Repository = packageCommand.ListPackagesInRepository(GetSearchOperand(searchText));
+                // Repository is filled only once; each call still lists the packages matching
+                // its own search text.
+                Repository = packages;
             }
 
-            foreach (Package package in Repository)
+            foreach (Package package in packages)
             {
                 list.Add(new Models.PluginItemDetail()
                 {
@@ -460,19 +464,18 @@ namespace DortaTor.Csa.App.Wpf.ManagePlugins
         {   
             if (Repository == null)
             {
-                // The search text and findUpdates apply only on this path; once Repository is
-                // loaded the full installed list is always returned.
+                // Once Repository is loaded, findUpdates compares the installed list against it.
                 return this.ListPlugins(packageCommand.ListAlreadyInstalledPackages(GetSearchOperand(searchText), findUpdates));
             }
             else
             {
                 if (findUpdates)
                 {
-                    return this.ListPlugins(packageCommand.UpdateStatusOfPackages(packageCommand.ListAlreadyInstalledPackages(string.Empty, false), Repository));
+                    return this.ListPlugins(packageCommand.UpdateStatusOfPackages(packageCommand.ListAlreadyInstalledPackages(GetSearchOperand(searchText), false), Repository));
                 }
                 else
                 {
-                    return this.ListPlugins(packageCommand.ListAlreadyInstalledPackages(string.Empty, false));
+                    return this.ListPlugins(packageCommand.ListAlreadyInstalledPackages(GetSearchOperand(searchText), false));
                 }
             }
         }
