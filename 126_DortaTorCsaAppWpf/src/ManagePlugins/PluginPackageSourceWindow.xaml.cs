@@ -122,6 +122,7 @@ namespace DortaTor.Csa.App.Wpf.ManagePlugins
             if (!disposed)
             {
                 viewModel.Dispose();
+                disposed = true;
             }
         }
 
