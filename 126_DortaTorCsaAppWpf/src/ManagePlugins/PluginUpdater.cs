@@ -42,13 +42,18 @@ namespace DortaTor.Csa.App.Wpf.ManagePlugins
                 return;
             }
 
-            // Each line is a name prefix; every folder under any plug-in folder that starts with
-            // it is deleted, so "Foo" also removes "FooBar".
+            // Each line is a plug-in name; every folder under any plug-in folder named exactly
+            // that or starting with it followed by a dot is deleted, so "Foo" does not remove "FooBar".
             var toRemove = File.ReadAllLines(file).ToList();
             foreach (var plugin in toRemove)
             {
+                if (string.IsNullOrWhiteSpace(plugin))
+                {
+                    continue;
+                }
+
                 TraceLogger.WriteLine("PluginUpdater> Removing " + plugin);
-                var removed = PluginSettings.PluginFolders.SelectMany(x => Directory.GetDirectories(x, plugin + "*")).ToList();
+                var removed = PluginSettings.PluginFolders.SelectMany(x => Directory.GetDirectories(x, plugin + "*")).Where(x => MatchesName(x, plugin)).ToList();
                 removed.ForEach(x => Directory.Delete(x, true));
             }
 
@@ -76,6 +81,7 @@ namespace DortaTor.Csa.App.Wpf.ManagePlugins
                     // destination is never matched and deleted.
                     var old = PluginSettings.PluginFolders
                                             .SelectMany(x => Directory.GetDirectories(x, component + "*"))
+                                            .Where(x => MatchesName(x, component))
                                             .Where(x => !x.EqualsOrdinal(destination))
                                             .ToList();
 
@@ -96,6 +102,13 @@ namespace DortaTor.Csa.App.Wpf.ManagePlugins
                     }
                 }
             }
+        }
+
+        private static bool MatchesName(string folder, string name)
+        {
+            string folderName = Path.GetFileName(folder);
+            return folderName.Equals(name, StringComparison.OrdinalIgnoreCase)
+                || folderName.StartsWith(name + ".", StringComparison.OrdinalIgnoreCase);
         }
 
         private void RemoveOrphans()
