@@ -335,7 +335,7 @@ namespace DortaTor.Csa.App.Wpf.ManagePlugins.ViewModels
                 {
                     pluginManager.InstallPackage(plugin.PackageName);
                 }
-                this.Refresh(PluginItemMode.Online);
+                this.Refresh(this.SelectedPluginItemMode);
                 PluginManager.PluginsAltered = true;
             }
             catch (Exception ex)
@@ -350,15 +350,15 @@ namespace DortaTor.Csa.App.Wpf.ManagePlugins.ViewModels
         }
 
         /// <summary>
-        /// Installs only the selected items, not every listed update, though the command is enabled
-        /// whenever the list is non-empty.
+        /// Installs every listed update, whether selected or not; the command is enabled whenever
+        /// the list is non-empty.
         /// </summary>
         public void ExecuteUpdateAllCommand()
         {
             try
             {
                 var pluginManager = new PluginManager();
-                foreach (PluginItemDetail plugin in this.SelectedPluginItems)
+                foreach (PluginItemDetail plugin in this.PluginList)
                 {
                     pluginManager.InstallPackage(plugin.PackageName);
                 }
@@ -479,13 +479,13 @@ namespace DortaTor.Csa.App.Wpf.ManagePlugins.ViewModels
             }
             item.Title = package.metadata.title;
             var dependenciesList = new Dictionary<string,string>();
-            // The existing list is split on bare commas, so a value like "A, B" keeps " B" with
-            // its leading space as a key.
+            // The existing list is split on commas and each name is trimmed, so a value like
+            // "A, B" gives the keys "A" and "B".
             foreach (var d in item.Dependencies.Split(",".ToCharArray()))
             {
                 // Add throws on a repeated name, so a duplicate in the existing string fails the
                 // item.
-                dependenciesList.Add(d, d);
+                dependenciesList.Add(d.Trim(), d.Trim());
             }
             if (package.metadata.dependencies != null)
             {
