@@ -164,6 +164,7 @@ namespace DortaTor.Csa.App.Wpf.ManagePlugins.ViewModels
                 this.provider.ErrorEncountered -= this.OnProviderErrorEncountered;
                 this.provider.PropertyChanged -= this.OnProviderPropertyChanged;
                 this.packageSourceFilters.ForEach(f => f.PropertyChanged -= this.OnSourceFilterPropertyChanged);
+                this.packageSourceFilters.ForEach(f => f.Dispose());
             }
             base.Dispose(disposing);
         }        
