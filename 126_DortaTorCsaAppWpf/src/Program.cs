@@ -199,10 +199,14 @@ public static class Program
 
     private static void InstallZippedPlugins()
     {
-        // Strips the quoted executable path from the raw command line and treats the remainder as
+        // Strips the quoted or unquoted executable path from the raw command line and treats the remainder as
         // one path. For example, "ACE.exe" "pkg.acezip" leaves pkg.acezip. With no arguments the
         // result is empty and nothing is installed.
-        string pluginFilePath = Environment.CommandLine.Replace("\"" + Environment.GetCommandLineArgs()[0] + "\"", string.Empty).Trim().UnQuote('"');
+        string executablePath = Environment.GetCommandLineArgs()[0];
+        string pluginFilePath = Environment.CommandLine.Replace("\"" + executablePath + "\"", string.Empty).Trim();
+        if (pluginFilePath.StartsWith(executablePath, StringComparison.Ordinal))
+            pluginFilePath = pluginFilePath.Substring(executablePath.Length);
+        pluginFilePath = pluginFilePath.Trim().UnQuote('"');
 
         // Only a path ending in .acezip triggers an install; any other argument is ignored.
         if (pluginFilePath.EndsWithOrdinal(".acezip", true))
