@@ -45,10 +45,16 @@ namespace Board.AD9689.Sequences
                     if (loadTransaction != null)
                     {
                         // Bindings are off while the loader resets, so the chip does not react to
-                        // intermediate state; an exception inside leaves them disabled.
+                        // intermediate state; they are enabled again even if the loader reset throws.
                         chip.DisableBindings();
-                        TransactionManager.ExecuteTransaction(loadTransaction);
-                        chip.EnableBindings();
+                        try
+                        {
+                            TransactionManager.ExecuteTransaction(loadTransaction);
+                        }
+                        finally
+                        {
+                            chip.EnableBindings();
+                        }
                     }
                 }
             }
