@@ -71,26 +71,31 @@ namespace Board.Linduino.Sequences.Test
         {
             SetupWrite( writer, 8, WriteCount );
             TransactionManager.ExecuteTransaction( writer );
+            writer.TryThrow();
         }
         private void DoWriteU16( ProtocolHandler writer )
         {
             SetupWrite( writer, 16, WriteCount );
             TransactionManager.ExecuteTransaction( writer );
+            writer.TryThrow();
         }
         private void DoWriteU24( ProtocolHandler writer )
         {
             SetupWrite( writer, 24, WriteCount );
             TransactionManager.ExecuteTransaction( writer );
+            writer.TryThrow();
         }
         private void DoWriteU32( ProtocolHandler writer )
         {
             SetupWrite( writer, 32, WriteCount );
             TransactionManager.ExecuteTransaction( writer );
+            writer.TryThrow();
         }
         private void DoWriteU64( ProtocolHandler writer )
         {
             SetupWrite( writer, 64, WriteCount );
             TransactionManager.ExecuteTransaction( writer );
+            writer.TryThrow();
         }
     }
 
@@ -165,8 +170,7 @@ namespace Board.Linduino.Sequences.Test
         {
             SetupWriteRead( writeReader, 8, WriteCount, ReadCount );
             TransactionManager.ExecuteTransaction( writeReader );
-            // Only the 8-bit step rethrows a stored handler error before comparing. The other
-            // widths rely on the result lookup or the comparison to fail.
+            // Every width rethrows a stored handler error before comparing.
             writeReader.TryThrow();
             CompareReadBack( writeReader );
         }
@@ -174,24 +178,28 @@ namespace Board.Linduino.Sequences.Test
         {
             SetupWriteRead( writeReader, 16, WriteCount, ReadCount );
             TransactionManager.ExecuteTransaction( writeReader );
+            writeReader.TryThrow();
             CompareReadBack( writeReader );
         }
         private void DoWriteReadU24( ProtocolHandler writeReader )
         {
             SetupWriteRead( writeReader, 24, WriteCount, ReadCount );
             TransactionManager.ExecuteTransaction( writeReader );
+            writeReader.TryThrow();
             CompareReadBack( writeReader );
         }
         private void DoWriteReadU32( ProtocolHandler writeReader )
         {
             SetupWriteRead( writeReader, 32, WriteCount, ReadCount );
             TransactionManager.ExecuteTransaction( writeReader );
+            writeReader.TryThrow();
             CompareReadBack( writeReader );
         }
         private void DoWriteReadU64( ProtocolHandler writeReader )
         {
             SetupWriteRead( writeReader, 64, WriteCount, ReadCount );
             TransactionManager.ExecuteTransaction( writeReader );
+            writeReader.TryThrow();
             CompareReadBack( writeReader );
         }
     }
