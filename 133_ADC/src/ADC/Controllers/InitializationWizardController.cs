@@ -552,17 +552,16 @@ namespace ADC.Controllers
                 //in the event of a conflict, show the least frequently occuring error
                 var indexMin = -1;
                 // Picks the least-populated non-empty bucket; "<=" makes a later bucket win a tie.
-                // The bucket index is returned minus one, so with a bucket 0 winner the result is
-                // -1 and the caller reports no conflict even though bases differ.
+                // The first DDC in that bucket is returned.
                 buckets.ForEach((idx, cnt) =>
                 {
                     if (cnt > 0)
                         if ((indexMin < 0) || (cnt <= buckets[indexMin]))
                             indexMin = idx;
                 });
-                // The returned value is a bucket index minus one, not a position in
-                // ddcViewControllers; callers print it as "DDC n".
-                result = indexMin - 1;
+                // The returned value is a position in ddcViewControllers; callers print it as "DDC n".
+                for (int ii = 0; ii < numddcs && result < 0; ii++)
+                    if ((int)ddcViewControllers[ii].DecimationBase == indexMin) result = ii;
             }
             return result;
         }
