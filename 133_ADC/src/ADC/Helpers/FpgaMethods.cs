@@ -62,10 +62,13 @@ public static class FpgaMethods
                     .FirstOrDefault(f => f != device); // GenFpga
                 if (fpga != null)
                 {
-                    // Unlike the other lookups here, a missing bitfield or a type mismatch is not
-                    // checked, so param can be null when Data is set.
+                    // A type mismatch leaves param null; the write is then skipped, as with the
+                    // other lookups here.
                     var param = fpga.Parameters[bitField] as IDeviceParameter<T>;
-                    param.Data = value;
+                    if (param != null)
+                    {
+                        param.Data = value;
+                    }
                 }
             }
         }
