@@ -195,7 +195,15 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
 
             // Bound fractions must satisfy 0 < left < right < 1. Values of exactly 0 and 1 mean no
             // bound. For example, left=0.1 at Fs=100e6 marks 0 to 5 MHz as outside the band.
-            SetSpectrumBoundFractions(metaData, (double)data.SampleFrequencyHz);
+            try
+            {
+                SetSpectrumBoundFractions(metaData, (double)data.SampleFrequencyHz);
+            }
+            catch
+            {
+                Builder = null;
+                throw;
+            }
 
             // reset our results
             resultData = null;
