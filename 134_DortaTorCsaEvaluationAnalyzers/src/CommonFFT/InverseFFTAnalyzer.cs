@@ -201,10 +201,11 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
                 return result;
             });
 
-            ((DataMetaInformation)metaData.Clone()).ConversionNotes = "Attenuated frequency ranges.";
+            var conversionMetaData = (DataMetaInformation)metaData.Clone();
+            conversionMetaData.ConversionNotes = "Attenuated frequency ranges.";
             // The filter runs inside ApplyConversion, so the attenuated time-domain data replaces
             // the samples in resultsSampleData.
-            resultsSampleData.ApplyConversion(metaData, inverseFFTFilter);
+            resultsSampleData.ApplyConversion(conversionMetaData, inverseFFTFilter);
 
             #endregion Convert data from sample to V
 
