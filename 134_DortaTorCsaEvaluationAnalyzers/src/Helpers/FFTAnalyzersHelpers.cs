@@ -152,7 +152,9 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Helpers
             name.AssertNotNullOrEmpty(nameof(name));
             var n = name;
             // Looked up through the power entry, so "2F1" maps by way of "2F1 Power" to "Harm 2".
-            if ((twoTone ? TwoToneResultLookup : ResultLookup).TryGetValue(name + " Power", out var standardResult))
+            // With two tones only names without a tone term (DC, Worst Other) fall back to the
+            // general table, so "2F1" and "2F2" keep their tone labels alike.
+            if ((twoTone && TwoToneResultLookup.TryGetValue(name + " Power", out var standardResult)) || ((!twoTone || !name.Contains("F")) && ResultLookup.TryGetValue(name + " Power", out standardResult)))
             {
                 // If the standard result has no legacy label, TryGetValue sets n to null, so the
                 // caller receives null rather than the original name.
