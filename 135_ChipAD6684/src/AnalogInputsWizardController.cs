@@ -32,14 +32,16 @@ namespace Chip.AD6684
 
 
             List<DeviceParameterViewModel> wizardEnables = new List<DeviceParameterViewModel>();
-            // The lists grow by one entry per pass, so the second pass rewrites pair 0's values as
-            // well as pair 1's while pair 1 is selected.
+            // The lists are cleared at the start of each pass, so each pass writes only the
+            // selected pair's values.
             List<DeviceParameterViewModel> wizardVrefs = new List<DeviceParameterViewModel>();
 
 
             ChipBase chip = wizard.Device as ChipBase;
             foreach (int pairIndex in Enumerable.Range(0, 2))
             {
+                wizardEnables.Clear();
+                wizardVrefs.Clear();
                 // First throws when a step has no parameter with this id, so every pair index
                 // needs both wizard parameters.
                 wizardEnables.Add(wizard.Steps.SelectMany(s => s.Parameters).Where(x => x.Id == $"trm_ibias_1p8_bufp_{pairIndex}").First().ParameterViewModel);
