@@ -129,6 +129,7 @@ namespace Chip.AD6684.Sequences
                 throw new InvalidOperationException("Diff Settings Sequence for AD6684 chip could not be resolved!");
             }
             TransactionManager.ExecuteTransaction(sequence);
+            sequence.TryThrow();
         }
 
         private void WriteAllRegisters()
