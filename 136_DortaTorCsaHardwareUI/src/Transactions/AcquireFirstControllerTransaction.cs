@@ -33,7 +33,11 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
         /// </summary>
         public IObjectNode Context
         {
-            get { return ControllerAcquirer.Parent; }
+            get
+            {
+                IControllerAcquirer acquirer = ControllerAcquirer;
+                return (acquirer != null) ? acquirer.Parent : null;
+            }
             set
             {
                 IControllerComponent component = value as IControllerComponent;
