@@ -198,7 +198,7 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
                     .Select(c => ((IComponentInfoProvider)c).Info.ComponentId)
                     .OrderBy(s => s, StringComparer.InvariantCultureIgnoreCase);
 
-                if (!components.SequenceEqual(boardEnum))
+                if (!components.SequenceEqual(boardEnum, StringComparer.InvariantCultureIgnoreCase))
                 {
                     continue;
                 }
