@@ -391,7 +391,7 @@ namespace DortaTor.Csa.Hardware.UI
                         // the name text begins. The path is upper-cased so every handler receives
                         // the same casing.
                         var devPath = Environment.Is64BitProcess
-                            ? Marshal.PtrToStringAuto(new IntPtr(lParam.ToInt64() + Marshal.SizeOf(deviceInterface) - 4)).ToUpperInvariant()
+                            ? Marshal.PtrToStringAuto(new IntPtr(lParam.ToInt64() + Marshal.OffsetOf(typeof(DEV_BROADCAST_DEVICEINTERFACE), nameof(DEV_BROADCAST_DEVICEINTERFACE.dbch_classguid)).ToInt64() + Marshal.SizeOf(typeof(Guid)))).ToUpperInvariant()
                             : Marshal.PtrToStringAuto(new IntPtr(lParam.ToInt32() + Marshal.SizeOf(deviceInterface) - 4)).ToUpperInvariant();
 
                         // Handlers run inside the lock and must not add or remove handlers for
