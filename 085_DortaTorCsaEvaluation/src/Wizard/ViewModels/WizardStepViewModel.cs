@@ -756,6 +756,10 @@ namespace DortaTor.Csa.Evaluation.Wizard.ViewModels
         {
             // There must exist at least one device parameter in the device.
             IDeviceParameter parameter = this.Wizard.Device.Parameters.FirstOrDefault();
+            if (parameter == null)
+            {
+                return;
+            }
 
             // Create new device parameter and viewmodel.
             WizardStepParameter wizStepParam = new WizardStepParameter(parameter.UniqueId, parameter.Name, "None", false, 3.ToString());
