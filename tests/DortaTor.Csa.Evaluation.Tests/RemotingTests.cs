@@ -53,5 +53,14 @@ namespace DortaTor.Csa.Evaluation.Tests
 
             Assert.Equal("ERROR> Unrecognized command \"JUMP\".", answer);
         }
+
+        [Fact]
+        public void CallWithEmptyBracketsHasNoArguments()
+        {
+            new DefaultScriptParser().TryParse(@"@\Board:GetParameterState()", out var name, out _, out var data, out _);
+
+            Assert.Equal("GetParameterState", name);
+            Assert.Equal(string.Empty, data);
+        }
     }
 }
