@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Remoting;
@@ -61,6 +62,17 @@ namespace DortaTor.Csa.Evaluation.Tests
 
             Assert.Equal("GetParameterState", name);
             Assert.Equal(string.Empty, data);
+        }
+
+        [Fact]
+        public void CallAtTheStartOfTheLineGetsItsParameterHint()
+        {
+            var provider = new ContextParameterAutoCompleteListProvider(new DefaultScriptParser(), new ObjectStore());
+
+            Assert.True(provider.HasOptions("Run(\"Reset\"", 5, "Python"));
+            var signature = provider.Options.First();
+            Assert.Equal("Run(String request)", signature);
+            Assert.Equal("String request", signature.Substring(provider.HighlightStart, provider.HighlightEnd - provider.HighlightStart));
         }
     }
 }
