@@ -90,6 +90,19 @@ namespace DortaTor.Csa.Evaluation.Tests
         }
 
         [Fact]
+        public void ANarrowWizardOpensAtTheMinimumExpandedWidth()
+        {
+            var device = new VirtualDevice();
+            ((DeviceParameterCollection)device.Parameters).Add(new VirtualParameter<decimal>("Frequency", "freq", 100m));
+            device.Wizards.Init(device, XElement.Parse(WizardsXml.Replace(@"Width=""400""", @"Width=""200""")));
+
+            var viewModel = new WizardViewModel(device, device.Wizards.Single(), new NoMessageBox(), new EventMediator());
+
+            Assert.True(viewModel.IsExpanded);
+            Assert.Equal(300d, viewModel.Width);
+        }
+
+        [Fact]
         public void AStepsUnitsAndDecimalPlacesReachItsParametersWidget()
         {
             var device = new VirtualDevice();
