@@ -169,6 +169,22 @@ namespace DortaTor.Csa.VectorGenerator.Tests
         }
 
         [Fact]
+        public void ACopyMadeAfterAnEarlierCopyWasRemovedGetsANameOfItsOwn()
+        {
+            var generator = new VectorGeneratorSubSystem(Repository());
+            generator.LoadVectorBuilder("Misc.Ramp", "Ramp A");
+            generator.CopyVectorBuilder("Ramp A");
+            generator.CopyVectorBuilder("Ramp A");
+            generator.RemoveVectorBuilder("Ramp A - Copy#1");
+
+            generator.CopyVectorBuilder("Ramp A");
+
+            var names = generator.VectorBuilders.Select(v => v.Name).ToList();
+            Assert.Equal(3, names.Count);
+            Assert.Equal(names.Count, names.Distinct().Count());
+        }
+
+        [Fact]
         public void AddingAVectorOfAnUnknownTypeFailsTheTransaction()
         {
             var manager = new VectorGeneratorManager(new ObjectStore());
