@@ -86,6 +86,7 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
 
         public void Dispose()
         {
+            usb.Dispose();
         }
 
         #endregion
@@ -862,7 +863,7 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
                 Async_TotalBytes = length;
                 // The chunk size is counted in bytes. Each sample takes two, so each buffer holds
                 // up to 4096 samples, and the last buffer is padded with zeros to the full size.
-                chunkSize = Math.Min(length, chunkSize);
+                chunkSize = Math.Min(length * 2, chunkSize);
                 int total = 0;
                 while (total < Async_TotalBytes)
                 {
@@ -1052,8 +1053,8 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
                 b[1] = FIFO.SPI_Read(RA_TX_COUNT_1, 1)[0];
                 b[0] = FIFO.SPI_Read(RA_TX_COUNT_0, 1)[0];
 
-                // The getter returns the four count bytes exactly as stored, high byte from 0x27.
-                return (UInt64)((b[3] << 24) | (b[2] << 16) | (b[1] << 8) | b[0]);
+                // The getter adds back the 1 that the setter subtracts, high byte from 0x27.
+                return (UInt64)((b[3] << 24) | (b[2] << 16) | (b[1] << 8) | b[0]) + 1;
             }
             set
             {
@@ -1108,9 +1109,9 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
                 b[1] = FIFO.SPI_Read(RA_ADDR_STOP_1, 1)[0];
                 b[0] = FIFO.SPI_Read(RA_ADDR_STOP_0, 1)[0];
 
-                // The getter returns the stored stop value times two, without the -1 adjustment
-                // that the setter applies.
-                return (UInt64)(((b[2] << 16) | (b[1] << 8) | b[0]) * 2);
+                // The getter returns the stored stop value plus one, times two, undoing the
+                // -1 adjustment that the setter applies.
+                return (UInt64)((((b[2] << 16) | (b[1] << 8) | b[0]) + 1) * 2);
             }
             set
             {
