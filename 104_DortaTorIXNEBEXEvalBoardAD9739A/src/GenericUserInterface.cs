@@ -128,7 +128,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9739A
             this.Invoke(new Action(() =>
                 {
                     bool enable = !(newMode == Enumerations.SynchronizationMode.Slave);
-                    button_pause.Visible = enable;
+                    button_pause.Visible = enable && lvdsInterface is IConverterInterfaceIxnebexExtended;
                     button_play.Visible = enable;
                     button_stop.Visible = enable;
                 }));
