@@ -432,6 +432,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9739
             {
                 MessageBox.Show("An error occurred while attempting to download vectors into the IXNEBEX:\n\n" + ex.Message,
                     "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                RestoreControlsAfterFailedDownload();
             }
 
 
