@@ -100,7 +100,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon.Lvds
             
             // An array taller than it is wide is taken as samples by lanes, so it is indexed
             // [sample, lane]; otherwise it is indexed [lane, sample].
-            if (data.GetLength(0) > data.GetLength(1))
+            if (data.GetLength(0) > data.GetLength(1) && data.GetLength(1) >= 2)
             {
                 indexOrdering = eIndexOrdering.RowFirst;              
             }
