@@ -46,11 +46,10 @@ namespace Chip.AD7616P.Sequences
             using (memoryMapDevice.MemoryMap.AccessControl.GetAccess(AccessLevel.Write))
             {
                 int h = 0;
-                // Arrays hold up to 31 sequencer slots; a chain without SSREN set to 1 within 31
-                // slots overruns them and throws.
-                int[] A = new int[31];
-                int[] B = new int[31];
-                int[] SSREN = new int[31];
+                // Arrays hold all 32 sequencer slots.
+                int[] A = new int[32];
+                int[] B = new int[32];
+                int[] SSREN = new int[32];
 
                 IDeviceParameter<int> ASelCheck = (IDeviceParameter<int>)(capture.Parameters["ASEL0"]);
                 A[0] = ASelCheck.Data;
@@ -65,7 +64,7 @@ namespace Chip.AD7616P.Sequences
 
                 // Slots are read until one has SSREN equal to 1, and that slot is kept as the last
                 // entry. If slot 0 has it, the sequence has length 1.
-                while (SSREN[h - 1] != 1)
+                while (h < SSREN.Length && SSREN[h - 1] != 1)
                 {
                     string parameter_A = "ASEL" + h;
                     ASelCheck = (IDeviceParameter<int>)(capture.Parameters[parameter_A]);
