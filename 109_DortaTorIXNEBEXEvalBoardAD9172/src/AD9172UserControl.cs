@@ -485,7 +485,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
             // until then.
             if (this.Enabled)
             {
-                if (!backgroundWorker2.IsBusy && !backgroundWorker1.IsBusy)
+                if (!backgroundWorker2.IsBusy && !backgroundWorker1.IsBusy && !backgroundWorker3.IsBusy)
                 {
                     var vm = new GetStatusViewModel()
                     {
