@@ -77,10 +77,8 @@ namespace DortaTor.Csa.IIOWCFServerHelper
             if (!isCompatible)
                 return false;
 
-            // The returned handle is not checked, so true means the header matched, not that
-            // loading succeeded.
-            NativeAssemblyLoader.LoadLibrary(assemblyPath);
-            return true;
+            // True only when the library was loaded.
+            return NativeAssemblyLoader.LoadLibrary(assemblyPath) != IntPtr.Zero;
         }
     }
 }
