@@ -82,7 +82,7 @@ namespace DortaTor.Csa.Plugins
             var returnValue = LoadLibrary(assemblyPath);
             // Stored under the exact path string, so freeing must pass the same string.
             assemblyHandles[assemblyPath] = returnValue;
-            return true;
+            return returnValue != IntPtr.Zero;
         }
 
         internal static Boolean TryFreeNativeAssembly(String assemblyPath)
