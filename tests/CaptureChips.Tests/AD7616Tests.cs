@@ -57,6 +57,21 @@ namespace CaptureChips.Tests
             Assert.Contains("max is 524288", refusal.Result.Message);
         }
 
+        // With the sequencer off, a channel A select of 8 or above names no channel of bank A: ConfigureChannels
+        // takes only the bank B channel of the channel register.
+        [Fact]
+        public void AChannelASelectAboveBankAAddsNoChannel()
+        {
+            var host = CaptureHost.Load("Chip.AD7616", "AD7616");
+            var chip = (StandardCaptureChip)host.Chip;
+            host.Parameter<int>("CHA").Data = 8;
+            host.Parameter<int>("CHB").Data = 5;
+
+            host.Run("@ConfigureChannels");
+
+            Assert.Equal(new[] { "VB5" }, chip.ChannelConfiguration.ChannelSequence.Select(c => c.Name));
+        }
+
         // On an SDP controller the register controller reaches the chip through the board's asynchronous parallel
         // port: a register written to the device reads back from it.
         [Fact]
