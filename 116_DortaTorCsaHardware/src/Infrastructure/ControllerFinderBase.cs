@@ -77,10 +77,12 @@ namespace DortaTor.Csa.Hardware.Infrastructure
 		{
 			get
 			{
-				// The wrapper stops callers from adding or removing items, but it is a live view,
-				// so a caller enumerating it while Attach or Detach runs on another thread can get
-				// an exception.
-				return this.controllerList.AsReadOnly();
+				// A copy taken under the lock, so a caller enumerating it while Attach or Detach
+				// runs on another thread is not affected.
+				lock (this.syncObj)
+				{
+					return new List<IController>(this.controllerList).AsReadOnly();
+				}
 			}
 		}
 		#endregion
