@@ -123,12 +123,15 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9144
                     for (int i = selectionBoxes.Count - 1; i >= value; i--)
                     {
                         this.Controls.Remove(selectionBoxes[i]);
+                        selectionBoxes[i].Dispose();
                         selectionBoxes.Remove(selectionBoxes[i]);
 
                         this.Controls.Remove(labels[i]);
+                        labels[i].Dispose();
                         labels.Remove(labels[i]);
 
                         this.Controls.Remove(dc_offsets[i]);
+                        dc_offsets[i].Dispose();
                         dc_offsets.Remove(dc_offsets[i]);
                     }
                 }
