@@ -65,6 +65,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9986
                 {
                     table.Controls.Remove(boxes[i]);
                     table.Controls.Remove(labels[i]);
+                    boxes[i].Dispose();
+                    labels[i].Dispose();
                     boxes.RemoveAt(i);
                     labels.RemoveAt(i);
                 }
