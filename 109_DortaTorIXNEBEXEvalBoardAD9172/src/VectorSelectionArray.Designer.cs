@@ -112,9 +112,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
 					for (int i = vectorSelectionBoxes.Count - 1; i >= value; i--)
 					{
 						this.tableLayoutPanel1.Controls.Remove(this.vectorSelectionBoxes[i]);
+						this.vectorSelectionBoxes[i].Dispose();
 						this.vectorSelectionBoxes.Remove(this.vectorSelectionBoxes[i]);
 
 						this.tableLayoutPanel1.Controls.Remove(this.labels[i]);
+						this.labels[i].Dispose();
 						this.labels.Remove(this.labels[i]);
 					}
 				}
