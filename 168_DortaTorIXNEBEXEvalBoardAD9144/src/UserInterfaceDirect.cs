@@ -499,7 +499,6 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9144
                         toolTip1.SetToolTip(pb, "Unknown SYNC status");
                         pb.Enabled = false;
                     }
-                    pb.Enabled = true;
                 }
             }
             catch (Exception)
