@@ -243,9 +243,6 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
                             this.pictureBox_syncStatus.Enabled = false;
                         }
 
-                        // Re-enables the picture box after every branch, including the Unknown
-                        // branch above.
-                        this.pictureBox_syncStatus.Enabled = true;
 
                         // Auto PLL select: while SYNC is not High, a counter is incremented on
                         // each tick. Once it exceeds maxSyncJiggle (2), a clock resync is forced.
