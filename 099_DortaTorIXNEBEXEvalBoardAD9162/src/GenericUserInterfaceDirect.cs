@@ -317,8 +317,6 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9162
                                 toolTip1.SetToolTip(pictureBox_syncStatus, "Unknown SYNC status");
                                 this.pictureBox_syncStatus.Enabled = false;
                             }
-                            // The icon ends up enabled even in the unknown-state branch above.
-                            this.pictureBox_syncStatus.Enabled = true;
 
                             if (checkBox_AutoJiggle.Checked == true)
                             {
