@@ -1005,13 +1005,19 @@ namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1
             // May need different color - LimeGreen doesn't look as good against the background as Lime
             if ((dataVector.Count() % 256) > 0)
             {
-                e.Graphics.DrawLine(new Pen(Color.Red, 2), 2, e.Bounds.Top + 1, 12, e.Bounds.Top + 14);
-                e.Graphics.DrawLine(new Pen(Color.Red, 2), 2, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                using (Pen pen = new Pen(Color.Red, 2))
+                {
+                    e.Graphics.DrawLine(pen, 2, e.Bounds.Top + 1, 12, e.Bounds.Top + 14);
+                    e.Graphics.DrawLine(pen, 2, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                }
             }
             else
             {
-                e.Graphics.DrawLine(new Pen(Color.LimeGreen, 2), 1, e.Bounds.Top + 8, 6, e.Bounds.Top + 14);
-                e.Graphics.DrawLine(new Pen(Color.LimeGreen, 2), 6, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                using (Pen pen = new Pen(Color.LimeGreen, 2))
+                {
+                    e.Graphics.DrawLine(pen, 1, e.Bounds.Top + 8, 6, e.Bounds.Top + 14);
+                    e.Graphics.DrawLine(pen, 6, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                }
             }
 
             // Draw the text
@@ -1034,6 +1040,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1
                     new RectangleF(e.Bounds.X + 14, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height));
             }
 
+            myFont.Dispose();
             e.DrawFocusRectangle();
         }
 
