@@ -704,13 +704,19 @@ namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1
             // others with a green tick.
             if ((vector.Count() % 256) > 0)
             {
-                e.Graphics.DrawLine(new Pen(Color.Red, 2), 2, e.Bounds.Top + 1, 12, e.Bounds.Top + 14);
-                e.Graphics.DrawLine(new Pen(Color.Red, 2), 2, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                using (Pen pen = new Pen(Color.Red, 2))
+                {
+                    e.Graphics.DrawLine(pen, 2, e.Bounds.Top + 1, 12, e.Bounds.Top + 14);
+                    e.Graphics.DrawLine(pen, 2, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                }
             }
             else
             {
-                e.Graphics.DrawLine(new Pen(Color.LimeGreen, 2), 1, e.Bounds.Top + 8, 6, e.Bounds.Top + 14);
-                e.Graphics.DrawLine(new Pen(Color.LimeGreen, 2), 6, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                using (Pen pen = new Pen(Color.LimeGreen, 2))
+                {
+                    e.Graphics.DrawLine(pen, 1, e.Bounds.Top + 8, 6, e.Bounds.Top + 14);
+                    e.Graphics.DrawLine(pen, 6, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                }
             }
 
             Font ArialBlack = new Font("Microsoft Sans Serif", 8, FontStyle.Regular); ;
@@ -720,6 +726,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1
             else
                 e.Graphics.DrawString(vector.ToString(), ArialBlack, Brushes.Black, new RectangleF(e.Bounds.X + 14, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height));
 
+            ArialBlack.Dispose();
             e.DrawFocusRectangle();
         }
 
