@@ -909,13 +909,19 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
                             // Draws a line indicating if the vector is corrductly sized to match a sample clock
                             if ((dv.Count() % 256) == 0)
                             {
-                                e.Graphics.DrawLine(new Pen(Color.LimeGreen, 2), 1, e.Bounds.Top + 8, 6, e.Bounds.Top + 14);
-                                e.Graphics.DrawLine(new Pen(Color.LimeGreen, 2), 6, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                                using (Pen pen = new Pen(Color.LimeGreen, 2))
+                                {
+                                    e.Graphics.DrawLine(pen, 1, e.Bounds.Top + 8, 6, e.Bounds.Top + 14);
+                                    e.Graphics.DrawLine(pen, 6, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                                }
                             }
                             else
                             {
-                                e.Graphics.DrawLine(new Pen(Color.Red, 2), 2, e.Bounds.Top + 1, 12, e.Bounds.Top + 14);
-                                e.Graphics.DrawLine(new Pen(Color.Red, 2), 2, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                                using (Pen pen = new Pen(Color.Red, 2))
+                                {
+                                    e.Graphics.DrawLine(pen, 2, e.Bounds.Top + 1, 12, e.Bounds.Top + 14);
+                                    e.Graphics.DrawLine(pen, 2, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                                }
                             }
 
                             // Fonts to use for the drawing text.
@@ -928,6 +934,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
                                 e.Graphics.DrawString(dv.ToString(), myFont, Brushes.Black, new RectangleF(e.Bounds.X + 14, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height));
 
                             // If the ListBox has focus, draw a focus rectangle around the selected item.
+                            myFont.Dispose();
                             e.DrawFocusRectangle();
 
                         }
