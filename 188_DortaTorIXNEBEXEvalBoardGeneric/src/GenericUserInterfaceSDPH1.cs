@@ -648,13 +648,19 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
             // leaves 232 and gets a red cross, while 1024 samples gets a green tick.
             if (filename.Count() % 256 > 0)
             {
-                e.Graphics.DrawLine(new Pen(Color.Red, 2), 2, e.Bounds.Top + 1, 12, e.Bounds.Top + 14);
-                e.Graphics.DrawLine(new Pen(Color.Red, 2), 2, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                using (Pen pen = new Pen(Color.Red, 2))
+                {
+                    e.Graphics.DrawLine(pen, 2, e.Bounds.Top + 1, 12, e.Bounds.Top + 14);
+                    e.Graphics.DrawLine(pen, 2, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                }
             }
             else
             {
-                e.Graphics.DrawLine(new Pen(Color.LimeGreen, 2), 1, e.Bounds.Top + 8, 6, e.Bounds.Top + 14);
-                e.Graphics.DrawLine(new Pen(Color.LimeGreen, 2), 6, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                using (Pen pen = new Pen(Color.LimeGreen, 2))
+                {
+                    e.Graphics.DrawLine(pen, 1, e.Bounds.Top + 8, 6, e.Bounds.Top + 14);
+                    e.Graphics.DrawLine(pen, 6, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                }
             }
 
 
@@ -671,6 +677,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
             {
                 e.Graphics.DrawString(filename.ToString(), f, Brushes.Black, new RectangleF(e.Bounds.X + 14, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height));
             }
+            f.Dispose();
             e.DrawFocusRectangle();
         }
 
