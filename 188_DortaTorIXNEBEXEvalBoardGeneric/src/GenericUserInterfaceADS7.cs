@@ -614,13 +614,19 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
             // Align check marks
             if (vector.Count() % 256 > 0)
             {
-                e.Graphics.DrawLine(new Pen(Color.Red, 2), 2, e.Bounds.Top + 1, 12, e.Bounds.Top + 14);
-                e.Graphics.DrawLine(new Pen(Color.Red, 2), 2, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                using (Pen pen = new Pen(Color.Red, 2))
+                {
+                    e.Graphics.DrawLine(pen, 2, e.Bounds.Top + 1, 12, e.Bounds.Top + 14);
+                    e.Graphics.DrawLine(pen, 2, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                }
             }
             else
             {
-                e.Graphics.DrawLine(new Pen(Color.LimeGreen, 2), 1, e.Bounds.Top + 8, 6, e.Bounds.Top + 14);
-                e.Graphics.DrawLine(new Pen(Color.LimeGreen, 2), 6, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                using (Pen pen = new Pen(Color.LimeGreen, 2))
+                {
+                    e.Graphics.DrawLine(pen, 1, e.Bounds.Top + 8, 6, e.Bounds.Top + 14);
+                    e.Graphics.DrawLine(pen, 6, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                }
             }
 
             // Draw the current item text  
@@ -636,6 +642,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
             }
 
             // Draw a focus rectangle around the selected item.  
+            font.Dispose();
             e.DrawFocusRectangle();
         }
 
