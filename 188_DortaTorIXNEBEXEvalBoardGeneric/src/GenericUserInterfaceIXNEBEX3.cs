@@ -725,14 +725,20 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
             if (vector.Count() % 256 > 0)
             {
                 //DataVector is not multiple of 256
-                e.Graphics.DrawLine(new Pen(System.Drawing.Color.Red, 2), 2, e.Bounds.Top + 1, 2 + 10, e.Bounds.Top + 1 + 13);
-                e.Graphics.DrawLine(new Pen(System.Drawing.Color.Red, 2), 2, e.Bounds.Top + 1 + 13, 2 + 10, e.Bounds.Top + 1);
+                using (Pen pen = new Pen(System.Drawing.Color.Red, 2))
+                {
+                    e.Graphics.DrawLine(pen, 2, e.Bounds.Top + 1, 2 + 10, e.Bounds.Top + 1 + 13);
+                    e.Graphics.DrawLine(pen, 2, e.Bounds.Top + 1 + 13, 2 + 10, e.Bounds.Top + 1);
+                }
             }
             else
             {
                 //DataVector is multiple of 256
-                e.Graphics.DrawLine(new Pen(System.Drawing.Color.LimeGreen, 2), 1, e.Bounds.Top + 8, 6, e.Bounds.Top + 1 + 13);
-                e.Graphics.DrawLine(new Pen(System.Drawing.Color.LimeGreen, 2), 6, e.Bounds.Top + 1 + 13, 2 + 10, e.Bounds.Top + 1);
+                using (Pen pen = new Pen(System.Drawing.Color.LimeGreen, 2))
+                {
+                    e.Graphics.DrawLine(pen, 1, e.Bounds.Top + 8, 6, e.Bounds.Top + 1 + 13);
+                    e.Graphics.DrawLine(pen, 6, e.Bounds.Top + 1 + 13, 2 + 10, e.Bounds.Top + 1);
+                }
             }
 
             Font font = new Font("Microsoft Sans Serif", 8, FontStyle.Regular);
@@ -748,6 +754,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
                     System.Drawing.Brushes.Black, new RectangleF(e.Bounds.X + 14, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height));
             }
 
+            font.Dispose();
             e.DrawFocusRectangle();
         }
 
