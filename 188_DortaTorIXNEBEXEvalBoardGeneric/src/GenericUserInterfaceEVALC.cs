@@ -920,13 +920,19 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
             // gives a green tick; 1000 samples (remainder 232) gives a red cross.
             if ((dataVector.Count()) % 256 > 0)
             {
-                e.Graphics.DrawLine(new Pen(Color.Red, 2), 2, e.Bounds.Top + 1, 12, e.Bounds.Top + 14);
-                e.Graphics.DrawLine(new Pen(Color.Red, 2), 2, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                using (Pen pen = new Pen(Color.Red, 2))
+                {
+                    e.Graphics.DrawLine(pen, 2, e.Bounds.Top + 1, 12, e.Bounds.Top + 14);
+                    e.Graphics.DrawLine(pen, 2, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                }
             }
             else
             {
-                e.Graphics.DrawLine(new Pen(Color.LimeGreen, 2), 1, e.Bounds.Top + 8, 6, e.Bounds.Top + 14);
-                e.Graphics.DrawLine(new Pen(Color.LimeGreen, 2), 6, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                using (Pen pen = new Pen(Color.LimeGreen, 2))
+                {
+                    e.Graphics.DrawLine(pen, 1, e.Bounds.Top + 8, 6, e.Bounds.Top + 14);
+                    e.Graphics.DrawLine(pen, 6, e.Bounds.Top + 14, 12, e.Bounds.Top + 1);
+                }
             }
             Font font = new Font("Microsoft Sans Serif", 8, FontStyle.Regular);
             // White text on hot or selected items, to stay readable on the highlight background.
@@ -935,6 +941,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
             else
                 e.Graphics.DrawString(dataVector.ToString(), font, Brushes.Black, new RectangleF(e.Bounds.X + 14, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height));
 
+            font.Dispose();
             e.DrawFocusRectangle();
 
 
