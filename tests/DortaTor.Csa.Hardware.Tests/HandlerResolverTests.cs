@@ -96,6 +96,23 @@ namespace DortaTor.Csa.Hardware.Tests
         }
 
         [Fact]
+        public void AHandlerLocksTheAttachedControllerAndNotADetachedOneFoundFirst()
+        {
+            var attached = ClockHandlerController();
+            var detached = ClockHandlerController();
+            var chip = new ChipNode { Parent = new ControllerNode(detached) { Parent = new ControllerNode(attached) } };
+            detached.Detach();
+
+            var spi = attached.ProtocolHandlerManager.GetHandler("SpiWriteRead", null);
+            spi.Context = chip;
+            spi.Locker.Lock(1000);
+
+            Assert.True(attached.IsLocked);
+            Assert.False(detached.IsLocked);
+            spi.Locker.Unlock();
+        }
+
+        [Fact]
         public void DetachedControllerHandsOutNoMoreHandlers()
         {
             var controller = ClockHandlerController();
