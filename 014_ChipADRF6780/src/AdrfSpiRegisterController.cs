@@ -45,9 +45,9 @@ namespace Chip.ADRF6780
         /// <returns>System.Numerics.BigInteger.</returns>
         protected override BigInteger ProcessRawReadData(IRegister reg, byte[] wordBytes)
         {
-            // The mask keeps the PayloadWidth low bits; with wordBytes of 0xFF 0xFF 0x01 and a
-            // width of 16 it gives 0xFFFF.
-            BigInteger wordPayload = new BigInteger(wordBytes) & (BigInteger)((1 << PayloadWidth) - 1);
+            // The mask keeps the payload and the parity bit below it; with wordBytes of 0xFF 0xFF
+            // 0x01 and a width of 16 it gives 0x1FFFF.
+            BigInteger wordPayload = new BigInteger(wordBytes) & (BigInteger)((1 << (PayloadWidth + 1)) - 1);
             // Parity is checked over the payload together with the read address placed above bit
             // PayloadWidth, as the frame was sent.
             if (ArrayExtensions.GetOddParity((wordPayload | (BigInteger)((reg.Address | ReadEnableBit) << (PayloadWidth + 1))).ToByteArray()) == 0)
