@@ -31,8 +31,8 @@ namespace Chip.ADMV1013
 		}
 		protected override BigInteger ProcessRawReadData(IRegister reg, byte[] wordBytes)
 		{
-			// Keeps only the payload-width low bits of the received word.
-			BigInteger bytes = (new BigInteger(wordBytes) & ((1 << this.PayloadWidth) - 1));
+			// Keeps the payload and the parity bit below it from the received word.
+			BigInteger bytes = (new BigInteger(wordBytes) & ((1 << (this.PayloadWidth + 1)) - 1));
 
 			// Parity is computed over the payload together with the read address frame; if their
 			// odd parity is zero, bit 16 is set before the shift so the result reflects that
