@@ -101,6 +101,49 @@ namespace DortaTor.Csa.Evaluation.Chips.Tests
         }
     }
 
+    /// <summary>
+    /// A chip on an SPI bus that keeps each write word it is sent.
+    /// </summary>
+    [ContextName(typeof(ISpiWriteReadHandler))]
+    public sealed class RecordingSpiDevice : ProtocolHandler, ISpiWriteReadHandler
+    {
+        public static byte[] Written { get; private set; }
+
+        public int SerialClockHz { get; set; }
+        public int CSDelayCycles { get; set; }
+        public int CSIndex { get; set; }
+        public int CSMode { get; set; }
+        public bool CSActiveHigh { get; set; }
+        public int Bus { get; set; }
+        public bool Cpha { get; set; }
+        public bool Cpol { get; set; }
+        public int BitsPerTransfer { get; set; }
+        public byte[] WriteBytes { get; set; }
+        public int WriteWordCount { get; set; }
+        public int ReadWordCount { get; set; }
+        public bool MosiIdleHigh { get; set; }
+        public bool ThreeWire { get; set; }
+        public bool HalfDuplex { get; set; }
+        public int BitsPerReadWord { get; set; }
+        public int BitsPerWriteWord { get; set; }
+
+        byte[] ITransactionResult<byte[]>.Result => new byte[0];
+
+        protected override void OnLocked()
+        {
+        }
+
+        protected override void OnUnlocking()
+        {
+        }
+
+        protected override void CreateValidators()
+        {
+        }
+
+        protected override void DoProtocolOperation() => Written = this.WriteBytes;
+    }
+
     public class ChipTests : IDisposable
     {
         // Register CTRL at 0x10: bit 0 "enable", bits 3..1 "gain"; register LEVEL at 0x20 is 16 bits wide.
@@ -233,6 +276,20 @@ namespace DortaTor.Csa.Evaluation.Chips.Tests
 
             Assert.Equal(RegisterOperationError.RegisterWidthNotSupported, refused.Args.Error);
             Assert.False(SpiDevice.Registers.ContainsKey(0x20));
+        }
+
+        [Fact]
+        public void SpiControllerWritesTheSameSixteenBitAddressThatItReadsWith()
+        {
+            var chip = (StandardMemoryChip)this.LoadChip();
+            chip.Parent = new ControllerNode(new SpiController(typeof(RecordingSpiDevice)));
+            var map = chip.MemoryMap.RegisterMaps.Single();
+            ((IDeviceParameter<BigInteger>)chip.MemoryMap.Parameters["bf-gain"]).Data = 5;
+
+            map.MapController.WriteRegister(map.Registers.Single(r => r.Address == 0x10));
+
+            // Data byte, then the 16-bit address, as the chip XML's RegisterWidth 16 gives the read command.
+            Assert.Equal(new byte[] { 0x0A, 0x10, 0x00 }, RecordingSpiDevice.Written);
         }
 
         [Fact]
