@@ -144,6 +144,53 @@ namespace DortaTor.Csa.Evaluation.Chips.Tests
         protected override void DoProtocolOperation() => Written = this.WriteBytes;
     }
 
+    /// <summary>
+    /// A chip on an SPI bus with 16-bit registers: a read command (read bit 15 above the address)
+    /// is answered with the register's value as a little-endian word.
+    /// </summary>
+    [ContextName(typeof(ISpiWriteReadHandler))]
+    public sealed class WordSpiDevice : ProtocolHandler, ISpiWriteReadHandler
+    {
+        public static readonly Dictionary<int, ushort> Registers = new Dictionary<int, ushort>();
+
+        private byte[] result;
+
+        public int SerialClockHz { get; set; }
+        public int CSDelayCycles { get; set; }
+        public int CSIndex { get; set; }
+        public int CSMode { get; set; }
+        public bool CSActiveHigh { get; set; }
+        public int Bus { get; set; }
+        public bool Cpha { get; set; }
+        public bool Cpol { get; set; }
+        public int BitsPerTransfer { get; set; }
+        public byte[] WriteBytes { get; set; }
+        public int WriteWordCount { get; set; }
+        public int ReadWordCount { get; set; }
+        public bool MosiIdleHigh { get; set; }
+        public bool ThreeWire { get; set; }
+        public bool HalfDuplex { get; set; }
+        public int BitsPerReadWord { get; set; }
+        public int BitsPerWriteWord { get; set; }
+
+        byte[] ITransactionResult<byte[]>.Result => this.result;
+
+        protected override void OnLocked()
+        {
+        }
+
+        protected override void OnUnlocking()
+        {
+        }
+
+        protected override void CreateValidators()
+        {
+        }
+
+        protected override void DoProtocolOperation() =>
+            this.result = BitConverter.GetBytes(Registers[(this.WriteBytes[0] | this.WriteBytes[1] << 8) & 0x7FFF]);
+    }
+
     public class ChipTests : IDisposable
     {
         // Register CTRL at 0x10: bit 0 "enable", bits 3..1 "gain"; register LEVEL at 0x20 is 16 bits wide.
@@ -290,6 +337,16 @@ namespace DortaTor.Csa.Evaluation.Chips.Tests
 
             // Data byte, then the 16-bit address, as the chip XML's RegisterWidth 16 gives the read command.
             Assert.Equal(new byte[] { 0x0A, 0x10, 0x00 }, RecordingSpiDevice.Written);
+        }
+
+        [Fact]
+        public void BlockReadOfASixteenBitRegisterGivesItsValue()
+        {
+            var level = ((StandardMemoryChip)this.LoadChip()).MemoryMap.RegisterMaps.Single().Registers.Single(r => r.Address == 0x20);
+            var controller = new RaldarenSpiExtendedRegisterController(16, 16) { Parent = new ControllerNode(new SpiController(typeof(WordSpiDevice))) };
+            WordSpiDevice.Registers[0x20] = 0x1234;
+
+            Assert.Equal(new BigInteger(0x1234), controller.ReadExtended(level).Single());
         }
 
         [Fact]
