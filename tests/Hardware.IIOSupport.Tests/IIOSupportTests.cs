@@ -120,6 +120,23 @@ namespace Hardware.IIOSupport.Tests
             }
         }
 
+        [Fact]
+        public void Finder_StopsListeningForUsbDevicesWhenDisposed()
+        {
+            var broker = new TransactionBroker(new NoFactory(), null, new TransactionPropertyParser());
+            new TransactionManager(broker, new NoPolling());
+            var ethernet = new EthernetServerConfiguration(Enumerable.Empty<IPlatformValidatorProvider>());
+            ethernet.Settings.Items.GetSetting("Servers").Items.Single().Items.GetSetting("HostIP").Value = "127.0.0.1";
+            var notifier = new RecordingUsbNotifier();
+            var finder = new IIOControllerFinder(new EmptyRepository(), ethernet, new SerialPortConfiguration(), broker, notifier);
+            finder.Refresh();
+            Assert.NotEmpty(notifier.Registered);
+
+            finder.Dispose();
+
+            Assert.Empty(notifier.Registered);
+        }
+
         private static bool WaitFor(Func<bool> condition)
         {
             for (int i = 0; i < 100 && !condition(); i++)
