@@ -133,6 +133,31 @@ namespace DortaTor.Csa.App.Installers.Tests
                 File.Delete(unsigned);
             }
         }
+
+        [Fact]
+        public void ACheckAfterStartLeavesTheStartedInstallersAlone()
+        {
+            var exeFolder = ApplicationDataPathSettings.ExecutableFolderPath;
+            var unsigned = Path.Combine(exeFolder, "DortaTor.Csa.App.Testinstallers.dll");
+            File.Copy(typeof(ApplicationCoreTests).Assembly.Location, unsigned, true);
+            try
+            {
+                using (var core = Core(new[] { "0123456789ABCDEF" }, new TransactionsInstaller()))
+                {
+                    Assert.NotNull(core.Resolve<ITransactionBroker>());
+
+                    // The unsigned installer is checked again, as the start-up dialog does while it waits.
+                    core.ValidateInstallers();
+
+                    Assert.True(core.HasSigningIssues);
+                    Assert.NotNull(core.Resolve<ITransactionBroker>());
+                }
+            }
+            finally
+            {
+                File.Delete(unsigned);
+            }
+        }
     }
 
     public sealed class Marker
