@@ -531,12 +531,10 @@ namespace DortaTor.Csa.Analysis
             {
                 return sfdr;
             }
-            // Without a Noise, Custom, Harmonic or SpurInclude band, the worst spur is searched
-            // outside the signal, SpurExclude and Remove groups. The result is then capped by any
-            // Harmonic or SpurInclude band.
-            if (this.CalcBands.FirstOrDefault(band => band.Calc != PowerCalculationMode.Reference &&
-                                                        band.Calc != PowerCalculationMode.SpurExclude &&
-                                                        band.Calc != PowerCalculationMode.Remove) == null)
+            // Without a Harmonic or SpurInclude band, the worst spur is searched
+            // outside the signal, SpurExclude and Remove groups.
+            if (this.CalcBands.FirstOrDefault(band => band.Calc == PowerCalculationMode.Harmonic ||
+                                                        band.Calc == PowerCalculationMode.SpurInclude) == null)
             {
                 FrequencyBand[] worst = (from band in this.CalcBands where (band.Calc == PowerCalculationMode.Reference || band.Calc == PowerCalculationMode.SpurExclude || band.Calc == PowerCalculationMode.Remove) select band).ToArray();
                 BinGroup[] bins = worst.Select(band => band.Bins).ToArray();
@@ -556,8 +554,7 @@ namespace DortaTor.Csa.Analysis
             }
             else
             {
-                // With such bands present, only Harmonic and SpurInclude bands count. Max throws
-                // if only Noise or Custom bands exist.
+                // With such bands present, only Harmonic and SpurInclude bands count.
                 double worstPower = this.CalcBands.Where(band => band.Calc == PowerCalculationMode.Harmonic ||
                                                         band.Calc == PowerCalculationMode.SpurInclude).Max(band => band.Bins.Power);
                 sfdr = 1 / worstPower;
