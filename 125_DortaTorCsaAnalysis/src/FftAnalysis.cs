@@ -227,8 +227,7 @@ namespace DortaTor.Csa.Analysis
             #endregion
             #region Output Storage
 
-            // Dictionary.Add throws on a duplicate key, so calling Analyze twice on one instance
-            // fails here.
+            resultLookup.Clear();
             resultLookup.Add(StandardCalculations.ABN, this.avgBinNoise);
             resultLookup.Add(StandardCalculations.NPH, fbn_bw);
             resultLookup.Add(StandardCalculations.SNR, snr);
