@@ -102,6 +102,25 @@ namespace DortaTor.Csa.Analysis.Tests
         }
 
         [Fact]
+        public void TwoReferenceTonesGiveTheSnrOfOneTone()
+        {
+            // Two -6 dBFS tones, each 60 dB above the noise.
+            var tones = Spectra.Real(Sigma, (A, 401), (A, 443));
+            var bands = new FrequencyBandList
+            {
+                Band("DC", "0", "6", PowerCalculationMode.SpurExclude, LocateMethod.Frequency),
+                Band("Tone 1", "", "3", PowerCalculationMode.Reference, LocateMethod.MaxPower, "f1"),
+                Band("Tone 2", "", "3", PowerCalculationMode.Reference, LocateMethod.NextMaxPower, "f2"),
+                WorstOther(),
+            };
+            var analysis = new FftAnalysis();
+
+            Assert.True(analysis.Analyze(tones, Spectra.Fs, false, bands, new FrequencyBandCalculator(), StandardCalculations.AllFFT));
+
+            Assert.Equal(60.0, analysis.GetResult(StandardCalculations.SNR), 0.3);
+        }
+
+        [Fact]
         public void AnalyzeRefusesNoDataAndNeedsAnOtherSpurBand()
         {
             var analysis = new FftAnalysis();
