@@ -59,6 +59,20 @@ namespace DortaTor.Csa.Evaluation.Capture.Tests
         }
 
         [Fact]
+        public void AnAutoSequencedChannelByChannelCaptureKeepsTheConfiguredSequence()
+        {
+            var device = Device();
+            device.ChannelConfiguration.UseParallelCapture = false;
+            device.ChannelConfiguration.AutoSequence = true;
+            device.ChannelConfiguration.ChannelSequence = new[] { device.Channels.Last() };
+
+            device.CaptureController.CaptureImmediate("run3");
+
+            Assert.Equal(new[] { "Channel B" }, device.ChannelConfiguration.ChannelSequence.Select(c => c.Name));
+            Assert.True(device.ChannelConfiguration.AutoSequence);
+        }
+
+        [Fact]
         public void DataCaptureToFileWritesOneFilePerEnabledChannel()
         {
             var device = Device();
