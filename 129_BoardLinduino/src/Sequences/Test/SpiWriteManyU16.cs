@@ -27,6 +27,7 @@ namespace Board.Linduino.Sequences.Test
                 w => w.WriteBytes = data
                 );
             TransactionManager.ExecuteTransaction(writeHandler);
+            writeHandler.TryThrow();
         }
     }
 }
