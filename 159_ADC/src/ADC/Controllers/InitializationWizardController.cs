@@ -681,10 +681,10 @@ namespace ADC.Controllers
                     }
                 });
 
-                // Bucket indices are offset by one from DDC numbers here: the index of the
-                // smallest non-empty base, minus one, is what gets reported as the offending DDC.
+                // The first DDC in the smallest non-empty base is reported as the offending DDC.
                 // When only one base is in use the result stays -1, meaning all active DDCs agree.
-                rval = indexMin - 1;
+                for (int d = 0; d < numddcs && rval < 0; d++)
+                    if ((int)ddcViewControllers[d].DecimationBase == indexMin) rval = d;
             }
             return rval;
         }
