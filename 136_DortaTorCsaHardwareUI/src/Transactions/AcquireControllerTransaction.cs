@@ -40,8 +40,11 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
         /// </summary>
         public IObjectNode Context
         {
-            // Throws if no acquirer is set or can be resolved.
-            get { return ControllerAcquirer.Parent; }
+            get
+            {
+                IControllerAcquirer acquirer = ControllerAcquirer;
+                return (acquirer != null) ? acquirer.Parent : null;
+            }
             set
             {
                 // Contexts that are not controller components clear the acquirer.
