@@ -82,7 +82,8 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
         {
             get
             {
-                return this.ControllerAcquirer.Parent;
+                var acquirer = this.ControllerAcquirer;
+                return (acquirer != null) ? acquirer.Parent : null;
             }
 
             set
@@ -123,7 +124,7 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
                     }
 
                     // This can return null when nothing is set or the path no longer resolves, so
-                    // callers such as Context and DoInvoke would then fail.
+                    // Context then gives null, and DoInvoke would fail.
                     return result;
                 }
             }
