@@ -192,6 +192,17 @@ namespace DortaTor.Csa.Hardware.UI.Tests
         }
 
         [Fact]
+        public void AcquiringWithNoControllerContextFailsAndIsReportedWithoutContext()
+        {
+            var acquire = TransactionManager.TransactionBroker.Create<AcquireFirstControllerTransaction>();
+
+            TransactionManager.ExecuteTransaction(acquire);
+
+            Assert.True(acquire.HasException);
+            Assert.Null(acquire.Context);
+        }
+
+        [Fact]
         public void AddingAPluginThatNoControllerHoldsFailsNamingIt()
         {
             var add = TransactionManager.TransactionBroker.Create<AddVirtualPluginTransaction>();
