@@ -39,6 +39,20 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Tests
         }
 
         [Fact]
+        public void FftAnalyzerForgetsTheBandOfACaptureItRefused()
+        {
+            // A left band edge at half the spectrum with a right edge beyond it: refused, after the left edge was taken.
+            var codes = Sine(N, Cycles, 0.9 * 2047);
+            var info = new DataMetaInformation { SourcePath = "Board.Chip.Ch0", SourceId = 0, Resolution = 12, SampleCount = N, SpectrumLeftBoundFraction = 0.5, SpectrumRightBoundFraction = 1.5 };
+            var analyzer = container.Factory.GetAnalyzer("FFT");
+            Assert.Throws<ArgumentOutOfRangeException>(() => analyzer.ProcessData(new SampleData(info, codes, Fs)));
+
+            analyzer.ProcessData(Real(codes, 12));
+
+            Assert.Equal(FundamentalHz, Result(analyzer, "Fund Frequency"), 0);
+        }
+
+        [Fact]
         public void FftAnalyzerPlacesTheSpursOfADdcCaptureAroundTheNco()
         {
             // A complex tone after a DDC whose NCO was at 10 MHz: the ADC's DC lands at -NCO, and the harmonics of the
