@@ -56,6 +56,18 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
         }
 
         [Fact]
+        public void SpiWriteOneFailsWhenTheBoardIsGone()
+        {
+            var linduino = this.linduino;
+            this.host.Board.Dispose();
+
+            Assert.True(linduino.Sequences.TryGetSequence("@SpiWriteOne", out var write));
+            TransactionManager.ExecuteTransaction(write);
+
+            Assert.True(write.HasException);
+        }
+
+        [Fact]
         public void SpiWriteManyU16SendsTheWords0To63EachInItsOwnFrame()
         {
             BoardHost.Run(this.linduino, "@SpiWriteManyU16");
