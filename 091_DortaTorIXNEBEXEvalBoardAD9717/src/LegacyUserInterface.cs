@@ -390,16 +390,17 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9717
         {
             // This handler can be raised from the device's worker thread, so each control update
             // below is marshalled through Invoke when required.
-            this.timer_dcoDetect.Enabled = true;
             if (base.InvokeRequired)
             {
                 base.Invoke(new MethodInvoker(() =>
                 {
+                    this.timer_dcoDetect.Enabled = true;
                     this.Cursor = Cursors.Default;
                 }));
             }
             else
             {
+                this.timer_dcoDetect.Enabled = true;
                 this.Cursor = Cursors.Default;
             }
             // In slave mode, finishing a download immediately arms playback; a missing data clock
