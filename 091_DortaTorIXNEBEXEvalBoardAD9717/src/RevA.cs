@@ -51,9 +51,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9717
                         if ( res.Contains ( "::AD9115" ) ) { eval_brd.Add ( new EvalBoardRef ( ixnebex_device , res , "AD9115" ) ); break; }
                         if ( res.Contains ( "::AD9714" ) ) { eval_brd.Add ( new EvalBoardRef ( ixnebex_device , res , "AD9714" ) ); break; }
                         if ( res.Contains ( "::AD9114" ) ) { eval_brd.Add ( new EvalBoardRef ( ixnebex_device , res , "AD9114" ) ); break; }
-                        // A resource string lacking "NI-VISA" also ends the scan, so later
-                        // old-style boards are not examined.
-                        if ( !res.Contains ( "NI-VISA" ) ) break;
+                        // A resource string lacking "NI-VISA" is skipped, and the scan moves
+                        // on to later old-style boards.
+                        if ( !res.Contains ( "NI-VISA" ) ) continue;
                     }
                 }
                 catch ( ArgumentException ) { }
