@@ -27,6 +27,17 @@ namespace ChipPlugins.Tests
         }
 
         [Fact]
+        public void TheHighestCodeReadsBackAsTheHighestCurrent()
+        {
+            var current = this.host.Parameter<decimal>("virtual-parameter-FullScaleCurrent");
+
+            // 24.21875 * 1.023 + 9.4 = 34.1758, held at the 34.17 mA maximum.
+            this.host.Parameter<BigInteger>("Full_scale_current").Data = 1000;
+            this.host.Parameter<BigInteger>("Full_scale_current").Data = 1023;
+            Assert.Equal(34.17M, current.Data);
+        }
+
+        [Fact]
         public void CurrentAboveTheRangeIsRefused()
         {
             var current = this.host.Parameter<decimal>("virtual-parameter-FullScaleCurrent");
