@@ -22,6 +22,15 @@ namespace EvalBoards.Tests
         }
 
         [Fact]
+        public void ATwoLinkDownloadWhoseSecondLinkIsShorterIsPaddedWithZeros()
+        {
+            var lanes = new[] { new byte[] { 1, 2, 3, 4 }, new byte[] { 5, 6 } };
+            byte[] memory = AD9986.Jesd204Control.Jesd204TxExtensions.MemoryFormat(lanes, 2, new DortaTor.HsxEvalPack.Jesd204Lib.Jesd204LinkParams { L = 1 }).ToArray();
+            // Link 0's lane fills the first 256-byte block, link 1's lane the second.
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 0, 5, 6, 0 }, memory.Take(5).Concat(memory.Skip(256).Take(3)));
+        }
+
+        [Fact]
         public void TheBoardIsFoundItsModeProgramsTheLinksAChosenVectorDownloadsAndItsDebugPanelWritesRegisters()
         {
             var device = (Ads9SeriesDevice)units.Register("ADS9", "ADS9V2");
