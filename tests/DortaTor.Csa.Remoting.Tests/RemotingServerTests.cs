@@ -122,6 +122,31 @@ namespace DortaTor.Csa.Remoting.Tests
             Assert.Contains("Not connected.", failed.Substring(0, FirstPrompt(failed)));
         }
 
+        [Fact]
+        public void ConsoleClientEndsWhenItsInputEnds()
+        {
+            string exe = Path.Combine(Path.GetDirectoryName(typeof(RemotingServerTests).Assembly.Location), "DortaTor.Csa.Remoting.ConsoleClient.exe");
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            var start = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\"" : string.Empty)
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+            };
+            using (var process = Process.Start(start))
+            {
+                process.StandardInput.Close();
+                process.StandardOutput.ReadToEndAsync();
+                bool ended = process.WaitForExit(20000);
+                if (!ended)
+                {
+                    process.Kill();
+                }
+
+                Assert.True(ended);
+            }
+        }
+
         private static int FirstPrompt(string output)
         {
             var prompt = System.Text.RegularExpressions.Regex.Match(output, "^> ", System.Text.RegularExpressions.RegexOptions.Multiline);
