@@ -31,6 +31,17 @@ namespace ChipPlugins.Tests
         }
 
         [Fact]
+        public void APfdOfExactly125MHzSetsTheVcoBandDivider()
+        {
+            this.host.Parameter<decimal>("virtual-parameter-RefFreq").Data = 125000000M;
+            this.host.Parameter<byte>("R_WORD").Data = 1;
+            this.host.Run("ApplySettings");
+
+            // 125 MHz / 2.4 MHz = 52.08, rounded up, without halving the PFD.
+            Assert.Equal(new BigInteger(53), this.host.Read("reg_vco_band_div"));
+        }
+
+        [Fact]
         public void NValueIsTheIntegerWordPlusTheFractionsOverTwoToThe25()
         {
             this.host.Parameter<BigInteger>("MOD2WORD").Data = 4;
