@@ -876,9 +876,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9144wIXNEBEX3
             try
             {
                 // An await rethrows the task's inner exception rather than an AggregateException,
-                // so this catch applies only if LoadFpgaImage itself throws one.
+                // so any exception is caught here.
                 isLoadedFpgaImage = await Task.Run(() => device.LoadFpgaImage(currentFpgaImageFilePath)).ConfigureAwait(true);
-            } catch (AggregateException aggEx)
+            } catch (Exception aggEx)
             {
                 Trace.WriteLine("Something went wrong while loading fpga image:" + Environment.NewLine + aggEx.Message);
                 isLoadedFpgaImage = false;
