@@ -184,7 +184,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 					ConfigureAwait(true);
 				success = (result == 0);
 			}
-			catch (AggregateException fe)
+			catch (Exception fe)
 			{
 				Trace.WriteLine("Something went wrong during firmware update:" + Environment.NewLine + fe.Message);
 			}
