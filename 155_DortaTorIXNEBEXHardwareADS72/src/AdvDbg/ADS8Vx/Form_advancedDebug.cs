@@ -176,7 +176,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS8Vx
                     .ConfigureAwait(true);
                 success = (result == 0);
             } // end - try
-            catch (AggregateException ae)
+            catch (Exception ae)
             {
                 Trace.WriteLine("Something went wrong during firmware update:" +
                     System.Environment.NewLine + ae.Message);
