@@ -567,7 +567,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
                 await LoadFpgaImageAsync(item.Device.DisplayName).ConfigureAwait(true);
 
             }
-            catch (AggregateException excep)
+            catch (Exception excep)
             {
                 Trace.WriteLine("Something went wrong during firmware update:" + Environment.NewLine + excep);
             }
@@ -575,7 +575,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
 
         /// <summary>
         /// Power is switched off, held off for 500 ms, then switched back on. Each driver call runs
-        /// off the UI thread. Only AggregateException is caught here.
+        /// off the UI thread. Any exception is caught here.
         /// </summary>
         private async void bResetFMCPowerSupplies_Click(object sender, EventArgs e)
         {
@@ -587,7 +587,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
                 Task task2 = Task.Run(new Action(() => device.Ads7SeriesDriver.EnableFMCSupply()));
                 await task2.ConfigureAwait(true);
             }
-            catch (AggregateException excep)
+            catch (Exception excep)
             {
                 Trace.WriteLine("Something went wrong during firmware update:" + Environment.NewLine + excep);
             }
@@ -600,7 +600,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
                 Task task = Task.Run(new Action(() => device.Ads7SeriesDriver.DisableFMCSupply()));
                 await task.ConfigureAwait(true);
             }
-            catch (AggregateException excep)
+            catch (Exception excep)
             {
                 Trace.WriteLine("Something went wrong during firmware update:" + Environment.NewLine + excep);
             }
