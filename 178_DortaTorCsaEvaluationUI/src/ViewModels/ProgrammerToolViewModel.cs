@@ -407,7 +407,7 @@ namespace DortaTor.Csa.Evaluation.UI.ViewModels
                 // back so the property setters below raise change events on the UI thread.
                 result = await Task.Run(() => this.imageLoader.TryInvoke()).ConfigureAwait(true);
             }
-            catch (AggregateException)
+            catch (Exception)
             {
                 result = false;
             }
