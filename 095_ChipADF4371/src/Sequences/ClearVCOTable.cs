@@ -23,9 +23,11 @@ namespace Chip.ADF4371.Sequences
             var table = ((IDevice)Context).Parameters.OfType<CsvParameter>().FirstOrDefault();
             table.Sync();
             // The plug-in directory is searched recursively and the first match is used. With no
-            // match the path is null and File.Open throws.
+            // match the path is null and there is no file to clear.
             var tableFile = new DirectoryInfo(Context.GetPluginDir()).GetFiles("VCOCalibrationBypassReadbackData.csv", System.IO.SearchOption.AllDirectories).Select(f => f.FullName).FirstOrDefault();
 
+            if (tableFile != null)
+            {
             //clear table
             FileStream clearFile = File.Open(tableFile, FileMode.Open);
             // Truncating to zero length before appending keeps only the header row written next.
@@ -36,6 +38,7 @@ namespace Chip.ADF4371.Sequences
                 // Header only, with no trailing newline, so the reloaded table has just the column
                 // names.
                 output.Write("\"VCO Frequency\",\"VCO Core\",\"VCO Band\",\"VCO Bias\"");
+            }
             }
             //update table
             table.Data = SendToTableDataFromFile();
