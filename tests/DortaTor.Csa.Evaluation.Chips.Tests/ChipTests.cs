@@ -32,13 +32,15 @@ using DortaTor.Csa.Tests;
 namespace DortaTor.Csa.Evaluation.Chips.Tests
 {
     /// <summary>
-    /// A chip on an SPI bus: 8-bit registers, a write word holds the address above the data, a read
+    /// A chip on an SPI bus that keeps the last words it is sent: 8-bit registers, a write word holds the address above the data, a read
     /// word has its top bit set above the address and answers with the register's byte.
     /// </summary>
     [ContextName(typeof(ISpiWriteReadHandler))]
     public sealed class SpiDevice : ProtocolHandler, ISpiWriteReadHandler
     {
         public static readonly Dictionary<int, byte> Registers = new Dictionary<int, byte>();
+
+        public static byte[] Written { get; private set; }
 
         private byte[] result;
 
@@ -76,6 +78,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Tests
 
         protected override void DoProtocolOperation()
         {
+            Written = this.WriteBytes;
             var wordBytes = (this.BitsPerWriteWord + 7) / 8;
             var answer = new List<byte>();
             for (var w = 0; w < this.WriteWordCount; w++)
@@ -99,49 +102,6 @@ namespace DortaTor.Csa.Evaluation.Chips.Tests
 
             this.result = answer.ToArray();
         }
-    }
-
-    /// <summary>
-    /// A chip on an SPI bus that keeps each write word it is sent.
-    /// </summary>
-    [ContextName(typeof(ISpiWriteReadHandler))]
-    public sealed class RecordingSpiDevice : ProtocolHandler, ISpiWriteReadHandler
-    {
-        public static byte[] Written { get; private set; }
-
-        public int SerialClockHz { get; set; }
-        public int CSDelayCycles { get; set; }
-        public int CSIndex { get; set; }
-        public int CSMode { get; set; }
-        public bool CSActiveHigh { get; set; }
-        public int Bus { get; set; }
-        public bool Cpha { get; set; }
-        public bool Cpol { get; set; }
-        public int BitsPerTransfer { get; set; }
-        public byte[] WriteBytes { get; set; }
-        public int WriteWordCount { get; set; }
-        public int ReadWordCount { get; set; }
-        public bool MosiIdleHigh { get; set; }
-        public bool ThreeWire { get; set; }
-        public bool HalfDuplex { get; set; }
-        public int BitsPerReadWord { get; set; }
-        public int BitsPerWriteWord { get; set; }
-
-        byte[] ITransactionResult<byte[]>.Result => new byte[0];
-
-        protected override void OnLocked()
-        {
-        }
-
-        protected override void OnUnlocking()
-        {
-        }
-
-        protected override void CreateValidators()
-        {
-        }
-
-        protected override void DoProtocolOperation() => Written = this.WriteBytes;
     }
 
     /// <summary>
@@ -329,14 +289,14 @@ namespace DortaTor.Csa.Evaluation.Chips.Tests
         public void SpiControllerWritesTheSameSixteenBitAddressThatItReadsWith()
         {
             var chip = (StandardMemoryChip)this.LoadChip();
-            chip.Parent = new ControllerNode(new SpiController(typeof(RecordingSpiDevice)));
+            chip.Parent = new ControllerNode(new SpiController(typeof(SpiDevice)));
             var map = chip.MemoryMap.RegisterMaps.Single();
             ((IDeviceParameter<BigInteger>)chip.MemoryMap.Parameters["bf-gain"]).Data = 5;
 
             map.MapController.WriteRegister(map.Registers.Single(r => r.Address == 0x10));
 
             // Data byte, then the 16-bit address, as the chip XML's RegisterWidth 16 gives the read command.
-            Assert.Equal(new byte[] { 0x0A, 0x10, 0x00 }, RecordingSpiDevice.Written);
+            Assert.Equal(new byte[] { 0x0A, 0x10, 0x00 }, SpiDevice.Written);
         }
 
         [Fact]
