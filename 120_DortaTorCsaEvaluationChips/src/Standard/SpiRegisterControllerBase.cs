@@ -34,15 +34,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
             ReadCommandWidth = readCommandWidth;
             WriteCommandWidth = writeCommandWidth;
             PayloadWidth = payloadWidth;
-            // Reads that are not byte-aligned must clock command and payload together as one
-            // full-duplex word.
-            duplexReadRequired = ((ReadCommandWidth%8 != 0) || (PayloadWidth%8 != 0));
-            // Writes send command and data as one word, so their sum must be whole bytes, for
-            // example 16 + 8 = 24.
-            if ((WriteCommandWidth + PayloadWidth)%8 != 0)
-            {
-                throw new ArgumentException("PayloadWidth and CommandWidth should add up to a multiple of 8 bits. Very few Micros will support this in hardware for SPI.");
-            }
+            CheckWidths();
         }
 
         /// <summary>Initializes a new instance of the <see cref="SpiRegisterControllerBase" /> class.</summary>
@@ -203,16 +195,26 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
             ReadCommandWidth = regWidth;
             WriteCommandWidth = regWidth;
             PayloadWidth = addrWidth;
-            duplexReadRequired = ((ReadCommandWidth%8 != 0) || (PayloadWidth%8 != 0));
-            if ((WriteCommandWidth + PayloadWidth)%8 != 0)
-            {
-                throw new ArgumentException("PayloadWidth and CommandWidth should add up to a multiple of 8 bits. Very few Micros will support this in hardware for SPI.");
-            }
+            CheckWidths();
         }
 
         #endregion IXElementSerializable Implementation
 
         #region Helpers
+
+        /// <summary>Recomputes the duplex flag from the widths and checks that a write word is whole bytes.</summary>
+        private void CheckWidths()
+        {
+            // Reads that are not byte-aligned must clock command and payload together as one
+            // full-duplex word.
+            duplexReadRequired = ((ReadCommandWidth%8 != 0) || (PayloadWidth%8 != 0));
+            // Writes send command and data as one word, so their sum must be whole bytes, for
+            // example 16 + 8 = 24.
+            if ((WriteCommandWidth + PayloadWidth)%8 != 0)
+            {
+                throw new ArgumentException("PayloadWidth and CommandWidth should add up to a multiple of 8 bits. Very few Micros will support this in hardware for SPI.");
+            }
+        }
 
         /// <summary>Checks the handler.</summary>
         protected void CheckHandler()
