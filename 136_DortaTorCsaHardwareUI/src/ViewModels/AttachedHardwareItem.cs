@@ -742,6 +742,12 @@ namespace DortaTor.Csa.Hardware.UI.ViewModels
                 this.AlertSeverity = ValidationMessageType.Warning;
                 approved = false;
             }
+            else
+            {
+                this.AlertDetails = null;
+                this.AlertTitle = null;
+                this.AlertSeverity = ValidationMessageType.None;
+            }
             // IsPluginMarkedObsolete can overwrite the Unverified alert set above with the
             // Obsolete one. The obsolete check therefore has to stay after the signature check for
             // Obsolete to take precedence. The flag is cleared only when the check reports false.
@@ -764,7 +770,7 @@ namespace DortaTor.Csa.Hardware.UI.ViewModels
                 this.AlertSeverity = ValidationMessageType.Error;
                 this.IsPluginObsolete = true;
             }
-            return this.IsPluginObsolete;
+            return this.Plugin.PackageTags.HasObsoleteTag;
         }
 
         private void RefreshPluginInfo()
