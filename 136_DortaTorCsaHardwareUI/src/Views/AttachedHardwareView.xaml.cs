@@ -71,6 +71,7 @@ namespace DortaTor.Csa.Hardware.UI.Views
                                 // always cleared here.
                                 hwItem.IsWorkingState = false;
                                 hwItem.WorkingStateContent = oldMessage;
+                                t.GetAwaiter().GetResult();
                             });
                     return;
                 }
@@ -173,7 +174,7 @@ namespace DortaTor.Csa.Hardware.UI.Views
             if (source != null && !Keyboard.IsKeyDown(Key.LeftCtrl))
             {
                 AttachedHardwareList.SelectedIndex = -1;
-                VirtualHardwareListGrid.SelectedItem = -1;
+                VirtualHardwareListGrid.SelectedItem = null;
                 source.IsSelected = true;
             }
         }
