@@ -342,7 +342,7 @@ namespace Vector.Common
 
                 // This is set after the override is applied, because the override changes the
                 // record length, which raises ActualFrequencyChanging.
-                actualFrequencyParam.Data = Math.Sign(desiredFreq) * dataRate / recordLength;
+                actualFrequencyParam.Data = Math.Sign(desiredFrequencyParam.Data) * dataRate / recordLength;
             }
             else
             {
