@@ -120,9 +120,9 @@ namespace Vector.Common
             // makes this infinite.
             dataInfo["DefaultXZoomEnd"] = (1000 / fstart);
             // The y window is 20% wider than the peak amplitude so the peaks stay inside it. The
-            // offset is not included.
-            dataInfo["DefaultYZoomStart"] = -fullScale * 1.2;
-            dataInfo["DefaultYZoomEnd"] = fullScale * 1.2;
+            // window is centred on the applied offset.
+            dataInfo["DefaultYZoomStart"] = calculatedOffset - fullScale * 1.2;
+            dataInfo["DefaultYZoomEnd"] = calculatedOffset + fullScale * 1.2;
             ISampleData vec;
 
             // The builder is a field reused on every build, so generators from an earlier build
