@@ -190,9 +190,9 @@ namespace Vector.Common
                 DisplayOffset = 0
             };
             metaInformation["DefaultXZoomStart"] = 0d;
-            // The default view spans 1000 periods of the lowest tone. If every tone snaps to zero
-            // Hz this divides by zero.
-            metaInformation["DefaultXZoomEnd"] = 1000 / lowestFrequency;
+            // The default view spans 1000 periods of the lowest tone. If a tone snaps to zero
+            // Hz the view spans the whole record instead.
+            metaInformation["DefaultXZoomEnd"] = lowestFrequency > 0 ? 1000 / lowestFrequency : sampleCount / dataRate;
             // Only the last tone's amplitude sets the vertical zoom, because amplitudeScalar is
             // overwritten on each pass of the loop.
             metaInformation["DefaultYZoomStart"] = -amplitudeScalar * 1.2;
@@ -364,10 +364,10 @@ namespace Vector.Common
                 var actualFreq = actualFrequencies.FirstOrDefault(f => f.Name.EqualsIgnoreCase($"Actual Frequency {freqIndex}"));
                 if (actualFreq != null)
                 {
-                    // Math.Sign restores the sign that Math.Abs dropped, and a zero frequency
-                    // gives zero. The division step must match DoBuildVector, so the displayed
+                    // The sign that Math.Abs dropped is restored only for negative frequencies,
+                    // as in DoBuildVector. The division step must match DoBuildVector, so the displayed
                     // actual frequency equals the generated one.
-                    actualFreq.Data = Math.Sign(freqParam.Data) * (cycles * dataRate) / sampleCount;
+                    actualFreq.Data = (freqParam.Data < 0 ? -1 : 1) * (cycles * dataRate) / sampleCount;
                 }
             }
         }
