@@ -195,7 +195,11 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis
                     : this.allowedSourcePaths.Value.Split(',').Select(s => s.Trim());
             }
 
-            set => this.allowedSourcePaths.Value = string.Join(", ", value);
+            set
+            {
+                this.allowedSourcePaths.Value = string.Join(", ", value);
+                this.allowedRegex = null;
+            }
         }
 
         /// <inheritdoc />
@@ -208,7 +212,11 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis
                     : this.disallowedSourcePaths.Value.Split(',').Select(s => s.Trim());
             }
 
-            set => this.disallowedSourcePaths.Value = string.Join(", ", value);
+            set
+            {
+                this.disallowedSourcePaths.Value = string.Join(", ", value);
+                this.disallowedRegex = null;
+            }
         }
 
         /// <inheritdoc />
@@ -381,9 +389,8 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis
 
             if (!string.IsNullOrWhiteSpace(this.allowedSourcePaths.Value))
             {
-                // The regex is built once from the comma-separated list and then reused. Changing
-                // AllowedSourcePaths afterwards does not rebuild it; only ConfigureInputSettings
-                // clears the cache.
+                // The regex is built once from the comma-separated list and then reused. Setting
+                // AllowedSourcePaths or running ConfigureInputSettings clears the cache.
                 this.allowedRegex = this.allowedRegex ?? this.allowedSourcePaths.Value.GetRegexFromCsv(RegexOptions.IgnoreCase);
                 // When an allow list is set, a path must match it. A blank list skips this check,
                 // so every non-blank path passes it.
