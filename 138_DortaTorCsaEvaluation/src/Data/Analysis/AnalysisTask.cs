@@ -93,6 +93,10 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis
         {
             if (disposing)
             {
+                if (Task != null && !Task.IsCompleted)
+                {
+                    return;
+                }
                 // Clears references so a disposed task no longer holds the data set, analyzers or
                 // inputs.
                 jobs = null;
