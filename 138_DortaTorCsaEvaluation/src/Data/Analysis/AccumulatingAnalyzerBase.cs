@@ -74,5 +74,10 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis
             // acquisitions.
             this.nextResultsData.Add(sourcePath, data);
         }
+
+        protected void UpdateNextResultData(string sourcePath, IXyAnalysisData data)
+        {
+            this.nextResultsData[sourcePath] = data;
+        }
     }
 }

@@ -46,9 +46,12 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis
             // The unit selection must be read before filtering.
             GetFilterSelection();
             data = FilterData(data);
-            // Reset runs after the data is filtered and before it is analyzed, so each call starts
-            // from empty results and empty accumulated data.
-            Reset();
+            // Results are cleared after the data is filtered and before it is analyzed, so each call
+            // starts from empty results while the accumulated data is kept.
+            ResetResults();
+            ClearResultData();
+            ClearNextResultData();
+            ResultsDictionary.Clear();
             foreach (ISampleData addedData in data)
             {
                 DoAnalysis(addedData);
@@ -113,20 +116,22 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis
             if (!accumulatedData.TryGetValue(addedDataSourcePath, out var accData))
             {
                 accData = (ISampleData)addedData.Clone();
+                // The copy is the analyzer's own, so later data of the path is appended to it.
+                accData.AppendEnabled = true;
                 accumulatedData[addedDataSourcePath] = accData;
             } else
             {
                 previousSampleCount = accData.SampleCount;
-                // The same path seen again in one call is appended to, so its analysis covers all
-                // of its data so far.
+                // A path seen again, in this call or an earlier one, is appended to, so its
+                // analysis covers all of its data so far.
                 accData.AppendToSelf(addedData);
             }
             var analyzer = analyzerFactory.GetAnalyzer(extensionId);
             analyzer.ProcessData(accData);
-            // Add throws if the same path reaches the results dictionary twice.
-            ResultsDictionary.Add(addedDataSourcePath, analyzer.GetAnalysisResults());
-            AddResultData(addedDataSourcePath, DoGetAnalyzedData(analyzer));
-            AddNextResultData(addedDataSourcePath, DoGetNextAnalyzedData(analyzer, previousSampleCount));
+            // A path that reaches the results dictionary twice replaces its earlier results.
+            ResultsDictionary[addedDataSourcePath] = analyzer.GetAnalysisResults();
+            UpdateResultData(addedDataSourcePath, DoGetAnalyzedData(analyzer));
+            UpdateNextResultData(addedDataSourcePath, DoGetNextAnalyzedData(analyzer, previousSampleCount));
         }
 
         private IEnumerable<ISampleData> FilterData(IEnumerable<ISampleData> data)
