@@ -234,7 +234,7 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis
             {
                 // The error is Failed when every waited task failed, and Incomplete when only some
                 // of them did.
-                if (ex.InnerExceptions.Count == queued.Count())
+                if (ex.InnerExceptions.Count == queued.Count(t => t.IsRunRequired && t.Task != null))
                 {
                     throw AnalysisExceptionExtensions.CreateException(
                         AnalysisError.Failed,
