@@ -92,8 +92,7 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis.Exporters
 
 
             //Process Avg Data First to get properties and data
-            IAveragingFFTAnalyzer averagingFFTAnalyzer = data.OfType<IAveragingFFTAnalyzer>().FirstOrDefault();
-            if (averagingFFTAnalyzer != null)
+            foreach (IAveragingFFTAnalyzer averagingFFTAnalyzer in data.OfType<IAveragingFFTAnalyzer>())
             {
                 IEnumerable<IXyAnalysisData> averagingData = averagingFFTAnalyzer.GetMultiAnalyzedData();
                 IDeviceParameterCollection averagingDataResults = averagingFFTAnalyzer.GetAnalysisResults();
@@ -111,7 +110,7 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis.Exporters
 
             foreach (IFFTAnalyzer fftData in data.OfType<IFFTAnalyzer>())
             {
-                // This excludes the averaging analyzer that was already handled above.
+                // This excludes the averaging analyzers that were already handled above.
                 if(!(fftData is IAveragingFFTAnalyzer)) //Avg related sections already processed
                 {
                     double[] fftAnalyzer = fftData.GetAnalyzedData();
@@ -206,7 +205,7 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis.Exporters
             // +511 bins.
             var result = Enumerable.Range(0, fftData.Length / 2 + complexLength)
                                         .Select(i => CsvInvariant(((i-complexLength) * hertzPerBin), MathFunctions.DBSq(fftData[i])));
-            resultsData.AddRange(fftResults.Select(r => r.Data.ToString()));
+            resultsData.AddRange(fftResults.Select(r => "{0}".FormatInvariant(r.Data)));
             resultsHeader1.AddRange(fftResults.Select(r => r.Name.Replace(',', '_')));
             // Each result is tagged with the index of the analyzer it came from, which matches the
             // column pair numbers in the second header row.
