@@ -77,7 +77,7 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis.Exporters
 
 
             // Commas in names are replaced, so a name cannot add a column.
-            IEnumerable<string> resultData = analysisResults.Select(r => $"{r.Name.Replace(',', '_')}, {r.Data}, {r.GetUnitsAsString<double>()}");
+            IEnumerable<string> resultData = analysisResults.Select(r => "{0}, {1}, {2}".FormatInvariant(r.Name.Replace(',', '_'), r.Data, r.GetUnitsAsString<double>()));
             // Joining with an empty sequence keeps every index row; the result lines are then
             // placed next to the first rows, one result per row.
             IEnumerable<string> data1 = xData.Zip(export, (h, v) => "{0}, {1}".FormatInvariant(h, v))
