@@ -152,7 +152,7 @@ namespace Support.IIO.Chips
             {
                 // Only buffered channels become capture sources. A channel with an empty or null
                 // name is identified by its ID, matching the lookup in GetChannel.
-                DeviceDataSource[] channels = CreateChannelDataSources(this.DeviceInfo?.Channels.Where(ch => ch.IsBuffered).Select(ch => ((ch.Name ?? string.Empty).Length > 0 ? ch.Name : ch.ID, ch.Index)))?.ToArray() ?? new DeviceDataSource[0];
+                DeviceDataSource[] channels = CreateChannelDataSources(this.DeviceInfo?.Channels.Where(ch => ch.IsBuffered).Select(ch => ((ch.Name ?? string.Empty).Length > 0 ? ch.Name : ch.ID, ch.Index)) ?? Enumerable.Empty<(string Name, int Index)>())?.ToArray() ?? new DeviceDataSource[0];
 
                 if (channels.Any())
                 {
@@ -211,6 +211,11 @@ namespace Support.IIO.Chips
 
                     this.messageBox.ShowMessageBox(mbp);
                 }
+                if ((wizard.Controller as IHasWizardViewModel)?.WizardViewModel != null)
+                {
+                    wizard.UpdateWizardViewModels();
+                    wizard.GetWizardController().Initialize(wizard.GetWizardViewModel());
+                }
                 return;
             }
             else
@@ -246,13 +251,16 @@ namespace Support.IIO.Chips
 
                     channelAttributeParameters.ForEach(ch =>
                     {
-                        // Visibility parameters are created only while fewer exist than there are
-                        // channel steps. They are keyed by channel index, so a later rebuild of
+                        // A visibility parameter is created for each channel index that has none
+                        // yet. They are keyed by channel index, so a later rebuild of
                         // the wizard reuses them instead of adding duplicate keys.
-                        if (this.wizardStepIsVisibleParameters.Count < channelAttributeParameters.Count())
+                        if (!this.wizardStepIsVisibleParameters.ContainsKey(ch.ChannelIndex))
                         {
                             var wizardStepIsVisibleParameterId = $"wizardStepIsVisible_{ch.ChannelName}";
-                            this.parameterSupport.CreateBooleanParameter(wizardStepIsVisibleParameterId, false);
+                            if (this.Parameters.FindVirtualParameter<bool>(wizardStepIsVisibleParameterId) == null)
+                            {
+                                this.parameterSupport.CreateBooleanParameter(wizardStepIsVisibleParameterId, false);
+                            }
                             this.wizardStepIsVisibleParameters.Add(ch.ChannelIndex, this.Parameters.FindVirtualParameter<bool>(wizardStepIsVisibleParameterId));
                         }
                         this.wizardStepIsVisibleParameters.TryGetValue(ch.ChannelIndex, out var wizardStepIsVisibleParameter);
