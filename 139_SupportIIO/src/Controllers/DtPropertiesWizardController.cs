@@ -70,7 +70,10 @@ namespace Support.IIO.Controllers
                         {
                             var contextHandler = board.LookupHandler(SupportedIIOHandlers.GetIIOContext);
                             TransactionManager.ExecuteTransaction(contextHandler);
-                            contextHandler.TryGetResult(out IIOContext iioContext);
+                            if (!contextHandler.TryGetResult(out IIOContext iioContext) || iioContext == null)
+                            {
+                                throw new InvalidOperationException("Could not fetch the IIO context after the overlay reload.");
+                            }
                             c.ContextInformation = iioContext;
                             if (c.DeviceInfo.Channels.Any())
                             {
