@@ -26,7 +26,7 @@ namespace Support.IIO.Controllers
 
             return registers.Select(reg =>
             {
-                uint val = 0;
+                BigInteger val = 0;
                 // A register of Width bits spans Width/8 consecutive byte addresses, least
                 // significant byte first; a width under 8 reads nothing and returns 0.
                 for (int i = 0; i < reg.Width / 8; i++)
@@ -37,12 +37,11 @@ namespace Support.IIO.Controllers
                     TransactionManager.ExecuteTransaction(handler);
                     handler.TryThrow();
 
-                    // Bytes are packed little-endian into a 32-bit value, e.g. bytes 0x34 at
-                    // Address and 0x12 at Address+1 give 0x1234; widths over 32 bits lose their
-                    // upper bytes.
-                    val |= (uint)handler.GetResult() << (8 * i);
+                    // Bytes are packed little-endian, e.g. bytes 0x34 at Address and 0x12 at
+                    // Address+1 give 0x1234.
+                    val |= new BigInteger((uint)handler.GetResult()) << (8 * i);
                 }
-                return new BigInteger(val);
+                return val;
             }).ToArray();
         }
 
@@ -55,9 +54,9 @@ namespace Support.IIO.Controllers
             {
                 for (int i = 0; i < register.Width / 8; i++)
                 {
-                    // Extracts byte i of the register data, e.g. Data 0x1234 with i = 1 masks
-                    // 0xFF00 and shifts right by 8 to give 0x12.
-                    var data = (uint)(register.Data & (255 << 8 * i)) >> 8 * i;
+                    // Extracts byte i of the register data, e.g. Data 0x1234 with i = 1 shifts
+                    // right by 8 and masks 0xFF to give 0x12.
+                    var data = (uint)((register.Data >> (8 * i)) & 255);
 
                     handler.TryConfigure<WriteRegisterHandler>(h => h.Device = device,
                                                                 h => h.WriteValue = data,
