@@ -61,7 +61,7 @@ namespace Support.IIO.Controllers
             if(wizard.Device is TinyiiodBoard)
             {
                 // On TinyIIOd boards, attributes belong to the SystemConfig child. If there is
-                // none, chip is null and ParameterDataChanged will throw.
+                // none, chip is null and ParameterDataChanged only re-reads values.
                 chip = wizard.Device.Children.OfType<SystemConfig>().FirstOrDefault();
             } 
             else
@@ -86,13 +86,19 @@ namespace Support.IIO.Controllers
                 {
                     // The flag blocks the change events raised by Sync from triggering another
                     // write.
-                    IsRefreshing = true;
-                    attributeParameter.Sync();
-                    IsRefreshing = false;
+                    try
+                    {
+                        IsRefreshing = true;
+                        attributeParameter.Sync();
+                    }
+                    finally
+                    {
+                        IsRefreshing = false;
+                    }
                 }
                 // Some chips change their attribute set after a write, so the whole wizard is
                 // rebuilt from a fresh context instead of only re-reading values.
-                if (chip.DoFullInitWizardRefresh)
+                if (chip != null && chip.DoFullInitWizardRefresh)
                 {
                     RefreshAttributes();
                 } 
