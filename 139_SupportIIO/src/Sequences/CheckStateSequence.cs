@@ -81,7 +81,7 @@ namespace Support.IIO.Sequences
                 {
                     // Logged here so the failure is traced before it is passed on to the caller.
                     DortaTor.Csa.Logging.TraceLogger.WriteLine($"Error in Check State: {ex.Message}");
-                    throw ex;
+                    throw;
                 }
 
             }
