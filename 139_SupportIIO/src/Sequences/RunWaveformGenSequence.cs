@@ -77,6 +77,11 @@ namespace Support.IIO.Sequences
                 if (device.Parameters.TryGetParameter("virtual-parameter-coding_select", out IDeviceParameter obj_select))
                     output_data_format = (string)obj_select.Data == "offset_binary" ? 6 : output_data_format;//offset_binary or unsigned
 
+                // A range containing "neg" on any channel with data selects offset binary for all channels.
+                foreach (var series in parameters)
+                    if (series.TryGetSeriesData(out ISampleData _) && device.Parameters.TryGetParameter("virtual-parameter-" + series.UniqueId.Remove(0, 18) + "_range", out IDeviceParameter neg_param) && neg_param.Data.ToString().Contains("neg"))
+                        output_data_format = 6;
+
                 // Not all the channels needed to be filled some channel data be empty
                 int[][] iarray = new int[channelCount][];
                 // Only one of the four arrays is filled per run, chosen by resolution and coding,
@@ -100,9 +105,8 @@ namespace Support.IIO.Sequences
 
                         if (device.Parameters.TryGetParameter("virtual-parameter-" + uniqueId_Trim + "_range", out IDeviceParameter range_param))
                         {
-                            // A range containing "neg" switches the coding to offset binary for
-                            // this and all following channels, since the format variable is
-                            // shared.
+                            // A range containing "neg" keeps the coding at offset binary; it was
+                            // already applied to all channels before this loop.
                             if (range_param.Data.ToString().Contains("neg")) output_data_format = 6; // the coding is applied to all channels
                         }
 
@@ -123,12 +127,12 @@ namespace Support.IIO.Sequences
                                     data_double[i] = data[i] / scale;
                                     break;
 
-                                // Example at 16 bits: clamp to -32767..32767; negatives get 2^16+1
-                                // added, so -1 becomes 65536 before the cast.
+                                // Example at 16 bits: clamp to -32767..32767; negatives get 2^16
+                                // added, so -1 becomes 65535 before the cast.
                                 case 2: //signed format range -2^N-1 to 2^N-1 ; offset = 2^N
                                     double max_val_s = (Math.Pow(2, converterResolution - 1) - 1) * scale; double min_val_s = -max_val_s;
                                     data[i] = Math.Max(min_val_s, Math.Min(max_val_s, data[i]));
-                                    data_double[i] = (data[i] / scale) + ((data[i] < 0) ? (Math.Pow(2, converterResolution) + 1) : 0);
+                                    data_double[i] = (data[i] / scale) + ((data[i] < 0) ? Math.Pow(2, converterResolution) : 0);
                                     break;
 
                                 // Example at 16 bits: clamp to -32767..32767, then add 32768, so
@@ -233,13 +237,18 @@ namespace Support.IIO.Sequences
                 if (byteArray.Length > 1)
                 {
                     // Buffers larger than 32768 bytes are rejected; the warning is only shown when
-                    // the parent is a TinyiiodBoard, but the send is skipped in every case.
+                    // the parent is a TinyiiodBoard, otherwise an error is raised; the send is
+                    // skipped in every case.
                     if (byteArray.Length > 32768)
                     {
                         if ((device?.Parent as TinyiiodBoard) is TinyiiodBoard board)
                         {
                             MessageBoxParameters msgParam = new MessageBoxParameters($"The waveform data size ({byteArray.Length} bytes) exceeds the maximum allowed buffer size ({32768} bytes). Please reduce the Record Size or number of channels.", "Waveform Generation Error", MessageBoxButton.OK, MessageBoxImage.Warning);
                             board.MessageBox.ShowMessageBox(msgParam);
+                        }
+                        else
+                        {
+                            throw new InvalidOperationException($"The waveform data size ({byteArray.Length} bytes) exceeds the maximum allowed buffer size ({32768} bytes).");
                         }
                         return;
                     }
@@ -263,8 +272,7 @@ namespace Support.IIO.Sequences
 
         /// <summary>
         /// Interleaves samples frame by frame, taking one from each array in turn; a shorter array
-        /// restarts from its first element, which works only when it is at least half as long as
-        /// the longest.
+        /// restarts from its first element as often as needed.
         /// </summary>
         private static T[] InterleaveArraysWithStride<T>(T[][] arrays, int stride) where T : struct
         {
@@ -291,7 +299,7 @@ namespace Support.IIO.Sequences
                     }
                     else
                     {
-                        interleavedArray.Add(array[j - array.Length]);
+                        interleavedArray.Add(array[j % array.Length]);
                     }
                 }
             }
