@@ -22,7 +22,8 @@ namespace Support.IIO.Sequences
             // The reconfigure parameter is left out here so it is written only once, after all the
             // others.
             configChip!.AttributesInfo.Except(new[] { configChip.ReconfigureSystemParameter }).ForEach(a => a.Sync());
-            configChip.AttributeController.WriteAttributeValue(configChip.ReconfigureSystemParameter.Attribute, configChip.ReconfigureSystemParameter.Data);
+            if (configChip.ReconfigureSystemParameter != null)
+                configChip.AttributeController.WriteAttributeValue(configChip.ReconfigureSystemParameter.Attribute, configChip.ReconfigureSystemParameter.Data);
         }
     }
 }
