@@ -132,6 +132,7 @@ namespace DortaTor.Csa.VectorGenerator.UI.ViewModels
                 // Unsubscribing before the groups are disposed stops further repository changes
                 // from reaching this instance.
                 this.repo.VectorCollectionChanged -= OnVectorCollectionChange;
+                this.refreshTimer.Stop();
                 this.Mediator = null;
 
                 this.vectorItemsGroups.ForEach(i => i.Dispose());
@@ -170,7 +171,7 @@ namespace DortaTor.Csa.VectorGenerator.UI.ViewModels
             // The continuation may resume off the UI thread, so the rebuild itself is left to the
             // timer, which ticks on its own dispatcher.
             await Task.Delay(1000).ConfigureAwait(false);
-            if (Interlocked.Decrement(ref this.vectorCollectionChangeIndicator) == 0)
+            if (Interlocked.Decrement(ref this.vectorCollectionChangeIndicator) == 0 && this.Mediator != null)
             {
                 this.refreshTimer.Start();
             }
@@ -188,6 +189,11 @@ namespace DortaTor.Csa.VectorGenerator.UI.ViewModels
                 this.vectorItemsGroups.Clear();
 
                 this.repo.VectorInfoCollection.GroupBy(i => i.ComponentId.Split('.').First()).ForEach(info => this.vectorItemsGroups.Add(new VectorItemsGroupViewModel(info, this.Mediator)));
+
+                if (!string.IsNullOrEmpty(this.SearchedVector))
+                {
+                    this.DoSearchForVector();
+                }
             }
         }
     }
