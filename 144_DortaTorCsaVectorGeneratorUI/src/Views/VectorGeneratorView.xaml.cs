@@ -180,9 +180,9 @@ namespace DortaTor.Csa.VectorGenerator.UI.Views
                         try
                         {
                             // document is the same XDocument as xdocument. A file with no root
-                            // returns without loading. A root with no child nodes gives a null
-                            // FirstNode, which throws and reaches the outer handler.
-                            var document = xdocument.Root?.FirstNode.Document;
+                            // returns without loading. A root with no child nodes also returns
+                            // without loading.
+                            var document = xdocument.Root?.FirstNode?.Document;
 
                             if (document == null)
                             {
