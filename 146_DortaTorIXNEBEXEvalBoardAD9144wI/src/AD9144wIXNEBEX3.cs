@@ -46,7 +46,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9144wIXNEBEX3
                     // case-insensitively, are considered; all others are ignored.
                     if (vendorDeviceIdPair.Contains("VID_0456&PID_7024", true))
                     {
-                        if (vendorDeviceIdPair.EqualsIgnoreCase("BREAKOUT"))
+                        if (vendorDeviceIdPair.Contains("BREAKOUT", true))
                         {
                             evalBoadsRefs.Add(new EvalBoardRef(d, vendorDeviceIdPair, "JESD204 Breakout"));
                         }
