@@ -41,7 +41,7 @@ namespace DortaTor.Csa.DeviceApiSupport
 
         private const string PlatformNotAvailableText = "Platform not available";
         /// <summary>
-        /// Holds this text until UpdatePlatforms finds a platform wrapper, then the platform's
+        /// Holds this text until UpdatePlatforms finds a platform wrapper with a connected client, then the platform's
         /// Identify() result.
         /// </summary>
         private string platformId = PlatformNotAvailableText;
@@ -114,6 +114,11 @@ namespace DortaTor.Csa.DeviceApiSupport
             // UpdatePlatforms picks the platform.
             if (device is PlatformControllerBoardBase PlatformboardToEdit)
             {
+                if (this.IsRecording)
+                {
+                    StopRecording();
+                }
+
                 this.platformBoard = PlatformboardToEdit;
             }
 
@@ -165,7 +170,7 @@ namespace DortaTor.Csa.DeviceApiSupport
                 this.logger = null;
             }
             // Read after the lock is released, so this can race with a concurrent refresh.
-            this.platformId = this.platformWrapper != null ? this.platformWrapper.Client.Identify() : PlatformNotAvailableText;
+            this.platformId = this.platformWrapper?.Client != null ? this.platformWrapper.Client.Identify() : PlatformNotAvailableText;
         }
 
         private void ShowPopUpMessage()
