@@ -169,8 +169,8 @@ namespace DortaTor.Csa.DeviceApiSupport
             // against another.
             this.logger = null;
 
-            // The field is set directly, so no PlatformId change notification is raised here.
-            this.platformId = (this.platformWrapper != null) ? this.platformWrapper.Client.Identify() : PlatformNotAvailableText;
+            // The property is set, so a PlatformId change notification is raised here.
+            this.PlatformId = (this.platformWrapper != null) ? this.platformWrapper.Client.Identify() : PlatformNotAvailableText;
         }
 
         private void StartLogging()
@@ -238,7 +238,7 @@ namespace DortaTor.Csa.DeviceApiSupport
 
                     if (this.fileDialog.ShowSaveFileDialog(param))
                     {
-                        extension = Path.GetExtension(param.FilePath);
+                        extension = Path.GetExtension(param.FilePath)?.ToLowerInvariant();
                         IProceduralGrafeas grafeas;
                         IClientConnectionCodeProvider connCodeProvider;
                         // Any extension other than .py or .m, including none, produces C code;
