@@ -57,8 +57,8 @@ namespace DortaTor.Csa.DeviceApiSupport
                 if (!object.ReferenceEquals(this.platformUpdateCommand, value))
                 {
                     this.platformUpdateCommand = value;
-                    // Only HasPlatformUpdateCommand is notified; bindings to PlatformUpdateCommand
-                    // itself get no change event.
+                    // Both PlatformUpdateCommand and HasPlatformUpdateCommand are notified.
+                    this.OnPropertyChanged("PlatformUpdateCommand");
                     this.OnPropertyChanged("HasPlatformUpdateCommand");
                 }
             }
