@@ -170,7 +170,7 @@ namespace Board.AD9680
                 // Starting at int.MaxValue is safe because this branch runs only when numDdcs is
                 // at least 1, so the loop always lowers it.
                 int minExp = int.MaxValue;
-                for (int ddc = 0; ddc < numDdcs; ddc++)
+                for (int ddc = 0; ddc < Math.Min(numDdcs, 2); ddc++)
                 {
                     // The chip-wide decimation is the smallest exponent among active DDCs. For
                     // example, exponents 3 and 2 give 2, so Fout becomes Fs / 4.
@@ -180,7 +180,7 @@ namespace Board.AD9680
             }
 
             // Only DDCs 0 and 1 have wizard controls. In the four-DDC mode, NumberOfDdcs returns 4
-            // and other loops look up ddc_2 and ddc_3 ids.
+            // and the other loops are limited to these two DDCs.
             for (int ddc = 0; ddc <= 1; ddc++)
             {
                 wizardParameters.First(x => x.Id == $"ddc_{ddc}_i_sel").IsHidden = ddc >= numDdcs;
@@ -237,7 +237,7 @@ namespace Board.AD9680
                 this.chipIOnlyParameter.ParameterValue = (usingOnlyC2r && numDdcs > 0) ? 1 : 0;
             }
 
-            for (int ddc = 0; ddc < numDdcs; ddc++)
+            for (int ddc = 0; ddc < Math.Min(numDdcs, 2); ddc++)
             {
                 var test = this.wizardParameters.First(x => x.Id == $"ddc_{ddc}_bandwidth").ParameterViewModel as DeviceParameterViewModel<decimal>;
                 var c2r = this.wizardParameters.First(x => x.Id == $"ddc_{ddc}_c2r_en").ParameterViewModel as DeviceParameterViewModel<int>;
@@ -269,7 +269,7 @@ namespace Board.AD9680
             {
                 this.wizardParameters.First(p => p.Id == "jtx_quick_cfg_M_FullBW").IsHidden = true;
                 this.wizardParameters.First(p => p.Id == "jtx_quick_cfg_M").IsHidden = false;
-                for (int ddc = 0; ddc < numDdcs; ddc++)
+                for (int ddc = 0; ddc < Math.Min(numDdcs, 2); ddc++)
                 {
                     int c2rMode = (this.wizardParameters.First(x => x.Id == $"ddc_{ddc}_c2r_en").ParameterViewModel as DeviceParameterViewModel<int>).ParameterValue;
                     int i = (this.wizardParameters.First(x => x.Id == $"ddc_{ddc}_i_sel").ParameterViewModel as DeviceParameterViewModel<int>).ParameterValue;
