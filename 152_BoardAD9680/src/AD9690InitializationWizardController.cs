@@ -159,7 +159,7 @@ namespace Board.AD9680
 			else
 			{
 				int minDecimationExponent = Int32.MaxValue;
-				for (int i = 0; i < numDdcs; i++)
+				for (int i = 0; i < Math.Min(numDdcs, 2); i++)
 				{
 					minDecimationExponent = Math.Min(minDecimationExponent, DdcDecimationExponent(i));
 				}
@@ -216,7 +216,7 @@ namespace Board.AD9680
 				chipIOnlyParameter.ParameterValue = (all_c2r && numDdcs > 0) ? 1 : 0;
 			}
 
-			for (int i = 0; i < numDdcs; i++)
+			for (int i = 0; i < Math.Min(numDdcs, 2); i++)
 			{
 				DeviceParameterViewModel<decimal> bandwidth =
 					wizardParameters.First(x => x.Id == string.Format("ddc_{0}_bandwidth", i)).ParameterViewModel as DeviceParameterViewModel<decimal>;
@@ -238,7 +238,7 @@ namespace Board.AD9680
 			}
 			else
 			{
-				for (int i = 0; i < numDdcs; i++)
+				for (int i = 0; i < Math.Min(numDdcs, 2); i++)
 				{
 					int c2r = (wizardParameters.First(x => x.Id == string.Format("ddc_{0}_c2r_en", i)).ParameterViewModel as DeviceParameterViewModel<int>).ParameterValue;
 					int I = (wizardParameters.First(x => x.Id == string.Format("ddc_{0}_i_sel", i)).ParameterViewModel as DeviceParameterViewModel<int>).ParameterValue;
@@ -275,7 +275,7 @@ namespace Board.AD9680
 		private int NumberOfDdcs()
 		{
 			// App mode 3 gives four DDCs and unknown modes give none; the show/hide and commit
-			// loops here only cover DDC 0 and 1.
+			// loops here only cover DDC 0 and 1, and the other loops are limited to them.
 			return chipAppModeParameter.ParameterValue == 0 ? 0 :
 				chipAppModeParameter.ParameterValue == 1 ? 1 :
 				chipAppModeParameter.ParameterValue == 2 ? 2 :
