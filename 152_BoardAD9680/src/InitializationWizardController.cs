@@ -260,10 +260,10 @@ namespace Board.AD9680
             var l = (decimal)Math.Pow(2, this.jtxQuickCfgLparameter.ParameterValue);
             // The N' code 7 selects 8-bit samples, and any other code gives 16 bits.
             var np = (decimal)this.jtxNprimeParameter.ParameterValue == 7 ? 8 : 16;
-            // Lane rate = lanes × N' × 10/8 encoding ÷ lanes-per-link, with .0125 folding the 10/8
+            // Lane rate = lanes × N' × 10/8 encoding ÷ lanes-per-link, with 1.25 folding the 10/8
             // into a single factor. For example, 2 lanes, N'=16, Fout 500 MHz, L=2^1 gives
-            // 2×16×0.0125×500e6/2 = 100 MHz; a zero lane count gives zero.
-            laneLineRateParameter.ParameterValue = (laneCount * np) * .0125m * this.foutParameter.ParameterValue / l;
+            // 2×16×1.25×500e6/2 = 10 GHz; a zero lane count gives zero.
+            laneLineRateParameter.ParameterValue = (laneCount * np) * 1.25m * this.foutParameter.ParameterValue / l;
             // The reference clock is a fixed 1/20 of the lane rate.
             this.refClockParameter.ParameterValue = laneLineRateParameter.ParameterValue / 20;
         }
