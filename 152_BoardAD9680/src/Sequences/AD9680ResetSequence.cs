@@ -54,15 +54,21 @@ namespace Board.AD9680.Sequences
                     // Bindings are off during the logic boot so the converter chip is not touched
                     // while the logic restarts.
                     chip.DisableBindings();
-                    TransactionManager.ExecuteTransaction(bootSeq);
-                    chip.EnableBindings();
+                    try
+                    {
+                        TransactionManager.ExecuteTransaction(bootSeq);
+                    }
+                    finally
+                    {
+                        chip.EnableBindings();
+                    }
                 }
             }
             chip.Sequences.TryGetSequence(DeviceSequenceId.Boot, out DeviceSequenceTransaction prereq);
             chip.Sequences.TryGetSequence(DeviceSequenceId.Reset, out DeviceSequenceTransaction chipReset);
 
-            // Only the boot sequence is required; a missing reset sequence is not checked here.
-            if (prereq == null)
+            // Both the boot and the reset sequence are required.
+            if (prereq == null || chipReset == null)
             {
                 throw new InvalidOperationException("Reset Sequence for AD9680 chip could not be resolved!");
             }
