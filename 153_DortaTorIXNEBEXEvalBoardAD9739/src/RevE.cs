@@ -53,11 +53,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9739
                     eval_list.Add(new EvalBoardRef(ixnebex_device, s, "AD9737"));
                     break;
                 }
-                // Scanning also stops at the first resource whose name lacks "NI-VISA" and has no
-                // model match.
+                // A resource whose name lacks "NI-VISA" and has no model match is skipped.
                 if (!s.Contains("NI-VISA"))
                 {
-                    break;
+                    continue;
                 }
                 // This try was added to work around BUGZILLA 3538.  The description of the bug was vague, but it was possible to cause a
                 // VisaIOException "The current Visa operation was aborted by the user."  This try should handle this (but will cost some code speed).
