@@ -197,8 +197,8 @@ namespace Chip.AD7616P.Sequences
                         else if (stride != -1)
                         {
                             // Every later gap must match the first one found; stride holds that
-                            // gap's index in SEQ_SPACING.
-                            if (stride != Array.IndexOf(SEQ_SPACING, nextPatternFound - A2_index - 1))
+                            // gap's value from SEQ_SPACING.
+                            if (stride != nextPatternFound - A2_index - 1)
                             {
                                 Array.Resize(ref SEQ_ERR, B_AppendIndex + 1);
                                 SEQ_ERR[B_AppendIndex] = SEQ_SEL[nextPatternFound];
