@@ -195,7 +195,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
         /// <summary>
         /// Streams the vectors in chunks of at most about 16384 samples per DAC, writing each
         /// chunk's interleaved memory image right after the previous one. Calls Init on every
-        /// chunker before reading and Close after the last write; an exception skips Close.
+        /// chunker before reading and Close after the last write or when an exception is thrown.
         /// </summary>
         private int DownloadDataToAllFramersInChunks(
             uint startAddress, 
@@ -251,9 +251,12 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
                 vc.Init(maxSamplesPerChunk, numSamples);
             }
 
+            try
+            {
+
             var vectorChunkSamples = new double[dacsPerLink][];
-            // Buffers are reused for every link and chunk; a shorter final chunk leaves stale
-            // samples from the previous chunk after its length.
+            // Buffers are reused for every link and chunk; a buffer is reallocated when a chunk's
+            // length differs from it.
             var formattedSamples = new ushort[dacsPerLink][];
             for (int i = 0; i < dacsPerLink; i++)
             {
@@ -275,6 +278,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
                     for (int currentDac = 0; currentDac < dacsPerLink; currentDac++)
                     {
                         vectorChunkSamples[currentDac] = vectorChunkers[currentVectorStart + currentDac].GetChunk();
+                        if (formattedSamples[currentDac].Length != vectorChunkSamples[currentDac].Length)
+                        {
+                            formattedSamples[currentDac] = new ushort[vectorChunkSamples[currentDac].Length];
+                        }
                         var vectorResWrongBits = 0;
                         for (int index = 0; index < vectorChunkSamples[currentDac].Length; index++)
                         {
@@ -329,10 +336,14 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
                 txSubSystemController.RunIfType<IDownloadController>(c => c.SetupVectorToPlay(startAddress, totalBytes));
             }
 
-            // Close the vectors
-            foreach (var vc in vectorChunkers)
+            }
+            finally
             {
-                vc.Close();
+                // Close the vectors
+                foreach (var vc in vectorChunkers)
+                {
+                    vc.Close();
+                }
             }
 
             return 0;
