@@ -303,6 +303,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
                 // handled by the chunker rather than here.
                 t.Init(chunkSize, maxVectorElemLength);
             }
+            try
+            {
             double[][] chunkSamples = new double[iVectorsPerLink][];
             // These buffers are reused for every link and chunk, so values from a longer earlier
             // chunk stay in any slots a shorter chunk does not overwrite.
@@ -381,10 +383,14 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
                 uint vectorSizeInBytes = (nextAddress - startAddress);
                 txSubSystemController.SetupVectorToPlay(startAddress, vectorSizeInBytes);
             }
+            }
+            finally
+            {
             foreach (var t in vectorChunkers)
             {
-                // Chunkers are closed only on success; an exception above leaves them open.
+                // Chunkers are closed whether the download succeeds or throws.
                 t.Close();
+            }
             }
             return 0;
         }        
