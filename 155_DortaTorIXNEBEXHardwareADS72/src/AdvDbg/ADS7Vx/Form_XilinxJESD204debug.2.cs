@@ -361,7 +361,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
         }
 
         /// <summary>
-        /// Each sticky checkbox writes a single bit mask to CSR_4. The write goes direct, not
+        /// Each sticky checkbox writes a single bit mask to CSR_5. The write goes direct, not
         /// through the paged path, at the bit matching the box's number. The box's own checked
         /// state is not used.
         /// </summary>
@@ -369,35 +369,35 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
         {
             if (sender == this.checkBox_FRM_ERR_STKY_7)
             {
-                device.WriteRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_4.Address, 0x80);
+                device.WriteRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_5.Address, 0x80);
             }
             if (sender == this.checkBox_FRM_ERR_STKY_6)
             {
-                device.WriteRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_4.Address, 0x40);
+                device.WriteRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_5.Address, 0x40);
             }
             if (sender == this.checkBox_FRM_ERR_STKY_5)
             {
-                device.WriteRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_4.Address, 0x20);
+                device.WriteRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_5.Address, 0x20);
             }
             if (sender == this.checkBox_FRM_ERR_STKY_4)
             {
-                device.WriteRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_4.Address, 0x10);
+                device.WriteRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_5.Address, 0x10);
             }
             if (sender == this.checkBox_FRM_ERR_STKY_3)
             {
-                device.WriteRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_4.Address, 0x08);
+                device.WriteRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_5.Address, 0x08);
             }
             if (sender == this.checkBox_FRM_ERR_STKY_2)
             {
-                device.WriteRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_4.Address, 0x04);
+                device.WriteRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_5.Address, 0x04);
             }
             if (sender == this.checkBox_FRM_ERR_STKY_1)
             {
-                device.WriteRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_4.Address, 0x02);
+                device.WriteRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_5.Address, 0x02);
             }
             if (sender == this.checkBox_FRM_ERR_STKY_0)
             {
-                device.WriteRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_4.Address, 0x01);
+                device.WriteRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_5.Address, 0x01);
             }
         }
 
