@@ -627,46 +627,46 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.KCU105
         private void checkBox_FRM_ERR_STKY_Click(object sender, EventArgs e)
         {
             // Each check box writes a single bit whose position equals its index, from 128 for _7
-            // down to 1 for _0. This is a direct write to CSR_4, not a paged one.
+            // down to 1 for _0. This is a direct write to CSR_5, not a paged one.
             if (sender == this.checkBox_FRM_ERR_STKY_7)
             {
                 device.WriteRegister(this.fmc_select |
-                    FPGARegisterMap.FMC_JESD204.CSR_4.Address, 128);
+                    FPGARegisterMap.FMC_JESD204.CSR_5.Address, 128);
             }
             if (sender == this.checkBox_FRM_ERR_STKY_6)
             {
                 device.WriteRegister(this.fmc_select |
-                    FPGARegisterMap.FMC_JESD204.CSR_4.Address, 64);
+                    FPGARegisterMap.FMC_JESD204.CSR_5.Address, 64);
             }
             if (sender == this.checkBox_FRM_ERR_STKY_5)
             {
                 device.WriteRegister(this.fmc_select |
-                    FPGARegisterMap.FMC_JESD204.CSR_4.Address, 32);
+                    FPGARegisterMap.FMC_JESD204.CSR_5.Address, 32);
             }
             if (sender == this.checkBox_FRM_ERR_STKY_4)
             {
                 device.WriteRegister(this.fmc_select |
-                    FPGARegisterMap.FMC_JESD204.CSR_4.Address, 16);
+                    FPGARegisterMap.FMC_JESD204.CSR_5.Address, 16);
             }
             if (sender == this.checkBox_FRM_ERR_STKY_3)
             {
                 device.WriteRegister(this.fmc_select |
-                    FPGARegisterMap.FMC_JESD204.CSR_4.Address, 8);
+                    FPGARegisterMap.FMC_JESD204.CSR_5.Address, 8);
             }
             if (sender == this.checkBox_FRM_ERR_STKY_2)
             {
                 device.WriteRegister(this.fmc_select |
-                    FPGARegisterMap.FMC_JESD204.CSR_4.Address, 4);
+                    FPGARegisterMap.FMC_JESD204.CSR_5.Address, 4);
             }
             if (sender == this.checkBox_FRM_ERR_STKY_1)
             {
                 device.WriteRegister(this.fmc_select |
-                    FPGARegisterMap.FMC_JESD204.CSR_4.Address, 2);
+                    FPGARegisterMap.FMC_JESD204.CSR_5.Address, 2);
             }
             if (sender == this.checkBox_FRM_ERR_STKY_0)
             {
                 device.WriteRegister(this.fmc_select |
-                    FPGARegisterMap.FMC_JESD204.CSR_4.Address, 1);
+                    FPGARegisterMap.FMC_JESD204.CSR_5.Address, 1);
             }
         }
 
