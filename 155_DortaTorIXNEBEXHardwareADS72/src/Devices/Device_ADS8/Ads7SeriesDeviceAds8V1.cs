@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using DortaTor.IXNEBEX.Hardware.ADS72.Drivers;
@@ -27,7 +28,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Devices.Device_ADS8
         {
             get
             {
-                return Convert.ToDateTime("Aug 15 2017 14:15:10");
+                return Convert.ToDateTime("Aug 15 2017 14:15:10", CultureInfo.InvariantCulture);
             }
         }
 
