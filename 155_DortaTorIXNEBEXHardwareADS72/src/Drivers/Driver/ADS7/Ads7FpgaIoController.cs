@@ -195,13 +195,14 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
 
             try
             {
-                // If the worker threw, reading e.Result throws. The catch below then swallows it,
-                // and neither event is raised.
-                if ((int)e.Result == 0 && downloadCompletedHandler != null)
+                // If the worker threw, e.Result cannot be read, so the exception return code 3 is
+                // reported through the error event instead.
+                int returnCode = e.Error != null ? 3 : (int)e.Result;
+                if (returnCode == 0 && downloadCompletedHandler != null)
                 {
                     downloadCompletedHandler(this, new DownloadCompletedEventArgs
                     {
-                        ReturnCode = (int)e.Result,
+                        ReturnCode = returnCode,
                         Msg = message,
                         Time = DateTime.Now
                     });
@@ -210,7 +211,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
                 {
                     downloadErrorHandler(this, new DownloadErrorEventArgs()
                     {
-                        ReturnCode = (int)e.Result,
+                        ReturnCode = returnCode,
                         Msg = message,
                         Time = DateTime.Now
                     }
@@ -316,9 +317,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
 
                     if (isAsync && worker != null)
                     {
-                        // Progress is measured against data.Length rather than programByteCount,
-                        // so a nonzero start index keeps the percentage below 100.
-                        int progress = (int)((double)currentChunkInitialIndex / data.Length * 100);
+                        // Progress is measured against programByteCount, the bytes actually sent.
+                        int progress = (int)((double)currentChunkInitialIndex / programByteCount * 100);
                         if (progress > intPercentDone)
                         {
                             intPercentDone = progress;
