@@ -102,7 +102,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
             }
 
             // A single-byte buffer stops here with only the size fields set. Any length from 2 up
-            // to 144 bytes throws an index error further down, since byte 145 is read last.
+            // to 145 bytes throws an index error further down, since byte 146 is read last.
             if (EEPROM_Contents.Length > 1)
             {
                 SPD_major_revision = EEPROM_Contents[1] >> 4;
@@ -130,7 +130,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
             SPD_Rank = ((EEPROM_Contents[7] >> 3) & 0x07) + 1;
             SPD_DeviceWidth = (int)Math.Pow(2, 2 + (EEPROM_Contents[7] & 0x07));
 
-            SPD_BusWidthExtension = (EEPROM_Contents[8] & 0x18) == 0x18 ? 8 : 0;
+            SPD_BusWidthExtension = (EEPROM_Contents[8] & 0x18) == 0x08 ? 8 : 0;
             SPD_PrimaryBusWidth = (int)Math.Pow(2, 3 + (EEPROM_Contents[8] & 0x07));
 
             // Chip bytes × bus width ÷ device width × ranks. For example, 2^31/8 × 64 / 8 × 2 =
@@ -157,8 +157,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
             // Bytes 122 to 125 are combined big-endian into one 32-bit serial number.
             SPD_ModuleSerialNumber = ((uint)EEPROM_Contents[122] << 24) | ((uint)EEPROM_Contents[123] << 16) | ((uint)EEPROM_Contents[124] << 8) | (uint)EEPROM_Contents[125];
 
-            // The part number is 17 ASCII bytes starting at offset 128, including any padding.
-            SPD_ModulePartNumber = Encoding.ASCII.GetString(EEPROM_Contents, 128, 17);
+            // The part number is 18 ASCII bytes starting at offset 128, including any padding.
+            SPD_ModulePartNumber = Encoding.ASCII.GetString(EEPROM_Contents, 128, 18);
         }
 
         #region Properties
