@@ -115,12 +115,12 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
                 FpgaConfigDescriptorFactory fpgaConfigDescriptorFactory = new FpgaConfigDescriptorFactory(configPathCreator);
                 FpgaConfigDescriptor config = fpgaConfigDescriptorFactory.Create(configName);
 
-                FileStream fs = new FileStream(config.FilePath, FileMode.Open, FileAccess.Read);
-                BinaryReader file = new BinaryReader(fs);
-
-                byte[] fileData = file.ReadBytes((int)fs.Length);
-
-                fs.Close();
+                byte[] fileData;
+                using (FileStream fs = new FileStream(config.FilePath, FileMode.Open, FileAccess.Read))
+                using (BinaryReader file = new BinaryReader(fs))
+                {
+                    fileData = file.ReadBytes((int)fs.Length);
+                }
 
                 Ads7FpgaIoController fpgaDownloadController = new Ads7FpgaIoController(CsaUsb, 16384);
                 fpgaDownloadController.DownloadStatus += (sender, e) =>
@@ -499,14 +499,14 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
             int best_PDIV = 2;
             int best_ODIV = 1;
 
-            // This is an exhaustive search over 52 × 5 × 32 combinations. Only FBDIV values whose
+            // This is an exhaustive search over 52 × 5 × 31 combinations. Only FBDIV values whose
             // VCO falls in 2.15–2.55 GHz count, which with a 25 MHz reference means FBDIV 86–102.
             // For example, 200 MHz is met exactly by FBDIV 96 (2.4 GHz), PDIV 3 and ODIV 4.
             for (int FBDIV = 80; FBDIV <= 131; FBDIV++)
             {
                 for (int PDIV = 2; PDIV <= 6; PDIV++)
                 {
-                    for (int ODIV = 1; ODIV <= 32; ODIV++)
+                    for (int ODIV = 1; ODIV <= 31; ODIV++)
                     {
                         //Only valid FBDIV values are between 2.15-2.55Ghz
                         //Step 1: FVCO = FREF * FBDIV
@@ -537,8 +537,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
                     // Outputs 0 and 1 both write AF0, so setting one changes the VCO value the
                     // other output also uses.
                     AD9577_WriteRegister(AD9577Register.AF0, (byte)(best_FBDIV - 80));
-                    // PDIV goes in bits 7..5 and ODIV in bits 4..0. ODIV 32 does not fit in 5 bits
-                    // and spills into PDIV's field.
+                    // PDIV goes in bits 7..5 and ODIV in bits 4..0. The search keeps ODIV at 31 or
+                    // less so it fits in 5 bits.
                     AD9577_WriteRegister(AD9577Register.ADV0, (byte)((best_PDIV << 5) | best_ODIV));
                     break;
                 case 1:
@@ -580,12 +580,12 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
 
             //Read needed divider values
             int divider = ((AD9577_ReadRegister(AD9577Register.G0) >> 1 & 0x1) == 0) ? 1 : 2;
-            // Outputs 0 and 1 are computed from the raw 5-bit field, but SetFrequency stores FBDIV
-            // - 80. For example, FBDIV 96 is stored as 16, so this reads back 16.
-            int fbdiv0 = AD9577_ReadRegister(AD9577Register.AF0) & 0x1F;
+            // SetFrequency stores FBDIV - 80 in AF0 and BF3, so 80 is added back to the 5-bit
+            // fields. For example, FBDIV 96 is stored as 16 and reads back as 96.
+            int fbdiv0 = (AD9577_ReadRegister(AD9577Register.AF0) & 0x1F) + 80;
             int fbdiv2 = AD9577_ReadRegister(AD9577Register.BF1);
             int fbdiv3 = AD9577_ReadRegister(AD9577Register.BF2);
-            int fbdiv1 = AD9577_ReadRegister(AD9577Register.BF3) & 0x1F;
+            int fbdiv1 = (AD9577_ReadRegister(AD9577Register.BF3) & 0x1F) + 80;
 
             int Div0_ch0_PDIV = (AD9577_ReadRegister(AD9577Register.ADV0) >> 5);
             int Div0_ch0_ODIV = (AD9577_ReadRegister(AD9577Register.ADV0) & 0x1F);
@@ -604,10 +604,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
             //3 = Divider chain 1 channel 1
             Frequency[0] = baseFreq * fbdiv0 / (Div0_ch0_PDIV * Div0_ch0_ODIV);
             Frequency[1] = baseFreq * fbdiv0 / (Div0_ch1_PDIV * Div0_ch1_ODIV);
-            // fbdiv2 / fbdiv3 is integer division, and it throws if BF2 reads 0. SetFrequency
-            // writes 0 to BF2 for outputs 2 and 3, so this line divides by zero after that setup.
-            Frequency[2] = baseFreq * (fbdiv1 + (fbdiv2 / fbdiv3)) / (Div1_ch0_PDIV * Div1_ch0_ODIV);
-            Frequency[3] = baseFreq * (fbdiv1 + (fbdiv2 / fbdiv3)) / (Div1_ch1_PDIV * Div1_ch1_ODIV);
+            // fbdiv2 / fbdiv3 is integer division. SetFrequency writes 0 to BF2 for outputs 2 and
+            // 3, so a zero BF2 is taken as no fractional part.
+            Frequency[2] = baseFreq * (fbdiv1 + (fbdiv3 == 0 ? 0 : fbdiv2 / fbdiv3)) / (Div1_ch0_PDIV * Div1_ch0_ODIV);
+            Frequency[3] = baseFreq * (fbdiv1 + (fbdiv3 == 0 ? 0 : fbdiv2 / fbdiv3)) / (Div1_ch1_PDIV * Div1_ch1_ODIV);
 
 
             return Frequency[Output];
