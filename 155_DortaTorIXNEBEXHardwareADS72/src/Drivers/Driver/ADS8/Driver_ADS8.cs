@@ -194,9 +194,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8
             DownloadCompletedEventArgs downloadArgs;
             downloadArgs = new DownloadCompletedEventArgs();
             downloadArgs.Msg = "Download completed " + (downloadError ? "Error" : "OK");
-            // This copies the build date that the caller set, which may race with the assignment
-            // after RunWorkerAsync.
-            downloadArgs.ConfigurationBuildDate = ConfigurationBuildDate;
+            // This copies the build date of the config passed to the worker.
+            downloadArgs.ConfigurationBuildDate = passedParams.fpgaConfigDesciptor.BuildDate;
             downloadArgs.ReturnCode = (downloadError ? 1 : 0);
             downloadArgs.Time = DateTime.Now;
             e.Result = downloadArgs;
@@ -205,10 +204,23 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8
         /// <summary>
         /// A failed download raises only DownloadError, and a successful one only
         /// DownloadCompleted. Exceptions thrown by Completed handlers are swallowed. If DoWork
-        /// threw, reading e.Result throws here.
+        /// threw, DownloadError is raised with the exception message.
         /// </summary>
         void bgw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                DownloadErrorEventArgs errorArgs = new DownloadErrorEventArgs();
+                errorArgs.Msg = "Download completed Error: " + e.Error.Message;
+                errorArgs.ReturnCode = 1;
+                errorArgs.Time = DateTime.Now;
+
+                if (DownloadError != null)
+                {
+                    DownloadError(sender, errorArgs);
+                }
+                return;
+            }
             {
                 DownloadCompletedEventArgs resultArgs = (DownloadCompletedEventArgs)e.Result;
                 if (resultArgs.ReturnCode != 0)
