@@ -122,7 +122,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8
             {
                 if (value == true)
                 {
-                    this.EnableFMCSupply();
+                    if (!this.EnableFMCSupply())
+                    {
+                        throw new InvalidOperationException("Failed to turn on FMC power.");
+                    }
                 }
                 else
                 {
