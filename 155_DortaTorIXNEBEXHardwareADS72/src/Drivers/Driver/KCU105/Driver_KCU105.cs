@@ -15,11 +15,13 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.KCU105
         private static bool firstInit = true;
 
         private CSA_USB csaUsb;
+        private bool ownsCsaUsb;
         private GeneralDeviceInfo generalDeviceInfo;
 
         public Driver_KCU105(string devPath)
         {
             csaUsb = new KCU105.USB.CSA_USB(devPath, new EventHandler(CSADisconnected));
+            ownsCsaUsb = true;
 
             Init();
         }
@@ -137,11 +139,16 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.KCU105
         }
 
         /// <summary>
-        /// Dispose only releases the device lock; the USB object stays open.
+        /// Dispose releases the device lock and disposes the USB object if this driver created it.
         /// </summary>
         public void Dispose()
         {
             UnlockDevice();
+            IDisposable usb = csaUsb as IDisposable;
+            if (ownsCsaUsb && usb != null)
+            {
+                usb.Dispose();
+            }
         }
     }
 }
