@@ -27,7 +27,9 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.KCU105.USB
 
                 byte[] guidBytes2 = (new Guid("{761ED34A-CCFA-416b-94BB-33486DB1F5D5}")).ToByteArray();
 
-                res = CsaImports.AddDeviceGuid(guidBytes2);
+                SdpErr res2 = CsaImports.AddDeviceGuid(guidBytes2);
+                if (res == SdpErr.Success)
+                    res = res2;
 
             }
             catch (Exception)
@@ -52,6 +54,9 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.KCU105.USB
 
             res = CsaImports.ListAllDevices(devArray, devArray.Length, out num);
 
+            if (res != SdpErr.Success)
+                throw (new Exception("CsaErr: " + res.ToString()));
+
             List<string> paths = new List<string>();
 
             for (int i = 0; i < num; i++)
@@ -60,8 +65,11 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.KCU105.USB
                 // Each query takes the device lock for up to 1000 ms and releases it straight
                 // after, so other users are never held out across the whole loop.
                 res = CsaImports.DevLock(devArray[i], 1000);
-                res = CsaImports.GetDevInfo(devArray[i], CsaDevInfo.IsBlacklisted, out outS);
-                CsaImports.DevUnlock(devArray[i]);
+                if (res == SdpErr.Success)
+                {
+                    res = CsaImports.GetDevInfo(devArray[i], CsaDevInfo.IsBlacklisted, out outS);
+                    CsaImports.DevUnlock(devArray[i]);
+                }
 
                 if (res == SdpErr.DeviceNotFound)
                     continue; //Device went away.
@@ -74,9 +82,18 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.KCU105.USB
                     continue;
 
                 res = CsaImports.DevLock(devArray[i], 1000);
-                res = CsaImports.GetDevInfo(devArray[i], CsaDevInfo.DevicePath, out outS);
+                if (res == SdpErr.Success)
+                {
+                    res = CsaImports.GetDevInfo(devArray[i], CsaDevInfo.DevicePath, out outS);
 
-                CsaImports.DevUnlock(devArray[i]);
+                    CsaImports.DevUnlock(devArray[i]);
+                }
+
+                if (res == SdpErr.DeviceNotFound)
+                    continue; //Device went away.
+
+                if (res != SdpErr.Success)
+                    throw (new Exception("CsaErr: " + res.ToString()));
 
                 paths.Add(outS);
 
@@ -104,6 +121,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.KCU105.USB
             {
                 String outS = "";
                 res = CsaImports.DevLock(devArray[i], 1000);
+                if (res != SdpErr.Success)
+                    continue;
                 res = CsaImports.GetDevInfo(devArray[i], CsaDevInfo.ProductID, out outS);
 
                 // Exact match against EvalBoardPID, which carries a trailing '\0', so the returned
@@ -138,19 +157,23 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.KCU105.USB
             if (res != SdpErr.Success)
                 throw (new Exception("CsaErr: " + res.ToString()));
 
-            // The first 2-byte read only fetches bLength. The second read asks for exactly that
-            // many bytes; for example, bLength 0x1A gives 26 bytes.
-            byte[] strDesc = ControlIn(devPath, (short)0x80, (short)6, (UInt16)(0x0300 | 3), 0, 2);
-            strDesc = ControlIn(devPath, (short)0x80, (short)6, (UInt16)(0x0300 | 3), 0, strDesc[0]);
+            try
+            {
+                // The first 2-byte read only fetches bLength. The second read asks for exactly that
+                // many bytes; for example, bLength 0x1A gives 26 bytes.
+                byte[] strDesc = ControlIn(devPath, (short)0x80, (short)6, (UInt16)(0x0300 | 3), 0, 2);
+                strDesc = ControlIn(devPath, (short)0x80, (short)6, (UInt16)(0x0300 | 3), 0, strDesc[0]);
 
-            // The 2-byte header (bLength, bDescriptorType) decodes as one UTF-16 char and is
-            // dropped. 26 bytes give 13 chars, so 12 remain.
-            t = System.Text.Encoding.Unicode.GetString(strDesc).Substring(1);
-            if (res != SdpErr.Success)
-                throw (new Exception("CsaErr: " + res.ToString()));
-
-
-            CsaImports.DevUnlock(dev);
+                // The 2-byte header (bLength, bDescriptorType) decodes as one UTF-16 char and is
+                // dropped. 26 bytes give 13 chars, so 12 remain.
+                t = System.Text.Encoding.Unicode.GetString(strDesc).Substring(1);
+                if (res != SdpErr.Success)
+                    throw (new Exception("CsaErr: " + res.ToString()));
+            }
+            finally
+            {
+                CsaImports.DevUnlock(dev);
+            }
 
             return t;
         }
