@@ -44,14 +44,20 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Firmware.ADS8Vx
 
             try
             {
-                this.UpdateFX3Flash(stream, bgw);
+                if (this.UpdateFX3Flash(stream, bgw) != 0)
+                {
+                    return -1;
+                }
                 if (resetWhenDone == true)
                 {
                     if (checkResetFirst == true)
                     {
                         resetRequiredList[serialNumber] = true;
                     }
-                    bgw.ReportProgress(100, "Firmware update successful. Reseting device...");
+                    if (bgw != null)
+                    {
+                        bgw.ReportProgress(100, "Firmware update successful. Reseting device...");
+                    }
                     csaUsb.ResetBoard();
                     // Gives the device time to restart before the caller talks to it again.
                     Thread.Sleep(3000);
@@ -198,7 +204,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Firmware.ADS8Vx
         /// <summary>
         /// Splits the stream into packets of pktSize bytes and pads each to a multiple of 4 bytes.
         /// Reading stops after the first short read, even if the stream is not at its end. Errors
-        /// are swallowed, so the buffer may be left unresized and hold null entries.
+        /// are passed on to the caller.
         /// </summary>
         internal static void LoadFX3File(Stream stream, out byte[][] programBuffer, int maxPkts, int pktSize)
         {
@@ -257,6 +263,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Firmware.ADS8Vx
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }
