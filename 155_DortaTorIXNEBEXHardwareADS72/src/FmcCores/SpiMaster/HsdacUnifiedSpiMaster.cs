@@ -199,6 +199,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.SpiMaster
                 GetRegVals(reg, address.Length, 4));
 
             // Hack since HSDAC's SPI master hdl is backwards
+            writeData = (byte[])writeData.Clone();
             Array.Reverse(writeData);
             int hsdacSpiWriteRdBufRegOffset = 0;
             for (int i = 0; i < writeData.Length; i++)
