@@ -14,17 +14,17 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
         protected override void Dispose(bool disposing)
         {
             // The eval board panel is disabled before anything is disposed so that it stops
-            // updating while the container tears down. This runs whether or not disposing is true.
-            if (evalBoard != null)
+            // updating while the container tears down. This runs only when disposing is true.
+            if (disposing && evalBoard != null)
                 this.evalBoard.Enabled = false; //Stop the panel from updating (some of the 4625's keep trying to update).
             if (disposing && (components != null))
             {
                 components.Dispose();
             }
 
-            // The eval board panel is disposed here even when disposing is false. It is created at
+            // The eval board panel is disposed here only when disposing is true. It is created at
             // runtime and added to Panel2, so it is not owned by the components container.
-            if (evalBoard != null)
+            if (disposing && evalBoard != null)
                 evalBoard.Dispose();
             // Base disposal runs last, after the panel it hosts has already been disabled and
             // disposed.
