@@ -21,7 +21,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Utils
             string excludeFile;
             if(Assembly.GetExecutingAssembly().TryGetPluginContent(fileName, out excludeFile))
             {
-                excludedBoards = System.IO.File.ReadAllLines(excludeFile);
+                excludedBoards = System.IO.File.ReadAllLines(excludeFile).Where(l => !string.IsNullOrWhiteSpace(l)).ToArray();
             }
         }
         public IEnumerable<string> ExcludeList
