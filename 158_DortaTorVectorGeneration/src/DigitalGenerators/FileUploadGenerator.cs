@@ -57,7 +57,7 @@ namespace DortaTor.VectorGeneration.DigitalGenerators
             for (var index = 0; index < arrayLength; index++)
             {
                 // Samples repeat cyclically when the request is longer than the loaded data.
-                generatedSamples[index] = _samples[index % _samples.Length];
+                generatedSamples[index] = _samples.Length == 0 ? 0 : _samples[index % _samples.Length];
             }
 
             return generatedSamples;
