@@ -36,7 +36,7 @@ namespace DortaTor.VectorGeneration
         {
             // The fractional part lies in [0, 1), so the result spans [-amplitude, amplitude); the
             // 0.5 shift puts sample 0 with no offset at zero.
-            var modInput = frequencyHz/sampleRateHz*nthSample + phaseOffsetRadians + 0.5;
+            var modInput = frequencyHz/sampleRateHz*nthSample + phaseOffsetRadians / (2.0*PI) + 0.5;
             return amplitudeScalar*(2.0*(modInput - Math.Floor(modInput)) - 1.0);
         }
 
@@ -148,7 +148,7 @@ namespace DortaTor.VectorGeneration
                     coherentFrequency = Math.Round(frequencyHz / sampleRateHz * frameLength) * sampleRateHz / frameLength;
                     break;
                 case SignalCoherency.CoherentWithOddNumberOfCycles:
-                    coherentFrequency = (Math.Round(frequencyHz / sampleRateHz * frameLength / 2.0) * 2.0 + 1.0) * sampleRateHz / frameLength;
+                    coherentFrequency = (Math.Floor(frequencyHz / sampleRateHz * frameLength / 2.0) * 2.0 + 1.0) * sampleRateHz / frameLength;
                     break;
                 case SignalCoherency.CoherentWithEvenNumberOfCycles:
                     coherentFrequency = Math.Round(frequencyHz / sampleRateHz * frameLength / 2.0) * 2.0 * sampleRateHz / frameLength;
