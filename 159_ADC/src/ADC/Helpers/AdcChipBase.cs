@@ -218,8 +218,8 @@ namespace ADC.Helpers
 
         private void CreateGlobalParameters()
         {
-            this.CreateVirtualParameter<decimal>("MaxRate", "MaxRate", 2500000000);
-            this.CreateVirtualParameter<decimal>("MinRate", "MinRate", 3100000000);
+            this.CreateVirtualParameter<decimal>("MaxRate", "MaxRate", 3100000000);
+            this.CreateVirtualParameter<decimal>("MinRate", "MinRate", 2500000000);
 
             this.fsParameter = this.CreateVirtualParameter<decimal>("Fs", "Fs", 3000000000);
             
@@ -376,29 +376,28 @@ namespace ADC.Helpers
                 // and ADS8 boards get 15 Gbps. The validator range is narrowed to match.
                 if (fpga.StartsWith("ADS7"))
                 {
-                    // The connected flags live on the base type and are static, so each carrier
-                    // family adjusts the limits only once per process. ChipProperties.MaxLaneRate
+                    // The connected flags live on the base type and are static, so the converter
+                    // count is forced only once per process. ChipProperties.MaxLaneRate
                     // is changed globally as well, not just for this instance.
+                    ChipProperties.MaxLaneRate = 12.5e9m;
+                    laneLineRate.SetValidatorRange(ChipProperties.MinLaneRate, ChipProperties.MaxLaneRate);
                     if (!StandardCaptureChipEx.ADS7Connected)
                     {
                         StandardCaptureChipEx.ADS7Connected = true;
 
-                        ChipProperties.MaxLaneRate = 12.5e9m;
                         // On an ADS7 carrier the ADC converter count is forced to option 0, which
                         // is one converter (channel A).
                         if (jesd_m_adc != null) 
                            { jesd_m_adc.Data = 0; }
-                        laneLineRate.SetValidatorRange(ChipProperties.MinLaneRate, ChipProperties.MaxLaneRate);
                     }
                 }
                 else if (fpga.StartsWith("ADS8"))
                 {
+                    ChipProperties.MaxLaneRate = 15e9m;
+                    laneLineRate.SetValidatorRange(ChipProperties.MinLaneRate, ChipProperties.MaxLaneRate);
                     if (!StandardCaptureChipEx.ADS8Connected)
                     {
                         StandardCaptureChipEx.ADS8Connected = true;
-
-                        ChipProperties.MaxLaneRate = 15e9m;
-                        laneLineRate.SetValidatorRange(ChipProperties.MinLaneRate, ChipProperties.MaxLaneRate);
                     }
                 }
             });
