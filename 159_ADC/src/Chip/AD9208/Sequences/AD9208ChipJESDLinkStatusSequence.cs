@@ -38,6 +38,9 @@ namespace Chip.AD9208.Sequences
                 }
             }
 
+            if (fpga is null)
+                return;
+
             // Running the FPGA's LinkState sequence first refreshes the status parameters read
             // below; if the FPGA has no such sequence, the values already held are read as they
             // stand.
