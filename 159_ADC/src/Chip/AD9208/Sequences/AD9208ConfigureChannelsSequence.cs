@@ -30,6 +30,7 @@ namespace Chip.AD9208.Sequences
         {
             Validation.ClearMessages(this, "Setting Error");
             Validation.ClearMessages(this, "Refclk Error");
+            Validation.ClearMessages(this, "JESD204B FPGA Support");
 
             var captureDevice = Context as IDataCaptureDevice;
             chip = Context as ChipBase;
