@@ -145,14 +145,14 @@ namespace DortaTor.Csa.Hardware.SdpSupport.Protocol
 
         private ValidationResult ValidateSampleCount(ConfigurationItem item)
         {
-            uint max = UInt32.MaxValue;
-            uint req = item.GetValue<uint>();
+            int max = Int32.MaxValue;
+            int req = item.GetValue<int>();
 
-            // Because req is a uint, it can never exceed UInt32.MaxValue, so only a request of 0
+            // Because req is an int, it can never exceed Int32.MaxValue, so only a request below 1
             // gets coerced, and it becomes 1.
             if(req > max || req < 1)
             {
-                return new CoercedValidationResult("Sample count must be greater than 0 (32-bits)", req < 1 ? 1U : max);
+                return new CoercedValidationResult("Sample count must be greater than 0 (32-bits)", req < 1 ? 1 : max);
             }
 
             return ValidationResult.Success;
