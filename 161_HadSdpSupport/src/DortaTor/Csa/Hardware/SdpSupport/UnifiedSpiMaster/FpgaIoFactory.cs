@@ -84,8 +84,8 @@ namespace DortaTor.Csa.Hardware.SdpSupport.UnifiedSpiMaster
         }
 
         /// <summary>
-        /// Memory access exists only for ADS7V1, ADS7V2 and SDPH1. The register driver must not be
-        /// null, because the memory driver asserts on it.
+        /// Memory access exists only for ADS7V1, ADS7V2 and SDPH1. When no register driver is
+        /// given, one is created from the controller, because the memory driver asserts on it.
         /// </summary>
         public static IFpgaMemoryIo CreateMemoryIo(IController ctrl, HsdacBlackfinFpgaMemoryIo.MemorySegment segment, IFpgaRegisterIo registerIo = null)
         {
@@ -97,7 +97,7 @@ namespace DortaTor.Csa.Hardware.SdpSupport.UnifiedSpiMaster
                 if (!ctrl.TryGetInterface(out sdpApi1.Peripherals.IFpga sdpFpga))
                     throw new Exception<ProtocolExceptionArgs>(new ProtocolExceptionArgs(), "Could not get the IFpga object!");
                 
-                return new HsdacBlackfinFpgaMemoryIo(sdpFpga, registerIo, segment);
+                return new HsdacBlackfinFpgaMemoryIo(sdpFpga, registerIo ?? Create(ctrl), segment);
             }
 
             throw new Exception<ProtocolExceptionArgs>(new ProtocolExceptionArgs(), "Unsupported Controller type");
