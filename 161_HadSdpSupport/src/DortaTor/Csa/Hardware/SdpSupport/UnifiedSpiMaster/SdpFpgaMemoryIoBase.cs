@@ -39,10 +39,19 @@ namespace DortaTor.Csa.Hardware.SdpSupport.UnifiedSpiMaster
             // The upper bound is kept at 0 or more, so an empty array still passes with index 0.
             targetIndex.AssertInRange(0, Math.Max(0L, target.Length - 1L), nameof(targetIndex));
             // The length is capped at int.MaxValue because the array overload takes an int count.
-            // The read starts at the beginning of the array, whatever targetIndex says.
+            // A read at a nonzero targetIndex goes through a temporary buffer and is copied into place.
             readLength.AssertInRange(0, Math.Min(target.Length - targetIndex, int.MaxValue), nameof(readLength));
 
-            this.SdpFpga.fpgaReadTo((int) readLength, target, parallelCommand);
+            if (targetIndex == 0)
+            {
+                this.SdpFpga.fpgaReadTo((int) readLength, target, parallelCommand);
+            }
+            else
+            {
+                var buffer = new T[readLength];
+                this.SdpFpga.fpgaReadTo((int) readLength, buffer, parallelCommand);
+                Array.Copy(buffer, 0, target, targetIndex, readLength);
+            }
         }
 
         public virtual void ReadTo(Stream target, long readLength)
