@@ -43,7 +43,8 @@ namespace HadSdpSupport.ProtocolHandlers.Spi
         /// Keyed by chip-select index, which the constants above bound to 0 through 15. Each index
         /// maps to at most one settings object, but one settings object may sit under several keys.
         /// </summary>
-        private IDictionary<int, SpiPeripheralSettings> peripheralSettingsRegistry;
+        private IDictionary<int, SpiPeripheralSettings> peripheralSettingsRegistry =
+            new Dictionary<int, SpiPeripheralSettings>();
         /// <summary>
         /// Holds either the Disable or the Enable state of the interface.
         /// </summary>
