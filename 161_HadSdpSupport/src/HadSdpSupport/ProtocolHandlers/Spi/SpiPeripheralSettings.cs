@@ -8,8 +8,8 @@ namespace HadSdpSupport.ProtocolHandlers.Spi
     public class SpiPeripheralSettings
     {
         /// <summary>
-        /// Connection is not encoded by GetPeripheralSettingsControlWord below, even though
-        /// SpiConnection.ThreeWire carries its own value of 128.
+        /// Connection is encoded by GetPeripheralSettingsControlWord below, matching
+        /// SpiConnection.ThreeWire, which carries its own value of 128.
         /// </summary>
         private SpiConnection connection;
         private SpiClockPhase clockPhase;
@@ -87,6 +87,11 @@ namespace HadSdpSupport.ProtocolHandlers.Spi
             {
                 // 0x40 matches SpiClockMode.Burst = 64.
                 controlWord = controlWord | 0x00000040;
+            }
+            if (this.connection == SpiConnection.ThreeWire)
+            {
+                // 0x80 matches SpiConnection.ThreeWire = 128.
+                controlWord = controlWord | 0x00000080;
             }
             if (this.chipSelectPolarity == SpiChipSelectPolarity.ActiveHigh)
             {
