@@ -72,9 +72,9 @@ namespace DortaTor.Vector.Scripting
 					case ScriptParameterType.Int32:
 						return Int32.Parse( s, NumberStyles.Integer, CultureInfo.InstalledUICulture );
 					case ScriptParameterType.Single:
-						return Single.Parse( s, CultureInfo.InstalledUICulture );
+						return Single.Parse( s, CultureInfo.InvariantCulture );
 					case ScriptParameterType.Double:
-						return Double.Parse( s, CultureInfo.InstalledUICulture );
+						return Double.Parse( s, CultureInfo.InvariantCulture );
 					default:
 						throw new ArgumentException( "ScriptParameterType is not valid." );
 				}
@@ -110,9 +110,9 @@ namespace DortaTor.Vector.Scripting
 					case ScriptParameterType.Int32:
 						return Int32.Parse( s, numStyle, CultureInfo.InstalledUICulture );
 					case ScriptParameterType.Single:
-						return Single.Parse( s, numStyle, CultureInfo.InstalledUICulture );
+						return ( numStyle & NumberStyles.AllowHexSpecifier ) != 0 ? (Single)Int64.Parse( s, numStyle, CultureInfo.InstalledUICulture ) : Single.Parse( s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InstalledUICulture );
 					case ScriptParameterType.Double:
-						return Double.Parse( s, numStyle, CultureInfo.InstalledUICulture );
+						return ( numStyle & NumberStyles.AllowHexSpecifier ) != 0 ? (Double)Int64.Parse( s, numStyle, CultureInfo.InstalledUICulture ) : Double.Parse( s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InstalledUICulture );
 					default:
 						throw new ArgumentException( "ScriptParameterType is not valid." );
 				}
@@ -182,13 +182,13 @@ namespace DortaTor.Vector.Scripting
 						return string.Empty;
 					case ScriptParameterType.Hex:
 					case ScriptParameterType.Byte:
-						return Byte.Parse( obj.ToString(), NumberStyles.Integer, CultureInfo.InstalledUICulture ).ToString( "X2", CultureInfo.InstalledUICulture );
+						return Byte.Parse( obj.ToString(), obj is string ? numStyle : NumberStyles.Integer, CultureInfo.InstalledUICulture ).ToString( "X2", CultureInfo.InstalledUICulture );
 					case ScriptParameterType.Boolean:
 						return Boolean.Parse( obj.ToString() ).ToString( CultureInfo.InstalledUICulture );
 					case ScriptParameterType.Int16:
-						return Int16.Parse( obj.ToString(), NumberStyles.Integer, CultureInfo.InstalledUICulture ).ToString( CultureInfo.InstalledUICulture );
+						return Int16.Parse( obj.ToString(), NumberStyles.Integer, CultureInfo.InstalledUICulture ).ToString( ( numStyle & NumberStyles.AllowHexSpecifier ) != 0 ? "X" : "G", CultureInfo.InstalledUICulture );
 					case ScriptParameterType.Int32:
-						return Int32.Parse( obj.ToString(), NumberStyles.Integer, CultureInfo.InstalledUICulture ).ToString( CultureInfo.InstalledUICulture );
+						return Int32.Parse( obj.ToString(), NumberStyles.Integer, CultureInfo.InstalledUICulture ).ToString( ( numStyle & NumberStyles.AllowHexSpecifier ) != 0 ? "X" : "G", CultureInfo.InstalledUICulture );
 					case ScriptParameterType.Single:
 						return Single.Parse( obj.ToString(), CultureInfo.InstalledUICulture ).ToString( CultureInfo.InstalledUICulture );
 					case ScriptParameterType.Double:
