@@ -37,8 +37,8 @@ namespace DortaTor.Vector.Scripting.Expression
 
             reVar = new Regex(var);
             reAddSub = new Regex(num + @"\s*([-+])\s*" + num);
-            reMulDiv = new Regex(num + @"\s*([/*])\s*" + num);
-            rePower = new Regex(num + @"\s*(\^)\s*" + num);
+            reMulDiv = new Regex(@"(?<![\d\" + dec + @")]\s*)" + num + @"\s*([/*])\s*" + num);
+            rePower = new Regex(@"(?<![\d\" + dec + @")]\s*)" + num + @"\s*(\^)\s*" + num);
             // Drops a plus that follows an operator, so "2*+3" becomes "2*3".
             rePlus = new Regex(@"([-+/*^])\s*\+");
             // Two minus signs, even with spaces between them, become one plus, so "5- -3" becomes
@@ -241,7 +241,7 @@ namespace DortaTor.Vector.Scripting.Expression
             }
             exp = exp.TrimEnd('|');
 
-            return new Regex(@"\s*(" + exp + @")\s*", RegexOptions.IgnoreCase);
+            return new Regex(@"\s*(?<!\w)(" + exp + @")(?!\w)\s*", RegexOptions.IgnoreCase);
         }
 
         /// <summary>
