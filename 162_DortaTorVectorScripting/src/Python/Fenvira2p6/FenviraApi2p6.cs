@@ -103,7 +103,7 @@ namespace DortaTor.Vector.Scripting.Python.Fenvira2p6
 		public static extern int PyObject_SetAttrString(System.IntPtr o, System.IntPtr attr_name, System.IntPtr v);
 
 		[DllImport(LibraryName, CallingConvention = CallingConvention.Cdecl)]
-		public static extern System.IntPtr PyObject_DelAttr(System.IntPtr o, System.IntPtr attr_name);
+		public static extern int PyObject_DelAttr(System.IntPtr o, System.IntPtr attr_name);
 
 		[DllImport(LibraryName, CallingConvention = CallingConvention.Cdecl)]
 		public static extern int PyObject_DelAttrString(System.IntPtr o, System.IntPtr attr_name);

@@ -476,7 +476,7 @@ namespace DortaTor.Vector.Scripting.Python.Fenvira2p6
 			return p_int_result;
 		}
 
-		IntPtr IPyObjectApi.PyObject_DelAttr(IntPtr o, IntPtr attr_name)
+		Int32 IPyObjectApi.PyObject_DelAttr(IntPtr o, IntPtr attr_name)
 		{
 			return FenviraApi2p6.PyObject_DelAttr(o, attr_name);
 		}

@@ -15,7 +15,7 @@ namespace DortaTor.Vector.Scripting.Python._ApiInterfaces
         IntPtr PyObject_GetAttrString(IntPtr o, string attr_name);
         int PyObject_SetAttr(IntPtr o, IntPtr attr_name, IntPtr v);
         int PyObject_SetAttrString(IntPtr o, string attr_name, IntPtr v);
-        IntPtr PyObject_DelAttr(IntPtr o, IntPtr attr_name);
+        int PyObject_DelAttr(IntPtr o, IntPtr attr_name);
         int PyObject_DelAttrString(IntPtr o, string attr_name);
         /// <summary>
         /// Returns a new reference that the caller must release.
