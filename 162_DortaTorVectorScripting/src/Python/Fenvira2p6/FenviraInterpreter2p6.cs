@@ -379,9 +379,9 @@ namespace DortaTor.Vector.Scripting.Python.Fenvira2p6
 
 		internal override object GetApiInterface(Type apiType)
 		{
-			// Convert.ChangeType only succeeds when the interpreter itself implements apiType, and
-			// it throws InvalidCastException for any other interface.
-			return System.Convert.ChangeType(this, apiType);
+			// The interpreter itself is returned when it implements apiType; for any other type
+			// Convert.ChangeType throws InvalidCastException.
+			return apiType.IsInstanceOfType(this) ? this : System.Convert.ChangeType(this, apiType);
 		}
 
 		#endregion
@@ -842,9 +842,8 @@ namespace DortaTor.Vector.Scripting.Python.Fenvira2p6
 			if (!IntPtr.Zero.Equals(ptr))
 			{
 				String name = Marshal.PtrToStringAnsi(ptr);
-				// The returned pointer is released with FreeCoTaskMem after copying, so the native
-				// export has to allocate it with the COM task allocator.
-				Marshal.FreeCoTaskMem(ptr);
+				// The returned pointer is owned by the module object, so the text is copied and
+				// the pointer is not released here.
 				return name;
 			}
 
@@ -861,7 +860,6 @@ namespace DortaTor.Vector.Scripting.Python.Fenvira2p6
 			if (!IntPtr.Zero.Equals(ptr))
 			{
 				String file_name = Marshal.PtrToStringAnsi(ptr);
-				Marshal.FreeCoTaskMem(ptr);
 				return file_name;
 			}
 
