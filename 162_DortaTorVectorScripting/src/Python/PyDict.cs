@@ -56,7 +56,12 @@ namespace DortaTor.Vector.Scripting.Python
 
         public void Remove(string key)
         {
-            (Interpreter as IPyDictApi).PyDict_DelItemString(Ptr, key);
+            // A missing key leaves the dict unchanged, as IDictionary.Remove does, and sets no
+            // Python error.
+            if ((Interpreter as IPyDictApi).PyDict_GetItemString(Ptr, key) != IntPtr.Zero && (Interpreter as IPyDictApi).PyDict_DelItemString(Ptr, key) == -1)
+            {
+                Interpreter.ThrowLastError();
+            }
         }
 
         public bool IsReadOnly
@@ -90,7 +95,10 @@ namespace DortaTor.Vector.Scripting.Python
 
         public void Remove(object key)
         {
-            (Interpreter as IPyDictApi).PyDict_DelItem(Ptr, (key as PyObject).Ptr);
+            if (Contains(key) && (Interpreter as IPyDictApi).PyDict_DelItem(Ptr, (key as PyObject).Ptr) == -1)
+            {
+                Interpreter.ThrowLastError();
+            }
         }
 
         /// <summary>
@@ -123,7 +131,10 @@ namespace DortaTor.Vector.Scripting.Python
 
         public void Add(object key, object value)
         {
-            (Interpreter as IPyDictApi).PyDict_SetItem(Ptr, (key as PyObject).Ptr, (value as PyObject).Ptr);
+            if ((Interpreter as IPyDictApi).PyDict_SetItem(Ptr, (key as PyObject).Ptr, (value as PyObject).Ptr) == -1)
+            {
+                Interpreter.ThrowLastError();
+            }
         }
 
         public ICollection Keys
