@@ -211,8 +211,11 @@ namespace DortaTor.Vector.Scripting.Python
         /// </summary>
         public void Clear()
         {
-            // Recreate this list object.
-            SetPtr(((IPyListApi)Interpreter).PyList_New(0), true);
+            // Delete all items in place so every reference to this list sees it emptied.
+            if (((IPyListApi)Interpreter).PyList_SetSlice(Ptr, 0, Count, IntPtr.Zero) != 0)
+            {
+                Interpreter.ThrowLastError();
+            }
         }
 
         /// <summary>
@@ -222,8 +225,9 @@ namespace DortaTor.Vector.Scripting.Python
         /// <returns>The first position of the given value.</returns>
         public int IndexOf(object value)
         {
-            // On no match PySequence_Index returns -1 and leaves a Python error set, which is not
-            // cleared here.
+            // A missing value returns -1 before PySequence_Index is called, so no Python error is set.
+            if (!Contains(value))
+                return -1;
             return ((IPySequenceApi)Interpreter).PySequence_Index(Ptr, (value as PyObject).Ptr);
         }
 
@@ -234,11 +238,11 @@ namespace DortaTor.Vector.Scripting.Python
         /// <returns>The list index at which the given value is placed.</returns>
         public int Add(object value)
         {
-            // PyList_Append does not steal the reference. The returned index is the first equal
-            // element, which may come before the new item when duplicates exist.
+            // PyList_Append does not steal the reference. The returned index is the position of
+            // the newly appended item at the end of the list.
             if (((IPyListApi)Interpreter).PyList_Append(Ptr, (value as PyObject).Ptr) == 0)
             {
-                return IndexOf(value);
+                return Count - 1;
             }
             Interpreter.ThrowLastError();
             return -1;
