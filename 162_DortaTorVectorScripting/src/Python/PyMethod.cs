@@ -222,8 +222,11 @@ namespace DortaTor.Vector.Scripting.Python
             }
             else
             {
-                throw new PyException(String.Format("Return value count ({0}) does not match the number of return values ({1}) from Python method \"{2}.{3}\".",
-                    retCount, pyretvals.Count, ModuleName, Name));
+                string msg = String.Format("Return value count ({0}) does not match the number of return values ({1}) from Python method \"{2}.{3}\".",
+                    retCount, pyretvals.Count, ModuleName, Name);
+                pyargs.Dispose();
+                pyretvals.Dispose();
+                throw new PyException(msg);
             }
 
             pyargs.Dispose();
