@@ -318,6 +318,7 @@ namespace DortaTor.Vector.Scripting.Python
                                     // Insert and Add do not steal references, so the list and the
                                     // method wrapper each hold one.
                                     methods.Insert(i, method);
+                                    method.Dispose();
                                     method = null;
                                     break;
                                 }
@@ -326,6 +327,10 @@ namespace DortaTor.Vector.Scripting.Python
                             {
                                 methods.Add(method);
                             }
+                        }
+                        if (method != null)
+                        {
+                            method.Dispose();
                         }
                     }
                     id.Dispose();
