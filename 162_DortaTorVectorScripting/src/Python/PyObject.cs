@@ -104,6 +104,10 @@ namespace DortaTor.Vector.Scripting.Python
             {
                 CleanUp();
             }
+            else if (IsNewRef && new_ref)
+            {
+                Interpreter.Py_DecRef(ptr);
+            }
             Ptr = ptr;
             IsNewRef = new_ref;
         }
