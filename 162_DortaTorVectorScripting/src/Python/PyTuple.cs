@@ -67,13 +67,10 @@ namespace DortaTor.Vector.Scripting.Python
             {
                 PyObject pyValue = value as PyObject;
                 int res = ((IPyTupleApi)Interpreter).PyTuple_SetItem(Ptr, index, pyValue.Ptr);
-                if (res == 0)
-                {
-                    // PyTuple_SetItem steals the reference even on failure, but ownership is only
-                    // dropped here on success.
-                    pyValue.StealRef();
-                }
-                else
+                // PyTuple_SetItem steals the reference even on failure, so ownership is
+                // dropped here in both cases.
+                pyValue.StealRef();
+                if (res != 0)
                 {
                     Interpreter.ThrowLastError();
                 }
