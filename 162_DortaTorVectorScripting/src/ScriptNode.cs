@@ -275,12 +275,16 @@ namespace DortaTor.Vector.Scripting
 							// Strip off the object name from the command name
 							nameAttribute.Value = this.reObject.Replace( commandName, string.Empty );
 
-							// Run the requested command on the command node and return its response node
-							XmlNode response = node.RunXmlCommand( doc, command_node );
-
-							// Replace the original object name back in the original command
-							nameAttribute.Value = commandName;
-							return response;
+							try
+							{
+								// Run the requested command on the command node and return its response node
+								return node.RunXmlCommand( doc, command_node );
+							}
+							finally
+							{
+								// Replace the original object name back in the original command
+								nameAttribute.Value = commandName;
+							}
 						}
 					}
 					throw new ScriptException( ScriptExceptionCode.Object, "Exception: Invalid command; Object '" + strObject + "' not found.", null );
