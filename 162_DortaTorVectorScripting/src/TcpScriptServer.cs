@@ -76,6 +76,8 @@ namespace DortaTor.Vector.Scripting
 		private void _ProcessClient()
 		{
 			Socket s = listener.AcceptSocket();
+			try
+			{
 			if ( s.Connected )
 			{
 				string command, response;
@@ -107,7 +109,15 @@ namespace DortaTor.Vector.Scripting
 				// Close this delicate TCP stream
 				streamToClient.Close();
 			}
-			s.Close();
+			}
+			catch ( Exception )
+			{
+				// Drop this client and keep accepting others
+			}
+			finally
+			{
+				s.Close();
+			}
 		}
 
 		/// <summary>
