@@ -45,14 +45,14 @@ namespace DortaTor.Vector.Scripting
 			{
 				// Perform these actions in the case of an inquiry or configuration request
 				// Also supports OEM requirement of requiring the "ID?" containing the name and version information
-				if ( command.Substring( 0, 3 ) == "ID?" )
+				if ( command.StartsWith( "ID?", StringComparison.Ordinal ) )
 				{
 					message = "ID?";
                     command_node = command_doc.CreateElement( "id" );
                     command_node.SetAttribute("name", Config.Name);
                     command_node.SetAttribute("version", Config.Version);					
 				}
-				else if ( command.Substring( 0, 7 ) == "CONFIG?" )
+				else if ( command.StartsWith( "CONFIG?", StringComparison.Ordinal ) )
 				{
 					message = "CONFIG?";
 					command_node = (XmlElement)Config.ToXmlNode( command_doc );
