@@ -340,7 +340,15 @@ namespace DortaTor.Csa.Hardware.DeviceApiSupport
 				{
 					// Only the outermost lock connects, because a connection already open by an
 					// outer holder is reused.
-					platformProvider.Connect();
+					try
+					{
+						platformProvider.Connect();
+					}
+					catch
+					{
+						Monitor.Exit(this);
+						throw;
+					}
 
 					if (!platformProvider.IsConnected)
 					{
