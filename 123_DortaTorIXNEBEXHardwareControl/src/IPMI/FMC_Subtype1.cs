@@ -116,9 +116,9 @@ namespace DortaTor.IPMI
             {
                 // Read the addresses
                 List<int> Addresses = new List<int>();
-                // Characters below '/' are addresses offset by 32, so a ' ' stands for address 0.
-                // Reads continue until a name character appears.
-                while (data[j] < '/')
+                // Characters up to '/' are addresses offset by 32, so a ' ' stands for address 0
+                // and a '/' for 15. Reads continue until a name character appears.
+                while (data[j] <= '/')
                 {
                     Addresses.Add(data[j++] - 32);
                 }
@@ -157,9 +157,8 @@ namespace DortaTor.IPMI
         {
             foreach (I2CDeviceDefinition i in _I2CDevices)
             {
-                // The compare is case-sensitive against the uppercased stored name, so a lowercase
-                // name adds a second device.
-                if (i.Name == Name)
+                // The name is uppercased before the compare, so case does not matter.
+                if (i.Name == Name.ToUpper())
                 {
                     foreach (int j in i.Addresses)
                     {
@@ -190,7 +189,7 @@ namespace DortaTor.IPMI
             I2CDeviceDefinition i = null;
             foreach (I2CDeviceDefinition j in _I2CDevices)
             {
-                if (j.Name == Name)
+                if (Name != null && j.Name == Name.ToUpper())
                 {
                     i = j;
                     break;
