@@ -88,8 +88,8 @@ namespace DortaTor.IPMI
         #endregion
         #region Protected Methods
         /// <summary>
-        /// DataChanged is raised only from setters that call this method. Standby, OutputNumber and
-        /// EndOfList change nothing without raising it.
+        /// DataChanged is raised only from setters that call this method. EndOfList changes the data
+        /// without raising it.
         /// </summary>
         internal void FireDataChanged()
         {
@@ -159,7 +159,7 @@ namespace DortaTor.IPMI
         public bool Standby
         {
             get { return _Standby; }
-            set { _Standby = value; }
+            set { _Standby = value; FireDataChanged(); }
         }
         /// <summary>
         /// Output Number
@@ -168,7 +168,7 @@ namespace DortaTor.IPMI
         public int OutputNumber
         {
             get { return _OutputNumber; }
-            set { _OutputNumber = value; }
+            set { _OutputNumber = value; FireDataChanged(); }
         }
         /// <summary>
         /// Nominal Voltage (in Volts)
@@ -180,9 +180,9 @@ namespace DortaTor.IPMI
             get { return _NominalVoltage / 100.0; }
             set
             {
-                // Stored in 10 mV steps, with fractions truncated. For example, 3.3 V gives 329 or
-                // 330 depending on floating-point rounding, and the range is 0 to 655.35 V.
-                int i = (int)(value * 100);
+                // Stored in 10 mV steps, rounded to the nearest step. For example, 3.3 V gives
+                // 330, and the range is 0 to 655.35 V.
+                int i = (int)Math.Round(value * 100);
                 if ((i > 0xFFFF) || (i < 0))
                     throw new ArgumentOutOfRangeException();
                 _NominalVoltage = i;
