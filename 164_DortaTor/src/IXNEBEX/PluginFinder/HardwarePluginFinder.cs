@@ -79,6 +79,7 @@ namespace DortaTor.IXNEBEX.PluginFinder
             }
             catch (Exception ex)
             {
+                found_interfaces.Clear();
                 throw new System.Exception("FindHardwarePlugins Failed", ex);
             }
         }
