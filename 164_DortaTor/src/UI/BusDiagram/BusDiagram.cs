@@ -125,6 +125,10 @@ namespace DortaTor.UI.BusDiagram
                 startX = chMargin.Left + maxChannelLabelWidth + chMargin.Right + chMargin.Left;
             }
 
+            // Rightmost end (Start + Length) of any transition on any channel, in pixels
+            // relative to startX; used only for auto-sizing.
+            int channelMaxX = 0;
+
             //Process all Channels
             for (int j = 0; j < channels.Count; j++)
             {
@@ -137,10 +141,6 @@ namespace DortaTor.UI.BusDiagram
                 {
                     e.Graphics.DrawString(channels[j].Text, channelLabelFont, Brushes.Black, (float)chMargin.Left, (float)curChTop);
                 }
-
-                // Rightmost end (Start + Length) of any transition on this channel, in pixels
-                // relative to startX; used only for auto-sizing.
-                int channelMaxX = 0;
 
                 // print all transitions
                 for (int i = 0; i < channels[j].Transistions.Count; i++)
@@ -168,8 +168,10 @@ namespace DortaTor.UI.BusDiagram
                         case SingleTransition.BusValues.HiZ:
                             // HiZ is drawn as a 4-pixel-wide line along the middle of the row, so
                             // it stands out from the high and low rails.
-                            e.Graphics.DrawLine(new Pen(transistionPen.Color, 4), startX + channels[j].Transistions[i].Start, curChTop + chHeight / 2,
+                            Pen hiZPen = new Pen(transistionPen.Color, 4);
+                            e.Graphics.DrawLine(hiZPen, startX + channels[j].Transistions[i].Start, curChTop + chHeight / 2,
                                 startX + channels[j].Transistions[i].Start + channels[j].Transistions[i].Length, curChTop + chHeight / 2);
+                            hiZPen.Dispose();
                             break;
                         case SingleTransition.BusValues.BusCross:
                             e.Graphics.DrawLine(linePen, startX + channels[j].Transistions[i].Start, curChTop,
@@ -218,9 +220,10 @@ namespace DortaTor.UI.BusDiagram
                     if (channels[j].Transistions[i].Start + channels[j].Transistions[i].Length > channelMaxX)
                         channelMaxX = channels[j].Transistions[i].Start + channels[j].Transistions[i].Length;
 
+                    transistionPen.Dispose();
                 }
-                // Runs once per channel inside the loop, so the width set by the last channel wins
-                // under GrowAndShrink, while the other mode only ever grows the control. Setting
+                // Runs once per channel inside the loop; under GrowAndShrink the width covers the
+                // widest channel seen so far, while the other mode only ever grows the control. Setting
                 // Width or Height here can trigger another paint.
                 if (AutoSize)
                 {
@@ -243,6 +246,11 @@ namespace DortaTor.UI.BusDiagram
                     }
                 }
             }
+
+            linePen.Dispose();
+            dottedLinePen.Dispose();
+            channelLabelFont.Dispose();
+            transitionLabelFont.Dispose();
         }
 
         protected override void Dispose(bool disposing)
