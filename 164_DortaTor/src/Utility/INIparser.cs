@@ -124,16 +124,16 @@ namespace DortaTor.Utility
             /// <param name="text">Text to be parsed</param>
             internal void AddKeyValue(string text)
             {
-                // Only the part after the first '=' is kept; "a=b=c" stores "b" for key "a". Keys
-                // and values are not trimmed, so "a = b" stores key "a " and value " b".
-                string[] keyvalpair = text.Split(new char[] { '=' });
+                // Everything after the first '=' is the value; "a=b=c" stores "b=c" for key "a". Spaces
+                // around the '=' are dropped, so "a = b" stores key "a" and value "b".
+                string[] keyvalpair = text.Split(new char[] { '=' }, 2);
                 if (keyvalpair.Length < 2)
                 {
                     // Lines without '=' (including comment-only lines) add nothing.
                     return;
                 }
                 // A key repeated within one section makes Hashtable.Add throw.
-                vals.values.Add(keyvalpair[0], keyvalpair[1]);
+                vals.values.Add(keyvalpair[0].TrimEnd(), keyvalpair[1].TrimStart());
             }
         }
 
