@@ -98,7 +98,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9148
             device.RunIfType((IDPGControllerDevice d) =>
             {
                 bool visible = d.SynchronizationMode != SynchronizationMode.Slave;
-                button_pause.Visible = visible;
+                button_pause.Visible = visible && lvdsInterface is IConverterInterfaceIxnebexExtended;
                 button_play.Visible = visible;
                 button_stop.Visible = visible;
             });
@@ -193,7 +193,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9148
             }
             else
             {
-                button_pause.Visible = true;
+                button_pause.Visible = lvdsInterface is IConverterInterfaceIxnebexExtended;
                 button_play.Visible = true;
                 button_stop.Visible = true;
             }
@@ -267,6 +267,12 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9148
         /// </summary>
         private void device_DownloadDataVectorError(Exception ex)
         {
+            if (InvokeRequired)
+            {
+                Invoke(new Action(() => { device_DownloadDataVectorError(ex); }));
+                return;
+            }
+
             Cursor = Cursors.Default;
             Trace.WriteLine(ex);
             MessageBox.Show("An error occured while attempting to download the data vector:\n\n" + ex.Message + "\n\nMany errors can be resolved by re-selecting the Port Configuration of the IXNEBEX, or by power-cycling the IXNEBEX.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -412,10 +418,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9148
                 {
                     lvdsInterface.LVDSPortWidth = LVDSPortWidth.Bit16;
                     // Two Port Mode puts vectors 1 and 2 on row 0 and vectors 3 and 4 on row 1,
-                    // interleaved sample by sample. The column count is the longer of the two
-                    // pairs' combined lengths. For example, 128-sample vectors 1 and 2 give 256
+                    // interleaved sample by sample. The column count is twice the longest vector's
+                    // length. For example, 128-sample vectors 1 and 2 give 256
                     // columns laid out as I0,Q0,I1,Q1 and so on.
-                    int[,] data = new int[2, Math.Max(dataI.Length + dataQ.Length, dataI2.Length + dataQ2.Length)];
+                    int[,] data = new int[2, Math.Max(Math.Max(dataI.Length, dataQ.Length), Math.Max(dataI2.Length, dataQ2.Length)) * 2];
                     // The loop advances i by 2 and j by 1 per pass, so each pass writes one sample
                     // from each vector into columns i and i+1. Any vector shorter than the pass
                     // count is padded with 0.
