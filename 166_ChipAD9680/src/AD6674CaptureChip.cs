@@ -452,19 +452,18 @@ namespace Chip.AD9680
                     var desiredChipAppMode = source.GetFirst<int>();
                     
                     // Modes 7 and 8 hide the NSR/VDR controls and select index 4, the reserved
-                    // entry. Every other mode shows them and selects DDC 0. The first SetFirst
-                    // goes to ddc_select and the second to ddc_visible; with the types as written,
-                    // the bool and the int look swapped.
+                    // entry. Every other mode shows them and selects DDC 0. Each value is set on
+                    // its own target by unique id.
                     if (desiredChipAppMode == 7 ||
                         desiredChipAppMode == 8)
                     {
-                        target.SetFirst(false);
-                        target.SetFirst((int)4);
+                        target.SetData(nsr_ddc_visible.UniqueId, false);
+                        target.SetData(ddc_sel.UniqueId, (int)4);
                     }
                     else
                     {
-                        target.SetFirst(true);
-                        target.SetFirst((int)0);
+                        target.SetData(nsr_ddc_visible.UniqueId, true);
+                        target.SetData(ddc_sel.UniqueId, (int)0);
                     }
                 }
                )
