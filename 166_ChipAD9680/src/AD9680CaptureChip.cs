@@ -554,9 +554,12 @@ namespace Chip.AD9680
 
             if (GlobalCaptureSettings.TryGetParameter("iscomplex", out parameterOfInterest)){
                 InternalParameterBindings.CreateBinding(parameterOfInterest,
-                    Parameters["chip_i_only"],
+                    new IDeviceParameter[]{
+                        Parameters["chip_i_only"],
+                        chipAppMode
+                    },
                     new ActionConverter((provider, consumer) => {
-                        var chip_i_only = provider.GetFirst<int>();
+                        var chip_i_only = provider.GetData<int>("chip_i_only");
                         // Data is treated as complex only when a DDC mode is active and I-only is
                         // off. Full-bandwidth mode is always real.
                         var dualIsComplex = chipAppMode.Data != 0 && chip_i_only == 0;
