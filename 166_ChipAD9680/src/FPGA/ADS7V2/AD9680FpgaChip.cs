@@ -100,9 +100,9 @@ namespace Chip.AD9680.FPGA.ADS7V2
 
                         double v2;
                         int data_type;
-                        // Inside a binding, values are read under the prefix plus the parameter
-                        // name, not under the plain name.
-                        if (provider.GetData<bool>(VirtualParameterPrefix + StandardCaptureParameters["iscomplex"].Name))
+                        // Inside a binding, values are read under the parameter's unique id (the
+                        // prefix plus the id), not under its display name.
+                        if (provider.GetData<bool>(StandardCaptureParameters["iscomplex"].UniqueId))
                         {
                             // The register holds the converter count minus one, and complex data
                             // halves it. For example, m = 3 gives 4 converters, or 2 when complex.
