@@ -131,9 +131,12 @@ namespace DortaTor.Csa.Hardware.VirtualSupport.Protocol
                 {
                     this.isLoaded = false;
                     // The flag is set to false before rethrowing so a failed sequence never leaves
-                    // a stale true result; even a sequence that succeeds does not set the flag to
-                    // true here.
+                    // a stale true result; a sequence that succeeds sets the flag to true.
                     sequence.TryThrow();
+                }
+                else
+                {
+                    this.isLoaded = true;
                 }
             }
         }
