@@ -123,10 +123,12 @@ namespace DortaTor.Csa.Hardware.VirtualSupport {
                 unk.SetInfoDescription(@"Unknown Daughterboard, plugin not found!");
                 // The connector is made to pair with src, so the unknown board can still be
                 // connected by the wiring loop.
-                unk.MakeConnector(src, ConnectorDirection.Target);
+                if (src != null) {
+                    unk.MakeConnector(src, ConnectorDirection.Target);
+                }
 
                 retVal = unk;
-                LoadPluginValidationProvider.AddMessage(src.ParentComponent.Info.ComponentId, ValidationMessageType.MissingKey, ValidationMessageCode.MissingRequiredItem, @"Daughter Board with ID " + dgtrId + " could not be found in the Board Repository");
+                LoadPluginValidationProvider.AddMessage(src != null ? src.ParentComponent.Info.ComponentId : dgtrId, ValidationMessageType.MissingKey, ValidationMessageCode.MissingRequiredItem, @"Daughter Board with ID " + dgtrId + " could not be found in the Board Repository");
             }
 
             return retVal;
