@@ -68,7 +68,13 @@ namespace DortaTor.Csa.Hardware.VirtualSupport {
 
             // Runs before the handler manager is created and throws if the subsystem cannot be
             // built, so construction fails for a bad configuration.
-            SetSystemInfo();
+            try {
+                SetSystemInfo();
+            }
+            catch {
+                this.appLockObj.Close();
+                throw;
+            }
             this.handlerManager = new ProtocolHandlerManager(this, @"Hardware.VirtualSupport", broker, SupportedHandlers);
 
             this.DefaultMilliTimeout = 1000;
