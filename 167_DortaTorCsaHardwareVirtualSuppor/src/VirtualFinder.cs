@@ -48,7 +48,14 @@ namespace DortaTor.Csa.Hardware.VirtualSupport {
                         // Subscribed before Setup, so attachment changes made during Setup are
                         // already passed on to the controller list.
                         controller.AttachmentStateChanged += this.HandleAttachmentEvent;
-                        virtualizerExtensionPoint.Setup(controller);
+                        try {
+                            virtualizerExtensionPoint.Setup(controller);
+                        }
+                        catch {
+                            controller.AttachmentStateChanged -= this.HandleAttachmentEvent;
+                            Detach(controller);
+                            throw;
+                        }
                         boardControllers.Add(boardInfo, controller);
                     }
                     return controller;
