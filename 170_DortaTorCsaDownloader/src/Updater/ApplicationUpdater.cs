@@ -311,6 +311,7 @@ namespace DortaTor.Csa.Downloader.Updater
           {
             // Make sure the installer had time to wrap up
             setupProcess?.WaitForExit(2000);
+            setupProcess?.Dispose();
 
             // Remove the update director files
             FileSystem.DeleteFile(updateDirector, ExceptionAction.Log);
@@ -333,8 +334,11 @@ namespace DortaTor.Csa.Downloader.Updater
 
               CancelDownload();
 
-              checkTimer.Dispose();
-              checkTimer = null;
+              lock (lockObject)
+              {
+                checkTimer.Dispose();
+                checkTimer = null;
+              }
 
               FileSystem.DeleteFile(Path.Combine(DownloadPath, "UpdateDirector.exe"), ExceptionAction.Log);
             }
@@ -380,7 +384,8 @@ namespace DortaTor.Csa.Downloader.Updater
 
             File.Copy(
                 Path.Combine(ApplicationDataPathSettings.ExecutableFolderPath, "UpdateDirector.exe"),
-                updateDirectorFullPath);
+                updateDirectorFullPath,
+                true);
             return updateDirectorFullPath;
         }
 
@@ -608,9 +613,12 @@ namespace DortaTor.Csa.Downloader.Updater
 
         private void StartTimer()
         {
-            checkTimer.Change(
-                TimeSpan.FromMinutes(CheckInterval),
-                TimeSpan.FromMinutes(CheckInterval));
+            lock (lockObject)
+            {
+                checkTimer?.Change(
+                    TimeSpan.FromMinutes(CheckInterval),
+                    TimeSpan.FromMinutes(CheckInterval));
+            }
         }
 
         /// <summary>
@@ -618,7 +626,10 @@ namespace DortaTor.Csa.Downloader.Updater
         /// </summary>
         private void StopTimer()
         {
-            checkTimer.Change(-1, -1); // Stop the timer
+            lock (lockObject)
+            {
+                checkTimer?.Change(-1, -1); // Stop the timer
+            }
         }
     }
 }
