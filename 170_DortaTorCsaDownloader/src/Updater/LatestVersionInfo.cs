@@ -41,7 +41,7 @@ namespace DortaTor.Csa.Downloader.Updater
             }
 
             // Ignore the revision number
-            Version = new Version(latestV.Major, latestV.Minor, latestV.Build);
+            Version = new Version(latestV.Major, latestV.Minor, Math.Max(latestV.Build, 0));
             FullInstallFileName = GetValue(lines, "Full");
             MinimalInstallFileName = GetValue(lines, "Minimal");
 
