@@ -254,6 +254,7 @@ namespace DortaTor.Csa.Downloader.Updater
                     {
                         // wait for the process to exit and release filesystem locks on files and do other cleanup - than notify the status
                         updateProcess?.WaitForExit(2000);
+                        updateProcess?.Dispose();
                         director.DeleteFile();
                         this.NotifyStatus(UpdateStatus.InstallFailed);
                     }
@@ -423,12 +424,36 @@ namespace DortaTor.Csa.Downloader.Updater
 
         private void StartTimer()
         {
-            this.checkTimer.Change(TimeSpan.FromMinutes(this.CheckInterval), TimeSpan.FromMinutes(this.CheckInterval));
+            var timer = this.checkTimer;
+            if (timer == null)
+            {
+                return;
+            }
+
+            try
+            {
+                timer.Change(TimeSpan.FromMinutes(this.CheckInterval), TimeSpan.FromMinutes(this.CheckInterval));
+            }
+            catch (ObjectDisposedException)
+            {
+            }
         }
 
         private void StopTimer()
         {
-            this.checkTimer.Change(-1, -1);
+            var timer = this.checkTimer;
+            if (timer == null)
+            {
+                return;
+            }
+
+            try
+            {
+                timer.Change(-1, -1);
+            }
+            catch (ObjectDisposedException)
+            {
+            }
         }
     }
 }
