@@ -58,6 +58,8 @@ namespace DortaTor.Csa.Downloader
                     var timeoutInSeconds = ConfigurationManager.AppSettings["DownloadTimeoutInSeconds"].SafeCast(60);
                     if (!this.downloadProcess.WaitForExit(1000 * timeoutInSeconds))
                     {
+                        this.CancelDownload();
+                        this.downloadProcess.WaitForExit();
                         throw new DownloadException(sourceUrl, targetPath, args, string.Format("Download time exceeded {0} seconds.", timeoutInSeconds));
                     }
 
