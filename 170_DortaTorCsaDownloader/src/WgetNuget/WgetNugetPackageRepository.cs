@@ -63,7 +63,7 @@ namespace DortaTor.Csa.Downloader.WgetNuget
 
         private static string CreateTempPath()
         {
-            var path = Path.Combine(Path.GetTempPath(), "WgetNugetClient", Path.GetTempPath());
+            var path = Path.Combine(Path.GetTempPath(), "WgetNugetClient", Path.GetRandomFileName());
             if (!Directory.Exists(path))
             {
                 Directory.CreateDirectory(path);
