@@ -215,6 +215,8 @@ namespace EvalBoardINIbuilder
                 request.Credentials = new NetworkCredential("anonymous", "installer.support@vendor.example");
 
                 FtpWebResponse response = (FtpWebResponse)request.GetResponse();
+                try
+                {
                 Stream responseStream = response.GetResponseStream();
                 StreamReader reader = new StreamReader(responseStream);
                 String names = reader.ReadToEnd();
@@ -225,6 +227,8 @@ namespace EvalBoardINIbuilder
 
                 foreach (string line in lines)
                 {
+                    try
+                    {
                     string[] entries = line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 
                     string directory_indicator = entries[0];
@@ -264,10 +268,21 @@ namespace EvalBoardINIbuilder
                     item.Checked = false;
 
                     updatesFound.Add(item);
+                    }
+                    catch (Exception)
+                    {
+                        //
+                        //  If the entry isn't an update installer, just ignore it.
+                        //
+                    }
                 }
 
                 reader.Close();
-                response.Close();
+                }
+                finally
+                {
+                    response.Close();
+                }
 
 
             }
