@@ -102,9 +102,13 @@ namespace Support.Transactions.AnalysisComparisonTransactions
 
 			rawSamples.ForEach(s =>
 			{
-				// FirstOrDefault is dereferenced directly, so a raw series with empty history
-				// throws here.
-				var series = dataSet.GetSeries<IDataTarget>(s.DataHistory.FirstOrDefault().SourcePath, SeriesTypeId);
+				// A raw series with empty history has no source path and is skipped.
+				var source = s.DataHistory.FirstOrDefault();
+				if (source is null)
+				{
+					return;
+				}
+				var series = dataSet.GetSeries<IDataTarget>(source.SourcePath, SeriesTypeId);
 				if (!(series is null))
 				{
 					comparedDataSet.StoreSeries(comparedDataSet.Name + "_" + s.Name, SeriesTypeId, series);
@@ -116,7 +120,12 @@ namespace Support.Transactions.AnalysisComparisonTransactions
 			{
 				// The Waveform series is copied in addition to SeriesTypeId; when SeriesTypeId is
 				// Waveform it is stored twice.
-				var series = dataSet.GetSeries<IDataTarget>(s.DataHistory.FirstOrDefault().SourcePath, "Waveform");
+				var source = s.DataHistory.FirstOrDefault();
+				if (source is null)
+				{
+					return;
+				}
+				var series = dataSet.GetSeries<IDataTarget>(source.SourcePath, "Waveform");
 				if (!(series is null))
 				{
 					comparedDataSet.StoreSeries(comparedDataSet.Name + "_" + s.Name, "Waveform", series);
