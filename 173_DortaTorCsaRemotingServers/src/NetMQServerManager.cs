@@ -139,6 +139,7 @@ namespace DortaTor.Csa.Remoting.Servers
                     if (sockets.TryGetValue(server.PortNumber, out socket))
                     {
                         poller.Remove(socket);
+                        sockets.Remove(server.PortNumber);
                         socket.Close();
                         socket.Dispose();                        
                     }
