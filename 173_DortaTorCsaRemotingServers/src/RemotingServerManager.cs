@@ -119,7 +119,7 @@ namespace DortaTor.Csa.Remoting.Servers
                 }
 
                 // new ports to be added
-                foreach (RemotingServerPort port in ports.Where(p => !this.serviceHosts.Any()).ToList())
+                foreach (RemotingServerPort port in ports.Where(p => !this.serviceHosts.ContainsKey(p.Number)).ToList())
                 {
                     // Opening can fail, for example when the port is already taken; the failure is
                     // caught for this port alone.
@@ -146,7 +146,7 @@ namespace DortaTor.Csa.Remoting.Servers
                         // log
                         TraceLogger.WriteLine(String.Format("Server manager started remote control server on port number {0}", port.Number));
 
-                        return;
+                        continue;
                     }
                     catch (Exception error)
                     {
