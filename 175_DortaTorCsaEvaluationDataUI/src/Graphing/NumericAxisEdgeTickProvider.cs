@@ -46,7 +46,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI.Graphing
         /// <param name="gridLineCount">Number of Y-Grid Lines</param>
         public NumericAxisEdgeTickProvider(int gridLineCount)
         {
-            // -1 selects the default SciChart spacing; 0 to 100 is a fixed grid line count.
+            // -1 or 0 selects the default SciChart spacing; 1 to 100 is a fixed grid line count.
             gridLineCount.AssertInRange(-1, 100, "gridLineCount");
             this.gridLineCount = gridLineCount;
         }
@@ -81,13 +81,13 @@ namespace DortaTor.Csa.Evaluation.Data.UI.Graphing
             // zooming inside it falls back to default ticks.
             bool bIsWithin = tickRange.Min <= fullRange.Min && tickRange.Max >= fullRange.Max;
 
-            if (gridLineCount == -1 || !bIsWithin)
+            if (gridLineCount <= 0 || !bIsWithin)
             {
                 return CalculateTicks(tickRange, tickDelta.MajorDelta, tickDelta.MajorDelta, majorTicks);
             }
 
             // Divides the visible span evenly, e.g. range 0 to 1 with 4 lines gives delta 0.25.
-            // Zero is accepted by the range check and would give an infinite delta.
+            // Zero is accepted by the range check and uses the default ticks above.
             var delta = tickRange.Diff / gridLineCount;
             return CalculateTicks(tickRange, delta, delta, majorTicks) ;
         }     
