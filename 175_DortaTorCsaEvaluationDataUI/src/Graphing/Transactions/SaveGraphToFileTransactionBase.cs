@@ -131,11 +131,13 @@ namespace DortaTor.Csa.Evaluation.Data.UI.Graphing.Transactions
         private AnalysisViewModel ResolveAnalysisViewModel()
         {
             ObjectView view;
+            IObjectNode target = this.Context;
 
             try
             {
                 // Get the view we want to use from the ObjectViewFactory
-                view = this.viewStore.CurrentViews.First(v => v.ObjectNode is DataAnalysisNode && (v.WorkView as IUIElementProvider).UIElement != null);
+                var views = this.viewStore.CurrentViews.Where(v => v.ObjectNode is DataAnalysisNode && (v.WorkView as IUIElementProvider).UIElement != null);
+                view = views.FirstOrDefault(v => ReferenceEquals(v.ObjectNode, target)) ?? views.First();
             }
             catch (Exception ex)
             {
