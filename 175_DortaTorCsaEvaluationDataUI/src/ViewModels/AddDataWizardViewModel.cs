@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -183,6 +184,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
                     // A single file may take a user-supplied data set name, but with two or more
                     // files each one is imported under an empty name instead.
                     EnableDataSetNameOverride = AceFilePaths.Count() < 2;
+                    OnPropertyChanged("EnableDataSetNameOverride");
                     OnPropertyChanged("AceDisplayFilePaths");
                 }
             }
@@ -196,10 +198,10 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
             get { return string.Join(", ", AceFilePaths); }
             set
             {
-                // Entries are tested with File.Exists before they are trimmed, so any path after a
-                // comma that still has its leading space is dropped.
+                // Entries are trimmed before they are tested with File.Exists, so the space after
+                // each comma does not cause a path to be dropped.
                 List<string> filePathList = value.Split(',').ToList();
-                AceFilePaths = filePathList.Where(p => !string.IsNullOrEmpty(p) && File.Exists(p)).Select(p => p.Trim()).ToList();
+                AceFilePaths = filePathList.Select(p => p.Trim()).Where(p => !string.IsNullOrEmpty(p) && File.Exists(p)).ToList();
             }
         }
 
@@ -454,7 +456,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
             IsBusyFlashing = false;
             // This runs on the UI thread, so the message box and the data-changed event are raised
             // there and not on the worker.
-            if (e.Result is MessageBoxParameters result)
+            if (e.Error == null && e.Result is MessageBoxParameters result)
             {
                 messageBox.ShowMessageBox(result);
             }
@@ -487,7 +489,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
             // time, for example GenericData_3:15:42 PM. The remaining fields follow in order:
             // complex flag, layout, second path, sample frequency, and true.
             transaction.SetScriptableProperties($"{GenericFilePath}, {(!string.IsNullOrEmpty(GenericDataSetName) ? GenericDataSetName : $"GenericData_{DateTime.Now.ToLongTimeString()}")}," +
-                $"{string.Format("{0},{1},{2},{3}, true", IsComplex, SelectedComplexOption, secondFilePath, SampleFrequency)}");
+                $"{string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}, true", IsComplex, SelectedComplexOption, secondFilePath, SampleFrequency)}");
             TransactionManager.ExecuteTransaction(transaction);
             // The count is set to 1 before the check and put back to 0 when the transaction fails.
             uploadCount = 1;
