@@ -350,7 +350,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
                 if (this.seriesType.EqualsOrdinal("FFT") && seriesName.EndsWithOrdinal("_AVG"))
                 {
                     type = "AveragingFFT";
-                    seriesName = seriesName.Replace("_AVG", string.Empty);
+                    seriesName = seriesName.Substring(0, seriesName.Length - "_AVG".Length);
                 }
 
                 this.comparisonManager.DeleteSeries(seriesName, type);
