@@ -247,11 +247,11 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
                 foreach (string type in resultType)
                 {
                     string key = rs.DataHistory.FirstOrDefault()?.SourcePath;
-                    // The return leaves the lambda for this series, so the remaining result types
-                    // for an already-known source are skipped, not only this one.
-                    if (resultsDictionary.ContainsKey(key) ||
+                    // Only this result type is skipped when its row for the source already exists;
+                    // the remaining result types for the same source are still read.
+                    if ((!type.EqualsOrdinal("AveragingFFT") && resultsDictionary.ContainsKey(key)) ||
                         (type.EqualsOrdinal("AveragingFFT") && resultsDictionary.ContainsKey(key + "_AVG")))
-                        return;
+                        continue;
                     var resultCollection = new Collection<ResultParameterViewModel>();
                     var resultSeries =
                         comparisonManager.GraphDataSet.GetSeries<AnalyzerBase>(key, type);
