@@ -107,8 +107,8 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
                         Filter = "Bitmap Image(.bmp) | *.bmp | JPEG Image(.jpeg) | *.jpeg | Png Image(.png) | *.png",
                         Title = @"Save an Image File"
                     };
-                    sfd.ShowDialog();
                     sfd.InitialDirectory = defaultpath;
+                    sfd.ShowDialog();
                     // An empty file name, as when the dialog is closed without choosing one, goes
                     // through the catch below to record a validation error and abort.
                     if (string.IsNullOrEmpty(sfd.FileName))
@@ -135,10 +135,20 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
         {
             const int VERTRES = 10;   // Vertical height in pixels
             const int DESKTOPVERTRES = 117;   // Vertical height of the entire desktop in pixels
-            IntPtr desktop = Graphics.FromHwnd(IntPtr.Zero).GetHdc();
-            // This is the ratio of the physical desktop height to the height GDI reports. For
-            // example, 2160 / 1440 = 1.5.
-            return (float)GetDeviceCaps(desktop, DESKTOPVERTRES) / (float)GetDeviceCaps(desktop, VERTRES);
+            using (var g = Graphics.FromHwnd(IntPtr.Zero))
+            {
+                IntPtr desktop = g.GetHdc();
+                try
+                {
+                    // This is the ratio of the physical desktop height to the height GDI reports. For
+                    // example, 2160 / 1440 = 1.5.
+                    return (float)GetDeviceCaps(desktop, DESKTOPVERTRES) / (float)GetDeviceCaps(desktop, VERTRES);
+                }
+                finally
+                {
+                    g.ReleaseHdc(desktop);
+                }
+            }
         }
         // for getting native screen resolution, needed for scaling clipboard image on high dpi
         [DllImport("gdi32.dll")]
@@ -193,6 +203,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
                 }
                 catch (OutOfMemoryException e)
                 {
+                    success = false;
                     GC.GetTotalMemory(false);
                     GC.Collect();
                     GC.GetTotalMemory(true);
@@ -207,7 +218,20 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
 
         private void SaveOrClipBmp(RenderTargetBitmap bmp)
         {
-            var encoder = new PngBitmapEncoder();
+            BitmapEncoder encoder;
+            switch (saveFile ? Path.GetExtension(defaultpath).ToLowerInvariant() : string.Empty)
+            {
+                case ".bmp":
+                    encoder = new BmpBitmapEncoder();
+                    break;
+                case ".jpeg":
+                case ".jpg":
+                    encoder = new JpegBitmapEncoder();
+                    break;
+                default:
+                    encoder = new PngBitmapEncoder();
+                    break;
+            }
             encoder.Frames.Add(BitmapFrame.Create(bmp));
             if (saveFile)
             {
