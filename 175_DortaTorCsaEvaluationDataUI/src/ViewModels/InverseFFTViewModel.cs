@@ -110,7 +110,7 @@ public class InverseFFTViewModel : CustomAnalysisViewModel
             {
                 // In sample mode the range runs to the count, e.g. 1024 points give an upper bound
                 // of 1024 over indices 0 to 1023.
-                UpdateXAxisVisibleRange(new DoubleRange(sampleAnalyzer.XData.Min(), sampleAnalyzer.XData.Count()));
+                UpdateXAxisVisibleRange(new DoubleRange(0, sampleAnalyzer.XData.Count()));
             }
             else
             {
