@@ -181,6 +181,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
                     return;
                 }
 
+                Validation.ClearErrors();
                 startUp = false;
                 // Text that passes the regex can still fail to parse, for example "1.5" or "-";
                 // the current start index is then kept.
@@ -209,6 +210,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
             SlicingEnabled = false;
             SelectedSizeIndex = 0;
             SliceStartIndex = 0;
+            Validation.ClearErrors();
             OnPropertyChanged(nameof(ChannelViewModel));
         }
 
