@@ -188,7 +188,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
                         // + offset. With scale 0.5 and offset 10, a code of 2048 becomes 1034.
                         UpdateYAxisVisibleRange(new DoubleRange(yRange.Min * scale + offset, yRange.Max * scale + offset));
                     }
-                    UpdateXAxisVisibleRange(new DoubleRange(xMin + offset, xMax + offset));
+                    UpdateXAxisVisibleRange(new DoubleRange(xMin, xMax));
                 }
             }
             // These are recorded only after the range conversions, so the next call can tell that
@@ -214,7 +214,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
                 {
                     seriesOutput = dataSet.GetSeries<IWaveformAnalyzer>(sourcePath, AnalysisId).GetAnalyzedData();
                     // The analyzer's own label is used only when it mentions the selected unit.
-                    ActiveYAxis.AxisTitle = seriesOutput.YLabel.Contains(SelectedYAxisUnits, true) ? seriesOutput.YLabel : "Amplitude (Unknown)";
+                    ActiveYAxis.AxisTitle = seriesOutput?.YLabel.Contains(SelectedYAxisUnits, true) == true ? seriesOutput.YLabel : "Amplitude (Unknown)";
                 }
 
                 if (seriesOutput == null || !IsEnabled)
@@ -266,7 +266,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
                         dataSeriesOutput.Clear();
                     }
                     var qSamples = ((IComplexSampleData)seriesOutput).QSamples;
-                    dataSeriesOutput.Append(qSamples.XData, qSamples.YData);
+                    dataSeriesOutput.Append(xAxisData, qSamples.YData);
                     graphDataSeries.Add(dataSeriesOutput);
                 }
             }
