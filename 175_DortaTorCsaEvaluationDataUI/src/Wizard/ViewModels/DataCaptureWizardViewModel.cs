@@ -346,6 +346,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI.Wizard.ViewModels
                         isCancelling = true;
                         // AutoReset false makes the timer fire once, so the cancel runs at most
                         // once per armed stop.
+                        captureStoppingTimer?.Dispose();
                         captureStoppingTimer = new Timer { Interval = 1000, AutoReset = false };
                         captureStoppingTimer.Elapsed += OnTimerElapsed;
                         captureStoppingTimer.Enabled = true;
@@ -380,13 +381,13 @@ namespace DortaTor.Csa.Evaluation.Data.UI.Wizard.ViewModels
                     // cannot invoke the cancel.
                     StopCapture = true;
                     cancelAction?.Invoke();
-                    waiter?.Dispose();
                     ContinuousRunButton?.Dispose();
                     RunOnceButton?.Dispose();
 
                     if (captureStoppingTimer != null)
                     {
                         captureStoppingTimer.Elapsed -= OnTimerElapsed;
+                        captureStoppingTimer.Dispose();
                     }
                 }
                 finally
@@ -394,7 +395,11 @@ namespace DortaTor.Csa.Evaluation.Data.UI.Wizard.ViewModels
                     // This runs in finally so the wizard subscription is dropped even if a cancel
                     // or button disposal throws. Otherwise the wizard would keep this view model
                     // referenced.
-                    wizard.PropertyChanged -= WizardPropertyChanged;
+                    if (wizard != null)
+                    {
+                        wizard.PropertyChanged -= WizardPropertyChanged;
+                    }
+                    waiter?.Dispose();
                     waiter = null;
                     ContinuousRunButton = null;
                     RunOnceButton = null;
