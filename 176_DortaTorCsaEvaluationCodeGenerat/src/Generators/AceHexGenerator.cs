@@ -58,9 +58,9 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Generators
                         }).ToArray();
                         if (valueErrors == 0)
                         {
-                            // This matching is case-insensitive, but only the exact text "Read"
-                            // maps to R; any other casing, such as "read", is written as W.
-                            var line = $"{path}\t{(match.Groups[2].Value == "Read" ? "R" : "W")}\t{string.Join("\t", values)}\t";
+                            // This matching is case-insensitive, and "Read" in any casing
+                            // maps to R; otherwise the line is written as W.
+                            var line = $"{path}\t{(string.Equals(match.Groups[2].Value, "Read", StringComparison.OrdinalIgnoreCase) ? "R" : "W")}\t{string.Join("\t", values)}\t";
                             if (!string.IsNullOrEmpty(match.Groups[5].Value))
                             {
                                 line += "#" + match.Groups[5].Value;
@@ -70,7 +70,7 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Generators
                         else
                         {
                             // Output disabled line with warning that not all values were valid numbers
-                            var line = $"# ERR: {path}\t{(match.Groups[2].Value == "Read" ? "R" : "W")}\t{string.Join("\t", values)}\t";
+                            var line = $"# ERR: {path}\t{(string.Equals(match.Groups[2].Value, "Read", StringComparison.OrdinalIgnoreCase) ? "R" : "W")}\t{string.Join("\t", values)}\t";
                             if (!string.IsNullOrEmpty(match.Groups[5].Value))
                             {
                                 line += "#" + match.Groups[5].Value;
