@@ -57,9 +57,8 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Generators
                         // error text is never written.
                         if (valueErrors == 0)
                         {
-                            // Only the exact text "Read" yields R; any other casing of the matched
-                            // word gives W.
-                            var line = $"{(match.Groups[2].Value == "Read" ? "R" : "W")} \t{string.Join("\t", values)}\t";
+                            // The matched word "Read" in any casing yields R; otherwise W.
+                            var line = $"{(string.Equals(match.Groups[2].Value, "Read", StringComparison.OrdinalIgnoreCase) ? "R" : "W")} \t{string.Join("\t", values)}\t";
                             if (!string.IsNullOrEmpty(match.Groups[5].Value))
                             {
                                 line += "#" + match.Groups[5].Value;
