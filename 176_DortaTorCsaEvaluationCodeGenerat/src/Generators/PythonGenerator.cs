@@ -54,6 +54,12 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Generators
 
         private string CreateScriptBody(string content)
         {
+            // Comments alone are no body for execute_macro, so it then gets a pass statement.
+            if (content.Split('\n').All(l => string.IsNullOrWhiteSpace(l) || l.TrimStart().StartsWithOrdinal("#")))
+            {
+                content += "    pass" + Environment.NewLine;
+            }
+
             // In this verbatim string, double quotes are written as "" and interpolation braces
             // take the port and install path.
             return $@"# Generated code compatible with Python 2.7+
