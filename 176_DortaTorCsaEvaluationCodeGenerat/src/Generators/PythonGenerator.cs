@@ -47,6 +47,15 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Generators
         }
 
         /// <inheritdoc />
+        protected override string FormatParameter(IMacroParameter parameter)
+        {
+            // A Python string reads backslash escapes, so an array value gets its backslashes
+            // doubled as a scalar's are.
+            var value = base.FormatParameter(parameter);
+            return parameter.Type.IsArray ? value.Replace("\\", "\\\\") : value;
+        }
+
+        /// <inheritdoc />
         protected override string FormatContext(ParsedCommand command) => $"    client.ContextPath = \"{command.Context.Replace("\\", "\\\\")}\"";
 
         /// <inheritdoc />
