@@ -249,7 +249,7 @@ namespace DortaTor.Csa.Evaluation.UI
                 }
 
                 var component = subsystem
-                    .Children
+                    .Components
                     .OfType<IControllerComponent>()
                     .FirstOrDefault(c => c.Controller.ControllerComponentInfo.Name.EqualsIgnoreCase(item.SelectedAvailableHardware?.ControllerComponentName));
 
@@ -308,7 +308,7 @@ namespace DortaTor.Csa.Evaluation.UI
                     var item = notDetachedList.FirstOrDefault(x => x.SubsystemName == ss.Name);
 
                     // if found a selected item use its controller for defaults and preceed - else grab the first in the list
-                    var selected = item == null ? component.Controller : item.SelectedAvailableHardware.Controller;
+                    var selected = item?.SelectedAvailableHardware == null ? component.Controller : item.SelectedAvailableHardware.Controller;
 
                     var attachedHardwareItems = compatibleControllers
                         .Select(c => new AttachedHardwareItem(c))
