@@ -159,8 +159,8 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
             {
                 if(value)
                 {
-                    OutputPort1.Location = new BlockPortLocation(0.5, 0.25);
-                    OutputPort2.Location = new BlockPortLocation(0.5, 0.75);
+                    OutputPort1.Location = new BlockPortLocation(1, 0.25);
+                    OutputPort2.Location = new BlockPortLocation(1, 0.75);
                 }
                 else
                 {
