@@ -280,6 +280,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
             // level deep.
             if (propertyName.EqualsOrdinal(nameof(Style)))
             {
+                IsPrimary = Style == ChipStyleOption.Primary;
                 OnPropertyChanged(nameof(ButtonStyle));
             }
             else if (propertyName.EqualsOrdinal(nameof(Image)))
