@@ -291,21 +291,28 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
                 }
             };
 
-            ExceptionExtensions.ThrowOnError(() =>
+            try
             {
-                // The edited document is read from the displayed file and later saved back over
-                // that same path.
-                var customView = XDocument.Load(this.CustomPathView);
-                customView.Descendants().ForEach(onElementUpdate);
+                ExceptionExtensions.ThrowOnError(() =>
+                {
+                    // The edited document is read from the displayed file and later saved back over
+                    // that same path.
+                    var customView = XDocument.Load(this.CustomPathView);
+                    customView.Descendants().ForEach(onElementUpdate);
 
-                // This must run first. It leaves CustomPathView on the original path, whose file
-                // name the solution copy then reuses.
-                this.UpdateLoadedPluginDiagram(tempLocation, this.CustomPathView, customView);
-                this.UpdateSolutionFolderDiagram(customView);
+                    // This must run first. It leaves CustomPathView on the original path, whose file
+                    // name the solution copy then reuses.
+                    this.UpdateLoadedPluginDiagram(tempLocation, this.CustomPathView, customView);
+                    this.UpdateSolutionFolderDiagram(customView);
 
+                    this.UpdatingContent = false;
+                },
+                ex => new IOException("Error Loading XAML File", ex));
+            }
+            finally
+            {
                 this.UpdatingContent = false;
-            },
-            ex => new IOException("Error Loading XAML File", ex));
+            }
         }
 
         /// <summary>
@@ -317,6 +324,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
         private void UpdateLoadedPluginDiagram(string tempLocation, string tempCustomPathView, XDocument customView)
         {
             // Change the view, to delete the path, in case the file is already in use
+            customView.Save(tempLocation);
             this.CustomPathView = tempLocation;
 
             // Save the new location
