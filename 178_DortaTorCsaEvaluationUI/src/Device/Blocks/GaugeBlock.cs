@@ -350,7 +350,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
                 this.labelOffsetValue = value;
                 this.LabelOffset = new GaugeMeasure(this.labelOffsetValue, GridUnitType.Star);
                 this.SetGaugeRangeVisualIndicator(this.CurrentValue);
-                this.OnPropertyChanged(nameof(this.LabelOffset));
+                this.OnPropertyChanged(nameof(this.LabelOffsetValue));
             }
         }
 
