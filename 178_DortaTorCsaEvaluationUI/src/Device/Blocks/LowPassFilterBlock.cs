@@ -261,6 +261,9 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
                 info.SetAttributeValue("DiscreteValues", DiscreteValues);
                 info.SetAttributeValue("MinValue", MinValue);
                 info.SetAttributeValue("MaxValue", MaxValue);
+                info.SetAttributeValue("CalcN1", CalcN1);
+                info.SetAttributeValue("CalcN2", CalcN2);
+                info.SetAttributeValue("CalcN3", CalcN3);
                 // Written through the getter, so a stored zero is saved as 1.
                 info.SetAttributeValue("Value", Value);
             }
@@ -287,6 +290,9 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
                 DiscreteValues = info.AttributeValue("DiscreteValues", DiscreteValues);
                 MinValue = info.AttributeValue("MinValue", MinValue);
                 MaxValue = info.AttributeValue("MaxValue", MaxValue);
+                CalcN1 = info.AttributeValue("CalcN1", CalcN1);
+                CalcN2 = info.AttributeValue("CalcN2", CalcN2);
+                CalcN3 = info.AttributeValue("CalcN3", CalcN3);
                 Value = info.AttributeValue("Value", Value);
             }
         }
