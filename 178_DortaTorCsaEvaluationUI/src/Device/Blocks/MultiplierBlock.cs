@@ -81,11 +81,14 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
                 this.ToolTip = null;
                 return;
             }
-            // A zero factor skips the multiply, so the output keeps whatever frequency it last
-            // held rather than dropping to zero.
+            // A zero factor skips the multiply and sets the output frequency to zero directly.
             if (this.valueProperty.ExtendedData != decimal.Zero)
             {
                 this.outputSignalPort.ClockData.Frequency = this.inputSignalPort.ClockData.Frequency * this.valueProperty.ExtendedData;
+            }
+            else
+            {
+                this.outputSignalPort.ClockData.Frequency = decimal.Zero;
             }
 
             // The tooltip reads the ports after the multiply, so the output line reflects this
