@@ -251,10 +251,9 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
             }
 
             var device = this.Device;
-            // This check is a case-insensitive substring match against all children. Navigation
-            // below needs a case-insensitive exact match, so a name that passes here can still
-            // fail to resolve.
-            if (device != null && !device.Children.Any(c => c.Name.Contains(this.ViewName, true)))
+            // This check is a case-insensitive exact match against all children, the same match
+            // that navigation below uses to resolve the view.
+            if (device != null && !device.Children.Any(c => c.Name.EqualsOrdinal(this.ViewName, true)))
             {
                 this.Validation.AddError(
                     () => this.ViewName,
@@ -288,7 +287,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
 
             // Only the first child whose name matches exactly, ignoring case, is used. Duplicate
             // names resolve to the earliest child.
-            var viewNodePath = device == null ? null : device.Children.FirstOrDefault(c => c.Name.EqualsOrdinal(this.ViewName, true)).GetPath();
+            var viewNodePath = device == null ? null : device.Children.FirstOrDefault(c => c.Name.EqualsOrdinal(this.ViewName, true))?.GetPath();
 
             // On success, errors are cleared. On failure below, they are replaced by one "no path"
             // error.
