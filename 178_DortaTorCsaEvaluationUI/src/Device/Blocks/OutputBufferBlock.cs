@@ -175,12 +175,12 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
             // is not kept.
             this.ToolTip = this.AllowableFrequencyRangeInfo;
 
-            // When disabled, the output is 0 and the instructions are appended straight onto the
-            // range info. The input is not read.
+            // When disabled, the output is 0 and the instructions are appended after the range
+            // info and a blank line. The input is not read.
             if (!this.IsEnabled)
             {
                 this.outputSignalPort.ClockData.Frequency = 0;
-                this.ToolTip += Instructions;
+                this.ToolTip += "\r\n\n" + Instructions;
                 return;
             }
 
