@@ -257,7 +257,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
                 // ParamId is the binding path, which CreateColumnToAdd sets to the parameter name.
                 // DeserializeAndBindColumn looks it up by that key among the available device
                 // parameters.
-                element.SetAttributeValue("ParamId", ((GridViewBoundColumnBase)column).DataMemberBinding.Path.Path);
+                element.SetAttributeValue("ParamId", ((GridViewBoundColumnBase)column).DataMemberBinding?.Path?.Path);
                 element.SetAttributeValue("Name", column.Header);
                 columns.Add(element);
             }
@@ -369,6 +369,8 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
 
         private void AddRow()
         {
+            if (ColumnBlockProperties.Any(bp => bp.BindToDeviceParameter == null))
+                return;
             var row = new TableBlockRow();
             ColumnCollection.ForEach((c) =>
             {
@@ -604,9 +606,9 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
             Dictionary<string, Type> columnTypesLookup = new Dictionary<string, Type>();
 
             // Only bound columns have a DataType. Column headers act as lookup keys, so two
-            // columns bound to the same parameter name would throw on Add here.
+            // columns bound to the same parameter name share one entry here.
             ColumnCollection.OfType<GridViewBoundColumnBase>().ForEach((c) => 
-                columnTypesLookup.Add(c.Header.ToString(), c.DataType));
+                columnTypesLookup[c.Header.ToString()] = c.DataType);
 
             // Parallel.For wraps per-row failures in an AggregateException; the mapping below
             // turns it into a NotSupportedException that carries the first inner message, so
