@@ -159,8 +159,9 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks.Views
                         if(position.X + childItem.ActualWidth > grid.ActualWidth && childItem.ActualWidth < grid.ActualWidth)
                         {
                             // Each axis is corrected on its own. The second call passes the X
-                            // measured before this move.
-                            MoveItem(grid, grid.ActualWidth - childItem.ActualWidth, position.Y);
+                            // corrected here.
+                            position.X = grid.ActualWidth - childItem.ActualWidth;
+                            MoveItem(grid, position.X, position.Y);
                         }
 
                         if(position.Y + childItem.ActualHeight > grid.ActualHeight && childItem.ActualHeight < grid.ActualHeight)
@@ -237,7 +238,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks.Views
         /// <summary>
         /// In run mode a click on the text of an enabled block with a bool parameter flips the
         /// value. The call at the end then runs the design-mode drag start, which does nothing in
-        /// run mode.
+        /// run mode; since this is a release, any drag is then ended.
         /// </summary>
         private void OnCustomBlockTextMouseUp(object sender, MouseButtonEventArgs e)
         {
@@ -256,6 +257,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks.Views
                 }
             }
             this.OnItemMouseLeftButtonDown(sender, e);
+            this.movingEnabled = false;
         }
 
         /// <summary>
