@@ -159,8 +159,9 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks.Views
                         if(position.X + childItem.ActualWidth > grid.ActualWidth && childItem.ActualWidth < grid.ActualWidth)
                         {
                             // Each axis is corrected on its own. The second call passes the X
-                            // measured before this move.
-                            MoveItem(grid, grid.ActualWidth - childItem.ActualWidth, position.Y);
+                            // set by this move.
+                            position.X = grid.ActualWidth - childItem.ActualWidth;
+                            MoveItem(grid, position.X, position.Y);
                         }
 
                         if(position.Y + childItem.ActualHeight > grid.ActualHeight && childItem.ActualHeight < grid.ActualHeight)
