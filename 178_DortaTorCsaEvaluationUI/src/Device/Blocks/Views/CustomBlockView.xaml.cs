@@ -136,7 +136,8 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks.Views
 						// Pulls the item back so its right edge meets the block edge. For example,
 						// width 200, item 50 wide at X 180 moves to X 150. Items wider than the
 						// block are left in place.
-						MoveItem(parent.ActualWidth - child.ActualWidth, point.Y);
+						point.X = parent.ActualWidth - child.ActualWidth;
+						MoveItem(point.X, point.Y);
 					}
 
 					if (point.Y + child.ActualHeight > parent.ActualHeight && child.ActualHeight < parent.ActualHeight)
