@@ -6,6 +6,7 @@ using DortaTor.Csa.UI.Controls;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
@@ -21,6 +22,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
         private readonly Devices.BlockProperty<int> groupNumberLimit;
         private VisibilityGroupSelectorItem selectedItem;
         private List<VisibilityGroupSelectorItem> userDefinedItems = new List<VisibilityGroupSelectorItem>();
+        private List<string> userDefinedNames = new List<string>();
 
         public event EventHandler<EventArgs<VisibilityGroupSelectorItem>> VisibilityGroupRemoved;
         public event EventHandler VisibilityBindingKeysChanged;
@@ -53,7 +55,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
             // Any add, remove, move or clear re-validates the selection and refreshes NumItems.
             items.CollectionChanged += (sender, args) =>
             {
-                if (args.OldItems != null)
+                if (args.OldItems != null && args.Action != NotifyCollectionChangedAction.Move)
                 {
                     args.OldItems.OfType<VisibilityGroupSelectorItem>().Select(i => new EventArgs<VisibilityGroupSelectorItem>(i)).ForEach(a => a.Raise(this, ref VisibilityGroupRemoved));
                 }
@@ -281,9 +283,10 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
             {
                 if (!GroupsDefinedByUser)
                 {
-                    // The user's items are snapshotted before their names are overwritten, so that
-                    // unbinding can restore this list.
+                    // The user's items and their names are snapshotted before the names are
+                    // overwritten, so that unbinding can restore this list.
                     userDefinedItems = items.ToList();
+                    userDefinedNames = items.Select(i => i.GroupName).ToList();
                     var validator = visibilityGroup.BindToDeviceParameter.Validator as EnumerationValidator<int>;
                     var validatorElements = validator == null ? null : validator.Elements.ToList();
 
@@ -311,6 +314,9 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
                     // Clear raises a Reset event whose OldItems is null, so VisibilityGroupRemoved
                     // is not raised for these items.
                     items.Clear();
+                    // The names are put back while the list is empty, so none is made unique
+                    // against a parameter name still held by another item.
+                    userDefinedItems.ForEach((i, item) => item.GroupName = userDefinedNames[i]);
                     userDefinedItems.ForEach(items.Add);
                 }
 
