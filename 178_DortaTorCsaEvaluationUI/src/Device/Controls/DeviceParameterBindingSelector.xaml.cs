@@ -19,7 +19,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Controls
             DependencyProperty.Register("DataType", typeof (Type), typeof (DeviceParameterBindingSelector));
 
         public static readonly DependencyProperty ValidatorTypeProperty =
-            DependencyProperty.Register("ValidatorType", typeof(ValidatorType), typeof(DeviceParameterBindingSelector));
+            DependencyProperty.Register("ValidatorType", typeof(ValidatorType?), typeof(DeviceParameterBindingSelector));
 
         public static readonly DependencyProperty LabelProperty =
             DependencyProperty.Register("Label", typeof (string), typeof (DeviceParameterBindingSelector));
