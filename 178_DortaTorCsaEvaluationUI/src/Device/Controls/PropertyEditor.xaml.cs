@@ -52,16 +52,16 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Controls
         }
 
         /// <summary>
-        /// Copies ValueConverter onto a Text binding that is already on the text box; with no
+        /// Applies ValueConverter to a Text binding that is already on the text box by rebuilding it; with no
         /// binding yet, nothing changes.
         /// </summary>
         protected override void OnInitialized(EventArgs e)
         {
             var bindingExpression = ValueTextBox.GetBindingExpression(TextBox.TextProperty);
             var binding = bindingExpression == null ? null : bindingExpression.ParentBinding;
-            if (binding != null)
+            if (binding != null && binding.Converter != ValueConverter)
             {
-                binding.Converter = ValueConverter;
+                PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs(ValueConverterProperty, null, ValueConverter));
             }
             base.OnInitialized(e);
         }
