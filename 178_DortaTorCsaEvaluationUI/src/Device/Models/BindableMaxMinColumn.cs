@@ -8,8 +8,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
     public class BindableMaxMinColumn : Telerik.Windows.Controls.GridViewDataColumn
     {
         /// <summary>
-        /// Defaults to an empty string, so ToString in the getter has a value to call on until null
-        /// is assigned.
+        /// Defaults to an empty string; the getter returns null when null is assigned.
         /// </summary>
         public static readonly DependencyProperty MaxValueProperty =
             DependencyProperty.Register(
@@ -20,8 +19,8 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
 
         public string MaxValue
         {
-            // Assigning null through SetValue makes ToString throw here.
-            get { return this.GetValue(MaxValueProperty).ToString(); }
+            // Assigning null through SetValue makes this return null.
+            get { return (string)this.GetValue(MaxValueProperty); }
             set { this.SetValue(MaxValueProperty, value); }
         }
 
@@ -34,7 +33,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
 
         public string MinValue
         {
-            get { return this.GetValue(MinValueProperty).ToString(); }
+            get { return (string)this.GetValue(MinValueProperty); }
             set { this.SetValue(MinValueProperty, value); }
         }
     }
