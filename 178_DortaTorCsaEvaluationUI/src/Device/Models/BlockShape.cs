@@ -158,6 +158,14 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
                     this.RemoveBlockHandlers();
                     this.block.Ports.ForEach(this.RemoveConnector);
 
+                    if (this.wizardViewModel != null)
+                    {
+                        this.wizardViewModel.Dispose();
+                        this.wizardViewModel = null;
+                    }
+
+                    this.wizard = null;
+
                     // ownsBlock is true only after Deserialize built the block through
                     // BlockFactory. A block assigned from outside is unhooked here but never
                     // released.
@@ -731,6 +739,20 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
             // AddConnector rebinds the existing connector to the new port. RemoveConnector then
             // finds no connector bound to the old port, so the connector and its connections
             // survive.
+            if (args.Action == NotifyCollectionChangedAction.Move)
+            {
+                // The same ports remain, so the connectors stay as they are.
+                return;
+            }
+
+            if (args.Action == NotifyCollectionChangedAction.Reset)
+            {
+                List<BlockPort> boundPorts = this.Connectors.OfType<RadDiagramConnector>().Select(c => c.DataContext).OfType<BlockPort>().ToList();
+                boundPorts.Where(p => !this.block.Ports.Contains(p)).ToList().ForEach(this.RemoveConnector);
+                this.block.Ports.Where(p => !boundPorts.Contains(p)).ToList().ForEach(this.AddConnector);
+                return;
+            }
+
             IEnumerable<BlockPort> newPorts = args.NewItems == null ? new List<BlockPort>() : args.NewItems.OfType<BlockPort>();
             newPorts.ForEach(this.AddConnector);
 
