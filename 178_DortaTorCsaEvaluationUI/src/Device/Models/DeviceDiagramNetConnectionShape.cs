@@ -115,8 +115,9 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
             base.Deserialize(info);
 
             // Binding here uses the provider's current device parameters. If no device is set yet,
-            // the lookup finds nothing.
-            BindParameter(this.ToolTipBinding, info[nameof(ToolTipBinding) + "Parameter"].SafeCast(string.Empty));
+            // the lookup finds nothing, and the kept name binds it on a later device change.
+            this.toolTipParameterName = info[nameof(ToolTipBinding) + "Parameter"].SafeCast(string.Empty);
+            BindParameter(this.ToolTipBinding, this.toolTipParameterName);
             this.ToolTipBinding.BindToDeviceParameterPageIndex = info[nameof(ToolTipBinding) + "PageIndex"].SafeCast(-1);
         }
 
@@ -166,12 +167,16 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
         }
 
         /// <summary>
-        /// SetDiagram subscribes without unsubscribing from any earlier diagram. Calling it again
-        /// with the same diagram adds a second handler, and each device change then rebinds once
-        /// per handler.
+        /// SetDiagram unsubscribes from any earlier diagram before subscribing, so only one
+        /// handler is attached at a time.
         /// </summary>
         private void SetDiagram(DeviceDiagram diagram)
         {
+            if (this.diagram != null)
+            {
+                this.diagram.DiagramDeviceChanged -= this.OnDeviceChanged;
+            }
+
             this.diagram = diagram;
 
             if (this.diagram != null)
@@ -188,6 +193,14 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
         /// </summary>
         private void OnDeviceChanged(object sender, EventArgs<IDevice> e)
         {
+            // The name is the bound parameter's unique id, the key it was found by. The provider
+            // may already hold the new device's parameters here.
+            var bound = this.ToolTipBinding.BindToDeviceParameter;
+            if (bound != null)
+            {
+                this.toolTipParameterName = bound.UniqueId;
+            }
+
             this.provider.SetDevice(e.Data);
             this.BindParameter(this.ToolTipBinding, this.toolTipParameterName);
         }
