@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using DortaTor.IPMI;
 using Xunit;
 
@@ -34,6 +35,25 @@ namespace DortaTor.IXNEBEX.HardwareControl.Tests
             Assert.Equal(new[] { 0x0A }, device.Addresses);
             Assert.Equal(image, fru.Data.Select(b => b.Data).ToArray());
             Assert.Equal(0, image.Take(8).Sum(b => b) % 256);
+        }
+
+        [Fact]
+        public void ReadsBackAnI2cDeviceAtAddress15AddedAndRemovedByLowercaseName()
+        {
+            var fru = new FRU_Data();
+            var devices = fru.MultiRecordArea.OfType<FMC_Subtype1>().Single();
+            devices.AddI2CDevice("EEPROM", 0x0F);
+            devices.AddI2CDevice("eeprom", 0x0A);
+            devices.AddI2CDevice("TEMP", 0x01);
+            devices.RemoveI2CDevice("temp");
+            var image = fru.Data.Select(b => b.Data).ToArray();
+
+            var read = Task.Run(() => new FRU_Data(image));
+
+            Assert.True(read.Wait(10000), "Reading the image did not end");
+            var device = Assert.Single(read.Result.MultiRecordArea.OfType<FMC_Subtype1>().Single().I2CDevices);
+            Assert.Equal("EEPROM", device.Name);
+            Assert.Equal(new[] { 0x0A, 0x0F }, device.Addresses);
         }
 
         [Fact]
