@@ -57,6 +57,25 @@ namespace DortaTor.IXNEBEX.HardwareControl.Tests
         }
 
         [Fact]
+        public void ADcOutputStoresItsNominalVoltageAndReportsEveryChange()
+        {
+            var fru = new FRU_Data();
+            int changes = 0;
+            fru.DataChanged += () => changes++;
+            var output = fru.MultiRecordArea.OfType<DC_Output>().First();
+
+            output.NominalVoltage = 1.15;
+            output.Standby = true;
+            output.OutputNumber = 6;
+
+            Assert.Equal(3, changes);
+            var read = new FRU_Data(fru.Data.Select(b => b.Data).ToArray()).MultiRecordArea.OfType<DC_Output>().First();
+            Assert.Equal(1.15, read.NominalVoltage);
+            Assert.True(read.Standby);
+            Assert.Equal(6, read.OutputNumber);
+        }
+
+        [Fact]
         public void RejectsAMultiRecordWithABadChecksum()
         {
             var image = Image();
