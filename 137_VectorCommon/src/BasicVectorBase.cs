@@ -201,9 +201,10 @@ namespace Vector.Common
             // The default X view spans 1000 periods of the actual tone. If the actual frequency is
             // 0, this divides by zero.
             metaInformation["DefaultXZoomEnd"] = 1000.0 / actualFreq;
-            // The Y view leaves a 20% margin above and below the peak.
-            metaInformation["DefaultYZoomStart"] = -amplitude * 1.2;
-            metaInformation["DefaultYZoomEnd"] = amplitude * 1.2;
+            // The Y view leaves a 20% margin above and below the peak, centred on the applied
+            // offset.
+            metaInformation["DefaultYZoomStart"] = sigOffset - amplitude * 1.2;
+            metaInformation["DefaultYZoomEnd"] = sigOffset + amplitude * 1.2;
 
             double[] generatedSamples = generator.BuildAnalogSignal((uint) recordLength).Samples;
 
