@@ -195,8 +195,8 @@ namespace Vector.Common
             metaInformation["DefaultXZoomEnd"] = lowestFrequency > 0 ? 1000 / lowestFrequency : sampleCount / dataRate;
             // Only the last tone's amplitude sets the vertical zoom, because amplitudeScalar is
             // overwritten on each pass of the loop.
-            metaInformation["DefaultYZoomStart"] = -amplitudeScalar * 1.2;
-            metaInformation["DefaultYZoomEnd"] = amplitudeScalar * 1.2;
+            metaInformation["DefaultYZoomStart"] = builderOffset - amplitudeScalar * 1.2;
+            metaInformation["DefaultYZoomEnd"] = builderOffset + amplitudeScalar * 1.2;
 
             var samples = generator.BuildAnalogSignal((uint)sampleCount).Samples;
             ISampleData vectorData;
