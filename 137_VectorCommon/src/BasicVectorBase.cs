@@ -199,8 +199,8 @@ namespace Vector.Common
 
             metaInformation["DefaultXZoomStart"] = 0.0;
             // The default X view spans 1000 periods of the actual tone. If the actual frequency is
-            // 0, this divides by zero.
-            metaInformation["DefaultXZoomEnd"] = 1000.0 / actualFreq;
+            // 0, the view spans the whole record instead.
+            metaInformation["DefaultXZoomEnd"] = actualFreq > 0 ? 1000.0 / actualFreq : recordLength / dataRate;
             // The Y view leaves a 20% margin above and below the peak, centred on the applied
             // offset.
             metaInformation["DefaultYZoomStart"] = sigOffset - amplitude * 1.2;
