@@ -22,6 +22,12 @@ namespace Vector.Common.Tests
             return samples;
         }
 
+        private static double Meta(IVectorBuilder vector, string name)
+        {
+            Assert.True(((ISampleData)vector.VectorData).DataHistory.First().TryGetMetaInfo(name, out double value));
+            return value;
+        }
+
         [Fact]
         public void ToneOfThePluginIsBuiltFromItsParametersAndKeepsThemThroughASavedSession()
         {
@@ -60,6 +66,28 @@ namespace Vector.Common.Tests
             var restored = host.Manager.VectorGenerator.VectorBuilders.Single();
             Assert.Equal("Tone", restored.Name);
             Assert.Equal(samples, Samples(restored));
+        }
+
+        [Fact]
+        public void AMultiToneAtZeroHertzShowsTheToneItBuildsAndAViewOfTheRecord()
+        {
+            var host = new VectorHost("Vector.Common");
+            var tones = host.Add("Common.MultiToneVector", "Tones");
+            tones.DeferBuild = true;
+            Set(tones, "Data Rate", 1e6);
+            Set(tones, "Record Length", 1000);
+            Set(tones, "Quantize Data", false);
+            Set(tones, "Frequency 1", 0.0);
+            tones.DeferBuild = false;
+
+            // Odd cycle counts raise the 0 Hz tone to one cycle in the record: 1 kHz, shown as built.
+            Assert.Equal(1e3, (double)tones.Parameters.Single(p => p.Name == "Actual Frequency 1").Data);
+            Assert.Equal(32767, Samples(tones)[250], 6);
+
+            // With even counts allowed it stays at 0 Hz, and the default view spans the record.
+            Set(tones, "Allow even cycle count", true);
+            Assert.Equal(0.0, (double)tones.Parameters.Single(p => p.Name == "Actual Frequency 1").Data);
+            Assert.Equal(1000 / 1e6, Meta(tones, "DefaultXZoomEnd"), 9);
         }
     }
 }
