@@ -89,5 +89,17 @@ namespace Vector.Common.Tests
             Assert.Equal(0.0, (double)tones.Parameters.Single(p => p.Name == "Actual Frequency 1").Data);
             Assert.Equal(1000 / 1e6, Meta(tones, "DefaultXZoomEnd"), 9);
         }
+
+        [Fact]
+        public void TheDefaultViewOfAnUnsignedChirpHoldsItsSamples()
+        {
+            var host = new VectorHost("Vector.Common");
+            var chirp = host.Add("Common.ChirpVector", "Chirp");
+            Set(chirp, "Unsigned Data", true);
+
+            var samples = Samples(chirp);
+            Assert.InRange(samples.Min(), Meta(chirp, "DefaultYZoomStart"), Meta(chirp, "DefaultYZoomEnd"));
+            Assert.InRange(samples.Max(), Meta(chirp, "DefaultYZoomStart"), Meta(chirp, "DefaultYZoomEnd"));
+        }
     }
 }
