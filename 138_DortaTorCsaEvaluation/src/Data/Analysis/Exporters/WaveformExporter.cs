@@ -61,7 +61,7 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis.Exporters
                 exportFileName = $"WF_{sampleFreq.ToFrequencyString(3).Replace(" ", string.Empty)}_{fileDateTime}";
             }
 
-            var analyzerResults = data.GetAnalysisResults().Select(r => $"{r.Name.Replace(',', '_')}, {r.Data}, {r.GetUnitsAsString<double>()}");
+            var analyzerResults = data.GetAnalysisResults().Select(r => "{0}, {1}, {2}".FormatInvariant(r.Name.Replace(',', '_'), r.Data, r.GetUnitsAsString<double>()));
 
             var sampleNumbers = Enumerable.Empty<int>();
 
