@@ -100,7 +100,7 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis.Exporters
 
                 // Commas in result names become underscores so each result stays in its three
                 // columns.
-                var analyzerResults = data.First().ResultsDictionary.SelectMany(r => r.Value.Select(res => $"{res.Name.Replace(',', '_')}, {res.Data}, {res.GetUnitsAsString<double>()}"));
+                var analyzerResults = data.First().ResultsDictionary.SelectMany(r => r.Value.Select(res => "{0}, {1}, {2}".FormatInvariant(res.Name.Replace(',', '_'), res.Data, res.GetUnitsAsString<double>())));
 
                 var dataRows = channelResultsColumns.First();
                 foreach (var colData in channelResultsColumns.Skip(1))
