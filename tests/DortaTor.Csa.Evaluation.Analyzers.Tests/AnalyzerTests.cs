@@ -216,6 +216,21 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Tests
             Assert.Equal(N, ((IWaveformAnalyzer)analyzer).GetAnalyzedData().SampleCount);
         }
 
+        [Fact]
+        public void FilterableWaveformAnalyzerAccumulatesTheCapturesOfASource()
+        {
+            var analyzer = new FilterableWaveformAnalyzer(container.Factory, new WaveformSettings());
+
+            analyzer.ProcessMultiple(new[] { Real(Sine(N, Cycles, 400), 10) });
+            analyzer.ProcessMultiple(new[] { Real(Sine(N, Cycles, 400), 10) });
+            Assert.Equal(2 * N, analyzer.GetMultiAnalyzedData().Single().Count);
+            Assert.Equal(N, analyzer.GetNextMultiAnalyzedData().Single().Count);
+
+            // Two captures of the source in one call are both added.
+            analyzer.ProcessMultiple(new[] { Real(Sine(N, Cycles, 400), 10), Real(Sine(N, Cycles, 400), 10) });
+            Assert.Equal(4 * N, analyzer.GetMultiAnalyzedData().Single().Count);
+        }
+
         [Theory]
         [InlineData("Histogram")]
         [InlineData("INL")]
