@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using DortaTor.Csa.Evaluation.Chips.Data;
 using DortaTor.Csa.Evaluation.Data;
 using DortaTor.Csa.Evaluation.Data.Analysis;
@@ -78,6 +80,32 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Tests
             }
             finally
             {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void HistogramExporterWritesTheResultsWithADecimalPointUnderACommaCulture()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "hist-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var settings = new FileExporterSettings { Path = folder, FileNameOverride = "hist" };
+                var analyzer = (IHistogramAnalyzer)container.Factory.GetAnalyzer("Histogram");
+                analyzer.ProcessData(Real(Ramp(8), 10));
+
+                new HistogramExporter(settings).ProcessData(analyzer);
+
+                // The ramp's codes run from -512 to 511: their average is -0.5.
+                var lines = File.ReadAllLines(Directory.GetFiles(folder, "hist*.csv").Single());
+                Assert.Contains(lines, l => l.EndsWith(", Average, -0.5, "));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
                 Directory.Delete(folder, true);
             }
         }
