@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using DortaTor.Csa.Evaluation.Analyzers.Settings;
 using DortaTor.Csa.Evaluation.Chips.Data;
 using DortaTor.Csa.Evaluation.Data;
 using DortaTor.Csa.Evaluation.Data.Analysis;
@@ -108,6 +109,21 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Tests
                 Thread.CurrentThread.CurrentCulture = culture;
                 Directory.Delete(folder, true);
             }
+        }
+
+        [Fact]
+        public void ChangedSourcePathListsDecideTheNextSourcesAnalyzed()
+        {
+            var settings = new HistogramSettings { AllowedSourcePaths = new[] { "Board.Chip.Ch0" } };
+            Assert.False(settings.IsAllowed("Board.Chip.Ch1"));
+
+            settings.AllowedSourcePaths = new[] { "Board.Chip.*" };
+            settings.DisallowedSourcePaths = new[] { "Board.Chip.Ch0" };
+            Assert.True(settings.IsAllowed("Board.Chip.Ch1"));
+
+            settings.DisallowedSourcePaths = new[] { "Board.Chip.Ch1" };
+            Assert.True(settings.IsAllowed("Board.Chip.Ch0"));
+            Assert.False(settings.IsAllowed("Board.Chip.Ch1"));
         }
 
         /// <summary>A 10-bit ramp through every code, each code the given number of times.</summary>
