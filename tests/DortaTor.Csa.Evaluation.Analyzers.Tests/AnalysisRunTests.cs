@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using DortaTor.Csa.Evaluation.Analyzers.CommonFFT;
 using DortaTor.Csa.Evaluation.Analyzers.Settings;
 using DortaTor.Csa.Evaluation.Chips.Data;
 using DortaTor.Csa.Evaluation.Data;
@@ -124,6 +125,31 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Tests
             settings.DisallowedSourcePaths = new[] { "Board.Chip.Ch1" };
             Assert.True(settings.IsAllowed("Board.Chip.Ch0"));
             Assert.False(settings.IsAllowed("Board.Chip.Ch1"));
+        }
+
+        [Fact]
+        public void FftExporterWritesEveryAveragingAnalyzerOfACollection()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "fft-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var analyzers = new[] { 100.0, 200.0 }.Select(amplitude =>
+                {
+                    var analyzer = new AveragingFFTAnalyzer(new AveragingFFTSettings());
+                    analyzer.ProcessMultiple(new[] { Real(Sine(N, 331, amplitude), 12) });
+                    return (IAveragingFFTAnalyzer)analyzer;
+                }).ToList();
+
+                ((IMultiDataTarget<IAveragingFFTAnalyzer>)new FFTExporter(new FileExporterSettings { Path = folder, FileNameOverride = "fft" })).ProcessMultiple(analyzers);
+
+                var header = File.ReadLines(Directory.GetFiles(folder, "fft*.csv").Single()).First();
+                Assert.StartsWith("Frequency,Amplitude,Frequency,Amplitude,", header);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
 
         /// <summary>A 10-bit ramp through every code, each code the given number of times.</summary>
