@@ -145,13 +145,14 @@ namespace DortaTor.Csa.Hardware.HsdacSupport.Protocol
             this.ApplySettings();
 
             int readWordsCount = this.ReadWordCount;
+            int writeWordsCount = this.writeWordCount;
 
             // If the writeWordCount maxed out (not set by the user) and the writebytes are set then we will assume that we are going to write all bytes
-            if (this.writeWordCount < 0 && this.writeBytes != null)
+            if (writeWordsCount < 0 && this.writeBytes != null)
             {
                 // Any trailing partial word is dropped by the integer division. For example, 12
                 // bits per word rounds up to 2 bytes, so 7 bytes give 3 words.
-                this.writeWordCount = this.writeBytes.Length / ((int)Math.Ceiling((double)this.BitsPerWriteWord / 8));
+                writeWordsCount = this.writeBytes.Length / ((int)Math.Ceiling((double)this.BitsPerWriteWord / 8));
             }
 
             // If the writeBytes == null and the writeWordCount > 0 they the user gave us a header for the write transaction, so instantiate the writeBytes array to that length
@@ -160,7 +161,7 @@ namespace DortaTor.Csa.Hardware.HsdacSupport.Protocol
                 // WriteBytes was null, so this builds a buffer from the word count alone. For
                 // example, 3 words of 16 bits give 6 bytes, all zero unless MosiIdleHigh fills
                 // them with 0xFF.
-                this.writeBytes = new byte[this.writeWordCount * ((int)Math.Ceiling((double)this.BitsPerWriteWord / 8))];
+                this.writeBytes = new byte[writeWordsCount * ((int)Math.Ceiling((double)this.BitsPerWriteWord / 8))];
 
                 if (this.MosiIdleHigh)
                 {
@@ -171,7 +172,7 @@ namespace DortaTor.Csa.Hardware.HsdacSupport.Protocol
 
 
             // Write operation only
-            if (this.writeWordCount > 0 && readWordsCount <= 0)
+            if (writeWordsCount > 0 && readWordsCount <= 0)
             {
                 var bytesPerWord = (int)Math.Ceiling((double)this.BitsPerWriteWord / 8);
                 var wordBytes = new byte[bytesPerWord];
@@ -181,7 +182,7 @@ namespace DortaTor.Csa.Hardware.HsdacSupport.Protocol
                 this.readBytes = new byte[0];
 
                 // Do Write
-                for (int i = 0; i < this.writeWordCount; i++)
+                for (int i = 0; i < writeWordsCount; i++)
                 {
                     Array.Copy(this.writeBytes, i * wordBytes.Length, wordBytes, 0, wordBytes.Length);
                     // The byte order within each word is reversed before it is sent. The buffer
@@ -193,7 +194,7 @@ namespace DortaTor.Csa.Hardware.HsdacSupport.Protocol
                 }
             }
             // Read only operation
-            else if (this.writeWordCount <= 0)
+            else if (writeWordsCount <= 0)
             {
                 var bytesPerWord = (int)Math.Ceiling((double)this.BitsPerReadWord / 8);
                 this.readBytes = new byte[this.ReadWordCount * bytesPerWord];
@@ -220,9 +221,9 @@ namespace DortaTor.Csa.Hardware.HsdacSupport.Protocol
 
                 // The read count is raised to at least the write count because the loop below
                 // stores one read word per written word, and readBytes needs a slot for each.
-                if (this.writeWordCount > readWordsCount)
+                if (writeWordsCount > readWordsCount)
                 {
-                    readWordsCount = this.writeWordCount;
+                    readWordsCount = writeWordsCount;
                 }
 
                 this.readBytes = new byte[readWordsCount * readBytesPerWord];
