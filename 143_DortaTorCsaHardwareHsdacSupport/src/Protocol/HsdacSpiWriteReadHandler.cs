@@ -383,7 +383,7 @@ namespace DortaTor.Csa.Hardware.HsdacSupport.Protocol
                     "Transfer bits must be a multiple of 8");
             });
 
-            this.ApplyValidator(() => BitsPerTransfer, (item) =>
+            this.ApplyValidator(() => BitsPerWriteWord, (item) =>
             {
                 return item.GetValue<int>() % 8 == 0 ? ValidationResult.Success :
                     new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.NotSupported,
