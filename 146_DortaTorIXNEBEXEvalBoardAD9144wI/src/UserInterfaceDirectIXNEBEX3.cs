@@ -192,6 +192,9 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9144wIXNEBEX3
                 jesd204.FramerCount = isDualLink ? 2 : 1;
 
                 // Bind the JESD204Module Transport Events
+                jesd204.DownloadDataVectorAsyncCompleted -= device_DownloadDataVectorAsyncCompleted;
+                jesd204.DownloadDataVectorStatusUpdate -= device_DownloadDataVectorStatusUpdate;
+                jesd204.DownloadDataVectorError -= device_DownloadDataVectorError;
                 jesd204.DownloadDataVectorAsyncCompleted += device_DownloadDataVectorAsyncCompleted;
                 jesd204.DownloadDataVectorStatusUpdate += device_DownloadDataVectorStatusUpdate;
                 jesd204.DownloadDataVectorError += device_DownloadDataVectorError;
