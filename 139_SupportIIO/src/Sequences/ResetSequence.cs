@@ -66,8 +66,7 @@ namespace Support.IIO.Sequences
                 catch (Exception ex)
                 {
                     TraceLogger.WriteLine("Error in Reset: ");
-                    // Rethrowing with "throw ex" resets the stack trace.
-                    throw ex;
+                    throw;
                 }
                 finally
                 {
