@@ -170,7 +170,7 @@ namespace DortaTor.Csa.DeviceApiSupport
             this.logger = null;
 
             // The property is set, so a PlatformId change notification is raised here.
-            this.PlatformId = (this.platformWrapper != null) ? this.platformWrapper.Client.Identify() : PlatformNotAvailableText;
+            this.PlatformId = (this.platformWrapper?.Client != null) ? this.platformWrapper.Client.Identify() : PlatformNotAvailableText;
         }
 
         private void StartLogging()
