@@ -94,16 +94,17 @@ namespace DortaTor.Csa.Hardware.UsbiSupport.Protocol
             // The total bits value is recomputed on every run from the read and write word sizes.
             BitsPerTransfer = BitsPerReadWord + BitsPerWriteWord;
             readWordCount = this.ReadWordCount;
-            if ((this.writeWordCount < 0) && (this.writeBytes != null))
+            int writeWordCount = this.writeWordCount;
+            if ((writeWordCount < 0) && (this.writeBytes != null))
             {
                 // For example 6 write bytes with 16-bit words give a writeWordCount of 3.
-                this.writeWordCount = this.writeBytes.Length / (this.BitsPerWriteWord / 8);
+                writeWordCount = this.writeBytes.Length / (this.BitsPerWriteWord / 8);
             }
             if (this.writeBytes == null)
             {
                 // With no write data, a buffer of writeWordCount words is made, filled with 0xFF
                 // when MOSI idles high.
-                this.writeBytes = new byte[this.writeWordCount * (this.BitsPerWriteWord / 8)];
+                this.writeBytes = new byte[writeWordCount * (this.BitsPerWriteWord / 8)];
                 if (MosiIdleHigh == true)
                 {
                     ArrayExtensions.Fill<byte>(this.writeBytes, 0xFF, 0);
@@ -116,7 +117,7 @@ namespace DortaTor.Csa.Hardware.UsbiSupport.Protocol
                 {
                     var writeBuffer = new byte[this.BitsPerWriteWord / 8];
                     this.readBytes = new byte[0];
-                    for (int i = 0; i < this.writeWordCount; i++)
+                    for (int i = 0; i < writeWordCount; i++)
                     {
                         Array.Copy(writeBytes, i * writeBuffer.Length, writeBuffer, 0, writeBuffer.Length);
                         Array.Reverse(writeBuffer);
@@ -130,11 +131,11 @@ namespace DortaTor.Csa.Hardware.UsbiSupport.Protocol
                     int count = BitsPerReadWord / 8;
                     var writeBuffer = new byte[this.BitsPerWriteWord / 8];
 
-                    if (this.writeWordCount > readWordCount) //acertain the writeWordCount is maxim
+                    if (writeWordCount > readWordCount) //acertain the writeWordCount is maxim
                     {
                         // Reads happen one per written word, so the read buffer is sized for the
                         // larger of the two counts.
-                        readWordCount = this.writeWordCount;
+                        readWordCount = writeWordCount;
                     }
                     readBytes = new byte[readWordCount * count];
 
