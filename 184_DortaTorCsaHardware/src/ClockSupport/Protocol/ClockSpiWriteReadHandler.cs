@@ -210,9 +210,10 @@ namespace DortaTor.Csa.Hardware.ClockSupport.Protocol
             // The local shadows the field so the read-write branch can raise it without changing
             // ReadWordCount.
             int readWordCount = this.ReadWordCount;
+            int writeWordCount = this.writeWordCount;
             // A negative count means "derive from data": bytes divided by bytes per word, e.g. 6
             // bytes at 16 bits per word gives 3 words. Left-over bytes that do not fill a word are
-            // ignored. The result is stored in the field, so later calls skip this step.
+            // ignored.
             if (writeWordCount < 0 && writeBytes != null)
                 writeWordCount = writeBytes.Length / (int)Math.Ceiling(this.BitsPerWriteWord / 8.0);
 
@@ -220,7 +221,7 @@ namespace DortaTor.Csa.Hardware.ClockSupport.Protocol
             // still negative the array size is negative and allocation throws.
             if (writeBytes == null)
             {
-                writeBytes = new byte[this.writeWordCount * (int)Math.Ceiling(this.BitsPerWriteWord / 8.0)];
+                writeBytes = new byte[writeWordCount * (int)Math.Ceiling(this.BitsPerWriteWord / 8.0)];
 
                 if (this.MosiIdleHigh)
                     writeBytes.Fill<byte>((byte)255, 0);
@@ -246,7 +247,7 @@ namespace DortaTor.Csa.Hardware.ClockSupport.Protocol
                 numArray4 = new byte[(int)Math.Ceiling(this.BitsPerWriteWord / 8.0)];
                 // A write only transfer returns an empty result, not null.
                 readBytes = new byte[0];
-                for (int i = 0; i < this.writeWordCount; ++i)
+                for (int i = 0; i < writeWordCount; ++i)
                 {
                     // Copies one write word at a time into a reused buffer; the driver gets a full
                     // word per call.
@@ -261,8 +262,8 @@ namespace DortaTor.Csa.Hardware.ClockSupport.Protocol
                 numArray4 = new byte[(int)Math.Ceiling(this.BitsPerWriteWord / 8.0)];
                 // The loop runs for the larger of the two counts, so write words past
                 // ReadWordCount are still sent.
-                if (this.writeWordCount > readWordCount)
-                    readWordCount = this.writeWordCount;
+                if (writeWordCount > readWordCount)
+                    readWordCount = writeWordCount;
                 this.readBytes = new byte[readWordCount * num5];
                 int length1 = this.writeBytes.Length;
                 // Grows the write buffer to one word per read word, so every read clocks out a
