@@ -80,6 +80,21 @@ namespace DortaTor.Csa.Hardware.HsdacSupport.Tests
         }
 
         [Fact]
+        public void SpiWriteTakesItsWordCountFromEachRunsData()
+        {
+            var spi = this.Spi(8);
+            spi.WriteBytes = new byte[] { 0x01 };
+            TransactionManager.ExecuteTransaction(spi);
+            spi.TryThrow();
+
+            spi.WriteBytes = new byte[] { 0x02, 0x03 };
+            TransactionManager.ExecuteTransaction(spi);
+            spi.TryThrow();
+
+            Assert.Equal(new[] { "write cs1 01", "write cs1 02", "write cs1 03" }, this.board.Transfers);
+        }
+
+        [Fact]
         public void SpiReadOnlyReadsOneWordPerChipSelectInBufferOrder()
         {
             var spi = this.Spi(16);
