@@ -124,6 +124,12 @@ namespace DortaTor.Csa.Hardware.HsdacSupport.Tests
         }
 
         [Fact]
+        public void AWriteWordWidthOfNoWholeBytesIsRefused()
+        {
+            Assert.Throws<ValidationException>(() => this.Spi(8).Configure("BitsPerWriteWord", 12));
+        }
+
+        [Fact]
         public void SpiClockIsCoercedToTheBoardsThreeRates()
         {
             var spi = this.Spi(8);
