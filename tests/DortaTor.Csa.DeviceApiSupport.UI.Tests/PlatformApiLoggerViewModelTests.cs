@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using DortaTor.Csa.Dialogs;
 using DortaTor.EvalClient.EvalClientServerInterface;
@@ -51,6 +52,22 @@ namespace DortaTor.Csa.DeviceApiSupport.UI.Tests
                 var code = File.ReadAllText(dialogs.SavePath);
                 Assert.Contains(call, code);
                 Assert.DoesNotContain("board_identify", code);
+            }
+        }
+
+        [Fact]
+        public void APlatformChangeIsShownAsTheNewPlatformId()
+        {
+            var provider = ClientFactory.Connect(server);
+            using (var logger = new PlatformApiLoggerViewModel(provider, dialogs, dialogs))
+            {
+                var changed = new List<string>();
+                logger.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+                provider.DisposePlatform();
+
+                Assert.Equal("Platform not available", logger.PlatformId);
+                Assert.Contains("PlatformId", changed);
             }
         }
 
