@@ -49,8 +49,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9707
                 }
 
                 // At most one board is returned: the first matching resource ends the search.
-                // Entries containing "NI-VISA" are skipped, and any other resource stops the
-                // search.
+                // Any other resource is skipped.
                 foreach (string res in resources)
                 {
                     if (res.Contains("::AD9707"))
@@ -76,7 +75,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9707
                     else if (res.Contains("NI-VISA"))
                         continue;
                     else
-                        break;
+                        continue;
                 }
 
                 return eval_brds.ToArray();
