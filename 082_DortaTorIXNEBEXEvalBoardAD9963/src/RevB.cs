@@ -47,9 +47,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9963
 					return new EvalBoardRef[0];
 				}
 				
-				// At most one board is returned: the first recognised name ends the scan, and so
-				// does any name lacking "NI-VISA", so only names containing "NI-VISA" are skipped
-				// over.
+				// At most one board is returned: the first recognised name ends the scan, and any
+				// other name is skipped.
 				foreach (string resourceName in resourceNames)
 				{
 					if(resourceName.Contains("AD9963 RevB"))
@@ -68,7 +67,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9963
 						break;
 					}
 					else if(!resourceName.Contains("NI-VISA"))
-						break;
+						continue;
 				}
 				return boards.ToArray();
 			}
