@@ -440,9 +440,9 @@ namespace ADC.Helpers
                 Widgets.TextBlock);
          
                  
-            // Runs when the FPGA name changes. The ADS7/ADS8 flags are static, so the lane-rate
-            // limit is raised only on the first detection in the process and applies to every chip
-            // instance.
+            // Runs when the FPGA name changes. The ADS7/ADS8 flags are static, so the converter
+            // count is forced only on the first detection in the process; the lane-rate limit
+            // follows each change and applies to every chip instance.
             CreateForwardBinding(laneLineRate, fpgaName, (provider, consumer) =>
             {
                 string fpgaName = provider.GetFirst<string>();
@@ -452,25 +452,25 @@ namespace ADC.Helpers
                 // ADS7
                 if (fpgaName.StartsWith("ADS7")) 
                 {
+                    // ChipProperties.MaxLaneRate is changed before the validator range is
+                    // reset, and the range is read back from it.
+                    ChipProperties.MaxLaneRate = (decimal)12.5E9;
+                    laneLineRate.SetValidatorRange(ChipProperties.MinLaneRate, ChipProperties.MaxLaneRate);
                     if (!StandardCaptureChipEx.ADS7Connected) 
                     {
                         StandardCaptureChipEx.ADS7Connected = true;
-                        // ChipProperties.MaxLaneRate is changed before the validator range is
-                        // reset, and the range is read back from it.
-                        ChipProperties.MaxLaneRate = (decimal)12.5E9;
                         if (m_adc != null)
                             m_adc.Data = 0; // MValues_one;
-                        laneLineRate.SetValidatorRange(ChipProperties.MinLaneRate, ChipProperties.MaxLaneRate);
                     }
                 } 
                 // ADS8
                 else if (fpgaName.StartsWith("ADS8")) 
                 {
+                    ChipProperties.MaxLaneRate = (decimal)15.0E9;
+                    laneLineRate.SetValidatorRange(ChipProperties.MinLaneRate,ChipProperties.MaxLaneRate);
                     if (!StandardCaptureChipEx.ADS8Connected) 
                     {
                         StandardCaptureChipEx.ADS8Connected = true;
-                        ChipProperties.MaxLaneRate = (decimal)15.0E9;
-                        laneLineRate.SetValidatorRange(ChipProperties.MinLaneRate,ChipProperties.MaxLaneRate);
                     }
                 }
             });
