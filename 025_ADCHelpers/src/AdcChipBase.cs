@@ -391,29 +391,29 @@ namespace ADC.Helpers
                 string fpga_name = provider.GetFirst<string>();
                 boardName.SetData(DeviceDataLevel.Value, fpga_name);
                 // An ADS7 board limits lanes to 12.5 Gbps and forces one converter. The flags make
-                // this happen once, so a later change of name does not reapply the limit.
+                // the converter count happen once; the limit follows each change of name.
                 if (fpga_name.StartsWith("ADS7"))
                 {
+                    ChipProperties.MaxLaneRate = 12500000000m;
+                    laneLineRate.SetValidatorRange(ChipProperties.MinLaneRate, ChipProperties.MaxLaneRate);
                     if (!ADS7Connected)
                     {
                         ADS7Connected = true;
-                        ChipProperties.MaxLaneRate = 12500000000m;
                         // jesd_m_adc is created just above in this method, so this check guards
                         // only against a null returned by the creator.
                         if (jesd_m_adc != null)
                         {
                             jesd_m_adc.Data = 0;
                         }
-                        laneLineRate.SetValidatorRange(ChipProperties.MinLaneRate, ChipProperties.MaxLaneRate);
                     }
                 }
                 else if (fpga_name.StartsWith("ADS8"))
                 {
+                    ChipProperties.MaxLaneRate = 15000000000m;
+                    laneLineRate.SetValidatorRange(ChipProperties.MinLaneRate, ChipProperties.MaxLaneRate);
                     if (!ADS8Connected)
                     {
                         ADS8Connected = true;
-                        ChipProperties.MaxLaneRate = 15000000000m;
-                        laneLineRate.SetValidatorRange(ChipProperties.MinLaneRate, ChipProperties.MaxLaneRate);
                     }
                 }
             });
