@@ -41,12 +41,17 @@ namespace Chip.AD9680.Sequences
                     // The companion chip is any chip on the controller board other than the one
                     // this sequence runs on.
                     chipJESDStatus = controllerBoard.Children.OfType<ChipBase>().FirstOrDefault(f => f != chip);
-                    CallSequence(chipJESDStatus);
                 }
             }
 
-            // Reads the companion chip's raw status after its sequences ran; a null companion chip
-            // fails here with an exception.
+            if (chipJESDStatus == null)
+            {
+                return;
+            }
+
+            CallSequence(chipJESDStatus);
+
+            // Reads the companion chip's raw status after its sequences ran.
             jesd_clk_stat = (int)chipJESDStatus.Parameters["jesd_clk_err"].Data;
             jesd_rec_clk_stat = (int)chipJESDStatus.Parameters["jesd_rec_clk_err"].Data;
             jesd_reset_stat = (int)chipJESDStatus.Parameters["jesd_reset_err"].Data;
