@@ -18,6 +18,10 @@ namespace Chip.AD9694.Sequences
             chip = Context as AD9694CaptureChip;
 
             var fgpa = chip.FpgaChip;
+            if (fgpa == null)
+            {
+                return;
+            }
 
             // read out of the master status registers in the FPGA
             var jesdErr = fgpa.ReadRegister(0x014E);
