@@ -32,6 +32,8 @@ namespace Chip.AD9694.Sequences
             // ensure the validation messages related to top level configuration issues are removed before continuing
             Validation.ClearMessages(this, "Setting Error");
             Validation.ClearMessages(this, "Refclk Error");
+            Validation.ClearMessages(this, "AB JESD204B FPGA Support");
+            Validation.ClearMessages(this, "CD JESD204B FPGA Support");
 
             AD9694CaptureChip chip = Context as AD9694CaptureChip;
             
