@@ -39,10 +39,16 @@ namespace Board.AD9695.Sequences
                     if (reset != null)
                     {
                         // Bindings are turned off while the controller chip resets so the reset
-                        // does not spread through them; if the reset throws, they stay disabled.
+                        // does not spread through them; they are enabled again even if it throws.
                         chip.DisableBindings();
-                        TransactionManager.ExecuteTransaction(reset);
-                        chip.EnableBindings();
+                        try
+                        {
+                            TransactionManager.ExecuteTransaction(reset);
+                        }
+                        finally
+                        {
+                            chip.EnableBindings();
+                        }
                     }
                 }
             }
