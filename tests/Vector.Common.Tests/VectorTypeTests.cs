@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Xml.Linq;
+using DortaTor.Csa.Evaluation.Data.Enumerations;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.VectorGenerator.Interfaces;
@@ -100,6 +101,27 @@ namespace Vector.Common.Tests
             var samples = Samples(chirp);
             Assert.InRange(samples.Min(), Meta(chirp, "DefaultYZoomStart"), Meta(chirp, "DefaultYZoomEnd"));
             Assert.InRange(samples.Max(), Meta(chirp, "DefaultYZoomStart"), Meta(chirp, "DefaultYZoomEnd"));
+        }
+
+        // A complex sawtooth's Q channel lags I by a quarter cycle: at the first sample, where I is zero, Q is at
+        // half the negative amplitude.
+        [Fact]
+        public void ComplexSawtoothQuadratureLagsAQuarterCycle()
+        {
+            var host = new VectorHost("Vector.Common");
+            var saw = host.Add("Common.SawtoothVector", "Saw");
+            saw.DeferBuild = true;
+            Set(saw, "Data Rate", 1e6);
+            Set(saw, "Desired Frequency", 3e3);
+            Set(saw, "Record Length", 1000);
+            Set(saw, "Quantize Data", false);
+            Set(saw, "Generate Complex Data", true);
+            saw.DeferBuild = false;
+
+            var data = (IComplexSampleData)saw.VectorData;
+            Assert.False(saw.HasBuildError);
+            Assert.Equal(0, data.GetData(0, ComplexSample.InPhase), 6);
+            Assert.Equal(-32767 / 2.0, data.GetData(0, ComplexSample.Quadrature), 6);
         }
     }
 }
