@@ -55,6 +55,22 @@ namespace AdcCaptureChips.Tests
             Assert.Equal(3e9m, jesd.LaneLineRate);
         }
 
+        // The lane-rate ceiling follows the carrier each time it changes: back on the ADS7-V2 after an ADS8-V1,
+        // 14 Gbps (beyond the ADS7-V2's 12.5 Gbps) is refused again.
+        [Fact]
+        public void LaneRateLimitFollowsTheCarrierBackToAds7()
+        {
+            var (chip, _) = OneDdcChip();
+            var laneRate = (IDeviceParameter<decimal>)chip.Parameters["virtual-parameter-LaneLineRate"];
+            Set(chip, "virtual-parameter-fpgaName", "ADS8-V1");
+            Set(chip, "virtual-parameter-fpgaName", "ADS7-V2");
+            laneRate.Data = 10e9m;
+
+            laneRate.Data = 14e9m;
+
+            Assert.Equal(10e9m, laneRate.Data);
+        }
+
         // The sample count is entered as text but must be a power of two up to 2^33: 8192 is taken, 5000 refused.
         [Fact]
         public void SampleCountTakesPowersOfTwoOnly()
