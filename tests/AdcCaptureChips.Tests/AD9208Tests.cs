@@ -71,6 +71,17 @@ namespace AdcCaptureChips.Tests
             Assert.Equal(10e9m, laneRate.Data);
         }
 
+        // The link status of a chip without a carrier FPGA chip runs and leaves the status flags as they were.
+        [Fact]
+        public void LinkStatusWithoutCarrierFpgaLeavesTheFlags()
+        {
+            var (chip, _) = OneDdcChip();
+
+            Boards.Tests.BoardHost.Run(chip, "AD9208ChipJESDLinkStatus");
+
+            Assert.False(((IDeviceParameter<bool>)chip.Parameters["virtual-parameter-jesdClkErr"]).Data);
+        }
+
         // The sample count is entered as text but must be a power of two up to 2^33: 8192 is taken, 5000 refused.
         [Fact]
         public void SampleCountTakesPowersOfTwoOnly()
