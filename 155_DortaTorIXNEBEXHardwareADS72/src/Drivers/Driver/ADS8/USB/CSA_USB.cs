@@ -607,12 +607,13 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8.USB
                         int xferedCnt = 0;
                         int idx = 0;
                         readData = new uint[readLength];
-                        // The loop stops only when the totals match exactly. Each pass reads into
-                        // index 0 again for the full length, so a short read overwrites earlier
-                        // data and does not append.
-                        while (idx != readLength)
+                        // Each pass reads the words still missing after those already received,
+                        // and a pass that returns no words ends the read with an error.
+                        while (idx < readLength)
                         {
-                            xferFrom<uint>(2, readData, readLength, 0, out xferedCnt);
+                            xferFrom<uint>(2, readData, readLength - idx, idx, out xferedCnt);
+                            if (xferedCnt <= 0)
+                                throw new Exception("Read error: no data returned");
                             idx = idx + xferedCnt;
                         }
                     }
@@ -851,14 +852,17 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8.USB
                     }
 
 
+                    bool locked = false;
                     // Lock the dllImport Resource
                     try
                     {
                         // Command transfers go to endpoint 1, so no endpoint activation here
-                        Lock(false);
+                        locked = Lock(false);
+                        if (!locked)
+                        {
+                            throw new Exception("Can't lock device. (xferto)");
+                        }
 
-                        // Lock is not checked here, so devNum may still be -1 if the device could
-                        // not be locked. Unlock still runs in the finally block.
                         err = CsaImports.XferOut(devNum, 1, MemAddr, byteLength, out bytesWritten);
                         if (err != SdpErr.Success)
                             throw new Exception("Write error: " + err.ToString());
@@ -871,7 +875,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8.USB
                     finally
                     {
                         //Unlock
-                        Unlock();
+                        if (locked)
+                        {
+                            Unlock();
+                        }
                     }
                 }
                 catch
@@ -1072,11 +1079,14 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8.USB
 
                     // Try to lock the usb driver, so that other processes can't cause the write to happen out of order
                     // * This is different from the DUT Lock
+                    bool locked = false;
                     try
                     {
-                        // The result of Lock is not checked here, but Unlock in the finally block
-                        // always runs, so a failed lock drops the count.
-                        Lock((iEndpt != 1));
+                        locked = Lock((iEndpt != 1));
+                        if (!locked)
+                        {
+                            throw new Exception("Can't lock device. (xferfrom)");
+                        }
 
                         // Send a loopback request to the USB Host
                         SdpErr err = CsaImports.XferIn(devNum, iEndpt, MemAddr, byteLength, out xferedCnt);
@@ -1095,7 +1105,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8.USB
                     finally
                     {
                         //Unlock
-                        Unlock();
+                        if (locked)
+                        {
+                            Unlock();
+                        }
                     }
                 }
                 catch
@@ -1322,12 +1335,15 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8.USB
                 pinnedData = GCHandle.Alloc(data, GCHandleType.Pinned);
 
                 int byteRecieved = 0;
+                bool locked = false;
 
                 try
                 {
                     // Lock the resource, must be locked to perform a XFER
                     // and can't nuke the transfer of other processes
-                    Lock(true);
+                    locked = Lock(true);
+                    if (!locked)
+                        throw new Exception("Can't lock device. (ControlIn)");
 
                         // Configure a packet out of 16 nibbles
                         err = CsaImports.ControlTransfer(devNum, (byte)requestType, (byte)request, wValue, wIndex, pinnedData.AddrOfPinnedObject(), length, out byteRecieved);
@@ -1337,11 +1353,12 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8.USB
                 }
                 catch (Exception ex)
                 {
-
+                    throw;
                 }
                 finally
                 {
-                    Unlock();
+                    if (locked)
+                        Unlock();
                     pinnedData.Free();
                 }
                 {
@@ -1396,7 +1413,9 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8.USB
 
                     // This uses a local devNum and a separate device lock, not the counted Lock,
                     // so the stored devNum is left untouched.
-                    CsaImports.DevLock(devicePath, out devNum, timeout);
+                    SdpErr err = CsaImports.DevLock(devicePath, out devNum, timeout);
+                    if (err != SdpErr.Success)
+                        throw new Exception("CsaErr: " + err.ToString());
                     CsaImports.SetXferTimeout(devNum, bulk_out_endpoint, value);
                     CsaImports.SetXferTimeout(devNum, bulk_in_endpoint, value);
                     CsaImports.DevUnlock(devNum);
@@ -1542,7 +1561,15 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8.USB
                     {
                         // ActivateRequiredEndPoints calls Lock again, and that nested call only
                         // raises the count because lockCount is already 1.
-                        ActivateRequiredEndPoints();
+                        try
+                        {
+                            ActivateRequiredEndPoints();
+                        }
+                        catch
+                        {
+                            Unlock();
+                            throw;
+                        }
                     }
                 }
             }
@@ -1715,6 +1742,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8.USB
             int readLength;
             BinaryReader binReader = null;
             int percentToReport = 0;
+            bool locked = false;
 
 
             // Ensure GPIF is in HSDAC Mode
@@ -1724,7 +1752,9 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8.USB
             {
                 // Lock the Interface
                 Monitor.Enter(lockObject);
-                Lock(true);
+                locked = Lock(true);
+                if (!locked)
+                    throw new Exception("Can't lock device. (ProgramFpga)");
 
                 // New the Packet
                 dataOut = createHeader();
@@ -1844,10 +1874,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8.USB
                 // not be called.
                 if (binReader != null)
                     binReader.Close();
-                // This runs even when the bit reader was never opened, so it balances the Lock
-                // call above; if Lock itself failed, lockCount can drop below zero and Unlock
-                // throws.
-                Unlock();
+                // This runs even when the bit reader was never opened, and balances the Lock
+                // call above only when that Lock succeeded.
+                if (locked)
+                    Unlock();
                 Monitor.Exit(lockObject);
             } 
 
