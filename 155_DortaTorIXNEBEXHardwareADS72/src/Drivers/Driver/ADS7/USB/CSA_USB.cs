@@ -221,14 +221,21 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7.USB
             int[] deviceNumber = new int[255];
             int actualNumberOfDevices = 0;
             errVal = sdpApi1.CsaImports.ListAllDevices(deviceNumber, deviceNumber.Length, out actualNumberOfDevices);
+            if (errVal != sdpApi1.SdpErr.Success)
+            {
+                throw new System.Exception("CsaErr: " + errVal.ToString());
+            }
             List<string> returnList = new List<string>();
             for (int i = 0; i < actualNumberOfDevices; i++)
             {
                 string isBlackListed = "";
                 errVal = sdpApi1.CsaImports.DevLock(deviceNumber[i], 1000);
                 // Each device is locked for at most 1000 ms around its info query.
-                errVal = sdpApi1.CsaImports.GetDevInfo(deviceNumber[i], sdpApi1.CsaDevInfo.IsBlacklisted, out isBlackListed);
-                sdpApi1.CsaImports.DevUnlock(deviceNumber[i]);
+                if (errVal == sdpApi1.SdpErr.Success)
+                {
+                    errVal = sdpApi1.CsaImports.GetDevInfo(deviceNumber[i], sdpApi1.CsaDevInfo.IsBlacklisted, out isBlackListed);
+                    sdpApi1.CsaImports.DevUnlock(deviceNumber[i]);
+                }
                 // A device that disappears between listing and querying reports DeviceNotFound and
                 // is skipped without an error.
                 if (errVal != sdpApi1.SdpErr.DeviceNotFound)
@@ -241,11 +248,21 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7.USB
                     {
                         // if not blacklisted then get the device path that it is actually supporting
                         errVal = sdpApi1.CsaImports.DevLock(deviceNumber[i], 1000);
-                        // The same string variable is reused here to receive the device path.
-                        errVal = sdpApi1.CsaImports.GetDevInfo(deviceNumber[i], sdpApi1.CsaDevInfo.DevicePath, out isBlackListed);
-                        sdpApi1.CsaImports.DevUnlock(deviceNumber[i]);
+                        if (errVal == sdpApi1.SdpErr.Success)
+                        {
+                            // The same string variable is reused here to receive the device path.
+                            errVal = sdpApi1.CsaImports.GetDevInfo(deviceNumber[i], sdpApi1.CsaDevInfo.DevicePath, out isBlackListed);
+                            sdpApi1.CsaImports.DevUnlock(deviceNumber[i]);
+                        }
 
-                        returnList.Add(isBlackListed);
+                        if (errVal == sdpApi1.SdpErr.Success)
+                        {
+                            returnList.Add(isBlackListed);
+                        }
+                        else if (errVal != sdpApi1.SdpErr.DeviceNotFound)
+                        {
+                            throw new System.Exception("CsaErr: " + errVal.ToString());
+                        }
                     }
                 }
             }
@@ -269,6 +286,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7.USB
             {
                 string isBlackListed = "";
                 errVal = sdpApi1.CsaImports.DevLock(deviceNumber[i], 1000);
+                if (errVal != sdpApi1.SdpErr.Success)
+                    continue;
                 errVal = sdpApi1.CsaImports.GetDevInfo(deviceNumber[i], sdpApi1.CsaDevInfo.ProductID, out isBlackListed);
                 // The product ID string includes a trailing NUL, so the comparison only matches
                 // when the driver returns it that way.
@@ -303,21 +322,26 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7.USB
                 throw new System.Exception("CsaErr: " + errVal.ToString());
             }
 
-            // This is a standard USB GET_DESCRIPTOR request. 0x80 is device-to-host, request 6 is
-            // GET_DESCRIPTOR, and 0x303 asks for string descriptor index 3. The first 2-byte read
-            // fetches only bLength, which then sizes the full read.
-            byte[] bytesReceived = ControlIn(devPath, 0x80, 6, 0x303, (ushort)0, 2);
-            bytesReceived = ControlIn(devPath, 0x80, 6, 0x303, (ushort)0, bytesReceived[0]);
-            // The descriptor starts with bLength and bDescriptorType, which decode as one UTF-16
-            // character. Substring(1) drops it. For example, a 10-byte descriptor gives 4 serial
-            // characters.
-            serialNumber = System.Text.Encoding.Unicode.GetString(bytesReceived).Substring(1);
-            if (errVal != sdpApi1.SdpErr.Success)
+            try
             {
-                throw new System.Exception("CsaErr: " + errVal.ToString());
+                // This is a standard USB GET_DESCRIPTOR request. 0x80 is device-to-host, request 6 is
+                // GET_DESCRIPTOR, and 0x303 asks for string descriptor index 3. The first 2-byte read
+                // fetches only bLength, which then sizes the full read.
+                byte[] bytesReceived = ControlIn(devPath, 0x80, 6, 0x303, (ushort)0, 2);
+                bytesReceived = ControlIn(devPath, 0x80, 6, 0x303, (ushort)0, bytesReceived[0]);
+                // The descriptor starts with bLength and bDescriptorType, which decode as one UTF-16
+                // character. Substring(1) drops it. For example, a 10-byte descriptor gives 4 serial
+                // characters.
+                serialNumber = System.Text.Encoding.Unicode.GetString(bytesReceived).Substring(1);
+                if (errVal != sdpApi1.SdpErr.Success)
+                {
+                    throw new System.Exception("CsaErr: " + errVal.ToString());
+                }
             }
-
-            sdpApi1.CsaImports.DevUnlock(devIndex);
+            finally
+            {
+                sdpApi1.CsaImports.DevUnlock(devIndex);
+            }
 
             return serialNumber;
         }
@@ -423,7 +447,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7.USB
             }
             catch (Exception)
             {
-
+                throw;
             }
             finally
             {
@@ -534,7 +558,11 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7.USB
             set
             {
                 int devIndex;
-                sdpApi1.CsaImports.DevLock(devicePath, out devIndex, timeout);
+                sdpApi1.SdpErr errVal = sdpApi1.CsaImports.DevLock(devicePath, out devIndex, timeout);
+                if (errVal != sdpApi1.SdpErr.Success)
+                {
+                    throw new System.Exception("CsaErr: " + errVal.ToString());
+                }
                 // The endpoints are read now, so BulkOutPipe and BulkInPipe must be set before
                 // Timeout.
                 sdpApi1.CsaImports.SetXferTimeout(devIndex, bulk_out_endpoint, value);
@@ -757,19 +785,24 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7.USB
                     throw new System.Exception("CsaErr: " + errVal.ToString());
                 }
 
-                // The same two-step string-descriptor read as GetSerialNumber: first 2 bytes to
-                // learn bLength, then the whole descriptor.
-                byte[] bytesReceived = this.ControlIn(0x80, 6, 0x303, (ushort)0, 2);
-                bytesReceived = this.ControlIn(0x80, 6, 0x303, (ushort)0, bytesReceived[0]);
-                // This drops the leading length/type pair, which decodes as one UTF-16 character.
-                serialNumber = System.Text.Encoding.Unicode.GetString(bytesReceived).Substring(1);
-                
-                if (errVal != sdpApi1.SdpErr.Success)
+                try
                 {
-                    throw new System.Exception("CsaErr: " + errVal.ToString());
+                    // The same two-step string-descriptor read as GetSerialNumber: first 2 bytes to
+                    // learn bLength, then the whole descriptor.
+                    byte[] bytesReceived = this.ControlIn(0x80, 6, 0x303, (ushort)0, 2);
+                    bytesReceived = this.ControlIn(0x80, 6, 0x303, (ushort)0, bytesReceived[0]);
+                    // This drops the leading length/type pair, which decodes as one UTF-16 character.
+                    serialNumber = System.Text.Encoding.Unicode.GetString(bytesReceived).Substring(1);
+                
+                    if (errVal != sdpApi1.SdpErr.Success)
+                    {
+                        throw new System.Exception("CsaErr: " + errVal.ToString());
+                    }
                 }
-
-                sdpApi1.CsaImports.DevUnlock(devIndex);
+                finally
+                {
+                    sdpApi1.CsaImports.DevUnlock(devIndex);
+                }
 
                 return serialNumber;
             }
