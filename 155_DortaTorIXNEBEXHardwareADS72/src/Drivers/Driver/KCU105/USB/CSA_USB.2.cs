@@ -74,6 +74,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.KCU105.USB
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -173,6 +174,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.KCU105.USB
             {
                 int dev;
                 SdpErr res = CsaImports.DevLock(DevPath, out dev, timeout);
+                if (res != SdpErr.Success)
+                    throw (new Exception("CsaErr: " + res.ToString()));
                 res = CsaImports.SetXferTimeout(dev, csr_out_endpoint, value);
                 res = CsaImports.SetXferTimeout(dev, csr_in_endpoint, value);
                 res = CsaImports.SetXferTimeout(dev, ddr_out_endpoint, value);
@@ -394,15 +397,19 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.KCU105.USB
                 if (res != SdpErr.Success)
                     throw (new Exception("CsaErr: " + res.ToString()));
 
-                byte[] strDesc = ControlIn(0x80, 6, (UInt16)(0x0300 | 3), 0, 2);
-                strDesc = ControlIn(0x80, 6, (UInt16)(0x0300 | 3), 0, strDesc[0]);
+                try
+                {
+                    byte[] strDesc = ControlIn(0x80, 6, (UInt16)(0x0300 | 3), 0, 2);
+                    strDesc = ControlIn(0x80, 6, (UInt16)(0x0300 | 3), 0, strDesc[0]);
 
-                t = System.Text.Encoding.Unicode.GetString(strDesc).Substring(1);
-                if (res != SdpErr.Success)
-                    throw (new Exception("CsaErr: " + res.ToString()));
-
-
-                CsaImports.DevUnlock(dev);
+                    t = System.Text.Encoding.Unicode.GetString(strDesc).Substring(1);
+                    if (res != SdpErr.Success)
+                        throw (new Exception("CsaErr: " + res.ToString()));
+                }
+                finally
+                {
+                    CsaImports.DevUnlock(dev);
+                }
 
                 return t;
             }
