@@ -139,7 +139,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
             // s can be values not 1
             for (int testN = 80; testN <= 131; testN++)
                 for (int testS = 2; testS <= 6; testS++)
-                    for (int testM = 1; testM <= 32; testM++)
+                    for (int testM = 1; testM <= 31; testM++)
                     {
                         // Only N values that keep the VCO between 2.15 and 2.55 GHz count, which
                         // at 25 MHz means N from 86 to 102. Example for 200 MHz: N=96 gives 2.4
@@ -167,7 +167,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
                 case 0:
                     AD9577_WriteRegister(AD9577Register.AF0, (byte)(n - 80));
                     // The divider byte packs S into bits 7..5 and M into the low bits, e.g. S=6,
-                    // M=2 gives (6<<5)|2 = 0xC2. M=32 spills into bit 5.
+                    // M=2 gives (6<<5)|2 = 0xC2. The search keeps M at 31 or less, so it fits.
                     AD9577_WriteRegister(AD9577Register.ADV0, (byte)((s << 5) | m));
                     break;
                 case 1:
