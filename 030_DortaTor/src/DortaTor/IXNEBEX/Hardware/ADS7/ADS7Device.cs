@@ -3847,7 +3847,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
             {
                 for (int test_AF = 2; test_AF <= 6; test_AF++)
                 {
-                    for (int test_ADV = 1; test_ADV <= 32; test_ADV++)
+                    for (int test_ADV = 1; test_ADV <= 31; test_ADV++)
                     {
                         // Searches multiplier P from 80 to 131, so that 25 MHz × P falls between
                         // 2.15 and 2.55 GHz, together with both divider stages. It keeps the
@@ -3923,10 +3923,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
             //Enable I2C
             AD9577_WriteRegister(AD9577Register.C0, (byte)AD9577RegisterC0.EnI2C);
             int PDP3 = (AD9577_ReadRegister(AD9577Register.G0) >> 1) & 0x1;
-            int P0 = AD9577_ReadRegister(AD9577Register.AF0) & 0x1F;
+            int P0 = (AD9577_ReadRegister(AD9577Register.AF0) & 0x1F) + 80;
             int DF = AD9577_ReadRegister(AD9577Register.BF1) & 0xFF;
             int BF2 = AD9577_ReadRegister(AD9577Register.BF2) & 0xFF;
-            int BF3 = AD9577_ReadRegister(AD9577Register.BF3) & 0x1F;
+            int BF3 = (AD9577_ReadRegister(AD9577Register.BF3) & 0x1F) + 80;
             int ADV0P = AD9577_ReadRegister(AD9577Register.ADV0) >> 5;
             int ADV0D = AD9577_ReadRegister(AD9577Register.ADV0) & 0x1F;
             int ADV1P = AD9577_ReadRegister(AD9577Register.ADV1) >> 5;
@@ -3937,13 +3937,14 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
             int BDV1D = AD9577_ReadRegister(AD9577Register.BDV1) & 0x1F;
 
             // Outputs 0 and 1 use the integer multiplier. Outputs 2 and 3 add a fraction, DF/BF2,
-            // which is integer division here.
+            // which is integer division here; SetFrequency writes 0 to BF2, taken as no fraction.
+            // The multipliers are stored less 80, as SetFrequency writes them.
             double PLL3_VCO = refClk / (PDP3 + 1);
 
             retVal[0] = PLL3_VCO * P0 / (ADV0P * ADV0D);
             retVal[1] = PLL3_VCO * P0 / (ADV1P * ADV1D);
-            retVal[2] = PLL3_VCO * (BF3 + DF / BF2) / (BDV0P * BDV0D);
-            retVal[3] = PLL3_VCO * (BF3 + DF / BF2) / (BDV1P * BDV1D);
+            retVal[2] = PLL3_VCO * (BF3 + (BF2 == 0 ? 0 : DF / BF2)) / (BDV0P * BDV0D);
+            retVal[3] = PLL3_VCO * (BF3 + (BF2 == 0 ? 0 : DF / BF2)) / (BDV1P * BDV1D);
 
             return retVal[Output];
 }
