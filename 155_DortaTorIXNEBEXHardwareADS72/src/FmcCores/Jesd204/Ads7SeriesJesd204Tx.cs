@@ -406,8 +406,11 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
                 vector.Init(samplesPerChunk, sampleCount);
             }
 
-            // These buffers are reused for each framer and chunk; usDataChunk holds
-            // samplesPerChunk slots, so a longer chunk would overflow it.
+            try
+            {
+
+            // These buffers are reused for each framer and chunk; a buffer is reallocated when a
+            // chunk's length differs from it, as the shorter final chunk does.
             double[][] dataChunk = new double[dacPerFramerCount][];
             ushort[][] usDataChunk = new ushort[dacPerFramerCount][];
             for (int i = 0; i < dacPerFramerCount; i++)
@@ -432,6 +435,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
                     for (int dacCount2 = 0; dacCount2 < dacPerFramerCount; dacCount2++)
                     {
                         dataChunk[dacCount2] = vectorChunkers[fmrChOffset + dacCount2].GetChunk();
+                        if (usDataChunk[dacCount2].Length != dataChunk[dacCount2].Length)
+                        {
+                            usDataChunk[dacCount2] = new ushort[dataChunk[dacCount2].Length];
+                        }
 
                         int shiftAmount = 0;
 
@@ -488,10 +495,14 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
                 txSubSystemController.RunIfType<IDownloadController>((c) => { c.SetupVectorToPlay(startAddress, totalBytes); });
             }
 
-            // The vectors are closed only on success; an exception above leaves them open.
-            foreach (IVectorChunker vector2 in vectorChunkers)
+            }
+            finally
             {
-                vector2.Close();
+                // The vectors are closed whether the download succeeds or throws.
+                foreach (IVectorChunker vector2 in vectorChunkers)
+                {
+                    vector2.Close();
+                }
             }
 
             return 0;
