@@ -133,6 +133,45 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Tests
         }
 
         [Fact]
+        public void AVectorLongerThanOneChunkEndsInThePatternMemoryWhereItsSamplesEnd()
+        {
+            IHardwareInterface plugin = folder.FindPlugin("ADS72");
+            var device = (Ads7SeriesDevice)plugin.RegisterDevice(folder.AttachUnit("ADS7V2 1.5.1440.52 2017-08-01"));
+            string image = Path.GetTempFileName();
+            try
+            {
+                device.WriteRegister(0xFF, 0x02);
+                device.WriteRegister(0x300, 0x01);
+                device.WriteRegister(0xFC, 0x04);
+                device.WriteRegister(0xFD, 0x29);
+                device.WriteRegister(0xFE, 0x16);
+                Assert.True(device.LoadFpgaImage(image));
+                IJESD204CoreInterfaceTx tx = ((IJESD204Core)device.ConverterInterface).Tx;
+                tx.M = 2; tx.L = 1; tx.F = 4; tx.S = 1; tx.Np = 16;
+                // one full chunk of 16384 samples per converter and a last one of 64
+                ushort[][] samples =
+                {
+                    Enumerable.Range(0, 16448).Select(i => (ushort)(i * 1021)).ToArray(),
+                    Enumerable.Range(0, 16448).Select(i => (ushort)(0xFFFF - i * 7)).ToArray()
+                };
+
+                tx.DownloadVector(samples.Select(s => (IVectorChunker)new DataChunker(s)).ToArray());
+
+                // the last chunk, 64 samples of both converters, is 256 bytes after the first 65536
+                byte[] memory = device.Ads7SeriesIoFactory.CreateMemIo(device.Ads7SeriesIoFactory.CreateRegIo(0x100), 0).ReadMemory(65536, 512);
+                var link = new Jesd204Params { M = 2, L = 1, F = 4, S = 1, N = 16, Np = 16 };
+                var last = (ushort[][])new SamplesRx(new FramesRx(new LaneConverterRx(link, memory.Take(256).ToArray()))).FormatData();
+                Assert.Equal(samples.Select(s => s.Skip(16384).ToArray()).ToArray(), last);
+                Assert.All(memory.Skip(256), b => Assert.Equal(0, b));
+            }
+            finally
+            {
+                plugin.UnregisterDevice(device);
+                File.Delete(image);
+            }
+        }
+
+        [Fact]
         public void ACaptureOfTwelveBitSamplesReadsEverySampleAskedFor()
         {
             IHardwareInterface plugin = folder.FindPlugin("ADS72");
