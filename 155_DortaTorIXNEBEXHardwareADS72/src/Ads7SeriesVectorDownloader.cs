@@ -306,8 +306,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
             try
             {
             double[][] chunkSamples = new double[iVectorsPerLink][];
-            // These buffers are reused for every link and chunk, so values from a longer earlier
-            // chunk stay in any slots a shorter chunk does not overwrite.
+            // These buffers are reused for every link and chunk; a buffer is reallocated when a
+            // chunk's length differs from it.
             ushort[][] chunkSamplesUshort = new ushort[iVectorsPerLink][];
             for (int i = 0; i < iVectorsPerLink; i++)
             {
@@ -326,6 +326,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
                     for (int k = 0; k < iVectorsPerLink; k++)
                     {
                         chunkSamples[k] = vectorChunkers[vectorIndexOffset + k].GetChunk();
+                        if (chunkSamplesUshort[k].Length != chunkSamples[k].Length)
+                        {
+                            chunkSamplesUshort[k] = new ushort[chunkSamples[k].Length];
+                        }
                         for (int l = 0; l < chunkSamples[k].Length; l++)
                         {
                             // Samples are rounded to the nearest integer before the cast, and
