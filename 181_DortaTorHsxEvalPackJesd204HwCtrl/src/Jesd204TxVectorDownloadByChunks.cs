@@ -142,6 +142,9 @@ namespace DortaTor.HsxEvalPack.Jesd204HwCtrl
                 vectorChunker.Init((int)numDacSamplesPerDacPerChunk, (int)actualLength);
             }
 
+            try
+            {
+
             // Convert to bytes per sample after initializing loader for each vector chunker.
             double targetBytesPerSample = jesd204Tx.LinkParams0.Np / (double)8;
 
@@ -201,12 +204,15 @@ namespace DortaTor.HsxEvalPack.Jesd204HwCtrl
                 }
             }
 
+            }
+            finally
+            {
             // Close all data chunkers
             foreach (var vectorChunker in vectorChunkers)
             {
-                // The chunkers are closed only when the download finishes normally; an exception
-                // part way through leaves them open.
+                // The chunkers are closed whether the download finishes normally or throws.
                 vectorChunker.Close();
+            }
             }
         }
 
