@@ -777,7 +777,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1
 
             int numFramers = device.Jesd204Core.Tx.FramerCount;
             // Equals ixnebexM.M once the count check above has passed; these buffers are reused for
-            // every link and chunk.
+            // every link and chunk, and reallocated when a chunk's length differs from them.
             int M = totalVectors / numFramers;
             double[][] vectorChunk = new double[M][];
             ushort[][] vectorData = new ushort[M][];
@@ -806,6 +806,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1
                     for (int vecIdx = 0; vecIdx < M; vecIdx++)
                     {
                         vectorChunk[vecIdx] = vectorChunkers[vectorIndexBase + vecIdx].GetChunk();
+                        if (vectorData[vecIdx].Length != vectorChunk[vecIdx].Length)
+                        {
+                            vectorData[vecIdx] = new ushort[vectorChunk[vecIdx].Length];
+                        }
                         for (int idx = 0; idx < vectorChunk[vecIdx].Length; idx++)
                         {
                             // Samples are rounded to the nearest integer before the cast to
