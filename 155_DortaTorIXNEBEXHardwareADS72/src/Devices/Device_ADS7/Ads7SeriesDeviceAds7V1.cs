@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using DortaTor.IXNEBEX.Hardware.ADS72.Drivers;
 using DortaTor.IXNEBEX.Interfaces;
@@ -26,7 +27,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Devices.Device_ADS7
         {
             get
             {
-                return Convert.ToDateTime("Oct 29 2014 11:02:55");
+                return Convert.ToDateTime("Oct 29 2014 11:02:55", CultureInfo.InvariantCulture);
             }
         }
 

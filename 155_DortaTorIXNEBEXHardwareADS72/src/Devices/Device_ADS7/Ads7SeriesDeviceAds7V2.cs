@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using DortaTor.IXNEBEX.Hardware.ADS72.Drivers;
@@ -36,7 +37,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Devices.Device_ADS7
         {
             get
             {
-                return Convert.ToDateTime("Jun 13 2017 14:25:14");
+                return Convert.ToDateTime("Jun 13 2017 14:25:14", CultureInfo.InvariantCulture);
             }
         }
 
