@@ -350,8 +350,8 @@ namespace DortaTor.IXNEBEX.HardwareControl
 
                 controller.readFirmwareVersion(out major, out minor, out maintenance, out build, out buildDate, out buildTime);
                 // Date and time are joined with a space, e.g. "Jan 05 2020" + "10:15:00", and
-                // parsed with the current culture.
-                var result = DateTime.TryParse($"{buildDate} {buildTime}", out buildDateTime);
+                // parsed with the invariant culture.
+                var result = DateTime.TryParse($"{buildDate} {buildTime}", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out buildDateTime);
                 version = new Version(major, minor, maintenance, build);
 
                 return result;
