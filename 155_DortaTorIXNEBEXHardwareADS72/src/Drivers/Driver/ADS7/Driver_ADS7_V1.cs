@@ -83,7 +83,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
                 {
                     // This revision uses the base class's EnableFMCSupply helper rather than the
                     // SDP command that the second revision sends.
-                    EnableFMCSupply();
+                    if (!EnableFMCSupply())
+                    {
+                        throw new InvalidOperationException("Failed to turn on FMC power.");
+                    }
                 }
                 else
                 {
