@@ -192,7 +192,19 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.KCU105
                 this.numericUpDown_PBUF_3.Value = pbuf3;
                 this.numericUpDown_PBUF_3.ValueChanged += new System.EventHandler(this.numericUpDown_PBUF_3_ValueChanged);
             }
-            catch (Exception e) { }
+            catch (Exception e)
+            {
+                this.numericUpDown_MSize.ValueChanged -= new System.EventHandler(this.numericUpDown_MSize_ValueChanged);
+                this.numericUpDown_MSize.ValueChanged += new System.EventHandler(this.numericUpDown_MSize_ValueChanged);
+                this.numericUpDown_PBUF_0.ValueChanged -= new System.EventHandler(this.numericUpDown_PBUF_0_ValueChanged);
+                this.numericUpDown_PBUF_0.ValueChanged += new System.EventHandler(this.numericUpDown_PBUF_0_ValueChanged);
+                this.numericUpDown_PBUF_1.ValueChanged -= new System.EventHandler(this.numericUpDown_PBUF_1_ValueChanged);
+                this.numericUpDown_PBUF_1.ValueChanged += new System.EventHandler(this.numericUpDown_PBUF_1_ValueChanged);
+                this.numericUpDown_PBUF_2.ValueChanged -= new System.EventHandler(this.numericUpDown_PBUF_2_ValueChanged);
+                this.numericUpDown_PBUF_2.ValueChanged += new System.EventHandler(this.numericUpDown_PBUF_2_ValueChanged);
+                this.numericUpDown_PBUF_3.ValueChanged -= new System.EventHandler(this.numericUpDown_PBUF_3_ValueChanged);
+                this.numericUpDown_PBUF_3.ValueChanged += new System.EventHandler(this.numericUpDown_PBUF_3_ValueChanged);
+            }
             // DCNTR is treated as a count in units of 10 Hz. For example, 20,000,000 × 10 /
             // 1,000,000 = 200 MHz, shown rounded to three decimals.
             this.textBox_ddr_dcntr.Text = Math.Round((double)dcntr * 10.0 / 1000000.0, 3).ToString() + " MHz";
