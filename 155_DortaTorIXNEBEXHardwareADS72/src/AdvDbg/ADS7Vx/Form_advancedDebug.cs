@@ -582,7 +582,11 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 				numericUpDown_PBUF_3.Value = pbuf_3;
 				numericUpDown_PBUF_3.ValueChanged += numericUpDown_PBUF_0_ValueChanged;
 			}
-			catch (Exception) { } //Something is wrong and the board is not properly configured
+			catch (Exception) //Something is wrong and the board is not properly configured
+			{
+				numericUpDown_MSize.ValueChanged -= numericUpDown_MSize_ValueChanged;
+				numericUpDown_MSize.ValueChanged += numericUpDown_MSize_ValueChanged;
+			}
 
 			// The counter is scaled by 10 to get Hz: 20,000,000 gives 200 MHz.
 			textBox_ddr_dcntr.Text = Math.Round((double)dcntr * 10.0 / 1e6, 3).ToString() + " MHz";
