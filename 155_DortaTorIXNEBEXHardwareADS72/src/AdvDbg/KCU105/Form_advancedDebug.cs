@@ -178,7 +178,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.KCU105
                 this.numericUpDown_B_WCNTR.Value = bwcntr;
                 this.numericUpDown_B_RCNTR.Value = brcntr;
                 this.numericUpDown_BE_ADDR.Value = baddr;
-                this.numericUpDown_BE_SYND.Value = (decimal)bsynd;
+                this.numericUpDown_BE_SYND.Value = (decimal)(long)bsynd;
                 this.numericUpDown_PBUF_0.ValueChanged -= new System.EventHandler(this.numericUpDown_PBUF_0_ValueChanged);
                 this.numericUpDown_PBUF_0.Value = pbuf0;
                 this.numericUpDown_PBUF_0.ValueChanged += new System.EventHandler(this.numericUpDown_PBUF_0_ValueChanged);
