@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DortaTor.IXNEBEX.Hardware.SDPH1.Tests;
@@ -42,6 +43,9 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Tests
         public void TheBoardOnTheFmcConnectorIsListedByItsPluginAndItsPanelOpens()
         {
             PluginFolder.AddBoardPlugin("Loop7", Boards);
+            // a blank line in the exclude list excludes no board
+            string excludeFile = Path.Combine(Path.GetDirectoryName(typeof(IndividualUnitPlugin).Assembly.Location), "IxnebexEvalBoardExclude.txt");
+            File.WriteAllText(excludeFile, "AD9208" + Environment.NewLine + Environment.NewLine);
 
             IHardwareInterface plugin = folder.FindPlugin("ADS72");
             IControllerDevice device = plugin.RegisterDevice(folder.AttachUnit("ADS7V2 1.5.1440.52 2017-07-01"));
@@ -64,6 +68,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Tests
             finally
             {
                 plugin.UnregisterDevice(device);
+                File.Delete(excludeFile);
             }
         }
     }
