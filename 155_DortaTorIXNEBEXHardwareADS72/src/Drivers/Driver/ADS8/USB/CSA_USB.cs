@@ -1248,6 +1248,9 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8.USB
 
             err = CsaImports.ListAllDevices(devices, devices.Length, out deviceFoundCount);
 
+            if (err != SdpErr.Success)
+                throw new Exception("CsaErr: " + err.ToString());
+
             List<string> devPaths = new List<string>();
 
 
@@ -1258,8 +1261,11 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8.USB
                 // Each device is locked only briefly, to read its info, and is always unlocked
                 // before the next one.
                 err = CsaImports.DevLock(devices[i], 1000);
-                err = CsaImports.GetDevInfo(devices[i], CsaDevInfo.IsBlacklisted, out devPath);
-                CsaImports.DevUnlock(devices[i]);
+                if (err == SdpErr.Success)
+                {
+                    err = CsaImports.GetDevInfo(devices[i], CsaDevInfo.IsBlacklisted, out devPath);
+                    CsaImports.DevUnlock(devices[i]);
+                }
 
                 // A device that is no longer found is skipped quietly; any other error ends the
                 // listing with an exception.
@@ -1273,9 +1279,15 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8.USB
                     if (Convert.ToBoolean(devPath) == false)
                     {
                         err = CsaImports.DevLock(devices[i], 1000);
-                        err = CsaImports.GetDevInfo(devices[i], CsaDevInfo.DevicePath, out devPath);
-                        CsaImports.DevUnlock(devices[i]);
-                        devPaths.Add(devPath);
+                        if (err == SdpErr.Success)
+                        {
+                            err = CsaImports.GetDevInfo(devices[i], CsaDevInfo.DevicePath, out devPath);
+                            CsaImports.DevUnlock(devices[i]);
+                        }
+                        if (err == SdpErr.Success)
+                            devPaths.Add(devPath);
+                        else if (err != SdpErr.DeviceNotFound)
+                            throw new Exception("CsaErr: " + err.ToString());
                     }
                 }
 
