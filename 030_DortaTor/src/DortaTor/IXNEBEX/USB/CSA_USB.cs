@@ -156,15 +156,22 @@ namespace DortaTor.IXNEBEX.USB
             // The array bounds how many device numbers can be reported. devCnt gives how many
             // entries are filled.
             sdpErr = sdpApi1.CsaImports.ListAllDevices(devNumArray, devNumArray.Length, out devCnt);
+            if (sdpErr != sdpApi1.SdpErr.Success)
+            {
+                throw new Exception("CsaErr: " + sdpErr.ToString());
+            }
             List<String> filteredDeviceIDs = new List<string>();
             for (int devIndex = 0; devIndex < devCnt; devIndex++)
             {
                 String IsBlacklisted = "";
-                // The lock result is overwritten by the next call, so only the GetDevInfo result
-                // is checked.
+                // The device is queried and unlocked only when the lock was taken; a failed lock
+                // is checked like a failed query.
                 sdpErr = sdpApi1.CsaImports.DevLock(devNumArray[devIndex], 1000);
-                sdpErr = sdpApi1.CsaImports.GetDevInfo(devNumArray[devIndex], sdpApi1.CsaDevInfo.IsBlacklisted, out IsBlacklisted);
-                sdpApi1.CsaImports.DevUnlock(devNumArray[devIndex]);
+                if (sdpErr == sdpApi1.SdpErr.Success)
+                {
+                    sdpErr = sdpApi1.CsaImports.GetDevInfo(devNumArray[devIndex], sdpApi1.CsaDevInfo.IsBlacklisted, out IsBlacklisted);
+                    sdpApi1.CsaImports.DevUnlock(devNumArray[devIndex]);
+                }
                 // A device detached between listing and query is skipped rather than treated as an
                 // error.
                 if (sdpErr == sdpApi1.SdpErr.DeviceNotFound)
@@ -182,11 +189,21 @@ namespace DortaTor.IXNEBEX.USB
                 {
                     String serialNumber = "";
                     sdpErr = sdpApi1.CsaImports.DevLock(devNumArray[devIndex], 1000);
-                    // The value kept here is the device path, not the serial number, despite the
-                    // variable name.
-                    sdpErr = sdpApi1.CsaImports.GetDevInfo(devNumArray[devIndex], sdpApi1.CsaDevInfo.DevicePath, out serialNumber);
-                    sdpApi1.CsaImports.DevUnlock(devNumArray[devIndex]);
-                    filteredDeviceIDs.Add(serialNumber);
+                    if (sdpErr == sdpApi1.SdpErr.Success)
+                    {
+                        // The value kept here is the device path, not the serial number, despite
+                        // the variable name.
+                        sdpErr = sdpApi1.CsaImports.GetDevInfo(devNumArray[devIndex], sdpApi1.CsaDevInfo.DevicePath, out serialNumber);
+                        sdpApi1.CsaImports.DevUnlock(devNumArray[devIndex]);
+                    }
+                    if (sdpErr == sdpApi1.SdpErr.Success)
+                    {
+                        filteredDeviceIDs.Add(serialNumber);
+                    }
+                    else if (sdpErr != sdpApi1.SdpErr.DeviceNotFound)
+                    {
+                        throw new Exception("CsaErr: " + sdpErr.ToString());
+                    }
                 }
             }
             return filteredDeviceIDs.ToArray();
@@ -528,7 +545,8 @@ namespace DortaTor.IXNEBEX.USB
             set
             {
                 int devNum;
-                sdpApi1.CsaImports.DevLock(DevPath, out devNum, timeout);
+                sdpApi1.SdpErr sdpErr = sdpApi1.CsaImports.DevLock(DevPath, out devNum, timeout);
+                if (sdpErr != sdpApi1.SdpErr.Success) throw new Exception("CsaErr: " + sdpErr.ToString());
                 sdpApi1.CsaImports.SetXferTimeout(devNum, bulk_out_endpoint, value);
                 sdpApi1.CsaImports.SetXferTimeout(devNum, bulk_in_endpoint, value);
                 sdpApi1.CsaImports.DevUnlock(devNum);
