@@ -41,6 +41,10 @@ namespace DortaTor.IXNEBEX.USB
             int[] devNum = new int[255];
             int numEnumerated;
             error = sdpAPI.CsaImports.ListAllDevices(devNum, devNum.Length, out numEnumerated);
+            if (error != sdpAPI.SdpErr.Success)
+            {
+                throw new Exception("CsaErr: " + error.ToString());
+            }
 
             //collect the paths of the devices that are not blacklisted
             List<string> DevPaths = new List<string>();
@@ -50,10 +54,13 @@ namespace DortaTor.IXNEBEX.USB
                 string strPath = "";
 
                 error = sdpAPI.CsaImports.DevLock(devNum[i], 1000);
-                // The blacklist flag comes back as a string and is parsed with Convert.ToBoolean,
-                // so it must be "True" or "False" or this throws FormatException.
-                error = sdpAPI.CsaImports.GetDevInfo(devNum[i], sdpAPI.CsaDevInfo.IsBlacklisted, out strPath);
-                sdpAPI.CsaImports.DevUnlock(devNum[i]);
+                if (error == sdpAPI.SdpErr.Success)
+                {
+                    // The blacklist flag comes back as a string and is parsed with Convert.ToBoolean,
+                    // so it must be "True" or "False" or this throws FormatException.
+                    error = sdpAPI.CsaImports.GetDevInfo(devNum[i], sdpAPI.CsaDevInfo.IsBlacklisted, out strPath);
+                    sdpAPI.CsaImports.DevUnlock(devNum[i]);
+                }
                 // A device that went away between enumeration and this query is skipped instead of
                 // failing the whole listing.
                 if (error != sdpAPI.SdpErr.DeviceNotFound)
@@ -65,9 +72,19 @@ namespace DortaTor.IXNEBEX.USB
                     if (!Convert.ToBoolean(strPath))
                     {
                         error = sdpAPI.CsaImports.DevLock(devNum[i], 1000);
-                        error = sdpAPI.CsaImports.GetDevInfo(devNum[i], sdpAPI.CsaDevInfo.DevicePath, out strPath);
-                        sdpAPI.CsaImports.DevUnlock(devNum[i]);
-                        DevPaths.Add(strPath);
+                        if (error == sdpAPI.SdpErr.Success)
+                        {
+                            error = sdpAPI.CsaImports.GetDevInfo(devNum[i], sdpAPI.CsaDevInfo.DevicePath, out strPath);
+                            sdpAPI.CsaImports.DevUnlock(devNum[i]);
+                        }
+                        if (error == sdpAPI.SdpErr.Success)
+                        {
+                            DevPaths.Add(strPath);
+                        }
+                        else if (error != sdpAPI.SdpErr.DeviceNotFound)
+                        {
+                            throw new Exception("CsaErr: " + error.ToString());
+                        }
                     }
                 }
             }
@@ -90,24 +107,29 @@ namespace DortaTor.IXNEBEX.USB
                 throw new Exception("CsaErr: " + error.ToString());
             }
 
-            // wValue packs descriptor type 3 (string) in the high byte and string index 3 in the
-            // low byte; request 0x06 with type 0x80 is a standard device-to-host GET_DESCRIPTOR.
-            byte[] descriptor = ControlIn(devPath, 0x80, 0x06, 0x0003 | (3 << 8), 0x0000, 2);
-            // The first request reads only the 2-byte header; byte 0 of a USB string descriptor is
-            // its total length, so the second request fetches exactly the whole descriptor.
-            descriptor = ControlIn(devPath, 0x80, 0x06, 0x0003 | (3 << 8), 0x0000, descriptor[0]);
-            serialNumber = System.Text.Encoding.Unicode.GetString(descriptor);
-            // The descriptor is UTF-16LE; decoding turns the length and type bytes into one
-            // leading char, which Substring(1) drops. A 26-byte descriptor gives 13 chars and a
-            // 12-char serial.
-            serialNumber = serialNumber.Substring(1);
-
-            if (error != sdpAPI.SdpErr.Success)
+            try
             {
-                throw new Exception("CsaErr: " + error.ToString());
-            }
+                // wValue packs descriptor type 3 (string) in the high byte and string index 3 in the
+                // low byte; request 0x06 with type 0x80 is a standard device-to-host GET_DESCRIPTOR.
+                byte[] descriptor = ControlIn(devPath, 0x80, 0x06, 0x0003 | (3 << 8), 0x0000, 2);
+                // The first request reads only the 2-byte header; byte 0 of a USB string descriptor is
+                // its total length, so the second request fetches exactly the whole descriptor.
+                descriptor = ControlIn(devPath, 0x80, 0x06, 0x0003 | (3 << 8), 0x0000, descriptor[0]);
+                serialNumber = System.Text.Encoding.Unicode.GetString(descriptor);
+                // The descriptor is UTF-16LE; decoding turns the length and type bytes into one
+                // leading char, which Substring(1) drops. A 26-byte descriptor gives 13 chars and a
+                // 12-char serial.
+                serialNumber = serialNumber.Substring(1);
 
-            sdpAPI.CsaImports.DevUnlock(devNum);
+                if (error != sdpAPI.SdpErr.Success)
+                {
+                    throw new Exception("CsaErr: " + error.ToString());
+                }
+            }
+            finally
+            {
+                sdpAPI.CsaImports.DevUnlock(devNum);
+            }
 
             return serialNumber;
         }
@@ -362,7 +384,11 @@ namespace DortaTor.IXNEBEX.USB
             set
             {
                 int devNum;
-                sdpAPI.CsaImports.DevLock(DevPath, out devNum, timeout);
+                sdpAPI.SdpErr error = sdpAPI.CsaImports.DevLock(DevPath, out devNum, timeout);
+                if (error != sdpAPI.SdpErr.Success)
+                {
+                    throw new Exception("CsaErr: " + error.ToString());
+                }
                 sdpAPI.CsaImports.SetXferTimeout(devNum, bulk_out_endpoint, value);
                 sdpAPI.CsaImports.SetXferTimeout(devNum, bulk_in_endpoint, value);
                 sdpAPI.CsaImports.DevUnlock(devNum);
