@@ -112,16 +112,23 @@ namespace DortaTor.IXNEBEX.USB
             int numDevs = 0;
 
             csaErr = CsaImports.ListAllDevices(devList, devList.Length, out numDevs);
+            if (csaErr != SdpErr.Success)
+            {
+                throw new Exception("CsaErr: " + csaErr.ToString());
+            }
             List<string> TrimmedDevList = new List<string>();
             for (int i = 0; i < numDevs; i++)
             {
 
                 string IsBlackListed = "";
-                // Lock results are ignored here. Only the GetDevInfo result decides whether the
-                // device is skipped or an exception is thrown.
+                // The device is queried and unlocked only when the lock was taken; a failed lock
+                // is checked like a failed query.
                 csaErr = CsaImports.DevLock(devList[i], 1000);               
-                csaErr = CsaImports.GetDevInfo(devList[i], CsaDevInfo.IsBlacklisted, out IsBlackListed);
-                CsaImports.DevUnlock(devList[i]);
+                if (csaErr == SdpErr.Success)
+                {
+                    csaErr = CsaImports.GetDevInfo(devList[i], CsaDevInfo.IsBlacklisted, out IsBlackListed);
+                    CsaImports.DevUnlock(devList[i]);
+                }
 
                 if (csaErr == SdpErr.DeviceNotFound)
                 {
@@ -137,9 +144,12 @@ namespace DortaTor.IXNEBEX.USB
                     if (Convert.ToBoolean(IsBlackListed) == false)
                     {
                         csaErr = CsaImports.DevLock(devList[i], 1000);
-                        // The variable is reused here to hold the device path rather than a flag.
-                        csaErr = CsaImports.GetDevInfo(devList[i], CsaDevInfo.DevicePath, out IsBlackListed);
-                        CsaImports.DevUnlock(devList[i]);
+                        if (csaErr == SdpErr.Success)
+                        {
+                            // The variable is reused here to hold the device path rather than a flag.
+                            csaErr = CsaImports.GetDevInfo(devList[i], CsaDevInfo.DevicePath, out IsBlackListed);
+                            CsaImports.DevUnlock(devList[i]);
+                        }
 
                         if (csaErr == SdpErr.Success)
                         {
@@ -412,7 +422,11 @@ namespace DortaTor.IXNEBEX.USB
             set
             {
                 int devNum;
-                CsaImports.DevLock(DevPath, out devNum, timeout);
+                SdpErr csaErr = CsaImports.DevLock(DevPath, out devNum, timeout);
+                if (csaErr != SdpErr.Success)
+                {
+                    throw new Exception("CsaErr: " + csaErr.ToString());
+                }
                 CsaImports.SetXferTimeout(devNum, bulk_endpoint, value);
                 CsaImports.DevUnlock(devNum);
             }
