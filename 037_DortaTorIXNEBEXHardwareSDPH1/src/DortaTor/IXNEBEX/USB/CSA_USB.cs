@@ -285,7 +285,7 @@ namespace DortaTor.IXNEBEX.USB
             }
             catch (Exception e)
             {
-                //do nothing
+                throw;
             }
             finally
             {
@@ -581,22 +581,26 @@ namespace DortaTor.IXNEBEX.USB
                     throw new Exception("CsaErr: " + error.ToString());
                 }
 
-                // Same two-step string descriptor read as GetSerialNumber, through this instance's
-                // path; the instance ControlIn swallows errors, so a failed read gives an empty
-                // array and descriptor[0] throws.
-                byte[] descriptor = this.ControlIn(0x80, 0x06, 0x0003 | (3 << 8), 0x0000, 2);
-                descriptor = this.ControlIn(0x80, 0x06, 0x0003 | (3 << 8), 0x0000, descriptor[0]);
-                serialNumber = System.Text.Encoding.Unicode.GetString(descriptor);
-                serialNumber = serialNumber.Substring(1);
-
-                if (error != sdpAPI.SdpErr.Success)
+                try
                 {
-                    throw new Exception("CsaErr: " + error.ToString());
-                }
+                    // Same two-step string descriptor read as GetSerialNumber, through this
+                    // instance's path; a failed read throws from ControlIn.
+                    byte[] descriptor = this.ControlIn(0x80, 0x06, 0x0003 | (3 << 8), 0x0000, 2);
+                    descriptor = this.ControlIn(0x80, 0x06, 0x0003 | (3 << 8), 0x0000, descriptor[0]);
+                    serialNumber = System.Text.Encoding.Unicode.GetString(descriptor);
+                    serialNumber = serialNumber.Substring(1);
 
-                // The device is locked twice here, once by this getter and once inside each
-                // ControlIn, and unlocked once per lock.
-                sdpAPI.CsaImports.DevUnlock(devNum);
+                    if (error != sdpAPI.SdpErr.Success)
+                    {
+                        throw new Exception("CsaErr: " + error.ToString());
+                    }
+                }
+                finally
+                {
+                    // The device is locked twice here, once by this getter and once inside each
+                    // ControlIn, and unlocked once per lock.
+                    sdpAPI.CsaImports.DevUnlock(devNum);
+                }
 
                 return serialNumber;
             }
