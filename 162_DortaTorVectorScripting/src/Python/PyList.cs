@@ -133,13 +133,10 @@ namespace DortaTor.Vector.Scripting.Python
                 // the next line.
                 PyObject pyValue = value as PyObject;
                 int res = ((IPyListApi)Interpreter).PyList_SetItem(Ptr, index, pyValue.Ptr);
-                if (res == 0)
-                {
-                    // PyList_SetItem takes over the reference on success, so the wrapper stops
-                    // owning it to avoid a second decrement.
-                    pyValue.StealRef();
-                }
-                else
+                // PyList_SetItem takes over the reference even on failure, so the wrapper stops
+                // owning it in both cases to avoid a second decrement.
+                pyValue.StealRef();
+                if (res != 0)
                 {
                     Interpreter.ThrowLastError();
                 }
