@@ -48,8 +48,8 @@ namespace DortaTor.Csa.Analysis
 
             reVar = new Regex(variable);
             reAddSub = new Regex(@"\s*([-+]?)\s*" + num + @"\s*([-+])\s*" + num);
-            reMulDiv = new Regex(num + @"\s*([/*])\s*" + num);
-            rePower = new Regex(num + @"\s*(\^)\s*" + num);
+            reMulDiv = new Regex(@"(?<![\d\" + dec + @")]\s*)" + num + @"\s*([/*])\s*" + num);
+            rePower = new Regex(@"(?<![\d\" + dec + @")]\s*)" + num + @"\s*(\^)\s*" + num);
             // Strips a unary plus after an operator, e.g. "2*+3" becomes "2*3".
             rePlus = new Regex(@"([-+/*^])\s*\+");
             reMinus = new Regex(@"\-\s*\-");
@@ -199,7 +199,7 @@ namespace DortaTor.Csa.Analysis
             }
 
             reg_all = reg_all.TrimEnd(new char[] { '|' });
-            return new Regex(@"\s*(" + reg_all + @")\s*", RegexOptions.IgnoreCase);
+            return new Regex(@"\s*(?<!\w)(" + reg_all + @")(?!\w)\s*", RegexOptions.IgnoreCase);
         }
 
         private static Regex _GetMethods(IDictionary dict)
