@@ -1,3 +1,6 @@
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Xml;
 using Xunit;
 
@@ -61,6 +64,32 @@ namespace DortaTor.Vector.Scripting.Tests
                 Assert.Equal(((int)ScriptExceptionCode.ParameterCount).ToString(), Send(server, "<command name=\"gen.SetFrequency\"><args /></command>")["status"].GetAttribute("code"));
                 Assert.Equal(((int)ScriptExceptionCode.Format).ToString(), Send(server, "<command name=\"gen.SetFrequency\"><args>")["status"].GetAttribute("code"));
                 Assert.Equal(2.5, generator.Frequency);
+            }
+            finally
+            {
+                server.Deactivate();
+            }
+        }
+
+        [Fact]
+        public void AClientThatResetsItsConnectionLeavesTheServerAnsweringOthers()
+        {
+            var config = new ScriptConfig("Vectors", "Vector generator", "1.0");
+            var server = new TcpScriptServer("127.0.0.1", 0, new XMLScriptManager(config));
+            Assert.True(server.Activate());
+            try
+            {
+                var dropped = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                dropped.Connect(server.LocalEndPoint);
+                dropped.Send(new byte[] { (byte)'I', (byte)'D' });
+                Thread.Sleep(200);
+                // Closing with a zero linger time resets the connection.
+                dropped.LingerState = new LingerOption(true, 0);
+                dropped.Close();
+
+                var reply = Task.Run(() => Send(server, "ID?"));
+                Assert.True(reply.Wait(10000));
+                Assert.Equal("Vectors", reply.Result["id"].GetAttribute("name"));
             }
             finally
             {
