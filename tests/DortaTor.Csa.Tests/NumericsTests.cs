@@ -26,6 +26,18 @@ namespace DortaTor.Csa.Tests
         }
 
         [Fact]
+        public void AnalysisEvaluatorKeepsASignBeforeAProductOrPowerAsAnOperatorAndMatchesWholeVariableNames()
+        {
+            var evaluator = new Analysis.ExpressionEvaluator();
+            evaluator.Variables.Add("x", 5);
+            evaluator.Methods.Add("max", new Func<double, double, double>(Math.Max));
+
+            Assert.Equal(14, evaluator.Evaluate("2+3*4"), 9);
+            Assert.Equal(-7, evaluator.Evaluate("2-3^2"), 9);
+            Assert.Equal(5, evaluator.Evaluate("max(x, 2)"), 9);
+        }
+
+        [Fact]
         public void ShuntingYardEvaluatorHandlesVariablesPrefixesAndPrecedence()
         {
             var evaluator = new ShuntingYardEvaluator().SetVariable("x", 1.5).SetVariable("y", "x * 2");
