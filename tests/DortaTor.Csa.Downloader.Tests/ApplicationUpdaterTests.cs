@@ -139,6 +139,19 @@ namespace DortaTor.Csa.Downloader.Tests
             }
         }
 
+        [Fact]
+        public void ALatestVersionOfMajorAndMinorOnlyIsRead()
+        {
+            this.Serve("setup-2.1.exe", 0, "2.1");
+
+            using (var updater = this.Updater())
+            {
+                updater.CheckForUpdate();
+                this.WaitFor(UpdateStatus.Available);
+                Assert.Equal("2.1.0", updater.LatestVersion);
+            }
+        }
+
         private ApplicationUpdater Updater()
         {
             // The updater gives the version file one second. The first request of a test host (and of the server) can
@@ -166,9 +179,9 @@ namespace DortaTor.Csa.Downloader.Tests
         /// Serves the version file naming the setup, and the setup: a small program that writes its arguments to
         /// installed.txt in the folder given with /D= and exits with the given code.
         /// </summary>
-        private void Serve(string setupName, int exitCode)
+        private void Serve(string setupName, int exitCode, string latest = "2.0.0")
         {
-            File.WriteAllText(Path.Combine(this.served, "latest_version.ini"), $"[x86]\r\nLatest=2.0.0\r\nFull={setupName}\r\n[x64]\r\nLatest=2.0.0\r\nFull={setupName}\r\n");
+            File.WriteAllText(Path.Combine(this.served, "latest_version.ini"), $"[x86]\r\nLatest={latest}\r\nFull={setupName}\r\n[x64]\r\nLatest={latest}\r\nFull={setupName}\r\n");
 
             var source = "class Setup { static int Main(string[] args) { var dir = args[0].Substring(3); " +
                 "System.IO.File.WriteAllText(System.IO.Path.Combine(dir, \"installed.txt\"), string.Join(\" \", args)); return " + exitCode + "; } }";
