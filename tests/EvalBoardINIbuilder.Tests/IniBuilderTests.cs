@@ -81,6 +81,8 @@ namespace EvalBoardINIbuilder.Tests
             Touch(local, "HSDACUpdate_EVAL-AD5000_3.0.exe");
             Touch(ftp, "HSDACUpdate_EVAL-AD9000_1.3.0.0.exe");
             Touch(ftp, "HSDACUpdate_EVAL-AD5000_3.0.exe");
+            // a file that is no update is skipped
+            Touch(ftp, "readme.txt");
             Touch(Path.Combine(ftp, "boards"), "HSDACUpdate_EVAL-AD6000_4.0.1.exe");
 
             int port;
