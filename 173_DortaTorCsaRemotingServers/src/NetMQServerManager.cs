@@ -147,8 +147,8 @@ namespace DortaTor.Csa.Remoting.Servers
                     server.Dispose();
                 }
                 
-                // If no listener exists, start one on the first enabled port that can be bound.
-                var portsToCreate = ports.Where(p => !responseServers.Any()).ToList();
+                // Start a listener on each enabled port that has none.
+                var portsToCreate = ports.Where(p => !sockets.ContainsKey(p.Number)).ToList();
                 foreach (var port in portsToCreate)
                 {
                     ResponseSocket socket;
@@ -162,7 +162,6 @@ namespace DortaTor.Csa.Remoting.Servers
                             sockets.Add(port.Number, socket);
                             poller.Add(socket);
                             TraceLogger.WriteLine(string.Format("NetMQServerManager started remote control server on port number {0}", port.Number));
-                            break;
                         }
                         catch (NetMQException ex)
                         {
