@@ -49,6 +49,15 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Generators
         }
 
         /// <inheritdoc />
+        protected override string FormatParameter(IMacroParameter parameter)
+        {
+            // A C# string reads backslash escapes, so an array value gets its backslashes doubled
+            // as a scalar's are.
+            var value = base.FormatParameter(parameter);
+            return parameter.Type.IsArray ? value.Replace("\\", "\\\\") : value;
+        }
+
+        /// <inheritdoc />
         protected override string FormatContext(ParsedCommand command) => $"           client.ContextPath = @\"{command.Context}\";";
 
         /// <inheritdoc />
