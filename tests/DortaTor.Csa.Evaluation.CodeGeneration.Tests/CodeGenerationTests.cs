@@ -155,6 +155,15 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Tests
         }
 
         [Fact]
+        public void HexGeneratorsWriteAReadInAnyCasingAsRead()
+        {
+            var macro = new RecordedMacro(new RecordedCommand("readRegister(0x20);", "ReadRegister", Chip));
+
+            Assert.Equal(new[] { "R \t20\t" }, Lines(Generate("Hex", macro)));
+            Assert.Equal(new[] { "System.Subsystem_1.AD9081 Board.AD9081\tR\t20\t" }, Lines(Generate("ACE Hex", macro)));
+        }
+
+        [Fact]
         public void RemotingGeneratorsWriteContextOnlyWhenItChanges()
         {
             var macro = new RecordedMacro(
