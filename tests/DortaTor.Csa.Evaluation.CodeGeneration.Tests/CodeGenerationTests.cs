@@ -164,6 +164,17 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Tests
         }
 
         [Fact]
+        public void PythonAndCSharpKeepTheBackslashesOfAnArrayValue()
+        {
+            var macro = new RecordedMacro(
+                new RecordedCommand("SetFilePath(x);", "SetFilePath", "", new Parameter(0, "path", new[] { @"C:\temp\capture.csv" })));
+
+            var call = Lines(Generate("Python", macro)).Single(l => l.Contains("client.SetFilePath("));
+            Assert.Equal(@"C:\temp\capture.csv", PythonLiteral(call.Substring(call.IndexOf('(') + 1).TrimEnd(')')));
+            Assert.Contains(@"client.SetFilePath(""C:\\temp\\capture.csv"");", Generate("C# Solution", macro));
+        }
+
+        [Fact]
         public void RemotingGeneratorsWriteContextOnlyWhenItChanges()
         {
             var macro = new RecordedMacro(
