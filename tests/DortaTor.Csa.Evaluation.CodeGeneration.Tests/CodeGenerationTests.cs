@@ -175,6 +175,24 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Tests
         }
 
         [Fact]
+        public void APythonScriptOfCommentsAloneCompiles()
+        {
+            var macro = new RecordedMacro(new RecordedCommand { Comment = "Nothing yet", CommentIndicator = "#" }, new RecordedCommand("Wait 100", null, ""));
+            var python = new System.Diagnostics.ProcessStartInfo("python3", "-c \"import sys; compile(sys.stdin.read(), 'macro.py', 'exec')\"")
+            {
+                UseShellExecute = false, RedirectStandardInput = true, RedirectStandardError = true,
+            };
+            using (var process = System.Diagnostics.Process.Start(python))
+            {
+                process.StandardInput.Write(Generate("Python", macro));
+                process.StandardInput.Close();
+                string error = process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Assert.True(process.ExitCode == 0, error);
+            }
+        }
+
+        [Fact]
         public void RemotingGeneratorsWriteContextOnlyWhenItChanges()
         {
             var macro = new RecordedMacro(
