@@ -6,6 +6,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using DortaTor.Csa.Evaluation.Analyzers.CommonFFT;
+using DortaTor.Csa.Evaluation.Analyzers.Settings;
 using DortaTor.Csa.Evaluation.Data.UI.ViewModels;
 using Xunit;
 
@@ -65,6 +67,25 @@ namespace DortaTor.Csa.Evaluation.Data.UI.Tests
             Assert.True(wizard.HasGenericAddError);
             Assert.Equal("Enter a valid file path.", wizard.GenericErrorText);
             Assert.Equal(0, events.Single().Count);
+        }
+
+        [Fact]
+        public void AnAveragingFftOfASourceThatHasAnFftGetsItsOwnRow()
+        {
+            var comparison = new ComparisonManager();
+            var raw = new SampleData(new DataMetaInformation { SourcePath = "Cap1_ChA" },
+                Enumerable.Range(0, 1024).Select(i => Math.Sin(2 * Math.PI * 33 * i / 1024)).ToArray(), 1024000M);
+            comparison.GraphDataSet.StoreSeries("Cap1_ChA", "RawSamples", raw);
+            foreach (var type in new[] { "FFT", "AveragingFFT" })
+            {
+                var fft = new CommonFFTAnalyzer(new FFTSettings(), false);
+                fft.ProcessData(raw);
+                comparison.GraphDataSet.StoreSeries("Cap1_ChA", type, fft);
+            }
+
+            var results = new ComparisonResultsViewModel(comparison, new NoDialogs(), new Collection<string> { "FFT", "AveragingFFT" });
+
+            Assert.Equal(new[] { "Cap1_ChA", "Cap1_ChA_AVG" }, results.ColumnCollection.Table.Rows.Cast<DataRow>().Select(r => (string)r["Series Name"]));
         }
 
         private static void Add(AddDataWizardViewModel wizard, ComparisonResultsViewModel results, string folder, string name, int cycles, int expectedRows)
