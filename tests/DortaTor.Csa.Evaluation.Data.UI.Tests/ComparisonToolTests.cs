@@ -88,6 +88,28 @@ namespace DortaTor.Csa.Evaluation.Data.UI.Tests
             Assert.Equal(new[] { "Cap1_ChA", "Cap1_ChA_AVG" }, results.ColumnCollection.Table.Rows.Cast<DataRow>().Select(r => (string)r["Series Name"]));
         }
 
+        [Fact]
+        public void EveryFileOfTheShownListIsKept()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "datasetcomparison-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var files = new[] { Path.Combine(folder, "a.acesamples"), Path.Combine(folder, "b.acesamples") };
+                files.ToList().ForEach(f => File.WriteAllText(f, string.Empty));
+                var dialogs = new NoDialogs();
+                var wizard = new AddDataWizardViewModel(dialogs, Host.Instance.Comparison, null, dialogs);
+
+                wizard.AceDisplayFilePaths = string.Join(", ", files);
+
+                Assert.Equal(files, wizard.AceFilePaths);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
         private static void Add(AddDataWizardViewModel wizard, ComparisonResultsViewModel results, string folder, string name, int cycles, int expectedRows)
         {
             var file = Path.Combine(folder, name + ".csv");
