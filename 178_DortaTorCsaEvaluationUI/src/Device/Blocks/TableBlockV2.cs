@@ -491,6 +491,9 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
         {
             // The DataTable columns are rebuilt from scratch each time. A column object can belong
             // to only one table, and these lookup columns are re-added below.
+            var savedRows = this.table.Rows.Cast<DataRow>()
+                .Select(r => this.table.Columns.Cast<DataColumn>().ToDictionary(c => c, c => r[c]))
+                .ToList();
             this.table.Columns.Clear();
 
             // Setting the view to null before assigning DefaultView again makes the setter raise
@@ -511,6 +514,20 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
             {
                 this.table.Columns.Add(column.Value);
             });
+
+            // Cell values of columns that are still in the table are put back into their rows.
+            for (int i = 0; i < savedRows.Count && i < this.table.Rows.Count; i++)
+            {
+                DataRow row = this.table.Rows[i];
+                row.BeginEdit();
+                foreach (var saved in savedRows[i].Where(s => s.Key.Table == this.table))
+                {
+                    row[saved.Key] = saved.Value;
+                }
+
+                row.EndEdit();
+            }
+
             this.ColumnCollection = this.table.DefaultView;
         }
 
@@ -518,6 +535,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
         {
             var r = dataView.Row;
             this.table.Rows.Remove(r);
+            this.UpdateTableData(new StringReader(this.GetUpdatedCsvString()), true);
         }
 
         private void AddRow()
@@ -687,12 +705,11 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
         {
             var fileSystem = new FileStreamProvider();
             string filepath = this.OpenCsvFile();
-            // The table is cleared before it is known whether a file was chosen. Cancelling the
-            // dialog therefore still leaves the table empty.
-            this.table.Clear();
-
+            // The table is only cleared once a file was chosen. Cancelling the dialog leaves the
+            // table as it was.
             if (!string.IsNullOrEmpty(filepath))
             {
+                this.table.Clear();
                 using (var stream = fileSystem.CreateStream(filepath, FileStreamParameters.DefaultRead))
                 {
                     this.UpdateTableData(new StreamReader(stream));
