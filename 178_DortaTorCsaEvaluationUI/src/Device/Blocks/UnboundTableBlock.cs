@@ -178,8 +178,8 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
                             {
                                 // Duplicate or repeated header names make Columns.Add throw
                                 // DuplicateNameException, which none of the handlers below catch.
-                                table.Columns.Add(colHeader, typeof(String));
-                                headers.Add(colHeader);
+                                var column = table.Columns.Add(colHeader, typeof(String));
+                                headers.Add(column.ColumnName);
                             });
 
                             sb.AppendLine(TableBlockV2.JoinCsvFields(fields));
