@@ -34,6 +34,19 @@ namespace DortaTor.Csa.Evaluation.UI.Tests.Device
             Assert.Equal(1, block.ColumnCollection.Count);
         }
 
+        [Fact]
+        public void CsvWithAnEmptyColumnNameIsImported()
+        {
+            var saved = new UnboundTableBlock(new CancellingUser()).Serialize();
+            saved.SetAttributeValue("TableData", "Name,,Unit\r\nVref,2.5,V\r\n");
+
+            var block = new UnboundTableBlock(new CancellingUser());
+            block.Deserialize(saved);
+
+            Assert.Equal(3, block.ColumnCollection.Table.Columns.Count);
+            Assert.Equal("2.5", block.ColumnCollection[0][1]);
+        }
+
         private static string[] Lines(string text) =>
             text.Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
 
