@@ -1,0 +1,28 @@
+using System.Linq;
+using DortaTor.Csa.Classes;
+using DortaTor.Csa.Evaluation.Devices;
+using DortaTor.Csa.Evaluation.Devices.Parameters;
+using DortaTor.Csa.Evaluation.UI.Device.Blocks;
+using DortaTor.Csa.Validation;
+using Xunit;
+
+namespace DortaTor.Csa.Evaluation.UI.Tests.Device
+{
+    public class BlockSettingsTests
+    {
+        [Fact]
+        public void FiltersKeepTheirCalculatedCutoffWhenReloaded()
+        {
+            var high = new HighPassFilterBlock { IsCalculated = true, CalcN1 = 1000m, CalcN2 = 3m, CalcN3 = 4m };
+            var low = new LowPassFilterBlock { IsCalculated = true, CalcN1 = 2000m, CalcN2 = 5m, CalcN3 = 8m };
+
+            var highCopy = new HighPassFilterBlock();
+            highCopy.Deserialize(high.Serialize());
+            var lowCopy = new LowPassFilterBlock();
+            lowCopy.Deserialize(low.Serialize());
+
+            Assert.Equal(new[] { 1000m, 3m, 4m }, new[] { highCopy.CalcN1, highCopy.CalcN2, highCopy.CalcN3 });
+            Assert.Equal(new[] { 2000m, 5m, 8m }, new[] { lowCopy.CalcN1, lowCopy.CalcN2, lowCopy.CalcN3 });
+        }
+    }
+}
