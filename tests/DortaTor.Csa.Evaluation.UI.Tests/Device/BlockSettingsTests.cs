@@ -24,5 +24,21 @@ namespace DortaTor.Csa.Evaluation.UI.Tests.Device
             Assert.Equal(new[] { 1000m, 3m, 4m }, new[] { highCopy.CalcN1, highCopy.CalcN2, highCopy.CalcN3 });
             Assert.Equal(new[] { 2000m, 5m, 8m }, new[] { lowCopy.CalcN1, lowCopy.CalcN2, lowCopy.CalcN3 });
         }
+
+        [Fact]
+        public void MultiplierOutputsZeroForAZeroFactor()
+        {
+            var device = new DiagramDeviceBlock();
+            var input = new InputBlock();
+            var multiplier = new MultiplierBlock();
+            device.Connect(input.Ports.Single(), multiplier.InputSignalPort);
+            input.Value = 10m;
+            Assert.Equal(20m, multiplier.OutputSignalPort.ClockData.Frequency);
+
+            multiplier.ValueProperty.Data = 0m;
+            multiplier.CalculateOutputs();
+
+            Assert.Equal(0m, multiplier.OutputSignalPort.ClockData.Frequency);
+        }
     }
 }
