@@ -40,5 +40,25 @@ namespace DortaTor.Csa.Evaluation.UI.Tests.Device
 
             Assert.Equal(0m, multiplier.OutputSignalPort.ClockData.Frequency);
         }
+
+        [Fact]
+        public void GroupSelectorKeepsTheUsersGroupsWhenMovedOrUnbound()
+        {
+            var selector = new VisibilityGroupSelectorBlock();
+            var names = new[] { "Low", "High", "Off" };
+            selector.Items.Select((item, i) => item.GroupName = names[i]).ToList();
+            var removed = 0;
+            selector.VisibilityGroupRemoved += (sender, args) => removed++;
+
+            selector.MoveItemDownCommand.Execute(selector.Items[0]);
+            Assert.Equal(0, removed);
+            Assert.Equal(new[] { "High", "Low", "Off" }, selector.Items.Select(i => i.GroupName));
+
+            var modes = new VirtualEnumerationValidator<int>(new[] { new EnumerationElement<int>("Off", 0), new EnumerationElement<int>("Low", 1) });
+            selector.VisibilityGroup.BindToDeviceParameter = new VirtualParameter<int>("Mode", "mode", 0, modes);
+            selector.VisibilityGroup.BindToDeviceParameter = null;
+
+            Assert.Equal(new[] { "High", "Low", "Off" }, selector.Items.Select(i => i.GroupName));
+        }
     }
 }
