@@ -237,7 +237,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks.Views
         /// <summary>
         /// In run mode a click on the text of an enabled block with a bool parameter flips the
         /// value. The call at the end then runs the design-mode drag start, which does nothing in
-        /// run mode.
+        /// run mode; since this is a release, any drag is then ended.
         /// </summary>
         private void OnCustomBlockTextMouseUp(object sender, MouseButtonEventArgs e)
         {
@@ -256,6 +256,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks.Views
                 }
             }
             this.OnItemMouseLeftButtonDown(sender, e);
+            this.movingEnabled = false;
         }
 
         /// <summary>
