@@ -217,9 +217,10 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks.Views
 				}
 			}
 
-			// Runs after the runtime toggle. At runtime it does nothing, so a design-mode press on
-			// this text still starts a drag.
+			// Runs after the runtime toggle. At runtime it does nothing; since this is a release,
+			// any drag is then ended.
 			OnItemMouseLeftButtonDown(sender, e);
+			movingEnabled = false;
 		}
 
 		private void OnCustomBlockDeviceParameterControlMouseUp(object sender, MouseButtonEventArgs e)
