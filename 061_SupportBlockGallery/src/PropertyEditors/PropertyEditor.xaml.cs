@@ -48,8 +48,8 @@ public class PropertyEditor : UserControl, IComponentConnector {
     protected override void OnInitialized(EventArgs e) {
         var bindingExpression = ValueTextBox.GetBindingExpression(TextBox.TextProperty);
         var binding = bindingExpression?.ParentBinding;
-        if (binding != null) {
-            binding.Converter = ValueConverter;
+        if (binding != null && binding.Converter != ValueConverter) {
+            PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs(ValueConverterProperty, null, ValueConverter));
         }
 
         base.OnInitialized(e);
