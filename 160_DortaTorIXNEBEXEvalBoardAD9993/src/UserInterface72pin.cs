@@ -401,7 +401,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9993
                 double[] DataQ = this.vectorSelectionBoxQ.SelectedVector.Data;
 
                 UInt64 origVectLength = Convert.ToUInt64(Math.Max(DataI.Length, DataQ.Length));
-                UInt64 vectLength = Convert.ToUInt64(Math.Ceiling(Convert.ToDouble(origVectLength / 128)) * 128); // for ADC2
+                UInt64 vectLength = Convert.ToUInt64(Math.Ceiling(Convert.ToDouble(origVectLength) / 128) * 128); // for ADC2
                 int[,] packedVectors = new int[0, 0];
                 // The column count is twice the sample count because every sample becomes two
                 // words. Only row 0 is written below, so row 1 stays all zero.
