@@ -521,7 +521,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9993
                 // The longer of the two vectors sets the length, and the shorter one is padded
                 // with zero samples in the loop below.
                 UInt64 data_length = (UInt64)Math.Max(data_Idata.Length, data_Qdata.Length);
-                double data_length_mod128 = Math.Ceiling((double)(data_length / 128));
+                double data_length_mod128 = Math.Ceiling((double)data_length / 128);
                 data_length = (UInt64)(data_length_mod128 * 128);
 
                 //Prepare data in 2D array
