@@ -437,9 +437,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9148
                 else if ((string)comboBox_interfaceMode.SelectedItem == "One Port Mode")
                 {
                     lvdsInterface.LVDSPortWidth = LVDSPortWidth.Bit8;
-                    // One Port Mode packs all four vectors into row 0 only, so the width is
-                    // doubled to hold four samples per pass. Row 1 is allocated but left at 0.
-                    int[,] data = new int[2, Math.Max(dataI.Length + dataQ.Length, dataI2.Length + dataQ2.Length) * 2];
+                    // One Port Mode packs all four vectors into row 0 only, so the width is four
+                    // times the longest vector's length to hold four samples per pass. Row 1 is
+                    // allocated but left at 0.
+                    int[,] data = new int[2, Math.Max(Math.Max(dataI.Length, dataQ.Length), Math.Max(dataI2.Length, dataQ2.Length)) * 4];
                     // The loop advances i by 4 and j by 1 per pass, placing one sample of each
                     // vector in order 1,2,3,4. For example, pass j=1 writes columns 4 to 7.
                     for (int i = 0, j = 0; i < data.GetLength(1); i++, i += 3, j++)
@@ -456,7 +457,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9148
                     lvdsInterface.LVDSPortWidth = LVDSPortWidth.Bit8;
                     // Byte Mode keeps the One Port Mode layout of four columns per pass and row 0
                     // only, but splits each sample into bytes before packing.
-                    int[,] data = new int[2, Math.Max(dataI.Length + dataQ.Length, dataI2.Length + dataQ2.Length) * 2];
+                    int[,] data = new int[2, Math.Max(Math.Max(dataI.Length, dataQ.Length), Math.Max(dataI2.Length, dataQ2.Length)) * 4];
                     for (int i = 0, j = 0; i < data.GetLength(1); i++, i += 3, j++)
                     {
                         // Each sample becomes a high byte (>>8) and a low byte (&0xff). Bytes of a
