@@ -15,5 +15,14 @@ namespace DortaTor.IXNEBEX.Interfaces.Tests
             Assert.Equal("1e9", ini.Section["Clock"].Values["Rate"]);
             Assert.Null(ini.Section["Clock"].Values["Name"]);
         }
+
+        [Fact]
+        public void KeepsTheWholeValueAndDropsSpacesAroundTheEqualsSign()
+        {
+            var ini = new INIparser("[Board]\r\nKey=dGVzdA==\r\nName = AD9122\r\n");
+
+            Assert.Equal("dGVzdA==", ini.Section["Board"].Values["Key"]);
+            Assert.Equal("AD9122", ini.Section["Board"].Values["Name"]);
+        }
     }
 }
