@@ -173,12 +173,12 @@ namespace Chip.AD9680.FPGA.ADS7V2
                     (provider, consumer) =>
                     {
                         // Complex capture needs twice the memory, applied after rounding below.
-                        int arraySize = provider.GetData<bool>(VirtualParameterPrefix + StandardCaptureParameters["iscomplex"].Name) ? 2 : 1;
+                        int arraySize = provider.GetData<bool>(StandardCaptureParameters["iscomplex"].UniqueId) ? 2 : 1;
                         // The register stores the converter count minus one. BigInteger keeps the
                         // product below from overflowing for large sample counts.
-                        BigInteger CaptureBytes = provider.GetData<byte>(VirtualParameterPrefix + jsettings["m"].Name) + 1;
-                        CaptureBytes = CaptureBytes * provider.GetData<BigInteger>(VirtualParameterPrefix + StandardCaptureParameters["samplecount"].Name);
-                        CaptureBytes = CaptureBytes * provider.GetData<int>(VirtualParameterPrefix + StandardCaptureParameters["bytespersample"].Name);
+                        BigInteger CaptureBytes = provider.GetData<byte>(jsettings["m"].UniqueId) + 1;
+                        CaptureBytes = CaptureBytes * provider.GetData<BigInteger>(StandardCaptureParameters["samplecount"].UniqueId);
+                        CaptureBytes = CaptureBytes * provider.GetData<int>(StandardCaptureParameters["bytespersample"].UniqueId);
 
                         BigInteger remainder;
                         // Rounds up to whole 64 KB blocks. For example, m = 1, 65536 samples and 2
