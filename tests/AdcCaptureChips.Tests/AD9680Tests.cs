@@ -50,5 +50,19 @@ namespace AdcCaptureChips.Tests
             Assert.Equal(new byte[] { 3, 3, 1 }, new[] { "m", "l", "f" }.Select(x => ((IDeviceParameter<byte>)fpga.Parameters["jesd204_" + x + "_param"]).Data));
             Assert.Equal(0, ((IDeviceParameter<int>)fpga.Parameters["memory_sel"]).Data);
         }
+
+        // The link's four converters carrying two complex DDCs set the FPGA's capture mode (log2 of 4 / 2), its complex
+        // data type and its SDRAM capture size: 4 x 65536 samples x 2 bytes in 64 KB blocks, doubled for complex data.
+        [Fact]
+        public void TheLinkSetsTheFpgaCaptureModeDataTypeAndSdramSize()
+        {
+            var (chip, fpga) = TwoDdcChip();
+            Set(chip, "ddc_0_c2r_en", 0);
+            Set(chip, "ddc_1_c2r_en", 0);
+
+            Boards.Tests.BoardHost.Run(chip, "@ConfigureChannels");
+
+            Assert.Equal(new[] { "1", "1", "16" }, new[] { "capture_mode", "data_type", "capture_size_sdram" }.Select(x => fpga.Parameters[x].Data.ToString()));
+        }
     }
 }
