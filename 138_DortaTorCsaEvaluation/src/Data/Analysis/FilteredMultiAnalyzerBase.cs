@@ -48,10 +48,7 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis
             data = FilterData(data);
             // Results are cleared after the data is filtered and before it is analyzed, so each call
             // starts from empty results while the accumulated data is kept.
-            ResetResults();
-            ClearResultData();
-            ClearNextResultData();
-            ResultsDictionary.Clear();
+            ClearResults();
             foreach (ISampleData addedData in data)
             {
                 DoAnalysis(addedData);
@@ -63,11 +60,16 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis
 
         public override void Reset()
         {
+            ClearResults();
+            accumulatedData.Clear();
+        }
+
+        private void ClearResults()
+        {
             ResetResults();
             ClearResultData();
             ClearNextResultData();
             ResultsDictionary.Clear();
-            accumulatedData.Clear();
         }
 
         protected IXyAnalysisData DoGetAnalyzedData(ISampleAnalyzer analyzer)
