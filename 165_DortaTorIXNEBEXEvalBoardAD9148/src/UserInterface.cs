@@ -413,6 +413,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9148
                 double[] dataQ = vectorSelectionBox2.SelectedVector.Data;
                 double[] dataI2 = vectorSelectionBox3.SelectedVector.Data;
                 double[] dataQ2 = vectorSelectionBox4.SelectedVector.Data;
+                int longest = Math.Max(Math.Max(dataI.Length, dataQ.Length), Math.Max(dataI2.Length, dataQ2.Length));
 
                 if ((string)comboBox_interfaceMode.SelectedItem == "Two Port Mode")
                 {
@@ -421,7 +422,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9148
                     // interleaved sample by sample. The column count is twice the longest vector's
                     // length. For example, 128-sample vectors 1 and 2 give 256
                     // columns laid out as I0,Q0,I1,Q1 and so on.
-                    int[,] data = new int[2, Math.Max(Math.Max(dataI.Length, dataQ.Length), Math.Max(dataI2.Length, dataQ2.Length)) * 2];
+                    int[,] data = new int[2, longest * 2];
                     // The loop advances i by 2 and j by 1 per pass, so each pass writes one sample
                     // from each vector into columns i and i+1. Any vector shorter than the pass
                     // count is padded with 0.
@@ -440,7 +441,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9148
                     // One Port Mode packs all four vectors into row 0 only, so the width is four
                     // times the longest vector's length to hold four samples per pass. Row 1 is
                     // allocated but left at 0.
-                    int[,] data = new int[2, Math.Max(Math.Max(dataI.Length, dataQ.Length), Math.Max(dataI2.Length, dataQ2.Length)) * 4];
+                    int[,] data = new int[2, longest * 4];
                     // The loop advances i by 4 and j by 1 per pass, placing one sample of each
                     // vector in order 1,2,3,4. For example, pass j=1 writes columns 4 to 7.
                     for (int i = 0, j = 0; i < data.GetLength(1); i++, i += 3, j++)
@@ -457,7 +458,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9148
                     lvdsInterface.LVDSPortWidth = LVDSPortWidth.Bit8;
                     // Byte Mode keeps the One Port Mode layout of four columns per pass and row 0
                     // only, but splits each sample into bytes before packing.
-                    int[,] data = new int[2, Math.Max(Math.Max(dataI.Length, dataQ.Length), Math.Max(dataI2.Length, dataQ2.Length)) * 4];
+                    int[,] data = new int[2, longest * 4];
                     for (int i = 0, j = 0; i < data.GetLength(1); i++, i += 3, j++)
                     {
                         // Each sample becomes a high byte (>>8) and a low byte (&0xff). Bytes of a
