@@ -304,8 +304,6 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
                     // name the solution copy then reuses.
                     this.UpdateLoadedPluginDiagram(tempLocation, this.CustomPathView, customView);
                     this.UpdateSolutionFolderDiagram(customView);
-
-                    this.UpdatingContent = false;
                 },
                 ex => new IOException("Error Loading XAML File", ex));
             }
