@@ -1,6 +1,8 @@
 using System.Linq;
 using DortaTor.IXNEBEX.EvalBoard.AD9993;
 using DortaTor.IXNEBEX.HardwareControl;
+using DortaTor.IXNEBEX.Interfaces;
+using DortaTor.IXNEBEX.Interfaces.Enumerations;
 using Xunit;
 
 namespace EvalBoards.Legacy.Tests
@@ -26,6 +28,8 @@ namespace EvalBoards.Legacy.Tests
             {
                 var item = host.ListBoards(@"USB\VID_0456&PID_7024\AD9993").Single(b => b.Interface is AD9993);
                 var board = host.Show<UserInterface72pin>(item);
+                // the panel leaves the LVDS port width as the unit has it (other tests may have widened it): 8 bits, row 0
+                ((ILvds)host.Device.ConverterInterface).LVDSPortWidth = LVDSPortWidth.Bit8;
 
                 UnitHost.Download(board, "vectorSelectionBoxI", 200);
 
