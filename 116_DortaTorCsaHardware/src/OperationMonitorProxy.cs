@@ -138,49 +138,19 @@ namespace DortaTor.Csa.Hardware
 
         public void Cancel()
         {
-            IOperationMonitor monitor;
-
-            lock ( syncObj )
-            {
-                monitor = realMonitor;
-            }
-
-            if ( monitor != null )
-            {
-                monitor.Cancel();
-            }
+            RealMonitor?.Cancel();
         }
 
 
         public void ClearException()
         {
-            IOperationMonitor monitor;
-
-            lock ( syncObj )
-            {
-                monitor = realMonitor;
-            }
-
-            if ( monitor != null )
-            {
-                monitor.ClearException();
-            }
+            RealMonitor?.ClearException();
         }
 
 
         public void ClearAllExceptions()
         {
-            IOperationMonitor monitor;
-
-            lock ( syncObj )
-            {
-                monitor = realMonitor;
-            }
-
-            if ( monitor != null )
-            {
-                monitor.ClearAllExceptions();
-            }
+            RealMonitor?.ClearAllExceptions();
         }
 
 
@@ -277,12 +247,7 @@ namespace DortaTor.Csa.Hardware
         public Exception PostOperationException( Exception ex, string message )
         {
             OperationEventArgs eventArgs = null;
-            IOperationMonitor monitor = null;
-
-            lock ( syncObj )
-            {
-                monitor = realMonitor;
-            }
+            IOperationMonitor monitor = RealMonitor;
 
             if ( monitor != null )
             {
@@ -293,7 +258,6 @@ namespace DortaTor.Csa.Hardware
 
             lock ( syncObj )
             {
-
                 this.message = message;
                 operationState = ControllerOperationState.ErrorOccurred;
                 eventArgs = new OperationEventArgs( ControllerOperationState.ErrorOccurred, message );
