@@ -424,15 +424,10 @@ namespace DortaTor.Csa.Downloader.Updater
 
         private void StartTimer()
         {
-            var timer = this.checkTimer;
-            if (timer == null)
-            {
-                return;
-            }
-
             try
             {
-                timer.Change(TimeSpan.FromMinutes(this.CheckInterval), TimeSpan.FromMinutes(this.CheckInterval));
+                // The field is read once: null once disposed, and a timer disposed meanwhile is caught below.
+                this.checkTimer?.Change(TimeSpan.FromMinutes(this.CheckInterval), TimeSpan.FromMinutes(this.CheckInterval));
             }
             catch (ObjectDisposedException)
             {
@@ -441,15 +436,9 @@ namespace DortaTor.Csa.Downloader.Updater
 
         private void StopTimer()
         {
-            var timer = this.checkTimer;
-            if (timer == null)
-            {
-                return;
-            }
-
             try
             {
-                timer.Change(-1, -1);
+                this.checkTimer?.Change(-1, -1);
             }
             catch (ObjectDisposedException)
             {
