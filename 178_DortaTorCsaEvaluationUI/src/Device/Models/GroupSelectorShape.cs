@@ -397,7 +397,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
             if(groups != null)
             {
                 // Only a saved Groups element replaces the items; an empty Groups element leaves
-                // the list empty, and then no selection or count is set below.
+                // the list empty, and then no selection is set below.
                 items.Clear();
                 foreach(var g in groups.Elements("Group"))
                 {
@@ -416,8 +416,9 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
                 // Because several items may share a name, the first match wins over any saved
                 // IsSelected flag.
                 SelectedGroupItem = items.FirstOrDefault(i => i.GroupName == selectedGroupName) ?? items[0];
-                NumItems = items.Count();
             }
+            NumItems = items.Count();
+            Index = Items.IndexOf(SelectedGroupItem) + 1;
         }
 
         /// <summary>
@@ -477,6 +478,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
 
                 items.Remove(item);
                 NumItems = items.Count();
+                Index = Items.IndexOf(SelectedGroupItem) + 1;
             }
         }
 
