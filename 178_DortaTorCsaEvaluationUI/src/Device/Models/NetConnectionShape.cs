@@ -42,8 +42,8 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
         /// </summary>
         public NetConnectionShape()
         {
-            // StrokeThickness is read at construction, so a thickness loaded later does not widen
-            // the hover path.
+            // StrokeThickness is read at construction; Deserialize updates the hover path width
+            // when a thickness is loaded later.
             this.toolTipTarget = new Path
                                  {
                                     StrokeThickness = this.StrokeThickness + 4,
@@ -53,6 +53,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
             // The hover path can only be added once the connection has a Canvas parent, which is
             // known at Initialized.
             this.Initialized += this.ToolTipTargetInitializer;
+            this.Loaded += this.ToolTipTargetInitializer;
             this.Unloaded += this.ToolTipUnloader;
 
             RadToolTipService.SetInitialShowDelay(this, 250);
@@ -199,6 +200,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
             this.SourceCapType = info["SourceCapType"].SafeCast(CapType.None);
             this.TargetCapType = info["TargetCapType"].SafeCast(CapType.None);
             this.StrokeThickness = info["StrokeThickness"].SafeCast(1.0);
+            this.toolTipTarget.StrokeThickness = this.StrokeThickness + 4;
             this.UseFreeConnectors = info["UseFreeConnectors"].SafeCast(true);
         }
 
@@ -260,6 +262,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
             {
                 this.LayoutUpdated -= this.OnLayoutUpdated;
                 this.Initialized -= this.ToolTipTargetInitializer;
+                this.Loaded -= this.ToolTipTargetInitializer;
                 this.Unloaded -= this.ToolTipUnloader;
                 this.disposed = true;
             }
@@ -274,7 +277,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
         {
             var c = this.Parent as Canvas;
 
-            if (c == null)
+            if (c == null || this.canvas != null)
             {
                 return;
             }
@@ -297,7 +300,10 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
             if (this.canvas != null)
             {
                 this.canvas.Children.Remove(this.toolTipTarget);
+                this.canvas = null;
             }
+
+            this.LayoutUpdated -= this.OnLayoutUpdated;
         }
 
         private void RefreshToolTipTarget()
