@@ -48,7 +48,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.ViewModels
               choices = choices ?? Enumerable.Empty<DeviceParameterKeyValuePair>();
               // Skips the placeholder and compares the rest by element; an unchanged list is left
               // alone so bound selections are not reset. A null input counts as an empty list.
-              if (parameters.Skip(1).SequenceEqual(choices)) return;
+              if (parameters.Count > 0 && parameters.Skip(1).SequenceEqual(choices)) return;
               parameters.Clear();
               parameters.Add(NoParameter);
               parameters.AddRange(choices);
