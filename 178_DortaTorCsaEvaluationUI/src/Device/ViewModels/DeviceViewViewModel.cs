@@ -38,6 +38,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.ViewModels
           private IFileDialogService fileDialogService;
           
           private IMessageBoxService messageBoxService;
+          private IControllerComponent controllerComponent;
           private EventMediator mediator;
           private bool isSVGPresent;
           private string svgFilePath;
@@ -104,23 +105,14 @@ namespace DortaTor.Csa.Evaluation.UI.Device.ViewModels
               var subDevice = device.Parent.Children.OfType<IControllerComponent>().FirstOrDefault();
               if (subDevice != null)
               {
-                  // Lambdas capture this, so the controller keeps the view model alive; they are
-                  // never detached, not even in Dispose.
-                  subDevice.Controller.AttachmentStateChanged += (sender, args) =>
-                  {
-                      if (sender is IController)
-                      {
-                          OnPropertyChanged(nameof(Icon));
-                          OnPropertyChanged(nameof(HasAlert));
-                      }
-                  };
+                  // The handlers keep the view model alive through the controller until they are
+                  // detached in Dispose.
+                  controllerComponent = subDevice;
+                  subDevice.Controller.AttachmentStateChanged += OnControllerAttachmentStateChanged;
 
                   // A change in the compatible controller list can change AvailableControllers,
                   // which is what HasAlert reads.
-                  subDevice.Acquirer.CompatibleControllerListChanged += (sender, args) =>
-                  {
-                      OnPropertyChanged(nameof(HasAlert));
-                  };
+                  subDevice.Acquirer.CompatibleControllerListChanged += OnCompatibleControllerListChanged;
 
                   ControllerComponentViewModel = new ControllerComponentViewModel(subDevice, TransactionManager.TransactionBroker);
               }
@@ -160,6 +152,8 @@ namespace DortaTor.Csa.Evaluation.UI.Device.ViewModels
           {
               fileDialogService.AssertNotNull(nameof(fileDialogService));
               this.fileDialogService = fileDialogService;
+              // The wizard is resolved again so it receives the file dialog service.
+              ResolveWizardViewModel();
           }
          
           #endregion
@@ -286,6 +280,12 @@ namespace DortaTor.Csa.Evaluation.UI.Device.ViewModels
               {
                   messageBoxService = null;
                   fileDialogService = null;
+                  if (controllerComponent != null)
+                  {
+                      controllerComponent.Controller.AttachmentStateChanged -= OnControllerAttachmentStateChanged;
+                      controllerComponent.Acquirer.CompatibleControllerListChanged -= OnCompatibleControllerListChanged;
+                      controllerComponent = null;
+                  }
                   mediator?.Dispose();
                   mediator = null;
                   Device = null;
@@ -310,6 +310,20 @@ namespace DortaTor.Csa.Evaluation.UI.Device.ViewModels
           /// it; each call without a device creates a new one and overwrites the field.
           /// </summary>
           private EventMediator GetMediator() => Device?.GetMediator() ?? (mediator = new EventMediator());
+
+          private void OnControllerAttachmentStateChanged(object sender, EventArgs args)
+          {
+              if (sender is IController)
+              {
+                  OnPropertyChanged(nameof(Icon));
+                  OnPropertyChanged(nameof(HasAlert));
+              }
+          }
+
+          private void OnCompatibleControllerListChanged(object sender, EventArgs args)
+          {
+              OnPropertyChanged(nameof(HasAlert));
+          }
 
           private void WizardOnPropertyChanged(object sender, PropertyChangedEventArgs args)
           {
