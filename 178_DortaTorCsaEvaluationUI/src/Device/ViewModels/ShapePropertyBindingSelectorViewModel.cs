@@ -118,7 +118,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.ViewModels
                     this.selectedEnableBinding = value;
                     this.SetEnableBindingOnSelectedShapes();
                     this.OnPropertyChanged(nameof(this.SelectedEnableBinding));
-                    this.ParameterPageIndex = this.IsParameterPaged ? 0 : -1;
+                    this.OnPropertyChanged(nameof(this.ParameterPageIndex));
                     this.OnPropertyChanged(nameof(this.IsParameterPaged));
                     this.OnPropertyChanged(nameof(this.ParameterPageGroupName));
                     this.OnPropertyChanged(nameof(this.ParameterPageGroupNames));
@@ -293,7 +293,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.ViewModels
 
             // A shared visibility binding is shown only when every selected shape has the same
             // binding, page index and calculate flag. Otherwise the editor shows no binding.
-            if ((bindings.Count == 1) && (bindingPageIndexes.Count == 1) && (calculateWhenInvisible.Count == 1) && (bindings[0] != null))
+            if ((bindings.Count == 1) && (bindingPageIndexes.Count == 1) && (calculateWhenInvisible.Count <= 1) && (bindings[0] != null))
             {
                 this.SelectedBinding = this.AvailableBindings.FirstOrDefault(b => b.Key == bindings[0]);
 
@@ -304,7 +304,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.ViewModels
                 // write to the shapes. The SelectedBinding setter above has already reset the page
                 // to 0 or -1.
                 this.parameterPageIndex = (this.selectedBinding == null) ? -1 : bindingPageIndexes[0];
-                this.CalculateWhenInvisible = calculateWhenInvisible.First();
+                this.CalculateWhenInvisible = calculateWhenInvisible.DefaultIfEmpty(this.calculateWhenInvisible).First();
             }
             else
             {
@@ -325,7 +325,8 @@ namespace DortaTor.Csa.Evaluation.UI.Device.ViewModels
             }
             else
             {
-                this.SelectedEnableBinding = null;
+                this.selectedEnableBinding = null;
+                this.displayInvertedCheckBox = false;
             }
 
             // These notifications are raised explicitly because several values above were written
