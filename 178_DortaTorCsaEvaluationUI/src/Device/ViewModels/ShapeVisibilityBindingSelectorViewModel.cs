@@ -320,10 +320,9 @@ namespace DortaTor.Csa.Evaluation.UI.Device.ViewModels
                 // Falls back to -1 when the stored key is not among the available bindings, for
                 // example because the device changed.
                 this.parameterPageIndex = this.selectedBinding != null ? indices[0] : -1;
-                // This setter applies the binding and page index read above to every selected
-                // shape. So the fields must be set before this line runs, or the shapes would get
-                // stale values.
-                this.CalculateWhenInvisible = visibility.First();
+                // The flag is written directly as well, so the shapes keep the binding, page
+                // index and flag that were just read from them.
+                this.calculateWhenInvisible = visibility.First();
             }
             else
             {
