@@ -147,6 +147,9 @@ namespace DortaTor.Csa.Evaluation.UI.Device.ViewModels
 
                 NavigateNextCommand?.Dispose();
                 NavigateNextCommand = null;
+
+                NavigateToDeviceCommand?.Dispose();
+                NavigateToDeviceCommand = null;
             }
 
             base.Dispose(disposing);
@@ -203,9 +206,11 @@ namespace DortaTor.Csa.Evaluation.UI.Device.ViewModels
 
             if (item != null && item.IsVisible && !sequence.Contains(item))
             {
-                // The index in the full sequence is clamped to the visible count, so an item whose
-                // earlier siblings are hidden lands at the end rather than failing.
-                var index = block.SubDeviceSequence.ToList().IndexOf(item);
+                // The insert position is the number of visible items that precede the item in the
+                // full sequence, so the visible list keeps the full order.
+                var index = block.SubDeviceSequence.Contains(item)
+                    ? block.SubDeviceSequence.TakeWhile(x => x != item).Count(x => sequence.Contains(x))
+                    : -1;
 
                 if (index >= 0)
                 {
