@@ -111,7 +111,12 @@ namespace DortaTor.Csa.Evaluation.UI.Extensions
                 // other view type leaves the grid unchanged.
                 if (CollectionViewSource.GetDefaultView(dataGrid.ItemsSource) is ListCollectionView view)
                 {
-                    if (view.IsAddingNew || view.IsEditingItem)
+                    if (view.IsAddingNew)
+                    {
+                        view.CommitNew();
+                    }
+
+                    if (view.IsEditingItem)
                     {
                         view.CommitEdit();
                     }
@@ -233,10 +238,10 @@ namespace DortaTor.Csa.Evaluation.UI.Extensions
             // ns.
             var tmp = new XElement(ns + element.Name.LocalName, element.Attributes());
 
-            foreach (var elem in element.Elements())
+            foreach (var node in element.Nodes())
             {
                 // The copy is built depth-first, and children keep their original order.
-                tmp.Add(elem.SetNamespace(ns));
+                tmp.Add(node is XElement elem ? elem.SetNamespace(ns) : node);
             }
 
             return tmp;
