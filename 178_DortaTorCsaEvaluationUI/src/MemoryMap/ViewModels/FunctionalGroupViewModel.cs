@@ -157,9 +157,9 @@ namespace DortaTor.Csa.Evaluation.UI.MemoryMap.ViewModels
 
         private void FunctionalGroupViewModelOnPropertyChanged(object sender, PropertyChangedEventArgs propertyChangedEventArgs)
         {
-            // Uses the filtered child list, so a dirty child hidden by the name filter does not
-            // mark this group dirty.
-            this.IsDirty = this.FunctionalGroups.Any(r => r.IsDirty);
+            // Uses the full child list, so a dirty child hidden by the name filter still marks
+            // this group dirty.
+            this.IsDirty = this.functionalGroups.Any(r => r.IsDirty);
         }
     }
 }
