@@ -128,9 +128,8 @@ namespace DortaTor.Csa.Evaluation.UI.MemoryMap.ViewModels
             }
             RegisterMaps = registerMaps.AsReadOnly();
 
-            // Max throws on an empty sequence, so a memory map with no registers in any register
-            // map fails construction here.
-            MaxDataWidth = RegisterMaps.SelectMany(regMap => regMap.Registers).Max(reg => reg.DataWidth);
+            // A memory map with no registers in any register map gets a maximum data width of zero.
+            MaxDataWidth = RegisterMaps.SelectMany(regMap => regMap.Registers).Select(reg => reg.DataWidth).DefaultIfEmpty().Max();
 
             // Apply and read are allowed only while a register is selected and registers, not
             // bitfields, are displayed. WriteRegister and ReadRegister check the same thing again
@@ -474,7 +473,7 @@ namespace DortaTor.Csa.Evaluation.UI.MemoryMap.ViewModels
                 this.columnVisibility.Clear();
                 // Only the first top-level setting is consulted; when there is none, the
                 // dictionary comes back empty.
-                ConfigurationSetting visibilitySettings = this.configuration.Settings.Item.FirstOrDefault();
+                ConfigurationSetting visibilitySettings = this.configuration?.Settings.Item.FirstOrDefault();
                 if (visibilitySettings != null)
                 {
                     foreach (ConfigurationSetting visibilitySetting in visibilitySettings.Items)
