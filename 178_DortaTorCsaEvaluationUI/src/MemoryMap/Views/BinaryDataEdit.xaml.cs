@@ -207,9 +207,9 @@ namespace DortaTor.Csa.Evaluation.UI.MemoryMap.Views
             // which keeps layout and rendering from running on a half-built panel.
             using (this.Dispatcher.DisableProcessing())
             {
-                // The borders are rebuilt only when the count differs from DataWidth. That count
-                // is compared with DataWidth, but the borders were built from dataWidthOverride.
-                if (this.BitPanel.Children.Count != this.bitVm.DataWidth)
+                // The borders are rebuilt only when the count differs from dataWidthOverride,
+                // which is the count the borders are built from.
+                if (this.BitPanel.Children.Count != this.dataWidthOverride)
                 {
                     this.BitPanel.Children.Clear();
                     this.InitializeBitList();
@@ -389,7 +389,7 @@ namespace DortaTor.Csa.Evaluation.UI.MemoryMap.Views
 
             // The list index is the bit number, because of the reversed insertion.
             int bitIndex = this.bitList.IndexOf(bitBorder);
-            this.bitVm.ToggleBit(bitIndex);
+            this.bitVm?.ToggleBit(bitIndex);
         }
 
         private void OnBitVMChanged(object sender, DependencyPropertyChangedEventArgs e)
