@@ -131,6 +131,7 @@ namespace DortaTor.Csa.Evaluation.UI.MemoryMap.Views
             {
                 this.PagingSection.ViewModel = null;
                 this.RegisterGrid.ViewModel = null;
+                this.BitFieldsGrid.ViewModel = null;
                 viewModel.Dispose();
                 viewModel = null;
             }
