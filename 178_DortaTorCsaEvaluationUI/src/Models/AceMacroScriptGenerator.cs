@@ -85,7 +85,7 @@ namespace DortaTor.Csa.Evaluation.UI.Models
                 var solutionName = Path.GetFileNameWithoutExtension(this.FilePath);
                 // Strips the file name and extension from FilePath, leaving the directory with its
                 // trailing separator. Example: "C:\Out\Demo.csproj" gives "C:\Out\".
-                this.FilePath = this.FilePath?.Substring(0, this.FilePath.Count() - solutionName.Length);
+                this.FilePath = this.FilePath?.Substring(0, this.FilePath.Length - Path.GetFileName(this.FilePath).Length);
                 CSharpSolutionGenerator.CreateCSharpSolution(code, this.FilePath, solutionName, this.messageBoxService);
                 return;
             }
