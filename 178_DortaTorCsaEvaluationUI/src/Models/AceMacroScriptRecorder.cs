@@ -162,9 +162,8 @@ namespace DortaTor.Csa.Evaluation.UI.Models
 
                 if (lastRootLevelIndex >= 0 && lastRootLevelIndex < recordToMacro.MacroCommands.Count)
                 {
-                    // Inserting at lastRootLevelIndex + 1 puts it two places past the matched
-                    // command, and that index can equal Count, which Insert accepts as an append.
-                    recordToMacro.MacroCommands.Insert(lastRootLevelIndex + 1, toRecord);
+                    // Inserting at lastRootLevelIndex puts it directly after the matched command.
+                    recordToMacro.MacroCommands.Insert(lastRootLevelIndex, toRecord);
                 }
                 else
                 {
@@ -200,7 +199,14 @@ namespace DortaTor.Csa.Evaluation.UI.Models
 
             if (System.Windows.Application.Current.Dispatcher.Thread.ManagedThreadId != System.Threading.Thread.CurrentThread.ManagedThreadId)
             {
-                Action<MacroCommand> action = (t) => DoAddRecordedCommand(toRecord);
+                var targetMacro = recordToMacro;
+                Action<MacroCommand> action = (t) =>
+                {
+                    if (recordToMacro != null && recordToMacro == targetMacro)
+                    {
+                        DoAddRecordedCommand(toRecord);
+                    }
+                };
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(action, toRecord);
             }
             else
