@@ -11,6 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Numerics;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows;
 
 namespace DortaTor.Csa.Evaluation.UI.Models
@@ -94,11 +95,11 @@ namespace DortaTor.Csa.Evaluation.UI.Models
                         {
                             lineCount++;
 
-                            // Markers are matched case-insensitively here but removed below only
-                            // in lower case, so "[SKIP]" is detected yet left in the command text.
+                            // Markers are matched and removed case-insensitively, so "[SKIP]" is
+                            // detected and taken out of the command text.
                             var skip = line.IndexOf("[skip]", StringComparison.OrdinalIgnoreCase) >= 0;
                             var breakpoint = line.IndexOf("[break]", StringComparison.OrdinalIgnoreCase) >= 0;
-                            var commandLine = line.Replace("[skip]", string.Empty).Replace("[break]", string.Empty).Trim();
+                            var commandLine = Regex.Replace(line, @"\[skip\]|\[break\]", string.Empty, RegexOptions.IgnoreCase).Trim();
 
                             // Blank lines and lines starting with "#" or "--" are comments and are
                             // not counted as commands, though lineCount still advances so reported
@@ -241,12 +242,14 @@ namespace DortaTor.Csa.Evaluation.UI.Models
             {
                 using (var sr = new StreamReader(filePath.LocalPath))
                 {
-                    return this.Execute(sr, output, libraryPaths, true);
+                    var result = this.Execute(sr, output, libraryPaths, true);
+                    successful = true;
+                    return result;
                 }
             }
             finally
             {
-                // successful is never set to true, so status always returns to Idle here.
+                // successful is set only when the run returns, otherwise status returns to Idle here.
                 this.Status = successful ? ScriptRunnerStatus.Finished : ScriptRunnerStatus.Idle;
             }
         }
@@ -300,10 +303,10 @@ namespace DortaTor.Csa.Evaluation.UI.Models
             if (this.TryGetContextAwarePath(commandLine, out string path))
             {
                 var lsitpath = path.Split('.');
-                if (lsitpath[0].EqualsOrdinal("Subsystem"))
+                if (lsitpath.Length > 1 && lsitpath[0].EqualsOrdinal("Subsystem"))
                 {
-                    // Assumes the path has a segment after "Subsystem"; a bare "@Subsystem:" would
-                    // index past the array.
+                    // The path has a segment after "Subsystem"; a bare "@Subsystem:" is not
+                    // treated as generic.
                     boardName = lsitpath[1];
                     return this.genericSubsystemBoardPath.ContainsKey(boardName) || this.TryGetBoardSubsystem(boardName);
                 }
