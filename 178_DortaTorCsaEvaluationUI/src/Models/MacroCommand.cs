@@ -102,10 +102,10 @@ namespace DortaTor.Csa.Evaluation.UI.Models
 
             this.parser = parser;
 
-            // The index of the last '>' gives the nesting depth, because the prefix is a run of
-            // '>' characters; for example ">> @Dev: Foo();" has its last '>' at index 1, giving
-            // Level 2. With no '>' the result is -1, giving Level 0.
-            var level = command.LastIndexOf('>');
+            // The index of the last '>' in the leading run gives the nesting depth, because the
+            // prefix is a run of '>' characters; for example ">> @Dev: Foo();" has its last '>' at
+            // index 1, giving Level 2. With no leading '>' the result is -1, giving Level 0.
+            var level = command.Length - command.TrimStart('>').Length - 1;
             Level = level < 0 ? 0 : level + 1;
             this.command = command.TrimStart('>', ' ');
             // Only the earliest indicator in the line counts, so in "Foo(); # a // b" the comment
