@@ -84,6 +84,7 @@ namespace DortaTor.Csa.Evaluation.UI.Models
                     // The old macro is removed before reopening so the manager does not keep a
                     // stale macro bound to the previous controllers.
                     macroManager.RemoveMacro(script);
+                    script = null;
                     script = macroManager.OpenBackgroundMacro(MacroPath, Context);
                 }
 
