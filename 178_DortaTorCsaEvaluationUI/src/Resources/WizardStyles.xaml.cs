@@ -40,8 +40,8 @@ namespace DortaTor.Csa.Evaluation.UI.Resources
         private void WizardButtonOnUnLoaded(object sender, RoutedEventArgs e)
         {
             var element = sender as UIElement;
-            // The search looks for any Panel, a broader type than the Grid used on load.
-            var parent = element?.ParentOfType<Panel>();
+            // The search looks for the same Grid type used on load.
+            var parent = element?.ParentOfType<Grid>();
             if (parent == null)
             {
                 return;
