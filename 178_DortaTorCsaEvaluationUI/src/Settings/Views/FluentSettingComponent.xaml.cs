@@ -27,8 +27,8 @@ namespace DortaTor.Csa.Evaluation.UI.Settings.Views
         private void SettingControlOnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // The first DataContext assignment has a null OldValue but a set NewValue. A null
-            // NewValue would throw on this call.
-            if (e.NewValue.Equals(e.OldValue))
+            // NewValue is compared safely by this call.
+            if (Equals(e.NewValue, e.OldValue))
             {
                 return;
             }
