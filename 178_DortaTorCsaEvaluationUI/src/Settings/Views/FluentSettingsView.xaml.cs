@@ -53,8 +53,13 @@ namespace DortaTor.Csa.Evaluation.UI.Settings.Views
                     return;
                 }
 
+                if (viewmodel != null)
+                {
+                    viewmodel.EditComplete -= ViewmodelOnEditComplete;
+                }
+
                 viewmodel = value;
-                // The previous view model is not unsubscribed, so its EditComplete can still close
+                // The previous view model is unsubscribed, so its EditComplete can no longer close
                 // this window.
                 viewmodel.EditComplete += ViewmodelOnEditComplete;
                 DataContext = viewmodel;
