@@ -268,6 +268,14 @@ namespace DortaTor.Csa.Evaluation.UI.ViewModels
                     {
                         this.currentController.Dispose();
                     }
+
+                    foreach (var item in this.availableControllers)
+                    {
+                        if (item != this.currentController)
+                        {
+                            item.Dispose();
+                        }
+                    }
                 }
             }
             finally
