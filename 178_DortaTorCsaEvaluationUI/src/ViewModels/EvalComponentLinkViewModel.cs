@@ -24,8 +24,8 @@ namespace DortaTor.Csa.Evaluation.UI.ViewModels
          TargetCapType = Telerik.Windows.Diagrams.Core.CapType.Arrow6Filled;
 
          // Listens to both ends so moving either node recomputes the connector sides.
-         target.PropertyChanged += this.HandlePositionPropertyChanged;
-         source.PropertyChanged += this.HandlePositionPropertyChanged;
+         PropertyChangedEventManager.AddHandler(target, this.HandlePositionPropertyChanged, nameof(ItemViewModelBase.Position));
+         PropertyChangedEventManager.AddHandler(source, this.HandlePositionPropertyChanged, nameof(ItemViewModelBase.Position));
 
          UpdateConnectorPositions();
          // Compatibility is decided once, from the target component, when the link is made; later
