@@ -18,14 +18,27 @@ namespace DortaTor.Csa.Evaluation.UI.ViewModels
         private EvalSubsystem singleSubsystemToShow;
 
         /// <summary>
-        /// A null subsystem shows every subsystem again. The graph is cleared and rebuilt, so any
-        /// node handlers that are already hooked up are not removed here.
+        /// A null subsystem shows every subsystem again. The graph is cleared and rebuilt, and the
+        /// node handlers that are already hooked up are removed first.
         /// </summary>
         public void Filter(EvalSubsystem subsystem)
         {
             singleSubsystemToShow = subsystem;
+            ReleaseSubsystemNodes();
             Clear();
-            InitializeNodes();
+            if (system != null)
+            {
+                InitializeNodes();
+            }
+        }
+
+        private void ReleaseSubsystemNodes()
+        {
+            foreach (EvalSubsystemViewModel node in InternalItems.OfType<EvalSubsystemViewModel>().ToArray())
+            {
+                node.InternalItems.CollectionChanged -= SubsystemItemsChanged;
+                node.Dispose();
+            }
         }
 
         /// <summary>
@@ -39,6 +52,7 @@ namespace DortaTor.Csa.Evaluation.UI.ViewModels
             {
                 RemoveHandlers();
             }
+            ReleaseSubsystemNodes();
             Clear();
             system = evalSystem;
             if (system != null)
@@ -55,19 +69,20 @@ namespace DortaTor.Csa.Evaluation.UI.ViewModels
                 RemoveHandlers();
                 if (system != null)
                 {
-                    // A fresh view model is built for each shown subsystem only to detach the
-                    // handler. This only reaches the instance it just created, not the nodes added
-                    // to the graph.
+                    // The node shown for each subsystem is looked up in the graph, its handler is
+                    // detached and it is disposed.
                     foreach (EvalSubsystem subs in system.Children)
                     {
                         if (singleSubsystemToShow != null && !subs.Equals(singleSubsystemToShow))
                         {
                             continue;
                         }
-                        using (EvalSubsystemViewModel EvalSubsystemViewModel =
-                            new EvalSubsystemViewModel(subs, broker))
+                        EvalSubsystemViewModel EvalSubsystemViewModel =
+                            InternalItems.OfType<EvalSubsystemViewModel>().FirstOrDefault(item => item.Subsystem == subs);
+                        if (EvalSubsystemViewModel != null)
                         {
                             EvalSubsystemViewModel.InternalItems.CollectionChanged -= SubsystemItemsChanged;
+                            EvalSubsystemViewModel.Dispose();
                         }
                     }
                 }
