@@ -242,7 +242,7 @@ namespace DortaTor.Csa.Evaluation.UI.ViewModels
             ICodeGenerator generator;
             // Generator keys take the form "BuiltIn.<language>", except that "C#" (any case) maps
             // to "BuiltIn.C# Solution". Example: "Python" becomes "BuiltIn.Python".
-            if (generatorFactory.TryGetCodeGenerator($"BuiltIn.{ (language.EqualsOrdinal("C#", true) ? "C# Solution" : language) }", out generator))
+            if (generatorFactory != null && generatorFactory.TryGetCodeGenerator($"BuiltIn.{ (language.EqualsOrdinal("C#", true) ? "C# Solution" : language) }", out generator))
             {
                 var newScriptGenerator = generator as INewScriptGenerator;
                 if (newScriptGenerator != null)
