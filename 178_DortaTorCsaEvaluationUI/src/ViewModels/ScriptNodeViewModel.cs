@@ -120,9 +120,9 @@ namespace DortaTor.Csa.Evaluation.UI.ViewModels
             this.OutdentCommand = new Command(this, o => true, o => this.ToolbarCommandClicked?.Invoke("Outdent", new EventArgs()));
             this.CommentCommand = new Command(this, o => true, o => this.ToolbarCommandClicked?.Invoke("Comment", new EventArgs()));
             this.UncommentCommand = new Command(this, o => true, o => this.ToolbarCommandClicked?.Invoke("Uncomment", new EventArgs()));
-            // The command parameter is converted with ToString, so a null parameter throws here
-            // instead of showing all languages.
-            this.GenerateCommand = new Command(this, o => this.CanGenerate, o => this.DoGenerate(o.ToString()));
+            // The command parameter is converted with ToString; a null parameter passes null so
+            // all languages are shown.
+            this.GenerateCommand = new Command(this, o => this.CanGenerate, o => this.DoGenerate(o?.ToString()));
             this.autoCompleteManager = autocomplete;
         }
 
@@ -299,7 +299,7 @@ namespace DortaTor.Csa.Evaluation.UI.ViewModels
                 {
                     this.isPlayingExternal = value;
                     this.OnPropertyChanged(nameof(this.IsPlayingExternal));
-                    // IsBusy and IsIdle are notified here too, although they read only IsPlaying.
+                    // IsBusy reads this flag too; IsIdle is notified as well, although it reads only IsPlaying.
                     this.OnPropertyChanged(nameof(this.IsBusy));
                     this.OnPropertyChanged(nameof(this.IsIdle));
                     this.OnPropertyChanged(nameof(this.CanPlayExternal));
@@ -312,7 +312,7 @@ namespace DortaTor.Csa.Evaluation.UI.ViewModels
 
         public bool IsBusy
         {
-            get { return this.IsPlaying; }
+            get { return this.IsPlaying || this.IsPlayingExternal; }
         }
 
         public bool IsIdle
