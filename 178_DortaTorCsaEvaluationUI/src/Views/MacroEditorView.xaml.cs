@@ -318,8 +318,8 @@ namespace DortaTor.Csa.Evaluation.UI.Views
 				}
 
 				// This blocks any new drag while one is running, because every PreviewMouseMove
-				// with the left button pressed comes back through here. It is cleared only in the
-				// Drop handler and in TextBoxLostFocus.
+				// with the left button pressed comes back through here. It is cleared when the drag
+				// ends, in the Drop handler and in TextBoxLostFocus.
 				held = true;
 
 				// We need this call to the dispatcher to push back the DoDragDrop call until after all other events have processed
@@ -344,6 +344,10 @@ namespace DortaTor.Csa.Evaluation.UI.Views
 							{
 								// DoDragDrop is flakey on windows 7. Seems to work ok on Win 10.
 							}
+							finally
+							{
+								held = false;
+							}
 						}));
 				}
 				else
@@ -352,6 +356,8 @@ namespace DortaTor.Csa.Evaluation.UI.Views
 					{
 						this.MacroCommandsDataGrid.SelectedItem = selectedMacroCommand;
 					}
+
+					held = false;
 				}
 			}
 		}
@@ -444,7 +450,7 @@ namespace DortaTor.Csa.Evaluation.UI.Views
 
 									// If the deletion results in an empty datagrid, we need to strip the blank row
 									// out as soon as the datagrid is initialized back up.
-									blankRowAdded = copiedMacros.Count > MacroCommandsDataGrid.Items.Count;
+									blankRowAdded = playMacro.MacroCommands.Count == 0;
 
 									if (blankRowAdded)
 									{
@@ -732,7 +738,11 @@ namespace DortaTor.Csa.Evaluation.UI.Views
 			var subsystems = viewModel.MatchingSubsystems(myCommand);
 
 			// Find a subsystem to use as the pivot
-			var componentsubsystem = subsystems.FirstOrDefault(ss => ss.Components.OfType<IControllerComponent>().Any(ctrlComp => ctrlComp.Controller.Equals(hardwareitem.Controller)));
+			var componentsubsystem = subsystems.FirstOrDefault(ss => ss.Components.OfType<IControllerComponent>().Any(ctrlComp => ctrlComp.Controller != null && ctrlComp.Controller.Equals(hardwareitem.Controller)));
+			if (componentsubsystem == null)
+			{
+				return;
+			}
 
 			// Pivot the context on all the commands for that context
 			// Redirect because the context may be several nodes long
@@ -801,6 +811,7 @@ namespace DortaTor.Csa.Evaluation.UI.Views
 				}
 
 				// Otherwise, restore the full command and expand the input area
+				tb.IsReadOnly = false;
 				tb.Text = aCommand.Command;
 				tb.Background = Brushes.White;
 				tb.BorderThickness = new Thickness(1);
