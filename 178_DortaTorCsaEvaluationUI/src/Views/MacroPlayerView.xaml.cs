@@ -235,6 +235,7 @@ namespace DortaTor.Csa.Evaluation.UI.Views
 							copiedMacros = MacroCommandsDataGrid.SelectedItems.Count > 0 ?
 								MacroCommandsDataGrid.SelectedItems.OfType<MacroCommand>().ToArray() :
 								new[] { macroCommand };
+							items = copiedMacros.ToList();
 							if (copiedMacros.Length < MacroCommandsDataGrid.Items.Count)
 							{
 								items.ForEach(m => playMacro.MacroCommands.Remove(m));
@@ -410,7 +411,8 @@ namespace DortaTor.Csa.Evaluation.UI.Views
 			IObjectNode context = viewModel.MatchingSubsystems(matchingCommand)
 					.FirstOrDefault(
 						ss => ss.Components.OfType<IControllerComponent>().Any(
-							ctrlComp => ctrlComp.Controller.Equals(hardwareitem.Controller)));
+							ctrlComp => ctrlComp.Controller != null && ctrlComp.Controller.Equals(hardwareitem.Controller)));
+			if (context == null) return;
 			((IEnumerable<MacroCommand>)source.DataContext)
 			.Where(cmd => cmd.IsContextAware).ToList()
 			.ForEach(cmd =>
@@ -433,7 +435,7 @@ namespace DortaTor.Csa.Evaluation.UI.Views
 		{
 			if (dockingAdapter == null || args == null || ObjectNode == null) return;
 			var tab = dockingAdapter.WorkspaceTabs.FirstOrDefault(
-					t => t.View != null && t.View.ViewId == ObjectNode.GetPath());
+					t => t.View != null && ReferenceEquals(t.View, this));
 			if (tab != null)
 				tab.Header = args.NewValue;
 		}
