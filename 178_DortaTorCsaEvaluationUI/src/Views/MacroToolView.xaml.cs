@@ -23,6 +23,8 @@ namespace DortaTor.Csa.Evaluation.UI.Views
         public const string ViewIdentifier = "tool.macrorecorder";
         private readonly MacroViewModel viewModel;
         private bool disposed;
+        private Window closingWindow;
+        private CancelEventHandler closingHandler;
 
         public MacroToolView(MacroViewModel viewModel)
         {
@@ -66,7 +68,7 @@ namespace DortaTor.Csa.Evaluation.UI.Views
             // Modified macros are listed before the window closes, because RemoveMacro changes the
             // Macros collection. Any stops at the first macro whose prompt is cancelled, so later
             // macros are not prompted and the close is aborted.
-            Application.Current.MainWindow.Closing +=
+            closingHandler =
                 (sender, args) =>
                 {
                     var modifiedMacros = from m in this.viewModel.Macros.OfType<Models.Macro>()
@@ -80,6 +82,8 @@ namespace DortaTor.Csa.Evaluation.UI.Views
                         args.Cancel = true; // the user chose cancel
                     }
                 };
+            closingWindow = Application.Current.MainWindow;
+            closingWindow.Closing += closingHandler;
         }
 
         public string Header
@@ -139,6 +143,10 @@ namespace DortaTor.Csa.Evaluation.UI.Views
                 if (disposing && !disposed)
                 {
                     viewModel.Macros.RemoveEventHandlers();
+                    if (closingWindow != null)
+                    {
+                        closingWindow.Closing -= closingHandler;
+                    }
                     if (viewModel.CurrentMacro != null)
                     {
                         viewModel.CurrentMacro.MacroCommands.CollectionChanged -= MacroCommandsOnCollectionChanged;
