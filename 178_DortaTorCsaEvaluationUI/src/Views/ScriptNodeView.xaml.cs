@@ -176,7 +176,7 @@ namespace DortaTor.Csa.Evaluation.UI.Views
             {
                 // The manager is asked to close the tab only while it still lists this node, so a
                 // node already removed there is not closed a second time.
-                if (this.scriptManager.Scripts.Contains(this.scriptNode))
+                if (this.scriptManager != null && this.scriptManager.Scripts.Contains(this.scriptNode))
                 {
                     this.scriptManager.CloseScriptTab(this.scriptNode);
                 }
@@ -241,6 +241,11 @@ namespace DortaTor.Csa.Evaluation.UI.Views
                         // ConfigureAwait(true) resumes on the UI thread, which the editor and view
                         // model updates below require.
                         await this.CodeEditorControl.LoadFromStream(reader).ConfigureAwait(true);
+                    }
+
+                    if (this.isClosed)
+                    {
+                        return;
                     }
 
                     this.CodeEditorControl.SourceLanguage = this.scriptNode.ScriptLanguage;
