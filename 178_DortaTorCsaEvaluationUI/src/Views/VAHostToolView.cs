@@ -135,7 +135,7 @@ namespace DortaTor.Csa.Evaluation.UI.Views
         {
             if (this.processHostVM.ProcessWindowHandle != IntPtr.Zero)
             {
-                this.ShowDockedWindow();
+                this.DockWindow();
             }
         }
 
@@ -161,8 +161,8 @@ namespace DortaTor.Csa.Evaluation.UI.Views
 
         private void ProcessHostVM_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Docking waits for Loaded. Before then the Loaded handler shows the window, but it
-            // does not call SetParent itself.
+            // Docking waits for Loaded. Before then the Loaded handler docks and shows the window
+            // itself.
             if (e.PropertyName == nameof(this.processHostVM.ProcessWindowHandle) && this.IsLoaded)
             {
                 this.DockWindow();
