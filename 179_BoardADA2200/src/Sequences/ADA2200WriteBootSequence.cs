@@ -216,6 +216,10 @@ namespace Board.ADA2200.Sequences
                         {
                             // Wait for EEPROM to be ready
                             wait = (ex.number == 120001) || (ex.number == 120002);
+                            if (!wait)
+                            {
+                                throw;
+                            }
                         }
                     }
                 }
