@@ -78,7 +78,8 @@ namespace DortaTor.HSC.SPI.GUI
 
                         }
                         else
-                            dataDict.Concat(saveCalCodes(i));
+                            foreach (KeyValuePair<ushort, List<ushort>> reading in saveCalCodes(i))
+                                dataDict[reading.Key].AddRange(reading.Value);
                     }
                     else if (highZone == true)
                     {
@@ -91,7 +92,7 @@ namespace DortaTor.HSC.SPI.GUI
                         useInit[i]++;
                     }
                 }
-                while (dataDict.Count < calsToAverage);
+                while (dataDict.Count == 0 || dataDict.Values.First().Count < calsToAverage);
 
                 // Keeps the majority code from the last valid pass for this DAC.
                 majorityIsbRefs[i] = majority;
@@ -134,7 +135,7 @@ namespace DortaTor.HSC.SPI.GUI
             //Power Manage
             c.WriteAddress(0xe8, 0x00);
             for (ushort i = 0; i < dacs; i++)
-                c.WriteAddress(0xe8, i);
+                c.WriteAddress(0xe8, (ulong)(1 << i));
 
             c.WriteAddress(0xe9, 0x01);
             // Each 500 ms pause gives the chip time to settle between status writes, so a full
