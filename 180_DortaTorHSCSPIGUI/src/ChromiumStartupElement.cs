@@ -136,7 +136,9 @@ namespace DortaTor.HSC.SPI.GUI
         // Here we want to handle the event triggered by the start-up button being pressed
         void button_Click(object sender, System.EventArgs e)
         {
-            // This throws if no JESD mode is selected, because SelectedItem is then null.
+            // Nothing is configured until a JESD mode and an interpolation are selected.
+            if (comboBoxJESD.SelectedItem == null || comboBoxInterp.SelectedItem == null)
+                return;
             Int16 JESDMode = ((ComboBoxItem)comboBoxJESD.SelectedItem).getValue();
 
             double FDac = numericEditFDAC.Value;
@@ -1011,7 +1013,7 @@ namespace DortaTor.HSC.SPI.GUI
             // Calculate a candidate delay - average SYNC and remove additional regs
             Double candidate_delay = (sync0 + sync0 + difference) * 0.5 - extra_reg;
             // convert to int and modulo reduce
-            int candidate_delay_int = Convert.ToInt16((candidate_delay) % lmfc_steps);
+            int candidate_delay_int = Convert.ToInt16((((candidate_delay) % lmfc_steps) + lmfc_steps) % lmfc_steps);
             // Finally write the value
             UInt16 lmfc_delay = (UInt16)(candidate_delay_int * (4 / f));
             c.WriteAddress(0x304, lmfc_delay);
