@@ -241,7 +241,7 @@ namespace DortaTor.HSC.SPI.GUI
             this.ConvertStrings();
             TableGroupElement groupBox1 = new TableGroupElement(this.Point, BackColor, this.Name);
             UIElement thing2;
-            foreach (GroupTableThing thing1 in this.thing)
+            foreach (GroupTableThing thing1 in this.thing ?? new GroupTableThing[0])
             {
                 thing2 = thing1.GuiObject.CreateElement(b);
                 groupBox1.AddUIElement(thing2, thing1.Row, thing1.Column, thing1.ColumnSpan);
