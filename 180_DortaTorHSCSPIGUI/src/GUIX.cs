@@ -271,6 +271,7 @@ namespace DortaTor.HSC.SPI.GUI
         /// 
         public UIElement()
         {
+            this.InitializeComponent();
         }
 
         private void InitializeComponent()
