@@ -215,7 +215,7 @@ namespace DortaTor.HSC.SPI.GUI
         {
             // Only shifts within plus or minus fDac/2 are written. Outside that the element turns
             // yellow and the register is left alone.
-            if (fShift.Value >= -numericEdit2.Value / 2 && fShift.Value <= numericEdit2.Value / 2)
+            if (numericEdit2.Value > 0 && fShift.Value >= -numericEdit2.Value / 2 && fShift.Value <= numericEdit2.Value / 2)
             {
                 BackColor = DefBackColor;
 
