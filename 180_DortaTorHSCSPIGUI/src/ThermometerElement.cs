@@ -103,6 +103,8 @@ namespace DortaTor.HSC.SPI.GUI
                 default:
                     i = 0;
                     this.BackColor = System.Drawing.Color.Red;
+                    if (this.tank1.Value == i)
+                        return;
                     break;
             }
             // An unchanged level restores the default colour here, so a red or yellow background
@@ -147,6 +149,7 @@ namespace DortaTor.HSC.SPI.GUI
             this.tank1.Size = new System.Drawing.Size(114, 28);
             this.tank1.TabIndex = 3;
             this.tank1.TankStyle = NationalInstruments.UI.TankStyle.Raised3D;
+            this.tank1.AfterChangeValue += StateChanged;
             
             // 
             // ThermometerElement
@@ -174,7 +177,9 @@ namespace DortaTor.HSC.SPI.GUI
 
         private void StateChanged(object sender, NationalInstruments.UI.ActionEventArgs e)
         {
-            if(e.Action == NationalInstruments.UI.Action.MouseButtonPressed)
+            // OnAccessor means the level was set from code (ChangeState); writing it would echo the
+            // device value back to it.
+            if(e.Action == NationalInstruments.UI.Action.MouseButtonPressed || e.Action == NationalInstruments.UI.Action.OnAccessor)
                 return;
             this.BackColor = System.Drawing.Color.Yellow;
             // Converts a level back to a run of low bits, e.g. level 3 writes 7. The cast through

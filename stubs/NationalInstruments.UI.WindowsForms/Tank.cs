@@ -1,7 +1,9 @@
 // Stand-in for NationalInstruments.UI.WindowsForms.Tank (Measurement Studio): a level indicator
 // filled in FillColor to Value within Range (upwards when tall, rightwards when wide), with the
 // range ends written on the ScalePosition side. With DragPointer the user sets the level with the
-// mouse; SnapPointer rounds it to whole numbers.
+// mouse; SnapPointer rounds it to whole numbers. AfterChangeValue follows each change: OnAccessor
+// when set from code, MouseButtonPressed while the pointer is dragged, MouseButtonReleased when it
+// is let go.
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -23,10 +25,12 @@ namespace NationalInstruments.UI.WindowsForms
             Size = new Size(60, 120);
         }
 
+        public event AfterChangeNumericValueEventHandler AfterChangeValue;
+
         public double Value
         {
             get { return value; }
-            set { this.value = Math.Max(range.Minimum, Math.Min(range.Maximum, value)); Invalidate(); }
+            set { Apply(value, Action.OnAccessor); }
         }
 
         public Range Range
@@ -120,7 +124,22 @@ namespace NationalInstruments.UI.WindowsForms
             if (e.Button == MouseButtons.Left) SetFromMouse(e.Location);
         }
 
-        private void SetFromMouse(Point p)
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            if (e.Button == MouseButtons.Left) SetFromMouse(e.Location, Action.MouseButtonReleased);
+        }
+
+        private void Apply(double requested, Action action)
+        {
+            double old = this.value;
+            this.value = Math.Max(range.Minimum, Math.Min(range.Maximum, requested));
+            Invalidate();
+            AfterChangeNumericValueEventHandler handler = AfterChangeValue;
+            if (handler != null) handler(this, new AfterChangeNumericValueEventArgs(old, this.value, action));
+        }
+
+        private void SetFromMouse(Point p, Action action = Action.MouseButtonPressed)
         {
             if ((InteractionMode & LinearNumericPointerInteractionModes.DragPointer) == 0) return;
             Rectangle body = Body();
@@ -130,7 +149,7 @@ namespace NationalInstruments.UI.WindowsForms
             double v = range.Minimum + Math.Max(0, Math.Min(1, fraction)) * (range.Maximum - range.Minimum);
             if ((InteractionMode & LinearNumericPointerInteractionModes.SnapPointer) != 0)
                 v = Math.Round(v);
-            Value = v;
+            Apply(v, action);
         }
     }
 }

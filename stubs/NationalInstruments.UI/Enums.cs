@@ -55,6 +55,8 @@ namespace NationalInstruments.UI
         /// <summary>Stepped with the arrow keys.</summary>
         Increment,
         MouseButtonPressed,
+        /// <summary>Set with the mouse, at the release of the button.</summary>
+        MouseButtonReleased,
     }
 
     [Flags]
