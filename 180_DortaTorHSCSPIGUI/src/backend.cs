@@ -28,7 +28,7 @@ namespace DortaTor.HSC.SPI.GUI {
             if (min < -flip)
                 throw new ArgumentOutOfRangeException("min", "minimum allowed value excedes bitWidth");
 
-            this.min = (-min) | flip;
+            this.min = min < 0 ? min + 2 * flip : min;
             this.max = max;
         }
 
@@ -46,14 +46,14 @@ namespace DortaTor.HSC.SPI.GUI {
             double retVal = 0;
             if (args.Value == max)
                 retVal = args.Value;
-            else if (args.Value > flip) {
-                retVal = args.Value - 1;
+            else if (args.Value >= flip && args.Value < 2 * flip - 1) {
+                retVal = args.Value + 1;
             }
             else if (args.Value < flip)
             {
                 retVal = args.Value + 1;
             }
-            else if (args.Value == flip)
+            else if (args.Value == 2 * flip - 1)
             {
                 retVal = 0;
             }
@@ -68,9 +68,9 @@ namespace DortaTor.HSC.SPI.GUI {
             if (args.Value == min)
                 retVal = args.Value;
             else if (args.Value == 0)
-                retVal = flip;
+                retVal = 2 * flip - 1;
             else if (args.Value >= flip) {
-                retVal = args.Value + 1;
+                retVal = args.Value - 1;
             }
             else if (args.Value < flip)
             {
