@@ -71,9 +71,9 @@ namespace DortaTor.Csa.Analysis
                 successful = true;
             }
 
-            resultLookup.Add(StandardCalculations.NUMOFHITS, numOfHits);
-            resultLookup.Add(StandardCalculations.NUMOFZEROS, numOfZeros);
-            resultLookup.Add(StandardCalculations.AVGHITSPERBIN, avgHitsPerBin);
+            resultLookup[StandardCalculations.NUMOFHITS] = numOfHits;
+            resultLookup[StandardCalculations.NUMOFZEROS] = numOfZeros;
+            resultLookup[StandardCalculations.AVGHITSPERBIN] = avgHitsPerBin;
             return successful;
         }
 
@@ -119,9 +119,9 @@ namespace DortaTor.Csa.Analysis
                 successful = true;
             }
 
-            resultLookup.Add(StandardCalculations.NUMOFHITS, numOfHits);
-            resultLookup.Add(StandardCalculations.NUMOFZEROS, numOfZeros);
-            resultLookup.Add(StandardCalculations.AVGHITSPERBIN, avgHitsPerBin);
+            resultLookup[StandardCalculations.NUMOFHITS] = numOfHits;
+            resultLookup[StandardCalculations.NUMOFZEROS] = numOfZeros;
+            resultLookup[StandardCalculations.AVGHITSPERBIN] = avgHitsPerBin;
             return successful;
         }
 
