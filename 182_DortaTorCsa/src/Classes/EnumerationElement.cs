@@ -96,11 +96,11 @@ namespace DortaTor.Csa.Classes
             // in Equals.
             if (value != null)
             {
-                return this.displayName.GetHashCode().CombineHash(value.GetHashCode());
+                return (this.displayName ?? string.Empty).GetHashCode().CombineHash(value.GetHashCode());
             }
             else
             {
-                return this.displayName.GetHashCode();
+                return (this.displayName ?? string.Empty).GetHashCode();
             }
         }
     }
