@@ -178,8 +178,9 @@ namespace DortaTor.Csa
                 return contextName;
             }
 
-            var name = type.Name;
-            return name.TrimPrefixes().TrimSuffixes();
+            var name = type.Name + '`';
+            name = name.Substring(0, name.IndexOfOrdinal("`"));
+            return (type.IsInterface ? name.TrimPrefixes() : name).TrimSuffixes();
         }
 
         #endregion
