@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Serialization;
 using DortaTor.Csa.Numerics;
@@ -99,7 +100,7 @@ namespace DortaTor.Csa.Config
                 // again.
                 if (valueStr == null)
                 {
-                    valueStr = itemValue?.ToString();
+                    valueStr = itemValue is Array array ? string.Join(",", array.Cast<object>().Select(v => Convert.ToString(v, CultureInfo.InvariantCulture))) : itemValue?.ToString();
                 }
 
                 return valueStr;
