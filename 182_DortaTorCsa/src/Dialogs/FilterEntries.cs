@@ -266,11 +266,11 @@ namespace DortaTor.Csa.Dialogs
         private static FilterEntry sdpk1Firmware = FilterEntry.Create("SDP-K1 Firmware Files", "*.sdpk1");
         private static FilterEntry csv = FilterEntry.Create("CSV", "*.csv");
         /// <summary>
-        /// These three patterns have no leading "*", unlike every entry above.
+        /// These three patterns have a leading "*", like every entry above.
         /// </summary>
-        private static FilterEntry cSharp = FilterEntry.Create("C#", ".cs");
-        private static FilterEntry matlab = FilterEntry.Create("MATLAB", ".m");
-        private static FilterEntry acehex = FilterEntry.Create("ACE Hex", ".acehex");
+        private static FilterEntry cSharp = FilterEntry.Create("C#", "*.cs");
+        private static FilterEntry matlab = FilterEntry.Create("MATLAB", "*.m");
+        private static FilterEntry acehex = FilterEntry.Create("ACE Hex", "*.acehex");
         #endregion
     }
 }
