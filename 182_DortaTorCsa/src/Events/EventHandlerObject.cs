@@ -60,9 +60,13 @@ namespace DortaTor.Csa.Events
             }
             else
             {
-                // Once the handler is disconnected, either removed from the mediator or disposed,
-                // the callback runs directly on the calling thread with no queuing.
-                this.action(sender, eventArgs);
+                // Once the handler is removed from the mediator, the callback runs directly on the
+                // calling thread with no queuing. After dispose the action is released and nothing runs.
+                var currentAction = this.action;
+                if (currentAction != null)
+                {
+                    currentAction(sender, eventArgs);
+                }
             }
         }
 
