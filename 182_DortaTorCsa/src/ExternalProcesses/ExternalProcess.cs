@@ -33,6 +33,7 @@ namespace DortaTor.Csa.ExternalProcesses
             this.finishAction = finishAction;
             this.cancelled = false;
 
+            if (process != null) { process.Exited -= Process_Exited; process.Dispose(); }
             process = new Process();
             process.StartInfo.FileName = exePath;
             process.StartInfo.Arguments = arguments;
@@ -58,6 +59,7 @@ namespace DortaTor.Csa.ExternalProcesses
             this.finishAction = finishAction;
             this.cancelled = false;
 
+            if (process != null) { process.Exited -= Process_Exited; process.Dispose(); }
             process = new Process();
             process.StartInfo.FileName = exePath;
             process.StartInfo.Arguments = arguments;
@@ -94,7 +96,7 @@ namespace DortaTor.Csa.ExternalProcesses
             {
                 if (disposing)
                 {
-                    process.Dispose();
+                    process?.Dispose();
                 }
                 
                 finishAction = null;
