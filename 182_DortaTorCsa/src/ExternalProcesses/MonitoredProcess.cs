@@ -57,6 +57,7 @@ namespace DortaTor.Csa.ExternalProcesses
             // caller's arguments.
             arguments = $"{mutexName} {timeoutMillis} \"{exePath}\" {arguments ?? string.Empty}";
             this.finishAction = finishAction;
+            result = ExternalProcessResult.OtherError;
 
             wrappedProcess.StartNew(OnFinish, OnStdOut, MonitorPath, arguments);            
         }
@@ -97,6 +98,7 @@ namespace DortaTor.Csa.ExternalProcesses
             if(match?.Groups?.Count < 3)
             {
                 result = ExternalProcessResult.LogicError;
+                return;
             }
             
             // A "MutexError" code means another holder of the named mutex is running.
