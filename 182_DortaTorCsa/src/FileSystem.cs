@@ -260,6 +260,8 @@ namespace DortaTor.Csa
             {
                 DoMoveDirectory(directory.FullName, Path.Combine(destination, directory.Name), action, true, true);
             }
+
+            DeleteDirectory(source, false, action);
         }
 
         private static void DoMoveDirectoryDifferentDrive(string source, string destination, ExceptionAction action, bool merge)
@@ -297,6 +299,8 @@ namespace DortaTor.Csa
                 // A subfolder is deleted only after its contents have been copied.
                 DeleteDirectory(folder.FullName, true, action);
             });
+
+            DeleteDirectory(source, true, action);
         }
 
         /// <summary>
@@ -480,7 +484,7 @@ namespace DortaTor.Csa
             file.AssertNotNull(nameof(file));
             newline.AssertNotNullOrEmpty(nameof(newline));
 
-            return new Func<IEnumerable<string>>(() => GetTail(file.FullName, lines, newline, encoding))
+            return new Func<IEnumerable<string>>(() => GetTail(file.FullName, lines, newline, encoding).ToList())
                 .ThrowOnError(ex => new IOException("Error getting tail for file " + file.Name, ex));
         }
 
@@ -509,7 +513,7 @@ namespace DortaTor.Csa
             }
             catch (DirectoryNotFoundException)
             {
-                return TryCreateDirectory(file.DirectoryName);
+                return TryCreateDirectory(file.DirectoryName) && TryCreateFile(file.FullName);
             }
             catch (FileNotFoundException)
             {
