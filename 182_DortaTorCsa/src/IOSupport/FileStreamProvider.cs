@@ -20,7 +20,7 @@ namespace DortaTor.Csa.IOSupport
 
             if (string.IsNullOrEmpty(filePath))
             {
-                throw new ArgumentException(@"Parameter filePath cannot be empty.", filePath);
+                throw new ArgumentException(@"Parameter filePath cannot be empty.", nameof(filePath));
             }
 
             try
