@@ -62,6 +62,7 @@ namespace DortaTor.Csa.IOSupport
             lock (baseStream)
             {
                 base.Flush();
+                baseStream.Flush();
             }
         }
 
@@ -72,6 +73,7 @@ namespace DortaTor.Csa.IOSupport
         private void DoWrite(string value, bool forceTrailingNewLine)
         {
             // Split to lines
+            value = value ?? string.Empty;
             var lines = value.Split(NewLines, StringSplitOptions.None);
 
             // If value does not end with a new line, and forceTrailingNewLine is false,
@@ -90,6 +92,10 @@ namespace DortaTor.Csa.IOSupport
             {
                 foreach (string line in lines)
                 {
+                    // A break ending the text closes the line before it; the empty element after it is not a line.
+                    if (index == lineCount - 1 && !forceTrailingNewLine && !addLastToBuffer)
+                        continue;
+
                     // Is this the last line and don't want to add the last to buffer?
                     if (index == lineCount - 1 && addLastToBuffer)
                     {
@@ -118,14 +124,19 @@ namespace DortaTor.Csa.IOSupport
             {
                 string line;
 
-                line = linesQueue.Dequeue();
-
-                // Convert to binary
-                byte[] lineBytes = encoding.GetBytes(line);
-
                 // Safely write to stream
                 lock (baseStream)
                 {
+                    lock (currentLine)
+                    {
+                        if (linesQueue.Count == 0)
+                            break;
+                        line = linesQueue.Dequeue();
+                    }
+
+                    // Convert to binary
+                    byte[] lineBytes = encoding.GetBytes(line);
+
                     baseStream.Write(lineBytes, 0, lineBytes.Length);
                     baseStream.Write(newLineBytes, 0, newLineBytes.Length);
                 }
