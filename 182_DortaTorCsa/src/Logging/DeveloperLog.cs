@@ -67,8 +67,8 @@ namespace DortaTor.Csa.Logging
             }
 
             // strip the extension
-            string filename = path.Substring(0, path.LastIndexOf('.'));
             string fileExtension = Path.GetExtension(path);
+            string filename = path.Substring(0, path.Length - fileExtension.Length);
 
             // Range(0, 9) reversed gives 8 down to 0; index 0 is the unsuffixed current file, so
             // up to nine numbered archives (_1 to _9) survive.
