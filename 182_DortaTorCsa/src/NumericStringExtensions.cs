@@ -124,10 +124,13 @@ namespace DortaTor.Csa
                 var targetPrefixInfo = PrefixesInformation.GetInfo(targetPrefix);
                 var sourceExponent = prefix == null ? 0 : prefix.Exponent;
                 // Scales by 10^(source - target); e.g. "120p" read with target Nano gives 120 *
-                // 10^(-12 - -9) = 0.12. The factor passes through double before the cast to T, so
-                // scaling an integer T by a negative power truncates to zero, and a failed cast or
-                // multiply lands in the catch.
-                result = (dynamic)result * (T)(dynamic)Math.Pow(10, sourceExponent - targetPrefixInfo.Exponent);
+                // 10^(-12 - -9) = 0.12. The factor passes through double before the cast to T; a
+                // negative power is applied as a division, so an integer T keeps its whole part,
+                // and a failed cast or multiply lands in the catch.
+                var scale = sourceExponent - targetPrefixInfo.Exponent;
+                result = scale >= 0
+                    ? (dynamic)result * (T)(dynamic)Math.Pow(10, scale)
+                    : (dynamic)result / (T)(dynamic)Math.Pow(10, -scale);
                 return true;
             }
             catch
@@ -331,9 +334,9 @@ namespace DortaTor.Csa
             }
 
             // '#' placeholders drop trailing zeros, so 2 gives "{0:0.##}" and 1.50 prints as
-            // "1.5". The culture decimal symbol is used in place of '.'.
+            // "1.5". The '.' placeholder is shown as the culture decimal symbol.
             var decimals = decimalPlaces > 0 ?
-                (DecimalSymbol.ToString() + new string('#', decimalPlaces)) :
+                ("." + new string('#', decimalPlaces)) :
                 string.Empty;
             return "{0:0" + decimals + "}";
         }
@@ -554,8 +557,8 @@ namespace DortaTor.Csa
                 {
                     decimalIndex = valueText.IndexOf(CultureInfo.InvariantCulture.NumberFormat.NumberDecimalSeparator, StringComparison.InvariantCulture);
                 }
-                // The count includes the separator itself, so "20.50" gives 3, not 2.
-                decimalPlaces = decimalIndex >= 0 ? valueText.Length - decimalIndex : 0;
+                // The count excludes the separator itself, so "20.50" gives 2.
+                decimalPlaces = decimalIndex >= 0 ? valueText.Length - decimalIndex - 1 : 0;
             }
         }
 
@@ -718,13 +721,13 @@ namespace DortaTor.Csa
             // check to see if it would be more appropriate to use engineering displaying
             if (!allowEngineering || Math.Abs(exponent - prefix.Exponent) < 3)
             {
-                valueString = string.Format(CultureInfo.CurrentCulture, decimalPlaces.GetDecimalFormatter(allowEngineering), value);
+                valueString = string.Format(CultureInfo.CurrentCulture, decimalPlaces.GetDecimalFormatter(allowEngineering && !(value is decimal)), value);
             }
             else
             {
                 valueString = decimalPlaces >= 0
                                   ? string.Format(CultureInfo.CurrentCulture, string.Format("{{0:E{0}}}", decimalPlaces), value)
-                                  : string.Format(CultureInfo.CurrentCulture, "{0:R}", value);
+                                  : string.Format(CultureInfo.CurrentCulture, value is decimal ? "{0}" : "{0:R}", value);
             }
             // Trim removes the trailing space when there is neither a prefix nor a unit.
             return (valueString + " " + prefix.SiPrefix + units).Trim();
@@ -847,13 +850,13 @@ namespace DortaTor.Csa
             {
                 // Math.Pow is computed in double, and casting it to decimal throws
                 // OverflowException beyond the decimal range.
-                return decimal.Parse(valueAsString) * (decimal)Math.Pow(10, exponent);
+                return decimal.Parse(valueAsString, CultureInfo.InvariantCulture) * (decimal)Math.Pow(10, exponent);
             }
             if (valueType == typeof(float))
             {
-                return (float)(float.Parse(valueAsString) * Math.Pow(10, exponent));
+                return (float)(float.Parse(valueAsString, CultureInfo.InvariantCulture) * Math.Pow(10, exponent));
             }
-            return double.Parse(valueAsString) * Math.Pow(10, exponent);
+            return double.Parse(valueAsString, CultureInfo.InvariantCulture) * Math.Pow(10, exponent);
         }
 
         /// <summary>
