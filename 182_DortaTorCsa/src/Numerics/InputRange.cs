@@ -100,7 +100,8 @@ namespace DortaTor.Csa.Numerics
         /// <returns>n -1 if this max and min are less than the other, 1 if it is greater and 0 if equal</returns>
         public int CompareTo(InputRange<T> other)
         {
-            return (int)Math.Sqrt(Min.CompareTo(other.min) ^ 2 + Max.CompareTo(other.Max) ^ 2);
+            int minCompare = Min.CompareTo(other.min);
+            return Math.Sign(minCompare != 0 ? minCompare : Max.CompareTo(other.Max));
         }
 
         /// <summary>
