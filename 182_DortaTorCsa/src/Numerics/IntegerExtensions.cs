@@ -12,9 +12,9 @@ namespace DortaTor.Csa.Numerics
     public static ulong InvertBits(this ulong original, int highPosition, int lowPosition)
     {
       // The mask holds (high − low + 1) ones, shifted up to low. For example, high 5 and low 2
-      // give 0b111100. A span of 64 bits shifts by 64, which C# masks to a shift of 0, so the mask
-      // comes out as 0.
-      return original ^ ((1UL << (highPosition - lowPosition + 1)) - 1) << lowPosition;
+      // give 0b111100. The ones are taken from the top of an all-ones value, so a span of 64 bits
+      // yields a full mask.
+      return original ^ (ulong.MaxValue >> (63 - (highPosition - lowPosition))) << lowPosition;
     }
 
     public static bool IsBitSet(this ulong original, int position)
@@ -33,9 +33,9 @@ namespace DortaTor.Csa.Numerics
     /// <returns></returns>
     public static ulong InvertBits(this uint original, int highPosition, int lowPosition)
     {
-      // The shift is done on a signed int before the cast, and the result is widened to ulong. A
-      // span of 32 bits gives a mask of 0, because the shift count is masked.
-      return (original ^ ((uint)(1 << (highPosition - lowPosition + 1)) - 1) << lowPosition);
+      // The mask is taken from the top of an all-ones uint, and the result is widened to ulong. A
+      // span of 32 bits gives a full mask.
+      return (original ^ (uint.MaxValue >> (31 - (highPosition - lowPosition))) << lowPosition);
     }
 
     public static bool IsBitSet(this uint original, int position)
