@@ -39,12 +39,13 @@ namespace DortaTor.Csa.Numerics
         /// </summary>
         public static bool TryGetUnits(this string value, out Units unit)
         {
-            // The enum name is matched ignoring case, then the abbreviation with exact case, then
-            // the abbreviation ignoring case. Trying exact case first lets abbreviations that
-            // differ only in case resolve to their own unit.
-            var unitName = LookupUnits.Keys.FirstOrDefault(x => x[0].EqualsIgnoreCase(value)) ??
+            // The enum name and then the abbreviation are matched with exact case, then the enum
+            // name and the abbreviation ignoring case. Trying exact case first lets abbreviations
+            // that differ only in case resolve to their own unit.
+            var unitName = LookupUnits.Keys.FirstOrDefault(x => x[0].Equals(value)) ??
                        LookupUnits.Keys.FirstOrDefault(
                            x => x[1].Equals(value)) ??
+                           LookupUnits.Keys.FirstOrDefault(x => x[0].EqualsIgnoreCase(value)) ??
                            LookupUnits.Keys.FirstOrDefault(x => x[1].EqualsIgnoreCase(value));
             // When nothing matches, the result is Units.None and false.
             unit = (unitName != null) ? LookupUnits[unitName] : Units.None;
