@@ -186,17 +186,20 @@ namespace DortaTor.Csa.Objects
 
             set
             {
-                lock (this.syncObj)
+                lock (TreeSync)
                 {
-                    // Renaming from outside depends on allowsRename. Derived classes can call
-                    // SetName directly, which does not check the flag.
-                    if (this.allowsRename)
+                    lock (this.syncObj)
                     {
-                        this.SetName(value);
-                    }
-                    else
-                    {
-                        throw new InvalidOperationException("Node of given type does not support renaming!");
+                        // Renaming from outside depends on allowsRename. Derived classes can call
+                        // SetName directly, which does not check the flag.
+                        if (this.allowsRename)
+                        {
+                            this.SetName(value);
+                        }
+                        else
+                        {
+                            throw new InvalidOperationException("Node of given type does not support renaming!");
+                        }
                     }
                 }
             }
@@ -249,7 +252,7 @@ namespace DortaTor.Csa.Objects
             {
                 throw new ArgumentException(
                     String.Format(CultureInfo.InvariantCulture, "Child with given name \"{0}\" not found.", name),
-                    name);
+                    nameof(name));
             }
 
             return childNode;
@@ -316,11 +319,11 @@ namespace DortaTor.Csa.Objects
                 throw new ArgumentNullException("node", "Calling object node can't be null");
             }
 
-            // Locks are always taken in this order: this node's lock, then the static TreeSync
-            // shared by every node, so structural changes anywhere in the tree are serialized.
-            lock (this.syncObj)
+            // Locks are always taken in this order: the static TreeSync shared by every node,
+            // then a node's lock, so structural changes anywhere in the tree are serialized.
+            lock (TreeSync)
             {
-                lock (TreeSync)
+                lock (this.syncObj)
                 {
                     if (!String.IsNullOrEmpty(prefix))
                     {
@@ -403,9 +406,9 @@ namespace DortaTor.Csa.Objects
                 throw new ArgumentNullException("node", "Child object node to remove can't be null");
             }
 
-            lock (this.syncObj)
+            lock (TreeSync)
             {
-                lock (TreeSync)
+                lock (this.syncObj)
                 {
                     this.children.Remove(node);
                     // Parent is cleared before the Remove event. The removed node keeps its own
