@@ -60,7 +60,10 @@ namespace DortaTor.Csa.Objects
 
             // The ancestor is subscribed on its own because it is in the list only when
             // includeAncestorInSearch is true.
-            this.ancestor.CollectionChanged += this.HandleDescendantsChanged;
+            if (!includeAncestorInSearch)
+            {
+                this.ancestor.CollectionChanged += this.HandleDescendantsChanged;
+            }
         }
 
         /// <summary>
