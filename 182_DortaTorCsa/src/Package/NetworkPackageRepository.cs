@@ -90,15 +90,16 @@ namespace DortaTor.Csa.Package
                 }
                 var watch = Stopwatch.StartNew();
                 TraceLogger.WriteLine("NetworkPackageRepository is building package list");
-                // The cache is assigned before it is filled. If the enumeration is cancelled or
-                // stopped early, the part that was filled stays as the cache, and later calls
-                // return only those packages until ClearCache.
-                packageCache = new List<IPackage>();
+                // The cache is assigned only after it is completely filled. If the enumeration is
+                // cancelled or stopped early, nothing is cached and the next call builds the list again.
+                var packages = new List<IPackage>();
                 foreach (var file in Directory.GetDirectories(Source, "*", SearchOption.TopDirectoryOnly))
                 {
                     var id = Path.GetFileName(file);
                     var paths = from f in Directory.GetDirectories(file, "*", SearchOption.TopDirectoryOnly)
-                                select new SemanticVersion(Path.GetFileName(f));
+                                let v = ParseVersionOrNull(Path.GetFileName(f))
+                                where v != null
+                                select v;
                     var versions = paths.OrderByDescending(v => v);
                     var latest = new List<SemanticVersion>();
                     // at the moment there is nothing that is considered prerelease...but should the
@@ -107,10 +108,10 @@ namespace DortaTor.Csa.Package
                     versions.FirstOrDefault(v => !string.IsNullOrEmpty(v.SpecialVersion)).RunIfNotNull(v => latest.Add(v));
                     foreach (var package in latest.Select(v => FindPackage(id, v)).Where(p => p != null))
                     {
-                        packageCache.Add(package);
+                        packages.Add(package);
                         yield return package;
-                        // Cancel is checked after each yield, so the package already yielded is
-                        // kept in the cache.
+                        // Cancel is checked after each yield, so the package already yielded has
+                        // reached the caller.
                         if (cancelEvent.IsSet)
                         {
                             break;
@@ -123,8 +124,18 @@ namespace DortaTor.Csa.Package
                     }
                 }
                 watch.Stop();
+                if (!cancelEvent.IsSet)
+                {
+                    packageCache = packages;
+                }
                 TraceLogger.WriteLine("NetworkPackageRepository built package list in {0}", watch.Elapsed);
             }
+        }
+
+        private static SemanticVersion ParseVersionOrNull(string name)
+        {
+            SemanticVersion version;
+            return SemanticVersion.TryParse(name, out version) ? version : null;
         }
    }
 }
