@@ -32,7 +32,7 @@ namespace DortaTor.Csa.Package
                     return new[] { path };
                 }
 
-                return FileSystem.GetDirectories(packageId).SelectMany(pDir => FileSystem.GetFiles(pDir, packageId + "*." + NuGet.Constants.ManifestExtension, true));
+                return FileSystem.GetDirectories(packageId).SelectMany(pDir => FileSystem.GetFiles(pDir, packageId + "*" + NuGet.Constants.ManifestExtension, true));
             }
             else
             {
