@@ -120,9 +120,9 @@ namespace DortaTor.Csa.Package
         /// </returns>
         public override IQueryable<IPackage> GetPackages()
         {
-            // Overlay packages always come first. Underlay packages are hidden when removed, but
-            // nothing removes duplicates, so a version in both repositories appears twice.
-            return Overlay.GetPackages().Concat(underlay.GetPackages().Where(p => !IsRemoved(p.Id, p.Version)));
+            // Overlay packages always come first. Underlay packages are hidden when removed or
+            // when the same version is already in the overlay, so the overlay copy is kept.
+            return Overlay.GetPackages().Concat(underlay.GetPackages().Where(p => !IsRemoved(p.Id, p.Version) && !Overlay.Exists(p.Id, p.Version)));
         }
 
         /// <summary>
