@@ -94,7 +94,7 @@ namespace DortaTor.Csa.Plugins.Extensions
                     // Type.GetType is called with throwOnError false, so an unknown name gives
                     // null instead of an exception. It only finds types in loaded assemblies, or
                     // names that include the assembly.
-                    service = Type.GetType(properties.Service, false);
+                    service = string.IsNullOrWhiteSpace(properties.Service) ? null : Type.GetType(properties.Service, false);
                     if (service == null)
                     {
                         serviceResolutionFailed = true;
@@ -136,7 +136,7 @@ namespace DortaTor.Csa.Plugins.Extensions
                 // Resolves once and records failure the same way the Service getter does.
                 if (implementation == null && !implementationResolutionFailed)
                 {
-                    implementation = Type.GetType(properties.Implementation, false);
+                    implementation = string.IsNullOrWhiteSpace(properties.Implementation) ? null : Type.GetType(properties.Implementation, false);
                     if (implementation == null)
                     {
                         implementationResolutionFailed = true;
