@@ -80,6 +80,8 @@ namespace DortaTor.Csa.Plugins
                 return false;
 
             var returnValue = LoadLibrary(assemblyPath);
+            if (returnValue == IntPtr.Zero)
+                return false;
             // Stored under the exact path string, so freeing must pass the same string.
             assemblyHandles[assemblyPath] = returnValue;
             return returnValue != IntPtr.Zero;
