@@ -318,7 +318,7 @@ namespace DortaTor.Csa.Plugins
         /// </summary>
         private IEnumerable<string> GetDependencies(packageMetadata metadata)
         {
-            if (metadata.dependencies != null)
+            if (metadata.dependencies != null && metadata.dependencies.Items != null)
             {
                 foreach (var item in metadata.dependencies.Items)
                 {
