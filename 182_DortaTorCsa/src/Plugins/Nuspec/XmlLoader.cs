@@ -18,6 +18,9 @@ namespace DortaTor.Csa.Plugins.Nuspec
             if (settings == null)
             {
                 settings = new XmlReaderSettings();
+                settings.ValidationType = ValidationType.Schema;
+                settings.Schemas = NuspecSchemas;
+                settings.ValidationEventHandler += ValidationCallBack;
             }
             try
             {
