@@ -114,18 +114,29 @@ namespace DortaTor.Csa.Plugins
 
         private IEnumerable<IPackageInfo> GetDependencies(IPackageInfo info, Package[] installedPackages)
         {
+            var visited = new HashSet<string>(System.StringComparer.InvariantCultureIgnoreCase) { info.PackageId };
+            return this.GetDependencies(info, installedPackages, visited);
+        }
+
+        private IEnumerable<IPackageInfo> GetDependencies(IPackageInfo info, Package[] installedPackages, HashSet<string> visited)
+        {
             // Dependency ids are matched ignoring case, the same way the ids are compared for
             // updates.
             var ids = new HashSet<string>(System.StringComparer.InvariantCultureIgnoreCase);
             // The dependency string is the CRLF-joined list built by NugetLocalPackagePlugin;
             // blank entries are dropped.
             info.PackageDependencies?.Split(new[] { "\r\n" }, System.StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).Where(s => !string.IsNullOrEmpty(s)).ForEach(id => ids.Add(id));
-            // A shared dependency is yielded once for each path that reaches it, and cyclic
-            // dependencies would recurse without end.
+            // Each dependency is yielded once, even when shared by several paths or part of a
+            // cycle.
             foreach (var dependency in installedPackages.Where(p => ids.Contains(p.PackageId)))
             {
+                if (!visited.Add(dependency.PackageId))
+                {
+                    continue;
+                }
+
                 yield return dependency;
-                foreach (var subDependency in this.GetDependencies(dependency, installedPackages))
+                foreach (var subDependency in this.GetDependencies(dependency, installedPackages, visited))
                 {
                     yield return subDependency;
                 }
