@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Security.AccessControl;
 using System.Security.Principal;
+using System.Threading;
 using System.Threading.Tasks;
 using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Logging;
@@ -23,7 +24,7 @@ namespace DortaTor.Csa.Plugins
         #region Internal Members
 
         private readonly PluginXmlCache xmlCache;
-        private IPlugin root;
+        private readonly ThreadLocal<IPlugin> threadRoot = new ThreadLocal<IPlugin>();
         private bool isChangingFolder;
 
         private readonly PluginDependencyCycleFinder cycleFinder = new PluginDependencyCycleFinder();
@@ -311,7 +312,7 @@ namespace DortaTor.Csa.Plugins
 
             // We are the top-level plugin in this load call. If we have dependencies, all
             // of them will be loaded while loading the parent.
-            if ( ret == root )
+            if ( ret == threadRoot.Value )
             {
                 try
                 {
@@ -326,9 +327,9 @@ namespace DortaTor.Csa.Plugins
                     TraceLogger.WriteLine($"ERROR: Exception thrown when checking for plug-in {info.PluginId} cyclic references. Error={ex}");
                 }
 
-                // Cleared so the next top-level load can claim root. root is a plain shared field,
-                // and parallel loads in LoadAllPlugins can overwrite each other's value.
-                root = null;
+                // Cleared so the next top-level load can claim root. Root is kept per thread,
+                // so parallel loads in LoadAllPlugins do not overwrite each other's value.
+                threadRoot.Value = null;
             }
             
             return ret;
@@ -440,7 +441,7 @@ namespace DortaTor.Csa.Plugins
 
             // The first plugin created while root is unset becomes root, so LoadPlugin can tell
             // the outermost load from nested dependency loads.
-            root = root ?? plugin;
+            threadRoot.Value = threadRoot.Value ?? plugin;
             plugin.Initialize( info, this );
             ( (Action)( () => { Directory.SetLastAccessTimeUtc(info.Folder, DateTime.UtcNow); } ) ).TryExecute( true, "Could not set access time for folder " + info.Folder );
 
