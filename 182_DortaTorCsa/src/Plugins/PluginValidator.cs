@@ -271,6 +271,7 @@ namespace DortaTor.Csa.Plugins
             catch (Exception<FileStreamExceptionArgs> x)
             {
                 TraceLogger.WriteLine("Error validating schema for \"{0}\": {1}", fname, x);
+                this.errorMessages.Add(x.Message);
             }
 
             TraceLogger.WriteLine("{0} schema is {1}", fname, rc ? "valid" : "invalid");
