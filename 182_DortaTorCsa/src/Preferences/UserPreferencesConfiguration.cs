@@ -113,7 +113,7 @@ namespace DortaTor.Csa.Preferences
             // Widget and validator are set on every call, including after an update, so items that
             // were just loaded get them too.
             autoSaveInterval.SetUnserializedProperties(Widgets.TextBox,
-                new VirtualRangeValidator<double>(double.MinValue, double.MaxValue, 1));
+                new VirtualRangeValidator<double>(double.Epsilon, double.MaxValue, 1));
 
             defaultFolder = Settings.Items.GetSetting("Default diagram file location") ??
                             Settings.AddItem(new ConfigurationSetting(
