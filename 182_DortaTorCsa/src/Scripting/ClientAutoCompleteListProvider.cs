@@ -94,16 +94,17 @@ namespace DortaTor.Csa.Scripting
                 substring = substring.Trim();
                 
                 // With nothing typed before the cursor, all options are offered and LengthEntered
-                // keeps its previous value.
+                // is zero.
                 if (substring.Length == 0)
                 {
                     this.options = allOptions;
+                    this.lengthEntered = 0;
                     return true;
                 }
                 
-                // Only the text after the last space is matched; a trailing tab or newline is
-                // already removed by Trim.
-                var lastSplit = substring.Split(' ').LastOrDefault();
+                // Only the text after the last space, tab or line break is matched; trailing
+                // whitespace is already removed by Trim.
+                var lastSplit = substring.Split(new[] { ' ', '\t', '\r', '\n' }).LastOrDefault();
                 
                 if (string.IsNullOrEmpty(lastSplit))
                 {
