@@ -78,10 +78,12 @@ namespace DortaTor.Csa.Scripting
         {
             try
             {
-                // Removing all spaces means LengthEntered counts typed characters without spaces.
-                var substring = expression.Substring(0, position).Trim().Replace(" ", string.Empty);
+                // Removing all spaces lets the marker match with or without spaces around '='. A
+                // line break typed after the marker is kept, so a new line gets no options.
+                var substring = expression.Substring(0, position).Replace(" ", string.Empty);
 
-                if (!substring.Contains(contextSet))
+                var markerIndex = substring.LastIndexOf(contextSet, StringComparison.Ordinal);
+                if (markerIndex < 0 || substring.IndexOfAny(new[] { '\n', ';' }, markerIndex) >= 0)
                 {
                     return false;
                 }
@@ -97,9 +99,10 @@ namespace DortaTor.Csa.Scripting
                 // is logged by the catch.
                 contextTransaction.TryGetResult<IEnumerable<string>>(out contextList);
             
-                // Assumes the marker ends the text. Example: "client.ContextPath=\"ab" gives 22 -
-                // 19 = 3.
-                lengthEntered = (substring.Length) - contextSet.Length; 
+                // Counts the characters typed after the last marker, up to the caret. Example:
+                // "client.ContextPath=\"ab" gives 3.
+                var entered = substring.Substring(markerIndex + contextSet.Length);
+                lengthEntered = RawLength(expression, position, entered.Count(c => !char.IsWhiteSpace(c)));
                 // Each context keeps the text from two characters after the first ')', and the
                 // option is wrapped in quotes. With no ')', the first character is dropped.
                 options = contextList.Select(c => "\"" + c.Substring(c.IndexOf(')') + 2) + "\"");
@@ -111,6 +114,20 @@ namespace DortaTor.Csa.Scripting
                 TraceLogger.WriteLine(string.Format("Error in the Auto Complete Provider List. \n {0}", ex));
             }
             return false;
+        }
+
+        private static int RawLength(string text, int end, int count)
+        {
+            var length = 0;
+            while (count > 0 && end - length > 0)
+            {
+                if (!char.IsWhiteSpace(text[end - length - 1]))
+                {
+                    count--;
+                }
+                length++;
+            }
+            return length;
         }
     }
 }
