@@ -466,10 +466,9 @@ namespace DortaTor.Csa.Scripting
                 switch (result)
                 {
                     case MessageBoxResult.Yes:
-                        // Yes always opens the Save As dialog, even for a script that already has
-                        // a path. The outcome of the save is not checked, so closing goes ahead
-                        // even if the dialog is cancelled.
-                        SaveScriptAs(node);
+                        // Yes saves in place when the script has a path and opens the Save As
+                        // dialog otherwise. If the save does not succeed, the tab stays open.
+                        if (!(node.FilePath != null ? SaveScript(node) : SaveScriptAs(node))) return false;
                         break;
 
                     case MessageBoxResult.No:
@@ -554,9 +553,10 @@ namespace DortaTor.Csa.Scripting
                         RemoveScript(oldNode);
                     }
                     var oldPath = node.FilePath;
-                    // The write result is kept but not checked. The renaming and list changes
-                    // below happen even if the write failed.
+                    // If the write fails, false is returned and the renaming and list changes
+                    // below do not happen.
                     var result = ExceptionExtensions.TryExecute(() => { node.WriteScript(filePath); });
+                    if (!result) return false;
 
                     // The node is renamed to the new file while still holding the old runner.
                     node.Name = Path.GetFileName(filePath.LocalPath);
@@ -566,9 +566,9 @@ namespace DortaTor.Csa.Scripting
 
                     //Bring order back to the MRU's list.
                     int index = RecentScripts.IndexOf(node);
-                    // The last entry is moved to the node's slot. Since AddScript just put the old
-                    // file at index 0, this changes order only in the remaining positions.
-                    recentScripts.Move((RecentScripts.Count - 1), index);
+                    // The reopened old file, which AddScript just put at index 0, is moved to the
+                    // node's slot.
+                    recentScripts.Move(0, index);
 
                     //Clear out the entry in the recent scripts list
                     RemoveFromList(node);
@@ -581,9 +581,9 @@ namespace DortaTor.Csa.Scripting
             else
             {
                 //Check if this node exists when this script has been closed.
-                if (Scripts.Any(s => filePath.Equals(s.FilePath)))
+                if (Scripts.Any(s => s != node && filePath.Equals(s.FilePath)))
                 {
-                    var oldNode = Scripts.FirstOrDefault(s => object.Equals(s.FilePath, filePath));
+                    var oldNode = Scripts.FirstOrDefault(s => s != node && object.Equals(s.FilePath, filePath));
                     if (oldNode != null)
                     {
                         RemoveScript(oldNode);
@@ -647,9 +647,8 @@ namespace DortaTor.Csa.Scripting
                 else
                 {
                     // With no type ID, the first type ID registered for the language is taken. If
-                    // none exists this yields null, and the Contains call further down throws on
-                    // it.
-                    scriptTypeId = ListScriptTypeIds(scriptLanguage).FirstOrDefault();
+                    // none exists an empty ID is used, so the lookup reports a missing runner.
+                    scriptTypeId = ListScriptTypeIds(scriptLanguage).FirstOrDefault() ?? string.Empty;
                 }
             }
 

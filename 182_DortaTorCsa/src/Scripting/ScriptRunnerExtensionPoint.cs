@@ -54,7 +54,8 @@ namespace DortaTor.Csa.Scripting
             }
 
             // is the specified script runner registered under a longer, qualified id?
-            var expandedId = Extensions.FirstOrDefault(ext => ext.ExtensionId.EndsWithOrdinal(extensionId, true));
+            // An empty id would end every id, so it is not searched for.
+            var expandedId = string.IsNullOrEmpty(extensionId) ? null : Extensions.FirstOrDefault(ext => ext.ExtensionId.EndsWithOrdinal(extensionId, true));
             // EndsWithOrdinal with ignore-case picks the first extension whose id ends with the
             // requested id, so a short id such as "Py" could also match an unrelated longer id;
             // ordering of Extensions decides which wins.
