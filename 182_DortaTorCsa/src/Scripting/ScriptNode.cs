@@ -47,7 +47,11 @@ namespace DortaTor.Csa.Scripting
             {
                 // Clear replaces the stream but leaves the old writer referenced, unsubscribed and
                 // pointing at the disposed stream.
-                this.logStream?.Dispose();
+                lock (this.logStream)
+                {
+                    this.logStream.Dispose();
+                }
+
                 if (this.writer != null)
                 {
                     this.writer.LineAdded -= this.WriterOnLineAdded;
@@ -66,7 +70,7 @@ namespace DortaTor.Csa.Scripting
                 // get last number of lines and the seek back in the stream
                 MemoryStream activeStream = this.logStream;
                 // The current stream is locked so that a Clear or GetWriter during enumeration
-                // replaces this.logStream without touching the stream being read.
+                // waits for the reading to finish before disposing the stream being read.
                 lock (activeStream)
                 {
                     // The writer appends at the current position, so it is restored after reading
@@ -412,6 +416,11 @@ namespace DortaTor.Csa.Scripting
 
             // The content is written before FilePath changes, so an unsaved file-based script is
             // copied from its old file to the new path.
+            if (this.scriptLines == null && filePath == this.FilePath)
+            {
+                this.ReadScriptLines();
+            }
+
             using (var sw = new StreamWriter(this.fileStreamProvider.CreateStream(filePath.LocalPath, FileStreamParameters.DefaultWrite), this.TextEncoding))
             {
                 this.ReadScriptTo(sw);
