@@ -137,7 +137,7 @@ namespace DortaTor.Csa.Scripting
                     .ForEach(r => filterOptions[r.ScriptTypeId] = r.FileFilter);
 
             // now get the configured runners
-            scriptRunnerConfigs.ForEach(kv => filterOptions[kv.Key] = FilterEntry.Create(kv.Value.ScriptLanguage, kv.Value.FileExtensions.ToArray()));
+            scriptRunnerConfigs.ForEach(kv => filterOptions[kv.Key] = FilterEntry.Create(kv.Value.ScriptLanguage, (kv.Value.FileExtensions ?? Enumerable.Empty<string>()).ToArray()));
 
             // now get the registered singletons
             singletonRunners.Values.ForEach(r => filterOptions[r.ScriptTypeId] = r.FileFilter);
@@ -196,7 +196,7 @@ namespace DortaTor.Csa.Scripting
 
             scriptRunnerConfigs.ForEach(kv =>
                                         {
-                                            foreach (var extension in kv.Value.FileExtensions)
+                                            foreach (var extension in kv.Value.FileExtensions ?? Enumerable.Empty<string>())
                                             {
                                                 if (!dictionary.ContainsKey(extension)) dictionary[extension] = kv.Key;
                                             }
