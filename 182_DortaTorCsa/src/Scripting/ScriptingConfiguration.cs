@@ -127,6 +127,7 @@ namespace DortaTor.Csa.Scripting
                        else if (!RequiredEntries.Any(e => e.Item1.EqualsOrdinal(engineId, true)))
                        {
                            engine.Readonly = false;
+                           engine.Items.GetSetting("Enabled").Readonly = false;
                        }
                    });
                 }
@@ -330,9 +331,9 @@ namespace DortaTor.Csa.Scripting
             this.scriptEngines.SetCollectionInformation(true, true, this.AddRowFunction, this.ScriptEnginesCollectionValidationFunction, false);
             this.scriptEngines.RemoveRowFailedAction = this.RemoveRowFailedAction;
 
-            // The list holds only enabled IDs, so a disabled required engine is not found and a
-            // second row with the same ID is added.
-            var items = this.ScriptTypeIds.ToList();
+            // The list holds the IDs of all engines, enabled or not, so a required engine is only
+            // added when no row has its ID.
+            var items = this.scriptEngines.Items.Select(x => x.GetValue("ID")).ToList();
             foreach (var requiredEntry in RequiredEntries)
             {
                 if (!items.Contains(requiredEntry.Item1))
