@@ -187,11 +187,8 @@ namespace DortaTor.Csa.Scripting
                         wasAborted = true;
                     });
 
-                    if (output != null)
-                    {
-                        process.BeginErrorReadLine();
-                        process.BeginOutputReadLine();
-                    }
+                    process.BeginErrorReadLine();
+                    process.BeginOutputReadLine();
 
                     // The process exit code is returned as the script result. Once the process is
                     // killed by Abort, WaitForExit returns and the status becomes Aborted.
@@ -209,6 +206,7 @@ namespace DortaTor.Csa.Scripting
                     // Clearing the action keeps a later Abort from killing a process that has
                     // already finished.
                     UpdateAbortAction(null);
+                    process.Dispose();
                 }
             }
             finally
