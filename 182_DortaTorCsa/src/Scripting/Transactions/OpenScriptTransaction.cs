@@ -119,9 +119,9 @@ namespace DortaTor.Csa.Scripting.Transactions
             else
             {
                 // A script already open under the same local path is reread rather than added
-                // again. The comparison uses the exact FilePath string as given, not the full
-                // path.
-                var script = scriptManager.Scripts.FirstOrDefault(s => s.FilePath?.LocalPath == FilePath);
+                // again. The comparison uses the full path of FilePath.
+                var fullPath = Path.GetFullPath(FilePath);
+                var script = scriptManager.Scripts.FirstOrDefault(s => s.FilePath?.LocalPath == fullPath);
                 if (script != null)
                 {
                     script.ReadScript();
