@@ -145,7 +145,7 @@ namespace DortaTor.Csa.Sessions
             {
                 // The changed flag clears only when DoSave returns without throwing.
                 DoSave(element);
-                hasChanged = false;
+                HasChanged = false;
             }
             else
             {
@@ -157,11 +157,11 @@ namespace DortaTor.Csa.Sessions
         /// Performs back-end close of session item.
         /// </summary>
         /// <summary>
-        /// Marks the element changed again after a save that only copied it, without raising StateChanged.
+        /// Marks the element changed again after a save that only copied it.
         /// </summary>
         internal void KeepChanged()
         {
-            hasChanged = true;
+            HasChanged = true;
         }
 
         protected abstract void DoClose();
