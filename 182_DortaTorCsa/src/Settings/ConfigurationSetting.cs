@@ -281,10 +281,11 @@ namespace DortaTor.Csa.Settings
         /// <summary>
         /// Gets a copy of this setting
         /// </summary>
-        /// <returns>a memberwise copy of this object</returns>
+        /// <returns>a memberwise copy of this object, with copies of its child items</returns>
         public object Clone()
         {
             var cloned = (ConfigurationSetting)this.MemberwiseClone();
+            cloned.Item = this.Item?.Select(i => (ConfigurationSetting)i?.Clone()).ToArray();
             cloned.SetChildParents();
             return cloned;
         }
