@@ -240,6 +240,10 @@ namespace DortaTor.Csa.Settings
             // The index is kept by hand so the matching slot can be overwritten while enumerating;
             // replacing an array element does not change the array's length.
             int index = 0;
+            if (configuration.Settings == null)
+            {
+                return;
+            }
             foreach (var setting in configuration.Settings)
             {
                 if( setting.Name.EqualsOrdinal( providerName, true ) )
