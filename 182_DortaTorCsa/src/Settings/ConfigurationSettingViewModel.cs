@@ -57,7 +57,7 @@ namespace DortaTor.Csa.Settings
 				if (!columnNames.Any())
 				{
 					// No items in the collection.  Get template from the row created via the add row function.
-					this.setting.AddRowFunction(Enumerable.Empty<ConfigurationSetting>()).
+					this.setting.AddRowFunction?.Invoke(Enumerable.Empty<ConfigurationSetting>())?.
 						RunIfType<ConfigurationSetting>(row => columnNames = row.Items.Select(x => x.Name).Distinct().ToList());
 				}
 
@@ -355,14 +355,18 @@ namespace DortaTor.Csa.Settings
 				{
 					try
 					{
-						// Only NotSupportedException is caught here; other conversion exceptions
-						// propagate out of the ParameterValue setter.
+						// Every conversion exception becomes a ConversionError result.
 						result.converter.ConvertFromInvariantString(s);
 						return ValidationResult.Success;
 					}
 					catch (NotSupportedException)
 					{
 						return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ConversionError, "Error converting \"{0}\".".FormatCurrent(s));
+					}
+					catch (Exception ex)
+					{
+						return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ConversionError, "Error converting \"" + s +
+							"\" due to " + ex.Message);
 					}
 				};
 			}
@@ -517,10 +521,11 @@ namespace DortaTor.Csa.Settings
 				if (!vm.ParameterIsReadOnly)
 				{
 					deletedName = vm.ParameterName;
-					// The row leaves only the table and the view model list here. setting.Items is
-					// reconciled later in Save.
+					// The row leaves the table, the view model list and setting.Items here, so
+					// the three stay in the same order.
 					itemCollection.Rows.RemoveAt(index);
 					settingItems.Remove(vm);
+					setting.RemoveItem(vm.setting);
 					// This view model owns its children, so a removed one is disposed here.
 					vm.Dispose();
 				}
