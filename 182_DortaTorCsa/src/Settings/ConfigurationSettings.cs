@@ -189,7 +189,7 @@ namespace DortaTor.Csa.Settings
 		/// </returns>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return Items.Count();
 		}
 	}
 }
