@@ -278,9 +278,8 @@ namespace DortaTor.Csa.Settings
                         preparations.Add( prep );
                     }
 
-                    // This match is case sensitive, while UpdateConfigurationSettings matches
-                    // ignoring case.
-                    if (configuration.Settings.Any( s => s.Name.EqualsOrdinal( provider.Settings.Name ) ))
+                    // This match ignores case, as UpdateConfigurationSettings does.
+                    if (configuration.Settings.Any( s => s.Name.EqualsOrdinal( provider.Settings.Name, true ) ))
                     {
                         configuration.UpdateConfigurationSettings( provider );
                     }
