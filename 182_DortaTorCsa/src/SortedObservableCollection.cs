@@ -81,6 +81,7 @@ namespace DortaTor.Csa
         {
             lock (this.lockObj)
             {
+                var insertIndex = index;
                 using (this.BlockReentrancy())
                 {
                     // An append index is turned into a sorted insert; any lower index must already
@@ -99,24 +100,25 @@ namespace DortaTor.Csa
                         var count = sorted.Count();
                         // If nothing larger remains, the item is appended. IndexOf finds the first
                         // equal element, so duplicate values in the list can pick an earlier slot.
-                        base.InsertItem(count != 0 ? this.Items.IndexOf(sorted.First()) : index, item);
-                        return;
+                        insertIndex = count != 0 ? this.Items.IndexOf(sorted.First()) : index;
                     }
-
-                    // if we are replacing a previously inserted item to the right, or the previous item to the left
-                    // the item violates sorting rules
-                    if (this.comparer(item, this.Items[index]) > 0)
+                    else
                     {
-                        throw new ArgumentOutOfRangeException($"Inserting item at index {index} violates the sort criteria");
-                    }
+                        // if we are replacing a previously inserted item to the right, or the previous item to the left
+                        // the item violates sorting rules
+                        if (this.comparer(item, this.Items[index]) > 0)
+                        {
+                            throw new ArgumentOutOfRangeException($"Inserting item at index {index} violates the sort criteria");
+                        }
 
-                    if (index > 0 && this.comparer(item, this.Items[index - 1]) < 0)
-                    {
-                        throw new ArgumentOutOfRangeException($"Inserting item at index {index} violates the sort criteria");
+                        if (index > 0 && this.comparer(item, this.Items[index - 1]) < 0)
+                        {
+                            throw new ArgumentOutOfRangeException($"Inserting item at index {index} violates the sort criteria");
+                        }
                     }
-
-                    base.InsertItem(index, item);
                 }
+
+                base.InsertItem(insertIndex, item);
             }
         }
 
@@ -133,12 +135,16 @@ namespace DortaTor.Csa
                 {
                     // if we are moving an item to the left or right of a previous or next item
                     // the item violates sorting rules
-                    if (this.comparer(this.Items[oldIndex], this.Items[newIndex]) > 0)
+                    if (newIndex > oldIndex
+                        ? this.comparer(this.Items[oldIndex], this.Items[newIndex]) < 0
+                        : this.comparer(this.Items[oldIndex], this.Items[newIndex]) > 0)
                     {
                         throw new ArgumentOutOfRangeException($"Moving item from index {oldIndex} to {newIndex} violates the sort criteria");
                     }
 
-                    if (newIndex > 0 && this.comparer(this.Items[oldIndex], this.Items[newIndex - 1]) < 0)
+                    if (newIndex > oldIndex
+                        ? newIndex < this.Items.Count - 1 && this.comparer(this.Items[oldIndex], this.Items[newIndex + 1]) > 0
+                        : newIndex > 0 && this.comparer(this.Items[oldIndex], this.Items[newIndex - 1]) < 0)
                     {
                         throw new ArgumentOutOfRangeException($"Moving item from index {oldIndex} to {newIndex} violates the sort criteria");
                     }
@@ -173,9 +179,9 @@ namespace DortaTor.Csa
                     {
                         throw new ArgumentOutOfRangeException($"Inserting item at index {index} violates the sort criteria");
                     }
-
-                    base.SetItem(index, item);
                 }
+
+                base.SetItem(index, item);
             }
         }
     }
