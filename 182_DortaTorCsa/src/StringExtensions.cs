@@ -415,15 +415,15 @@ namespace DortaTor.Csa
 
             if(lines != null)
             {
-                // instance always comes first. Null and empty entries are dropped, but
-                // whitespace-only entries pass this filter. ("a", "", null, "b") gives "a", a new
+                // instance always comes first. Null, empty and whitespace-only entries are
+                // dropped. ("a", "", null, "b") gives "a", a new
                 // line, then "b".
-                var values = new[] { text }.Concat(lines).Where(l => !string.IsNullOrEmpty(l));
+                var values = new[] { text }.Concat(lines).Where(l => !string.IsNullOrWhiteSpace(l));
                 text = string.Join(Environment.NewLine, values);
             }
 
             // Never returns an empty string: if nothing is left, the result is null.
-            return string.IsNullOrEmpty(text) ? null : text;
+            return string.IsNullOrWhiteSpace(text) ? null : text;
         }
 
         /// <summary>
