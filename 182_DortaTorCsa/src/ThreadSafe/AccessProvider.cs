@@ -77,13 +77,9 @@ namespace DortaTor.Csa.ThreadSafe
 
             lock (this.lockObj)
             {
-                // Only other threads' tokens block this call, and only those at a level other than
-                // Read and the default. The same thread can always re-enter, and readers never
-                // block anyone.
-                var activeWriterLevels = this.tokens.Where(t => t.ThreadId != threadId && t.Level != this.defaultLevel && t.Level != AccessLevel.Read).Select(t => t.Level);
-                // True means an active level already covers the one asked for, so the caller must
-                // queue.
-                if (this.CompareLevels(level, activeWriterLevels))
+                // True means an active level of another thread already covers the one asked for,
+                // so the caller must queue.
+                if (this.IsTakenByOthers(level, threadId))
                 {
                     // Level at least is taken:  Wait
                     request = this.GenerateRequest(level, threadId);
@@ -178,8 +174,9 @@ namespace DortaTor.Csa.ThreadSafe
                 // Are there any requests waiting?
                 var relevantLevels = new[] { token.Level, this.defaultLevel };
                 // Requests are granted in FIFO order: the first queued request this level or the
-                // default covers wins. Only one request is granted per release.
-                var request = this.requests.FirstOrDefault(r => this.CompareLevels(r.RequestedLevel, relevantLevels));
+                // default covers, and that no other thread's token still covers, wins. Only one
+                // request is granted per release.
+                var request = this.requests.FirstOrDefault(r => this.CompareLevels(r.RequestedLevel, relevantLevels) && !this.IsTakenByOthers(r.RequestedLevel, r.ThreadId));
 
                 // Yes - grant the oldest valid one
                 if (request != null)
@@ -193,6 +190,21 @@ namespace DortaTor.Csa.ThreadSafe
                     request.Grant();
                 }
             }
+        }
+
+        /// <summary>
+        /// Checks whether another thread holds a level that the requested level must wait for.
+        /// </summary>
+        /// <param name="level">The requested access level.</param>
+        /// <param name="threadId">The requesting thread ID.</param>
+        /// <returns>True if the request must wait.</returns>
+        private Boolean IsTakenByOthers(AccessLevel level, Int32 threadId)
+        {
+            // Only other threads' tokens block, and only those at a level other than Read and the
+            // default. The same thread can always re-enter, and readers never block anyone.
+            var activeWriterLevels = this.tokens.Where(t => t.ThreadId != threadId && t.Level != this.defaultLevel && t.Level != AccessLevel.Read).Select(t => t.Level);
+            // Write does not cover WriteRead, but another thread's Write still excludes it.
+            return this.CompareLevels(level, activeWriterLevels) || (level == AccessLevel.WriteRead && activeWriterLevels.Contains(AccessLevel.Write));
         }
 
         /// <summary>
