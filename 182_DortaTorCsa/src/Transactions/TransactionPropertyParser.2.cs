@@ -101,6 +101,7 @@ namespace DortaTor.Csa.Transactions
             if (format != Transaction.ScriptOutputFormat.Xml)
             {
                 var sb = new StringBuilder();
+                var isFirst = true;
                 foreach (var parm in orderedPropertyList)
                 {
                     var propertyName = parm.Key.Name;
@@ -118,10 +119,12 @@ namespace DortaTor.Csa.Transactions
 
                     // The separator goes before every item except the first, so no trailing comma
                     // is left.
-                    if (sb.Length != 0)
+                    if (!isFirst)
                     {
                         sb.Append(", ");
                     }
+
+                    isFirst = false;
 
                     if (format == Transaction.ScriptOutputFormat.PositionalProperties)
                     {
