@@ -128,7 +128,7 @@ namespace DortaTor.Csa.UI
                             // Use an asynchronous dispatcher invocation here.  Changes to a data collection have the unfortunate side effect of
                             // leaving the UI thread in a state where it may refetch the data to update  item selection properties even while the
                             // modification is in progress (which may be resulting from a data fetch).
-                            dispatcher.BeginInvoke(DispatcherPriority.DataBind, eh, this, e);
+                            dispatcher.BeginInvoke(DispatcherPriority.DataBind, eh, this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
                         }
                         else
                         {
