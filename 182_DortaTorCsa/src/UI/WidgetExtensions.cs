@@ -127,7 +127,7 @@ namespace DortaTor.Csa.UI
             {
                 if (decimalPlaces < 0)
                 {
-                    var formatter = ("{0:R} " + unitsString).Trim();
+                    var formatter = ((value is decimal ? "{0:G} " : "{0:R} ") + unitsString).Trim();
                     return string.Format(CultureInfo.CurrentCulture, formatter, value);
                 }
                 else
