@@ -183,8 +183,11 @@ namespace DortaTor.Csa
         /// </summary>
         public void Clear()
         {
-            // This runs without the lock the other members take.
-            this.storedNames.Clear();
+            // This takes the same lock the other members take.
+            lock (this.storedNames)
+            {
+                this.storedNames.Clear();
+            }
         }
 
         /// <summary>
