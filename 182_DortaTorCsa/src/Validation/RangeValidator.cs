@@ -155,7 +155,7 @@ namespace DortaTor.Csa.Validation
                     // increment 5 and value 7, the offset is 2 and the result is 10. A value
                     // already on the grid, such as 10, moves on to 15. The checked block makes
                     // integer overflow throw, so the catch below can return Max.
-                    dynamic offsetVal = (curVal - IncrementStart) % Increment;
+                    dynamic offsetVal = GridOffset(curVal);
                     dynamic nextVal = curVal - offsetVal + Increment;
 
                     // For double, a zero Increment makes % yield NaN instead of throwing. The NaN
@@ -201,7 +201,7 @@ namespace DortaTor.Csa.Validation
                     // An off-grid value first drops to the grid line below it, so 7 becomes 5. An
                     // on-grid value drops a whole increment, so 10 also becomes 5 when the start
                     // is 0 and the increment is 5.
-                    dynamic offsetVal = (curVal - IncrementStart) % Increment;
+                    dynamic offsetVal = GridOffset(curVal);
                     dynamic nextVal = offsetVal == 0 ? curVal - Increment : curVal - offsetVal;
 
                     // For double, a zero Increment gives NaN here. This check returns Min in that
@@ -229,6 +229,21 @@ namespace DortaTor.Csa.Validation
                 // No modification
                 return toDec;
             }
+        }
+
+        /// <summary>
+        /// Offset of the value from the increment grid, taken in decimal for integer types.
+        /// </summary>
+        private dynamic GridOffset(dynamic curVal)
+        {
+            if (!(curVal is sbyte || curVal is byte || curVal is short || curVal is ushort
+                  || curVal is int || curVal is uint || curVal is long || curVal is ulong))
+            {
+                return checked((curVal - IncrementStart) % Increment);
+            }
+            decimal offset = ((decimal)curVal - (decimal)(dynamic)IncrementStart) % (decimal)(dynamic)Increment;
+            Type target = curVal is int || curVal is uint || curVal is long || curVal is ulong ? (Type)curVal.GetType() : typeof(int);
+            return Convert.ChangeType(offset, target);
         }
 
         public object GetMinValue() => Min;
