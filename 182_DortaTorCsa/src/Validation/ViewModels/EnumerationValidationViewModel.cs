@@ -33,11 +33,12 @@ namespace DortaTor.Csa.Validation.ViewModels
         {
             get
             {
-                if (this.ValueChoicesFilter != null)
+                var filter = this.ValueChoicesFilter;
+                if (filter != null)
                 {
-                    // The predicate reads ValueChoicesFilter on each element, so a filter swapped
-                    // while the query is being enumerated takes effect partway through.
-                    return this.validator.Elements.Where(e => this.ValueChoicesFilter(e));
+                    // The predicate uses the filter captured here, so a filter swapped later
+                    // does not affect a query already returned.
+                    return this.validator.Elements.Where(e => filter(e));
                 }
                 else
                 {
