@@ -128,6 +128,8 @@ namespace DortaTor.Csa.Validation
 		private bool DoReadAndValidate(Stream xmlStream, out XElement element)
 		{
 			element = null;
+			errors = new List<string>();
+			warnings = new List<string>();
 			try
 			{
 				settings.ValidationEventHandler += ValidationEventHandler;
@@ -138,8 +140,8 @@ namespace DortaTor.Csa.Validation
 				}
 				catch (XmlException ex)
 				{
-					// Unlike IsValid, the error lists are not reset first, and the parse failure
-					// is recorded and then rethrown to the caller.
+					// Unlike IsValid, the parse failure is recorded and then rethrown to the
+					// caller.
 					errors.Add(ex.Message);
 					throw;
 				}
