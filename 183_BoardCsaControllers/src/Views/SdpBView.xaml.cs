@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -16,7 +17,7 @@ namespace Board.CsaControllers.Views
     /// <summary>
     /// Interaction logic for SdpBView.xaml
     /// </summary>
-    public partial class SdpBView : UserControl, IObjectNodeView
+    public partial class SdpBView : UserControl, IObjectNodeView, INotifyPropertyChanged
     {
         #region Private Fields
         private IControllerComponent objectNode;
@@ -31,6 +32,8 @@ namespace Board.CsaControllers.Views
             this.InitializeComponent();
             this.DataContext = this;
         }
+
+        public event PropertyChangedEventHandler PropertyChanged;
 
         #region IObjectNodeView Members
 
@@ -137,6 +140,13 @@ namespace Board.CsaControllers.Views
             {
                 this.spiWriteReader.TryConfigure("WriteBytes", new byte[] { 0xBE, 0xBE });
                 this.spiWriteReader.TryConfigure("ReadWordCount", 2);
+            }
+
+            // Refresh bindings so the commands reach bound controls.
+            var handler = this.PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs(string.Empty));
             }
         }
         #endregion
