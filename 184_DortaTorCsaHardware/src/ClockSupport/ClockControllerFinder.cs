@@ -151,6 +151,7 @@ namespace DortaTor.Csa.Hardware.ClockSupport
                             this.Detach(this.ControllerList.First());
                         }
 
+                        usbNotifier.Deregister(lrfGuid, HandlerDeviceStateChanged);
                     }
                 }
                 finally
@@ -171,6 +172,10 @@ namespace DortaTor.Csa.Hardware.ClockSupport
         {
             lock (this.SyncObj)
             {
+                if (disposed)
+                {
+                    return;
+                }
                 IController ctrl = this.ControllerList.FirstOrDefault(c => c.HardwareId == hardwareId);
                 if (state == ControllerAttachmentState.Attached && ctrl == null)
                 {
