@@ -249,13 +249,14 @@ namespace DortaTor.Csa.Hardware.ClockSupport.DriverInterface
         /// <returns>full serial path of hardware device</returns>
         public static string GetDeviceInstancePath(int handle)
         {
-            IntPtr instance = Marshal.AllocHGlobal(0x100);
             // The instance number is the text after the last '-' in the instance name; int.Parse
             // throws FormatException if that part is not numeric. For example, a name ending in
             // "-2" passes 2.
+            int instanceNumber = int.Parse(GetHardwareInstance(handle).Split(new char[] { '-' }).Last());
+            IntPtr instance = Marshal.AllocHGlobal(0x100);
             ClockEvalError res = (ClockEvalError)_GetDeviceInstancePath(GetVendorID(handle),
                                                                         GetProductID(handle), 
-                                                                        int.Parse(GetHardwareInstance(handle).Split(new char[] { '-' }).Last()),
+                                                                        instanceNumber,
                                                                         instance, 
                                                                         0x100);
 
