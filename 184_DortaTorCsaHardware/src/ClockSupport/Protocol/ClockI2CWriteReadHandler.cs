@@ -99,15 +99,14 @@ namespace DortaTor.Csa.Hardware.ClockSupport.Protocol
         {
             // Only the first WriteCount bytes are sent. A WriteCount larger than the array sends
             // the whole array, and a WriteCount of 0 or less sends none.
-            byte[] toSend = this.writeBytes.Take(this.WriteCount).ToArray();
+            byte[] toSend = (this.writeBytes ?? Array.Empty<byte>()).Take(this.WriteCount).ToArray();
 
-            // When both counts are set, the bytes are written and then passed again to the read
-            // call, so the device sees them twice.
+            // When both counts are set, the read call sends the write bytes before it reads, so
+            // the device sees them once.
             if (this.ReadCount > 0 && this.WriteCount > 0)
             {
                 this.SetClockSpeed();
                 // Convert.ToByte throws OverflowException for addresses outside 0 to 255.
-                RaldarenClockEval.I2CWrite(this.Handle, Convert.ToByte(this.SlaveAddress), toSend);
                 this.result = RaldarenClockEval.I2CRead(this.Handle, Convert.ToByte(this.SlaveAddress), toSend, this.ReadCount);
             }
             else if (this.ReadCount > 0)
