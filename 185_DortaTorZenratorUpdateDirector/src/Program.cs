@@ -99,7 +99,16 @@ namespace DortaTor.Zenrator.UpdateDirector
 
                 // The separator is optional and quotes are stripped only at the ends. For example
                 // /setupExe="C:\a b\s.exe" yields C:\a b\s.exe, and /setupExe:x yields ":x".
-                var value = arg.Substring(switchName.Length).Trim(new[] { ' ', '\t', '=', '"' }).Trim();
+                var value = arg.Substring(switchName.Length).Trim();
+                if (value.StartsWith("=", StringComparison.Ordinal))
+                {
+                    value = value.Substring(1).Trim();
+                }
+
+                if (value.Length >= 2 && value[0] == '"' && value.IndexOf('"', 1) == value.Length - 1)
+                {
+                    value = value.Substring(1, value.Length - 2).Trim();
+                }
 
                 switch (switchName)
                 {
