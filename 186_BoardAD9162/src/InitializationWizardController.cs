@@ -199,7 +199,7 @@ namespace Board.AD9162
                     setupSequence.Fdac = fdac;
                     setupSequence.Interp = (byte)wizardParameters.GetDeviceParameter<int>("Interp").Data;
                     setupSequence.Lanes = wizardParameters.GetDeviceParameter<byte>("Lanes").Data;
-                    setupSequence.Sysref1div = wizardParameters.GetDeviceParameter<int>("Sysref1div").Data;
+                    setupSequence.Sysref1div = wizardParameters.GetDeviceParameter<int>("Sysref1Div").Data;
                     setupSequence.SubClass = wizardParameters.GetDeviceParameter<bool>("SubClass1").Data;
                     setupSequence.dcTestData = wizardParameters.GetDeviceParameter<decimal>("DcValue").Data;
                     //Get the lane rate from the device
@@ -484,7 +484,7 @@ namespace Board.AD9162
             {
                 // Without DDS a negative frequency is wrapped by adding Fdac. Example: -1 GHz at 3
                 // GHz is coded like +2 GHz, giving FTW = floor(2/3 * 2^48).
-                ftw = ncoFreqInHz > decimal.Zero ? Convert.ToUInt64(Math.Floor(ncoFreqInHz / fDacInHz * ncoRes)) : Convert.ToUInt64(Math.Floor((ncoFreqInHz + fDacInHz) / fDacInHz * ncoRes));
+                ftw = ncoFreqInHz >= decimal.Zero ? Convert.ToUInt64(Math.Floor(ncoFreqInHz / fDacInHz * ncoRes)) : Convert.ToUInt64(Math.Floor((ncoFreqInHz + fDacInHz) / fDacInHz * ncoRes));
             }
             return ftw;
         }
