@@ -728,7 +728,7 @@ namespace Board.AD9162.Sequences
                 }
 
                 // Raised when 0x281 stays zero through the polling window.
-                if (timeout >= 9) throw new TimeoutException("Can't lock SERDES PLL!");
+                if (timeout >= 10) throw new TimeoutException("Can't lock SERDES PLL!");
 
                 //Setup LEMC counter
                 ad916x.WriteAddress(0x039, 0x0C);
@@ -865,7 +865,9 @@ namespace Board.AD9162.Sequences
         {
             // The index always comes from the full rate table, even for AD9161 and AD9163.
             // Example: interp 4 with 8 lanes gives 8 × 16 + 3 = 131 (0x83). A rate not in the
-            // table gives index −1.
+            // table is rejected.
+            if (!INTERPOLATION_RATES.Contains(interpRate))
+                throw new ArgumentOutOfRangeException("interpRate", "Interpolation rate is not supported by this device.");
             var tempArray = Array.FindIndex(INTERPOLATION_RATES, s => s == interpRate);
             return (uint)((lanes * 16) + tempArray);
         }
