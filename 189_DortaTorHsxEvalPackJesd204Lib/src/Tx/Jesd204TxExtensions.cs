@@ -79,6 +79,11 @@ namespace DortaTor.HsxEvalPack.Jesd204Lib.Tx
                             // octetsPerSample nibbles.
                             int byte3Offset = 4 * ((octetsPerSample - i) - 1);
 
+                            if (octetIdx >= octets.Length)
+                            {
+                                break;
+                            }
+
                             // OR-ing relies on the fresh array being zeroed; even nibble positions
                             // land in bits 7..4, odd ones in 3..0.
                             octets[octetIdx] |= (byte)(((sample >> byte3Offset) & 0xF) << (4 - ((octetNibbleIdx % 2) * 4)));
