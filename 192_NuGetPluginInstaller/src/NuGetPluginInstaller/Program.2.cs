@@ -104,9 +104,10 @@ namespace NugetPluginInstaller
             }
 
             
-            // The listener is never removed, so the flush is what writes the buffered source list
-            // to the log.
+            // The flush writes the buffered source list to the log before the listener is removed.
             Trace.Flush();
+            Trace.Listeners.Remove(tracer);
+            tracer.Dispose();
 
 
             return r;
