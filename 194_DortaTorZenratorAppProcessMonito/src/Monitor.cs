@@ -39,19 +39,26 @@ namespace DortaTor.Zenrator.App.ProcessMonitor
                     throw new MutexAcquiredException("Mutex not acquired");
                 }
 
-                using (var process = new Process())
+                try
                 {
-                    process.StartInfo.FileName = processPath;
-                    // Null means no arguments beyond the path, so Arguments stays empty.
-                    if (args != null)
+                    using (var process = new Process())
                     {
-                        process.StartInfo.Arguments = string.Join(" ", args);
-                    }
+                        process.StartInfo.FileName = processPath;
+                        // Null means no arguments beyond the path, so Arguments stays empty.
+                        if (args != null)
+                        {
+                            process.StartInfo.Arguments = string.Join(" ", args);
+                        }
 
-                    process.Start();
-                    // The mutex stays held for the whole life of the child. Another launcher with
-                    // the same name waits or fails until this child exits.
-                    process.WaitForExit();
+                        process.Start();
+                        // The mutex stays held for the whole life of the child. Another launcher with
+                        // the same name waits or fails until this child exits.
+                        process.WaitForExit();
+                    }
+                }
+                finally
+                {
+                    mutex.ReleaseMutex();
                 }
             }
         }
