@@ -36,9 +36,9 @@ namespace DortaTor.Csa.Evaluation.UI.Views.Wizard.Styles.Common
 
         private void WizardButtonOnUnLoaded(object sender, RoutedEventArgs e)
         {
-            // Removes every error indicator in the nearest parent panel, including ones added for
-            // sibling buttons.
-            var grid = (sender as UIElement)?.ParentOfType<Panel>();
+            // Removes every error indicator in the nearest parent grid, the one used on load,
+            // including ones added for sibling buttons.
+            var grid = (sender as UIElement)?.ParentOfType<Grid>();
             if (grid == null) return;
             grid.Children.RemoveErrorIndicators();
         }
