@@ -295,16 +295,16 @@ namespace DortaTor.Csa.Evaluation.UI.Device.ViewModels
             // binding, page index and calculate flag. Otherwise the editor shows no binding.
             if ((bindings.Count == 1) && (bindingPageIndexes.Count == 1) && (calculateWhenInvisible.Count <= 1) && (bindings[0] != null))
             {
-                this.SelectedBinding = this.AvailableBindings.FirstOrDefault(b => b.Key == bindings[0]);
+                // The backing fields are set directly, so the shapes keep the binding, invert flag,
+                // page index and calculate flag that were just read from them, even when the
+                // stored key is not among the available bindings.
+                this.selectedBinding = this.AvailableBindings.FirstOrDefault(b => b.Key == bindings[0]);
 
                 // The invert flag comes from the first shape only.
-                this.InvertVisibility = shapes[0].IsBindingPropertyInverted;
+                this.invertBinding = shapes[0].IsBindingPropertyInverted;
 
-                // The backing field is set directly, so this page index is kept without another
-                // write to the shapes. The SelectedBinding setter above has already reset the page
-                // to 0 or -1.
                 this.parameterPageIndex = (this.selectedBinding == null) ? -1 : bindingPageIndexes[0];
-                this.CalculateWhenInvisible = calculateWhenInvisible.DefaultIfEmpty(this.calculateWhenInvisible).First();
+                this.calculateWhenInvisible = calculateWhenInvisible.DefaultIfEmpty(this.calculateWhenInvisible).First();
             }
             else
             {
@@ -317,11 +317,11 @@ namespace DortaTor.Csa.Evaluation.UI.Device.ViewModels
             var enabledBindings = shapes.Select(s => s.EnabledBindingParameterId).Distinct().ToList();
             if ((enabledBindings.Count == 1) && (enabledBindings[0] != null))
             {
-                // The invert flag is assigned before the binding so that, when the
-                // SelectedEnableBinding setter writes to the shapes, it uses this shape's invert
-                // flag.
-                this.InvertEnabledBinding = shapes[0].IsEnablePropertyInverted;
-                this.SelectedEnableBinding = this.AvailableBindings.FirstOrDefault(b => b.Key == enabledBindings[0]);
+                // The backing fields are set directly, so the shapes keep their enable binding and
+                // invert flag, even when the stored key is not among the available bindings.
+                this.invertEnabledBinding = shapes[0].IsEnablePropertyInverted;
+                this.selectedEnableBinding = this.AvailableBindings.FirstOrDefault(b => b.Key == enabledBindings[0]);
+                this.displayInvertedCheckBox = this.selectedEnableBinding != null;
             }
             else
             {
@@ -332,7 +332,9 @@ namespace DortaTor.Csa.Evaluation.UI.Device.ViewModels
             // These notifications are raised explicitly because several values above were written
             // to fields and bypassed their setters.
             this.OnPropertyChanged(nameof(this.SelectedEnableBinding));
+            this.OnPropertyChanged(nameof(this.InvertEnabledBinding));
             this.OnPropertyChanged(nameof(this.SelectedBinding));
+            this.OnPropertyChanged(nameof(this.InvertVisibility));
             this.OnPropertyChanged(nameof(this.IsParameterPaged));
             this.OnPropertyChanged(nameof(this.ParameterPageGroupName));
             this.OnPropertyChanged(nameof(this.ParameterPageGroupNames));
