@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.Logging;
 using DortaTor.Csa.Objects;
@@ -284,7 +285,7 @@ namespace DortaTor.Csa.Evaluation.UI.Models
 
                 var skip = line.IndexOf(SkipMarker, StringComparison.OrdinalIgnoreCase) >= 0;
                 var breakpoint = line.IndexOf(BreakMarker, StringComparison.OrdinalIgnoreCase) >= 0;
-                var text = line.Replace(SkipMarker, string.Empty).Replace(BreakMarker, string.Empty).Trim();
+                var text = Regex.Replace(line, Regex.Escape(SkipMarker) + "|" + Regex.Escape(BreakMarker), string.Empty, RegexOptions.IgnoreCase).Trim();
                 commands.Add(new MacroCommand(text, redirectedContext, parser) { Skip = skip, Breakpoint = breakpoint });
             }
 
