@@ -153,7 +153,7 @@ namespace DortaTor.Csa.UI
             }
             // Non-decimal values, or widgets that cannot format decimals, always render with
             // "{0:0}", so no fractional digits appear.
-            var decimalFormatter = (isDecimalNumber && attributes.CanFormatDecimals) ? decimalPlaces.GetDecimalFormatter(attributes.AllowsEngineeringNotation) : "{0:0}";
+            var decimalFormatter = (isDecimalNumber && attributes.CanFormatDecimals) ? decimalPlaces.GetDecimalFormatter(attributes.AllowsEngineeringNotation && !(value is decimal)) : "{0:0}";
             return string.Format(CultureInfo.CurrentCulture, (decimalFormatter + " " + prefixString + unitsString).Trim(), value);
         }
 
