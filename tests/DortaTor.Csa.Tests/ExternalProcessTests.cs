@@ -53,5 +53,19 @@ namespace DortaTor.Csa.Tests
         {
             Assert.Equal(ExternalProcessResult.Cancelled, Run("/bin/sleep", "2", true));
         }
+
+        [Fact]
+        public void ARestartedProcessFinishesWhenTheNewRunEnds()
+        {
+            var second = new TaskCompletionSource<ExternalProcessResult>();
+            using (var process = new ExternalProcess())
+            {
+                process.StartNew(result => { }, "/bin/sleep", "0.3");
+                process.StartNew(result => second.TrySetResult(result), "/bin/sleep", "2");
+
+                Assert.False(second.Task.Wait(TimeSpan.FromSeconds(1)), "The first run's exit finished the second.");
+                Assert.True(second.Task.Wait(TimeSpan.FromSeconds(30)), "The finish action was not called.");
+            }
+        }
     }
 }
