@@ -169,8 +169,8 @@ namespace DortaTor.Csa.Scripting
             standardRecorders.Select(t => t.Target as IScriptRecorder).Where(r => r != null)
                 .ForEach(r => filterOptions[r.ScriptTypeId] = r.FileFilter);
             // Builds a filter from the configured language and extensions; a configuration without
-            // FileExtensions makes ToArray throw and ends the whole listing.
-            scriptRecorderConfigs.ForEach(kv => filterOptions[kv.Key] = FilterEntry.Create(kv.Value.ScriptLanguage, kv.Value.FileExtensions.ToArray()));
+            // FileExtensions gets a filter with no extensions.
+            scriptRecorderConfigs.ForEach(kv => filterOptions[kv.Key] = FilterEntry.Create(kv.Value.ScriptLanguage, (kv.Value.FileExtensions ?? Enumerable.Empty<string>()).ToArray()));
             singletonRecorders.Values.ForEach(r => filterOptions[r.ScriptTypeId] = r.FileFilter);
             // ReSharper restore UseObjectOrCollectionInitializer
 
