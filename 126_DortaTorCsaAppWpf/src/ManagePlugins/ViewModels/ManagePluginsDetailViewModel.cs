@@ -487,7 +487,7 @@ namespace DortaTor.Csa.App.Wpf.ManagePlugins.ViewModels
                 // item.
                 dependenciesList.Add(d.Trim(), d.Trim());
             }
-            if (package.metadata.dependencies != null)
+            if (package.metadata.dependencies != null && package.metadata.dependencies.Items != null)
             {
                 for (int i = 0; i < package.metadata.dependencies.Items.Length; i++)
                 {
