@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -18,7 +19,7 @@ namespace Board.CsaControllers.Views
     /// <summary>
     /// Interaction logic for SdpBView.xaml
     /// </summary>
-    public partial class SdpBView : UserControl, IObjectNodeView
+    public partial class SdpBView : UserControl, IObjectNodeView, INotifyPropertyChanged
     {
         private IControllerComponent objectNode;
         private ProtocolHandler firmwareLoader;
@@ -34,6 +35,8 @@ namespace Board.CsaControllers.Views
             this.InitializeComponent();
             this.DataContext = this;
         }
+
+        public event PropertyChangedEventHandler PropertyChanged;
 
         public IObjectNode ObjectNode
         {
@@ -136,6 +139,13 @@ namespace Board.CsaControllers.Views
             {
                 spiWriteReader.TryConfigure("WriteBytes", new byte[] { 0xbe, 0xbe });
                 spiWriteReader.TryConfigure("ReadWordCount", 2);
+            }
+
+            // Refresh bindings so the commands reach bound controls.
+            var handler = this.PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs(string.Empty));
             }
         }
     }
