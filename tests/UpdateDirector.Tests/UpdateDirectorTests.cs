@@ -83,6 +83,18 @@ namespace DortaTor.Zenrator.UpdateDirector.Tests
         }
 
         [Fact]
+        public void SetupArgumentsKeepTheirQuotesAndTrailingEqualsSign()
+        {
+            Script("setup.exe", "echo \"$2|$3\" > setup-args.txt");
+            Script("restart.exe", "touch restarted.txt");
+
+            Run("/setupExe=setup.exe /runExeOnSuccess=restart.exe /setupArgs=\"/S /D=\\\"/opt/a b\\\" /LOG=\"", out _);
+
+            Assert.True(AppearsSoon(Path.Combine(folder, "restarted.txt")));
+            Assert.Equal("/D=/opt/a b|/LOG=", File.ReadAllText(Path.Combine(folder, "setup-args.txt")).Trim());
+        }
+
+        [Fact]
         public void FailedSetupIsKeptAndOnErrorProgramRuns()
         {
             var setup = Script("setup.exe", "exit 3");
