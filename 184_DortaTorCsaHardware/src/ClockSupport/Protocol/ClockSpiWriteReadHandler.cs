@@ -214,7 +214,7 @@ namespace DortaTor.Csa.Hardware.ClockSupport.Protocol
             // A negative count means "derive from data": bytes divided by bytes per word, e.g. 6
             // bytes at 16 bits per word gives 3 words. Left-over bytes that do not fill a word are
             // ignored.
-            if (writeWordCount < 0 && writeBytes != null)
+            if (writeWordCount < 0 && writeBytes != null && this.BitsPerWriteWord > 0)
                 writeWordCount = writeBytes.Length / (int)Math.Ceiling(this.BitsPerWriteWord / 8.0);
 
             // A null buffer is replaced with zeros sized from WriteWordCount; if that count is
