@@ -128,6 +128,44 @@ namespace DortaTor.HSC.SPI.GUI.Tests
         }
 
         [Fact]
+        public void QuickConfigureWaitsForAJesdModeAndWritesAnInRangeDelayOnTheOlderChipPath()
+        {
+            this.dac.WriteAddress(0x006, 0x00);
+            this.dac.WriteAddress(0x302, 1);
+            this.dac.WriteAddress(0x303, 1);
+            this.ChooseAttachedBoard();
+            this.Find<ComboBox>("comboBoxDualLink").SelectedItem = "single link";
+            this.Find<ComboBox>("comboBoxInterp").SelectedItem = "2";
+            this.Find<System.Windows.Forms.Button>("DacOnly").PerformClick();
+            Assert.Equal(0x00, this.dac.ReadAddress(0x112));
+
+            this.Find<ComboBox>("comboBoxJESD").SelectedIndex = 0;
+            this.Find<System.Windows.Forms.Button>("DacOnly").PerformClick();
+
+            // mode 0: 8 LMFC steps; (1 - 3.5) mod 8 = 5.5, rounded to 6, times 4 / F
+            Assert.Equal(24, this.dac.ReadAddress(0x304));
+        }
+
+        [Fact]
+        public void AThermometerFlagsAValueThatIsNoRunOfLowBitsWithoutWritingIt()
+        {
+            this.dac.WriteAddress(0x201, 0x05);
+
+            this.ChooseAttachedBoard();
+
+            ThermometerElement thermometer = this.All(this.form).OfType<ThermometerElement>().Single();
+            Assert.Equal(System.Drawing.Color.Red, thermometer.BackColor);
+
+            this.dac.WriteAddress(0x201, 0x07);
+            this.Find<System.Windows.Forms.Button>("buttonReadAll").PerformClick();
+            this.dac.WriteAddress(0x201, 0x05);
+            this.Find<System.Windows.Forms.Button>("buttonReadAll").PerformClick();
+
+            Assert.Equal(System.Drawing.Color.Red, thermometer.BackColor);
+            Assert.Equal(0x05, this.dac.ReadAddress(0x201));
+        }
+
+        [Fact]
         public void ABoardListThatFailsValidationEndsTheProgramWithItsMessage()
         {
             string folder = Path.Combine(Path.GetTempPath(), "hscspi-" + Guid.NewGuid().ToString("N"));
