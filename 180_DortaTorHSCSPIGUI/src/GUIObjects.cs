@@ -279,7 +279,7 @@ namespace DortaTor.HSC.SPI.GUI
             this.ConvertStrings();
             ManualGroupElement groupBox1 = new ManualGroupElement(this.Point, BackColor, this.Name);
             UIElement thing2;
-            foreach (GroupManualThing thing1 in this.thing)
+            foreach (GroupManualThing thing1 in this.thing ?? new GroupManualThing[0])
             {
                 thing2 = thing1.GuiObject.CreateElement(b);
                 thing2.Location = new System.Drawing.Point(thing1.Location.X * 10, thing1.Location.Y * 10);
