@@ -29,6 +29,17 @@ namespace DortaTor.Csa.Hardware.Tests
         }
 
         [Fact]
+        public void ClockFinderDisposedNoLongerListensForUsbEvents()
+        {
+            var notifier = new RecordingUsbNotifier();
+            var clock = new ClockControllerFinder(this.repository, this.broker, notifier);
+
+            clock.Dispose();
+
+            Assert.Empty(notifier.Registered);
+        }
+
+        [Fact]
         public void RefreshRunsEveryFinderAndAnnouncesEachNewControllerOnce()
         {
             var finder = new ListFinder(new TestController("A", this.broker, "Test"), new TestController("B", this.broker, "Test"));
