@@ -305,7 +305,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
                         try
                         {
                             device.StartPlayback();
-                            timer_pollPlaybackDone.Enabled = true;
+                            if (this.InvokeRequired)
+                                this.Invoke(new MethodInvoker(() => timer_pollPlaybackDone.Enabled = true));
+                            else
+                                timer_pollPlaybackDone.Enabled = true;
                         }
                         catch (TimeoutException tOutEx)
                         {
@@ -466,15 +469,14 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
             private void comboBox_multiBoardSync_SelectionChangeCommitted(object sender, EventArgs e)
             {
                 // The cases match the names listed from SynchronizationModeE in nowEnabled; any
-                // other name changes nothing. Here Master keeps Pause visible, while
-                // device_SynchronizationModeChanged hides it for Master, so the result depends on
-                // whether the device raises that event.
+                // other name changes nothing. Here Master hides Pause, as
+                // device_SynchronizationModeChanged does for Master.
                 switch (comboBox_multiBoardSync.SelectedItem.ToString())
                 {
                     case "Master":
                         device.SynchronizationMode = SynchronizationModeE.Master;
                         button_play.Visible = true;
-                        button_pause.Visible = true;
+                        button_pause.Visible = false;
                         button_stop.Visible = true;
                         break;
                     case "Slave":
@@ -484,6 +486,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
                         button_stop.Visible = false;
                         break;
                     case "Single":
+                    case "NotSynchronized":
                         device.SynchronizationMode = SynchronizationModeE.NotSynchronized;
                         button_play.Visible = true;
                         button_pause.Visible = true;
