@@ -637,8 +637,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
                     for (int i = 0; i < (2 * maxVectLength); i = i + 2)
                     {
 
-                        DataVector[0, i] = ((int)I[i / 2]) | ((checkBox_IQenable.Checked ? 1 : 0) * (((comboBox_IQpolatiry.SelectedIndex == 1 ? 1 : 0) << (int)numericUpDown_IQbitpos.Value)));
-                        DataVector[0, i + 1] = ((int)Q[i / 2]) | ((checkBox_IQenable.Checked ? 1 : 0) * (((comboBox_IQpolatiry.SelectedIndex == 1 ? 0 : 1) << (int)numericUpDown_IQbitpos.Value)));
+                        DataVector[0, i] = ((i / 2 < I.Length) ? (int)I[i / 2] : 0) | ((checkBox_IQenable.Checked ? 1 : 0) * (((comboBox_IQpolatiry.SelectedIndex == 1 ? 1 : 0) << (int)numericUpDown_IQbitpos.Value)));
+                        DataVector[0, i + 1] = ((i / 2 < Q.Length) ? (int)Q[i / 2] : 0) | ((checkBox_IQenable.Checked ? 1 : 0) * (((comboBox_IQpolatiry.SelectedIndex == 1 ? 0 : 1) << (int)numericUpDown_IQbitpos.Value)));
                     }
 
                     device.DownloadDataVectorAsyncDouble2D(DataVector, false);
@@ -874,7 +874,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
                     }
                     else
                     {
-                        DataVector[1, 0] = 0.0;
+                        DataVector[1, i] = 0.0;
                     }
                 }
 
