@@ -530,18 +530,25 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
                 // In Slave mode, a device that is not playing is stopped and then restarted on
                 // every tick, so playback keeps being re-armed until it reports Playing. The
                 // status icon only mirrors PlayStatus as it was read on this tick.
-                if (localSynchronizationMode == SynchronizationModeE.Slave)
+                try
                 {
-                    if (device.PlayStatus == PlayStatusE.Playing)
+                    if (localSynchronizationMode == SynchronizationModeE.Slave)
                     {
-                        pictureBox_slaveStatus.Image = global::DortaTor.IXNEBEX.EvalBoard.Generic.Properties.Resources.playhs;
+                        if (device.PlayStatus == PlayStatusE.Playing)
+                        {
+                            pictureBox_slaveStatus.Image = global::DortaTor.IXNEBEX.EvalBoard.Generic.Properties.Resources.playhs;
+                        }
+                        else
+                        {
+                            pictureBox_slaveStatus.Image = global::DortaTor.IXNEBEX.EvalBoard.Generic.Properties.Resources.stophs;
+                            device.StopPlayback();
+                            device.StartPlayback();
+                        }
                     }
-                    else
-                    {
-                        pictureBox_slaveStatus.Image = global::DortaTor.IXNEBEX.EvalBoard.Generic.Properties.Resources.stophs;
-                        device.StopPlayback();
-                        device.StartPlayback();
-                    }
+                }
+                catch (Exception ex)
+                {
+                    textBox_dcoFreq.Text = device == null ? "device is null" : "Error: " + ex.Message;
                 }
             }
         }
