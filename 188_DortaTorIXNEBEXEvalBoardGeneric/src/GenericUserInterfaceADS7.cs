@@ -47,6 +47,13 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
             {
                 components.Dispose();
             }
+            if (disposing && device != null)
+            {
+                device.DownloadDataVectorAsyncCompleted -= new HardwareDeviceTypes.DownloadDataVectorCompletedEventHandler(device_DownloadDataVectorAsyncCompleted);
+                device.DownloadDataVectorStatusUpdate -= new HardwareDeviceTypes.DownloadDataVectorStatusUpdateEventHandler(device_DownloadDataVectorStatusUpdate);
+                device.DownloadDataVectorError -= new HardwareDeviceTypes.DownloadDataVectorErrorEventHandler(device_DownloadDataVectorError);
+                device.SynchronizationModeChanged -= new HardwareDeviceTypes.SynchronizationModeEventHandler(device_SynchronizationModeChanged);
+            }
             base.Dispose(disposing);
         }
 
