@@ -45,6 +45,25 @@ namespace DortaTor.HsxEvalPack.Jesd204Lib.Tests
         }
 
         [Fact]
+        public void AnOddCountOfTwelveBitSamplesIsTruncatedToWholeOctets()
+        {
+            var octets = new[] { new ushort[] { 0xABC, 0xDEF, 0x123 } }.LinearMapping(new Jesd204LinkParams { Np = 12 });
+
+            Assert.Equal(new byte[] { 0xAB, 0xCD, 0xEF, 0x12 }, octets);
+        }
+
+        [Fact]
+        public void TheLaneBlockSizeCanGrowAgainAfterShrinking()
+        {
+            var source = new MemoryJesd204DataSourceTx(new List<byte[][]> { new[] { new byte[4], new byte[4] } });
+
+            source.LaneBlkSize = 1;
+            source.LaneBlkSize = 4;
+
+            Assert.Equal(8, source.RecordByteLen);
+        }
+
+        [Fact]
         public void ShapesThatDoNotFitTheLinkAreRefused()
         {
             Assert.Throws<ArgumentException>(() => new[] { new ushort[] { 1 } }.LinearMapping(new Jesd204LinkParams { M = 2 }));
