@@ -103,8 +103,16 @@ namespace NuGetPluginInstaller
                 catch
                 {
                     Console.WriteLine("Installed package " + package.Id + " is damaged; forcing update");
-                    updatepackage(package);
-                    CheckDependents(package);
+                    returnCode = -1;
+                    try
+                    {
+                        updatepackage(package);
+                        CheckDependents(package);
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine("Failed to update " + package.Id + " " + e.Message);
+                    }
                 }
             }
 
@@ -136,7 +144,7 @@ namespace NuGetPluginInstaller
         private void CheckDependents(IPackage p)
         {
             // Dependencies are picked for the .NET 4.0 Client Profile target framework.
-            IEnumerable<PackageDependency> dependents = p.GetCompatiblePackageDependencies(new FrameworkName("NET Framework, Version=v4.0, Profile=Client"));
+            IEnumerable<PackageDependency> dependents = p.GetCompatiblePackageDependencies(new FrameworkName(".NETFramework,Version=v4.0,Profile=Client"));
 
             foreach (PackageDependency dependent in dependents)
             {
