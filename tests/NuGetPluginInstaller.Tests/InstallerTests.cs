@@ -28,12 +28,12 @@ namespace NuGetPluginInstaller.Tests
             Directory.Delete(root, true);
         }
 
-        private void Pack(string feed, string id, string version, string dependency = null)
+        private void Pack(string feed, string id, string version, string dependency = null, System.Runtime.Versioning.FrameworkName framework = null)
         {
             var builder = new PackageBuilder { Id = id, Version = SemanticVersion.Parse(version), Description = id };
             builder.Authors.Add("tests");
             if (dependency != null)
-                builder.DependencySets.Add(new PackageDependencySet(null, new[] { new PackageDependency(dependency) }));
+                builder.DependencySets.Add(new PackageDependencySet(framework, new[] { new PackageDependency(dependency) }));
             builder.Files.Add(new PhysicalPackageFile { SourcePath = Path.Combine(root, "readme.txt"), TargetPath = "content/" + id + ".txt" });
             using (var stream = File.Create(Path.Combine(feed, id + "." + version + ".nupkg")))
                 builder.Save(stream);
@@ -134,6 +134,20 @@ namespace NuGetPluginInstaller.Tests
             Assert.Equal(0, code);
             Assert.Contains("Installing Missing Dependency Lib.Common 3.0.0", output);
             Assert.True(Installed("Lib.Common.3.0.0"));
+        }
+
+        [Fact]
+        public void DependencyOfAFrameworkGroupMissingFromAnInstalledPackageIsInstalledAgain()
+        {
+            Pack(feedA, "Board.Alpha", "1.0.0", "Lib.Common", new System.Runtime.Versioning.FrameworkName(".NETFramework,Version=v4.0"));
+            Pack(feedB, "Lib.Common", "3.0.0");
+            Assert.Equal(0, Run(Feeds, dest).code);
+            Directory.Delete(Path.Combine(dest, "Lib.Common.3.0.0"), true);
+
+            var (code, output) = Run(Feeds, dest);
+
+            Assert.Equal(0, code);
+            Assert.True(Installed("Lib.Common.3.0.0"), output);
         }
 
         [Fact]
