@@ -101,13 +101,6 @@ namespace DortaTor.HsxEvalPack.Jesd204Lib.Tx
                     throw new ArgumentException(String.Format("Output lane block size must be <= the max size of {0}bytes.", maxOutRecLaneBlockSize));
                 }
 
-                // The record length for the new block size includes that block size, so this holds
-                // for every value in range.
-                if ((NumLinks * NumLanesPerLink * value) % value != 0)
-                {
-                    throw new ArgumentException(String.Format("The output lane block size must be a multiple of the record length {0}", RecordByteLen));
-                }
-
                 outRecLaneBlockSize = value;
             }
         }
