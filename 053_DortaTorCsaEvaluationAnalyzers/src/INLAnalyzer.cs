@@ -130,7 +130,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
                 {
                     index = (int)((item - min) / bucketWidth);
 
-                    // Issue-789 fix [MaxValue will get its own bucket, extend the bucket of the maxvalue]
+                    // MaxValue would get its own bucket: extend the bucket of the max value instead.
                     if (index == totalBuckets)
                     {
                         // The maximum value maps to exactly totalBuckets, so it is put into the
