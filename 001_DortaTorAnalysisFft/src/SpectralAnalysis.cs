@@ -303,14 +303,14 @@ namespace DortaTor.Analysis.Fft
         {
             // Rounds to the nearest bin, with halves rounding up. Length 1024, 1000 Hz at 8000 Hz
             // gives 128.
-            return (int)(0.5 + ((double)amplitudeSpectrumLength * frequency / sampleRate));
+            return (int)(0.5 + (amplitudeSpectrumLength * frequency / sampleRate));
         }
 
         public static double BinLocationToFrequency(int amplitudeSpectrumLength, int binLocation, double sampleRate)
         {
             // Inverse of the above, with no rounding, so a round trip may shift the frequency by
             // up to half a bin.
-            return ((double)binLocation * sampleRate) / amplitudeSpectrumLength;
+            return (binLocation * sampleRate) / amplitudeSpectrumLength;
         }
 
         public static void OccupiedBandwidth(
