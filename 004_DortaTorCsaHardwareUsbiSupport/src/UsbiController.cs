@@ -28,13 +28,13 @@ namespace DortaTor.Csa.Hardware.UsbiSupport
             // BuildSystemInfo throws when the repository has no installed "UsbiGeneric" component,
             // so construction fails. The finder logs the failure and tries again on its next
             // refresh.
-            systemInfo = UsbiSystemInfoBuilder.BuildSystemInfo(((USBDevice)device.Handle).Path, ((USBDevice)device.Handle).ProductID.ToString());
+            systemInfo = UsbiSystemInfoBuilder.BuildSystemInfo(device.Handle.Path, device.Handle.ProductID.ToString());
             // BuildSystemInfo always adds exactly one component, so First does not throw here.
             // Unlike RefreshSystemInfo, this does not filter on IControllerComponent.
             controllerComponentInfo = systemInfo.Components.Select(comp => comp.Info).First();
             RefreshAttachedState(false);
             handlerManager = new ProtocolHandlerManager(this, "Hardware.UsbiSupport", broker, SupportedHandlers);
-            hardwareId = ((USBDevice)handle).Path;
+            hardwareId = handle.Path;
         }
         #endregion
 
@@ -151,7 +151,7 @@ namespace DortaTor.Csa.Hardware.UsbiSupport
                 try
                 {
                     Status.UpdateOperationState(ControllerOperationState.Working, "Operation: Refresh System Info");
-                    IEvalSystemInfo newInfo = UsbiSystemInfoBuilder.BuildSystemInfo(((USBDevice)device.Handle).Path, ((USBDevice)device.Handle).ProductID.ToString());
+                    IEvalSystemInfo newInfo = UsbiSystemInfoBuilder.BuildSystemInfo(device.Handle.Path, device.Handle.ProductID.ToString());
                     // The stored info and component are replaced only when the comparer reports a
                     // mismatch.
                     changed = !this.SystemComparer.IsMatch(newInfo, systemInfo);
