@@ -90,7 +90,7 @@ namespace DortaTor.EvalClient
                         boardType = FallbackBoardType;
                     }
                     boards = new List<BaseBoard>();
-                    boards.Add(boardFactory.GetById(boardType, this) as BaseBoard);
+                    boards.Add(boardFactory.GetById(boardType, this));
                 }
                 // Returns the list itself, not a read-only wrapper as BaseBoard.Devices does.
                 return boards;
