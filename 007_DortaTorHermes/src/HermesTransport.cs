@@ -216,7 +216,7 @@ namespace DortaTor.Hermes
                     }
                     else
                     {
-                        var scratch = new byte[Math.Max(1, Math.Min(bufferWrapper.Buffer.Length, (long)messageSize))];
+                        var scratch = new byte[Math.Max(1, Math.Min(bufferWrapper.Buffer.Length, messageSize))];
                         for (long remaining = messageSize; remaining > 0; )
                         {
                             int chunk = (int)Math.Min(remaining, scratch.Length);
