@@ -71,7 +71,7 @@ namespace DortaTor.Rosetta.ArrayShapeDiscriminators
                 {
                     // Each element is turned into a double so zero can be tested the same way for
                     // every primitive and enum type; an element that cannot convert throws.
-                    satisfactionCount = all.Count(e => 0d == (e is char ? (double)(char)e : (double)Convert.ChangeType(e, typeof(double))));
+                    satisfactionCount = all.Count(e => 0d == (e is char ? (char)e : (double)Convert.ChangeType(e, typeof(double))));
                     if (CheckSatisfied(satisfactionCount, length))
                     {
                         return ArrayShapes.Vertical;
@@ -146,7 +146,7 @@ namespace DortaTor.Rosetta.ArrayShapeDiscriminators
             {
                 // An empty array gets null for a reference type and a boxed int 0 for anything
                 // else, not a value of the element type.
-                return elementType.IsClass ? null : (object)0;
+                return elementType.IsClass ? null : 0;
             }
 
             if (ArrayShapes.Vertical != GetArrayShape(arr, elementType))
