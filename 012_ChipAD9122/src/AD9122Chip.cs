@@ -108,8 +108,8 @@ namespace Chip.AD9122
                  new ActionConverter(
                      (provider, consumer) =>
                      {
-                         decimal fDacF = (decimal)provider.GetFirst<decimal>();
-                         decimal interpF = (decimal)provider.GetFirst<int>();
+                         decimal fDacF = provider.GetFirst<decimal>();
+                         decimal interpF = provider.GetFirst<int>();
                          // Data rate = DAC rate / interpolation. For example, 500 MHz / 4 gives
                          // 125 MHz.
                          decimal fData = fDacF / interpF;
@@ -134,7 +134,7 @@ namespace Chip.AD9122
                          // The interface clock is the data rate times 2^field. For example, a
                          // field value of 1 turns 125 MHz into 250 MHz.
                          decimal multi = (decimal)Math.Pow(2, mode);
-                         decimal fDCI = (decimal)provider.GetFirst<decimal>() * multi;
+                         decimal fDCI = provider.GetFirst<decimal>() * multi;
                          consumer.SetFirst(fDCI);
                      }
                  )
@@ -204,7 +204,7 @@ namespace Chip.AD9122
                     // This is the inverse of the read path, rounded half away from zero. For
                     // example, 62.5 MHz / 250 MHz * 2^32 gives 1073741824. A negative shift yields
                     // a negative word.
-                    BigInteger tw = (BigInteger)Math.Round((decimal)fShift / fNcoParam.Data * (decimal)Math.Pow(2, 32), 0, MidpointRounding.AwayFromZero);
+                    BigInteger tw = (BigInteger)Math.Round(fShift / fNcoParam.Data * (decimal)Math.Pow(2, 32), 0, MidpointRounding.AwayFromZero);
                     consumer.SetFirst(tw);
                 })
             );
@@ -328,7 +328,7 @@ namespace Chip.AD9122
                     // Inverse of the read path, truncated toward zero. The default of 20.01 gives
                     // (11.37 / 23.04) * 1024 = 505.3, which is written as 505 and reads back as
                     // about 20.0025.
-                    decimal value = ((decimal)provider.GetFirst<decimal>() - 8.64m) / 23.04m * 1024;
+                    decimal value = (provider.GetFirst<decimal>() - 8.64m) / 23.04m * 1024;
                     consumer.SetFirst((BigInteger)value);
                 })
             );
@@ -341,7 +341,7 @@ namespace Chip.AD9122
                  },
                 (provider, consumer) =>
                 {
-                    decimal value = ((decimal)provider.GetFirst<decimal>() - 8.64m) / 23.04m * 1024;
+                    decimal value = (provider.GetFirst<decimal>() - 8.64m) / 23.04m * 1024;
                     consumer.SetFirst((BigInteger)value);
                 })
             );
@@ -398,8 +398,8 @@ namespace Chip.AD9122
         private readonly VirtualParameter<decimal> qDacDcOffsetParam = new VirtualParameter<decimal>("QDcOffset", "QDcOffset", 0, new VirtualRangeValidator<decimal>(-10.00m, (decimal)9.999));
         private readonly VirtualParameter<decimal> iFSCurParam = new VirtualParameter<decimal>("IFSCurrent", "IFSCurrent", 20.01m, new VirtualRangeValidator<decimal>((decimal)8.64, (decimal)31.68));
         private readonly VirtualParameter<decimal> qFSCurParam = new VirtualParameter<decimal>("QFSCurrent", "QFSCurrent", 20.01m, new VirtualRangeValidator<decimal>((decimal)8.64, (decimal)31.68));
-        private readonly VirtualParameter<decimal> iAuxDacCurParam = new VirtualParameter<decimal>("IAuxCurrent", "IAuxCurrent", 0, new VirtualRangeValidator<decimal>((decimal)0, (decimal)2.046));
-        private readonly VirtualParameter<decimal> qAuxDacCurParam = new VirtualParameter<decimal>("QAuxCurrent", "QAuxCurrent", 0, new VirtualRangeValidator<decimal>((decimal)0, (decimal)2.046));
+        private readonly VirtualParameter<decimal> iAuxDacCurParam = new VirtualParameter<decimal>("IAuxCurrent", "IAuxCurrent", 0, new VirtualRangeValidator<decimal>(0, (decimal)2.046));
+        private readonly VirtualParameter<decimal> qAuxDacCurParam = new VirtualParameter<decimal>("QAuxCurrent", "QAuxCurrent", 0, new VirtualRangeValidator<decimal>(0, (decimal)2.046));
         #endregion
     }
 }
