@@ -292,7 +292,7 @@ namespace Chip.AD9576
                 new ActionConverter((provider, consumer) =>
                 {
                     var n0aRatio = provider.GetData<BigInteger>("N0_1");
-                    int actualPLL0_LoopMode = (int)vpPLL0_LoopMode.Data;
+                    int actualPLL0_LoopMode = vpPLL0_LoopMode.Data;
                     if ((actualPLL0_LoopMode == 1) && (n0aRatio <= 3))
                         throw new System.ArgumentOutOfRangeException("Invalid divide ratio for divider N0a.  Valid values are 4-4095");
                     consumer.SetData(vpN0a_Ratio.UniqueId, n0aRatio);
@@ -313,7 +313,7 @@ namespace Chip.AD9576
                     // Rereading the same value leaves Integer_Mode and N0a alone.
                     if (pll0Loopmode_data != OldPll0LoopMode)
                     {
-                        int integerMode = (int)SDMSSpowerdown.Data;
+                        int integerMode = SDMSSpowerdown.Data;
 
                         // Returning to loop mode 0 restores the Integer_Mode value saved on
                         // leaving it. This happens only while Integer_Mode still holds the forced
@@ -420,7 +420,7 @@ namespace Chip.AD9576
                     var enableSoftSel = provider.GetData<int>("Enable_Soft_REF_SEL");
                     var act = provider.GetData<int>("Soft_REF_SEL");
                     var refACT = provider.GetData<int>("REF_ACT");
-                    var refPinSelect = (int)vpRefSelPin.Data;
+                    var refPinSelect = vpRefSelPin.Data;
                     int refSelect;
                     // Precedence: automatic switching reports the chip's REF_ACT first, then the
                     // soft register select, then the pin value held in REF_SEL_Pin.
@@ -555,7 +555,7 @@ namespace Chip.AD9576
                 },
                 (provider, consumer) =>
                 {
-                    bool intMode = (int)provider.GetData<int>("Integer_Mode") == 0 ? false : true;
+                    bool intMode = provider.GetData<int>("Integer_Mode") == 0 ? false : true;
                     BigInteger R0Frac = provider.GetData<BigInteger>(vpSDMFrac.UniqueId);
                     BigInteger R0Mod = provider.GetData<BigInteger>("N0_0_Modulus");
                     // The FRAC < MOD check is skipped when MOD is 0 or Integer_Mode is nonzero.
@@ -578,7 +578,7 @@ namespace Chip.AD9576
                 },
                 (provider, consumer) =>
                 {
-                    bool intMode = (int)provider.GetData<int>("Integer_Mode") == 0 ? false : true;
+                    bool intMode = provider.GetData<int>("Integer_Mode") == 0 ? false : true;
                     BigInteger R0Mod = provider.GetData<BigInteger>(vpSDMMod.UniqueId);
                     BigInteger R0Frac = provider.GetData<BigInteger>("N0_0_Fraction");
                     // Same rule as the FRAC binding, checked from the modulus side. Lowering MOD

@@ -150,7 +150,7 @@ namespace RENDABEX.Evaluation
         {
             // The division is done in decimal before converting to double. A zero denominator
             // throws DivideByZeroException.
-            return (double)(decimal)(f.Reduced.Numerator / f.Reduced.Denominator);
+            return (double)(f.Reduced.Numerator / f.Reduced.Denominator);
         }
 
         /// <summary>
@@ -159,7 +159,7 @@ namespace RENDABEX.Evaluation
         /// <param name="f">Fraction</param>
         public static implicit operator decimal(fraction f)
         {
-            return (decimal)(f.Reduced.Numerator / f.Reduced.Denominator);
+            return f.Reduced.Numerator / f.Reduced.Denominator;
         }
 
         /// <summary>
