@@ -194,7 +194,7 @@ namespace DeviceViewDesigner.ViewModels
                 AvailableDeviceParameters = owner.SelectedDevice?.Device?.GetDeviceParameters<bool>(true).GroupBy(p => p.Value).Select(g => g.First());
                 // Devices that are not object nodes get an empty list rather than null, so the Any
                 // call below is always safe.
-                SubDeviceIds = owner.SelectedDevice?.Device is IObjectNode ? ((IObjectNode) owner.SelectedDevice?.Device).Children.OfType<ISubDeviceNode>().Select(c=>c.Name) : Enumerable.Empty<string>();
+                SubDeviceIds = owner.SelectedDevice?.Device is IObjectNode ? (owner.SelectedDevice?.Device).Children.OfType<ISubDeviceNode>().Select(c=>c.Name) : Enumerable.Empty<string>();
                 // These setters raise no notification, so the two events below are needed for the
                 // view to refresh.
                 DeviceHasSubDevices = SubDeviceIds.Any();
