@@ -249,10 +249,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9122
         {
             if (progressBar_downloadProgress.InvokeRequired)
             {
-                progressBar_downloadProgress.Invoke((Action)(() =>
+                progressBar_downloadProgress.Invoke(() =>
                 {
                     progressBar_downloadProgress.Value = percentComplete;
-                }));
+                });
             }
             else
             {
@@ -476,11 +476,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9122
                     {
                         // Multiplying by 4 is a left shift of 2 bits. This moves a 14-bit sample
                         // into the top of the 16-bit word, for example 0x1FFF becomes 0x7FFC.
-                        iData[i] = (double)(iData[i] * 4);
+                        iData[i] = iData[i] * 4;
                     }
                     for (int q = 0; q < qData.Length; ++q)
                     {
-                        qData[q] = (double)(qData[q] * 4);
+                        qData[q] = qData[q] * 4;
                     }
                 }
                 //Scale for AD9120 / AD9123 DAC
@@ -490,11 +490,11 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9122
                     {
                         // Multiplying by 16 is a left shift of 4 bits. This moves a 12-bit sample
                         // into the top of the 16-bit word, for example 0x7FF becomes 0x7FF0.
-                        iData[i] = (double)(iData[i] * 16);
+                        iData[i] = iData[i] * 16;
                     }
                     for (int q = 0; q < qData.Length; ++q)
                     {
-                        qData[q] = (double)(qData[q] * 16);
+                        qData[q] = qData[q] * 16;
                     }
                 }
                 // Start from SDR on every download. The LVDS branches below switch to DDR for
