@@ -46,7 +46,7 @@ namespace Chip.AD5592R
 
         protected override byte[] GetWriteCommandBytes(IRegister reg)
         {
-            var word = ((BigInteger)reg.Address << this.PayloadWidth) | (((IBitElement)reg).Data & ((BigInteger.One << this.PayloadWidth) - 1));
+            var word = ((BigInteger)reg.Address << this.PayloadWidth) | (reg.Data & ((BigInteger.One << this.PayloadWidth) - 1));
             var bytes = word.ToByteArray();
             return new[] { bytes[0], bytes.Length > 1 ? bytes[1] : (byte)0 };
         }
