@@ -127,7 +127,7 @@ namespace DortaTor.Csa.App
             var components = subsystem.Components.ToList();
             foreach (var component in components)
             {
-                var node = new XElement("Component", new XAttribute("Id", ((IComponentInfoProvider)component).Info.ComponentId));
+                var node = new XElement("Component", new XAttribute("Id", component.Info.ComponentId));
                 if (component is IXElementSerializable serializable && !(component is IEvalComponentLoader))
                 {
                     node.Add(serializable.SerializeNode());
