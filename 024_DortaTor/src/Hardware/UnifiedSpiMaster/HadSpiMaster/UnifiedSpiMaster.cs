@@ -478,7 +478,7 @@ namespace Hardware.UnifiedSpiMaster.HadSpiMaster
             }
 
             // Add the start bit
-            transaction[index] = this.AddressVector.SpiTransferStart | (uint)1;
+            transaction[index] = this.AddressVector.SpiTransferStart | 1;
 
             return transaction;
         }

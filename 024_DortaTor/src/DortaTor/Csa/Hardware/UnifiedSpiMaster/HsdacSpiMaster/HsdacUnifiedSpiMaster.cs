@@ -738,7 +738,7 @@ namespace DortaTor.Csa.Hardware.UnifiedSpiMaster.HsdacSpiMaster
 
             // Set clock - divider for master clock
             var clockV = (uint)Math.Ceiling(
-                double.IsNaN(this.DeviceSystemClockHz) ? (double)0 : (this.DeviceSystemClockHz / (2 * spiClockRateHz)) - 1);
+                double.IsNaN(this.DeviceSystemClockHz) ? 0 : (this.DeviceSystemClockHz / (2 * spiClockRateHz)) - 1);
             this.fpgaRegIo.WriteRegisters(this.spiMasterMap.MRate.Address, clockV);
         }
 
