@@ -38,7 +38,7 @@ namespace DortaTor.Vector.Common.VectorChunker
             for (int i = 0; i < start; i++)
                 streamReader.ReadLine();
             // The reader becomes the source, and Close releases it.
-            base.ClassInit((object)streamReader, length);
+            base.ClassInit(streamReader, length);
             SampleResolution = 0;
         }
 
