@@ -87,7 +87,7 @@ namespace Chip.AD5667R
 
                 // Packs command in bits 27 and up, address in bits 24..26 and the 16-bit data in
                 // bits 8..23; e.g. mode 3, address 1, data 0x1234 gives 0x19123400.
-                byte[] data = BitConverter.GetBytes((UInt32)((updateMode.Data << 27 | address << 24) | (BigInteger)r.Data << 8));
+                byte[] data = BitConverter.GetBytes((UInt32)((updateMode.Data << 27 | address << 24) | r.Data << 8));
 
                 // BitConverter yields little-endian bytes; reversing puts the command byte first
                 // so the first three bytes form the frame.
@@ -101,7 +101,7 @@ namespace Chip.AD5667R
                 I2CWriter.TryConfigure<II2CWriteReadHandler>(new Action<II2CWriteReadHandler>[]
                 {
                                 i2C => i2C.SlaveAddress = 0x0C,
-                                i2C => i2C.Bus = (byte)0,
+                                i2C => i2C.Bus = 0,
                                 i2C => i2C.WriteBytes = data,
                                 i2C => i2C.WriteCount = 3,
                                 i2C => i2C.ReadCount = 0
