@@ -156,10 +156,10 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
             // Four byte-wide registers are packed big-endian into one 32-bit value: byte 3 goes to
             // bits 24-31 and byte 0 to bits 0-7. For example, bytes 0x12, 0x34, 0x56, 0x78 give
             // 0x12345678.
-            val = (uint)device.ReadRegister(domain_offset | FPGARegisterMap.DDR.PBUF_0_3.Address) << 24;
-            val |= (uint)device.ReadRegister(domain_offset | FPGARegisterMap.DDR.PBUF_0_2.Address) << 16;
-            val |= (uint)device.ReadRegister(domain_offset | FPGARegisterMap.DDR.PBUF_0_1.Address) << 8;
-            val |= (uint)device.ReadRegister(domain_offset | FPGARegisterMap.DDR.PBUF_0_0.Address);
+            val = device.ReadRegister(domain_offset | FPGARegisterMap.DDR.PBUF_0_3.Address) << 24;
+            val |= device.ReadRegister(domain_offset | FPGARegisterMap.DDR.PBUF_0_2.Address) << 16;
+            val |= device.ReadRegister(domain_offset | FPGARegisterMap.DDR.PBUF_0_1.Address) << 8;
+            val |= device.ReadRegister(domain_offset | FPGARegisterMap.DDR.PBUF_0_0.Address);
             
             // Setting Value throws when val is above the control's Maximum. The empty catch leaves
             // the old value displayed in that case.
@@ -229,10 +229,10 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
             // The play length is read as four byte registers in the 0x300 domain and packed high
             // byte first, the same way as PBUF_0. For example, 0x00, 0x01, 0x00, 0x00 gives
             // 0x10000.
-            val = (uint)device.ReadRegister(0x300 | FPGARegisterMap.FMC_LVDS.RDMA_BC3.Address) << 24;
-            val |= (uint)device.ReadRegister(0x300 | FPGARegisterMap.FMC_LVDS.RDMA_BC2.Address) << 16;
-            val |= (uint)device.ReadRegister(0x300 | FPGARegisterMap.FMC_LVDS.RDMA_BC1.Address) << 8;
-            val |= (uint)device.ReadRegister(0x300 | FPGARegisterMap.FMC_LVDS.RDMA_BC0.Address);
+            val = device.ReadRegister(0x300 | FPGARegisterMap.FMC_LVDS.RDMA_BC3.Address) << 24;
+            val |= device.ReadRegister(0x300 | FPGARegisterMap.FMC_LVDS.RDMA_BC2.Address) << 16;
+            val |= device.ReadRegister(0x300 | FPGARegisterMap.FMC_LVDS.RDMA_BC1.Address) << 8;
+            val |= device.ReadRegister(0x300 | FPGARegisterMap.FMC_LVDS.RDMA_BC0.Address);
             numericUpDown_PlayLength.Value = val;     
          
             // Passing null for both arguments is allowed because the handler ignores them.

@@ -140,7 +140,7 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
     {
       uint csr = controller.ReadRegister(FPGARegisterMap.FMC_1 | FPGARegisterMap.FMC_LVDS.CSR_3.Address);
       // Read-modify-write keeps the other CSR_3 bits unchanged.
-      controller.WriteRegister(FPGARegisterMap.FMC_1 | FPGARegisterMap.FMC_LVDS.CSR_3.Address, (csr | (uint)FPGARegisterMap.FMC_LVDS.CSR_3.ENB_TX));
+      controller.WriteRegister(FPGARegisterMap.FMC_1 | FPGARegisterMap.FMC_LVDS.CSR_3.Address, (csr | FPGARegisterMap.FMC_LVDS.CSR_3.ENB_TX));
     }
     public void StopPlayback()
     {
@@ -286,7 +286,7 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
           // transform into sub vectors of 2
           int rawArrayLength = ((double[])data).Length;
           // An odd length leaves the last Q entry at zero, e.g. 5 values give 3 I/Q pairs.
-          int vectLength = (int)Math.Ceiling((double)rawArrayLength / (double)2);
+          int vectLength = (int)Math.Ceiling(rawArrayLength / (double)2);
 
           double[,] modifiedData = new double[2, vectLength];
           int dataCounter = 0;
@@ -408,16 +408,16 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
     void ApplyLvdsPortWidth()
     {
       // port width is identical for both FMCs
-      uint data = LVDSPortWidth == LVDSPortWidth.Bit8 ? (uint)0x0000 : (uint)0x0004;
+      uint data = LVDSPortWidth == LVDSPortWidth.Bit8 ? 0x0000 : (uint)0x0004;
       controller.WriteRegister(0x0388, data);
     }
 
     uint ReadPlayStartAddress()
     {
       // returns the 32 bit PBUF_0 address configured in the SDP-H1 controller
-      return (((uint)controller.ReadRegister(FPGARegisterMap.DDR_1 | FPGARegisterMap.DDR.PBUF_0_3.Address)) << 24) |
-              (((uint)controller.ReadRegister(FPGARegisterMap.DDR_1 | FPGARegisterMap.DDR.PBUF_0_2.Address)) << 16) |
-              (uint)((controller.ReadRegister(FPGARegisterMap.DDR_1 | FPGARegisterMap.DDR.PBUF_0_1.Address)) << 8) |
+      return (controller.ReadRegister(FPGARegisterMap.DDR_1 | FPGARegisterMap.DDR.PBUF_0_3.Address) << 24) |
+              (controller.ReadRegister(FPGARegisterMap.DDR_1 | FPGARegisterMap.DDR.PBUF_0_2.Address) << 16) |
+              (controller.ReadRegister(FPGARegisterMap.DDR_1 | FPGARegisterMap.DDR.PBUF_0_1.Address)) << 8 |
               (controller.ReadRegister(FPGARegisterMap.DDR_1 | FPGARegisterMap.DDR.PBUF_0_0.Address));
     }
     /// <summary>
