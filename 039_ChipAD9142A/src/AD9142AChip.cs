@@ -207,7 +207,7 @@ namespace Chip.AD9142A
                         decimal fDac = provider.GetFirst<decimal>();
                         // Interp is the only int source here, so GetFirst<int> picks it, while
                         // GetFirst<decimal> picks FDac.
-                        decimal interpData = (decimal)provider.GetFirst<int>();
+                        decimal interpData = provider.GetFirst<int>();
                         decimal fData = fDac / interpData;
                         consumer.SetFirst(fData);
                     },
@@ -336,7 +336,7 @@ namespace Chip.AD9142A
                     BigInteger hwData = provider.GetFirst<BigInteger>();
                     // Reading is rounded to two decimal places. Example: 0x4000 gives 90.00
                     // degrees and -0x8000 gives -180.00 degrees.
-                    decimal ncoPhaseOffset = decimal.Round((decimal)hwData / (decimal)(0x8000) * (decimal)180, 2, MidpointRounding.AwayFromZero);
+                    decimal ncoPhaseOffset = decimal.Round((decimal)hwData / 0x8000 * 180, 2, MidpointRounding.AwayFromZero);
                     consumer.SetFirst<decimal>(ncoPhaseOffset);
                 },
                 (provider, consumer) =>
@@ -344,7 +344,7 @@ namespace Chip.AD9142A
                     decimal csaData = provider.GetFirst<decimal>();
                     // Writing rounds away from zero. Example: 90 degrees gives 16384, and the top
                     // of the range, 179.99, gives 32766.
-                    BigInteger phaseOffset = (BigInteger)decimal.Round((decimal)csaData / (decimal)180 * (decimal)(0x8000), 0, MidpointRounding.AwayFromZero);
+                    BigInteger phaseOffset = (BigInteger)decimal.Round(csaData / 180 * 0x8000, 0, MidpointRounding.AwayFromZero);
                     consumer.SetFirst<BigInteger>(phaseOffset);
                 }));
         }
@@ -370,7 +370,7 @@ namespace Chip.AD9142A
                 new ActionConverter((provider, consumer) =>
                 {
                     BigInteger hwData = provider.GetFirst<BigInteger>();
-                    decimal degIQPhaseOffsetParam = (decimal)hwData / (decimal)(0x1000) * (decimal)14;
+                    decimal degIQPhaseOffsetParam = (decimal)hwData / 0x1000 * 14;
                     degIQPhaseOffsetParam = decimal.Round(degIQPhaseOffsetParam, 4, MidpointRounding.AwayFromZero);
                     consumer.SetFirst<decimal>(degIQPhaseOffsetParam);
                 },
@@ -380,7 +380,7 @@ namespace Chip.AD9142A
                     // The cast from decimal to BigInteger drops the fraction, so writing truncates
                     // toward zero where reading rounds. Example: 7 degrees gives 2048, and 3.5
                     // degrees gives 1024.
-                    BigInteger ncoOffset = (BigInteger)(csaData / (decimal)14 * (decimal)(0x1000));
+                    BigInteger ncoOffset = (BigInteger)(csaData / 14 * 0x1000);
                     consumer.SetFirst<BigInteger>(ncoOffset);
                 }));
             // The digital gain is in dB relative to a code of 32, so 32 is 0 dB.
@@ -432,7 +432,7 @@ namespace Chip.AD9142A
                  new ActionConverter((provider, consumer) =>
                  {
                      decimal inputData = (decimal)provider.GetFirst<BigInteger>();
-                     decimal outputData = (decimal)inputData / (decimal)(0x8000) * (decimal)10;
+                     decimal outputData = inputData / 0x8000 * 10;
                      outputData = decimal.Round(outputData, 3, MidpointRounding.AwayFromZero);
                      consumer.SetFirst<decimal>(outputData);
                  },
@@ -441,7 +441,7 @@ namespace Chip.AD9142A
                     decimal inputData = provider.GetFirst<decimal>();
                     // Writing truncates toward zero. Example: 5 gives 16384, and the bottom of the
                     // range, -10, gives -32768.
-                    BigInteger hwData = (BigInteger)(inputData / (decimal)10 * (decimal)(0x8000));
+                    BigInteger hwData = (BigInteger)(inputData / 10 * 0x8000);
                     consumer.SetFirst<BigInteger>(hwData);
                 }));
             // Same scaling as the I-channel DC offset.
@@ -449,14 +449,14 @@ namespace Chip.AD9142A
                  new ActionConverter((provider, consumer) =>
                  {
                      decimal inputData = (decimal)provider.GetFirst<BigInteger>();
-                     decimal outputData = (decimal)inputData / (decimal)(0x8000) * (decimal)10;
+                     decimal outputData = inputData / 0x8000 * 10;
                      outputData = decimal.Round(outputData, 3, MidpointRounding.AwayFromZero);
                      consumer.SetFirst<decimal>(outputData);
                  },
                 (provider, consumer) =>
                 {
                     decimal inputData = provider.GetFirst<decimal>();
-                    BigInteger hwData = (BigInteger)(inputData / (decimal)10 * (decimal)(0x8000));
+                    BigInteger hwData = (BigInteger)(inputData / 10 * 0x8000);
                     consumer.SetFirst<BigInteger>(hwData);
                 }));
             // The full-scale current is linear over a 10-bit span: 8.64 + code / 1024 * 23.04. A
@@ -466,7 +466,7 @@ namespace Chip.AD9142A
                  new ActionConverter((provider, consumer) =>
                  {
                      decimal inputData = (decimal)provider.GetFirst<BigInteger>();
-                     decimal outputData = (decimal)inputData / (decimal)(0x400) * 23.04m + 8.64m;
+                     decimal outputData = inputData / 0x400 * 23.04m + 8.64m;
                      consumer.SetFirst<decimal>(outputData);
                  },
                 (provider, consumer) =>
@@ -474,7 +474,7 @@ namespace Chip.AD9142A
                     decimal inputData = provider.GetFirst<decimal>();
                     // Writing truncates. Example: the default of 20.01 gives 11.37 / 23.04 * 1024
                     // = 505.33, which is written as 505 and reads back as 20.0025, not 20.01.
-                    BigInteger hwData = (BigInteger)(((inputData - 8.64m) / 23.04m) * (decimal)(0x400));
+                    BigInteger hwData = (BigInteger)(((inputData - 8.64m) / 23.04m) * 0x400);
                     consumer.SetFirst<BigInteger>(hwData);
                 }));
             // Same scaling as the I-channel full-scale current.
@@ -482,13 +482,13 @@ namespace Chip.AD9142A
                  new ActionConverter((provider, consumer) =>
                  {
                      decimal inputData = (decimal)provider.GetFirst<BigInteger>();
-                     decimal outputData = (decimal)inputData / (decimal)(0x400) * 23.04m + 8.64m;
+                     decimal outputData = inputData / 0x400 * 23.04m + 8.64m;
                      consumer.SetFirst<decimal>(outputData);
                  },
                 (provider, consumer) =>
                 {
                     decimal inputData = provider.GetFirst<decimal>();
-                    BigInteger hwData = (BigInteger)(((inputData - 8.64m) / 23.04m) * (decimal)(0x400));
+                    BigInteger hwData = (BigInteger)(((inputData - 8.64m) / 23.04m) * 0x400);
                     consumer.SetFirst<BigInteger>(hwData);
                 }));
         }
