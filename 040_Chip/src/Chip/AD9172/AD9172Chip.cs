@@ -172,9 +172,9 @@ namespace Chip.AD9172
         /// The accessors below only read the virtual values. Nothing is written to the device here.
         /// </summary>
         public double setupdacclk => (double)SetupDACCLK.Data;
-        public decimal setupmaxdatarate => (decimal)SetupMaxDataRate.Data;
-        public decimal setuplanerate => (decimal)SetupLaneRate.Data;
-        public decimal setupinputdatarate => (decimal)SetupInputDataRate.Data;
+        public decimal setupmaxdatarate => SetupMaxDataRate.Data;
+        public decimal setuplanerate => SetupLaneRate.Data;
+        public decimal setupinputdatarate => SetupInputDataRate.Data;
         public bool enablePll => SetupEnablePll.Data;
         public decimal setuprealrefclk => SetupRealRefClk.Data;
         public int divisor_m => SetupDivisor_M.Data;
@@ -221,7 +221,7 @@ namespace Chip.AD9172
         public double setupchannel4gain => (double)SetupChannel4Gain.Data;
         public double setupchannel5gain => (double)SetupChannel5Gain.Data;
         public bool setupenablepaprotection => SetupEnablePAProtection.Data;
-        public decimal setupprotectionmode => (decimal)SetupProtectionMode.Data;
+        public decimal setupprotectionmode => SetupProtectionMode.Data;
         public bool setuplongenablepaprotection => SetupLongEnablePAProtection.Data;
         public decimal setuplongthreshold => SetupLongThreshold.Data;
         public decimal setuplongwindowsize => SetupLongWindowSize.Data;
@@ -392,8 +392,8 @@ namespace Chip.AD9172
                             // × 2^k, where k is ref_divrate, reduced by 2 when it is 6 or more.
                             if (provider.GetFirst<Boolean>())
                             {
-                                decimal fPfd = provider.GetData<decimal>(((global::DortaTor.Csa.Evaluation.Devices.Parameters.DeviceParameterBase)fPfdParameter).UniqueId);
-                                decimal ref_div = (decimal)provider.GetFirst<int>();
+                                decimal fPfd = provider.GetData<decimal>(fPfdParameter.UniqueId);
+                                decimal ref_div = provider.GetFirst<int>();
                                 // Field values 6 and up skip two powers. For example, 3 gives 8
                                 // and 6 gives 16.
                                 ref_div = ref_div >= 6 ? ref_div - 2 : ref_div;
@@ -403,7 +403,7 @@ namespace Chip.AD9172
                             }
                             else
                             {
-                                data = provider.GetData<decimal>(((global::DortaTor.Csa.Evaluation.Devices.Parameters.DeviceParameterBase)fDacParameter).UniqueId);
+                                data = provider.GetData<decimal>(fDacParameter.UniqueId);
                             }
                             consumer.SetFirst<decimal>(data);
                         }
@@ -678,7 +678,7 @@ namespace Chip.AD9172
                                     decimal m_dac = (decimal)Parameters["virtual-parameter-SetupDACCLK"].GetData(DeviceDataLevel.FromDevice);
                                     // Truncates, like the main NCO. A frequency above the int
                                     // range cannot be entered through this int parameter.
-                                    var setRefFtw = Math.Floor((decimal)provider.GetFirst<int>() / m_dac * 4294967296m);
+                                    var setRefFtw = Math.Floor(provider.GetFirst<int>() / m_dac * 4294967296m);
                                     consumer.SetFirst<BigInteger>((BigInteger)setRefFtw);
                                 }
                             )
@@ -749,7 +749,7 @@ namespace Chip.AD9172
                             // The DAC clock is divided by the DP_INTERP_MODE field, so each
                             // channel NCO runs at the datapath rate. That field must not be 0, or
                             // the decimal division throws.
-                            decimal sp = (decimal)(Int32)dpInterp.Data;
+                            decimal sp = (Int32)dpInterp.Data;
                             // For example, with a 12 GHz DAC clock, interpolation 4 and FTW 2^46,
                             // the result is 3 GHz / 4 = 750 MHz. The fraction is cut off when cast
                             // to int.
@@ -759,11 +759,11 @@ namespace Chip.AD9172
                         (IDeviceParameterDataProvider provider, IDeviceParameterDataConsumer consumer) =>
                         {
                             decimal m_dac = (decimal)Parameters["virtual-parameter-SetupDACCLK"].GetData(DeviceDataLevel.FromDevice);
-                            decimal sp = (decimal)(Int32)dpInterp.Data;
+                            decimal sp = (Int32)dpInterp.Data;
                             // The inverse of the read, computed as floor(f / (fdac / sp) × 2^48).
                             // It uses the same sp, so one interpolation change moves every channel
                             // frequency.
-                            decimal setFtwValue = Math.Floor((decimal)provider.GetFirst<int>() / (m_dac / sp) * 281474976710656m);
+                            decimal setFtwValue = Math.Floor(provider.GetFirst<int>() / (m_dac / sp) * 281474976710656m);
                             consumer.SetFirst<BigInteger>((BigInteger)setFtwValue);
                         }
                     )
@@ -838,22 +838,22 @@ namespace Chip.AD9172
                                 {
                                     // Both pages are written on every change, even though a
                                     // binding is made for each page.
-                                    ddsm_mode_en.TrySetData((int)pageNumber, ncoModeComb[row, 0], out result);
+                                    ddsm_mode_en.TrySetData(pageNumber, ncoModeComb[row, 0], out result);
                                     // Restores the NCO enable saved in PreNcoStat first, so
                                     // leaving mode 4 turns DAC1's NCO back on.
-                                    ddsm_nco_en.TrySetData((int)pageNumber, PreNcoStat[pageNumber], out result);
+                                    ddsm_nco_en.TrySetData(pageNumber, PreNcoStat[pageNumber], out result);
                                     // Mode 4 drives both DACs from NCO0, so page 1's NCO is forced
                                     // off. Its saved state is not refreshed here, so the value
                                     // from before mode 4 is kept.
                                     if (row == 4 && pageNumber == 1) // Use dac1 as nco source
                                     {
-                                        ddsm_nco_en.TrySetData((int)pageNumber, 0x00, out result);
+                                        ddsm_nco_en.TrySetData(pageNumber, 0x00, out result);
                                     }
                                     else
                                     {
                                         // Saves what the device reports now as the state to
                                         // restore next time.
-                                        int getPreStat = ddsm_nco_en.GetData((int)pageNumber, DeviceDataLevel.FromDevice);
+                                        int getPreStat = ddsm_nco_en.GetData(pageNumber, DeviceDataLevel.FromDevice);
                                         PreNcoStat[pageNumber] = getPreStat;
                                     }
                                 }
@@ -871,7 +871,7 @@ namespace Chip.AD9172
                                 {
                                     // Complex modulation follows column 1 of the row and is set
                                     // the same on both pages.
-                                    cmplx_mode_en.TrySetData((int)page, (ncoModeComb[row, 1] == 0 ? false : true), out result);
+                                    cmplx_mode_en.TrySetData(page, (ncoModeComb[row, 1] == 0 ? false : true), out result);
                                 }
                             }
                         )

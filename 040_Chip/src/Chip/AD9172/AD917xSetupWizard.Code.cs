@@ -815,7 +815,7 @@ namespace Chip.AD9172
 
             double dataCLK = 0;
 
-            dataCLK = Convert.ToDouble(InputDataRate.ParameterValue * (decimal)(DatapathInterp.ParameterValue) * (decimal)(parameterChannelInterp.ParameterValue));
+            dataCLK = Convert.ToDouble(InputDataRate.ParameterValue * DatapathInterp.ParameterValue * parameterChannelInterp.ParameterValue);
 
             // The bounds are exclusive, so a clock exactly on an edge such as 2.9 GHz falls
             // outside every band. The 3 GHz example is inside the first band, so the PLL option is
@@ -850,7 +850,7 @@ namespace Chip.AD9172
             double laneRate = 0;
             // L comes from the mode table. If it is 0, the double division yields infinity, and
             // SetParamterValue then throws.
-            laneRate = Convert.ToDouble((double)(M) / (double)(L) * (double)NP * 1.25 * (double)(InputDataRate.ParameterValue));
+            laneRate = Convert.ToDouble(M / (double)(L) * NP * 1.25 * (double)(InputDataRate.ParameterValue));
             SetParamterValue("SetupLaneRate", laneRate);
         }
 
@@ -897,16 +897,16 @@ namespace Chip.AD9172
                 }
                 else if (serdesRate == 6000)
                 {
-                    maxRate = ((double)serdesRate + jesd204bSerdesRate[0]) * 1000000 / (parameterChannelInterp.ParameterValue * parameterDatapathInterp.ParameterValue);
+                    maxRate = (serdesRate + jesd204bSerdesRate[0]) * 1000000 / (parameterChannelInterp.ParameterValue * parameterDatapathInterp.ParameterValue);
                 }
                 else if (serdesRate == 12000)
                 {
-                    maxRate = ((double)serdesRate + jesd204bSerdesRate[0]) * 1000000 / (parameterChannelInterp.ParameterValue * parameterDatapathInterp.ParameterValue);
+                    maxRate = (serdesRate + jesd204bSerdesRate[0]) * 1000000 / (parameterChannelInterp.ParameterValue * parameterDatapathInterp.ParameterValue);
 
                 }
                 else
                 {
-                    maxRate = ((double)serdesRate + jesd204bSerdesRate[0]) * 1000000 / (parameterChannelInterp.ParameterValue * parameterDatapathInterp.ParameterValue);
+                    maxRate = (serdesRate + jesd204bSerdesRate[0]) * 1000000 / (parameterChannelInterp.ParameterValue * parameterDatapathInterp.ParameterValue);
                 }
 
                 SetParamterValue("SetupMaxDataRate", maxRate);

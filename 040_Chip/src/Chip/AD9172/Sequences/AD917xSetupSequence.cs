@@ -328,8 +328,8 @@ namespace Chip.AD9172.Sequences
                     c.WriteAddress(0x0094, (ushort)((int)temp1-1));
                 // Update System must go 0x02 then 0x00 to load the new dividers, followed by a 200
                 // ms wait for lock.
-                c.WriteAddress(0x0792, (ushort)0x02); //PLL Update System
-                c.WriteAddress(0x0792, (ushort)0x00);
+                c.WriteAddress(0x0792, 0x02); //PLL Update System
+                c.WriteAddress(0x0792, 0x00);
 
 
                 System.Threading.Thread.Sleep(200);
@@ -1021,14 +1021,14 @@ namespace Chip.AD9172.Sequences
                     // Read-modify-write: only bit 1 of 0x1E6 is replaced with the DC test flag,
                     // and all other bits are kept as read.
                     ushort ncoControl = (ushort)(c.ReadAddress(0x1E6) & 0xFD | (DC_test_mode_en << 1));
-                    c.WriteAddress((ushort)0x1E6, ncoControl);
+                    c.WriteAddress(0x1E6, ncoControl);
                 }
 
                 // Tuning word is fin / (fdac / interp) * 2^48, rounded half away from zero.
                 // Example: fin 100e6, fdac 12e9, interp 4 gives 100e6 / 3e9 * 2^48, about 9.38e12,
                 // which fits in 48 bits and is written as six bytes below.
                 long finalvalue = this.calculateFTW(fin, c.setupdacclk, interp); // frequency tuning word
-                c.WriteAddress((ushort)(regoffset + 1), (uint)0x00);
+                c.WriteAddress((ushort)(regoffset + 1), 0x00);
                 c.WriteAddress((ushort)(regoffset + 2), (ushort)(finalvalue & 0xFF));
                 c.WriteAddress((ushort)(regoffset + 3), (ushort)((finalvalue & 0xFF00) >> 8));
                 c.WriteAddress((ushort)(regoffset + 4), (ushort)((finalvalue & 0xFF0000) >> 16));
