@@ -144,7 +144,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9
             Parent.Resize -= Parent_Resize;
             Parent.Resize += Parent_Resize;
             this.label_noEvalBoardsFound.Visible = false;
-            evalBoardUserControl = ((IEvalBoardInterface)activeEvalBoardInterface).GenerateUI(ebci.Device, this);
+            evalBoardUserControl = activeEvalBoardInterface.GenerateUI(ebci.Device, this);
             evalBoardUserControl.SizeChanged += EvalBoardUserControl_SizeChanged;
             evalBoardUserControl.Enabled = false; // Disable the GUI to prevent actions without Fpga Image uploaded
             evalBoardUserControl.DataFilesI = this.DataFilesI;

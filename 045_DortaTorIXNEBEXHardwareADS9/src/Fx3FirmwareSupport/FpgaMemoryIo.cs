@@ -80,13 +80,13 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9.Fx3FirmwareSupport
         {
             // Read and write headers differ only in the top opcode bits. E.g. 256 words gives
             // 0x18600000 | 0xFF = 0x186000FF.
-            header[0] = (uint)(0x18600000 | ((readLength - 1) & 0x1FFFFF));
+            header[0] = 0x18600000 | ((readLength - 1) & 0x1FFFFF);
             header[1] = address;
         }
 
         private void CreateAxiStreamWriteHeader(ref uint[] header, uint address, uint writeLength)
         {
-            header[0] = (uint)(0x08600000 | ((writeLength - 1) & 0x1FFFFF));
+            header[0] = 0x08600000 | ((writeLength - 1) & 0x1FFFFF);
             header[1] = address;
         }
     }

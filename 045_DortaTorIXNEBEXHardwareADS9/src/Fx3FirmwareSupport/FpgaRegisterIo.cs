@@ -117,7 +117,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9.Fx3FirmwareSupport
             //Reads are 10 bits, don't allow anything more
             header[0] = 0x30000000u | (readLength - 1 & 0x3FF);
             // The second header word is the register address, sent unchanged.
-            header[1] = (uint)address;
+            header[1] = address;
         }
 
 
@@ -134,7 +134,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS9.Fx3FirmwareSupport
             header[0] = 0x20000000u | (writeLength - 1 & 0x3FF);
             // The write header has the same layout as the read header, with command nibble 2
             // instead of 3.
-            header[1] = (uint)address;
+            header[1] = address;
         }
 
     }
