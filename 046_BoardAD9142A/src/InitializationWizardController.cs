@@ -96,7 +96,7 @@ namespace Board.AD9142A
                 var settingSequence = sequence as AD9142ABoardSetupSequence;
                 if (settingSequence != null)
                 {                    
-                    settingSequence.Context     = wizard.Device as IObjectNode;
+                    settingSequence.Context     = wizard.Device;
                     settingSequence.RefClk      = wizardParameters.GetDeviceParameterViewModel<decimal>("RefClk").ParameterValue;
                     settingSequence.Fdac        = wizardParameters.GetDeviceParameterViewModel<decimal>("FDac").ParameterValue;
                     settingSequence.RefDiv      = wizardParameters.GetDeviceParameterViewModel<Int32>("LOOP_DIVIDER").ParameterValue;
@@ -133,7 +133,7 @@ namespace Board.AD9142A
 
         private void calDataRateAndDciRate()
         {
-            decimal fdac = (decimal)wizardParameters.GetDeviceParameterViewModel<decimal>("FDac").ParameterValue;
+            decimal fdac = wizardParameters.GetDeviceParameterViewModel<decimal>("FDac").ParameterValue;
             Int32 dataBusWidth = wizardParameters.GetDeviceParameterViewModel<Int32>("DATA_BUS_WIDTH").ParameterValue;
             Int32 interp = wizardParameters.GetDeviceParameterViewModel<Int32>("Interp").ParameterValue;
 
