@@ -75,7 +75,7 @@ namespace DortaTor.Csa.PackageManagement
            
             // First, try to locate package directory using two different conventions
             // a. No version information in nuspec file, it may be pack by the command.
-            string packageName = (packageIdentity.HasVersion && ((SemanticVersion)packageVersion) == ((SemanticVersion)NoVersion)) ? packageNameToMatch : GetPackageDirectoryName(packageIdentity);
+            string packageName = (packageIdentity.HasVersion && packageVersion == NoVersion) ? packageNameToMatch : GetPackageDirectoryName(packageIdentity);
 
             // With isVersionInName true, "Foo" 1.2.0 maps to Root\Foo.1.2.0; with 0.0.0 it maps to
             // Root\Foo.
