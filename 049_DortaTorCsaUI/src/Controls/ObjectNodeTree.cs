@@ -99,7 +99,7 @@ namespace DortaTor.Csa.UI.Controls
 
             var transaction = TransactionManager.TransactionBroker.Create<NavigateToPathTransaction>();
             transaction.Path = item.Node.GetPath();
-            ((ICommand)transaction.Command).Execute(null);
+            transaction.Command.Execute(null);
         }
 
         private static IEnumerable<ObjectNodeTreeItem> GetItems(IEnumerable<TreeViewItem> items)

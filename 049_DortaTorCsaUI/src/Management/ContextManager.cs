@@ -214,7 +214,7 @@ namespace DortaTor.Csa.UI.Management
             // rather than calling the navigation service directly.
             var transaction = this.transactionBroker.Create<NavigateToPathTransaction>();
             transaction.Path = path;
-            ((ICommand)transaction.Command).Execute(null);
+            transaction.Command.Execute(null);
         }
 
         /// <summary>

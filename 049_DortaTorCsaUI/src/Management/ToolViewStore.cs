@@ -141,7 +141,7 @@ namespace DortaTor.Csa.UI.Management
             // Registration is queued on the UI dispatcher, so the id may not be in ToolViewIds
             // until the dispatcher runs it.
             Application.Current.Dispatcher.BeginInvoke(
-                (Action)(() =>
+                () =>
                     {
                         try
                         {
@@ -159,7 +159,7 @@ namespace DortaTor.Csa.UI.Management
                                 "Could not load tool view with ID=" + extension.ExtensionId,
                                 e);
                         }
-                    }));
+                    });
         }
 
         /// <summary>

@@ -418,7 +418,7 @@ namespace DortaTor.Csa.UI.Management
             // Every tagged pane, floating or docked, gets the show command with its tag as the
             // parameter.
             dockingAdapter.Descendants("RadPane").Attributes("SerializationTag").ForEach(
-                attr => ((ICommand)showToolTran.Command).Execute(attr.Value));
+                attr => showToolTran.Command.Execute(attr.Value));
         }
 
         /// <summary>

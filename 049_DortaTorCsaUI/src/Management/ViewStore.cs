@@ -231,7 +231,7 @@ namespace DortaTor.Csa.UI.Management
                 // INotifyCollectionChanged or the cast throws.
                 if (node.Children != null)
                 {
-                    ((INotifyCollectionChanged)node).CollectionChanged += OnCollectionChanged;
+                    node.CollectionChanged += OnCollectionChanged;
                     node.Children.ToList().ForEach(AddNode);
                 }
             }
@@ -243,7 +243,7 @@ namespace DortaTor.Csa.UI.Management
             // this node stop adding views.
             if (node != null && node.Children != null)
             {
-                ((INotifyCollectionChanged)node).CollectionChanged -= OnCollectionChanged;
+                node.CollectionChanged -= OnCollectionChanged;
             }
 
             var view = viewCollection.FirstOrDefault(v => v.ObjectNode == node);
