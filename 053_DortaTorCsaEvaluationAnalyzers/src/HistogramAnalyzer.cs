@@ -241,7 +241,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers
             if (data.IsComplex)
                 codes = (data as IComplexSampleData).ComplexSamples;
             else
-                codes = (data as IXyData<double, double>).YData;
+                codes = data.YData;
             
             // Divisor that brings full-resolution codes down to histogramResolution, e.g. 16 to 12
             // bits divides by 16; 1 means no change.
