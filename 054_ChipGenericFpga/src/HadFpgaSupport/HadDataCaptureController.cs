@@ -123,7 +123,7 @@ namespace Chip.GenericFpga.HadFpgaSupport
       protected override byte[] DoRunCapture( CancellationToken token )
       {
          // A single read is limited to 2^23 bytes, so the cast to int below cannot overflow.
-         this.bytesToCapture.AssertInRange( 0L, (long)MaxRunCaptureBytes, "readByteLength" );
+         this.bytesToCapture.AssertInRange( 0L, MaxRunCaptureBytes, "readByteLength" );
 
          return this.WaitForHandler( token ).ReadBytes( 0, (int)this.bytesToCapture, this.Parent.GlobalCaptureSettings.Timeout );
       }
@@ -156,7 +156,7 @@ namespace Chip.GenericFpga.HadFpgaSupport
       protected virtual void DoConfigureChannels()
       {
          DeviceSequenceTransaction configureChannels;
-         if( !( (IDevice)this.Parent ).Sequences.TryGetSequence( DeviceSequenceId.ConfigureChannels, out configureChannels ) )
+         if( !Parent.Sequences.TryGetSequence( DeviceSequenceId.ConfigureChannels, out configureChannels ) )
          {
             throw new Exception<ResolveExceptionArgs>( new ResolveExceptionArgs(), "Could not resolve the configure channels sequence!" );
          }
