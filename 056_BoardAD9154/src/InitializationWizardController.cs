@@ -78,7 +78,7 @@ namespace Board.AD9154
                 ("Setup", out DeviceSequenceTransaction seq) &&
                     seq is AD9154BoardSetupSequence mySequence)
             {
-                mySequence.Context = wizard.Device as IObjectNode;
+                mySequence.Context = wizard.Device;
                 mySequence.DoClockSetup = true;
                 // The link count parameter holds 1 or 2. Only 2 selects dual link.
                 mySequence.DualLink = wizardParameters.GetDeviceParameter<int>("SetupLinks").Data == 2;

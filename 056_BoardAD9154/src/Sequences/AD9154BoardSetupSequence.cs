@@ -648,7 +648,7 @@ namespace Board.AD9154.Sequences
             else
             {
                 ulong conv_m_sh;
-                conv_m_sh = (subclass1 == true ? (ulong) 1 : (ulong) 0);
+                conv_m_sh = (subclass1 == true ? 1 : (ulong) 0);
                 c.WriteAddress(0x301, conv_m_sh);
                 // Standard new SYSREF
                 lmfcNew(subclass1, dualLink, f);
@@ -719,7 +719,7 @@ namespace Board.AD9154.Sequences
                 // Example: fpga_pll = 128 gives (4 - 2) / 2 = 1, which is written as 0x11.
                 var div2_num = (int) ((double) fpga_pll / 32 - 2) / 2;
                 var div2_val = (div2_num << 4) + div2_num;
-                int div2_foo = (int) div2_val;
+                int div2_foo = div2_val;
                 ad9516.WriteAddress(0x19B, (uint) (div2_foo));
                 ad9516.WriteAddress(0x199, 0xFF);
             }
@@ -731,7 +731,7 @@ namespace Board.AD9154.Sequences
                 // fractional ratios are truncated by the int cast.
                 var div2_num = (int) ((double) fpga_pll - 2) / 2;
                 var div2_val = (div2_num << 4) + div2_num;
-                int div2_foo = (int) div2_val;
+                int div2_foo = div2_val;
                 ad9516.WriteAddress(0x199, (uint) (div2_foo));
             }
             else if (fpga_pll == 1)
@@ -748,7 +748,7 @@ namespace Board.AD9154.Sequences
                 ad9516.WriteAddress(0x1A1, 0x00);
                 var div3_num = (int) ((double) fpga_div / 32 - 2) / 2;
                 var div3_val = (div3_num << 4) + div3_num;
-                int div3_foo = (int) div3_val;
+                int div3_foo = div3_val;
                 ad9516.WriteAddress(0x1A0, (uint) (div3_foo));
                 ad9516.WriteAddress(0x19E, 0xFF);
             }
@@ -758,7 +758,7 @@ namespace Board.AD9154.Sequences
                 ad9516.WriteAddress(0x1A1, 0x20);
                 var div3_num = (int) ((double) fpga_div - 2) / 2;
                 var div3_val = (div3_num << 4) + div3_num;
-                int div3_foo = (int) div3_val;
+                int div3_foo = div3_val;
                 ad9516.WriteAddress(0x19E, (uint) (div3_foo));
             }
             else if (fpga_div == 1)
@@ -774,7 +774,7 @@ namespace Board.AD9154.Sequences
                 ad9516.WriteAddress(0x191, 0x00);
                 var pll3_num2 = (int) (pll_div - 2) / 2;
                 var pll3_val = (pll3_num2 << 4) + pll3_num2;
-                int pll3_foo = (int) pll3_val;
+                int pll3_foo = pll3_val;
                 ad9516.WriteAddress(0x190, (uint) (pll3_foo));
             }
             else if (pll_div == 1)
