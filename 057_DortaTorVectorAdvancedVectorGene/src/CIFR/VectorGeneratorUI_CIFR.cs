@@ -266,7 +266,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
             }
             set
             {
-                numericEdit_dacResolution.Value = (double)value;
+                numericEdit_dacResolution.Value = value;
             }
         }
 
@@ -510,7 +510,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
                 Cursor = Cursors.Default;
                 if (I != null && Q != null)
                 {
-                    overall_length = (long)(I.Length + Q.Length);
+                    overall_length = I.Length + Q.Length;
                 }
             }
             return new ComplexData { I = I, Q = Q };
@@ -664,7 +664,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
                     // spacing. For example, 108 MHz with an NCO of 672 MHz and 6 MHz spacing gives
                     // -564 MHz for x = 0 and -552 MHz for x = 2.
                     treeView_carriers.Nodes.Add(new DOCSIS30Channel(numericEdit_clockFreq.Value,
-                        (numericEdit_addcarrier_centerfreq.Value - NcoOffset) + ((double)x * numericEdit_addcarrier_carrierspacing.Value),
+                        (numericEdit_addcarrier_centerfreq.Value - NcoOffset) + (x * numericEdit_addcarrier_carrierspacing.Value),
                         numericEdit_addcarrier_amplitude.Value,
                         treeView_carriers.Nodes.Count,
                         numericEdit_modrate.Value,
@@ -1198,7 +1198,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.CIFR
                 {
                     // The length is symbols times samples per symbol. For example, 1000 symbols at
                     // L = 244 give 244000 points.
-                    dc.Length = (int)(((DOCSIS30Channel)dc).nsym * ((DOCSIS30Channel)dc).tx_l);
+                    dc.Length = ((DOCSIS30Channel)dc).nsym * ((DOCSIS30Channel)dc).tx_l;
                 }
             }
             treeView_carriers.Refresh();

@@ -431,7 +431,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
 
             // Files whose Type is not PtP are skipped without an error, so the current settings
             // stay as they are.
-            if ((string)xmltxt.GetAttribute("Type") != "PtP")
+            if (xmltxt.GetAttribute("Type") != "PtP")
                 return;
 
             treeView_carriers.Nodes.Clear();
@@ -440,7 +440,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
             numericEdit_clockFreq.Value = Common.ParseXMLfrequency(xmltxt.GetAttribute("Fsamp"), USNumberFormat);
             // Resolution is parsed as a 16-bit integer before being widened. Non-integer text
             // throws a FormatException.
-            numericEdit_dacResolution.Value = (int)Convert.ToInt16(xmltxt.GetAttribute("Resolution"), USNumberFormat);
+            numericEdit_dacResolution.Value = Convert.ToInt16(xmltxt.GetAttribute("Resolution"), USNumberFormat);
             numericEdit_peakAmplitude.Value = Convert.ToDouble(xmltxt.GetAttribute("Backoff"), USNumberFormat);
             // SelectedItem is set straight to the saved text. Text that matches neither combo item
             // leaves the selection unchanged.
@@ -581,7 +581,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
             
             // The width is measured with the control's font, not textFont, so a bold label may be
             // measured narrower than it is drawn.
-            return (int)left + (int)Math.Ceiling(graphics.MeasureString(text, this.Font).Width);
+            return left + (int)Math.Ceiling(graphics.MeasureString(text, this.Font).Width);
         }
 
         private void treeView_carriers_SizeChanged(object sender, EventArgs e)

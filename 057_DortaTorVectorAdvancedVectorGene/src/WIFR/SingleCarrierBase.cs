@@ -113,7 +113,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
                 // 1000, sample rate 100 MHz and centre 10.05 MHz give 100 cycles and an actual 10
                 // MHz. A Length of 0 gives NaN.
                 var thisCarr = (int)(Math.Floor(length * center_freq / sample_freq));
-                actual_freq = (double)thisCarr / (double)length * sample_freq;
+                actual_freq = thisCarr / (double)length * sample_freq;
             }
         }
 

@@ -1577,7 +1577,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
                     // This is the whole number of this carrier's units that fit in the primary
                     // carrier's length. For example, a primary length of 3200 with unit_len 640
                     // gives 5, and with unit_len 700 it gives 4, which leaves 400 points short.
-                    int newNsym = (int)Math.Floor((double)PrimaryCarrier.length / (double)unit_len);
+                    int newNsym = (int)Math.Floor(PrimaryCarrier.length / (double)unit_len);
 
                     Boolean changed = false;
 
