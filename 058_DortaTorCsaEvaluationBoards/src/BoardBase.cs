@@ -205,7 +205,7 @@ namespace DortaTor.Csa.Evaluation.Boards
             var arrayed = parameter as IArrayedParameter;
             if (arrayed != null)
             {
-                this.InternalParameters.Remove(((IDeviceParameter)arrayed).UniqueId);
+                this.InternalParameters.Remove(arrayed.UniqueId);
             }
             else
             {
@@ -434,7 +434,7 @@ namespace DortaTor.Csa.Evaluation.Boards
 
             foreach (var param in this.InternalParameters)
             {
-                ((IAccessControlledResource)param).InitAccessControl(provider);
+                param.InitAccessControl(provider);
             }
 
             this.chips.OfType<IAccessControlledResource>().ForEach(c => c.InitAccessControl(provider));

@@ -190,7 +190,7 @@ namespace DortaTor.Csa.Evaluation.Boards
                 // Each loaded board gets its own clone of the acquirer, so the board and this
                 // loader never share one instance. The acquirer must implement ICloneable or the
                 // cast throws.
-                var acq = (IControllerAcquirer)((ICloneable)this.acquirer).Clone();
+                var acq = (IControllerAcquirer)acquirer.Clone();
                 ret.SetControllerAcquirer(acq);
             }
             return ret;
@@ -205,7 +205,7 @@ namespace DortaTor.Csa.Evaluation.Boards
             ControllerBoardLoader ret = (ControllerBoardLoader)base.Clone();
             if (this.acquirer != null)
             {
-                ret.acquirer = (IControllerAcquirer)((ICloneable)this.acquirer).Clone();
+                ret.acquirer = (IControllerAcquirer)acquirer.Clone();
                 // The cloned acquirer is re-parented to the clone, so it does not point back at
                 // the original loader.
                 ret.acquirer.Parent = ret;
@@ -711,7 +711,7 @@ namespace DortaTor.Csa.Evaluation.Boards
             foreach (var port in this.ports)
             {
                 // Every port must implement ICloneable or this cast throws.
-                ret.ports.Add((IGpioPort)((ICloneable)port).Clone());
+                ret.ports.Add((IGpioPort)port.Clone());
             }
             return ret;
         }
