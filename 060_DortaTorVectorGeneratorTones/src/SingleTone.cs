@@ -131,7 +131,7 @@ namespace DortaTor.Vector.Generator.Tones
         {
             bfg.Reset();
             bfg.Phase = relativePhase;
-            return (double[])bfg.Generate();
+            return bfg.Generate();
         }
         public double[] GenerateQ()
         {
@@ -140,7 +140,7 @@ namespace DortaTor.Vector.Generator.Tones
                 bfg.Phase = relativePhase - 90;
             else
                 bfg.Phase = relativePhase + 90;
-            return (double[])bfg.Generate();
+            return bfg.Generate();
         }
         private void RefreshActualFrequency()
         {
