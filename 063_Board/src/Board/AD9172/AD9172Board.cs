@@ -248,14 +248,14 @@ namespace Board.AD9172
         {
             get
             {
-                return (decimal)setupRefInClkHmcFMCParameter.Data;
+                return setupRefInClkHmcFMCParameter.Data;
             }
         }
         public decimal setupRefInClkOtherHmcFMC
         {
             get
             {
-                return (decimal)setupRefInClkOtherHmcFMCParameter.Data;
+                return setupRefInClkOtherHmcFMCParameter.Data;
             }
         }
         /// <summary>
@@ -265,14 +265,14 @@ namespace Board.AD9172
         {
             get
             {
-                return (decimal)setupBrdRefClkFMCParameter.Data;
+                return setupBrdRefClkFMCParameter.Data;
             }
         }
         public decimal setupBrdRefClkOtherFMC
         {
             get
             {
-                return (decimal)setupBrdRefClkOtherFMCParameter.Data;
+                return setupBrdRefClkOtherFMCParameter.Data;
             }
         }
         public int setupDacClkSrcFMC

@@ -816,7 +816,7 @@ namespace Board.AD9172
             // attached to the field, and the dividers and SetupRealRefClk keep their old values.
             if ((connect.ParameterValue > 30000000) && (connect.ParameterValue < 2000000000))
             {
-                M = (int)Math.Ceiling(connect.ParameterValue / (decimal)500000000);
+                M = (int)Math.Ceiling(connect.ParameterValue / 500000000);
             }
             else
             {

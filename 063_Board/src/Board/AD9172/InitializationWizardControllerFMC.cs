@@ -295,7 +295,7 @@ namespace Board.AD9172
                     seq.DacClkSource = hmc7044clks.dacDirClkSource;
                     seq.DirDacClkSource = wizardParameters.GetDeviceParameterViewModel<int>("SetupDirClkSourceFMC").ParameterValue;
 
-                    seq.Context = (IObjectNode)wizard.Device;
+                    seq.Context = wizard.Device;
                     // Deferred writes are committed before the sequence runs, so that the device
                     // receives the derived rates, dividers and link parameters.
                     wizardParameters.GetWizardParameter("SetupDACCLK").ParameterViewModel.CommitDeferredWrite();

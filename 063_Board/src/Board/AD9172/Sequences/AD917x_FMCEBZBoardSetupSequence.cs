@@ -1096,7 +1096,7 @@ namespace Board.AD9172.Sequences
             {
                 if (fVco[i] != 0)
                 {
-                    fvco = (double)fVco[i];
+                    fvco = fVco[i];
                     break;
                 }
             }
