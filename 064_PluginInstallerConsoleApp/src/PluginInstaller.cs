@@ -52,7 +52,7 @@ namespace PluginInstallerConsoleApp
                     ?? Task.FromResult(Enumerable.Empty<IPackageSearchMetadata>())).ConfigureAwait(false), TaskScheduler.Current).Unwrap())).ConfigureAwait(false);
 
             var packages = (await new NuGet.Indexing.SearchResultsAggregator(new NuGet.Indexing.RelevanceSearchResultsIndexer(), new NuGet.Indexing.PackageSearchMetadataSplicer()).AggregateAsync(search, result).ConfigureAwait(false))
-                .Where(r => pluginPrefixes.Any(prefix => r.Identity.Id.StartsWithOrdinal(prefix, true)) && (preRelease || !((SemanticVersion)r.Identity.Version).IsPrerelease)).OrderBy(r => r.Identity.Id);
+                .Where(r => pluginPrefixes.Any(prefix => r.Identity.Id.StartsWithOrdinal(prefix, true)) && (preRelease || !r.Identity.Version.IsPrerelease)).OrderBy(r => r.Identity.Id);
 
             var manager = new NuGetPackageManager(repositoryProvider, NullSettings.Instance, packageInstallPath);
             manager.PackagesFolderSourceRepository = new SourceRepository(new CsaPackageSource(packageInstallPath, "Installed Plug-ins"), Enumerable.Append(Repository.Provider.GetCoreV3(), new Lazy<INuGetResourceProvider>(() => new FindLocalPackagesResourceCsaProvider())));
@@ -66,7 +66,7 @@ namespace PluginInstallerConsoleApp
                 try
                 {
                     // Skip packages already installed in the same or a newer version
-                    if (nugetProject.GetInstalledPackagesById(package.Identity.Id).Any(pkg => (SemanticVersion)pkg.Identity.Version >= (SemanticVersion)package.Identity.Version)) continue;
+                    if (nugetProject.GetInstalledPackagesById(package.Identity.Id).Any(pkg => pkg.Identity.Version >= package.Identity.Version)) continue;
 
                     var packageActions = await manager.PreviewInstallPackageAsync(nugetProject, package.Identity, resolutionContext, projectContext, repositories,
                                 Enumerable.Empty<SourceRepository>(), CancellationToken.None).ConfigureAwait(false);
