@@ -58,7 +58,7 @@ namespace DortaTor.Csa.Evaluation.Control
                 // The pin value is refreshed by the "ReadGpios" sub-transaction resolved from the
                 // context, so this transaction reads every pin and then picks its own one from
                 // PinData.
-                Transaction subTransaction = (Transaction)(Context as IContextTransactionResolver).Resolve("ReadGpios");
+                Transaction subTransaction = (Context as IContextTransactionResolver).Resolve("ReadGpios");
 
                 TransactionManager.ExecuteTransaction(subTransaction);
                 // TryThrow rethrows any failure of the sub-transaction here, so a failed read

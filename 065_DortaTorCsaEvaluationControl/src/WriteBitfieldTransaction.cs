@@ -155,7 +155,7 @@ namespace DortaTor.Csa.Evaluation.Control
 				// Validation runs before any access is taken, so a rejected value leaves software
 				// and hardware untouched.
 				// The raw value is validated by a bitfield whose validator takes raw (BigInteger) data.
-				var bitFieldValidation = (((IDeviceParameter)bitfield).Validator as IValidator<BigInteger>)?.Validate(this.data);
+				var bitFieldValidation = (bitfield.Validator as IValidator<BigInteger>)?.Validate(this.data);
 				if (bitFieldValidation?.IsError == true)
 				{
 					throw new ArgumentException(bitFieldValidation.Message);
