@@ -102,9 +102,9 @@ namespace Chip.AD9163
         /// The upper bound is 2^48, matching the 48-bit scale used by the FTW conversion.
         /// </summary>
         private static readonly IValidator<ulong> ddsAccuDeltValidator = new VirtualRangeValidator<ulong>(0, 281474976710656);
-        private readonly VirtualParameter<ulong> ddsAccuDeltParameter = new VirtualParameter<ulong>(ddsAccuDeltParameterId, "DdsAccuDelt", (ulong)0, ddsAccuDeltValidator, Widgets.Number);
+        private readonly VirtualParameter<ulong> ddsAccuDeltParameter = new VirtualParameter<ulong>(ddsAccuDeltParameterId, "DdsAccuDelt", 0, ddsAccuDeltValidator, Widgets.Number);
         private static readonly IValidator<ulong> ddsAccuModValidator = new VirtualRangeValidator<ulong>(0, 281474976710656);
-        private readonly VirtualParameter<ulong> ddsAccuModParameter = new VirtualParameter<ulong>(ddsAccuModParameterId, "DdsAccuMod", (ulong)0, ddsAccuModValidator, Widgets.Number);
+        private readonly VirtualParameter<ulong> ddsAccuModParameter = new VirtualParameter<ulong>(ddsAccuModParameterId, "DdsAccuMod", 0, ddsAccuModValidator, Widgets.Number);
         private readonly VirtualParameter<decimal> dcValueParameter = new VirtualParameter<decimal>(dcValueParameterId, "DcValue", 0, dcValueValidator, Widgets.NumericUpDown);
         /// <summary>
         /// This parameter exists only to carry the frequency in hertz. Its value is kept in step
