@@ -86,7 +86,7 @@ namespace Chip.ADMV1013
 			this.InternalParameterBindings.CreateBinding(QUAD_PD, virtual_parameter_quadrupleron, new ActionConverter(
 		(provider, consumer) =>
 		{
-			if (virtual_parameter_quadrupleron.Data) { QUAD_PD.Data = (int)0; }
+			if (virtual_parameter_quadrupleron.Data) { QUAD_PD.Data = 0; }
 			else { QUAD_PD.Data = 7; }
 		},
 		(provider, consumer) =>
@@ -119,7 +119,7 @@ namespace Chip.ADMV1013
 			  {
 				  // The round trip is not exact: code 105 reads back as (105-81)/23.89, about
 				  // 1.0046 V, not the 1.0 V written.
-				  decimal registerHex = (decimal)MIXER_VGATE.Data;
+				  decimal registerHex = MIXER_VGATE.Data;
 				  if (registerHex >= Zeroto1p8V_LowerRange && registerHex <= Zeroto1p8V_UpperRange)
 				  {
 					  virtual_parameter_commonmodevoltage.Data = ((registerHex - Zeroto1p8V_Intercept) / Zeroto1p8V_Slope);
@@ -142,7 +142,7 @@ namespace Chip.ADMV1013
 			},
 			(provider, consumer) =>
 			{
-				virtual_parameter_quadfilter.Data = (decimal)(QUAD_FILTERS.Data);
+				virtual_parameter_quadfilter.Data = QUAD_FILTERS.Data;
 			}
 		));
 		}
