@@ -211,7 +211,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap
         {
             // Compared by reference, so a slice must already be bound to this exact field before
             // it is added.
-            if ((object)this == (object)bitSlice.SourceBinding.Element)
+            if (this == bitSlice.SourceBinding.Element)
             {
                 this.DoAddSlice(bitSlice);
             }

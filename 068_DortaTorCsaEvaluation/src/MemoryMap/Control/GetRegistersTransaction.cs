@@ -110,7 +110,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Control
 						{
 							// A non-paged register must also be an IBitElement, or the cast
 							// throws.
-							data = ((IBitElement)r).GetData(DeviceDataLevel.Software);
+							data = r.GetData(DeviceDataLevel.Software);
 							regData = "0x" + data.ToString("X");
 						}
 						// Addresses are not zero-padded here, so sorting parses them back to numbers.
