@@ -306,7 +306,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9142
     //Get the larger of the vectors...
     ulong maxlen = (ulong)Math.Max(rawI.Length, rawQ.Length);
     //Extrapolate the nearest larger multiple of 128 as this is needed for the LVDS interface
-    maxlen = (ulong)System.Math.Ceiling((double)maxlen / (double)128) * 128;
+    maxlen = (ulong)System.Math.Ceiling(maxlen / (double)128) * 128;
 
     Int32[,] lvds_dataI = new Int32[0, 0];
     if (evalBoardResourceName.Contains("AD9138-DUAL") || evalBoardResourceName.Contains("AD9139-DUAL"))
