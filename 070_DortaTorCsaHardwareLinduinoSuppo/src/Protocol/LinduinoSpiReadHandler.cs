@@ -33,7 +33,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
         protected override void DoProtocolOperation()
         {
             // Rounds bits up to whole bytes. For example, 12 bits gives 2 bytes per word.
-            var bytesPerReadWord = (int)Math.Ceiling((double)BitsPerTransfer / 8.0);
+            var bytesPerReadWord = (int)Math.Ceiling(BitsPerTransfer / 8.0);
             readBytes = new byte[bytesPerReadWord * ReadWordCount];
 
             this.InitiateSpi();

@@ -22,7 +22,7 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
         /// <inheritdoc />
         protected override void DoProtocolOperation()
         {
-            var dataPerWordBytes = (int)Math.Ceiling((double)BitsPerTransfer / 8.0);
+            var dataPerWordBytes = (int)Math.Ceiling(BitsPerTransfer / 8.0);
 
             GetResponseParser(dataPerWordBytes);
 

@@ -69,9 +69,9 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
             }
 
             // Update the bytes per parameters and allocate the read buffer
-            var dataPerWordBytes = (int)Math.Ceiling((double)this.BitsPerTransfer / 8.0);
-            var dataPerWriteWordByte = (int)Math.Ceiling((double)this.BitsPerWriteWord / 8.0);
-            var dataPerReadWordByte = (int)Math.Ceiling((double)this.BitsPerReadWord / 8.0);
+            var dataPerWordBytes = (int)Math.Ceiling(BitsPerTransfer / 8.0);
+            var dataPerWriteWordByte = (int)Math.Ceiling(BitsPerWriteWord / 8.0);
+            var dataPerReadWordByte = (int)Math.Ceiling(BitsPerReadWord / 8.0);
             readBytes = new byte[dataPerReadWordByte * this.ReadWordCount];
 
             
