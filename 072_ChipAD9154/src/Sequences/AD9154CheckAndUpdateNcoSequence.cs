@@ -39,7 +39,7 @@ namespace Chip.AD9154.Sequences
                 {
                     // Only changes outside the update register cause a page to be selected and
                     // rewritten. A page whose only change is in the update register is skipped.
-                    if (ncos.Any(reg => reg.GetState(pageIx) == BitElementState.Dirty && ((IRegister)reg).Address != NcoStart))
+                    if (ncos.Any(reg => reg.GetState(pageIx) == BitElementState.Dirty && reg.Address != NcoStart))
                     {
                         DoSelectPage(pageElement, pageIx);
                         DoWrite(ncos, pageIx);
@@ -68,14 +68,14 @@ namespace Chip.AD9154.Sequences
             writeRegister.Context = Context;
 
             //write all but the update register and then write it twice to toggle the update bit
-            foreach (var modReg in ncoRegs.Where(reg => ((IBitElement)reg).State == BitElementState.Dirty && ((IRegister)reg).Address != NcoStart))
+            foreach (var modReg in ncoRegs.Where(reg => reg.State == BitElementState.Dirty && reg.Address != NcoStart))
             {
-                writeRegister.RegisterToWrite = (IRegister)modReg;
+                writeRegister.RegisterToWrite = modReg;
                 writeRegister.Data = modReg.GetData(index, DeviceDataLevel.Software);
                 TransactionManager.ExecuteTransaction(writeRegister);
             }
 
-            writeRegister.RegisterToWrite = (IRegister)ncoRegs[0];
+            writeRegister.RegisterToWrite = ncoRegs[0];
             // Writing the update register with bit 0 cleared and then set gives the device a
             // 0-to-1 edge on that bit. The other bits keep the page's stored value. For example, a
             // stored 0x05 is written as 0x04 and then 0x05.
