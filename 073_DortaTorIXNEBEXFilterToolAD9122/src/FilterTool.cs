@@ -57,19 +57,19 @@ namespace DortaTor.IXNEBEX.FilterTool.AD9122
             // normalisation.
             foreach (Int32 _tap in filter1_tapvalues)
             {
-                double tap = (double)_tap;
+                double tap = _tap;
                 tapsum1 += tap;
             }
             double tapsum2 = 0;
             foreach (Int32 _tap in filter2_tapvalues)
             {
-                double tap = (double)_tap;
+                double tap = _tap;
                 tapsum2 += tap;
             }
             double tapsum3 = 0;
             foreach (Int32 _tap in filter3_tapvalues)
             {
-                double tap = (double)_tap;
+                double tap = _tap;
                 tapsum3 += tap;
             }
             // Normalize the impulse
