@@ -313,7 +313,7 @@ namespace DortaTor.Csa.Evaluation.Data
 
                         using (var rawStream = currentStub.GetReadStream())
                         {
-                            pulled = DoProcessRawBytes((IDataMetaInformation)((ICloneable)currentStub.MetaInformation).Clone(), rawStream,
+                            pulled = DoProcessRawBytes((IDataMetaInformation)currentStub.MetaInformation.Clone(), rawStream,
                                                           attemptedBytes);
                         }
                         currentStub.ConsumedBytes += attemptedBytes;
@@ -325,7 +325,7 @@ namespace DortaTor.Csa.Evaluation.Data
 
                     if (dataPulled != null)
                     {
-                        ((IAppendable<ISampleData>)dataPulled).AppendToSelf(pulled.Item1);
+                        dataPulled.AppendToSelf(pulled.Item1);
                     }
                     else
                     {
@@ -334,7 +334,7 @@ namespace DortaTor.Csa.Evaluation.Data
                 }
             }
 
-            ((object)dataPulled).RunIfType<SampleData>(sd => sd.IsMutable = false);
+            dataPulled.RunIfType<SampleData>(sd => sd.IsMutable = false);
 
             // A complex result is wrapped so callers keep the complex interface. It also relies on
             // dataPulled being non-null, which holds once a stub has been found.
@@ -371,7 +371,7 @@ namespace DortaTor.Csa.Evaluation.Data
 
             // Disk Storage of data
             using (var fs = File.OpenWrite(path))
-            { demuxer.GetData((Stream)fs); }
+            { demuxer.GetData(fs); }
 
             var queuedData = new RawSampleDataStub(path, demuxer.ByteCount, metaInfo);
             AddSampleDataStub(queuedData);

@@ -21,7 +21,7 @@ namespace DortaTor.Csa.Evaluation.Data
             wrappedComplex = toWrap;
         }
 
-        public override bool IsComplex => ((ISampleData)wrappedComplex).IsComplex;
+        public override bool IsComplex => wrappedComplex.IsComplex;
 
         /// <summary>
         /// The in-phase samples are this wrapper itself, so they stay read-only, while QSamples
@@ -88,7 +88,7 @@ namespace DortaTor.Csa.Evaluation.Data
         {
             // Appending clones the wrapped data and appends to the clone, so the wrapped original
             // is left unchanged and the result is wrapped read-only again.
-            return new ReadOnlyComplexSampleData((IComplexSampleData) ((IAppendable<ISampleData>)(ISampleData)((ICloneable)wrappedComplex).Clone()).AppendFrom(other));
+            return new ReadOnlyComplexSampleData((IComplexSampleData) ((ISampleData)wrappedComplex.Clone()).AppendFrom(other));
         }
     }
 }

@@ -330,7 +330,7 @@ namespace DortaTor.Csa.Evaluation.Data
         {
             // The wrapped instance must implement ICloneable or this cast throws. It is cloned so
             // the copy does not share mutable state with the original.
-            var metaInfo = (IDataMetaInformation)((ICloneable)this.wrapped).Clone();
+            var metaInfo = (IDataMetaInformation)wrapped.Clone();
             // MemberwiseClone keeps the runtime type, so a derived class's fields are copied as
             // well before the wrapped reference is replaced.
             var clone = (ReadOnlyDataMetaInformation)this.MemberwiseClone();

@@ -77,14 +77,14 @@ namespace DortaTor.Csa.Evaluation.Data
 
         public bool IsAppendable(ISampleData other)
         {
-            return ((IAppendable<ISampleData>)wrapped).IsAppendable(other);
+            return wrapped.IsAppendable(other);
         }
 
         public virtual ISampleData AppendFrom(ISampleData other)
         {
             // AppendFrom returns a new read-only wrapper and leaves this instance unchanged; only
             // AppendToSelf is refused.
-            return new ReadOnlySampleData(((IAppendable<ISampleData>)wrapped).AppendFrom(other));
+            return new ReadOnlySampleData(wrapped.AppendFrom(other));
         }
 
         void IAppendable.AppendToSelf(object other)
@@ -109,7 +109,7 @@ namespace DortaTor.Csa.Evaluation.Data
 
         bool IAppendable.IsAppendable(object other)
         {
-            return ((IAppendable)wrapped).IsAppendable(other);
+            return wrapped.IsAppendable(other);
         }
 
         public decimal SampleFrequencyHz => wrapped.SampleFrequencyHz;
@@ -120,7 +120,7 @@ namespace DortaTor.Csa.Evaluation.Data
         {
             get
             {
-                return ((IAppendable)wrapped).AppendEnabled;
+                return wrapped.AppendEnabled;
             }
             set
             {
@@ -151,23 +151,23 @@ namespace DortaTor.Csa.Evaluation.Data
 
         public object Clone()
         {
-            return ((ICloneable)wrapped).Clone();
+            return wrapped.Clone();
         }
 
-        public IEnumerable<double> XData => ((IXyData<double, double>)wrapped).XData;
+        public IEnumerable<double> XData => wrapped.XData;
 
-        public IEnumerable<double> YData => ((IXyData<double, double>)wrapped).YData;
+        public IEnumerable<double> YData => wrapped.YData;
 
-        public string Name => ((IXyData)wrapped).Name;
+        public string Name => wrapped.Name;
 
-        public string XLabel => ((IXyData)wrapped).XLabel;
+        public string XLabel => wrapped.XLabel;
 
-        public string YLabel => ((IXyData)wrapped).YLabel;
+        public string YLabel => wrapped.YLabel;
 
-        IEnumerable<object> IXyData.XData => ((IXyData<double, double>)wrapped).XData.Cast<object>();
+        IEnumerable<object> IXyData.XData => wrapped.XData.Cast<object>();
 
-        IEnumerable<object> IXyData.YData => ((IXyData<double, double>)wrapped).YData.Cast<object>();
+        IEnumerable<object> IXyData.YData => wrapped.YData.Cast<object>();
 
-        public int Count => ((IXyData)wrapped).Count;
+        public int Count => wrapped.Count;
     }
 }

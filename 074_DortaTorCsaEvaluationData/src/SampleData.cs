@@ -927,7 +927,7 @@ namespace DortaTor.Csa.Evaluation.Data
             {
                 if (this.IsMutable)
                 {
-                    newData.samples = (ISegmentedArray<double>)((ICloneable)this.samples).Clone();
+                    newData.samples = (ISegmentedArray<double>)samples.Clone();
 
                     // Clone will always create a deep copy and any IEnumerable should be converted into an array-backed
                     // segmented or a simple segmented array, but not both for performance implications.
@@ -1050,7 +1050,7 @@ namespace DortaTor.Csa.Evaluation.Data
             // SegmentedThreshold; otherwise the samples are spread over a segmented array.
             return RuntimeEnvironment.IsRunning64bit && sampleCount <= SampleData.SegmentedThreshold
                 ? new SegmentedArrayWrapper<double>(ArrayExtensions.AllocateLargeArray<double>(sampleCount))
-                : new SegmentedArray<double>(sampleCount) as ISegmentedArray<double>;
+                : new SegmentedArray<double>(sampleCount);
         }
 
         private static IEnumerable<double> Checked(IEnumerable<double> samples, long expected)

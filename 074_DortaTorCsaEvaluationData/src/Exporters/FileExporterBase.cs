@@ -246,7 +246,7 @@ namespace DortaTor.Csa.Evaluation.Data.Exporters
             IFileExporter<T> tgt = (IFileExporter<T>)(Object)this;
             fileExporters[descriptor] = (Object obj) =>
             {
-                ((IDataTarget<T>)tgt).ProcessData((T)obj);
+                tgt.ProcessData((T)obj);
             };
         }
 

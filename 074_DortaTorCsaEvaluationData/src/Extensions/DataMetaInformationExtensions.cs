@@ -13,7 +13,7 @@ namespace DortaTor.Csa.Evaluation.Data.Extensions
             double offset = Math.Pow(2, metaData.Resolution) / 2.0;
             // The conversion is recorded on a clone, so the caller's metadata object is not
             // changed.
-            var convertedMetaData = (DataMetaInformation)((ICloneable)metaData).Clone();
+            var convertedMetaData = (DataMetaInformation)metaData.Clone();
 
             SampleConverter converter = (convertFrom, convertFromInfo, convertToInfo) =>
             {
