@@ -860,7 +860,7 @@ namespace Chip.AD738X
                           // The first comparison casts spifreq.Data to int, while the others
                           // compare it directly. Both compare the same int value.
                           if ((int)Parameters["OS_MODE"].Data == 1)
-                              newThroughput = (int)spifreq.Data == 80 ? maxThroughputs[0] : (spifreq.Data == 60 ? maxThroughputs[1] : maxThroughputs[2]);
+                              newThroughput = spifreq.Data == 80 ? maxThroughputs[0] : (spifreq.Data == 60 ? maxThroughputs[1] : maxThroughputs[2]);
                           else if ((int)Parameters["RES"].Data == 0)//Value 0 off and 1 on in the mapping table
                           {
                               switch (connectedBoard)

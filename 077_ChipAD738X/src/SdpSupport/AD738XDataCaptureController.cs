@@ -86,7 +86,7 @@ namespace Chip.AD738X.SdpSupport
 			// rebuilds ChannelSequence.
 			DoConfigureChannels();
 			GetParameterAccess(captureDevice);
-			int activeChans = (int)captureDevice.ChannelConfiguration.ChannelSequence.Count();
+			int activeChans = captureDevice.ChannelConfiguration.ChannelSequence.Count();
 
             
             int freqTarget = spiMhz == 40 ? fpga_freq_multiplier[2] : spiMhz == 60 ? fpga_freq_multiplier[1] : fpga_freq_multiplier[0];
@@ -316,7 +316,7 @@ namespace Chip.AD738X.SdpSupport
 		protected void CheckHandler()
 		{
 			IEvalConnector c = null;
-			IObjectNode x = (IObjectNode)Parent;
+			IObjectNode x = Parent;
 			//Handler stuff
 			ctrl = x.ResolveController(null, out c);
 			ctrl.Lock(1000);
