@@ -210,7 +210,7 @@ namespace Chip.AD9528
                         // The UI index is remapped before it reaches the register field. 0
                         // (Internal) writes 1, 1 (External) writes 2, and everything else,
                         // including 2 (External Resampled), writes 0.
-                        var dataToWrite = (int)provider.GetFirst<int>();
+                        var dataToWrite = provider.GetFirst<int>();
                         switch (dataToWrite)
                         {
                             case 0: consumer.SetFirst(1);
