@@ -148,10 +148,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9963
         {
             if (progressBar_downloadProgress.InvokeRequired)
             {
-                progressBar_downloadProgress.Invoke((Action)(() => 
+                progressBar_downloadProgress.Invoke(() =>
                 {
                     progressBar_downloadProgress.Value = percentComplete;
-                }));
+                });
                 return;
             }
 
@@ -164,7 +164,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9963
             // UI thread before touching any controls.
             if (this.InvokeRequired)
             {
-                this.Invoke((Action)(() => device_DownloadDataVectorAsyncCompleted()));
+                this.Invoke(() => device_DownloadDataVectorAsyncCompleted());
                 return;
             }
 
@@ -214,7 +214,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9963
         {
             if (this.InvokeRequired)
             {
-                this.Invoke((Action)(() => RestoreControlsAfterFailedDownload()));
+                this.Invoke(() => RestoreControlsAfterFailedDownload());
                 return;
             }
 
