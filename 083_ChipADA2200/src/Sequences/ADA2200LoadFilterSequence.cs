@@ -21,11 +21,11 @@ namespace Chip.ADA2200.Sequences
         #region Private Constants
 
         // Some special non-filter selections
-        private const int NoFilterSelected = unchecked((int)0x7FFFFFFE);
+        private const int NoFilterSelected = unchecked(0x7FFFFFFE);
         /// <summary>
         /// Must match the values offered by the chip's filter enumeration.
         /// </summary>
-        private const int CustomFilterSelected = unchecked((int)0x7FFFFFFF);
+        private const int CustomFilterSelected = unchecked(0x7FFFFFFF);
 
         // The COEFF registers are 17 to 39 inclusive
         private const ushort CoeffStartAddress = 0x11;
