@@ -102,7 +102,7 @@ namespace ADC.Controllers
             if (parameter.Id == "virtual-parameter-FFT-Window") {
                 // The value is cast through object to string, so a non-string value throws here
                 // instead of failing the comparison.
-                if ((string)(object)parameter.ParameterViewModel.GetParameterValue() == "BH7") {
+                if ((string)parameter.ParameterViewModel.GetParameterValue() == "BH7") {
                     // BH7 uses wider bands: 15 bins for the fundamental, harmonics and worst other
                     // spur, and 10 for DC.
                     fundamentalBins.ParameterValue = 15;
@@ -111,7 +111,7 @@ namespace ADC.Controllers
                     worstOtherBins.ParameterValue = 15;
                 }
 
-                if ((string)(object)parameter.ParameterViewModel.GetParameterValue() == "BH4") {
+                if ((string)parameter.ParameterViewModel.GetParameterValue() == "BH4") {
                     // BH4 uses 10 fundamental bins, 3 harmonic bins, 6 DC bins and 3 worst-other
                     // bins.
                     fundamentalBins.ParameterValue = 10;

@@ -512,7 +512,7 @@ namespace Chip.AD9694
                     GlobalCaptureSettings.BitOffset = 16 - adcResolution.Data;
                 }));
 
-            var refClockSource = new VirtualEnumerationValidator<int>(new[] { new EnumerationElement<int>("From Eval-Board (J201)", (int)0), new EnumerationElement<int>("From ADS Board (J3)", (int)1) });
+            var refClockSource = new VirtualEnumerationValidator<int>(new[] { new EnumerationElement<int>("From Eval-Board (J201)", 0), new EnumerationElement<int>("From ADS Board (J3)", 1) });
             InternalParameters.Add(new VirtualParameter<int>("REFCLK Source", "REFCLKSource", 1, refClockSource, Widgets.RadioButton));
 
             this.CreateParameter("BandwidthPerDDC", "BandwidthPerDDC", 0M);
@@ -586,14 +586,14 @@ namespace Chip.AD9694
             IDeviceParameter parameter;
 
             //Bind sample frequency
-            if (((StandardParametersBase)GlobalCaptureSettings).TryGetParameter("samplefreq", out parameter))
+            if (GlobalCaptureSettings.TryGetParameter("samplefreq", out parameter))
             {
                 // One sample frequency drives the output frequency of both pairs.
                 InternalParameterBindings.CreateBinding(parameter, new[] { abControl.Parameters.fout, cdControl.Parameters.fout },
                     new DecimalToDecimalConverter());
             }
 
-            if (((StandardParametersBase)GlobalCaptureSettings).TryGetParameter("iscomplex", out parameter))
+            if (GlobalCaptureSettings.TryGetParameter("iscomplex", out parameter))
             {
                 InternalParameterBindings.CreateBinding(parameter, new[] { abControl.Parameters.chipIOnly, cdControl.Parameters.chipIOnly },
                     new ActionConverter((provider, consumer) =>
@@ -602,7 +602,7 @@ namespace Chip.AD9694
                         // True only when the AB application mode is nonzero and the provider value
                         // is 0. Both pairs receive this same value, which is decided by the AB
                         // mode alone.
-                        var src_primary = (int)abControl.AppMode != 0 && outsel == 0;
+                        var src_primary = abControl.AppMode != 0 && outsel == 0;
                         consumer.SetFirst(src_primary);
 
                     }));

@@ -123,12 +123,12 @@ namespace Chip.AD9694
             // register, so both must be written together in one value.
             Chip.WriteRegister(baseAddress, (Nsr.filter_0.Data << 7) + Nsr.decBy2_0.Data);
             Chip.WriteRegister(baseAddress + 2, Nsr.BWMode_0.Data << 1);
-            Chip.WriteRegister(baseAddress + 4, (int)Nsr.tuningWord_0.Data);
+            Chip.WriteRegister(baseAddress + 4, Nsr.tuningWord_0.Data);
 
             Chip.WriteRegister(8, 2);
             Chip.WriteRegister(baseAddress, (Nsr.filter_1.Data << 7) + Nsr.decBy2_1.Data);
             Chip.WriteRegister(baseAddress + 2, Nsr.BWMode_1.Data << 1);
-            Chip.WriteRegister(baseAddress + 4, (int)Nsr.tuningWord_1.Data);
+            Chip.WriteRegister(baseAddress + 4, Nsr.tuningWord_1.Data);
 
             Chip.WriteRegister(8, 3);
         }
@@ -143,10 +143,10 @@ namespace Chip.AD9694
             Chip.WriteRegister(9, (int)this.Pair);
             
             Chip.WriteRegister(8, 1);
-            Chip.WriteRegister(baseAddress + 4, (int)Vdr.tuningWord0.Data);
+            Chip.WriteRegister(baseAddress + 4, Vdr.tuningWord0.Data);
 
             Chip.WriteRegister(8, 2);
-            Chip.WriteRegister(baseAddress + 4, (int)Vdr.tuningWord1.Data);
+            Chip.WriteRegister(baseAddress + 4, Vdr.tuningWord1.Data);
 
             Chip.WriteRegister(8, 3);
             // The bandwidth mode starts at bit 1 and the input mode sits in bit 0.

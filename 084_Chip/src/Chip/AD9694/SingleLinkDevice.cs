@@ -71,7 +71,7 @@ namespace Chip.AD9694
         /// </summary>
         public void DisableBindings()
         {
-            ((IDeviceEx)(device as IDeviceExChip)).PrivateParameterBindings.DisableBindings();
+            (device as IDeviceExChip).PrivateParameterBindings.DisableBindings();
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace Chip.AD9694
         /// </summary>
         public void EnableBindings()
         {
-            ((IDeviceEx)(device as IDeviceExChip)).PrivateParameterBindings.EnableBindings();
+            (device as IDeviceExChip).PrivateParameterBindings.EnableBindings();
         }
 
         /// <summary>

@@ -84,7 +84,7 @@ namespace Support.PluginExtensions
                                 (parameter as IDeviceParameter<byte>).Data = (byte)val;
                                 break;
                             case "Decimal":
-                                (parameter as IDeviceParameter<decimal>).Data = (decimal)val;
+                                (parameter as IDeviceParameter<decimal>).Data = val;
                                 break;
                             default:
                                 throw new Exception("DeviceRegister unsupported data type: "+parameter.DataType.Name);
