@@ -25,7 +25,7 @@ namespace DortaTor.Csa.Evaluation
             ExceptionHelpers.AssertParameterNotNull(parameters, nameof(parameters));
             ExceptionHelpers.AssertParameterNotNull(id, nameof(id));
 
-            return parameters.GetDeviceParameterViewModel<T>(id)?.Parameter as IDeviceParameter<T>;
+            return parameters.GetDeviceParameterViewModel<T>(id)?.Parameter;
         }
 
         public static DeviceParameterViewModel<T> GetDeviceParameterViewModel<T>(this IEnumerable<WizardStepParameterViewModel> parameters, string id) where T : IEquatable<T>, IComparable<T>

@@ -69,7 +69,7 @@ namespace DortaTor.Csa.Evaluation.Transactions
          {
             return HasException
                       ? new ErrorResponseItem(RemotingErrorCode.ErrorWhileProcessingRequest, ErrorCause)
-                      : (IResponseItem)new SingleValueResultItem(result);
+                      : new SingleValueResultItem(result);
          }
       }
 

@@ -35,7 +35,7 @@ namespace DortaTor.Csa.Evaluation.Transactions
             // result stays null if DoInvoke never ran.
             return HasException
                       ? new ErrorResponseItem(RemotingErrorCode.ErrorWhileProcessingRequest, ErrorCause)
-                      : (IResponseItem)result;
+                      : result;
          }
       }
 

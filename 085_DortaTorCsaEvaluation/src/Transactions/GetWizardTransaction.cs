@@ -31,7 +31,7 @@ namespace DortaTor.Csa.Evaluation.Transactions
          {
             return HasException
                       ? new ErrorResponseItem(RemotingErrorCode.ErrorWhileProcessingRequest, ErrorCause)
-                      : (IResponseItem)result;
+                      : result;
          }
       }
 

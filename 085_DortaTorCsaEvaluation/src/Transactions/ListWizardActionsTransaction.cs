@@ -50,7 +50,7 @@ namespace DortaTor.Csa.Evaluation.Transactions
          {
             return HasException
                       ? new ErrorResponseItem(RemotingErrorCode.ErrorWhileProcessingRequest, ErrorCause)
-                      : (IResponseItem)new MultiValueResultItem(wizardActions);
+                      : new MultiValueResultItem(wizardActions);
          }
       }
 

@@ -72,7 +72,7 @@ namespace DortaTor.Csa.Evaluation.Transactions
          {
             return HasException
                       ? new ErrorResponseItem(RemotingErrorCode.ErrorWhileProcessingRequest, ErrorCause)
-                      : (IResponseItem)new MultiValueResultItem(parametersById);
+                      : new MultiValueResultItem(parametersById);
          }
       }
 

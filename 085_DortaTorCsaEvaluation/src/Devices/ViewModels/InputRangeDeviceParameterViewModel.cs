@@ -70,7 +70,7 @@ namespace DortaTor.Csa.Evaluation.Devices.ViewModels
 
         public override void SetParameterValueToDefault()
         {
-            var defaultValue = (InputRange<T>) Parameter.GetData(DeviceDataLevel.Default);
+            var defaultValue = Parameter.GetData(DeviceDataLevel.Default);
             // The shown range is replaced only when the default passes validation.
             if (TrySetParameterValue(defaultValue).Equals(ValidationResult.Success))
             {
@@ -94,7 +94,7 @@ namespace DortaTor.Csa.Evaluation.Devices.ViewModels
         protected override void RefreshParameterValue()
         {
             base.RefreshParameterValue();
-            var modelValue = (InputRange<T>) Parameter.Data;
+            var modelValue = Parameter.Data;
             // Notifications are raised only when the model's range differs from the held one.
             if (!parameterValue.Equals(modelValue))
             {

@@ -255,7 +255,7 @@ namespace DortaTor.Csa.Evaluation.Wizard.ViewModels
 
             set
             {
-                WizardViewModel wizardVM = this.Wizard as WizardViewModel;
+                WizardViewModel wizardVM = Wizard;
                 // In ordered navigation the requested value is clamped. A step may only expand if
                 // it is enabled, already visited and not past the current step, and expanding it
                 // makes it the current step. For example, with CurrentStepIndex 2 and

@@ -17,7 +17,7 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters.Converters
         protected override void ConvertFrom(IDeviceParameterDataProvider targetProvider,
             IDeviceParameterDataConsumer sourceConsumer)
         {
-            decimal tempResult = (decimal)(targetProvider.GetFirst<int>());
+            decimal tempResult = targetProvider.GetFirst<int>();
             sourceConsumer.SetFirst(tempResult);
         }
     }

@@ -14,7 +14,7 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters.Converters
 
         protected override void ConvertFrom(IDeviceParameterDataProvider targetProvider, IDeviceParameterDataConsumer sourceConsumer)
         {
-            Decimal data = (Decimal)targetProvider.GetFirst<UInt32>();
+            Decimal data = targetProvider.GetFirst<UInt32>();
             sourceConsumer.SetFirst(data);
         }
     }

@@ -9,7 +9,7 @@ namespace DortaTor.Csa.Evaluation.Devices.Parameters.Converters
             // Widening to decimal is exact. Writing back is range-checked and throws
             // OverflowException outside 0 to 4294967295; the fraction is dropped, so 1.5 becomes
             // 1.
-            Decimal data = (Decimal)sourceProvider.GetFirst<UInt32>();
+            Decimal data = sourceProvider.GetFirst<UInt32>();
             targetConsumer.SetFirst(data);
         }
 
