@@ -18,9 +18,9 @@ namespace DortaTor.Csa.CastleSupport.Threadsafe
             {
                 // An accessor with arguments is treated as a setter; indexer accessors would also
                 // have arguments.
-                if (((object[])invocation.Arguments).Any()) // setter
+                if (invocation.Arguments.Any()) // setter
                 {
-                    configurable.Configure(name, ((object[])invocation.Arguments).First());
+                    configurable.Configure(name, invocation.Arguments.First());
                 }
                 else // getter
                 {

@@ -87,7 +87,7 @@ namespace DortaTor.Csa.CastleSupport.Plugins.Extensions
                 }
                 // The native list stays null when the file declares no native extensions.
                 assemblyLoader.RegisterAssemblies(plugin.AssemblyReferences, nativeAssemblies);
-                TraceLogger.WriteLine($"Assembly registration time for plug-in {plugin.PluginId}, Version {((IPackageInfo)plugin).SemanticPackageVersion} was {stopWatch.Elapsed.TotalMilliseconds:0.###}ms");
+                TraceLogger.WriteLine($"Assembly registration time for plug-in {plugin.PluginId}, Version {plugin.SemanticPackageVersion} was {stopWatch.Elapsed.TotalMilliseconds:0.###}ms");
 
                 foreach (var extensionProps in pluginExtensionsLoader.Extensions)
                 {
@@ -138,7 +138,7 @@ namespace DortaTor.Csa.CastleSupport.Plugins.Extensions
         {
             var sourceXml = this.xmlCache.ReadXml(filePath);
             // Includes are resolved relative to the extension file's folder.
-            var xml = sourceXml.ExpandIncludes(Path.GetDirectoryName(filePath), this.elementInfoProvider, (IXmlCache)this.xmlCache);
+            var xml = sourceXml.ExpandIncludes(Path.GetDirectoryName(filePath), this.elementInfoProvider, xmlCache);
             using (var xmlReader = xml.CreateReader())
             {
                 var serializer = new System.Xml.Serialization.XmlSerializer(typeof(PluginExtensionsLoader));
