@@ -166,7 +166,7 @@ namespace Board.AD9122
             // type.
             if (wizard.Device.Sequences.TryGetSequence("Setup", out sequence) && sequence is AD9122BoardSetupSequence s)
             {
-                s.Context = wizard.Device as IObjectNode;
+                s.Context = wizard.Device;
 
                 s.RefClk = wizardParameters.GetDeviceParameterViewModel<decimal>("RefClk").ParameterValue;
                 s.Fad9516 = wizardParameters.GetDeviceParameterViewModel<decimal>("FAD9516In").ParameterValue;
