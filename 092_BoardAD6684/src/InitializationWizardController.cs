@@ -391,11 +391,11 @@ namespace Board.AD6684
                         : clockDividerParameter.ParameterValue == (int)ClkDivSetting.Div_4
                             ? 4
                             : 8;
-                fadcParameter.ParameterValue = clockInParameter.ParameterValue / (decimal)divider;
+                fadcParameter.ParameterValue = clockInParameter.ParameterValue / divider;
 
                 // The chip decimation value is an exponent, so the ratio is 2 raised to it. Fout
                 // is the ADC rate divided by that ratio.
-                var decimationRatio = (decimal)Math.Pow(2.0d, (double)chipDecimationParameter[i].ParameterValue);
+                var decimationRatio = (decimal)Math.Pow(2.0d, chipDecimationParameter[i].ParameterValue);
                 foutParameter[i].ParameterValue = fadcParameter.ParameterValue / decimationRatio;
                 var names = "virtual-parameter-ddc_0_c2r_en,virtual-parameter-ddc_1_c2r_en".Split(',');
                 var cTwoEnableIds = names.Select(name => name + "_" + i);
@@ -417,7 +417,7 @@ namespace Board.AD6684
                         // and 0.4 otherwise. Example: Fs 1e9, exponent 3 and C2R disabled gives
                         // 1e9 / 8 x 0.77 = 96.25e6.
                         bandwidthParam.ParameterValue = fadcParameter.ParameterValue /
-                                                        (decimal)Math.Pow(2.0d, (double)DdcDecimationExponent(ddcIdx, i)) *
+                                                        (decimal)Math.Pow(2.0d, DdcDecimationExponent(ddcIdx, i)) *
                                                         (c2rParam.ParameterValue == (int)C2REnableSetting.Disabled
                                                             ? 0.77M
                                                             : 0.4M);
@@ -451,7 +451,7 @@ namespace Board.AD6684
                 // above 4 all map to eight.
                 jtxQuickCfgMparameter[i].ParameterValue = jesdChannels <= 1 ? (int)DataConverters.OneConverter : jesdChannels <= 2 ? (int)DataConverters.TwoConverters : jesdChannels <= 4 ? (int)DataConverters.FourConverters : (int)DataConverters.EightConverters;
                 // The L parameter holds an exponent, so the lane count is 2 raised to its value.
-                var lf = (decimal)Math.Pow(2.0d, (int)jtxQuickCfgLparameter[i].ParameterValue);
+                var lf = (decimal)Math.Pow(2.0d, jtxQuickCfgLparameter[i].ParameterValue);
                 var np = jtxNprimeParameter[i].ParameterValue == (int)BitsPerSample.Eight_8_bits_per_sample ? 8 : 16;
                 // Lane rate = converters x NP x 10/8 encoding overhead x Fout / lanes. Example: 2
                 // converters, NP 16, Fout 500e6, L exponent 1 (2 lanes) gives 2 x 16 x 1.25 x
