@@ -337,7 +337,7 @@ namespace Chip.ADF4371
             decimal PFDFreqHz = PFDFreq.Data;
             // Time in seconds = (lock timeout*1024+TIMEOUT)/PFD + 11*(16*band div)/PFD + 63*(ALC
             // timeout*1024+TIMEOUT)/PFD, with the last two terms rounded to 12 decimal places.
-            decimal totCaltime = (decimal)(synth_lock_timeout.Data * 1024 + timeout.Data) / PFDFreqHz + (decimal)Math.Round((decimal)(16 * vco_band_div.Data) / PFDFreq.Data, 12, MidpointRounding.AwayFromZero) * 11 + (decimal)Math.Round((decimal)(vco_alc_timeout.Data * 1024 + timeout.Data) / PFDFreq.Data, 12, MidpointRounding.AwayFromZero) * 7 * 9;
+            decimal totCaltime = (decimal)(synth_lock_timeout.Data * 1024 + timeout.Data) / PFDFreqHz + Math.Round(16 * vco_band_div.Data / PFDFreq.Data, 12, MidpointRounding.AwayFromZero) * 11 + Math.Round((decimal)(vco_alc_timeout.Data * 1024 + timeout.Data) / PFDFreq.Data, 12, MidpointRounding.AwayFromZero) * 7 * 9;
 
             // Scaled to microseconds for display. A PFD of zero throws a divide-by-zero exception
             // above.
@@ -603,7 +603,7 @@ namespace Chip.ADF4371
             {
                 // With FB_SEL = 0 the feedback is taken after the output divider, so N uses the
                 // VCO frequency divided by it.
-                val = RFoutFreqCal / (decimal)outputDivReg / PFDFreqVal;
+                val = RFoutFreqCal / outputDivReg / PFDFreqVal;
             }
             else
             {
@@ -613,9 +613,9 @@ namespace Chip.ADF4371
             // The truncated integer part becomes the INT word and the fractional part scaled by
             // 2^25 becomes FRAC1. The uint casts throw on negative values or values of 2^32 and
             // above.
-            val2 = (decimal)(uint)val;
-            NMin = (decimal)(uint)((val - val2) * nMod);
-            FOM = ((val - val2) * (decimal)nMod - NMin);
+            val2 = (uint)val;
+            NMin = (uint)((val - val2) * nMod);
+            FOM = ((val - val2) * nMod - NMin);
 
 
             // FOM is what is left after FRAC1. The search finds the smallest modulus z ≤ 16383
@@ -624,7 +624,7 @@ namespace Chip.ADF4371
             {
                 // If no z fits, the maximum modulus is kept with the rounded FOM*16383 as FRAC2.
                 M = 16383;
-                savFR = (decimal)(uint)(Math.Round(FOM * M, 0, MidpointRounding.AwayFromZero));
+                savFR = (uint)(Math.Round(FOM * M, 0, MidpointRounding.AwayFromZero));
                 decimal tempFOM = Math.Round(FOM, 15, MidpointRounding.AwayFromZero);
 
                 for (int z = 1; z < 16384; z++)
@@ -633,8 +633,8 @@ namespace Chip.ADF4371
 
                     if (Math.Abs(Math.Round(tempLCM) - tempLCM) <= 1e-12M)
                     {
-                        M = (decimal)(uint)z;
-                        savFR = (decimal)(uint)Math.Round(tempLCM);
+                        M = (uint)z;
+                        savFR = (uint)Math.Round(tempLCM);
                         break;
                     }
                 }
@@ -706,11 +706,11 @@ namespace Chip.ADF4371
             var frac2_s = (Decimal)frac2word.Data;
             var mod_s = (Decimal)mod2word.Data;
             var int_s = (Decimal)int_word.Data;
-            var PFD = (Decimal)PFDFreq.Data;
+            var PFD = PFDFreq.Data;
             decimal tempVCOfreq;
 
             //Calculate VCO Freq. 
-            tempVCOfreq = (Decimal)frac2_s / mod_s;
+            tempVCOfreq = frac2_s / mod_s;
             tempVCOfreq = tempVCOfreq + frac1_s;
             tempVCOfreq = tempVCOfreq / ((Decimal)Math.Pow(2, 25));
             tempVCOfreq = tempVCOfreq + int_s;

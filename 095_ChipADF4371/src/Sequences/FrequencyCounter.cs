@@ -31,7 +31,7 @@ namespace Chip.ADF4371.Sequences
             var currentIterationData = (decimal)currentIt.Data;
             var numbOfBands = (IDeviceParameter<decimal>)chip.Parameters.FindParameter("NumbOfBands", true);
             // numOfBandsData is read from numbOfBands, so it holds the band count.
-            var numOfBandsData = (decimal)numbOfBands.Data;
+            var numOfBandsData = numbOfBands.Data;
 
            
         }
