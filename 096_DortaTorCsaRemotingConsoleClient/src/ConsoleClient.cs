@@ -154,24 +154,24 @@ namespace DortaTor.Csa.Remoting.ConsoleClient
                         // Each setting is read back right after it is set, so the printed value is
                         // what the client reports.
                         Console.WriteLine("Setting context to \"{0}\"", context);
-                        ((EvaluationRequestClient)this.client).ContextPath = context;
-                        Console.WriteLine("  - Context is \"{0}\"", ((EvaluationRequestClient)this.client).ContextPath);
+                        client.ContextPath = context;
+                        Console.WriteLine("  - Context is \"{0}\"", client.ContextPath);
 
                         Console.WriteLine("Setting debugging on");
-                        ((EvaluationRequestClient)this.client).DebuggingEnabled = true;
-                        Console.WriteLine("  - Debugging is {0}", ((EvaluationRequestClient)this.client).DebuggingEnabled);
+                        client.DebuggingEnabled = true;
+                        Console.WriteLine("  - Debugging is {0}", client.DebuggingEnabled);
 
                         Console.WriteLine("Setting debugging off");
-                        ((EvaluationRequestClient)this.client).DebuggingEnabled = false;
-                        Console.WriteLine("  - Debugging is {0}", ((EvaluationRequestClient)this.client).DebuggingEnabled);
+                        client.DebuggingEnabled = false;
+                        Console.WriteLine("  - Debugging is {0}", client.DebuggingEnabled);
 
                         Console.WriteLine("Setting output format to XML");
-                        ((EvaluationRequestClient)this.client).OutputFormat = RequestExecutorOutput.Xml;
-                        Console.WriteLine("  - Output format is {0}", ((EvaluationRequestClient)this.client).OutputFormat);
+                        client.OutputFormat = RequestExecutorOutput.Xml;
+                        Console.WriteLine("  - Output format is {0}", client.OutputFormat);
 
                         Console.WriteLine("Setting output format to TEXT");
-                        ((EvaluationRequestClient)this.client).OutputFormat = RequestExecutorOutput.Text;
-                        Console.WriteLine("  - Output format is {0}", ((EvaluationRequestClient)this.client).OutputFormat);
+                        client.OutputFormat = RequestExecutorOutput.Text;
+                        Console.WriteLine("  - Output format is {0}", client.OutputFormat);
 
                     }
                     else
