@@ -134,7 +134,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9986.Jesd204Control
 		{
 			get
 			{
-				return (UInt32)fpgaRegIo.ReadBitField(0x53b, 0, 32);
+				return fpgaRegIo.ReadBitField(0x53b, 0, 32);
 			}
 			set
 			{
@@ -159,7 +159,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9986.Jesd204Control
 		{
 			get
 			{
-				return (UInt32)fpgaRegIo.ReadBitField(0x53d, 0, 32);
+				return fpgaRegIo.ReadBitField(0x53d, 0, 32);
 			}
 			set
 			{
@@ -182,7 +182,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9986.Jesd204Control
 				{
 					// The rounded value is not rechecked against MaxPatternLen, so a length near
 					// the top of the range can round past it.
-					value = (UInt32)Math.Ceiling((double)value / (double)multipleInBytes) * multipleInBytes;
+					value = (UInt32)Math.Ceiling(value / (double)multipleInBytes) * multipleInBytes;
 				}
 
 				fpgaRegIo.ChangeBitField(0x53d, value, 0, 32);
@@ -677,7 +677,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9986.Jesd204Control
 
 			// Each lane is padded up to a whole number of 256-byte blocks, sized from the first
 			// lane only; a 300-byte lane gives 512 bytes per lane.
-			int numBytesPerLane = ((int)Math.Ceiling((double)laneOctets.First().Length / (256d))) * 256;
+			int numBytesPerLane = ((int)Math.Ceiling(laneOctets.First().Length / (256d))) * 256;
 			byte[][] laneData = laneOctets.ToArray();
 			Byte[] formattedData = new Byte[totalNumLanes * numBytesPerLane];
 			int dataIdx = 0;
