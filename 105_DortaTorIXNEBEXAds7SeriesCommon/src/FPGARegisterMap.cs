@@ -35,7 +35,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 // The getter returns an int literal through an implicit conversion to uint. This
                 // compiles only because the constant is non-negative.
-                get { return (int)0x1; }
+                get { return 0x1; }
 
             }
         }
@@ -46,7 +46,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
             public static uint Address
             {
-                get { return (int)0x2; }
+                get { return 0x2; }
 
             }
         }
@@ -61,7 +61,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
             public static uint Address
             {
-                get { return (int)0x10; }
+                get { return 0x10; }
 
             }
         }
@@ -78,7 +78,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
       
             public static uint Address
             {
-                get { return (int)0xFF; }
+                get { return 0xFF; }
 
             }
         }
@@ -95,7 +95,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
                 //default 0x1
                 internal static uint Address
                 {
-                    get { return (uint)0x00; }
+                    get { return 0x00; }
 
                 }
             }
@@ -109,7 +109,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 internal static uint Address
                 {
-                    get { return (uint)0x10; }
+                    get { return 0x10; }
 
                 }
             }
@@ -118,7 +118,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 internal static uint Address
                 {
-                    get { return (uint)0x11; }
+                    get { return 0x11; }
 
                 }
             }
@@ -127,7 +127,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 internal static uint Address
                 {
-                    get { return (uint)0x12; }
+                    get { return 0x12; }
 
                 }
             }
@@ -136,7 +136,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 internal static uint Address
                 {
-                    get { return (uint)0x13; }
+                    get { return 0x13; }
 
                 }
             }
@@ -149,7 +149,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 internal static uint Address
                 {
-                    get { return (uint)0x14; }
+                    get { return 0x14; }
 
                 }
             }
@@ -158,7 +158,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 internal static uint Address
                 {
-                    get { return (uint)0x15; }
+                    get { return 0x15; }
 
                 }
             }
@@ -167,7 +167,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 internal static uint Address
                 {
-                    get { return (uint)0x16; }
+                    get { return 0x16; }
 
                 }
             }
@@ -176,7 +176,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 internal static uint Address
                 {
-                    get { return (uint)0x17; }
+                    get { return 0x17; }
 
                 }
             }
@@ -195,7 +195,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 internal static uint Address
                 {
-                    get { return (uint)0x20; }
+                    get { return 0x20; }
 
                 }
             }
@@ -208,7 +208,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 internal static uint Address
                 {
-                    get { return (uint)0x40; }
+                    get { return 0x40; }
 
                 }
             }
@@ -217,7 +217,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 internal static uint Address
                 {
-                    get { return (uint)0x41; }
+                    get { return 0x41; }
 
                 }
             }
@@ -226,7 +226,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 internal static uint Address
                 {
-                    get { return (uint)0x42; }
+                    get { return 0x42; }
 
                 }
             }
@@ -235,7 +235,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 internal static uint Address
                 {
-                    get { return (uint)0x43; }
+                    get { return 0x43; }
 
                 }
             }
@@ -244,7 +244,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 internal static uint Address
                 {
-                    get { return (uint)0x44; }
+                    get { return 0x44; }
 
                 }
             }
@@ -256,7 +256,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 internal static uint Address
                 {
-                    get { return (uint)0x48; }
+                    get { return 0x48; }
 
                 }
             }
@@ -265,7 +265,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 internal static uint Address
                 {
-                    get { return (uint)0x49; }
+                    get { return 0x49; }
 
                 }
             }
@@ -273,7 +273,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 internal static uint Address
                 {
-                    get { return (uint)0x4A; }
+                    get { return 0x4A; }
 
                 }
             }
@@ -281,7 +281,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 internal static uint Address
                 {
-                    get { return (uint)0x4B; }
+                    get { return 0x4B; }
 
                 }
             }
@@ -293,7 +293,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 internal static uint Address
                 {
-                    get { return (uint)0x60; }
+                    get { return 0x60; }
 
                 }
             }
@@ -306,7 +306,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
                 //default 0x0
                 internal static uint Address
                 {
-                    get { return (uint)0x64; }
+                    get { return 0x64; }
 
                 }
             }
@@ -316,7 +316,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
                 //defaut 0x0
                 internal static uint Address
                 {
-                    get { return (uint)0x80; }
+                    get { return 0x80; }
 
                 }
             }
@@ -333,7 +333,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
                 internal const int REFCLK_LOST = 0x1;
                 internal static uint Address
                 {
-                    get { return (uint)0x84; }
+                    get { return 0x84; }
 
                 }
             }
@@ -344,7 +344,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
                 internal const int PLL_LOCK = 0x80;
                 internal static uint Address
                 {
-                    get { return (uint)0x88; }
+                    get { return 0x88; }
 
                 }
             }
@@ -358,7 +358,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 internal static uint Address
                 {
-                    get { return (uint)0xC0; }
+                    get { return 0xC0; }
 
                 }
             }
@@ -388,7 +388,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 public static uint Address
                 {
-                    get { return (uint)0x00; }
+                    get { return 0x00; }
 
                 }
             }
@@ -408,7 +408,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 public static uint Address
                 {
-                    get { return (uint)0x01; }
+                    get { return 0x01; }
 
                 }
             }
@@ -425,7 +425,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
                 public const int BIST_RUN = 0x01;
                 public static uint Address
                 {
-                    get { return (uint)0x04; }
+                    get { return 0x04; }
 
                 }
             }
@@ -435,7 +435,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
                 //default 0x00
                 public static uint Address
                 {
-                    get { return (uint)0x05; }
+                    get { return 0x05; }
 
                 }
             }
@@ -445,7 +445,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
                 public const int BIST_Type = 0x03;
                 public static uint Address
                 {
-                    get { return (uint)0x06; }
+                    get { return 0x06; }
 
                 }
             }
@@ -457,7 +457,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x08; }
+                    get { return 0x08; }
 
                 }
             }
@@ -465,7 +465,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x09; }
+                    get { return 0x09; }
 
                 }
             }
@@ -473,7 +473,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x0A; }
+                    get { return 0x0A; }
 
                 }
             }
@@ -481,7 +481,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x0B; }
+                    get { return 0x0B; }
 
                 }
             }
@@ -490,7 +490,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x0C; }
+                    get { return 0x0C; }
 
                 }
             }
@@ -498,7 +498,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x0D; }
+                    get { return 0x0D; }
 
                 }
             }
@@ -506,7 +506,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x0E; }
+                    get { return 0x0E; }
 
                 }
             }
@@ -514,7 +514,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x0F; }
+                    get { return 0x0F; }
 
                 }
             }
@@ -526,7 +526,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x10; }
+                    get { return 0x10; }
 
                 }
             }
@@ -534,7 +534,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x11; }
+                    get { return 0x11; }
 
                 }
             }
@@ -542,7 +542,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x12; }
+                    get { return 0x12; }
 
                 }
             }
@@ -550,7 +550,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x13; }
+                    get { return 0x13; }
 
                 }
             }
@@ -562,7 +562,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x20; }
+                    get { return 0x20; }
 
                 }
             }
@@ -570,7 +570,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x21; }
+                    get { return 0x21; }
 
                 }
             }
@@ -578,7 +578,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x22; }
+                    get { return 0x22; }
 
                 }
             }
@@ -586,7 +586,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x23; }
+                    get { return 0x23; }
 
                 }
             }
@@ -594,7 +594,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x24; }
+                    get { return 0x24; }
 
                 }
             }
@@ -602,7 +602,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x25; }
+                    get { return 0x25; }
 
                 }
             }
@@ -610,7 +610,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x26; }
+                    get { return 0x26; }
 
                 }
             }
@@ -618,7 +618,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x27; }
+                    get { return 0x27; }
 
                 }
             }
@@ -631,7 +631,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x80; }
+                    get { return 0x80; }
 
                 }
             }
@@ -640,7 +640,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x81; }
+                    get { return 0x81; }
 
                 }
             }
@@ -649,7 +649,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x82; }
+                    get { return 0x82; }
 
                 }
             }
@@ -658,7 +658,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x83; }
+                    get { return 0x83; }
 
                 }
             }
@@ -667,7 +667,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x84; }
+                    get { return 0x84; }
 
                 }
             }
@@ -676,7 +676,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x85; }
+                    get { return 0x85; }
 
                 }
             }
@@ -685,7 +685,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x86; }
+                    get { return 0x86; }
 
                 }
             }
@@ -694,7 +694,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x87; }
+                    get { return 0x87; }
 
                 }
             }
@@ -703,7 +703,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x88; }
+                    get { return 0x88; }
 
                 }
             }
@@ -712,7 +712,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x89; }
+                    get { return 0x89; }
 
                 }
             }
@@ -721,7 +721,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x8A; }
+                    get { return 0x8A; }
 
                 }
             }
@@ -730,7 +730,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x8B; }
+                    get { return 0x8B; }
 
                 }
             }
@@ -739,7 +739,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x8C; }
+                    get { return 0x8C; }
 
                 }
             }
@@ -748,7 +748,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x8D; }
+                    get { return 0x8D; }
 
                 }
             }
@@ -757,7 +757,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x8E; }
+                    get { return 0x8E; }
 
                 }
             }
@@ -766,7 +766,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x8F; }
+                    get { return 0x8F; }
 
                 }
             }
@@ -777,7 +777,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xF0; }
+                    get { return 0xF0; }
 
                 }
             }
@@ -785,7 +785,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xF1; }
+                    get { return 0xF1; }
 
                 }
             }
@@ -793,7 +793,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xF2; }
+                    get { return 0xF2; }
 
                 }
             }
@@ -801,7 +801,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xF3; }
+                    get { return 0xF3; }
 
                 }
             }
@@ -820,7 +820,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
                 //default 0x1
                 public static uint Address
                 {
-                    get { return (uint)0x00; }
+                    get { return 0x00; }
 
                 }
             }
@@ -833,7 +833,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x10; }
+                    get { return 0x10; }
 
                 }
             }
@@ -842,7 +842,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x11; }
+                    get { return 0x11; }
 
                 }
             }
@@ -851,7 +851,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x12; }
+                    get { return 0x12; }
 
                 }
             }
@@ -860,7 +860,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x13; }
+                    get { return 0x13; }
 
                 }
             }
@@ -869,7 +869,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x14; }
+                    get { return 0x14; }
 
                 }
             }
@@ -878,7 +878,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x15; }
+                    get { return 0x15; }
 
                 }
             }
@@ -887,7 +887,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x16; }
+                    get { return 0x16; }
 
                 }
             }
@@ -896,7 +896,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x17; }
+                    get { return 0x17; }
 
                 }
             }
@@ -905,7 +905,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x18; }
+                    get { return 0x18; }
 
                 }
             }
@@ -914,7 +914,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x19; }
+                    get { return 0x19; }
 
                 }
             }
@@ -923,7 +923,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x1A; }
+                    get { return 0x1A; }
 
                 }
             }
@@ -932,7 +932,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x1B; }
+                    get { return 0x1B; }
 
                 }
             }
@@ -941,7 +941,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x1C; }
+                    get { return 0x1C; }
 
                 }
             }
@@ -950,7 +950,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x1D; }
+                    get { return 0x1D; }
 
                 }
             }
@@ -959,7 +959,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x1E; }
+                    get { return 0x1E; }
 
                 }
             }
@@ -968,7 +968,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x1F; }
+                    get { return 0x1F; }
 
                 }
             }
@@ -991,7 +991,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 public static uint Address
                 {
-                    get { return (uint)0x20; }
+                    get { return 0x20; }
 
                 }
             }
@@ -1000,7 +1000,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x40; }
+                    get { return 0x40; }
 
                 }
             }
@@ -1009,7 +1009,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x41; }
+                    get { return 0x41; }
 
                 }
             }
@@ -1018,7 +1018,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x42; }
+                    get { return 0x42; }
 
                 }
             }
@@ -1027,7 +1027,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x43; }
+                    get { return 0x43; }
 
                 }
             }
@@ -1036,7 +1036,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x44; }
+                    get { return 0x44; }
 
                 }
             }
@@ -1044,7 +1044,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x48; }
+                    get { return 0x48; }
 
                 }
             }
@@ -1053,7 +1053,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x49; }
+                    get { return 0x49; }
 
                 }
             }
@@ -1061,7 +1061,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x4A; }
+                    get { return 0x4A; }
 
                 }
             }
@@ -1069,7 +1069,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x4B; }
+                    get { return 0x4B; }
 
                 }
             }
@@ -1081,7 +1081,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x50; }
+                    get { return 0x50; }
 
                 }
             }
@@ -1090,7 +1090,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x51; }
+                    get { return 0x51; }
 
                 }
             }
@@ -1099,7 +1099,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x52; }
+                    get { return 0x52; }
 
                 }
             }
@@ -1108,7 +1108,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x53; }
+                    get { return 0x53; }
 
                 }
             }
@@ -1117,7 +1117,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x54; }
+                    get { return 0x54; }
 
                 }
             }
@@ -1125,7 +1125,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x58; }
+                    get { return 0x58; }
 
                 }
             }
@@ -1134,7 +1134,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x59; }
+                    get { return 0x59; }
 
                 }
             }
@@ -1142,7 +1142,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x5A; }
+                    get { return 0x5A; }
 
                 }
             }
@@ -1150,7 +1150,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x5B; }
+                    get { return 0x5B; }
 
                 }
             }
@@ -1162,7 +1162,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 public static uint Address
                 {
-                    get { return (uint)0x60; }
+                    get { return 0x60; }
 
                 }
             }
@@ -1172,7 +1172,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 //default 0x0
             public static uint Address
-                { get { return (uint)0x80; } }
+                { get { return 0x80; } }
             }
 
             /// <summary>
@@ -1194,7 +1194,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 public static uint Address
                 {
-                    get { return (uint)0x84; }
+                    get { return 0x84; }
 
                 }
             }
@@ -1215,7 +1215,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
                 public const int CPLL_REF1 = 0x01;
                 public static uint Address
                 {
-                    get { return (uint)0x88; }
+                    get { return 0x88; }
 
                 }
             }
@@ -1239,7 +1239,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 public static uint Address
                 {
-                    get { return (uint)0x8C; }
+                    get { return 0x8C; }
 
                 }
             }
@@ -1252,7 +1252,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 public static uint Address
                 {
-                    get { return (uint)0x90; }
+                    get { return 0x90; }
                }
             }
 
@@ -1260,7 +1260,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x91; }
+                    get { return 0x91; }
                 }
             }
 
@@ -1276,7 +1276,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 public static uint Address
                 {
-                    get { return (uint)0x92; }
+                    get { return 0x92; }
                 }
             }
 
@@ -1292,7 +1292,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 public static uint Address
                 {
-                    get { return (uint)0x93; }
+                    get { return 0x93; }
                 }
             }
 
@@ -1309,7 +1309,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 public static uint Address
                 {
-                    get { return (uint)0x94; }
+                    get { return 0x94; }
                 }
             }
 
@@ -1317,7 +1317,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0x95; }
+                    get { return 0x95; }
                 }
             }
 
@@ -1327,7 +1327,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 public static uint Address
                 {
-                    get { return (uint)0x98; }
+                    get { return 0x98; }
                 }
             }
 
@@ -1340,7 +1340,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 public static uint Address
                 {
-                    get { return (uint)0xA0; }
+                    get { return 0xA0; }
                 }
             }
 
@@ -1348,7 +1348,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xA1; }
+                    get { return 0xA1; }
                 }
             }
 
@@ -1356,7 +1356,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xA2; }
+                    get { return 0xA2; }
                 }
             }
 
@@ -1373,7 +1373,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 public static uint Address
                 {
-                    get { return (uint)0xB0; }
+                    get { return 0xB0; }
                 }
             }
 
@@ -1390,7 +1390,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 public static uint Address
                 {
-                    get { return (uint)0xB1; }
+                    get { return 0xB1; }
                 }
             }
 
@@ -1406,7 +1406,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 public static uint Address
                 {
-                    get { return (uint)0xB2; }
+                    get { return 0xB2; }
                 }
             }
 
@@ -1414,7 +1414,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xB3; }
+                    get { return 0xB3; }
                 }
             }
 
@@ -1425,7 +1425,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xB4; }
+                    get { return 0xB4; }
                 }
             }
 
@@ -1433,7 +1433,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xB5; }
+                    get { return 0xB5; }
                 }
             }
 
@@ -1441,7 +1441,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xB6; }
+                    get { return 0xB6; }
                 }
             }
 
@@ -1449,7 +1449,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xB7; }
+                    get { return 0xB7; }
                 }
             }
 
@@ -1457,7 +1457,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xBC; }
+                    get { return 0xBC; }
                 }
             }
 
@@ -1465,7 +1465,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xBD; }
+                    get { return 0xBD; }
                 }
             }
 
@@ -1473,7 +1473,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xBE; }
+                    get { return 0xBE; }
                 }
             }
 
@@ -1495,7 +1495,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 public static uint Address
                 {
-                    get { return (uint)0xBF; }
+                    get { return 0xBF; }
                 }
 
             }
@@ -1513,7 +1513,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
                 public const int ENB_TX = 0x01;
                 public static uint Address
                 {
-                    get { return (uint)0xC0; }
+                    get { return 0xC0; }
 
                 }
             }
@@ -1528,7 +1528,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
                 public const int Immediate = 0x01;
                 public static uint Address
                 {
-                    get { return (uint)0xC1; }
+                    get { return 0xC1; }
 
                 }
             }
@@ -1540,7 +1540,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
                 public const int TX_TRANSPORT = 0x01;
                 public static uint Address
                 {
-                    get { return (uint)0xC2; }
+                    get { return 0xC2; }
 
                 }
             }
@@ -1562,7 +1562,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 public static uint Address
                 {
-                    get { return (uint)0xC4; }
+                    get { return 0xC4; }
 
                 }
             }
@@ -1575,7 +1575,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
                 public const int ENB_SYSREF   = 0x01;
                 public static uint Address
                 {
-                    get { return (uint)0xC8; }
+                    get { return 0xC8; }
 
                 }
             }
@@ -1584,7 +1584,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xC9; }
+                    get { return 0xC9; }
 
                 }
             }
@@ -1593,7 +1593,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xCA; }
+                    get { return 0xCA; }
 
                 }
             }
@@ -1602,7 +1602,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address 
                 {
-                    get { return (uint) 0xCC; }
+                    get { return 0xCC; }
                 }
             }
 
@@ -1614,7 +1614,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
                 public const int L = 0x07;
                 public static uint Address
                 {
-                    get { return (uint)0xD0; }
+                    get { return 0xD0; }
 
                 }
             }
@@ -1634,7 +1634,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
 
                 public static uint Address
                 {
-                    get { return (uint)0xD1; }
+                    get { return 0xD1; }
 
                 }
             }
@@ -1643,7 +1643,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xD2; }
+                    get { return 0xD2; }
 
                 }
             }
@@ -1652,7 +1652,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xD3; }
+                    get { return 0xD3; }
 
                 }
             }
@@ -1661,7 +1661,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xD4; }
+                    get { return 0xD4; }
 
                 }
             }
@@ -1669,7 +1669,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xD5; }
+                    get { return 0xD5; }
 
                 }
             }
@@ -1678,7 +1678,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xD6; }
+                    get { return 0xD6; }
 
                 }
             }
@@ -1687,7 +1687,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xD7; }
+                    get { return 0xD7; }
 
                 }
             }
@@ -1696,7 +1696,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xD8; }
+                    get { return 0xD8; }
 
                 }
             }
@@ -1705,7 +1705,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xD9; }
+                    get { return 0xD9; }
 
                 }
             }
@@ -1714,7 +1714,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xDA; }
+                    get { return 0xDA; }
 
                 }
             }
@@ -1723,7 +1723,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xDB; }
+                    get { return 0xDB; }
 
                 }
             }
@@ -1732,7 +1732,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xDC; }
+                    get { return 0xDC; }
 
                 }
             }
@@ -1741,7 +1741,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xDD; }
+                    get { return 0xDD; }
 
                 }
             }
@@ -1750,7 +1750,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xDE; }
+                    get { return 0xDE; }
 
                 }
             }
@@ -1763,7 +1763,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
                 public const int TEST_REG = 0x03;
                 public static uint Address
                 {
-                    get { return (uint)0xDF; }
+                    get { return 0xDF; }
 
                 }
             }
@@ -1776,7 +1776,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xE0; }
+                    get { return 0xE0; }
 
                 }
             }
@@ -1785,7 +1785,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xE1; }
+                    get { return 0xE1; }
 
                 }
             }
@@ -1794,7 +1794,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xE2; }
+                    get { return 0xE2; }
 
                 }
             }
@@ -1803,7 +1803,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xE3; }
+                    get { return 0xE3; }
 
                 }
             }
@@ -1812,7 +1812,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xE4; }
+                    get { return 0xE4; }
 
                 }
             }
@@ -1820,7 +1820,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xE5; }
+                    get { return 0xE5; }
 
                 }
             }
@@ -1829,7 +1829,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xE6; }
+                    get { return 0xE6; }
 
                 }
             }
@@ -1838,7 +1838,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xE7; }
+                    get { return 0xE7; }
 
                 }
             }
@@ -1847,7 +1847,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xE8; }
+                    get { return 0xE8; }
 
                 }
             }
@@ -1856,7 +1856,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xE9; }
+                    get { return 0xE9; }
 
                 }
             }
@@ -1865,7 +1865,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xEA; }
+                    get { return 0xEA; }
 
                 }
             }
@@ -1874,7 +1874,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xEB; }
+                    get { return 0xEB; }
 
                 }
             }
@@ -1883,7 +1883,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xEC; }
+                    get { return 0xEC; }
 
                 }
             }
@@ -1891,7 +1891,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xED; }
+                    get { return 0xED; }
 
                 }
             }
@@ -1900,7 +1900,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xEE; }
+                    get { return 0xEE; }
 
                 }
             }
@@ -1909,7 +1909,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon
             {
                 public static uint Address
                 {
-                    get { return (uint)0xEF; }
+                    get { return 0xEF; }
 
                 }
             }

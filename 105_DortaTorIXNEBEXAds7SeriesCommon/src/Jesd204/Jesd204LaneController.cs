@@ -47,7 +47,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon.Jesd204
             {
                 byte reg = jesdRegIo.ReadRegister(polarityRegister);
                 if (value == true)
-                    reg |= (byte)((byte)(1) << (byte)(logicalLaneNum));
+                    reg |= (byte)(1 << (byte)(logicalLaneNum));
                 else
                     reg &= (byte)(~(1 << (byte)logicalLaneNum));
 

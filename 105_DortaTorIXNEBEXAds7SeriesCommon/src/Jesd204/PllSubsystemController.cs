@@ -29,9 +29,9 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon.Jesd204
             // Compares the requested clock number with the CPLL's current reference; above the
             // CPLL limit the QPLL is chosen.
             if (refClockNum == (int)CPll.GetRefClk())
-                return (CPll.GetInputFreq() > CPll.MaxInputFreq) ? QPll : (PllController)CPll;
+                return (CPll.GetInputFreq() > CPll.MaxInputFreq) ? QPll : CPll;
             else
-                return (QPll.GetInputFreq() > CPll.MaxInputFreq) ? QPll : (PllController)CPll;
+                return (QPll.GetInputFreq() > CPll.MaxInputFreq) ? QPll : CPll;
         }
 
         public PllController SelectPll(double serialLineRate)
@@ -42,7 +42,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon.Jesd204
                 referenceFreq = QPll.GetInputFreq();
             else
                 referenceFreq = serialLineRate / 40.0;
-            PllController selectedPll = (referenceFreq > CPll.MaxInputFreq) ? QPll : (PllController)CPll;
+            PllController selectedPll = (referenceFreq > CPll.MaxInputFreq) ? QPll : CPll;
 
             // The CPLL is reconfigured for the reference even when the QPLL is chosen, before the
             // chosen PLL is reset.

@@ -78,7 +78,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon.Jesd204
         public void Reset()
         {
             // This writes the same value to the shared SERDES register for both directions.
-            regIo.WriteRegister(FPGARegisterMap.FMC_JESD204.SERDES.Address, (byte)0xAA);
+            regIo.WriteRegister(FPGARegisterMap.FMC_JESD204.SERDES.Address, 0xAA);
         }
     }
 }

@@ -94,7 +94,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon.Jesd204
             get
             {
                 return (SerDesController.GetPllSelect() ==
-                        PllSelect.CPll ? (PllController)PllSubSystem.CPll : PllSubSystem.QPll);
+                        PllSelect.CPll ? PllSubSystem.CPll : PllSubSystem.QPll);
             }
         }
 

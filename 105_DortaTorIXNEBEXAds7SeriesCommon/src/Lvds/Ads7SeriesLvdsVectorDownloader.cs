@@ -55,11 +55,11 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon.Lvds
         {
             // The sample count is twice the longer dimension, so the array is expected to hold two
             // channels along its shorter dimension.
-            return DownloadAnyVectorType(data, (uint)2 * (uint)Math.Max(data.GetLength(0), data.GetLength(1)), showProgress, bgw);
+            return DownloadAnyVectorType(data, 2 * (uint)Math.Max(data.GetLength(0), data.GetLength(1)), showProgress, bgw);
         }
         public bool DownloadDataVector(int[,] data, bool showProgress, BackgroundWorker bgw = null)
         {
-            return DownloadAnyVectorType(data, (uint)2 * (uint)Math.Max(data.GetLength(0), data.GetLength(1)), showProgress, bgw);
+            return DownloadAnyVectorType(data, 2 * (uint)Math.Max(data.GetLength(0), data.GetLength(1)), showProgress, bgw);
         }
 
 
@@ -75,7 +75,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon.Lvds
             int len = data.Length;
             // Column count rounds up, so an odd length leaves the last slot of the final column at
             // zero. Example: 5 samples over 2 channels gives a 2x3 array.
-            double[,] dataInterleaved = new double[channels, (int)Math.Ceiling((double)len / (double)channels)];
+            double[,] dataInterleaved = new double[channels, (int)Math.Ceiling(len / (double)channels)];
 
             int idx = 0;
             for (int i = 0; i < dataInterleaved.GetLength(1); i++)
@@ -89,7 +89,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon.Lvds
         public bool DownloadInterleavedDataVector(int[] data, int channels = 2, bool showProgress = false, BackgroundWorker bgw = null)
         {
             int len = data.Length;
-            int[,] dataInterleaved = new int[channels, (int)Math.Ceiling((double)len / (double)channels)];
+            int[,] dataInterleaved = new int[channels, (int)Math.Ceiling(len / (double)channels)];
 
             int idx = 0;
             for (int i = 0; i < dataInterleaved.GetLength(1); i++)

@@ -151,7 +151,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon.Lvds
                 {
                     // Progress is the share of samples packed so far, capped at 100, and is
                     // reported only when the whole percent rises.
-                    double dProgress = (double)(dataBlockLoopCounter * 2) / (double)sampleCount * 100;
+                    double dProgress = dataBlockLoopCounter * 2 / (double)sampleCount * 100;
                     if ((int)dProgress > progress) { progress = (Int32)Math.Min(dProgress,100); bgw.ReportProgress(progress, "Downloading vector... " + progress + "%"); }
                 }
                 // The memory address advances by bytes, not samples.
