@@ -87,10 +87,10 @@ namespace Chip.AD7616.SdpSupport
             totalReadByteCount = (int)chipParent.GlobalCaptureSettings.SampleCount * numPhysChannels * chipParent.GlobalCaptureSettings.BytesPerSample;
 
             // Grab the device parameters of interest.
-            var burstEnable = (IDeviceParameter<bool>)((IDevice)Parent).Parameters["BURSTEN"];
+            var burstEnable = (IDeviceParameter<bool>)Parent.Parameters["BURSTEN"];
             // SEQEN decides both the sequence length used in the timing below and whether the
             // periodicity check runs.
-            var seqEnable = (IDeviceParameter<bool>)((IDevice)Parent).Parameters["SEQEN"];
+            var seqEnable = (IDeviceParameter<bool>)Parent.Parameters["SEQEN"];
 
             // Count the number of enabled addresses.
             var seqLength = seqEnable.Data
@@ -151,7 +151,7 @@ namespace Chip.AD7616.SdpSupport
                 cnvStPulseWidth = 1;
 
                 // Maximum time for generating the end-of-conversion signal.
-                tConv = (uint)450 + ((uint)Math.Pow(2, osrSelection.Data) - 1) * 900;
+                tConv = 450 + ((uint)Math.Pow(2, osrSelection.Data) - 1) * 900;
             }
             else
             {
@@ -205,7 +205,7 @@ namespace Chip.AD7616.SdpSupport
         protected override byte[] DoRunCapture(CancellationToken token)
         {
             // Resolve the custom command protocol handler.
-            var handler = ((IObjectNode)Parent).LookupHandler("CsaCustomCommand", null);
+            var handler = Parent.LookupHandler("CsaCustomCommand", null);
 
             // Configure the handler.
             handler.Configure("CommandId", RaldarenSdpCmdUserParRead);
@@ -253,7 +253,7 @@ namespace Chip.AD7616.SdpSupport
             DeviceSequenceTransaction configureChannelsSequence;
             // The channel configuration sequence must resolve and succeed before the channel count
             // is read, because the count comes from the sequence it sets up.
-            if (!((IDevice)Parent).Sequences.TryGetSequence(DeviceSequenceId.ConfigureChannels, out configureChannelsSequence))
+            if (!Parent.Sequences.TryGetSequence(DeviceSequenceId.ConfigureChannels, out configureChannelsSequence))
             {
                 // Failing to resolve the sequence throws, so no capture parameters are built
                 // without it.
@@ -279,7 +279,7 @@ namespace Chip.AD7616.SdpSupport
             DeviceSequenceTransaction periodicityCheckSeq;
             // The periodicity check sequence is looked up by name, so the device definition must
             // define a sequence called "PeriodicityCheck".
-            if (!((IDevice)Parent).Sequences.TryGetSequence("PeriodicityCheck", out periodicityCheckSeq))
+            if (!Parent.Sequences.TryGetSequence("PeriodicityCheck", out periodicityCheckSeq))
             {
                 throw new Exception<ResolveExceptionArgs>(new ResolveExceptionArgs(), "Could not resolve the periodicity check sequence!");
             }

@@ -35,10 +35,10 @@ namespace Chip.AD7616.SdpSupport
             IEvalConnector connector;
             // The same controller is locked for the whole batch, so every address in the batch is
             // written and read without interleaving.
-            var ctrl = ((IObjectNode)Parent).ResolveController(null, out connector);
+            var ctrl = Parent.ResolveController(null, out connector);
 
             // Lock the control to execute the transaction.
-            ((IResourceLocker)ctrl).Lock(1000);
+            ctrl.Lock(1000);
 
             // Any failure inside this block is written to the console and then passed on to the
             // caller.
@@ -73,7 +73,7 @@ namespace Chip.AD7616.SdpSupport
             finally
             {
                 // Unlock the communication controller.
-                ((IResourceLocker)ctrl).Unlock();
+                ctrl.Unlock();
             }
 
             // An empty register list returns an empty array, but the controller is still locked
@@ -89,7 +89,7 @@ namespace Chip.AD7616.SdpSupport
         {
             // Resolve the communication controller.
             IEvalConnector connector;
-            var ctrl = ((IObjectNode)Parent).ResolveController(null, out connector);
+            var ctrl = Parent.ResolveController(null, out connector);
 
             // One 16-bit word is built per register before the lock is taken, so the lock covers
             // only the single bulk write.
@@ -107,7 +107,7 @@ namespace Chip.AD7616.SdpSupport
             }
 
             // Lock the control to execute the transaction.
-            ((IResourceLocker)ctrl).Lock(1000);
+            ctrl.Lock(1000);
 
             // Write failures are not caught here and reach the caller, but the controller is
             // still unlocked first.
@@ -122,7 +122,7 @@ namespace Chip.AD7616.SdpSupport
             finally
             {
                 // Unlock the communication controller.
-                ((IResourceLocker)ctrl).Unlock();
+                ctrl.Unlock();
             }
         }
 
