@@ -191,7 +191,7 @@ namespace DortaTor.IXNEBEX.FilterTool
                 // 3.5 periods put the first image so that its centre lands at 0 Hz. The offset
                 // shifts it by SelectedIndex/16 of 8 x fclk. With fclk = 1 MHz and index 2 that is
                 // 1 MHz, i.e. 1e6/delta bins.
-                int index = (int)((3.5) * filterOutput.Length + (numericEdit_sampleFrequency.Value * 8.0 * ((double)comboBox_filter1CenterFreq.SelectedIndex / 16.0)) / delta);
+                int index = (int)((3.5) * filterOutput.Length + (numericEdit_sampleFrequency.Value * 8.0 * (comboBox_filter1CenterFreq.SelectedIndex / 16.0)) / delta);
                 // Bins before the first image and after the last are -Infinity, so they fall off
                 // the bottom of the dB axis. Each loop below copies one image and stops at the
                 // array end.
@@ -266,7 +266,7 @@ namespace DortaTor.IXNEBEX.FilterTool
                 // Filter 2 spans one quarter as many bins per period as its output rate, so each
                 // sample is written twice to stretch it onto filter 1's df grid. Three such
                 // doubled copies start 3.0 periods in.
-                int index = (int)((3.0) * filterOutput.Length + (((double)numericEdit_sampleFrequency.Value * 8.0) * (((double)comboBox_filter2CenterFreq.SelectedIndex / 16.0))) / df);
+                int index = (int)((3.0) * filterOutput.Length + (((double)numericEdit_sampleFrequency.Value * 8.0) * ((comboBox_filter2CenterFreq.SelectedIndex / 16.0))) / df);
                 for (int i = 0; i < index; i++)
                     spectrum2[i] = double.NegativeInfinity;
 
@@ -334,7 +334,7 @@ namespace DortaTor.IXNEBEX.FilterTool
                 // Filter 3 uses the DAC rate and steps of samplerate/8, and each sample is written
                 // four times. This matches df only when the DAC rate is 8 x data clock, i.e. when
                 // all three stages are on.
-                int index = (int)((2.0) * (filterOutput.Length) + (((double)numericEdit_samplerate.Value) * (((double)comboBox_filter3CenterFreq.SelectedIndex / 8.0))) / df);
+                int index = (int)((2.0) * (filterOutput.Length) + (((double)numericEdit_samplerate.Value) * ((comboBox_filter3CenterFreq.SelectedIndex / 8.0))) / df);
                 for (int i = 0; i < index; i++)
                     spectrum3[i] = double.NegativeInfinity;
 
