@@ -150,7 +150,7 @@ namespace DortaTor.Csa.Hardware
             {
                 // This cast throws InvalidCastException if the real controller is not an
                 // IResourceLocker.
-                return ((IResourceLocker)this.RealController).IsLocked;
+                return RealController.IsLocked;
             }
         }
 

@@ -100,7 +100,7 @@ namespace DortaTor.Csa.Hardware
             {
                 if (parent != null)
                 {
-                    return ((IComponentInfoProvider)parent).Info;
+                    return parent.Info;
                 }
                 return null;
             }
@@ -123,7 +123,7 @@ namespace DortaTor.Csa.Hardware
         {
             get
             {
-                return ((IResourceLocker)RealController).IsLocked;
+                return RealController.IsLocked;
             }
         }
 
@@ -160,7 +160,7 @@ namespace DortaTor.Csa.Hardware
             {
                 if (parent != null)
                 {
-                    return ((IEvalSystemInfoProvider)parent).SystemInfo;
+                    return parent.SystemInfo;
                 }
                 return null;
 
@@ -223,14 +223,14 @@ namespace DortaTor.Csa.Hardware
                 {
                     if (parent != null)
                     {
-                       ((IEvalSystemInfoProvider)parent).SystemInfoChanged -= this.HandleComponentSystemInfoChanged;
+                        parent.SystemInfoChanged -= this.HandleComponentSystemInfoChanged;
                     }
 
                     parent = value;
                     
                     if ( value != null)
                     {
-                       ((IEvalSystemInfoProvider)parent).SystemInfoChanged += this.HandleComponentSystemInfoChanged;
+                        parent.SystemInfoChanged += this.HandleComponentSystemInfoChanged;
                     }
 
                     // Called directly so registration is re-evaluated against the new parent even
@@ -308,7 +308,7 @@ namespace DortaTor.Csa.Hardware
         /// </exception>
         public void Lock(int milliTimeout)
         {
-            ((IResourceLocker)this.RealController).Lock(milliTimeout);
+            RealController.Lock(milliTimeout);
         }
 
         /// <summary>
@@ -316,7 +316,7 @@ namespace DortaTor.Csa.Hardware
         /// </summary>
         public void RefreshSystemInfo()
         {
-            ((IEvalSystemInfoProvider)this.RealController).RefreshSystemInfo();
+            RealController.RefreshSystemInfo();
         }
 
         /// <summary>
@@ -325,7 +325,7 @@ namespace DortaTor.Csa.Hardware
         /// </summary>
         public void Unlock()
         {
-            ((IResourceLocker)this.RealController).Unlock();
+            RealController.Unlock();
         }
 
         /// <summary>
@@ -412,7 +412,7 @@ namespace DortaTor.Csa.Hardware
                 return false;
             }
 
-            return toCheck.SystemComparer.IsMatch(this.SystemInfo, ((IEvalSystemInfoProvider)toCheck).SystemInfo);
+            return toCheck.SystemComparer.IsMatch(this.SystemInfo, toCheck.SystemInfo);
         }
 
         /// <summary>
@@ -585,7 +585,7 @@ namespace DortaTor.Csa.Hardware
             // attaches, so a swap produces two AttachmentStateChanged events.
             if (this.realController != null)
             {
-                ((IEvalSystemInfoProvider)this.realController).SystemInfoChanged -= this.HandleRealSystemInfoChanged;
+                realController.SystemInfoChanged -= this.HandleRealSystemInfoChanged;
                 this.proxyMonitor.RealMonitor = null;
 
                 this.realController = null;
@@ -599,7 +599,7 @@ namespace DortaTor.Csa.Hardware
                 this.storedHardwareId = toSet.HardwareId;
 
                 this.proxyMonitor.RealMonitor = this.realController.Status;
-                ((IEvalSystemInfoProvider)this.realController).SystemInfoChanged += this.HandleRealSystemInfoChanged;
+                realController.SystemInfoChanged += this.HandleRealSystemInfoChanged;
 
                 OnAttachmentStateChanged();
             }

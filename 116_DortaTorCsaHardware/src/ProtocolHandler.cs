@@ -739,7 +739,7 @@ namespace DortaTor.Csa.Hardware
             {
                 // Only messages owned by this instance are removed. Other owners' messages in the
                 // same provider stay.
-                var myMessages = validation.SafeValidationMessages.Where( e => e.Owner == (object)this ).ToList();
+                var myMessages = validation.SafeValidationMessages.Where( e => e.Owner == this).ToList();
                 foreach ( var item in myMessages )
                 {
                     validation.RemoveMessage( item );

@@ -54,7 +54,7 @@ namespace DortaTor.Csa.Hardware.Protocol
                                                       StandardHandlerId handlerId,
                                                       out TResult result)
         {
-            return node.TryExecuteHandler(handlerId, props: null, (IEvalConnector)null, out result);
+            return node.TryExecuteHandler(handlerId, props: null, null, out result);
         }
 
         public static bool TryExecuteHandler<TResult>(this IObjectNode node,
@@ -93,7 +93,7 @@ namespace DortaTor.Csa.Hardware.Protocol
                                             StandardHandlerId handlerId,
                                             out ProtocolHandler handler)
         {
-            return node.TryLookupHandler(handlerId, (IEvalConnector)null, out handler);
+            return node.TryLookupHandler(handlerId, null, out handler);
         }
 
         public static bool TryLookupHandler(this IObjectNode node,
