@@ -107,7 +107,7 @@ namespace Hardware.IIOSupport.Communication
                 }
             }
 
-            get { return (int)(this.currenSlaveAddress); }
+            get { return this.currenSlaveAddress; }
         }
 
         public int TargetSpeed
@@ -128,7 +128,7 @@ namespace Hardware.IIOSupport.Communication
                 this.currentSpeed = value;
             }
 
-            get { return (int)(this.currentSpeed); }
+            get { return this.currentSpeed; }
         }
 
         private IIOChannel ActiveChannel
@@ -149,7 +149,7 @@ namespace Hardware.IIOSupport.Communication
                 this.interfaceName = string.Format("{0}{1}", this.DeviceInfo.Name.ToLower(), value);
             }
 
-            get { return (int)(this.bus); }
+            get { return this.bus; }
         }
 
         public CommunicationProtocol GetInterfaceType()

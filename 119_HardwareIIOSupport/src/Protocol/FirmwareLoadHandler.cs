@@ -94,7 +94,7 @@ namespace Hardware.IIOSupport.Protocol
                     {
                         // Fallback search: first Resources\<carrier>\<filename> under the plugin
                         // directory, then any file with that name anywhere below it.
-                        var pluginDir = ((ContextTransaction)this).Context.GetPluginDir();
+                        var pluginDir = this.Context.GetPluginDir();
                         // The carrier comes from hw_carrier with spaces turned into underscores
                         // and lowercased, for example "Some Board" becomes "some_board".
                         var carrier = this.GetCarrier(true);

@@ -82,14 +82,14 @@ namespace Hardware.IIOSupport.Protocol
             }
 
             // Marks the controller Busy until OnUnlocking sets it back to Ready.
-            this.Controller.Status.UpdateOperationState(ControllerOperationState.Busy, "Running ProtocolHandler on " + this.ControllerUri + ": " + ((ContextTransaction)this).FriendlyName);
+            this.Controller.Status.UpdateOperationState(ControllerOperationState.Busy, "Running ProtocolHandler on " + this.ControllerUri + ": " + this.FriendlyName);
 
 
         }
 
         protected override void OnUnlocking()
         {
-            this.Controller.Status.UpdateOperationState(ControllerOperationState.Ready, "Completed ProtocolHandler Operation on " + this.ControllerUri + ": " + ((ContextTransaction)this).FriendlyName);
+            this.Controller.Status.UpdateOperationState(ControllerOperationState.Ready, "Completed ProtocolHandler Operation on " + this.ControllerUri + ": " + this.FriendlyName);
 
         }
 

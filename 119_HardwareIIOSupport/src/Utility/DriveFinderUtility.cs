@@ -87,7 +87,7 @@ namespace Hardware.IIOSupport.Utility
 
             // The flags are distinct bits, so adding them equals OR-ing them. Only USB devices
             // present now are listed, across all classes.
-            IntPtr devs = SetupDiGetClassDevs(IntPtr.Zero, "USB", IntPtr.Zero, (uint)(DIGCF_ALLCLASSES + DIGCF_PRESENT));
+            IntPtr devs = SetupDiGetClassDevs(IntPtr.Zero, "USB", IntPtr.Zero, DIGCF_ALLCLASSES + DIGCF_PRESENT);
 
             // SetupDiGetClassDevs returns INVALID_HANDLE_VALUE (-1) on failure. The loop is then
             // skipped and the serial text stays empty.

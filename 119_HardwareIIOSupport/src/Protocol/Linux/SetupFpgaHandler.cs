@@ -229,7 +229,7 @@ namespace Hardware.IIOSupport.Protocol.Linux
             LinuxHelpers.WriteRead(SSHClient, $"echo {QuoteForShell(ActiveContext.Name)} > {EmbeddedPaths.ActiveLocation}/hw_mezzanine");
 
             // Update the IIO context
-            ((IEvalSystemInfoProvider)Controller).RefreshSystemInfo();
+            Controller.RefreshSystemInfo();
         }
 
         private bool CheckForDriverDtNode()
