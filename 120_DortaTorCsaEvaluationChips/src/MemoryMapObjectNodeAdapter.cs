@@ -21,7 +21,7 @@ namespace DortaTor.Csa.Evaluation.Chips
             wrappedMemoryMap = memoryMap;
             // The cast assumes the wrapped map also implements IMemoryMapElement; any other map
             // throws InvalidCastException here.
-            SetName(((IMemoryMapElement)memoryMap).Name);
+            SetName(memoryMap.Name);
             AllowsRename = true;
         }
 
@@ -31,7 +31,7 @@ namespace DortaTor.Csa.Evaluation.Chips
         {
             get
             {
-                return ((IMemoryMapElement)wrappedMemoryMap).UniqueId;
+                return wrappedMemoryMap.UniqueId;
             }
         }
 

@@ -226,7 +226,7 @@ namespace DortaTor.Csa.Evaluation.Chips
         {
             base.InitAccessControl(provider);
 
-            ((IAccessControlledResource)MemoryMap).InitAccessControl(provider);
+            MemoryMap.InitAccessControl(provider);
         }
 
         /// <summary>

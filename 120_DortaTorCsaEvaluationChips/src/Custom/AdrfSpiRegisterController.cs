@@ -46,7 +46,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Custom
 		{
 			// Layout is address, data, then parity in bit 0; the data is shifted by one to leave
 			// room for the parity bit.
-			var bigWord = (BigInteger)(reg.Address << (this.PayloadWidth + 1)) | (((IBitElement)reg).Data << 1);
+			var bigWord = (BigInteger)(reg.Address << (this.PayloadWidth + 1)) | (reg.Data << 1);
 			var byteRep = bigWord.ToByteArray();
 			// Bit 0 is set when the ones count is even, so the word always has odd parity.
 			if (byteRep.GetOddParity() == 0) byteRep[0] |= 0x1;

@@ -47,17 +47,17 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
 					values[v] = ReadPaged(pagedReg);
 
 				}
-				else if (dataMap.ContainsKey(((IMemoryMapElement)reg).UniqueId))
+				else if (dataMap.ContainsKey(reg.UniqueId))
 				{ 
 					// Non paged registers
-					IRegister register = dataMap[((IMemoryMapElement)reg).UniqueId];
-					values[v] = ((IBitElement)register).Data;
+					IRegister register = dataMap[reg.UniqueId];
+					values[v] = register.Data;
 				}
 
 				else
 				{
 					// If we haven't previously written to the value, initialize it to the value of the register defined in the memory map.
-					values[v] = ((IBitElement)reg).GetData(DeviceDataLevel.Standard);
+					values[v] = reg.GetData(DeviceDataLevel.Standard);
 				}
 
 				v++;
@@ -79,28 +79,28 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
 					WritePaged(pagedReg);
 					
 				}
-				else if (dataMap.ContainsKey(((IMemoryMapElement)reg).UniqueId))
+				else if (dataMap.ContainsKey(reg.UniqueId))
 				{
 					// Non paged registers
 
 					// If we have a local copy of this register's value, update it
-					IBitOperationTarget opTarget = (IBitOperationTarget)(dataMap[((IMemoryMapElement)reg).UniqueId]);
+					IBitOperationTarget opTarget = dataMap[reg.UniqueId];
 					// Applies the incoming register's last operation to the stored copy, so the
 					// stored value follows the same bit operation as the original write.
-					opTarget.SetData(((IBitOperationTarget)reg).LastOperation, ((IBitElement)reg).Data);
+					opTarget.SetData(reg.LastOperation, reg.Data);
 				}
 				else if (reg is MockRegister ) // If we don't, and it was already a mock register, store the copy locally.
 				{
 					// The caller's own instance is stored, so later changes to that object also
 					// change what this mock reads back.
-					dataMap.Add(((IMemoryMapElement)reg).UniqueId, reg);
+					dataMap.Add(reg.UniqueId, reg);
 				}
 				else // Otherwise we need to create a new mock register, initialize its value to the processed one and store it for later.
 				{
 					// A copy is stored so later changes to the caller's register do not alter the
 					// simulated device value.
 					var mockReg = MockRegister.ConstructMockCopy(reg);
-					mockReg.SetData(((IBitOperationTarget)reg).LastOperation, ((IBitElement)reg).Data);
+					mockReg.SetData(reg.LastOperation, reg.Data);
 
 					dataMap.Add(mockReg.UniqueId, mockReg);
 				}
@@ -159,7 +159,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
 			else
 			{				
 				// If we haven't previously written to the value, initialize it to the value of the register defined in the memory map.
-				return ((IBitElement)paged).GetData(DeviceDataLevel.Standard);
+				return paged.GetData(DeviceDataLevel.Standard);
 			}
 		
 		}
@@ -171,7 +171,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
 			{
 			
 				// If we have a local copy of this register's value, update it
-				((IPagedRegister)(dataMap[paged.UniqueId])).SetData(paged.PageGroup.ActivePageIndex, ((IBitElement)paged).Data);
+				((IPagedRegister)(dataMap[paged.UniqueId])).SetData(paged.PageGroup.ActivePageIndex, paged.Data);
 				
 			}
 			else if (paged is MockPagedRegister ) // If we don't, and it was already a mock register, store the copy locally.
@@ -181,7 +181,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
 			else // Otherwise we need to create a new mock register, initialize its value to the processed one and store it for later.
 			{
 				var mockPaged = MockPagedRegister.ConstructMockCopy(paged);
-				mockPaged.SetData(paged.PageGroup.ActivePageIndex, ((IBitElement)paged).Data);
+				mockPaged.SetData(paged.PageGroup.ActivePageIndex, paged.Data);
 			
 				dataMap.Add(mockPaged.UniqueId, mockPaged);
 			}
