@@ -479,7 +479,7 @@ namespace DortaTor.IPMI
                     // Manufacturer fields are written with type bits 00, which the reader accepts
                     // as ASCII. The length counts the extra index byte.
                     data.Add(new ByteAndComment((byte)(_PCBRev.Length + 1), "Manufacturer-Specific Field type/length byte"));
-                    data.Add(new ByteAndComment((byte)(0), "PCB Revision"));
+                    data.Add(new ByteAndComment(0, "PCB Revision"));
                     bytes = Encoding.ASCII.GetBytes(this._PCBRev);
                     for (int i = 0; i < this._PCBRev.Length; i++)
                     {
@@ -490,7 +490,7 @@ namespace DortaTor.IPMI
                 if (_InternalPCBname != "")
                 {
                     data.Add(new ByteAndComment((byte)(_InternalPCBname.Length + 1), "Manufacturer-Specific Field type/length byte"));
-                    data.Add(new ByteAndComment((byte)(1), "Internal PCB Name"));
+                    data.Add(new ByteAndComment(1, "Internal PCB Name"));
                     bytes = Encoding.ASCII.GetBytes(this._InternalPCBname);
                     for (int i = 0; i < this._InternalPCBname.Length; i++)
                     {

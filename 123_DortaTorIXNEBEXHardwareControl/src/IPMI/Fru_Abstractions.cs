@@ -204,7 +204,7 @@ namespace DortaTor.IPMI
                             // For type 250, payload bytes 0 to 2 are a 24-bit little-endian
                             // manufacturer ID, and the upper nibble of the next byte selects the
                             // subtype. Any other ID or subtype is rejected rather than skipped.
-                            int man_num = ((int)newmrdata[5]) + (((int)newmrdata[6]) << 8) + (((int)newmrdata[7]) << 16);
+                            int man_num = newmrdata[5] + (newmrdata[6] << 8) + (newmrdata[7] << 16);
                             if (man_num == 0x12A2)
                             {
                                 int subtype = newmrdata[8] >> 4;
@@ -714,7 +714,7 @@ namespace DortaTor.IPMI
         
                 int index = 0;
                 data[index++] = new ByteAndComment((byte)(_FormatVerisonNumber & 0xf), "Chassis Info Area Format Version [7:4] reserved, [3:0] format version number");
-                data[index++] = new ByteAndComment((byte)((int)_Length / 8), "Chassis Info Area Length (in multiples of 8 bytes)");
+                data[index++] = new ByteAndComment((byte)(_Length / 8), "Chassis Info Area Length (in multiples of 8 bytes)");
                 data[index++] = new ByteAndComment((byte)_ChassisType, "Chassis Type (enumeration)");
                 // The type/length byte 0xC0 plus a count marks 8-bit ASCII with that count in the
                 // low 6 bits. The count here is the string length plus 1, while only Length bytes

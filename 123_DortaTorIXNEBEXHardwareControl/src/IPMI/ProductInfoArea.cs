@@ -174,7 +174,7 @@ namespace DortaTor.IPMI
                 data.Add(new ByteAndComment((byte)(_Length / 8), "Product Area Length (in multiples of 8 bytes)"));
 
                 // This writes 0, which the board-area reader also takes to mean English.
-                data.Add(new ByteAndComment((byte)(0), "Language Code (English)"));
+                data.Add(new ByteAndComment(0, "Language Code (English)"));
 
                 // Each field is written as ASCII type 3. A string over 63 characters spills into
                 // the type bits.
