@@ -58,7 +58,7 @@ namespace DortaTor.Csa.Evaluation.Capture
         {
             // Works on a clone so the base meta information is left unchanged before JESD204B keys
             // are layered on.
-            DataMetaInformation layered = (DataMetaInformation)((ICloneable)base.GenerateMetaInfo()).Clone();
+            DataMetaInformation layered = (DataMetaInformation)base.GenerateMetaInfo().Clone();
             decimal sampleFrequencyHz = ActiveCaptureSettings.SampleFrequencyHz;
             layered["L"] = this.Jesd204BSettings.L;
             layered["M"] = this.Jesd204BSettings.M;

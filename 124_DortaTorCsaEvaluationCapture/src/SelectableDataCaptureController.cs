@@ -126,7 +126,7 @@ namespace DortaTor.Csa.Evaluation.Capture
                 currentController.AccessChanged -= HandleAccessChanged;
             }
 
-            var control = (string)(object)selector.Data;
+            var control = (string)selector.Data;
             if (control == ContextParameter.DefaultValue)
             {
                 return;
