@@ -111,10 +111,10 @@ namespace DortaTor.Csa.Analysis
 			double[] integralMultiples = new double[maxMultiplier * 2];
 
 			for (int negCounter = 1; negCounter <= maxMultiplier; negCounter++)
-				integralMultiples[maxMultiplier - negCounter] = -1.0 * (double)negCounter * value;
+				integralMultiples[maxMultiplier - negCounter] = -1.0 * negCounter * value;
 
 			for (int posCounter = 1; posCounter <= maxMultiplier; posCounter++)
-				integralMultiples[maxMultiplier + posCounter - 1] = 1.0 * (double)posCounter * value;
+				integralMultiples[maxMultiplier + posCounter - 1] = 1.0 * posCounter * value;
 
 			return integralMultiples;
 		}

@@ -142,7 +142,7 @@ namespace DortaTor.Csa.Analysis
             noiseCalc = CalculateNoiseCalc(fftData, start_bin, end_bin, bgAll);
             // Noise per hertz is average bin noise times N divided by fs, which is the bin width
             // in hertz. For example, N = 1024 and fs = 1 MHz give a bin width of about 977 Hz.
-            fbn_bw = (this.avgBinNoise * (double)fftData.Length) / fs;
+            fbn_bw = (this.avgBinNoise * fftData.Length) / fs;
             i = 0;
             // CalculateRefPower sets the Normal bands' power, so it must run before
             // CalculatePower. CalculatePower skips Normal bands and relies on them already holding
