@@ -246,7 +246,7 @@ namespace DortaTor.Csa.App.Wpf.ViewModels
             // The position is passed as the enum member's name, not as the enum value.
             showHelpViewTab.Position = Enum.GetName(typeof(TabDockPosition), TabDockPosition.Middle);
 
-            ((ICommand)showHelpViewTab.Command).Execute(null);
+            showHelpViewTab.Command.Execute(null);
             showHelpViewTab.TryThrow();
         }
 
@@ -258,7 +258,7 @@ namespace DortaTor.Csa.App.Wpf.ViewModels
             // middle.
             showDataSetComparisonTab.Position = Enum.GetName(typeof(TabDockPosition), TabDockPosition.ClosableRight);
 
-            ((ICommand)showDataSetComparisonTab.Command).Execute(null);
+            showDataSetComparisonTab.Command.Execute(null);
             showDataSetComparisonTab.TryThrow();
         }
 
