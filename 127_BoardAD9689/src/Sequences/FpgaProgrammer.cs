@@ -45,7 +45,7 @@ namespace Board.AD9689.Sequences
                 IFpgaImageLoadHandler fpgaLoader = (IFpgaImageLoadHandler)(object)handler;
 
                 // Reset the controller
-                if (!board.TryExecuteHandler(StandardHandlerId.ControllerReset, "ForceReload=False", (IEvalConnector)null, out reloadResult))
+                if (!board.TryExecuteHandler(StandardHandlerId.ControllerReset, "ForceReload=False", null, out reloadResult))
                 {
                     // The controller reset has to succeed first, because its result decides
                     // whether the image is forcibly reloaded.
