@@ -282,7 +282,7 @@ namespace ADC.Controllers
             
             //Hook up the clock div chip params here
 
-            (StandardCaptureChipEx.Instance as AD9695CaptureChip).LinkClockParams(clockInParameter.Parameter as IDeviceParameter<decimal>, clockDividerParameter.Parameter as IDeviceParameter<int>);
+            (StandardCaptureChipEx.Instance as AD9695CaptureChip).LinkClockParams(clockInParameter.Parameter, clockDividerParameter.Parameter);
         }
 
         private void JesdMCfgChange()
@@ -509,7 +509,7 @@ namespace ADC.Controllers
                 //go back and edit the value restrictions for this parameter
                 (jtxLParameter.Validator as EnumerationValidationViewModel<Int32>).ValueChoicesFilter =
                     (element =>
-                        jtxNprimeParameter.ParameterValue == 11 || !((int)element.Value == 2));
+                        jtxNprimeParameter.ParameterValue == 11 || !(element.Value == 2));
 
                 // Stored M, L and N' are one less than their true values, so each has 1 added
                 // before the line-rate calculation.

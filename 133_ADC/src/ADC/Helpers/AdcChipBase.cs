@@ -350,7 +350,7 @@ namespace ADC.Helpers
                     }));
 
             var laneLineRate = CreateVirtualParameterRange<decimal>("LaneLineRate", "LaneLineRate", ChipProperties.InitLaneRate, ChipProperties.MinLaneRate, ChipProperties.MaxLaneRate, ChipProperties.IncrementLaneRate);
-            var refclock = CreateVirtualParameter<decimal>("RefClock", "RefClock", (decimal)0);
+            var refclock = CreateVirtualParameter<decimal>("RefClock", "RefClock", 0);
 
             var prmJesdValidation = CreateVirtualParameterEnum<string>("Jesd_params_valid", "Jesd_params_valid", "Valid",
                 new[]

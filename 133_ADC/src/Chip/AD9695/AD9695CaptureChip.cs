@@ -238,7 +238,7 @@ namespace Chip.AD9695
         {
             // This expects at least one analysis node that has an analysis-settings child. If
             // either is missing, First() throws.
-            var fftSettings = ((IAnalysisNode)Children.OfType<IAnalysisNode>().First()).Children.OfType<IAnalysisSettingsSubDevice>().First();
+            var fftSettings = Children.OfType<IAnalysisNode>().First().Children.OfType<IAnalysisSettingsSubDevice>().First();
 
             var allParameters = fftSettings.Parameters.GroupBy(p => p.Name);
 
@@ -276,9 +276,9 @@ namespace Chip.AD9695
             this.CreateForwardBinding<byte, int>(captureParams["np"], Parameters[$@"jtx_np_cfg"], (val) => (byte)val);
             // A value of 1 maps to true, and any other value maps to false.
             this.CreateForwardBinding<bool, int>(captureParams["scr"], Parameters[$@"jtx_scr_cfg"], (val) => (val == 1) ? Convert.ToBoolean(1) : Convert.ToBoolean(0));
-            this.CreateForwardBinding<byte, byte>(captureParams["k"], Parameters[$@"jtx_k_cfg"], (val) => (byte)val);
+            this.CreateForwardBinding<byte, byte>(captureParams["k"], Parameters[$@"jtx_k_cfg"], (val) => val);
             this.CreateForwardBinding<decimal>(captureParams["lanelinerate"], Parameters[$@"{StandardCaptureChipEx.VirtualParameterPrefix}LaneLineRate"]);
-            this.CreateForwardBinding<byte, byte>(captureParams["s"], Parameters[$@"jtx_s_cfg"], (val) => (byte)val);
+            this.CreateForwardBinding<byte, byte>(captureParams["s"], Parameters[$@"jtx_s_cfg"], (val) => val);
             this.CreateForwardBinding<byte, int>(captureParams["n"], Parameters[$@"jtx_n_cfg"], (val) => (byte)val);
         }
 

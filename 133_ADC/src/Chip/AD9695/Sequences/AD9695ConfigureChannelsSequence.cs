@@ -47,7 +47,7 @@ namespace Chip.AD9695.Sequences
                 var appMode = captureDevice.Parameters["chip_app_mode"] as DortaTor.Csa.Evaluation.Devices.Parameters.IDeviceParameter<int>;
 
                 captureDevice.AssertNotNull("Context", "The context must be an IDataCaptureDevice");
-                var jesdSettings = captureDevice.ChildDevices.OfType<IJesd204BDevice>().First().JESD204BSettings as StandardJesd204BParameters;
+                var jesdSettings = captureDevice.ChildDevices.OfType<IJesd204BDevice>().First().JESD204BSettings;
                 var hdlJesdDevice = captureDevice.ChildDevices.OfType<IJesd204BDevice>().First();
                 var ddcComplexModes = Enumerable.Range(0, 4).Select(n => ((DortaTor.Csa.Evaluation.Devices.Parameters.IDeviceParameter<int>)captureDevice.Parameters[$"ddc_{n}_c2r_en"]).Data);
 
