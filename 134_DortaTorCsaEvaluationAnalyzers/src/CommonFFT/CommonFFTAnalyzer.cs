@@ -553,8 +553,8 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
                 var frequency = SpurVariableEvaluator.EvaluateFrequency(analysis.Spurs, item.Freq);
                 // The evaluated frequency is folded into the analysed band before the spur is
                 // built, so that a frequency above Nyquist still maps to a real bin.
-                frequency = ((IFFTAnalysisWrapper)analysis).Alias(frequency);
-                var spur = new Spur((IFFTAnalysisWrapper)analysis, frequency, item.Name, SpurTypes.None);
+                frequency = analysis.Alias(frequency);
+                var spur = new Spur(analysis, frequency, item.Name, SpurTypes.None);
 
                 yield return spur;
             }
