@@ -131,7 +131,7 @@ namespace Chip.AD6684
             base.OnParentChanged(e);
             // The info is read through a cast to IComponentInfoProvider, so a parent that is not
             // one throws here; a non-board info leaves the limits unchanged.
-            this.boardInfo = this.Parent == null ? null : ((IComponentInfoProvider)this.Parent).Info as BoardInfo;
+            this.boardInfo = this.Parent == null ? null : Parent.Info as BoardInfo;
             if (this.boardInfo != null)
             {
                 decimal newMaxRate = 1250000000m;
@@ -191,7 +191,7 @@ namespace Chip.AD6684
                 // Seeds the clock input from the defaults: Fs 500 MHz with buffer 1 (divide by 2)
                 // gives 1 GHz.
                 var clkDivValue = this.fsParameter.Data * (clkDivBuffer.Data + 1);
-                var clk = this.InternalParameters.Add(new VirtualParameter<decimal>("Clock Input", "ClockInput", clkDivValue)) as VirtualParameter<decimal>;
+                var clk = this.InternalParameters.Add(new VirtualParameter<decimal>("Clock Input", "ClockInput", clkDivValue));
                 // Fs is the target here: it is derived as clock input / (buffer + 1), so editing
                 // Fs directly is overwritten the next time the clock or divider changes.
                 this.InternalParameterBindings.CreateBinding(this.fsParameter, new IDeviceParameter[] { clk, clkDivBuffer }, new ActionConverter((source, target) =>
@@ -396,7 +396,7 @@ namespace Chip.AD6684
         private void CreateNcoFrequencyParameters()
         {
             // 2^48 fits exactly in a double, so the cast to decimal loses nothing.
-            var ftwScale = (decimal)Math.Pow(2, (int)48);
+            var ftwScale = (decimal)Math.Pow(2, 48);
 
             // All Virtual parameter frequency values are always synce with Freq values in hardware.
             for (int ddcNum = 0; ddcNum < ddcCount; ddcNum++)
@@ -454,7 +454,7 @@ namespace Chip.AD6684
             for (int ddcNum = 0; ddcNum < ddcCount; ddcNum++)
             {
                 string name = string.Format(CultureInfo.InvariantCulture, DdcPowerdownNameMask, ddcNum);
-                var powerdownPara = this.InternalParameters.Add(new VirtualParameter<bool>(name, name, false)) as VirtualParameter<bool>;
+                var powerdownPara = this.InternalParameters.Add(new VirtualParameter<bool>(name, name, false));
 
                 ActionConverter pdownConverter;
                 switch (ddcNum)

@@ -61,13 +61,13 @@ namespace Chip.AD6684
                 //set the trm_ibias_1p8_bufp_0 / trm_ibias_1p8_bufp_1 registers
                 foreach (var param in wizardEnables.OfType<DeviceParameterViewModel<int>>())
                 {
-                    ((chip.Parameters.FirstOrDefault(p => p.UniqueId == param.Parameter.Name)) as IDeviceParameter<int>).Data = (int)param.Parameter.Data;
+                    ((chip.Parameters.FirstOrDefault(p => p.UniqueId == param.Parameter.Name)) as IDeviceParameter<int>).Data = param.Parameter.Data;
                 }
 
                 //set the trm_vref_1p8_0_page_0.. to trm_vref_1p8_0_page_3 and trm_vref_1p8_1_page_0.. to trm_vref_1p8_1_page_3 registers
                 foreach (var param in wizardVrefs.OfType<DeviceParameterViewModel<int>>())
                 {
-                    (chip.Parameters.FirstOrDefault(p => p.UniqueId == Regex.Replace(param.Parameter.Name, @"_page_\d$", string.Empty)) as IPagedDeviceParameter<int>).TrySetData(int.Parse(Regex.Match(param.Parameter.Name, @"page_(\d)").Groups[1].ToString()), (int)param.Parameter.Data, out ValidationResult vlr);
+                    (chip.Parameters.FirstOrDefault(p => p.UniqueId == Regex.Replace(param.Parameter.Name, @"_page_\d$", string.Empty)) as IPagedDeviceParameter<int>).TrySetData(int.Parse(Regex.Match(param.Parameter.Name, @"page_(\d)").Groups[1].ToString()), param.Parameter.Data, out ValidationResult vlr);
                 }
                 // This runs once per pair, so the whole settings sequence executes twice.
                 RunSequence("ApplySettings", chip);
