@@ -227,7 +227,7 @@ namespace DortaTor.Csa.Hardware.UI
                     {
                         // TaskCanceledException is thrown when the dispatcher shuts down before
                         // the queued unbind runs. That failure is only traced.
-                        this.listener.Dispatcher.Invoke((Action)this.UnBind);
+                        this.listener.Dispatcher.Invoke(UnBind);
                     }
                     catch (TaskCanceledException ex)
                     {

@@ -93,7 +93,7 @@ namespace DortaTor.Csa.Hardware.UI.Extensions
         {
             // Keeps the subsystem when any of its controller components has the category. With
             // null input the result is null.
-            if (result != null && !((ObjectNode<IObjectNode, IEvalComponent>)result).Children.OfType<IControllerComponent>().
+            if (result != null && !result.Children.OfType<IControllerComponent>().
                                     Where(cbb => cbb.Controller.AttachmentCategory == category).Any())
             {
                 result = null;

@@ -74,10 +74,10 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
                 {
                     base.Controller = value;
 
-                    this.evalBoards = ((IEvalSystemInfoProvider)value)
+                    this.evalBoards = value
                         .SystemInfo.Components.Where(cmp =>
-                            ((IComponentInfoProvider)cmp).Info.ComponentId != value.ControllerComponentInfo.ComponentId)
-                        .Select(cmp => ((IComponentInfoProvider)cmp).Info.ComponentId)
+                            cmp.Info.ComponentId != value.ControllerComponentInfo.ComponentId)
+                        .Select(cmp => cmp.Info.ComponentId)
                         .ToArray();
                 }
             }
@@ -118,7 +118,7 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
                 this.result = SystemManager.System.Children.FirstOrDefault(s =>
                     s.Components.OfType<IControllerComponent>().Any(c =>
                         c.Controller.HardwareId.EqualsOrdinal(controller.HardwareId, true))
-                    && controller.SystemComparer.IsMatch(s, ((IEvalSystemInfoProvider)controller).SystemInfo));
+                    && controller.SystemComparer.IsMatch(s, controller.SystemInfo));
 
                 if (this.result != null)
                 {
@@ -126,7 +126,7 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
                 }
 
                 // No match, so a new subsystem is built from the controller's system info.
-                this.result = this.SystemManager.System.CreateSubsystem(((IEvalSystemInfoProvider)controller).SystemInfo);
+                this.result = this.SystemManager.System.CreateSubsystem(controller.SystemInfo);
 
                 // Picks the acquirer of the first controller component of the same component id
                 // that is not yet acquired.
@@ -192,10 +192,10 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
 
             foreach (IController ctrl in this.ControllerManager.ControllerList)
             {
-                var components = ((IEvalSystemInfoProvider)ctrl)
+                var components = ctrl
                     .SystemInfo.Components
-                    .Where(c => ((IComponentInfoProvider)c).Info.ComponentId != ctrl.ControllerComponentInfo.ComponentId)
-                    .Select(c => ((IComponentInfoProvider)c).Info.ComponentId)
+                    .Where(c => c.Info.ComponentId != ctrl.ControllerComponentInfo.ComponentId)
+                    .Select(c => c.Info.ComponentId)
                     .OrderBy(s => s, StringComparer.InvariantCultureIgnoreCase);
 
                 if (!components.SequenceEqual(boardEnum, StringComparer.InvariantCultureIgnoreCase))
@@ -237,8 +237,8 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
                                     ctrl.AttachmentCategory != ControllerAttachmentCategory.Virtual
                                     && !acquirer.IsControllerAcquired(ctrl)
                                     && acquired.SystemComparer.IsMatch(
-                                        ((IEvalSystemInfoProvider)acquired).SystemInfo,
-                                        ((IEvalSystemInfoProvider)ctrl).SystemInfo));
+                                        acquired.SystemInfo,
+                                        ctrl.SystemInfo));
                         }
                         catch (InvalidOperationException)
                         {

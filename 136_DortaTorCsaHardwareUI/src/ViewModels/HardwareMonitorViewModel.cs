@@ -289,7 +289,7 @@ namespace DortaTor.Csa.Hardware.UI.ViewModels
             }
 
             // Opens the dialog only when an undismissed error is shown; otherwise leaves it null.
-            ErrorsShown = errors.Any(e => !e.Dismissed) ? true : (bool?)null;
+            ErrorsShown = errors.Any(e => !e.Dismissed) ? true : null;
 
             lock (lockobject)
             {

@@ -25,7 +25,7 @@ namespace DortaTor.Csa.Hardware.UI.Views
         /// after construction.
         /// </summary>
         private readonly AttachedHardwareViewModel viewmodel;
-        private static readonly RoutedUICommand SearchCommand = (RoutedUICommand)RadGridViewCommands.SearchByText;
+        private static readonly RoutedUICommand SearchCommand = RadGridViewCommands.SearchByText;
 
         public AttachedHardwareView(AttachedHardwareViewModel viewmodel)
         {
