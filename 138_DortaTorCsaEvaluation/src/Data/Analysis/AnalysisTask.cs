@@ -238,7 +238,7 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis
                         Context.FastReconfigureAnalyzer(AnalysisId, multiAnalyzer);
                     }
 
-                    settings = (multiAnalyzer as ISampleAnalyzer).Settings as AnalysisSettingsBase;
+                    settings = multiAnalyzer.Settings as AnalysisSettingsBase;
                     // Inputs are the first dependency series of each allowed source, falling back
                     // to "RawSamples", ordered by the first history entry's SourceId; inputs
                     // without one go last.
