@@ -199,7 +199,7 @@ namespace Support.IIO.Boards
         public bool HandleSystemConfigFoundInContext()
         {
             Transaction getContextInformation =
-              (this.LookupHandler(SupportedIIOHandlers.GetIIOContext) as Transaction);
+              this.LookupHandler(SupportedIIOHandlers.GetIIOContext);
             TransactionManager.ExecuteTransaction(getContextInformation);
             // Any transaction error is rethrown here, before the result is read, so the null check
             // below only covers a missing result.

@@ -746,7 +746,7 @@ namespace Support.IIO.Chips
             {
                 var enabledParameters = this.vectorSelectorLookup.Keys.Select(ch => this.Parameters.FindVirtualParameter<bool>($"ch{ch.ChannelId}-isenabled", false));
 
-                var bindingParams = Enumerable.Append(enabledParameters, (IDeviceParameter)samplefreqParameter);
+                var bindingParams = Enumerable.Append(enabledParameters, samplefreqParameter);
 
                 // The parameters are both sources and targets, so toggling a channel enable or
                 // changing sampling_frequency re-applies the Data Rate override.

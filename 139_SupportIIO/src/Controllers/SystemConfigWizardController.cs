@@ -65,7 +65,7 @@ namespace Support.IIO.Controllers
             Thread.Sleep(1500);
             // Rebuilds the board's system config from a freshly read context, so reconfigChip's
             // ContextInformation is current before it is copied to the capture chips below.
-            RefreshSystemConfigChip((TinyiiodBoard)board);
+            RefreshSystemConfigChip(board);
 
             // Runs after the refresh so the chip reacts to the new system state rather than the
             // old one.
@@ -112,7 +112,7 @@ namespace Support.IIO.Controllers
             // Each parameter change reloads the device tree, and the base wizard is then
             // re-initialised so the steps reflect it; this override's Initialize is not called
             // here.
-            RefreshSystemConfigChip((TinyiiodBoard)board);
+            RefreshSystemConfigChip(board);
             base.Initialize(WizardViewModel);
         }
 

@@ -71,11 +71,11 @@ namespace Support.IIO.Sequences
                 {
                     // Cloned so the conversion and storage below do not alter the selector's own
                     // data.
-                    data = (ISampleData)(data as ISampleData).Clone();
+                    data = (ISampleData)data.Clone();
 
                     IComplexSampleData csd = data as IComplexSampleData;
 
-                    DataMetaInformation dmi = new DataMetaInformation((data as ISampleData).DataHistory.FirstOrDefault());
+                    DataMetaInformation dmi = new DataMetaInformation(data.DataHistory.FirstOrDefault());
                     dmi.SourceId = i;
                     dmi.SourcePath = p.Name;
 
