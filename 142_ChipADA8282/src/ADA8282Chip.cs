@@ -55,23 +55,23 @@ namespace Chip.ADA8282
 			// the validator.
 			bindingSupport.CreateBinding(pga_gain0, virtual_parameter_pga_db_gain0, new ActionConverter(
 				(provider, consumer) => pga_gain0.Data = (byte)virtual_parameter_pga_db_gain0.Data,
-				(provider, consumer) => virtual_parameter_pga_db_gain0.Data = (int)pga_gain0.Data
-			));
+				(provider, consumer) => virtual_parameter_pga_db_gain0.Data = pga_gain0.Data
+            ));
 			
 			bindingSupport.CreateBinding(pga_gain1, virtual_parameter_pga_db_gain1, new ActionConverter(
 				(provider, consumer) => pga_gain1.Data = (byte)virtual_parameter_pga_db_gain1.Data,
-				(provider, consumer) => virtual_parameter_pga_db_gain1.Data = (int)pga_gain1.Data
-			));
+				(provider, consumer) => virtual_parameter_pga_db_gain1.Data = pga_gain1.Data
+            ));
 			
 			bindingSupport.CreateBinding(pga_gain2, virtual_parameter_pga_db_gain2, new ActionConverter(
 				(provider, consumer) => pga_gain2.Data = (byte)virtual_parameter_pga_db_gain2.Data,
-				(provider, consumer) => virtual_parameter_pga_db_gain2.Data = (int)pga_gain2.Data
-			));
+				(provider, consumer) => virtual_parameter_pga_db_gain2.Data = pga_gain2.Data
+            ));
 			
 			bindingSupport.CreateBinding(pga_gain3, virtual_parameter_pga_db_gain3, new ActionConverter(
 				(provider, consumer) => pga_gain3.Data = (byte)virtual_parameter_pga_db_gain3.Data,
-				(provider, consumer) => virtual_parameter_pga_db_gain3.Data = (int)pga_gain3.Data
-			));
+				(provider, consumer) => virtual_parameter_pga_db_gain3.Data = pga_gain3.Data
+            ));
 		}
 		
         /// <summary>
