@@ -94,7 +94,7 @@ namespace DortaTor.Csa.VectorGenerator.UI.ViewModels
                 this.Validation.ClearErrors(this);
 
                 this.addVectorTransaction.VectorExtensionId = this.vectorInfo.ComponentId;
-                (this.addVectorTransaction.Command as System.Windows.Input.ICommand).Execute(null);
+                addVectorTransaction.Command.Execute(null);
 
                 // HasException is read straight after Execute, so it is taken as the outcome of
                 // this run.

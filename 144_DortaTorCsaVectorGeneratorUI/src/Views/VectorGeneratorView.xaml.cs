@@ -249,7 +249,7 @@ namespace DortaTor.Csa.VectorGenerator.UI.Views
         {
             // Usage is logged before the view model is torn down, and the field is cleared
             // afterwards.
-            UsageLogger.LogUsage((IUsageMetric)this.metric);
+            UsageLogger.LogUsage(metric);
             this.metric = null;
             Dispose(true);
             GC.SuppressFinalize(this);
