@@ -278,7 +278,7 @@ namespace DortaTor.Csa.DeviceApiSupport
             {
                 // Searches the board's sibling devices and uses the first one that defines a
                 // create-new-script sequence.
-                foreach (var device in ((IObjectNode)platformController.Parent).GetSubNodesOfType<IDevice>())
+                foreach (var device in platformController.Parent.GetSubNodesOfType<IDevice>())
                 {
                     if (device.Sequences.TryGetSequence(DeviceSequenceId.CreateNewScript, out sequence))
                     {
