@@ -121,7 +121,7 @@ namespace Board.CsaControllers.Views
         private void ResolveHandlers()
         {
             // Null if the node has no output connector; that null is passed to every SPI lookup.
-            IEvalConnector con0 = ((IEvalComponent)this.objectNode).Connectors.FirstOrDefault(c => c.Direction == ConnectorDirection.Source);
+            IEvalConnector con0 = objectNode.Connectors.FirstOrDefault(c => c.Direction == ConnectorDirection.Source);
             this.ObjectNode.TryLookupHandler(StandardHandlerId.FirmwareLoad, out firmwareLoader);
             if (this.ObjectNode.TryLookupHandler(StandardHandlerId.SpiWrite, con0, out this.spiWriter))
             {
