@@ -330,9 +330,9 @@ namespace Board.AD9680
             if (ddcNumber == 0)
                 chipIOnlyParameter.ParameterValue = ddcNumber == 0 && (jesdM == 1) ? 1 : 0;
             
-            decimal jesdFparam = (decimal)Math.Pow(2, (int)jtxQuickCfgLparameter.ParameterValue);
+            decimal jesdFparam = (decimal)Math.Pow(2, jtxQuickCfgLparameter.ParameterValue);
             // An N' code of 7 selects 8 bits per sample; any other code gives 16.
-            decimal jesdS20 = (int)jtxNprimeParameter.ParameterValue == 7 ? 8 : 16;
+            decimal jesdS20 = jtxNprimeParameter.ParameterValue == 7 ? 8 : 16;
             // Lane rate is M times S20 times 1.25 times Fout, divided by the lane factor 2^L.
             // Example: M=2, S20=16, Fout=500e6 and L code 1 give 2*16*1.25*500e6/2 = 10e9.
             laneLineRateParameter.ParameterValue = (jesdM * jesdS20) * 1.25M * foutParameter.ParameterValue / jesdFparam;

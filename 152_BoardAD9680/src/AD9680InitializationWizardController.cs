@@ -195,7 +195,7 @@ namespace Board.AD9680
             fadcParameter.ParameterValue = (clockInParameter.ParameterValue / clockDivider);
 
             // calculate output data rate
-            decimal dataRateDivisor = (decimal)Math.Pow(2, (double)chipDecimationParameter.ParameterValue);
+            decimal dataRateDivisor = (decimal)Math.Pow(2, chipDecimationParameter.ParameterValue);
             // Fout = Fs / 2^chip_dec_ratio. For example, 1500 MHz with ratio 2 gives 375 MHz.
             foutParameter.ParameterValue = fadcParameter.ParameterValue / dataRateDivisor;
 
@@ -278,7 +278,7 @@ namespace Board.AD9680
             }
 
             // LaneRate
-            var encoderRate = (decimal)Math.Pow(2, (double)jtxQuickCfgLparameter.ParameterValue);
+            var encoderRate = (decimal)Math.Pow(2, jtxQuickCfgLparameter.ParameterValue);
             // An np_cfg of 7 gives N' = 8, and any other value gives 16.
             var nPrime = (jtxNprimeParameter.ParameterValue == 7) ? 8 : 16;
             // Lane rate = converters × N' × 1.25 × Fout / 2^L code, where the 1.25 factor is the

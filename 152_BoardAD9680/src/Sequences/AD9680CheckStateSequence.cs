@@ -35,10 +35,10 @@ namespace Board.AD9680.Sequences
             // the image this board needs.
             FpgaProgrammer.Program(board);
 
-            board.TryExecuteHandler((StandardHandlerId) StandardHandlerId.HardwareDetection, out isFpgaPresent);
+            board.TryExecuteHandler(StandardHandlerId.HardwareDetection, out isFpgaPresent);
             // If no image-check handler exists, the expected-image flag stays false and the check
             // below always throws.
-            if (board.TryLookupHandler((StandardHandlerId) StandardHandlerId.FpgaImageCheck, out ProtocolHandler fpgaImageCheckHandler))
+            if (board.TryLookupHandler(StandardHandlerId.FpgaImageCheck, out ProtocolHandler fpgaImageCheckHandler))
             {
                 fpgaImageCheckHandler.TryConfigure<IFpgaImageCheckHandler>(fc => fc.ChipComponentId = "Chip.AD9680.AD9680FpgaChip");
                 TransactionManager.ExecuteTransaction(fpgaImageCheckHandler);

@@ -19,12 +19,12 @@ namespace Board.AD9680.Sequences
             // Must be a real board first: the reset query decides whether the image load is
             // forced.
             bool wasReloaded = false;
-            var ret = Context.TryLookupHandler((StandardHandlerId) StandardHandlerId.FpgaLoad, out ProtocolHandler fpgaLookupHandler);
+            var ret = Context.TryLookupHandler(StandardHandlerId.FpgaLoad, out ProtocolHandler fpgaLookupHandler);
             if (ret)
             {
                 // The reset handler reports through its out value whether the controller reloaded;
                 // that value becomes the loader's force flag.
-                if (!Context.TryExecuteHandler((StandardHandlerId)StandardHandlerId.FpgaReset, "ForceReload=False", null, out wasReloaded))
+                if (!Context.TryExecuteHandler(StandardHandlerId.FpgaReset, "ForceReload=False", null, out wasReloaded))
                 {
                     throw new InvalidOperationException("Could not execute firmware load handler!");
                 }

@@ -29,7 +29,7 @@ namespace Board.AD9680.Sequences
             var isV2Fmc = board.Parent.Children.OfType<ControllerBoardBase>().First().Name.Contains("ADS7-V2");
 
             //Programming the board fpga with required imagge            
-            if (board.TryLookupHandler((StandardHandlerId) StandardHandlerId.FpgaLoad,
+            if (board.TryLookupHandler(StandardHandlerId.FpgaLoad,
                     out ProtocolHandler fpgaImageLoadHandler))
             {
                 // The image id must match the one the check sequence verifies, or the check fails
@@ -41,7 +41,7 @@ namespace Board.AD9680.Sequences
 
                 // Reset runs before loading so the loader's force flag follows whether the
                 // controller reloaded.
-                if (!board.TryExecuteHandler((StandardHandlerId) StandardHandlerId.FpgaReset,
+                if (!board.TryExecuteHandler(StandardHandlerId.FpgaReset,
                         "ForceReload=False", null, out isBoardReloaded))
                 {
                     throw new InvalidOperationException("Could not reset controller and load firmware!");
