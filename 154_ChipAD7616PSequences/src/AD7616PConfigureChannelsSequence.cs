@@ -118,7 +118,7 @@ namespace Chip.AD7616P.Sequences
                         {
                             // log2 of how often the channel occurs: 4 occurrences give 2.0 and
                             // pass, 3 give about 1.585 and throw.
-                            double sampleCount2PowSearch = Math.Log((double)Array.FindAll(sequenceOrder, x => x == channel).Length) / Math.Log(2);
+                            double sampleCount2PowSearch = Math.Log(Array.FindAll(sequenceOrder, x => x == channel).Length) / Math.Log(2);
                             if (Math.Abs(sampleCount2PowSearch - Math.Floor(sampleCount2PowSearch)) != 0 && Array.IndexOf(tempChannelArray, channel) == -1)
                             {
                                 throw new NotImplementedException("SampleCount must be a power of 2 for FFT");
