@@ -51,15 +51,15 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
             // one identifier.
             if (devPath.Contains(ADS7V1Desc, true))
             {
-                device = new Ads7SeriesDeviceAds7V1(driver, new Ads7SeriesIoFactoryBlackfin(deviceController), ads7SeriesFirmware, evalBoardCollection) { DevicePath = devPath } as Ads7SeriesDeviceAds7V1;
+                device = new Ads7SeriesDeviceAds7V1(driver, new Ads7SeriesIoFactoryBlackfin(deviceController), ads7SeriesFirmware, evalBoardCollection) { DevicePath = devPath };
             }
             else if (devPath.Contains(ADS7V2Desc, true))
             {
-                device = new Ads7SeriesDeviceAds7V2(driver, new Ads7SeriesIoFactoryBlackfin(deviceController), ads7SeriesFirmware, evalBoardCollection) { DevicePath = devPath } as Ads7SeriesDeviceAds7V2;
+                device = new Ads7SeriesDeviceAds7V2(driver, new Ads7SeriesIoFactoryBlackfin(deviceController), ads7SeriesFirmware, evalBoardCollection) { DevicePath = devPath };
             }
             else if (devPath.Contains(ADS8V1Desc, true) || devPath.Contains(ADS8V1Desc2, true))
             {
-                device = new Ads7SeriesDeviceAds8V1(driver, new Ads7SeriesIoFactoryADS8(deviceController), ads7SeriesFirmware, evalBoardCollection) { DevicePath = devPath } as Ads7SeriesDeviceAds8V1;
+                device = new Ads7SeriesDeviceAds8V1(driver, new Ads7SeriesIoFactoryADS8(deviceController), ads7SeriesFirmware, evalBoardCollection) { DevicePath = devPath };
             }
             else
             {

@@ -294,9 +294,9 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 
             // The framer count is placed in bits 4 to 7, and anything above 15 is masked off.
             // Example: count 2 with page 0x05 gives 0x25.
-            uint value = (((uint) numericUpDown_framerCount.Value) & 0xF) << 4 | (((uint) txPage) & 0xF);
+            uint value = (((uint) numericUpDown_framerCount.Value) & 0xF) << 4 | (txPage & 0xF);
 
-            device.WriteRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.TX_PAGE.Address, (uint) value);
+            device.WriteRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.TX_PAGE.Address, value);
         }
         
         /// <summary>
@@ -331,8 +331,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
                     // TXMUX_0. The register value is compared directly with the converter index,
                     // so at most one cell per row gets an "X".
                     uint enab =
-                        (uint) device.ReadRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.TXMUX_0.Address +
-                                                   (uint) framerLane);
+                         device.ReadRegister(fmcSelect | FPGARegisterMap.FMC_JESD204.TXMUX_0.Address +
+                                                   (uint)framerLane);
 
                     for (int converterNumber = 0; converterNumber < crossbarMatrix[framerLane].Length; converterNumber++)
                     {

@@ -288,7 +288,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
             // since + binds tighter than |, the row is added to TXMUX_0 before the OR. Row r
             // (1-based in the panel) selects mux register r-1 and writes the 0-based source
             // column, e.g. clicking panel cell (row 3, column 5) writes 4 to TXMUX_0 + 2.
-            device.WriteRegister((uint)((uint)this.fmcSelect | (uint)FPGARegisterMap.FMC_JESD204.TXMUX_0.Address + (pos.Row - 1)), (uint)(pos.Column - 1));
+            device.WriteRegister((uint)(fmcSelect | FPGARegisterMap.FMC_JESD204.TXMUX_0.Address + (pos.Row - 1)), (uint)(pos.Column - 1));
         }
 
         private void WritePagedRegister(uint reg, UInt32 val)

@@ -148,7 +148,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 
 			if (driverAds7.HardwareModel == AdsHardwareModel.ADS7V1 || driverAds7.HardwareModel == AdsHardwareModel.ADS7V2)
 			{
-				filename = DortaTor.IXNEBEX.Interfaces.FirmwareExtensions.FindFirmwarePath((IFirmwareUpdater) device);
+				filename = DortaTor.IXNEBEX.Interfaces.FirmwareExtensions.FindFirmwarePath(device);
 			}
 			else
 			{
@@ -470,57 +470,57 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 			// Module 1 uses register page 0x100 and module 2 uses 0x200; the page is ORed with
 			// each register offset.
 			uint select = (uint)(numericUpDown_DDRselect.Value == 1 ? 0x100 : 0x200);
-			byte csr0 = (byte)device.ReadRegister(select | (uint)FPGARegisterMap.DDR.CSR_0.Address);
-			byte csr1 = (byte)device.ReadRegister(select | (uint)FPGARegisterMap.DDR.CSR_1.Address);
-			byte bist_csr = (byte)device.ReadRegister(select | (uint)FPGARegisterMap.DDR.BIST_CSR.Address);
-			byte msize = (byte)device.ReadRegister(select | (uint)FPGARegisterMap.DDR.B_MSize.Address);
-			byte btype = (byte)device.ReadRegister(select | (uint)FPGARegisterMap.DDR.B_TYPE.Address);
+			byte csr0 = (byte)device.ReadRegister(select | FPGARegisterMap.DDR.CSR_0.Address);
+			byte csr1 = (byte)device.ReadRegister(select | FPGARegisterMap.DDR.CSR_1.Address);
+			byte bist_csr = (byte)device.ReadRegister(select | FPGARegisterMap.DDR.BIST_CSR.Address);
+			byte msize = (byte)device.ReadRegister(select | FPGARegisterMap.DDR.B_MSize.Address);
+			byte btype = (byte)device.ReadRegister(select | FPGARegisterMap.DDR.B_TYPE.Address);
 			// Multi-byte values are read one byte per register, with register 3 as the most
 			// significant byte: 0x12, 0x34, 0x56, 0x78 from registers 3..0 give 0x12345678.
-			uint bwcntr = (device.ReadRegister(select | (uint)FPGARegisterMap.DDR.B_WCNTR3.Address) << 24) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.B_WCNTR2.Address) << 16) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.B_WCNTR1.Address) << 8) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.B_WCNTR0.Address));
-			uint brcntr = (device.ReadRegister(select | (uint)FPGARegisterMap.DDR.B_RCNTR3.Address) << 24) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.B_RCNTR2.Address) << 16) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.B_RCNTR1.Address) << 8) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.B_RCNTR0.Address));
-			uint beaddr = (device.ReadRegister(select | (uint)FPGARegisterMap.DDR.BE_ADDR3.Address) << 24) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.BE_ADDR2.Address) << 16) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.BE_ADDR1.Address) << 8) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.BE_ADDR0.Address));
+			uint bwcntr = (device.ReadRegister(select | FPGARegisterMap.DDR.B_WCNTR3.Address) << 24) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.B_WCNTR2.Address) << 16) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.B_WCNTR1.Address) << 8) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.B_WCNTR0.Address));
+			uint brcntr = (device.ReadRegister(select | FPGARegisterMap.DDR.B_RCNTR3.Address) << 24) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.B_RCNTR2.Address) << 16) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.B_RCNTR1.Address) << 8) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.B_RCNTR0.Address));
+			uint beaddr = (device.ReadRegister(select | FPGARegisterMap.DDR.BE_ADDR3.Address) << 24) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.BE_ADDR2.Address) << 16) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.BE_ADDR1.Address) << 8) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.BE_ADDR0.Address));
 			// The syndrome spans eight byte registers, so each is widened to ulong before
 			// shifting; a 32-bit shift of 56 would lose the upper bytes.
-			ulong besyn = ((ulong)device.ReadRegister(select | (uint)FPGARegisterMap.DDR.BE_SYND7.Address) << 56) |
-							((ulong)device.ReadRegister(select | (uint)FPGARegisterMap.DDR.BE_SYND6.Address) << 48) |
-							((ulong)device.ReadRegister(select | (uint)FPGARegisterMap.DDR.BE_SYND5.Address) << 40) |
-							((ulong)device.ReadRegister(select | (uint)FPGARegisterMap.DDR.BE_SYND4.Address) << 32) |
-							((ulong)device.ReadRegister(select | (uint)FPGARegisterMap.DDR.BE_SYND3.Address) << 24) |
-							((ulong)device.ReadRegister(select | (uint)FPGARegisterMap.DDR.BE_SYND2.Address) << 16) |
-							((ulong)device.ReadRegister(select | (uint)FPGARegisterMap.DDR.BE_SYND1.Address) << 8) |
-							((ulong)device.ReadRegister(select | (uint)FPGARegisterMap.DDR.BE_SYND0.Address));
+			ulong besyn = ((ulong)device.ReadRegister(select | FPGARegisterMap.DDR.BE_SYND7.Address) << 56) |
+							((ulong)device.ReadRegister(select | FPGARegisterMap.DDR.BE_SYND6.Address) << 48) |
+							((ulong)device.ReadRegister(select | FPGARegisterMap.DDR.BE_SYND5.Address) << 40) |
+							((ulong)device.ReadRegister(select | FPGARegisterMap.DDR.BE_SYND4.Address) << 32) |
+							((ulong)device.ReadRegister(select | FPGARegisterMap.DDR.BE_SYND3.Address) << 24) |
+							((ulong)device.ReadRegister(select | FPGARegisterMap.DDR.BE_SYND2.Address) << 16) |
+							((ulong)device.ReadRegister(select | FPGARegisterMap.DDR.BE_SYND1.Address) << 8) |
+                            device.ReadRegister(select | FPGARegisterMap.DDR.BE_SYND0.Address);
 
-			uint pbuf_0 = (device.ReadRegister(select | (uint)FPGARegisterMap.DDR.PBUF_0_3.Address) << 24) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.PBUF_0_2.Address) << 16) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.PBUF_0_1.Address) << 8) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.PBUF_0_0.Address));
-			uint pbuf_1 = (device.ReadRegister(select | (uint)FPGARegisterMap.DDR.PBUF_1_3.Address) << 24) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.PBUF_1_2.Address) << 16) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.PBUF_1_1.Address) << 8) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.PBUF_1_0.Address));
-			uint pbuf_2 = (device.ReadRegister(select | (uint)FPGARegisterMap.DDR.PBUF_2_3.Address) << 24) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.PBUF_2_2.Address) << 16) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.PBUF_2_1.Address) << 8) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.PBUF_2_0.Address));
-			uint pbuf_3 = (device.ReadRegister(select | (uint)FPGARegisterMap.DDR.PBUF_3_3.Address) << 24) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.PBUF_3_2.Address) << 16) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.PBUF_3_1.Address) << 8) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.PBUF_3_0.Address));
+			uint pbuf_0 = (device.ReadRegister(select | FPGARegisterMap.DDR.PBUF_0_3.Address) << 24) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.PBUF_0_2.Address) << 16) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.PBUF_0_1.Address) << 8) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.PBUF_0_0.Address));
+			uint pbuf_1 = (device.ReadRegister(select | FPGARegisterMap.DDR.PBUF_1_3.Address) << 24) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.PBUF_1_2.Address) << 16) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.PBUF_1_1.Address) << 8) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.PBUF_1_0.Address));
+			uint pbuf_2 = (device.ReadRegister(select | FPGARegisterMap.DDR.PBUF_2_3.Address) << 24) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.PBUF_2_2.Address) << 16) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.PBUF_2_1.Address) << 8) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.PBUF_2_0.Address));
+			uint pbuf_3 = (device.ReadRegister(select | FPGARegisterMap.DDR.PBUF_3_3.Address) << 24) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.PBUF_3_2.Address) << 16) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.PBUF_3_1.Address) << 8) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.PBUF_3_0.Address));
 
-			uint dcntr = (device.ReadRegister(select | (uint)FPGARegisterMap.DDR.DCNTR3.Address) << 24) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.DCNTR2.Address) << 16) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.DCNTR1.Address) << 8) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.DDR.DCNTR0.Address));
+			uint dcntr = (device.ReadRegister(select | FPGARegisterMap.DDR.DCNTR3.Address) << 24) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.DCNTR2.Address) << 16) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.DCNTR1.Address) << 8) |
+							(device.ReadRegister(select | FPGARegisterMap.DDR.DCNTR0.Address));
 
 			//Parse the individual bits of CSR0 and populate the relevant checkboxes
 			checkBox_F_OFLOW.Checked = (csr0 & 0x20) != 0;
@@ -589,7 +589,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 			}
 
 			// The counter is scaled by 10 to get Hz: 20,000,000 gives 200 MHz.
-			textBox_ddr_dcntr.Text = Math.Round((double)dcntr * 10.0 / 1e6, 3).ToString() + " MHz";
+			textBox_ddr_dcntr.Text = Math.Round(dcntr * 10.0 / 1e6, 3).ToString() + " MHz";
 
 			formLoading = false;
 		}
@@ -619,7 +619,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 								( checkBox_AINC_PB2.Checked ? 0x04 : 0) |
 								( checkBox_AINC_PB1.Checked ? 0x02 : 0) |
 								( checkBox_AINC_PB0.Checked ? 0x01 : 0));
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.CSR_1.Address, value);
+			device.WriteRegister(select | FPGARegisterMap.DDR.CSR_1.Address, value);
 		}
 
 		/// <summary>
@@ -635,7 +635,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 			byte value = (byte)(( checkBox_BIST_RO.Checked ? 0x10 : 0) |
 								( checkBox_BIST_CONT.Checked ? 0x02 : 0) |
 								( checkBox_BIST_RUN.Checked ? 0x01 : 0));
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.BIST_CSR.Address, value);
+			device.WriteRegister(select | FPGARegisterMap.DDR.BIST_CSR.Address, value);
 		}
 
 		/// <summary>
@@ -649,7 +649,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 
 			uint select = (uint)(numericUpDown_DDRselect.Value == 1 ? 0x100 : 0x200);
 			byte value = (byte)(Math.Log((double)numericUpDown_MSize.Value * 1024 * 1024) / Math.Log(2));
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.B_MSize.Address, value);
+			device.WriteRegister(select | FPGARegisterMap.DDR.B_MSize.Address, value);
 		}
 		#endregion
 
@@ -700,10 +700,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 				return;
 
 			uint select = (uint)(numericUpDown_DDRselect.Value == 1 ? 0x100 : 0x200);
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.PBUF_0_3.Address, (uint)numericUpDown_PBUF_0.Value >> (3 * 8));
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.PBUF_0_2.Address, (uint)numericUpDown_PBUF_0.Value >> (2 * 8));
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.PBUF_0_1.Address, (uint)numericUpDown_PBUF_0.Value >> (1 * 8));
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.PBUF_0_0.Address, (uint)numericUpDown_PBUF_0.Value >> (0 * 8));
+			device.WriteRegister(select | FPGARegisterMap.DDR.PBUF_0_3.Address, (uint)numericUpDown_PBUF_0.Value >> (3 * 8));
+			device.WriteRegister(select | FPGARegisterMap.DDR.PBUF_0_2.Address, (uint)numericUpDown_PBUF_0.Value >> (2 * 8));
+			device.WriteRegister(select | FPGARegisterMap.DDR.PBUF_0_1.Address, (uint)numericUpDown_PBUF_0.Value >> (1 * 8));
+			device.WriteRegister(select | FPGARegisterMap.DDR.PBUF_0_0.Address, (uint)numericUpDown_PBUF_0.Value >> (0 * 8));
 		}
 		private void numericUpDown_PBUF_1_ValueChanged(object sender, EventArgs e)
 		{
@@ -711,10 +711,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 				return;
 
 			uint select = (uint)(numericUpDown_DDRselect.Value == 1 ? 0x100 : 0x200);
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.PBUF_1_3.Address, (uint)numericUpDown_PBUF_1.Value >> (3 * 8));
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.PBUF_1_2.Address, (uint)numericUpDown_PBUF_1.Value >> (2 * 8));
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.PBUF_1_1.Address, (uint)numericUpDown_PBUF_1.Value >> (1 * 8));
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.PBUF_1_0.Address, (uint)numericUpDown_PBUF_1.Value >> (0 * 8));
+			device.WriteRegister(select | FPGARegisterMap.DDR.PBUF_1_3.Address, (uint)numericUpDown_PBUF_1.Value >> (3 * 8));
+			device.WriteRegister(select | FPGARegisterMap.DDR.PBUF_1_2.Address, (uint)numericUpDown_PBUF_1.Value >> (2 * 8));
+			device.WriteRegister(select | FPGARegisterMap.DDR.PBUF_1_1.Address, (uint)numericUpDown_PBUF_1.Value >> (1 * 8));
+			device.WriteRegister(select | FPGARegisterMap.DDR.PBUF_1_0.Address, (uint)numericUpDown_PBUF_1.Value >> (0 * 8));
 		}
 		private void numericUpDown_PBUF_2_ValueChanged(object sender, EventArgs e)
 		{
@@ -722,10 +722,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 				return;
 
 			uint select = (uint)(numericUpDown_DDRselect.Value == 1 ? 0x100 : 0x200);
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.PBUF_2_3.Address, (uint)numericUpDown_PBUF_2.Value >> (3 * 8));
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.PBUF_2_2.Address, (uint)numericUpDown_PBUF_2.Value >> (2 * 8));
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.PBUF_2_1.Address, (uint)numericUpDown_PBUF_2.Value >> (1 * 8));
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.PBUF_2_0.Address, (uint)numericUpDown_PBUF_2.Value >> (0 * 8));
+			device.WriteRegister(select | FPGARegisterMap.DDR.PBUF_2_3.Address, (uint)numericUpDown_PBUF_2.Value >> (3 * 8));
+			device.WriteRegister(select | FPGARegisterMap.DDR.PBUF_2_2.Address, (uint)numericUpDown_PBUF_2.Value >> (2 * 8));
+			device.WriteRegister(select | FPGARegisterMap.DDR.PBUF_2_1.Address, (uint)numericUpDown_PBUF_2.Value >> (1 * 8));
+			device.WriteRegister(select | FPGARegisterMap.DDR.PBUF_2_0.Address, (uint)numericUpDown_PBUF_2.Value >> (0 * 8));
 		}
 		private void numericUpDown_PBUF_3_ValueChanged(object sender, EventArgs e)
 		{
@@ -733,10 +733,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 				return;
 
 			uint select = (uint)(numericUpDown_DDRselect.Value == 1 ? 0x100 : 0x200);
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.PBUF_3_3.Address, (uint)numericUpDown_PBUF_3.Value >> (3 * 8));
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.PBUF_3_2.Address, (uint)numericUpDown_PBUF_3.Value >> (2 * 8));
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.PBUF_3_1.Address, (uint)numericUpDown_PBUF_3.Value >> (1 * 8));
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.PBUF_3_0.Address, (uint)numericUpDown_PBUF_3.Value >> (0 * 8));
+			device.WriteRegister(select | FPGARegisterMap.DDR.PBUF_3_3.Address, (uint)numericUpDown_PBUF_3.Value >> (3 * 8));
+			device.WriteRegister(select | FPGARegisterMap.DDR.PBUF_3_2.Address, (uint)numericUpDown_PBUF_3.Value >> (2 * 8));
+			device.WriteRegister(select | FPGARegisterMap.DDR.PBUF_3_1.Address, (uint)numericUpDown_PBUF_3.Value >> (1 * 8));
+			device.WriteRegister(select | FPGARegisterMap.DDR.PBUF_3_0.Address, (uint)numericUpDown_PBUF_3.Value >> (0 * 8));
 		}
 
 		/// <summary>
@@ -747,34 +747,34 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 		{
 			formLoading = true;
 			uint select = (uint)(numericUpDown_FMCselect.Value == 1 ? 0x300 : 0x400);
-			uint addr = (device.ReadRegister(select | (uint)FPGARegisterMap.FMC_JESD204.RDMA_ADDR3.Address) << 24) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.FMC_JESD204.RDMA_ADDR2.Address) << 16) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.FMC_JESD204.RDMA_ADDR1.Address) << 8) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.FMC_JESD204.RDMA_ADDR0.Address));
+			uint addr = (device.ReadRegister(select | FPGARegisterMap.FMC_JESD204.RDMA_ADDR3.Address) << 24) |
+							(device.ReadRegister(select | FPGARegisterMap.FMC_JESD204.RDMA_ADDR2.Address) << 16) |
+							(device.ReadRegister(select | FPGARegisterMap.FMC_JESD204.RDMA_ADDR1.Address) << 8) |
+							(device.ReadRegister(select | FPGARegisterMap.FMC_JESD204.RDMA_ADDR0.Address));
 
-			uint bc = (device.ReadRegister(select | (uint)FPGARegisterMap.FMC_JESD204.RDMA_BC3.Address) << 24) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.FMC_JESD204.RDMA_BC2.Address) << 16) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.FMC_JESD204.RDMA_BC1.Address) << 8) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.FMC_JESD204.RDMA_BC0.Address));
+			uint bc = (device.ReadRegister(select | FPGARegisterMap.FMC_JESD204.RDMA_BC3.Address) << 24) |
+							(device.ReadRegister(select | FPGARegisterMap.FMC_JESD204.RDMA_BC2.Address) << 16) |
+							(device.ReadRegister(select | FPGARegisterMap.FMC_JESD204.RDMA_BC1.Address) << 8) |
+							(device.ReadRegister(select | FPGARegisterMap.FMC_JESD204.RDMA_BC0.Address));
 
-			uint fcntr = (device.ReadRegister(select | (uint)FPGARegisterMap.FMC_JESD204.TX_CNTR3.Address) << 24) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.FMC_JESD204.TX_CNTR2.Address) << 16) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.FMC_JESD204.TX_CNTR1.Address) << 8) |
-							(device.ReadRegister(select | (uint)FPGARegisterMap.FMC_JESD204.TX_CNTR0.Address));
+			uint fcntr = (device.ReadRegister(select | FPGARegisterMap.FMC_JESD204.TX_CNTR3.Address) << 24) |
+							(device.ReadRegister(select | FPGARegisterMap.FMC_JESD204.TX_CNTR2.Address) << 16) |
+							(device.ReadRegister(select | FPGARegisterMap.FMC_JESD204.TX_CNTR1.Address) << 8) |
+							(device.ReadRegister(select | FPGARegisterMap.FMC_JESD204.TX_CNTR0.Address));
 
 			numericUpDown_DMA_ADDR.ValueChanged -= numericUpDown_DMA_ADDR_ValueChanged;
-			numericUpDown_DMA_ADDR.Value = (decimal)addr;
+			numericUpDown_DMA_ADDR.Value = addr;
 			numericUpDown_DMA_ADDR.ValueChanged += numericUpDown_DMA_ADDR_ValueChanged;
 
 			numericUpDown_DMA_BC.ValueChanged -= numericUpDown_DMA_BC_ValueChanged;
-			numericUpDown_DMA_BC.Value = (decimal)bc;
+			numericUpDown_DMA_BC.Value = bc;
 			numericUpDown_DMA_BC.ValueChanged += numericUpDown_DMA_BC_ValueChanged;
 
 			// Scaled by 10 as for the DDR counter: 5,000,000 shows 50 MHz.
-			numericEdit_FCNTR.Value = (double)(fcntr * 10); //in Hz, clock is 10 Mhz
+			numericEdit_FCNTR.Value = fcntr * 10; //in Hz, clock is 10 Mhz
 
 			//CSR
-			uint csr0 = (byte)device.ReadRegister(select | (uint)FPGARegisterMap.FMC_JESD204.CSR_0.Address);
+			uint csr0 = (byte)device.ReadRegister(select | FPGARegisterMap.FMC_JESD204.CSR_0.Address);
 			checkBox_OFLOW_STKY.Checked = (csr0 & 0x80) != 0;
 			checkBox_RXPUSH_HI_STKY.Checked = (csr0 & 0x40) != 0;
 			checkBox_RXPUSH_LO_STKY.Checked = (csr0 & 0x20) != 0;
@@ -785,16 +785,16 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 			checkBox_TX_POP.Checked = (csr0 & 0x01) != 0;
 
 			//Module ID
-			uint modId = (device.ReadRegister(select | (uint)FPGARegisterMap.FMC_JESD204.MODULE_ID.Address));
+			uint modId = (device.ReadRegister(select | FPGARegisterMap.FMC_JESD204.MODULE_ID.Address));
 			// An ID with no matching enum member shows as its number.
 			textBox_moduleID.Text = ((FmcModuleID)(modId)).ToString();
 
 			//DMEMSEL0
-			int dmemsel0 = (byte)device.ReadRegister(select | (uint)FPGARegisterMap.FMC_JESD204.RDMA_MEM_SELECT.Address);
+			int dmemsel0 = (byte)device.ReadRegister(select | FPGARegisterMap.FMC_JESD204.RDMA_MEM_SELECT.Address);
 			// Only bit 0 is used, so the index is always 0 or 1, matching the two SODIMM entries.
 			comboBox_ReadSODIMM.SelectedIndex = (dmemsel0 & 0x01);
 			//DMEMSEL1
-			int dmemsel1 = (byte)device.ReadRegister(select | (uint)FPGARegisterMap.FMC_JESD204.WDMA_MEM_SELECT.Address);
+			int dmemsel1 = (byte)device.ReadRegister(select | FPGARegisterMap.FMC_JESD204.WDMA_MEM_SELECT.Address);
 			comboBox_WriteSODIMM.SelectedIndex = (dmemsel1 & 0x01);
 			formLoading = false;
 		}
@@ -809,10 +809,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 				return;
 
 			uint select = (uint)(numericUpDown_FMCselect.Value == 1 ? 0x300 : 0x400);
-			device.WriteRegister(select | (uint)FPGARegisterMap.FMC_JESD204.RDMA_ADDR3.Address, (uint)numericUpDown_DMA_ADDR.Value >> (3 * 8));
-			device.WriteRegister(select | (uint)FPGARegisterMap.FMC_JESD204.RDMA_ADDR2.Address, (uint)numericUpDown_DMA_ADDR.Value >> (2 * 8));
-			device.WriteRegister(select | (uint)FPGARegisterMap.FMC_JESD204.RDMA_ADDR1.Address, (uint)numericUpDown_DMA_ADDR.Value >> (1 * 8));
-			device.WriteRegister(select | (uint)FPGARegisterMap.FMC_JESD204.RDMA_ADDR0.Address, (uint)numericUpDown_DMA_ADDR.Value >> (0 * 8));
+			device.WriteRegister(select | FPGARegisterMap.FMC_JESD204.RDMA_ADDR3.Address, (uint)numericUpDown_DMA_ADDR.Value >> (3 * 8));
+			device.WriteRegister(select | FPGARegisterMap.FMC_JESD204.RDMA_ADDR2.Address, (uint)numericUpDown_DMA_ADDR.Value >> (2 * 8));
+			device.WriteRegister(select | FPGARegisterMap.FMC_JESD204.RDMA_ADDR1.Address, (uint)numericUpDown_DMA_ADDR.Value >> (1 * 8));
+			device.WriteRegister(select | FPGARegisterMap.FMC_JESD204.RDMA_ADDR0.Address, (uint)numericUpDown_DMA_ADDR.Value >> (0 * 8));
 		}
 
 		private void numericUpDown_DMA_BC_ValueChanged(object sender, EventArgs e)
@@ -821,17 +821,17 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 				return;
 
 			uint select = (uint)(numericUpDown_FMCselect.Value == 1 ? 0x300 : 0x400);
-			device.WriteRegister(select | (uint)FPGARegisterMap.FMC_JESD204.RDMA_BC3.Address, (uint)numericUpDown_DMA_BC.Value >> (3 * 8));
-			device.WriteRegister(select | (uint)FPGARegisterMap.FMC_JESD204.RDMA_BC2.Address, (uint)numericUpDown_DMA_BC.Value >> (2 * 8));
-			device.WriteRegister(select | (uint)FPGARegisterMap.FMC_JESD204.RDMA_BC1.Address, (uint)numericUpDown_DMA_BC.Value >> (1 * 8));
-			device.WriteRegister(select | (uint)FPGARegisterMap.FMC_JESD204.RDMA_BC0.Address, (uint)numericUpDown_DMA_BC.Value >> (0 * 8));
+			device.WriteRegister(select | FPGARegisterMap.FMC_JESD204.RDMA_BC3.Address, (uint)numericUpDown_DMA_BC.Value >> (3 * 8));
+			device.WriteRegister(select | FPGARegisterMap.FMC_JESD204.RDMA_BC2.Address, (uint)numericUpDown_DMA_BC.Value >> (2 * 8));
+			device.WriteRegister(select | FPGARegisterMap.FMC_JESD204.RDMA_BC1.Address, (uint)numericUpDown_DMA_BC.Value >> (1 * 8));
+			device.WriteRegister(select | FPGARegisterMap.FMC_JESD204.RDMA_BC0.Address, (uint)numericUpDown_DMA_BC.Value >> (0 * 8));
 		}
 
 		private void button_moduleSettings_Click(object sender, EventArgs e)
 		{
 
 			uint select = (uint)(numericUpDown_FMCselect.Value == 1 ? 0x300 : 0x400);
-			var modid = (FmcModuleID)device.ReadRegister(select | (uint)FPGARegisterMap.FMC_JESD204.MODULE_ID.Address);
+			var modid = (FmcModuleID)device.ReadRegister(select | FPGARegisterMap.FMC_JESD204.MODULE_ID.Address);
 			switch (modid)
 			{
 				// The dialog is modeless and receives the same register page as this tab.
@@ -867,7 +867,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 		{
 			uint select = (uint)(numericUpDown_DDRselect.Value == 1 ? 0x100 : 0x200);
 			uint value = (uint)(comboBox_B_TYPE.SelectedIndex);
-			device.WriteRegister(select | (uint)FPGARegisterMap.DDR.B_TYPE.Address, value);
+			device.WriteRegister(select | FPGARegisterMap.DDR.B_TYPE.Address, value);
 		}
 
 		private void button1_Click(object sender, EventArgs e)
@@ -891,13 +891,13 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.AdvDbg.ADS7Vx
 		private void comboBox_ReadSODIMM_SelectionChangeCommitted(object sender, EventArgs e)
 		{
 			uint select = (uint)(numericUpDown_FMCselect.Value == 1 ? 0x300 : 0x400);
-			device.WriteRegister(select | (uint)FPGARegisterMap.FMC_JESD204.RDMA_MEM_SELECT.Address, (uint)comboBox_ReadSODIMM.SelectedIndex);
+			device.WriteRegister(select | FPGARegisterMap.FMC_JESD204.RDMA_MEM_SELECT.Address, (uint)comboBox_ReadSODIMM.SelectedIndex);
 		}
 
 		private void comboBox_WriteSODIMM_SelectionChangeCommitted(object sender, EventArgs e)
 		{
 			uint select = (uint)(numericUpDown_FMCselect.Value == 1 ? 0x300 : 0x400);
-			device.WriteRegister(select | (uint)FPGARegisterMap.FMC_JESD204.WDMA_MEM_SELECT.Address, (uint)comboBox_WriteSODIMM.SelectedIndex);
+			device.WriteRegister(select | FPGARegisterMap.FMC_JESD204.WDMA_MEM_SELECT.Address, (uint)comboBox_WriteSODIMM.SelectedIndex);
 		}
 
 		private void button_FmcPowerOn_Click(object sender, EventArgs e)

@@ -318,7 +318,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
         /// </summary>
         public void Reset()
         {
-            ((IController)rxSubSystemController).Reset();
+            rxSubSystemController.Reset();
             FramerCount = 1;
         }
 
@@ -366,8 +366,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
             statusText.AppendFormat("  RxEnabled_0: " + (rxEnabled0 ? "enabled" : "disabled") + "  RxEnabled_1: " + (rxEnabled1 ? "enabled" : "disabled"));
             statusText.AppendLine();
 
-            var state0 = (SyncState) (numLinks>0? rxSubSystemController.Links[0].SyncState: SyncState.NotEnabled);
-            var state1 = (SyncState) (numLinks>1? rxSubSystemController.Links[1].SyncState: SyncState.NotEnabled);
+            var state0 = numLinks > 0 ? rxSubSystemController.Links[0].SyncState : SyncState.NotEnabled;
+            var state1 = numLinks > 1 ? rxSubSystemController.Links[1].SyncState : SyncState.NotEnabled;
             statusText.AppendFormat("  Sync0: " + state0.ToString());
             statusText.AppendLine();
             statusText.AppendFormat("  Sync1: " + state1.ToString());

@@ -243,7 +243,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
 
         public void Reset()
         {
-            ((IController)txSubSystemController).Reset();
+            txSubSystemController.Reset();
 
             this.FramerCount = 1;
             this.SetupDmaOnDownloadVector = true;
@@ -387,7 +387,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
             int samplesPerChunk = CHUNK_SIZE;
             // Rounds the chunk up to a multiple of the sample multiple. Example: 16384 with a
             // multiple of 24 gives 16392.
-            samplesPerChunk = (int)Math.Ceiling((double)samplesPerChunk / (double)sampleMultiple) * sampleMultiple;
+            samplesPerChunk = (int)Math.Ceiling(samplesPerChunk / (double)sampleMultiple) * sampleMultiple;
 
             // enforce it one more time to make sure
             if ((samplesPerChunk % sampleMultiple) != 0)
@@ -397,7 +397,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
 
             // The last chunk may be partial. Example: 40000 samples in chunks of 16384 gives 3
             // chunks.
-            int chunkCount = (int)Math.Ceiling((double)sampleCount / (double)samplesPerChunk);
+            int chunkCount = (int)Math.Ceiling(sampleCount / (double)samplesPerChunk);
 
 
             // Open Vector Files
@@ -446,7 +446,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
                         {
                             // Samples are rounded to the nearest integer and cast to ushort, so
                             // negative or out-of-range values do not clamp.
-                            usDataChunk[dacCount2][k] = (ushort)Math.Round((double)(dataChunk[dacCount2][k]));
+                            usDataChunk[dacCount2][k] = (ushort)Math.Round(dataChunk[dacCount2][k]);
                             usDataChunk[dacCount2][k] = (ushort)(usDataChunk[dacCount2][k] << shiftAmount);
                         }
                         // This counts samples, not bytes; counterFactor turns the count into a
@@ -472,10 +472,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
 
                 if (bgw != null)
                 {
-                    double percentage = ((double)(j + 1) / (double)chunkCount * 100.0);
+                    double percentage = ((j + 1) / (double)chunkCount * 100.0);
                     // overallProcessPct scales this download's share of the progress bar, offset
                     // by startPct; progress is only reported when the integer percent goes up.
-                    percentage = (double)startPct + (percentage * overallProcessPct);
+                    percentage = startPct + (percentage * overallProcessPct);
                     if ((int)percentage > pct)
                     {
                         pct = (int)Math.Min(percentage, 100);

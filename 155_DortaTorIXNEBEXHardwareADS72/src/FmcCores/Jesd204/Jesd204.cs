@@ -117,7 +117,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
             ioInterface.Memory1Io = Controller.Ads7SeriesIoFactory.CreateMemIo(jesdPagedRegs, 0);
             ioInterface.Memory2Io = Controller.Ads7SeriesIoFactory.CreateMemIo(jesdPagedRegs, 1);
 
-            ioInterface.Jesd2041PagedRegs = new Ads7FpgaPagedRegIo(ioInterface.Jesd2041Regs as IAds7FpgaRegIo);
+            ioInterface.Jesd2041PagedRegs = new Ads7FpgaPagedRegIo(ioInterface.Jesd2041Regs);
 
             // These register writes run before the FMC object is built, so they take effect before
             // any subsystem controller touches the hardware. Each of the first two writes is
@@ -158,8 +158,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Jesd204
             ioInterface.Memory1Io = Controller.Ads7SeriesIoFactory.CreateMemIo(ioInterface.Ddr1Regs, 0);
             ioInterface.Memory2Io = Controller.Ads7SeriesIoFactory.CreateMemIo(ioInterface.Ddr2Regs, 1);
 
-            ioInterface.Jesd2041PagedRegs = new Ads7FpgaPagedRegIo(ioInterface.Jesd2041Regs as IAds7FpgaRegIo);
-            ioInterface.Jesd2042PagedRegs = new Ads7FpgaPagedRegIo(ioInterface.Jesd2042Regs as IAds7FpgaRegIo);
+            ioInterface.Jesd2041PagedRegs = new Ads7FpgaPagedRegIo(ioInterface.Jesd2041Regs);
+            ioInterface.Jesd2042PagedRegs = new Ads7FpgaPagedRegIo(ioInterface.Jesd2042Regs);
 
             Ads7SeriesJesd204Fmc = new Ads7SeriesJesd204Fmc(0, ioInterface);
 

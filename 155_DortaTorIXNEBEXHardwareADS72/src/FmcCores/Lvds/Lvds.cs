@@ -41,7 +41,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Lvds
 
             // The cast yields null if the LVDS register object is not an IAds7FpgaRegIo, and the
             // controllers then receive null.
-            var regIo = ioInterface.Lvds1Regs as IAds7FpgaRegIo;
+            var regIo = ioInterface.Lvds1Regs;
             var dataIo = ioInterface.Memory1Io;
             var dataIo2 = ioInterface.Memory2Io;
             clockController = new LvdsClockController(regIo);

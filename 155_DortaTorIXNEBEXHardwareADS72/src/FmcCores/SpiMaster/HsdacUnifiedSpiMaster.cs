@@ -396,7 +396,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.SpiMaster
             var csBank = csIndex / 2;
             // Each GPIO mode register holds two chip selects; for example, CS 5 uses register base
             // + 2 in its odd field.
-            var gpioModeRegOffset = (int)HsdacFpgaRegisterMap.AddressBank.SpiMaster + (int)HsdacFpgaRegisterMap.SpiMaster.GpioMode0011.Address + csBank;
+            var gpioModeRegOffset = (int)HsdacFpgaRegisterMap.AddressBank.SpiMaster + HsdacFpgaRegisterMap.SpiMaster.GpioMode0011.Address + csBank;
             var modeBitField = csIndex % 2 == 0 ? HsdacFpgaRegisterMap.SpiMaster.GpioMode0011.GPIO_EVEN : HsdacFpgaRegisterMap.SpiMaster.GpioMode0011.GPIO_ODD;
 
             // Setup GPIO mode
@@ -416,7 +416,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.SpiMaster
             // Target enable registers hold 8 chip selects each; for example, CS 10 uses
             // MTargets[1], bit field 2.
             var csGroup = csIndex / 8;
-            var targetsRegOffset = (int)HsdacFpgaRegisterMap.AddressBank.SpiMaster + (int)HsdacFpgaRegisterMap.SpiMaster.MTargets[csGroup].Address;
+            var targetsRegOffset = (int)HsdacFpgaRegisterMap.AddressBank.SpiMaster + HsdacFpgaRegisterMap.SpiMaster.MTargets[csGroup].Address;
             var targetField = HsdacFpgaRegisterMap.SpiMaster.MTargets[csGroup].Targets[csIndex % 8];
 
             // Read back the register

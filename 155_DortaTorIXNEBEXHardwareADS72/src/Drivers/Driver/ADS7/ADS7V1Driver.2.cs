@@ -20,8 +20,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
         internal bool ADM1166_VerifyManufactuerID()
         {
             // Sets the register pointer to 0xF4 first; the next read returns that register.
-            CsaUsb.I2cWriteRead(I2cBus.Zero, (uint)0x34, 0, false, 0xF4);      // ID register
-            byte[] result = CsaUsb.I2cWriteRead(I2cBus.Zero, (uint)0x34, 1, false, null);          // read value
+            CsaUsb.I2cWriteRead(I2cBus.Zero, 0x34, 0, false, 0xF4);      // ID register
+            byte[] result = CsaUsb.I2cWriteRead(I2cBus.Zero, 0x34, 1, false, null);          // read value
             // 0x41 is the expected manufacturer ID value.
             if (result[0] != 0x41)
                 return false;
@@ -50,7 +50,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
 
             // Write into the Auxiliary Polarity Register
             byte enabledValue = (byte)(0x0F | (enabled ? 0x30 : 0x00));
-            CsaUsb.I2cWriteRead(I2cBus.Zero, (uint)0x34, 0, false, PDORegister, enabledValue);
+            CsaUsb.I2cWriteRead(I2cBus.Zero, 0x34, 0, false, PDORegister, enabledValue);
         }
 
         internal ADM1166_ADC_Results ADM1166_ReadADC()
@@ -65,7 +65,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
             ADM1166_WriteRegister(0x15, 0x02);
             ADM1166_WriteRegister(0x1D, 0x02);
             CsaUsb.I2cWriteRead(I2cBus.Zero, (uint)0x26 << 1, 0, false, 1);
-            CsaUsb.I2cWriteRead(I2cBus.Zero, (uint)0x4D, 0, false, 1);
+            CsaUsb.I2cWriteRead(I2cBus.Zero, 0x4D, 0, false, 1);
             
             ADM1166_WriteRegister(0x80, 0);  // Supply 1...8 multiplexer is byte 0
             ADM1166_WriteRegister(0x81, 0);  // No supplies 9...12
@@ -87,29 +87,29 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
             buffer = ADM1166_ReadRegister(0xA0, 2);
             // Each result is a 12-bit big-endian count over 0xFFF full scale times 2.048 V; e.g.
             // 0x800 gives about 1.024 V.
-            results.FMC1_VADJ = ((double)((((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048;
+            results.FMC1_VADJ = ((double)(((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048;
 
             buffer = ADM1166_ReadRegister(0xA2, 2);
-            results.VCC1_VADJ = ((double)((((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048;
+            results.VCC1_VADJ = ((double)(((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048;
 
             buffer = ADM1166_ReadRegister(0xA4, 2);
-            results.FMC2_VADJ = ((double)((((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048;
+            results.FMC2_VADJ = ((double)(((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048;
 
             buffer = ADM1166_ReadRegister(0xA6, 2);
-            results.VCC2_VADJ = ((double)((((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048;
+            results.VCC2_VADJ = ((double)(((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048;
 
             buffer = ADM1166_ReadRegister(0xA8, 2);
             // This channel uses a 6 to 14.4 V range: 0 counts is 6 V and full scale is 14.4 V.
-            results.VIN_12V = ((double)((((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 8.4 + 6;
+            results.VIN_12V = ((double)(((buffer[0] << 8) | buffer[1])) / 0xFFF) * 8.4 + 6;
 
             buffer = ADM1166_ReadRegister(0xAE, 2);
-            results.FPGA_1V0_MGT = ((double)((((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048;
+            results.FPGA_1V0_MGT = ((double)(((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048;
 
             buffer = ADM1166_ReadRegister(0xB0, 2);
-            results.FPGA_1V0 = ((double)((((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048;
+            results.FPGA_1V0 = ((double)(((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048;
 
             buffer = ADM1166_ReadRegister(0xB2, 2);
-            results.FPGA_1V8 = ((double)((((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048 / .688474;
+            results.FPGA_1V8 = ((double)(((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048 / .688474;
 
 
 
@@ -117,11 +117,11 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
             buffer = ADM1166_ReadRegister(0xB4, 2);
             // Current is the drop below 2.048 V divided by a gain of 50 and 1.6 mOhm. Example: a
             // 0.08 V drop gives 0.08 / 80 / 0.001 = 1 A.
-            results.FPGA_1V0_SENSE = (2.048 - ((double)((((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 1.6) / 1.0e-3;
+            results.FPGA_1V0_SENSE = (2.048 - ((double)(((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 1.6) / 1.0e-3;
 
             // Pin 33
             buffer = ADM1166_ReadRegister(0xB6, 2);
-            results.VCC1_VADJ_SENSE = (2.048 - ((double)((((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (1.6*100) / 1.0e-3;
+            results.VCC1_VADJ_SENSE = (2.048 - ((double)(((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (1.6*100) / 1.0e-3;
 
             ADM1166_WriteRegister(0x82, 0x00);     // Turn off 16-channel Continuous scan
             ADM1166_WriteRegister(0x80, 0xFF);     // Enable (1->8) first 8 voltages
@@ -133,7 +133,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
             for (uint i = 1; i < 8; ++i)
             {
                 CsaUsb.I2cWriteRead(I2cBus.Zero, (uint)0x26 << 1, 0, false, (byte)(1 << ((int)i)));
-                CsaUsb.I2cWriteRead(I2cBus.Zero, (uint)0x4D, 0, false, (byte)(1 << ((int)i)));
+                CsaUsb.I2cWriteRead(I2cBus.Zero, 0x4D, 0, false, (byte)(1 << ((int)i)));
 
                 ADM1166_WriteRegister(0x82, 0x13);  // Single scan all channels
                 // Wait to complete conversion
@@ -144,27 +144,27 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
                 buffer = ADM1166_ReadRegister(0xB4, 2);
                 switch (i)
                 {
-                    case 1: results.FPGA_1V0_MGT_SENSE = (2.048 - (((double)(((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 24
-                    case 2: results.FPGA_1V8_MGT_SENSE = (2.048 - (((double)(((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 25
-                    case 3: results.FPGA_1V2_MGT_SENSE = (2.048 - (((double)(((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 26
-                    case 4: results.FPGA_2V0_SENSE = (2.048 - (((double)(((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 27
-                    case 5: results.FMC_3V3_SENSE = (2.048 - (((double)(((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 28
-                    case 6: results.FPGA_1V8_SENSE = (2.048 - (((double)(((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 29
-                    case 7: results.VCC1V5_SENSE = (2.048 - (((double)(((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 30
+                    case 1: results.FPGA_1V0_MGT_SENSE = (2.048 - (((double)((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 24
+                    case 2: results.FPGA_1V8_MGT_SENSE = (2.048 - (((double)((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 25
+                    case 3: results.FPGA_1V2_MGT_SENSE = (2.048 - (((double)((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 26
+                    case 4: results.FPGA_2V0_SENSE = (2.048 - (((double)((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 27
+                    case 5: results.FMC_3V3_SENSE = (2.048 - (((double)((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 28
+                    case 6: results.FPGA_1V8_SENSE = (2.048 - (((double)((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 29
+                    case 7: results.VCC1V5_SENSE = (2.048 - (((double)((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 30
                 }
 
                 buffer = ADM1166_ReadRegister(0xB6, 2);
                 switch (i)
                 {
-                    case 1: results.FMC1_VADJ_SENSE = (2.048 - (((double)(((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 34
-                    case 2: results.VCC2_VADJ_SENSE = (2.048 - (((double)(((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 35
-                    case 3: results.FMC2_VADJ_SENSE = (2.048 - (((double)(((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 36
-                    case 4: results.FPGA_1V8_MGT = (((double)(((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048; break;// Pin 37
-                    case 5: results.FPGA_2V0 = (((double)(((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048; break;// Pin 38
+                    case 1: results.FMC1_VADJ_SENSE = (2.048 - (((double)((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 34
+                    case 2: results.VCC2_VADJ_SENSE = (2.048 - (((double)((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 35
+                    case 3: results.FMC2_VADJ_SENSE = (2.048 - (((double)((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048) / (50 * 3.2) / 1.0e-3; break;// Pin 36
+                    case 4: results.FPGA_1V8_MGT = (((double)((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048; break;// Pin 37
+                    case 5: results.FPGA_2V0 = (((double)((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048; break;// Pin 38
                     // Scaled by 5/3 to undo a resistor divider, so this input reads up to about
                     // 3.41 V.
-                    case 6: results.FMC_3V3 = (((double)(((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * (5.0 / 3.0) * 2.048; break;//  Pin 39
-                    case 7: results.FPGA_1V2_MGT = (((double)(((ushort)buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048; break;// Pin 40
+                    case 6: results.FMC_3V3 = (((double)((buffer[0] << 8) | buffer[1])) / 0xFFF) * (5.0 / 3.0) * 2.048; break;//  Pin 39
+                    case 7: results.FPGA_1V2_MGT = (((double)((buffer[0] << 8) | buffer[1])) / 0xFFF) * 2.048; break;// Pin 40
                 }
             }
             return results;
@@ -177,7 +177,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
             {
                 // Reads one byte at a time from consecutive registers; register + i is cut to a
                 // byte.
-                byte[] result = CsaUsb.I2cWriteRead(I2cBus.Zero, (uint)0x34, 1, false, (byte)(register + i));          // read value
+                byte[] result = CsaUsb.I2cWriteRead(I2cBus.Zero, 0x34, 1, false, (byte)(register + i));          // read value
                 buffer[i] = result[0];
             }
             return buffer;
@@ -185,7 +185,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
 
         private void ADM1166_WriteRegister(int register, byte value)
         {
-            CsaUsb.I2cWriteRead(I2cBus.Zero, (uint)0x34, 0, false, (byte)register, value);
+            CsaUsb.I2cWriteRead(I2cBus.Zero, 0x34, 0, false, (byte)register, value);
         }
 
         #endregion
@@ -206,11 +206,11 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
                 byte[] buffer3 = CsaUsb.I2cWriteRead(I2cBus.Zero, ((uint)0x10 << 1), 2, true, (byte)ADM1276_Command.READ_IOUT);
 
                 ADM1276_Result result = new ADM1276_Result();
-                result.input_voltage = 5.208e-3 * (((ushort)buffer[1] << 8 | buffer[0]) + 0.5);
-                result.output_voltage = 5.208e-3 * (((ushort)buffer2[1] << 8 | buffer2[0]) + 0.5);
+                result.input_voltage = 5.208e-3 * ((buffer[1] << 8 | buffer[0]) + 0.5);
+                result.output_voltage = 5.208e-3 * ((buffer2[1] << 8 | buffer2[0]) + 0.5);
                 // Current is found from the 2048-count zero point at 12.4 uV per count, divided by
                 // 1 mOhm; e.g. 2128 gives 80 * 12.4 uV / 1 mOhm = 0.992 A.
-                double I_result = 12.4E-6 * (((ushort)buffer3[1] << 8 | buffer3[0]) - 2048.0);
+                double I_result = 12.4E-6 * ((buffer3[1] << 8 | buffer3[0]) - 2048.0);
                 result.current = I_result / (1.0e-3);
 
                 return result;
@@ -238,7 +238,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
             ADM1178_Result result = new ADM1178_Result();
 
             // 57 is shifted left one bit for the I2C master, which gives 0x72.
-            byte address = (byte)((57) << 1);         // We must shift due to how OpenCores I2C master works
+            byte address = (57) << 1;         // We must shift due to how OpenCores I2C master works
             CsaUsb.I2cWriteRead(I2cBus.Zero, address, 0, false, (byte)(ADM1178_CommandByte.V_ONCE | ADM1178_CommandByte.I_ONCE));
             // The three bytes pack two 12-bit values: voltage is byte0 with the top nibble of
             // byte2, and current is byte1 with the bottom nibble of byte2.

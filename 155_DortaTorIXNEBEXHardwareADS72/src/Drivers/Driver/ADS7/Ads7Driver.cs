@@ -235,7 +235,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
         private void AD9577_WriteRegister(AD9577Register register, byte value)
         {
             // Every clock generator write goes to address 0x40 on I2C bus one.
-            CsaUsb.I2cWriteRead(I2cBus.One, (uint)0x40, 0, false, (byte)register, value);
+            CsaUsb.I2cWriteRead(I2cBus.One, 0x40, 0, false, (byte)register, value);
 		}
 
         // DDR3 and Clock generator (x2)

@@ -202,7 +202,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
                 uint[] readback_readout;
                 // A write has the read bit clear, with the address in the upper bits and the value
                 // in the low byte.
-                usb.FpgaControl(new uint[1] { (uint)((address << 8) | value) }, 0, out readback_readout);
+                usb.FpgaControl(new uint[1] { (address << 8) | value }, 0, out readback_readout);
             }
         }
 

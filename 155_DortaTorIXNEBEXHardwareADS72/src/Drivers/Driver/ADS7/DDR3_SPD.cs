@@ -155,7 +155,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7
             MaxClock = 1 / SPD_MinimumCycleTime * 1000000000;
 
             // Bytes 122 to 125 are combined big-endian into one 32-bit serial number.
-            SPD_ModuleSerialNumber = ((uint)EEPROM_Contents[122] << 24) | ((uint)EEPROM_Contents[123] << 16) | ((uint)EEPROM_Contents[124] << 8) | (uint)EEPROM_Contents[125];
+            SPD_ModuleSerialNumber = ((uint)EEPROM_Contents[122] << 24) | ((uint)EEPROM_Contents[123] << 16) | ((uint)EEPROM_Contents[124] << 8) | EEPROM_Contents[125];
 
             // The part number is 18 ASCII bytes starting at offset 128, including any padding.
             SPD_ModulePartNumber = Encoding.ASCII.GetString(EEPROM_Contents, 128, 18);
