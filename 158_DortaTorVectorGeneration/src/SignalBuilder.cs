@@ -166,7 +166,7 @@ namespace DortaTor.VectorGeneration
             var generatedSamples = GenerateAnalogSamples(numberOfSamples);
 
             return IsComplex
-                ? (AnalogSignal) new ComplexAnalogSignal(generatedSamples, SampleRateHz)
+                ? new ComplexAnalogSignal(generatedSamples, SampleRateHz)
                 : new RealAnalogSignal(generatedSamples, SampleRateHz);
         }
 
@@ -201,7 +201,7 @@ namespace DortaTor.VectorGeneration
             }
 
             return IsComplex
-                ? (DigitalSignal) new ComplexDigitalSignal(digitalArray, SampleRateHz, numberOfBits)
+                ? new ComplexDigitalSignal(digitalArray, SampleRateHz, numberOfBits)
                 : new RealDigitalSignal(digitalArray, SampleRateHz, numberOfBits);
         }
     }
