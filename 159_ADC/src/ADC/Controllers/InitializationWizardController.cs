@@ -180,7 +180,7 @@ namespace ADC.Controllers
                 } else {
                     // A FSx4 value of 0.8 selects mode word 0xFE, and any other non-1 value
                     // selects 0xFD. The register is read back after each write.
-                    UInt64 mode0_cfg =  (fsx4Parameter.ParameterValue == (decimal).8) ? (UInt64)0xFE : (UInt64)0xFD;
+                    UInt64 mode0_cfg =  (fsx4Parameter.ParameterValue == (decimal).8) ? 0xFE : (UInt64)0xFD;
                     chip.writeRegister(0x570, mode0_cfg);
                     chip.readRegister(0x570);
                     fsx4ModeEnableParm.Data = true;

@@ -253,7 +253,7 @@ namespace ADC.Helpers
 
             var cg_full_bw_mode_on_param = this.CreateVirtualParameter<bool>("FullBandwidthMode (readonly)", "FullBandwidthMode", false, falseTrue, Widgets.RadioButton);
             // App mode 0 is shown as full-bandwidth mode. Any other mode shows as Off.
-            this.CreateForwardBinding(cg_full_bw_mode_on_param, (IDeviceParameter)chipAppMode, (source, target) => target.SetFirst<bool>(source.GetFirst<int>() == 0));
+            this.CreateForwardBinding(cg_full_bw_mode_on_param, chipAppMode, (source, target) => target.SetFirst<bool>(source.GetFirst<int>() == 0));
             
             string[] regionIds = Enumerable.Range(0, ChipProperties.TotalDDCs).Select(n => $"ddc_{n}_c2r_en").ToArray();
             // Sorting by lower-cased id lines the selectors up as ddc_0, ddc_1, and so on, so
@@ -351,7 +351,7 @@ namespace ADC.Helpers
             var jesd_l_adc_param = this.Parameters["jtx_l_cfg"];
             
             this.CreateBinding<int>(jesd_l_adc_param,
-                (IDeviceParameter)jesd_l_adc);
+                jesd_l_adc);
 
             this.CreateVirtualParameterEnum("(S) Samp/Conv/Frame", "jtx_s_adc", (byte)1, new[]
             {
