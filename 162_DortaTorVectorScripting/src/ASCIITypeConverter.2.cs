@@ -154,13 +154,13 @@ namespace DortaTor.Vector.Scripting
                     bool[] values = new bool[parsed.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        values[i] = (bool)XmlConvert.ToBoolean(parsed[i]);
+                        values[i] = XmlConvert.ToBoolean(parsed[i]);
                     }
                     return values;
                 }
                 throw new ArgumentNullException();
             }
-            return (bool)XmlConvert.ToBoolean(s);
+            return XmlConvert.ToBoolean(s);
         }
 
         /// <summary>
@@ -179,13 +179,13 @@ namespace DortaTor.Vector.Scripting
                     {
                         // XmlConvert writes lowercase "true" and "false", which is the form
                         // _FromStringToBool reads back.
-                        parsed[i] = (string)XmlConvert.ToString(input[i]);
+                        parsed[i] = XmlConvert.ToString(input[i]);
                     }
-                    return (string)String.Join(",", parsed);
+                    return String.Join(",", parsed);
                 }
                 throw new ArgumentNullException();
             }
-            return (string)XmlConvert.ToString((bool)obj);
+            return XmlConvert.ToString((bool)obj);
         }
 
         /// <summary>
@@ -202,13 +202,13 @@ namespace DortaTor.Vector.Scripting
                     byte[] values = new byte[parsed.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        values[i] = (byte)XmlConvert.ToByte(parsed[i]);
+                        values[i] = XmlConvert.ToByte(parsed[i]);
                     }
                     return values;
                 }
                 throw new ArgumentNullException();
             }
-            return (byte)XmlConvert.ToByte(s);
+            return XmlConvert.ToByte(s);
         }
 
         private string _FromByteToString(object obj, bool is_array)
@@ -221,13 +221,13 @@ namespace DortaTor.Vector.Scripting
                     string[] parsed = new string[input.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        parsed[i] = (string)XmlConvert.ToString(input[i]);
+                        parsed[i] = XmlConvert.ToString(input[i]);
                     }
-                    return (string)String.Join(",", parsed);
+                    return String.Join(",", parsed);
                 }
                 throw new ArgumentNullException();
             }
-            return (string)XmlConvert.ToString((byte)obj);
+            return XmlConvert.ToString((byte)obj);
         }
 
         /// <summary>
@@ -244,13 +244,13 @@ namespace DortaTor.Vector.Scripting
                     char[] values = new char[parsed.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        values[i] = (char)XmlConvert.ToChar(parsed[i]);
+                        values[i] = XmlConvert.ToChar(parsed[i]);
                     }
                     return values;
                 }
                 throw new ArgumentNullException();
             }
-            return (char)XmlConvert.ToChar(s);
+            return XmlConvert.ToChar(s);
         }
 
         /// <summary>
@@ -267,13 +267,13 @@ namespace DortaTor.Vector.Scripting
                     string[] parsed = new string[input.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        parsed[i] = (string)XmlConvert.ToString(input[i]);
+                        parsed[i] = XmlConvert.ToString(input[i]);
                     }
-                    return (string)String.Join(",", parsed);
+                    return String.Join(",", parsed);
                 }
                 throw new ArgumentNullException();
             }
-            return (string)XmlConvert.ToString((char)obj);
+            return XmlConvert.ToString((char)obj);
         }
 
         /// <summary>
@@ -291,13 +291,13 @@ namespace DortaTor.Vector.Scripting
                     double[] values = new double[parsed.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        values[i] = (double)XmlConvert.ToDouble(parsed[i]);
+                        values[i] = XmlConvert.ToDouble(parsed[i]);
                     }
                     return values;
                 }
                 throw new ArgumentNullException();
             }
-            return (double)XmlConvert.ToDouble(s);
+            return XmlConvert.ToDouble(s);
         }
 
         /// <summary>
@@ -314,13 +314,13 @@ namespace DortaTor.Vector.Scripting
                     string[] parsed = new string[input.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        parsed[i] = (string)XmlConvert.ToString(input[i]);
+                        parsed[i] = XmlConvert.ToString(input[i]);
                     }
-                    return (string)String.Join(",", parsed);
+                    return String.Join(",", parsed);
                 }
                 throw new ArgumentNullException();
             }
-            return (string)XmlConvert.ToString((double)obj);
+            return XmlConvert.ToString((double)obj);
         }
 
         /// <summary>
@@ -337,13 +337,13 @@ namespace DortaTor.Vector.Scripting
                     float[] values = new float[parsed.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        values[i] = (float)XmlConvert.ToSingle(parsed[i]);
+                        values[i] = XmlConvert.ToSingle(parsed[i]);
                     }
                     return values;
                 }
                 throw new ArgumentNullException();
             }
-            return (float)XmlConvert.ToSingle(s);
+            return XmlConvert.ToSingle(s);
         }
 
         private string _FromFloatToString(object obj, bool is_array)
@@ -362,7 +362,7 @@ namespace DortaTor.Vector.Scripting
                 }
                 throw new ArgumentNullException();
             }
-            return (string)XmlConvert.ToString((float)obj);
+            return XmlConvert.ToString((float)obj);
         }
 
         /// <summary>
@@ -378,13 +378,13 @@ namespace DortaTor.Vector.Scripting
                     int[] values = new int[parsed.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        values[i] = (int)XmlConvert.ToInt32(parsed[i]);
+                        values[i] = XmlConvert.ToInt32(parsed[i]);
                     }
                     return values;
                 }
                 throw new ArgumentNullException();
             }
-            return (int)XmlConvert.ToInt32(s);
+            return XmlConvert.ToInt32(s);
         }
 
         private string _FromIntToString(object obj, bool is_array)
@@ -397,13 +397,13 @@ namespace DortaTor.Vector.Scripting
                     string[] parsed = new string[input.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        parsed[i] = (string)XmlConvert.ToString(input[i]);
+                        parsed[i] = XmlConvert.ToString(input[i]);
                     }
-                    return (string)String.Join(",", parsed);
+                    return String.Join(",", parsed);
                 }
                 throw new ArgumentNullException();
             }
-            return (string)XmlConvert.ToString((int)obj);
+            return XmlConvert.ToString((int)obj);
         }
 
         /// <summary>
@@ -419,13 +419,13 @@ namespace DortaTor.Vector.Scripting
                     long[] values = new long[parsed.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        values[i] = (long)XmlConvert.ToInt64(parsed[i]);
+                        values[i] = XmlConvert.ToInt64(parsed[i]);
                     }
                     return values;
                 }
                 throw new ArgumentNullException();
             }
-            return (long)XmlConvert.ToInt64(s);
+            return XmlConvert.ToInt64(s);
         }
         private string _FromLongToString(object obj, bool is_array)
         {
@@ -437,13 +437,13 @@ namespace DortaTor.Vector.Scripting
                     string[] parsed = new string[input.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        parsed[i] = (string)XmlConvert.ToString(input[i]);
+                        parsed[i] = XmlConvert.ToString(input[i]);
                     }
-                    return (string)String.Join(",", parsed);
+                    return String.Join(",", parsed);
                 }
                 throw new ArgumentNullException();
             }
-            return (string)XmlConvert.ToString((long)obj);
+            return XmlConvert.ToString((long)obj);
         }
 
         /// <summary>
@@ -459,13 +459,13 @@ namespace DortaTor.Vector.Scripting
                     short[] values = new short[parsed.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        values[i] = (short)XmlConvert.ToInt16(parsed[i]);
+                        values[i] = XmlConvert.ToInt16(parsed[i]);
                     }
                     return values;
                 }
                 throw new ArgumentNullException();
             }
-            return (short)XmlConvert.ToInt16(s);
+            return XmlConvert.ToInt16(s);
         }
 
         private string _FromShortToString(object obj, bool is_array)
@@ -478,13 +478,13 @@ namespace DortaTor.Vector.Scripting
                     string[] parsed = new string[input.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        parsed[i] = (string)XmlConvert.ToString(input[i]);
+                        parsed[i] = XmlConvert.ToString(input[i]);
                     }
-                    return (string)String.Join(",", parsed);
+                    return String.Join(",", parsed);
                 }
                 throw new ArgumentNullException();
             }
-            return (string)XmlConvert.ToString((short)obj);
+            return XmlConvert.ToString((short)obj);
         }
 
         /// <summary>
@@ -500,13 +500,13 @@ namespace DortaTor.Vector.Scripting
                     uint[] values = new uint[parsed.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        values[i] = (uint)XmlConvert.ToUInt32(parsed[i]);
+                        values[i] = XmlConvert.ToUInt32(parsed[i]);
                     }
                     return values;
                 }
                 throw new ArgumentNullException();
             }
-            return (uint)XmlConvert.ToUInt32(s);
+            return XmlConvert.ToUInt32(s);
         }
 
         private string _FromUIntToString(object obj, bool is_array)
@@ -519,13 +519,13 @@ namespace DortaTor.Vector.Scripting
                     string[] parsed = new string[input.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        parsed[i] = (string)XmlConvert.ToString(input[i]);
+                        parsed[i] = XmlConvert.ToString(input[i]);
                     }
-                    return (string)String.Join(",", parsed);
+                    return String.Join(",", parsed);
                 }
                 throw new ArgumentNullException();
             }
-            return (string)XmlConvert.ToString((uint)obj);
+            return XmlConvert.ToString((uint)obj);
         }
 
         /// <summary>
@@ -541,13 +541,13 @@ namespace DortaTor.Vector.Scripting
                     ulong[] values = new ulong[parsed.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        values[i] = (ulong)XmlConvert.ToUInt64(parsed[i]);
+                        values[i] = XmlConvert.ToUInt64(parsed[i]);
                     }
                     return values;
                 }
                 throw new ArgumentNullException();
             }
-            return (ulong)XmlConvert.ToUInt64(s);
+            return XmlConvert.ToUInt64(s);
         }
 
         private string _FromULongToString(object obj, bool is_array)
@@ -560,13 +560,13 @@ namespace DortaTor.Vector.Scripting
                     string[] parsed = new string[input.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        parsed[i] = (string)XmlConvert.ToString(input[i]);
+                        parsed[i] = XmlConvert.ToString(input[i]);
                     }
-                    return (string)String.Join(",", parsed);
+                    return String.Join(",", parsed);
                 }
                 throw new ArgumentNullException();
             }
-            return (string)XmlConvert.ToString((ulong)obj);
+            return XmlConvert.ToString((ulong)obj);
         }
 
         /// <summary>
@@ -582,13 +582,13 @@ namespace DortaTor.Vector.Scripting
                     ushort[] values = new ushort[parsed.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        values[i] = (ushort)XmlConvert.ToUInt16(parsed[i]);
+                        values[i] = XmlConvert.ToUInt16(parsed[i]);
                     }
                     return values;
                 }
                 throw new ArgumentNullException();
             }
-            return (ushort)XmlConvert.ToUInt16(s);
+            return XmlConvert.ToUInt16(s);
         }
 
         private string _FromUShortToString(object obj, bool is_array)
@@ -601,13 +601,13 @@ namespace DortaTor.Vector.Scripting
                     string[] parsed = new string[input.Length];
                     for (int i = 0; i < parsed.Length; ++i)
                     {
-                        parsed[i] = (string)XmlConvert.ToString(input[i]);
+                        parsed[i] = XmlConvert.ToString(input[i]);
                     }
-                    return (string)String.Join(",", parsed);
+                    return String.Join(",", parsed);
                 }
                 throw new ArgumentNullException();
             }
-            return (string)XmlConvert.ToString((ushort)obj);
+            return XmlConvert.ToString((ushort)obj);
         }
 
         /// <summary>
@@ -639,7 +639,7 @@ namespace DortaTor.Vector.Scripting
                 string[] input = (string[])obj;
                 if (input.Length > 0)
                 {
-                    return (string)String.Join(",", input);
+                    return String.Join(",", input);
                 }
                 throw new ArgumentNullException();
             }

@@ -93,7 +93,7 @@ namespace DortaTor.Vector.Scripting
 			catch ( ScriptException err )
 			{
 				command_node = command_doc.CreateElement( "retvals" );
-                retval_node.SetAttribute( "code", ((int)err.Code).ToString() );
+                retval_node.SetAttribute( "code", err.Code.ToString() );
                 retval_node.SetAttribute( "description", err.Message );
 			}
 

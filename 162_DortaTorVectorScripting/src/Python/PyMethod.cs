@@ -188,7 +188,7 @@ namespace DortaTor.Vector.Scripting.Python
                     var tmp = arg.ToPyTuple(Interpreter);
                     // Assigning the slice [j, j+len) on the list appends the converted values in
                     // order, since j equals the current list length.
-                    pyargList[ j, j + arg.TupleLength ] = (PySequence)tmp;
+                    pyargList[ j, j + arg.TupleLength ] = tmp;
                     j += arg.TupleLength;
                     tmp.Dispose();
                 }
