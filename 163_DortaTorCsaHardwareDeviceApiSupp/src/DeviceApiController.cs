@@ -218,7 +218,7 @@ namespace DortaTor.Csa.Hardware.DeviceApiSupport
 						// System info without a controller board loader counts as a failure, so
 						// the controller stays detached.
 						if (controllerLoader != null)
-							controllerComponentInfo = ((IComponentInfoProvider)controllerLoader).Info;
+							controllerComponentInfo = controllerLoader.Info;
 						else
 							throw new InvalidOperationException("Controller component information was not found in system information."); 
 
