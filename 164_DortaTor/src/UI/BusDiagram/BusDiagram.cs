@@ -139,7 +139,7 @@ namespace DortaTor.UI.BusDiagram
                 // print the channel labels
                 if (channelLabelsVisible)
                 {
-                    e.Graphics.DrawString(channels[j].Text, channelLabelFont, Brushes.Black, (float)chMargin.Left, (float)curChTop);
+                    e.Graphics.DrawString(channels[j].Text, channelLabelFont, Brushes.Black, chMargin.Left, curChTop);
                 }
 
                 // print all transitions
@@ -214,7 +214,7 @@ namespace DortaTor.UI.BusDiagram
                         SizeF labelSize = e.Graphics.MeasureString(channels[j].Transistions[i].Text, transitionLabelFont);
 
                         int startLabelX = startX + channels[j].Transistions[i].Start + (channels[j].Transistions[i].Length / 2) - (int)labelSize.Width / 2;
-                        e.Graphics.DrawString(channels[j].Transistions[i].Text, transitionLabelFont, Brushes.Black, (float)startLabelX, (float)curChTop + chHeight / 2 - labelSize.Height / 2f);
+                        e.Graphics.DrawString(channels[j].Transistions[i].Text, transitionLabelFont, Brushes.Black, startLabelX, (float)curChTop + chHeight / 2 - labelSize.Height / 2f);
                     }
 
                     if (channels[j].Transistions[i].Start + channels[j].Transistions[i].Length > channelMaxX)

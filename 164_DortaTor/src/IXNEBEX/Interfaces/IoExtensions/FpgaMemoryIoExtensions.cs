@@ -40,7 +40,7 @@ namespace DortaTor.IXNEBEX.Interfaces.IoExtensions
 
             // Byte address to word address by integer division, so an unaligned start is rounded
             // down to the word boundary.
-            var startAddress = (uint) (byteStartAddress / 4);
+            var startAddress = byteStartAddress / 4;
             // Number of 32-bit words to read; with numBytes already a multiple of 4, 12 bytes
             // gives 3 words.
             var memCount = (uint) (Math.Ceiling(numBytes/4.0)*4) / 4;
