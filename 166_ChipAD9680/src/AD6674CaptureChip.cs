@@ -226,7 +226,7 @@ namespace Chip.AD9680
 
             // create a new input rate parameter (ADC interface) & bind it to Fs & from the clkDiv Parameter.
             var clk = InternalParameters.Add(new VirtualParameter<decimal>("Clock Input", "ClockInput", 1000000000,
-                new ActionValidator<decimal>(Clkin_Validator))) as VirtualParameter<decimal>;
+                new ActionValidator<decimal>(Clkin_Validator)));
 
             InternalParameterBindings.CreateBinding(fsParameter, new IDeviceParameter[] {clk, clkDiv}, new ActionConverter((source, target) =>
             {
@@ -354,7 +354,7 @@ namespace Chip.AD9680
                                 var Fs = fsParameter.Data;
                                 var writeFreq = provider.GetFirst<decimal>();
                                 if (Fs > 0)
-                                    ncoFreqAlias = Math.Round((writeFreq % Fs) / (decimal)Fs * ftwScale, MidpointRounding.AwayFromZero);
+                                    ncoFreqAlias = Math.Round((writeFreq % Fs) / Fs * ftwScale, MidpointRounding.AwayFromZero);
                                 
                                 consumer.SetFirst((BigInteger) ncoFreqAlias);
                             }
@@ -368,7 +368,7 @@ namespace Chip.AD9680
                 var ddcPowerDownPar = $"ChipOperatingModeDDC{ch}powerdown";
 
                 var onOff = InternalParameters.Add(new VirtualParameter<bool>(ddcPowerDownPar, ddcPowerDownPar,
-                    false)) as VirtualParameter<bool>;
+                    false));
 
                 var condition = ch switch
                 {
@@ -458,12 +458,12 @@ namespace Chip.AD9680
                         desiredChipAppMode == 8)
                     {
                         target.SetData(nsr_ddc_visible.UniqueId, false);
-                        target.SetData(ddc_sel.UniqueId, (int)4);
+                        target.SetData(ddc_sel.UniqueId, 4);
                     }
                     else
                     {
                         target.SetData(nsr_ddc_visible.UniqueId, true);
-                        target.SetData(ddc_sel.UniqueId, (int)0);
+                        target.SetData(ddc_sel.UniqueId, 0);
                     }
                 }
                )
@@ -843,7 +843,7 @@ namespace Chip.AD9680
 
             var analyzerSettings = analyzerNode.Children.OfType<IAnalysisSettingsSubDevice>().First();
 
-            var parameters = ((IDevice)analyzerSettings).Parameters.GroupBy(p => p.Name);
+            var parameters = analyzerSettings.Parameters.GroupBy(p => p.Name);
         }
 
         private ValidationResult SampleFreq_Validator(decimal SampleFreq)

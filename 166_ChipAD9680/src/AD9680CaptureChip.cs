@@ -238,7 +238,7 @@ namespace Chip.AD9680
                     "ClockInput", // uniqueID
                     1000000000, // 1 GHz default for JESD
                     new ActionValidator<decimal>(Clkin_Validator))
-                ) as VirtualParameter<decimal>;
+                );
 
             InternalParameterBindings.CreateBinding(fsParameter, new IDeviceParameter[]{
                     clk,
@@ -406,7 +406,7 @@ namespace Chip.AD9680
                 string virtParamName = string.Format("ChipOperatingModeDDC{0}powerdown", i);
 
                 VirtualParameter<bool> parameter =
-                    InternalParameters.Add(new VirtualParameter<bool>(virtParamName, virtParamName, false)) as VirtualParameter<bool>;
+                    InternalParameters.Add(new VirtualParameter<bool>(virtParamName, virtParamName, false));
                 // Power-down flags follow the app mode. DDC 0 is set when the mode is above 0, DDC
                 // 1 at mode 2 or higher, and DDC 2 and DDC 3 both at mode 3 or higher.
                 var conv = (i == 0) ? new ActionConverter((source, target) => {
@@ -707,7 +707,7 @@ namespace Chip.AD9680
             var metaInfo = convertToInfo as DataMetaInformation;
 
             // Set additional DDC bandwidth calculation properties
-            metaInfo["NcoFrequency"] = (decimal)ncoParameterList[metaInfo.SourceId].Data;
+            metaInfo["NcoFrequency"] = ncoParameterList[metaInfo.SourceId].Data;
             metaInfo["AdcSampleFrequency"] = Parameters[p + "Fs"].Data;
             metaInfo["ChipDecimationRatio"] = chipDecimationRatio.Data;
             metaInfo["IsComplexToRealConversionEnabled"] = isEnabledList[metaInfo.SourceId].Data != 0 ? true : false;

@@ -74,7 +74,7 @@ namespace Chip.AD9680
             // The parent must implement IComponentInfoProvider or the cast throws; a parent whose
             // info is not a BoardInfo leaves the limits unchanged.
             boardInfo = (this.Parent == null) ?
-                null : ((IComponentInfoProvider)this.Parent).Info as BoardInfo;
+                null : Parent.Info as BoardInfo;
             if (boardInfo != null)
             {
                 decimal max;
@@ -144,12 +144,12 @@ namespace Chip.AD9680
                 as IDeviceParameter<int>;
             // The initial clock input is Fs times the divider, e.g. the default 1,000,000,000 with
             // divider 1 gives 2,000,000,000.
-            var clockData = fsParameter.Data * (decimal)(
+            var clockData = fsParameter.Data * (
                     clkDiv.Data == 0 ? 1 :
                         (clkDiv.Data == 1 ? 2 :
                             (clkDiv.Data == 3 ? 4 : 8)));
             var clk = this.InternalParameters.Add(
-                new VirtualParameter<decimal>("Clock Input", "ClockInput", clockData)) as VirtualParameter<decimal>;
+                new VirtualParameter<decimal>("Clock Input", "ClockInput", clockData));
             this.InternalParameterBindings.CreateBinding(fsParameter, new IDeviceParameter[] { clk, clkDiv },
                 new ActionConverter((source, target) =>
                 {
@@ -159,7 +159,7 @@ namespace Chip.AD9680
                     var div0 = (clkDiv.Data == 0 ? 1 :
                         (clkDiv.Data == 1 ? 2 :
                             (clkDiv.Data == 3 ? 4 : 8)));
-                    target.SetFirst(clk.Data / (decimal)div0);
+                    target.SetFirst(clk.Data / div0);
                 }));
             var fullBandwidthModeParameter = this.InternalParameters.Add(new VirtualParameter<bool>("FullBandwidthMode (readonly)",
                 "FullBandwidthMode", false,
@@ -302,7 +302,7 @@ namespace Chip.AD9680
             {
                 var powerdownName = DdcPowerdownNameMask.FormatInvariant(i);
                 var powerdownParameter = this.InternalParameters.
-                    Add(new VirtualParameter<bool>(powerdownName, powerdownName, false)) as VirtualParameter<bool>;
+                    Add(new VirtualParameter<bool>(powerdownName, powerdownName, false));
                 ActionConverter converter;
                 // A DDC is powered down when the application mode enables fewer DDCs: DDC 0 for
                 // mode > 0, DDC 1 for mode ≥ 2, DDC 2 and 3 for mode ≥ 3.

@@ -27,7 +27,7 @@ namespace Chip.AD9680.Sequences
         /// <inheritdoc />
         protected override void DoInvoke()
         {
-            chip = ((ContextTransaction)this).Context as ChipBase;
+            chip = this.Context as ChipBase;
             EvalSubsystem EvalS = chip.FirstParentOfType<EvalSubsystem>();
             ChipBase chipJESDStatus = null;
             int jesd_clk_stat, jesd_rec_clk_stat, jesd_reset_stat, jesd_cgs_stat, jesd_ilas_stat, fifo_ready;

@@ -84,9 +84,9 @@ namespace Chip.AD9680.Sequences
                 var jesd_l_param = (chipBase.Parameters.First(p => p.UniqueId == "jesd204_l_param") as IDeviceParameter<byte>);
                 var jesd_m_param = (chipBase.Parameters.First(p => p.UniqueId == "jesd204_m_param") as IDeviceParameter<byte>);
                 var jesd_f_param = (chipBase.Parameters.First(p => p.UniqueId == "jesd204_f_param") as IDeviceParameter<byte>);
-                jesd_l_param.Data = (byte)jesd_params.L;
-                jesd_m_param.Data = (byte)jesd_params.M;
-                jesd_f_param.Data = (byte)jesd_params.F;
+                jesd_l_param.Data = jesd_params.L;
+                jesd_m_param.Data = jesd_params.M;
+                jesd_f_param.Data = jesd_params.F;
 
                 var jesdDev = dev.ChildDevices.OfType<IJesd204BDevice>().First();
 

@@ -106,12 +106,12 @@ namespace Chip.AD9680.FPGA.ADS7V2
                         {
                             // The register holds the converter count minus one, and complex data
                             // halves it. For example, m = 3 gives 4 converters, or 2 when complex.
-                            v2 = ((int)provider.GetFirst<byte>() + 1) / 2.0;
+                            v2 = (provider.GetFirst<byte>() + 1) / 2.0;
                             data_type = 0x01; //complex
                         }
                         else
                         {
-                            v2 = (int)provider.GetFirst<byte>() + 1;
+                            v2 = provider.GetFirst<byte>() + 1;
                             data_type = 0x00;
                         }
 
