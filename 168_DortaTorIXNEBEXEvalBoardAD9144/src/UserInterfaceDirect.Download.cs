@@ -30,7 +30,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9144
             int[] offsets = vectorSelectionArray1.DCOffsets;
             int length = vectorSelectionArray1.MaxVectorLength;
             IVectorChunker[] chunks = vectorSelectionArray1.VectorSelectionBoxes.Select((box, i) => box.NoneVectorSelected
-                ? (IVectorChunker)new DataChunker((double)offsets[i], length)
+                ? (IVectorChunker)new DataChunker(offsets[i], length)
                 : new DataChunker(box.SelectedVector.Data.Select(d => d + offsets[i]).ToArray())).ToArray();
 
             var worker = new BackgroundWorker { WorkerReportsProgress = true };
