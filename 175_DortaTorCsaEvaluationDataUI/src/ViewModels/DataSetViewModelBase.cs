@@ -236,8 +236,8 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
             var result = new List<IXyDataSeries>();
             foreach (var xy in data.Where(d => d != null))
             {
-                var name = string.IsNullOrEmpty(((IXyData)xy).Name) ? sourcePath.Split('.').Last() : ((IXyData)xy).Name;
-                var series = GetExistingGraphData(sourcePath, name) as IXyDataSeries<double, double> ?? GraphDataFactory.Create<double, double>(((IXyData)xy).Count);
+                var name = string.IsNullOrEmpty(xy.Name) ? sourcePath.Split('.').Last() : xy.Name;
+                var series = GetExistingGraphData(sourcePath, name) as IXyDataSeries<double, double> ?? GraphDataFactory.Create<double, double>(xy.Count);
                 series.Clear();
                 series.SeriesName = name;
                 AppendSeries(series, xy);

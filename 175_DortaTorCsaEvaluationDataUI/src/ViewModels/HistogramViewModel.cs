@@ -82,7 +82,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
 
             // The sample data must also be IXyData<double, double>, or the cast throws; Max throws
             // on empty data.
-            UpdateYAxisVisibleRange(new DoubleRange(0.0, ((IXyData<double, double>)sampleData).YData.Max()));
+            UpdateYAxisVisibleRange(new DoubleRange(0.0, sampleData.YData.Max()));
             UpdateXAxisVisibleRange(new DoubleRange(min, max));
         }
 
@@ -106,11 +106,11 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
 
                 // A series that already exists is cleared and refilled, so a rebuild replaces the
                 // old bins instead of adding to them.
-                var series = GetExistingGraphData(sourcePath, ((IXyData)analysisData).Name) as IXyDataSeries<double, double>;
+                var series = GetExistingGraphData(sourcePath, analysisData.Name) as IXyDataSeries<double, double>;
                 if (series == null)
                 {
-                    series = GraphDataFactory.Create<double, double>(((IXyData)analysisData).Count);
-                    series.SeriesName = ((IXyData)analysisData).Name;
+                    series = GraphDataFactory.Create<double, double>(analysisData.Count);
+                    series.SeriesName = analysisData.Name;
                 }
                 else
                     series.Clear();
@@ -118,11 +118,11 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
                 double scale  = metaInformation.DisplayScale;
                 double offset = metaInformation.DisplayOffset;
 
-                IEnumerable<double> xAxisData = ((IXyData<double, double>)analysisData).XData;
+                IEnumerable<double> xAxisData = analysisData.XData;
                 if (SelectedXAxisUnits.EqualsOrdinal(VoltageUnitOption))
                     xAxisData = xAxisData.Select(x => scale * x + offset);
 
-                series.Append(xAxisData, ((IXyData<double, double>)analysisData).YData);
+                series.Append(xAxisData, analysisData.YData);
                 // The title is set again here because the unit can change after the axes are
                 // initialised.
                 ActiveXAxis.AxisTitle = "Amplitude (" + SelectedXAxisUnits + ")";

@@ -115,7 +115,7 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
                     value = p.CalculatedResult.Value;
                 });
 
-                var validationPrefix = ((ValidationViewModel)Validator).ValuePrefix;
+                var validationPrefix = Validator.ValuePrefix;
 
                 // Three decimal places are used when DecimalPlaces is not set.
                 return ParameterWidget.FormatDisplayValue(value, DecimalPlaces ?? 3, validationPrefix, Validator.ValueUnits);
