@@ -184,7 +184,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9779A
         {
             if (this.progressBar_downloadProgress.InvokeRequired)
             {
-                this.progressBar_downloadProgress.Invoke((Action)(() => { this.progressBar_downloadProgress.Value = percentComplete; }));
+                this.progressBar_downloadProgress.Invoke(() => { this.progressBar_downloadProgress.Value = percentComplete; });
                 return;
             }
 
@@ -197,7 +197,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9779A
             // through Invoke so all control updates happen on the UI thread.
             if (this.InvokeRequired)
             {
-                this.Invoke((Action)(() => { this.device_DownloadDataVectorAsyncCompleted(); }));
+                this.Invoke(() => { this.device_DownloadDataVectorAsyncCompleted(); });
                 return;
             }
 
@@ -250,7 +250,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9779A
         {
             if (this.InvokeRequired)
             {
-                this.Invoke((Action)(() => { this.RestoreControlsAfterFailedDownload(); }));
+                this.Invoke(() => { this.RestoreControlsAfterFailedDownload(); });
                 return;
             }
 
