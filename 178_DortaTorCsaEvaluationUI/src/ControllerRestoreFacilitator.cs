@@ -367,10 +367,10 @@ namespace DortaTor.Csa.Evaluation.UI
                 // notifications that spin a thread off run into cross-thread status.  Using a 'BeginInvoke' seems to
                 // work - if this is running in a thread the dispatcher priority will be ignored and the logic will be
                 // executed immediately 
-                Application.Current.Dispatcher.BeginInvoke((Action)(() =>
+                Application.Current.Dispatcher.BeginInvoke(() =>
                 {
                     RefreshGrids();
-                }), DispatcherPriority.Background);
+                }, DispatcherPriority.Background);
             }
         }
 

@@ -34,7 +34,7 @@ namespace DortaTor.Csa.Evaluation.UI.Controls
             // The tree follows the store's root collection, so adding or removing the system
             // rebuilds the displayed root.
             var rootNode = this.objectStore.RootNode;
-            ((INotifyCollectionChanged)rootNode).CollectionChanged += RootNodeOnCollectionChanged;
+            rootNode.CollectionChanged += RootNodeOnCollectionChanged;
 
             this.navigationService = navigationService;
             this.navigationService.Navigated += NavigationServiceOnNavigated;

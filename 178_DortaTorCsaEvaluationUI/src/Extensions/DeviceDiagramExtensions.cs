@@ -101,7 +101,7 @@ namespace DortaTor.Csa.Evaluation.UI.Extensions
                 {
                     BlockShape shape = traceNetConnectorStack.Pop();
                     // Get the connections and filter ignoreConnections and disabled connections.
-                    IEnumerable<RadDiagramConnection> shapeConnections = diagram.GetConnections(shape).Where(x => !x.Equals(ignoreConnection) && (diagram.IsDesignMode || !DeviceDiagramShapePropertyManager.DashedStyles.Contains(((System.Windows.FrameworkElement)x).Style)));
+                    IEnumerable<RadDiagramConnection> shapeConnections = diagram.GetConnections(shape).Where(x => !x.Equals(ignoreConnection) && (diagram.IsDesignMode || !DeviceDiagramShapePropertyManager.DashedStyles.Contains(x.Style)));
 
                     // Determine if the shape at the other end of the connection is a NetConnectorBlock.
                     var connectedShapes = shapeConnections.Select(x => x.Source).Concat(shapeConnections.Select(x => x.Target));

@@ -44,7 +44,7 @@ namespace DortaTor.Csa.Evaluation.UI.Resources
             {
                 // We are a bitfield, push back to the controller
                 var transaction = TransactionManager.TransactionBroker.Create<WriteBitfieldTransaction>();
-                transaction.Context = parameterViewModel.ParentDevice as IObjectNode;
+                transaction.Context = parameterViewModel.ParentDevice;
                 transaction.BitfieldToWrite = bitField;
 
                 // Emulate a click - this doesn't trigger the INotifyChange...
@@ -55,7 +55,7 @@ namespace DortaTor.Csa.Evaluation.UI.Resources
                     var device = GetIDevice(element);
                     if (device != null)
                     {
-                        transaction.Context = device as IObjectNode;
+                        transaction.Context = device;
                     }
                 }
 
@@ -82,7 +82,7 @@ namespace DortaTor.Csa.Evaluation.UI.Resources
                     if (device != null && device.Sequences.TryGetSequence(DeviceSequenceId.WriteGpios, out var deviceSequenceTransaction))
                     {
                         var writeTransaction = TransactionManager.TransactionBroker.Create<SetBoolParameterTransaction>();
-                        writeTransaction.Context = device as IObjectNode;
+                        writeTransaction.Context = device;
                         writeTransaction.Parameter = gpioParameter;
 
                         // Emulate a click - this doesn't trigger the INotifyChange...
@@ -109,7 +109,7 @@ namespace DortaTor.Csa.Evaluation.UI.Resources
                         if (device != null)
                         {
                             var transaction = TransactionManager.TransactionBroker.Create<SetBoolParameterTransaction>();
-                            transaction.Context = device as IObjectNode;
+                            transaction.Context = device;
                             transaction.Parameter = virtualParameter;
 
                             // Emulate a click - this doesn't trigger the INotifyChange...

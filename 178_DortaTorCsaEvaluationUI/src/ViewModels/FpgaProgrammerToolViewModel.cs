@@ -79,7 +79,7 @@ namespace DortaTor.Csa.Evaluation.UI.ViewModels
                 autoConfigureVadj = value;
                 // Automatic mode sends NaN; manual mode sends the stored voltage, so a Vadj set
                 // while automatic (default 1.8) takes effect once automatic mode is turned off.
-                ProtocolConfigurationItems["Vadj"] = autoConfigureVadj ? float.NaN : (object)vadj;
+                ProtocolConfigurationItems["Vadj"] = autoConfigureVadj ? float.NaN : vadj;
                 OnPropertyChanged("AutoConfigureVadj");
             }
         }
@@ -107,7 +107,7 @@ namespace DortaTor.Csa.Evaluation.UI.ViewModels
                 vadj = value;
                 // Writing Vadj alone does not leave automatic mode; the configuration item stays
                 // NaN until AutoConfigureVadj is false.
-                ProtocolConfigurationItems["Vadj"] = autoConfigureVadj ? float.NaN : (object)vadj;
+                ProtocolConfigurationItems["Vadj"] = autoConfigureVadj ? float.NaN : vadj;
                 OnPropertyChanged("Vadj");
             }
         }

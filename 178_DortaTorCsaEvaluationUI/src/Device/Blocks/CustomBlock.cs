@@ -85,7 +85,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
             this.ViewModel?.Dispose();
             this.ViewModel = parameter == null
                 ? null
-                : DeviceParameterVmFactory.CreateDeviceParameterViewModel(this.Device as Csa.Objects.IObjectNode, parameter, this.Mediator);
+                : DeviceParameterVmFactory.CreateDeviceParameterViewModel(Device, parameter, this.Mediator);
         }
     }
 

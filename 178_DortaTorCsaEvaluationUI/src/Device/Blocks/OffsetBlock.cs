@@ -33,8 +33,8 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
         {
             this.DisplayName = "Offset";
             this.offsetProperty = this.AddProperty<decimal>("OffsetProperty", decimal.Zero);
-            this.inputSignalPort = this.AddPort("Input1", BlockPortDirection.Input, (double)0, (double)0.5).AddDigitalData(true);
-            this.outputSignalPort = this.AddPort("Output", BlockPortDirection.Output, (double)1, (double)0.5).AddDigitalData(true);
+            this.inputSignalPort = this.AddPort("Input1", BlockPortDirection.Input, 0, (double)0.5).AddDigitalData(true);
+            this.outputSignalPort = this.AddPort("Output", BlockPortDirection.Output, 1, (double)0.5).AddDigitalData(true);
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
         /// </summary>
         public override double DefaultHeight
         {
-            get { return (double)95; }
+            get { return 95; }
         }
 
         /// <summary>

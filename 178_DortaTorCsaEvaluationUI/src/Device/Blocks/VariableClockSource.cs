@@ -34,7 +34,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
             this.clockValuePort = this.AddPort("ClockValue", BlockPortDirection.North, 0.5, 0.5).AddDigitalData(false).RequireData<ClockData>();
             // The charge pump mode starts at 1 and issue-calibration starts false; the property
             // names come from nameof, so renaming the accessors changes the stored names.
-            this.chargePumpModeProperty = this.AddProperty(nameof(this.ChargePumpModeProperty), (int)1);
+            this.chargePumpModeProperty = this.AddProperty(nameof(this.ChargePumpModeProperty), 1);
             this.issueCalibrationProperty = this.AddProperty(nameof(this.IssueCalibrationProperty), false);
         }
 

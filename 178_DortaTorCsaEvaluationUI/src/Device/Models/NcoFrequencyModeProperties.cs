@@ -85,7 +85,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
             }
         }
 
-        public IEnumerable<string> FrequencyChoices => (IEnumerable<string>) this.frequencyChoices;
+        public IEnumerable<string> FrequencyChoices => frequencyChoices;
 
         public string FrequencyChoice
         {
@@ -104,11 +104,11 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
             {
                 // Drops every entry past the two fixed choices before repopulating, so assigning
                 // twice never duplicates parameter names.
-                this.frequencyChoices.Skip<string>(2).ToList<string>().ForEach((Action<string>) (c => this.frequencyChoices.Remove(c)));
+                this.frequencyChoices.Skip<string>(2).ToList<string>().ForEach(c => this.frequencyChoices.Remove(c));
                 // Null clears the list back to the two fixed choices; names are added sorted,
                 // skipping parameters with the exact id "virtual-parameter-".
                 if (value != null)
-                    this.frequencyChoices.AddRange(value.Where<IDeviceParameter>((Func<IDeviceParameter, bool>) (p => p.UniqueId != "virtual-parameter-")).Select<IDeviceParameter, string>((Func<IDeviceParameter, string>) (p => p.Name)).OrderBy<string, string>((Func<string, string>) (n => n)));
+                    this.frequencyChoices.AddRange(value.Where<IDeviceParameter>(p => p.UniqueId != "virtual-parameter-").Select<IDeviceParameter, string>(p => p.Name).OrderBy<string, string>(n => n));
                 this.OnPropertyChanged(nameof (FrequencyChoices));
             }
         }
@@ -116,13 +116,13 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Models
         public XElement Serialize()
         {
             XElement xelement = new XElement((XName) "FrequencyMode");
-            xelement.SetAttributeValue((XName) "Name", (object) this.Name);
-            xelement.SetAttributeValue((XName) "Value", (object) this.Value);
-            xelement.SetAttributeValue((XName) "Mode", (object) this.Mode);
+            xelement.SetAttributeValue((XName) "Name", Name);
+            xelement.SetAttributeValue((XName) "Value", Value);
+            xelement.SetAttributeValue((XName) "Mode", Mode);
             // Passthrough mode saves an empty frequency choice regardless of the current
             // selection.
-            xelement.SetAttributeValue((XName) "FrequencyChoice", this.Mode != NcoFrequencyModeProperties.ModeEnum.Passthrough ? (object) this.FrequencyChoice : (object) string.Empty);
-            xelement.SetAttributeValue((XName) "IsPhaseEditable", (object) this.IsPhaseEditable);
+            xelement.SetAttributeValue((XName) "FrequencyChoice", this.Mode != NcoFrequencyModeProperties.ModeEnum.Passthrough ? FrequencyChoice : string.Empty);
+            xelement.SetAttributeValue((XName) "IsPhaseEditable", IsPhaseEditable);
             return xelement;
         }
 

@@ -142,7 +142,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.ViewModels
                 // not visible.
                 var newvisibility = (bool)args.NewValue ? Visibility.Visible : Visibility.Hidden;
 
-                ((IEnumerable)diagram.Items)
+                diagram.Items
                     .OfType<DeviceDiagramShape>()
                     .Select(AdornerLayer.GetAdornerLayer)
                     .Where(a => a != null)

@@ -161,7 +161,7 @@ namespace DortaTor.Csa.Evaluation.UI.Device.ViewModels
             // sub-device leaves navigation and selection unchanged.
             var target = !string.IsNullOrEmpty(item?.SubDeviceId)
                 ? node.Children.OfType<ISubDeviceNode>().FirstOrDefault(x => x.Name == item.SubDeviceId)
-                : (IObjectNode)node;
+                : node;
 
             if (target != null)
             {

@@ -84,7 +84,7 @@ namespace DortaTor.Csa.Evaluation.UI.MemoryMap.ViewModels
         ///     Returns True is the parameter has Side Effects or is Volatile
         /// </summary>
         public bool HasSideEffectsOrIsVolatile => HasRawParameterValue &&
-                                                  ((IBitSource) RawParameter).HasEffectsOrVolatile();
+                                                  RawParameter.HasEffectsOrVolatile();
 
         /// <summary>
         ///     Gets/sets whether the associated combo control is expanded or not.

@@ -29,14 +29,14 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks.Views
 			// ContextIdle defers the clamp until layout has run, so ActualWidth and Canvas.Left
 			// are current. If the item sits at or past the right edge, the full canvas width is
 			// used instead of a zero or negative limit.
-			Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.ContextIdle, (Action)(() =>
-				{
-					canvas.Children.OfType<TextBlock>().ForEach(t =>
-						{
-							double maxWidth = canvas.ActualWidth - Canvas.GetLeft(t);
-							t.MaxWidth = maxWidth > 0 ? maxWidth : canvas.ActualWidth;
-						});
-				}));
+			Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.ContextIdle, () =>
+                {
+                    canvas.Children.OfType<TextBlock>().ForEach(t =>
+                        {
+                            double maxWidth = canvas.ActualWidth - Canvas.GetLeft(t);
+                            t.MaxWidth = maxWidth > 0 ? maxWidth : canvas.ActualWidth;
+                        });
+                });
 		}
 
 		private void ProcessMouseClick(object sender, bool isDoubleClick)

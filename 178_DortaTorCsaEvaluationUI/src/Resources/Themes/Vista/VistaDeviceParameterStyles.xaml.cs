@@ -41,7 +41,7 @@ namespace DortaTor.Csa.Evaluation.UI.Resources.Themes.Vista
             {
                 // Create a bitfield write transaction
                 WriteBitfieldTransaction transaction = TransactionManager.TransactionBroker.Create<WriteBitfieldTransaction>();
-                transaction.Context = dpvm.ParentDevice as IObjectNode;
+                transaction.Context = dpvm.ParentDevice;
                 transaction.BitfieldToWrite = field;
 
                 // If no context in the deviceparametervm, try and find a device there
@@ -50,7 +50,7 @@ namespace DortaTor.Csa.Evaluation.UI.Resources.Themes.Vista
                     var device = GetIDevice(element);
                     if (device != null)
                     {
-                        transaction.Context = device as IObjectNode;
+                        transaction.Context = device;
                     }
                 }
 
@@ -88,7 +88,7 @@ namespace DortaTor.Csa.Evaluation.UI.Resources.Themes.Vista
                 if (device.Sequences.TryGetSequence(DeviceSequenceId.ShowPins, out DeviceSequenceTransaction showPinsSequence))
                 {
                     var setGpioTransaction = TransactionManager.TransactionBroker.Create<SetBoolParameterTransaction>();
-                    setGpioTransaction.Context = device as IObjectNode;
+                    setGpioTransaction.Context = device;
                     setGpioTransaction.Parameter = gpioParameter;
                     setGpioTransaction.Data = !gpioParameter.Data;
 
@@ -120,7 +120,7 @@ namespace DortaTor.Csa.Evaluation.UI.Resources.Themes.Vista
                     return;
                 }
                 var setVirtualParameterTransaction = TransactionManager.TransactionBroker.Create<SetBoolParameterTransaction>();
-                setVirtualParameterTransaction.Context = device as IObjectNode;
+                setVirtualParameterTransaction.Context = device;
                 setVirtualParameterTransaction.Parameter = virtualParameter;
                 setVirtualParameterTransaction.Data = !virtualParameter.Data;
 
