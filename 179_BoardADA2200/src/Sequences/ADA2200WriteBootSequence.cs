@@ -81,7 +81,7 @@ namespace Board.ADA2200.Sequences
             byte[] bootData = this.BuildBootData();
 
             IEvalConnector tgtConnector;
-            IController adaController = this.Context.ResolveController((IEvalConnector)null, out tgtConnector);
+            IController adaController = this.Context.ResolveController(null, out tgtConnector);
             if (adaController == null || adaController.AttachmentState != ControllerAttachmentState.Attached)
             {
                 throw new InvalidOperationException("Controller is not available!");
