@@ -307,7 +307,7 @@ namespace DortaTor.HSC.SPI.GUI
                 c.WriteAddress(0x2A4, 0x4B);
                 c.WriteAddress(0x23A, 0x01);
                 c.WriteAddress(0x23C, 0x09);
-                c.WriteAddress(0x111, (byte)(32));
+                c.WriteAddress(0x111, 32);
             }
             else
             {
@@ -853,9 +853,9 @@ namespace DortaTor.HSC.SPI.GUI
                 // Selects which link's registers the following writes go to. Dual link uses 8 and
                 // 12, single uses 0.
                 if (dualLink)
-                    c.WriteAddress((UInt16)(0x300), (byte)(j * 4 + 8));
+                    c.WriteAddress(0x300, (byte)(j * 4 + 8));
                 else
-                    c.WriteAddress((UInt16)(0x300), (byte)(j * 4));
+                    c.WriteAddress(0x300, (byte)(j * 4));
                 c.WriteAddress(0x452, 0);
                 c.WriteAddress(0x453, (byte)(0x80 + (I - 1)));
                 c.WriteAddress(0x454, (byte)(L - 1));
@@ -964,8 +964,8 @@ namespace DortaTor.HSC.SPI.GUI
             {
                 // Subclass 1 delay = (count − offset)·4/F, kept to 5 bits. For example, count 10,
                 // offset 5, F 1 gives 20.
-                int lmfc_delay_temp = (int)(lmfc - offset);
-                int lmfc_delay_temp_2 = (int)(lmfc_delay_temp * 4 / f);
+                int lmfc_delay_temp = lmfc - offset;
+                int lmfc_delay_temp_2 = lmfc_delay_temp * 4 / f;
                 lmfc_delay = Convert.ToByte(lmfc_delay_temp_2 & 0b11111);
             }
             else
@@ -998,7 +998,7 @@ namespace DortaTor.HSC.SPI.GUI
         {
             // 4/F is integer division, so F must be 1, 2 or 4. F=0 throws, and F>4 makes the
             // divisor 0.
-            int lmfc_steps = (int)(k / (4 / f));
+            int lmfc_steps = k / (4 / f);
             // read the SYNC outputs
             UInt16 sync0 = c.ReadAddress(0x302);
             UInt16 sync1 = c.ReadAddress(0x303);
@@ -1006,9 +1006,9 @@ namespace DortaTor.HSC.SPI.GUI
             int difference;
             // If sync1 is below sync0 the counter wrapped, so one step period is added back.
             if (sync1 >= sync0)
-                difference = (int)(sync1 - sync0);
+                difference = sync1 - sync0;
             else
-                difference = (int)(sync1 - sync0 + lmfc_steps);
+                difference = sync1 - sync0 + lmfc_steps;
             Double extra_reg = 3.5;
             // Calculate a candidate delay - average SYNC and remove additional regs
             Double candidate_delay = (sync0 + sync0 + difference) * 0.5 - extra_reg;
@@ -1382,7 +1382,7 @@ namespace DortaTor.HSC.SPI.GUI
         /// </summary>
         private PLLValues getPLLData(int pllRef, long fVCO)
         {
-            int pllRef1 = Convert.ToInt32(Math.Round((double)pllRef / 2e7) * 2e7);
+            int pllRef1 = Convert.ToInt32(Math.Round(pllRef / 2e7) * 2e7);
             // This throws KeyNotFoundException when no section exists for that rounded reference.
             SortedList<long, PLLValues> freqList = refFreqList[pllRef1];
             IList<long> keyList = freqList.Keys;

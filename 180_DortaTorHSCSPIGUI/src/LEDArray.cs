@@ -32,7 +32,7 @@ namespace DortaTor.HSC.SPI.GUI
             // Width is the sum of all bit field widths of the parameter.
             foreach (BitField b in parameter.BitField)
             {
-                parameterWidth += (int)b.Width;
+                parameterWidth += b.Width;
             }
 
             DortaTor.HSC.SPI.Backend.Numeric range;

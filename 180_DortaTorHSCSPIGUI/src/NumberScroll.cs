@@ -114,15 +114,15 @@ namespace DortaTor.HSC.SPI.GUI
                     // + |RangeLow|. For example, width 8 and RangeLow -10 give 0 to 138. The same
                     // numbers go to SignedBinary.
                     if (parameterConstraints.Unit == NumericUnit.SignedBinary)
-                        numericEdit1.CoercionMode = new SignedBinary((byte)parameterWidth, (long)Math.Pow(2, parameterWidth - 1) + (long)Math.Abs(parameterConstraints.RangeLow), (long)parameterConstraints.RangeHigh);
+                        numericEdit1.CoercionMode = new SignedBinary((byte)parameterWidth, (long)Math.Pow(2, parameterWidth - 1) + Math.Abs(parameterConstraints.RangeLow), (long)parameterConstraints.RangeHigh);
                     break;
             }
 
             numericEdit1.FormatMode = numericFormat;
             if (parameterConstraints.Unit == NumericUnit.SignedBinary)
-                numericEdit1.Range = new Range(0, (long)Math.Pow(2, parameterWidth - 1) + (long)Math.Abs(parameterConstraints.RangeLow));
+                numericEdit1.Range = new Range(0, (long)Math.Pow(2, parameterWidth - 1) + Math.Abs(parameterConstraints.RangeLow));
             else
-                numericEdit1.Range = new Range((long)parameterConstraints.RangeLow, (long)parameterConstraints.RangeHigh);
+                numericEdit1.Range = new Range(parameterConstraints.RangeLow, (long)parameterConstraints.RangeHigh);
 
             // This is a static Control setting, so it applies to every control in the process, not
             // just this element.
@@ -233,7 +233,7 @@ namespace DortaTor.HSC.SPI.GUI
 
                 // Because the value is cast through uint, the fractional part is dropped and the
                 // written value is at most 32 bits wide.
-                Param.WriteParameter((ulong)(uint)numericEdit1.Value);
+                Param.WriteParameter((uint)numericEdit1.Value);
             }
         }
 

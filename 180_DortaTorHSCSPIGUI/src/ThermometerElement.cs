@@ -35,7 +35,7 @@ namespace DortaTor.HSC.SPI.GUI
 
             foreach (BitField b in parameter.BitField)
             {
-                parameterWidth += (int)b.Width;
+                parameterWidth += b.Width;
             }
 
             DortaTor.HSC.SPI.Backend.Numeric range;
@@ -184,7 +184,7 @@ namespace DortaTor.HSC.SPI.GUI
             this.BackColor = System.Drawing.Color.Yellow;
             // Converts a level back to a run of low bits, e.g. level 3 writes 7. The cast through
             // UInt32 caps this at 32 bits.
-            Param.WriteParameter((UInt64)(UInt32)(Math.Pow(2, this.tank1.Value) - 1));
+            Param.WriteParameter((UInt32)(Math.Pow(2, this.tank1.Value) - 1));
         }
     }
 }
