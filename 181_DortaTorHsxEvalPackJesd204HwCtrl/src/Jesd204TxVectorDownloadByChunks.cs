@@ -123,7 +123,7 @@ namespace DortaTor.HsxEvalPack.Jesd204HwCtrl
             }
 
             // Round up to the chunk size closest to the download chunk size.
-            numDacSamplesPerDacPerChunk = (uint)Math.Ceiling((double)numDacSamplesPerDacPerChunk / sampleLengthMultiple) * (uint)sampleLengthMultiple;
+            numDacSamplesPerDacPerChunk = (uint)Math.Ceiling((double)numDacSamplesPerDacPerChunk / sampleLengthMultiple) * sampleLengthMultiple;
             if (numDacSamplesPerDacPerChunk % sampleLengthMultiple != 0)
             {
                 throw new Exception("The target sample chunk size of " + numDacSamplesPerDacPerChunk +
