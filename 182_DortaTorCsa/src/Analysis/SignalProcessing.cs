@@ -289,7 +289,7 @@ namespace DortaTor.Csa.Analysis
         public static double[] GetBH7WindowArray(long length, out double cg, out double rms)
         {
             //Max length, because array indexer takes int.
-            ValidationExtensions.AssertInRange(length, 0L, (long)Int32.MaxValue, "length");
+            ValidationExtensions.AssertInRange(length, 0L, int.MaxValue, "length");
             double[] wndArray = null;
 
             double A0 = (0.27105140069342);

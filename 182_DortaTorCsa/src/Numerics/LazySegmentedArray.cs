@@ -164,7 +164,7 @@ namespace DortaTor.Csa.Numerics
         /// <param name="length">the total amount of elements to copy</param>
         public void CopyTo(int sourceIndex, Array destinationArray, int destinationIndex, int length)
         {
-            CopyTo((long)sourceIndex, destinationArray, (long)destinationIndex, (long)length);
+            CopyTo(sourceIndex, destinationArray, destinationIndex, (long)length);
         }
 
         /// <summary>
@@ -221,7 +221,7 @@ namespace DortaTor.Csa.Numerics
         /// <param name="length">the total amount of elements to copy</param>
         public void CopyTo(int sourceIndex, ISegmentedArray<T> destinationArray, int destinationIndex, int length)
         {
-            CopyTo((long)sourceIndex, destinationArray, (long)destinationIndex, length);
+            CopyTo(sourceIndex, destinationArray, (long)destinationIndex, length);
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace DortaTor.Csa.Numerics
             { typeof(int), new IntegralTypeHelper((s, b) => b == 10 ? int.Parse(s, CultureInfo.InvariantCulture) : Convert.ToInt32(s, b), (v, i) => checked((int)v + i), (v, i) => checked((int)v * i)) },
             { typeof(uint), new IntegralTypeHelper((s, b) => b == 10 ? uint.Parse(s, CultureInfo.InvariantCulture) : Convert.ToUInt32(s, b), (v, i) => checked((uint)((uint)v + i)), (v, i) => checked((uint)((uint)v * i))) },
             { typeof(long), new IntegralTypeHelper((s, b) => b == 10 ? long.Parse(s, CultureInfo.InvariantCulture) : Convert.ToInt64(s, b), (v, i) => checked((long)v + i), (v, i) => checked((long)v * i)) },
-            { typeof(ulong), new IntegralTypeHelper((s, b) => b == 10 ? ulong.Parse(s, CultureInfo.InvariantCulture) : Convert.ToUInt64(s, b), (v, i) => checked((ulong)((ulong)v + (ulong)i)), (v, i) => checked((ulong)v * (ulong)i)) },
+            { typeof(ulong), new IntegralTypeHelper((s, b) => b == 10 ? ulong.Parse(s, CultureInfo.InvariantCulture) : Convert.ToUInt64(s, b), (v, i) => checked((ulong)v + (ulong)i), (v, i) => checked((ulong)v * (ulong)i)) },
             { typeof(BigInteger), new IntegralTypeHelper(ParseBigInteger, (v, i) => (BigInteger)v + i, (v, i) => (BigInteger)v * i) },
         };
 

@@ -65,7 +65,7 @@ namespace DortaTor.Csa.StringConverters
                     return (givenType == typeof(double)) ? new InputRangeHelper<double>().GenerateInputRange(minVal, maxVal) :
                         (givenType == typeof(int)) ? new InputRangeHelper<int>().GenerateInputRange(minVal, maxVal) :
                         (givenType == typeof(decimal)) ? new InputRangeHelper<decimal>().GenerateInputRange(minVal, maxVal) :
-                        (object)null;
+                        null;
                 }
             }
             catch (ArgumentNullException)

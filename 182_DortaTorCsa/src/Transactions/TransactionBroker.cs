@@ -66,7 +66,7 @@ namespace DortaTor.Csa.Transactions
                     return (T)Clone(result);
                 }
 
-                result = this.CreateTransactionInstance(null, () => (Transaction)this.genericFactory.Create<T>());
+                result = this.CreateTransactionInstance(null, () => this.genericFactory.Create<T>());
                 result.Parser = this.transactionPropertyParser;
                 this.transactionCacheByType[typeof(T)] = result;
                 // Also cached under the unproxied runtime type, so a later request for the
@@ -91,7 +91,7 @@ namespace DortaTor.Csa.Transactions
                     return (T)Clone(result);
                 }
 
-                result = this.CreateTransactionInstance(null, () => (Transaction)this.genericFactory.GetById<T>(name));
+                result = this.CreateTransactionInstance(null, () => this.genericFactory.GetById<T>(name));
                 result.Parser = this.transactionPropertyParser;
                 this.transactionCacheByType[result.GetType().StripProxyTypes()] = result;
                 // Cached under both the requested id and the instance's own Name, since the two

@@ -71,7 +71,7 @@ namespace DortaTor.Csa.Numerics.Evaluator
                 {
                     var value = evaluator.Evaluate(expressionVariable.Value);
                     // The fraction is turned into a double, so precision beyond a double is lost.
-                    expressionVariableValues[expressionVariable.Key] = (double)value.Numerator / (double)value.Denominator;
+                    expressionVariableValues[expressionVariable.Key] = value.Numerator / (double)value.Denominator;
                 }
             }
 
