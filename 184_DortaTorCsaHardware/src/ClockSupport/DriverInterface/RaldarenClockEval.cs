@@ -315,7 +315,7 @@ namespace DortaTor.Csa.Hardware.ClockSupport.DriverInterface
         {
             // Only exactly 1 counts as connected; errors and any other value read as not
             // connected.
-            if (_IsConnected(handle) == (int)1)
+            if (_IsConnected(handle) == 1)
                 return true;
 
             return false;

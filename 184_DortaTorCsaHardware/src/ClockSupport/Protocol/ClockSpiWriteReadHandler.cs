@@ -224,7 +224,7 @@ namespace DortaTor.Csa.Hardware.ClockSupport.Protocol
                 writeBytes = new byte[writeWordCount * (int)Math.Ceiling(this.BitsPerWriteWord / 8.0)];
 
                 if (this.MosiIdleHigh)
-                    writeBytes.Fill<byte>((byte)255, 0);
+                    writeBytes.Fill<byte>(255, 0);
             }
 
             byte[] numArray4;
@@ -273,7 +273,7 @@ namespace DortaTor.Csa.Hardware.ClockSupport.Protocol
                 // With MOSI idle high the padding is overwritten with 0xFF, starting at the old
                 // length so the caller's bytes are kept.
                 if (this.MosiIdleHigh)
-                    this.writeBytes.Fill<byte>((byte)255, length1);
+                    this.writeBytes.Fill<byte>(255, length1);
                 for (int i = 0; i < readWordCount; ++i)
                 {
                     Array.Copy(this.writeBytes, i * numArray4.Length, numArray4, 0, numArray4.Length);
