@@ -26,7 +26,7 @@ namespace Board.AD9162
             // BigInteger from decimal drops any fraction, so fPFD and stepSize are taken as whole
             // hertz before the GCD.
             int uiGCD = (int)System.Numerics.BigInteger.GreatestCommonDivisor(new System.Numerics.BigInteger(fPFD), new System.Numerics.BigInteger(stepSize));
-            decimal dMod = (decimal)fPFD/uiGCD;
+            decimal dMod = fPFD / uiGCD;
 
             // The result is clamped to 16383, the largest value for the 14 bits that MOD2 occupies
             // in the word built from FRAC2 and MOD2.
@@ -51,7 +51,7 @@ namespace Board.AD9162
         }
         public static decimal adf4355_cal_FRAC0(UInt64 adf4355_out_freq,decimal fPFD,UInt64 INTn)
         {
-            return (decimal)adf4355_out_freq / fPFD - INTn;
+            return adf4355_out_freq / fPFD - INTn;
         }
 
         public static UInt32 adf4355_cal_INTn(UInt64 adf4355_out_freq, decimal fPDF)

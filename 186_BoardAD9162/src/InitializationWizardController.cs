@@ -454,8 +454,8 @@ namespace Board.AD9162
                 System.Numerics.BigInteger gcd = System.Numerics.BigInteger.GreatestCommonDivisor(new System.Numerics.BigInteger(ncoFreqInHz), new System.Numerics.BigInteger(fDacInHz));
                 try
                 {
-                    ulong numBuffer = (ulong)((decimal)ncoFreqInHz / (ulong)gcd);
-                    ulong denomBuffer = (ulong)((decimal)fDacInHz / (ulong)gcd);
+                    ulong numBuffer = (ulong)(ncoFreqInHz / (ulong)gcd);
+                    ulong denomBuffer = (ulong)(fDacInHz / (ulong)gcd);
 
                     //now do G[ncoFreqInHz/(2^48*Fcnc)-FTW]
                     System.Numerics.BigInteger sub1 = new System.Numerics.BigInteger(numBuffer * Math.Pow(2, 48));
@@ -472,7 +472,7 @@ namespace Board.AD9162
                     modvalue = Convert.ToUInt64((decimal)denomBuffer / (ulong)gcd);
                     deltvalue = (ulong)(sub / gcd);
                     //ddsMOD/48-bit*fDac
-                    outFreq = ((decimal)ftw + (decimal)deltvalue / (decimal)modvalue) * fDacInHz / ncoRes;
+                    outFreq = (ftw + deltvalue / (decimal)modvalue) * fDacInHz / ncoRes;
                     //(ftw+ddsDelt/ddsMod)*fdac/2^48, NCOfreq closer to target freq
                 }
                 catch (System.OverflowException e)
@@ -524,8 +524,8 @@ namespace Board.AD9162
             }
             else
             {
-                wizardParameters.GetDeviceParameterViewModel<ulong>("DdsAccuMod").ParameterValue = (ulong)0;
-                wizardParameters.GetDeviceParameterViewModel<ulong>("DdsAccuDelt").ParameterValue = (ulong)0;
+                wizardParameters.GetDeviceParameterViewModel<ulong>("DdsAccuMod").ParameterValue = 0;
+                wizardParameters.GetDeviceParameterViewModel<ulong>("DdsAccuDelt").ParameterValue = 0;
             }
         }
 

@@ -917,7 +917,7 @@ namespace Board.AD9162.Sequences
                     // FTW = floor(fnco / fdac × 2^48). Example: 1 GHz at 4 GHz gives 2^46.
                     // Negative frequencies wrap to fdac + fnco.
                     ftwValue = Convert.ToUInt64(Math.Floor((ncoFreqInHz / fDacInHz) * modulus));
-                    outFreq = ((decimal)ftwValue / (modulus - 1)) * fDacInHz;
+                    outFreq = (ftwValue / (modulus - 1)) * fDacInHz;
                 }
                 else
                 {
@@ -988,7 +988,7 @@ namespace Board.AD9162.Sequences
                 modvalue = Convert.ToUInt64(tempDenominator / (ulong)hcf);
                 deltvalue = (ulong)(remainder / hcf);
 
-                outFreq = ((decimal)ftwValue + deltvalue / (decimal)modvalue) * fDacInHz / modulus;
+                outFreq = (ftwValue + deltvalue / (decimal)modvalue) * fDacInHz / modulus;
             }
             catch (OverflowException oe)
             {
