@@ -113,7 +113,7 @@ namespace DortaTor.HsxEvalPack.Jesd204Lib.Tx
             // be needed, e.g. 10 octets with F = 4 need 2.
             if (octs.Length % octsPerFramerClock != 0)
             {
-                throw new ArgumentException(String.Format("Octet array length must be a multiple of F. Requires padding of {0} octets", ((int)octsPerFramerClock - octs.Length % octsPerFramerClock)));
+                throw new ArgumentException(String.Format("Octet array length must be a multiple of F. Requires padding of {0} octets", (octsPerFramerClock - octs.Length % octsPerFramerClock)));
             }
 
             int numFrames = octs.Length / octsPerFramerClock;
