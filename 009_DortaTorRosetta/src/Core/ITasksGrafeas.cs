@@ -1,17 +1,18 @@
+using System;
 using System.Collections.Generic;
+using DortaTor.Peitho;
 
 namespace DortaTor.Rosetta.Core
 {
-
-    public interface ITasksGrafeas<M>
-        where M : CodeModule
+    /// <summary>
+    /// Reads and stores a collection of LogEntries and a string (associated Log and Task)
+    /// </summary>
+    public interface ITasksGrafeas
     {
-
         /// <summary>
-        /// Builds a single module for each task.
+        /// Reads Logs and associated Tasks and writes it into a file
         /// </summary>
-        CodeModuleCollection<M> BuildTaskModules(IEnumerable<ICodeTask> tasks);
-
+        /// <param name="logsWithTaskNames">Tuple of associated Task and Log</param>
+        void ReadMultipleLogs(Tuple<string, IReadOnlyCollection<LogEntry>>[] logsWithTaskNames);
     }
-
 }
