@@ -1,51 +1,23 @@
-using System.Numerics;
-
 namespace DortaTor.Csa.Evaluation.Devices.Parameters.Converters
 {
-    public sealed class BigIntToULongConverter : DeviceParameterConverter
+    /// <summary>
+    /// Maps a BigInteger on the source side to an int on the target side, and maps it back again.
+    /// </summary>
+    public sealed class BigIntToIntConverter : DeviceParameterConverter
     {
-        protected override void ConvertTo(IDeviceParameterDataProvider sourceProvider, IDeviceParameterDataConsumer targetConsumer)
+        protected override void ConvertTo(IDeviceParameterDataProvider sourceProvider,
+            IDeviceParameterDataConsumer targetConsumer)
         {
-            // The explicit BigInteger-to-ulong cast throws OverflowException for negative values
-            // or values above ulong.MaxValue; nothing is clamped.
-            targetConsumer.SetFirst((ulong)sourceProvider.GetFirst<BigInteger>());
+            // An explicit BigInteger to int conversion throws OverflowException when the value is
+            // outside the int range. For example, 2^31 fails, while 2^31 - 1 converts unchanged.
+            targetConsumer.SetFirst((int)(sourceProvider.GetFirst<System.Numerics.BigInteger>()));
         }
 
-        protected override void ConvertFrom(IDeviceParameterDataProvider targetProvider, IDeviceParameterDataConsumer sourceConsumer)
+        protected override void ConvertFrom(IDeviceParameterDataProvider targetProvider,
+            IDeviceParameterDataConsumer sourceConsumer)
         {
-            // Widening a ulong into BigInteger always succeeds, so reading back never loses a
-            // value.
-            sourceConsumer.SetFirst((BigInteger)targetProvider.GetFirst<ulong>());
-        }
-    }
-
-    public sealed class BigIntToUShortConverter : DeviceParameterConverter
-    {
-        protected override void ConvertTo(IDeviceParameterDataProvider sourceProvider, IDeviceParameterDataConsumer targetConsumer)
-        {
-            // Throws OverflowException outside 0..65535; for example, 70000 or -1 fails instead of
-            // wrapping.
-            targetConsumer.SetFirst((ushort)sourceProvider.GetFirst<BigInteger>());
-        }
-
-        protected override void ConvertFrom(IDeviceParameterDataProvider targetProvider, IDeviceParameterDataConsumer sourceConsumer)
-        {
-            sourceConsumer.SetFirst((BigInteger)targetProvider.GetFirst<ushort>());
-        }
-    }
-
-    public sealed class BigIntToUIntConverter : DeviceParameterConverter
-    {
-        protected override void ConvertTo(IDeviceParameterDataProvider sourceProvider, IDeviceParameterDataConsumer targetConsumer)
-        {
-            // Throws OverflowException outside 0..4294967295, so the source value must already fit
-            // the device's 32-bit field.
-            targetConsumer.SetFirst((uint)sourceProvider.GetFirst<BigInteger>());
-        }
-
-        protected override void ConvertFrom(IDeviceParameterDataProvider targetProvider, IDeviceParameterDataConsumer sourceConsumer)
-        {
-            sourceConsumer.SetFirst((BigInteger)targetProvider.GetFirst<uint>());
+            // Every int fits in a BigInteger, so this direction never loses information.
+            sourceConsumer.SetFirst((System.Numerics.BigInteger)(targetProvider.GetFirst<int>()));
         }
     }
 }
