@@ -1,17 +1,15 @@
-using System.Windows;
-using DortaTor.Csa.Evaluation.Boards;
 using DortaTor.Csa.Evaluation.Chips;
+using DortaTor.Csa.Evaluation.Boards;
 
 namespace Board.AD9739A
 {
     /// <summary>
-    /// Adds no members; all board behaviour comes from ControllerBoardBase.
+    /// Adds no members of its own; all board behaviour comes from BoardBase and the chip factory
+    /// passed in.
     /// </summary>
-    public class AD9739ABoard : ControllerBoardBase
+    public class AD9739ABoard : BoardBase
     {
-        /// <summary>
-        /// Passes the chip factory straight to the base, which supplies the chips.
-        /// </summary>
+        //  Constructors ////////////////////////////////////////////////////////////////////////
         public AD9739ABoard(IChipFactory chipFactory) : base(chipFactory) { }
     }
 }
