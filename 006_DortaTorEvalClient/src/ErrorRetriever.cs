@@ -25,8 +25,7 @@ namespace DortaTor.EvalClient
 			serverInterface.errors_clear();
 
 			// The errorCode argument is ignored; the code always comes from the remote record.
-			ErpcException result = new ErpcException(error?.errCode ?? 0, error);
-			return result;
+			return new ErpcException(error?.errCode ?? 0, error);
 		}
 	}
 }
