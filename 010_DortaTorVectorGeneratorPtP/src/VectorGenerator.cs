@@ -24,8 +24,7 @@ namespace DortaTor.Vector.Generator.PtP
         public VectorGeneratorControl GenerateControl(IVectorGeneratorParent parent)
         {
             // Each call builds a new control bound to the given parent.
-            VectorGeneratorControl newControl = new VectorGeneratorUI_PtP(parent);
-            return newControl;
+            return new VectorGeneratorUI_PtP(parent);
         }
 
         public bool ValidXMLConfigFile(XmlReader xml)
