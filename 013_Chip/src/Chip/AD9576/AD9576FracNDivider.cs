@@ -22,8 +22,7 @@ namespace Chip.AD9576
                 // If IntegerMode is set or FRAC is zero, then the divider will treat the FRAC value as if it is zero.
                 if((FRAC == 0) || (IntegerMode != 0))
                 {
-                    fraction n = new fraction(N, 1);
-                    return n;
+                    return new fraction(N, 1);
                 }
                 else
                 {

@@ -132,8 +132,7 @@ namespace RENDABEX.Evaluation
         public static decimal ToDecimal(this fraction value)
         {
             // Dividing by a zero denominator throws DivideByZeroException.
-            decimal ret = value.Numerator / value.Denominator;
-            return ret;
+            return value.Numerator / value.Denominator;
         }
     }
 }

@@ -97,8 +97,7 @@ namespace RENDABEX.Evaluation
         {
             // Both operands are reduced first to keep the decimal products small. For example, 1/2
             // + 1/3 = (3 + 2)/6 = 5/6. Very large products can still overflow decimal and throw.
-            fraction ret = new fraction((a.Reduced.Numerator * b.Reduced.Denominator) + (b.Reduced.Numerator * a.Reduced.Denominator), (a.Reduced.Denominator * b.Reduced.Denominator)).Reduced;
-            return ret;
+            return new fraction((a.Reduced.Numerator * b.Reduced.Denominator) + (b.Reduced.Numerator * a.Reduced.Denominator), (a.Reduced.Denominator * b.Reduced.Denominator)).Reduced;
         }
 
         /// <summary>
@@ -111,8 +110,7 @@ namespace RENDABEX.Evaluation
         {
             // For example, 1/2 - 1/3 = (3 - 2)/6 = 1/6. A negative result keeps its sign in the
             // numerator.
-            fraction ret = (new fraction((a.Reduced.Numerator * b.Reduced.Denominator) - (b.Reduced.Numerator * a.Reduced.Denominator), (a.Reduced.Denominator * b.Reduced.Denominator)).Reduced);
-            return ret;
+            return (new fraction((a.Reduced.Numerator * b.Reduced.Denominator) - (b.Reduced.Numerator * a.Reduced.Denominator), (a.Reduced.Denominator * b.Reduced.Denominator)).Reduced);
         }
 
         /// <summary>
@@ -124,8 +122,7 @@ namespace RENDABEX.Evaluation
         public static fraction operator *(fraction a, fraction b)
         {
             // For example, 2/3 * 3/4 = 6/12, which reduces to 1/2.
-            fraction ret = (new fraction((a.Reduced.Numerator * b.Reduced.Numerator), (a.Reduced.Denominator * b.Reduced.Denominator)).Reduced);
-            return ret;
+            return (new fraction((a.Reduced.Numerator * b.Reduced.Numerator), (a.Reduced.Denominator * b.Reduced.Denominator)).Reduced);
         }
 
         /// <summary>
@@ -138,8 +135,7 @@ namespace RENDABEX.Evaluation
         {
             // A zero numerator in b gives a zero denominator, and this is not rejected at this
             // point.
-            fraction ret = (new fraction((a.Reduced.Numerator * b.Reduced.Denominator), (a.Reduced.Denominator * b.Reduced.Numerator)).Reduced);
-            return ret;
+            return (new fraction((a.Reduced.Numerator * b.Reduced.Denominator), (a.Reduced.Denominator * b.Reduced.Numerator)).Reduced);
         }
 
         /// <summary>

@@ -184,8 +184,7 @@ namespace Chip.AD9576.Sequences
         public static IRegister GetRegister(IMemoryMap memoryMap, int Address)
         {
             //Returns the first register in the given memory map with the given address.
-            IRegister reg = memoryMap.GetRegistersWithinElement(true).FirstOrDefault(r => r.Address == Address);
-            return reg;
+            return memoryMap.GetRegistersWithinElement(true).FirstOrDefault(r => r.Address == Address);
         }
     }
 }
