@@ -61,8 +61,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
             parent.usb.Timeout = 5000;
             // wIndex packs address bits 16 to 23 into the high byte and command 0x02 into the low
             // byte. For example, address 0x012345 gives wValue 0x2345 and wIndex 0x0102.
-            byte[] returned_data = parent.usb.ControlIn(0xC0, 0xF0, (ushort)address, (ushort)(((address >> 16) << 8) | 0x02), 64);
-            return returned_data;
+            return parent.usb.ControlIn(0xC0, 0xF0, (ushort)address, (ushort)(((address >> 16) << 8) | 0x02), 64);
         }
 
         /// <summary>
