@@ -259,8 +259,7 @@ namespace Board.AD9142A.Sequence
             // The formula reduces to 8*(N-2) + (N-2)/2, putting (N-2)/2 in both nibbles, e.g. N=4
             // gives 17 (0x11), N=8 gives 51 (0x33), N=2 gives 0. Math.Pow(2, Log2(N)) returns N up
             // to floating-point rounding, and odd N leaves a half that the ulong cast truncates.
-            ulong word = (ulong)(16 * (Math.Pow(2, exp) - 2) / 2 + (Math.Pow(2, exp) - 2) / 2);
-            return word;
+            return (ulong)(16 * (Math.Pow(2, exp) - 2) / 2 + (Math.Pow(2, exp) - 2) / 2);
         }
          
         private void setupAD9142A()
@@ -330,8 +329,7 @@ namespace Board.AD9142A.Sequence
         {
             // Fields are not masked, so vcoDiv or refDiv above 3 spill into neighbouring bits.
             // Example: vcoDiv 2 and refDiv 1 give 0xC0 + 8 + 1 = 0xC9.
-            ulong cwd = (ulong)(0xC0 + (vcoDiv << 2) + refDiv);
-            return cwd;
+            return (ulong)(0xC0 + (vcoDiv << 2) + refDiv);
         }
 
         private void setPLLMode()
