@@ -88,8 +88,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9146
             get
             {
                 // Create an eval board with no connection...
-                EvalBoardRef eval_brd = new EvalBoardRef(ixnebex_device, "", "*AD9146");
-                return eval_brd;
+                return new EvalBoardRef(ixnebex_device, "", "*AD9146");
             }
         }
 
