@@ -152,8 +152,7 @@ namespace DortaTor.Csa.PackageManagement.Plugins
                         var result = method.Invoke(null, new object[] { PackageInfo?.PackageId ?? string.Empty });
                         if (result is bool)
                         {
-                            var isKEYPluginProject = (bool)result;
-                            return isKEYPluginProject;
+                            return (bool)result;
                         }
                     }
                 }
