@@ -45,8 +45,7 @@ namespace Board.AD9135
 
         public bool ValidateStep(WizardStepViewModel step)
         {
-            bool canProceed = true;
-            return canProceed;
+            return true;
         }
         public object StepControl(WizardStepViewModel step)
         {
