@@ -36,8 +36,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda
             try
             {
                 //use the more capable parser to handle leading zeros as well
-                int rv = yodaValue.ParseNumber<int>();
-                return rv;
+                return yodaValue.ParseNumber<int>();
             }
             catch (InvalidOperationException ioException)
             {
@@ -100,19 +99,16 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda
                     case 2:
                     case 8:
                         {
-                            ulong rv = nonVerilogValue.ParseFromBase<ulong>(numberBase);
-                            return rv;
+                            return nonVerilogValue.ParseFromBase<ulong>(numberBase);
                         }
                     case 10:
                         {
                             //no length limit
-                            BigInteger rv = nonVerilogValue.ParseFromBase<BigInteger>(numberBase);
-                            return rv;
+                            return nonVerilogValue.ParseFromBase<BigInteger>(numberBase);
                         }
                     case 16:
                         {
-                            BigInteger rv = ("0"+nonVerilogValue).ParseFromBase<BigInteger>(numberBase);
-                            return rv;
+                            return ("0"+nonVerilogValue).ParseFromBase<BigInteger>(numberBase);
                         }
                     // Reached only if a specifier carries a base other than those handled above.
                     default:

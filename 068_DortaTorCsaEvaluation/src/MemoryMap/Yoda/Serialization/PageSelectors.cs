@@ -41,8 +41,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda.Serialization {
         }
 
         public IBitField FindBitfield(MemoryMap memoryMap, string bitfieldId) {
-            var bitfield = memoryMap.BitFields.SingleOrDefault(bf => bf.UniqueId == bitfieldId);
-            return bitfield;
+            return memoryMap.BitFields.SingleOrDefault(bf => bf.UniqueId == bitfieldId);
         }
     }
     
