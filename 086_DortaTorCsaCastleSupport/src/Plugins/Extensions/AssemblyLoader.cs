@@ -217,8 +217,7 @@ namespace DortaTor.Csa.CastleSupport.Plugins.Extensions
                     TraceLogger.WriteLine($"Attempted to load dll {Path.GetFileNameWithoutExtension(path)} as native assembly failed, it was not found or this may not be the correct processor architecture");
                 }
             });
-            var assembly = reference.LoadAssembly();
-            return assembly;
+            return reference.LoadAssembly();
         }
 
         /// <summary>
