@@ -88,8 +88,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9986
         {
             get
             {
-                IDataVector[] dataVectors = evalBoardDevicePresenter.DataVectorXs.ToArray();
-                return dataVectors;
+                return evalBoardDevicePresenter.DataVectorXs.ToArray();
             }
             set
             {
