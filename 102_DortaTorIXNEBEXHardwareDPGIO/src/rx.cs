@@ -55,8 +55,7 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
         {
             FIFO.FillNoSuspend(30);
             FIFO.FillNoSuspendFinish();
-            int[] packet = FIFO.CaptureFIFO(numSamples * 2, 130);
-            return packet;
+            return FIFO.CaptureFIFO(numSamples * 2, 130);
         }
 
         public int ReceiveDataRate
