@@ -19,8 +19,7 @@ namespace DortaTor.IXNEBEX.Ads7SeriesCommon.DataFormatters
 
         private string GetInfo()
         {
-            var info = "I'm a LaneConverterRx";
-            return info;
+            return "I'm a LaneConverterRx";
         }
 
         /// <summary>
