@@ -84,8 +84,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
         {
             get
             {
-                IDataVector[] input = evalBoardDeviceModel.DataVectorXs.ToArray();
-                return input;
+                return evalBoardDeviceModel.DataVectorXs.ToArray();
             }
             set
             {

@@ -97,14 +97,12 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
 		/// </summary>
 		static public ComplexRealVM GetComplexRealVMAlwaysComplex(bool isDualLinkSelected, bool isComplexSelected)
 		{
-			ComplexRealVM retVal = new ComplexRealVM { Enable = false, RCSelect = ComplexReal.COMPLEX };
-			return retVal;
+			return new ComplexRealVM { Enable = false, RCSelect = ComplexReal.COMPLEX };
 		}
 
 		static public ComplexRealVM GetComplexRealVMAlwaysReal(bool isDualLinkSelected, bool isComplexSelected)
 		{
-			ComplexRealVM retVal = new ComplexRealVM { Enable = false, RCSelect = ComplexReal.REAL };
-			return retVal;
+			return new ComplexRealVM { Enable = false, RCSelect = ComplexReal.REAL };
 		}
 
 		/// <summary>
@@ -113,8 +111,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9172
 		/// </summary>
 		static public ComplexRealVM GetComplexRealVM(bool isDualLinkSelected, bool isComplexSelected)
 		{
-			ComplexRealVM retVal = new ComplexRealVM { Enable = !isDualLinkSelected, RCSelect = (ComplexReal)((isDualLinkSelected) ? 1 : ((isComplexSelected) ? 1 : 0)) };
-			return retVal;
+			return new ComplexRealVM { Enable = !isDualLinkSelected, RCSelect = (ComplexReal)((isDualLinkSelected) ? 1 : ((isComplexSelected) ? 1 : 0)) };
 		}
 
 		public override string ToString()
