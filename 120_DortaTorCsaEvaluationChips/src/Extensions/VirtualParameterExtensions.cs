@@ -60,8 +60,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Extensions
 			if (!parameterList.AnyOrDefault())
 				return Enumerable.Empty<IDeviceParameter>();
 
-			var finalParamList = parameterList;
-			return finalParamList;
+			return parameterList;
 		}
 
 		private static IDeviceParameter GetParameter(VirtualParameter xmlDefinition)
@@ -131,8 +130,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Extensions
 			var min = type.ConvertFromString(rangeVal.Min);
 			var max = type.ConvertFromString(rangeVal.Max);
 			var increment = type.ConvertFromString(rangeVal.Increment);
-			var validator = typeof(VirtualRangeValidator<>).CreateGenericInstance(type, min, max, increment);
-			return validator;
+			return typeof(VirtualRangeValidator<>).CreateGenericInstance(type, min, max, increment);
 		}
 
 		/// <summary>
@@ -155,8 +153,7 @@ namespace DortaTor.Csa.Evaluation.Chips.Extensions
 										 // is added without a compile-time cast.
 										 makeEnumElementList.GetMethod("Add")?.Invoke(actualEnumElementList, new[] { enumElementInstance });
 									 });
-			var validator = Activator.CreateInstance(typeof(VirtualEnumerationValidator<>).MakeGenericType(type), actualEnumElementList);
-			return validator;
+			return Activator.CreateInstance(typeof(VirtualEnumerationValidator<>).MakeGenericType(type), actualEnumElementList);
 		}
 	}
 }
