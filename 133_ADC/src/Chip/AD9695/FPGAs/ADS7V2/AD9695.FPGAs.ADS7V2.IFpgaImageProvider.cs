@@ -32,8 +32,7 @@ namespace Chip.AD9695.FPGAs.ADS7V2
             // Each firmware version will require its own FPGA provider partial class 
 
             // Resolve the hardware image file in the plugin directory.
-            string imagePath = Path.Combine(PluginDirectory, "FPGAImages", "ad9695_image.ads7v2.gz");
-            return imagePath;
+            return Path.Combine(PluginDirectory, "FPGAImages", "ad9695_image.ads7v2.gz");
         }
     }
 }
