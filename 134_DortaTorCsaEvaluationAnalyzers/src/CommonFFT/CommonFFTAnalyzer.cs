@@ -238,8 +238,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
 
         protected virtual FourierAnalysisBuilder GetFourierAnalysisBuilder(int sourceId, Guid dataId, bool isDataValid)
         {
-            var builder = new FourierAnalysisBuilder();
-            return builder;
+            return new FourierAnalysisBuilder();
         }
 
         protected override void ResetResults()

@@ -25,8 +25,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
                 resultSpurs.ForEach(s => evaluator.SetVariable(s.Label, s.Frequency / 1e6));
 
                 // The expression is evaluated in MHz and the result is converted back to Hz.
-                double result = (double)evaluator.Evaluate(input).Value * 1e6;
-                return result;
+                return (double)evaluator.Evaluate(input).Value * 1e6;
             }
             catch (FormatException e)
             {
