@@ -47,8 +47,7 @@ namespace Vector.Common
 
             // The constant value is repeated for every sample. With zero samples the record is
             // empty.
-            var vec = new SampleData(dataInfo, Enumerable.Repeat(fullScaleVoltage, numberOfSamples), numberOfSamples, -1m);
-            return vec;
+            return new SampleData(dataInfo, Enumerable.Repeat(fullScaleVoltage, numberOfSamples), numberOfSamples, -1m);
         }
     }
 }
