@@ -172,8 +172,7 @@ namespace Support.IIO.Chips
         {
             // Uses the same name-or-ID rule as channel creation, so a capture source name maps
             // back to its IIO channel. Returns null when nothing matches.
-            IIOChannel channel = this.DeviceInfo.Channels.FirstOrDefault(ch => string.IsNullOrEmpty(ch.Name) ? ch.ID.EqualsOrdinal(deviceDataSourceName) : ch.Name.EqualsOrdinal(deviceDataSourceName));
-            return channel;
+            return this.DeviceInfo.Channels.FirstOrDefault(ch => string.IsNullOrEmpty(ch.Name) ? ch.ID.EqualsOrdinal(deviceDataSourceName) : ch.Name.EqualsOrdinal(deviceDataSourceName));
         }
 
         /// <summary>
@@ -295,8 +294,7 @@ namespace Support.IIO.Chips
                 {
                     channelWizSteps = channelAttributeParameters.Select(ch =>
                     {
-                        var channelWizStep = new WizardStep($"Channel {ch.ChannelName} Attributes", StepExpandedPreference.Expanded, string.Empty, ch.ChannelAttributeParameters.ToArray());
-                        return channelWizStep;
+                        return new WizardStep($"Channel {ch.ChannelName} Attributes", StepExpandedPreference.Expanded, string.Empty, ch.ChannelAttributeParameters.ToArray());
                     }).ToList();
                 }
 
