@@ -148,8 +148,7 @@ namespace Chip.AD7616P.Sequences
             }
 
             Array.Resize(ref temp_SPACING, temp_SPACING_index);
-            int[] SPACING = temp_SPACING;
-            return SPACING;
+            return temp_SPACING;
         }
 
         /// <summary>
