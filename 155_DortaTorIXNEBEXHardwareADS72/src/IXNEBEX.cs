@@ -162,8 +162,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
                             MessageBox.Show(e.Message, "Error Loading ADS7", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                         }
                     }
-                    IControllerDevice[] devices = attachedDevices.ToArray();
-                    return devices;                   
+                    return attachedDevices.ToArray();
                 }
             }
         }
@@ -184,8 +183,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72
         {
             lock (lockObject)
             {
-                IControllerDevice[] registered_devices = registeredDevices.Values.ToArray();
-                return registered_devices;
+                return registeredDevices.Values.ToArray();
             }
         }
 

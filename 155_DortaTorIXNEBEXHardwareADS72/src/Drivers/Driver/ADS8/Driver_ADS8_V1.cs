@@ -136,8 +136,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS8
 
         public override bool EnableFMCSupply()
         {
-            bool enabled = CsaUsb.TurnOnFmcSupplies() == 0;
-            return enabled;
+            return CsaUsb.TurnOnFmcSupplies() == 0;
         }
 
         public override void DisableFMCSupply()

@@ -58,8 +58,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.KCU105 {
             byte b2 = this.ReadRegister(reg + 2);
             byte b3 = this.ReadRegister(reg + 3);
 
-            uint value = (((uint)b) << 24) | (((uint)b1) << 16) | (((uint)b2) << 8) | ((uint)b3);
-            return value;
+            return (((uint)b) << 24) | (((uint)b1) << 16) | (((uint)b2) << 8) | ((uint)b3);
         }
 
         public override void WriteRegister(uint reg, byte value)
