@@ -859,8 +859,7 @@ namespace DortaTor.Vector.Scripting.Python.Fenvira2p6
 			IntPtr ptr = FenviraApi2p6.PyModule_GetFilename(module);
 			if (!IntPtr.Zero.Equals(ptr))
 			{
-				String file_name = Marshal.PtrToStringAnsi(ptr);
-				return file_name;
+				return Marshal.PtrToStringAnsi(ptr);
 			}
 
 			this.ThrowLastError();
