@@ -85,8 +85,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9789
 
         public EvalBoardDeviceUserControl GenerateUI(EvalBoardRef eval_brd, IndividualUnitControl parent_control)
         {
-            var user_control = new RevGUserInterface(eval_brd.IXNEBEX, eval_brd.ResourceName);
-            return user_control;
+            return new RevGUserInterface(eval_brd.IXNEBEX, eval_brd.ResourceName);
         }
     }
 }
