@@ -151,8 +151,7 @@ namespace DortaTor.Csa.Evaluation.UI.Extensions
 
         private static TransactionCommandErrorIndicator CreateErrorIndicator(Button button, BalloonPlacement placement, bool autoClose)
         {
-            var indictor = CreateErrorIndicator(button, placement);
-            return indictor;
+            return CreateErrorIndicator(button, placement);
         }
     }
 }

@@ -267,8 +267,7 @@ namespace DortaTor.Csa.Evaluation.UI.MemoryMap.ViewModels
             // The only time we need to make this change is when we know we have a IPagedDeviceParameter
             if (parameter is IPagedDeviceParameter<TData> pagedParameter)
             {
-                IDeviceParameter<TData> indexedDeviceParameter = new IndexedDeviceParameter<TData>(pagedParameter);
-                return indexedDeviceParameter;
+                return new IndexedDeviceParameter<TData>(pagedParameter);
             }
 
             // Otherwise it is a normal device parameter or bit slice parameter
