@@ -255,8 +255,7 @@ namespace DortaTor.HSC.SPI.GUI
         internal override UIElement CreateElement(Board board) {
             Parameter parameter = board.GetChip(this.Chip).GetParameterByName(this.Parameter);
             this.ConvertStrings();
-            PageElement element = new PageElement(parameter, this.Point, this.Size1, this.BackColor);
-            return element;
+            return new PageElement(parameter, this.Point, this.Size1, this.BackColor);
         }
     }
 
