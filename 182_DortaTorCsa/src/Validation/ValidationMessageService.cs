@@ -304,8 +304,7 @@ namespace DortaTor.Csa.Validation
         public ValidationMessage AddMessage(object owner, string propertyName, 
             ValidationMessageType type, ValidationMessageCode code, string message)
         {
-            var messageNew = AddMessage(owner, propertyName, new ValidationResult(type, code, message));
-            return messageNew;
+            return AddMessage(owner, propertyName, new ValidationResult(type, code, message));
         }
 
         /// <summary>
@@ -352,8 +351,7 @@ namespace DortaTor.Csa.Validation
         {
             var owner = this.PropertyOwner(propertyExpression);
             var propertyName = this.PropertyName(propertyExpression);
-            var messageNew = AddMessage(owner, propertyName, type, code, message);
-            return messageNew;
+            return AddMessage(owner, propertyName, type, code, message);
         }
 
         /// <summary>
