@@ -44,8 +44,7 @@ namespace DortaTor.Csa.App.Manage.Plugins
                 var readerSettings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
                 using (var xmlReader = XmlReader.Create(new StreamReader(textMemoryStream), readerSettings))
                 {
-                    var pkgInfo = (Packages)xmlSerializer.Deserialize(xmlReader);
-                    return pkgInfo;
+                    return (Packages)xmlSerializer.Deserialize(xmlReader);
                 }
             }
         }
