@@ -18,8 +18,7 @@ namespace NuGetPluginInstaller
             string packageInstallPath = args[1];
 
             NuGetPluginInstaller NuGetPluginInstaller = new NuGetPluginInstaller();
-            int ret = NuGetPluginInstaller.NewMethod(sourcePaths, packageInstallPath);
-            return ret;
+            return NuGetPluginInstaller.NewMethod(sourcePaths, packageInstallPath);
 
         }
     }
