@@ -62,7 +62,7 @@ namespace Board.ADA2200.Sequences
         /// This default matches DefaultSlaveAddress and is used only when the address parameter is
         /// absent. The board itself defaults the parameter to 0x51.
         /// </summary>
-        private byte slaveAddress = 0x57;
+        private byte slaveAddress = DefaultSlaveAddress;
 
         /// <inheritdoc />
         protected override void DoInvoke()
