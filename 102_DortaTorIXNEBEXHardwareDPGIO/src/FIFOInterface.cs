@@ -292,7 +292,7 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
 
             // The selector byte is the opposite channel to the one asked for. Channel bit 0x02
             // sends 0x01, and anything else sends 0x02.
-            byte ch_sel = (byte)((FIFOChannel & 0x02) == 0x02 ? 0x01 : 0x02); // Opposite of FIFO channel
+            byte ch_sel = (byte)((FIFOChannel & FIFO_CH_B) == FIFO_CH_B ? 0x01 : 0x02); // Opposite of FIFO channel
 
             // Minimum and multiple of 512 for capturing
             byteCount = (int)(System.Math.Max(System.Math.Ceiling(((double)byteCount) / (double)BUFFER_SIZE) * (double)BUFFER_SIZE, (double)BUFFER_SIZE));
@@ -302,7 +302,7 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
             {
                 // SRAM reads fetch one extra 512-byte block, and decoding starts after it, so the
                 // first block is skipped.
-                ch_sel |= 0x80; // SRAM flag
+                ch_sel |= SRAM; // SRAM flag
 
                 byte[] bytefifo = _CaptureBuffer(byteCount + BUFFER_SIZE, ch_sel);
                 int j = 0;
@@ -375,14 +375,14 @@ namespace DortaTor.IXNEBEX.Hardware.DPGIO
 
             int byteCount = numBytes;
 
-            byte ch_sel = (byte)((FIFOChannel & 0x02) == 0x02 ? 0x01 : 0x02); // Opposite of FIFO channel
+            byte ch_sel = (byte)((FIFOChannel & FIFO_CH_B) == FIFO_CH_B ? 0x01 : 0x02); // Opposite of FIFO channel
 
             // Minimum and multiple of 512 for capturing
             byteCount = (int)(System.Math.Max(System.Math.Ceiling(((double)byteCount) / (double)BUFFER_SIZE) * (double)BUFFER_SIZE, (double)BUFFER_SIZE));
 
             if ((FIFOChannel & SRAM) == SRAM)
             {
-                ch_sel |= 0x80; // SRAM flag
+                ch_sel |= SRAM; // SRAM flag
 
                 return _CaptureBuffer(byteCount + BUFFER_SIZE, ch_sel);
             }
