@@ -131,7 +131,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
                 this.SetPaging();
                 uint val = this.device.ReadRegister(LinkConfigrationControl);
                 this.device.WriteRegister(LinkConfigrationControl, (val & ~LCCSRSTEN)
-                    | (uint)(value ? 0x10 : 0));
+                    | (uint)(value ? LCCSRSTEN : 0));
             }
         }
 
