@@ -133,7 +133,7 @@ namespace Board.AD9172
             (
             "SetupRefInClkHmcFMC",
             "SetupRefInClkHmcFMC",
-            6,
+            HMC7044_REFCLK_MAGCI_NUMBER,
             new VirtualEnumerationValidator<int>(calHmcRefClk(16, 384M/100).Where(p => ((p.Value < 10) || p.Value == 17))),
             widget: Widgets.RadioButtonOption
             );
@@ -408,7 +408,7 @@ namespace Board.AD9172
             {
                 // The first six entries double the base each time. With a 3.84 base they run 3.84,
                 // 7.68, 15.36, 30.72, 61.44 and 122.88 MHz.
-                if (i <= 6)
+                if (i <= HMC7044_REFCLK_MAGCI_NUMBER)
                 {
                     enumerationElement[i - 1] = new EnumerationElement<int>(( Math.Pow(2, (i - 1)) * (double)clkBase).ToString() + " MHz", i);
                 }
@@ -416,7 +416,7 @@ namespace Board.AD9172
                 {
                     // From the seventh entry on, the values are whole multiples of 122.88 MHz: 7
                     // gives 245.76, 8 gives 368.64 and 9 gives 491.52.
-                    enumerationElement[i - 1] = new EnumerationElement<int>(((i - 6 + 1) * 122.88).ToString() + " MHz", i);
+                    enumerationElement[i - 1] = new EnumerationElement<int>(((i - HMC7044_REFCLK_MAGCI_NUMBER + 1) * 122.88).ToString() + " MHz", i);
                 }
             }
             enumerationElement[multiplier] = new EnumerationElement<int>("Other frequency...", multiplier + 1);
