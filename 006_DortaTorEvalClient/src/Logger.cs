@@ -92,17 +92,17 @@ namespace DortaTor.EvalClient
                 // so it is returned as it is.
                 if (objType.GetConstructor(Type.EmptyTypes) == null)
                     return obj;
-                var temp = Activator.CreateInstance(objType);
+                var clone = Activator.CreateInstance(objType);
                 foreach (var f in obj.GetType().GetFields()) {
                     var tempFieldVal = f.GetValue(obj);
                     if (f.FieldType.IsClass) {
                         tempFieldVal = DeepClone(tempFieldVal);
                     }
 
-                    f.SetValue(temp, tempFieldVal);
+                    f.SetValue(clone, tempFieldVal);
                 }
 
-                return temp;
+                return clone;
             }
         }
     }
