@@ -408,10 +408,10 @@ namespace DortaTor.Csa.Hardware.UnifiedSpiMaster
             /// </summary>
             public void Dispose()
             {
-                var temp = this.dispose;
+                var endAction = this.dispose;
                 // The end action runs through TryExecute with this message, so how an error
                 // reaches the caller depends on that helper.
-                temp?.TryExecute(true, "An error happened while executing"
+                endAction?.TryExecute(true, "An error happened while executing"
                     + " a FPGA Register IO sequence.");
                 this.dispose = null;
             }
