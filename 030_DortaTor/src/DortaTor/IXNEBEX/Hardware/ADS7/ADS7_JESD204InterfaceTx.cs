@@ -234,11 +234,11 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
             {
                 // This is a read-modify-write, so only bit 0 changes and the other CSR_6 bits keep
                 // their values.
-                byte temp = jesdCorePagedRegIO.ReadPagedRegisterTx(FramerCount, fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_6.Address);
+                byte csr6Value = jesdCorePagedRegIO.ReadPagedRegisterTx(FramerCount, fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_6.Address);
 
-                temp = value ? (byte)(temp | 0x01) : (byte)(temp & ~0x01);
+                csr6Value = value ? (byte)(csr6Value | 0x01) : (byte)(csr6Value & ~0x01);
 
-                jesdCorePagedRegIO.WritePagedRegisterTx(FramerCount, fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_6.Address, temp);
+                jesdCorePagedRegIO.WritePagedRegisterTx(FramerCount, fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_6.Address, csr6Value);
             }
         }
 
@@ -327,13 +327,13 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
             set
             {
                 // Only set the first lane.
-                byte temp = jesdCorePagedRegIO.ReadPagedRegisterTx(FramerCount, fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_4.Address);
+                byte csr4Value = jesdCorePagedRegIO.ReadPagedRegisterTx(FramerCount, fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_4.Address);
 
                 // This is a read-modify-write of bit 0 only, so the other CSR_4 bits are
                 // preserved.
-                temp = value ? (byte)(temp | 0x01) : (byte)(temp & ~0x01);
+                csr4Value = value ? (byte)(csr4Value | 0x01) : (byte)(csr4Value & ~0x01);
 
-                jesdCorePagedRegIO.WritePagedRegisterTx(FramerCount, fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_4.Address, temp);
+                jesdCorePagedRegIO.WritePagedRegisterTx(FramerCount, fmcSelect | FPGARegisterMap.FMC_JESD204.CSR_4.Address, csr4Value);
             }
         }
 
@@ -391,21 +391,21 @@ namespace DortaTor.IXNEBEX.Hardware.ADS7
             set
             {
                 // Get the sub class
-                byte temp = jesdCorePagedRegIO.ReadPagedRegisterTx(FramerCount, fmcSelect | FPGARegisterMap.FMC_JESD204.REG_MODE.Address);
+                byte modeRegisterValue = jesdCorePagedRegIO.ReadPagedRegisterTx(FramerCount, fmcSelect | FPGARegisterMap.FMC_JESD204.REG_MODE.Address);
                 // Bits 4 and 5 are cleared before the new subclass is ORed in, and the other bits
                 // of the mode register are kept.
-                temp = (byte)(temp & ~0x30);
+                modeRegisterValue = (byte)(modeRegisterValue & ~0x30);
 
                 switch (value)
                 {
                     case SubclassMode.SC0:
-                        jesdCorePagedRegIO.WritePagedRegisterTx(FramerCount, fmcSelect | FPGARegisterMap.FMC_JESD204.REG_MODE.Address, temp);
+                        jesdCorePagedRegIO.WritePagedRegisterTx(FramerCount, fmcSelect | FPGARegisterMap.FMC_JESD204.REG_MODE.Address, modeRegisterValue);
                         break;
                     case SubclassMode.SC1:
-                        jesdCorePagedRegIO.WritePagedRegisterTx(FramerCount, fmcSelect | FPGARegisterMap.FMC_JESD204.REG_MODE.Address, (byte)(temp | 0x10));
+                        jesdCorePagedRegIO.WritePagedRegisterTx(FramerCount, fmcSelect | FPGARegisterMap.FMC_JESD204.REG_MODE.Address, (byte)(modeRegisterValue | 0x10));
                         break;
                     case SubclassMode.SC2:
-                        jesdCorePagedRegIO.WritePagedRegisterTx(FramerCount, fmcSelect | FPGARegisterMap.FMC_JESD204.REG_MODE.Address, (byte)(temp | 0x20));
+                        jesdCorePagedRegIO.WritePagedRegisterTx(FramerCount, fmcSelect | FPGARegisterMap.FMC_JESD204.REG_MODE.Address, (byte)(modeRegisterValue | 0x20));
                         break;
                     default:
                         throw new ArgumentException("Invalid Subclass");
