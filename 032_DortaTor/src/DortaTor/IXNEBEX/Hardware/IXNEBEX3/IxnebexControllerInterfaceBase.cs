@@ -598,22 +598,22 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
                                 }
 
                                 // Determine what index ordering the data is in. Could be RowFirst or ColumnFirst
-                                ushort temp = 0;
+                                ushort sample = 0;
                                 if (index == IndexOrdering.ColumnFirst)
                                 {
                                     // Each value is rounded by Convert.ToInt32 and then truncated
                                     // to its low 16 bits, so negative values wrap into two's
                                     // complement, e.g. -1 becomes 0xFFFF. The value is not scaled
                                     // to DataWidth.
-                                    temp = (ushort)Convert.ToInt32(data[i, checkCurrPos + j]);
+                                    sample = (ushort)Convert.ToInt32(data[i, checkCurrPos + j]);
                                 }
                                 else
                                 {
-                                    temp = (ushort)Convert.ToInt32(data[checkCurrPos + j, i]);
+                                    sample = (ushort)Convert.ToInt32(data[checkCurrPos + j, i]);
                                 }
-                                tempVector[tempMaxAddress] = (byte)(temp & 0xFF);
+                                tempVector[tempMaxAddress] = (byte)(sample & 0xFF);
                                 ++tempMaxAddress;
-                                tempVector[tempMaxAddress] = (byte)(temp >> 8);
+                                tempVector[tempMaxAddress] = (byte)(sample >> 8);
                                 ++tempMaxAddress;
                             }
                         }
