@@ -656,13 +656,13 @@ namespace DortaTor.IXNEBEX.USB
         public byte[] SDPCommand(sdp_Command Command, uint DownByteCount, uint UpByteCount, bool ExpectResponse, uint NumParam, uint[] ParamArray, byte[] DownBytes)
         {
             byte[] myByteArray = new byte[512];
-            uint temp;
+            uint commandCode;
             //Byte0-3: Command
-            temp = (uint)Command;
-            myByteArray[0] = (byte)((temp >> 0) & 0xFF);
-            myByteArray[1] = (byte)((temp >> 8) & 0xFF);
-            myByteArray[2] = (byte)((temp >> 16) & 0xFF);
-            myByteArray[3] = (byte)((temp >> 24) & 0xFF);
+            commandCode = (uint)Command;
+            myByteArray[0] = (byte)((commandCode >> 0) & 0xFF);
+            myByteArray[1] = (byte)((commandCode >> 8) & 0xFF);
+            myByteArray[2] = (byte)((commandCode >> 16) & 0xFF);
+            myByteArray[3] = (byte)((commandCode >> 24) & 0xFF);
             //Byte4-7: Command Down Byte Count
             myByteArray[4] = (byte)((DownByteCount >> 0) & 0xFF);
             myByteArray[5] = (byte)((DownByteCount >> 8) & 0xFF);
