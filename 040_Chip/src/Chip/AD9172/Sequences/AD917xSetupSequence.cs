@@ -316,16 +316,16 @@ namespace Chip.AD9172.Sequences
                 // The feedback divider is refclk * N * 8 / M / fdac and must be a whole number,
                 // because register 0x0094 takes that value minus one. Example: 500 MHz ref, N 3, M
                 // 1, fdac 12 GHz gives exactly 1, so 0 is written.
-                double temp1 = ((double)(c.setuprealrefclk * c.divisor_n * 8 / c.divisor_m) / (double)c.setupdacclk);
+                double feedbackDivider = ((double)(c.setuprealrefclk * c.divisor_n * 8 / c.divisor_m) / (double)c.setupdacclk);
                 // Comparing the double with its truncation rejects any fractional ratio. Rounding
                 // error in the division can also reject a ratio that is meant to be whole.
-                if (temp1 != (int)temp1)
+                if (feedbackDivider != (int)feedbackDivider)
                 {
                     throw new Exception("The DAC PLL reference clock frequency is not an integer multiple " +
                                          "of the DAC clock frequency. Select a different reference clock value.");
                 }
                 else
-                    c.WriteAddress(0x0094, (ushort)((int)temp1-1));
+                    c.WriteAddress(0x0094, (ushort)((int)feedbackDivider-1));
                 // Update System must go 0x02 then 0x00 to load the new dividers, followed by a 200
                 // ms wait for lock.
                 c.WriteAddress(0x0792, 0x02); //PLL Update System
@@ -582,12 +582,12 @@ namespace Chip.AD9172.Sequences
             c.WriteAddress(0x024B, 0x1F);
 
             c.WriteAddress(0x201, 0x00);    //SERCONFIG0: SERDES Lane Reconfig Settings
-            ushort temp1 = 0x01;
+            ushort serConfig2Value = 0x01;
             // 0x0203 is 0 for dual link and 1 otherwise. The revision 0 path writes it only in
             // dual mode.
             if (c.setuplinkmode == 1)
-                temp1 = 0x00;
-            c.WriteAddress(0x0203, temp1);  //SERCONFIG2: SERDES Lane Reconfig Settings
+                serConfig2Value = 0x00;
+            c.WriteAddress(0x0203, serConfig2Value);  //SERCONFIG2: SERDES Lane Reconfig Settings
             c.WriteAddress(0x0253, 0x01);
             c.WriteAddress(0x0254, 0x01);
             c.WriteAddress(0x0210, 0x16);
@@ -635,12 +635,12 @@ namespace Chip.AD9172.Sequences
             c.WriteAddress(0x003A, 0x02);  //Start of calibration using the NCO reference
             c.WriteAddress(0x003A, 0x00);  //Clear NCO reference
 
-            ushort temp1 = 0x01;
+            ushort linkEnable = 0x01;
             if (c.setuplinkmode == 1)
-                temp1 = 3;
+                linkEnable = 3;
             // Enables link 0 (value 1) or both links (value 3), with the link mode in bit 3.
             // Example: dual gives 8 + 3 = 11.
-            c.WriteAddress(0x0300, (ushort)((c.setuplinkmode << 3) + temp1));
+            c.WriteAddress(0x0300, (ushort)((c.setuplinkmode << 3) + linkEnable));
         } // Ends Function
 
         private void ad917x_set_jesd_transport()
@@ -660,10 +660,10 @@ namespace Chip.AD9172.Sequences
 
             c.WriteAddress(0x003B, 0xF1); //Power Down of Analog lanes
             c.WriteAddress(0x003A, 0x02);  //Start of calibration using the NCO reference
-            ushort temp1 = 0x01;
+            ushort linkEnable = 0x01;
             if (c.setuplinkmode == 1)
-                temp1 = 3;
-            c.WriteAddress(0x0300, (ushort)((c.setuplinkmode << 3) + temp1));
+                linkEnable = 3;
+            c.WriteAddress(0x0300, (ushort)((c.setuplinkmode << 3) + linkEnable));
         }
         // end of function
 
@@ -988,7 +988,7 @@ namespace Chip.AD9172.Sequences
                 int shiftsize = 0x6;
                 // The silicon revision is read again for every frequency. On revision 0 the extra
                 // write of 0x09 to the main NCO register below is skipped.
-                int temp1 = readVersion();
+                int siliconRevision = readVersion();
                 // Page select is a one-hot bit: pageind 0..5 select channel datapaths, 6 and 7 the
                 // main datapaths. pageind advances once per frequency, so the array length must
                 // not push it past 7, or the shift selects no valid page.
@@ -1008,7 +1008,7 @@ namespace Chip.AD9172.Sequences
                 {
                     c.WriteAddress((ushort)regoffset, (ushort)(1 << shiftsize));
 
-                    if (temp1 != 0 && regoffset == 0x112)
+                    if (siliconRevision != 0 && regoffset == 0x112)
                     {
                         c.WriteAddress((ushort)regoffset, 0x09);
                     }
@@ -1117,11 +1117,11 @@ namespace Chip.AD9172.Sequences
             int [] vals = new int[] {55,37,2,25};
             // Writes 55, 37, 2, 25 (0x37, 0x25, 0x02, 0x19) to 0x0308–0x030B, the same values the
             // later revisions write one by one.
-            int temp1 = 0x0308;
+            int baseAddress = 0x0308;
             int i = 0;
             foreach (int val in vals)
             {
-                c.WriteAddress((ushort)(temp1 + i), (ushort)val);
+                c.WriteAddress((ushort)(baseAddress + i), (ushort)val);
                 i++;
             }
 
