@@ -222,8 +222,8 @@ namespace DortaTor.Csa.Evaluation.Analyzers
                 // negative to positive frequency rather than starting at zero. The ceiling only
                 // matters for an odd length, which cannot occur because the sample count is a
                 // power of two.
-                var temp = Convert.ToInt32(Math.Ceiling(resultData.Length / (decimal)2));
-                MathFunctions.Advance<double>(resultData, temp);
+                var halfLength = Convert.ToInt32(Math.Ceiling(resultData.Length / (decimal)2));
+                MathFunctions.Advance<double>(resultData, halfLength);
             }
 
             // Harmonics are reported in dBc unless full-scale power is preferred. This sets

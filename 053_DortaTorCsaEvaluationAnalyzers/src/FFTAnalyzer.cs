@@ -266,11 +266,11 @@ namespace DortaTor.Csa.Evaluation.Analyzers
 			// TransformFundamental runs on resultData, so it must come after GenerateFFT.
 			if ((isTwoTone == false) & isDDC && clearFundamental)
 			{
-				double tmp;
+				double fundamentalMHz;
 				FundamentalFinder.TransformFundamental(
 						userInputFund1SglToneMHz * HertzPerMegaHertz,
-						resultData, (double) sampleRateHz, isComplex ? 1 : 0, fundBinLeakage, out tmp);
-				boundaries.FundSingleMHz = tmp;
+						resultData, (double) sampleRateHz, isComplex ? 1 : 0, fundBinLeakage, out fundamentalMHz);
+				boundaries.FundSingleMHz = fundamentalMHz;
 			}
 
 			// Outside DDC both fundamentals are passed to the preset as 0.0, so the preset decides

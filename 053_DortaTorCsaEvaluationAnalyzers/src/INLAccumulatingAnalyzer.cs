@@ -259,12 +259,12 @@ namespace DortaTor.Csa.Evaluation.Analyzers
 
         private int[] TrimLeadingAndTrailingZeros(int[] input, out int leadingZerosCount, out int lastNonZeroIndex)
         {
-            var temp = new List<int>(input);
+            var inputList = new List<int>(input);
             // An all-zero input gives -1 for both indexes, so nothing is skipped and Take receives
             // 1.
-            leadingZerosCount = temp.FindIndex(h => h != 0);
-            lastNonZeroIndex = temp.FindLastIndex(h => h != 0);
-            return temp.Skip(leadingZerosCount).Take(lastNonZeroIndex - leadingZerosCount + 1).ToArray();
+            leadingZerosCount = inputList.FindIndex(h => h != 0);
+            lastNonZeroIndex = inputList.FindLastIndex(h => h != 0);
+            return inputList.Skip(leadingZerosCount).Take(lastNonZeroIndex - leadingZerosCount + 1).ToArray();
         }
     }
 }

@@ -98,8 +98,8 @@ namespace DortaTor.Csa.Evaluation.Analyzers
             IEnumerable<double> choppedData = chopped.GenerateChoppedData(2);
             if (!choppedData.Any())
             {
-                string temp = string.Format("Invalid data supplied. No zero crossings detected, Please capture valid data for channel with index: {0}", sourceIndex);
-                validation.AddError(this, "Capture Data", ValidationMessageCode.Error, temp);
+                string errorMessage = string.Format("Invalid data supplied. No zero crossings detected, Please capture valid data for channel with index: {0}", sourceIndex);
+                validation.AddError(this, "Capture Data", ValidationMessageCode.Error, errorMessage);
                 // When no zero crossings are found, the sample indexes are used as the data so the
                 // analysis still runs, alongside the error just added.
                 choppedData = Enumerable.Range(0, data.Count).Select(c => (double)c).ToArray();
