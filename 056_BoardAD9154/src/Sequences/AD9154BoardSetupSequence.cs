@@ -843,11 +843,11 @@ namespace Board.AD9154.Sequences
             // Example: fdac 1e9, refClk 200e6, ref_div 4 gives 1e9 / 100e6 = 10.
             var int_fdac = (int) Math.Round(fdac / (2 * refClk / ref_div));
             
-            var foo = int_fdac & 0xFF;
-            var bar = (int_fdac & 0xF00) >> 8;
+            var int_fdac_low = int_fdac & 0xFF;
+            var int_fdac_high = (int_fdac & 0xF00) >> 8;
 
-            c.WriteAddress(0x85, (uint) foo);
-            c.WriteAddress(0x86, (uint) bar);
+            c.WriteAddress(0x85, (uint) int_fdac_low);
+            c.WriteAddress(0x86, (uint) int_fdac_high);
             var refClk_short = Convert.ToInt32(refClk / ref_div);
             // The VCO frequency is fdac times vco_div. Example: 1e9 * 8 = 8e9, which on AD9154
             // selects the 6.85 GHz band.
@@ -1224,11 +1224,11 @@ namespace Board.AD9154.Sequences
             var lowestDiff = Math.Abs(fVCO - pllKey); // find the closest fVCO to the one already calculated
             for (var i = 1; i < freqs.Count; i++)
             {
-                var temp = freqs[i];
-                var diff = Math.Abs(fVCO - temp);
+                var freq = freqs[i];
+                var diff = Math.Abs(fVCO - freq);
                 if (lowestDiff > diff)
                 {
-                    pllKey = temp;
+                    pllKey = freq;
                     lowestDiff = diff;
                 }
             }
