@@ -56,9 +56,9 @@ namespace DortaTor.Vector.AdvancedVectorGenerator
             {
                 if (obj is interpreterObject)
                 {
-                    var temp = (interpreterObject)obj;
+                    var other = (interpreterObject)obj;
 
-                    return version.CompareTo(temp.version);
+                    return version.CompareTo(other.version);
                 }
                 throw new ArgumentException("object is not a interpreterObject");
             }
