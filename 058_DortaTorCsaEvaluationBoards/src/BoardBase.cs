@@ -1191,9 +1191,9 @@ namespace DortaTor.Csa.Evaluation.Boards
                     // for selection group.
                     IValidator<int> virtEnumVal = new VirtualEnumerationValidator<int>(ChipNoneOption.Concat(grp.Value.Select(c =>
                     {
-                        var tmp = new EnumerationElement<int>(c.Name, index);
+                        var element = new EnumerationElement<int>(c.Name, index);
                         index++;
-                        return tmp;
+                        return element;
                     })));
 
                     var selParam = new VirtualParameter<int>(grp.Key, grp.Key, 0, virtEnumVal, Widgets.DropDownListBox);
