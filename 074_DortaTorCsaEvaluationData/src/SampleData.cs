@@ -690,9 +690,9 @@ namespace DortaTor.Csa.Evaluation.Data
             // lazy concatenation.
             if (other.IsMutable)
             {
-                var temp = ArrayExtensions.AllocateLargeArray<double>(other.SampleCount);
-                other.CopyTo(0, temp, 0, other.SampleCount);
-                this.DoAppend(temp, temp.Length);
+                var copiedSamples = ArrayExtensions.AllocateLargeArray<double>(other.SampleCount);
+                other.CopyTo(0, copiedSamples, 0, other.SampleCount);
+                this.DoAppend(copiedSamples, copiedSamples.Length);
             }
             else
             {

@@ -385,13 +385,13 @@ namespace DortaTor.Csa.Evaluation.Data.Importers
                 }
 
                 // create entry for x data as well
-                var temp = new StringKeyDictionary<List<double>>();
+                var samplesByColumn = new StringKeyDictionary<List<double>>();
                 if (headers.Length == 0)
                 {
                     // Without headers the keys are the column indexes "0", "1", and so on.
                     // CreateSamplesFromMetaData relies on this when it looks up columns by index.
-                    rawSamples.ForEach(sample => { temp.Add(sample.Key.ToString(), sample.Value); });
-                    return temp;
+                    rawSamples.ForEach(sample => { samplesByColumn.Add(sample.Key.ToString(), sample.Value); });
+                    return samplesByColumn;
                 }
                 else
                 {
@@ -399,10 +399,10 @@ namespace DortaTor.Csa.Evaluation.Data.Importers
                     // blank.
                     for (int i2 = 0; i2 < headers.Length; i2++)
                     {
-                        temp.Add(headers[i2], rawSamples[i2]);
+                        samplesByColumn.Add(headers[i2], rawSamples[i2]);
                     }
 
-                    return temp;
+                    return samplesByColumn;
                 }
             }
         }
