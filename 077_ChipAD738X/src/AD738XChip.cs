@@ -357,7 +357,7 @@ namespace Chip.AD738X
                     // SDO register value. In the quad branch, 2 maps to a divisor of 1, 0 to a
                     // divisor of 2, and any other value to 4. In the other boards' branch, the
                     // divisor is SDO + 1.
-                    int temp = (int)Parameters["SDO"].Data;
+                    int sdo = (int)Parameters["SDO"].Data;
                     int os_mode = (int)Parameters["OS_MODE"].Data;
                     int procData;
                     double throughput = 1;
@@ -389,7 +389,7 @@ namespace Chip.AD738X
                             case "ADAQ4370-4":
                             case "AD7381-4":
                             case "AD7383-4":
-                                switch (temp)
+                                switch (sdo)
                                 {
                                     case 2:
                                         procData = 1;
@@ -408,7 +408,7 @@ namespace Chip.AD738X
                             default:
                                 // Example: a throughput of 4000 with SDO 1 gives 4000 / (1 + 1) =
                                 // 2000 ksps. With SDO 0 the full 4000 remains.
-                                MaxFs.Data = (decimal)(throughput / (temp + 1));
+                                MaxFs.Data = (decimal)(throughput / (sdo + 1));
                                 break;
                         }
                         Os_mode_bool.Data = true;
@@ -430,7 +430,7 @@ namespace Chip.AD738X
                             case "ADAQ4370-4":
                             case "AD7381-4":
                             case "AD7383-4":
-                                switch (temp)
+                                switch (sdo)
                                 {
                                     case 2:
                                         procData = 1;
@@ -449,7 +449,7 @@ namespace Chip.AD738X
                             default:
                                 // Example: a throughput of 3000, Os_ratio 1 (2X) and SDO 1 give
                                 // 3000 / (2 * 2) = 750 ksps.
-                                MaxFs.Data = (decimal)(throughput / (Math.Pow(2, Os_ratio.Data) * (temp + 1)));
+                                MaxFs.Data = (decimal)(throughput / (Math.Pow(2, Os_ratio.Data) * (sdo + 1)));
                                 break;
                         }
                         Os_mode_bool.Data = false;
@@ -465,13 +465,13 @@ namespace Chip.AD738X
 
                     // Update virtual parameter to match SDO and that will update SDO register
 
-                    SDO_mode.Data = temp;
+                    SDO_mode.Data = sdo;
                 },
             (Source, target) =>
             {
                 // This reverse direction runs when OSR or MaxFs changes. It copies OSR into the
                 // virtual ratio for the current mode and caps MaxFs.
-                int temp = (int)Parameters["SDO"].Data;
+                int sdo = (int)Parameters["SDO"].Data;
                 int os_mode = (int)Parameters["OS_MODE"].Data;
                 decimal newMaxFs = 0;
                 int procData;
@@ -515,7 +515,7 @@ namespace Chip.AD738X
                         // This group includes AD7386-4, which the forward direction's quad group
                         // leaves out. Here AD7386-4 uses the 1/2/4 SDO divisor.
                         case "AD7386-4":
-                            switch (temp)
+                            switch (sdo)
                             {
                                 case 2:
                                     procData = 1;
@@ -530,7 +530,7 @@ namespace Chip.AD738X
                             newMaxFs = (decimal)(throughput / (procData));
                             break;
                         default:
-                            newMaxFs = (decimal)(throughput / (temp + 1));
+                            newMaxFs = (decimal)(throughput / (sdo + 1));
                             break;
                     }
 
@@ -550,7 +550,7 @@ namespace Chip.AD738X
                         case "AD7381-4":
                         case "AD7383-4":
                         case "AD7386-4":
-                            switch (temp)
+                            switch (sdo)
                             {
                                 case 2:
                                     procData = 1;
@@ -567,7 +567,7 @@ namespace Chip.AD738X
                             newMaxFs = (decimal)(throughput / ((Math.Pow(2, Os_ratio.Data)) * procData));
                             break;
                         default:
-                            newMaxFs = (decimal)(throughput / ((Math.Pow(2, Os_ratio.Data)) * (temp + 1)));
+                            newMaxFs = (decimal)(throughput / ((Math.Pow(2, Os_ratio.Data)) * (sdo + 1)));
                             break;
                     }
                 }
@@ -634,12 +634,12 @@ namespace Chip.AD738X
                 new ActionConverter((Source, target) =>
                 {
                     // RES is forced off whenever OSR is 0, even if it was requested on.
-                    bool temp = Source.GetData<bool>("RES");
+                    bool res = Source.GetData<bool>("RES");
                     if ((int)Parameters["OSR"].Data == 0)
                     {
-                        temp = false;
+                        res = false;
                     }
-                    target.SetFirst(temp);
+                    target.SetFirst(res);
                 })
             );
             InternalParameterBindings.CreateBinding(calcVoltage,
