@@ -225,7 +225,7 @@ namespace DortaTor.Csa.VectorGenerator
             // The event is detached and the build forced to deferred for the loop. Each parameter
             // change then only marks the vector stale instead of rebuilding it. Both are restored
             // below, followed by one event and at most one build.
-            var tmp = ParametersOverridden;
+            var overriddenHandlers = ParametersOverridden;
             ParametersOverridden = null;
             var isDeferred = isBuildDeferred;
             isBuildDeferred = true;
@@ -248,7 +248,7 @@ namespace DortaTor.Csa.VectorGenerator
                 }
             });
 
-            ParametersOverridden = tmp;
+            ParametersOverridden = overriddenHandlers;
             // Restored before raising, so the single event reaches the original subscribers.
             isBuildDeferred = isDeferred;
 
@@ -270,7 +270,7 @@ namespace DortaTor.Csa.VectorGenerator
             ExceptionHelpers.AssertParameterNotNull(parameters, nameof(parameters));
 
             var hasOverriddenParameters = false;
-            var tmp = ParametersOverridden;
+            var overriddenHandlers = ParametersOverridden;
             ParametersOverridden = null;
             var isDeferred = isBuildDeferred;
             isBuildDeferred = true;
@@ -290,7 +290,7 @@ namespace DortaTor.Csa.VectorGenerator
                     }
                 });
 
-            ParametersOverridden = tmp;
+            ParametersOverridden = overriddenHandlers;
             isBuildDeferred = isDeferred;
 
             if (hasOverriddenParameters)
