@@ -23,10 +23,10 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9986.RegDump
             Text = "FPGA Register Dump";
             Width = 360;
             Height = 480;
-            var bar = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 32 };
-            bar.Controls.AddRange(new Control[] { new Label { Text = "Start (hex)", AutoSize = true }, textBox_start, new Label { Text = "Count (hex)", AutoSize = true }, textBox_count, button_read });
+            var toolbar = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 32 };
+            toolbar.Controls.AddRange(new Control[] { new Label { Text = "Start (hex)", AutoSize = true }, textBox_start, new Label { Text = "Count (hex)", AutoSize = true }, textBox_count, button_read });
             Controls.Add(textBox_dump);
-            Controls.Add(bar);
+            Controls.Add(toolbar);
             button_read.Click += (s, e) => ReadRegisters();
         }
 
