@@ -440,15 +440,15 @@ namespace DortaTor.IXNEBEX.FilterTool
                 // The data spectrum is placed 16 blocks in, so its first bin sits at 0 Hz only
                 // when delta fits the same offset. It uses its own delta, not df.
                 filterData = new double[amplitude.Length * 32];
-                int temp = (amplitude.Length) * 16;
+                int dataStart = (amplitude.Length) * 16;
 
-                for (int i = 0; i < temp; i++)
+                for (int i = 0; i < dataStart; i++)
                     filterData[i] = double.NegativeInfinity;
 
-                for (int i = temp; i < (temp + amplitude.Length); i++)
-                    filterData[i] = 20.0 * Math.Log10(amplitude[i - temp]);
+                for (int i = dataStart; i < (dataStart + amplitude.Length); i++)
+                    filterData[i] = 20.0 * Math.Log10(amplitude[i - dataStart]);
 
-                for (int i = (temp + amplitude.Length); i < filterData.Length; i++)
+                for (int i = (dataStart + amplitude.Length); i < filterData.Length; i++)
                     filterData[i] = double.NegativeInfinity;
 
                 waveformPlot_data.PlotY(filterData, (-8.0 * numericEdit_sampleFrequency.Value), delta);
