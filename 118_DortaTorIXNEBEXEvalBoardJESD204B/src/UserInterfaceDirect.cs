@@ -261,8 +261,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.JESD204B1
                     // otherwise an exception is swallowed by the outer catch.
                     int ie0 = EvalBoardDevicePath.IndexOf('\\', EvalBoardDevicePath.IndexOf("Unit"));
                     int ie1 = EvalBoardDevicePath.IndexOf('\\', ie0 + 1);
-                    string xxx = EvalBoardDevicePath.Substring(ie0 + 1, ie1 - ie0 - 1);
-                    if (device.FRU_Data[xxx].BoardInfoArea.PCBRev == "A") // PCBRev == A uses different FMC pins
+                    string fruKey = EvalBoardDevicePath.Substring(ie0 + 1, ie1 - ie0 - 1);
+                    if (device.FRU_Data[fruKey].BoardInfoArea.PCBRev == "A") // PCBRev == A uses different FMC pins
                     {
                         // This rev maps physical lanes 0-3 to logical 5,6,4,7 and lanes 4-7 to
                         // logical 0-3.
