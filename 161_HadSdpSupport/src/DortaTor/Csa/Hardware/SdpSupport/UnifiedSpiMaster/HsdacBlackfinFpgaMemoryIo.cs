@@ -102,18 +102,18 @@ namespace DortaTor.Csa.Hardware.SdpSupport.UnifiedSpiMaster
 
         private void SetMemoryMode(bool autoIncrement)
         {
-            var tmp = (this.Priority == MemoryPriority.FMC)
+            var priorityBits = (this.Priority == MemoryPriority.FMC)
                 ? HsdacFpgaRegisterMap.DDR.CSR_1.FMC_MEM_PRIORITY
                 : 0;
 
             // Auto increment turns on all four PB byte increment bits together.
             var mode = ((autoIncrement)
-                ? (tmp 
+                ? (priorityBits 
                    | HsdacFpgaRegisterMap.DDR.CSR_1.AINC_PB0
                    | HsdacFpgaRegisterMap.DDR.CSR_1.AINC_PB1
                    | HsdacFpgaRegisterMap.DDR.CSR_1.AINC_PB2
                    | HsdacFpgaRegisterMap.DDR.CSR_1.AINC_PB3)
-                : tmp);
+                : priorityBits);
 
             this.RegisterIo.WriteRegisters(HsdacFpgaRegisterMap.DDR.CSR_1.Address, (uint)mode);
         }
