@@ -185,12 +185,12 @@ namespace DortaTor.Vector.Scripting.Python
                 int j = 0;
                 foreach (IPyConvertible arg in args)
                 {
-                    var tmp = arg.ToPyTuple(Interpreter);
+                    var argTuple = arg.ToPyTuple(Interpreter);
                     // Assigning the slice [j, j+len) on the list appends the converted values in
                     // order, since j equals the current list length.
-                    pyargList[ j, j + arg.TupleLength ] = tmp;
+                    pyargList[ j, j + arg.TupleLength ] = argTuple;
                     j += arg.TupleLength;
-                    tmp.Dispose();
+                    argTuple.Dispose();
                 }
                 // Convert list to tuple.
                 pyargs = pyargList.ToTuple();
