@@ -184,10 +184,10 @@ namespace DortaTor.Csa.Hardware.VirtualSupport {
                             // Reflection is needed because only the runtime key type is known, so
                             // Create is called with that type rather than with T.
                             var createMeth = typeof(IGenericFactory).GetMethod(@"Create").MakeGenericMethod(key);
-                            var tmp = createMeth.Invoke(virtualInterfaces[key], new object[] { });
+                            var created = createMeth.Invoke(virtualInterfaces[key], new object[] { });
                             // If the factory result is not a T, target is null and true is still
                             // returned.
-                            target = tmp as T;
+                            target = created as T;
                         }
                         else {
                             target = virtualInterfaces[key] as T;
