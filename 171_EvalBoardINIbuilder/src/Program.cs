@@ -122,10 +122,10 @@ namespace EvalBoardINIbuilder
                         //  Parse out the file name
                         //
                         String temp = updateFile.Name.Substring(12);
-                        int temp2 = temp.IndexOf('_');
+                        int underscoreIndex = temp.IndexOf('_');
 
                         String version;
-                        version = temp.Substring(temp2 + 1);
+                        version = temp.Substring(underscoreIndex + 1);
                         if (version.Contains("PRE-RELEASE"))
                         {
                             isPreRelease = true;
@@ -140,7 +140,7 @@ namespace EvalBoardINIbuilder
                             version = version.Substring(0, version.Length-4);
                         }
 
-                        temp = temp.Substring(0, temp2);
+                        temp = temp.Substring(0, underscoreIndex);
 
                         //
                         //  Add this install item to the list
@@ -247,11 +247,11 @@ namespace EvalBoardINIbuilder
                         continue;
 
                     String filename = full_filename.Substring(12);
-                    int temp2 = filename.IndexOf('_');
+                    int underscoreIndex = filename.IndexOf('_');
 
                     String version;
-                    version = filename.Substring(temp2 + 1);
-                    filename = filename.Substring(0, temp2);
+                    version = filename.Substring(underscoreIndex + 1);
+                    filename = filename.Substring(0, underscoreIndex);
                     version = version.Substring(0, version.Length-4);
                     
 
