@@ -396,11 +396,11 @@ namespace DortaTor.Csa.Evaluation.Data.UI.ViewModels
 
             OnPropertyChanged(nameof(ChannelViewModel));
 
-            double temp = samples.SampleCount;
+            double sampleCount = samples.SampleCount;
             // Keeps a 100-sample window inside the data. With 1000 samples and start 950, the view
             // is 900 to 1000.
-            double start = sliceStartIndex + 100 > temp ? temp - 100 : sliceStartIndex;
-            double endIndex = sliceStartIndex + 100 > temp ? temp : sliceStartIndex + 100;
+            double start = sliceStartIndex + 100 > sampleCount ? sampleCount - 100 : sliceStartIndex;
+            double endIndex = sliceStartIndex + 100 > sampleCount ? sampleCount : sliceStartIndex + 100;
 
             XDefaultRange = new DoubleRange(start, endIndex);
             UpdateXAxisVisibleRange(XDefaultRange);
