@@ -236,15 +236,15 @@ namespace DortaTor.Csa.Evaluation.UI.Extensions
 
             // Attribute names keep their original namespaces. Only element names are moved into
             // ns.
-            var tmp = new XElement(ns + element.Name.LocalName, element.Attributes());
+            var copy = new XElement(ns + element.Name.LocalName, element.Attributes());
 
             foreach (var node in element.Nodes())
             {
                 // The copy is built depth-first, and children keep their original order.
-                tmp.Add(node is XElement elem ? elem.SetNamespace(ns) : node);
+                copy.Add(node is XElement elem ? elem.SetNamespace(ns) : node);
             }
 
-            return tmp;
+            return copy;
         }
     }
 }
