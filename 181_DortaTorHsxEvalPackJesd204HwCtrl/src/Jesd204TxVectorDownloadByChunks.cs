@@ -249,13 +249,13 @@ namespace DortaTor.HsxEvalPack.Jesd204HwCtrl
             {
                 throw new ArgumentException("a or b is less than 1");
             }
-            uint temp;
-            temp = a % b;
-            while (temp != 0)
+            uint remainder;
+            remainder = a % b;
+            while (remainder != 0)
             {
                 a = b;
-                b = temp;
-                temp = a % b;
+                b = remainder;
+                remainder = a % b;
             }
             return b;
 
