@@ -256,15 +256,15 @@ namespace DortaTor.Csa.Numerics
                 return;
             }
 
-            var temp = AllocateLargeArray(data, newSize);
+            var resized = AllocateLargeArray(data, newSize);
 
             if ( data != null )
             {
-                // When shrinking, data is longer than temp, so this copy throws ArgumentException.
-                Array.Copy(data, temp, data.Length);
+                // When shrinking, data is longer than resized, so this copy throws ArgumentException.
+                Array.Copy(data, resized, data.Length);
             }
 
-            data = temp;
+            data = resized;
         }
 
         public static T[] CloneLarge<T>(this T[] data)
