@@ -238,10 +238,10 @@ namespace Board.AD9162.Sequences
         {
             // true maps to 1 and false to 0. This same value drives GPIO bit 3 and the board's
             // ClockControl.
-            int temp = Convert.ToInt32(clkSource);
+            int clkSourceValue = Convert.ToInt32(clkSource);
 
-            gpioWrite(temp, 3);
-            board.ClockControl = temp;
+            gpioWrite(clkSourceValue, 3);
+            board.ClockControl = clkSourceValue;
         }
 
 
@@ -304,8 +304,8 @@ namespace Board.AD9162.Sequences
 
                 foreach (var d in dataList)
                 {
-                    int temp = d.gpData;
-                    gpioData |= temp;
+                    int gpioBits = d.gpData;
+                    gpioData |= gpioBits;
                 }
 
                 if (board.TryLookupHandler(StandardHandlerId.GpioWrite, out var handler))
@@ -793,19 +793,19 @@ namespace Board.AD9162.Sequences
         {
             // The upper nibble of 0x083 is preserved and clkCrsCtrl is added into the low nibble.
             // It must be 0–15, or it carries into the preserved bits.
-            ushort temp = (ushort)(ad916x.ReadAddress(0x083) & 0xF0);
-            temp += clkCrsCtrl;
-            ad916x.WriteAddress(0x083, temp);
+            ushort regValue = (ushort)(ad916x.ReadAddress(0x083) & 0xF0);
+            regValue += clkCrsCtrl;
+            ad916x.WriteAddress(0x083, regValue);
 
             // Keeps the top 3 bits, so clkDutyCycle must fit in 0–31.
-            temp = (ushort)(ad916x.ReadAddress(0x082) & 0xE0);
-            temp += clkDutyCycle;
-            ad916x.WriteAddress(0x082, temp);
+            regValue = (ushort)(ad916x.ReadAddress(0x082) & 0xE0);
+            regValue += clkDutyCycle;
+            ad916x.WriteAddress(0x082, regValue);
 
             // Keeps the top 2 bits, so clkPhase must fit in 0–63.
-            temp = (ushort)(ad916x.ReadAddress(0x07F) & 0xC0);
-            temp += clkPhase;
-            ad916x.WriteAddress(0x07F, temp);
+            regValue = (ushort)(ad916x.ReadAddress(0x07F) & 0xC0);
+            regValue += clkPhase;
+            ad916x.WriteAddress(0x07F, regValue);
         }
 
         /// <summary>
@@ -876,11 +876,11 @@ namespace Board.AD9162.Sequences
         {
             // Lane-rate bands in GHz: 6.25 and above sets 0x20, below 3 sets 0x02, and below 1.5
             // sets 0x04 instead. 0x08 is always set. Example: 5 GHz gives 0x08.
-            int temp1 = ((laneRateInGHz >= 6.25M) ? 0x20 : 0x0);
-            uint temp2 = 0x08;
-            uint temp3 = (uint)((laneRateInGHz < 3) ? ((laneRateInGHz < 1.5M) ? 0x04 : 0x02) : 0x00);
+            int highRateBit = ((laneRateInGHz >= 6.25M) ? 0x20 : 0x0);
+            uint fixedBit = 0x08;
+            uint lowRateBits = (uint)((laneRateInGHz < 3) ? ((laneRateInGHz < 1.5M) ? 0x04 : 0x02) : 0x00);
 
-            return ((uint)temp1 + temp2 + temp3);
+            return ((uint)highRateBit + fixedBit + lowRateBits);
         }
         private uint ad916xReg0x289(decimal laneRateInGHz)
         {
