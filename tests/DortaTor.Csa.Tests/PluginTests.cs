@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography.X509Certificates;
 using DortaTor.Csa.Plugins;
 using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.Security;
@@ -119,6 +121,49 @@ namespace DortaTor.Csa.Tests
 
             Assert.False(plugin.IsProperlySigned());
             Assert.Contains("not verified", plugin.GetSigningErrorMessage());
+        }
+
+        [Fact]
+        public void SignedPluginChangedAfterSigningIsNotVerified()
+        {
+            var dll = Path.Combine(this.AddPlugin("Board.Signed", "1.0.0", true), "Board.Signed.dll");
+
+            // Signs the plug-in's assembly with Mono's Authenticode tools, under a root that this user trusts
+            // for the test.
+            Run("makecert", $"-r -n \"CN=Plug-in Test Signer\" -sv \"{this.folder}/test.pvk\" \"{this.folder}/test.cer\"");
+            Run("cert2spc", $"\"{this.folder}/test.cer\" \"{this.folder}/test.spc\"");
+            Run("signcode", $"-spc \"{this.folder}/test.spc\" -v \"{this.folder}/test.pvk\" -a sha256 \"{dll}\"");
+            var root = new X509Certificate2(Path.Combine(this.folder, "test.cer"));
+            var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadWrite);
+            store.Add(root);
+            try
+            {
+                Assert.True(PluginSignatureValidator.GetCertificate(dll).IsSigned);
+
+                // One byte of the signed image changes afterwards.
+                var image = File.ReadAllBytes(dll);
+                image[image.Length / 2] ^= 0xFF;
+                File.WriteAllBytes(dll, image);
+
+                this.repository.SetPluginsFolder(this.folder);
+                Assert.False(this.repository.Plugins.Single().IsProperlySigned());
+            }
+            finally
+            {
+                store.Remove(root);
+                store.Close();
+            }
+        }
+
+        private static void Run(string tool, string arguments)
+        {
+            using (var process = Process.Start(new ProcessStartInfo(tool, arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+            }
         }
     }
 }

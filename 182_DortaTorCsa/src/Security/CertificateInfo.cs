@@ -1,20 +1,23 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
+using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
 using DortaTor.Csa.Exceptions;
 
 namespace DortaTor.Csa.Security
 {
     /// <summary>
-    /// Reads the signer certificate of a file or assembly and records whether its chain builds.
+    /// Reads the signer certificate of a file or assembly and records whether the file matches its
+    /// signature and the certificate's chain builds.
     /// </summary>
     public class CertificateInfo
     {
         /// <summary>
-        /// Filled only by IsSigningValid, with chain status entries or exception text.
+        /// Filled only by IsSigningValid, with a signature mismatch, chain status entries or exception text.
         /// </summary>
         private readonly List<string> signingIssues = new List<string>();
 
@@ -103,8 +106,14 @@ namespace DortaTor.Csa.Security
         {
             try
             {
-                // Revocation is not checked and expired certificates are accepted, so only chain
-                // structure and trust are tested.
+                if (!IsFileSignatureValid())
+                {
+                    signingIssues.Add("The file does not match its signature.");
+                    return false;
+                }
+
+                // Revocation is not checked and expired certificates are accepted, so of the chain
+                // only its structure and trust are tested.
                 var chain =
                     new X509Chain
                     {
@@ -130,6 +139,30 @@ namespace DortaTor.Csa.Security
                 // A build error is recorded in full and treated as invalid, not thrown.
                 signingIssues.Add(ce.ToString());
                 return false;
+            }
+        }
+
+        private bool IsFileSignatureValid()
+        {
+            // The signed data sits in the image's certificate table. Its signature must verify, and
+            // the digest it holds must match the image hashed without the checksum, the certificate
+            // table entry and the table itself.
+            var image = File.ReadAllBytes(FilePath);
+            var optionalHeader = BitConverter.ToInt32(image, 0x3C) + 24;
+            var checksum = optionalHeader + 64;
+            var certificateEntry = optionalHeader + (BitConverter.ToUInt16(image, optionalHeader) == 0x20B ? 144 : 128);
+            var certificateTable = BitConverter.ToInt32(image, certificateEntry);
+            var signedData = new SignedCms();
+            signedData.Decode(image.Skip(certificateTable + 8).Take(BitConverter.ToInt32(image, certificateTable) - 8).ToArray());
+            signedData.CheckSignature(true);
+
+            using (var hash = HashAlgorithm.Create(signedData.SignerInfos[0].DigestAlgorithm.FriendlyName))
+            {
+                hash.TransformBlock(image, 0, checksum, null, 0);
+                hash.TransformBlock(image, checksum + 4, certificateEntry - checksum - 4, null, 0);
+                hash.TransformFinalBlock(image, certificateEntry + 8, certificateTable - certificateEntry - 8);
+                var content = signedData.ContentInfo.Content;
+                return content.Skip(content.Length - hash.Hash.Length).SequenceEqual(hash.Hash);
             }
         }
     }
