@@ -17,6 +17,7 @@ using Hardware.IIOSupport.Utility;
 using Renci.SshNet;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.ServiceModel;
 using System.Threading;
@@ -147,7 +148,9 @@ namespace Hardware.IIOSupport
                             ip = "device.example";
                         }
 
-                        var conInfo = new PasswordConnectionInfo(ip, "root", "<ssh-password>");
+                        // The board image's root account, unless the program's configuration names
+                        // another (IIOSshUserName, IIOSshPassword).
+                        var conInfo = new PasswordConnectionInfo(ip, ConfigurationManager.AppSettings["IIOSshUserName"] ?? "root", ConfigurationManager.AppSettings["IIOSshPassword"] ?? "<ssh-password>");
                         sshClient?.Dispose();
                         sshClient = new SshClient(conInfo);
                         sshClient.Connect();

@@ -5,6 +5,7 @@ namespace Hardware.IIOSupport.Linux
     using Renci.SshNet;
     using System;
     using System.Collections.Generic;
+    using System.Configuration;
     using System.Diagnostics;
     using System.IO;
     using System.IO.Ports;
@@ -81,8 +82,8 @@ namespace Hardware.IIOSupport.Linux
         /// <param name="ipAddress">The ip address.</param>
         internal static void WriteFolderToEvb(DirectoryInfo directory, string destinationPath, string ipAddress)
         {
-            var username = "root";
-            var password = "<password>";
+            var username = ConfigurationManager.AppSettings["IIOSshUserName"] ?? "root";
+            var password = ConfigurationManager.AppSettings["IIOSshPassword"] ?? "<password>";
 
             // The using block disposes the SCP client, which closes the connection after the
             // upload.
@@ -105,8 +106,8 @@ namespace Hardware.IIOSupport.Linux
         {
             TraceLogger.WriteLine($"Writing {sourceFiles.Count()} Linux config files to SD Card");
 
-            var username = "root";
-            var password = "<password>";
+            var username = ConfigurationManager.AppSettings["IIOSshUserName"] ?? "root";
+            var password = ConfigurationManager.AppSettings["IIOSshPassword"] ?? "<password>";
 
             using (var scpClient = new ScpClient(ipAddress, username, password))
             {
