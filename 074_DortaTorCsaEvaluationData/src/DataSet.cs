@@ -146,7 +146,10 @@ namespace DortaTor.Csa.Evaluation.Data
             // A source with no item of this type is not filtered, so it appears here. Together
             // with GetDisallowedSeriesTypeSources, every non-empty source lands in exactly one of
             // the two lists.
-            return seriesSourcesLookup.Keys.Where( key => seriesSourcesLookup[key].Any( ) && !IsFiltered( key, seriesTypeId ) ).SortByAlphaNumeric( key => key ).ToList( );
+            lock ( syncObj )
+            {
+                return seriesSourcesLookup.Keys.Where( key => seriesSourcesLookup[key].Any( ) && !IsFiltered( key, seriesTypeId ) ).SortByAlphaNumeric( key => key ).ToList( );
+            }
         }
 
         /// <summary>
@@ -156,7 +159,10 @@ namespace DortaTor.Csa.Evaluation.Data
         {
             ExceptionHelpers.AssertStringNotNullOrEmpty( seriesTypeId, nameof(seriesTypeId) );
 
-            return seriesSourcesLookup.Keys.Where( key => seriesSourcesLookup[key].Any( ) && IsFiltered( key, seriesTypeId ) ).SortByAlphaNumeric( key => key ).ToList( );
+            lock ( syncObj )
+            {
+                return seriesSourcesLookup.Keys.Where( key => seriesSourcesLookup[key].Any( ) && IsFiltered( key, seriesTypeId ) ).SortByAlphaNumeric( key => key ).ToList( );
+            }
         }
 
         /// <summary>
@@ -437,9 +443,12 @@ namespace DortaTor.Csa.Evaluation.Data
             // are raised as one combined event, and an empty dataset raises nothing. Name and
             // stored configuration are kept.
             List<SeriesItemChangeEventArgs> eventQueue = new List<SeriesItemChangeEventArgs>();
-            seriesItemsStore.Values.ForEach( list => { list.ForEach( item => { eventQueue.Add( new SeriesItemChangeEventArgs( item.SourcePath, item.TypeId, SeriesItemChangeKind.Removed ) ); } ); } );
-            seriesItemsStore.Clear( );
-            seriesSourcesLookup.Clear( );
+            lock ( syncObj )
+            {
+                seriesItemsStore.Values.ForEach( list => { list.ForEach( item => { eventQueue.Add( new SeriesItemChangeEventArgs( item.SourcePath, item.TypeId, SeriesItemChangeKind.Removed ) ); } ); } );
+                seriesItemsStore.Clear( );
+                seriesSourcesLookup.Clear( );
+            }
             if ( eventQueue.Any() )
             {
                 new MultiSeriesItemChangeEventArgs( eventQueue ).Raise( this, ref SeriesItemsChanged );

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using DortaTor.Csa.Evaluation.Data.Enumerations;
 using DortaTor.Csa.Evaluation.Data.Exceptions;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
@@ -169,6 +170,29 @@ namespace DortaTor.Csa.Evaluation.Data.Tests
             Assert.False(comparison.ContainsSeries("Cap1_ChA"));
             Assert.Equal("ComparisonDataSet", comparison.DataStore.History.Single().Name);
             Assert.Equal(new[] { ComparisonEventType.Clear, ComparisonEventType.Remove }, events.ToArray());
+        }
+
+        [Fact]
+        public void ADataSetClearedAndReadWhileAnotherThreadStoresSeriesStaysWhole()
+        {
+            var dataSet = new DataSet();
+            var storing = Task.Run(() =>
+            {
+                for (var i = 0; i < 20000; i++)
+                {
+                    dataSet.StoreSeries("Dev.Ch" + i, "RawSamples", ChannelA);
+                }
+            });
+            while (!storing.IsCompleted)
+            {
+                dataSet.Clear();
+                dataSet.GetFilteredSeriesTypeSources("RawSamples");
+                dataSet.GetDisallowedSeriesTypeSources("RawSamples");
+            }
+
+            storing.Wait();
+            dataSet.Clear();
+            Assert.Empty(dataSet.SeriesSources);
         }
 
         private sealed class Waveform : IDataTarget
