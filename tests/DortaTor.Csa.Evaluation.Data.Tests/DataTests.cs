@@ -142,6 +142,18 @@ namespace DortaTor.Csa.Evaluation.Data.Tests
         }
 
         [Fact]
+        public void EachDataSetAddedToTheStoreBecomesTheActiveData()
+        {
+            var store = new StoreNode();
+            var first = Capture("Capture");
+            var second = Capture("Capture");
+            store.Add(first);
+            store.Add(second);
+
+            Assert.Same(second, store.ActiveData);
+        }
+
+        [Fact]
         public void DataSetsMergeAndTheComparisonManagerCollectsAndDropsSeries()
         {
             var first = Capture("Run A");

@@ -139,12 +139,8 @@ namespace DortaTor.Csa.Evaluation.Chips.Data
                 this.history.Insert(0, historyItem);
             }
 
-            // The active data moves to the new item only when the current one is null or was
-            // trimmed or replaced, so a user's older selection survives new additions.
-            if (!this.history.Contains(this.ActiveData))
-            {
-                this.ActiveData = historyItem;
-            }
+            // The active data moves to the new item, the most recent data.
+            this.ActiveData = historyItem;
 
             new DataChangeEventArgs().Raise(this, ref this.HistoryChanged);
         }
