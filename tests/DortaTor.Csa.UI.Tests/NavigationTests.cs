@@ -119,6 +119,22 @@ namespace DortaTor.Csa.UI.Tests
         }
 
         [Fact]
+        public void ADockPositionNavigationThatFailsStillLeavesTabChangesFollowed()
+        {
+            var views = new ViewStore(this.store, new[] { new Provider() }, this.docking);
+            var navigation = new NavigationService(this.docking, views);
+            navigation.NavigateTo("Root::System", TabDockPosition.Document);
+            EventHandler<EventArgs> failing = (s, e) => throw new InvalidOperationException();
+            navigation.Navigated += failing;
+
+            Assert.Throws<InvalidOperationException>(() => navigation.NavigateTo("Root::Board", TabDockPosition.Document));
+            navigation.Navigated -= failing;
+            this.docking.ActiveTab = this.docking.Work.First();
+
+            Assert.Equal("Root::System", navigation.CurrentItem.Tab.View.ViewId);
+        }
+
+        [Fact]
         public void ANodeWithoutAViewCannotBeNavigatedTo()
         {
             var views = new ViewStore(this.store, new[] { new Provider("Hidden") }, this.docking);

@@ -369,51 +369,56 @@ namespace DortaTor.Csa.UI.Navigation
             {
                 var view = this.navigationResolver.Resolve(path);
                 // Detached so that changing ActiveTab below does not reassign the current item
-                // midway; reattached at the end of the lock.
+                // midway; the finally block reattaches it, even after an error.
                 this.dockingAdapter.ActiveTabChanged -= this.AssignCurrentItem;
 
-                var existingTab = this.dockingAdapter.WorkspaceTabs.FirstOrDefault(t => t.View == view);
-                if (view != null)
+                try
                 {
-                    var tabConfiguration = new TabConfiguration(false, true, true, false);
-                    var state = new TabState(position, tabConfiguration);
-                    // An already open view is moved into the split by removing and re-adding it
-                    // only for Right; for any other position it is only reactivated.
-                    if (existingTab != null)
+                    var existingTab = this.dockingAdapter.WorkspaceTabs.FirstOrDefault(t => t.View == view);
+                    if (view != null)
                     {
-                        if (position == TabDockPosition.Right)
+                        var tabConfiguration = new TabConfiguration(false, true, true, false);
+                        var state = new TabState(position, tabConfiguration);
+                        // An already open view is moved into the split by removing and re-adding it
+                        // only for Right; for any other position it is only reactivated.
+                        if (existingTab != null)
                         {
-                            this.dockingAdapter.RemoveWorkspaceTab(view);
-                            this.dockingAdapter.AddWorkspaceSplitTab(state, view);
-                        }
-                    }
-                    else
-                    {
-                        if (position == TabDockPosition.Right)
-                        {
-                            this.dockingAdapter.AddWorkspaceSplitTab(state, view);
+                            if (position == TabDockPosition.Right)
+                            {
+                                this.dockingAdapter.RemoveWorkspaceTab(view);
+                                this.dockingAdapter.AddWorkspaceSplitTab(state, view);
+                            }
                         }
                         else
                         {
-                            this.dockingAdapter.AddWorkspaceTab(state, view);
+                            if (position == TabDockPosition.Right)
+                            {
+                                this.dockingAdapter.AddWorkspaceSplitTab(state, view);
+                            }
+                            else
+                            {
+                                this.dockingAdapter.AddWorkspaceTab(state, view);
+                            }
                         }
+
+                        // This runs before the current item is reassigned, so the path goes into the
+                        // history of the tab that was current before this call.
+                        this.currentItem?.History.Advance(path);
+
+                        existingTab = this.dockingAdapter.WorkspaceTabs.FirstOrDefault(t => t.View == view);
+                        this.dockingAdapter.ActiveTab = existingTab;
                     }
 
-                    // This runs before the current item is reassigned, so the path goes into the
-                    // history of the tab that was current before this call.
-                    this.currentItem?.History.Advance(path);
-
-                    existingTab = this.dockingAdapter.WorkspaceTabs.FirstOrDefault(t => t.View == view);
-                    this.dockingAdapter.ActiveTab = existingTab;
+                    // This still runs when the path does not resolve, so Navigated is raised even
+                    // though nothing was docked.
+                    this.currentItem =
+                        this.items.FirstOrDefault(i => i.Tab != null && i.Tab.View != null && i.Tab.View.Equals(view));
+                    this.OnNavigated(new EventArgs());
                 }
-
-                // This still runs when the path does not resolve, so Navigated is raised even
-                // though nothing was docked.
-                this.currentItem =
-                    this.items.FirstOrDefault(i => i.Tab != null && i.Tab.View != null && i.Tab.View.Equals(view));
-                this.OnNavigated(new EventArgs());
-
-                this.dockingAdapter.ActiveTabChanged += this.AssignCurrentItem;
+                finally
+                {
+                    this.dockingAdapter.ActiveTabChanged += this.AssignCurrentItem;
+                }
             }
         }
 
