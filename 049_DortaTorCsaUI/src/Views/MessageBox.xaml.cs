@@ -82,13 +82,13 @@ namespace DortaTor.Csa.UI.Views
         /// <param name="e">The event data holding the chosen result.</param>
         private void OnFinished(object sender, Csa.EventArgs<MessageBoxResult> e)
         {
+            this.Result = e.Data;
+            // Must be cleared before DialogResult is set, since setting it closes the dialog;
+            // otherwise OnClosing would cancel that close and WPF would reset DialogResult.
+            this.preventClosing = false;
             // Only Ok and Yes count as success. Any other result gives ShowDialog a false
             // DialogResult, while Result keeps the exact answer.
             this.DialogResult = e.Data == MessageBoxResult.Ok || e.Data == MessageBoxResult.Yes;
-            this.Result = e.Data;
-            // Must be cleared before Close, otherwise OnClosing would cancel the close that this
-            // handler asks for.
-            this.preventClosing = false;
             this.Close();
         }
 
