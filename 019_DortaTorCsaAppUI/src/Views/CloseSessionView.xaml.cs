@@ -64,15 +64,16 @@ namespace DortaTor.Csa.App.UI.Views
 
         private void OnFinished(object sender, EventArgs<MessageBoxResult> e)
         {
-            // OK and Yes count as accepting; any other result sets DialogResult to false.
-            DialogResult = e.Data == MessageBoxResult.OK || e.Data == MessageBoxResult.Yes;
             Result = e.Data;
             // Values are copied out before closing because the view model is disposed and dropped
             // in OnClosed.
             Rating = viewModel.Rating;
             RatingComments = viewModel.RatingComments;
-            // Must be cleared before Close, otherwise OnClosing would cancel it.
+            // Must be cleared before DialogResult is set, since setting it closes the dialog;
+            // otherwise OnClosing would cancel that close and WPF would reset DialogResult.
             preventClosing = false;
+            // OK and Yes count as accepting; any other result sets DialogResult to false.
+            DialogResult = e.Data == MessageBoxResult.OK || e.Data == MessageBoxResult.Yes;
             Close();
         }
 
