@@ -118,7 +118,7 @@ namespace DortaTor.Csa.App.Manage.Plugins.NuGetPackageLib
                             bool isNewer = CompareVersions(oldItem.Version, item.Version) < 0;
                             if ((oldItem.IsInstalled != item.IsInstalled) ||
                                 (oldItem.IsNewVersionAvailable != item.IsNewVersionAvailable) ||
-                                (!oldItem.Version.Equals(item.Version)))
+                                (oldItem.Version != item.Version))
                             {
                                 // Versions compare numerically when both parse, so "10.0" is
                                 // taken as newer than "9.0".
