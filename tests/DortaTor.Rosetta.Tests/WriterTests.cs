@@ -106,6 +106,16 @@ namespace DortaTor.Rosetta.Tests
         }
 
         [Fact]
+        public void CSharpDeviceGetterUsesTheBoardTheBoardGetterDeclares()
+        {
+            var code = new System.Text.StringBuilder();
+            new CSharpBoardGetProvider().GetBoard(code, typeof(DortaTor.EvalClient.BaseBoard));
+            new CSharpDeviceGetInitializationProvider().InitializeDevice(code, new AdcDevice(new DortaTor.EvalClient.ExecutionContext(new System.Net.IPEndPoint(System.Net.IPAddress.None, 0))), "adcDevice_0");
+
+            InOrder(code.ToString(), "var board = ", "var adcDevice_0 = board.DeviceGet<AdcDevice>(0);");
+        }
+
+        [Fact]
         public void EachWriterReplaysTheServerInterfaceCallsOfAPlatformSession()
         {
             var platformTask = new CodeTask("session", RecordOnPlatform());

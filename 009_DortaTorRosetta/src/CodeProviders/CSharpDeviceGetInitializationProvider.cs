@@ -21,7 +21,7 @@ namespace DortaTor.Rosetta.CodeProviders
         /// names must end in a single digit, e.g. dev3 gives 3.
         /// </summary>
         public void InitializeDevice(StringBuilder builder, object contextObject, string deviceVariableName) {
-            builder.AppendLine(String.Format("\t\tvar {0} = Csboard.DeviceGet<{1}>({2});",
+            builder.AppendLine(String.Format("\t\tvar {0} = board.DeviceGet<{1}>({2});",
                 deviceVariableName,
                 contextObject.GetType().Name,
                 deviceVariableName.Last()
