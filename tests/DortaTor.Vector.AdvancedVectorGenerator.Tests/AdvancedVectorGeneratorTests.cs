@@ -201,6 +201,38 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Tests
             }
         }
 
+        [Fact]
+        public void APtPChannelSavedAsTheScreenSavesItLoadsBackAtItsFrequency()
+        {
+            var text = new StringBuilder();
+            using (var xml = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                xml.WriteStartElement("PtP");
+                xml.WriteAttributeString("Name", "C0");
+                xml.WriteAttributeString("Nsym", "2048");
+                xml.WriteAttributeString("Baud", "50000000.0*Hz");
+                xml.WriteAttributeString("Bandwidth", "56000000.0*Hz");
+                xml.WriteStartElement("Tx");
+                xml.WriteAttributeString("Freq", "0");
+                xml.WriteAttributeString("L", "4");
+                xml.WriteAttributeString("PL", "-3");
+                xml.WriteAttributeString("Alpha", "0.12");
+                xml.WriteEndElement();
+                xml.WriteStartElement("Frame");
+                new PtPChannel(100e6, 10e6, -3, 0, 56e6, 50e6, 4, "16QAM", 0.12).GenerateXML(xml);
+                xml.WriteEndElement();
+                xml.WriteEndElement();
+            }
+            using (var reader = XmlReader.Create(new StringReader(text.ToString()), new XmlReaderSettings { IgnoreWhitespace = true }))
+            {
+                reader.MoveToContent();
+                var channel = PtPChannel.CreateFromXML(reader.ReadSubtree(), 100e6, CultureInfo.InvariantCulture);
+                Assert.Equal("16QAM", Member(channel, "mt"));
+                Assert.Equal("Rand", Member(channel, "source"));
+                Assert.Equal(10e6, channel.CenterFrequency);
+            }
+        }
+
         private static object Member(object owner, string name)
         {
             const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;

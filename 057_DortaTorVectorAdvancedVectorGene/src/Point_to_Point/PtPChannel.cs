@@ -77,6 +77,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Point_to_Point
             string mt = xmltxt.GetAttribute( "MT" );
             // Source is read here and applied to the channel once it is created.
             string source = xmltxt.GetAttribute( "Source" );
+            // Tx carries Freq as 0; the channel's own frequency is its LO.
+            frequency = Common.ParseXMLfrequency( xmltxt.GetAttribute( "LO" ), formatProvider );
             PtPChannel c = new PtPChannel( fsamp, frequency, power_level, index, bandwidth, baud, interpolation, mt, alpha );
             c.nsym = nSym;
             c.source = source;
