@@ -178,8 +178,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.GSM
 				priority = Convert.ToInt16(name_comp[1].Substring(1), FormatProvider);
 			}
 			
-			// This value is read but never applied to the new carrier, so the loaded carrier keeps
-			// the base class default for Windowed.
+			// A saved "True" loads as Yes; "False" keeps the base class default for Windowed.
 			bool windowed = Convert.ToBoolean(xmltxt.GetAttribute("W"));
 			
 			// Read the GSM step
@@ -200,6 +199,7 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.GSM
 			Carrier newCarrier = new Carrier(Fsamp, freq, power_level, priority, ShowRxGenerateControls);
 			// Overrides the fixed 192 set by the constructor, so the saved interpolation wins.
 			newCarrier.Interpolation = L;
+			if (windowed) newCarrier.Windowed = eWindowedMode.Yes;
 			
 			// Read the frame
 			xmltxt.ReadStartElement("Frame");
