@@ -122,6 +122,11 @@ namespace DortaTor.IXNEBEX.HardwareControl
         private int devNum;
 
         /// <summary>
+        /// Buffers of started writes, pinned until their transfer is done.
+        /// </summary>
+        private Queue<GCHandle> pendingWrites = new Queue<GCHandle>();
+
+        /// <summary>
         /// Binds to the enumerated device with this exact instance path; if none matches, a bare
         /// SdpBase is used, so later calls may fail.
         /// </summary>
@@ -586,6 +591,12 @@ namespace DortaTor.IXNEBEX.HardwareControl
                         throw new Exception("StartXferOut Error with WaitXferOut: " + returnCode + " " + CsaImports.GetErrorString(returnCode));
                     }
 
+                    // the flushed write is done, so its buffer is released
+                    if (pendingWrites.Count > 0)
+                    {
+                        pendingWrites.Dequeue().Free();
+                    }
+
                     // retry the operation
                     returnCode = CsaImports.StartXferOut(devNum, 1, bufferAddress, count);
 
@@ -604,14 +615,12 @@ namespace DortaTor.IXNEBEX.HardwareControl
             }
             catch (Exception)
             {
+                dataHandle.Free();
                 throw;
             }
-            finally
-            {
-                // The handle is freed right after the start call, so the native side is assumed to
-                // have taken the data by then.
-                dataHandle.Free();
-            }
+
+            // The started transfer reads from the buffer, so it stays pinned until EndWrite.
+            pendingWrites.Enqueue(dataHandle);
 
             packedData = null;
             GC.Collect();
@@ -619,7 +628,7 @@ namespace DortaTor.IXNEBEX.HardwareControl
 
         /// <summary>
         /// Waits in 1 s slices until completion; loops indefinitely while the wait keeps returning
-        /// OK.
+        /// OK. The buffers of the completed writes are then released.
         /// </summary>
         public void EndWrite()
         {
@@ -639,6 +648,11 @@ namespace DortaTor.IXNEBEX.HardwareControl
                 {
                     break;
                 }
+            }
+
+            while (pendingWrites.Count > 0)
+            {
+                pendingWrites.Dequeue().Free();
             }
         }
 

@@ -23,6 +23,8 @@ namespace DortaTor.IXNEBEX.USB
 
         private int timeout = 1000;
         private int bulk_endpoint = 0x1;
+        // Buffers of queued writes, pinned until their transfer is done.
+        private Queue<GCHandle> pendingWrites = new Queue<GCHandle>();
 
 
         /// <summary>
@@ -571,7 +573,8 @@ namespace DortaTor.IXNEBEX.USB
 
         /// <summary>
         /// Queues a bulk write on a device number the caller has already locked. If the queue is
-        /// full, it waits once for up to 1000 ms and retries once.
+        /// full, it waits once for up to 1000 ms and retries once. The buffer stays pinned until
+        /// EndWrite.
         /// </summary>
         public AsyncXferInfo BeginWrite(byte[] buffer, int offset, int count, int devNum)
         {
@@ -600,6 +603,11 @@ namespace DortaTor.IXNEBEX.USB
                     {
                         throw new Exception("StartXferOut Error with WaitXferOut: " + csaErr.ToString() + " " + CsaImports.GetErrorString(csaErr));
                     }
+                    // The oldest queued write is done, so its buffer is released.
+                    if (pendingWrites.Count > 0)
+                    {
+                        pendingWrites.Dequeue().Free();
+                    }
                     csaErr = CsaImports.StartXferOut(devNum, bulk_endpoint, address, count);
                     switch (csaErr)
                     {
@@ -626,14 +634,11 @@ namespace DortaTor.IXNEBEX.USB
             }
             catch(Exception ex)
             {
+                pinnedData.Free();
                 throw;
             }
-            finally
-            {
-                // The buffer is unpinned as soon as the start call returns, even though the queued
-                // transfer was given its address.
-                pinnedData.Free();
-            }
+            // The queued transfer reads from the buffer, so it stays pinned until it is done.
+            pendingWrites.Enqueue(pinnedData);
             words = null;
             System.GC.Collect();
             AsyncXferInfo xferInfo = new AsyncXferInfo() { devNum = devNum, endpoint = bulk_endpoint  };
@@ -645,7 +650,8 @@ namespace DortaTor.IXNEBEX.USB
 
         /// <summary>
         /// Drains every queued write on the endpoint, waiting up to 1000 ms per step. It returns
-        /// when the native layer reports NoXferPending and throws on any other error.
+        /// when the native layer reports NoXferPending, releasing the buffers of the writes, and
+        /// throws on any other error.
         /// </summary>
         public void EndWrite(AsyncXferInfo devInfo)
         {
@@ -667,6 +673,10 @@ namespace DortaTor.IXNEBEX.USB
                 {
                     break;
                 }
+            }
+            while (pendingWrites.Count > 0)
+            {
+                pendingWrites.Dequeue().Free();
             }
             return;
         }

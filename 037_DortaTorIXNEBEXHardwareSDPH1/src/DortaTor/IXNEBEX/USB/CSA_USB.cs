@@ -227,6 +227,8 @@ namespace DortaTor.IXNEBEX.USB
         private int timeout = 1000;
         private int bulk_out_endpoint = 1;
         private int bulk_in_endpoint = 1;
+        // Buffers of queued writes, pinned until their transfer is done.
+        private Queue<System.Runtime.InteropServices.GCHandle> pendingWrites = new Queue<System.Runtime.InteropServices.GCHandle>();
 
         public CSA_USB(string DevicePath, EventHandler DisconnectEvent)
         {
@@ -491,6 +493,9 @@ namespace DortaTor.IXNEBEX.USB
 
                     if (error != sdpAPI.SdpErr.Success)
                         throw new Exception("StartXferOut Error with WaitXferOut: " + error.ToString() + " " + sdpAPI.CsaImports.GetErrorString(error));
+                    // The oldest queued write is done, so its buffer is released.
+                    if (pendingWrites.Count > 0)
+                        pendingWrites.Dequeue().Free();
 
                     error = sdpAPI.CsaImports.StartXferOut(devNum, bulk_out_endpoint, inPointer, count);
 
@@ -503,14 +508,11 @@ namespace DortaTor.IXNEBEX.USB
             }
             catch (Exception e)
             {
+                handle.Free();
                 throw;
             }
-            finally
-            {
-                // The pinned buffer is released as soon as StartXferOut returns, while the
-                // transfer may still be queued.
-                handle.Free();
-            }
+            // The queued transfer reads from the buffer, so it stays pinned until it is done.
+            pendingWrites.Enqueue(handle);
             //Even though the disposal is nondeterministic, it can help memory usage to call GC here with large transfers.
             data = null;
             System.GC.Collect();
@@ -529,7 +531,8 @@ namespace DortaTor.IXNEBEX.USB
             int numSent = 0;
 
             // Each successful wait completes one queued transfer; the loop drains them until the
-            // queue reports NoXferPending, which is the only result not treated as an error.
+            // queue reports NoXferPending, which is the only result not treated as an error. The
+            // buffers of the drained writes are then released.
             do
             {
                 error = sdpAPI.CsaImports.WaitXferOut(devInfo.devNum, devInfo.endpoint, 1000, out numSent);
@@ -537,6 +540,8 @@ namespace DortaTor.IXNEBEX.USB
 
             if (error != sdpAPI.SdpErr.NoXferPending)
                 throw new Exception(error.ToString());
+            while (pendingWrites.Count > 0)
+                pendingWrites.Dequeue().Free();
         }
 
         public byte[] Read(uint count)

@@ -154,6 +154,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7.USB
         private int bulk_in_endpoint = 1;
 
         private object lockObject = new object();
+        // Buffers of queued writes, pinned until their transfer is done.
+        private Queue<GCHandle> pendingWrites = new Queue<GCHandle>();
 
         private CSA_USB(string devicePath, System.EventHandler disconnectEvent)
         {
@@ -675,6 +677,11 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7.USB
                             throw new Exception("StartXferOut Error with WaitXferOut: " + errVal.ToString() + " " +
                                                 sdpApi1.CsaImports.GetErrorString(errVal));
                         }
+                        // The oldest queued write is done, so its buffer is released.
+                        if (pendingWrites.Count > 0)
+                        {
+                            pendingWrites.Dequeue().Free();
+                        }
                         errVal = sdpApi1.CsaImports.StartXferOut(
                                         devNum,
                                         bulk_out_endpoint,
@@ -692,14 +699,15 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7.USB
                         throw new Exception("StartXferOut Error: " + errVal.ToString() + " " +
                                             sdpApi1.CsaImports.GetErrorString(errVal));
                     }
+                    // The queued transfer reads from the buffer, so it stays pinned until it is done.
+                    pendingWrites.Enqueue(pinnedBuffer);
                 }
 #endregion
             }
             catch (Exception)
-            { throw; }
-            finally
             {
                 pinnedBuffer.Free();
+                throw;
             }
 #endregion
             tBytes = null;
@@ -712,8 +720,8 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7.USB
 
 
         /// <summary>
-        /// Waits in 1000 ms steps until the endpoint reports NoXferPending. Any other non-Success
-        /// result throws.
+        /// Waits in 1000 ms steps until the endpoint reports NoXferPending, then releases the
+        /// buffers of the writes. Any other non-Success result throws.
         /// </summary>
         public void EndWrite(AsyncXferInfo devInfo)
         {
@@ -728,6 +736,13 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.ADS7.USB
                     throw new Exception(errVal.ToString());
                 }
                 errVal = sdpApi1.CsaImports.WaitXferOut(devInfo.devNum, devInfo.endpoint, 1000, out byteTXCount);
+            }
+            lock (lockObject)
+            {
+                while (pendingWrites.Count > 0)
+                {
+                    pendingWrites.Dequeue().Free();
+                }
             }
         }
 

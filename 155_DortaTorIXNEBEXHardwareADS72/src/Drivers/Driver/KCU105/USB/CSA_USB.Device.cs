@@ -24,6 +24,11 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.KCU105.USB
         private int ddr_in_endpoint = 0x02;
 
         /// <summary>
+        /// Buffers of queued writes, pinned until their transfer is done.
+        /// </summary>
+        private System.Collections.Generic.Queue<GCHandle> pendingWrites = new System.Collections.Generic.Queue<GCHandle>();
+
+        /// <summary>
         /// Only the first instance hooks its handler into the shared static CleanUpHandler; later
         /// instances leave the existing one in place.
         /// </summary>
@@ -293,6 +298,12 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.KCU105.USB
                         throw (new Exception("StartXferOut Error with WaitXferOut: " + res.ToString() + " " + CsaImports.GetErrorString(res)));
                     }
 
+                    // The oldest queued write is done, so its buffer is released.
+                    if (pendingWrites.Count > 0)
+                    {
+                        pendingWrites.Dequeue().Free();
+                    }
+
                     res = CsaImports.StartXferOut(devNum, csr_out_endpoint, pDataBufOut, count);
 
                     if ((res != SdpErr.Success) && (res != SdpErr.NoXferPending))
@@ -307,13 +318,12 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.KCU105.USB
             }
             catch (Exception)
             {
+                dataHandle.Free();
                 throw;
             }
-            finally
-            {
 
-                dataHandle.Free();
-            }
+            // The queued transfer reads from the buffer, so it stays pinned until it is done.
+            pendingWrites.Enqueue(dataHandle);
 
             buf = null;
             GC.Collect();
@@ -329,7 +339,7 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.KCU105.USB
 
         /// <summary>
         /// Waits on the queue until no transfer is pending, so every write started with BeginWrite
-        /// has completed before this returns.
+        /// has completed before this returns, and releases their buffers.
         /// </summary>
         public void EndWrite(AsyncXferInfo devInfo)
         {
@@ -346,6 +356,10 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Drivers.Driver.KCU105.USB
 
             } while (res != SdpErr.NoXferPending);
 
+            while (pendingWrites.Count > 0)
+            {
+                pendingWrites.Dequeue().Free();
+            }
         }
 
         /// <summary>
