@@ -224,6 +224,8 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1
           DownloadAnyVectorType((int[,])data, 2 * Math.Max(((int[,])data).GetLength(0), ((int[,])data).GetLength(1)));
         else if (data is double[,])
           DownloadAnyVectorType((double[,])data, 2 * Math.Max(((double[,])data).GetLength(0), ((double[,])data).GetLength(1)));
+        else
+          throw new NotSupportedException("This data format is not supported");
         // The reference is dropped and a collection forced so the large array can be freed before
         // completion is reported.
         data = null;

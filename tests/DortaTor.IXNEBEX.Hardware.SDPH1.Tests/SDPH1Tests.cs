@@ -83,6 +83,31 @@ namespace DortaTor.IXNEBEX.Hardware.SDPH1.Tests
         }
 
         [Fact]
+        public void AVectorOfAnElementTypeThatIsNotPackedIsReportedAsAnErrorNotAsDownloaded()
+        {
+            IHardwareInterface plugin = folder.FindPlugin("SDPH1");
+            var device = (SDPH1Device)plugin.RegisterDevice(folder.AttachUnit("SDPH1 1.5.0.0 2016-03-01"));
+            try
+            {
+                var lvds = (Lvds)device.ConverterInterface;
+                var done = new ManualResetEventSlim();
+                bool completed = false;
+                Exception error = null;
+                lvds.DownloadDataVectorAsyncCompleted += () => { completed = true; done.Set(); };
+                lvds.DownloadDataVectorError += ex => { error = ex; done.Set(); };
+
+                lvds.DownloadDataVectorAsync(new[,] { { 1f, 2f }, { 3f, 4f } });
+                Assert.True(done.Wait(10000));
+                Assert.False(completed);
+                Assert.IsType<NotSupportedException>(error);
+            }
+            finally
+            {
+                plugin.UnregisterDevice(device);
+            }
+        }
+
+        [Fact]
         public void ASixteenBitRegisterIsWrittenAndReadWhole()
         {
             IHardwareInterface plugin = folder.FindPlugin("SDPH1");

@@ -419,8 +419,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
             try
             {
                 this.isAsync = true;
-                // Only int[,] and double[,] are downloaded. Any other type skips the download but
-                // still raises the completed event.
+                // Only int[,] and double[,] are downloaded. Any other type is reported as an error.
                 if (data is int[,])
                 {
                     this.DownloadAnyVectorType((int[,])data, Math.Max(((int[,])data).GetLength(0), ((int[,])data).GetLength(1)));
@@ -428,6 +427,10 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
                 else if (data is double[,])
                 {
                     this.DownloadAnyVectorType((double[,])data, Math.Max(((double[,])data).GetLength(0), ((double[,])data).GetLength(1)));
+                }
+                else
+                {
+                    throw new NotSupportedException("Data type not supported");
                 }
                 data = null;
                 GC.Collect();
