@@ -103,14 +103,14 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9986
 
         public uint[] CaptureRead(uint num32BitWords, bool startCapture)
 		{
+            // The size must be set before the capture starts so the capture length matches the
+            // number of words requested.
+            ad9986Jesd204Tx.CaptureSize = num32BitWords;
             // With startCapture false this reads whatever the last capture left behind.
             if (startCapture)
 			{
                 ad9986Jesd204Tx.StartCapture();
 			}
-            // The size must be set before reading so the capture length matches the number of
-            // words requested.
-            ad9986Jesd204Tx.CaptureSize = num32BitWords;
             return ad9986Jesd204Tx.ReadCapture(num32BitWords);
 		}
 

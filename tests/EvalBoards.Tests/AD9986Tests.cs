@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Windows.Forms;
 using DortaTor.IXNEBEX.Hardware.ADS9;
 using DortaTor.IXNEBEX.Interfaces;
@@ -28,6 +30,15 @@ namespace EvalBoards.Tests
             byte[] memory = AD9986.Jesd204Control.Jesd204TxExtensions.MemoryFormat(lanes, 2, new DortaTor.HsxEvalPack.Jesd204Lib.Jesd204LinkParams { L = 1 }).ToArray();
             // Link 0's lane fills the first 256-byte block, link 1's lane the second.
             Assert.Equal(new byte[] { 1, 2, 3, 4, 0, 5, 6, 0 }, memory.Take(5).Concat(memory.Skip(256).Take(3)));
+        }
+
+        [Fact]
+        public void ACaptureReadSetsTheRequestedSizeBeforeItStartsTheCapture()
+        {
+            var calls = new List<string>();
+            var api = new AD9986.RemoteEvalApi(Recorder.Of<AD9986.Jesd204Control.IAd9986Jesd204Tx>(calls));
+            api.CaptureRead(40000, true);
+            Assert.Equal(new[] { "set_CaptureSize", "StartCapture", "ReadCapture" }, calls);
         }
 
         [Fact]
@@ -99,6 +110,29 @@ namespace EvalBoards.Tests
                 const uint spiMaster = 0x11280000;
                 Assert.Equal(new uint[] { 0, 0x18, 0x1800, 1 }, new[] { device.ReadRegister(0x08000901), device.ReadRegister(spiMaster + 0x225), device.ReadRegister(spiMaster + 0x22A), device.ReadRegister(spiMaster + 0x22B) });
                 Assert.Empty(shown);
+            }
+        }
+
+        /// <summary>The board's JESD204 control as a remote client drives it: each call is noted by name.</summary>
+        private class Recorder : RealProxy
+        {
+            private readonly List<string> calls;
+
+            private Recorder(Type type, List<string> calls) : base(type)
+            {
+                this.calls = calls;
+            }
+
+            public static T Of<T>(List<string> calls)
+            {
+                return (T)new Recorder(typeof(T), calls).GetTransparentProxy();
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                calls.Add(call.MethodName);
+                return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
             }
         }
     }
