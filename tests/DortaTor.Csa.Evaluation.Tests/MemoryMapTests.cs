@@ -166,6 +166,15 @@ namespace DortaTor.Csa.Evaluation.Tests
         }
 
         [Fact]
+        public void EnumValueWithTheTopBitOfA32BitFieldSetIsReportedInvalid()
+        {
+            var map = LoadMap(this.folder, "<BitField><Name>MODE</Name><UID>bf-mode</UID><SWName>mode</SWName><SWDescription>Mode</SWDescription><Access>RW</Access><DefaultValue>0</DefaultValue><UIUIType>Enum</UIUIType><Width>32</Width><EnumElements><EnumElement><Name>OFF</Name><Value>0</Value><SWName>off</SWName></EnumElement></EnumElements></BitField>");
+            var converter = (IBitConverter)map.BitFields.Single(b => b.UniqueId == "bf-mode").Validator;
+
+            Assert.True(converter.Validate(0x80000000).IsError);
+        }
+
+        [Fact]
         public void SlicesOfAFreshlyLoadedMapAreInTheirDefaultState()
         {
             var map = LoadMap(this.folder);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Numerics;
 using DortaTor.Csa.Classes;
+using DortaTor.Csa.Evaluation.MemoryMap.Extensions;
 using DortaTor.Csa.Validation;
 
 namespace DortaTor.Csa.Evaluation.MemoryMap.Converters
@@ -28,9 +29,14 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Converters
         /// <returns>Returns null if valid, otherwise the reason the data is not valid within the range.</returns>
         public ValidationResult Validate(BigInteger data)
         {
-            // The raw value is narrowed to an int before the enumeration check, and a value
-            // outside the int range throws.
-            return base.Validate(this.ConvertFromBigInteger(data));
+            int intValue;
+            // The raw value is narrowed to an int before the enumeration check; a value outside
+            // the int range returns the conversion error.
+            ValidationResult conversionStatus = this.TryConvert(data, out intValue);
+
+            return conversionStatus.IsError
+              ? conversionStatus
+              : base.Validate(intValue);
         }
 
         /// <summary>
