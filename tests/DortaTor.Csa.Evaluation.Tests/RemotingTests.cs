@@ -65,6 +65,18 @@ namespace DortaTor.Csa.Evaluation.Tests
         }
 
         [Fact]
+        public void ClientCallWithNestedCallsKeepsItsArgumentCount()
+        {
+            var provider = new TransactionParameterAutoCompleteProvider();
+            var expression = "client.AddCustomSpur(name, max(1e9, float(f)), 3)";
+
+            Assert.True(provider.HasOptions(expression, 23, "Python"));
+            var signature = provider.Options.First();
+            Assert.Equal("AddCustomSpur(String settingsId, String spurName, String spurFrequency)", signature);
+            Assert.Equal("String settingsId", signature.Substring(provider.HighlightStart, provider.HighlightEnd - provider.HighlightStart));
+        }
+
+        [Fact]
         public void CallAtTheStartOfTheLineGetsItsParameterHint()
         {
             var provider = new ContextParameterAutoCompleteListProvider(new DefaultScriptParser(), new ObjectStore());

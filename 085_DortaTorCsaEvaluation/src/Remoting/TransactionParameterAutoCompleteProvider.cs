@@ -209,8 +209,10 @@
           {
               // Calls nested inside the current one collapse to method_N. Their inner commas then
               // do not count as arguments of the current call, and the caret moves back by the
-              // removed length when it lies past them.
-              var internalMethods = methodDictionary.Where(m => m.Key > currentMethod.Key && m.Key < currentMethodEnd).ToList();
+              // removed length when it lies past them. The last call is replaced first, so the
+              // start indices of the earlier ones stay valid and an inner call is collapsed before
+              // the call around it.
+              var internalMethods = methodDictionary.Where(m => m.Key > currentMethod.Key && m.Key < currentMethodEnd).OrderByDescending(m => m.Key).ToList();
               if (internalMethods.Any())
               {
                   int internalMethodCount = 0;
