@@ -219,7 +219,7 @@
                   internalMethods.ForEach(m => {
                       int closingIndex = updatedExpression.IndexOfOrdinal(")", m.Key);
                       string placeHolder = string.Format("method_{0}", internalMethodCount);
-                      updatedPosition = updatedPosition >= closingIndex ? updatedPosition - (closingIndex - m.Key - placeHolder.Length) : updatedPosition;
+                      updatedPosition = updatedPosition >= closingIndex ? updatedPosition - (closingIndex + 1 - m.Key - placeHolder.Length) : updatedPosition;
                       // Every nested call gets the same placeholder because the counter is never
                       // incremented. Only the length matters for the caret shift.
                       updatedExpression = updatedExpression.Remove(m.Key, closingIndex + 1 - m.Key).Insert(m.Key, placeHolder);
