@@ -1164,7 +1164,7 @@ namespace Board.AD9172
             }
 
             // The reference check only continues when the filter returned a different table
-            // instance from the full table. An empty result still reaches Rows[0] and throws.
+            // instance from the full table; when no row matches, the filter returns the full table itself.
             if (tableResult5 != tableTxt)
             {
 
