@@ -12,7 +12,7 @@ namespace DortaTor.Rosetta.CodeProviders
         /// </summary>
         public virtual void GetBoard(StringBuilder builder, Type boardType) {
             builder.AppendLine("CsboardArray = ToArray(GetRange(platform.Boards, 0, 1));");
-            builder.AppendLine("Csboard = CsboardArray(1);");
+            builder.AppendLine("board = CsboardArray(1);");
         }
 
     }

@@ -10,7 +10,7 @@ namespace DortaTor.Rosetta.CodeProviders
         /// Always takes the first board; boardType is ignored.
         /// </summary>
         public virtual void GetBoard(StringBuilder builder, Type boardType) {
-            builder.AppendLine("Csboard = list(platform.Boards)[0]");
+            builder.AppendLine("board = list(platform.Boards)[0]");
         }
     }
 }
