@@ -240,7 +240,7 @@ public static class Program
     private static MessageBoxResult ShowMessageBox(string message, string title, MessageBoxButton buttons, MessageBoxImage image)
     {
         var mr = MessageBoxResult.Cancel;
-        DispatcherUtility.BeginInvoke(new Action(() => mr = new WpfMessageBoxService().Show(message, title, buttons, image)), DispatcherPriority.Background, null);
+        DispatcherUtility.BeginInvoke(new Action(() => mr = new WpfMessageBoxService().Show(message, title, buttons, image)), DispatcherPriority.Background, null).Wait();
         return mr;
     }
 }
