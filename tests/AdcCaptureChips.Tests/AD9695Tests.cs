@@ -83,5 +83,28 @@ namespace AdcCaptureChips.Tests
             Assert.IsType<OperationCanceledException>(error.InnerException);
             Assert.Empty(chip.ChannelConfiguration.ChannelSequence);
         }
+
+        // On the ADS8-V1 FPGA chip too, the link's four converters carrying two complex DDCs set the capture mode
+        // (log2 of 4 / 2) and the complex data type.
+        [Fact]
+        public void TheLinkSetsTheAds8FpgaCaptureModeAndDataType()
+        {
+            var host = AdcHost.Load("Chip.GenericFpga", "Chip.AD9695");
+            var chip = ((StandardCaptureChip)host.Chip("Chip.AD9695.AD9695")).OnController();
+            var fpga = host.Chip("Chip.AD9695.AD9695FpgaADS8");
+            ((IBindableChip)chip).Bind(fpga);
+            Set(chip, "chip_app_mode", 2);
+            Set(chip, "chip_dec_ratio", 2);
+            Set(chip, "jtx_l_cfg", 3);
+            Set(chip, "jtx_f_cfg", 1);
+            Set(chip, "jtx_np_cfg", 15);
+            Set(chip, "ddc_0_c2r_en", 0);
+            Set(chip, "ddc_1_c2r_en", 0);
+            Set(chip, "jtx_m_cfg", 3);
+
+            Boards.Tests.BoardHost.Run(chip, "@ConfigureChannels");
+
+            Assert.Equal(new[] { "3", "1", "1" }, new[] { "link0_m_param", "capture_mode", "data_type" }.Select(x => fpga.Parameters[x].Data.ToString()));
+        }
     }
 }

@@ -49,6 +49,7 @@ namespace Chip.AD9695.FPGAs.ADS8V1
             this.InternalParameterBindings.CreateBinding(
                 new IDeviceParameter[] {
                     this.Parameters["link0_m_param"],
+                    this.Parameters["capture_mode"],
                 },
                 new IDeviceParameter[] {
                     jesd["m"],
