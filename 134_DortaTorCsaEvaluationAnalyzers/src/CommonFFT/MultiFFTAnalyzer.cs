@@ -148,7 +148,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
                 if (this.TryGetPhase(referenceAnalyzer.Analyzer, out var referencePhase))
                 {
                     VirtualRangeValidator<double> phaseValidator = new VirtualRangeValidator<double>(-Math.PI, Math.PI, double.Epsilon, Prefixes.None, Units.Radians);
-                    VirtualRangeValidator<double> phaseDegreeValidator = new VirtualRangeValidator<double>(-Math.PI, Math.PI, double.Epsilon, Prefixes.None, Units.Degrees);
+                    VirtualRangeValidator<double> phaseDegreeValidator = new VirtualRangeValidator<double>(-180.0, 180.0, double.Epsilon, Prefixes.None, Units.Degrees);
                     VirtualRangeValidator<double> phaseSecondsValidator = new VirtualRangeValidator<double>(-Math.PI, Math.PI, double.Epsilon, Prefixes.None, Units.Seconds);
 
                     var count = 0;
