@@ -216,6 +216,44 @@ namespace DortaTor.Csa.Hardware.UI.Tests
             Assert.Empty(this.systemManager.System.Children);
         }
 
+        // A system of two controller boards, the second found on two attached controllers: the first is acquired and the
+        // add completes, and the second is left for the user to acquire.
+        [Fact]
+        public void AddingASystemWhoseSecondControllerMatchesTwoControllersAcquiresTheFirstOnly()
+        {
+            var pluginFolder = Path.Combine(this.folder, "Board.Test2.1.0.0");
+            Directory.CreateDirectory(pluginFolder);
+            File.WriteAllText(Path.Combine(pluginFolder, "Board.Test2.nuspec"), @"<?xml version=""1.0""?>
+<package xmlns=""http://schemas.microsoft.com/packaging/2013/05/nuspec.xsd""><metadata><id>Board.Test2</id><version>1.0.0</version><authors>DortaTor</authors><description>Board.Test2</description></metadata></package>");
+            File.WriteAllText(Path.Combine(pluginFolder, "Board.Test2.extensions.xml"), @"<?xml version=""1.0"" encoding=""utf-8""?>
+<Plugin xmlns=""DortaTor/Csa/Plugins/Extensions/Extensions.xsd"">
+  <Extensions>
+    <Extension Id=""TESTCTRL2"" Service=""DortaTor.Csa.Evaluation.IEvalComponent, DortaTor.Csa.Evaluation"" Implementation=""DortaTor.Csa.Evaluation.Boards.ControllerBoardBase, DortaTor.Csa.Evaluation.Boards"">
+      <Configuration><ControllerBoard xmlns=""DortaTor/Csa/Evaluation/Boards/BoardRepository.xsd""><Info ComponentId=""TESTCTRL2"" Name=""Second Controller"" Usage=""Controller"" /></ControllerBoard></Configuration>
+    </Extension>
+    <Extension Id=""TESTPRI"" Service=""DortaTor.Csa.Evaluation.IEvalComponent, DortaTor.Csa.Evaluation"" Implementation=""DortaTor.Csa.Evaluation.Boards.BoardBase, DortaTor.Csa.Evaluation.Boards"">
+      <Configuration><Board xmlns=""DortaTor/Csa/Evaluation/Boards/BoardRepository.xsd""><Info ComponentId=""TESTPRI"" Name=""Two Controllers"" VirtualSubsystem=""TESTCTRL,TESTCTRL2,TESTDB"" /></Board></Configuration>
+    </Extension>
+    <Extension Id=""TESTSEC1"" Service=""DortaTor.Csa.Evaluation.IEvalComponent, DortaTor.Csa.Evaluation"" Implementation=""DortaTor.Csa.Evaluation.Boards.BoardBase, DortaTor.Csa.Evaluation.Boards"">
+      <Configuration><Board xmlns=""DortaTor/Csa/Evaluation/Boards/BoardRepository.xsd""><Info ComponentId=""TESTSEC1"" Name=""Second 1"" VirtualSubsystem=""TESTCTRL2,TESTCTRL,TESTDB"" /></Board></Configuration>
+    </Extension>
+    <Extension Id=""TESTSEC2"" Service=""DortaTor.Csa.Evaluation.IEvalComponent, DortaTor.Csa.Evaluation"" Implementation=""DortaTor.Csa.Evaluation.Boards.BoardBase, DortaTor.Csa.Evaluation.Boards"">
+      <Configuration><Board xmlns=""DortaTor/Csa/Evaluation/Boards/BoardRepository.xsd""><Info ComponentId=""TESTSEC2"" Name=""Second 2"" VirtualSubsystem=""TESTCTRL2,TESTCTRL,TESTDB"" /></Board></Configuration>
+    </Extension>
+  </Extensions>
+</Plugin>");
+            new PluginRepository(this.container.Resolve<PluginFactoryBase>(), null, this.container.Resolve<ExtensionPointManager>(), this.container.Resolve<PluginXmlCache>())
+                .LoadPlugin(new PluginFolderInfo(pluginFolder));
+            Run<RefreshControllersTransaction>(t => { });
+            var primary = this.controllerManager.ControllerList.Single(c => c.SystemInfo.Components.Count() == 3 && c.ControllerComponentInfo.ComponentId == "TESTCTRL");
+
+            var subsystem = Run<AddAttachedHardwareTransaction>(t => t.Controller = primary).Result;
+
+            var controllers = subsystem.Components.OfType<IControllerComponent>().ToDictionary(c => c.Controller.ControllerComponentInfo.ComponentId, c => c.Controller.AttachmentState);
+            Assert.Equal(ControllerAttachmentState.Attached, controllers["TESTCTRL"]);
+            Assert.Equal(ControllerAttachmentState.Detached, controllers["TESTCTRL2"]);
+        }
+
         /// <summary>
         /// What the hardware monitor lists and shows in its status line for a failed transaction.
         /// </summary>

@@ -249,9 +249,18 @@ namespace DortaTor.Csa.Hardware.UI.Transactions
                     }
                     else
                     {
-                        // Here several matches throw out of the loop instead of being caught.
-                        ctrlToAcquire = acquirer.CompatibleControllers.SingleOrDefault(ctrl =>
-                                !acquirer.IsControllerAcquired(ctrl) && acquirer.IsEvalSystemMatch(ctrl));
+                        // Several matches are logged and left for manual acquisition, as above.
+                        try
+                        {
+                            ctrlToAcquire = acquirer.CompatibleControllers.SingleOrDefault(ctrl =>
+                                    !acquirer.IsControllerAcquired(ctrl) && acquirer.IsEvalSystemMatch(ctrl));
+                        }
+                        catch (InvalidOperationException)
+                        {
+                            System.Diagnostics.Trace.WriteLine(
+                                "More than one compatible controller is connected! Acquisition has to be done manually.");
+                            ctrlToAcquire = null;
+                        }
                     }
 
                     if (ctrlToAcquire != null)
