@@ -169,6 +169,17 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Tests
         }
 
         [Fact]
+        public void InlAveragingAnalyzerCurveCarriesAnEmptyListOfNotes()
+        {
+            var analyzer = (ILinearAveragingAnalyzer)container.Factory.GetAnalyzer("INLAveraging");
+            ((LinearAnalysisSettings)analyzer.Settings).AveragingIterations = 1;
+
+            analyzer.ProcessMultiple(new[] { Real(Sine(N, Cycles, 500, 0.6, 1), 10) });
+
+            Assert.Empty(((IXyAnalysisData)analyzer.GetNextMultiAnalyzedData().Single()).Notes);
+        }
+
+        [Fact]
         public void DnlAccumulatingAnalyzerSumsTheHistogramsOfTheCaptures()
         {
             // Two half-scale sines, one above and one below mid-scale: each alone misses half the codes, together none.

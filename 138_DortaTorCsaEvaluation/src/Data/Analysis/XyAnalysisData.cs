@@ -11,10 +11,9 @@ namespace DortaTor.Csa.Evaluation.Data.Analysis
     public class XyAnalysisData : XyDataBase<double, double>, IXyAnalysisData
     {
         /// <summary>
-        /// Stays null when the five-argument constructor is used, so Notes can return null for that
-        /// case while the other constructors never give null.
+        /// Empty unless a constructor is given notes, so Notes never returns null.
         /// </summary>
-        private IEnumerable<IXyNote> notes;
+        private IEnumerable<IXyNote> notes = Enumerable.Empty<IXyNote>();
 
         /// <summary>
         /// Initializes a new instance of the <see cref="XyAnalysisData"/> class.
