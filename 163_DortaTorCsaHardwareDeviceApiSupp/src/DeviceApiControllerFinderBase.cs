@@ -90,10 +90,10 @@ namespace DortaTor.Csa.Hardware.DeviceApiSupport
 		/// </summary>
 		protected override void DoRefresh()
 		{
-			// Starting only when the thread is not alive means the first request both starts the
-			// thread and signals it. A thread that has already ended cannot be started again, so a
-			// request after disposal would throw here.
-			if (!updateThread.IsAlive)
+			// Starting only while the thread is unstarted means the first request both starts the
+			// thread and signals it. A thread that has already ended (after disposal) cannot be
+			// started again, so a later request only signals.
+			if ((updateThread.ThreadState & ThreadState.Unstarted) != 0)
 			{
 				updateThread.Start();
 			}

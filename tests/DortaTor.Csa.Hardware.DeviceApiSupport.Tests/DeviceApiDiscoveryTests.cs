@@ -163,6 +163,27 @@ namespace DortaTor.Csa.Hardware.DeviceApiSupport.Tests
         }
 
         [Fact]
+        public void ASettingsChangeAfterTheFinderIsDisposedIsTakenQuietly()
+        {
+            var configuration = new EthernetServerConfiguration(new IPlatformValidatorProvider[] { PropertiesManager });
+            configuration.Settings.Items.GetSetting("EthernetEnabled").Value = "False";
+
+            using (var container = InstallPlugin(configuration, new SerialPortConfiguration()))
+            {
+                var finder = container.Resolve<AggregateFinder>().Finders.OfType<EthernetControllerFinder>().Single();
+                finder.Refresh();
+                finder.Dispose();
+
+                // The worker ends soon after disposal; settings saved before and after that change nothing.
+                for (var i = 0; i < 20; i++)
+                {
+                    Thread.Sleep(50);
+                    configuration.Settings.SaveSettings();
+                }
+            }
+        }
+
+        [Fact]
         public void SerialFinderFindsThePlatformOnAConfiguredPort()
         {
             using (var server = new StandInPlatformServer())
