@@ -291,8 +291,9 @@ namespace DortaTor.Csa.VectorGenerator.UI.ViewModels
                     this.fftDataSeries.Append(freq, fft.Take(fft.Length / 2).Select(MathFunctions.DBSq));
                     this.FftGraph.XDefaultRange = new DoubleRange(0, freq.Max());
 
-                    // Only positive bins set the lower bound, so a zero bin cannot set it.
-                    this.FftGraph.YDefaultRange = new DoubleRange(MathFunctions.DBSq(fft.Where(x => x > 0).Min()), 0);
+                    // Only positive bins set the lower bound, so a zero bin cannot set it; with no
+                    // positive bin the range is 0 to 0, which the default zoom treats as unset.
+                    this.FftGraph.YDefaultRange = new DoubleRange(MathFunctions.DBSq(fft.Where(x => x > 0).DefaultIfEmpty(1).Min()), 0);
                 }
 
                 // Added only once the data is filled; the returns above leave the FFT graph with
