@@ -117,6 +117,7 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Tests
             Assert.Equal("-- DortaTor, Inc. evaluation macro file", lines[0]);
             Assert.Equal(new[]
             {
+                "# Bring up the board",
                 "AddAttachedHardware(\"AD9081-FMCA-EBZ\");",
                 "WriteRegister(0x20, 0x5F);",
                 "ReadRegister(0x20); [break]",
@@ -124,6 +125,22 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Tests
                 "Support.Transactions.ImportData(\"C:\\data\\capture.csv\");",
                 "Wait 100",
             }, lines.Skip(1));
+        }
+
+        [Fact]
+        public void MacroGeneratorKeepsUserCommentsAndWritesTheHeaderOnce()
+        {
+            var macro = new RecordedMacro(
+                new RecordedCommand { Comment = "DortaTor, Inc. evaluation macro file", CommentIndicator = "--" },
+                new RecordedCommand { Comment = "Set the clock", CommentIndicator = "//" },
+                new RecordedCommand("WriteRegister(0x20, 0x5F);", "WriteRegister", Chip));
+
+            Assert.Equal(new[]
+            {
+                "-- DortaTor, Inc. evaluation macro file",
+                "// Set the clock",
+                "WriteRegister(0x20, 0x5F);",
+            }, Lines(Generate("ACE Macro", macro)));
         }
 
         [Fact]

@@ -13,8 +13,8 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Generators
     public class MacroGenerator : ICodeGenerator
     {
         /// <summary>
-        /// This header text is written as the first line and is also kept when a comment command's
-        /// text equals it.
+        /// This header text is written as the first line; a comment command whose text equals it
+        /// is left out, so the header is not written twice.
         /// </summary>
         private const string MacroHeader = "DortaTor, Inc. evaluation macro file";
 
@@ -33,8 +33,8 @@ namespace DortaTor.Csa.Evaluation.CodeGeneration.Generators
             writer.WriteLine($"## Copyright © {DateTime.Now.Year} by DortaTor, Inc.  All rights reserved.  This software is proprietary to DortaTor, Inc. and its licensors.");
             writer.WriteLine("## This software is provided on an “as is” basis without any representations, warranties, guarantees or liability of any kind.");
             writer.WriteLine("## Use of the software is subject to the terms and conditions of the Clear BSD License ( https://spdx.org/licenses/BSD-3-Clause-Clear.html ).");
-            // Other comment lines in the macro are left out of the output.
-            var commands = macro.ReadOnlyIMacros.Where(c => !c.IsComment || c.Command == MacroHeader);
+            // Other comment lines in the macro are kept in the output.
+            var commands = macro.ReadOnlyIMacros.Where(c => !c.IsComment || c.Comment != MacroHeader);
             foreach (IMacroCommand cmd in commands)
             {
                 if (cmd.IsComment)
