@@ -61,6 +61,20 @@ namespace DortaTor.Csa.Evaluation.UI.Tests.Device
         }
 
         [Fact]
+        public void AClickOnTheSpdtSwitchIsAnnouncedOnce()
+        {
+            var spdt = new SPDTSwitchBlock();
+            var changes = 0;
+            spdt.PropertyChanged += (sender, e) => changes += e.PropertyName == nameof(SPDTSwitchBlock.SelectedOutput) ? 1 : 0;
+
+            spdt.RuntimeClicked(false);
+
+            Assert.True(spdt.SelectedOutput);
+            Assert.True(spdt.SwitchPositionProperty.Data);
+            Assert.Equal(1, changes);
+        }
+
+        [Fact]
         public void DeviceModelOfAChipBecomesADeviceBlockThatSavesItBack()
         {
             var ns = Namespaces.DeviceModelNamespace;

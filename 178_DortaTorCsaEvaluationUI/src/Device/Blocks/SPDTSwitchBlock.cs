@@ -117,10 +117,10 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
 				// SelectedOutput back to the same value and raises repeated notifications.
 				if (this.selectedOutput != value)
 				{
-					// The bound block property is updated before the field. This keeps any
-					// property binding in step with the switch position.
-					this.switchPositionProperty.ExtendedData = value;
+					// The field is updated before the bound block property, so the value change
+					// that the property reports back finds the switch already in place.
 					this.selectedOutput = value;
+					this.switchPositionProperty.ExtendedData = value;
 					this.OnPropertyChanged("SelectedOutput");
 				}
 			}
