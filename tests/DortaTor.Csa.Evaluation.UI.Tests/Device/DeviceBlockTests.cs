@@ -75,6 +75,20 @@ namespace DortaTor.Csa.Evaluation.UI.Tests.Device
         }
 
         [Fact]
+        public void AClickOnTheSpstSwitchIsAnnouncedOnce()
+        {
+            var spst = new SPSTSwitchBlock();
+            var changes = 0;
+            spst.PropertyChanged += (sender, e) => changes += e.PropertyName == nameof(SPSTSwitchBlock.SwitchClosed) ? 1 : 0;
+
+            spst.RuntimeClicked(false);
+
+            Assert.True(spst.SwitchClosed);
+            Assert.True(spst.SwitchStateProperty.Data);
+            Assert.Equal(1, changes);
+        }
+
+        [Fact]
         public void DeviceModelOfAChipBecomesADeviceBlockThatSavesItBack()
         {
             var ns = Namespaces.DeviceModelNamespace;

@@ -113,10 +113,10 @@ namespace DortaTor.Csa.Evaluation.UI.Device.Blocks
 			{
 				if (this.switchClosed != value)
 				{
-					// The bound property is written before the field. The equality guard keeps the
+					// The field is written before the bound property. The equality guard keeps the
 					// echo from PropertyValueChanged from raising the change notice twice.
-					this.switchStateProperty.ExtendedData = value;
 					this.switchClosed = value;
+					this.switchStateProperty.ExtendedData = value;
 					this.OnPropertyChanged("SwitchClosed");
 				}
 			}
