@@ -135,6 +135,14 @@ namespace DortaTor.Csa.Tests
         }
 
         [Fact]
+        public void OddParityCountsTheSetBitsOfEveryByte()
+        {
+            Assert.Equal(0, new byte[] { 0x05 }.GetOddParity());
+            Assert.Equal(1, new byte[] { 0x05, 0x01 }.GetOddParity());
+            Assert.Equal(0, new byte[] { 0x55 }.GetOddParity());
+        }
+
+        [Fact]
         public void SegmentedArrayCopiesAcrossSegmentBoundaries()
         {
             var array = new SegmentedArray<int>(300000);

@@ -19,7 +19,7 @@ namespace DortaTor.Csa.Numerics
         /// </summary>
         private static readonly int[] ParityLookup = 
         {
-            0, 1, 1, 0, 1, 1, 0, 1, 1, 0, 0, 1, 0, 1, 1, 0
+            0, 1, 1, 0, 1, 0, 0, 1, 1, 0, 0, 1, 0, 1, 1, 0
         };
 
         #endregion
