@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using DortaTor.Csa.Extensions;
 using DortaTor.Csa.Numerics;
 using DortaTor.Csa.Numerics.Evaluator;
 using DortaTor.Csa.Validation;
@@ -61,6 +62,22 @@ namespace DortaTor.Csa.Tests
             finally
             {
                 Environment.SetEnvironmentVariable("CSA_TEST_FOLDER", null);
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void ReadWriteDirectoryValidationAcceptsAWritableFolderAndRejectsAMissingOne()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "csa-rw-" + Guid.NewGuid().ToString("N"))).FullName;
+            try
+            {
+                Assert.Same(ValidationResult.Success, folder.ValidateReadWriteDirectory());
+                Assert.Empty(Directory.GetFileSystemEntries(folder));
+                Assert.True(Path.Combine(folder, "missing").ValidateReadWriteDirectory().IsError);
+            }
+            finally
+            {
                 Directory.Delete(folder, true);
             }
         }

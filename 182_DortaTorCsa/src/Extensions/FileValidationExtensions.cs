@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Security;
 using DortaTor.Csa.Validation;
 
@@ -43,17 +44,24 @@ namespace DortaTor.Csa.Extensions
             try
             {
                 string expandedPath = Path.GetFullPath(Environment.ExpandEnvironmentVariables(directoryPath));
-                // Demands full file I/O permission on the absolute path; only a SecurityException
-                // counts as failure, so a missing folder can still validate as Success.
+                // Demands full file I/O permission on the absolute path. Full trust passes every demand,
+                // so the folder is then listed and a file is created in it (deleted on close); a missing
+                // or unreadable or unwritable folder fails there.
                 var filePermission = new System.Security.Permissions.FileIOPermission(System.Security.Permissions.FileIOPermissionAccess.AllAccess, expandedPath);
                 
                 filePermission.Demand();
+                Directory.EnumerateFileSystemEntries(expandedPath).Any();
+                using (File.Create(Path.Combine(expandedPath, Path.GetRandomFileName()), 1, FileOptions.DeleteOnClose)) { }
 
                 return ValidationResult.Success;
             }
             catch (SecurityException ex)
             {
                 return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid, $"Security Exception detected. Directory is not valid: {ex}");
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid, $"Directory is not valid: {ex.Message}");
             }
         }
     }

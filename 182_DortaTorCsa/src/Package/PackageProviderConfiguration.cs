@@ -134,11 +134,15 @@ namespace DortaTor.Csa.Package
                 var permission = new System.Security.Permissions.FileIOPermission(
                     System.Security.Permissions.FileIOPermissionAccess.AllAccess, path);
                 // Demand throws SecurityException when the caller lacks full access to the path;
-                // that is turned into a validation error rather than propagated.
+                // that is turned into a validation error rather than propagated. Full trust passes
+                // every demand, so the folder is then listed and a file is created in it (deleted on
+                // close); a missing or unreadable or unwritable folder fails there.
                 permission.Demand();
+                Directory.EnumerateFileSystemEntries(path).Any();
+                using (File.Create(Path.Combine(path, Path.GetRandomFileName()), 1, FileOptions.DeleteOnClose)) { }
                 return ValidationResult.Success;
             }
-            catch (System.Security.SecurityException e)
+            catch (Exception e) when (e is System.Security.SecurityException || e is IOException || e is UnauthorizedAccessException)
             {
                 return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid,
                     "Folder is not valid: {0}.".FormatCurrent(e.Message));
