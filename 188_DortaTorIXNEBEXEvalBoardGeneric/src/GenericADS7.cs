@@ -21,8 +21,8 @@ namespace DortaTor.IXNEBEX.EvalBoard.Generic
 
         public override string[] CompatiblePatternGenerators
         {
-            // An empty array, not null, so callers can enumerate it without a null check.
-            get { return new string[0]; }
+            // The ADS7 units by the names they report, so the host offers this board on them.
+            get { return new string[] { "ADS7-V1", "ADS7-V2" }; }
         }
 
         public override EvalBoardRef[] GetAttachedEvalBoards(string[] devicePaths)
