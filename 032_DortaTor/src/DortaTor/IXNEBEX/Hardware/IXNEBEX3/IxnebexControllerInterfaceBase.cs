@@ -551,9 +551,8 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
                     index = IndexOrdering.RowFirst;
                 }
 
-                // The device lock is taken before the transfer, but Unlock is only reached on
-                // success. An exception after this point leaves the lock to be handled by the
-                // caller.
+                // The device lock is taken before the transfer and released in the finally below,
+                // on success and on an exception alike.
                 this.controller.Controller.Lock(10000);
                 this.StopPlayback();
                 if (totalLength == 0)
@@ -650,7 +649,6 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
                 this.controller.Controller.EndWrite();
                 Thread.Sleep(10);
                 this.controller.Controller.WriteDataToDevice((byte)RequestTypes.DMA, 0x0000, 0x0000, null);
-                this.controller.Controller.Unlock();
 
                 // This is still the correct behavior for internal counter sync. The counter needs to be resart manually
                 // while the DAC core is running
@@ -662,6 +660,7 @@ namespace DortaTor.IXNEBEX.Hardware.IXNEBEX3
             }
             finally
             {
+                this.controller.Controller.Unlock();
                 data = null;
                 GC.Collect();
             }
