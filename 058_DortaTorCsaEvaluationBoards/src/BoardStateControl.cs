@@ -198,7 +198,6 @@ namespace DortaTor.Csa.Evaluation.Boards
         /// <inheritdoc/>
         public void Dispose()
         {
-            this.disposed = true;
             // Handlers are dropped first so that nothing raised during teardown reaches
             // subscribers.
             this.StateChanged = null;
@@ -214,8 +213,7 @@ namespace DortaTor.Csa.Evaluation.Boards
                 this.board.Sequences.SequenceFinished -= this.HandleSequenceFinished;
             }
 
-            // Once disposed is set, GetSequence returns null, so these StopPolling calls never
-            // run.
+            // Polling is stopped before disposed is set, as GetSequence returns null after that.
             var checkStateSequence = this.GetSequence(DeviceSequenceId.CheckState);
 
             if (checkStateSequence != null)
@@ -231,6 +229,7 @@ namespace DortaTor.Csa.Evaluation.Boards
                 autoApply.StopPolling();
             }
 
+            this.disposed = true;
             this.sequences.Clear();
             this.board = null;
         }
