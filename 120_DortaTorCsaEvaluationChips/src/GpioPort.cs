@@ -23,11 +23,9 @@ namespace DortaTor.Csa.Evaluation.Chips
 	/// <changed>2019-04-09</changed>
 	public class GpioPort : DeviceParameterBase<BigInteger>, IGpioPort, ICloneable, IDeviceParameterManagement
 	{
-		private readonly IValidator<bool> defaultDirectionValidator;
-
 		/// <summary>
-		/// Port-wide values are not checked; direction rules are enforced per pin by
-		/// defaultDirectionValidator.
+		/// Port-wide values are not checked; direction rules are enforced per pin by each pin's
+		/// direction validator.
 		/// </summary>
 		private static readonly IValidator<BigInteger> DefaultValidator = new EmptyValidator<BigInteger>();
 		private BigInteger outputMask;
@@ -37,7 +35,6 @@ namespace DortaTor.Csa.Evaluation.Chips
 		private List<PinMapping> mappings = new List<PinMapping>();
 		private List<IGpioPort> mappedSourcePorts = new List<IGpioPort>();
 		private DeviceParameterBindingCollection pinBindings;
-		private BigInteger direction;
 		private BindingsManager bindingsManager;
 
 		/// <summary>
@@ -71,9 +68,6 @@ namespace DortaTor.Csa.Evaluation.Chips
 				}).ToArray();
 
             Index = index;
-			// The validator must exist before BuildGpioPort, which passes it to every direction
-			// parameter.
-			this.defaultDirectionValidator = new ActionValidator<bool>(ValidateDirection);
             this.BuildGpioPort(inputMask, outputMask);
 
         }
@@ -120,7 +114,6 @@ namespace DortaTor.Csa.Evaluation.Chips
 
 			Index = index;
 
-			defaultDirectionValidator = new ActionValidator<bool>(ValidateDirection);
 			this.BuildGpioPort(inputMask, outputMask);
 
 		}
@@ -360,9 +353,6 @@ namespace DortaTor.Csa.Evaluation.Chips
 
 			set
 			{
-				// The whole mask is stored before pins are updated, because ValidateDirection
-				// checks this stored value, not the single pin's value.
-				this.direction = value;
 				for (int i = 0; i < Width; i++)
 				{
 					if (portPins[i] != null)
@@ -671,8 +661,9 @@ namespace DortaTor.Csa.Evaluation.Chips
 			{
 				var pin = portPins[i];
 				var pinUniqueId = pin.Name.ToLowerInvariant().Replace(' ', '-');
+				var pinIndex = i;
 				//build direction parameters
-				pin.Direction = new GpioParameter((pin.Name + " Direction, " + this.Name).TrimEnd(new char[] { ',', ' ' }), pinUniqueId + "-direction-" + this.UniqueId, false, defaultDirectionValidator);
+				pin.Direction = new GpioParameter((pin.Name + " Direction, " + this.Name).TrimEnd(new char[] { ',', ' ' }), pinUniqueId + "-direction-" + this.UniqueId, false, new ActionValidator<bool>(value => ValidateDirection(pinIndex, value)));
 				deviceParameters.Add(pin.Direction);
 
 				//build input/output parameters
@@ -684,22 +675,23 @@ namespace DortaTor.Csa.Evaluation.Chips
 		/// <summary>
 		/// Validates the direction.
 		/// </summary>
+		/// <param name="pinIndex">The index of the pin.</param>
 		/// <param name="value">The value.</param>
 		/// <returns>ValidationResult.</returns>
 		/// <created>2017-02-07</created>
 		/// <changed>2017-11-22</changed>
-		private ValidationResult ValidateDirection(bool value)
+		private ValidationResult ValidateDirection(int pinIndex, bool value)
 		{
-			// The value passed in is not used; the whole stored direction mask is checked, where 1
-			// means output.
-			if ((this.inputMask & this.direction) != 0)
+			// The pin's own bit is checked, where true means output: a pin in the input mask may
+			// not be an output, and a pin in the output mask may not be an input.
+			var pinMask = BigInteger.One << pinIndex;
+			if (value && (this.inputMask & pinMask) != 0)
 			{
 				return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid, string.Format("GPIO Pin Direction does not adhere to input mask specification."));
 			}
 
-			// For example, outputMask 0b0110 needs direction bits 1 and 2 both set; a direction of
-			// 0b0010 fails.
-			if ((this.outputMask & this.direction) != this.outputMask)
+			// For example, outputMask 0b0110 refuses an input on pin 1 or pin 2.
+			if (!value && (this.outputMask & pinMask) != 0)
 			{
 				return new ValidationResult(ValidationMessageType.Error, ValidationMessageCode.ValueInvalid, string.Format("GPIO Pin Direction does not adhere to output mask specification."));
 			}

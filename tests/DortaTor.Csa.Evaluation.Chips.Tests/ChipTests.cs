@@ -14,6 +14,7 @@ using DortaTor.Csa.CastleSupport.Plugins.Extensions;
 using DortaTor.Csa.Evaluation.Chips.Interfaces;
 using DortaTor.Csa.Evaluation.Chips.Standard;
 using DortaTor.Csa.Evaluation.Control;
+using DortaTor.Csa.Evaluation.Devices;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Factories;
@@ -313,6 +314,19 @@ namespace DortaTor.Csa.Evaluation.Chips.Tests
         public void UnknownChipIdGivesNoChip()
         {
             Assert.Null(this.LoadChipFactory().GetChip("Chip.Test.MISSING"));
+        }
+
+        [Fact]
+        public void APinDirectionSetOnItsOwnIsCheckedAgainstTheMaskBitOfThatPin()
+        {
+            // Pin IN (bit 0) is in the input mask, pin OUT (bit 1) in the output mask.
+            var port = new GpioPort(new VirtualDevice(), 0, "Port", "port", 1, 2, "IN", "OUT");
+            var input = (GpioParameter)port.PortParameters["in-direction-port"];
+            var output = (GpioParameter)port.PortParameters["out-direction-port"];
+
+            Assert.True(output.TrySetData(true, out _));
+            Assert.False(input.TrySetData(true, out _));
+            Assert.Equal(new BigInteger(2), port.Direction);
         }
 
         private IChipFactory LoadChipFactory()
