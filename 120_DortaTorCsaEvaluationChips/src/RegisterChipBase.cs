@@ -392,7 +392,7 @@ namespace DortaTor.Csa.Evaluation.Chips
             {
                 foreach (var page in paginated.PageGroup.Pages)
                 {
-                    paginated.Data = paginated.GetData(page.Index, DeviceDataLevel.Default);
+                    paginated.SetData(page.Index, paginated.GetData(page.Index, DeviceDataLevel.Default));
                 }
             }
         }
