@@ -90,7 +90,7 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
 
             DeviceSequenceTransaction applySettingsSequence;
 
-            // Applying settings runs the device Startup sequence. A device without one makes the
+            // Applying settings runs the device ApplySettings sequence. A device without one makes the
             // configuration fail after the channel sequence has already been stored.
             if (!device.Sequences.TryGetSequence(DeviceSequenceId.ApplySettings, out applySettingsSequence))
             {
@@ -98,7 +98,7 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
             }
 
             TransactionManager.ExecuteTransaction(applySettingsSequence);
-            // Errors from the startup sequence are thrown to this sequence's caller.
+            // Errors from the apply settings sequence are thrown to this sequence's caller.
             applySettingsSequence.TryThrow();
         }
     }
