@@ -6,9 +6,11 @@ using DortaTor.Csa.Evaluation.Capture.Enumerations;
 using DortaTor.Csa.Evaluation.Capture.Standard;
 using DortaTor.Csa.Evaluation.Data.Enumerations;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
+using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.IOSupport;
 using DortaTor.Csa.Transactions;
+using DortaTor.Csa.Validation;
 using Xunit;
 
 namespace DortaTor.Csa.Evaluation.Capture.Tests
@@ -242,6 +244,17 @@ namespace DortaTor.Csa.Evaluation.Capture.Tests
                 Assert.Equal(Interleaved(), File.ReadAllBytes(Path.Combine(folder.Path, "raw.bin")));
                 Assert.Equal(0, device.Channels.First().TotalDataItemCount);
             }
+        }
+
+        [Fact]
+        public void PickingEnabledFromTheHighDensityChoicesTurnsHighDensityOn()
+        {
+            var jesd = new StandardJesd204BParameters();
+            var hd = (IDeviceParameter<bool>)jesd["hd"];
+
+            hd.Data = ((EnumerationValidator<bool>)hd.Validator).Elements.Single(e => e.DisplayName == "Enabled").Value;
+
+            Assert.True(jesd.HD);
         }
     }
 }

@@ -528,13 +528,13 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
                 "F", UniquePrefix + "f", 0, bitValidator);
             Parameters.Add(f);
 
-            // Here "Enabled" maps to false and "Disabled" to true. The checksum counts only the
+            // "Enabled" maps to true and "Disabled" to false. The checksum counts only the
             // stored bool, not the label.
             VirtualEnumerationValidator<bool> validator = new VirtualEnumerationValidator<bool>(
                 new[]
                 {
-                    new EnumerationElement<bool>("Enabled", false),
-                    new EnumerationElement<bool>("Disabled", true)
+                    new EnumerationElement<bool>("Enabled", true),
+                    new EnumerationElement<bool>("Disabled", false)
                 });
             hd = new VirtualParameter<bool>(
                 "HD", UniquePrefix + "hd", false, validator);
