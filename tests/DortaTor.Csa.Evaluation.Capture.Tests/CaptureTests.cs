@@ -247,6 +247,32 @@ namespace DortaTor.Csa.Evaluation.Capture.Tests
         }
 
         [Fact]
+        public void ARawCaptureToFileThatFailsToStartLeavesLaterCapturesToTheChannels()
+        {
+            var device = Device();
+            ((ConfigurableSequenceCollection)device.Sequences).Add(DeviceSequenceId.RawCaptureToFile, Container.Transaction<StandardDataCaptureSequence>(), device);
+            device.Hardware = (channels, token) => throw new IOException("No link");
+            using (var folder = new TempFolder())
+            {
+                var raw = new AsyncRawCaptureToFileTransaction(new FileStreamProvider())
+                {
+                    Context = device,
+                    ExportPath = Path.Combine(folder.Path, "raw.dat"),
+                    Tag = "raw",
+                    ExportSessionFile = false
+                };
+                Run(raw);
+                Assert.NotNull(raw.ErrorCause);
+
+                device.Hardware = (channels, token) => Interleaved();
+                device.CaptureController.CaptureImmediate("raw");
+
+                Assert.Equal(ChannelA.Select(v => (double)v), Values(device.Channels.First().PullData("raw")));
+                Assert.False(File.Exists(Path.Combine(folder.Path, "raw.bin")));
+            }
+        }
+
+        [Fact]
         public void PickingEnabledFromTheHighDensityChoicesTurnsHighDensityOn()
         {
             var jesd = new StandardJesd204BParameters();

@@ -99,18 +99,27 @@ namespace DortaTor.Csa.Evaluation.Capture.Standard
 
             // The interceptor is added before the capture starts so that no data is missed. When
             // Redirect is true, the data is consumed here and not passed on for further
-            // processing. WaitOnRawCaptureToFile removes it later.
+            // processing. WaitOnRawCaptureToFile removes it later, or this method when the
+            // session file or the capture start fails.
             baseController.AggregateProcessor.Add(fileProcessor, Tag, Redirect);
 
-            // The session file is saved before the capture runs, so it reflects the settings at
-            // the start of the capture.
-            DoExportSessionFile();
+            try
+            {
+                // The session file is saved before the capture runs, so it reflects the settings at
+                // the start of the capture.
+                DoExportSessionFile();
 
-            transactionRawCapture.SetScriptableProperties($"Tag={Tag}");
+                transactionRawCapture.SetScriptableProperties($"Tag={Tag}");
 
-            TransactionManager.ExecuteTransaction(transactionRawCapture);
+                TransactionManager.ExecuteTransaction(transactionRawCapture);
 
-            transactionRawCapture.TryThrow();
+                transactionRawCapture.TryThrow();
+            }
+            catch
+            {
+                baseController.AggregateProcessor.Remove(fileProcessor);
+                throw;
+            }
             
             var fileName = string.Empty;
 
