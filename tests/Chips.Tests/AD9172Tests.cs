@@ -43,6 +43,29 @@ namespace Chips.Tests
             Assert.Equal(BigInteger.One, this.host.Read("DDSM_FTW_UPDATE"));
         }
 
+        [Theory]
+        [InlineData(0x008)] // the page select
+        [InlineData(0x113)] // the update request
+        public void NcoUpdateSequenceStopsWithTheErrorWhenItsPageSelectOrUpdateWriteFails(int failingAddress)
+        {
+            var host = ChipHost.Load("Chip.AD9172", "AD9172", (controller, chips) => new ChipHost.ControllerNode(new SpiController(typeof(GpioSpiDevice))));
+            ((IDeviceParameter<bool>)((IPagedDeviceParameter)host.Chip.Parameters["DDSM_FTW_LOAD_REQ"]).Wrappers[1]).Data = true;
+            GpioSpiDevice.Written.Clear();
+            // Words are little endian: data, then the address.
+            GpioSpiDevice.Refuses = bytes => bytes[1] + (bytes[2] << 8) == failingAddress;
+            try
+            {
+                Assert.ThrowsAny<System.Exception>(() => host.Run("@AD9174NCOUpdateSequence"));
+            }
+            finally
+            {
+                GpioSpiDevice.Refuses = null;
+            }
+
+            // After a failed page select no update request reaches the page that was selected before.
+            Assert.DoesNotContain(GpioSpiDevice.Written, w => w[1] == 0x13 && w[2] == 0x01);
+        }
+
         [Fact]
         public void SetupWizardTakesTheLinkParametersAndInterpolationsOfTheChosenModeFromTheModeTable()
         {

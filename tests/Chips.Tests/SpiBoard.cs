@@ -14,7 +14,7 @@ namespace Chips.Tests
 {
     /// <summary>
     /// A chip on an SPI bus that answers every read word with the state of its GPIO input pins in its third byte,
-    /// and keeps the words written to it.
+    /// and keeps the words written to it; a transfer that <see cref="Refuses"/> picks fails, as on a broken bus.
     /// </summary>
     [ContextName(typeof(ISpiWriteReadHandler))]
     public sealed class GpioSpiDevice : ProtocolHandler, ISpiWriteReadHandler
@@ -22,6 +22,8 @@ namespace Chips.Tests
         public static byte InputPins;
 
         public static readonly List<byte[]> Written = new List<byte[]>();
+
+        public static Predicate<byte[]> Refuses;
 
         private byte[] result;
 
@@ -59,6 +61,11 @@ namespace Chips.Tests
 
         protected override void DoProtocolOperation()
         {
+            if (Refuses?.Invoke(this.WriteBytes) == true)
+            {
+                throw new System.IO.IOException("SPI transfer failed");
+            }
+
             Written.Add((byte[])this.WriteBytes.Clone());
             this.result = new byte[Math.Max(2 * this.ReadWordCount, 0)];
             if (this.result.Length > 2)

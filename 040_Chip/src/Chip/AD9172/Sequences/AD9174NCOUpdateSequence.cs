@@ -84,9 +84,11 @@ namespace Chip.AD9172.Sequences
             // 254 = 0x0E; writing it first makes the following set write a 0-to-1 transition.
             writeRegister.Data = ncoRegs[0].GetData(index, DeviceDataLevel.BitElement)  & (System.Numerics.BigInteger)254;
             TransactionManager.ExecuteTransaction(writeRegister);
+            writeRegister.TryThrow();
             // Sets bit 0 back to 1, e.g. 0x0E | 1 = 0x0F, so the request bit always ends high.
             writeRegister.Data = ncoRegs[0].GetData(index, DeviceDataLevel.BitElement) | (System.Numerics.BigInteger)(1);
             TransactionManager.ExecuteTransaction(writeRegister);
+            writeRegister.TryThrow();
         }
 
         private void DoSelectPage(PageGroup group, int index)
@@ -99,6 +101,7 @@ namespace Chip.AD9172.Sequences
             selectPage.PageGroupName = group.PageGroupName;
             selectPage.PageIndex = index;
             TransactionManager.ExecuteTransaction(selectPage);
+            selectPage.TryThrow();
         }
     }
 }
