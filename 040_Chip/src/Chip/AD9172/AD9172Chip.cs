@@ -111,7 +111,7 @@ namespace Chip.AD9172
         /// These instance initializers call static delegates declared further down. That works
         /// because static fields are set before any instance exists.
         /// </summary>
-        readonly VirtualParameter<int>[,] setupFTWFFH = pagedGroupParamsINT(2, FFH_FTW_COUNT, "DAC", "FTW");
+        readonly VirtualParameter<decimal>[,] setupFTWFFH = pagedGroupParamsDEC(2, FFH_FTW_COUNT, "DAC", "FTW");
         /// <summary>
         /// One virtual frequency per channel NCO, six in total, named "ChannelNCOFreqency_0" to
         /// "_5".
@@ -669,16 +669,15 @@ namespace Chip.AD9172
                                 {
                                     decimal m_dac = (decimal)Parameters["virtual-parameter-SetupDACCLK"].GetData(DeviceDataLevel.FromDevice);
                                     // Hop FTWs are 32-bit fractions of the DAC clock (2^32 =
-                                    // 4294967296). The result is cut to a whole int.
+                                    // 4294967296).
                                     decimal refFreq = (decimal)provider.GetFirst<BigInteger>() * m_dac / 4294967296m;
-                                    consumer.SetFirst<int>((int)refFreq);
+                                    consumer.SetFirst<decimal>(refFreq);
                                 },
                                 (IDeviceParameterDataProvider provider, IDeviceParameterDataConsumer consumer) =>
                                 {
                                     decimal m_dac = (decimal)Parameters["virtual-parameter-SetupDACCLK"].GetData(DeviceDataLevel.FromDevice);
-                                    // Truncates, like the main NCO. A frequency above the int
-                                    // range cannot be entered through this int parameter.
-                                    var setRefFtw = Math.Floor(provider.GetFirst<int>() / m_dac * 4294967296m);
+                                    // Truncates, like the main NCO.
+                                    var setRefFtw = Math.Floor(provider.GetFirst<decimal>() / m_dac * 4294967296m);
                                     consumer.SetFirst<BigInteger>((BigInteger)setRefFtw);
                                 }
                             )
@@ -921,9 +920,9 @@ namespace Chip.AD9172
             return vParam;
         };
 
-        private static Func<int, int, string, string, VirtualParameter<int>[,]> pagedGroupParamsINT = (pageCount, paramCount, pageName, paramName) =>
+        private static Func<int, int, string, string, VirtualParameter<decimal>[,]> pagedGroupParamsDEC = (pageCount, paramCount, pageName, paramName) =>
         {
-            var vParam = new VirtualParameter<int>[pageCount, paramCount];
+            var vParam = new VirtualParameter<decimal>[pageCount, paramCount];
             for (int j = 0; j < pageCount; j++)
             {
                 for (int i = 0; i < paramCount; ++i)
@@ -931,7 +930,7 @@ namespace Chip.AD9172
                     // For example, pageName "DAC", paramName "FTW", j = 1 and i = 4 gives the id
                     // "DAC_1_FTW_4".
                     var id = string.Format(pageName + "_{0}" + "_" + paramName + "_{1}", j, i);
-                    vParam[j, i] = new VirtualParameter<int>(id, id, 0);
+                    vParam[j, i] = new VirtualParameter<decimal>(id, id, 0);
                 }
             }
             return vParam;
