@@ -159,5 +159,27 @@ namespace BoardPlugins.Tests
             // A board reference of another frequency is refused below 1.92 MHz.
             Assert.False(((IDeviceParameter<long>)board.Parameters["virtual-parameter-SetupBrdRefClkOtherFMC"]).TrySetData(1000000, out _));
         }
+
+        [Fact]
+        public void FmcWizardRefusesABoardReferenceThatGivesTheDacPllAFractionalNDivider()
+        {
+            var board = this.host.Board("AD9172FMC");
+            var wizard = board.Wizards.Single(w => w.Id == "AD9172FMCSetup");
+            var viewModel = new WizardViewModel(board, wizard, null, new EventMediator(), true);
+            var parameters = viewModel.Steps.SelectMany(s => s.Parameters).ToList();
+            var reference = parameters.Single(p => p.Id == "SetupBrdRefClkFMC");
+
+            // 122.88 MHz: the 2.94912 GHz DAC clock, tripled into the VCO band, is 9 times 8 x 122.88 MHz.
+            reference.SetParameterValue(1);
+            wizard.Controller.ParameterDataChanged(reference);
+            Assert.Equal(9, parameters.GetDeviceParameterViewModel<int>("SetupDivisor_N").ParameterValue);
+            Assert.True(viewModel.CommitDeferredParameters());
+
+            // 491.52 MHz: N would be 2.25, so N keeps 9 and the wizard does not finish.
+            reference.SetParameterValue(4);
+            wizard.Controller.ParameterDataChanged(reference);
+            Assert.Equal(9, parameters.GetDeviceParameterViewModel<int>("SetupDivisor_N").ParameterValue);
+            Assert.False(viewModel.CommitDeferredParameters());
+        }
     }
 }

@@ -1215,9 +1215,9 @@ namespace Board.AD9172
             divisor = (int)Math.Ceiling(refClkIn / 500000000);
             realratio = realdac * divisor / (refClkIn * 8);
             // The error is added only when the ratio is fractional, no DC test mode is active and
-            // the snapshot DAC reference is 0. In every other case the dividers are written, and N
-            // is truncated toward zero.
-            if (realratio != (int)realratio && dctestmode == 0 && this.hmc7044clks.dacRefInClock == 0)
+            // the snapshot DAC reference is 0 or feeds the enabled DAC PLL. In every other case the
+            // dividers are written, and N is truncated toward zero.
+            if (realratio != (int)realratio && dctestmode == 0 && (this.hmc7044clks.dacRefInClock == 0 || en_pllparameter.ParameterValue))
             {
                 finaldivisor.Validation.AddError(finaldivisor, "ParameterValue",
                     ValidationMessageCode.InvalidParameterNumericType, "The DAC PLL reference clock frequency is not an integer multiple of the DAC clock frequency." +
