@@ -57,10 +57,9 @@ namespace DortaTor.Csa.Evaluation.Chips.Standard
                 {
                     foreach (var registerPage in pagedRegister.PageGroup.Pages)
                     {
-                        // Writes each page's default through the same Data property, one page
-                        // after another; the loop neither selects the page first nor touches
-                        // hardware, so this relies on Data being page-aware.
-                        pagedRegister.Data = pagedRegister.GetData(registerPage.Index, DeviceDataLevel.Default);
+                        // Writes each page's default into that page; the loop neither selects
+                        // the page first nor touches hardware.
+                        pagedRegister.SetData(registerPage.Index, pagedRegister.GetData(registerPage.Index, DeviceDataLevel.Default));
                     }
                 }
             }
