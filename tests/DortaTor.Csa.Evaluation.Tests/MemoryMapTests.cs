@@ -9,6 +9,7 @@ using DortaTor.Csa.Evaluation.MemoryMap;
 using DortaTor.Csa.Evaluation.MemoryMap.Control;
 using DortaTor.Csa.Evaluation.MemoryMap.Converters;
 using DortaTor.Csa.Evaluation.MemoryMap.Yoda;
+using DortaTor.Csa.Evaluation.MemoryMap.Yoda.Serialization;
 using DortaTor.Csa.Numerics;
 using DortaTor.Csa.Objects;
 using DortaTor.Csa.Tests;
@@ -199,6 +200,23 @@ namespace DortaTor.Csa.Evaluation.Tests
             var map = new YodaMemoryMapFactory().CreateMemoryMap("Chip.Test", path, null);
 
             Assert.Equal(new BigInteger(0x0B), map.RegisterMaps.Single().Registers.Single().GetData(DeviceDataLevel.Default));
+        }
+
+        [Fact]
+        public void ACopiedFunctionalGroupGivesItsReferencesTheUidsPassedForThem()
+        {
+            var group = new ModuleFunctionalGroup
+            {
+                UID = "fg-main",
+                FG_RegisterRef = new[] { new ModuleFunctionalGroupFG_RegisterRef { RGUID = "reg-ctrl", UID = "r1" } },
+                FG_FieldRef = new[] { new ModuleFunctionalGroupFG_FieldRef { BFUID = "bf-gain", UID = "f1" } },
+                FG_GroupRef = new[] { new ModuleFunctionalGroupFG_GroupRef { FGUID = "fg-sub", UID = "g1" } },
+            };
+
+            var copy = group.DeepCopy("fg-copy", new[] { "r2" }, new[] { "f2" }, new[] { "g2" });
+
+            Assert.Equal(new[] { "r2", "f2", "g2" }, new[] { copy.FG_RegisterRef[0].UID, copy.FG_FieldRef[0].UID, copy.FG_GroupRef[0].UID });
+            Assert.Equal(new[] { "r1", "f1", "g1" }, new[] { group.FG_RegisterRef[0].UID, group.FG_FieldRef[0].UID, group.FG_GroupRef[0].UID });
         }
     }
 }

@@ -57,7 +57,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda.Serialization
                 int index = 0;
                 foreach(var entry in this.FG_RegisterRef)
                 {
-                    rrefs[index] = entry.ShallowCopy();
+                    rrefs[index] = entry.DeepCopy(regUIDs[index]);
                     index++;
                 }
                 copy.FG_RegisterRef = rrefs;
@@ -68,7 +68,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda.Serialization
                 int index = 0;
                 foreach (var entry in this.FG_FieldRef)
                 {
-                    frefs[index] = entry.ShallowCopy();
+                    frefs[index] = entry.DeepCopy(fieldUIDs[index]);
                     index++;
                 }
                 copy.FG_FieldRef = frefs;
@@ -79,7 +79,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda.Serialization
                 int index = 0;
                 foreach (var entry in this.FG_GroupRef)
                 {
-                    grefs[index] = entry.ShallowCopy();
+                    grefs[index] = entry.DeepCopy(grpUIDs[index]);
                     index++;
                 }
                 copy.FG_GroupRef = grefs;
