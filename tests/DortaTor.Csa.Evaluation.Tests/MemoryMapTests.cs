@@ -203,6 +203,17 @@ namespace DortaTor.Csa.Evaluation.Tests
         }
 
         [Fact]
+        public void ResetValueOfA48BitRegisterAbove32BitsIsTheRegistersDefault()
+        {
+            var path = Path.Combine(this.folder, "testchip.xml");
+            File.WriteAllText(path, ModuleXml.Replace("{0}", string.Empty).Replace("<Width>8</Width><ResetValue>0x00<", "<Width>48</Width><ResetValue>0x100000001<"));
+
+            var map = new YodaMemoryMapFactory().CreateMemoryMap("Chip.Test", path, null);
+
+            Assert.Equal(BigInteger.Parse("4294967297"), map.RegisterMaps.Single().Registers.Single().GetData(DeviceDataLevel.Default));
+        }
+
+        [Fact]
         public void ACopiedFunctionalGroupGivesItsReferencesTheUidsPassedForThem()
         {
             var group = new ModuleFunctionalGroup

@@ -3,6 +3,7 @@ using DortaTor.Csa.Evaluation.MemoryMap.Standard;
 using DortaTor.Csa.Evaluation.MemoryMap.Yoda.Serialization;
 using DortaTor.Csa.Exceptions;
 using DortaTor.Csa.Logging;
+using DortaTor.Csa.Numerics;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -40,7 +41,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda
 
             var resetValue = CheckForUnspecified(register.ResetValue, address);
 
-            var defaultValue = new BigInteger(YodaValueConverter.ConvertYodaValueToDecimal(resetValue, nameof(register.ResetValue)));
+            var defaultValue = resetValue.ParseNumber<BigInteger>();
 
             var width = YodaValueConverter.ConvertYodaValueToDecimal(register.Width, nameof(register.Width));
 
@@ -61,7 +62,7 @@ namespace DortaTor.Csa.Evaluation.MemoryMap.Yoda
 
             var resetValue = CheckForUnspecified(register.ResetValue, address);
 
-            var defaultValue = new BigInteger(YodaValueConverter.ConvertYodaValueToDecimal(resetValue, nameof(register.ResetValue)));
+            var defaultValue = resetValue.ParseNumber<BigInteger>();
 
             var width = YodaValueConverter.ConvertYodaValueToDecimal(register.Width, nameof(register.Width));
 
