@@ -692,7 +692,8 @@ namespace DortaTor.Csa.Evaluation.Boards
         /// <summary>
         /// Before the chip is removed, it is dropped from every dropdown that lists it. If the chip
         /// was the selected one, the selector falls back to "None" (-1). That change runs under
-        /// session access because selector changes are access controlled.
+        /// session access, when the board has access control, because selector changes are access
+        /// controlled.
         /// </summary>
         internal void UnloadChip(ChipBase chipToUnload)
         {
@@ -705,7 +706,7 @@ namespace DortaTor.Csa.Evaluation.Boards
                 {
                     if (selector.Data == element.Value)
                     {
-                        using (this.AccessControl.GetAccess(AccessLevel.Write, 0))
+                        using (this.AccessControl?.GetAccess(AccessLevel.Write, 0))
                         {
                             selector.Data = ChipNoneOption.First().Value;
                         }
@@ -1248,7 +1249,7 @@ namespace DortaTor.Csa.Evaluation.Boards
 
                 if (el != null)
                 {
-                    using (this.AccessControl.GetAccess(AccessLevel.Write, 0))
+                    using (this.AccessControl?.GetAccess(AccessLevel.Write, 0))
                     {
                         selParam.Data = el.Value;
                     }

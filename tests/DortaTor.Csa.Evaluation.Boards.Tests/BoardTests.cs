@@ -13,6 +13,7 @@ using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Chips.Interfaces;
 using DortaTor.Csa.Evaluation.Chips.Standard;
 using DortaTor.Csa.Evaluation.Devices.Interfaces;
+using DortaTor.Csa.Evaluation.Devices.Parameters;
 using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Evaluation.Interfaces;
 using DortaTor.Csa.Events;
@@ -145,6 +146,27 @@ namespace DortaTor.Csa.Evaluation.Boards.Tests
             Assert.True(board.Sequences.TryGetSequence(DeviceSequenceId.ReadSettings, out var readSettings));
             Assert.IsType<StandardReadSettingsSequence>(readSettings);
             Assert.Same(board, readSettings.Context);
+        }
+
+        [Fact]
+        public void BoardRestoresTheSelectedChipOfAGroupFromItsSavedSession()
+        {
+            this.WritePlugin("Chip.Test", ChipManifest);
+            this.WritePlugin("Board.Test", BoardManifest.Replace(@"<ChipReference ComponentId=""Chip.Test.TESTCHIP"" />", @"<ChipReference ComponentId=""Chip.Test.TESTCHIP"" SelectionGroupId=""Chip"" /><ChipReference ComponentId=""Chip.Test.TESTCHIP"" SelectionGroupId=""Chip"" />"));
+            var container = CreateContainer();
+            var repository = new PluginRepository(container.Resolve<PluginFactoryBase>(), null, container.Resolve<ExtensionPointManager>(), container.Resolve<PluginXmlCache>());
+            repository.LoadPlugin(new PluginFolderInfo(Path.Combine(this.folder, "Chip.Test.1.0.0")));
+            repository.LoadPlugin(new PluginFolderInfo(Path.Combine(this.folder, "Board.Test.1.0.0")));
+            var boards = container.Resolve<IEvalComponentRepository>();
+            var saved = Assert.IsType<BoardBase>(boards.GetComponent("TESTBOARD").Load());
+            saved.ChipSelectorParameters.OfType<IDeviceParameter<int>>().Single().Data = 1;
+            var session = saved.SerializeNode();
+
+            var board = Assert.IsType<BoardBase>(boards.GetComponent("TESTBOARD").Load());
+            board.DeSerializeNode(session);
+
+            Assert.Equal(1, board.ChipSelectorParameters.OfType<IDeviceParameter<int>>().Single().Data);
+            Assert.Equal("Test Chip_1", board.Children.OfType<ChipBase>().Single().Name);
         }
 
         [Fact]
