@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using DortaTor.Csa.Evaluation.Data.Enumerations;
 using DortaTor.Csa.Evaluation.Data.Exceptions;
+using DortaTor.Csa.Evaluation.Data.Importers;
 using DortaTor.Csa.Evaluation.Data.Interfaces;
 using DortaTor.Csa.Evaluation.Data.Transactions;
 using DortaTor.Csa.Exceptions;
@@ -55,6 +56,27 @@ namespace DortaTor.Csa.Evaluation.Data.Tests
                 // A partial pull leaves the rest of the series for the next one.
                 Assert.Equal(ChannelB.Take(3), importer.PullData("ChB", 3).YData);
                 Assert.Equal(ChannelB.Skip(3), importer.PullData("ChB").YData);
+            }
+        }
+
+        [Fact]
+        public void ImportedSeriesTakeTheSampleFrequencyOverrideOverTheirMetadata()
+        {
+            var factory = Container.Instance.Formatters;
+            using (var folder = new TempFolder())
+            {
+                var exporter = (IAggregateFileExporter<ISampleData>)factory.GetExporter<ISampleData>("ace-sampledata-csv");
+                exporter.ExportSettings.Path = folder.Path;
+                exporter.ExportSettings.FileNameOverride = "capture";
+                exporter.ProcessMultiple(new ISampleData[] { Samples("Dev.ChA", ChannelA) });
+
+                var importer = (IMultiDataSource<ISampleData>)factory.GetImporter<ISampleData>("ace-sampledata-csv");
+                ((IFileImporter)importer).ImportSettings.Path = folder.Path;
+                ((IFileImporter)importer).ImportSettings.FileName = "capture.csv";
+                ((SampleDataImporterSettings)((IFileImporter)importer).ImportSettings).SampleFrequencyOverride = 125000000M;
+                ((IFileImporter)importer).Load();
+
+                Assert.Equal(125000000M, importer.PullData("ChA").SampleFrequencyHz);
             }
         }
 

@@ -283,6 +283,7 @@ namespace DortaTor.Csa.Evaluation.Data.Importers
                     realData.SetSamples(series.Value, series.Value.Count);
                 }
 
+                ((SampleData)sampleData).SetSampleFrequency(sampleFrequency);
                 importedData[series.Key] = sampleData;
                 this.SignalDataAvailable();
             }
