@@ -236,8 +236,8 @@ namespace DortaTor.Csa.Evaluation.Boards
 
         internal void NotifyCheckController()
         {
-            // Resolution happens outside the lock. A null result keeps the old controller field,
-            // although its event has been unsubscribed.
+            // Resolution happens outside the lock. A null result clears the controller, so state
+            // is evaluated as having none.
             var newController = HandlerResolverExtension.ResolveController(this.board, null, out IEvalConnector connector);
 
             lock (this.syncObj)
@@ -252,9 +252,9 @@ namespace DortaTor.Csa.Evaluation.Boards
                     this.controller.AttachmentStateChanged -= this.ControllerAttachmentChanged;
                 }
 
+                this.controller = newController;
                 if (newController != null)
                 {
-                    this.controller = newController;
                     this.controller.AttachmentStateChanged += this.ControllerAttachmentChanged;
                 }
             }

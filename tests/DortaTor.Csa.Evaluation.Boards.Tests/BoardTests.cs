@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Numerics;
@@ -18,7 +19,11 @@ using DortaTor.Csa.Evaluation.Devices.Sequences;
 using DortaTor.Csa.Evaluation.Interfaces;
 using DortaTor.Csa.Events;
 using DortaTor.Csa.Factories;
+using DortaTor.Csa.Hardware;
+using DortaTor.Csa.Hardware.Enumerations;
+using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Interfaces;
+using DortaTor.Csa.Objects;
 using DortaTor.Csa.Plugins;
 using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.Transactions;
@@ -170,6 +175,30 @@ namespace DortaTor.Csa.Evaluation.Boards.Tests
         }
 
         [Fact]
+        public void BoardTakenOffItsControllerReportsItsHardwareUnavailable()
+        {
+            this.WritePlugin("Chip.Test", ChipManifest);
+            this.WritePlugin("Board.Test", BoardManifest.Replace(@"<ChipReferences>", @"<Connectors><Connector Name=""J1"" ConnectorReferenceId=""connector.sdp"" Direction=""Target"" /></Connectors><ChipReferences>"));
+            var container = CreateContainer();
+            var repository = new PluginRepository(container.Resolve<PluginFactoryBase>(), null, container.Resolve<ExtensionPointManager>(), container.Resolve<PluginXmlCache>());
+            repository.LoadPlugin(new PluginFolderInfo(Path.Combine(this.folder, "Chip.Test.1.0.0")));
+            repository.LoadPlugin(new PluginFolderInfo(Path.Combine(this.folder, "Board.Test.1.0.0")));
+            var board = Assert.IsType<BoardBase>(container.Resolve<IEvalComponentRepository>().GetComponent("TESTBOARD").Load());
+            var controller = new ControllerNode();
+            var subsystem = new EvalSubsystem(new EventMediator());
+            subsystem.AddComponent(controller);
+            subsystem.AddComponent(board);
+            var target = board.Connectors.Single();
+            var connection = subsystem.CreateConnection(new SourceConnector(controller, target.Info), target);
+            Assert.Equal(HardwareVirtualState.Hardware, ((IVirtualStateControl)board.StateControl).IsVirtual);
+
+            subsystem.RemoveConnection(connection);
+
+            Assert.Equal(HardwareVirtualState.Unavailable, ((IVirtualStateControl)board.StateControl).IsVirtual);
+            Assert.Equal(HardwareState.Unavailable, board.StateControl.CurrentState);
+        }
+
+        [Fact]
         public void BoardOnAConnectorTypeTheRepositoryLacksIsRefused()
         {
             this.WritePlugin("Board.Bad", BoardManifest.Replace(@"<ChipReferences>", @"<Connectors><Connector Name=""J1"" ConnectorReferenceId=""NOSUCHTYPE"" Direction=""Target"" /></Connectors><ChipReferences>"));
@@ -223,6 +252,103 @@ namespace DortaTor.Csa.Evaluation.Boards.Tests
             Assert.Same(controllerConnector, connection.Source);
             Assert.Same(placeholder.Connectors.Single(), connection.Target);
             Assert.Equal("J1", connection.Target.InstanceName);
+        }
+
+        /// <summary>
+        /// An attached USB controller on a controller board, with its connector end.
+        /// </summary>
+        private sealed class ControllerNode : ObjectNode<IObjectNode, IObjectNode>, IControllerComponent, IController
+        {
+            public ControllerNode()
+            {
+                this.AllowsRename = true;
+                this.SetName("Controller");
+            }
+
+            public event EventHandler SystemInfoChanged;
+
+            public event EventHandler<AttachmentEventArgs> AttachmentStateChanged;
+
+            public IController Controller => this;
+
+            public IControllerAcquirer Acquirer => null;
+
+            public IEnumerable<IEvalConnector> Connectors => Enumerable.Empty<IEvalConnector>();
+
+            public IComponentInfo Info => null;
+
+            public IEvalSystemInfo SystemInfo => null;
+
+            public ControllerAttachmentCategory AttachmentCategory => ControllerAttachmentCategory.Usb;
+
+            public ControllerAttachmentState AttachmentState => ControllerAttachmentState.Attached;
+
+            public IComponentInfo ControllerComponentInfo => null;
+
+            public string HardwareId => "USB&1";
+
+            public IProtocolHandlerManager ProtocolHandlerManager => null;
+
+            public IOperationMonitor Status => null;
+
+            public IEvalSystemComparer SystemComparer => null;
+
+            public bool IsHidden => false;
+
+            public bool IsLocked => false;
+
+            public int DefaultMilliTimeout { get; set; }
+
+            public void Identify()
+            {
+            }
+
+            public bool TryGetInterface<T>(out T target) where T : class
+            {
+                target = null;
+                return false;
+            }
+
+            public void Lock()
+            {
+            }
+
+            public void Lock(int milliTimeout)
+            {
+            }
+
+            public void Unlock()
+            {
+            }
+
+            public void RefreshSystemInfo()
+            {
+            }
+
+            public void Dispose()
+            {
+            }
+        }
+
+        private sealed class SourceConnector : IEvalConnector
+        {
+            public SourceConnector(IEvalComponent parent, IConnectorInfo info)
+            {
+                this.ParentComponent = parent;
+                this.Info = info;
+            }
+
+            public ConnectorDirection Direction => ConnectorDirection.Source;
+
+            public IConnectorInfo Info { get; }
+
+            public string InstanceName => "J0";
+
+            public IEvalComponent ParentComponent { get; }
+
+            public IEvalConnector Clone() => this;
+
+            public bool IsConnectable(IEvalConnector other) => other.Info.ConnectorTypeId == this.Info.ConnectorTypeId;
         }
 
         private sealed class NoDeviceBlocks : IDeviceBlockFactory
