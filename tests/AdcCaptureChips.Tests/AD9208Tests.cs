@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
 using DortaTor.Csa.Evaluation.Capture.Interfaces;
@@ -5,6 +7,7 @@ using DortaTor.Csa.Evaluation.Chips;
 using DortaTor.Csa.Evaluation.Chips.Data;
 using DortaTor.Csa.Evaluation.Chips.Interfaces;
 using DortaTor.Csa.Evaluation.Devices.Parameters;
+using DortaTor.Csa.Evaluation.Wizard.ViewModels;
 using Xunit;
 
 namespace AdcCaptureChips.Tests
@@ -80,6 +83,21 @@ namespace AdcCaptureChips.Tests
             Boards.Tests.BoardHost.Run(chip, "AD9208ChipJESDLinkStatus");
 
             Assert.False(((IDeviceParameter<bool>)chip.Parameters["virtual-parameter-jesdClkErr"]).Data);
+        }
+
+        // A DDC view of the set-up wizard whose DDC parameters are missing is not built, and is not found by its
+        // index afterwards.
+        [Fact]
+        public void ADdcViewMissingItsParametersIsNotFoundByItsIndex()
+        {
+            var (chip, _) = OneDdcChip();
+            var view = chip.GetType().Assembly.GetType("ADC.Controllers.DdcViewController", true);
+
+            var built = Assert.ThrowsAny<Exception>(() => Activator.CreateInstance(view, 0, new List<WizardStepParameterViewModel>()));
+            Assert.IsType<InvalidOperationException>(built.InnerException);
+
+            var found = Assert.ThrowsAny<Exception>(() => view.GetMethod("GetView").Invoke(null, new object[] { 0 }));
+            Assert.IsType<InvalidOperationException>(found.InnerException);
         }
 
         // The sample count is entered as text but must be a power of two up to 2^33: 8192 is taken, 5000 refused.

@@ -58,13 +58,12 @@ namespace ADC.Controllers
 		public DecimationBase DecimationBase => this.decimationFilter.DecimationBase;
 
 		/// <summary>
-		/// Registers itself in the shared list first, so GetView can find it by index until Dispose
-		/// removes it.
+		/// Registers itself in the shared list once it is fully built, so GetView can find it by
+		/// index until Dispose removes it.
 		/// </summary>
 		public DdcViewController(int index, List<WizardStepParameterViewModel> parameters)
 		{
 			{ // link parameters
-				_allControllers.Add(this);
 				var baseName = $"ddc_{index}_";
 				this.paramIndex = index;
 				// First throws if a ddc parameter is missing, while Find returns null and any
@@ -88,6 +87,7 @@ namespace ADC.Controllers
 			// Mixer select, C2R enable and NCO frequency stay hidden; Show only toggles the other
 			// four.
 			this.Show(false);
+			_allControllers.Add(this);
 		}
 
 		public void Dispose()
