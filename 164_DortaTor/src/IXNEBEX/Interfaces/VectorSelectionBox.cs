@@ -460,8 +460,8 @@ namespace DortaTor.IXNEBEX.Interfaces
             {
                 e.Graphics.DrawImage(this.imageList1.Images["Check"], e.Bounds.X, e.Bounds.Y, e.Bounds.Height, e.Bounds.Height);
             }
-            // This font is created on every draw and is not disposed.
-            var font = new System.Drawing.Font("Microsoft Sans Serif", 8.0F, System.Drawing.FontStyle.Regular);
+            // This font is created on every draw and disposed when the draw ends.
+            using var font = new System.Drawing.Font("Microsoft Sans Serif", 8.0F, System.Drawing.FontStyle.Regular);
             if ((e.State & DrawItemState.Disabled) == DrawItemState.Disabled)
             {
                 // The text starts 14 pixels in so it does not overlap the icon.
