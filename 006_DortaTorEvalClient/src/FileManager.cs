@@ -94,7 +94,7 @@ namespace DortaTor.EvalClient
 
             List<string> filesToCopy = new List<string>();
 
-            // Exclude files that already exist at the destination
+            // Exclude files that already exist at the destination, unless overwriting
             foreach (string srcFile in srcFiles) {
                 // The destination path is the source path with the source root swapped for the
                 // destination root. Only the leading occurrence of the root is removed.
@@ -105,10 +105,9 @@ namespace DortaTor.EvalClient
                 // Create the directory
                 dst.GetDirectoryDescriptor().Create();
 
-                // Files that already exist at the destination are dropped here, so
-                // OverwriteExisting never takes effect in this method. Destination directories are
-                // still created for them.
-                if (!dst.Exists) {
+                // Files that already exist at the destination are dropped here unless
+                // OverwriteExisting is set. Destination directories are still created for them.
+                if (preferences.OverwriteExisting || !dst.Exists) {
                     filesToCopy.Add(srcFile);
                 }
             }

@@ -114,5 +114,26 @@ namespace DortaTor.EvalClient.Tests
                 Directory.Delete(root, true);
             }
         }
+
+        [Fact]
+        public void DirectoryCopyWithOverwriteReplacesFilesAlreadyAtTheDestination()
+        {
+            var root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(Path.Combine(root, "src"));
+            Directory.CreateDirectory(Path.Combine(root, "dst"));
+            File.WriteAllText(Path.Combine(root, "src", "a.txt"), "new");
+            File.WriteAllText(Path.Combine(root, "dst", "a.txt"), "old");
+            try
+            {
+                FileManager.Copy(new DirectoryDescriptor(Path.Combine(root, "src")), new DirectoryDescriptor(Path.Combine(root, "dst")),
+                    new FileCopyPreferences { LatestVersionOnly = false, OverwriteExisting = true, Exclude = FileFilters.None });
+
+                Assert.Equal("new", File.ReadAllText(Path.Combine(root, "dst", "a.txt")));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
     }
 }
