@@ -25,7 +25,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9707
 			InitializeComponent();
 			// get target device
 			this.device = ixnebex_device;
-            // UID reads eval_board, so it needs a non-empty resource name here.
+            // An empty resource name opens no USB session; UID is then empty.
             if (resourceName != "")
             {
                 this.eval_board = new NationalInstruments.VisaNS.UsbRaw(resourceName);
@@ -64,7 +64,7 @@ namespace DortaTor.IXNEBEX.EvalBoard.AD9707
 
         public override string UID
         {
-            get { return this.eval_board.ResourceName; } 
+            get { return this.eval_board_resourceName; } 
         }
 
         public override bool CanBlink
