@@ -189,6 +189,8 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.CDMA
 			c.nsym = nsym;
 			c.sf = sf;
 			c.Interpolation = interpolation;
+			if (windowed)
+				c.Windowed = eWindowedMode.Yes;
 			c.users.Clear();
 
 			bool emptyFrame = xmltxt.IsStartElement("Frame") && xmltxt.IsEmptyElement;
