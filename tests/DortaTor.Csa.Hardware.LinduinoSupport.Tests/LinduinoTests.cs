@@ -57,6 +57,32 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Tests
         }
 
         [Fact]
+        public void TheSpiClockDividerSentFollowsTheSerialClockOfTheTransfer()
+        {
+            var controller = this.linduino.Linduino.Controller;
+
+            // The Linduino runs at 16 MHz: dividers of 4, 8, 16 and 32 give the four clock rates.
+            foreach (var (clockHz, divider) in new[] { (4000000, "Mb"), (2000000, "Mc"), (1000000, "Md"), (500000, "Me") })
+            {
+                lock (this.linduino.Board.Received)
+                {
+                    this.linduino.Board.Received.Clear();
+                }
+
+                var read = (LinduinoSpiWriteReadHandler)controller.ProtocolHandlerManager.GetHandler("SpiWriteRead", null);
+                read.SerialClockHz = clockHz;
+                read.BitsPerTransfer = 16;
+                read.WriteBytes = new byte[] { 0x00, 0x85 };
+                read.WriteWordCount = 1;
+                read.ReadWordCount = 1;
+                TransactionManager.ExecuteTransaction(read);
+                read.TryThrow();
+
+                Assert.Contains(divider + "M0", this.linduino.Board.Received.ToString());
+            }
+        }
+
+        [Fact]
         public void I2cWriteThenWriteReadAddressTheDeviceAndANackFailsTheTransfer()
         {
             var controller = this.linduino.Linduino.Controller;

@@ -184,19 +184,19 @@ namespace DortaTor.Csa.Hardware.LinduinoSupport.Protocol
 
         private string ConfigureClock()
         {
-            if(this.SerialClockHz >= 2000000)
+            if(this.SerialClockHz > 2000000)
             {
                 return EnhancedSketchCommands.SetSpiDiv4;
             }
             if(this.SerialClockHz <= 2000000 && this.SerialClockHz > 1000000)
             {
-                return EnhancedSketchCommands.SetSpiDiv4;
+                return EnhancedSketchCommands.SetSpiDiv8;
             }
-            if(this.SerialClockHz <= 1000000)
+            if(this.SerialClockHz <= 1000000 && this.SerialClockHz > 500000)
             {
-                return EnhancedSketchCommands.SetSpiDiv4;
+                return EnhancedSketchCommands.SetSpiDiv16;
             }
-            return EnhancedSketchCommands.SetSpiDiv4;
+            return EnhancedSketchCommands.SetSpiDiv32;
         }
 
         /// <summary>
