@@ -172,6 +172,42 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.Tests
         }
 
         [Fact]
+        public void AVectorDownloadThroughTheLvdsCoreThatFailsRaisesTheErrorEventInsteadOfTheCompletedOne()
+        {
+            IHardwareInterface plugin = folder.FindPlugin("ADS72");
+            var device = (Ads7SeriesDevice)plugin.RegisterDevice(folder.AttachUnit("ADS7V2 1.5.1440.52 2017-08-01"));
+            string image = Path.GetTempFileName();
+            try
+            {
+                // an LVDS module on FMC 1
+                device.WriteRegister(0xFF, 0x02);
+                device.WriteRegister(0x300, 0x02);
+                device.WriteRegister(0xFC, 0x04);
+                device.WriteRegister(0xFD, 0x29);
+                device.WriteRegister(0xFE, 0x16);
+                Assert.True(device.LoadFpgaImage(image));
+                var lvds = Assert.IsAssignableFrom<ILvds>(device.ConverterInterface);
+                Exception error = null;
+                bool completed = false;
+                var done = new System.Threading.ManualResetEventSlim();
+                lvds.DownloadDataVectorError += ex => { error = ex; done.Set(); };
+                lvds.DownloadDataVectorAsyncCompleted += () => { completed = true; done.Set(); };
+
+                // a sample too large for the 16-bit words of the pattern memory
+                lvds.DownloadDataVectorAsync(new double[,] { { 1e10, 0 }, { 0, 0 } });
+
+                Assert.True(done.Wait(10000));
+                Assert.IsType<OverflowException>(error);
+                Assert.False(completed);
+            }
+            finally
+            {
+                plugin.UnregisterDevice(device);
+                File.Delete(image);
+            }
+        }
+
+        [Fact]
         public void ACaptureOfTwelveBitSamplesReadsEverySampleAskedFor()
         {
             IHardwareInterface plugin = folder.FindPlugin("ADS72");

@@ -136,11 +136,14 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Lvds
                 DownloadDataVectorStatusUpdate?.Invoke(e.ProgressPercentage);
             };
 
-            // The completed event fires even when the download throws, because the error in
-            // RunWorkerCompletedEventArgs is never checked and DownloadDataVectorError is never
-            // raised here.
-            bgw.RunWorkerCompleted += delegate
+            // A download that throws raises the error event in place of the completed event.
+            bgw.RunWorkerCompleted += delegate(object sender, RunWorkerCompletedEventArgs e)
             {
+                if (e.Error != null)
+                {
+                    DownloadDataVectorError?.Invoke(e.Error);
+                    return;
+                }
                 DownloadDataVectorAsyncCompleted?.Invoke();
             };
 
@@ -165,8 +168,13 @@ namespace DortaTor.IXNEBEX.Hardware.ADS72.FmcCores.Lvds
                 DownloadDataVectorStatusUpdate?.Invoke(e.ProgressPercentage);
             };
 
-            bgw.RunWorkerCompleted += delegate
+            bgw.RunWorkerCompleted += delegate(object sender, RunWorkerCompletedEventArgs e)
             {
+                if (e.Error != null)
+                {
+                    DownloadDataVectorError?.Invoke(e.Error);
+                    return;
+                }
                 DownloadDataVectorAsyncCompleted?.Invoke();
             };
 
