@@ -1,5 +1,8 @@
+using System;
+using System.CodeDom.Compiler;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using Castle.MicroKernel.Registration;
 using Castle.MicroKernel.Resolvers;
@@ -12,6 +15,7 @@ using DortaTor.Csa.Interfaces;
 using DortaTor.Csa.Plugins;
 using DortaTor.Csa.Plugins.Extensions;
 using DortaTor.Csa.Remoting;
+using Microsoft.CSharp;
 using Xunit;
 
 namespace DortaTor.Csa.CastleSupport.Tests
@@ -38,6 +42,28 @@ namespace DortaTor.Csa.CastleSupport.Tests
 
             executor.RegisterClient(7);
             Assert.Equal("Request received! Client key = 7, request = GET CONTEXT", executor.ProcessRequest(7, "GET CONTEXT"));
+        }
+
+        [Fact]
+        public void TwoVersionsOfAnAssemblyLoadedSideBySideLeaveThePluginHostWorking()
+        {
+            foreach (var version in new[] { "1.0.0.0", "2.0.0.0" })
+            {
+                string file = Path.Combine(Path.GetTempPath(), "side-by-side-" + Guid.NewGuid().ToString("N"), "SideBySide.dll");
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                using (var compiler = new CSharpCodeProvider())
+                {
+                    var results = compiler.CompileAssemblyFromSource(new CompilerParameters { OutputAssembly = file }, $"[assembly: System.Reflection.AssemblyVersion(\"{version}\")] public class SideBySide {{ }}");
+                    Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
+                }
+                Assembly.LoadFile(file);
+            }
+            Assert.Equal(2, AppDomain.CurrentDomain.GetAssemblies().Count(a => a.GetName().Name == "SideBySide"));
+
+            var container = CreateContainer();
+            var plugin = CreateRepository(container).LoadPlugin(new PluginFolderInfo(Path.Combine(PluginsFolder, "RemotingEcho.1.0.0")));
+
+            Assert.Equal(new[] { "RemotingEcho.Executor" }, plugin.Extensions.Select(e => e.ExtensionId));
         }
 
         [Fact]

@@ -30,8 +30,8 @@ namespace DortaTor.Csa.CastleSupport.Plugins.Extensions
         /// </summary>
         internal AssemblyLoader()
         {
-            //Register initial app referenced assemblies
-            RegisterAssemblies(AppDomain.CurrentDomain.GetAssemblies().Where(asm => !asm.IsDynamic).Select(asm => new AssemblyReference(asm)));
+            //Register initial app referenced assemblies, the first loaded of each simple name, as versions loaded side by side share it
+            RegisterAssemblies(AppDomain.CurrentDomain.GetAssemblies().Where(asm => !asm.IsDynamic).Select(asm => new AssemblyReference(asm)).GroupBy(r => r.Name).Select(g => g.First()));
             // The handlers are attached after the initial scan, so assemblies loaded from now on
             // are recorded by CurrentDomainAssemblyLoad.
             AppDomain.CurrentDomain.AssemblyLoad += CurrentDomainAssemblyLoad;
