@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 
+using DortaTor.Csa.Dialogs;
 using DortaTor.Csa.Hardware.Interfaces;
 using DortaTor.Csa.Transactions;
 using DortaTor.Csa.UI.Services;
@@ -14,11 +15,13 @@ namespace DortaTor.Csa.DeviceApiSupport.UI.Transactions
     {
         private IController controller;
         private IProgressIndicatorService progressIndicatorService;
+        private IMessageBoxService messageBoxService;
 
-        public UpdatePlatformTransaction(IProgressIndicatorService progressIndicatorService)
+        public UpdatePlatformTransaction(IProgressIndicatorService progressIndicatorService, IMessageBoxService messageBoxService)
         {
             progressIndicatorService.AssertNotNull(nameof(progressIndicatorService));
             this.progressIndicatorService = progressIndicatorService;
+            this.messageBoxService = messageBoxService;
         }
 
         public IController Controller
@@ -49,13 +52,15 @@ namespace DortaTor.Csa.DeviceApiSupport.UI.Transactions
                 {
                     AsyncUpdatePlatformTransaction transaction = TransactionManager.TransactionBroker.Create<AsyncUpdatePlatformTransaction>();
                     transaction.Controller = Controller;
-                    // Failures are only traced, never shown; the caller sees this transaction as
-                    // finished even when the update threw.
+                    // A failed update is traced and shown to the user.
                     transaction.Command.Execute(null);
+                    transaction.TryThrow();
                 }
                 catch(Exception x)
                 {
                     Trace.WriteLine(x);
+                    // The message box is a window, so it is shown on the UI thread.
+                    System.Windows.Application.Current.Dispatcher.Invoke(() => messageBoxService.ShowMessageBox(new MessageBoxParameters($"Updating the platform files failed: {x.GetBaseException().Message}", "Platform Update", MessageBoxButton.OK, MessageBoxImage.Error)));
                 }
             });
         }
