@@ -48,6 +48,7 @@ namespace Support.IIO.Controllers
                     }))
                     {
                         TransactionManager.ExecuteTransaction(writeDtPropsHandler);
+                        writeDtPropsHandler.TryThrow();
 
                         // The overlay reload is forced, because the properties only apply when the
                         // overlay loads again.
@@ -55,6 +56,7 @@ namespace Support.IIO.Controllers
                         reconfigureFpgaHandler.TryConfigure<SetupFpgaHandler>(h => h.Resources = board.Resources,
                                                                               h => h.ForceReloadOverlay = true);
                         TransactionManager.ExecuteTransaction(reconfigureFpgaHandler);
+                        reconfigureFpgaHandler.TryThrow();
 
                         var readDtPropsHandler = board.LookupHandler(SupportedIIOHandlers.ReadDeviceTreeProperties);
                         readDtPropsHandler.TryConfigure<ReadDeviceTreePropertiesHandler>(h =>
@@ -62,6 +64,7 @@ namespace Support.IIO.Controllers
                             h.DeviceTreeProperties = board.Resources.DeviceTreeProperties;
                         });
                         TransactionManager.ExecuteTransaction(readDtPropsHandler);
+                        readDtPropsHandler.TryThrow();
 
                         // Each chip gets its own context fetch after the reload, because the
                         // previous context no longer matches the device. Channels are only set up
