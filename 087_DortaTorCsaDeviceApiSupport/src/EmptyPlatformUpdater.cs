@@ -11,7 +11,7 @@ namespace DortaTor.Csa.DeviceApiSupport
 
         /// <summary>
         /// Returned as the restart flag on every update; the parameterless constructor sets it to
-        /// true.
+        /// false, as nothing is applied.
         /// </summary>
         private readonly bool restartRequired;
 
@@ -20,7 +20,7 @@ namespace DortaTor.Csa.DeviceApiSupport
         #region Constructors
 
         public EmptyPlatformUpdater()
-            : this(true)
+            : this(false)
         {
         }
 

@@ -104,6 +104,18 @@ namespace DortaTor.Csa.DeviceApiSupport.Tests
         }
 
         [Fact]
+        public void TheEmptyUpdaterAppliesNothingAndAsksForNoRestart()
+        {
+            var provider = Provider(new NullResourceProvider("generic"));
+            provider.IsVirtualMode = true;
+            provider.Connect();
+
+            new EmptyPlatformUpdater().UpdatePlatform(provider.PlatformWrapper, out bool restartRequired);
+
+            Assert.False(restartRequired);
+        }
+
+        [Fact]
         public void AFailedConnectLeavesOneErrorMessageAndNoPlatform()
         {
             int port;
