@@ -242,6 +242,23 @@ namespace Support.Transactions.Tests
         }
 
         [Fact]
+        public void AFailedPullFailsTheComparisonPullAndAddsNothing()
+        {
+            lock (Comparison)
+            {
+                Comparison.ClearAllData();
+                var events = Record();
+
+                var pull = Container.Transaction<PullCaptureDataToComparisonTransaction>();
+                pull.Context = new StoreNode();
+                TransactionManager.ExecuteTransaction(pull);
+
+                Assert.True(pull.HasException);
+                Assert.Empty(events);
+            }
+        }
+
+        [Fact]
         public void PollingOfADeviceSequenceStartsTogglesAndStops()
         {
             var device = new VirtualDevice();

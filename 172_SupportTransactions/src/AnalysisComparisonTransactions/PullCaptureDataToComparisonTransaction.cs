@@ -37,8 +37,9 @@ namespace Support.Transactions.AnalysisComparisonTransactions
 			var pullTransaction = TransactionManager.TransactionBroker.Create<PullAllCaptureDataToStoreTransaction>();
 			pullTransaction.Context = Context;
 			pullTransaction.TargetStore = ComparisonManager.DataStore;
-			// No failure check follows; AddPulledData and the update run even if the pull failed.
 			TransactionManager.ExecuteTransaction(pullTransaction);
+			// Rethrows any pull failure so no missing data is registered or shown.
+			pullTransaction.TryThrow();
 			// Pulled data is registered with the manager before the analysis and view update.
 			ComparisonManager.AddPulledData();
 			UpdateComparisonView();
