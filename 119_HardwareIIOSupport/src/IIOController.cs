@@ -87,9 +87,10 @@ namespace Hardware.IIOSupport
 
             Identifier = uri;
             usbUtility = new USBUtility();
-            // The semaphore is named after HardwareId, but hardwareId is still null at this point
-            // because it is assigned further down, so the name does not come from the board's ID.
-            appLockObj = new Semaphore(1, 1, HardwareId);
+            // The semaphore is named after the URI, as hardwareId is only worked out further down and
+            // RefreshSystemInfo already locks; controllers of the same board address, in any process,
+            // share it.
+            appLockObj = new Semaphore(1, 1, Identifier);
             ProtocolHandlerManager = new ProtocolHandlerManager(this, "Hardware.IIOSupport", transactionBroker, SupportedHandlers);
             SystemComparer = new SimpleEvalSystemComparer();
             // This must run before hardwareId is worked out, because that step reads

@@ -132,6 +132,25 @@ namespace Support.IIO.Tests
             Assert.Equal("Board.JalbeVo.ADIIOZedBoard", ((BoardLoader)board).Load(new AccessProvider(AccessLevel.WriteRead)).GetType().FullName);
         }
 
+        [Fact]
+        public void TheControllerThatAnotherFinderMakesForTheSameBoardWaitsForItsLock()
+        {
+            this.Serve("test carrier");
+            var host = this.Find("Hardware.IIOSupport");
+            var c = host.Container;
+            var first = c.Resolve<AggregateFinder>().Finders.OfType<IIOControllerFinder>().Single().AttachedControllers.Single();
+
+            // A second program's finder (as another process has it) makes its own controller of the same board.
+            using (var other = new IIOControllerFinder(host.Repository, c.Resolve<EthernetServerConfiguration>(), c.Resolve<SerialPortConfiguration>(), TransactionManager.TransactionBroker, new NoUsbNotifier(), new OkMessageBox(), c.Resolve<ControllerManager>()))
+            {
+                other.Refresh();
+                Assert.True(WaitFor(() => other.AttachedControllers.Any()), string.Join("\n", this.trace.Lines));
+                first.Lock();
+                Assert.ThrowsAny<Exception>(() => other.AttachedControllers.Single().Lock(100));
+                first.Unlock();
+            }
+        }
+
         /// <summary>
         /// The plug-ins installed; the IIO server row of the ethernet settings points at the target's host (its port
         /// left at the row's default), and the finder that the plug-in registers with AggregateFinder scans it when the
