@@ -55,8 +55,7 @@ namespace Support.IIO.Sequences
                 var parameters = (from s in device.Parameters.OfType<SeriesItemSelectorParameter>() orderby s.Name select s).ToList();
 
                 // Only channels whose "isenabled" parameter is true count; this count sizes the
-                // per-channel arrays, so more series with data than enabled channels would overrun
-                // them.
+                // per-channel arrays, one slot per enabled channel.
                 var channelCount = device.Parameters.ToArray().Where(p => p.UniqueId.Contains("isenabled")).Where(ch => (bool)ch.Data).Count();
 
                 if (channelCount == 0)
@@ -95,12 +94,15 @@ namespace Support.IIO.Sequences
                 {
                     ISampleData ds = null;
 
-                    if (series.TryGetSeriesData(out ds))
+                    // Each enabled channel takes one slot, zeros when it has no data loaded; the
+                    // series of a disabled channel takes none.
+                    if (device.VectorSelectorLookup.Any(c => c.Value == series && c.Key.CaptureSettings.IsEnabled))
                     {
+                        series.TryGetSeriesData(out ds);
                         // Drops the fixed 18-character prefix of the series id so the rest can
                         // name the per-channel range and scale parameters.
                         var uniqueId_Trim = series.UniqueId.Remove(0, 18);
-                        var data = ds.YData.ToArray();
+                        var data = ds?.YData.ToArray() ?? new double[1];
                         var data_double = new double[data.Length];
 
                         if (device.Parameters.TryGetParameter("virtual-parameter-" + uniqueId_Trim + "_range", out IDeviceParameter range_param))
