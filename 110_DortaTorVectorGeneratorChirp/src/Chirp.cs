@@ -199,8 +199,12 @@ namespace DortaTor.Vector.Generator.Chirp
 
         public double[] GenerateQ()
         {
-            double[] output = PatternGeneration.Chirp(numberOfSamples, amplitude, startFrequency / sampleRate, endFrequency / sampleRate);
+            // The same sweep as PatternGeneration.Chirp, a*sin(2*pi*(f1*i + (f2-f1)/n*i*i/2)), shifted
+            // by the relative phase less 90 degrees, so that I and Q sweep on one side of the spectrum.
+            double[] output = new double[numberOfSamples];
+            double sweep = (endFrequency - startFrequency) / sampleRate / numberOfSamples;
             for (int i = 0; i < output.Length; i++) {
+                output[i] = amplitude * Math.Sin(2 * Math.PI * (startFrequency / sampleRate * i + sweep * i * i / 2) + (relativePhase - 90) * Math.PI / 180);
                 output[i] += this.offset;
             }
             return output;

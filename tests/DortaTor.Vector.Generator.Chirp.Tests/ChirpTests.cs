@@ -58,6 +58,21 @@ namespace DortaTor.Vector.Generator.Chirp.Tests
         }
 
         [Fact]
+        public void AComplexChirpHasItsQInQuadratureWithItsI()
+        {
+            using (var loader = new DataFileLoader())
+            {
+                LoadPanel(loader, "<Chirp StartFrequency=\"1000000\" StopFrequency=\"4000000\" SampleRate=\"100000000\" Samples=\"1024\" Complex=\"true\" />");
+
+                var vectors = loader.LoadedFiles;
+                Assert.Equal(new[] { "1I: Chirp", "1Q: Chirp" }, vectors.Select(v => v.ToString()));
+                // A quadrature pair keeps a constant envelope: I² + Q² is the peak squared at every sample.
+                for (int i = 0; i < 1024; i++)
+                    Assert.Equal(32767, Math.Sqrt(vectors[0].Data[i] * vectors[0].Data[i] + vectors[1].Data[i] * vectors[1].Data[i]), 0);
+            }
+        }
+
+        [Fact]
         public void AStopFrequencyAboveHalfTheSampleRateIsReported()
         {
             using (var loader = new DataFileLoader())
