@@ -156,6 +156,34 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.Tests
         }
 
         [Fact]
+        public void AWimaxGroupSavedByTheScreenLoadsBackWithItsCarriers()
+        {
+            using (var form = new Form())
+            using (var loader = new DataFileLoader { Dock = DockStyle.Fill })
+            {
+                form.Controls.Add(loader);
+                form.Show();
+                var screen = new VectorGeneratorUI_WIFR(loader);
+                Find(loader, "panel_parent").Controls.Add(screen);
+                ((NumericEdit)Find(screen, "numericEdit_addcarrier_centerfreq")).Value = 10e6;
+                ((ComboBox)Find(screen, "comboBox_addcarrier_standard")).SelectedItem = "WiMAX - Mobile";
+                ((NumericEdit)Find(screen, "numericEdit_addcarrier_numberofcarriers")).Value = 2;
+                ((Button)Find(screen, "button_addcarriers")).PerformClick();
+                var text = new StringBuilder();
+                using (var xml = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
+                    screen.SaveXML(xml);
+
+                var reloaded = new VectorGeneratorUI_WIFR(loader);
+                using (var reader = XmlReader.Create(new StringReader(text.ToString()), new XmlReaderSettings { IgnoreWhitespace = true }))
+                    reloaded.LoadXML(reader);
+                var group = Assert.Single(((TreeView)Find(reloaded, "treeView_carriers")).Nodes.Cast<TreeNode>());
+                Assert.Equal("WiMAXCarrierGroup", group.GetType().Name);
+                Assert.Equal(new[] { "WiMAX Mobile", "WiMAX Mobile" }, group.Nodes.Cast<SingleCarrierBase>().Select(c => c.StandardName));
+                Assert.Equal(Saved((SingleCarrierBase)((TreeView)Find(screen, "treeView_carriers")).Nodes[0].Nodes[1]), Saved((SingleCarrierBase)group.Nodes[1]));
+            }
+        }
+
+        [Fact]
         public void GsmAndCdmaCarriersSavedWithRxGenerationAndWindowingLoadBack()
         {
             var gsm = new GSMCarrier(100e6, 10e6, -3, 1, true) { Windowed = SingleCarrierBase.eWindowedMode.Yes };

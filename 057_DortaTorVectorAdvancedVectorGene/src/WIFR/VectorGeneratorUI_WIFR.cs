@@ -496,6 +496,10 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
                             treeView_carriers.Nodes.Add(new LTECarrierGroup(cf, amp, Convert.ToInt16(group_name.Substring(1))));
                             label_nocarriers.Visible = false;
                             break;
+                        case "WiMAX":
+                            treeView_carriers.Nodes.Add(new WiMAXCarrierGroup(cf, amp, Convert.ToInt16(group_name.Substring(1))));
+                            label_nocarriers.Visible = false;
+                            break;
                     }
                     xmltxt.ReadStartElement("CarrierGroup");
                 }
@@ -562,6 +566,11 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
                         label_nocarriers.Visible = false;
                         xmltxt.ReadEndElement();
                         break;
+                    case "WIMAX":
+                        treeView_carriers.Nodes.Insert(insertPoint, WiMaxCarrier.CreateFromXML(xmltxt.ReadSubtree(), fsamp, showRx, numberFormat));
+                        label_nocarriers.Visible = false;
+                        xmltxt.ReadEndElement();
+                        break;
                 }
 
                 lastGroup = string.Empty;
@@ -608,6 +617,12 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR
                         foreach (TreeNode n in treeView_carriers.Nodes)
                             if (n is LTECarrierGroup && ((LTECarrierGroup)n).GroupName == s[0])
                                 ((LTECarrierGroup)n).Nodes.Add(LTECarrier.CreateFromXML(xmltxt.ReadSubtree(), fsamp, showRx, numberFormat));
+                        xmltxt.ReadEndElement();
+                        break;
+                    case "WIMAX":
+                        foreach (TreeNode n in treeView_carriers.Nodes)
+                            if (n is WiMAXCarrierGroup && ((WiMAXCarrierGroup)n).GroupName == s[0])
+                                ((WiMAXCarrierGroup)n).Nodes.Add(WiMaxCarrier.CreateFromXML(xmltxt.ReadSubtree(), fsamp, showRx, numberFormat));
                         xmltxt.ReadEndElement();
                         break;
                 }

@@ -59,6 +59,26 @@ namespace DortaTor.Vector.AdvancedVectorGenerator.WIFR.WiMAX
         }
 
         /// <summary>
+        /// Reads a carrier written by GenerateXML. Only the mobile layout writes NFFT, which gives
+        /// the mobility back; the fixed frame layout is skipped, as GenerateXML writes it again.
+        /// </summary>
+        public static SingleCarrierBase CreateFromXML(XmlReader xmltxt, double fsamp, bool showRxGenerateControls, IFormatProvider formatProvider)
+        {
+            xmltxt.Read();
+            string name = xmltxt.GetAttribute("Name");
+            // "C3" and "G1-C3" both give priority 3.
+            int priority = Convert.ToInt16(name.StartsWith("C", StringComparison.OrdinalIgnoreCase) ? name.Substring(1) : name.Split('-')[1].Substring(1), formatProvider);
+            bool windowed = Convert.ToBoolean(xmltxt.GetAttribute("W"));
+            Mobility mobility = xmltxt.GetAttribute("NFFT") == null ? Mobility.Fixed : Mobility.Mobile;
+            xmltxt.ReadStartElement("WIMAX");
+            double freq = Common.ParseXMLfrequency(xmltxt.GetAttribute("Freq"), formatProvider);
+            double pl = Convert.ToDouble(xmltxt.GetAttribute("PL"), formatProvider);
+            xmltxt.ReadStartElement("Tx");
+            xmltxt.Skip();
+            return new WiMaxCarrier(fsamp, freq, pl, priority, showRxGenerateControls, mobility) { Windowed = windowed ? eWindowedMode.Yes : eWindowedMode.No };
+        }
+
+        /// <summary>
         /// Writes the Mobility1 layout: 10 MHz bandwidth and a TDD frame with 26 downlink bursts
         /// and 15 one-burst uplink PDUs. It must be called with the WIMAX start element still open
         /// and no child written yet, because its first call adds an attribute.
