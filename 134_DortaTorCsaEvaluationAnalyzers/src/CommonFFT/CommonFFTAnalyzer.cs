@@ -398,13 +398,12 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
             }
             else
             {
-                // Without custom bands, the default leakage widths for the window are used. The
-                // argument order differs from the custom branch, so each position must match the
-                // calculator's parameter order.
+                // Without custom bands, the default leakage widths for the window are used, in the
+                // calculator's parameter order as in the custom branch.
                 Builder.SpurAmplitudeCalculator(new CustomSpurAmplitudeCalculator<TypicalNToneAnalysis>(
+                    BinConstants.GetDefaultLeakage(settings.Window, SpurType.Harmonic),
                     BinConstants.GetDefaultLeakage(settings.Window, SpurType.Fundamental),
                     BinConstants.GetDefaultLeakage(settings.Window, SpurType.DC),
-                    BinConstants.GetDefaultLeakage(settings.Window, SpurType.Harmonic),
                     BinConstants.GetDefaultLeakage(settings.Window, SpurType.WorstOther),
                     BinConstants.GetDefaultLeakage(settings.Window, SpurType.Fundamental),
                     Enumerable.Empty<UserDefinedSpur>()));
