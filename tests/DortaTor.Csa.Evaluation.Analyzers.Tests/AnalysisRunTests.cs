@@ -152,6 +152,21 @@ namespace DortaTor.Csa.Evaluation.Analyzers.Tests
             }
         }
 
+        [Fact]
+        public void AveragingFftOfTheSameCaptureFollowsAChangeOfScaledWindowing()
+        {
+            var capture = Real(Sine(N, 331, 100.0), 12);
+            var settings = new AveragingFFTSettings();
+            var analyzer = new AveragingFFTAnalyzer(settings);
+            analyzer.ProcessMultiple(new[] { capture });
+            settings.UseScaledWindowing = !settings.UseScaledWindowing;
+            analyzer.ProcessMultiple(new[] { capture });
+
+            var fresh = new AveragingFFTAnalyzer(new AveragingFFTSettings { UseScaledWindowing = settings.UseScaledWindowing });
+            fresh.ProcessMultiple(new[] { capture });
+            Assert.Equal(fresh.GetMultiAnalyzedData().Single().YData.ToArray().Max(), analyzer.GetMultiAnalyzedData().Single().YData.ToArray().Max(), 12);
+        }
+
         /// <summary>A 10-bit ramp through every code, each code the given number of times.</summary>
         private static double[] Ramp(int hitsPerCode) =>
             Enumerable.Range(0, 1024 * hitsPerCode).Select(i => (double)(i / hitsPerCode - 512)).ToArray();

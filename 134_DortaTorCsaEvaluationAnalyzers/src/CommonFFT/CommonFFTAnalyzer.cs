@@ -155,9 +155,9 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
                     prevSource = previousSettings[sourceIndex] = new PreviousSettingsInfo();
                 }
 
-                // IsDataValid is true only when both the window and the averaging count match the
-                // last run for this source. A new entry starts at the default values.
-                bool isDataValid = prevSource.IsDataValid(settings.Window, settings.AveragingIterations);
+                // IsDataValid is true only when the window, its scaling and the averaging count match
+                // the last run for this source. A new entry starts at the default values.
+                bool isDataValid = prevSource.IsDataValid(settings.Window, settings.AveragingIterations, settings.UseScaledWindowing);
                 Builder = GetFourierAnalysisBuilder(metaData.SourceId, metaData.UniqueId, isDataValid);
             }
 
@@ -610,6 +610,7 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
                 AddData(sampleData, sourceIndex, metaData.UniqueId);
                 previousSettings[sourceIndex].Window = settings.Window;
                 previousSettings[sourceIndex].AveragingIterations = settings.AveragingIterations;
+                previousSettings[sourceIndex].UseScaledWindowing = settings.UseScaledWindowing;
 
                 if (WindowRoutines.TryGetValue(settings.Window, out IWindowingRoutine windowRoutine))
                 {
@@ -868,9 +869,11 @@ namespace DortaTor.Csa.Evaluation.Analyzers.CommonFFT
 
             public int AveragingIterations { get; set; }
 
-            public bool IsDataValid(SignalWindowingMode window, int averagingIterations)
+            public bool UseScaledWindowing { get; set; }
+
+            public bool IsDataValid(SignalWindowingMode window, int averagingIterations, bool useScaledWindowing)
             {
-                return window == this.Window && averagingIterations == this.AveragingIterations;
+                return window == this.Window && averagingIterations == this.AveragingIterations && useScaledWindowing == this.UseScaledWindowing;
             }
         }
 
