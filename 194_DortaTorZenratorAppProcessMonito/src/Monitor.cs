@@ -1,5 +1,7 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace DortaTor.Zenrator.App.ProcessMonitor
@@ -44,10 +46,12 @@ namespace DortaTor.Zenrator.App.ProcessMonitor
                     using (var process = new Process())
                     {
                         process.StartInfo.FileName = processPath;
-                        // Null means no arguments beyond the path, so Arguments stays empty.
+                        // Null means no arguments beyond the path, so Arguments stays empty. An
+                        // argument with a space, tab or quote is quoted, so the child gets it whole.
                         if (args != null)
                         {
-                            process.StartInfo.Arguments = string.Join(" ", args);
+                            process.StartInfo.Arguments = string.Join(" ", args.Select(a => a.Length > 0 && a.IndexOfAny(new[] { ' ', '\t', '"' }) < 0 ? a
+                                : "\"" + Regex.Replace(Regex.Replace(a, @"(\\*)""", @"$1$1\"""), @"(\\+)$", "$1$1") + "\""));
                         }
 
                         process.Start();

@@ -50,6 +50,26 @@ namespace DortaTor.Zenrator.App.ProcessMonitor.Tests
         }
 
         [Fact]
+        public void PathWithASpaceReachesTheProgramAsOneArgument()
+        {
+            var folder = TempFile() + " dir";
+            var marker = Path.Combine(folder, "marker");
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var result = RunMain("PmTestSpace-" + Guid.NewGuid().ToString("N"), "5000", "/bin/touch", marker);
+
+                Assert.Equal("Success", result);
+                Assert.True(File.Exists(marker));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+                File.Delete(folder.Substring(0, folder.Length - 4));
+            }
+        }
+
+        [Fact]
         public void HeldMutexPrintsMutexErrorAndDoesNotStartTheProgram()
         {
             var mutexName = "PmTestHeld-" + Guid.NewGuid().ToString("N");
