@@ -478,9 +478,11 @@ namespace DortaTor.IXNEBEX.Interfaces
 
             e.DrawFocusRectangle();
 
-            // This runs for each item drawn, not only the selected one. The client result of the
-            // last item drawn decides the tooltip.
-            this.updateIcon(clientData);
+            // Only the selected item's client result decides the tooltip.
+            if (e.Index == this.comboBox_dataVector.SelectedIndex)
+            {
+                this.updateIcon(clientData);
+            }
         }
 
         private void VectorSelectionBox_Load(object sender, EventArgs e)
