@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -77,6 +78,22 @@ namespace DortaTor.Csa.Tests
             runner.Abort();
             Assert.True(first.Wait(10000));
             Assert.Equal(ScriptRunnerStatus.Aborted, runner.Status);
+        }
+
+        [Fact]
+        public void ClearingTheLogKeepsTheRunningScriptLogging()
+        {
+            var node = this.manager.AddScript("New", "echo", "Shell", "None");
+            var writer = node.GetLogWriter();
+            writer.WriteLine("before");
+            var added = new List<string>();
+            node.LogObserver.LogEntryAdded += (s, e) => added.Add(e.Data);
+
+            node.LogObserver.Clear();
+            writer.WriteLine("after");
+
+            Assert.Equal(new[] { "after" }, added);
+            Assert.Equal(new[] { "after" }, node.LogObserver.GetLines(10).Where(l => l.Length > 0));
         }
 
         [Fact]

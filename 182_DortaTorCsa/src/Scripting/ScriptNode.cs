@@ -45,19 +45,12 @@ namespace DortaTor.Csa.Scripting
             /// </summary>
             public void Clear()
             {
-                // Clear replaces the stream but leaves the old writer referenced, unsubscribed and
-                // pointing at the disposed stream.
+                // Clear empties the stream in place, so the current writer keeps writing into it
+                // and keeps raising LogEntryAdded.
                 lock (this.logStream)
                 {
-                    this.logStream.Dispose();
+                    this.logStream.SetLength(0);
                 }
-
-                if (this.writer != null)
-                {
-                    this.writer.LineAdded -= this.WriterOnLineAdded;
-                }
-
-                this.logStream = new MemoryStream();
             }
 
             /// <summary>
@@ -70,7 +63,7 @@ namespace DortaTor.Csa.Scripting
                 // get last number of lines and the seek back in the stream
                 MemoryStream activeStream = this.logStream;
                 // The current stream is locked so that a Clear or GetWriter during enumeration
-                // waits for the reading to finish before disposing the stream being read.
+                // waits for the reading to finish before emptying the stream being read.
                 lock (activeStream)
                 {
                     // The writer appends at the current position, so it is restored after reading
@@ -111,7 +104,7 @@ namespace DortaTor.Csa.Scripting
 
                 // reset the log
                 this.Clear();
-                // Each call starts a new empty log; earlier writers write into a disposed stream.
+                // Each call starts a new empty log; earlier writers no longer raise LogEntryAdded.
                 this.writer = new SafeNotifyingTextWriter(this.logStream, Encoding.Default);
                 this.writer.LineAdded += this.WriterOnLineAdded;
                 return this.writer;
