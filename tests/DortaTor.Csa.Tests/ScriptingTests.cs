@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using DortaTor.Csa.Logging;
 using DortaTor.Csa.Scripting;
+using DortaTor.Csa.Scripting.Transactions;
 using DortaTor.Csa.Settings;
 using Xunit;
 
@@ -94,6 +95,19 @@ namespace DortaTor.Csa.Tests
 
             Assert.Equal(new[] { "after" }, added);
             Assert.Equal(new[] { "after" }, node.LogObserver.GetLines(10).Where(l => l.Length > 0));
+        }
+
+        [Fact]
+        public void SaveTransactionWritesTheScriptInTheChosenEncoding()
+        {
+            var node = this.manager.AddScript("New", "echo hello", "Shell", "None");
+            var file = Path.Combine(this.folder, "saved.sh");
+            var save = new SaveScriptTransaction(this.manager) { Context = node, FilePath = file, Encoding = "Unicode" };
+
+            Assert.True(save.TryInvoke());
+
+            Assert.Equal(new byte[] { 0xFF, 0xFE }, File.ReadAllBytes(file).Take(2));
+            Assert.Equal("echo hello" + Environment.NewLine, File.ReadAllText(file));
         }
 
         [Fact]

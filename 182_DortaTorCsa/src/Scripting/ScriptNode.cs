@@ -147,7 +147,7 @@ namespace DortaTor.Csa.Scripting
         /// <summary>
         /// Gets the encoding to read/write the file
         /// </summary>
-        public Encoding TextEncoding { get; } = Encoding.Default;
+        public Encoding TextEncoding { get; internal set; } = Encoding.Default;
 
         /// <summary>
         /// The newlines helper

@@ -23,7 +23,7 @@ namespace DortaTor.Csa.Scripting.Transactions
         /// Maps the Encoding property to a text encoding. Both an empty string and "Default" mean
         /// the system default encoding.
         /// </summary>
-        private readonly static StringKeyDictionary<System.Text.Encoding> EncodingLookup = new StringKeyDictionary<System.Text.Encoding>
+        internal readonly static StringKeyDictionary<System.Text.Encoding> EncodingLookup = new StringKeyDictionary<System.Text.Encoding>
         {
             { string.Empty, System.Text.Encoding.Default },
             { "Default", System.Text.Encoding.Default },
