@@ -111,6 +111,15 @@ namespace DortaTor.Csa.Tests
         }
 
         [Fact]
+        public void SaveTransactionIntoAMissingFolderFails()
+        {
+            var node = this.manager.AddScript("New", "echo hello", "Shell", "None");
+            var save = new SaveScriptTransaction(this.manager) { Context = node, FilePath = Path.Combine(this.folder, "missing", "saved.sh") };
+
+            Assert.False(save.TryInvoke());
+        }
+
+        [Fact]
         public void RunnerWithoutAConfiguredEngineRefusesToRun()
         {
             var runner = this.manager.Create("Unknown", null);

@@ -47,7 +47,10 @@ namespace DortaTor.Csa.Scripting.Transactions
                 ((ScriptNode)context).TextEncoding = encoding;
             }
 
-            scriptManager.SaveScript(context, new Uri(Path.GetFullPath(FilePath)));
+            if (!scriptManager.SaveScript(context, new Uri(Path.GetFullPath(FilePath))))
+            {
+                throw new InvalidOperationException($"The script could not be saved to '{FilePath}'.");
+            }
         }
     }
 }
