@@ -5,7 +5,7 @@ namespace DortaTor.Csa.Tests
 {
     public sealed class ObjectNodeDescendantsTests
     {
-        private sealed class Node : ObjectNode<IObjectNode, IObjectNode>
+        internal sealed class Node : ObjectNode<IObjectNode, IObjectNode>
         {
             public Node(string name)
             {
@@ -29,6 +29,24 @@ namespace DortaTor.Csa.Tests
                 Assert.Equal(1, changes);
                 Assert.Equal(2, System.Linq.Enumerable.Count(descendants));
             }
+        }
+    }
+
+    public sealed class ObjectStoreTests
+    {
+        [Fact]
+        public void RelativeAndShortestPathsAreFoundFromTheContext()
+        {
+            var store = new ObjectStore();
+            var system = new ObjectNodeDescendantsTests.Node("System");
+            var board = new ObjectNodeDescendantsTests.Node("Board");
+            system.Add(board);
+            store.AddAsChild(system);
+
+            Assert.Same(board, store.GetObject(store.GetShortestPath(board)));
+            store.SetContext(system);
+            Assert.Same(board, store.GetObject("Board"));
+            Assert.Same(board, store.GetObject(store.GetShortestPath(board)));
         }
     }
 }

@@ -102,12 +102,12 @@ namespace DortaTor.Csa.Objects
         {
             string nodePath = node.GetPath();
             string contextPath = currentContext.GetPath();
-            // Strips the context path plus one separator character. With context "root.a" and node
-            // "root.a.b.c" the result is "b.c", and a node equal to the context gives an empty
+            // Strips the context path plus the separator after it, if any. With context "root.a" and
+            // node "root.a.b.c" the result is "b.c", and a node equal to the context gives an empty
             // string. Any other node keeps its full path.
             return nodePath.Contains(contextPath)
                 ? nodePath.Length != contextPath.Length
-                    ? nodePath.Substring(contextPath.Length + 1, nodePath.Length - contextPath.Length - 1)
+                    ? nodePath.Substring(contextPath.Length).TrimStart(NodePath.PathSeparatorToken)
                     : string.Empty
                 : nodePath;
         }
@@ -307,14 +307,15 @@ namespace DortaTor.Csa.Objects
             }
 
             // Any path that begins with the root name, ignoring case, is taken as absolute and
-            // returned unchanged. All other paths are appended to the root path with no separator
-            // inserted.
+            // returned unchanged. All other paths are appended to the current context's path, with
+            // a separator unless that path ends in "::".
             if (pathToSet.StartsWith(rootNode.Name, StringComparison.InvariantCultureIgnoreCase))
             {
                 return pathToSet;
             }
 
-            string newPath = RootNode.GetPath() + pathToSet;
+            string contextPath = currentContext.GetPath();
+            string newPath = contextPath.EndsWith(NodePath.RootAppendToken) ? contextPath + pathToSet : contextPath + NodePath.PathSeparatorToken + pathToSet;
 
             return newPath;
         }
