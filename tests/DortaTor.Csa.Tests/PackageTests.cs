@@ -26,7 +26,7 @@ namespace DortaTor.Csa.Tests
         /// <summary>
         /// Writes id.version.nupkg into the folder, holding one text file and depending on the given ids.
         /// </summary>
-        private static void BuildPackage(string folder, string id, string version, params string[] dependencies)
+        internal static void BuildPackage(string folder, string id, string version, params string[] dependencies)
         {
             var builder = new PackageBuilder
             {

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using DortaTor.Csa.Plugins;
 using DortaTor.Csa.Plugins.Extensions;
+using DortaTor.Csa.Package;
 using DortaTor.Csa.Security;
 using Xunit;
 
@@ -97,6 +98,22 @@ namespace DortaTor.Csa.Tests
             Assert.Equal(PluginLoadStatus.ExtensionsLoaded, plugin.LoadStatus);
             Assert.Equal(Path.Combine(newest, "Board.Test.extensions.xml"), this.extensions.Manifests.Single());
             Assert.Equal(Path.Combine(newest, "Board.Test.dll"), plugin.AssemblyReferences.Single().Path);
+        }
+
+        [Fact]
+        public void UpdateWithATwoDigitVersionPartIsOffered()
+        {
+            this.AddPlugin("Board.Test", "1.9.0", true);
+            this.repository.SetPluginsFolder(this.folder);
+            var feed = Path.Combine(this.folder, "feed");
+            PackageTests.BuildPackage(feed, "Board.Test", "1.9.0");
+            PackageTests.BuildPackage(feed, "Board.Test", "1.10.0");
+            Csa.Package.Package Read(string version) => new Csa.Package.Package(new PackageSource(), new NuGet.OptimizedZipPackage(Path.Combine(feed, $"Board.Test.{version}.nupkg")));
+
+            var package = new PluginPackage(this.repository.Plugins.Single(), Read("1.9.0"), new Csa.Package.Package[0], new[] { Read("1.10.0") });
+
+            Assert.Equal(PackageState.UpdateAvailable, package.State);
+            Assert.Equal("1.10.0", package.Updates.Single().SemanticPackageVersion);
         }
 
         [Fact]

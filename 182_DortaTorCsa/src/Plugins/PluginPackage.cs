@@ -93,8 +93,8 @@ namespace DortaTor.Csa.Plugins
                 // that is higher than the installed one; packages already up to date add nothing.
                 availablePackages
                     .Where(p => p.PackageId.EqualsIgnoreCase(pkg.PackageId))
-                    .OrderByDescending(p => p.SemanticPackageVersion)
-                    .FirstOrDefault(p => p.SemanticPackageVersion.CompareTo(pkg.SemanticPackageVersion) > 0)
+                    .OrderByDescending(p => p.WrappedPackage.Version)
+                    .FirstOrDefault(p => p.WrappedPackage.Version.CompareTo(NuGet.SemanticVersion.Parse(pkg.SemanticPackageVersion)) > 0)
                     .RunIfNotNull(u => this.updates.Add(u));
             }
 
