@@ -32,7 +32,7 @@ namespace DortaTor.Csa.Evaluation.Boards
         private readonly IEvalComponentFactory factory;
         private readonly List<string> badBoardIds = new List<string>();
         private readonly List<WeakReference> unknownComponents = new List<WeakReference>();
-        private readonly ConnectorInfo[] connectorInfoCollection;
+        private ConnectorInfo[] connectorInfoCollection;
         private readonly StringKeyDictionary<Extension> extensionLookup;
         /// <summary>
         /// Keyed by the local name of a plugin's root element; only ConnectorInfo, Board and
@@ -206,6 +206,7 @@ namespace DortaTor.Csa.Evaluation.Boards
             try
             {
                 BoardLoader board;
+                object loaded;
 
                 try
                 {
@@ -213,7 +214,7 @@ namespace DortaTor.Csa.Evaluation.Boards
                     // InvalidOperationException, comments are stripped and it is tried once more.
                     var serializer = this.GetXmlSerializer(extension.ExtensionConfiguration.Element);
 
-                    board = serializer.Deserialize(extension.ExtensionConfiguration.Element.CreateReader()) as BoardLoader;
+                    loaded = serializer.Deserialize(extension.ExtensionConfiguration.Element.CreateReader());
                 }
                 catch (InvalidOperationException)
                 {
@@ -224,8 +225,17 @@ namespace DortaTor.Csa.Evaluation.Boards
 
                     var serializer = this.GetXmlSerializer(e);
 
-                    board = serializer.Deserialize(e.CreateReader()) as BoardLoader;
+                    loaded = serializer.Deserialize(e.CreateReader());
                 }
+
+                // A connector info extension adds its connector type for the boards that use it.
+                if (loaded is ConnectorInfo connectorInfo)
+                {
+                    this.connectorInfoCollection = this.connectorInfoCollection.Concat(new[] { connectorInfo }).ToArray();
+                    return;
+                }
+
+                board = loaded as BoardLoader;
 
                 board.SetupConnectorInfo(this.connectorInfoCollection);
 

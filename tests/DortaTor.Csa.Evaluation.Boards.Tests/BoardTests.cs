@@ -213,6 +213,23 @@ namespace DortaTor.Csa.Evaluation.Boards.Tests
         }
 
         [Fact]
+        public void BoardOnAConnectorTypeThatAPluginAddsIsTaken()
+        {
+            this.WritePlugin("Connector.Test", @"<Plugin xmlns=""DortaTor/Csa/Plugins/Extensions/Extensions.xsd""><Extensions>
+  <Extension Id=""TESTCON"" Service=""DortaTor.Csa.Evaluation.IEvalComponent, DortaTor.Csa.Evaluation"" Implementation=""DortaTor.Csa.Evaluation.Boards.BoardBase, DortaTor.Csa.Evaluation.Boards"">
+    <Configuration><ConnectorInfo ConnectorTypeId=""plugin-con"" xmlns=""DortaTor/Csa/Evaluation/Boards/BoardRepository.xsd""><Name>Plug-in connector</Name><Description /></ConnectorInfo></Configuration>
+  </Extension>
+</Extensions></Plugin>");
+            this.WritePlugin("Board.Test", BoardManifest.Replace(@"<ChipReferences>", @"<Connectors><Connector Name=""J1"" ConnectorReferenceId=""plugin-con"" Direction=""Target"" /></Connectors><ChipReferences>"));
+            var container = CreateContainer();
+            var repository = new PluginRepository(container.Resolve<PluginFactoryBase>(), null, container.Resolve<ExtensionPointManager>(), container.Resolve<PluginXmlCache>());
+            repository.LoadPlugin(new PluginFolderInfo(Path.Combine(this.folder, "Connector.Test.1.0.0")));
+            repository.LoadPlugin(new PluginFolderInfo(Path.Combine(this.folder, "Board.Test.1.0.0")));
+
+            Assert.Contains(container.Resolve<IEvalComponentRepository>().ComponentInfoCollection, i => i.ComponentId == "TESTBOARD");
+        }
+
+        [Fact]
         public void UnknownBoardIdGivesAPlaceholderThatLoadsNoBoard()
         {
             var boards = CreateContainer().Resolve<IEvalComponentRepository>();
